@@ -1,0 +1,25 @@
+using IxbeNo.DE.Contracts;
+using Kingdee.BOS;
+using IxbeNo.DE.TALNOVEL.Contracts;
+
+namespace IxbeNo.DE.TALNOVEL.ServiceHelper
+{
+    /// <summary>
+    /// Single wrapper over IShopPayListReconciliate for payment reconciliation requests.
+    /// </summary>
+    public class ShopPayListReconciliateHelper
+    {
+        public static ResponseInfo Process(Context ctx, ContactInfo contact)
+        {
+            var service = ServiceFactory.GetService<IShopPayListReconciliate>(ctx);
+            try
+            {
+                return service.Process(ctx, contact);
+            }
+            finally
+            {
+                ServiceFactory.CloseService(service);
+            }
+        }
+    }
+}

@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Kingdee.BOS;
+using Kingdee.BOS.Contracts.Report;
+using Kingdee.BOS.Core.Report;
+using Kingdee.BOS.Util;
+using Kingdee.BOS.Core.List;
+using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
+using Kingdee.BOS.Core.CommonFilter;
+using Kingdee.BOS.Core;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.App.Data;
+using Kingdee.BOS.Resource;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.SQL;
+namespace IxbeNo.DE.App.BusiAnalysis.Report
+{
+    /// <summary>
+    /// Per-supplier purchase totals: approved, non-cancelled goods receipts count positive and
+    /// purchase returns count negative, summed in local currency.
+    /// </summary>
+    public class SupplierPurchaseRpt_YH : SysReportBaseService
+    {
+        protected List<DecimalControlField> DecimalControlList
+        {
+            get
+            {
+                return new List<DecimalControlField>();
+            }
+        }
+        public override void Initialize()
+        {
+            base.ReportProperty.ReportType = ReportType.REPORT_NORMAL;
+            base.ReportProperty.ReportName = new LocaleValue("供应商采购统计报表", base.Context.UserLocale.LCID);
+            base.ReportProperty.BillKeyFieldName = "";
+            base.ReportProperty.SimpleAllCols = false;
+            base.ReportProperty.DecimalControlFieldList = this.DecimalControlList;
+            base.Initialize();
+        }
+        public override ReportTitles GetReportTitles(IRptParams filter)
+        {
+            return base.GetReportTitles(filter);
+        }
+        public override ReportHeader GetReportHeaders(IRptParams filter)
+        {
+            ReportHeader reportHeader = new ReportHeader();
+            reportHeader.AddChild("FSUPPLIERNUMBER", new LocaleValue(ResManager.LoadKDString("供应商编码", "016032000000623", SubSystemType.DE, new object[0]), base.Context.UserLocale.LCID), SqlStorageType.Sqlvarchar, true);
+            reportHeader.AddChild("FSUPPLIERNAME", new LocaleValue(ResManager.LoadKDString("供应商名称", "016032000000624", SubSystemType.DE, new object[0]), base.Context.UserLocale.LCID), SqlStorageType.Sqlvarchar, true);
+            reportHeader.AddChild("FAMOUNTSUM", new LocaleValue(ResManager.LoadKDString("总计", "016032000000625", SubSystemType.DE, new object[0]), base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            return reportHeader;
+        }
+        public override void BuilderReportSqlAndTempTable(IRptParams filter, string tableName)
+        {
+            if (base.Context.DatabaseType == DatabaseType.Oracle)
+            {
+                FilterParameter filterParameter = filter.FilterParameter;
+                // Builds a SELECT … INTO statement; the four placeholders are the column list, the
+                // row-number column, the target temp table and the aggregated derived table.
+                string text = "SELECT {0},{1} into {2} FROM {3} ";
+                // Sorts by the user's chosen column, or by FSUPPLIERNUMBER when SortString is
+                // empty, so FIDENTITYID always has a defined order.
+                string text2 = string.Format("order by {0}", (filterParameter.SortString.Length > 0) ? filterParameter.SortString : "FSUPPLIERNUMBER");
+                // FIDENTITYID numbers the rows in display order; the ROW_NUMBER window reuses the
+                // ORDER BY clause built above.
+                this.KSQL_SEQ = string.Format("ROW_NUMBER() OVER({0}) FIDENTITYID", text2);
+                text = string.Format(text, new object[]
+                {
+                    this.QryString,
+                    this.KSQL_SEQ,
+                    tableName,
+                    this.getViewString(filter)
+                });
+                // The statement is translated for the current database type and marked as dialect
+                // SQL, so it runs as translated and is not parsed again.
+                text = string.Format("/*dialect*/ {0}", TransUtil.Translate(text, (int)base.Context.DatabaseType));
+                DBUtils.Execute(base.Context, text);
+            }
+            // The base builder still runs after the Oracle branch has already filled tableName.
+            base.BuilderReportSqlAndTempTable(filter, tableName);
+        }
+        /// <summary>
+        /// Returns the aggregated query as a derived table aliased "temp", with one row per
+        /// supplier number and name.
+        /// </summary>
+        private string getViewString(IRptParams filter)
+        {
+            StringBuilder stringBuilder = new StringBuilder();
+            DynamicObject customFilter = filter.FilterParameter.CustomFilter;
+            bool flag = false;
+            // FDecimal is the constant 2 on every row; SUM(FAMOUNT) nets receipts against returns,
+            // so a supplier with 100 received and 30 returned shows 70.
+            stringBuilder.Append("SELECT FSUPPLIERNUMBER,FSUPPLIERNAME,SUM(FAMOUNT) FAMOUNTSUM,2 FDecimal  From ( ");
+            // FBillTypeList is a comma-separated list of bill type IDs, and each branch adds its
+            // SELECT only when its ID is in the list. If none match, the inner query is empty and
+            // the SQL is malformed.
+            if (customFilter["FBillTypeList"].ToString().Split(new char[]
+            {
+            ','
+            }).Contains("5fb172652c004717bb08bfa85972982b"))
+            {
+                // flag records that an earlier branch added a SELECT, so UNION ALL is placed only
+                // between branches, never before the first.
+                if (flag)
+                {
+                    stringBuilder.Append(" UNION ALL ");
+                }
+                // Each branch must produce the same six columns in the same order, or the UNION
+                // ALL fails.
+                stringBuilder.Append(" SELECT CGBT.FSUPPLIERID,BS.FNUMBER FSUPPLIERNUMBER,BSL.FNAME FSUPPLIERNAME,CGMX.FMATERIALID,WLFZ.FNAME FMATERIALGROUPNAME,CGMXC.FAMOUNT_LC FAMOUNT");
+                stringBuilder.Append(" FROM t_STK_InStock CGBT");
+                stringBuilder.Append(" LEFT JOIN  T_STK_INSTOCKENTRY CGMX on CGBT.FID=CGMX.FID");
+                stringBuilder.Append(" LEFT JOIN T_STK_INSTOCKENTRY_F CGMXC ON CGMXC.FENTRYID=CGMX.FENTRYID");
+                stringBuilder.Append(" LEFT JOIN T_BD_MATERIAL WLID ON CGMX.FMATERIALID=WLID.FMATERIALID");
+                stringBuilder.Append(" LEFT JOIN T_BD_MATERIALGROUP_L WLFZ ON WLFZ.FID=WLID.FMATERIALGROUP");
+                stringBuilder.Append(" LEFT JOIN t_BD_Supplier BS ON CGBT.FSUPPLIERID=BS.FSUPPLIERID");
+                stringBuilder.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGBT.FSUPPLIERID=BSL.FSUPPLIERID");
+                // Only approved (FDOCUMENTSTATUS 'C') and not-cancelled (FCANCELSTATUS 'A')
+                // documents are counted.
+                stringBuilder.Append(" WHERE CGBT.FBILLTYPEID='5fb172652c004717bb08bfa85972982b' AND CGBT.FDOCUMENTSTATUS='C' AND CGBT.FCANCELSTATUS='A'");
+                flag = true;
+            }
+            if (customFilter["FBillTypeList"].ToString().Split(new char[]
+            {
+            ','
+            }).Contains("a1ff32276cd9469dad3bf2494366fa4f"))
+            {
+                if (flag)
+                {
+                    stringBuilder.Append(" UNION ALL ");
+                }
+                stringBuilder.Append(" SELECT CGBT.FSUPPLIERID,BS.FNUMBER FSUPPLIERNUMBER,BSL.FNAME FSUPPLIERNAME,CGMX.FMATERIALID,WLFZ.FNAME FMATERIALGROUPNAME,CGMXC.FAMOUNT_LC FAMOUNT");
+                stringBuilder.Append(" FROM t_STK_InStock CGBT");
+                stringBuilder.Append(" LEFT JOIN  T_STK_INSTOCKENTRY CGMX on CGBT.FID=CGMX.FID");
+                stringBuilder.Append(" LEFT JOIN T_STK_INSTOCKENTRY_F CGMXC ON CGMXC.FENTRYID=CGMX.FENTRYID");
+                stringBuilder.Append(" LEFT JOIN T_BD_MATERIAL WLID ON CGMX.FMATERIALID=WLID.FMATERIALID");
+                stringBuilder.Append(" LEFT JOIN T_BD_MATERIALGROUP_L WLFZ ON WLFZ.FID=WLID.FMATERIALGROUP");
+                stringBuilder.Append(" LEFT JOIN t_BD_Supplier BS ON CGBT.FSUPPLIERID=BS.FSUPPLIERID");
+                stringBuilder.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGBT.FSUPPLIERID=BSL.FSUPPLIERID");
+                stringBuilder.Append(" WHERE CGBT.FBILLTYPEID='a1ff32276cd9469dad3bf2494366fa4f' AND CGBT.FDOCUMENTSTATUS='C' AND CGBT.FCANCELSTATUS='A'");
+                flag = true;
+            }
+            if (customFilter["FBillTypeList"].ToString().Split(new char[]
+            {
+            ','
+            }).Contains("e3f4411a35224a0f94de42b352ddf92e"))
+            {
+                if (flag)
+                {
+                    stringBuilder.Append(" UNION ALL ");
+                }
+                // Return amounts are negated so that they subtract from the receipt total in the
+                // outer SUM.
+                stringBuilder.Append(" SELECT CGTBT.FSUPPLIERID,BS.FNUMBER FSUPPLIERNUMBER,BSL.FNAME FSUPPLIERNAME ,CGTMX.FMATERIALID,WLFZ.FNAME FMATERIALGROUPNAME,0-CGTMXC.FAMOUNT_LC FAMOUNT");
+                stringBuilder.Append(" FROM t_PUR_MRB CGTBT");
+                stringBuilder.Append(" LEFT JOIN t_PUR_MRBENTRY CGTMX on CGTBT.FID=CGTMX.FID");
+                stringBuilder.Append(" LEFT JOIN t_PUR_MRBENTRY_F CGTMXC ON CGTMXC.FENTRYID=CGTMX.FENTRYID");
+                stringBuilder.Append(" LEFT JOIN T_BD_MATERIAL WLID ON CGTMX.FMATERIALID=WLID.FMATERIALID");
+                stringBuilder.Append(" LEFT JOIN T_BD_MATERIALGROUP_L WLFZ ON WLFZ.FID=WLID.FMATERIALGROUP");
+                stringBuilder.Append(" LEFT JOIN t_BD_Supplier BS ON CGTBT.FSUPPLIERID=BS.FSUPPLIERID");
+                stringBuilder.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGTBT.FSUPPLIERID=BSL.FSUPPLIERID");
+                stringBuilder.Append(" WHERE CGTBT.FBILLTYPEID='e3f4411a35224a0f94de42b352ddf92e' AND CGTBT.FDOCUMENTSTATUS='C' AND CGTBT.FCANCELSTATUS='A'");
+                flag = true;
+            }
+            if (customFilter["FBillTypeList"].ToString().Split(new char[]
+            {
+            ','
+            }).Contains("583ed26e77664a9d8346e78aa917ce08"))
+            {
+                if (flag)
+                {
+                    stringBuilder.Append(" UNION ALL ");
+                }
+                stringBuilder.Append(" SELECT CGTBT.FSUPPLIERID,BS.FNUMBER FSUPPLIERNUMBER,BSL.FNAME FSUPPLIERNAME ,CGTMX.FMATERIALID,WLFZ.FNAME FMATERIALGROUPNAME,0-CGTMXC.FAMOUNT_LC FAMOUNT");
+                stringBuilder.Append(" FROM t_PUR_MRB CGTBT");
+                stringBuilder.Append(" LEFT JOIN t_PUR_MRBENTRY CGTMX on CGTBT.FID=CGTMX.FID");
+                stringBuilder.Append(" LEFT JOIN t_PUR_MRBENTRY_F CGTMXC ON CGTMXC.FENTRYID=CGTMX.FENTRYID");
+                stringBuilder.Append(" LEFT JOIN T_BD_MATERIAL WLID ON CGTMX.FMATERIALID=WLID.FMATERIALID");
+                stringBuilder.Append(" LEFT JOIN T_BD_MATERIALGROUP_L WLFZ ON WLFZ.FID=WLID.FMATERIALGROUP");
+                stringBuilder.Append(" LEFT JOIN t_BD_Supplier BS ON CGTBT.FSUPPLIERID=BS.FSUPPLIERID");
+                stringBuilder.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGTBT.FSUPPLIERID=BSL.FSUPPLIERID");
+                stringBuilder.Append(" WHERE CGTBT.FBILLTYPEID='583ed26e77664a9d8346e78aa917ce08' AND CGTBT.FDOCUMENTSTATUS='C' AND CGTBT.FCANCELSTATUS='A'");
+                flag = true;
+            }
+            // Grouping is by supplier number and name, not ID, so the same supplier with two name
+            // rows in t_BD_Supplier_L appears twice. Its amounts are also repeated once for each
+            // name row.
+            stringBuilder.Append(" )A  GROUP BY FSUPPLIERNUMBER,FSUPPLIERNAME ");
+            return string.Format(" ({0}) temp", stringBuilder.ToString());
+        }
+        /// <summary>
+        /// Column list for the outer SELECT; it must match the aliases produced by getViewString.
+        /// </summary>
+        protected string QryString
+        {
+            get
+            {
+                StringBuilder stringBuilder = new StringBuilder();
+                stringBuilder.Append("FSUPPLIERNUMBER");
+                stringBuilder.Append(",FSUPPLIERNAME");
+                stringBuilder.Append(",FAMOUNTSUM");
+                stringBuilder.Append(",FDecimal");
+                return stringBuilder.ToString();
+            }
+        }
+        private string GetWhere(IRptParams filter)
+        {
+            StringBuilder stringBuilder = new StringBuilder();
+            return stringBuilder.ToString();
+        }
+    }
+}

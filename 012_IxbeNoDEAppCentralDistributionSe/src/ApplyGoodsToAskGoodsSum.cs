@@ -1,0 +1,297 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Linq;
+using Kingdee.BOS;
+using Kingdee.BOS.App.Data;
+using Kingdee.BOS.Core;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Core.Metadata.ConvertElement;
+using Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn;
+using Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn.Args;
+using Kingdee.BOS.Orm.DataEntity;
+using IxbeNo.Core.BD;
+using IxbeNo.Core.BD.ServiceArgs;
+using IxbeNo.DE.Common;
+using CommonServiceHelper = IxbeNo.DE.ServiceHelper.CommonServiceHelper;
+using DistributionSumServiceHelper = IxbeNo.DE.CentralDistribution.ServiceHelper.DistributionSumServiceHelper;
+using OrganizationServiceHelper = Kingdee.BOS.ServiceHelper.OrganizationServiceHelper;
+using UnitConvertServiceHelper = IxbeNo.BD.ServiceHelper.UnitConvertServiceHelper;
+
+namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
+{
+	[Description("门店要货申请单下推门店要货申请汇总单据转化物料汇总插件")]
+	public class ApplyGoodsToAskGoodsSum : AbstractConvertPlugIn
+	{
+		/// <summary>
+		/// Mixing paid and unpaid requests in one push is rejected: more than one distinct
+		/// FPAYSTATE value throws before conversion.
+		/// </summary>
+		public override void OnGetSourceData(GetSourceDataEventArgs e)
+		{
+			base.OnGetSourceData(e);
+			if (e.SourceData == null || e.SourceData.Count == 0)
+			{
+				return;
+			}
+			if (e.SourceData.ToLookup((DynamicObject p) => p["FPAYSTATE"].ToString()).Count > 1)
+			{
+				throw new KDException("", "不能同时选择已支付和未支付状态的单据下推！");
+			}
+		}
+
+		/// <summary>
+		/// The same paid-state rule applies to draw, so both ways of creating the summary enforce
+		/// it.
+		/// </summary>
+		public override void OnGetDrawSourceData(GetDrawSourceDataEventArgs e)
+		{
+			base.OnGetDrawSourceData(e);
+			if (e.SourceData == null || e.SourceData.Count == 0)
+			{
+				return;
+			}
+			if (e.SourceData.ToLookup((DynamicObject p) => p["FPAYSTATE"].ToString()).Count > 1)
+			{
+				throw new KDException("", "不能同时选择已支付和未支付状态的单据下推！");
+			}
+		}
+
+		public override void OnBeforeGroupBy(BeforeGroupByEventArgs e)
+		{
+			base.OnBeforeGroupBy(e);
+			if (e.SourceData == null || e.SourceData.Count == 0)
+			{
+				return;
+			}
+			// Paid requests (state "1") are never merged when grouping all: adding FBILLNO to the
+			// head key gives one summary per request bill, for example "FORG,FBILLNO".
+			if (e.SourceData.FirstOrDefault<DynamicObject>()["FPAYSTATE"].ToString() == "1" && e.GroupByMode == GroupByMode.All)
+			{
+				e.HeadGroupKey = (string.IsNullOrWhiteSpace(e.HeadGroupKey) ? "FBILLNO" : string.Format("{0},FBILLNO", e.HeadGroupKey));
+			}
+		}
+
+		public override void AfterConvert(AfterConvertEventArgs e)
+		{
+			// Each summary head first gets its summary entries, then its organisations, and
+			// neither step changes what the other writes.
+			ExtendedDataEntity[] array = e.Result.FindByEntityKey("FBillHead");
+			foreach (ExtendedDataEntity extendedDataEntity in array)
+			{
+				this.GetSummaryList(extendedDataEntity, e.Context, e.TargetBusinessInfo);
+				this.SetRelationOrg(extendedDataEntity, e.Context, e.TargetBusinessInfo);
+			}
+		}
+
+		/// <summary>
+		/// The first detail row decides whether purchase and process organisations are missing; if
+		/// they are, every row gets the same default.
+		/// </summary>
+		private void SetRelationOrg(ExtendedDataEntity billHeadData, Context ctx, BusinessInfo businessInfo)
+		{
+			long num = Convert.ToInt64(billHeadData["FDistributionOrgId_Id"]);
+			DynamicObjectCollection dynamicObjectCollection = billHeadData["FEntity"] as DynamicObjectCollection;
+			long num2 = CommonExpand.GetDynamicValue<long>(dynamicObjectCollection.First<DynamicObject>(), "FPurchaseOrgId_Id", 0L);
+			DynamicObject dynamicObject = null;
+			DynamicObject dynamicObject2 = null;
+			bool flag = false;
+			bool flag2 = false;
+			if (num2 == 0L)
+			{
+				flag = true;
+				// Relationship type 104 resolves the purchase organisation from the distribution
+				// organisation; when there is none, the distribution organisation itself is used.
+				object[] orgByBizRelationship = OrganizationServiceHelper.GetOrgByBizRelationship(ctx, num, 104L, true, false);
+				num2 = ((orgByBizRelationship != null && orgByBizRelationship.Length > 0) ? Convert.ToInt64(orgByBizRelationship[0]) : num);
+				dynamicObject = CommonServiceHelper.GetDynamicObjectValue(ctx, "FPurchaseOrgId", num2.ToString(), businessInfo);
+			}
+			long num3 = CommonExpand.GetDynamicValue<long>(dynamicObjectCollection.First<DynamicObject>(), "FProcessOrgId_Id", 0L);
+			if (num3 == 0L)
+			{
+				flag2 = true;
+				// The same fallback with relationship type 109 gives the process organisation.
+				object[] orgByBizRelationship2 = OrganizationServiceHelper.GetOrgByBizRelationship(ctx, num, 109L, true, false);
+				num3 = ((orgByBizRelationship2 != null && orgByBizRelationship2.Length > 0) ? Convert.ToInt64(orgByBizRelationship2[0]) : num);
+				dynamicObject2 = CommonServiceHelper.GetDynamicObjectValue(ctx, "FProcessOrgId", num3.ToString(), businessInfo);
+			}
+			DynamicObject dynamicObjectValue = CommonServiceHelper.GetDynamicObjectValue(ctx, "FPlanOrgId", num.ToString(), businessInfo);
+			// Distinct material master ids are used to look up each material's workshop in the
+			// process organisation.
+			List<long> list = dynamicObjectCollection.Select((DynamicObject p) => CommonExpand.GetDynamicValue<long>(CommonExpand.GetDynamicValue<DynamicObject>(p, "materialId", null), "msterId", 0L)).Distinct<long>().ToList<long>();
+			DynamicObjectCollection fdeptIdByMaterialMasterId = this.GetFDeptIdByMaterialMasterId(ctx, num3, list);
+			Dictionary<long, long> dictionary = new Dictionary<long, long>();
+			if (fdeptIdByMaterialMasterId.Count > 0)
+			{
+				// ToDictionary throws if one master id returns two workshop rows.
+				dictionary = fdeptIdByMaterialMasterId.ToDictionary((DynamicObject p) => CommonExpand.GetDynamicValue<long>(p, "FMASTERID", 0L), (DynamicObject p) => CommonExpand.GetDynamicValue<long>(p, "FWORKSHOPID", 0L));
+			}
+			foreach (DynamicObject dynamicObject3 in dynamicObjectCollection)
+			{
+				if (flag)
+				{
+					dynamicObject3["FPurchaseOrgId_Id"] = num2;
+					dynamicObject3["FPurchaseOrgId"] = dynamicObject;
+				}
+				if (flag2)
+				{
+					dynamicObject3["FProcessOrgId_Id"] = num3;
+					dynamicObject3["FProcessOrgId"] = dynamicObject2;
+				}
+				dynamicObject3["FPlanOrgId_Id"] = num;
+				dynamicObject3["FPlanOrgId"] = dynamicObjectValue;
+				long dynamicValue = CommonExpand.GetDynamicValue<long>(CommonExpand.GetDynamicValue<DynamicObject>(dynamicObject3, "materialId", null), "msterId", 0L);
+				long num4 = dictionary.ContainsKey(dynamicValue) ? dictionary[dynamicValue] : 0L;
+				// A processing plant is set only when a workshop was found; otherwise the row
+				// keeps its earlier value.
+				if (num4 != 0L)
+				{
+					dynamicObject3["FProcessingPlant_Id"] = num4;
+					dynamicObject3["FProcessingPlant"] = CommonServiceHelper.GetDynamicObjectValue(ctx, "FProcessingPlant", num4.ToString(), businessInfo);
+				}
+			}
+		}
+
+		/// <summary>
+		/// FSGROUPBY carries the grouping chosen for the conversion, and the service aggregates the
+		/// detail rows of this distribution organisation by it.
+		/// </summary>
+		private void GetSummaryList(ExtendedDataEntity billHeadData, Context ctx, BusinessInfo businessInfo)
+		{
+			string text = billHeadData["FSGROUPBY"].ToString();
+			global::System.Data.DataTable dataTable = new global::System.Data.DataTable();
+			DynamicObject dynamicObject = (DynamicObject)billHeadData["FDistributionOrgId"];
+			int num = Convert.ToInt32(dynamicObject["ID"]);
+			DynamicObjectCollection dynamicObjectCollection = billHeadData["FEntity"] as DynamicObjectCollection;
+			dataTable = DistributionSumServiceHelper.GetSummaryList(ctx, num, text, dynamicObjectCollection);
+			this.SetSumEntry(billHeadData, dataTable, ctx, businessInfo);
+		}
+
+		/// <summary>
+		/// One FEntity1 row is added per summary row, numbered from 1 in order.
+		/// </summary>
+		private void SetSumEntry(ExtendedDataEntity billHeadData, System.Data.DataTable dtSummary, Context ctx, BusinessInfo businessInfo)
+		{
+			DynamicObjectCollection dynamicObjectCollection = billHeadData["FEntity1"] as DynamicObjectCollection;
+			for (int i = 0; i < dtSummary.Rows.Count; i++)
+			{
+				DynamicObject dynamicObject = new DynamicObject(dynamicObjectCollection.DynamicCollectionItemPropertyType);
+				long num = Convert.ToInt64(dtSummary.Rows[i]["FMaterialId_id"]);
+				DynamicObject dynamicObjectValue = CommonServiceHelper.GetDynamicObjectValue(base.Context, "FMaterialId", num.ToString(), businessInfo);
+				// Base and stock units come from the first MaterialBase and MaterialStock rows; a
+				// material without them throws here.
+				long num2 = Convert.ToInt64((dynamicObjectValue["MaterialBase"] as DynamicObjectCollection)[0]["BaseUnitId_id"]);
+				long num3 = Convert.ToInt64((dynamicObjectValue["MaterialStock"] as DynamicObjectCollection)[0]["StoreUnitId_id"]);
+				long num4 = Convert.ToInt64(dtSummary.Rows[i]["FAUXUnitId_id"]);
+				DynamicObject dynamicObjectValue2 = CommonServiceHelper.GetDynamicObjectValue(base.Context, "FSumBaseUnitID", num2.ToString(), businessInfo);
+				DynamicObject dynamicObjectValue3 = CommonServiceHelper.GetDynamicObjectValue(base.Context, "FSumUnitID", num3.ToString(), businessInfo);
+				DynamicObject dynamicObjectValue4 = CommonServiceHelper.GetDynamicObjectValue(base.Context, "FSumAuxUnitID", num4.ToString(), businessInfo);
+				dynamicObject["SEQ"] = i + 1;
+				dynamicObject["FSumMaterialId_Id"] = num;
+				dynamicObject["FSumMaterialId"] = dynamicObjectValue;
+				dynamicObject["FSumBaseUnitID_id"] = num2;
+				dynamicObject["FSumBaseUnitID"] = dynamicObjectValue2;
+				dynamicObject["FSumUnitID_id"] = num3;
+				dynamicObject["FSumUnitID"] = dynamicObjectValue3;
+				dynamicObject["SumAuxUnitID_id"] = num4;
+				dynamicObject["SumAuxUnitID"] = dynamicObjectValue4;
+				dynamicObject["FSumArrivalDate"] = Convert.ToDateTime(dtSummary.Rows[i]["FArrivalDate"].ToString());
+				decimal num5 = Convert.ToDecimal(dtSummary.Rows[i]["FApplyBaseQty"]);
+				decimal num6 = Convert.ToDecimal(dtSummary.Rows[i]["FBaseUnitQty"]);
+				decimal num7 = Convert.ToDecimal(dtSummary.Rows[i]["FLeaveStockQty"]);
+				decimal num8 = Convert.ToDecimal(dtSummary.Rows[i]["FShortQty"]);
+				dynamicObject["SumReqBaseQty"] = num5;
+				dynamicObject["SumApproveBaseQty"] = num6;
+				dynamicObject["FLeaveStockBaseQty"] = num7;
+				dynamicObject["FShortBaseQty"] = num8;
+				// The base-unit quantities are converted to the stock unit; for example, 24 base
+				// units at 12 per box give 2.
+				UnitConvert unitConvertRate = UnitConvertServiceHelper.GetUnitConvertRate(ctx, new GetUnitConvertRateArgs
+				{
+					MaterialId = num,
+					SourceUnitId = num2,
+					DestUnitId = num3
+				});
+				dynamicObject["FSumReqQty"] = unitConvertRate.ConvertQty(num5, "");
+				dynamicObject["FSumApproveQty"] = unitConvertRate.ConvertQty(num6, "");
+				dynamicObject["FLeaveStockQty"] = unitConvertRate.ConvertQty(num7, "");
+				dynamicObject["FShortQty"] = unitConvertRate.ConvertQty(num8, "");
+				dynamicObject["SumAuxQty"] = Convert.ToDecimal(dtSummary.Rows[i]["FAUXQTY"]);
+				dynamicObject["SumAuxStockQty"] = Convert.ToDecimal(dtSummary.Rows[i]["FLeaveSECQty"]);
+				dynamicObject["FAuxLeaveQty"] = Convert.ToDecimal(dtSummary.Rows[i]["FAUXShortQty"]);
+				dynamicObjectCollection.Add(dynamicObject);
+				// The totals are also copied back onto each detail row for the same material, in
+				// that row's own stock unit.
+				this.SetDetailSumField(billHeadData, num2, Convert.ToInt32(dtSummary.Rows[i]["FMaterialId_id"]), Convert.ToDecimal(dtSummary.Rows[i]["FLeaveStockQty"]), Convert.ToDecimal(dtSummary.Rows[i]["FShortQty"]), Convert.ToDecimal(dtSummary.Rows[i]["FSUMBaseUnitQty"]), Convert.ToDecimal(dtSummary.Rows[i]["FSUMApplyBaseQty"]), Convert.ToDecimal(dtSummary.Rows[i]["FAUXQTY"]), Convert.ToDecimal(dtSummary.Rows[i]["FLeaveSECQty"]), Convert.ToDecimal(dtSummary.Rows[i]["FAUXShortQty"]), ctx);
+			}
+		}
+
+		/// <summary>
+		/// Rows are matched on the material Id while SetRelationOrg uses the master id, so each
+		/// material org entry is summed separately.
+		/// </summary>
+		private void SetDetailSumField(ExtendedDataEntity billHeadData, long baseUnitId, int materialID, decimal sumStockBaseQty, decimal sumShortBaseQty, decimal sumBaseUnitQty, decimal sumApplyBaseQty, decimal sumAuxQty, decimal SumAuxStockQty, decimal AuxLeaveQty, Context ctx)
+		{
+			DynamicObjectCollection dynamicObjectCollection = billHeadData["FEntity"] as DynamicObjectCollection;
+			foreach (DynamicObject dynamicObject in dynamicObjectCollection)
+			{
+				if (dynamicObject["MaterialId"] != null)
+				{
+					if (Convert.ToInt32((dynamicObject["MaterialId"] as DynamicObject)["Id"]) == materialID)
+					{
+						long num = Convert.ToInt64(dynamicObject["SumStockUnitID_Id"]);
+						UnitConvert unitConvertRate = UnitConvertServiceHelper.GetUnitConvertRate(ctx, new GetUnitConvertRateArgs
+						{
+							MaterialId = (long)materialID,
+							SourceUnitId = baseUnitId,
+							DestUnitId = num
+						});
+						dynamicObject["FSumStockBaseQty"] = sumStockBaseQty;
+						dynamicObject["FSumShortBaseQty"] = sumShortBaseQty;
+						dynamicObject["DSumApproveBaseQty"] = sumBaseUnitQty;
+						dynamicObject["DSUMApplyBaseQty"] = sumApplyBaseQty;
+						dynamicObject["FSumStockQty"] = unitConvertRate.ConvertQty(sumStockBaseQty, "");
+						dynamicObject["FSumShortQty"] = unitConvertRate.ConvertQty(sumShortBaseQty, "");
+						dynamicObject["FDSumApproveQty"] = unitConvertRate.ConvertQty(sumBaseUnitQty, "");
+						dynamicObject["DSumApplyQty"] = unitConvertRate.ConvertQty(sumApplyBaseQty, "");
+						dynamicObject["DSumAuxQty"] = sumAuxQty;
+						dynamicObject["DSumAuxStockQty"] = SumAuxStockQty;
+						dynamicObject["DAuxLeaveQty"] = AuxLeaveQty;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// When the units are the same, the quantity is returned unchanged without a rate lookup.
+		/// </summary>
+		private decimal UnitConvertQty(Context ctx, long materialId, long sourceUnitId, decimal sourceUnitQty, long destUnitId)
+		{
+			if (sourceUnitId == destUnitId)
+			{
+				return sourceUnitQty;
+			}
+			UnitConvert unitConvertRate = UnitConvertServiceHelper.GetUnitConvertRate(ctx, new GetUnitConvertRateArgs
+			{
+				MaterialId = materialId,
+				SourceUnitId = sourceUnitId,
+				DestUnitId = destUnitId
+			});
+			return unitConvertRate.ConvertQty(sourceUnitQty, "");
+		}
+
+		private DynamicObjectCollection GetFDeptIdByMaterialMasterId(Context ctx, long orgId, List<long> masterIdList)
+		{
+			List<SqlParam> list = new List<SqlParam>();
+			// The master ids are passed as one integer table parameter split by fn_StrSplit, so
+			// any number of ids takes one query; only the organisation id is placed into the SQL
+			// text.
+			string text = string.Format("SELECT TBM.FMASTERID,TBMP.FWORKSHOPID \r\n                FROM t_BD_Material TBM\r\n                INNER JOIN TABLE(fn_StrSplit(@FID,',',1)) T ON T.FId = TBM.FMASTERID\r\n                INNER JOIN t_BD_MaterialProduce TBMP ON TBMP.FMATERIALID = TBM.FMATERIALID \r\n                WHERE TBM.FUSEORGID = {0} ", orgId);
+			list.Add(new SqlParam("@FID", KDDbType.udt_inttable, masterIdList.ToArray()));
+			return DBUtils.ExecuteDynamicObject(ctx, text, null, null, CommandType.Text, list.ToArray());
+		}
+
+		private List<long> srcIds = new List<long>();
+	}
+}

@@ -1,0 +1,79 @@
+namespace IxbeNo.DE.App.Core
+{
+    using Kingdee.BOS;
+    using Kingdee.BOS.App;
+    using Kingdee.BOS.App.Data;
+    using Kingdee.BOS.Orm.DataEntity;
+    using System;
+    using System.Collections.Generic;
+    using System.Data;
+
+    /// <summary>
+    /// Holds the one shared instance handed out by GetCommonObject; the constructor is private so
+    /// callers must go through it.
+    /// </summary>
+    public class SettleCommon
+    {
+        private static SettleCommon settlecommon = null;
+
+        private SettleCommon()
+        {
+        }
+
+        public static SettleCommon GetCommonObject()
+        {
+            // The instance is created on the first call and reused after; there is no lock around
+            // this check.
+            if (settlecommon == null)
+            {
+                settlecommon = new SettleCommon();
+                return settlecommon;
+            }
+            return settlecommon;
+        }
+
+        /// <summary>
+        /// Reserves count consecutive numbers for the key code in T_BAS_SYSTEMPROFILE and returns
+        /// them as code plus an eight-digit zero-padded number.
+        /// </summary>
+        public List<string> GetBillNO(Context ctx, int count, string code)
+        {
+            string strSql = "SELECT * FROM T_BAS_SYSTEMPROFILE WHERE FKEY = @code;";
+            int num = 0;
+            int num2 = 0;
+            DynamicObjectCollection profiles = DBUtils.ExecuteDynamicObject(ctx, strSql, null, null, CommandType.Text, new SqlParam[] { new SqlParam("@code", DbType.String, code) });
+            if (profiles.Count > 0)
+            {
+                // FVALUE is the next unused number; after the update it points just past the last
+                // one handed out. Example: FVALUE 5 and count 3 give 5, 6, 7 and store 8.
+                num2 = Convert.ToInt32(profiles[0]["FVALUE"]);
+                num = num2 + count;
+                string str2 = "UPDATE T_BAS_SYSTEMPROFILE SET FVALUE = @value WHERE FKEY = @code;";
+                List<SqlParam> updateParams = new List<SqlParam>();
+                updateParams.Add(new SqlParam("@value", DbType.String, num.ToString()));
+                updateParams.Add(new SqlParam("@code", DbType.String, code));
+                DBUtils.Execute(ctx, str2, updateParams);
+            }
+            else
+            {
+                // A key with no row starts at 1, so the first call with count 3 gives 1, 2, 3 and
+                // stores 4 in the new row.
+                num2 = 1;
+                num = num2 + count;
+                string str3 = "INSERT INTO T_BAS_SYSTEMPROFILE VALUES('GL','0','1',@code,@value)";
+                List<SqlParam> insertParams = new List<SqlParam>();
+                insertParams.Add(new SqlParam("@code", DbType.String, code));
+                insertParams.Add(new SqlParam("@value", DbType.String, num.ToString()));
+                DBUtils.Execute(ctx, str3, insertParams);
+            }
+            List<string> list = new List<string>();
+            // Zero count gives an empty list but still writes the row; the read and the write are
+            // separate statements, so numbering relies on the caller's transaction.
+            for (int i = num2; i < num; i++)
+            {
+                list.Add(code + i.ToString("D8"));
+            }
+            return list;
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System.Text;
+using Kingdee.BOS;
+using Kingdee.BOS.App.Data;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Orm.Metadata.DataEntity;
+
+namespace IxbeNo.DE.App.Mobile.Core
+{
+	public class HQReceiptAccountService : K3.DE.Mobile.Contracts.IHQReceiptAccountService
+	{
+		/// <summary>
+		/// Returns the item organisations of every approved ('C'), not forbidden ('A') head-office
+		/// receipt account whose settle type matches; one row per entry line, so an organisation
+		/// can appear more than once.
+		/// </summary>
+		public DynamicObjectCollection GetSamePayWayOrg(Context ctx, int settleTypeId)
+		{
+			StringBuilder stringBuilder = new StringBuilder();
+			stringBuilder.AppendLine("select he.FItemOrgId");
+			stringBuilder.AppendLine("from T_MOB_HQReceiptAccount h");
+			stringBuilder.AppendLine("inner join T_MOB_HQReceiptAccountEntry he on h.FID = he.FID");
+			stringBuilder.AppendLine(string.Format("where h.FSETTLETYPEID = {0} and h.FDocumentStatus = 'C' and h.FForbidStatus = 'A'", settleTypeId));
+			return DBUtils.ExecuteDynamicObject(ctx, stringBuilder.ToString(), (IDataEntityType)null);
+		}
+	}
+}

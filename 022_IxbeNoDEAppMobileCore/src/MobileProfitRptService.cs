@@ -1,0 +1,88 @@
+using Kingdee.BOS;
+using Kingdee.BOS.App.Data;
+using Kingdee.BOS.Contracts;
+using Kingdee.BOS.Orm.DataEntity;
+using IxbeNo.DE.App.Mobile.Core.BossRptDetail;
+using System.Collections.Generic;
+using System.Text;
+
+namespace IxbeNo.DE.App.Mobile.Core
+{
+	public class MobileProfitRptService : K3.DE.Mobile.Contracts.IMobileProfitRptService
+	{
+		protected string sTempTableName;
+
+		protected List<AbstractBossGetData> listData = new List<AbstractBossGetData>();
+
+		protected List<SqlObject> listSqlObj = new List<SqlObject>();
+
+		/// <summary>
+		/// Returns the top ten organisations by profit, lowest first when FOrder is "LAST", highest
+		/// otherwise.
+		/// </summary>
+		public DynamicObjectCollection GetProfitRptInfo(Context ctx, Dictionary<string, string> filter)
+		{
+			StringBuilder stringBuilder = new StringBuilder();
+			IDBService service = IxbeNo.SCM.App.ServiceHelper.GetService<IDBService>();
+			sTempTableName = service.CreateTemporaryTableName(ctx);
+			CommonService.CreateDataTable(ctx, sTempTableName);
+			GetBill(ctx, filter);
+			// Turnover and cost are summed per organisation first, then joined on the organisation
+			// id; for example turnover 1200.00 and cost 800.50 give a profit of 399.50.
+			stringBuilder.AppendLine(" SELECT TOP 10 TT.FORGID, TT.FORGNAME, SUM(TT.FTURNOVER - TC.FCOST) AS FPROFIT");
+			stringBuilder.AppendLine(" FROM");
+			stringBuilder.AppendLine(" (");
+			stringBuilder.AppendLine(" SELECT FORGID, FORGNAME, ROUND(SUM(FAMT), 2) AS FTURNOVER");
+			stringBuilder.AppendFormat(" FROM {0}", sTempTableName);
+			stringBuilder.AppendLine(" WHERE FTURNOVERORCOST = 'T'");
+			stringBuilder.AppendLine(" GROUP BY FORGID, FORGNAME");
+			stringBuilder.AppendLine(" ) TT");
+			// The left join keeps organisations that have turnover but no cost; their profit is
+			// null, and organisations with cost only do not appear.
+			stringBuilder.AppendLine(" LEFT JOIN");
+			stringBuilder.AppendLine(" (");
+			stringBuilder.AppendLine(" SELECT FORGID, FORGNAME, ROUND(SUM(FAMT), 2) AS FCOST");
+			stringBuilder.AppendFormat(" FROM {0}", sTempTableName);
+			stringBuilder.AppendLine(" WHERE FTURNOVERORCOST = 'C'");
+			stringBuilder.AppendLine(" GROUP BY FORGID, FORGNAME");
+			stringBuilder.AppendLine(" ) TC ON TT.FORGID = TC.FORGID");
+			stringBuilder.AppendLine(" GROUP BY TT.FORGID, TT.FORGNAME");
+			// filter must contain FOrder, or the indexer throws.
+			if (filter["FOrder"].ToString() == "LAST")
+			{
+				stringBuilder.AppendLine(" ORDER BY FPROFIT ASC ");
+			}
+			else
+			{
+				stringBuilder.AppendLine(" ORDER BY FPROFIT DESC ");
+			}
+			var result = DBUtils.ExecuteDynamicObject(ctx, stringBuilder.ToString());
+			string[] arrTable = { sTempTableName };
+			service.DeleteTemporaryTableName(ctx, arrTable);
+			// The table is dropped after the result has been read.
+			RemoveTmpTable(ctx);
+			return result;
+		}
+
+		private void GetBill(Context ctx, Dictionary<string, string> filter)
+		{
+			listSqlObj.Clear();
+			listData.Clear();
+			// Turnover is loaded before cost, both into the same temporary table.
+			listData.Add(new MobileTurnOverRptDetail());
+			listData.Add(new MobileCostRptDetail());
+			foreach (var getData in listData)
+			{
+				getData.Initial(sTempTableName);
+				getData.GetBillData(ctx, filter, listSqlObj);
+			}
+			DBUtils.ExecuteBatch(ctx, listSqlObj);
+		}
+
+		private void RemoveTmpTable(Context ctx)
+		{
+			var strSqlDelTmpTable = string.Format(@"DROP TABLE {0}", sTempTableName);
+			DBUtils.Execute(ctx, strSqlDelTmpTable);
+		}
+	}
+}

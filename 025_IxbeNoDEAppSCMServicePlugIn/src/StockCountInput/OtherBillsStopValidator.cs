@@ -1,0 +1,52 @@
+using Kingdee.BOS;
+using Kingdee.BOS.Core;
+using Kingdee.BOS.Core.Validation;
+using Kingdee.BOS.ServiceHelper;
+using System;
+using IxbeNo.DE.ServiceHelper;
+using Kingdee.BOS.Orm.DataEntity;
+using IxbeNo.Core.SCM.DataEntity;
+using IxbeNo.SCM.App.Core;
+using IxbeNo.Core.SCM.PUR;
+using IxbeNo.Core.SCM.SAL;
+using Kingdee.BOS.App.Data;
+using Kingdee.BOS.Util;
+using IxbeNo.Core.SCM;
+using Kingdee.BOS.Contracts;
+using Kingdee.BOS.Resource;
+
+namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountInput
+{
+    public class OtherBillsStopValidator : OtherBillsValidator
+    {
+        /// <summary>
+        /// Blocking counterpart of the warn validator: a missing bill is an error, and no prompt is
+        /// shown.
+        /// </summary>
+        public override void Validate(ExtendedDataEntity[] dataEntities, ValidateContext validateContext, Context ctx)
+        {
+            DateTime backDate = Convert.ToDateTime(dataEntities[0]["BackUpDate"]);
+            // As in the warn validator, only the first entity supplies the org and book date.
+            var matchedBills = GetCheckBill(Convert.ToInt64(dataEntities[0]["StockOrgId_id"]), backDate, "3");
+            if (matchedBills != null && matchedBills.Count > 0)
+            {
+                foreach (var item in matchedBills)
+                {
+                    if (!ExistBill(ctx, item.Value))
+                    {
+                        // One error is added for each missing bill, and every error is attached to
+                        // the first entity.
+                        ValidationErrorInfo error = new ValidationErrorInfo("",
+                                       ((object)dataEntities[0]["Id"]).ToString(),
+                                       dataEntities[0].DataEntityIndex,
+                                       0,
+                                       "STKACCOUNT005", string.Format("账存日期为【{0}】的{1}不存在，不允许保存！",backDate.ToShortDateString(),item.Key),
+                                       "单据是否生成",
+                                       ErrorLevel.Error);
+                        validateContext.AddError(dataEntities[0], error);
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,80 @@
+using Kingdee.BOS;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.DynamicForm.PlugIn;
+using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
+using System;
+using System.Collections.Generic;
+
+namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
+{
+  public abstract class AbstractCKDynamicFormPlugIn : AbstractDynamicFormPlugIn
+  {
+    public const string TOPCLASSID = "60349f61a516b1";
+
+    private Dictionary<string, string> dicBillTitle = new Dictionary<string, string>()
+    {
+      { "BOM修改日志查询", "产品BOM修改日志" }
+    };
+    private int _IsCentralKichen = -1;
+
+    public bool IsUsePreFormOpenMsgUpd { get; set; }
+
+    public bool IsCentralKichen
+    {
+      get
+      {
+        if (this._IsCentralKichen == -1)
+        {
+          if (this.InCentralKichen<IDynamicFormView>(this.View))
+            this._IsCentralKichen = 1;
+          else
+            this._IsCentralKichen = 0;
+        }
+        return this._IsCentralKichen == 1;
+      }
+    }
+
+    /// <summary>
+    /// Same check as the bill base class, but it takes a plain dynamic form view; any other T
+    /// throws a null reference.
+    /// </summary>
+    public bool InCentralKichen<T>(T obj)
+    {
+      DynamicFormOpenParameter formOpenParameter1 = (DynamicFormOpenParameter) null;
+      DynamicFormOpenParameter formOpenParameter2 = (DynamicFormOpenParameter) null;
+      if (typeof (IDynamicFormView) == typeof (T))
+      {
+        formOpenParameter1 = (obj as IDynamicFormView).OpenParameter;
+        if ((obj as IDynamicFormView).ParentFormView != null)
+          formOpenParameter2 = (obj as IDynamicFormView).ParentFormView.OpenParameter;
+      }
+      else if (typeof (PreOpenFormEventArgs) == typeof (T))
+      {
+        formOpenParameter1 = (obj as PreOpenFormEventArgs).OpenParameter;
+        if ((obj as PreOpenFormEventArgs).ParentView != null)
+          formOpenParameter2 = (obj as PreOpenFormEventArgs).ParentView.OpenParameter;
+      }
+      return formOpenParameter1.TopClassId == "60349f61a516b1" || formOpenParameter2 != null && formOpenParameter2.TopClassId == "60349f61a516b1";
+    }
+
+    /// <summary>
+    /// Only runs when a subclass sets IsUsePreFormOpenMsgUpd and the form belongs to the kitchen.
+    /// </summary>
+    public override void PreOpenForm(PreOpenFormEventArgs e)
+    {
+      base.PreOpenForm(e);
+      if (!this.IsUsePreFormOpenMsgUpd || !this.InCentralKichen<PreOpenFormEventArgs>(e) || e.CancelMessage == null)
+        return;
+      string str1 = e.CancelMessage;
+      // Every occurrence of the BOM change-log title is replaced with the kitchen wording.
+      foreach (System.Collections.Generic.KeyValuePair<string, string> dic in this.dicBillTitle)
+      {
+        string key = dic.Key;
+        string str2 = dic.Value;
+        if (str1.Contains(key))
+          str1 = str1.Replace(key, str2);
+      }
+      e.CancelMessage = str1;
+    }
+  }
+}

@@ -1,0 +1,86 @@
+using Kingdee.BOS;
+using Kingdee.BOS.App.Data;
+using Kingdee.BOS.Core;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
+using Kingdee.BOS.Orm.DataEntity;
+using System;
+using System.Data;
+
+namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
+{
+    /// <summary>
+    /// Blocks saving or re-enabling an employee whose mobile number is already held by an active
+    /// (FFORBIDSTATUS 'A') employee.
+    /// </summary>
+    public class EmployeeViewControl : AbstractCKBillPlugin
+    {
+        public override void BeforeDoOperation(BeforeDoOperationEventArgs e)
+        {
+            base.BeforeDoOperation(e);
+            string operation = e.Operation.FormOperation.Operation;
+            string text;
+            switch (operation)
+            {
+                case "Save":
+                    if (this.isSamePhoneNubmer())
+                    {
+                        this.View.ShowErrMessage("存在相同手机号，请重新填写", "", MessageBoxType.Notice);
+                        e.Cancel = true;
+                    }
+                    break;
+                case "Enable":
+                    // Without a mobile number there is nothing to compare, so enabling goes ahead.
+                    text = null;
+                    if (this.Model.GetValue("FMobile") == null)
+                    {
+                        return;
+                    }
+                    text = this.Model.GetValue("FMobile").ToString();
+                    string sqlText = "select FID  from T_HR_EMPINFO where FMOBILE = @FMobile and FFORBIDSTATUS ='A';";
+                    DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(this.Context, sqlText, null, null, CommandType.Text, new SqlParam[] { new SqlParam("@FMobile", KDDbType.String, text) });
+                    // A record being re-enabled is not active yet, so any active match at all is a
+                    // different employee.
+                    if (dynamicObjectCollection.Count > 0)
+                    {
+                        this.View.ShowErrMessage("反禁用失败,存在相同手机号", "", MessageBoxType.Notice);
+                        e.Cancel = true;
+                    }
+                    break;
+                default:
+                    return;
+            }
+        }
+
+        /// <summary>
+        /// True when another active employee has the same mobile number. The record's own saved row
+        /// is counted unless it is new.
+        /// </summary>
+        private bool isSamePhoneNubmer()
+        {
+            string text = null;
+            string text2 = this.Model.GetValue("FDocumentStatus").ToString();
+            if (this.Model.GetValue("FMobile") == null)
+            {
+                return false;
+            }
+            text = this.Model.GetValue("FMobile").ToString();
+            string sqlText = "select FID  from T_HR_EMPINFO where FMOBILE = @FMobile and FFORBIDSTATUS ='A';";
+            DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(base.Context, sqlText, null, null, CommandType.Text, new SqlParam[] { new SqlParam("@FMobile", KDDbType.String, text) });
+            // "Z" marks a record never saved, so even one match is a duplicate; a saved active
+            // record already finds itself once, so only a second match counts.
+            if (text2 == "Z")
+            {
+                if (dynamicObjectCollection.Count > 0)
+                {
+                    return true;
+                }
+            }
+            else if (dynamicObjectCollection.Count > 1)
+            {
+                return true;
+            }
+            return false;
+        }
+    }
+}

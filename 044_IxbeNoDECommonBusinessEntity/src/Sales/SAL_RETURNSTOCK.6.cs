@@ -1,0 +1,54 @@
+using System;
+using System.Xml.Serialization;
+using Kingdee.BOS.Util;
+using Kingdee.BOS.Orm;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Orm.Metadata.DataEntity;
+using Kingdee.BOS.Core;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS;
+using Kingdee.BOS.Core.DynamicForm.PlugIn;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Core.Metadata.Operation;
+using Kingdee.BOS.Core.Metadata.FieldElement;
+using Kingdee.BOS.Core.Validation;
+using Kingdee.BOS.Core.Metadata.EntityElement;
+using Kingdee.BOS.Core.SqlBuilder;
+using Kingdee.BOS.Core.Bill.PlugIn;
+using Kingdee.BOS.Core.Validation.ValidationEntity;
+using Kingdee.BOS.Core.Util;
+using Kingdee.BOS.Validation;
+
+namespace IxbeNo.DE.Common.BusinessEntity.Sales
+{
+	public partial class SAL_RETURNSTOCK : IdView
+	{
+		/// <summary>
+		/// DynamicObjectType:BD_MATERIALCATEGORY
+		/// </summary>
+		public class BD_MATERIALCATEGORY : NameNumberMasterIdView
+		{
+			/// <summary>
+			/// Read-only view of a material category record keyed by FCATEGORYID.
+			/// </summary>
+			public BD_MATERIALCATEGORY(DynamicObject obj) : base(obj) { }
+			public static implicit operator SAL_RETURNSTOCK.BD_MATERIALCATEGORY(DynamicObject obj)
+			{
+				 return  obj == null ? null : new SAL_RETURNSTOCK.BD_MATERIALCATEGORY(obj);
+			}
+			
+            
+           	/// <summary>
+           	/// Primary key property; the true argument marks it as the key, bound to FCATEGORYID.
+           	/// </summary>
+           	public static readonly DynamicProperty IdProperty = SAL_RETURNSTOCK.BD_MATERIALCATEGORYType.RegisterSimpleProperty("Id", typeof(Int64), null, false, new SimplePropertyAttribute(true){Alias = "FCATEGORYID"});
+        
+			
+			public Int64 Id
+			{
+			    get{ return (Int64)IdProperty.GetValue(this.DataEntity);}
+			}
+		}
+		
+	}
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Collections.Generic;
+
+namespace IxbeNo.DE.Common.BusinessEntity.TALNOVEL
+{
+    /// <summary>
+    /// Ele.me bills of one organization for one bill date; the list is not created by the class.
+    /// </summary>
+    [System.ComponentModel.Description("饿了么账单列表信息")]
+    public class ELMBill
+    {
+        /// <summary>
+        /// 组织
+        /// </summary>
+        public Int64 FOrgID { get; set; }
+        /// <summary>
+        /// 单据日期
+        /// </summary>
+        public DateTime FDate { get; set; }
+        /// <summary>
+        /// 对账记录明细列表
+        /// </summary>
+        public List<ELMBillEntity> FEntityList { get; set; }
+    }
+}

@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
+using System;
+
+namespace IxbeNo.DE.Contracts
+{
+    /// <summary>
+    /// JSON helpers shared by the open API handlers.
+    /// </summary>
+    public static class ContactExtension
+    {
+        /// <summary>
+        /// 安全获取指定属性
+        /// </summary>
+        public static T GetValue<T>(this JToken token, string attrKey)
+        {
+            // The rethrow puts the key in front of the message so a failed conversion shows which
+            // field caused it; the original stack trace and exception type are lost.
+            try
+            {
+                T value = token.Value<T>(attrKey);
+                return value;
+            }
+            catch (Exception ex)
+            {
+                throw new Exception(attrKey + ": " + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// 对象封装成List对象
+        /// </summary>
+        /// <param name="obj"></param>
+        /// <returns></returns>
+        public static List<object> Warp(this object obj)
+        {
+            // Always returns a one-element list, even when obj is null.
+            List<object> array = new List<object>();
+            array.Add(obj);
+            return array;
+        }
+
+    }
+}

@@ -1,0 +1,33 @@
+using System.ServiceModel;
+using Kingdee.BOS;
+using Kingdee.BOS.Log;
+using Kingdee.BOS.Rpc;
+
+namespace IxbeNo.DE.Contracts
+{
+    /// <summary>
+    /// 接口服务契约
+    /// </summary>
+    [RpcServiceError]
+    [ServiceContract]
+    public interface IContactService
+    {
+        /// <summary>
+        /// 接口服务契约
+        /// </summary>
+        /// <param name="ctx">上下文信息对象</param>
+        /// <param name="contactInfo">对接信息</param>
+        /// <returns></returns>
+        [OperationContract, FaultContract(typeof(ServiceFault))]
+        ResponseInfo GetData(Context ctx, ContactInfo contactInfo);
+
+        /// <summary>
+        /// 接口服务契约
+        /// </summary>
+        /// <param name="ctx">上下文信息对象</param>
+        /// <param name="contactInfo">对接信息</param>
+        /// <returns></returns>
+        [OperationContract, FaultContract(typeof(ServiceFault))]
+        ResponseInfo PostData(Context ctx,  ContactInfo contactInfo);
+    }
+}

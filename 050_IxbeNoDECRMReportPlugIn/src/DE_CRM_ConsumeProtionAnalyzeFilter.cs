@@ -1,0 +1,100 @@
+using System;
+using System.ComponentModel;
+using Kingdee.BOS;
+using Kingdee.BOS.Core;
+using Kingdee.BOS.Core.CommonFilter;
+using Kingdee.BOS.Core.CommonFilter.PlugIn;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
+using Kingdee.BOS.Core.List;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Core.Metadata.EntityElement;
+using Kingdee.BOS.Core.Metadata.FieldElement;
+using Kingdee.BOS.Resource;
+using Kingdee.BOS.Util;
+using IxbeNo.DE.Core;
+using IxbeNo.DE.Core.PlugIn;
+
+namespace IxbeNo.DE.CRM.Report.PlugIn
+{
+    /// <summary>
+    ///会员消费占比分析报表插件
+    /// </summary>
+    /// 
+    [Description("会员消费占比分析报表插件")]
+    public class DE_CRM_ConsumeProtionAnalyzeFilter : AbstractCommonFilterPlugIn
+    {
+
+        public override void TreeNodeClick(TreeNodeArgs e)
+        {
+            base.TreeNodeClick(e);
+            // Clicking a tree node presets the done organisation, which the lookup filters below
+            // rely on.
+            this.InitOrgId("FDoneOrgId");
+        }
+        #region F7过滤
+        /// <summary>
+        /// 过滤报表F7
+        /// </summary>
+        /// <param name="e"></param>
+        public override void BeforeFilterGridF7Select(BeforeFilterGridF7SelectEventArgs e)
+        {
+            // The filter stays empty unless a listed field needs the organisation, and an empty
+            // filter is appended as is.
+            string orgFilter = string.Empty;
+            var upperFieldKey = e.FieldKey.ToUpperInvariant();
+            switch (upperFieldKey)
+            {
+                case "FBeginDate":
+                case "FEndDate":
+                    // This builds a filter on FUSEORGID from the chosen done organisation.
+                    orgFilter = this.GetOrgFilter(true, "FDoneOrgId", "FUSEORGID");
+                    if (string.IsNullOrEmpty(orgFilter))
+                    {
+                        this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016029000000620", SubSystemType.COMMON));
+                        // With no organisation chosen, the lookup is cancelled and a prompt is
+                        // shown.
+                        e.Cancel = true;
+                        return;
+                    }
+                    break;
+            }
+            // The organisation condition is appended to the lookup's existing filter.
+            e.ListFilterParameter.Filter = AbstractCommonFilterPlugInExt.AppendFilter(e.ListFilterParameter.Filter, orgFilter);
+        }
+
+        /// <summary>
+        /// 过滤报表基础属性字段值
+        /// </summary>
+        /// <param name="e"></param>
+        public override void BeforeSetItemValueByNumber(BeforeSetItemValueByNumberArgs e)
+        {
+            base.BeforeSetItemValueByNumber(e);
+
+            // Only base-data fields get the organisation filter when a value is typed by number.
+            if (e.BaseDataField is BaseDataField)
+            {
+                string orgFilter = string.Empty;
+                var upperFieldKey = e.BaseDataFieldKey.ToUpperInvariant();
+                switch (upperFieldKey)
+                {
+                    case "FBeginDate":
+                    case "FEndDate":
+                        orgFilter = this.GetOrgFilter(true, "FDoneOrgId", "FUSEORGID");
+                        if (string.IsNullOrEmpty(orgFilter))
+                        {
+                            this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016029000000620", SubSystemType.COMMON));
+                            // No cancel is available here. Returning skips appending the filter
+                            // after the prompt.
+                            return;
+                        }
+                        break;
+                }
+                // The organisation condition is appended to the existing number-entry filter.
+                e.Filter = AbstractCommonFilterPlugInExt.AppendFilter(e.Filter, orgFilter);
+            }
+        }
+        #endregion
+    }
+
+}

@@ -1,0 +1,55 @@
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
+using Kingdee.BOS.Core.List.PlugIn;
+using IxbeNo.DE.TALNOVEL.ServiceHelper;
+using System.ComponentModel;
+using System.Linq;
+
+namespace IxbeNo.DE.Dining.Business.PlugIn
+{
+    /// <summary>
+    /// 第三方商城物料列表插件
+    /// 点击下载全部商城物料
+    /// </summary>
+    [Description("第三方商城物料列表插件")]
+    public class ThridMallMaterialList : AbstractListPlugIn
+    {
+        #region method
+        /// <summary>
+        /// Each button calls a server helper; a null or empty result ends the click with no message
+        /// and no refresh.
+        /// </summary>
+        public override void BarItemClick(BarItemClickEventArgs e)
+        {
+            base.BarItemClick(e);
+            switch (e.BarItemKey.ToUpperInvariant())
+            {
+                case "TBDOWNSHMATERIAL"://下载SH商城物料
+                    OperateResultCollection result = ThridMallMaterialServiceHelper.DownLoadShMaterial(this.Context);
+                    if (result == null || result.Count() <= 0)
+                        return;
+                    // Shown before refreshing, so the list reloads after the batch result appears.
+                    this.View.ShowOperateResult(result, "BOS_BatchTips");
+                    this.View.Refresh();
+                    break;
+                case "TBDOWNZHWDMATERIAL"://下载智慧我店商城物料
+                    OperateResultCollection result1 = ThridMallMaterialServiceHelper.DownLoadZhwdMaterial(this.Context);
+                    if (result1 == null || result1.Count() <= 0)
+                        return;
+                    this.View.ShowOperateResult(result1, "BOS_BatchTips");
+                    this.View.Refresh();
+                    break;
+                // Upload uses the same rule as the downloads, written as a positive check.
+                case "TBUPLOADZHWDMATERIAL"://上传智慧我店商城物料
+                    OperateResultCollection result2 = ThridMallMaterialServiceHelper.UploadZhwdMaterial(this.Context);
+                    if (result2 != null && result2.Count() > 0)
+                    {
+                        this.View.ShowOperateResult(result2, "BOS_BatchTips");
+                        this.View.Refresh();
+                    }
+                    break;
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,155 @@
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.ServiceHelper;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+
+namespace IxbeNo.DE.Dining.Report.PlugIn
+{
+    /// <summary>
+    /// 时段营业额报告过滤（新）
+    /// </summary>
+    [Description("时段营业额报告过滤（新）")]
+    public class StageTurnoverNewFilter_New : NewReportControlFilter_New
+    {
+        public StageTurnoverNewFilter_New()
+        {
+            // This report works on times of day, so quick buttons fill ranges up to 23:59:59 under
+            // the F_BHR_ keys.
+            this.AppendDateMinutes = true;
+            FStartDateKey = "F_BHR_Starttime";
+            FEndDateKey = "F_BHR_EndTime";
+        }
+        public override void BeforeF7Select(BOS.Core.DynamicForm.PlugIn.Args.BeforeF7SelectEventArgs e)
+        {
+            base.BeforeF7Select(e);
+            switch (e.FieldKey.ToUpper())
+            {
+                case "FWORKSTATIONID":
+                    //根据所选门店过滤POS机
+                    IList<string> orgidList = this.GetMultiSelectBaseData("FOrgId", "");
+                    // Terminals are chosen per store, so lookup is refused until at least one
+                    // store is picked.
+                    if (!orgidList.Any())
+                    {
+                        this.View.ShowErrMessage("请先选择门店");
+                        e.Cancel = true;
+                        break;
+                    }
+                    // UseOrgId 0 clears single-organisation filtering so that the comma-joined
+                    // store ids set the lookup scope.
+                    e.DynamicFormShowParameter.UseOrgId = 0;
+                    e.DynamicFormShowParameter.MutilListUseOrgId = string.Join(",", orgidList);
+                    break;
+                case "FORGID":
+                    //当前用户拥有权限的组织
+                    List<long> IdList = new List<long>();
+                    // Without a parent form the list stays empty, which yields "FORGID IN ()" in
+                    // the filter.
+                    if (this.View.ParentFormView != null)
+                    {
+                        IdList = this.GetPermissionOrg(this.View.ParentFormView.BillBusinessInfo.GetForm().Id);
+                    }
+                    //根据权限过滤
+                    e.ListFilterParameter.Filter = string.Format(" FORGID IN ({0})", string.Join(",", IdList));
+                    break;
+                default:
+                    break;
+            }
+        }
+
+        public override void AfterBindData(EventArgs e)
+        {
+            base.AfterBindData(e);
+            // 份/小时
+            if (Convert.ToInt32(this.Model.GetValue("F_BHR_Integer")) == 0)
+            {
+                this.Model.SetValue("F_BHR_Integer", 60);
+            }
+        }
+        public override void BeforeBindData(EventArgs e)
+        {
+            //获取参数
+            base.BeforeBindData(e);
+
+            // With a single organisation the store field is locked; with several, an empty choice
+            // defaults to the current organisation.
+            if (!this.Context.IsMultiOrg)
+            {
+                this.View.StyleManager.SetEnabled("FOrgId", null, false);
+            }
+            else
+            {
+                DynamicObjectCollection FOrgId = this.View.Model.GetValue("FOrgId") as DynamicObjectCollection;
+                if (FOrgId == null || FOrgId.Count == 0)
+                {
+                    this.View.Model.SetValue("FOrgId", this.View.Context.CurrentOrganizationInfo.ID);
+                }
+            }
+        }
+        public override void DataChanged(BOS.Core.DynamicForm.PlugIn.Args.DataChangedEventArgs e)
+        {
+            base.DataChanged(e);
+            // Keeps start no later than end: moving one bound past the other drags the other bound
+            // along; null bounds are skipped.
+            if (e.Field.Key.Equals("F_BHR_Starttime", StringComparison.OrdinalIgnoreCase))
+            {
+                var startDate = this.View.Model.GetValue("F_BHR_Starttime");
+                var endDate = this.View.Model.GetValue("F_BHR_EndTime");
+                if (startDate != null && endDate != null)
+                {
+                    var startTime = (DateTime)startDate;
+                    if (startTime > (DateTime)endDate)
+                    {
+                        this.View.Model.SetValue("F_BHR_EndTime", startDate);
+                    }
+                }
+            }
+            else if (e.Field.Key.Equals("F_BHR_EndTime", StringComparison.OrdinalIgnoreCase))
+            {
+                var startDate = this.View.Model.GetValue("F_BHR_Starttime");
+                var endDate = this.View.Model.GetValue("F_BHR_EndTime");
+                if (endDate != null && startDate != null)
+                {
+                    var endTime = (DateTime)endDate;
+                    if (endTime < (DateTime)startDate)
+                    {
+                        this.View.Model.SetValue("F_BHR_Starttime", endDate);
+                    }
+                }
+            }
+        }
+        public override void ButtonClick(BOS.Core.DynamicForm.PlugIn.Args.ButtonClickEventArgs e)
+        {
+            base.ButtonClick(e);
+            switch (e.Key.ToUpperInvariant())
+            {
+                case "FBTNOK":
+                    // Cancelling the OK click keeps the dialog open so the report does not run
+                    // with a reversed range.
+                    if (!CheckDate())
+                    {
+                        e.Cancel = true;
+                    }
+                    break;
+            }
+        }
+        /// <summary>
+        /// 校验起止时间
+        /// </summary>
+        /// <returns></returns>
+        private bool CheckDate()
+        {
+            // A null value converts to DateTime.MinValue rather than throwing.
+            var endTime = Convert.ToDateTime(this.View.Model.GetValue("F_BHR_Starttime"));
+            var startTime = Convert.ToDateTime(this.View.Model.GetValue("F_BHR_EndTime"));
+            if (endTime.CompareTo(startTime) > 0)
+            {
+                this.View.ShowErrMessage("开始时段不能大于结束时段");
+                return false;
+            }
+            return true;
+        }
+    }
+}

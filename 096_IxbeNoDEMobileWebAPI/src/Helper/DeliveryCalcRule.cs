@@ -1,0 +1,26 @@
+using Kingdee.BOS.JSON;
+using Kingdee.BOS.Core;
+using Kingdee.BOS.Core.List;
+using Kingdee.BOS.Util;
+using Kingdee.BOS.Core.Metadata.FieldElement;
+using Kingdee.BOS.Core.Metadata.IteratorElement;
+using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs;
+using Kingdee.BOS.Core.CommonFilter;
+using Kingdee.BOS.Core.DataEntity.Enums;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS;
+using System.Web;
+
+namespace IxbeNo.DE.Mobile.Web.API.Helper
+{
+    public class DeliveryCalcRule : MobileApiServiceBase
+    {
+        public override JSONObject Execute(string formId, string posData, Context BOSContext, HttpContext context)
+        {
+
+            var service = new SCM.App.Core.DeliveryCalcRuleService();
+            var result = service.ExecuteService(posData, BOSContext);
+            return result;
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using IxbeNo.DE.SCM.App.Core;
+using Kingdee.BOS.JSON;
+using Kingdee.BOS;
+using System.Web;
+namespace IxbeNo.DE.Mobile.Web.API.Helper
+{
+    /// <summary>
+    /// 取得发货方式
+    /// </summary>
+    class DeliveryMethodService: MobileApiServiceBase
+    {
+        /// <summary>
+        /// 服务响应的方法
+        /// </summary>
+        public override JSONObject Execute(string formId, string posData, Context BOSContext, HttpContext context)
+        {
+            var service = new SCM.App.Core.DeliveryMethodService();
+            var result = service.ExecuteService(posData,BOSContext);
+            return result;
+        }
+
+    }
+
+}

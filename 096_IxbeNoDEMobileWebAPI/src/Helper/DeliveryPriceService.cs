@@ -1,0 +1,26 @@
+using IxbeNo.DE.SCM.App.Core;
+using Kingdee.BOS.JSON;
+using Kingdee.BOS;
+using System.Web;
+
+namespace IxbeNo.DE.Mobile.Web.API.Helper
+{
+    /// <summary>
+    /// 查询交货价信息。
+    /// </summary>
+    class DeliveryPriceService : MobileApiServiceBase
+    {
+        /// <summary>
+        /// 服务响应的方法。
+        /// </summary>
+        public override JSONObject Execute(string formId, string posData, Context BOSContext, HttpContext context)
+        {
+            var service = new PriceService();
+            var result = service.GetDeliveryPrice(posData, BOSContext);
+
+            return result;
+        }
+
+    }
+
+}

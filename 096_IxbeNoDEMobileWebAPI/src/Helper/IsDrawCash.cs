@@ -1,0 +1,22 @@
+using IxbeNo.DE.SCM.App.Core;
+using Kingdee.BOS.JSON;
+using Kingdee.BOS;
+using System.Web;
+
+namespace IxbeNo.DE.Mobile.Web.API.Helper
+{
+    class IsDrawCash : MobileApiServiceBase
+    {
+        /// <summary>
+        /// 服务响应的方法
+        /// </summary>
+        public override JSONObject Execute(string formId, string posData, Context BOSContext, HttpContext context)
+        {
+            var service = new ShopOrderDrawCashService();
+            var result = service.IsAllowDrawCashService(posData, BOSContext);
+            return result;
+        }
+
+    }
+
+}

@@ -1,0 +1,25 @@
+using IxbeNo.DE.SCM.App.Core;
+using Kingdee.BOS.JSON;
+using Kingdee.BOS;
+using System.Web;
+
+namespace IxbeNo.DE.Mobile.Web.API.Helper
+{
+    /// <summary>
+    /// 取得订货日期。
+    /// </summary>
+    class OrderDateService : MobileApiServiceBase
+    {
+        /// <summary>
+        /// 服务响应的方法。
+        /// </summary>
+        public override JSONObject Execute(string formId, string posData, Context BOSContext, HttpContext context)
+        {
+            var service = new SCM.App.Core.OrderDateService();
+            var result = service.ExecuteService(posData, BOSContext);
+            return result;
+        }
+
+    }
+
+}

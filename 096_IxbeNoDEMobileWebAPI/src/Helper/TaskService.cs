@@ -1,0 +1,23 @@
+using IxbeNo.DE.SCM.App.Core;
+using Kingdee.BOS.JSON;
+using Kingdee.BOS;
+using System.Web;
+
+namespace IxbeNo.DE.Mobile.Web.API.Helper
+{
+    /// <summary>
+    /// 任务服务。
+    /// </summary>
+    class TaskService:MobileApiServiceBase
+    {
+        /// <summary>
+        /// 服务响应的方法。
+        /// </summary>
+        public override JSONObject Execute(string formId, string posData, Context BOSContext, HttpContext context)
+        {
+            var service = new SCM.App.Core.TaskService();
+            var result = service.ExecuteService(posData, BOSContext);
+            return result;
+        }
+    }
+}

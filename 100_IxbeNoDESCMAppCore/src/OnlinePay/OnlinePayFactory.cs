@@ -1,0 +1,80 @@
+using Kingdee.BOS;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.ServiceHelper;
+using IxbeNo.DE.SCM.Common.BusinessEntity;
+
+namespace IxbeNo.DE.SCM.App.Core.OnlinePay
+{
+    /// <summary>
+    /// Picks the payment handler for a pay type; only OTHER reads settlement-type configuration.
+    /// </summary>
+    public class OnlinePayFactory
+    {
+        public static AbstractPay CreateOnlinePay(
+            Context ctx,
+            PayType payType,
+            int settleTypeId)
+        {
+            AbstractPay onlinePay = (AbstractPay)null;
+            switch (payType)
+            {
+                case PayType.ALIPAY_H5:
+                    onlinePay = (AbstractPay)new KDAliH5Pay();
+                    break;
+                case PayType.WX_H5:
+                    onlinePay = (AbstractPay)new KDWXH5Pay();
+                    break;
+                case PayType.WX_PUBLIC:
+                    onlinePay = (AbstractPay)new KDWXPublicPay();
+                    break;
+                case PayType.WX_MINIPROGRAM:
+                    onlinePay = (AbstractPay)new KDWXMiniProgramPay();
+                    break;
+                case PayType.OTHER:
+                    // Throws before reflection when the settlement type is missing, not audited,
+                    // forbidden, or has no plugin name.
+                    string str1 = OnlinePayFactory.LoadPluginConfig(ctx, settleTypeId);
+                    try
+                    {
+                        // Type.GetType returns null for an unknown name, so CreateInstance throws
+                        // and the catch reports the name; a type that is not an AbstractPay yields
+                        // null instead.
+                        onlinePay = System.Activator.CreateInstance(System.Type.GetType(str1)) as AbstractPay;
+                        break;
+                    }
+                    catch (System.Exception ex)
+                    {
+                        string str2 = $"无法创建支付插件【{str1}】";
+                        throw new KDException("线上支付", str2);
+                    }
+                default:
+                    throw new KDException("线上支付", "支付插件创建失败,PayType类型错误！");
+            }
+            return onlinePay;
+        }
+
+        /// <summary>
+        /// Only an audited (C), not forbidden (A) settlement type qualifies; the first loaded row
+        /// supplies the plugin type name.
+        /// </summary>
+        private static string LoadPluginConfig(Context ctx, int settleTypeId)
+        {
+            System.Collections.Generic.List<SelectorItemInfo> selectorItemInfoList = new System.Collections.Generic.List<SelectorItemInfo>();
+            selectorItemInfoList.Add(new SelectorItemInfo("FNumber"));
+            selectorItemInfoList.Add(new SelectorItemInfo("FOnlinePayPlugin"));
+            string filterString = $"FID = '{((object)settleTypeId)}' and FDOCUMENTSTATUS='C' and FFORBIDSTATUS='A' ";
+            OQLFilter filter = OQLFilter.CreateHeadEntityFilter(filterString);
+            var dynamicObjectArray = BusinessDataServiceHelper.Load(ctx, "BD_SETTLETYPE", (System.Collections.Generic.IEnumerable<SelectorItemInfo>)selectorItemInfoList, filter);
+            if (dynamicObjectArray == null || dynamicObjectArray.Length == 0)
+                throw new KDException("线上支付", "结算方式无效！");
+
+            string str = dynamicObjectArray[0]["OnlinePayPlugin"].ToString();
+            if (string.IsNullOrWhiteSpace(str))
+            {
+                string msg = $"结算方式【{((object)dynamicObjectArray[0]["Number"]).ToString()}】插件配置错误！";
+                throw new KDException("线上支付", msg);
+            }
+            return str;
+        }
+    }
+}
