@@ -66,6 +66,14 @@ namespace IxbeNo.DE.Utils
 
 
 
+        /// <summary>
+        /// Info line with no sender of its own: it goes into the LogHelper log.
+        /// </summary>
+        public static void WriteInfoLog(string content)
+        {
+            WriteInfoLog("LogHelper", content);
+        }
+
         public static void WriteDebugLog(string sender, string content)
 
         {
