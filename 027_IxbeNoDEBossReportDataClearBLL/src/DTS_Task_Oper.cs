@@ -19,7 +19,7 @@ namespace IxbeNo.DE.BossReport.DataClear.BLL
             taskInfos = null;
             int retValue = 0;
             if (
-                (retValue = m_DTS_TaskDAL.SelectTask(out ds)) == 1
+                (retValue = m_DTS_TaskDAL.SelectTask(ref ds)) == 1
                 )
                 taskInfos = DataSetToModel(ds);
             return retValue;
@@ -34,7 +34,7 @@ namespace IxbeNo.DE.BossReport.DataClear.BLL
             DataSet ds = null;
             taskInfo = null;
             int retValue = 0;
-            if ((retValue = m_DTS_TaskDAL.SelectTask(taskNo, out ds)) == 1)
+            if ((retValue = m_DTS_TaskDAL.SelectTask(taskNo, ref ds)) == 1)
                 taskInfo = DataRowToModel(ds.Tables[0].Rows[0], ds.Tables[1]);
             return retValue;
         }
@@ -73,7 +73,7 @@ namespace IxbeNo.DE.BossReport.DataClear.BLL
             DataSet ds = null;
             taskInfo = null;
             int retValue = 0;
-            if ((retValue = m_DTS_TaskDAL.InsertTask(taskNo, taskName, taskType, moduleFileName, moduleInstanceName, execProcedureName, out ds)) == 1)
+            if ((retValue = m_DTS_TaskDAL.InsertTask(taskNo, taskName, taskType, moduleFileName, moduleInstanceName, execProcedureName, ref ds)) == 1)
                 taskInfo = DataRowToModel(ds.Tables[0].Rows[0], ds.Tables[1]);
             return retValue;
         }

@@ -1,5 +1,5 @@
-using IxbeNo.DE.DBAdapter.SQLAdapter;
-using IxbeNo.DE.Until;
+using static IxbeNo.DE.DBAdapter.SQLAdapter;
+using IxbeNo.DE.Utils;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -21,7 +21,7 @@ namespace IxbeNo.DE.BossReport.DataClear.DAL
             // Two result sets come back in one batch: the task rows first, then the parameter
             // rows.
             string sqlcmd = "select * from DataClear_DTS_Task; Select * from DataClear_Task_Parm";
-            int returnCode = DBExchange.SelectCmd(sqlcmd, ref dsResult);
+            int returnCode = DBExchange.SelectCmd(sqlcmd, out dsResult);
 
             return returnCode;
         }
@@ -34,7 +34,7 @@ namespace IxbeNo.DE.BossReport.DataClear.DAL
             // taskNo is an int, so the formatted text is always a plain number. Both result sets
             // are filtered by the same task.
             string sqlcmd = string.Format( "select * from DataClear_DTS_Task where Task_No = {0}; Select * from DataClear_Task_Parm where Task_No = {0}",taskNo);
-            int returnCode = DBExchange.SelectCmd(sqlcmd, ref dsResult);
+            int returnCode = DBExchange.SelectCmd(sqlcmd, out dsResult);
 
             return returnCode;
         }
@@ -153,7 +153,7 @@ values (@Task_No, @TaskName, @ModuleFileName, @ModuleInstanceName, @ExecProcedur
             cmd.Parameters.Add("@TaskType", SqlDbType.VarChar).Value = taskType;
  
      
-            int returnCode = DBExchange.SelectCmd(cmd, ref dsResult);
+            int returnCode = DBExchange.SelectCmd(cmd, out dsResult);
 
             return returnCode;
         }
@@ -167,7 +167,7 @@ values (@Task_No, @TaskName, @ModuleFileName, @ModuleInstanceName, @ExecProcedur
             // MAX returns NULL on an empty table, which is handled below.
             string sqlcmd = "Select MAX(Task_No) taskNo from DataClear_DTS_Task";
             DataSet ds = null;
-            int returnCode = DBExchange.SelectCmd(sqlcmd, ref ds);
+            int returnCode = DBExchange.SelectCmd(sqlcmd, out ds);
             switch (returnCode)
             {
                 // Code 1 means a row was read. An empty table yields NULL and gives 1; a maximum
@@ -195,7 +195,7 @@ values (@Task_No, @TaskName, @ModuleFileName, @ModuleInstanceName, @ExecProcedur
             cmd.Parameters.Add("@DataBaseName", SqlDbType.NVarChar).Value = dataBaseName == null ? (object)DBNull.Value : dataBaseName;
             DataSet ds = null;
             // The caller gets only the return code, which tells whether a matching row was found.
-            int returnCode = DBExchange.SelectCmd(cmd, ref ds);
+            int returnCode = DBExchange.SelectCmd(cmd, out ds);
 
             return returnCode;
         }

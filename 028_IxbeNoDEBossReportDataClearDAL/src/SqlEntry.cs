@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
-using IxbeNo.DE.DBAdapter.SQLAdapter;
+using static IxbeNo.DE.DBAdapter.SQLAdapter;
 
 
 

@@ -1,5 +1,5 @@
 using IxbeNo.DE.DBAdapter.DBEngine;
-using IxbeNo.DE.Until;
+using IxbeNo.DE.Untils;
 
 namespace IxbeNo.DE.DBAdapter
 {
@@ -12,7 +12,7 @@ namespace IxbeNo.DE.DBAdapter
         static string connStr;
         static object lock_obj = new object();
 
-        public static DBCmd DBExchange
+        public static DBEngine.DBCmd DBExchange
         {
             get
             {

@@ -46,6 +46,14 @@ namespace IxbeNo.DE.Utils
 
 
 
+        /// <summary>
+        /// Error line with no sender of its own: it goes into the LogHelper log.
+        /// </summary>
+        public static void WriteErrorLog(string content)
+        {
+            WriteErrorLog("LogHelper", content);
+        }
+
         public static void WriteErrorEx(string sender, Exception ex)
 
         {

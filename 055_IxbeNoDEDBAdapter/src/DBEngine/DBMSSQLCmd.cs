@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
-using IxbeNo.DE.Until;
+using IxbeNo.DE.Utils;
 
 namespace IxbeNo.DE.DBAdapter.DBEngine
 {
