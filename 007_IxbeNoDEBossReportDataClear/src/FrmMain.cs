@@ -6,7 +6,8 @@ using IxbeNo.DE.BossReport.DataClear.Model;
 using IxbeNo.DE.BossReport.DataClear.Core;
 using IxbeNo.DE.BossReport.DataClear.Interface;
 using System.Drawing;
-using IxbeNo.DE.Until;
+using IxbeNo.DE.Utils;
+using IxbeNo.DE.Untils;
 using IxbeNo.DE.BossReport.DataClear.BLL;
 using System.Linq;
 

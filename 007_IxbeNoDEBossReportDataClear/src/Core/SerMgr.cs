@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 
 using IxbeNo.DE.BossReport.DataClear.Model;
 using IxbeNo.DE.BossReport.DataClear.BLL;
-using IxbeNo.DE.Until;
+using IxbeNo.DE.Utils;
 using System.Linq;
 
 namespace IxbeNo.DE.BossReport.DataClear.Core

@@ -1,6 +1,6 @@
 using IxbeNo.DE.BossReport.DataClear.BLL;
 using IxbeNo.DE.BossReport.DataClear.Interface;
-using IxbeNo.DE.Until;
+using IxbeNo.DE.Utils;
 using System;
 using System.Collections.Generic;
 

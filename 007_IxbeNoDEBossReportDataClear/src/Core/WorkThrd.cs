@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 
-using  IxbeNo.DE.Until;
+using  IxbeNo.DE.Utils;
 using IxbeNo.DE.BossReport.DataClear.Model;
 using IxbeNo.DE.BossReport.DataClear.Interface;
 using IxbeNo.DE.BossReport.DataClear.BLL;
