@@ -46,9 +46,9 @@ namespace IxbeNo.DE.BossReport.DataClear
             this.num_Interval.Location = new System.Drawing.Point(212, 100);
             this.num_Interval.Maximum = new decimal(new int[] { 86400, 0, 0, 0 });
             this.num_Interval.Size = new System.Drawing.Size(70, 21);
-            this.lbl_Interval.Location = new System.Drawing.Point(100, 126);
-            this.lbl_Interval.Size = new System.Drawing.Size(260, 20);
-            this.lbl_Interval.Text = "开始 HH:mm - 结束 HH:mm - 间隔(秒); 规定时间 HH:mm|HH:mm";
+            this.lbl_Interval.Location = new System.Drawing.Point(8, 128);
+            this.lbl_Interval.Size = new System.Drawing.Size(360, 20);
+            this.lbl_Interval.Text = "规定时间 HH:mm|HH:mm; 间隔时间 开始HH:mm 结束HH:mm 间隔(秒)";
             this.Controls.AddRange(new System.Windows.Forms.Control[] { this.lbl_Begin, this.dtp_Begin, this.lbl_End, this.dtp_End, this.rb_Spec, this.txt_SpecTime, this.rb_Interval, this.txt_IntervalStart, this.txt_IntervalStop, this.num_Interval, this.lbl_Interval });
             this.Name = "TaskTimeSet";
             this.Size = new System.Drawing.Size(370, 150);
