@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using IxbeNo.DE.BossReport.DataClear;
 using IxbeNo.DE.BossReport.DataClear.Core;
 using IxbeNo.DE.BossReport.DataClear.Interface;
@@ -129,10 +131,21 @@ namespace BossReportDataClear.Tests
             using (var timeSet = new TaskTimeSet())
             {
                 timeSet.LoadTask(task);
-                Assert.Equal("08:00-1|20:00-0|", timeSet.GetSpecTime(task._TranTime));
+                // Text boxes in layout order: fixed times, interval start, interval stop.
+                TextBox[] boxes = timeSet.Controls.OfType<TextBox>().ToArray();
+                Assert.Equal("08:00|20:00", boxes[0].Text);
+                boxes[0].Text = "08:00, 12:30|20:00";
+                Assert.Equal("08:00-1|12:30-0|20:00-0|", timeSet.GetSpecTime(task._TranTime));
                 Assert.Null(timeSet.Check());
+
+                // The interval rule is checked even while fixed times are chosen.
+                boxes[2].Text = "25:00";
+                Assert.Equal("时间间隔发送字符串错误", timeSet.Check());
+                boxes[2].Text = "24:00";
+
+                // Without the database nothing is saved and the running task keeps its rule.
                 Assert.Equal(-1, timeSet.Save(task));
-                Assert.Equal(1, task.Task_TimeType);
+                Assert.Equal("08:00-1|20:00-0|", task._TranTime.SpecTimeStr);
             }
         }
     }
