@@ -1,0 +1,64 @@
+// Stand-in for the host platform: the database connection of the host. The server comes from
+// the host settings (connection string "KingdeeBOS" in the running program's config file); the
+// database is the context's DBId when set. Used by DBUtils; SQL is run as handed, unchanged.
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Data;
+using Kingdee.BOS;
+using MySql.Data.MySqlClient;
+
+namespace Kingdee.BOS.App.Data
+{
+    internal static class HostDatabase
+    {
+        public const string SettingName = "KingdeeBOS";
+
+        public static MySqlConnection Open(Context ctx)
+        {
+            ConnectionStringSettings setting = ConfigurationManager.ConnectionStrings[SettingName];
+            if (setting == null || string.IsNullOrEmpty(setting.ConnectionString))
+            {
+                throw new KDException("DBUtils", "host settings name no database (connection string " + SettingName + ")");
+            }
+            var builder = new MySqlConnectionStringBuilder(setting.ConnectionString);
+            if (ctx != null && !string.IsNullOrEmpty(ctx.DBId))
+            {
+                builder.Database = ctx.DBId;
+            }
+            builder.AllowUserVariables = true;
+            var conn = new MySqlConnection(builder.ConnectionString);
+            conn.Open();
+            return conn;
+        }
+
+        public static MySqlCommand Command(MySqlConnection conn, string sql, CommandType type, IEnumerable<SqlParam> paramList, int timeout = 0)
+        {
+            var cmd = new MySqlCommand(sql, conn) { CommandType = type };
+            if (timeout > 0) cmd.CommandTimeout = timeout;
+            if (paramList != null)
+            {
+                foreach (SqlParam p in paramList)
+                {
+                    if (p == null) continue;
+                    var mp = new MySqlParameter(p.Name, p.Value ?? DBNull.Value) { Direction = p.Direction };
+                    if (p.Size > 0) mp.Size = p.Size;
+                    cmd.Parameters.Add(mp);
+                }
+            }
+            return cmd;
+        }
+
+        /// <summary>Copies output parameter values back to the caller's SqlParam objects.</summary>
+        public static void ReadBack(MySqlCommand cmd, IEnumerable<SqlParam> paramList)
+        {
+            if (paramList == null) return;
+            foreach (SqlParam p in paramList)
+            {
+                if (p == null || p.Direction == ParameterDirection.Input) continue;
+                object v = cmd.Parameters[p.Name].Value;
+                p.Value = v == DBNull.Value ? null : v;
+            }
+        }
+    }
+}

@@ -1,0 +1,33 @@
+// Stand-in for the host platform: a list of DynamicObject rows of one item type (a query
+// result or an entry of a bill).
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Kingdee.BOS.Orm.Metadata.DataEntity;
+
+namespace Kingdee.BOS.Orm.DataEntity
+{
+    [Serializable]
+    public class DynamicObjectCollection : Collection<DynamicObject>
+    {
+        public DynamicObjectCollection(DynamicObjectType dynamicItemPropertyType, object parent = null)
+        {
+            DynamicCollectionItemPropertyType = dynamicItemPropertyType ?? new DynamicObjectType();
+            Parent = parent;
+        }
+
+        public DynamicObjectCollection(DynamicObjectType dynamicItemPropertyType, object parent, IEnumerable<DynamicObject> items)
+            : this(dynamicItemPropertyType, parent)
+        {
+            foreach (DynamicObject o in items) Add(o);
+        }
+
+        public DynamicObjectType DynamicCollectionItemPropertyType { get; private set; }
+        public object Parent { get; private set; }
+
+        public void AddRange(IEnumerable<DynamicObject> items)
+        {
+            foreach (DynamicObject o in items) Add(o);
+        }
+    }
+}

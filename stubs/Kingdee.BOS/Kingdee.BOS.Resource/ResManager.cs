@@ -1,0 +1,13 @@
+// Stand-in for the host platform: the resource manager. The host would look a text up by its id
+// in the user's language; this stand-in has no resource files and returns the text given.
+namespace Kingdee.BOS.Resource
+{
+    public static class ResManager
+    {
+        public static string LoadKDString(string text, string resourceId, SubSystemType subSystem, params object[] args)
+        {
+            if (args == null || args.Length == 0 || text == null) return text;
+            return string.Format(text, args);
+        }
+    }
+}

@@ -1,0 +1,69 @@
+// Stand-in for the host platform: the session context handed to every plug-in and service.
+// A plain holder of the values the host would fill in at sign-in; BosHost fills it from its settings.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace Kingdee.BOS
+{
+    [Serializable]
+    public class Context
+    {
+        public Context()
+        {
+            UserLocale = CultureInfo.GetCultureInfo(2052);
+            LogLocale = UserLocale;
+            CurrentOrganizationInfo = new OrganizationInfo();
+            DatabaseType = DatabaseType.MySql;
+            ClientType = ClientType.Html;
+            UseLanguageIds = new List<int> { 2052 };
+        }
+
+        /// <summary>Database (schema) name on the server named in the host settings.</summary>
+        public string DBId { get; set; }
+        public string DataCenterName { get; set; }
+        public long UserId { get; set; }
+        public string UserName { get; set; }
+        public string UserPhone { get; set; }
+        public string UserToken { get; set; }
+        public string ServerUrl { get; set; }
+        public string IpAddress { get; set; }
+        public string ComputerName { get; set; }
+        public string Salt { get; set; }
+        public string ContextId { get; set; } = Guid.NewGuid().ToString("N");
+        public bool IsMultiOrg { get; set; } = true;
+        public CultureInfo UserLocale { get; set; }
+        public CultureInfo LogLocale { get; set; }
+        public List<int> UseLanguageIds { get; set; }
+        public OrganizationInfo CurrentOrganizationInfo { get; set; }
+        public DatabaseType DatabaseType { get; set; }
+        public ClientType ClientType { get; set; }
+        public TimeZoneInfo CurrentUserTimeZone { get; set; } = TimeZoneInfo.Local;
+        public TimeZoneInfo SystemTimeZone { get; set; } = TimeZoneInfo.Local;
+        public AppInfo ThirdApp { get; set; }
+        public AppInfo LightApp { get; set; }
+
+        /// <summary>Cache area key: one cache area per data centre database.</summary>
+        public string GetAreaCacheKey()
+        {
+            return DBId ?? string.Empty;
+        }
+    }
+
+    /// <summary>The organisation the user signed in to.</summary>
+    [Serializable]
+    public class OrganizationInfo
+    {
+        public long ID { get; set; }
+        public string Name { get; set; }
+        public string FunctionIds { get; set; }
+    }
+
+    /// <summary>The third-party or light app the request came through.</summary>
+    [Serializable]
+    public class AppInfo
+    {
+        public string appid { get; set; }
+        public string eid { get; set; }
+    }
+}
