@@ -917,11 +917,11 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			}
 			public static readonly DynamicProperty TaxCombinationProperty = RuntimeInfo.GetProperty<SAL_DELIVERYNOTICEENTRY>(p => p.TaxCombination);
 			/// 税码
-			public TAX_COMBINATION TaxCombination {
+			public BD_TAXMIX TaxCombination {
 				get
 				{
 					// Read-only. The tax code is changed through TaxCombination_Id.
-					return (TAX_COMBINATION)(DynamicObject)(TaxCombinationProperty.GetValue(this.DataEntity));
+					return (BD_TAXMIX)(DynamicObject)(TaxCombinationProperty.GetValue(this.DataEntity));
 				}
 			}
 			public static readonly DynamicProperty TaxCombination_IdProperty = RuntimeInfo.GetProperty<SAL_DELIVERYNOTICEENTRY>(p => p.TaxCombination_Id);

@@ -462,7 +462,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             /// The getter reads the line's own DataEntity, and each child row is wrapped through
             /// the FDiscount_Detail implicit conversion.
             /// </summary>
-            public static readonly DynamicProperty Discount_DetailListProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYType.RegisterCollectionProperty("Discount_DetailList", new Func<DynamicObjectView, DynamicObject>(view => view.DataEntity), new Func<DynamicObject, DynamicObjectView>(dynamicObject => (SAL_OUTSTOCK.FDiscount_Detail) dynamicObject), new SAL_OUTSTOCK.FDiscount_DetailType());
+            public static readonly DynamicProperty Discount_DetailListProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYType.RegisterCollectionProperty("Discount_DetailList", new Func<DynamicObjectView, DynamicObject>(view => view.DataEntity), new Func<DynamicObject, DynamicObjectView>(dynamicObject => (SAL_OUTSTOCK.FDiscount_Detail) dynamicObject), SAL_OUTSTOCK.FDiscount_DetailType);
 
             /// <summary>
             /// Cached by Discount_DetailList on first access; it keeps wrapping the collection that
@@ -498,7 +498,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             /// Same pattern as the discount details: the child rows are wrapped as FEntity_Link
             /// views.
             /// </summary>
-            public static readonly DynamicProperty FEntity_LinkListProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYType.RegisterCollectionProperty("FEntity_LinkList", new Func<DynamicObjectView, DynamicObject>(view => view.DataEntity), new Func<DynamicObject, DynamicObjectView>(dynamicObject => (SAL_OUTSTOCK.FEntity_Link) dynamicObject), new SAL_OUTSTOCK.FEntity_LinkType());
+            public static readonly DynamicProperty FEntity_LinkListProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYType.RegisterCollectionProperty("FEntity_LinkList", new Func<DynamicObjectView, DynamicObject>(view => view.DataEntity), new Func<DynamicObject, DynamicObjectView>(dynamicObject => (SAL_OUTSTOCK.FEntity_Link) dynamicObject), SAL_OUTSTOCK.FEntity_LinkType);
 
             private DynamicObjectViewCollection<SAL_OUTSTOCK.FEntity_Link> _FEntity_LinkList;
 
@@ -733,7 +733,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             /// <summary>
             /// Child tax rows per line, wrapped as SAL_OUTSTOCKENTRYTAX views.
             /// </summary>
-            public static readonly DynamicProperty SAL_OUTSTOCKENTRYTAXListProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYType.RegisterCollectionProperty("SAL_OUTSTOCKENTRYTAXList", new Func<DynamicObjectView, DynamicObject>(view => view.DataEntity), new Func<DynamicObject, DynamicObjectView>(dynamicObject => (SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAX) dynamicObject), new SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType());
+            public static readonly DynamicProperty SAL_OUTSTOCKENTRYTAXListProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYType.RegisterCollectionProperty("SAL_OUTSTOCKENTRYTAXList", new Func<DynamicObjectView, DynamicObject>(view => view.DataEntity), new Func<DynamicObject, DynamicObjectView>(dynamicObject => (SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAX) dynamicObject), SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType);
 
             private DynamicObjectViewCollection<SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAX> _SAL_OUTSTOCKENTRYTAXList;
 
@@ -786,7 +786,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 }
             });
 
-            public static readonly DynamicProperty StockIDProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYType.RegisterComplexProperty("StockID", SAL_OUTSTOCK.ORMBD_STOCKType, false, new Object[]
+            public static readonly DynamicProperty StockIDProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYType.RegisterComplexProperty("StockID", SAL_OUTSTOCK.BD_StockType, false, new Object[]
             {
                 new DbIgnoreAttribute()
             });
@@ -799,7 +799,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 }
             });
 
-            public static readonly DynamicProperty StockLocIDProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYType.RegisterComplexProperty("StockLocID", SAL_OUTSTOCK.ORMBD_STOCKLOCType, false, new Object[]
+            public static readonly DynamicProperty StockLocIDProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYType.RegisterComplexProperty("StockLocID", SAL_OUTSTOCK.BD_FLEXVALUESDETAILType, false, new Object[]
             {
                 new DbIgnoreAttribute()
             });
@@ -812,7 +812,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 }
             });
 
-            public static readonly DynamicProperty StockStatusIDProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYType.RegisterComplexProperty("StockStatusID", SAL_OUTSTOCK.ORMBD_STOCKSTATUSType, false, new Object[]
+            public static readonly DynamicProperty StockStatusIDProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYType.RegisterComplexProperty("StockStatusID", SAL_OUTSTOCK.BD_StockStatusType, false, new Object[]
             {
                 new DbIgnoreAttribute()
             });
@@ -881,7 +881,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 }
             });
 
-            public static readonly DynamicProperty TaxCombinationProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYType.RegisterComplexProperty("TaxCombination", SAL_OUTSTOCK.ORMBD_TAXCOMBINATION_LType, false, new Object[]
+            public static readonly DynamicProperty TaxCombinationProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYType.RegisterComplexProperty("TaxCombination", SAL_OUTSTOCK.BD_TAXMIXType, false, new Object[]
             {
                 new DbIgnoreAttribute()
             });

@@ -553,7 +553,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			/// <summary>
 			/// BD_MaterialPlanEntry
 			/// </summary>
-			public static readonly DynamicProperty BD_MaterialPlanEntryListProperty = MATERIALType.RegisterComplexProperty("BD_MaterialPlanEntryList", null, FSubEntity_BD_MaterialPlanEntry.DataEntityType);			
+			public static readonly DynamicProperty BD_MaterialPlanEntryListProperty = MATERIALType.RegisterComplexProperty("BD_MaterialPlanEntryList", null, BD_MaterialPlanEntryType);			
 			/// <summary>
 			/// FMATERIALID
 			/// </summary>
@@ -561,23 +561,23 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			/// <summary>
 			/// MaterialAuxPtyList
 			/// </summary>
-			public static readonly DynamicProperty MaterialAuxPtyListProperty = MATERIALType.RegisterComplexProperty("MaterialAuxPtyList", null, MaterialAuxPty.DataEntityType);			
+			public static readonly DynamicProperty MaterialAuxPtyListProperty = MATERIALType.RegisterComplexProperty("MaterialAuxPtyList", null, MaterialAuxPtyType);			
 			/// <summary>
 			/// MaterialBaseList
 			/// </summary>
-			public static readonly DynamicProperty MaterialBaseListProperty = MATERIALType.RegisterComplexProperty("MaterialBaseList", null, MaterialBase.DataEntityType);			
+			public static readonly DynamicProperty MaterialBaseListProperty = MATERIALType.RegisterComplexProperty("MaterialBaseList", null, MaterialBaseType);			
 			/// <summary>
 			/// MaterialInvPtyList
 			/// </summary>
-			public static readonly DynamicProperty MaterialInvPtyListProperty = MATERIALType.RegisterComplexProperty("MaterialInvPtyList", null, MaterialInvPty.DataEntityType);			
+			public static readonly DynamicProperty MaterialInvPtyListProperty = MATERIALType.RegisterComplexProperty("MaterialInvPtyList", null, MaterialInvPtyType);			
 			/// <summary>
 			/// MaterialSaleList
 			/// </summary>
-			public static readonly DynamicProperty MaterialSaleListProperty = MATERIALType.RegisterComplexProperty("MaterialSaleList", null, MaterialSale.DataEntityType);			
+			public static readonly DynamicProperty MaterialSaleListProperty = MATERIALType.RegisterComplexProperty("MaterialSaleList", null, MaterialSaleType);			
 			/// <summary>
 			/// MaterialStockList
 			/// </summary>
-			public static readonly DynamicProperty MaterialStockListProperty = MATERIALType.RegisterComplexProperty("MaterialStockList", null, MaterialStock.DataEntityType);			
+			public static readonly DynamicProperty MaterialStockListProperty = MATERIALType.RegisterComplexProperty("MaterialStockList", null, MaterialStockType);			
 			/// <summary>
 			/// FSPECIFICATION
 			/// </summary>

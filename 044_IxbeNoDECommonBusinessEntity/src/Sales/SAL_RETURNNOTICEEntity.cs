@@ -23,9 +23,13 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             /// The registered name "FEntity_Link" differs from the C# name FEntity_LinkList. Code
             /// that looks up the property by name must use "FEntity_Link".
             /// </summary>
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty FEntity_LinkListProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("FEntity_Link", Fill_FEntity_LinkListProperty);
+#endif
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             private global::Kingdee.BOS.Orm.DataEntity.DynamicObjectViewCollection<SAL_RETURNNOTICE.FEntity_Link> _FEntity_LinkList;
+#endif
             public global::Kingdee.BOS.Orm.DataEntity.DynamicObjectViewCollection<SAL_RETURNNOTICE.FEntity_Link> FEntity_LinkList
             { 
                 get
@@ -44,7 +48,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region FUnitID
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty FUnitIDProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("FUnitID", Fill_FUnitIDProperty);
+#endif
 
             /// <summary>
             /// Read-only view of the referenced unit record. To point the line at another unit, set
@@ -61,7 +67,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 }
             }
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty FUnitID_IdProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("FUnitID_Id", Fill_FUnitID_IdProperty);
+#endif
 
             public long FUnitID_Id
             { 
@@ -84,7 +92,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region IsFree
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty IsFreeProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("IsFree", Fill_IsFreeProperty);
+#endif
 
             /// <summary>
             /// 是否赠品
@@ -106,7 +116,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region JoinRetQty
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty JoinRetQtyProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("JoinRetQty", Fill_JoinRetQtyProperty);
+#endif
 
             public Decimal JoinRetQty
             { 
@@ -126,7 +138,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region LimitDownPrice
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty LimitDownPriceProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("LimitDownPrice", Fill_LimitDownPriceProperty);
+#endif
 
             /// <summary>
             /// 限价下限单价
@@ -147,7 +161,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region Lot
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty LotProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("Lot", Fill_LotProperty);
+#endif
 
             /// <summary>
             /// Read-only. The lot reference changes only through Lot_Id.
@@ -160,7 +176,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 }
             }
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty Lot_IdProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("Lot_Id", Fill_Lot_IdProperty);
+#endif
 
             public long Lot_Id
             { 
@@ -179,7 +197,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region Lot_Text
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty Lot_TextProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("Lot_Text", Fill_Lot_TextProperty);
+#endif
 
             /// <summary>
             /// 批号
@@ -205,7 +225,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region MapId
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty MapIdProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("MapId", Fill_MapIdProperty);
+#endif
 
             /// <summary>
             /// Read-only customer material view. Change it through MapId_Id.
@@ -218,7 +240,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 }
             }
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty MapId_IdProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("MapId_Id", Fill_MapId_IdProperty);
+#endif
 
             public long MapId_Id
             { 
@@ -236,7 +260,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region MaterialId
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty MaterialIdProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("MaterialId", Fill_MaterialIdProperty);
+#endif
 
             /// <summary>
             /// Read-only material view. Reassigning the material is done through MaterialId_Id,
@@ -250,7 +276,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 }
             }
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty MaterialId_IdProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("MaterialId_Id", Fill_MaterialId_IdProperty);
+#endif
 
             public long MaterialId_Id
             { 
@@ -268,7 +296,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region OrderNo
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty OrderNoProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("OrderNo", Fill_OrderNoProperty);
+#endif
 
             /// <summary>
             /// 订单编号
@@ -293,7 +323,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             /// Price and TaxPrice are stored as independent fields. Setting one here does not
             /// recompute the other.
             /// </summary>
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty PriceProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("Price", Fill_PriceProperty);
+#endif
 
             /// <summary>
             /// 未税单价
@@ -314,7 +346,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region PriceCoefficient
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty PriceCoefficientProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("PriceCoefficient", Fill_PriceCoefficientProperty);
+#endif
 
             /// <summary>
             /// 价格系数
@@ -336,7 +370,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region PriceUnitId
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty PriceUnitIdProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("PriceUnitId", Fill_PriceUnitIdProperty);
+#endif
 
             /// <summary>
             /// Price unit is a separate reference from FUnitID. The two may point to different
@@ -350,7 +386,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 }
             }
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty PriceUnitId_IdProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("PriceUnitId_Id", Fill_PriceUnitId_IdProperty);
+#endif
 
             public long PriceUnitId_Id
             { 
@@ -368,7 +406,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region PriceUnitQty
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty PriceUnitQtyProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("PriceUnitQty", Fill_PriceUnitQtyProperty);
+#endif
 
             /// <summary>
             /// 价格单位数量
@@ -391,7 +431,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region ProduceDate
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty ProduceDateProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("ProduceDate", Fill_ProduceDateProperty);
+#endif
 
             /// <summary>
             /// 生产日期
@@ -416,7 +458,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region Qty
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty QtyProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("Qty", Fill_QtyProperty);
+#endif
 
             public Decimal Qty
             { 
@@ -440,7 +484,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             /// The property is named ReturnQty, but its setter writes the field key "FSumertQty".
             /// Searches by field key must use that name.
             /// </summary>
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty ReturnQtyProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("ReturnQty", Fill_ReturnQtyProperty);
+#endif
 
             /// <summary>
             /// 已退货数量
@@ -463,7 +509,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region RmType
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty RmTypeProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("RmType", Fill_RmTypeProperty);
+#endif
 
             /// <summary>
             /// Read-only assistant-data view. Change it through RmType_Id.
@@ -476,7 +524,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 }
             }
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty RmType_IdProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("RmType_Id", Fill_RmType_IdProperty);
+#endif
 
             /// <summary>
             /// Unlike the other reference ids in this class, this id is a String, not a long.
@@ -503,9 +553,13 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             /// Registered as "FTaxDetailSubEntity", not under the C# property name. The getter
             /// below passes the same string to the model wrapper, so both must change together.
             /// </summary>
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty SAL_RETURNNOTICEENTRYTAXListProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("FTaxDetailSubEntity", Fill_SAL_RETURNNOTICEENTRYTAXListProperty);
+#endif
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             private global::Kingdee.BOS.Orm.DataEntity.DynamicObjectViewCollection<SAL_RETURNNOTICE.SAL_RETURNNOTICEENTRYTAX> _SAL_RETURNNOTICEENTRYTAXList;
+#endif
             public global::Kingdee.BOS.Orm.DataEntity.DynamicObjectViewCollection<SAL_RETURNNOTICE.SAL_RETURNNOTICEENTRYTAX> SAL_RETURNNOTICEENTRYTAXList
             { 
                 get
@@ -523,7 +577,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region Seq
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty SeqProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("Seq", Fill_SeqProperty);
+#endif
 
             /// <summary>
             /// 行号
@@ -548,7 +604,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region SrcBillNo
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty SrcBillNoProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("SrcBillNo", Fill_SrcBillNoProperty);
+#endif
 
             /// <summary>
             /// 源单编号
@@ -569,7 +627,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region SrcType
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty SrcTypeProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("SrcType", Fill_SrcTypeProperty);
+#endif
 
             /// <summary>
             /// 源单类型
@@ -590,7 +650,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region SysPrice
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty SysPriceProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("SysPrice", Fill_SysPriceProperty);
+#endif
 
             /// <summary>
             /// 系统匹配基本单价
@@ -615,7 +677,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             /// The property name is TaxAmount, but the field key written in the setter is
             /// "FEntryTaxAmount".
             /// </summary>
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty TaxAmountProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("TaxAmount", Fill_TaxAmountProperty);
+#endif
 
             public Decimal TaxAmount
             { 
@@ -637,7 +701,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             /// Holds the tax amount in the _LC variant, stored apart from TaxAmount. Neither setter
             /// updates the other.
             /// </summary>
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty TaxAmount_LCProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("TaxAmount_LC", Fill_TaxAmount_LCProperty);
+#endif
 
             public Decimal TaxAmount_LC
             { 
@@ -655,7 +721,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region TaxCombination
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty TaxCombinationProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("TaxCombination", Fill_TaxCombinationProperty);
+#endif
 
             /// <summary>
             /// Read-only tax mix view. Change it through TaxCombination_Id.
@@ -668,7 +736,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 }
             }
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty TaxCombination_IdProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("TaxCombination_Id", Fill_TaxCombination_IdProperty);
+#endif
 
             public long TaxCombination_Id
             { 
@@ -690,7 +760,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             /// TaxNetPrice and TaxPrice are distinct stored fields. Neither setter changes the
             /// other, so callers that adjust one must set the other themselves.
             /// </summary>
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty TaxNetPriceProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("TaxNetPrice", Fill_TaxNetPriceProperty);
+#endif
 
             /// <summary>
             /// 净含税单价
@@ -711,7 +783,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region TaxPrice
 
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty TaxPriceProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("TaxPrice", Fill_TaxPriceProperty);
+#endif
 
             /// <summary>
             /// 含税单价

@@ -144,7 +144,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
         /// <summary>
         /// 业务对象基础数据类
         /// </summary>
-        [HotUpdate()]
+        [Kingdee.BOS.Core.Util.HotUpdate()]
         [DataEntityType("SAL_RETURNSTOCK")]
         [Serializable()]
         [DynamicService("Item")]

@@ -196,7 +196,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
       
       public static readonly Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty TaxAmount_LCProperty = RegisterProperty("FTaxAmount_LC", typeof(System.Decimal), 153, ((Kingdee.BOS.Orm.MetaStruct)(6)));
       
-      public static readonly Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty TaxCombinationProperty = RegisterProperty("FTaxCombination", typeof(SAL_RETURNSTOCK.TaxCodeCombination), 2784, ((Kingdee.BOS.Orm.MetaStruct)(2)));
+      public static readonly Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty TaxCombinationProperty = RegisterProperty("FTaxCombination", typeof(SAL_RETURNSTOCK.BD_TAXMIX), 2784, ((Kingdee.BOS.Orm.MetaStruct)(2)));
       
       public static readonly Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty TaxCombination_IdProperty = RegisterProperty("FTaxCombination_Id", typeof(System.Int64), 2784, ((Kingdee.BOS.Orm.MetaStruct)(2)));
       

@@ -508,6 +508,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 		
 		public partial class BD_FLEXSITEMDETAILV : IdView
 		{
+#if LEFT_OUT_DUPLICATE // registered, with their initializers, in SAL_RETURNSTOCK.13.cs
 			/// <summary>
 			/// F_101 DynamicProperty
 			/// </summary>
@@ -587,6 +588,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			/// OP_CODE DynamicProperty
 			/// </summary>
 			public static readonly DynamicProperty OPCODEProperty;
+#endif
 			/// <summary>
 			/// 构造函数 用于内部创建对象
 			/// </summary>

@@ -47,7 +47,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			/// Property handles are resolved once, when the type is first used, and are shared by
 			/// every view. All entries must therefore come from the same metadata.
 			/// </summary>
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty AllAmountProperty = R.FindProperty("FAllAmount");
+#endif
 			///<Summary>
 			///价税合计
 			///</Summary>
@@ -61,7 +63,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				// match the one used to resolve the property.
 				set { SetValue(AllAmountProperty, "FAllAmount", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty AllAmount_LCProperty = R.FindProperty("FAllAmount_LC");
+#endif
 			///<Summary>
 			///价税合计_LC
 			///</Summary>
@@ -70,7 +74,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)AllAmount_LCProperty.GetValue(DataEntity);}
 				set { SetValue(AllAmount_LCProperty, "FAllAmount_LC", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty AmountProperty = R.FindProperty("FAmount");
+#endif
 			///<Summary>
 			///折前金额
 			///</Summary>
@@ -79,7 +85,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)AmountProperty.GetValue(DataEntity);}
 				set { SetValue(AmountProperty, "FAmount", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty Amount_LCProperty = R.FindProperty("FAmount_LC");
+#endif
 			///<Summary>
 			///折前金额_LC
 			///</Summary>
@@ -88,7 +96,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)Amount_LCProperty.GetValue(DataEntity);}
 				set { SetValue(Amount_LCProperty, "FAmount_LC", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty AuxPropIdProperty = R.FindProperty("FAuxPropId");
+#endif
 			///<Summary>
 			///辅助属性
 			///</Summary>
@@ -106,13 +116,17 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			/// the reference. Setting the id and setting the object are two ways to change one
 			/// field.
 			/// </summary>
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty AuxPropId_IdProperty = R.FindSimpleProperty("FAuxPropId");
+#endif
 			public long AuxPropId_Id
 			{
 				get { return (long)AuxPropId_IdProperty.GetValue(DataEntity);}
 				set { SetValue(AuxPropId_IdProperty, "FAuxPropId", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty BaseDeliJoinQtyProperty = R.FindProperty("FBaseDeliJoinQty");
+#endif
 			///<Summary>
 			///累计关联数量
 			///</Summary>
@@ -123,7 +137,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				// change any other quantity.
 				set { SetValue(BaseDeliJoinQtyProperty, "FBaseDeliJoinQty", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty BaseDeliQtyProperty = R.FindProperty("FBaseDeliQty");
+#endif
 			///<Summary>
 			///基本单位发货数量
 			///</Summary>
@@ -132,7 +148,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)BaseDeliQtyProperty.GetValue(DataEntity);}
 				set { SetValue(BaseDeliQtyProperty, "FBaseDeliQty", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty BaseInvoiceJoinQtyProperty = R.FindProperty("FBaseInvoiceJoinQty");
+#endif
 			///<Summary>
 			///关联已开票数
 			///</Summary>
@@ -141,7 +159,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)BaseInvoiceJoinQtyProperty.GetValue(DataEntity);}
 				set { SetValue(BaseInvoiceJoinQtyProperty, "FBaseInvoiceJoinQty", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty BasePurJoinQtyProperty = R.FindProperty("FBasePurJoinQty");
+#endif
 			///<Summary>
 			///累计采购订单关联数量
 			///</Summary>
@@ -150,7 +170,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)BasePurJoinQtyProperty.GetValue(DataEntity);}
 				set { SetValue(BasePurJoinQtyProperty, "FBasePurJoinQty", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty BasePurOrderQtyProperty = R.FindProperty("FBasePurOrderQty");
+#endif
 			///<Summary>
 			///基本单位采购订单数量
 			///</Summary>
@@ -159,7 +181,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)BasePurOrderQtyProperty.GetValue(DataEntity);}
 				set { SetValue(BasePurOrderQtyProperty, "FBasePurOrderQty", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty BasePurReqQtyProperty = R.FindProperty("FBasePurReqQty");
+#endif
 			///<Summary>
 			///基本单位采购申请数量
 			///</Summary>
@@ -168,7 +192,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)BasePurReqQtyProperty.GetValue(DataEntity);}
 				set { SetValue(BasePurReqQtyProperty, "FBasePurReqQty", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty BaseReturnQtyProperty = R.FindProperty("FBaseReturnQty");
+#endif
 			///<Summary>
 			///基本单位退货数量
 			///</Summary>
@@ -177,7 +203,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)BaseReturnQtyProperty.GetValue(DataEntity);}
 				set { SetValue(BaseReturnQtyProperty, "FBaseReturnQty", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty BaseRNoticeQtyProperty = R.FindProperty("FBaseRNoticeQty");
+#endif
 			///<Summary>
 			///基本单位退货通知单数量
 			///</Summary>
@@ -186,7 +214,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)BaseRNoticeQtyProperty.GetValue(DataEntity);}
 				set { SetValue(BaseRNoticeQtyProperty, "FBaseRNoticeQty", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty BaseStockOutQtyProperty = R.FindProperty("FBaseStockOutQty");
+#endif
 			///<Summary>
 			///关联出库数量
 			///</Summary>
@@ -195,7 +225,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)BaseStockOutQtyProperty.GetValue(DataEntity);}
 				set { SetValue(BaseStockOutQtyProperty, "FBaseStockOutQty", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty BaseUnitIdProperty = R.FindProperty("FBaseUnitId");
+#endif
 			///<Summary>
 			///基本单位
 			///</Summary>
@@ -206,13 +238,17 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (UNIT)BaseUnitIdProperty.GetValue(DataEntity);}
 			}
 			
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty BaseUnitId_IdProperty = R.FindSimpleProperty("FBaseUnitId");
+#endif
 			public long BaseUnitId_Id
 			{
 				get { return (long)BaseUnitId_IdProperty.GetValue(DataEntity);}
 				set { SetValue(BaseUnitId_IdProperty, "FBaseUnitId", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty BaseUnitQtyProperty = R.FindProperty("FBaseUnitQty");
+#endif
 			///<Summary>
 			///基本单位数量
 			///</Summary>
@@ -223,7 +259,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				// does not rescale this value.
 				set { SetValue(BaseUnitQtyProperty, "FBaseUnitQty", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty BefDisAllAmtProperty = R.FindProperty("FBefDisAllAmt");
+#endif
 			///<Summary>
 			///折前价税合计
 			///</Summary>
@@ -232,7 +270,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)BefDisAllAmtProperty.GetValue(DataEntity);}
 				set { SetValue(BefDisAllAmtProperty, "FBefDisAllAmt", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty BefDisAmtProperty = R.FindProperty("FBefDisAmt");
+#endif
 			///<Summary>
 			///折前不含税金额
 			///</Summary>
@@ -241,7 +281,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)BefDisAmtProperty.GetValue(DataEntity);}
 				set { SetValue(BefDisAmtProperty, "FBefDisAmt", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty BomIdProperty = R.FindProperty("FBomId");
+#endif
 			///<Summary>
 			///Bom版本
 			///</Summary>
@@ -251,13 +293,17 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (ENG_BOM)BomIdProperty.GetValue(DataEntity);}
 			}
 			
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty BomId_IdProperty = R.FindSimpleProperty("FBomId");
+#endif
 			public long BomId_Id
 			{
 				get { return (long)BomId_IdProperty.GetValue(DataEntity);}
 				set { SetValue(BomId_IdProperty, "FBomId", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty ChangeFlagProperty = R.FindProperty("FChangeFlag");
+#endif
 			///<Summary>
 			///修订标记
 			///</Summary>
@@ -266,7 +312,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (string)ChangeFlagProperty.GetValue(DataEntity);}
 				set { SetValue(ChangeFlagProperty, "FChangeFlag", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty DeliJoinQtyProperty = R.FindProperty("FDeliJoinQty");
+#endif
 			///<Summary>
 			///累计销售发货关联数量
 			///</Summary>
@@ -275,7 +323,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)DeliJoinQtyProperty.GetValue(DataEntity);}
 				set { SetValue(DeliJoinQtyProperty, "FDeliJoinQty", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty DeliQtyProperty = R.FindProperty("FDeliQty");
+#endif
 			///<Summary>
 			///发货数量
 			///</Summary>
@@ -284,7 +334,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)DeliQtyProperty.GetValue(DataEntity);}
 				set { SetValue(DeliQtyProperty, "FDeliQty", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty DeliveryControlProperty = R.FindProperty("FDeliveryControl");
+#endif
 			///<Summary>
 			///发货管控
 			///</Summary>
@@ -293,7 +345,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (bool)DeliveryControlProperty.GetValue(DataEntity);}
 				set { SetValue(DeliveryControlProperty, "FDeliveryControl", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty DeliveryDateProperty = R.FindProperty("FDeliveryDate");
+#endif
 			///<Summary>
 			///要货日期
 			///</Summary>
@@ -304,7 +358,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (DateTime?)DeliveryDateProperty.GetValue(DataEntity);}
 				set { SetValue(DeliveryDateProperty, "FDeliveryDate", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty DeliveryMaxQtyProperty = R.FindProperty("FDeliveryMaxQty");
+#endif
 			///<Summary>
 			///允许发货超额
 			///</Summary>
@@ -315,7 +371,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				// here.
 				set { SetValue(DeliveryMaxQtyProperty, "FDeliveryMaxQty", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty DeliveryMinQtyProperty = R.FindProperty("FDeliveryMinQty");
+#endif
 			///<Summary>
 			///允许发货欠额
 			///</Summary>
@@ -324,7 +382,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)DeliveryMinQtyProperty.GetValue(DataEntity);}
 				set { SetValue(DeliveryMinQtyProperty, "FDeliveryMinQty", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty DiscountProperty = R.FindProperty("FDiscount");
+#endif
 			///<Summary>
 			///折扣额
 			///</Summary>
@@ -335,7 +395,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				// A setter changes only its own field.
 				set { SetValue(DiscountProperty, "FDiscount", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty Discount_DetailListProperty = R.FindProperty("FDiscount_DetailList");
+#endif
 			
 			private DynamicObjectViewCollection<FDiscount_Detail> _Discount_DetailList = null;
 			///<Summary>
@@ -353,7 +415,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 					return _Discount_DetailList;
 				}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty DiscountRateProperty = R.FindProperty("FDiscountRate");
+#endif
 			///<Summary>
 			///折扣率%
 			///</Summary>
@@ -363,7 +427,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)DiscountRateProperty.GetValue(DataEntity);}
 				set { SetValue(DiscountRateProperty, "FDiscountRate", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty ExpiryDateProperty = R.FindProperty("FExpiryDate");
+#endif
 			///<Summary>
 			///有效期至
 			///</Summary>
@@ -372,7 +438,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (DateTime?)ExpiryDateProperty.GetValue(DataEntity);}
 				set { SetValue(ExpiryDateProperty, "FExpiryDate", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty ExpPeriodProperty = R.FindProperty("FExpPeriod");
+#endif
 			///<Summary>
 			///有效期(天)
 			///</Summary>
@@ -383,7 +451,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (long)ExpPeriodProperty.GetValue(DataEntity);}
 				set { SetValue(ExpPeriodProperty, "FExpPeriod", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty ExpUnitProperty = R.FindProperty("FExpUnit");
+#endif
 			///<Summary>
 			///有效期单位
 			///</Summary>
@@ -392,7 +462,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (string)ExpUnitProperty.GetValue(DataEntity);}
 				set { SetValue(ExpUnitProperty, "FExpUnit", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty FLOCKFLAGProperty = R.FindProperty("FLOCKFLAG");
+#endif
 			///<Summary>
 			///冻结 标志
 			///</Summary>
@@ -403,7 +475,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (bool)FLOCKFLAGProperty.GetValue(DataEntity);}
 				set { SetValue(FLOCKFLAGProperty, "FLOCKFLAG", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty FreezeDateProperty = R.FindProperty("FFreezeDate");
+#endif
 			///<Summary>
 			///冻结日期
 			///</Summary>
@@ -412,7 +486,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (DateTime?)FreezeDateProperty.GetValue(DataEntity);}
 				set { SetValue(FreezeDateProperty, "FFreezeDate", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty FreezerIdProperty = R.FindProperty("FFreezerId");
+#endif
 			///<Summary>
 			///冻结人
 			///</Summary>
@@ -422,13 +498,17 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (User)FreezerIdProperty.GetValue(DataEntity);}
 			}
 			
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty FreezerId_IdProperty = R.FindSimpleProperty("FFreezerId");
+#endif
 			public long FreezerId_Id
 			{
 				get { return (long)FreezerId_IdProperty.GetValue(DataEntity);}
 				set { SetValue(FreezerId_IdProperty, "FFreezerId", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty FSaleOrderEntry_LinkListProperty = R.FindProperty("FSaleOrderEntry_LinkList");
+#endif
 			
 			private DynamicObjectViewCollection<FSaleOrderEntry_Link> _FSaleOrderEntry_LinkList = null;
 			///<Summary>
@@ -445,7 +525,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 					return _FSaleOrderEntry_LinkList;
 				}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty InvoiceAmountProperty = R.FindProperty("FInvoiceAmount");
+#endif
 			///<Summary>
 			///累计开票金额
 			///</Summary>
@@ -454,7 +536,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)InvoiceAmountProperty.GetValue(DataEntity);}
 				set { SetValue(InvoiceAmountProperty, "FInvoiceAmount", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty InvoiceJoinQtyProperty = R.FindProperty("FInvoiceJoinQty");
+#endif
 			///<Summary>
 			///累计关联开票数量
 			///</Summary>
@@ -463,7 +547,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)InvoiceJoinQtyProperty.GetValue(DataEntity);}
 				set { SetValue(InvoiceJoinQtyProperty, "FInvoiceJoinQty", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty InvoiceQtyProperty = R.FindProperty("FInvoiceQty");
+#endif
 			///<Summary>
 			///已开票数量
 			///</Summary>
@@ -472,7 +558,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)InvoiceQtyProperty.GetValue(DataEntity);}
 				set { SetValue(InvoiceQtyProperty, "FInvoiceQty", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty IsFreeProperty = R.FindProperty("FIsFree");
+#endif
 			///<Summary>
 			///赠品
 			///</Summary>
@@ -482,7 +570,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				// The gift flag is stored on its own. Amounts are not zeroed when it is set.
 				set { SetValue(IsFreeProperty, "FIsFree", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty LimitDownPriceProperty = R.FindProperty("FLimitDownPrice");
+#endif
 			///<Summary>
 			///最低限价
 			///</Summary>
@@ -492,7 +582,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				// The minimum price is stored but not compared with any amount here.
 				set { SetValue(LimitDownPriceProperty, "FLimitDownPrice", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty LOCKQTYProperty = R.FindProperty("FLOCKQTY");
+#endif
 			///<Summary>
 			///已冻结数量
 			///</Summary>
@@ -501,7 +593,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)LOCKQTYProperty.GetValue(DataEntity);}
 				set { SetValue(LOCKQTYProperty, "FLOCKQTY", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty LotProperty = R.FindProperty("FLot");
+#endif
 			///<Summary>
 			///批号
 			///</Summary>
@@ -511,13 +605,17 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (BD_LOTMASTER)LotProperty.GetValue(DataEntity);}
 			}
 			
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty Lot_IdProperty = R.FindSimpleProperty("FLot");
+#endif
 			public long Lot_Id
 			{
 				get { return (long)Lot_IdProperty.GetValue(DataEntity);}
 				set { SetValue(Lot_IdProperty, "FLot", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty Lot_TextProperty = R.FindProperty("FLot_Text");
+#endif
 			///<Summary>
 			///批号文本
 			///</Summary>
@@ -528,7 +626,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				// helper the other setters use.
 				set { Lot_TextProperty.SetValue(DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty MapIdProperty = R.FindProperty("FMapId");
+#endif
 			///<Summary>
 			///客户物料对应
 			///</Summary>
@@ -538,13 +638,17 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (SAL_CUSTMATERIAL)MapIdProperty.GetValue(DataEntity);}
 			}
 			
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty MapId_IdProperty = R.FindSimpleProperty("FMapId");
+#endif
 			public long MapId_Id
 			{
 				get { return (long)MapId_IdProperty.GetValue(DataEntity);}
 				set { SetValue(MapId_IdProperty, "FMapId", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty MaterialIdProperty = R.FindProperty("FMaterialId");
+#endif
 			///<Summary>
 			///物料编码
 			///</Summary>
@@ -554,7 +658,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (MATERIAL)MaterialIdProperty.GetValue(DataEntity);}
 			}
 			
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty MaterialId_IdProperty = R.FindSimpleProperty("FMaterialId");
+#endif
 			public long MaterialId_Id
 			{
 				// Only the id is written. The MaterialId reference reflects it only as far as the
@@ -562,7 +668,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (long)MaterialId_IdProperty.GetValue(DataEntity);}
 				set { SetValue(MaterialId_IdProperty, "FMaterialId", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty MrpCloseStatusProperty = R.FindProperty("FMrpCloseStatus");
+#endif
 			///<Summary>
 			///MRP关闭状态
 			///</Summary>
@@ -573,7 +681,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				// goes straight into the record.
 				set { SetValue(MrpCloseStatusProperty, "FMrpCloseStatus", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty MrpFreezeStatusProperty = R.FindProperty("FMrpFreezeStatus");
+#endif
 			///<Summary>
 			///MRP冻结状态
 			///</Summary>
@@ -582,7 +692,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (string)MrpFreezeStatusProperty.GetValue(DataEntity);}
 				set { SetValue(MrpFreezeStatusProperty, "FMrpFreezeStatus", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty MrpTerminateStatusProperty = R.FindProperty("FMrpTerminateStatus");
+#endif
 			///<Summary>
 			///MRP终止状态
 			///</Summary>
@@ -595,7 +707,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			/// The property is named Note, but the field key is "FEntryNote", and the setter must
 			/// pass that same key.
 			/// </summary>
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty NoteProperty = R.FindProperty("FEntryNote");
+#endif
 			///<Summary>
 			///备注
 			///</Summary>
@@ -604,7 +718,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (string)NoteProperty.GetValue(DataEntity);}
 				set { SetValue(NoteProperty, "FEntryNote", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty OrderEntryPlanListProperty = R.FindProperty("FOrderEntryPlan");
+#endif
 			
 			private DynamicObjectViewCollection<OrderEntryPlan> _OrderEntryPlanList = null;
 			///<Summary>
@@ -620,7 +736,9 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 					return _OrderEntryPlanList;
 				}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty OwnerIdProperty = R.FindProperty("FOwnerId");
+#endif
 			///<Summary>
 			///货主
 			///</Summary>
@@ -631,13 +749,17 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (Item)OwnerIdProperty.GetValue(DataEntity);}
 			}
 			
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty OwnerId_IdProperty = R.FindSimpleProperty("FOwnerId");
+#endif
 			public long OwnerId_Id
 			{
 				get { return (long)OwnerId_IdProperty.GetValue(DataEntity);}
 				set { SetValue(OwnerId_IdProperty, "FOwnerId", DataEntity, value);}
 			}
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
 			public static readonly DynamicProperty OwnerTypeIdProperty = R.FindProperty("FOwnerTypeId");
+#endif
 			///<Summary>
 			///货主类型
 			///</Summary>

@@ -270,6 +270,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                     this.SetValue(RNoticeQtyProperty, "FRNoticeQty", this.DataEntity, value);
                 }
             }
+			private DynamicObjectViewCollection<SAL_ORDERENTRYTAX> _SAL_ORDERENTRYTAXList = null;
 			/// <summary>
 			/// SAL_ORDERENTRYTAXList
 			/// </summary>

@@ -11,6 +11,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
     // 销售订单
     public partial class SaleOrder : IdView
     {
+#if LEFT_OUT_DUPLICATE // declared again, with their initializers, in SaleOrder.2.cs
         /// <summary>
         /// Being static readonly, these type descriptors can only be assigned in a static
         /// initializer or static constructor of this type. Instance code reads them but never
@@ -260,6 +261,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
         // 条款
         public static readonly DynamicProperty SaleOrderClauseListProperty;
+#endif
 
         /// <summary>
         /// Backing field for the lazily created clause view. It stays null until
@@ -267,8 +269,10 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
         /// </summary>
         private DynamicObjectViewCollection<SaleOrderClause> _SaleOrderClauseList;
 
+#if LEFT_OUT_DUPLICATE // declared again, with their initializers, in SaleOrder.2.cs
         // 销售订货明细
         public static readonly DynamicProperty SaleOrderEntryListProperty;
+#endif
 
         /// <summary>
         /// Backing field for the lazily created entry view. It stays null until SaleOrderEntryList
@@ -276,8 +280,10 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
         /// </summary>
         private DynamicObjectViewCollection<SaleOrderEntry> _SaleOrderEntryList;
 
+#if LEFT_OUT_DUPLICATE // declared again, with their initializers, in SaleOrder.2.cs
         // 财务信息
         public static readonly DynamicProperty SaleOrderFinanceListProperty;
+#endif
 
         /// <summary>
         /// Backing field for the lazily created finance view. It stays null until
@@ -285,6 +291,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
         /// </summary>
         private DynamicObjectViewCollection<SaleOrderFinance> _SaleOrderFinanceList;
 
+#if LEFT_OUT_DUPLICATE // declared again, with their initializers, in SaleOrder.2.cs
         // 销售组织
         public static readonly DynamicProperty SaleOrgIdProperty;
 
@@ -305,6 +312,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
         // 版本号
         public static readonly DynamicProperty VersionNoProperty;
+#endif
 
         /// <summary>
         /// Wraps a bare data entity with no form model. The collection views are still built with

@@ -6,6 +6,7 @@ namespace Kingdee.BOS.Orm.DataEntity
     [Serializable]
     public abstract class MetadataAttributeBase : Attribute
     {
+        public string Alias { get; set; }
     }
 
     [Serializable]
@@ -19,11 +20,12 @@ namespace Kingdee.BOS.Orm.DataEntity
         }
 
         public bool IsPrimaryKey { get; set; }
-        public string Alias { get; set; }
+        public System.Data.DbType DbType { get; set; }
+        public string TableGroup { get; set; }
     }
 
     [Serializable]
-    public class DbIgnoreAttribute : MetadataAttributeBase
+    public class DbIgnoreAttribute : SimplePropertyAttribute
     {
     }
 }

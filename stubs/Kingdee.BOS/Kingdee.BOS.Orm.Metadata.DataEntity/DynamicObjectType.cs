@@ -33,9 +33,10 @@ namespace Kingdee.BOS.Orm.Metadata.DataEntity
         public DynamicPropertyCollection Properties { get; private set; }
         public DynamicProperty PrimaryKey { get; set; }
 
-        public DynamicProperty RegisterSimpleProperty(string name, Type propertyType, object defaultValue = null, bool isReadonly = false, params object[] attributes)
+        public SimplePropertyMetadata RegisterSimpleProperty(string name, Type propertyType, object defaultValue = null, bool isReadonly = false, params object[] attributes)
         {
-            var p = Register(new DynamicProperty(name, propertyType, defaultValue));
+            var p = new SimplePropertyMetadata(name, propertyType, defaultValue);
+            Register(p);
             if (attributes != null)
             {
                 foreach (object a in attributes)
@@ -52,14 +53,16 @@ namespace Kingdee.BOS.Orm.Metadata.DataEntity
             return RegisterSimpleProperty(name, propertyType, defaultValue, isReadonly, attributes);
         }
 
-        public DynamicProperty RegisterComplexProperty(string name, DynamicObjectType complexType, bool isReadonly = false, params object[] attributes)
+        public ComplexPropertyMetadata RegisterComplexProperty(string name, DynamicObjectType complexType, bool isReadonly = false, params object[] attributes)
         {
-            return Register(new DynamicProperty(name, typeof(Kingdee.BOS.Orm.DataEntity.DynamicObject), null) { ComplexPropertyType = complexType });
+            var p = new ComplexPropertyMetadata(name, complexType);
+            Register(p);
+            return p;
         }
 
-        public DynamicCollectionProperty RegisterCollectionProperty(string name, DynamicObjectType itemType, params object[] attributes)
+        public CollectionPropertyMetadata RegisterCollectionProperty(string name, DynamicObjectType itemType, params object[] attributes)
         {
-            var p = new DynamicCollectionProperty(name, itemType);
+            var p = new CollectionPropertyMetadata(name, itemType);
             Register(p);
             return p;
         }
