@@ -1,0 +1,14 @@
+// Stand-in for the host platform: raised when a bill form is set up.
+using System;
+using System.Collections.Generic;
+using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.Metadata;
+
+namespace Kingdee.BOS.Core.Bill.PlugIn.Args
+{
+    public class BillInitializeEventArgs : EventArgs
+    {
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the host platform: the parameters a bill form was opened with.
+using System;
+using Kingdee.BOS.Core.DynamicForm;
+
+namespace Kingdee.BOS.Core.Bill
+{
+    [Serializable]
+    public class BillOpenParameter : DynamicFormOpenParameter
+    {
+        public BillOpenParameter(string formId, string parentPageId) : base(formId, parentPageId) { }
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the host platform: a bill form as a plug-in sees it.
+using System;
+using Kingdee.BOS.Core.DynamicForm;
+
+namespace Kingdee.BOS.Core.Bill
+{
+    public interface IBillView : IDynamicFormView
+    {
+    }
+}

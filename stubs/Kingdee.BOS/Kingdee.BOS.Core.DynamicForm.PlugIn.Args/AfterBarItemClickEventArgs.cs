@@ -1,0 +1,21 @@
+// Stand-in for the host platform: raised after a bar item click was handled.
+using System;
+using System.Collections.Generic;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.Metadata;
+
+namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
+{
+    public class AfterBarItemClickEventArgs : EventArgs
+    {
+        public AfterBarItemClickEventArgs(string barItemKey, string parentKey="")
+        {
+            BarItemKey = barItemKey;
+            ParentKey = parentKey;
+        }
+
+        public string BarItemKey { get; set; }
+        public string ParentKey { get; set; }
+    }
+}

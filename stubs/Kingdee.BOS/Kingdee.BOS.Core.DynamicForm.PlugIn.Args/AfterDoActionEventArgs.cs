@@ -1,0 +1,19 @@
+// Stand-in for the host platform: raised after a form action.
+using System;
+using System.Collections.Generic;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.Metadata;
+
+namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
+{
+    public class AfterDoActionEventArgs : EventArgs
+    {
+        public AfterDoActionEventArgs(string action)
+        {
+            Action = action;
+        }
+
+        public string Action { get; set; }
+    }
+}

@@ -1,0 +1,22 @@
+// Stand-in for the host platform: raised after a form ran an operation.
+using System;
+using System.Collections.Generic;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.Metadata;
+
+namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
+{
+    public class AfterDoOperationEventArgs : EventArgs
+    {
+        public AfterDoOperationEventArgs(object operation, IOperationResult operationResult=null)
+        {
+            Operation = operation;
+            OperationResult = operationResult;
+        }
+
+        public object Operation { get; set; }
+        public IOperationResult OperationResult { get; set; }
+        public bool ExecuteResult { get; set; }
+    }
+}

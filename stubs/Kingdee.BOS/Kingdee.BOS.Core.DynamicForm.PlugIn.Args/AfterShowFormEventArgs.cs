@@ -1,0 +1,13 @@
+// Stand-in for the host platform: raised after a form is shown.
+using System;
+using System.Collections.Generic;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.Metadata;
+
+namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
+{
+    public class AfterShowFormEventArgs : EventArgs
+    {
+    }
+}

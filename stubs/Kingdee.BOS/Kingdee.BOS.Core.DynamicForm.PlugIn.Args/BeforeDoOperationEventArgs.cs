@@ -1,0 +1,21 @@
+// Stand-in for the host platform: raised before a form runs an operation.
+using System;
+using System.Collections.Generic;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.Metadata;
+
+namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
+{
+    public class BeforeDoOperationEventArgs : CancelEventArgs
+    {
+        public BeforeDoOperationEventArgs(object operation, Kingdee.BOS.Orm.OperateOption option=null)
+        {
+            Operation = operation;
+            Option = option;
+        }
+
+        public object Operation { get; set; }
+        public Kingdee.BOS.Orm.OperateOption Option { get; set; }
+    }
+}

@@ -1,0 +1,24 @@
+// Stand-in for the host platform: raised before a lookup is opened for a field.
+using System;
+using System.Collections.Generic;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.Metadata;
+
+namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
+{
+    public class BeforeF7SelectEventArgs : CancelEventArgs
+    {
+        public BeforeF7SelectEventArgs(string fieldKey, int row)
+        {
+            FieldKey = fieldKey;
+            Row = row;
+        }
+
+        public string FieldKey { get; set; }
+        public int Row { get; set; }
+        public string ListFilterParameterFilter { get; set; }
+        public string FieldKey2 { get; set; }
+        public bool IsShowApproved { get; set; }
+    }
+}

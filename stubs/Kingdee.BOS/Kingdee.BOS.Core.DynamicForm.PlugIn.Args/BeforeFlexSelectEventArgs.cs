@@ -1,0 +1,21 @@
+// Stand-in for the host platform: raised before a flex field selection.
+using System;
+using System.Collections.Generic;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.Metadata;
+
+namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
+{
+    public class BeforeFlexSelectEventArgs : CancelEventArgs
+    {
+        public BeforeFlexSelectEventArgs(string fieldKey, int row)
+        {
+            FieldKey = fieldKey;
+            Row = row;
+        }
+
+        public string FieldKey { get; set; }
+        public int Row { get; set; }
+    }
+}

@@ -1,0 +1,24 @@
+// Stand-in for the host platform: raised before a base data field is set from a number.
+using System;
+using System.Collections.Generic;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.Metadata;
+
+namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
+{
+    public class BeforeSetItemValueByNumberArgs : CancelEventArgs
+    {
+        public BeforeSetItemValueByNumberArgs(string key, string number, int row)
+        {
+            Key = key;
+            Number = number;
+            Row = row;
+        }
+
+        public string Key { get; set; }
+        public string Number { get; set; }
+        public int Row { get; set; }
+        public string Filter { get; set; }
+    }
+}

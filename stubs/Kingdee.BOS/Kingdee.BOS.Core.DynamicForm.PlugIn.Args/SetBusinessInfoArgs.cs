@@ -1,0 +1,19 @@
+// Stand-in for the host platform: raised when the form's business metadata is set.
+using System;
+using System.Collections.Generic;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.Metadata;
+
+namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
+{
+    public class SetBusinessInfoArgs : EventArgs
+    {
+        public SetBusinessInfoArgs(FormMetadata formMetadata)
+        {
+            FormMetadata = formMetadata;
+        }
+
+        public FormMetadata FormMetadata { get; set; }
+    }
+}

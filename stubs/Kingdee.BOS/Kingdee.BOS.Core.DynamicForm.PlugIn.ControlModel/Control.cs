@@ -1,0 +1,37 @@
+// Stand-in for the host platform: a control of a form; settings made on it are kept for the caller
+// to read.
+using System;
+
+namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
+{
+    public class Control
+    {
+        public Control(string key)
+        {
+            Key = key;
+            Visible = true;
+            Enabled = true;
+            CustomProperties = new System.Collections.Generic.Dictionary<string, object>();
+        }
+
+        public string Key { get; private set; }
+        public virtual bool Visible { get; set; }
+        public virtual bool Enabled { get; set; }
+        public System.Collections.Generic.Dictionary<string, object> CustomProperties { get; private set; }
+
+        public void SetCustomPropertyValue(string name, object value)
+        {
+            CustomProperties[name] = value;
+        }
+
+        public void SetVisible(bool visible)
+        {
+            Visible = visible;
+        }
+
+        public void SetEnabled(bool enabled)
+        {
+            Enabled = enabled;
+        }
+    }
+}

@@ -1,0 +1,46 @@
+// Stand-in for the host platform: the parameters a form was opened with.
+using System;
+using System.Collections.Generic;
+using Kingdee.BOS.Core.Metadata;
+
+namespace Kingdee.BOS.Core.DynamicForm
+{
+    [Serializable]
+    public class DynamicFormOpenParameter
+    {
+        private readonly Dictionary<string, object> custom = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+
+        public DynamicFormOpenParameter(string formId, string parentPageId)
+        {
+            FormId = formId;
+            ParentPageId = parentPageId;
+            PageId = Guid.NewGuid().ToString();
+            Status = OperationStatus.ADDNEW;
+        }
+
+        public string FormId { get; set; }
+        public string PageId { get; set; }
+        public string ParentPageId { get; set; }
+        public string LayoutId { get; set; }
+        public OperationStatus Status { get; set; }
+        public object PkValue { get; set; }
+        public bool CreateFrom { get; set; }
+        public FormMetadata FormMetaData { get; set; }
+
+        public object GetCustomParameter(string key)
+        {
+            object v;
+            return custom.TryGetValue(key, out v) ? v : null;
+        }
+
+        public Dictionary<string, object> GetCustomParameters()
+        {
+            return custom;
+        }
+
+        public void SetCustomParameter(string key, object value)
+        {
+            custom[key] = value;
+        }
+    }
+}

@@ -1,0 +1,29 @@
+// Stand-in for the host platform: what a plug-in asks the host to show.
+using System;
+using System.Collections.Generic;
+using Kingdee.BOS.Core.Metadata;
+
+namespace Kingdee.BOS.Core.DynamicForm
+{
+    [Serializable]
+    public class DynamicFormShowParameter
+    {
+        public DynamicFormShowParameter()
+        {
+            CustomParams = new Dictionary<string, string>();
+            CustomComplexParams = new Dictionary<string, object>();
+            OpenStyle = new OpenStyle();
+            PageId = Guid.NewGuid().ToString();
+        }
+
+        public string FormId { get; set; }
+        public string PageId { get; set; }
+        public string ParentPageId { get; set; }
+        public string LayoutId { get; set; }
+        public OperationStatus Status { get; set; }
+        public OpenStyle OpenStyle { get; set; }
+        public Dictionary<string, string> CustomParams { get; private set; }
+        public Dictionary<string, object> CustomComplexParams { get; private set; }
+        public bool MultiSelect { get; set; }
+    }
+}

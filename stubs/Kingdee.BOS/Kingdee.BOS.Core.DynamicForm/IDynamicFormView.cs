@@ -1,0 +1,45 @@
+// Stand-in for the host platform: a form as a plug-in sees it: its model, parameters, controls, and
+// the messages and forms it shows.
+using System;
+using System.Collections.Generic;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Core.Metadata.BarElement;
+using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
+
+namespace Kingdee.BOS.Core.DynamicForm
+{
+    public interface IDynamicFormView
+    {
+        Context Context { get; }
+        IDynamicFormModel Model { get; }
+        DynamicFormOpenParameter OpenParameter { get; }
+        BusinessInfo BusinessInfo { get; }
+        BusinessInfo BillBusinessInfo { get; }
+        LayoutInfo LayoutInfo { get; }
+        string PageId { get; }
+        IDynamicFormView ParentFormView { get; }
+        Dictionary<string, object> Session { get; }
+        IStyleManager StyleManager { get; }
+        void ShowMessage(string msg, MessageBoxOptions options = MessageBoxOptions.OK, Action<MessageBoxResult> action = null, string title = "", MessageBoxType type = MessageBoxType.Notice);
+        void ShowMessage(string msg, MessageBoxType type);
+        void ShowErrMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Error);
+        void ShowWarnningMessage(string msg, string title = "", MessageBoxOptions options = MessageBoxOptions.OK, Action<MessageBoxResult> action = null, MessageBoxType type = MessageBoxType.Warning);
+        void ShowNotificationMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Notice, int closeSecond = 0, int width = 0, int height = 0);
+        void ShowOperateResult(OperateResultCollection results, string formId = "");
+        void ShowForm(DynamicFormShowParameter param, Action<FormResult> action = null);
+        void UpdateView(string key);
+        void UpdateView(string key, int row);
+        void UpdateView();
+        void Refresh();
+        void Close();
+        void ReturnToParentWindow(FormResult result);
+        bool InvokeFormOperation(string operation);
+        Control GetControl(string key);
+        T GetControl<T>(string key) where T : Control;
+        BarItemControl GetMainBarItem(string key);
+        BarItemControl GetBarItem(string entryKey, string key);
+        FieldEditor GetFieldEditor(string key, int row);
+        void SetFormTitle(Kingdee.BOS.LocaleValue title);
+        void SetInnerTitle(Kingdee.BOS.LocaleValue title);
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for the host platform: the result of running an operation.
+using System;
+using System.Collections.Generic;
+using Kingdee.BOS.Core.Validation;
+using Kingdee.BOS.Orm.DataEntity;
+
+namespace Kingdee.BOS.Core.DynamicForm
+{
+    public interface IOperationResult
+    {
+        bool IsSuccess { get; set; }
+        OperateResultCollection OperateResult { get; }
+        List<ValidationErrorInfo> ValidationErrors { get; }
+        DynamicObject[] SuccessDataEnity { get; set; }
+    }
+}

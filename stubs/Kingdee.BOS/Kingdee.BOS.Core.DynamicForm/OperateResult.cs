@@ -1,0 +1,17 @@
+// Stand-in for the host platform: one line of an operation's result.
+using System;
+
+namespace Kingdee.BOS.Core.DynamicForm
+{
+    [Serializable]
+    public class OperateResult
+    {
+        public string Name { get; set; }
+        public string Number { get; set; }
+        public object PKValue { get; set; }
+        public bool SuccessStatus { get; set; }
+        public string Message { get; set; }
+        public int RowIndex { get; set; }
+        public Kingdee.BOS.Core.Validation.ErrorLevel MessageType { get; set; }
+    }
+}

@@ -1,0 +1,24 @@
+// Stand-in for the host platform: the plain result of an operation.
+using System;
+using System.Collections.Generic;
+using Kingdee.BOS.Core.Validation;
+using Kingdee.BOS.Orm.DataEntity;
+
+namespace Kingdee.BOS.Core.DynamicForm
+{
+    [Serializable]
+    public class OperationResult : IOperationResult
+    {
+        public OperationResult()
+        {
+            IsSuccess = true;
+            OperateResult = new OperateResultCollection();
+            ValidationErrors = new List<ValidationErrorInfo>();
+        }
+
+        public bool IsSuccess { get; set; }
+        public OperateResultCollection OperateResult { get; private set; }
+        public List<ValidationErrorInfo> ValidationErrors { get; private set; }
+        public DynamicObject[] SuccessDataEnity { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for the host platform: raised so a list plug-in adds to the list's filter.
+using System;
+using System.Collections.Generic;
+using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.Metadata;
+
+namespace Kingdee.BOS.Core.List.PlugIn.Args
+{
+    public class FilterArgs : EventArgs
+    {
+        public string FilterString { get; set; }
+        public string SortString { get; set; }
+        public string CustomFilter { get; set; }
+        public string AppendQueryOrderby { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the host platform: a list form as a plug-in sees it.
+using System;
+using Kingdee.BOS.Core.DynamicForm;
+
+namespace Kingdee.BOS.Core.List
+{
+    public interface IListView : IDynamicFormView
+    {
+        ListSelectedRowCollection SelectedRowsInfo { get; }
+    }
+}

@@ -1,0 +1,23 @@
+// Stand-in for the host platform: a row chosen in a list.
+using System;
+
+namespace Kingdee.BOS.Core.List
+{
+    [Serializable]
+    public class ListSelectedRow
+    {
+        public ListSelectedRow(string primaryKeyValue, string entryPrimaryKeyValue, int rowKey, string formId)
+        {
+            PrimaryKeyValue = primaryKeyValue;
+            EntryPrimaryKeyValue = entryPrimaryKeyValue;
+            RowKey = rowKey;
+            FormID = formId;
+        }
+
+        public string PrimaryKeyValue { get; set; }
+        public string EntryPrimaryKeyValue { get; set; }
+        public int RowKey { get; set; }
+        public string FormID { get; set; }
+        public string BillNo { get; set; }
+    }
+}

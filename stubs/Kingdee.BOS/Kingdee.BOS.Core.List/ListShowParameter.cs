@@ -1,0 +1,13 @@
+// Stand-in for the host platform: what a plug-in asks the host to show when it opens a list.
+using System;
+using Kingdee.BOS.Core.DynamicForm;
+
+namespace Kingdee.BOS.Core.List
+{
+    [Serializable]
+    public class ListShowParameter : DynamicFormShowParameter
+    {
+        public bool IsLookUp { get; set; }
+        public string ListFilterParameterFilter { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for the host platform: a field that refers to a base data object.
+using System;
+
+namespace Kingdee.BOS.Core.Metadata.FieldElement
+{
+    [Serializable]
+    public class BaseDataField : Field
+    {
+        public string LookUpObjectId { get; set; }
+        public string NameProperty { get; set; }
+        public string NumberProperty { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+// Stand-in for the host platform: a field of a form entity.
+using System;
+using Kingdee.BOS.Core.Metadata.EntityElement;
+using Kingdee.BOS.Orm.Metadata.DataEntity;
+
+namespace Kingdee.BOS.Core.Metadata.FieldElement
+{
+    [Serializable]
+    public class Field
+    {
+        public string Key { get; set; }
+        public string PropertyName { get; set; }
+        public string FieldName { get; set; }
+        public string Name { get; set; }
+        public Entity Entity { get; set; }
+        public string EntityKey { get { return Entity == null ? null : Entity.Key; } }
+        public DynamicProperty DynamicProperty { get; set; }
+    }
+}

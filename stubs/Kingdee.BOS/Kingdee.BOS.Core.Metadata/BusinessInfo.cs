@@ -1,0 +1,60 @@
+// Stand-in for the host platform: a form's business metadata: its entities (the header first) and
+// their fields.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Kingdee.BOS.Core.Metadata.EntityElement;
+using Kingdee.BOS.Core.Metadata.FieldElement;
+using Kingdee.BOS.Core.Metadata.FormElement;
+using Kingdee.BOS.Orm.Metadata.DataEntity;
+
+namespace Kingdee.BOS.Core.Metadata
+{
+    [Serializable]
+    public class BusinessInfo
+    {
+        private readonly Form form = new Form();
+
+        public BusinessInfo()
+        {
+            Entrys = new List<Entity>();
+        }
+
+        public List<Entity> Entrys { get; private set; }
+
+        public Form GetForm()
+        {
+            return form;
+        }
+
+        public Entity GetEntity(string key)
+        {
+            return Entrys.FirstOrDefault(x => string.Equals(x.Key, key, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public Entity GetEntity(int index)
+        {
+            return Entrys[index];
+        }
+
+        public EntryEntity GetEntryEntity(string key)
+        {
+            return GetEntity(key) as EntryEntity;
+        }
+
+        public Field GetField(string key)
+        {
+            return Entrys.SelectMany(x => x.Fields).FirstOrDefault(f => string.Equals(f.Key, key, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public List<Field> GetFieldList()
+        {
+            return Entrys.SelectMany(x => x.Fields).ToList();
+        }
+
+        public DynamicObjectType GetDynamicObjectType()
+        {
+            return Entrys.Count == 0 ? new DynamicObjectType(form.Id) : Entrys[0].DynamicObjectType;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for the host platform: a form's layout; holds its appearance.
+using System;
+using Kingdee.BOS.Core.Metadata.FormElement;
+
+namespace Kingdee.BOS.Core.Metadata
+{
+    [Serializable]
+    public class LayoutInfo
+    {
+        private readonly FormAppearance appearance = new FormAppearance();
+
+        public FormAppearance GetFormAppearance()
+        {
+            return appearance;
+        }
+    }
+}

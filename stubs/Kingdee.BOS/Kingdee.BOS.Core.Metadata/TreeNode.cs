@@ -1,0 +1,20 @@
+// Stand-in for the host platform: a node of a tree control.
+using System;
+using System.Collections.Generic;
+
+namespace Kingdee.BOS.Core.Metadata
+{
+    [Serializable]
+    public class TreeNode
+    {
+        public TreeNode()
+        {
+            children = new List<TreeNode>();
+        }
+
+        public string id { get; set; }
+        public string text { get; set; }
+        public string parentid { get; set; }
+        public List<TreeNode> children { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the host platform: how grave a validation failure is.
+using System;
+
+namespace Kingdee.BOS.Core.Validation
+{
+    public enum ErrorLevel
+    {
+        Warning = 0,
+        Error = 1,
+        FatalError = 2
+    }
+}

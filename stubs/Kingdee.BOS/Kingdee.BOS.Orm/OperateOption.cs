@@ -1,0 +1,51 @@
+// Stand-in for the host platform: the options an operation runs with: named variables and
+// interaction flags.
+using System;
+using System.Collections.Generic;
+
+namespace Kingdee.BOS.Orm
+{
+    [Serializable]
+    public class OperateOption
+    {
+        private readonly Dictionary<string, object> variables = new Dictionary<string, object>();
+        private readonly HashSet<string> flags = new HashSet<string>();
+
+        public static OperateOption Create()
+        {
+            return new OperateOption();
+        }
+
+        public void SetVariableValue(string name, object value)
+        {
+            variables[name] = value;
+        }
+
+        public bool TryGetVariableValue<T>(string name, out T value)
+        {
+            object v;
+            if (variables.TryGetValue(name, out v) && v is T)
+            {
+                value = (T)v;
+                return true;
+            }
+            value = default(T);
+            return false;
+        }
+
+        public string GetInteractionFlag()
+        {
+            return string.Join(";", flags);
+        }
+
+        public bool HasInteractionFlag(string flag)
+        {
+            return flags.Contains(flag);
+        }
+
+        public void AddInteractionFlag(string flag)
+        {
+            flags.Add(flag);
+        }
+    }
+}

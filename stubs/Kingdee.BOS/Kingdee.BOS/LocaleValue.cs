@@ -1,0 +1,23 @@
+// Stand-in for the host platform: a text in several languages, by locale id.
+using System;
+using System.Collections.Generic;
+
+namespace Kingdee.BOS
+{
+    [Serializable]
+    public class LocaleValue : Dictionary<int, string>
+    {
+        public LocaleValue() { }
+
+        public LocaleValue(string value, int lcid = 2052)
+        {
+            this[lcid] = value;
+        }
+
+        public override string ToString()
+        {
+            foreach (var kv in this) return kv.Value;
+            return string.Empty;
+        }
+    }
+}
