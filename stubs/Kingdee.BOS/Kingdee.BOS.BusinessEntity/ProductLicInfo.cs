@@ -1,0 +1,10 @@
+// Stand-in for the host platform: one licence line of the product registration.
+using System;
+
+namespace Kingdee.BOS.BusinessEntity
+{
+    public class ProductLicInfo
+    {
+        public string UserName { get; set; }
+    }
+}

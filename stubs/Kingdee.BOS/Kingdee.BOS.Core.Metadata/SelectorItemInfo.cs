@@ -1,0 +1,18 @@
+// Stand-in for the host platform: a field to read in a query.
+using System;
+
+namespace Kingdee.BOS.Core.Metadata
+{
+    [Serializable]
+    public class SelectorItemInfo
+    {
+        public SelectorItemInfo(string key)
+        {
+            Key = key;
+            PropertyName = key;
+        }
+
+        public string Key { get; set; }
+        public string PropertyName { get; set; }
+    }
+}

@@ -1,0 +1,25 @@
+// Stand-in for the host platform: what an entity query reads: the form, its table, a filter and an
+// order.
+using System;
+using System.Collections.Generic;
+
+namespace Kingdee.BOS.Core.SqlBuilder
+{
+    [Serializable]
+    public class QueryBuilderParemeter
+    {
+        public QueryBuilderParemeter()
+        {
+            IsolationOrgList = new List<long>();
+            SelectItems = new List<Kingdee.BOS.Core.Metadata.SelectorItemInfo>();
+        }
+
+        public string FormId { get; set; }
+        public string TableName { get; set; }
+        public string FilterClauseWihtKey { get; set; }
+        public string OrderByClauseWihtKey { get; set; }
+        public List<long> IsolationOrgList { get; private set; }
+        public List<Kingdee.BOS.Core.Metadata.SelectorItemInfo> SelectItems { get; set; }
+        public int TopRowCount { get; set; }
+    }
+}

@@ -1,0 +1,97 @@
+// Stand-in for the host platform: the platform's business data service: loads, saves and deletes
+// the header rows of a form in the table its metadata names, through DBUtils.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Data;
+using Kingdee.BOS.App.Data;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Core.Metadata.EntityElement;
+using Kingdee.BOS.Core.SqlBuilder;
+using Kingdee.BOS.Host;
+using Kingdee.BOS.Orm;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Orm.Metadata.DataEntity;
+
+namespace Kingdee.BOS.ServiceHelper
+{
+    public static class BusinessDataServiceHelper
+    {
+        public static DynamicObject[] Load(Context ctx, string formId, List<SelectorItemInfo> selector, OQLFilter filter)
+        {
+            Entity head = Head(MetaDataServiceHelper.Load(ctx, formId).BusinessInfo);
+            string cols = selector == null || selector.Count == 0
+                ? "*"
+                : string.Join(",", new[] { head.EntryPkFieldName }.Concat(selector.Select(s => ColumnOf(head, s.Key))).Distinct());
+            return Query(ctx, cols, head.TableName, filter == null ? null : filter.ToFilterString(), null);
+        }
+
+        public static DynamicObject[] Load(Context ctx, DynamicObjectType type, QueryBuilderParemeter para)
+        {
+            string table = para.TableName;
+            if (string.IsNullOrEmpty(table)) table = Head(MetaDataServiceHelper.Load(ctx, para.FormId).BusinessInfo).TableName;
+            return Query(ctx, "*", table, para.FilterClauseWihtKey, para.OrderByClauseWihtKey);
+        }
+
+        public static DynamicObject[] Load(Context ctx, object[] pkArray, DynamicObjectType type)
+        {
+            Entity head = Head(MetaDataServiceHelper.Load(ctx, type.Name).BusinessInfo);
+            if (pkArray == null || pkArray.Length == 0) return new DynamicObject[0];
+            var ps = pkArray.Select((v, i) => new SqlParam("@pk" + i, KDDbType.String, v)).ToArray();
+            string sql = string.Format("SELECT * FROM {0} WHERE {1} IN ({2})", head.TableName, head.EntryPkFieldName, string.Join(",", ps.Select(p => p.Name)));
+            return DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, ps).ToArray();
+        }
+
+        /// <summary>Writes each object's simple values to its form's header table (insert, or replace the row of the same key).</summary>
+        public static DynamicObject[] Save(Context ctx, DynamicObject[] dataObjects, OperateOption option = null)
+        {
+            foreach (DynamicObject o in dataObjects)
+            {
+                Entity head = Head(MetaDataServiceHelper.Load(ctx, o.DynamicObjectType.Name).BusinessInfo);
+                var props = o.DynamicObjectType.Properties.Where(p => !(p is DynamicCollectionProperty) && p.ComplexPropertyType == null).ToList();
+                var cols = props.Select(p => ColumnOfProperty(head, p.Name)).ToList();
+                var ps = props.Select((p, i) => new SqlParam("@v" + i, KDDbType.String, o[p])).ToArray();
+                string sql = string.Format("REPLACE INTO {0} ({1}) VALUES ({2})", head.TableName, string.Join(",", cols), string.Join(",", ps.Select(p => p.Name)));
+                DBUtils.Execute(ctx, sql, ps);
+            }
+            return dataObjects;
+        }
+
+        public static IOperationResult Delete(Context ctx, BusinessInfo info, object[] pkArray, OperateOption option = null, string operationNumber = "")
+        {
+            Entity head = Head(info);
+            var result = new OperationResult();
+            if (pkArray == null || pkArray.Length == 0) return result;
+            var ps = pkArray.Select((v, i) => new SqlParam("@pk" + i, KDDbType.String, v)).ToArray();
+            DBUtils.Execute(ctx, string.Format("DELETE FROM {0} WHERE {1} IN ({2})", head.TableName, head.EntryPkFieldName, string.Join(",", ps.Select(p => p.Name))), ps);
+            return result;
+        }
+
+        private static DynamicObject[] Query(Context ctx, string cols, string table, string filter, string order)
+        {
+            string sql = "SELECT " + cols + " FROM " + table;
+            if (!string.IsNullOrWhiteSpace(filter)) sql += " WHERE " + filter;
+            if (!string.IsNullOrWhiteSpace(order)) sql += " ORDER BY " + order;
+            return DBUtils.ExecuteDynamicObject(ctx, sql).ToArray();
+        }
+
+        private static Entity Head(BusinessInfo info)
+        {
+            if (info.Entrys.Count == 0) throw new KDException("BusinessDataServiceHelper", "form " + info.GetForm().Id + " has no entity");
+            return info.Entrys[0];
+        }
+
+        private static string ColumnOf(Entity head, string key)
+        {
+            var f = head.Fields.FirstOrDefault(x => string.Equals(x.Key, key, StringComparison.OrdinalIgnoreCase));
+            return f == null ? key : f.FieldName;
+        }
+
+        private static string ColumnOfProperty(Entity head, string propertyName)
+        {
+            var f = head.Fields.FirstOrDefault(x => string.Equals(x.PropertyName, propertyName, StringComparison.OrdinalIgnoreCase));
+            return f == null ? propertyName : f.FieldName;
+        }
+    }
+}

@@ -1,0 +1,30 @@
+// Stand-in for the host platform: small checks on values.
+using System;
+using System.Collections;
+
+namespace Kingdee.BOS.Util
+{
+    public static class ObjectUtils
+    {
+        public static bool IsNullOrEmpty(object value)
+        {
+            if (value == null || value == DBNull.Value) return true;
+            var s = value as string;
+            if (s != null) return s.Length == 0;
+            var c = value as ICollection;
+            return c != null && c.Count == 0;
+        }
+
+        public static bool IsNullOrEmptyOrWhiteSpace(object value)
+        {
+            if (IsNullOrEmpty(value)) return true;
+            var s = value as string;
+            return s != null && s.Trim().Length == 0;
+        }
+
+        public static object Object2String(object value)
+        {
+            return value == null ? null : value.ToString();
+        }
+    }
+}

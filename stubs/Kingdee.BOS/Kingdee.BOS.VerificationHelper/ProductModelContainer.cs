@@ -1,0 +1,22 @@
+// Stand-in for the host platform: the installed product's model; this stand-in's product is an
+// unregistered demo version.
+using System;
+using Kingdee.BOS.ProductModel;
+
+namespace Kingdee.BOS.VerificationHelper
+{
+    public class ProductModelContainer
+    {
+        public ProductModelContainer()
+        {
+            KDProduct = new KDProduct();
+        }
+
+        public KDProduct KDProduct { get; private set; }
+
+        public KDSubSystem FindSubSystemById(string subSystemId)
+        {
+            return null;
+        }
+    }
+}
