@@ -27,7 +27,15 @@ namespace Kingdee.BOS.Orm.Metadata.DataEntity
 
         internal void Add(DynamicProperty p)
         {
-            if (byName.ContainsKey(p.Name)) return;
+            DynamicProperty old;
+            if (byName.TryGetValue(p.Name, out old))
+            {
+                // registered again under the same name: the later registration takes the place
+                p.Ordinal = old.Ordinal;
+                list[list.IndexOf(old)] = p;
+                byName[p.Name] = p;
+                return;
+            }
             list.Add(p);
             byName[p.Name] = p;
         }
