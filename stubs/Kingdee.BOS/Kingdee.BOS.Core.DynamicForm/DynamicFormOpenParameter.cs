@@ -22,6 +22,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         public string PageId { get; set; }
         public string ParentPageId { get; set; }
         public string LayoutId { get; set; }
+    public string SubSystemId { get; set; }
         public OperationStatus Status { get; set; }
         public object PkValue { get; set; }
         public bool CreateFrom { get; set; }

@@ -28,7 +28,9 @@ namespace Kingdee.BOS.Core.DynamicForm
         DynamicObjectCollection GetEntityDataObject(Entity entity);
         DynamicObject GetEntityDataObject(Entity entity, int row);
         object GetPKValue();
-        void BeginIniti();
+        string SubSytemId { get; }
+    T GetService<T>();
+    void BeginIniti();
         void EndIniti();
     }
 }

@@ -7,5 +7,6 @@ namespace Kingdee.BOS.Core.List
     public interface IListView : IDynamicFormView
     {
         ListSelectedRowCollection SelectedRowsInfo { get; }
+    ListSelectedRowCollection CanDealWithRows { get; }
     }
 }

@@ -11,7 +11,7 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
         public string Key { get; set; }
         public string PropertyName { get; set; }
         public string FieldName { get; set; }
-        public string Name { get; set; }
+        public LocaleValue Name { get; set; }
         public Entity Entity { get; set; }
         public string EntityKey { get { return Entity == null ? null : Entity.Key; } }
         public DynamicProperty DynamicProperty { get; set; }

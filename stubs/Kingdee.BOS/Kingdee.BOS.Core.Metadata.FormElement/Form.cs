@@ -9,6 +9,7 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
     {
         public string Id { get; set; }
         public string Name { get; set; }
+    public bool SupportPermissionControl { get; set; }
         public object FormGroups { get; set; }
         public string PkFieldName { get; set; } = "FID";
     }

@@ -62,11 +62,11 @@ namespace Kingdee.BOS.Host
                 foreach (JObject f in (JArray)e["Fields"] ?? new JArray())
                 {
                     string lookUp = (string)f["LookUpObjectId"];
-                    Field field = lookUp == null ? new Field() : new BaseDataField { LookUpObjectId = lookUp };
+                    Field field = lookUp == null ? new Field() : new BaseDataField { LookUpObjectId = lookUp, LookUpObject = new LookUpObject { FormId = lookUp, TableName = (string)f["LookUpTable"] } };
                     field.Key = (string)f["Key"];
                     field.FieldName = (string)f["FieldName"] ?? field.Key;
                     field.PropertyName = (string)f["PropertyName"] ?? field.Key;
-                    field.Name = (string)f["Name"] ?? field.Key;
+                    field.Name = new LocaleValue((string)f["Name"] ?? field.Key);
                     field.Entity = entity;
                     field.DynamicProperty = entity.DynamicObjectType.RegisterSimpleProperty(field.PropertyName, TypeOf((string)f["Type"]));
                     entity.Fields.Add(field);

@@ -1,0 +1,12 @@
+// Stand-in for the host platform: the base data form a base data field looks up.
+using System;
+
+namespace Kingdee.BOS.Core.Metadata.FieldElement
+{
+    [Serializable]
+    public class LookUpObject
+    {
+        public string FormId { get; set; }
+        public string TableName { get; set; }
+    }
+}

@@ -1,0 +1,27 @@
+// Stand-in for the host platform: how a report service describes its report to the host.
+using System;
+using System.Collections.Generic;
+
+namespace Kingdee.BOS.Core.Report
+{
+    [Serializable]
+    public class ReportProperty
+    {
+        public ReportProperty()
+        {
+            DecimalControlFieldList = new List<DecimalControlField>();
+            IdentityFieldName = "FIDENTITYID";
+        }
+
+        public ReportType ReportType { get; set; }
+        public LocaleValue ReportName { get; set; }
+        public string BillKeyFieldName { get; set; }
+        public string PrimaryKeyFieldName { get; set; }
+        public string FormIdFieldName { get; set; }
+        public string IdentityFieldName { get; set; }
+        public bool SimpleAllCols { get; set; }
+        public bool IsGroupSummary { get; set; }
+        public bool IsUIDesignerColumns { get; set; }
+        public List<DecimalControlField> DecimalControlFieldList { get; set; }
+    }
+}

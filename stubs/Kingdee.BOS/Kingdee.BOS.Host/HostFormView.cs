@@ -1,0 +1,219 @@
+// Stand-in for the host platform: a form the host opened, as its plug-ins see it. Nothing is drawn:
+// every message, shown form, title, update, control setting and close is recorded in Records, in
+// order, for the caller to read. A value change in the model raises DataChanged on the plug-ins.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Kingdee.BOS.Core.Bill;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.DynamicForm.PlugIn;
+using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
+using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
+using Kingdee.BOS.Core.List;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Core.Metadata.FieldElement;
+using Kingdee.BOS.Web.Core;
+
+namespace Kingdee.BOS.Host
+{
+    public class HostFormView : IBillView, IListView
+    {
+        private readonly Dictionary<string, Control> controls = new Dictionary<string, Control>(StringComparer.OrdinalIgnoreCase);
+        private readonly HostStyleManager styleManager = new HostStyleManager();
+
+        public HostFormView(Context ctx, FormMetadata metadata, DynamicFormOpenParameter openParameter, HostFormModel model)
+        {
+            Context = ctx;
+            Metadata = metadata ?? new FormMetadata();
+            OpenParameter = openParameter;
+            OpenParameter.FormMetaData = Metadata;
+            HostModel = model;
+            PlugIns = new List<AbstractDynamicFormPlugIn>();
+            Records = new List<string>();
+            Session = new Dictionary<string, object>();
+            SelectedRowsInfo = new ListSelectedRowCollection();
+            ShownForms = new List<DynamicFormShowParameter>();
+            model.ValueChanged += OnValueChanged;
+            CommonSession.GetCurrent(ctx.UserToken).SessionManager.Add(PageId, this);
+        }
+
+        public Context Context { get; private set; }
+        public FormMetadata Metadata { get; private set; }
+        public HostFormModel HostModel { get; private set; }
+        public IDynamicFormModel Model { get { return HostModel; } }
+        public DynamicFormOpenParameter OpenParameter { get; private set; }
+        public BusinessInfo BusinessInfo { get { return Metadata.BusinessInfo; } }
+        public BusinessInfo BillBusinessInfo { get { return Metadata.BusinessInfo; } }
+        public LayoutInfo LayoutInfo { get { return Metadata.LayoutInfo; } }
+        public string PageId { get { return OpenParameter.PageId; } }
+        public IDynamicFormView ParentFormView { get; set; }
+        public Dictionary<string, object> Session { get; private set; }
+        public IStyleManager StyleManager { get { return styleManager; } }
+        public ListSelectedRowCollection SelectedRowsInfo { get; private set; }
+        public ListSelectedRowCollection CanDealWithRows { get { return SelectedRowsInfo; } }
+
+        public List<AbstractDynamicFormPlugIn> PlugIns { get; private set; }
+
+        /// <summary>What the form was asked to do, in order ("message: ...", "show form: ...", ...).</summary>
+        public List<string> Records { get; private set; }
+        public List<DynamicFormShowParameter> ShownForms { get; private set; }
+        public List<string> StyleCalls { get { return styleManager.Calls; } }
+        public bool Closed { get; private set; }
+        public FormResult ReturnedResult { get; private set; }
+
+        /// <summary>The answer given to message boxes that ask one; none when null.</summary>
+        public MessageBoxResult? MessageAnswer { get; set; }
+
+        public void AddPlugIn(AbstractDynamicFormPlugIn plugIn)
+        {
+            plugIn.View = this;
+            PlugIns.Add(plugIn);
+        }
+
+        private void OnValueChanged(string key, object newValue, object oldValue, int row)
+        {
+            var e = new DataChangedEventArgs(key, newValue, oldValue, row) { Field = BusinessInfo.GetField(key) };
+            foreach (var p in PlugIns) p.DataChanged(e);
+        }
+
+        private void Record(string kind, string text)
+        {
+            Records.Add(kind + ": " + text);
+        }
+
+        private void Answer(Action<MessageBoxResult> action)
+        {
+            if (action != null && MessageAnswer.HasValue) action(MessageAnswer.Value);
+        }
+
+        public void ShowMessage(string msg, MessageBoxOptions options = MessageBoxOptions.OK, Action<MessageBoxResult> action = null, string title = "", MessageBoxType type = MessageBoxType.Notice)
+        {
+            Record("message", msg);
+            Answer(action);
+        }
+
+        public void ShowMessage(string msg, MessageBoxType type)
+        {
+            Record("message", msg);
+        }
+
+        public void ShowErrMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Error)
+        {
+            Record("error", msg);
+        }
+
+        public void ShowWarnningMessage(string msg, string title = "", MessageBoxOptions options = MessageBoxOptions.OK, Action<MessageBoxResult> action = null, MessageBoxType type = MessageBoxType.Warning)
+        {
+            Record("warning", msg);
+            Answer(action);
+        }
+
+        public void ShowNotificationMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Notice, int closeSecond = 0, int width = 0, int height = 0)
+        {
+            Record("notification", msg);
+        }
+
+        public void ShowOperateResult(OperateResultCollection results, string formId = "")
+        {
+            foreach (var r in results) Record("operation result", string.Format("{0} {1}", r.SuccessStatus ? "ok" : "failed", r.Message));
+        }
+
+        public void ShowForm(DynamicFormShowParameter param, Action<FormResult> action = null)
+        {
+            ShownForms.Add(param);
+            Record("show form", param.FormId);
+        }
+
+        public void UpdateView(string key)
+        {
+            Record("update", key);
+        }
+
+        public void UpdateView(string key, int row)
+        {
+            Record("update", key + "[" + row + "]");
+        }
+
+        public void UpdateView()
+        {
+            Record("update", "(all)");
+        }
+
+        public void Refresh()
+        {
+            Record("refresh", PageId);
+        }
+
+        public void Close()
+        {
+            Closed = true;
+            Record("close", PageId);
+        }
+
+        public void ReturnToParentWindow(FormResult result)
+        {
+            ReturnedResult = result;
+            Record("return to parent", result == null || result.ReturnData == null ? "(nothing)" : result.ReturnData.ToString());
+        }
+
+        /// <summary>Runs an operation of the form: BeforeDoOperation (which may cancel), then AfterDoOperation.</summary>
+        public bool InvokeFormOperation(string operation)
+        {
+            var before = new BeforeDoOperationEventArgs(operation);
+            foreach (var p in PlugIns) p.BeforeDoOperation(before);
+            if (before.Cancel)
+            {
+                Record("operation cancelled", operation);
+                return false;
+            }
+            var after = new AfterDoOperationEventArgs(operation, new OperationResult()) { ExecuteResult = true };
+            foreach (var p in PlugIns) p.AfterDoOperation(after);
+            Record("operation", operation);
+            return true;
+        }
+
+        public Control GetControl(string key)
+        {
+            return GetControl<Control>(key);
+        }
+
+        public T GetControl<T>(string key) where T : Control
+        {
+            Control c;
+            if (!controls.TryGetValue(key, out c) || !(c is T))
+            {
+                c = (Control)Activator.CreateInstance(typeof(T), key);
+                controls[key] = c;
+            }
+            return (T)c;
+        }
+
+        public BarItemControl GetMainBarItem(string key)
+        {
+            return GetControl<BarItemControl>(key);
+        }
+
+        public BarItemControl GetBarItem(string entryKey, string key)
+        {
+            return GetControl<BarItemControl>(entryKey + "." + key);
+        }
+
+        public FieldEditor GetFieldEditor(string key, int row)
+        {
+            return BusinessInfo.GetField(key) is ComboField ? (FieldEditor)GetControl<ComboFieldEditor>(key) : GetControl<FieldEditor>(key);
+        }
+
+        /// <summary>The controls plug-ins touched, by key.</summary>
+        public IDictionary<string, Control> Controls { get { return controls; } }
+
+        public void SetFormTitle(LocaleValue title)
+        {
+            Record("title", title == null ? string.Empty : title.ToString());
+        }
+
+        public void SetInnerTitle(LocaleValue title)
+        {
+            Record("inner title", title == null ? string.Empty : title.ToString());
+        }
+    }
+}
