@@ -4,7 +4,6 @@ namespace IxbeNo.DE.Common.BusinessEntity.Purchase
     using Kingdee.BOS;
     using Kingdee.BOS.Core;
     using Kingdee.BOS.Core.DynamicForm;
-    using Kingdee.BOS.Core.Interaction;
     using Kingdee.BOS.Core.List;
     using Kingdee.BOS.Core.Metadata;
     using Kingdee.BOS.Core.Metadata.FieldElement;

@@ -3,17 +3,9 @@ using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs.ServiceParam;
 using Kingdee.BOS.Core.List;
-using Kingdee.BOS.Core.Filter;
-using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs;
-using Kingdee.BOS.Core.Order;
 using Kingdee.BOS.Core.Validation;
 using Kingdee.BOS.Orm;
-using Kingdee.BOS.Orm.Param;
-using Kingdee.BOS.Orm.Serialization;
-using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs.ResultParam;
-using Kingdee.BOS.Core.Metadata.ConvertElement;
 using Kingdee.BOS.Core.Util;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 

@@ -6,7 +6,6 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
     using Kingdee.BOS.Core.Util;
     using Kingdee.BOS.Orm.DataEntity;
     using Kingdee.BOS.Orm.Metadata.DataEntity;
-    using Kingdee.BOS.Orm.Metadata.EntityElement;
     using System.Data;
 
     public partial class SAL_DELIVERYNOTICE : IdView

@@ -4,21 +4,17 @@ using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Util;
 using Kingdee.BOS.Util;
-using Kingdee.BOS.Core.Metadata.ConvertElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Metadata.FormElement;
 using Kingdee.BOS.Core.Metadata.EntityElement;
-using Kingdee.BOS.Core.Metadata.QueryElement;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.Validation;
 using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.SqlBuilder;
-using Kingdee.BOS.Core.Resource;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm;
-using Kingdee.BOS.Core.List.ConvertPlugIn; 
 namespace IxbeNo.DE.Common.BusinessEntity.Sales
 {
     /// <summary>

@@ -4,13 +4,8 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Core.Util;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Metadata.ElementService;
 using System.Data;
-using Kingdee.BOS.KDThread;
 using Kingdee.BOS.Log;
-using Kingdee.BOS.App.Core;
-using Kingdee.BOS.Core.DependencyManagement;
-using Kingdee.BOS.Orm.MetaData.ElementService;
 using IxbeNo.DE.Common.BusinessEntity.Sales; using IxbeNo.DE.Common.BusinessEntity;
 
 

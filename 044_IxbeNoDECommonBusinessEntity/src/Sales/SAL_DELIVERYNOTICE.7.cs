@@ -1,11 +1,9 @@
 using System.Data;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Util;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Orm.Validation;
 
 namespace IxbeNo.DE.Common.BusinessEntity.Sales
 {

@@ -5,7 +5,6 @@ using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.Util;
 using Kingdee.BOS.Orm.Metadata;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using Kingdee.BOS.Orm.Metadata.DataEntity.Util;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FieldElement;

@@ -7,7 +7,6 @@ using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.ServiceHelper.UserService;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.Common.BusinessEntity.Sales;

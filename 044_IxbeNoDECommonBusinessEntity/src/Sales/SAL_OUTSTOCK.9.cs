@@ -5,7 +5,6 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales{
     using Kingdee.BOS.Core.Metadata;
     using Kingdee.BOS.Orm.DataEntity;
     using Kingdee.BOS.Orm.Metadata.DataEntity;
-    using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs;
     using Kingdee.BOS.Core.Bill.PlugIn;
     using Kingdee.BOS.Core.Metadata.FieldElement;
     

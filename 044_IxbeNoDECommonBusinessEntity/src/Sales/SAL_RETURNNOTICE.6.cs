@@ -4,20 +4,15 @@ using System.Data;
 using Kingdee.BOS;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Log;
-using Kingdee.BOS.Localization;
-using Kingdee.BOS.Model;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.EntityElement;
-using Kingdee.BOS.Core.DependencyRelation;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Util;
-using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.Core.SqlBuilder;
 using Kingdee.BOS.Core.Bill;
 using Kingdee.BOS.Core.Bill.PlugIn;
@@ -26,9 +21,6 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
 using Kingdee.BOS.Core.Metadata.FieldElement;
-using Kingdee.BOS.Core.Algorithm;
-using Kingdee.BOS.Core.DataEntity;
-using Kingdee.BOS.Core.SubSystem.ValuationLimit;
 
 namespace IxbeNo.DE.Common.BusinessEntity.Sales
 {

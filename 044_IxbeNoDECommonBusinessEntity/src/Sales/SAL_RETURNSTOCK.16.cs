@@ -10,8 +10,6 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
     using Kingdee.BOS.Orm.DataEntity;
     using Kingdee.BOS.Orm.Metadata.DataEntity;
     using Kingdee.BOS.Core.Metadata;
-    using Kingdee.BOS.Core.Metadata.ElementService;
-    using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs;
     using Kingdee.BOS.Core.List;
     using Kingdee.BOS.Core.List.PlugIn;
     using Kingdee.BOS.Core.List.PlugIn.Args;
@@ -19,18 +17,11 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
     using Kingdee.BOS.Core.DynamicForm.PlugIn;
     using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
     using Kingdee.BOS.Core.Permission;
-    using Kingdee.BOS.Core.Permission.PlugIn;
     using Kingdee.BOS.Core.Report;
     using Kingdee.BOS.Core.Report.PlugIn;
-    using Kingdee.BOS.Core.Report.PlugIn.Args;
     using Kingdee.BOS.Core.Bill;
     using Kingdee.BOS.Core.Bill.PlugIn;
     using Kingdee.BOS.Core.Bill.PlugIn.Args;
-    using Kingdee.BOS.Core.ControlTree;
-    using Kingdee.BOS.Core.ControlTree.PlugIn;
-    using Kingdee.BOS.Core.ControlTree.PlugIn.Args;
-    using Kingdee.BOS.Core.BusinessFlow.PlugIn;
-    using Kingdee.BOS.Core.BusinessFlow.PlugIn.Args;
     using Kingdee.BOS.Core.SqlBuilder;
     
     

@@ -2,14 +2,10 @@ using System;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.DynamicForm;
-using Kingdee.BOS.Core.Metadata.ElementCtl;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Metadata.FormElement;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Core.Metadata.EntityElement;
-using Kingdee.BOS.Core.Metadata.DataEntity;
-using Kingdee.BOS.Core.Metadata.TreeElement;
-using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs;
 using Kingdee.BOS.Orm;
 
 namespace IxbeNo.DE.Common.BusinessEntity.Sales

@@ -9,15 +9,12 @@ using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Metadata.Operation;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Validation;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.SqlBuilder;
 using Kingdee.BOS.Core.Bill.PlugIn;
-using Kingdee.BOS.Core.Validation.ValidationEntity;
 using Kingdee.BOS.Core.Util;
-using Kingdee.BOS.Validation;
 
 namespace IxbeNo.DE.Common.BusinessEntity.Sales
 {

@@ -15,26 +15,12 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Algorithm;
-using Kingdee.BOS.Core.Enums;
-using Kingdee.BOS.Core.Interaction;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.List.PlugIn.Args;
-using Kingdee.BOS.Core.Metadata.DataEntity;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Metadata.FormElement;
-using Kingdee.BOS.Core.Metadata.ConvertElement;
-using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs;
-using Kingdee.BOS.Core.Metadata.ControlElement;
-using Kingdee.BOS.Core.Metadata.OperationElement;
-using Kingdee.BOS.Core.Metadata.RelationMapElement;
-using Kingdee.BOS.Core.Metadata.IDUPdateServiceElement;
-using Kingdee.BOS.Core.Metadata.ClientDependency;
-using Kingdee.BOS.Core.Metadata.ValidationElement;
-using Kingdee.BOS.Core.Metadata.OperationArgs;
-using Kingdee.BOS.Core.ReportFilter;
 
 namespace IxbeNo.DE.Common.BusinessEntity.Sales
 {

@@ -3,8 +3,6 @@ using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Core.Util;
-using Kingdee.BOS.Core.Enums;
-using Kingdee.BOS.Core.Interaction;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;

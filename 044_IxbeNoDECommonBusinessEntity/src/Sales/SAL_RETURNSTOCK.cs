@@ -1,7 +1,6 @@
 #pragma warning disable
 using Kingdee.BOS.Core.DynamicForm;
 using System;
-using Kingdee.BOS.Core.DynamicForm.PlugIn.MobileArgs;
 using Kingdee.BOS.Core.Util;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
@@ -11,7 +10,6 @@ using Kingdee.BOS.Core.List;
 
 
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Orm.Metadata.EntityAdapter;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using IxbeNo.DE.Common.BusinessEntity.Sales;
 

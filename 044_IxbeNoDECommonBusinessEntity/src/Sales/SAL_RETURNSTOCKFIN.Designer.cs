@@ -3,15 +3,11 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales {
     using Kingdee.BOS;
     using Kingdee.BOS.Orm.DataEntity;
     using Kingdee.BOS.Orm.Metadata.DataEntity;
-    using Kingdee.BOS.Dependency;
-    using Kingdee.BOS.Persist;
     using Kingdee.BOS.Core.Metadata;
     using Kingdee.BOS.Core.Util;
     using Kingdee.BOS.Core.DynamicForm;
-    using Kingdee.BOS.Core.Metadata.ElementSupport;
     using Kingdee.BOS.Core.Metadata.EntityElement;
     using Kingdee.BOS.Core.Metadata.FieldElement;
-    using Kingdee.BOS.List;
     using Kingdee.BOS.Orm.Metadata.DataEntity;
     
     
