@@ -10,16 +10,6 @@ namespace IxbeNo.DE.Core
     {
     }
     /// <summary>
-    /// Response envelope where errcode and description report the outcome and data carries the
-    /// licence details.
-    /// </summary>
-    public class Apiresult
-    {
-        public int errcode { get; set; }
-        public string description { get; set; }
-        public data data { get; set; }
-    }
-    /// <summary>
     /// Request body for the licence service; sign is sent alongside appid, timestamp and nonce_str,
     /// so any field change must keep the signing input in step.
     /// </summary>
@@ -74,21 +64,6 @@ namespace IxbeNo.DE.Core
         /// 组授权情况
         /// </summary>
         public List<group_datainfo> group_data { get; set; }
-    }
-    /// <summary>
-    /// Group_num is a string here, so callers must parse it before using it as a count.
-    /// </summary>
-    public class group_datainfo
-    {
-        /// <summary>
-        /// 组名称
-        /// </summary>
-        public string group_name { get; set; }
-        /// <summary>
-        /// 组授权数
-        /// </summary>
-        public string group_num { get; set; }
-        public string icm_gnum { get; set; }
     }
     /// <summary> 正式环境/测试环境当前地址</summary>
     public class ApiPublicSerUrl

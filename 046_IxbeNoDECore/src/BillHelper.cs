@@ -26,7 +26,7 @@ namespace IxbeNo.DE.Core
             {   //基础资料型的Field
                 // Header and sub-header fields have one value per bill, so any row index passed in
                 // is forced to 0.
-                if (field.Entity is BOS.Core.Metadata.EntityElement.HeadEntity || field.Entity is BOS.Core.Metadata.EntityElement.SubHeadEntity)
+                if (field.Entity is Kingdee.BOS.Core.Metadata.EntityElement.HeadEntity || field.Entity is Kingdee.BOS.Core.Metadata.EntityElement.SubHeadEntity)
                 {
                     row = 0;
                 }

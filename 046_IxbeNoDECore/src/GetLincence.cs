@@ -3,10 +3,8 @@ using Kingdee.BOS;
 using Kingdee.BOS.KDHttpUtility;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.SqlBuilder;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Util;
-using Kingdee.BOS.ServiceHelper.UI;
 using System.Security.Cryptography.X509Certificates;
 using RestSharp;
 

@@ -4,7 +4,6 @@ using Kingdee.BOS.KDHttpUtility;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.SqlBuilder;
 using RestSharp;
 using System;
 using System.Collections.Generic;
@@ -222,7 +221,7 @@ namespace IxbeNo.DE.Core
                 // The secret is masked before the URL is written to the log.
                 Logger.Error("访问云平台许可接口url", url.Replace(client_secret, "******"));
 
-                Apiresult api = KDHttpUtility.Get.GetJson<Apiresult>(url);
+                Apiresult api = Kingdee.BOS.KDHttpUtility.Get.GetJson<Apiresult>(url);
                 // 11020 is passed through so callers can tell a cancelled product apart from an
                 // unreachable service.
                 if (api.errcode == 11020)

@@ -86,7 +86,7 @@ namespace IxbeNo.DE.Core
             // cache time of 10:00 stays valid until 10:00 the next day by server time.
             if (!string.IsNullOrEmpty(GetOrderInformation.CyOrderInfoCacheTime))
             {
-                var serverDate = ServiceHelper.GetService<ITimeService>().GetSystemDateTime(ctx);
+                var serverDate = Kingdee.BOS.App.ServiceHelper.GetService<ITimeService>().GetSystemDateTime(ctx);
                 if (serverDate < Convert.ToDateTime(GetOrderInformation.CyOrderInfoCacheTime).AddDays(1))
                 {
                     orderInfo = GetOrderInformation.CyOrderInfoCache;

@@ -3,7 +3,6 @@ using System.Data;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using System.Dynamic;
 
 using Kingdee.BOS.KDHttpUtility;
 using Kingdee.BOS.Util;
@@ -14,14 +13,11 @@ using Kingdee.BOS.Log;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using Kingdee.BOS.URI;
 using Kingdee.BOS.Web;
-using Kingdee.BOS.Web.Import;
 using Kingdee.BOS.App.Data;
 
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Service;
 using Kingdee.BOS.Core.Bill;
 using Kingdee.BOS.Core.Metadata.FormElement;
 using Kingdee.BOS.Core.DynamicForm;
@@ -29,7 +25,6 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core;
 
-using Kingdee.BOS.Web.Unification;
 
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
@@ -61,7 +56,7 @@ namespace IxbeNo.DE.Core
                 reqDicLst.Add("shopTag", "shopMachine");
                 reqDicLst.Add("serviceType", "shopMachine");
 
-                var postResult = KDHttpUtility.Post.PostGetJson<ApiPublicSerUrl>(url, reqDicLst);
+                var postResult = Kingdee.BOS.KDHttpUtility.Post.PostGetJson<ApiPublicSerUrl>(url, reqDicLst);
 
                 if (postResult.code == 1)
                 {
@@ -535,7 +530,7 @@ namespace IxbeNo.DE.Core
             if (shopMachineList != null)
                 reqDicLst.Add("shopMachineList", JsonConvert.SerializeObject(shopMachineList));
 
-            var postResult = KDHttpUtility.Post.PostGetJson<ShopMachineInfo>(url, reqDicLst);
+            var postResult = Kingdee.BOS.KDHttpUtility.Post.PostGetJson<ShopMachineInfo>(url, reqDicLst);
 
             return postResult;
         }

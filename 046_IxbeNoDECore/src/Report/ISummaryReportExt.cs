@@ -4,16 +4,12 @@ using System.Collections.Generic;
 using System.Text;
 
 using Kingdee.BOS.App;
-using Kingdee.BOS.BusinessEntity.Report;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.Bill;
 using Kingdee.BOS.Core.CommonFilter;
-using Kingdee.BOS.Core.CommonFilter.ConditionEntity;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.SqlBuilder;
-using Kingdee.BOS.FileServer.EntityFrameWork;
-using Kingdee.BOS.DataEntity;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Contracts.Report;

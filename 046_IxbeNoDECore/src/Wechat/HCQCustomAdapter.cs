@@ -2,11 +2,8 @@ using System;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
-using Kingdee.BOS.Orm.DataEntity.Serialization;
 using IxbeNo.DE.Core.CRM;
 using IxbeNo.DE.Core.O2O;
-using IxbeNo.DE.Core.RequestEntity;
-using IxbeNo.DE.Core.RequestHandler;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Kingdee.BOS;
@@ -17,7 +14,6 @@ using System.Threading;
 using IxbeNo.DE.Core.Wechat.Entity;
 using IxbeNo.DE.Core.Wechat;
 using System.Dynamic;
-using IxbeNo.DE.Core.Common;
 
 namespace IxbeNo.DE.Core.Wechat
 {

@@ -5,7 +5,6 @@ using Kingdee.BOS.Log;
 using Kingdee.BOS.Resource;
 using IxbeNo.DE.Core.CRM;
 using IxbeNo.DE.Core.O2O;
-using IxbeNo.DE.Core.WechatAdapter.Entity;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RestSharp;
@@ -24,6 +23,14 @@ namespace IxbeNo.DE.Core.Wechat
         public JALMERENCustomAdapter(string server, string clientId, string key)
             : base(server, clientId, key)
         {
+        }
+
+        /// <summary>
+        /// 微信卡券 code 由服务商接口解析（见 DecodeWechatCode），不取微信 access_token。
+        /// </summary>
+        public override WechatToken GetWechatAccessToken()
+        {
+            return new WechatToken { access_token = string.Empty, expires_time = 0 };
         }
 
         /// <summary>

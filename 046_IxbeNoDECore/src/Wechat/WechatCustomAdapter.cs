@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using Kingdee.BOS.App.Data;
-using Kingdee.BOS.Authentication;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
@@ -13,7 +12,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Threading;
 using System.Security.Cryptography;
-using Kingdee.BOS.Orm.DataEntity.Serialization;
 using IxbeNo.DE.Core.CRM;
 using IxbeNo.DE.Core.O2O;
 namespace IxbeNo.DE.Core.Wechat

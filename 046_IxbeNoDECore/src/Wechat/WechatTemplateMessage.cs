@@ -1,5 +1,4 @@
 using Kingdee.BOS;
-using Kingdee.BOS.Model.Common;
 using Kingdee.BOS.JSON;
 using Kingdee.BOS.App;
 using Kingdee.BOS.Orm.DataEntity;

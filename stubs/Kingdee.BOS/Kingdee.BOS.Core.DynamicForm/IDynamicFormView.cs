@@ -33,6 +33,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         void Refresh();
         void Close();
         void ReturnToParentWindow(FormResult result);
+    void ReturnToParentWindow(object returnData);
+    IDynamicFormView GetView(string pageId);
         bool InvokeFormOperation(string operation);
         Control GetControl(string key);
         T GetControl<T>(string key) where T : Control;

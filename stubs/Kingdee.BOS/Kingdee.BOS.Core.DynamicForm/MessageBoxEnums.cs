@@ -39,6 +39,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         NewTabPage = 4,
         InCurrentForm = 5,
         InContainer = 6,
-        NonModal = 7
+        NonModal = 7,
+    Embedded = 8
     }
 }

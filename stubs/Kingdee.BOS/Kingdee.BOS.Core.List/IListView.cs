@@ -8,5 +8,6 @@ namespace Kingdee.BOS.Core.List
     {
         ListSelectedRowCollection SelectedRowsInfo { get; }
     ListSelectedRowCollection CanDealWithRows { get; }
+    ListSelectedRow CurrentSelectedRowInfo { get; }
     }
 }

@@ -8,6 +8,9 @@ namespace Kingdee.BOS.Core.List
     public class ListShowParameter : DynamicFormShowParameter
     {
         public bool IsLookUp { get; set; }
-        public string ListFilterParameterFilter { get; set; }
+        public bool IsShowQuickFilter { get; set; }
+    public bool IsIsolationOrg { get; set; }
+    public int ListType { get; set; }
+    public ListRegularFilterParameter ListFilterParameter { get; set; } = new ListRegularFilterParameter();
     }
 }

@@ -9,6 +9,8 @@ namespace Kingdee.BOS.Core.Metadata
     {
         private readonly FormAppearance appearance = new FormAppearance();
 
+    public string Id { get; set; }
+
         public FormAppearance GetFormAppearance()
         {
             return appearance;

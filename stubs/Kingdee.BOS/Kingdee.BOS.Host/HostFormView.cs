@@ -13,10 +13,11 @@ using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Web.Core;
+using Kingdee.BOS.Core.List.PlugIn.Args;
 
 namespace Kingdee.BOS.Host
 {
-    public class HostFormView : IBillView, IListView
+    public class HostFormView : IBillView, IListView, IDynamicFormViewService
     {
         private readonly Dictionary<string, Control> controls = new Dictionary<string, Control>(StringComparer.OrdinalIgnoreCase);
         private readonly HostStyleManager styleManager = new HostStyleManager();
@@ -157,7 +158,41 @@ namespace Kingdee.BOS.Host
         }
 
         /// <summary>Runs an operation of the form: BeforeDoOperation (which may cancel), then AfterDoOperation.</summary>
-        public bool InvokeFormOperation(string operation)
+        public void ReturnToParentWindow(object returnData)
+    {
+        ReturnToParentWindow(returnData as FormResult ?? new FormResult(returnData));
+    }
+
+    public IDynamicFormView GetView(string pageId)
+    {
+        return CommonSession.GetCurrent(Context.UserToken).SessionManager.Get(pageId);
+    }
+
+    public ListSelectedRow CurrentSelectedRowInfo { get { return SelectedRowsInfo.Count == 0 ? null : SelectedRowsInfo[0]; } }
+
+    public void Initialize(DynamicFormOpenParameter openParameter, object formServiceProvider)
+    {
+    }
+
+    public void LoadData()
+    {
+        Record("load data", Convert.ToString(OpenParameter.PkValue));
+    }
+
+    public void MainBarItemClick(string barItemKey)
+    {
+        var e = new BarItemClickEventArgs(barItemKey);
+        foreach (var p in PlugIns) p.BarItemClick(e);
+        Record("bar item", barItemKey);
+    }
+
+    public void CustomEvents(string key, string eventName, string eventArgs)
+    {
+        var e = new CustomEventsArgs(key, eventName, eventArgs);
+        foreach (var p in PlugIns) p.CustomEvents(e);
+    }
+
+    public bool InvokeFormOperation(string operation)
         {
             var before = new BeforeDoOperationEventArgs(operation);
             foreach (var p in PlugIns) p.BeforeDoOperation(before);

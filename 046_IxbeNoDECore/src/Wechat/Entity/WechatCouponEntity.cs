@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Kingdee.BOS;
-using Kingdee.BOS.Model.Common;
 using Kingdee.BOS.JSON;
 using Kingdee.BOS.App;
 using Kingdee.BOS.Orm.DataEntity;

@@ -1,0 +1,11 @@
+// Stand-in for the host platform: the fixed filter a list is opened with.
+using System;
+
+namespace Kingdee.BOS.Core.List
+{
+    [Serializable]
+    public class ListRegularFilterParameter
+    {
+        public string Filter { get; set; }
+    }
+}

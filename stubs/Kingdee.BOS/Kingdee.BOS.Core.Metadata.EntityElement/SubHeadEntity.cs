@@ -1,0 +1,10 @@
+// Stand-in for the host platform: a sub-header entity (one row per bill).
+using System;
+
+namespace Kingdee.BOS.Core.Metadata.EntityElement
+{
+    [Serializable]
+    public class SubHeadEntity : Entity
+    {
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for the host platform: how a bill came to be opened.
+using System;
+
+namespace Kingdee.BOS.Core.Metadata
+{
+    public enum CreateFrom
+    {
+        Default = 0,
+        Copy = 1,
+        Push = 2,
+        Draw = 3,
+        CreateBill = 4,
+        CopyAdd = 5,
+        CopyData = 6
+    }
+}

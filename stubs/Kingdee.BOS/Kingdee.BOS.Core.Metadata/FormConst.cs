@@ -1,0 +1,13 @@
+// Stand-in for the host platform: names the host uses in form parameters.
+using System;
+
+namespace Kingdee.BOS.Core.Metadata
+{
+    public static class FormConst
+    {
+        public const string PlugIns = "PlugIns";
+        public const string FORMTYPE = "FormType";
+        public const string MASTER = "Master";
+        public const long AdministratorID = 16394;
+    }
+}
