@@ -2,14 +2,10 @@ using System;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.DynamicForm;
-using Kingdee.BOS.Core.Metadata.ElementCtl;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Metadata.FormElement;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Core.Metadata.EntityElement;
-using Kingdee.BOS.Core.Metadata.DataEntity;
-using Kingdee.BOS.Core.Metadata.TreeElement;
-using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs;
 using Kingdee.BOS.Orm;
 
 namespace IxbeNo.DE.Common.BusinessEntity.Sales
@@ -196,7 +192,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
       
       public static readonly Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty TaxAmount_LCProperty = RegisterProperty("FTaxAmount_LC", typeof(System.Decimal), 153, ((Kingdee.BOS.Orm.MetaStruct)(6)));
       
-      public static readonly Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty TaxCombinationProperty = RegisterProperty("FTaxCombination", typeof(SAL_RETURNSTOCK.TaxCodeCombination), 2784, ((Kingdee.BOS.Orm.MetaStruct)(2)));
+      public static readonly Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty TaxCombinationProperty = RegisterProperty("FTaxCombination", typeof(SAL_RETURNSTOCK.BD_TAXMIX), 2784, ((Kingdee.BOS.Orm.MetaStruct)(2)));
       
       public static readonly Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty TaxCombination_IdProperty = RegisterProperty("FTaxCombination_Id", typeof(System.Int64), 2784, ((Kingdee.BOS.Orm.MetaStruct)(2)));
       

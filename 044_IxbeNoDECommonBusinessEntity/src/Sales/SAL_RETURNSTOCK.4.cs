@@ -3,8 +3,6 @@ using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Core.Util;
-using Kingdee.BOS.Core.Enums;
-using Kingdee.BOS.Core.Interaction;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
@@ -508,6 +506,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 		
 		public partial class BD_FLEXSITEMDETAILV : IdView
 		{
+#if LEFT_OUT_DUPLICATE // registered, with their initializers, in SAL_RETURNSTOCK.13.cs
 			/// <summary>
 			/// F_101 DynamicProperty
 			/// </summary>
@@ -587,6 +586,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			/// OP_CODE DynamicProperty
 			/// </summary>
 			public static readonly DynamicProperty OPCODEProperty;
+#endif
 			/// <summary>
 			/// 构造函数 用于内部创建对象
 			/// </summary>
