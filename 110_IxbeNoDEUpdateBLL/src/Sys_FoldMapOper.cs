@@ -2,7 +2,7 @@ using IxbeNo.DE.DataOper;
 using IxbeNo.DE.HttpOper;
 using IxbeNo.DE.Update.DAL;
 using IxbeNo.DE.Update.Model;
-using IxbeNo.DE.Until;
+using IxbeNo.DE.Utils;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 using IxbeNo.DE.HttpOper;
 using IxbeNo.DE.Update.DAL;
-using IxbeNo.DE.Until;
+using IxbeNo.DE.Utils;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Web;
+
+namespace IxbeNo.DE.HttpOper
+{
+    /// <summary>
+    /// Plain HTTP calls to the patch platform; each returns the reply body as text. Connection
+    /// failures and error status codes throw WebException to the caller.
+    /// </summary>
+    public class HttpManage
+    {
+        public static string Get(string url)
+        {
+            HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
+            request.Method = "GET";
+            return ReadResponse(request);
+        }
+
+        /// <summary>
+        /// Posts the pairs as a form (application/x-www-form-urlencoded, UTF-8).
+        /// </summary>
+        public static string Post(string url, Dictionary<string, string> paramDict)
+        {
+            string body = string.Join("&", (paramDict ?? new Dictionary<string, string>())
+                .Select(p => HttpUtility.UrlEncode(p.Key) + "=" + HttpUtility.UrlEncode(p.Value)));
+            byte[] data = Encoding.UTF8.GetBytes(body);
+            HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
+            request.Method = "POST";
+            request.ContentType = "application/x-www-form-urlencoded; charset=utf-8";
+            request.ContentLength = data.Length;
+            using (Stream stream = request.GetRequestStream())
+            {
+                stream.Write(data, 0, data.Length);
+            }
+            return ReadResponse(request);
+        }
+
+        private static string ReadResponse(HttpWebRequest request)
+        {
+            using (HttpWebResponse response = request.GetResponse() as HttpWebResponse)
+            using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+    }
+}
