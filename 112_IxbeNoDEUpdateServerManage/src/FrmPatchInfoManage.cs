@@ -6,7 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using IxbeNo.DE.Update.Model;
 using IxbeNo.DE.Update.BLL;
-using IxbeNo.DE.Until;
+using IxbeNo.DE.Utils;
 using System.IO;
 using System.Threading;
 using System.Diagnostics;
@@ -82,7 +82,7 @@ namespace IxbeNo.DE.Update.ServerManage
         /// </summary>
         private void LoadOrgID()
         {
-            int result = Sys_PatchGroupOrgOper.SelectPatchGroupOrgID(ref orgID);
+            int result = Sys_PatchGroupOrgOper.SelectPatchGroupOrgID(out orgID);
             if (result == -1)
                 MessageBox.Show("获取集团组织ID异常");
         }
@@ -278,7 +278,7 @@ namespace IxbeNo.DE.Update.ServerManage
 
                 // Returns -1 on error, 0 when nothing matches, 1 when list_Sys_PatchInfo has been
                 // filled.
-                int result = Sys_PatchInfoOper.SelectALLWeb(Host, orgID, cloudVer, patch_name_search, ref list_Sys_PatchInfo);
+                int result = Sys_PatchInfoOper.SelectALLWeb(Host, orgID, cloudVer, patch_name_search, out list_Sys_PatchInfo);
                 if (result == -1)
                 {
                     Invoke(new Action(() =>
@@ -354,7 +354,7 @@ namespace IxbeNo.DE.Update.ServerManage
             DataSet ds = null;
             // Returns -1 on failure and 1 when some stores have not finished; any other value
             // counts as nothing pending and goes ahead with no prompt.
-            int result_status = Sys_PatchStatusOper.SelectNotComplete(ref ds);
+            int result_status = Sys_PatchStatusOper.SelectNotComplete(out ds);
             switch (result_status)
             {
                 case -1:

@@ -128,7 +128,7 @@ namespace IxbeNo.DE.Update.ServerManage
             if (this.rb_NewPatch.Checked)
                 ret = Sys_PatchProgramVersionOper.GetNewPatch(shopId, out dsCache);
             else
-                ret = Sys_PatchProgramVersionOper.GetHistoryPatch(shopId, rb_UpgradeTime.AutoCheck, dtp_Start.Value.Date, dtp_End.Value.Date, out dsCache);
+                ret = Sys_PatchProgramVersionOper.GetHistoryPatch(shopId, rb_UpgradeTime.Checked, dtp_Start.Value.Date, dtp_End.Value.Date, out dsCache);
             if (ret == -1)
             {
                 MessageBox.Show("查询异常，详情请查看更目录异常日志");

@@ -47,7 +47,7 @@ namespace IxbeNo.DE.Update.ServerManage
             Task<Tuple<int, DataSet>> taskShopInfo = new Task<Tuple<int, DataSet>>(() =>
             {
                 DataSet ds = null;
-                int result = Sys_PatchLogOper.SelectPatchLog(curShopId, curPatchNo, ref ds);
+                int result = Sys_PatchLogOper.SelectPatchLog(curShopId, curPatchNo, out ds);
                 return new Tuple<int, DataSet>(result, ds);
             });
             taskShopInfo.Start();
