@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System;
 using System.Text;
-using System.Web;
 
 namespace IxbeNo.DE.HttpOper
 {
@@ -21,12 +21,14 @@ namespace IxbeNo.DE.HttpOper
         }
 
         /// <summary>
-        /// Posts the pairs as a form (application/x-www-form-urlencoded, UTF-8).
+        /// Posts the pairs as a form (application/x-www-form-urlencoded, UTF-8). Encoded with
+        /// Uri.EscapeDataString: on Mono, System.Web's HttpUtility swaps the process's config for
+        /// the web one, after which the "constr" connection string can't be read.
         /// </summary>
         public static string Post(string url, Dictionary<string, string> paramDict)
         {
             string body = string.Join("&", (paramDict ?? new Dictionary<string, string>())
-                .Select(p => HttpUtility.UrlEncode(p.Key) + "=" + HttpUtility.UrlEncode(p.Value)));
+                .Select(p => Uri.EscapeDataString(p.Key) + "=" + Uri.EscapeDataString(p.Value ?? string.Empty)));
             byte[] data = Encoding.UTF8.GetBytes(body);
             HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
             request.Method = "POST";

@@ -54,6 +54,12 @@ namespace IxbeNo.DE.Update.ServerManage.CustomControl
             set { btn_Go.Text = value; }
         }
 
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            ShowState();
+        }
+
         public int PageCount
         {
             get { return pageSize <= 0 || recordCount <= 0 ? 1 : (recordCount + pageSize - 1) / pageSize; }
@@ -111,14 +117,14 @@ namespace IxbeNo.DE.Update.ServerManage.CustomControl
             this.lb_Info.AutoSize = true;
             this.lb_Info.Location = new System.Drawing.Point(6, 8);
             this.lb_Info.Text = "共0条 每页10条 第1/1页";
-            SetButton(this.btn_First, "首页", 220, (s, e) => GoPage(1));
-            SetButton(this.btn_Prev, "上一页", 272, (s, e) => GoPage(pageIndex - 1));
-            SetButton(this.btn_Next, "下一页", 324, (s, e) => GoPage(pageIndex + 1));
-            SetButton(this.btn_Last, "尾页", 376, (s, e) => GoPage(PageCount));
-            this.txt_Page.Location = new System.Drawing.Point(432, 4);
-            this.txt_Page.Size = new System.Drawing.Size(40, 21);
+            SetButton(this.btn_First, "首页", 170, (s, e) => GoPage(1));
+            SetButton(this.btn_Prev, "上一页", 218, (s, e) => GoPage(pageIndex - 1));
+            SetButton(this.btn_Next, "下一页", 266, (s, e) => GoPage(pageIndex + 1));
+            SetButton(this.btn_Last, "尾页", 314, (s, e) => GoPage(PageCount));
+            this.txt_Page.Location = new System.Drawing.Point(364, 4);
+            this.txt_Page.Size = new System.Drawing.Size(36, 21);
             this.txt_Page.Text = "1";
-            SetButton(this.btn_Go, "Go", 478, btn_Go_Click);
+            SetButton(this.btn_Go, "Go", 402, btn_Go_Click);
             this.Controls.AddRange(new Control[] { lb_Info, btn_First, btn_Prev, btn_Next, btn_Last, txt_Page, btn_Go });
             this.Name = "PagerControl";
             this.Size = new System.Drawing.Size(594, 29);
@@ -129,7 +135,7 @@ namespace IxbeNo.DE.Update.ServerManage.CustomControl
         private void SetButton(Button button, string text, int x, EventHandler click)
         {
             button.Location = new System.Drawing.Point(x, 3);
-            button.Size = new System.Drawing.Size(50, 23);
+            button.Size = new System.Drawing.Size(46, 23);
             button.Text = text;
             button.Click += click;
         }

@@ -13,7 +13,6 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
-using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -66,10 +65,24 @@ namespace PatchPlatform
                 string body;
                 using (StreamReader reader = new StreamReader(request.InputStream, Encoding.UTF8))
                     body = reader.ReadToEnd();
-                Reply(context, 200, RegisterOrgId(HttpUtility.ParseQueryString(body)["orgId"]));
+                Reply(context, 200, RegisterOrgId(ParseForm(body)["orgId"]));
             }
             else
                 Reply(context, 404, new JObject { ["result"] = -1, ["message"] = "not found: " + path });
+        }
+
+        /// <summary>
+        /// A form body (a=1&amp;b=2, percent-encoded, + for space) as name/value pairs.
+        /// </summary>
+        private static NameValueCollection ParseForm(string body)
+        {
+            NameValueCollection form = new NameValueCollection();
+            foreach (string pair in body.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] kv = pair.Split(new[] { '=' }, 2);
+                form[Uri.UnescapeDataString(kv[0].Replace('+', ' '))] = kv.Length > 1 ? Uri.UnescapeDataString(kv[1].Replace('+', ' ')) : string.Empty;
+            }
+            return form;
         }
 
         private JToken FindOrg(string orgId)
@@ -78,13 +91,13 @@ namespace PatchPlatform
         }
 
         /// <summary>
-        /// The group's name and status ("1" enabled); result 0 with a message for an unknown id.
+        /// The group's name and status ("1" enabled); result -1 with a message for an unknown id.
         /// </summary>
         public JObject RegisterOrgId(string orgId)
         {
             JToken org = FindOrg(orgId);
             if (org == null)
-                return new JObject { ["result"] = 0, ["message"] = string.Format("集团组织【{0}】不存在", orgId) };
+                return new JObject { ["result"] = -1, ["message"] = string.Format("集团组织【{0}】不存在", orgId) };
             return new JObject { ["result"] = 1, ["data"] = new JObject { ["orgName"] = org["orgName"], ["status"] = org["status"] } };
         }
 
