@@ -185,7 +185,7 @@ namespace IxbeNo.DE.Update.ServerManage
             this.Controls.Add(this.p_center);
             this.Controls.Add(this.p_left);
             this.Controls.Add(this.p_top);
-            this.ClientSize = new Size(960, 540);
+            this.ClientSize = new Size(1240, 720);
             this.Name = "FrmMain";
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "补丁升级服务器管理";
