@@ -17,6 +17,7 @@ mysql -h127.0.0.1 -uixbeno -pixbeno ixbeno_update < "$root/IxbeNo.DE.Update.DAL/
 core=${CLOUD_CORE:-$root/046_IxbeNoDECore/bin/Debug/IxbeNo.DE.Core.dll}
 cloud=$bin/cloud
 mkdir -p "$cloud/WebSite/bin"
+rm -f "$cloud/WebSite/bin/IxbeNo.DE.Core.dll"
 if [ -f "$core" ]; then ln -sf "$core" "$cloud/WebSite/bin/IxbeNo.DE.Core.dll"; else echo "no $core: the patch page will say no cloud was found"; fi
 export MONO_REGISTRY_PATH=$bin/registry
 mkdir -p "$MONO_REGISTRY_PATH/LocalMachine/software/kingdee/k3cloud"
