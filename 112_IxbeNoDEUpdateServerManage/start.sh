@@ -27,4 +27,4 @@ mono "$root/stubs/PatchPlatform/bin/Debug/PatchPlatform.exe" http://127.0.0.1:80
 platform=$!
 trap 'kill $platform' EXIT
 cd "$bin"
-xvfb-run -a mono IxbeNo.DE.Update.ServerManage.exe "$@"
+if [ -n "${DISPLAY:-}" ]; then mono IxbeNo.DE.Update.ServerManage.exe "$@"; else xvfb-run -a mono IxbeNo.DE.Update.ServerManage.exe "$@"; fi
