@@ -60,6 +60,7 @@ namespace Kingdee.BOS.Host
         public List<DynamicFormShowParameter> ShownForms { get; private set; }
         public List<string> StyleCalls { get { return styleManager.Calls; } }
         public bool Closed { get; private set; }
+    public bool OpenCancelled { get; set; }
         public FormResult ReturnedResult { get; private set; }
 
         /// <summary>The answer given to message boxes that ask one; none when null.</summary>

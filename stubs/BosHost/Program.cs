@@ -1,0 +1,163 @@
+// Stand-in for the host program: BosHost's command line. It reads the host settings (BosHost.exe.config),
+// makes a Context, runs one action on a plug-in or service of the product and prints what it did.
+//
+//   BosHost open      --form FORMID --plugin "Ns.Class, Asm" [--plugin ...] [--status ADDNEW|EDIT|VIEW]
+//                     [--pk VALUE] [--param KEY=VALUE] then, in order: [--set KEY=VALUE[@ROW]]
+//                     [--button KEY] [--baritem KEY] [--formop OPERATION]
+//   BosHost operation --form FORMID --op OPERATION --service "Ns.Class, Asm" [--validator "Ns.Class, Asm"]
+//                     [--pk VALUE ...] [--row "KEY=VALUE;KEY=VALUE" ...]
+//   BosHost report    --service "Ns.Class, Asm" [--filter KEY=VALUE ...]
+//   BosHost call      --service "Ns.Class, Asm" --method NAME [--arg VALUE ...]
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Kingdee.BOS;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Core.Report;
+using Kingdee.BOS.Host;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Orm.Metadata.DataEntity;
+using Kingdee.BOS.ServiceHelper;
+
+namespace BosHost
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            if (args.Length == 0)
+            {
+                Console.Error.WriteLine("usage: BosHost open|operation|report|call --option value ... (see Program.cs)");
+                return 2;
+            }
+            var options = new List<KeyValuePair<string, string>>();
+            for (int i = 1; i < args.Length; i++)
+            {
+                string key = args[i].StartsWith("--") ? args[i].Substring(2) : args[i];
+                string value = i + 1 < args.Length && !args[i + 1].StartsWith("--") ? args[++i] : string.Empty;
+                options.Add(new KeyValuePair<string, string>(key, value));
+            }
+            try
+            {
+                var host = new Host(Host.ContextFromSettings());
+                switch (args[0])
+                {
+                    case "open": Open(host, options); break;
+                    case "operation": Operation(host, options); break;
+                    case "report": Report(host, options); break;
+                    case "call": Call(host, options); break;
+                    default: throw new ArgumentException("unknown action " + args[0]);
+                }
+                return 0;
+            }
+            catch (Exception ex)
+            {
+                Exception inner = ex is System.Reflection.TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
+                Console.WriteLine("failed: " + inner.GetType().Name + ": " + inner.Message);
+                return 1;
+            }
+        }
+
+        private static string One(List<KeyValuePair<string, string>> options, string key)
+        {
+            return options.Where(o => o.Key == key).Select(o => o.Value).FirstOrDefault();
+        }
+
+        private static IEnumerable<string> All(List<KeyValuePair<string, string>> options, string key)
+        {
+            return options.Where(o => o.Key == key).Select(o => o.Value);
+        }
+
+        private static KeyValuePair<string, string> Pair(string text)
+        {
+            int eq = text.IndexOf('=');
+            return eq < 0 ? new KeyValuePair<string, string>(text, string.Empty) : new KeyValuePair<string, string>(text.Substring(0, eq), text.Substring(eq + 1));
+        }
+
+        private static void Open(Host host, List<KeyValuePair<string, string>> options)
+        {
+            string formId = One(options, "form");
+            var status = (OperationStatus)Enum.Parse(typeof(OperationStatus), One(options, "status") ?? "ADDNEW", true);
+            var custom = All(options, "param").Select(Pair).ToDictionary(p => p.Key, p => (object)p.Value);
+            HostFormView view = host.OpenForm(formId, All(options, "plugin").ToList(), status, One(options, "pk"), custom);
+            Console.WriteLine("form {0} opened, status {1}{2}", formId, view.OpenParameter.Status, view.OpenCancelled ? " (cancelled)" : string.Empty);
+            if (!view.OpenCancelled)
+            {
+                foreach (var o in options)
+                {
+                    switch (o.Key)
+                    {
+                        case "set":
+                            var kv = Pair(o.Value);
+                            int at = kv.Value.LastIndexOf('@');
+                            int row = -1;
+                            string value = kv.Value;
+                            if (at >= 0 && int.TryParse(kv.Value.Substring(at + 1), out row)) value = kv.Value.Substring(0, at);
+                            else row = -1;
+                            host.ChangeField(view, kv.Key, value, row);
+                            break;
+                        case "button": host.ClickButton(view, o.Value); break;
+                        case "baritem": host.ClickBarItem(view, o.Value); break;
+                        case "formop": view.InvokeFormOperation(o.Value); break;
+                    }
+                }
+            }
+            Print(view);
+        }
+
+        public static void Print(HostFormView view)
+        {
+            foreach (string r in view.Records) Console.WriteLine("  " + r);
+            foreach (string v in view.HostModel.ValuesSet) Console.WriteLine("  value: " + v);
+            foreach (string s in view.StyleCalls) Console.WriteLine("  style: " + s);
+            foreach (var c in view.Controls.Values.Where(c => !c.Visible || !c.Enabled || c.CustomProperties.Count > 0))
+            {
+                Console.WriteLine("  control: {0} visible={1} enabled={2}{3}", c.Key, c.Visible, c.Enabled,
+                    string.Concat(c.CustomProperties.Select(p => string.Format(" {0}={1}", p.Key, p.Value))));
+            }
+            foreach (string l in Kingdee.BOS.Log.Logger.Entries) Console.WriteLine("  log: " + l);
+        }
+
+        private static void Operation(Host host, List<KeyValuePair<string, string>> options)
+        {
+            string formId = One(options, "form");
+            var entities = new List<DynamicObject>();
+            var pks = All(options, "pk").Cast<object>().ToArray();
+            FormMetadata meta = FormMetadataStore.Find(formId);
+            if (pks.Length > 0)
+            {
+                entities.AddRange(BusinessDataServiceHelper.Load(host.Context, pks, meta.BusinessInfo.GetDynamicObjectType()));
+            }
+            foreach (string row in All(options, "row"))
+            {
+                var o = new DynamicObject(meta == null ? new DynamicObjectType(formId) : meta.BusinessInfo.GetDynamicObjectType());
+                foreach (var kv in row.Split(';').Where(x => x.Length > 0).Select(Pair)) o[kv.Key] = kv.Value;
+                entities.Add(o);
+            }
+            IOperationResult result = host.RunOperation(formId, One(options, "op"), All(options, "service").ToList(), entities.ToArray(), All(options, "validator").ToList());
+            Console.WriteLine("operation {0} on {1} entities: {2}", One(options, "op"), entities.Count, result.IsSuccess ? "done" : "refused");
+            foreach (var e in result.ValidationErrors) Console.WriteLine("  error: [{0}] {1}", e.DataEntityIndex, e.Message);
+            foreach (var r in result.OperateResult) Console.WriteLine("  result: {0} {1}", r.SuccessStatus ? "ok" : "failed", r.Message);
+        }
+
+        private static void Report(Host host, List<KeyValuePair<string, string>> options)
+        {
+            var filter = new RptParams();
+            var custom = new DynamicObject(new DynamicObjectType("Filter"));
+            foreach (var kv in All(options, "filter").Select(Pair)) custom[kv.Key] = kv.Value;
+            filter.FilterParameter.CustomFilter = custom;
+            DataTable rows = host.BuildReport(One(options, "service"), filter);
+            Console.WriteLine(string.Join("\t", rows.Columns.Cast<DataColumn>().Select(c => c.ColumnName)));
+            foreach (DataRow r in rows.Rows) Console.WriteLine(string.Join("\t", r.ItemArray.Select(Convert.ToString)));
+            Console.WriteLine("{0} rows", rows.Rows.Count);
+        }
+
+        private static void Call(Host host, List<KeyValuePair<string, string>> options)
+        {
+            object result = host.CallService(One(options, "service"), One(options, "method"), All(options, "arg").ToList());
+            Console.WriteLine(result == null ? "(no result)" : Kingdee.BOS.JSON.KDObjectConverter.SerializeObject(result));
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using IxbeNo.DE.Core;
+using IxbeNo.DE.Core.PlugIn;
+using Kingdee.BOS;
+using Kingdee.BOS.App.Data;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Host;
+using MySql.Data.MySqlClient;
+using Xunit;
+
+namespace BosHost.Tests
+{
+    public class CoreTests
+    {
+        private static Host NewHost()
+        {
+            Context ctx = Host.ContextFromSettings();
+            using (var conn = new MySqlConnection("Server=127.0.0.1;Port=3306;Uid=ixbeno;Pwd=ixbeno;SslMode=None"))
+            {
+                conn.Open();
+                new MySqlCommand("CREATE DATABASE IF NOT EXISTS " + ctx.DBId, conn).ExecuteNonQuery();
+            }
+            return new Host(ctx);
+        }
+
+        [Fact]
+        public void CYBillFormOpensViewOnlyWhenTheLicenceServiceRefuses()
+        {
+            var host = NewHost();
+            HostFormView view = host.OpenForm("DE_DemoBill", new[] { "BosHost.Tests.DemoBillPlugIn, BosHost.Tests" }, OperationStatus.ADDNEW);
+
+            Assert.False(view.OpenCancelled);
+            Assert.Equal(OperationStatus.VIEW, view.OpenParameter.Status);
+            Assert.Equal(OperationStatus.VIEW, DemoBillPlugIn.BoundStatus);
+        }
+
+        [Fact]
+        public void CoreListPlugInHasNoLicenceCheckAndDropsFormGrouping()
+        {
+            var host = NewHost();
+            FormMetadata meta = FormMetadataStore.Parse("{\"Id\":\"DE_GroupedList\",\"Entities\":[{\"Key\":\"FBillHead\",\"TableName\":\"T_DE_GROUPED\"}]}");
+            meta.BusinessInfo.GetForm().FormGroups = new List<string> { "ByShop" };
+            FormMetadataStore.Register(meta);
+
+            HostFormView view = host.OpenForm("DE_GroupedList", new[] { "IxbeNo.DE.Core.PlugIn.CoerceListView, IxbeNo.DE.Core" }, OperationStatus.EDIT);
+
+            Assert.Equal(OperationStatus.EDIT, view.OpenParameter.Status);
+            Assert.Null(meta.BusinessInfo.GetForm().FormGroups);
+        }
+
+        [Fact]
+        public void InstallOnADemoPlatformGetsTheTrialLicenceEvenWithSnAndCdkey()
+        {
+            var host = NewHost();
+            Context ctx = host.Context;
+            string schema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", "licence_tables.sql"));
+            foreach (string stmt in schema.Split(';'))
+            {
+                string sql = string.Join("\n", Array.FindAll(stmt.Split('\n'), l => !l.TrimStart().StartsWith("--")));
+                if (sql.Trim().Length > 0) DBUtils.Execute(ctx, sql);
+            }
+            DBUtils.Execute(ctx, "DELETE FROM t_talnovel_Storesn; DELETE FROM t_talnovel_cdkey; DELETE FROM t_talnovel_MapLisence;");
+            DBUtils.Execute(ctx, "INSERT INTO t_talnovel_Storesn (FID, SN) VALUES ('1', 'SN-0001'); INSERT INTO t_talnovel_cdkey (FID, CDKEY) VALUES ('1', 'CD-0001');");
+            DBUtils.Execute(ctx, "INSERT INTO t_talnovel_MapLisence (MODULEID, GROUPCODE, FAPPLICATIONTYPE, GROUPNUM) VALUES ('POS', 'CY_POS', 'POS', '0'), ('MOB', 'CY_MOB', 'MOB', '0');");
+
+            OrderInfo info = new GetOrderInformation().getOrderInformation(ctx);
+
+            Assert.Equal(0, info.VersionIdentification);
+            Assert.Equal(1, info.errcode);
+            Assert.Equal("当前版本为试用版！", info.description);
+            Assert.Equal(5, info.OrderInfoDetailList.Find(x => x.MODULEID == "POS").GROUPNUM);
+            Assert.Equal(0, info.OrderInfoDetailList.Find(x => x.MODULEID == "MOB").GROUPNUM);
+        }
+
+        [Fact]
+        public void FilterHelpersMatchNothingForNoOrganisationsAndJoinWithAnd()
+        {
+            Assert.Equal("FORGID = -1 ", AbstractCommonFilterPlugInExt.GetInFilter(null, "FORGID", new List<long>()));
+            Assert.Equal("FORGID IN (1,2)", AbstractCommonFilterPlugInExt.GetInFilter(null, "FORGID", new List<long> { 1, 2 }));
+            Assert.Equal("A=1 AND B=2", "A=1".AppendFilter("B=2"));
+            Assert.Equal("B=2", "".AppendFilter("B=2"));
+        }
+    }
+}
