@@ -1,0 +1,16 @@
+// Stand-in for the host platform: the fault a service operation replies with when it fails.
+using System;
+using System.Runtime.Serialization;
+
+namespace Kingdee.BOS.Rpc
+{
+    [DataContract]
+    public class ServiceFault
+    {
+        [DataMember]
+        public string Message { get; set; }
+
+        [DataMember]
+        public string StackTrace { get; set; }
+    }
+}
