@@ -30,6 +30,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         void UpdateView(string key);
         void UpdateView(string key, int row);
         void UpdateView();
+    void InvokeFieldUpdateService(string key, int row);
         void Refresh();
         void Close();
         void ReturnToParentWindow(FormResult result);

@@ -9,5 +9,6 @@ namespace Kingdee.BOS.Core.List
         ListSelectedRowCollection SelectedRowsInfo { get; }
     ListSelectedRowCollection CanDealWithRows { get; }
     ListSelectedRow CurrentSelectedRowInfo { get; }
+    ListSelectedRowCollection CurrentPageRowsInfo { get; }
     }
 }

@@ -52,6 +52,7 @@ namespace Kingdee.BOS.Host
         public IStyleManager StyleManager { get { return styleManager; } }
         public ListSelectedRowCollection SelectedRowsInfo { get; private set; }
         public ListSelectedRowCollection CanDealWithRows { get { return SelectedRowsInfo; } }
+    public ListSelectedRowCollection CurrentPageRowsInfo { get; private set; } = new ListSelectedRowCollection();
 
         public List<AbstractDynamicFormPlugIn> PlugIns { get; private set; }
 
@@ -141,7 +142,13 @@ namespace Kingdee.BOS.Host
             Record("update", "(all)");
         }
 
-        public void Refresh()
+        /// <summary>The host would run the field's update services (metadata formulas); the stand-in has none and records the call.</summary>
+    public void InvokeFieldUpdateService(string key, int row)
+    {
+        Record("field update service", key + "[" + row + "]");
+    }
+
+    public void Refresh()
         {
             Record("refresh", PageId);
         }

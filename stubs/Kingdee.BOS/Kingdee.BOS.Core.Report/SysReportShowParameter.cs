@@ -1,0 +1,13 @@
+// Stand-in for the host platform: what a plug-in asks the host to show when it opens a report.
+using System;
+using Kingdee.BOS.Core.DynamicForm;
+
+namespace Kingdee.BOS.Core.Report
+{
+    [Serializable]
+    public class SysReportShowParameter : DynamicFormShowParameter
+    {
+        public bool IsShowFilter { get; set; } = true;
+        public bool IsConnDetail { get; set; }
+    }
+}
