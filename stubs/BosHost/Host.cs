@@ -114,8 +114,9 @@ namespace BosHost
 
         /// <summary>Opens a form with the given plug-ins: PreOpenForm (which may cancel the open or
         /// change its parameters), OnInitialize, then the data (CreateNewData for a new bill, LoadData
-        /// for a bill opened by key), OnLoad, BeforeBindData and AfterBindData.</summary>
-        public HostFormView OpenForm(string formId, IEnumerable<string> plugInTypes, OperationStatus status = OperationStatus.ADDNEW, object pkValue = null, IDictionary<string, object> customParameters = null)
+        /// for a bill opened by key), OnLoad, BeforeBindData and AfterBindData. Entry rows given as
+        /// (entry key, "PROPERTY=VALUE;...") are put in the new data as the host puts loaded rows.</summary>
+        public HostFormView OpenForm(string formId, IEnumerable<string> plugInTypes, OperationStatus status = OperationStatus.ADDNEW, object pkValue = null, IDictionary<string, object> customParameters = null, IEnumerable<KeyValuePair<string, string>> entryRows = null)
         {
             FormMetadata meta = FormMetadataStore.Find(formId) ?? new FormMetadata();
             if (meta.BusinessInfo.GetForm().Id == null) meta.BusinessInfo.GetForm().Id = formId;
@@ -160,6 +161,15 @@ namespace BosHost
                 var create = new BizDataEventArgs { BizDataObject = model.DataObject };
                 foreach (var p in plugIns) p.CreateNewData(create);
                 if (create.BizDataObject != null) model.DataObject = create.BizDataObject;
+                foreach (var row in entryRows ?? new KeyValuePair<string, string>[0])
+                {
+                    model.CreateNewEntryRow(row.Key);
+                    DynamicObject entry = model.GetEntityDataObject(meta.BusinessInfo.GetEntity(row.Key), model.GetEntryRowCount(row.Key) - 1);
+                    foreach (string pair in row.Value.Split(';').Where(x => x.Contains("=")))
+                    {
+                        entry[pair.Substring(0, pair.IndexOf('='))] = pair.Substring(pair.IndexOf('=') + 1);
+                    }
+                }
                 foreach (var p in plugIns) p.AfterCreateNewData(EventArgs.Empty);
             }
             foreach (var p in plugIns) p.AfterCreateModelData(EventArgs.Empty);

@@ -2,7 +2,7 @@
 // makes a Context, runs one action on a plug-in or service of the product and prints what it did.
 //
 //   BosHost open      --form FORMID --plugin "Ns.Class, Asm" [--plugin ...] [--status ADDNEW|EDIT|VIEW]
-//                     [--pk VALUE] [--param KEY=VALUE] then, in order: [--set KEY=VALUE[@ROW]]
+//                     [--pk VALUE] [--param KEY=VALUE] [--entry ENTRYKEY:PROPERTY=VALUE;...] then, in order: [--set KEY=VALUE[@ROW]]
 //                     [--button KEY] [--baritem KEY] [--formop OPERATION]
 //   BosHost operation --form FORMID --op OPERATION --service "Ns.Class, Asm" [--validator "Ns.Class, Asm"]
 //                     [--pk VALUE ...] [--row "KEY=VALUE;KEY=VALUE" ...]
@@ -81,7 +81,8 @@ namespace BosHost
             string formId = One(options, "form");
             var status = (OperationStatus)Enum.Parse(typeof(OperationStatus), One(options, "status") ?? "ADDNEW", true);
             var custom = All(options, "param").Select(Pair).ToDictionary(p => p.Key, p => (object)p.Value);
-            HostFormView view = host.OpenForm(formId, All(options, "plugin").ToList(), status, One(options, "pk"), custom);
+            var rows = All(options, "entry").Select(e => new KeyValuePair<string, string>(e.Substring(0, e.IndexOf(':')), e.Substring(e.IndexOf(':') + 1))).ToList();
+            HostFormView view = host.OpenForm(formId, All(options, "plugin").ToList(), status, One(options, "pk"), custom, rows);
             Console.WriteLine("form {0} opened, status {1}{2}", formId, view.OpenParameter.Status, view.OpenCancelled ? " (cancelled)" : string.Empty);
             if (!view.OpenCancelled)
             {
