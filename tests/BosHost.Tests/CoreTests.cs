@@ -75,6 +75,25 @@ namespace BosHost.Tests
         }
 
         [Fact]
+        public void BaseDataIdOfAHeaderFieldIgnoresTheRowAndIsZeroWhenNotBaseDataOrEmpty()
+        {
+            var host = NewHost();
+            FormMetadataStore.Register(FormMetadataStore.Parse("{\"Id\":\"DE_SettleBill\",\"Entities\":[{\"Key\":\"FBillHead\",\"TableName\":\"T_DE_SETTLE\",\"Fields\":[" +
+                "{\"Key\":\"FSettleOrgId\",\"PropertyName\":\"SettleOrgId\",\"Type\":\"object\",\"LookUpObjectId\":\"ORG_Organizations\"}," +
+                "{\"Key\":\"FPayOrgId\",\"PropertyName\":\"PayOrgId\",\"Type\":\"object\",\"LookUpObjectId\":\"ORG_Organizations\"}," +
+                "{\"Key\":\"FRemark\",\"PropertyName\":\"Remark\"}]}]}"));
+            HostFormView view = host.OpenForm("DE_SettleBill", new[] { "BosHost.Tests.DemoBillPlugIn, BosHost.Tests" });
+            var org = new Kingdee.BOS.Orm.DataEntity.DynamicObject();
+            org["Id"] = 100012L;
+            view.Model.SetValue("FSettleOrgId", org);
+            view.Model.SetValue("FRemark", "100012");
+
+            Assert.Equal(100012L, view.Model.GetBaseDataID("FSettleOrgId", 3));
+            Assert.Equal(0L, view.Model.GetBaseDataID("FPayOrgId"));
+            Assert.Equal(0L, view.Model.GetBaseDataID("FRemark"));
+        }
+
+        [Fact]
         public void FilterHelpersMatchNothingForNoOrganisationsAndJoinWithAnd()
         {
             Assert.Equal("FORGID = -1 ", AbstractCommonFilterPlugInExt.GetInFilter(null, "FORGID", new List<long>()));

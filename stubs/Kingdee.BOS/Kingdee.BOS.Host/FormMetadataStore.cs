@@ -1,6 +1,6 @@
 // Stand-in for the host platform: where the host keeps form metadata. The stand-in reads a plain
 // form description, METADATAPATH/FORMID.json:
-// {"Id","Name","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","Fields":[{"Key","FieldName","PropertyName","Type","LookUpObjectId"}]}]};
+// {"Id","Name","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","Fields":[{"Key","FieldName","PropertyName","Type" (string, int, long, decimal, bool, datetime, object),"LookUpObjectId","LookUpTable"}]}]};
 // the first entity is the header.
 using System;
 using System.Collections.Generic;
@@ -94,6 +94,7 @@ namespace Kingdee.BOS.Host
                 case "decimal": return typeof(decimal);
                 case "bool": return typeof(bool);
                 case "datetime": return typeof(DateTime);
+            case "object": return typeof(object);
                 default: return typeof(string);
             }
         }
