@@ -272,18 +272,19 @@ namespace BosHost
             return result;
         }
 
-        /// <summary>Builds a report's data: Initialize, then BuilderReportSqlAndTempTable fills a work
-        /// table, whose rows GetList reads; the work table is dropped afterwards.</summary>
+        /// <summary>Builds a report's data: Initialize, then BuilderReportSqlAndTempTable fills the work
+        /// table the service names (GetTableName), whose rows GetList reads; the work table is dropped
+        /// afterwards.</summary>
         public DataTable BuildReport(string serviceType, IRptParams filter)
         {
             var service = (SysReportBaseService)Create(serviceType);
             service.Context = Context;
             service.Initialize();
-            string table = "TMP_RPT_" + Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant();
+            string table = service.GetTableName();
             try
             {
                 service.BuilderReportSqlAndTempTable(filter, table);
-                return service.GetList(filter, table);
+                return service.GetList(filter);
             }
             finally
             {

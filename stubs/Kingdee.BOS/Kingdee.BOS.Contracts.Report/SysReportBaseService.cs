@@ -1,6 +1,8 @@
 // Stand-in for the host platform: the base of report services. The host calls Initialize, then
-// BuilderReportSqlAndTempTable to fill a work table, and reads the rows from it.
+// BuilderReportSqlAndTempTable to fill the work table GetTableName names, and reads its rows with
+// GetList.
 using System;
+using System.Collections.Generic;
 using System.Data;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.Report;
@@ -9,6 +11,8 @@ namespace Kingdee.BOS.Contracts.Report
 {
     public abstract class SysReportBaseService
     {
+        private string tableName;
+
         protected SysReportBaseService()
         {
             ReportProperty = new ReportProperty();
@@ -29,17 +33,43 @@ namespace Kingdee.BOS.Contracts.Report
             return new ReportTitles();
         }
 
+        public virtual ReportHeader GetReportHeaders(IRptParams filter)
+        {
+            return new ReportHeader();
+        }
+
+        public virtual List<SummaryField> GetSummaryColumnInfo(IRptParams filter)
+        {
+            return new List<SummaryField>();
+        }
+
         public virtual void BuilderReportSqlAndTempTable(IRptParams filter, string tableName)
         {
         }
 
-        /// <summary>The rows of the work table, in identity order when the table has that column.</summary>
-        public virtual DataTable GetList(IRptParams filter, string tableName)
+        /// <summary>The work table the report fills: a name made once per report instance.</summary>
+        public virtual string GetTableName()
         {
-            return DBUtils.ExecuteDataSet(Context, "SELECT * FROM " + tableName).Tables[0];
+            if (tableName == null) tableName = "TMP_RPT_" + Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant();
+            return tableName;
+        }
+
+        /// <summary>The rows of the work table.</summary>
+        public virtual DataTable GetList(IRptParams filter)
+        {
+            return DBUtils.ExecuteDataSet(Context, "SELECT * FROM " + GetTableName()).Tables[0];
+        }
+
+        public virtual int GetRowsCount(IRptParams filter)
+        {
+            return DBUtils.ExecuteScalar<int>(Context, "SELECT COUNT(1) FROM " + GetTableName(), 0);
         }
 
         public virtual void CloseReport()
+        {
+        }
+
+        public virtual void CloseReportInstance()
         {
         }
     }

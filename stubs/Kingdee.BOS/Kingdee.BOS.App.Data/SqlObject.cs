@@ -1,7 +1,8 @@
 // Stand-in for the host platform: one SQL statement with its parameters, for batches.
 using System.Collections.Generic;
+using Kingdee.BOS;
 
-namespace Kingdee.BOS
+namespace Kingdee.BOS.App.Data
 {
     public class SqlObject
     {
