@@ -297,12 +297,20 @@ namespace BosHost
         /// context, the others take the given texts in order, converted to their types.</summary>
         public object CallService(string serviceType, string method, IList<string> args)
         {
-            object service = Create(serviceType);
-            MethodInfo m = service.GetType().GetMethods().FirstOrDefault(x => x.Name == method && x.GetParameters().Count(p => p.ParameterType != typeof(Context)) == args.Count);
+            SetResolver();
+            Type type = ServicesContainer.ResolveType(serviceType);
+            if (type == null) throw new KDException("BosHost", "class not found: " + serviceType);
+            MethodInfo m = type.GetMethods().FirstOrDefault(x => x.Name == method && x.GetParameters().Count(p => p.ParameterType != typeof(Context)) == args.Count);
             if (m == null) throw new KDException("BosHost", string.Format("{0} has no method {1} taking {2} values", serviceType, method, args.Count));
             int i = 0;
-            object[] values = m.GetParameters().Select(p => p.ParameterType == typeof(Context) ? (object)Context : Convert.ChangeType(args[i++], p.ParameterType)).ToArray();
-            return m.Invoke(m.IsStatic ? null : service, values);
+            object[] values = m.GetParameters().Select(p => p.ParameterType == typeof(Context) ? (object)Context : ConvertArg(args[i++], p.ParameterType)).ToArray();
+            return m.Invoke(m.IsStatic ? null : Activator.CreateInstance(type), values);
+        }
+
+        private static object ConvertArg(string text, Type type)
+        {
+            Type t = Nullable.GetUnderlyingType(type) ?? type;
+            return t.IsEnum ? Enum.Parse(t, text, true) : Convert.ChangeType(text, t);
         }
     }
 }
