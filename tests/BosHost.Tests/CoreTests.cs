@@ -94,6 +94,28 @@ namespace BosHost.Tests
         }
 
         [Fact]
+        public void NestedEntryLookupFilterKeepsApprovedRowsOfTheForeignKeyAndLeavesOutWhatOtherRowsHold()
+        {
+            var host = NewHost();
+            FormMetadataStore.Register(FormMetadataStore.Parse("{\"Id\":\"DE_FoodGroup\",\"Entities\":[{\"Key\":\"FBillHead\",\"TableName\":\"T_DE_FOODGROUP\"}," +
+                "{\"Key\":\"FEntity\",\"Entry\":true,\"TableName\":\"T_DE_FOODGROUPENTRY\",\"Fields\":[{\"Key\":\"FFoodId\",\"PropertyName\":\"FoodId\",\"Type\":\"object\",\"LookUpObjectId\":\"DE_Food\"}]}]}"));
+            HostFormView view = host.OpenForm("DE_FoodGroup", new[] { "BosHost.Tests.DemoBillPlugIn, BosHost.Tests" });
+            var plugIn = (Kingdee.BOS.Core.Bill.PlugIn.AbstractBillPlugIn)view.PlugIns[0];
+            foreach (long? id in new long?[] { 5, null, 9 })
+            {
+                view.Model.CreateNewEntryRow("FEntity");
+                if (id == null) continue;
+                var food = new Kingdee.BOS.Orm.DataEntity.DynamicObject();
+                food["Id"] = id.Value;
+                view.Model.SetValue("FFoodId", food, view.Model.GetEntryRowCount("FEntity") - 1);
+            }
+            var nested = new NestedEntryEventArgs { HostEntry = "FEntity", MapObjKey = "FoodId", PrimaryKey = "FID", ForeignKey = "FGroupId", ForeignKeyValue = "3", MutexValue = "'7'" };
+
+            Assert.Equal(" FDOCUMENTSTATUS='C' and FGroupId=3 and FID not in ('7') and FID NOT IN (5,9)", plugIn.GetSubEntityFilter(nested, 1));
+            Assert.Equal(" FDOCUMENTSTATUS='C' and FGroupId=3 and FID not in ('7') and FID NOT IN (5,0,9)", plugIn.GetSubEntityFilter(nested));
+        }
+
+        [Fact]
         public void FilterHelpersMatchNothingForNoOrganisationsAndJoinWithAnd()
         {
             Assert.Equal("FORGID = -1 ", AbstractCommonFilterPlugInExt.GetInFilter(null, "FORGID", new List<long>()));
