@@ -61,7 +61,7 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn
         public virtual void EntityRowDoubleClick(EntityRowClickEventArgs e) { }
         public virtual void HeaderCellClick(EntityRowClickEventArgs e) { }
         public virtual void RowExpanding(EntityRowClickEventArgs e) { }
-    public virtual void EntryButtonCellClick(EntryButtonCellClickEventArgs e) { }
+        public virtual void EntryButtonCellClick(EntryButtonCellClickEventArgs e) { }
         public virtual void FieldLabelClick(FieldLabelClickArgs e) { }
         public virtual void CustomEvents(CustomEventsArgs e) { }
         public virtual void TabItemSelectedChange(TabItemSelectedChangeEventArgs e) { }

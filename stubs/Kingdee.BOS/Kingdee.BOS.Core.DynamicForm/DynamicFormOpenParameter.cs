@@ -22,15 +22,15 @@ namespace Kingdee.BOS.Core.DynamicForm
         public string PageId { get; set; }
         public string ParentPageId { get; set; }
         public string LayoutId { get; set; }
-    public string SubSystemId { get; set; }
+        public string SubSystemId { get; set; }
         public OperationStatus Status { get; set; }
         public object PkValue { get; set; }
         public CreateFrom CreateFrom { get; set; }
-    public Context Context { get; set; }
-    public string ServiceName { get; set; }
-    public string DefaultBillTypeId { get; set; }
-    public string DefaultBusinessFlowId { get; set; }
-    public Kingdee.BOS.Core.CommonFilter.FilterParameter FilterParameter { get; set; } = new Kingdee.BOS.Core.CommonFilter.FilterParameter();
+        public Context Context { get; set; }
+        public string ServiceName { get; set; }
+        public string DefaultBillTypeId { get; set; }
+        public string DefaultBusinessFlowId { get; set; }
+        public Kingdee.BOS.Core.CommonFilter.FilterParameter FilterParameter { get; set; } = new Kingdee.BOS.Core.CommonFilter.FilterParameter();
         public FormMetadata FormMetaData { get; set; }
 
         public object GetCustomParameter(string key)

@@ -25,6 +25,6 @@ namespace Kingdee.BOS.Core.DynamicForm
         public Dictionary<string, string> CustomParams { get; private set; }
         public Dictionary<string, object> CustomComplexParams { get; private set; }
         public bool MultiSelect { get; set; }
-    public string PermissionItemId { get; set; }
+        public string PermissionItemId { get; set; }
     }
 }

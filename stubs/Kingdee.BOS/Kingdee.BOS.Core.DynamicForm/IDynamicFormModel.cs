@@ -21,6 +21,9 @@ namespace Kingdee.BOS.Core.DynamicForm
         void SetItemValueByNumber(string key, string number, int row);
         int GetEntryRowCount(string entryKey);
         void CreateNewEntryRow(string entryKey);
+        void BatchCreateNewEntryRow(string entryKey, int count);
+        bool TryGetEntryCurrentRow(string entryKey, out DynamicObject rowData, out int rowIndex);
+        bool DataChanged { get; set; }
         void DeleteEntryRow(string entryKey, int row);
         void DeleteEntryData(string entryKey);
         int GetEntryCurrentRowIndex(string entryKey);
@@ -29,8 +32,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         DynamicObject GetEntityDataObject(Entity entity, int row);
         object GetPKValue();
         string SubSytemId { get; }
-    T GetService<T>();
-    void BeginIniti();
+        T GetService<T>();
+        void BeginIniti();
         void EndIniti();
     }
 }

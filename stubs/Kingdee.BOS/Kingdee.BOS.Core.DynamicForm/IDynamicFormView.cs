@@ -30,12 +30,14 @@ namespace Kingdee.BOS.Core.DynamicForm
         void UpdateView(string key);
         void UpdateView(string key, int row);
         void UpdateView();
-    void InvokeFieldUpdateService(string key, int row);
+        void SetEntityFocusRow(string entityKey, int row);
+        void SendDynamicFormAction(IDynamicFormView view);
+        void InvokeFieldUpdateService(string key, int row);
         void Refresh();
         void Close();
         void ReturnToParentWindow(FormResult result);
-    void ReturnToParentWindow(object returnData);
-    IDynamicFormView GetView(string pageId);
+        void ReturnToParentWindow(object returnData);
+        IDynamicFormView GetView(string pageId);
         bool InvokeFormOperation(string operation);
         Control GetControl(string key);
         T GetControl<T>(string key) where T : Control;

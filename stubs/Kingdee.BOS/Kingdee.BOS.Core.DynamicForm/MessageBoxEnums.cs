@@ -40,6 +40,6 @@ namespace Kingdee.BOS.Core.DynamicForm
         InCurrentForm = 5,
         InContainer = 6,
         NonModal = 7,
-    Embedded = 8
+        Embedded = 8
     }
 }

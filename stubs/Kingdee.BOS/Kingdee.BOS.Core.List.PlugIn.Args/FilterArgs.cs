@@ -14,14 +14,14 @@ namespace Kingdee.BOS.Core.List.PlugIn.Args
         public string SortString { get; set; }
         public DynamicObject CustomFilter { get; set; }
         public string AppendQueryOrderby { get; set; }
-    public string StatusFilterString { get; set; }
-    public List<Kingdee.BOS.Core.List.ColumnField> ColumnFields { get; set; } = new List<Kingdee.BOS.Core.List.ColumnField>();
+        public string StatusFilterString { get; set; }
+        public List<Kingdee.BOS.Core.List.ColumnField> ColumnFields { get; set; } = new List<Kingdee.BOS.Core.List.ColumnField>();
 
-    /// <summary>Adds a clause to the list's filter, joined by AND.</summary>
-    public void AppendQueryFilter(string filter)
-    {
-        if (string.IsNullOrWhiteSpace(filter)) return;
-        FilterString = string.IsNullOrWhiteSpace(FilterString) ? filter : "(" + FilterString + ") AND (" + filter + ")";
-    }
+        /// <summary>Adds a clause to the list's filter, joined by AND.</summary>
+        public void AppendQueryFilter(string filter)
+        {
+            if (string.IsNullOrWhiteSpace(filter)) return;
+            FilterString = string.IsNullOrWhiteSpace(FilterString) ? filter : "(" + FilterString + ") AND (" + filter + ")";
+        }
     }
 }

@@ -7,8 +7,8 @@ namespace Kingdee.BOS.Core.List
     public interface IListView : IDynamicFormView
     {
         ListSelectedRowCollection SelectedRowsInfo { get; }
-    ListSelectedRowCollection CanDealWithRows { get; }
-    ListSelectedRow CurrentSelectedRowInfo { get; }
-    ListSelectedRowCollection CurrentPageRowsInfo { get; }
+        ListSelectedRowCollection CanDealWithRows { get; }
+        ListSelectedRow CurrentSelectedRowInfo { get; }
+        ListSelectedRowCollection CurrentPageRowsInfo { get; }
     }
 }

@@ -9,8 +9,8 @@ namespace Kingdee.BOS.Core.List
     {
         public bool IsLookUp { get; set; }
         public bool IsShowQuickFilter { get; set; }
-    public bool IsIsolationOrg { get; set; }
-    public int ListType { get; set; }
-    public ListRegularFilterParameter ListFilterParameter { get; set; } = new ListRegularFilterParameter();
+        public bool IsIsolationOrg { get; set; }
+        public int ListType { get; set; }
+        public ListRegularFilterParameter ListFilterParameter { get; set; } = new ListRegularFilterParameter();
     }
 }

@@ -9,21 +9,21 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
     {
         public string Id { get; set; }
         public string Name { get; set; }
-    public bool SupportPermissionControl { get; set; }
-    public LinkSet LinkSet { get; set; } = new LinkSet();
-    public int IsCanIssue { get; set; }
-    public string FormServiceName { get; set; }
+        public bool SupportPermissionControl { get; set; }
+        public LinkSet LinkSet { get; set; } = new LinkSet();
+        public int IsCanIssue { get; set; }
+        public string FormServiceName { get; set; }
 
-    public object GetFormServiceProvider(bool isWebService)
-    {
-        return null;
-    }
+        public object GetFormServiceProvider(bool isWebService)
+        {
+            return null;
+        }
 
-    /// <summary>The form's plug-ins: none registered on a form described to the stand-in.</summary>
-    public System.Collections.Generic.List<Kingdee.BOS.Core.DynamicForm.PlugIn.AbstractDynamicFormPlugIn> CreateFormPlugIns()
-    {
-        return new System.Collections.Generic.List<Kingdee.BOS.Core.DynamicForm.PlugIn.AbstractDynamicFormPlugIn>();
-    }
+        /// <summary>The form's plug-ins: none registered on a form described to the stand-in.</summary>
+        public System.Collections.Generic.List<Kingdee.BOS.Core.DynamicForm.PlugIn.AbstractDynamicFormPlugIn> CreateFormPlugIns()
+        {
+            return new System.Collections.Generic.List<Kingdee.BOS.Core.DynamicForm.PlugIn.AbstractDynamicFormPlugIn>();
+        }
         public object FormGroups { get; set; }
         public string PkFieldName { get; set; } = "FID";
     }

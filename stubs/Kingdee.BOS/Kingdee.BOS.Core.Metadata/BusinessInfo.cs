@@ -43,17 +43,17 @@ namespace Kingdee.BOS.Core.Metadata
         }
 
         public bool ContainsKey(string key)
-    {
-        return GetField(key) != null || GetEntity(key) != null;
-    }
+        {
+            return GetField(key) != null || GetEntity(key) != null;
+        }
 
-    /// <summary>The header's table.</summary>
-    public TableInfo RootTable
-    {
-        get { return new TableInfo { Entity = Entrys.Count == 0 ? null : Entrys[0] }; }
-    }
+        /// <summary>The header's table.</summary>
+        public TableInfo RootTable
+        {
+            get { return new TableInfo { Entity = Entrys.Count == 0 ? null : Entrys[0] }; }
+        }
 
-    public Field GetField(string key)
+        public Field GetField(string key)
         {
             return Entrys.SelectMany(x => x.Fields).FirstOrDefault(f => string.Equals(f.Key, key, StringComparison.OrdinalIgnoreCase));
         }

@@ -9,7 +9,7 @@ namespace Kingdee.BOS.Core.Metadata
     {
         private readonly FormAppearance appearance = new FormAppearance();
 
-    public string Id { get; set; }
+        public string Id { get; set; }
 
         public FormAppearance GetFormAppearance()
         {

@@ -14,7 +14,7 @@ namespace Kingdee.BOS.Core.Permission.Objects
         public string PermissionItemId { get; set; }
         public System.Collections.Generic.List<long> OrgIds { get; set; }
         public string SubSystemId { get; set; }
-    public bool IsLookUp { get; set; }
+        public bool IsLookUp { get; set; }
         public Kingdee.BOS.Core.Metadata.BusinessInfo BusinessInfo { get; set; }
     }
 }

@@ -94,7 +94,7 @@ namespace Kingdee.BOS.Host
                 case "decimal": return typeof(decimal);
                 case "bool": return typeof(bool);
                 case "datetime": return typeof(DateTime);
-            case "object": return typeof(object);
+                case "object": return typeof(object);
                 default: return typeof(string);
             }
         }

@@ -83,6 +83,7 @@ namespace Kingdee.BOS.Host
             if (o == null) throw new KDException("Model", string.Format("no row {0} for {1}", row, key));
             object old = o.DynamicObjectType.Properties.Contains(property) ? o[property] : null;
             o[property] = value;
+            DataChanged = true;
             ValuesSet.Add(string.Format("{0}{1} = {2}", key, row >= 0 ? "[" + row + "]" : string.Empty, value));
             if (initiDepth == 0 && ValueChanged != null && !Equals(old, value)) ValueChanged(key, value, old, row);
         }
@@ -117,6 +118,21 @@ namespace Kingdee.BOS.Host
             rows.Add(row);
             currentRows[entryKey] = rows.Count - 1;
         }
+
+        public void BatchCreateNewEntryRow(string entryKey, int count)
+        {
+            for (int i = 0; i < count; i++) CreateNewEntryRow(entryKey);
+        }
+
+        public bool TryGetEntryCurrentRow(string entryKey, out DynamicObject rowData, out int rowIndex)
+        {
+            rowIndex = GetEntryCurrentRowIndex(entryKey);
+            rowData = GetEntityDataObject(EntityOf(entryKey), rowIndex);
+            return rowData != null;
+        }
+
+        /// <summary>Whether the data was changed since it was made or loaded; set by each change.</summary>
+        public bool DataChanged { get; set; }
 
         public void DeleteEntryRow(string entryKey, int row)
         {

@@ -52,7 +52,7 @@ namespace Kingdee.BOS.Host
         public IStyleManager StyleManager { get { return styleManager; } }
         public ListSelectedRowCollection SelectedRowsInfo { get; private set; }
         public ListSelectedRowCollection CanDealWithRows { get { return SelectedRowsInfo; } }
-    public ListSelectedRowCollection CurrentPageRowsInfo { get; private set; } = new ListSelectedRowCollection();
+        public ListSelectedRowCollection CurrentPageRowsInfo { get; private set; } = new ListSelectedRowCollection();
 
         public List<AbstractDynamicFormPlugIn> PlugIns { get; private set; }
 
@@ -61,7 +61,7 @@ namespace Kingdee.BOS.Host
         public List<DynamicFormShowParameter> ShownForms { get; private set; }
         public List<string> StyleCalls { get { return styleManager.Calls; } }
         public bool Closed { get; private set; }
-    public bool OpenCancelled { get; set; }
+        public bool OpenCancelled { get; set; }
         public FormResult ReturnedResult { get; private set; }
 
         /// <summary>The answer given to message boxes that ask one; none when null.</summary>
@@ -143,12 +143,23 @@ namespace Kingdee.BOS.Host
         }
 
         /// <summary>The host would run the field's update services (metadata formulas); the stand-in has none and records the call.</summary>
-    public void InvokeFieldUpdateService(string key, int row)
-    {
-        Record("field update service", key + "[" + row + "]");
-    }
+        public void InvokeFieldUpdateService(string key, int row)
+        {
+            Record("field update service", key + "[" + row + "]");
+        }
 
-    public void Refresh()
+        public void SetEntityFocusRow(string entityKey, int row)
+        {
+            HostModel.SetEntryCurrentRowIndex(entityKey, row);
+            Record("focus row", entityKey + "[" + row + "]");
+        }
+
+        /// <summary>The host would send the other view's pending client actions along with this one's; nothing is pending here.</summary>
+        public void SendDynamicFormAction(IDynamicFormView view)
+        {
+        }
+
+        public void Refresh()
         {
             Record("refresh", PageId);
         }
@@ -167,40 +178,40 @@ namespace Kingdee.BOS.Host
 
         /// <summary>Runs an operation of the form: BeforeDoOperation (which may cancel), then AfterDoOperation.</summary>
         public void ReturnToParentWindow(object returnData)
-    {
-        ReturnToParentWindow(returnData as FormResult ?? new FormResult(returnData));
-    }
+        {
+            ReturnToParentWindow(returnData as FormResult ?? new FormResult(returnData));
+        }
 
-    public IDynamicFormView GetView(string pageId)
-    {
-        return CommonSession.GetCurrent(Context.UserToken).SessionManager.Get(pageId);
-    }
+        public IDynamicFormView GetView(string pageId)
+        {
+            return CommonSession.GetCurrent(Context.UserToken).SessionManager.Get(pageId);
+        }
 
-    public ListSelectedRow CurrentSelectedRowInfo { get { return SelectedRowsInfo.Count == 0 ? null : SelectedRowsInfo[0]; } }
+        public ListSelectedRow CurrentSelectedRowInfo { get { return SelectedRowsInfo.Count == 0 ? null : SelectedRowsInfo[0]; } }
 
-    public void Initialize(DynamicFormOpenParameter openParameter, object formServiceProvider)
-    {
-    }
+        public void Initialize(DynamicFormOpenParameter openParameter, object formServiceProvider)
+        {
+        }
 
-    public void LoadData()
-    {
-        Record("load data", Convert.ToString(OpenParameter.PkValue));
-    }
+        public void LoadData()
+        {
+            Record("load data", Convert.ToString(OpenParameter.PkValue));
+        }
 
-    public void MainBarItemClick(string barItemKey)
-    {
-        var e = new BarItemClickEventArgs(barItemKey);
-        foreach (var p in PlugIns) p.BarItemClick(e);
-        Record("bar item", barItemKey);
-    }
+        public void MainBarItemClick(string barItemKey)
+        {
+            var e = new BarItemClickEventArgs(barItemKey);
+            foreach (var p in PlugIns) p.BarItemClick(e);
+            Record("bar item", barItemKey);
+        }
 
-    public void CustomEvents(string key, string eventName, string eventArgs)
-    {
-        var e = new CustomEventsArgs(key, eventName, eventArgs);
-        foreach (var p in PlugIns) p.CustomEvents(e);
-    }
+        public void CustomEvents(string key, string eventName, string eventArgs)
+        {
+            var e = new CustomEventsArgs(key, eventName, eventArgs);
+            foreach (var p in PlugIns) p.CustomEvents(e);
+        }
 
-    public bool InvokeFormOperation(string operation)
+        public bool InvokeFormOperation(string operation)
         {
             var before = new BeforeDoOperationEventArgs(operation);
             foreach (var p in PlugIns) p.BeforeDoOperation(before);

@@ -13,6 +13,6 @@ namespace Kingdee.BOS.ProductModel
 
         public KDProductBOS BOS { get; private set; }
         public bool IsPublicCloud { get; set; }
-    public bool IsSubscriptionRegControlPolicy { get; set; }
+        public bool IsSubscriptionRegControlPolicy { get; set; }
     }
 }
