@@ -22,7 +22,7 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Metadata.FormOperation;
+using Kingdee.BOS.Core.Metadata.FormElement;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.Validation;
 using Kingdee.BOS.Host;
@@ -240,7 +240,7 @@ namespace BosHost
             }
             var prepare = new PreparePropertysEventArgs { FieldKeys = new List<string>() };
             foreach (var p in plugIns) p.OnPreparePropertys(prepare);
-            var add = new AddValidatorsEventArgs { Validators = new List<AbstractValidator>(), DataEntitys = dataEntities };
+            var add = new AddValidatorsEventArgs { Validators = new List<AbstractValidator>(), DataEntities = dataEntities };
             foreach (var p in plugIns) p.OnAddValidators(add);
             if (validatorTypes != null) add.Validators.AddRange(validatorTypes.Select(t => (AbstractValidator)Create(t)));
 
@@ -258,7 +258,7 @@ namespace BosHost
                 result.IsSuccess = false;
                 return result;
             }
-            var beforeTx = new BeforeExecuteOperationTransaction(dataEntities);
+            var beforeTx = new BeforeExecuteOperationTransaction(dataEntities) { SelectedRows = extended };
             foreach (var p in plugIns) p.BeforeExecuteOperationTransaction(beforeTx);
             if (beforeTx.Cancel)
             {
@@ -267,7 +267,7 @@ namespace BosHost
             }
             foreach (var p in plugIns) p.BeginOperationTransaction(new BeginOperationTransactionArgs(dataEntities));
             foreach (var p in plugIns) p.EndOperationTransaction(new EndOperationTransactionArgs(dataEntities));
-            foreach (var p in plugIns) p.AfterExecuteOperationTransaction(new AfterExecuteOperationTransaction(dataEntities));
+            foreach (var p in plugIns) p.AfterExecuteOperationTransaction(new AfterExecuteOperationTransaction(dataEntities) { SelectedRows = extended });
             result.SuccessDataEnity = dataEntities;
             return result;
         }

@@ -10,5 +10,6 @@ namespace Kingdee.BOS.Core.Bill.PlugIn.Args
 {
     public class BeforeSaveEventArgs : CancelEventArgs
     {
+        public DynamicObject[] DynamicObjects { get; set; }
     }
 }

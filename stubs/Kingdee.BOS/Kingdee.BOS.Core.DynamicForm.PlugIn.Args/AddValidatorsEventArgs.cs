@@ -10,6 +10,6 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
     public class AddValidatorsEventArgs : EventArgs
     {
         public List<Kingdee.BOS.Core.Validation.AbstractValidator> Validators { get; set; }
-        public DynamicObject[] DataEntitys { get; set; }
+        public DynamicObject[] DataEntities { get; set; }
     }
 }

@@ -9,13 +9,13 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 {
     public class AfterDoOperationEventArgs : EventArgs
     {
-        public AfterDoOperationEventArgs(object operation, IOperationResult operationResult=null)
+        public AfterDoOperationEventArgs(DynamicFormOperation operation, IOperationResult operationResult=null)
         {
             Operation = operation;
             OperationResult = operationResult;
         }
 
-        public object Operation { get; set; }
+        public DynamicFormOperation Operation { get; set; }
         public IOperationResult OperationResult { get; set; }
         public bool ExecuteResult { get; set; }
     }

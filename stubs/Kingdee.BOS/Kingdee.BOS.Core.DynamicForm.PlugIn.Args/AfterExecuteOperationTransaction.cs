@@ -15,5 +15,6 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         }
 
         public DynamicObject[] DataEntitys { get; set; }
+        public IEnumerable<Kingdee.BOS.Core.ExtendedDataEntity> SelectedRows { get; set; }
     }
 }

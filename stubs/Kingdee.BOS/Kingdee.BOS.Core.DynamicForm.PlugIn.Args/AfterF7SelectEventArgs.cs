@@ -7,7 +7,7 @@ using Kingdee.BOS.Core.Metadata;
 
 namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 {
-    public class AfterF7SelectEventArgs : EventArgs
+    public class AfterF7SelectEventArgs : CancelEventArgs
     {
         public AfterF7SelectEventArgs(string fieldKey, int row)
         {
@@ -17,7 +17,6 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public string FieldKey { get; set; }
         public int Row { get; set; }
-        public object SelectResult { get; set; }
-        public object SelectResultRows { get; set; }
+        public Kingdee.BOS.Core.List.ListSelectedRowCollection SelectRows { get; set; }
     }
 }

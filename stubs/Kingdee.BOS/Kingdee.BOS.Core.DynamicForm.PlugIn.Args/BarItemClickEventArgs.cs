@@ -17,6 +17,5 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public string BarItemKey { get; set; }
         public string ParentKey { get; set; }
-        public string ParentKey2 { get; set; }
     }
 }

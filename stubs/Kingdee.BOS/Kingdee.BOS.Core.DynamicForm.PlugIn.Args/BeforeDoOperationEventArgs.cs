@@ -9,13 +9,15 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 {
     public class BeforeDoOperationEventArgs : CancelEventArgs
     {
-        public BeforeDoOperationEventArgs(object operation, Kingdee.BOS.Orm.OperateOption option=null)
+        public BeforeDoOperationEventArgs(DynamicFormOperation operation, Kingdee.BOS.Orm.OperateOption option=null)
         {
             Operation = operation;
             Option = option;
         }
 
-        public object Operation { get; set; }
+        public DynamicFormOperation Operation { get; set; }
         public Kingdee.BOS.Orm.OperateOption Option { get; set; }
+        public object[] Ids { get; set; }
+        public IOperationResult Result { get; set; }
     }
 }

@@ -9,17 +9,19 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 {
     public class BeforeSetItemValueByNumberArgs : CancelEventArgs
     {
-        public BeforeSetItemValueByNumberArgs(string key, string number, int row)
+        public BeforeSetItemValueByNumberArgs(string baseDataFieldKey, string number, int row)
         {
-            Key = key;
+            BaseDataFieldKey = baseDataFieldKey;
             Number = number;
             Row = row;
         }
 
-        public string Key { get; set; }
+        public string BaseDataFieldKey { get; set; }
         public string Number { get; set; }
         public int Row { get; set; }
+        public Kingdee.BOS.Core.Metadata.FieldElement.BaseDataField BaseDataField { get; set; }
         public string Filter { get; set; }
-        public string BaseDataFieldKey { get { return Key; } }
+        public bool IsShowApproved { get; set; }
+        public bool IsShowUsed { get; set; }
     }
 }

@@ -15,5 +15,7 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         }
 
         public DynamicObject[] DataEntitys { get; set; }
+        public bool CancelOperation { get; set; }
+        public bool CancelFormService { get; set; }
     }
 }

@@ -15,6 +15,5 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         }
 
         public string Key { get; set; }
-        public string Key2 { get; set; }
     }
 }

@@ -15,5 +15,7 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         }
 
         public FormMetadata FormMetadata { get; set; }
+        public LayoutInfo LayoutInfo { get; set; }
+        public LayoutInfo BillLayoutInfo { get; set; }
     }
 }

@@ -7,7 +7,7 @@ using Kingdee.BOS.Core.Metadata;
 
 namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 {
-    public class TreeLoadDataArgs : EventArgs
+    public class TreeLoadDataArgs : CancelEventArgs
     {
         public TreeLoadDataArgs(string key, string nodeId)
         {

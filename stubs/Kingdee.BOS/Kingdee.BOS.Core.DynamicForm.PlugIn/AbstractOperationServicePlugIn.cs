@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Metadata.FormOperation;
+using Kingdee.BOS.Core.Metadata.FormElement;
 using Kingdee.BOS.Orm;
 
 namespace Kingdee.BOS.Core.DynamicForm.PlugIn

@@ -213,14 +213,15 @@ namespace Kingdee.BOS.Host
 
         public bool InvokeFormOperation(string operation)
         {
-            var before = new BeforeDoOperationEventArgs(operation);
+            var op = new DynamicFormOperation(new Kingdee.BOS.Core.Metadata.FormElement.FormOperation { Operation = operation, OperationId = operation, Id = operation });
+            var before = new BeforeDoOperationEventArgs(op);
             foreach (var p in PlugIns) p.BeforeDoOperation(before);
             if (before.Cancel)
             {
                 Record("operation cancelled", operation);
                 return false;
             }
-            var after = new AfterDoOperationEventArgs(operation, new OperationResult()) { ExecuteResult = true };
+            var after = new AfterDoOperationEventArgs(op, new OperationResult()) { ExecuteResult = true };
             foreach (var p in PlugIns) p.AfterDoOperation(after);
             Record("operation", operation);
             return true;
