@@ -3,7 +3,6 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.CommonFilter.PlugIn;
-using Kingdee.BOS.Core.CommonFilter.ParameterModel;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;

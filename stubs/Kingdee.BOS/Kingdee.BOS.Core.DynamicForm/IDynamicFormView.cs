@@ -44,6 +44,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         BarItemControl GetMainBarItem(string key);
         BarItemControl GetBarItem(string entryKey, string key);
         FieldEditor GetFieldEditor(string key, int row);
+        T GetFieldEditor<T>(string key, int row) where T : FieldEditor;
         void SetFormTitle(Kingdee.BOS.LocaleValue title);
         void SetInnerTitle(Kingdee.BOS.LocaleValue title);
     }

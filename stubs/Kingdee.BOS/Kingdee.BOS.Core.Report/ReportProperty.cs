@@ -14,6 +14,7 @@ namespace Kingdee.BOS.Core.Report
         }
 
         public ReportType ReportType { get; set; }
+        public ReportType DetailReportType { get; set; }
         public LocaleValue ReportName { get; set; }
         public string BillKeyFieldName { get; set; }
         public string PrimaryKeyFieldName { get; set; }

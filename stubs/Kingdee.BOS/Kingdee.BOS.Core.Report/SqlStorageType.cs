@@ -14,6 +14,7 @@ namespace Kingdee.BOS.Core.Report
         Sqlint = 2,
         SqlBigInt = 3,
         SqlDatetime = 4,
+        SqlDateTime = 4,
         SqlSmalldatetime = 5,
         SqlBoolean = 6,
         SqlMoney = 7,

@@ -258,6 +258,11 @@ namespace Kingdee.BOS.Host
             return BusinessInfo.GetField(key) is ComboField ? (FieldEditor)GetControl<ComboFieldEditor>(key) : GetControl<FieldEditor>(key);
         }
 
+        public T GetFieldEditor<T>(string key, int row) where T : FieldEditor
+        {
+            return GetControl<T>(key);
+        }
+
         /// <summary>The controls plug-ins touched, by key.</summary>
         public IDictionary<string, Control> Controls { get { return controls; } }
 

@@ -48,7 +48,7 @@ namespace IxbeNo.DE.App.Mobile.Report
         public override void Initialize()
         {
             base.Initialize();
-            this.ReportProperty.DetailReportType = BOS.Core.Report.ReportType.REPORT_NORMAL;
+            this.ReportProperty.DetailReportType = Kingdee.BOS.Core.Report.ReportType.REPORT_NORMAL;
         }
 
         /// <summary>

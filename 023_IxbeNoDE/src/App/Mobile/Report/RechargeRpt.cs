@@ -14,7 +14,6 @@ using Kingdee.BOS;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.List.PlugIn.Args;
-using Kingdee.BOS.Orm.Metadata.FieldElement;
 using IxbeNo.DE.App.Mobile.Report.Common;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.Enums;
