@@ -16,7 +16,7 @@ namespace IxbeNo.DE.Core
         /// </summary>
         private Apiresult CreateYddhUser(Context ctx, int userid, string moduleid)
         {
-            DynamicObjectCollection users = DBUtils.ExecuteDynamicObject(ctx, "SELECT FNAME, FPHONE FROM T_SEC_USER WHERE FUSERID = @FUSERID",
+            DynamicObjectCollection users = DBUtils.ExecuteDynamicObject(ctx, "SELECT FNAME, FPHONE FROM T_SEC_user WHERE FUSERID = @FUSERID",
                 null, null, CommandType.Text, new SqlParam("@FUSERID", KDDbType.Int32, userid));
             string phone = users.Count == 0 || users[0]["FPHONE"] == null ? "" : users[0]["FPHONE"].ToString();
             if (string.IsNullOrEmpty(phone))

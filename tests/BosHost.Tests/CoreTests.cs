@@ -50,17 +50,22 @@ namespace BosHost.Tests
             Assert.Null(meta.BusinessInfo.GetForm().FormGroups);
         }
 
-        [Fact]
-        public void InstallOnADemoPlatformGetsTheTrialLicenceEvenWithSnAndCdkey()
+        private static void CreateLicenceTables(Context ctx)
         {
-            var host = NewHost();
-            Context ctx = host.Context;
             string schema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", "licence_tables.sql"));
             foreach (string stmt in schema.Split(';'))
             {
                 string sql = string.Join("\n", Array.FindAll(stmt.Split('\n'), l => !l.TrimStart().StartsWith("--")));
                 if (sql.Trim().Length > 0) DBUtils.Execute(ctx, sql);
             }
+        }
+
+        [Fact]
+        public void InstallOnADemoPlatformGetsTheTrialLicenceEvenWithSnAndCdkey()
+        {
+            var host = NewHost();
+            Context ctx = host.Context;
+            CreateLicenceTables(ctx);
             DBUtils.Execute(ctx, "DELETE FROM t_talnovel_Storesn; DELETE FROM t_talnovel_cdkey; DELETE FROM t_talnovel_MapLisence;");
             DBUtils.Execute(ctx, "INSERT INTO t_talnovel_Storesn (FID, SN) VALUES ('1', 'SN-0001'); INSERT INTO t_talnovel_cdkey (FID, CDKEY) VALUES ('1', 'CD-0001');");
             DBUtils.Execute(ctx, "INSERT INTO t_talnovel_MapLisence (MODULEID, GROUPCODE, FAPPLICATIONTYPE, GROUPNUM) VALUES ('POS', 'CY_POS', 'POS', '0'), ('MOB', 'CY_MOB', 'MOB', '0');");
@@ -113,6 +118,27 @@ namespace BosHost.Tests
 
             Assert.Equal(" FDOCUMENTSTATUS='C' and FGroupId=3 and FID not in ('7') and FID NOT IN (5,9)", plugIn.GetSubEntityFilter(nested, 1));
             Assert.Equal(" FDOCUMENTSTATUS='C' and FGroupId=3 and FID not in ('7') and FID NOT IN (5,0,9)", plugIn.GetSubEntityFilter(nested));
+        }
+
+        [Fact]
+        public void MobileOrderUserWithoutImportedLicenceIsSentToTheTrialAndAUserWithoutPhoneIsRefused()
+        {
+            var host = NewHost();
+            Context ctx = host.Context;
+            CreateLicenceTables(ctx);
+            DBUtils.Execute(ctx, "CREATE TABLE IF NOT EXISTS T_SEC_user (FUSERID INT NOT NULL PRIMARY KEY, FNAME VARCHAR(80), FPHONE VARCHAR(30))");
+            DBUtils.Execute(ctx, "DELETE FROM T_SEC_user; DELETE FROM T_SCM_YddhSnCdkey; DELETE FROM t_SCM_YddhMapLisence;");
+            DBUtils.Execute(ctx, "INSERT INTO T_SEC_user (FUSERID, FNAME, FPHONE) VALUES (100001, 'shop manager', '13800000000'), (100002, 'clerk', NULL)");
+            DBUtils.Execute(ctx, "INSERT INTO t_SCM_YddhMapLisence (MODULEID, GROUPCODE, FAPPLICATIONTYPE, GROUPNUM) VALUES ('YDDH', 'CY_YDDH', 'YDDH', '0')");
+            var licence = new UpdateYddhOrderInformation();
+
+            Apiresult withPhone = licence.GetYddhlicenseData(ctx, "YDDH", 100001);
+            Apiresult withoutPhone = licence.GetYddhlicenseData(ctx, "YDDH", 100002);
+
+            Assert.Equal(1001, withPhone.errcode);
+            Assert.Equal("未引入许可！", withPhone.description);
+            Assert.Equal(-1, withoutPhone.errcode);
+            Assert.Equal("用户的移动电话不能为空！", withoutPhone.description);
         }
 
         [Fact]
