@@ -159,14 +159,13 @@ namespace Kingdee.BOS.App.Data
             return ExecuteEnumerable(ctx, strSQL, CommandType.Text);
         }
 
+        /// <summary>The rows of the result, read when the call is made.</summary>
         public static IEnumerable<IDataRecord> ExecuteEnumerable(Context ctx, string strSQL, CommandType cmdType, params SqlParam[] paramList)
         {
-            using (IDataReader reader = ExecuteReader(ctx, strSQL, paramList, cmdType))
+            using (DataSet ds = ExecuteDataSet(ctx, cmdType, strSQL, paramList))
             {
-                while (reader.Read())
-                {
-                    yield return reader;
-                }
+                DataTable table = ds.Tables.Count > 0 ? ds.Tables[ds.Tables.Count - 1] : new DataTable();
+                return table.Rows.Cast<DataRow>().Select(r => (IDataRecord)new RowRecord(r)).ToList();
             }
         }
 
