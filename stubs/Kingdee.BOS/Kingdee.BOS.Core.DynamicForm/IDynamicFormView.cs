@@ -30,17 +30,21 @@ namespace Kingdee.BOS.Core.DynamicForm
         void UpdateView(string key);
         void UpdateView(string key, int row);
         void UpdateView();
+        void SetEntityFocusRow(string entityKey, int row);
+        void SendDynamicFormAction(IDynamicFormView view);
+        void InvokeFieldUpdateService(string key, int row);
         void Refresh();
         void Close();
         void ReturnToParentWindow(FormResult result);
-    void ReturnToParentWindow(object returnData);
-    IDynamicFormView GetView(string pageId);
+        void ReturnToParentWindow(object returnData);
+        IDynamicFormView GetView(string pageId);
         bool InvokeFormOperation(string operation);
         Control GetControl(string key);
         T GetControl<T>(string key) where T : Control;
         BarItemControl GetMainBarItem(string key);
         BarItemControl GetBarItem(string entryKey, string key);
         FieldEditor GetFieldEditor(string key, int row);
+        T GetFieldEditor<T>(string key, int row) where T : FieldEditor;
         void SetFormTitle(Kingdee.BOS.LocaleValue title);
         void SetInnerTitle(Kingdee.BOS.LocaleValue title);
     }

@@ -52,6 +52,7 @@ namespace Kingdee.BOS.Host
         public IStyleManager StyleManager { get { return styleManager; } }
         public ListSelectedRowCollection SelectedRowsInfo { get; private set; }
         public ListSelectedRowCollection CanDealWithRows { get { return SelectedRowsInfo; } }
+        public ListSelectedRowCollection CurrentPageRowsInfo { get; private set; } = new ListSelectedRowCollection();
 
         public List<AbstractDynamicFormPlugIn> PlugIns { get; private set; }
 
@@ -60,6 +61,7 @@ namespace Kingdee.BOS.Host
         public List<DynamicFormShowParameter> ShownForms { get; private set; }
         public List<string> StyleCalls { get { return styleManager.Calls; } }
         public bool Closed { get; private set; }
+        public bool OpenCancelled { get; set; }
         public FormResult ReturnedResult { get; private set; }
 
         /// <summary>The answer given to message boxes that ask one; none when null.</summary>
@@ -140,6 +142,23 @@ namespace Kingdee.BOS.Host
             Record("update", "(all)");
         }
 
+        /// <summary>The host would run the field's update services (metadata formulas); the stand-in has none and records the call.</summary>
+        public void InvokeFieldUpdateService(string key, int row)
+        {
+            Record("field update service", key + "[" + row + "]");
+        }
+
+        public void SetEntityFocusRow(string entityKey, int row)
+        {
+            HostModel.SetEntryCurrentRowIndex(entityKey, row);
+            Record("focus row", entityKey + "[" + row + "]");
+        }
+
+        /// <summary>The host would send the other view's pending client actions along with this one's; nothing is pending here.</summary>
+        public void SendDynamicFormAction(IDynamicFormView view)
+        {
+        }
+
         public void Refresh()
         {
             Record("refresh", PageId);
@@ -159,49 +178,50 @@ namespace Kingdee.BOS.Host
 
         /// <summary>Runs an operation of the form: BeforeDoOperation (which may cancel), then AfterDoOperation.</summary>
         public void ReturnToParentWindow(object returnData)
-    {
-        ReturnToParentWindow(returnData as FormResult ?? new FormResult(returnData));
-    }
-
-    public IDynamicFormView GetView(string pageId)
-    {
-        return CommonSession.GetCurrent(Context.UserToken).SessionManager.Get(pageId);
-    }
-
-    public ListSelectedRow CurrentSelectedRowInfo { get { return SelectedRowsInfo.Count == 0 ? null : SelectedRowsInfo[0]; } }
-
-    public void Initialize(DynamicFormOpenParameter openParameter, object formServiceProvider)
-    {
-    }
-
-    public void LoadData()
-    {
-        Record("load data", Convert.ToString(OpenParameter.PkValue));
-    }
-
-    public void MainBarItemClick(string barItemKey)
-    {
-        var e = new BarItemClickEventArgs(barItemKey);
-        foreach (var p in PlugIns) p.BarItemClick(e);
-        Record("bar item", barItemKey);
-    }
-
-    public void CustomEvents(string key, string eventName, string eventArgs)
-    {
-        var e = new CustomEventsArgs(key, eventName, eventArgs);
-        foreach (var p in PlugIns) p.CustomEvents(e);
-    }
-
-    public bool InvokeFormOperation(string operation)
         {
-            var before = new BeforeDoOperationEventArgs(operation);
+            ReturnToParentWindow(returnData as FormResult ?? new FormResult(returnData));
+        }
+
+        public IDynamicFormView GetView(string pageId)
+        {
+            return CommonSession.GetCurrent(Context.UserToken).SessionManager.Get(pageId);
+        }
+
+        public ListSelectedRow CurrentSelectedRowInfo { get { return SelectedRowsInfo.Count == 0 ? null : SelectedRowsInfo[0]; } }
+
+        public void Initialize(DynamicFormOpenParameter openParameter, object formServiceProvider)
+        {
+        }
+
+        public void LoadData()
+        {
+            Record("load data", Convert.ToString(OpenParameter.PkValue));
+        }
+
+        public void MainBarItemClick(string barItemKey)
+        {
+            var e = new BarItemClickEventArgs(barItemKey);
+            foreach (var p in PlugIns) p.BarItemClick(e);
+            Record("bar item", barItemKey);
+        }
+
+        public void CustomEvents(string key, string eventName, string eventArgs)
+        {
+            var e = new CustomEventsArgs(key, eventName, eventArgs);
+            foreach (var p in PlugIns) p.CustomEvents(e);
+        }
+
+        public bool InvokeFormOperation(string operation)
+        {
+            var op = new DynamicFormOperation(new Kingdee.BOS.Core.Metadata.FormElement.FormOperation { Operation = operation, OperationId = operation, Id = operation });
+            var before = new BeforeDoOperationEventArgs(op);
             foreach (var p in PlugIns) p.BeforeDoOperation(before);
             if (before.Cancel)
             {
                 Record("operation cancelled", operation);
                 return false;
             }
-            var after = new AfterDoOperationEventArgs(operation, new OperationResult()) { ExecuteResult = true };
+            var after = new AfterDoOperationEventArgs(op, new OperationResult()) { ExecuteResult = true };
             foreach (var p in PlugIns) p.AfterDoOperation(after);
             Record("operation", operation);
             return true;
@@ -236,6 +256,11 @@ namespace Kingdee.BOS.Host
         public FieldEditor GetFieldEditor(string key, int row)
         {
             return BusinessInfo.GetField(key) is ComboField ? (FieldEditor)GetControl<ComboFieldEditor>(key) : GetControl<FieldEditor>(key);
+        }
+
+        public T GetFieldEditor<T>(string key, int row) where T : FieldEditor
+        {
+            return GetControl<T>(key);
         }
 
         /// <summary>The controls plug-ins touched, by key.</summary>
