@@ -73,9 +73,9 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
                 return GetJsonResult(response, text);
             }
 
-            // CheckRequestConnect fills ReturnCode and Message through its out parameters, but on
+            // CheckRequestConnect fills ReturnCode and Message through its ref parameters, but on
             // failure both are overwritten with a fixed parameter error.
-            if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, out response.ReturnCode, out response.Message))
+            if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, ref response.ReturnCode, ref response.Message))
             {
                 response.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 response.Message = "上传连接验证失败";
@@ -86,7 +86,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
             // A null Data list is passed as a count of 0, so validation still runs for an empty
             // upload. On failure the validator's own code and message are returned unchanged.
             if (!DataValidate_Oper.DataValidate(requestMessage.UserKey, requestMessage.Data==null?0:requestMessage.Data.Count,
-                                                out response.ReturnCode, out response.Message))
+                                                ref response.ReturnCode, ref response.Message))
             {  
                 return GetJsonResult(response, text);
             }
@@ -179,7 +179,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
                 return GetJsonResult(response, text);
             }
 
-            if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, out response.ReturnCode, out response.Message))
+            if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, ref response.ReturnCode, ref response.Message))
             {
                 response.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 response.Message = "Post连接验证失败";
@@ -249,7 +249,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
                 return GetJsonResult(response, text);
             }
 
-            if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, out response.ReturnCode, out response.Message))
+            if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, ref response.ReturnCode, ref response.Message))
             {
                 response.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 response.Message = "Post连接验证失败";
@@ -258,11 +258,10 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
 
             try
             {
-                // The out argument replaces response with the object the BLL builds, and the
-                // returned code is then written onto that new object. The original response is
-                // discarded.
+                // The BLL fills this response (its data, or the message for bad input), and the
+                // returned code is then written onto it.
                 response.ReturnCode = BLL.Pos_ShopdayTableCard_Oper.GetEndDayPosData(
-                            requestMessage.CloudDBId, requestMessage.Data, out response);
+                            requestMessage.CloudDBId, requestMessage.Data, ref response);
             }
             finally
             {
@@ -309,7 +308,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
                 return GetJsonResult(response, text);
             }
 
-            if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, out response.ReturnCode, out response.Message))
+            if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, ref response.ReturnCode, ref response.Message))
             {
                 response.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 response.Message = "Post连接验证失败";
@@ -368,7 +367,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
                 return GetJsonResult(response, text);
             }
 
-            if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, out response.ReturnCode, out response.Message))
+            if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, ref response.ReturnCode, ref response.Message))
             {
                 response.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 response.Message = "Post连接验证失败";
@@ -377,10 +376,10 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
 
             try
             {
-                // This follows the same out-parameter pattern as GetEndDayPosData: the BLL's
-                // response object is what gets serialized.
+                // Same as GetEndDayPosData: the BLL fills this response, which is what gets
+                // serialized.
                 response.ReturnCode = BLL.Pos_ShopdayTableCard_Oper.GetDeletePosData(
-                            requestMessage.CloudDBId, requestMessage.Data, out response);
+                            requestMessage.CloudDBId, requestMessage.Data, ref response);
             }
             finally
             {

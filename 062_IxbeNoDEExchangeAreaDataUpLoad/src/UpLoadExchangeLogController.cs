@@ -60,7 +60,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
                 return GetJsonResult(response, text);
             }
 
-            if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, out response.ReturnCode, out response.Message))
+            if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, ref response.ReturnCode, ref response.Message))
             {
                 response.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 response.Message = "上传连接验证失败";

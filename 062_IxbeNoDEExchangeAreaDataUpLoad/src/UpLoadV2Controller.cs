@@ -74,10 +74,10 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
                 return GetJsonResult(responseMessage, sbLog);
             }
 
-            // The check fills ReturnCode and Message through out parameters; on failure both are
+            // The check fills ReturnCode and Message through ref parameters; on failure both are
             // overwritten with a fixed parameter error, so its own code and message never reach
             // the client.
-            if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, out responseMessage.ReturnCode, out responseMessage.Message))
+            if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, ref responseMessage.ReturnCode, ref responseMessage.Message))
             {
                 responseMessage.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 responseMessage.Message = "上传连接验证失败";
@@ -87,7 +87,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
             // Passes 0 when Data is null, so a request without data is still measured against the
             // allowed volume. On failure the code and message set by the check are returned as
             // they stand.
-            if (!DataValidate_Oper.DataValidate(requestMessage.UserKey, requestMessage.Data == null ? 0 : requestMessage.Data.Count, out responseMessage.ReturnCode, out responseMessage.Message))
+            if (!DataValidate_Oper.DataValidate(requestMessage.UserKey, requestMessage.Data == null ? 0 : requestMessage.Data.Count, ref responseMessage.ReturnCode, ref responseMessage.Message))
             {//当前数据交换不可用
                 return GetJsonResult(responseMessage, sbLog);
             }
@@ -194,7 +194,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
                 return GetJsonResult(responseMessage, sbLog);
             }
 
-            if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, out responseMessage.ReturnCode, out responseMessage.Message))
+            if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, ref responseMessage.ReturnCode, ref responseMessage.Message))
             {
                 responseMessage.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 responseMessage.Message = "上传连接验证失败";
@@ -203,7 +203,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
 
             // Counts untyped items, so every element of the data array counts once against the
             // allowed volume.
-            if (!DataValidate_Oper.DataValidate(requestMessage.UserKey, requestMessage.Data == null ? 0 : requestMessage.Data.Count, out responseMessage.ReturnCode, out responseMessage.Message))
+            if (!DataValidate_Oper.DataValidate(requestMessage.UserKey, requestMessage.Data == null ? 0 : requestMessage.Data.Count, ref responseMessage.ReturnCode, ref responseMessage.Message))
             {//当前数据交换不可用
                 return GetJsonResult(responseMessage, sbLog);
             }
@@ -290,7 +290,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
             try
             {
 
-                if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, out responseMessage.ReturnCode, out responseMessage.Message))
+                if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, ref responseMessage.ReturnCode, ref responseMessage.Message))
                 {
                     responseMessage.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                     responseMessage.Message = "上传连接验证失败";

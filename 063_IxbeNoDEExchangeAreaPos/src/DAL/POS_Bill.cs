@@ -40,7 +40,7 @@ select 'POS_BookBalance' AS Name, MAX(FBKBID) as maxId From POS_BookBalance wher
             {
                 // Any exception becomes ReturnCode.Error, so callers see a status code and never
                 // the exception.
-                return Command.ReturnCode.Error;
+                return IxbeNo.DE.Command.ReturnCode.Error;
             }
         }
     }

@@ -1,0 +1,1 @@
+<%@ Application Inherits="IxbeNo.DE.Exchange.Web.MvcApplication" Language="C#" %>
