@@ -49,6 +49,8 @@ namespace ExchangeWeb.Tests
             File.Copy(Path.Combine(web, "Global.asax"), Path.Combine(WebRoot, "Global.asax"));
             string config = File.ReadAllText(Path.Combine(web, "Web.config"));
             config = Regex.Replace(config, "Database=[^;\"]*", "Database=" + Database);
+            // Queues of its own on the shared broker, so no other run's messages reach this one.
+            config = config.Replace("key=\"mqPrefix\" value=\"\"", "key=\"mqPrefix\" value=\"t" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".\"");
             File.WriteAllText(Path.Combine(WebRoot, "Web.config"), config);
 
             int port = FreePort();
@@ -61,6 +63,8 @@ namespace ExchangeWeb.Tests
                 RedirectStandardError = true,
             };
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            // System.Messaging's provider on Mono: RabbitMQ (rabbitmq-server on 127.0.0.1).
+            if (string.IsNullOrEmpty(psi.EnvironmentVariables["MONO_MESSAGING_PROVIDER"])) psi.EnvironmentVariables["MONO_MESSAGING_PROVIDER"] = "rabbitmq";
             m_Server = Process.Start(psi);
             m_Server.OutputDataReceived += (s, e) => { };
             m_Server.ErrorDataReceived += (s, e) => { if (e.Data != null) Console.Error.WriteLine("[web] " + e.Data); };
