@@ -42,7 +42,7 @@ namespace IxbeNo.DE.Exchange.Business
         {
             Dictionary<int, List<ExChangeDataDTS>> TaskId_ExchangeDataDTSs = new Dictionary<int, List<ExChangeDataDTS>>();
             DataSet ds = null;
-            if (m_T_DE_ExchangeDataDTSDAL.SelectALL(dbId, out ds) == ExchangeReturnCode.Exchange_OK)
+            if (m_T_DE_ExchangeDataDTSDAL.SelectALL(dbId, ref ds) == ExchangeReturnCode.Exchange_OK)
             {
                 ExChangeDataDTS mDTS;
                 foreach (DataRow dr in ds.Tables[0].Rows)
@@ -70,7 +70,7 @@ namespace IxbeNo.DE.Exchange.Business
             List<ExChangeDataDTS> lst_ExchangeDataDTS = new List<ExChangeDataDTS>();
             DataSet ds = null;
             ExChangeDataDTS mDTS;
-            if (m_T_DE_ExchangeDataDTSDAL.SelectByFtaskID(dbId, ftask_Id, out ds) == ExchangeReturnCode.Exchange_OK)
+            if (m_T_DE_ExchangeDataDTSDAL.SelectByFtaskID(dbId, ftask_Id, ref ds) == ExchangeReturnCode.Exchange_OK)
             {
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
