@@ -33,7 +33,7 @@ namespace IxbeNo.DE.Exchange.Data.UpDeal_Process
                 long taskRowVersion = request.RowVersion;
                 List<ExchangeData> ExchangeDatas = request.Data;
                 //DCSource使用组织 在云上找到对应有权限组织的 TaskList
-                Dictionary<KeyValuePair<int, string>, Dictionary_ScrUser_HD> dic_taskid_DTSs = ExchangeDataDTS_Oper.GetDic_TaskId_ExchangeDataDTSs(request.CloudDBId);
+                Dictionary<int, List<ExChangeDataDTS>> dic_taskid_DTSs = ExchangeDataDTS_Oper.GetDic_TaskId_ExchangeDataDTSs(request.CloudDBId);
 
                 // Only the tasks configured for this cloud database and task id are candidates for
                 // matching.

@@ -38,7 +38,7 @@ namespace IxbeNo.DE.Exchange.Data.UpDeal_Process
                 long taskRowVersion = request.RowVersion;
                 List<ExchangeData> ExchangeDatas = request.Data;
                 //DCSource使用组织 在云上找到对应有权限组织的 TaskList
-                Dictionary<KeyValuePair<int, string>, Dictionary_ScrUser_HD> dic_taskid_DTSs = ExchangeDataDTS_OperV2.GetDic_TaskId_ExchangeDataDTSs(request.CloudDBId);
+                Dictionary<int, List<ExChangeDataDTS>> dic_taskid_DTSs = ExchangeDataDTS_OperV2.GetDic_TaskId_ExchangeDataDTSs(request.CloudDBId);
 
                 List<ExChangeDataDTS> dtss = ExchangeDataDTS_OperV2.Get_TaskSeq_ExchangeDataDTSs(dic_taskid_DTSs,request.CloudDBId, request.task_Id);
                 if (ExchangeDatas != null)
