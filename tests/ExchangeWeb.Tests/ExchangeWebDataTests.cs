@@ -75,28 +75,44 @@ VALUES ({2}, 1, 'goods', 'FID', 'add', 'SELECT FID, FName, FRowVersion FROM {0} 
             Assert.Equal("请求任务和服务器任务匹配失败序号:2,表名:b,操作:add|", (string)r["Message"]);
         }
 
-        [Fact]
-        public void UpLoadInfo_QueuesTheUpload()
+        // The consumer takes these uploads off the queue; their merge (DB_Oper) speaks only to
+        // SQL Server, so on MariaDB the job ends at the queue.
+        [Theory]
+        [InlineData("DataUpLoad/UpLoad/UpLoadInfo")]
+        [InlineData("DataUpLoad/UpLoadV2/UpLoadInfo")]
+        public void UpLoadInfo_QueuesTheUpload(string path)
         {
-            var data = new[] { new { task_seq = 1, task_Action = "add", task_Target_Type = "POS", RowVersion = 3L, data = new[] { new { FID = 1, FName = "米饭" } } } };
-            var r = Ask("DataUpLoad/UpLoad/UpLoadInfo", "501", "Junior", data, new { task_Id = 1 });
+            var data = new[] { new { task_seq = 1, task_Action = "other", task_Target_Type = "POS", data = new[] { new { FID = 1, FName = "张三", RowVersion = 7L } } } };
+            var r = Ask(path, "551", "Junior", data, new { task_Id = 51 });
             Assert.Equal(OK, (int)r["ReturnCode"]);
         }
 
         [Fact]
-        public void UpLoadV2_UpLoadInfo_QueuesTheUpload()
+        public void UpBillData_IsQueuedMergedByTheConsumerAndItsStatePostedBack()
         {
-            var data = new[] { new { task_seq = 1, task_Action = "add", task_Target_Type = "POS", RowVersion = 3L, data = new[] { new { FID = 1, FName = "米饭" } } } };
-            var r = Ask("DataUpLoad/UpLoadV2/UpLoadInfo", "502", "Junior", data, new { task_Id = 1 });
+            var bills = new[]
+            {
+                new
+                {
+                    BillID = 5001L, SeqUID = "seq5001", BillMD5 = "md5", ShopDay = new DateTime(2026, 12, 1),
+                    BillInfo = new[] { new { TableName = "POS_BILL", Action = "Other", InfoType = "BASIC", Data = new[] { new { BILLID = 5001L, FSHOPID = 503 } } } }
+                }
+            };
+            var r = Ask("DataUpLoad/UpLoadV2/UpBillData", "503", "POS_Bill_UP", bills, new { task_Id = 103 });
             Assert.Equal(OK, (int)r["ReturnCode"]);
-        }
 
-        [Fact]
-        public void UpBillData_QueuesTheBills()
-        {
-            var bills = new[] { new { BillID = 5001L, SeqUID = "u5001", BillMD5 = "m", ShopDay = new DateTime(2026, 12, 1), BillInfo = new object[0] } };
-            var r = Ask("DataUpLoad/UpLoadV2/UpBillData", "503", "Junior", bills, new { task_Id = 1 });
-            Assert.Equal(OK, (int)r["ReturnCode"]);
+            // The consumer the web start runs takes the bill into the database and posts its
+            // state back to this service's BillExchangeState/SetBill.
+            JObject state = null;
+            for (int i = 0; i < 150; i++)
+            {
+                state = JObject.Parse(web.Get("RequestExchange/BillExchangeState/GetBill?dbId=cloud1&userKey=503&billIds=5001"));
+                if ((int)state["ReturnCode"] == OK) break;
+                System.Threading.Thread.Sleep(200);
+            }
+            Assert.Equal(OK, (int)state["ReturnCode"]);
+            Assert.Equal("seq5001", (string)state["Data"][0]["SeqUID"]);
+            Assert.Equal(503, Convert.ToInt32(web.Scalar("SELECT FSHOPID FROM POS_BILL WHERE BILLID = 5001")));
         }
 
         [Fact]

@@ -47,14 +47,13 @@ namespace ExchangeWeb.Tests
             string web = Path.Combine(RepoRoot, "IxbeNo.DE.Exchange.Web");
             CopyDir(Path.Combine(web, "bin"), Path.Combine(WebRoot, "bin"));
             File.Copy(Path.Combine(web, "Global.asax"), Path.Combine(WebRoot, "Global.asax"));
-            string config = File.ReadAllText(Path.Combine(web, "Web.config"));
-            config = Regex.Replace(config, "Database=[^;\"]*", "Database=" + Database);
-            // Queues of its own on the shared broker, so no other run's messages reach this one.
-            config = config.Replace("key=\"mqPrefix\" value=\"\"", "key=\"mqPrefix\" value=\"t" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".\"");
-            File.WriteAllText(Path.Combine(WebRoot, "Web.config"), config);
-
             int port = FreePort();
             BaseUrl = "http://127.0.0.1:" + port + "/";
+            string config = File.ReadAllText(Path.Combine(web, "Web.config"));
+            config = Regex.Replace(config, "Database=[^;\"]*", "Database=" + Database);
+            config = Regex.Replace(config, "http://127.0.0.1:[0-9]+/", BaseUrl);
+            File.WriteAllText(Path.Combine(WebRoot, "Web.config"), config);
+
             string host = Path.Combine(RepoRoot, "stubs", "WebHost", "bin", "Debug", "WebHost.exe");
             var psi = new ProcessStartInfo("mono", string.Format("\"{0}\" --root \"{1}\" --address 127.0.0.1 --port {2}", host, WebRoot, port))
             {
@@ -63,8 +62,8 @@ namespace ExchangeWeb.Tests
                 RedirectStandardError = true,
             };
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-            // System.Messaging's provider on Mono: RabbitMQ (rabbitmq-server on 127.0.0.1).
-            if (string.IsNullOrEmpty(psi.EnvironmentVariables["MONO_MESSAGING_PROVIDER"])) psi.EnvironmentVariables["MONO_MESSAGING_PROVIDER"] = "rabbitmq";
+            // The queue's folder (stubs/Mono.Messaging.RabbitMQ), of this run only.
+            psi.EnvironmentVariables["FILEQUEUE_ROOT"] = Path.Combine(WebRoot, "queue");
             m_Server = Process.Start(psi);
             m_Server.OutputDataReceived += (s, e) => { };
             m_Server.ErrorDataReceived += (s, e) => { if (e.Data != null) Console.Error.WriteLine("[web] " + e.Data); };
