@@ -19,7 +19,8 @@ namespace ExchangeWeb.Tests
     /// </summary>
     public class ExchangeWebFixture : IDisposable
     {
-        public const string Database = "ixbeno_exchange_tests";
+        // A database of this run only, dropped at the end.
+        public static readonly string Database = "ixbeno_exweb_" + Guid.NewGuid().ToString("N").Substring(0, 12);
         public const string ServerConn = "Server=127.0.0.1;Port=3306;Uid=ixbeno;Pwd=ixbeno;SslMode=None;AllowPublicKeyRetrieval=true;CharSet=utf8mb4";
         public static readonly string DbConn = ServerConn + ";Database=" + Database;
 
@@ -129,6 +130,15 @@ namespace ExchangeWeb.Tests
         {
             try { if (!m_Server.HasExited) m_Server.Kill(); m_Server.WaitForExit(5000); } catch { }
             try { Directory.Delete(WebRoot, true); } catch { }
+            try
+            {
+                using (var conn = new MySqlConnection(ServerConn))
+                {
+                    conn.Open();
+                    new MySqlCommand("DROP DATABASE IF EXISTS " + Database, conn).ExecuteNonQuery();
+                }
+            }
+            catch { }
         }
 
         private static string FindRepoRoot()
