@@ -1,4 +1,8 @@
 using System;
+using System.IO;
+using System.IO.Compression;
+using System.Net.Http;
+using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -149,6 +153,33 @@ VALUES ({2}, 1, 'goods', 'FID', 'add', 'SELECT FID, FName, FRowVersion FROM {0} 
             Assert.Equal(OK, (int)r["ReturnCode"]);
             Assert.Equal(2L, Convert.ToInt64(web.Scalar("SELECT COUNT(*) FROM T_DE_ExchangeExceptionLog WHERE FShopID = '801'")));
             Assert.Equal("打印失败", web.Scalar("SELECT FExMsg FROM T_DE_ExchangeExceptionLog WHERE FShopID = '801' AND FExType = 'print'"));
+        }
+
+        [Fact]
+        public void GzipBodiesAreReadAndGzipAnswersGivenWhenAsked()
+        {
+            string conId = web.RequestConId("802", "Junior");
+            var rows = new[] { new { FShopID = "802", FExMsag = "压缩", FExTime = "2026-12-01 11:00:00", FExType = "zip" } };
+            byte[] body = Encoding.UTF8.GetBytes(Body("802", "Junior", rows));
+            using (var ms = new MemoryStream())
+            {
+                using (var zip = new GZipStream(ms, CompressionMode.Compress)) zip.Write(body, 0, body.Length);
+                var req = new HttpRequestMessage(HttpMethod.Post, web.BaseUrl + "DataUpLoad/UpLoadExchangeLog/UpExchangeExceptionLog?requestConId=" + conId);
+                req.Content = new ByteArrayContent(ms.ToArray());
+                req.Content.Headers.ContentEncoding.Add("gzip");
+                req.Headers.AcceptEncoding.ParseAdd("gzip");
+                using (var client = new HttpClient())
+                {
+                    var resp = client.SendAsync(req).Result;
+                    Assert.Contains("gzip", resp.Content.Headers.ContentEncoding);
+                    using (var unzip = new GZipStream(resp.Content.ReadAsStreamAsync().Result, CompressionMode.Decompress))
+                    using (var reader = new StreamReader(unzip))
+                    {
+                        Assert.Equal(OK, (int)JObject.Parse(reader.ReadToEnd())["ReturnCode"]);
+                    }
+                }
+            }
+            Assert.Equal("压缩", web.Scalar("SELECT FExMsg FROM T_DE_ExchangeExceptionLog WHERE FShopID = '802'"));
         }
 
         // The jobs below run SQL written for SQL Server (T-SQL: UPDATE ... FROM, [name] quoting,
