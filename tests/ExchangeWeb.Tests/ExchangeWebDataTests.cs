@@ -183,7 +183,7 @@ VALUES ({2}, 1, 'goods', 'FID', 'add', 'SELECT FID, FName, FRowVersion FROM {0} 
         }
 
         // The jobs below run SQL written for SQL Server (T-SQL: UPDATE ... FROM, [name] quoting,
-        // WITH(NOLOCK), ISNULL(x, 0)). SQL Server can't be had here; on MariaDB the statement is
+        // TOP, ISNULL(x, 0)). SQL Server can't be had here; on MariaDB the statement is
         // reached and refused, and each job answers with its own error result.
 
         [Fact]
