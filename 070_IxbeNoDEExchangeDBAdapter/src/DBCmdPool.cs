@@ -96,14 +96,14 @@ namespace IxbeNo.DE.Exchange.DBAdapter
         /// <summary>
         /// The callers write SQL Server text and often build SqlCommand objects. On MySQL/MariaDB
         /// the text loses the table hint with(nolock) (MariaDB reads without locks anyway) and
-        /// "--" comments get the space MariaDB needs; a command of another provider is copied
+        /// "--" comments opening a line get the space MariaDB needs; a command of another provider is copied
         /// into one of this pool's provider with the same text, type, timeout and parameters.
         /// </summary>
         private string ForDialect(string sql)
         {
             if (IsSqlServer || sql == null) return sql;
             sql = Regex.Replace(sql, @"\s+with\s*\(\s*nolock\s*\)", " ", RegexOptions.IgnoreCase);
-            return Regex.Replace(sql, @"(^|\s)--(?=\S)", "$1-- ");
+            return Regex.Replace(sql, @"^([ \t]*)--(?=\S)", "$1-- ", RegexOptions.Multiline);
         }
 
         private DbCommand ForDialect(DBCmd dbCmd, DbCommand cmd)

@@ -5,7 +5,11 @@ using System.Net;
 using System.Text;
 using System.Threading;
 using IxbeNo.DE.Exchange.Command;
+using IxbeNo.DE.Exchange.DBAdapter;
+using IxbeNo.DE.Exchange.HttpOper;
+using IxbeNo.DE.Exchange.RequestPool;
 using IxbeNo.DE.Exchange.Thrd;
+using IxbeNo.DE.MSMQAdapter;
 using MySql.Data.MySqlClient;
 using Xunit;
 
@@ -42,6 +46,18 @@ namespace Exchange.Tests
             new Thread(Listen) { IsBackground = true }.Start();
 
             new IxbeNo.DE.Log.LogMotion().Start();
+
+            // Outside a web server, Mono's System.Web, once used (HttpManage posts through
+            // HttpUtility), swaps the process's config system for the web one, and appSettings and
+            // connectionStrings read empty from then on. Everything that reads them once is read
+            // here first, as it would be under xsp4 at the first request.
+            Assert.False(GlobalParam.DBConnetionType);
+            Assert.NotNull(MSMQFactory.Instance(MQConstant.Exchange_QueneName));
+            Assert.NotNull(RequestConnectFactory.ConPool);
+            Assert.Equal(Database, DBCmdPoolFactory.GetDBCmdPool("dbDirectConnection").DBNumber);
+            HttpManage.SetBillExchangeState("warm-up", "0", "{\"ExchangeState\":[]}");
+            Assert.True(Posts.TryTake(out string[] warmUp, 5000));
+
             Consumer = new ConsumeWordThrd(MQConstant.Exchange_QueneName, 500, 50, 10, null);
             Consumer.Start();
         }
