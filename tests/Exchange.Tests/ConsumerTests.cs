@@ -70,8 +70,9 @@ namespace Exchange.Tests
             // As UpLoadV2/UpBillData queues it.
             Assert.Equal(ExchangeReturnCode.Exchange_OK, MQ_Oper.Send(MQConstant.Exchange_QueneName, "UpBillDataV2|" + BillUpload(9001, 501, "first")));
 
-            Assert.Equal(501, Convert.ToInt32(fx.WaitFor("SELECT FSHOPID FROM POS_BILL WHERE BILLID = 9001")));
-            Assert.Equal("first", fx.Scalar("SELECT REMARK FROM POS_BILLINFO WHERE BILLID = 9001"));
+            // The bill's statements run in upload order: POS_BILL, then POS_BILLINFO.
+            Assert.Equal("first", fx.WaitFor("SELECT REMARK FROM POS_BILLINFO WHERE BILLID = 9001"));
+            Assert.Equal(501, Convert.ToInt32(fx.Scalar("SELECT FSHOPID FROM POS_BILL WHERE BILLID = 9001")));
 
             string[] post = null;
             do
