@@ -26,11 +26,12 @@ namespace Exchange.Tests
         public readonly BlockingCollection<string[]> Posts = new BlockingCollection<string[]>();
         private readonly HttpListener listener = new HttpListener();
         private volatile bool closed;
+        private readonly string queueRoot = Path.Combine(Path.GetTempPath(), "exchange-tests-queue-" + Guid.NewGuid().ToString("N"));
         public readonly ConsumeWordThrd Consumer;
 
         public ExchangeFixture()
         {
-            Environment.SetEnvironmentVariable("FILEQUEUE_ROOT", Path.Combine(Path.GetTempPath(), "exchange-tests-queue-" + Guid.NewGuid().ToString("N")));
+            Environment.SetEnvironmentVariable("FILEQUEUE_ROOT", queueRoot);
             using (var conn = new MySqlConnection("Server=127.0.0.1;Port=3306;Uid=ixbeno;Pwd=ixbeno;SslMode=None"))
             {
                 conn.Open();
@@ -120,6 +121,7 @@ namespace Exchange.Tests
             Consumer.Stop();
             closed = true;
             listener.Close();
+            try { Directory.Delete(queueRoot, true); } catch (IOException) { }
         }
     }
 
