@@ -1,7 +1,6 @@
 using Kingdee.BOS;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Orm.DataEntity;
-using IxbeNo.DE.Common.ServiceHelper;
 using System.ServiceModel;
 using Kingdee.BOS.Rpc;
 using IxbeNo.Core.SCM;

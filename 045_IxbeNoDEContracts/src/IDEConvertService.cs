@@ -2,7 +2,6 @@ using Kingdee.BOS;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Convert;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Rpc;
 using Kingdee.BOS.Core.SqlBuilder;
@@ -13,7 +12,6 @@ using System.Collections.Generic;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.App.Data;
-using Kingdee.BOS.Core.ConvertElement;
 
 namespace IxbeNo.DE.Contracts
 {

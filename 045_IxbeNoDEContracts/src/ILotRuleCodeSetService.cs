@@ -7,7 +7,6 @@ using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Enums;
-using Kingdee.BOS.Core.Metadata.ConvertElement.BillDataAnalyze;
 using System.Collections.Generic;
 
 namespace IxbeNo.DE.Contracts

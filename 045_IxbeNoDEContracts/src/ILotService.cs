@@ -9,7 +9,6 @@ using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Enums;
 using System.Data;
-using Kingdee.BOS.Core.Metadata.ConvertElement.BillDataAnalyze;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -40,5 +40,19 @@ namespace IxbeNo.DE.Contracts.Mobile
         [OperationContract]
         [FaultContract(typeof(ServiceFault))]
         bool IsModuleCanUse(Context ctx, string module);
+
+        /// <summary>
+        /// Checks whether the product licence grants the store mobile ordering module.
+        /// </summary>
+        [OperationContract]
+        [FaultContract(typeof(ServiceFault))]
+        bool IsAuthorized(Context ctx);
+
+        /// <summary>
+        /// Checks whether the current user holds a query-only licence.
+        /// </summary>
+        [OperationContract]
+        [FaultContract(typeof(ServiceFault))]
+        bool IsViewOnlyUser(Context ctx);
     }
 }

@@ -1,11 +1,9 @@
 using Kingdee.BOS;
 using Kingdee.BOS.App;
 using Kingdee.BOS.Core.Bill;
-using Kingdee.BOS.KDThread;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Util;
-using IxbeNo.SCM.Common.BusinessEntity;
 using System.Collections.Generic;
 using System.ComponentModel;
 
