@@ -2,7 +2,6 @@ using Kingdee.BOS;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.ConvertElement;
-using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
 using IxbeNo.DE.Contracts;

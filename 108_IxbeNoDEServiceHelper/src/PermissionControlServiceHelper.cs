@@ -1,7 +1,5 @@
 using Kingdee.BOS;
-using Kingdee.BOS.Core.Cache;
 using Kingdee.BOS.Orm.DataEntity;
-using IxbeNo.DE.Common.BusinessEntity.BosResService;
 using IxbeNo.DE.Contracts;
 using System.Collections.Generic;
 

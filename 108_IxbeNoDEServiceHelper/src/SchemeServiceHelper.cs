@@ -1,8 +1,6 @@
 using Kingdee.BOS;
 using Kingdee.BOS.Orm;
 using IxbeNo.DE.Contracts;
-using IxbeNo.SCM.Common.BusinessEntity.Cache;
-using IxbeNo.SCM.Common.BusinessEntity.Cache.Entity;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 

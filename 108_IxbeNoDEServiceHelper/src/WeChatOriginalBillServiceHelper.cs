@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Kingdee.BOS;
 using Kingdee.BOS.Orm.DataEntity;
 using IxbeNo.DE.Contracts;
-using IxbeNo.DE.Common.BusinessEntity.BosResService;
 using IxbeNo.DE.Common.BusinessEntity.TALNOVEL;
 
 namespace IxbeNo.DE.ServiceHelper

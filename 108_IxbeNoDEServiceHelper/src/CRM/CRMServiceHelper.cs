@@ -39,7 +39,7 @@ namespace IxbeNo.DE.ServiceHelper.CRM
         {
             // ICommonService is resolved here rather than ICoupouService, even though both helpers
             // take and return the same types.
-            ICommonService service = ServiceFactory.GetService<ICommonService>(ctx);
+            Contracts.CRM.ICommonService service = ServiceFactory.GetService<Contracts.CRM.ICommonService>(ctx);
             try
             {
                 return service.Process(ctx, contactInfo);
