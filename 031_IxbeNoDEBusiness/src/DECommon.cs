@@ -88,7 +88,7 @@ namespace IxbeNo.DE.Business
             Dictionary<string, int> bills = new Dictionary<string, int>();
             // The helper fills bills with the over-limit business objects; only the first entry is
             // reported.
-            if (!VeryfyDemoVersionServiceHelper.Veryfy(e.Context, featureRuleId, ref bills))
+            if (!VeryfyDemoVersionServiceHelper.Veryfy(e.Context, featureRuleId, out bills))
             {
                 // Cancelling the event stops the form from opening; the message goes to the parent
                 // view because this form never shows.

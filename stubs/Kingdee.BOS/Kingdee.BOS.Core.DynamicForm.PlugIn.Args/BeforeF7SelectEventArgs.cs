@@ -20,5 +20,6 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         public string ListFilterParameterFilter { get; set; }
         public string FieldKey2 { get; set; }
         public bool IsShowApproved { get; set; }
+        public Kingdee.BOS.Core.List.ListRegularFilterParameter ListFilterParameter { get; set; } = new Kingdee.BOS.Core.List.ListRegularFilterParameter();
     }
 }

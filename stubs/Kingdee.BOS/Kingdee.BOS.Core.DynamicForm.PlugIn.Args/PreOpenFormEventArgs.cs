@@ -17,5 +17,7 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public Context Context { get; set; }
         public DynamicFormOpenParameter OpenParameter { get; set; }
+        /// <summary>The view the form is opened from; messages of a cancelled open are shown there.</summary>
+        public IDynamicFormView ParentView { get; set; }
     }
 }

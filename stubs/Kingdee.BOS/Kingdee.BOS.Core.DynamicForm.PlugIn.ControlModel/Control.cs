@@ -17,6 +17,7 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
         public string Key { get; private set; }
         public virtual bool Visible { get; set; }
         public virtual bool Enabled { get; set; }
+        public string Text { get; set; }
         public System.Collections.Generic.Dictionary<string, object> CustomProperties { get; private set; }
 
         public void SetCustomPropertyValue(string name, object value)

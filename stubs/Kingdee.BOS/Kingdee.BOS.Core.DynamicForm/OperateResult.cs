@@ -12,6 +12,6 @@ namespace Kingdee.BOS.Core.DynamicForm
         public bool SuccessStatus { get; set; }
         public string Message { get; set; }
         public int RowIndex { get; set; }
-        public Kingdee.BOS.Core.Validation.ErrorLevel MessageType { get; set; }
+        public MessageType MessageType { get; set; }
     }
 }

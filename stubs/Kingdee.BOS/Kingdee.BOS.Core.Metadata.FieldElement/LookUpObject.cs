@@ -8,5 +8,8 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
     {
         public string FormId { get; set; }
         public string TableName { get; set; }
+        public string PkFieldName { get; set; }
+        public string NumberFieldName { get; set; }
+        public string NameFieldName { get; set; }
     }
 }

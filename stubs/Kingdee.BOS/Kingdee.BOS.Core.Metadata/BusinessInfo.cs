@@ -21,6 +21,8 @@ namespace Kingdee.BOS.Core.Metadata
         }
 
         public List<Entity> Entrys { get; private set; }
+        /// <summary>The field holding the bill's main business organization.</summary>
+        public Field MainOrgField { get; set; }
 
         public Form GetForm()
         {

@@ -14,5 +14,12 @@ namespace Kingdee.BOS.Core.Metadata
 
         public string Key { get; set; }
         public string PropertyName { get; set; }
+
+        public static System.Collections.Generic.List<SelectorItemInfo> CreateItems(params string[] keys)
+        {
+            var items = new System.Collections.Generic.List<SelectorItemInfo>();
+            foreach (string key in keys) items.Add(new SelectorItemInfo(key));
+            return items;
+        }
     }
 }

@@ -21,5 +21,9 @@ namespace Kingdee.BOS.Core.SqlBuilder
         public List<long> IsolationOrgList { get; private set; }
         public List<Kingdee.BOS.Core.Metadata.SelectorItemInfo> SelectItems { get; set; }
         public int TopRowCount { get; set; }
+        /// <summary>Only approved rows (FDOCUMENTSTATUS 'C').</summary>
+        public bool IsShowApproved { get; set; }
+        /// <summary>Only rows in use (FFORBIDSTATUS 'A').</summary>
+        public bool IsShowUsed { get; set; }
     }
 }

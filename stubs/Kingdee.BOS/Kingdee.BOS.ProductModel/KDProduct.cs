@@ -11,7 +11,11 @@ namespace Kingdee.BOS.ProductModel
             BOS = new KDProductBOS();
         }
 
+        /// <summary>The licensed features: none in this stand-in.</summary>
+        public System.Collections.Generic.List<KDFeature> Features { get; private set; } = new System.Collections.Generic.List<KDFeature>();
+
         public KDProductBOS BOS { get; private set; }
         public bool IsPublicCloud { get; set; }
+    public bool IsSubscriptionRegControlPolicy { get; set; }
     }
 }
