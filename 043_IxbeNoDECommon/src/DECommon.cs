@@ -22,7 +22,6 @@ using IxbeNo.SCM.ServiceHelper;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Dynamic;
 using System.Linq;
 using Kingdee.BOS.Core.Metadata.BarElement;
 

@@ -11,7 +11,6 @@ using Kingdee.BOS.Core.Permission;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
-using Kingdee.BOS.Core.Metadata.ElementService;
 using Kingdee.BOS.Core.SqlBuilder;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Core;
@@ -354,7 +353,7 @@ namespace IxbeNo.DE.Common
                     orgField = orgFiledKey;
                     if (this.View.ParentFormView != null)
                     {
-                        lstOrg = GetPermissionOrg(this.View.ParentFormView.BillBusinessInfo.GetForm().Id);
+                        this.lstOrg = GetPermissionOrg(this.View.ParentFormView.BillBusinessInfo.GetForm().Id);
                     }
                     break;
             }

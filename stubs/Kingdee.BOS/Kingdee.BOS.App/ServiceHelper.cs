@@ -12,6 +12,8 @@ namespace Kingdee.BOS.App
         {
             { typeof(ITimeService), () => new Kingdee.BOS.Host.PlatformTimeService() },
             { typeof(IDBService), () => new Kingdee.BOS.Host.PlatformDBService() },
+            { typeof(IMetaDataService), () => new Kingdee.BOS.Host.PlatformMetaDataService() },
+            { typeof(IViewService), () => new Kingdee.BOS.Host.PlatformViewService() },
         };
 
         public static T GetService<T>()

@@ -21,6 +21,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         void SetItemValueByNumber(string key, string number, int row);
         int GetEntryRowCount(string entryKey);
         void CreateNewEntryRow(string entryKey);
+        void CreateNewEntryRow(Entity entity, int row, DynamicObject rowData);
         void DeleteEntryRow(string entryKey, int row);
         void DeleteEntryData(string entryKey);
         int GetEntryCurrentRowIndex(string entryKey);

@@ -30,6 +30,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         void UpdateView(string key);
         void UpdateView(string key, int row);
         void UpdateView();
+    void InvokeFieldUpdateService(string key, int row);
         void Refresh();
         void Close();
         void ReturnToParentWindow(FormResult result);
@@ -41,6 +42,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         BarItemControl GetMainBarItem(string key);
         BarItemControl GetBarItem(string entryKey, string key);
         FieldEditor GetFieldEditor(string key, int row);
+        T GetFieldEditor<T>(string key, int row) where T : FieldEditor;
         void SetFormTitle(Kingdee.BOS.LocaleValue title);
         void SetInnerTitle(Kingdee.BOS.LocaleValue title);
     }

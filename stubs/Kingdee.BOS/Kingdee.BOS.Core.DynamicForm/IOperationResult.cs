@@ -9,6 +9,7 @@ namespace Kingdee.BOS.Core.DynamicForm
     public interface IOperationResult
     {
         bool IsSuccess { get; set; }
+        bool IsShowMessage { get; set; }
         OperateResultCollection OperateResult { get; }
         List<ValidationErrorInfo> ValidationErrors { get; }
         DynamicObject[] SuccessDataEnity { get; set; }

@@ -17,6 +17,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         }
 
         public bool IsSuccess { get; set; }
+        public bool IsShowMessage { get; set; }
         public OperateResultCollection OperateResult { get; private set; }
         public List<ValidationErrorInfo> ValidationErrors { get; private set; }
         public DynamicObject[] SuccessDataEnity { get; set; }

@@ -7,7 +7,9 @@ namespace Kingdee.BOS.Core.List
     public interface IListView : IDynamicFormView
     {
         ListSelectedRowCollection SelectedRowsInfo { get; }
+        Kingdee.BOS.Core.Metadata.LayoutInfo BillLayoutInfo { get; }
     ListSelectedRowCollection CanDealWithRows { get; }
     ListSelectedRow CurrentSelectedRowInfo { get; }
+    ListSelectedRowCollection CurrentPageRowsInfo { get; }
     }
 }

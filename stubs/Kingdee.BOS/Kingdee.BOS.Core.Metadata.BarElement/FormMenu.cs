@@ -5,15 +5,8 @@ using System.Collections.Generic;
 namespace Kingdee.BOS.Core.Metadata.BarElement
 {
     [Serializable]
-    public class FormMenu
+    public class FormMenu : BarDataManager
     {
-        public FormMenu()
-        {
-            BarItems = new List<BarItem>();
-        }
-
-        public List<BarItem> BarItems { get; private set; }
-
         public Dictionary<string, BarItem> GetTopLevelBarItems()
         {
             var d = new Dictionary<string, BarItem>();

@@ -4,7 +4,7 @@ using System;
 namespace Kingdee.BOS.Core.Metadata.FieldElement
 {
     [Serializable]
-    public class BaseDataField : Field
+    public class BaseDataField : Field, ILookUpField
     {
         public string LookUpObjectId { get; set; }
         public string NameProperty { get; set; }

@@ -10,10 +10,11 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
         public string Id { get; set; }
         public string Name { get; set; }
     public bool SupportPermissionControl { get; set; }
+    public LinkSet LinkSet { get; set; } = new LinkSet();
     public int IsCanIssue { get; set; }
     public string FormServiceName { get; set; }
 
-    public object GetFormServiceProvider(bool isWebService)
+    public Kingdee.BOS.Core.IResourceServiceProvider GetFormServiceProvider(bool isWebService = false)
     {
         return null;
     }

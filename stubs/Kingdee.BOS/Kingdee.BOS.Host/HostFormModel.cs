@@ -118,6 +118,17 @@ namespace Kingdee.BOS.Host
             currentRows[entryKey] = rows.Count - 1;
         }
 
+        /// <summary>Inserts the given row (a new one when null) at the position, which becomes the current row.</summary>
+        public void CreateNewEntryRow(Entity entity, int row, DynamicObject rowData)
+        {
+            var rows = GetEntityDataObject(entity);
+            var data = rowData ?? new DynamicObject(entity.DynamicObjectType);
+            data.Parent = DataObject;
+            int at = row < 0 || row > rows.Count ? rows.Count : row;
+            rows.Insert(at, data);
+            currentRows[entity.Key] = at;
+        }
+
         public void DeleteEntryRow(string entryKey, int row)
         {
             var rows = GetEntityDataObject(EntityOf(entryKey));

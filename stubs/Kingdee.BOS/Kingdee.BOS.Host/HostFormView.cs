@@ -52,6 +52,7 @@ namespace Kingdee.BOS.Host
         public IStyleManager StyleManager { get { return styleManager; } }
         public ListSelectedRowCollection SelectedRowsInfo { get; private set; }
         public ListSelectedRowCollection CanDealWithRows { get { return SelectedRowsInfo; } }
+    public ListSelectedRowCollection CurrentPageRowsInfo { get; private set; } = new ListSelectedRowCollection();
 
         public List<AbstractDynamicFormPlugIn> PlugIns { get; private set; }
 
@@ -60,6 +61,7 @@ namespace Kingdee.BOS.Host
         public List<DynamicFormShowParameter> ShownForms { get; private set; }
         public List<string> StyleCalls { get { return styleManager.Calls; } }
         public bool Closed { get; private set; }
+    public bool OpenCancelled { get; set; }
         public FormResult ReturnedResult { get; private set; }
 
         /// <summary>The answer given to message boxes that ask one; none when null.</summary>
@@ -140,7 +142,13 @@ namespace Kingdee.BOS.Host
             Record("update", "(all)");
         }
 
-        public void Refresh()
+        /// <summary>The host would run the field's update services (metadata formulas); the stand-in has none and records the call.</summary>
+    public void InvokeFieldUpdateService(string key, int row)
+    {
+        Record("field update service", key + "[" + row + "]");
+    }
+
+    public void Refresh()
         {
             Record("refresh", PageId);
         }
@@ -236,6 +244,13 @@ namespace Kingdee.BOS.Host
         public FieldEditor GetFieldEditor(string key, int row)
         {
             return BusinessInfo.GetField(key) is ComboField ? (FieldEditor)GetControl<ComboFieldEditor>(key) : GetControl<FieldEditor>(key);
+        }
+
+        public LayoutInfo BillLayoutInfo { get { return LayoutInfo; } }
+
+        public T GetFieldEditor<T>(string key, int row) where T : FieldEditor
+        {
+            return GetControl<T>(key);
         }
 
         /// <summary>The controls plug-ins touched, by key.</summary>

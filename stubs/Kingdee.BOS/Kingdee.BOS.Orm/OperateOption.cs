@@ -47,5 +47,11 @@ namespace Kingdee.BOS.Orm
         {
             flags.Add(flag);
         }
+
+        /// <summary>Whether the operation skips interaction (confirmation) prompts.</summary>
+        public void SetIgnoreInteractionFlag(bool ignore)
+        {
+            SetVariableValue("IgnoreInteractionFlag", ignore);
+        }
     }
 }

@@ -58,6 +58,64 @@ namespace Kingdee.BOS.ServiceHelper
             return dataObjects;
         }
 
+        public static DynamicObject LoadSingle(Context ctx, object pk, DynamicObjectType type, OperateOption option)
+        {
+            return Load(ctx, new[] { pk }, type).FirstOrDefault();
+        }
+
+        /// <summary>The host reads through its data cache; the stand-in reads the database.</summary>
+        public static DynamicObject[] LoadFromCache(Context ctx, object[] pkArray, DynamicObjectType type)
+        {
+            return Load(ctx, pkArray, type);
+        }
+
+        public static IOperationResult Draft(Context ctx, BusinessInfo info, DynamicObject dataObject, OperateOption option, string operationNumber)
+        {
+            return Write(ctx, info, dataObject, option);
+        }
+
+        public static IOperationResult Save(Context ctx, BusinessInfo info, DynamicObject dataObject, OperateOption option, string operationNumber)
+        {
+            return Write(ctx, info, dataObject, option);
+        }
+
+        /// <summary>Sets the bills' status to submitted (B).</summary>
+        public static IOperationResult Submit(Context ctx, BusinessInfo info, object[] pkArray, string operationNumber, OperateOption option)
+        {
+            return SetStatus(ctx, info, pkArray, "B");
+        }
+
+        /// <summary>Sets the bills' status to audited (C).</summary>
+        public static IOperationResult Audit(Context ctx, BusinessInfo info, object[] pkArray, OperateOption option)
+        {
+            return SetStatus(ctx, info, pkArray, "C");
+        }
+
+        public static IOperationResult Audit(Context ctx, BusinessInfo info, DynamicObject[] dataObjects, OperateOption option)
+        {
+            return SetStatus(ctx, info, dataObjects.Select(o => o["Id"]).ToArray(), "C");
+        }
+
+        private static IOperationResult Write(Context ctx, BusinessInfo info, DynamicObject dataObject, OperateOption option)
+        {
+            Save(ctx, new[] { dataObject }, option);
+            var result = new OperationResult { IsShowMessage = true, SuccessDataEnity = new[] { dataObject } };
+            result.OperateResult.Add(new OperateResult { PKValue = dataObject["Id"], SuccessStatus = true, Name = info.GetForm().Id });
+            return result;
+        }
+
+        private static IOperationResult SetStatus(Context ctx, BusinessInfo info, object[] pkArray, string status)
+        {
+            Entity head = Head(info);
+            var result = new OperationResult { IsShowMessage = true };
+            if (pkArray == null || pkArray.Length == 0) return result;
+            var ps = pkArray.Select((v, i) => new SqlParam("@pk" + i, KDDbType.String, v)).ToList();
+            ps.Add(new SqlParam("@status", KDDbType.String, status));
+            DBUtils.Execute(ctx, string.Format("UPDATE {0} SET FDOCUMENTSTATUS = @status WHERE {1} IN ({2})", head.TableName, head.EntryPkFieldName, string.Join(",", ps.Take(pkArray.Length).Select(p => p.Name))), ps);
+            foreach (object pk in pkArray) result.OperateResult.Add(new OperateResult { PKValue = pk, SuccessStatus = true, Name = info.GetForm().Id });
+            return result;
+        }
+
         public static IOperationResult Delete(Context ctx, BusinessInfo info, object[] pkArray, OperateOption option = null, string operationNumber = "")
         {
             Entity head = Head(info);

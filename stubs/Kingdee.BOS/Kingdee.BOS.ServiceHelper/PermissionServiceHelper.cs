@@ -15,6 +15,12 @@ namespace Kingdee.BOS.ServiceHelper
             return new List<long> { ctx.CurrentOrganizationInfo.ID };
         }
 
+        /// <summary>A function permission of a form: held, as the user holds it in the signed-in organisation.</summary>
+        public static Kingdee.BOS.Core.DynamicForm.PlugIn.Args.PermissionAuthResult FuncPermissionAuth(Context ctx, BusinessObject bizObject, string permissionItemId)
+        {
+            return new Kingdee.BOS.Core.DynamicForm.PlugIn.Args.PermissionAuthResult { Passed = true };
+        }
+
         public static List<UserType> AbtainUserType(Context ctx)
         {
             return new List<UserType> { UserType.Normal };

@@ -12,5 +12,10 @@ namespace Kingdee.BOS.Util
             if (string.IsNullOrWhiteSpace(filter2)) return filter1;
             return string.Format("({0}) {1} ({2})", filter1, op, filter2);
         }
+
+        public static bool EqualsIgnoreCase(this string value, string other)
+        {
+            return string.Equals(value, other, StringComparison.OrdinalIgnoreCase);
+        }
     }
 }

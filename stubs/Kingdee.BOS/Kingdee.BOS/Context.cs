@@ -56,7 +56,8 @@ namespace Kingdee.BOS
     {
         public long ID { get; set; }
         public string Name { get; set; }
-        public string FunctionIds { get; set; }
+        /// <summary>The organisation's business function ids.</summary>
+        public System.Collections.Generic.List<long> FunctionIds { get; set; } = new System.Collections.Generic.List<long>();
     }
 
     /// <summary>The third-party or light app the request came through.</summary>

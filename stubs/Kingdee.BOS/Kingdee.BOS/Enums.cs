@@ -23,6 +23,6 @@ namespace Kingdee.BOS
         AnsiString, Binary, Byte, Boolean, Currency, Date, DateTime, Decimal, Double, Guid,
         Int16, Int32, Int64, SByte, Single, String, UInt16, UInt32, UInt64, NVarChar,
         Int = Int32,
-        udt, udttStringList
+        udt, udttStringList, udt_inttable
     }
 }

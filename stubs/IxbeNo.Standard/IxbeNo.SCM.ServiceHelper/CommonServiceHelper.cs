@@ -1,0 +1,40 @@
+// Stand-in for the platform maker's standard modules: the supply chain's common service helper.
+// It answers from the host database: an organization's default currency and exchange rate type from
+// the accounting book of its default accounting system, and whether the organization has closed its
+// stock initialisation (system profile STK / IsInvEndInitial).
+using System;
+using System.Data;
+using Kingdee.BOS;
+using Kingdee.BOS.App.Data;
+using Kingdee.BOS.JSON;
+
+namespace IxbeNo.SCM.ServiceHelper
+{
+    public static class CommonServiceHelper
+    {
+        /// <summary>FCyForID (currency) and FRateType (exchange rate type) of the organization, or
+        /// null when it belongs to no default accounting system.</summary>
+        public static JSONObject GetDefCurrencyAndExchangeTypeByBizOrgID(Context ctx, long orgId)
+        {
+            string sql = @"SELECT TBA.FCURRENCYID, TBA.FEXCHANGERATETYPE FROM T_BD_ACCOUNTBOOK TBA
+                INNER JOIN T_ORG_ACCOUNTSYSTEM TOA ON TOA.FACCTSYSTEMID = TBA.FACCTSYSTEMID
+                INNER JOIN T_ORG_ACCTSYSENTRY TOAE ON TOAE.FACCTSYSTEMID = TBA.FACCTSYSTEMID
+                INNER JOIN T_ORG_ACCTSYSDETAIL TOAD ON TOAD.FENTRYID = TOAE.FENTRYID
+                WHERE TOA.FISDEFAULT = 1 AND TOAD.FSUBORGID = @orgId";
+            using (IDataReader reader = DBUtils.ExecuteReader(ctx, sql, new SqlParam("@orgId", KDDbType.Int64, orgId)))
+            {
+                if (!reader.Read()) return null;
+                var result = new JSONObject();
+                result["FCyForID"] = reader["FCURRENCYID"];
+                result["FRateType"] = reader["FEXCHANGERATETYPE"];
+                return result;
+            }
+        }
+
+        public static bool CheckForStockStartDate(Context ctx, long orgId)
+        {
+            string sql = "SELECT COUNT(1) FROM T_BAS_SYSTEMPROFILE WHERE FCATEGORY = 'STK' AND FKEY = 'IsInvEndInitial' AND FORGID = @orgId AND FVALUE = '1'";
+            return DBUtils.ExecuteScalar<long>(ctx, sql, 0L, new SqlParam("@orgId", KDDbType.Int64, orgId)) > 0;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the host platform: the data view service, as the platform's service map serves it.
+using System;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Orm.Metadata.DataEntity;
+
+namespace Kingdee.BOS.Contracts
+{
+    public interface IViewService
+    {
+        DynamicObject[] LoadFromCache(Context ctx, object[] pkArray, DynamicObjectType type);
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the host platform: the answer of a function permission check.
+using System;
+
+namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
+{
+    public class PermissionAuthResult
+    {
+        public bool Passed { get; set; }
+    }
+}

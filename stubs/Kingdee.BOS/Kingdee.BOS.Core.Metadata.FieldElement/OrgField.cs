@@ -1,0 +1,13 @@
+// Stand-in for the host platform: an organization field, with the business relation type that links
+// it to another organization field of the bill.
+using System;
+
+namespace Kingdee.BOS.Core.Metadata.FieldElement
+{
+    [Serializable]
+    public class OrgField : BaseDataField
+    {
+        public string OrgBizRel { get; set; }
+        public string OrgBizRelField { get; set; }
+    }
+}

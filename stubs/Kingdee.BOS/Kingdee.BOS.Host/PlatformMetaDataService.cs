@@ -1,0 +1,16 @@
+// Stand-in for the host platform: the metadata service over the form descriptions the stand-in knows.
+using System;
+using Kingdee.BOS.Contracts;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.ServiceHelper;
+
+namespace Kingdee.BOS.Host
+{
+    public class PlatformMetaDataService : IMetaDataService
+    {
+        public FormMetadata Load(Context ctx, string formId, bool loadAll = true)
+        {
+            return MetaDataServiceHelper.Load(ctx, formId, loadAll);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for the host platform: the data view service: loads records by key from the database.
+using System;
+using Kingdee.BOS.Contracts;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Orm.Metadata.DataEntity;
+using Kingdee.BOS.ServiceHelper;
+
+namespace Kingdee.BOS.Host
+{
+    public class PlatformViewService : IViewService
+    {
+        public DynamicObject[] LoadFromCache(Context ctx, object[] pkArray, DynamicObjectType type)
+        {
+            return BusinessDataServiceHelper.LoadFromCache(ctx, pkArray, type);
+        }
+    }
+}

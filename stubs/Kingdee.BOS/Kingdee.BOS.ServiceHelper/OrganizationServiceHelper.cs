@@ -1,0 +1,24 @@
+// Stand-in for the host platform: organizations linked by a business relation (t_org_bizrelation of
+// a relation type, its entries pairing an organization with a related one).
+using System;
+using System.Linq;
+using Kingdee.BOS.App.Data;
+
+namespace Kingdee.BOS.ServiceHelper
+{
+    public static class OrganizationServiceHelper
+    {
+        /// <summary>The organizations related to orgId by the relation type (the related side when
+        /// isPositive, the other side otherwise).</summary>
+        public static object[] GetOrgByBizRelationship(Context ctx, string orgId, string bizRelationTypeId, bool isPositive)
+        {
+            if (string.IsNullOrEmpty(orgId)) return new object[0];
+            string sql = isPositive
+                ? "SELECT TOBE.FRELATIONORGID AS FORGID FROM t_org_bizrelationEntry TOBE INNER JOIN t_org_bizrelation TOB ON TOB.FBIZRELATIONID = TOBE.FBIZRELATIONID WHERE TOB.FBRTYPEID = @type AND TOBE.FORGID = @org"
+                : "SELECT TOBE.FORGID AS FORGID FROM t_org_bizrelationEntry TOBE INNER JOIN t_org_bizrelation TOB ON TOB.FBIZRELATIONID = TOBE.FBIZRELATIONID WHERE TOB.FBRTYPEID = @type AND TOBE.FRELATIONORGID = @org";
+            return DBUtils.ExecuteDynamicObject(ctx, sql, null, null, System.Data.CommandType.Text,
+                new SqlParam("@type", KDDbType.String, bizRelationTypeId), new SqlParam("@org", KDDbType.String, orgId))
+                .Select(o => o["FORGID"]).ToArray();
+        }
+    }
+}
