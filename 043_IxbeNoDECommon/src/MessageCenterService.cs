@@ -6,7 +6,6 @@ using Kingdee.BOS.Core.Msg;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.JSON;
 using Kingdee.BOS.Log;
-using Kingdee.BOS.Msg;
 using System;
 using System.Linq;
 using System.Text;

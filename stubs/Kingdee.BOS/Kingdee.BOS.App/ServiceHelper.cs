@@ -14,6 +14,7 @@ namespace Kingdee.BOS.App
             { typeof(IDBService), () => new Kingdee.BOS.Host.PlatformDBService() },
             { typeof(IMetaDataService), () => new Kingdee.BOS.Host.PlatformMetaDataService() },
             { typeof(IViewService), () => new Kingdee.BOS.Host.PlatformViewService() },
+            { typeof(ISMSService), () => new Kingdee.BOS.Host.PlatformMessageService() },
         };
 
         public static T GetService<T>()

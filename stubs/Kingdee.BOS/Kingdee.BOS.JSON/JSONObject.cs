@@ -25,6 +25,15 @@ namespace Kingdee.BOS.JSON
             return v == null ? null : v.ToString();
         }
 
+        /// <summary>The object of a JSON text; its values are plain values, or nested JSON as Newtonsoft reads it.</summary>
+        public static JSONObject Parse(string json)
+        {
+            var result = new JSONObject();
+            var values = JsonConvert.DeserializeObject<Dictionary<string, object>>(json);
+            if (values != null) foreach (var kv in values) result[kv.Key] = kv.Value;
+            return result;
+        }
+
         public string ToJSONString()
         {
             return JsonConvert.SerializeObject(this);

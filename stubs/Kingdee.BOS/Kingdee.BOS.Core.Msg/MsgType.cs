@@ -1,0 +1,9 @@
+// Stand-in for the host platform: the kind of a message-centre message.
+namespace Kingdee.BOS.Core.Msg
+{
+    public enum MsgType
+    {
+        Normal = 0,
+        Task = 1
+    }
+}

@@ -1,0 +1,23 @@
+// Stand-in for the host platform: the message centre. It delivers nothing to any user: it keeps the
+// messages it was asked to send, so a caller can read them.
+using System;
+using System.Collections.Generic;
+using Kingdee.BOS.Contracts;
+using Kingdee.BOS.Core.Msg;
+
+namespace Kingdee.BOS.Host
+{
+    public class PlatformMessageService : ISMSService
+    {
+        private static readonly List<MessageSend> sent = new List<MessageSend>();
+
+        /// <summary>The messages sent in this process, oldest first.</summary>
+        public static List<MessageSend> Sent { get { lock (sent) return new List<MessageSend>(sent); } }
+
+        public bool SendMessage(Context ctx, MessageSend message, bool isSendNow)
+        {
+            lock (sent) sent.Add(message);
+            return true;
+        }
+    }
+}
