@@ -16,6 +16,7 @@ namespace Kingdee.BOS.Core.SqlBuilder
 
         public string FormId { get; set; }
         public string TableName { get; set; }
+        public Kingdee.BOS.Core.Metadata.BusinessInfo BusinessInfo { get; set; }
         public string FilterClauseWihtKey { get; set; }
         public string OrderByClauseWihtKey { get; set; }
         public List<long> IsolationOrgList { get; private set; }
