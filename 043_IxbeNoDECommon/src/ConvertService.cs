@@ -37,7 +37,7 @@ namespace IxbeNo.DE.Common
         /// Passes the selected-row SQL and the table name to the helper that resolves valid org
         /// ids.
         /// </summary>
-        public void ToOtherRecSelectedRow(Context ctx,string EntityKey,string TConst_Table, BOS.Core.Metadata.ConvertElement.PlugIn.Args.InSelectedRowEventArgs e)
+        public void ToOtherRecSelectedRow(Context ctx,string EntityKey,string TConst_Table, Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn.Args.InSelectedRowEventArgs e)
         {
             string sql;
             sql = e.InSelectedRowsSQL;            
@@ -54,7 +54,7 @@ namespace IxbeNo.DE.Common
         /// Fills the converted heads in order: related orgs, customer, cost object, currency and
         /// exchange type, and finally the base amounts.
         /// </summary>
-        public void ToOtherRecAfterLink(Context ctx, BOS.Core.Metadata.ConvertElement.PlugIn.Args.CreateLinkEventArgs e)
+        public void ToOtherRecAfterLink(Context ctx, Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn.Args.CreateLinkEventArgs e)
         {
           
             string ReceiveOrgId = "FSALEORGID";//收货
@@ -295,7 +295,7 @@ namespace IxbeNo.DE.Common
                             if (OperationEnum == FormOperationEnum.Submit)
                             {
                                 //工作流部分
-                                var workFlowService = BOS.Workflow.Contracts.ServiceFactory.GetWorkflowTemplateService(ctx);
+                                var workFlowService = Kingdee.BOS.Workflow.Contracts.ServiceFactory.GetWorkflowTemplateService(ctx);
                                 String[] pkValues = new string[ids.Length];
                                 for (j = 0; j < ids.Length; j++)
                                 {
@@ -305,19 +305,19 @@ namespace IxbeNo.DE.Common
                                 // adds an error and does not submit. Success submits through
                                 // workflow. Any other result, or no result, falls back to a plain
                                 // submit.
-                                List<BOS.Workflow.Models.Template.FindPrcResult> prclistlist = workFlowService.GetPrcListByFormID(targetBill, pkValues, ctx, option);
+                                List<Kingdee.BOS.Workflow.Models.Template.FindPrcResult> prclistlist = workFlowService.GetPrcListByFormID(targetBill, pkValues, ctx, option);
                                 if (prclistlist != null && prclistlist.Count > 0)
                                 {
                                     var prclist = prclistlist[0];
-                                    if (prclist.Result == BOS.Workflow.Models.EnumStatus.TemplateResultType.UnFit)//单据不符合流程启动条件
+                                    if (prclist.Result == Kingdee.BOS.Workflow.Models.EnumStatus.TemplateResultType.UnFit)//单据不符合流程启动条件
                                     {
                                         var msg = "【" + meta.BusinessInfo.GetElement("_bill") + "】【" + operateName + "】操作失败：单据不符合流程启动条件，不允许提交工作流！";
                                         var validationErrorInfo = new ValidationErrorInfo("FNUMBER", selectedRows[0].PrimaryKeyValue, 0, 0, selectedRows[0].FormID, msg, "自动下推", ErrorLevel.Error);
                                         ValidationErrorInfos.Add(validationErrorInfo);
                                     }
-                                    else if (prclist.Result == BOS.Workflow.Models.EnumStatus.TemplateResultType.Success)//成功
+                                    else if (prclist.Result == Kingdee.BOS.Workflow.Models.EnumStatus.TemplateResultType.Success)//成功
                                     {
-                                        var service = BOS.Workflow.Contracts.ServiceFactory.GetBOSWorkflowService(ctx);
+                                        var service = Kingdee.BOS.Workflow.Contracts.ServiceFactory.GetBOSWorkflowService(ctx);
                                         sumbitRet = service.ListSubmit(ctx, meta.BusinessInfo, 0, ids, prclistlist, option);
                                     }
                                     else

@@ -15,6 +15,7 @@ namespace Kingdee.BOS.App
             { typeof(IMetaDataService), () => new Kingdee.BOS.Host.PlatformMetaDataService() },
             { typeof(IViewService), () => new Kingdee.BOS.Host.PlatformViewService() },
             { typeof(ISMSService), () => new Kingdee.BOS.Host.PlatformMessageService() },
+            { typeof(ISetStatusService), () => new Kingdee.BOS.Host.PlatformSetStatusService() },
         };
 
         public static T GetService<T>()

@@ -7,5 +7,6 @@ namespace Kingdee.BOS.Contracts
     public interface IMetaDataService
     {
         FormMetadata Load(Context ctx, string formId, bool loadAll = true);
+        System.Collections.Generic.List<Kingdee.BOS.Core.Metadata.ConvertElement.ConvertRuleElement> GetConvertRules(Context ctx, string sourceFormId, string targetFormId);
     }
 }

@@ -55,6 +55,12 @@ namespace Kingdee.BOS.Core.Metadata
         get { return new TableInfo { Entity = Entrys.Count == 0 ? null : Entrys[0] }; }
     }
 
+    /// <summary>The entity or field of the key; null when there is none.</summary>
+    public object GetElement(string key)
+    {
+        return (object)GetEntity(key) ?? GetField(key);
+    }
+
     public Field GetField(string key)
         {
             return Entrys.SelectMany(x => x.Fields).FirstOrDefault(f => string.Equals(f.Key, key, StringComparison.OrdinalIgnoreCase));

@@ -12,5 +12,11 @@ namespace Kingdee.BOS.Host
         {
             return MetaDataServiceHelper.Load(ctx, formId, loadAll);
         }
+
+        /// <summary>The form descriptions the stand-in reads carry no conversion rules: none.</summary>
+        public System.Collections.Generic.List<Kingdee.BOS.Core.Metadata.ConvertElement.ConvertRuleElement> GetConvertRules(Context ctx, string sourceFormId, string targetFormId)
+        {
+            return new System.Collections.Generic.List<Kingdee.BOS.Core.Metadata.ConvertElement.ConvertRuleElement>();
+        }
     }
 }

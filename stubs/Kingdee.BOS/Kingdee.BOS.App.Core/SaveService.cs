@@ -1,0 +1,21 @@
+// Stand-in for the host platform: the save service: writes each bill's header row.
+using System;
+using Kingdee.BOS.Contracts;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Orm;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.ServiceHelper;
+
+namespace Kingdee.BOS.App.Core
+{
+    public class SaveService : ISaveService
+    {
+        public IOperationResult Save(Context ctx, BusinessInfo info, DynamicObject[] dataObjects, OperateOption option, string operationNumber)
+        {
+            var result = new OperationResult { IsShowMessage = true, SuccessDataEnity = dataObjects };
+            foreach (DynamicObject o in dataObjects) result.OperateResult.AddRange(BusinessDataServiceHelper.Save(ctx, info, o, option, operationNumber).OperateResult);
+            return result;
+        }
+    }
+}

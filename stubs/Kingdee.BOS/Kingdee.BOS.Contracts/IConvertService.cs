@@ -1,0 +1,14 @@
+// Stand-in for the host platform: the bill conversion (push) service. The stand-in host has no
+// conversion engine: the platform's service map does not serve it.
+using System;
+using Kingdee.BOS.Core.DynamicForm.Operation;
+using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs;
+using Kingdee.BOS.Orm;
+
+namespace Kingdee.BOS.Contracts
+{
+    public interface IConvertService
+    {
+        ConvertOperationResult Push(Context ctx, PushArgs args, OperateOption option, bool isDraft);
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for the host platform: the bill save service.
+using System;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Orm;
+using Kingdee.BOS.Orm.DataEntity;
+
+namespace Kingdee.BOS.Contracts
+{
+    public interface ISaveService : IOperationService
+    {
+        IOperationResult Save(Context ctx, BusinessInfo info, DynamicObject[] dataObjects, OperateOption option, string operationNumber);
+    }
+}
