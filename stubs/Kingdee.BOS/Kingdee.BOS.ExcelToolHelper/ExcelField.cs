@@ -1,0 +1,16 @@
+// Stand-in for the host platform: a column of an export: its caption, the data column it shows, its
+// width, and the captions of the header groups above it (outermost first).
+using System;
+using System.Collections.Generic;
+
+namespace Kingdee.BOS.ExcelToolHelper
+{
+    [Serializable]
+    public class ExcelField
+    {
+        public string Caption { get; set; }
+        public string FieldName { get; set; }
+        public int Width { get; set; } = 100;
+        public List<string> Profix { get; set; } = new List<string>();
+    }
+}
