@@ -38,10 +38,18 @@ namespace Kingdee.BOS
         public OrganizationInfo CurrentOrganizationInfo { get; set; }
         public DatabaseType DatabaseType { get; set; }
         public ClientType ClientType { get; set; }
-        public TimeZoneInfo CurrentUserTimeZone { get; set; } = TimeZoneInfo.Local;
-        public TimeZoneInfo SystemTimeZone { get; set; } = TimeZoneInfo.Local;
+        public KDTimeZone CurrentUserTimeZone { get; set; } = new KDTimeZone(TimeZoneInfo.Local);
+        public KDTimeZone SystemTimeZone { get; set; } = new KDTimeZone(TimeZoneInfo.Local);
+        public WebType ServiceType { get; set; }
         public AppInfo ThirdApp { get; set; }
         public AppInfo LightApp { get; set; }
+
+        /// <summary>The kinds of data centre databases.</summary>
+        public enum DataBaseCategory
+        {
+            Normal = 0,
+            Demo = 1
+        }
 
         /// <summary>Cache area key: one cache area per data centre database.</summary>
         public string GetAreaCacheKey()
@@ -56,8 +64,7 @@ namespace Kingdee.BOS
     {
         public long ID { get; set; }
         public string Name { get; set; }
-        /// <summary>The organisation's business function ids.</summary>
-        public System.Collections.Generic.List<long> FunctionIds { get; set; } = new System.Collections.Generic.List<long>();
+        public List<long> FunctionIds { get; set; } = new List<long>();
     }
 
     /// <summary>The third-party or light app the request came through.</summary>
