@@ -12,6 +12,10 @@ namespace Kingdee.BOS.App
         {
             { typeof(ITimeService), () => new Kingdee.BOS.Host.PlatformTimeService() },
             { typeof(IDBService), () => new Kingdee.BOS.Host.PlatformDBService() },
+            { typeof(IMetaDataService), () => new Kingdee.BOS.Host.PlatformMetaDataService() },
+            { typeof(IViewService), () => new Kingdee.BOS.Host.PlatformViewService() },
+            { typeof(ISMSService), () => new Kingdee.BOS.Host.PlatformMessageService() },
+            { typeof(ISetStatusService), () => new Kingdee.BOS.Host.PlatformSetStatusService() },
         };
 
         public static T GetService<T>()

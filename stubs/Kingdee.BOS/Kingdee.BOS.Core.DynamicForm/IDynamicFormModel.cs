@@ -24,6 +24,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         void BatchCreateNewEntryRow(string entryKey, int count);
         bool TryGetEntryCurrentRow(string entryKey, out DynamicObject rowData, out int rowIndex);
         bool DataChanged { get; set; }
+        void CreateNewEntryRow(Entity entity, int row, DynamicObject rowData);
         void DeleteEntryRow(string entryKey, int row);
         void DeleteEntryData(string entryKey);
         int GetEntryCurrentRowIndex(string entryKey);

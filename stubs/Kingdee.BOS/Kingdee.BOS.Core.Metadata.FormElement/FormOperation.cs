@@ -1,5 +1,8 @@
-// Stand-in for the host platform: the operation being run, by its code and id.
+// Stand-in for the host platform: the operation being run, by its code and id; and the permission
+// item a bar item (menu button) is checked against, read from the bar item's operation.
 using System;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.Metadata.BarElement;
 
 namespace Kingdee.BOS.Core.Metadata.FormElement
 {
@@ -10,5 +13,10 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
         public string OperationId { get; set; }
         public string OperationName { get; set; }
         public string Id { get; set; }
+
+        public static string GetPermissionItemIdByMenuBar(IDynamicFormView view, BarItem barItem)
+        {
+            return barItem == null ? null : barItem.PermissionItemId;
+        }
     }
 }

@@ -21,6 +21,8 @@ namespace Kingdee.BOS.Core.Metadata
         }
 
         public List<Entity> Entrys { get; private set; }
+        /// <summary>The field holding the bill's main business organization.</summary>
+        public Field MainOrgField { get; set; }
 
         public Form GetForm()
         {
@@ -53,7 +55,13 @@ namespace Kingdee.BOS.Core.Metadata
             get { return new TableInfo { Entity = Entrys.Count == 0 ? null : Entrys[0] }; }
         }
 
-        public Field GetField(string key)
+    /// <summary>The entity or field of the key; null when there is none.</summary>
+    public object GetElement(string key)
+    {
+        return (object)GetEntity(key) ?? GetField(key);
+    }
+
+    public Field GetField(string key)
         {
             return Entrys.SelectMany(x => x.Fields).FirstOrDefault(f => string.Equals(f.Key, key, StringComparison.OrdinalIgnoreCase));
         }

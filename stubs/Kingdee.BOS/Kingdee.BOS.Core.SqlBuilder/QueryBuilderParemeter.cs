@@ -16,10 +16,15 @@ namespace Kingdee.BOS.Core.SqlBuilder
 
         public string FormId { get; set; }
         public string TableName { get; set; }
+        public Kingdee.BOS.Core.Metadata.BusinessInfo BusinessInfo { get; set; }
         public string FilterClauseWihtKey { get; set; }
         public string OrderByClauseWihtKey { get; set; }
         public List<long> IsolationOrgList { get; private set; }
         public List<Kingdee.BOS.Core.Metadata.SelectorItemInfo> SelectItems { get; set; }
         public int TopRowCount { get; set; }
+        /// <summary>Only approved rows (FDOCUMENTSTATUS 'C').</summary>
+        public bool IsShowApproved { get; set; }
+        /// <summary>Only rows in use (FFORBIDSTATUS 'A').</summary>
+        public bool IsShowUsed { get; set; }
     }
 }

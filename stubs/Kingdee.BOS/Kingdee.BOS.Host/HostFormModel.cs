@@ -134,6 +134,17 @@ namespace Kingdee.BOS.Host
         /// <summary>Whether the data was changed since it was made or loaded; set by each change.</summary>
         public bool DataChanged { get; set; }
 
+        /// <summary>Inserts the given row (a new one when null) at the position, which becomes the current row.</summary>
+        public void CreateNewEntryRow(Entity entity, int row, DynamicObject rowData)
+        {
+            var rows = GetEntityDataObject(entity);
+            var data = rowData ?? new DynamicObject(entity.DynamicObjectType);
+            data.Parent = DataObject;
+            int at = row < 0 || row > rows.Count ? rows.Count : row;
+            rows.Insert(at, data);
+            currentRows[entity.Key] = at;
+        }
+
         public void DeleteEntryRow(string entryKey, int row)
         {
             var rows = GetEntityDataObject(EntityOf(entryKey));

@@ -258,6 +258,8 @@ namespace Kingdee.BOS.Host
             return BusinessInfo.GetField(key) is ComboField ? (FieldEditor)GetControl<ComboFieldEditor>(key) : GetControl<FieldEditor>(key);
         }
 
+        public LayoutInfo BillLayoutInfo { get { return LayoutInfo; } }
+
         public T GetFieldEditor<T>(string key, int row) where T : FieldEditor
         {
             return GetControl<T>(key);
