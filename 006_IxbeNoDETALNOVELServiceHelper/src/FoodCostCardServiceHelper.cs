@@ -1,6 +1,7 @@
 using IxbeNo.DE.Contracts;
 using Kingdee.BOS;
 using IxbeNo.DE.TALNOVEL.Contracts;
+using ServiceFactory = IxbeNo.DE.TALNOVEL.Contracts.ServiceFactory;
 using Kingdee.BOS.Orm.DataEntity;
 using System.Collections.Generic;
 

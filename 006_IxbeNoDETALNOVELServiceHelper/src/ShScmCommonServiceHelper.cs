@@ -2,6 +2,7 @@ using Kingdee.BOS;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Orm.DataEntity;
 using IxbeNo.DE.TALNOVEL.Contracts;
+using ServiceFactory = IxbeNo.DE.TALNOVEL.Contracts.ServiceFactory;
 using IxbeNo.DE.Core;
 using IxbeNo.DE.Contracts;
 

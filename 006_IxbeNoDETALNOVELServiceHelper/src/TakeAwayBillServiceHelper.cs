@@ -2,6 +2,7 @@ using Kingdee.BOS;
 using IxbeNo.DE.Common.BusinessEntity.TALNOVEL;
 using IxbeNo.DE.Contracts;
 using IxbeNo.DE.TALNOVEL.Contracts;
+using ServiceFactory = IxbeNo.DE.TALNOVEL.Contracts.ServiceFactory;
 using System.Collections.Generic;
 
 using Kingdee.BOS.Orm.DataEntity; 

@@ -3,6 +3,7 @@ using IxbeNo.DE.Common.BusinessEntity.TALNOVEL;
 using IxbeNo.DE.Contracts;
 using IxbeNo.DE.Core;
 using IxbeNo.DE.TALNOVEL.Contracts;
+using ServiceFactory = IxbeNo.DE.TALNOVEL.Contracts.ServiceFactory;
 using System;
 
 namespace IxbeNo.DE.TALNOVEL.ServiceHelper

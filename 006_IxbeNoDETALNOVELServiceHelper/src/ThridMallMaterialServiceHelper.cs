@@ -2,6 +2,7 @@ using Kingdee.BOS;
 using Kingdee.BOS.Core.DynamicForm;
 using IxbeNo.DE.Contracts;
 using IxbeNo.DE.TALNOVEL.Contracts;
+using ServiceFactory = IxbeNo.DE.TALNOVEL.Contracts.ServiceFactory;
 
 namespace IxbeNo.DE.TALNOVEL.ServiceHelper
 {

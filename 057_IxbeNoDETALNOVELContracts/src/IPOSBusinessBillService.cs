@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using Kingdee.BOS;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm;
-using IxbeNo.DE.Common.BaseService.TALNOVEL;
-using IxbeNo.DE.Core.TALNOVEL.APIParam;
 using IxbeNo.DE.Common.BusinessEntity.SysOption;
-using IxbeNo.DE.Common.DTO;
 using IxbeNo.DE.Common.BusinessEntity.TALNOVEL;
 using Kingdee.BOS.Core.DynamicForm;
 

@@ -1,6 +1,5 @@
 using Kingdee.BOS;
 using Kingdee.BOS.Rpc;
-using Kingdee.BOS.WebApi.ServicesStub;
 using IxbeNo.DE.Contracts;
 using System.Collections.Generic;
 using System.Collections.Specialized;

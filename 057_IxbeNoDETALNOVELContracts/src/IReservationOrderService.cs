@@ -1,7 +1,6 @@
 using Kingdee.BOS;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.WebApi.ServicesStub;
 using IxbeNo.DE.Contracts;
 
 namespace IxbeNo.DE.TALNOVEL.Contracts

@@ -7,6 +7,7 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Orm;
+using Kingdee.BOS.Rpc;
 
 namespace IxbeNo.DE.TALNOVEL.Contracts
 {

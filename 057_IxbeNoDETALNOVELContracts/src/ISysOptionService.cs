@@ -1,7 +1,6 @@
 using Kingdee.BOS;
 using Kingdee.BOS.Core.Metadata;
 using IxbeNo.DE.Common.BusinessEntity.SysOption;
-using Kingdee.BOS.WebApi.ServicesStub;
 
 namespace IxbeNo.DE.TALNOVEL.Contracts
 {

@@ -2,7 +2,6 @@ using System;
 
 using Kingdee.BOS.Rpc;
 using Kingdee.BOS;
-using Kingdee.BOS.WebApi.Client;
 
 namespace IxbeNo.DE.TALNOVEL.Contracts
 {

@@ -3,6 +3,8 @@ using Kingdee.BOS.Orm.DataEntity;
 using IxbeNo.DE.Contracts;
 using IxbeNo.DE.Core;
 using IxbeNo.DE.SCM.Contracts;
+using IStockCountService = IxbeNo.DE.SCM.Contracts.IStockCountService;
+using ServiceFactory = IxbeNo.DE.SCM.Contracts.ServiceFactory;
 using System.Collections.Generic;
 
 namespace IxbeNo.DE.SCM.ServiceHelper
