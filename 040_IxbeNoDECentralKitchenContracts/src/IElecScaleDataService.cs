@@ -1,6 +1,5 @@
 using Kingdee.BOS;
 using Kingdee.BOS.Core.DynamicForm;
-using Kingdee.BOS.ServiceFacility.Contracts;
 using Kingdee.BOS.Rpc;
 using System.ServiceModel;
 using Kingdee.BOS.Orm.DataEntity;

@@ -1,10 +1,10 @@
-// Stand-in for the host platform: marks a service contract whose errors the host's service layer
-// passes back as a ServiceFault; here a marker only.
+// Stand-in for the host platform: marks a service contract whose errors the host's RPC layer turns
+// into ServiceFault replies.
 using System;
 
 namespace Kingdee.BOS.Rpc
 {
-    [AttributeUsage(AttributeTargets.Interface | AttributeTargets.Class)]
+    [AttributeUsage(AttributeTargets.Interface | AttributeTargets.Class, AllowMultiple = false)]
     public class RpcServiceErrorAttribute : Attribute
     {
     }

@@ -1,5 +1,5 @@
-// Stand-in for the host platform: the fault a service hands back to its caller, named in the
-// contracts' FaultContract attributes.
+// Stand-in for the host platform: the fault a service operation replies with when it fails.
+using System;
 using System.Runtime.Serialization;
 
 namespace Kingdee.BOS.Rpc
@@ -9,5 +9,8 @@ namespace Kingdee.BOS.Rpc
     {
         [DataMember]
         public string Message { get; set; }
+
+        [DataMember]
+        public string StackTrace { get; set; }
     }
 }
