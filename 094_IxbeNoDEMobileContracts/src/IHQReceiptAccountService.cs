@@ -10,10 +10,10 @@ namespace IxbeNo.DE.Mobile.Contracts
 	public interface IHQReceiptAccountService
 	{
 		/// <summary>
-		/// Returns organizations sharing the given pay type; faults reach callers as ServiceFault.
+		/// Returns organizations sharing the given settle type; faults reach callers as ServiceFault.
 		/// </summary>
 		[FaultContract(typeof(ServiceFault))]
 		[OperationContract]
-		DynamicObjectCollection GetSamePayWayOrg(Context ctx, string payType);
+		DynamicObjectCollection GetSamePayWayOrg(Context ctx, int settleTypeId);
 	}
 }

@@ -10,7 +10,7 @@ namespace IxbeNo.DE.Mobile.Contracts
 	public interface IRechargeBillService
 	{
 		/// <summary>
-		/// Overload without a pay type; the other overload narrows results by payType.
+		/// Overload without a pay type; the other overload narrows results by settleTypeid.
 		/// </summary>
 		[FaultContract(typeof(ServiceFault))]
 		[OperationContract]
@@ -18,6 +18,10 @@ namespace IxbeNo.DE.Mobile.Contracts
 
 		[FaultContract(typeof(ServiceFault))]
 		[OperationContract]
-		DynamicObjectCollection GetHQReceiptAccount(Context ctx, long orgId, string payType);
+		DynamicObjectCollection GetHQReceiptAccount(Context ctx, long orgId, int settleTypeid);
+
+		[FaultContract(typeof(ServiceFault))]
+		[OperationContract]
+		DynamicObject GetStoreAcctSetting(Context ctx, long orgId, string acctType);
 	}
 }
