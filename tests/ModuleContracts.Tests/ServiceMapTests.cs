@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Kingdee.BOS;
+using Kingdee.BOS.Orm.DataEntity;
+using IxbeNo.DE.CRM.Contracts;
+using IxbeNo.DE.CRM.ServiceHelper;
+using Xunit;
+
+namespace ModuleContracts.Tests
+{
+    /// <summary>
+    /// A plug-in's call through a service helper: helper, the part's ServiceFactory map, the host
+    /// stand-in's ServicesContainer, the mapped "Namespace.Class,Assembly". No App.Core part is built
+    /// yet, so resolution ends at loading the mapped assembly.
+    /// </summary>
+    public class ServiceMapTests
+    {
+        private static Context Ctx() { return new Context { DBId = "ixbeno_contracts_test", UserId = 100001 }; }
+
+        public static IEnumerable<object[]> HelperCalls()
+        {
+            yield return new object[] { "IxbeNo.DE.CRM.App.Core", (Action<Context>)(c => CommonServiceHelper.CheckCardNo(c, "8001", 0)) };
+            yield return new object[] { "IxbeNo.DE.CentralDistribution.App.Core", (Action<Context>)(c => IxbeNo.DE.CentralDistribution.ServiceHelper.DeliveryMethodServiceHelper.GetEntryData(c)) };
+            yield return new object[] { "IxbeNo.DE.CentralKitchen.App.Core", (Action<Context>)(c => IxbeNo.DE.CentralKitchen.ServiceHelper.MOBillServiceHelper.IsExistPICKMTRL(c, "MO0001")) };
+            yield return new object[] { "IxbeNo.DE.FIN.HS.App.Core", (Action<Context>)(c => IxbeNo.DE.FIN.HS.ServiceHelper.BatchEstimateExpandServiceHelper.GetPriceFromPriceList(c, new List<int> { 1 }, 1, 1, 1)) };
+            yield return new object[] { "IxbeNo.DE.FIN.App.Core", (Action<Context>)(c => IxbeNo.DE.FIN.ServiceHelper.CommonServiceHelper.GetPeriodDate(c, 1, 2026, 12)) };
+            yield return new object[] { "IxbeNo.DE.GM.App.Core", (Action<Context>)(c => IxbeNo.DE.GM.Contracts.ServiceFactory.GetService<IxbeNo.DE.GM.Contracts.ICateringMealService>(c)) };
+            yield return new object[] { "IxbeNo.DE.App.Mobile.Core", (Action<Context>)(c => IxbeNo.DE.Mobile.ServiceHelper.RechargeBillServiceHelper.GetHQReceiptAccount(c, 1, 2)) };
+        }
+
+        [Theory]
+        [MemberData(nameof(HelperCalls))]
+        public void HelperCallResolvesThroughItsPartsMapToTheAppCoreAssembly(string mappedAssembly, Action<Context> call)
+        {
+            var ex = Assert.ThrowsAny<FileNotFoundException>(() => call(Ctx()));
+            Assert.Equal(mappedAssembly, ex.FileName);
+        }
+    }
+
+    /// <summary>
+    /// The coupon helper builds its service call from its own arguments. The CRM map's entry for
+    /// ICouponService is pointed, for these tests, at a recording service in this assembly.
+    /// </summary>
+    public class CouponServiceHelperTests : IDisposable
+    {
+        private const string Mapped = "IxbeNo.DE.CRM.App.Core.CouponService,IxbeNo.DE.CRM.App.Core";
+
+        public CouponServiceHelperTests()
+        {
+            ServiceFactory.RegisterService();
+            ServiceFactory._mapServer.Add(typeof(ICouponService).AssemblyQualifiedName, typeof(RecordingCouponService).FullName + ",ModuleContracts.Tests");
+            RecordingCouponService.Calls.Clear();
+            RecordingCouponService.Closed = 0;
+        }
+
+        public void Dispose()
+        {
+            ServiceFactory._mapServer.Add(typeof(ICouponService).AssemblyQualifiedName, Mapped);
+        }
+
+        [Fact]
+        public void CouponForOneGuestGoesOutWithoutJournalAndDistributionWithoutWechatAccount()
+        {
+            var ctx = new Context();
+            CouponServiceHelper.CreateCoupon(ctx, 7, 42, 9001, "POS", "pub", "wx01", "p");
+            CouponServiceHelper.DistributeCouponToGuest(ctx, 7, 3, "C0042");
+
+            Assert.Equal("CreateCoupon rule=7 guest=42 journal=0 receipt=9001 source=POS pub=pub appid=wx01 prize=p", RecordingCouponService.Calls[0]);
+            Assert.Equal("Distribute rule=7 count=3 card=C0042 journal=0 appid= app=", RecordingCouponService.Calls[1]);
+            Assert.Equal(2, RecordingCouponService.Closed);
+        }
+
+        [Fact]
+        public void ServiceIsClosedWhenTheCallFails()
+        {
+            Assert.Throws<InvalidOperationException>(() => CouponServiceHelper.GetGuestHasCouponCount(new Context(), 7, 42));
+            Assert.Equal(1, RecordingCouponService.Closed);
+        }
+    }
+
+    public class RecordingCouponService : ICouponService, IDisposable
+    {
+        public static readonly List<string> Calls = new List<string>();
+        public static int Closed;
+
+        public int CreateCoupon(Context ctx, DynamicObject dy, string strBatch) { throw new NotSupportedException(); }
+        public int CreateRandomRechargeCoupon(Context ctx, DynamicObject dy, string strBatch) { throw new NotSupportedException(); }
+
+        public DynamicObject CreateCoupon(Context ctx, int batchRuleId, int guestId, int journalId = 0, int receiptId = 0, string sourceType = "", string wechatPublicName = "", string wechatPublicAPPID = "", string prizeString = "")
+        {
+            Calls.Add(string.Format("CreateCoupon rule={0} guest={1} journal={2} receipt={3} source={4} pub={5} appid={6} prize={7}", batchRuleId, guestId, journalId, receiptId, sourceType, wechatPublicName, wechatPublicAPPID, prizeString));
+            return null;
+        }
+
+        public int CheckOverlap(Context ctx, long lStart, long lEnd, long lValueLen, string strPrefix, string strAppendix, int batchQty) { throw new NotSupportedException(); }
+
+        public List<DynamicObject> DistributeCouponToGuest(Context ctx, int batchRuleId, int count, string guestCardNo, int journalId = 0, string publicAppId = "", string publicAppName = "")
+        {
+            Calls.Add(string.Format("Distribute rule={0} count={1} card={2} journal={3} appid={4} app={5}", batchRuleId, count, guestCardNo, journalId, publicAppId, publicAppName));
+            return new List<DynamicObject>();
+        }
+
+        public int GetGuestHasCouponCount(Context ctx, int batchRuleId, int guestId) { throw new InvalidOperationException("coupon table unavailable"); }
+
+        public void Dispose() { Closed++; }
+    }
+}
