@@ -7,7 +7,7 @@ using IxbeNo.DE.CRM.Contracts;
 using IxbeNo.DE.CRM.ServiceHelper;
 using Xunit;
 
-namespace ModuleContracts.Tests
+namespace ModuleServiceHelpers.Tests
 {
     /// <summary>
     /// A plug-in's call through a service helper: helper, the part's ServiceFactory map, the host
@@ -49,7 +49,7 @@ namespace ModuleContracts.Tests
         public CouponServiceHelperTests()
         {
             ServiceFactory.RegisterService();
-            ServiceFactory._mapServer.Add(typeof(ICouponService).AssemblyQualifiedName, typeof(RecordingCouponService).FullName + ",ModuleContracts.Tests");
+            ServiceFactory._mapServer.Add(typeof(ICouponService).AssemblyQualifiedName, typeof(RecordingCouponService).FullName + ",ModuleServiceHelpers.Tests");
             RecordingCouponService.Calls.Clear();
             RecordingCouponService.Closed = 0;
         }
