@@ -108,8 +108,8 @@ namespace IxbeNo.DE.Exchange.DBAdapter
 
         private DbCommand ForDialect(DBCmd dbCmd, DbCommand cmd)
         {
-            DbCommand own = dbCmd.NewCommand();
-            if (own == null || own.GetType() == cmd.GetType())
+            DbCommand own = dbCmd is MSSQLDBCmd ? (DbCommand)new System.Data.SqlClient.SqlCommand() : new MySql.Data.MySqlClient.MySqlCommand();
+            if (own.GetType() == cmd.GetType())
             {
                 cmd.CommandText = ForDialect(cmd.CommandText);
                 return cmd;
