@@ -9,6 +9,18 @@ namespace IxbeNo.DE.Core
     public class ApiModel
     {
     }
+#if LEFT_OUT_DUPLICATE
+    /// <summary>
+    /// Response envelope where errcode and description report the outcome and data carries the
+    /// licence details.
+    /// </summary>
+    public class Apiresult
+    {
+        public int errcode { get; set; }
+        public string description { get; set; }
+        public data data { get; set; }
+    }
+#endif
     /// <summary>
     /// Request body for the licence service; sign is sent alongside appid, timestamp and nonce_str,
     /// so any field change must keep the signing input in step.
@@ -65,6 +77,23 @@ namespace IxbeNo.DE.Core
         /// </summary>
         public List<group_datainfo> group_data { get; set; }
     }
+#if LEFT_OUT_DUPLICATE
+    /// <summary>
+    /// Group_num is a string here, so callers must parse it before using it as a count.
+    /// </summary>
+    public class group_datainfo
+    {
+        /// <summary>
+        /// 组名称
+        /// </summary>
+        public string group_name { get; set; }
+        /// <summary>
+        /// 组授权数
+        /// </summary>
+        public string group_num { get; set; }
+        public string icm_gnum { get; set; }
+    }
+#endif
     /// <summary> 正式环境/测试环境当前地址</summary>
     public class ApiPublicSerUrl
     {
