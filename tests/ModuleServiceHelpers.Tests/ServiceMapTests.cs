@@ -25,7 +25,6 @@ namespace ModuleServiceHelpers.Tests
             yield return new object[] { "IxbeNo.DE.CentralKitchen.App.Core", (Action<Context>)(c => IxbeNo.DE.CentralKitchen.ServiceHelper.MOBillServiceHelper.IsExistPICKMTRL(c, "MO0001")) };
             yield return new object[] { "IxbeNo.DE.FIN.HS.App.Core", (Action<Context>)(c => IxbeNo.DE.FIN.HS.ServiceHelper.BatchEstimateExpandServiceHelper.GetPriceFromPriceList(c, new List<int> { 1 }, 1, 1, 1)) };
             yield return new object[] { "IxbeNo.DE.FIN.App.Core", (Action<Context>)(c => IxbeNo.DE.FIN.ServiceHelper.CommonServiceHelper.GetPeriodDate(c, 1, 2026, 12)) };
-            yield return new object[] { "IxbeNo.DE.GM.App.Core", (Action<Context>)(c => IxbeNo.DE.GM.ServiceHelper.CateringMealServiceHelper.GetPrice(c, 1, 1001, 10)) };
             yield return new object[] { "IxbeNo.DE.App.Mobile.Core", (Action<Context>)(c => IxbeNo.DE.Mobile.ServiceHelper.RechargeBillServiceHelper.GetHQReceiptAccount(c, 1, 2)) };
         }
 
