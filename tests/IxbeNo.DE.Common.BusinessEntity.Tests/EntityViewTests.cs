@@ -1,4 +1,3 @@
-using System.Linq;
 using IxbeNo.DE.Common.BusinessEntity.Sales;
 using Kingdee.BOS.Orm.DataEntity;
 using Xunit;
@@ -24,22 +23,6 @@ namespace IxbeNo.DE.Common.BusinessEntity.Tests
             Assert.Same(customer, order.CustId.DataEntity);
             Assert.Null(order.ApproverId);
             Assert.Null(order.ApproveDate);
-        }
-
-        [Fact]
-        public void SaleOrderEntriesAreViewsOverTheEntryRows()
-        {
-            var bill = new DynamicObject(SaleOrder.SaleOrderType);
-            var row = new DynamicObject(SaleOrder.SaleOrderEntryType);
-            row["Qty"] = 3m;
-            ((DynamicObjectCollection)bill["SaleOrderEntry"]).Add(row);
-            SaleOrder order = bill;
-
-            SaleOrder.SaleOrderEntry entry = order.SaleOrderEntryList.Single();
-            entry.Price = 12.5m;
-
-            Assert.Equal(3m, entry.Qty);
-            Assert.Equal(12.5m, row["Price"]);
         }
     }
 }

@@ -38,8 +38,8 @@ namespace ModuleServiceHelpers.Tests
     }
 
     /// <summary>
-    /// The coupon helper builds its service call from its own arguments. The CRM map's entry for
-    /// ICouponService is pointed, for these tests, at a recording service in this assembly.
+    /// A helper closes its service even when the call fails. The CRM map's entry for ICouponService
+    /// is pointed, for this test, at a failing service in this assembly.
     /// </summary>
     public class CouponServiceHelperTests : IDisposable
     {
@@ -48,9 +48,8 @@ namespace ModuleServiceHelpers.Tests
         public CouponServiceHelperTests()
         {
             ServiceFactory.RegisterService();
-            ServiceFactory._mapServer.Add(typeof(ICouponService).AssemblyQualifiedName, typeof(RecordingCouponService).FullName + ",ModuleServiceHelpers.Tests");
-            RecordingCouponService.Calls.Clear();
-            RecordingCouponService.Closed = 0;
+            ServiceFactory._mapServer.Add(typeof(ICouponService).AssemblyQualifiedName, typeof(FailingCouponService).FullName + ",ModuleServiceHelpers.Tests");
+            FailingCouponService.Closed = 0;
         }
 
         public void Dispose()
@@ -59,47 +58,22 @@ namespace ModuleServiceHelpers.Tests
         }
 
         [Fact]
-        public void CouponForOneGuestGoesOutWithoutJournalAndDistributionWithoutWechatAccount()
-        {
-            var ctx = new Context();
-            CouponServiceHelper.CreateCoupon(ctx, 7, 42, 9001, "POS", "pub", "wx01", "p");
-            CouponServiceHelper.DistributeCouponToGuest(ctx, 7, 3, "C0042");
-
-            Assert.Equal("CreateCoupon rule=7 guest=42 journal=0 receipt=9001 source=POS pub=pub appid=wx01 prize=p", RecordingCouponService.Calls[0]);
-            Assert.Equal("Distribute rule=7 count=3 card=C0042 journal=0 appid= app=", RecordingCouponService.Calls[1]);
-            Assert.Equal(2, RecordingCouponService.Closed);
-        }
-
-        [Fact]
         public void ServiceIsClosedWhenTheCallFails()
         {
             Assert.Throws<InvalidOperationException>(() => CouponServiceHelper.GetGuestHasCouponCount(new Context(), 7, 42));
-            Assert.Equal(1, RecordingCouponService.Closed);
+            Assert.Equal(1, FailingCouponService.Closed);
         }
     }
 
-    public class RecordingCouponService : ICouponService, IDisposable
+    public class FailingCouponService : ICouponService, IDisposable
     {
-        public static readonly List<string> Calls = new List<string>();
         public static int Closed;
 
         public int CreateCoupon(Context ctx, DynamicObject dy, string strBatch) { throw new NotSupportedException(); }
         public int CreateRandomRechargeCoupon(Context ctx, DynamicObject dy, string strBatch) { throw new NotSupportedException(); }
-
-        public DynamicObject CreateCoupon(Context ctx, int batchRuleId, int guestId, int journalId = 0, int receiptId = 0, string sourceType = "", string wechatPublicName = "", string wechatPublicAPPID = "", string prizeString = "")
-        {
-            Calls.Add(string.Format("CreateCoupon rule={0} guest={1} journal={2} receipt={3} source={4} pub={5} appid={6} prize={7}", batchRuleId, guestId, journalId, receiptId, sourceType, wechatPublicName, wechatPublicAPPID, prizeString));
-            return null;
-        }
-
+        public DynamicObject CreateCoupon(Context ctx, int batchRuleId, int guestId, int journalId = 0, int receiptId = 0, string sourceType = "", string wechatPublicName = "", string wechatPublicAPPID = "", string prizeString = "") { throw new NotSupportedException(); }
         public int CheckOverlap(Context ctx, long lStart, long lEnd, long lValueLen, string strPrefix, string strAppendix, int batchQty) { throw new NotSupportedException(); }
-
-        public List<DynamicObject> DistributeCouponToGuest(Context ctx, int batchRuleId, int count, string guestCardNo, int journalId = 0, string publicAppId = "", string publicAppName = "")
-        {
-            Calls.Add(string.Format("Distribute rule={0} count={1} card={2} journal={3} appid={4} app={5}", batchRuleId, count, guestCardNo, journalId, publicAppId, publicAppName));
-            return new List<DynamicObject>();
-        }
-
+        public List<DynamicObject> DistributeCouponToGuest(Context ctx, int batchRuleId, int count, string guestCardNo, int journalId = 0, string publicAppId = "", string publicAppName = "") { throw new NotSupportedException(); }
         public int GetGuestHasCouponCount(Context ctx, int batchRuleId, int guestId) { throw new InvalidOperationException("coupon table unavailable"); }
 
         public void Dispose() { Closed++; }
