@@ -13,10 +13,6 @@ namespace IxbeNo.DE.Core.PlugIn
     {
         public static void CheckViewOnlyOperation(PreOpenFormEventArgs e)
         {
-            if (e == null || e.OpenParameter == null)
-            {
-                return;
-            }
             if (LicenseVerifier.IsViewOnlyUser(e.Context))
             {
                 e.OpenParameter.Status = OperationStatus.VIEW;
