@@ -1,8 +1,7 @@
 namespace IxbeNo.DE.Common.BusinessEntity.SysOption
 {
     /// <summary>
-    /// One general parameter (SYS_OPTION) of an organisation: its number, the stored text and the
-    /// type that text is read as.
+    /// One general parameter (SYS_OPTION) of an organisation: its number and the stored text.
     /// </summary>
     public class SysOption
     {
@@ -19,10 +18,5 @@ namespace IxbeNo.DE.Common.BusinessEntity.SysOption
         public string StringValue { get; set; }
 
         public int TypeId { get; set; }
-
-        /// <summary>
-        /// 参数值类型
-        /// </summary>
-        public SysOptionValueType ValueType { get; set; }
     }
 }
