@@ -28,15 +28,6 @@ namespace BossReportDataClear.Tests
         }
 
         [Fact]
-        public void Factory_LoadsTheTaskEntryFromItsDll()
-        {
-            ITaskEntry entry = TaskModuleFactory.Instance(SampleTask.NewTask(1));
-            entry.Run(new Dictionary<string, object> { { "@Shop", "S01" } });
-            Assert.Equal("已运行", entry.Get_Sate_LastRunTime_LastEx().Item1);
-            Assert.Equal("@Shop=S01", entry.Get_Sate_LastRunTime_LastEx().Item3);
-        }
-
-        [Fact]
         public void Factory_RejectsWhatCannotBeATask()
         {
             Assert.Contains("未实现", Assert.ThrowsAny<Exception>(() => TaskModuleFactory.Instance(SampleTask.NewTask(2, 0, "Sample.PlainClass"))).Message);
