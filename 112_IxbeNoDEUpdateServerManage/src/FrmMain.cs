@@ -179,9 +179,9 @@ namespace IxbeNo.DE.Update.ServerManage
             this.SuspendLayout();
             this.p_top.Controls.AddRange(new Control[] { lb_Title, lb_Group, txt_OrgId, btn_Register });
             this.btn_PatchInfo = AddNavButton("产品及补丁信息", 10, btn_PatchInfo_Click);
-            this.btn_TaskManage = AddNavButton("补丁任务管理", 50, btn_TaskManage_Click);
-            this.btn_ProgramVer = AddNavButton("门店程序版本", 90, btn_ProgramVer_Click);
-            this.btn_ShopEnable = AddNavButton("集团组织管理", 130, btn_ShopEnable_Click);
+            AddNavButton("补丁任务管理", 50, btn_TaskManage_Click);
+            AddNavButton("门店程序版本", 90, btn_ProgramVer_Click);
+            AddNavButton("集团组织管理", 130, btn_ShopEnable_Click);
             this.Controls.Add(this.p_center);
             this.Controls.Add(this.p_left);
             this.Controls.Add(this.p_top);
@@ -200,8 +200,5 @@ namespace IxbeNo.DE.Update.ServerManage
         private TextBox txt_OrgId;
         private Button btn_Register;
         private Button btn_PatchInfo;
-        private Button btn_TaskManage;
-        private Button btn_ProgramVer;
-        private Button btn_ShopEnable;
     }
 }
