@@ -27,8 +27,7 @@ namespace IxbeNo.DE.HttpOper
         /// </summary>
         public static string Post(string url, Dictionary<string, string> paramDict)
         {
-            string body = string.Join("&", (paramDict ?? new Dictionary<string, string>())
-                .Select(p => Uri.EscapeDataString(p.Key) + "=" + Uri.EscapeDataString(p.Value ?? string.Empty)));
+            string body = string.Join("&", paramDict.Select(p => Uri.EscapeDataString(p.Key) + "=" + Uri.EscapeDataString(p.Value)));
             byte[] data = Encoding.UTF8.GetBytes(body);
             HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
             request.Method = "POST";
