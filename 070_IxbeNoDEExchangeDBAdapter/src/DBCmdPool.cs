@@ -71,7 +71,6 @@ namespace IxbeNo.DE.Exchange.DBAdapter
 
         private DBCmd GetCmd()
         {
-            if (m_Disposed) throw new ObjectDisposedException("DBCmdPool " + DBId);
             m_Semaphore.WaitOne();
             lock (m_Lock)
             {
@@ -96,25 +95,22 @@ namespace IxbeNo.DE.Exchange.DBAdapter
         /// <summary>
         /// The callers write SQL Server text and often build SqlCommand objects. On MySQL/MariaDB
         /// the text loses the table hint with(nolock) (MariaDB reads without locks anyway) and
-        /// "--" comments opening a line get the space MariaDB needs; a command of another provider is copied
-        /// into one of this pool's provider with the same text, type, timeout and parameters.
+        /// "--" comments opening a line get the space MariaDB needs; a SqlCommand is copied into a
+        /// MySqlCommand with the same text, type, timeout and parameters.
         /// </summary>
         private string ForDialect(string sql)
         {
-            if (IsSqlServer || sql == null) return sql;
+            if (IsSqlServer) return sql;
             sql = Regex.Replace(sql, @"\s+with\s*\(\s*nolock\s*\)", " ", RegexOptions.IgnoreCase);
             return Regex.Replace(sql, @"^([ \t]*)--(?=\S)", "$1-- ", RegexOptions.Multiline);
         }
 
-        private DbCommand ForDialect(DBCmd dbCmd, DbCommand cmd)
+        private DbCommand ForDialect(DbCommand cmd)
         {
-            DbCommand own = dbCmd is MSSQLDBCmd ? (DbCommand)new System.Data.SqlClient.SqlCommand() : new MySql.Data.MySqlClient.MySqlCommand();
-            if (own.GetType() == cmd.GetType())
-            {
-                cmd.CommandText = ForDialect(cmd.CommandText);
-                return cmd;
-            }
+            if (IsSqlServer) return cmd;
+            DbCommand own = cmd as MySql.Data.MySqlClient.MySqlCommand ?? new MySql.Data.MySqlClient.MySqlCommand();
             own.CommandText = ForDialect(cmd.CommandText);
+            if (own == cmd) return own;
             own.CommandType = cmd.CommandType;
             own.CommandTimeout = cmd.CommandTimeout;
             foreach (DbParameter p in cmd.Parameters)
@@ -122,7 +118,6 @@ namespace IxbeNo.DE.Exchange.DBAdapter
                 DbParameter np = own.CreateParameter();
                 np.ParameterName = p.ParameterName;
                 np.Value = p.Value ?? DBNull.Value;
-                np.Direction = p.Direction;
                 own.Parameters.Add(np);
             }
             return own;
@@ -146,7 +141,7 @@ namespace IxbeNo.DE.Exchange.DBAdapter
             DBCmd dbCmd = GetCmd();
             try
             {
-                return dbCmd.SelectCmd_NoTran(ForDialect(dbCmd, cmd), out dsResult);
+                return dbCmd.SelectCmd_NoTran(ForDialect(cmd), out dsResult);
             }
             finally
             {
@@ -172,7 +167,7 @@ namespace IxbeNo.DE.Exchange.DBAdapter
             DBCmd dbCmd = GetCmd();
             try
             {
-                return dbCmd.ExecCmd(ForDialect(dbCmd, cmd));
+                return dbCmd.ExecCmd(ForDialect(cmd));
             }
             finally
             {
@@ -198,7 +193,7 @@ namespace IxbeNo.DE.Exchange.DBAdapter
             DBCmd dbCmd = GetCmd();
             try
             {
-                return dbCmd.ExecCmd_NoTran(ForDialect(dbCmd, cmd));
+                return dbCmd.ExecCmd_NoTran(ForDialect(cmd));
             }
             finally
             {
