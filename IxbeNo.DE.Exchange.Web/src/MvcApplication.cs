@@ -7,12 +7,11 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Web;
 using System.Web.Mvc;
-using System.Web.Routing;
 
 namespace IxbeNo.DE.Exchange.Web
 {
     /// <summary>
-    /// 数据交换服务站点启动：注册区域和路由，启动日志写入、消息队列消费线程及其监控
+    /// 数据交换服务站点启动：注册区域，启动日志写入、消息队列消费线程及其监控
     /// </summary>
     public class MvcApplication : HttpApplication
     {
@@ -31,17 +30,10 @@ namespace IxbeNo.DE.Exchange.Web
         /// </summary>
         private static Timer m_GurdTimer;
 
-        public static void RegisterRoutes(RouteCollection routes)
-        {
-            routes.IgnoreRoute("{resource}.axd/{*pathInfo}");
-            routes.MapRoute("Default", "{controller}/{action}/{id}", new { id = UrlParameter.Optional });
-        }
-
         protected void Application_Start()
         {
             m_LogMotion.Start();
             AreaRegistration.RegisterAllAreas();
-            RegisterRoutes(RouteTable.Routes);
 
             // 共享队列和通知队列；通知队列收到"NoticeCreateQuene|队列名"时为该队列启动消费线程
             StartConsumeThrd(MQConstant.Exchange_QueneName);

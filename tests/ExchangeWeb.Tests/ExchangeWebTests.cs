@@ -13,20 +13,12 @@ namespace ExchangeWeb.Tests
     [Collection("web")]
     public class ExchangeWebTests
     {
-        const int OK = 10200, ConMatchFail = 10205, Empty = 10400, ParameterError = 10401, NotExist = 10404, Error = 10500;
+        const int OK = 10200, ParameterError = 10401, NotExist = 10404;
         private readonly ExchangeWebFixture web;
 
         public ExchangeWebTests(ExchangeWebFixture fixture)
         {
             web = fixture;
-        }
-
-        static string Body(string userKey, string requestType, object data, object extra = null)
-        {
-            var o = JObject.FromObject(new { UserKey = userKey, requestType = requestType, CloudDBId = "cloud1", postTime = DateTime.Now });
-            if (data != null) o["Data"] = JToken.FromObject(data);
-            if (extra != null) foreach (var p in JObject.FromObject(extra).Properties()) o[p.Name] = p.Value;
-            return o.ToString(Formatting.None);
         }
 
         [Fact]
@@ -35,8 +27,6 @@ namespace ExchangeWeb.Tests
             var text = web.Get("OpenHelp/Time/ServerTime");
             var time = DateTime.ParseExact(JsonConvert.DeserializeObject<string>(text), "yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
             Assert.True(Math.Abs((time - DateTime.Now).TotalMinutes) < 1, text);
-            // The same controller is reached through the root route too.
-            Assert.StartsWith("\"", web.Get("Time/ServerTime"));
         }
 
         [Fact]
@@ -47,7 +37,7 @@ namespace ExchangeWeb.Tests
 
             // The id is bound to its user key and request type: another user's request is refused
             // before its body is looked at any further.
-            var r = web.PostJson("DataUpLoad/UpLoadV2/GetExchangeRetrans?requestConId=" + conId, Body("202", "Junior", null));
+            var r = web.PostJson("DataUpLoad/UpLoadV2/GetExchangeRetrans?requestConId=" + conId, ExchangeWebFixture.Body("202", "Junior", null));
             Assert.Equal(ParameterError, (int)r["ReturnCode"]);
             Assert.Equal("上传连接验证失败", (string)r["Message"]);
 
