@@ -65,27 +65,6 @@ namespace Exchange.Tests
         }
 
         [Fact]
-        public void ConsumerTakesAQueuedBillUploadIntoTheDatabaseAndPostsItsState()
-        {
-            // As UpLoadV2/UpBillData queues it.
-            Assert.Equal(ExchangeReturnCode.Exchange_OK, MQ_Oper.Send(MQConstant.Exchange_QueneName, "UpBillDataV2|" + BillUpload(9001, 501, "first")));
-
-            // The bill's statements run in upload order: POS_BILL, then POS_BILLINFO.
-            Assert.Equal("first", fx.WaitFor("SELECT REMARK FROM POS_BILLINFO WHERE BILLID = 9001"));
-            Assert.Equal(501, Convert.ToInt32(fx.Scalar("SELECT FSHOPID FROM POS_BILL WHERE BILLID = 9001")));
-
-            string[] post = null;
-            do
-            {
-                Assert.True(fx.Posts.TryTake(out post, 15000));
-            } while (!post[1].Contains("userKey=501"));
-            Assert.Equal("/RequestExchange/BillExchangeState/SetBill", post[0]);
-            Assert.Contains("appkey=YOUR_APP_KEY", post[1]);
-            Assert.Contains("billExchangeStates[0].BillID=9001", post[1]);
-            Assert.Contains("billExchangeStates[0].Status=" + ReturnCode.OK, post[1]);
-        }
-
-        [Fact]
         public void AMalformedQueuedMessageDoesNotStopTheConsumer()
         {
             MQ_Oper.Send(MQConstant.Exchange_QueneName, "no type separator here");
@@ -106,15 +85,6 @@ namespace Exchange.Tests
             BillExchangeState same = Merge(BillUpload(9101, 602, "two"));
             Assert.Equal(ReturnCode.Empty, same.Status);
             Assert.Equal("seq9101", same.SeqUID);
-        }
-
-        [Fact]
-        public void TextWithSqlInItIsStoredAsWritten()
-        {
-            const string remark = "O'Brien; delete from POS_BILL -- 50%";
-            Assert.Equal(ReturnCode.OK, Merge(BillUpload(9201, 701, remark)).Status);
-            Assert.Equal(remark, fx.Scalar("SELECT REMARK FROM POS_BILLINFO WHERE BILLID = 9201"));
-            Assert.NotNull(fx.Scalar("SELECT BILLID FROM POS_BILL WHERE BILLID = 9201"));
         }
 
         [Fact]

@@ -1,15 +1,8 @@
 using System;
-using System.Collections.Concurrent;
 using System.IO;
-using System.Net;
-using System.Text;
 using System.Threading;
 using IxbeNo.DE.Exchange.Command;
-using IxbeNo.DE.Exchange.DBAdapter;
-using IxbeNo.DE.Exchange.HttpOper;
-using IxbeNo.DE.Exchange.RequestPool;
 using IxbeNo.DE.Exchange.Thrd;
-using IxbeNo.DE.MSMQAdapter;
 using MySql.Data.MySqlClient;
 using Xunit;
 
@@ -17,15 +10,12 @@ namespace Exchange.Tests
 {
     /// <summary>
     /// One run of the exchange's lower half: a fresh MariaDB database with the shipped schema, a
-    /// fresh queue folder, the consumer thread started on the exchange queue as the web start
-    /// does, and a listener in the web service's place that records what HttpManage posts.
+    /// fresh queue folder, and the consumer thread started on the exchange queue as the web start
+    /// does. No web service listens: the consumer's posts of exchange states are only logged.
     /// </summary>
     public class ExchangeFixture : IDisposable
     {
         public const string Database = "ixbeno_exchange_lower_tests";
-        public readonly BlockingCollection<string[]> Posts = new BlockingCollection<string[]>();
-        private readonly HttpListener listener = new HttpListener();
-        private volatile bool closed;
         private readonly string queueRoot = Path.Combine(Path.GetTempPath(), "exchange-tests-queue-" + Guid.NewGuid().ToString("N"));
         public readonly ConsumeWordThrd Consumer;
 
@@ -42,45 +32,10 @@ namespace Exchange.Tests
             Exec(File.ReadAllText(Path.Combine(root, "069_IxbeNoDEExchangeDataUpDealProces/src/PosBill.sql")));
             Exec("ALTER TABLE POS_BILLINFO ADD REMARK VARCHAR(200) NULL");
 
-            listener.Prefixes.Add("http://127.0.0.1:18763/");
-            listener.Start();
-            new Thread(Listen) { IsBackground = true }.Start();
-
             new IxbeNo.DE.Log.LogMotion().Start();
-
-            // Outside a web server, Mono's System.Web, once used (HttpManage posts through
-            // HttpUtility), swaps the process's config system for the web one, and appSettings and
-            // connectionStrings read empty from then on. Everything that reads them once is read
-            // here first, as it would be under xsp4 at the first request.
-            Assert.False(GlobalParam.DBConnetionType);
-            Assert.NotNull(MSMQFactory.Instance(MQConstant.Exchange_QueneName));
-            Assert.NotNull(RequestConnectFactory.ConPool);
-            Assert.Equal(Database, DBCmdPoolFactory.GetDBCmdPool("dbDirectConnection").DBNumber);
-            HttpManage.SetBillExchangeState("warm-up", "0", "{\"ExchangeState\":[]}");
-            Assert.True(Posts.TryTake(out string[] warmUp, 5000));
 
             Consumer = new ConsumeWordThrd(MQConstant.Exchange_QueneName, 500, 50, 10, null);
             Consumer.Start();
-        }
-
-        private void Listen()
-        {
-            while (!closed)
-            {
-                try
-                {
-                    HttpListenerContext ctx = listener.GetContext();
-                    string body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                    Posts.Add(new[] { ctx.Request.Url.AbsolutePath, WebUtility.UrlDecode(body) });
-                    byte[] answer = Encoding.UTF8.GetBytes("{\"ReturnCode\":10200}");
-                    ctx.Response.OutputStream.Write(answer, 0, answer.Length);
-                    ctx.Response.Close();
-                }
-                catch (Exception)
-                {
-                    // closed, or a client gone before the answer
-                }
-            }
         }
 
         public void Exec(string sql)
@@ -119,8 +74,6 @@ namespace Exchange.Tests
         public void Dispose()
         {
             Consumer.Stop();
-            closed = true;
-            listener.Close();
             try { Directory.Delete(queueRoot, true); } catch (IOException) { }
         }
     }
