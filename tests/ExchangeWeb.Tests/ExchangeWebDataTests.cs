@@ -24,18 +24,10 @@ namespace ExchangeWeb.Tests
             web = fixture;
         }
 
-        static string Body(string userKey, string requestType, object data, object extra = null)
-        {
-            var o = JObject.FromObject(new { UserKey = userKey, requestType = requestType, CloudDBId = "cloud1", postTime = new DateTime(2026, 12, 1, 9, 0, 0) });
-            if (data != null) o["Data"] = JToken.FromObject(data);
-            if (extra != null) foreach (var p in JObject.FromObject(extra).Properties()) o[p.Name] = p.Value;
-            return o.ToString(Formatting.None);
-        }
-
         JObject Ask(string path, string userKey, string requestType, object data, object extra = null)
         {
             string conId = web.RequestConId(userKey, requestType);
-            return web.PostJson(path + "?requestConId=" + conId, Body(userKey, requestType, data, extra));
+            return web.PostJson(path + "?requestConId=" + conId, ExchangeWebFixture.Body(userKey, requestType, data, extra));
         }
 
         [Theory]
@@ -160,7 +152,7 @@ VALUES ({2}, 1, 'goods', 'FID', 'add', 'SELECT FID, FName, FRowVersion FROM {0} 
         {
             string conId = web.RequestConId("802", "Junior");
             var rows = new[] { new { FShopID = "802", FExMsag = "压缩", FExTime = "2026-12-01 11:00:00", FExType = "zip" } };
-            byte[] body = Encoding.UTF8.GetBytes(Body("802", "Junior", rows));
+            byte[] body = Encoding.UTF8.GetBytes(ExchangeWebFixture.Body("802", "Junior", rows));
             using (var ms = new MemoryStream())
             {
                 using (var zip = new GZipStream(ms, CompressionMode.Compress)) zip.Write(body, 0, body.Length);

@@ -117,6 +117,17 @@ namespace ExchangeWeb.Tests
         }
 
         /// <summary>
+        /// A request body as a POS client posts it, for the database cloud1.
+        /// </summary>
+        public static string Body(string userKey, string requestType, object data, object extra = null)
+        {
+            var o = JObject.FromObject(new { UserKey = userKey, requestType = requestType, CloudDBId = "cloud1", postTime = new DateTime(2026, 12, 1, 9, 0, 0) });
+            if (data != null) o["Data"] = JToken.FromObject(data);
+            if (extra != null) foreach (var p in JObject.FromObject(extra).Properties()) o[p.Name] = p.Value;
+            return o.ToString(Newtonsoft.Json.Formatting.None);
+        }
+
+        /// <summary>
         /// Asks the pool for a request connection id, as a client does before each exchange.
         /// </summary>
         public string RequestConId(string userKey, string requestType)
