@@ -65,7 +65,7 @@ namespace Mono.Messaging.RabbitMQ
         /// Takes the oldest message, waiting up to timeout (forever for InfiniteTimeout); none in
         /// time gives null, which System.Messaging reports as a MessageQueueException.
         /// </summary>
-        private IMessage Take(TimeSpan timeout, bool remove)
+        private IMessage Take(TimeSpan timeout)
         {
             DateTime until = timeout == MessagingProviderLocator.InfiniteTimeout || timeout.TotalMilliseconds < 0
                 ? DateTime.MaxValue : DateTime.Now + timeout;
@@ -78,9 +78,9 @@ namespace Mono.Messaging.RabbitMQ
                         string taken = file + "." + Guid.NewGuid().ToString("N");
                         try
                         {
-                            if (remove) File.Move(file, taken); else taken = file;
+                            File.Move(file, taken);
                             IMessage message = Read(taken, Path.GetFileNameWithoutExtension(file));
-                            if (remove) File.Delete(taken);
+                            File.Delete(taken);
                             return message;
                         }
                         catch (IOException)
@@ -113,23 +113,12 @@ namespace Mono.Messaging.RabbitMQ
             return message;
         }
 
-        public IMessage Receive() { return Take(MessagingProviderLocator.InfiniteTimeout, true); }
-        public IMessage Receive(TimeSpan timeout) { return Take(timeout, true); }
+        public IMessage Receive() { return Take(MessagingProviderLocator.InfiniteTimeout); }
+        public IMessage Receive(TimeSpan timeout) { return Take(timeout); }
         public IMessage Receive(IMessageQueueTransaction transaction) { return Receive(); }
         public IMessage Receive(TimeSpan timeout, IMessageQueueTransaction transaction) { return Receive(timeout); }
         public IMessage Receive(MessageQueueTransactionType transactionType) { return Receive(); }
         public IMessage Receive(TimeSpan timeout, MessageQueueTransactionType transactionType) { return Receive(timeout); }
-        public IMessage Peek() { return Take(MessagingProviderLocator.InfiniteTimeout, false); }
-        public IMessage Peek(TimeSpan timeout) { return Take(timeout, false); }
-
-        public void Purge()
-        {
-            foreach (string file in Directory.GetFiles(Folder, "*.msg"))
-            {
-                try { File.Delete(file); } catch (IOException) { }
-            }
-        }
-
         public void Close() { }
 
         // Not used by the exchange: answered with NotSupportedException.
@@ -150,6 +139,9 @@ namespace Mono.Messaging.RabbitMQ
         public ISynchronizeInvoke SynchronizingObject { get { return null; } set { throw No(); } }
         public bool UseJournalQueue { get { return false; } set { throw No(); } }
         public IntPtr WriteHandle { get { throw No(); } }
+        public IMessage Peek() { throw No(); }
+        public IMessage Peek(TimeSpan timeout) { throw No(); }
+        public void Purge() { throw No(); }
         public IMessage PeekById(string id) { throw No(); }
         public IMessage PeekById(string id, TimeSpan timeout) { throw No(); }
         public IMessage PeekByCorrelationId(string correlationId) { throw No(); }
