@@ -16,61 +16,29 @@ namespace Kingdee.BOS.App.Data
     {
         public static int Execute(Context ctx, string strSQL)
         {
-            return ExecuteWithTime(ctx, strSQL, null, 0);
-        }
-
-        public static int Execute(Context ctx, string strSQL, SqlParam param)
-        {
-            return ExecuteWithTime(ctx, strSQL, new List<SqlParam> { param }, 0);
+            return Execute(ctx, strSQL, null);
         }
 
         public static int Execute(Context ctx, string strSQL, IEnumerable<SqlParam> paramList)
         {
-            return ExecuteWithTime(ctx, strSQL, paramList, 0);
-        }
-
-        public static int ExecuteWithTime(Context ctx, string strSQL, IEnumerable<SqlParam> paramList = null, int timeout = 0)
-        {
             using (MySqlConnection conn = HostDatabase.Open(ctx))
-            using (MySqlCommand cmd = HostDatabase.Command(conn, strSQL, CommandType.Text, paramList, timeout))
+            using (MySqlCommand cmd = HostDatabase.Command(conn, strSQL, CommandType.Text, paramList))
             {
-                int n = cmd.ExecuteNonQuery();
-                HostDatabase.ReadBack(cmd, paramList);
-                return n;
+                return cmd.ExecuteNonQuery();
             }
-        }
-
-        public static int ExecuteBatch(Context ctx, IEnumerable<string> sqlArray)
-        {
-            return ExecuteBatchWithTime(ctx, sqlArray, 0, 0);
-        }
-
-        public static int ExecuteBatch(Context ctx, IEnumerable<string> sqlArray, int batchSize)
-        {
-            return ExecuteBatchWithTime(ctx, sqlArray, batchSize, 0);
         }
 
         /// <summary>Runs the statements in order, in one transaction; returns the rows they touched.</summary>
         public static int ExecuteBatchWithTime(Context ctx, IEnumerable<string> sqlArray, int batchSize, int timeout)
         {
-            return ExecuteBatch(ctx, sqlArray.Select(s => new SqlObject(s, new List<SqlParam>())), timeout);
-        }
-
-        public static int ExecuteBatch(Context ctx, IEnumerable<SqlObject> sqlObjects)
-        {
-            return ExecuteBatch(ctx, sqlObjects, 0);
-        }
-
-        private static int ExecuteBatch(Context ctx, IEnumerable<SqlObject> sqlObjects, int timeout)
-        {
             int total = 0;
             using (MySqlConnection conn = HostDatabase.Open(ctx))
             using (MySqlTransaction tx = conn.BeginTransaction())
             {
-                foreach (SqlObject o in sqlObjects)
+                foreach (string sql in sqlArray)
                 {
-                    if (o == null || string.IsNullOrWhiteSpace(o.Sql)) continue;
-                    using (MySqlCommand cmd = HostDatabase.Command(conn, o.Sql, CommandType.Text, o.Param, timeout))
+                    if (string.IsNullOrWhiteSpace(sql)) continue;
+                    using (MySqlCommand cmd = HostDatabase.Command(conn, sql, CommandType.Text, null, timeout))
                     {
                         cmd.Transaction = tx;
                         total += Math.Max(0, cmd.ExecuteNonQuery());
@@ -87,7 +55,6 @@ namespace Kingdee.BOS.App.Data
             using (MySqlCommand cmd = HostDatabase.Command(conn, strSQL, CommandType.Text, paramList))
             {
                 object v = cmd.ExecuteScalar();
-                HostDatabase.ReadBack(cmd, paramList);
                 if (v == null || v == DBNull.Value) return defaultValue;
                 if (v is T) return (T)v;
                 Type t = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
@@ -97,17 +64,7 @@ namespace Kingdee.BOS.App.Data
 
         public static DataSet ExecuteDataSet(Context ctx, string strSQL)
         {
-            return ExecuteDataSet(ctx, strSQL, (IEnumerable<SqlParam>)null);
-        }
-
-        public static DataSet ExecuteDataSet(Context ctx, string strSQL, params SqlParam[] paramList)
-        {
-            return ExecuteDataSet(ctx, strSQL, (IEnumerable<SqlParam>)paramList);
-        }
-
-        public static DataSet ExecuteDataSet(Context ctx, string strSQL, IEnumerable<SqlParam> paramList)
-        {
-            return ExecuteDataSet(ctx, CommandType.Text, strSQL, paramList);
+            return ExecuteDataSet(ctx, CommandType.Text, strSQL, null);
         }
 
         public static DataSet ExecuteDataSet(Context ctx, CommandType cmdType, string strSQL, IEnumerable<SqlParam> paramList)
@@ -118,54 +75,23 @@ namespace Kingdee.BOS.App.Data
             {
                 var ds = new DataSet();
                 adapter.Fill(ds);
-                HostDatabase.ReadBack(cmd, paramList);
                 return ds;
             }
         }
 
         /// <summary>A reader over the result; closing it closes its connection.</summary>
-        public static IDataReader ExecuteReader(Context ctx, string strSQL)
-        {
-            return ExecuteReader(ctx, strSQL, (IEnumerable<SqlParam>)null);
-        }
-
         public static IDataReader ExecuteReader(Context ctx, string strSQL, SqlParam param)
-        {
-            return ExecuteReader(ctx, strSQL, new List<SqlParam> { param });
-        }
-
-        public static IDataReader ExecuteReader(Context ctx, string strSQL, IEnumerable<SqlParam> paramList)
-        {
-            return ExecuteReader(ctx, strSQL, paramList, CommandType.Text);
-        }
-
-        public static IDataReader ExecuteReader(Context ctx, string strSQL, IEnumerable<SqlParam> paramList, CommandType cmdType)
         {
             MySqlConnection conn = HostDatabase.Open(ctx);
             try
             {
-                MySqlCommand cmd = HostDatabase.Command(conn, strSQL, cmdType, paramList);
+                MySqlCommand cmd = HostDatabase.Command(conn, strSQL, CommandType.Text, new[] { param });
                 return cmd.ExecuteReader(CommandBehavior.CloseConnection);
             }
             catch
             {
                 conn.Dispose();
                 throw;
-            }
-        }
-
-        public static IEnumerable<IDataRecord> ExecuteEnumerable(Context ctx, string strSQL)
-        {
-            return ExecuteEnumerable(ctx, strSQL, CommandType.Text);
-        }
-
-        /// <summary>The rows of the result, read when the call is made.</summary>
-        public static IEnumerable<IDataRecord> ExecuteEnumerable(Context ctx, string strSQL, CommandType cmdType, params SqlParam[] paramList)
-        {
-            using (DataSet ds = ExecuteDataSet(ctx, cmdType, strSQL, paramList))
-            {
-                DataTable table = ds.Tables.Count > 0 ? ds.Tables[ds.Tables.Count - 1] : new DataTable();
-                return table.Rows.Cast<DataRow>().Select(r => (IDataRecord)new RowRecord(r)).ToList();
             }
         }
 
@@ -202,49 +128,10 @@ namespace Kingdee.BOS.App.Data
             return result;
         }
 
-        public static DataSet ExecuteStoreProcedure(Context ctx, string procName, IEnumerable<SqlParam> paramList)
-        {
-            return ExecuteDataSet(ctx, CommandType.StoredProcedure, procName, paramList);
-        }
-
-        /// <summary>Creates a work table of the given columns, named after the given name and made
-        /// unique for this call; returns the name made.</summary>
-        public static string CreateSessionTemplateTable(Context ctx, string tableName, string tableDefine)
-        {
-            string name = (tableName + "_" + Guid.NewGuid().ToString("N").Substring(0, 12)).ToUpperInvariant();
-            Execute(ctx, "CREATE TABLE " + name + " " + tableDefine);
-            return name;
-        }
-
-        public static void CreateSessionTemplateTableIndex(Context ctx, string indexSql)
-        {
-            Execute(ctx, indexSql);
-        }
-
         public static void DropSessionTemplateTable(Context ctx, string tableName)
         {
             if (string.IsNullOrWhiteSpace(tableName)) return;
             Execute(ctx, "DROP TABLE IF EXISTS " + tableName);
-        }
-
-        /// <summary>Inserts every row of the table into the database table of the same name.</summary>
-        public static void BulkInserts(Context ctx, DataTable dt)
-        {
-            if (dt == null || dt.Rows.Count == 0) return;
-            string cols = string.Join(",", dt.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
-            string vals = string.Join(",", dt.Columns.Cast<DataColumn>().Select((c, i) => "@p" + i));
-            string sql = "INSERT INTO " + dt.TableName + " (" + cols + ") VALUES (" + vals + ")";
-            var batch = new List<SqlObject>();
-            foreach (DataRow row in dt.Rows)
-            {
-                var ps = new List<SqlParam>();
-                for (int i = 0; i < dt.Columns.Count; i++)
-                {
-                    ps.Add(new SqlParam("@p" + i, KDDbType.String, row.IsNull(i) ? null : row[i]));
-                }
-                batch.Add(new SqlObject(sql, ps));
-            }
-            ExecuteBatch(ctx, batch);
         }
     }
 }

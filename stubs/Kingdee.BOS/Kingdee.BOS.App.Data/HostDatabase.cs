@@ -41,24 +41,11 @@ namespace Kingdee.BOS.App.Data
                 foreach (SqlParam p in paramList)
                 {
                     if (p == null) continue;
-                    var mp = new MySqlParameter(p.Name, p.Value ?? DBNull.Value) { Direction = p.Direction };
-                    if (p.Size > 0) mp.Size = p.Size;
-                    cmd.Parameters.Add(mp);
+                    cmd.Parameters.Add(new MySqlParameter(p.Name, p.Value ?? DBNull.Value));
                 }
             }
             return cmd;
         }
 
-        /// <summary>Copies output parameter values back to the caller's SqlParam objects.</summary>
-        public static void ReadBack(MySqlCommand cmd, IEnumerable<SqlParam> paramList)
-        {
-            if (paramList == null) return;
-            foreach (SqlParam p in paramList)
-            {
-                if (p == null || p.Direction == ParameterDirection.Input) continue;
-                object v = cmd.Parameters[p.Name].Value;
-                p.Value = v == DBNull.Value ? null : v;
-            }
-        }
     }
 }
