@@ -11,7 +11,6 @@ namespace Kingdee.BOS.App
         private static readonly Dictionary<Type, Func<object>> services = new Dictionary<Type, Func<object>>
         {
             { typeof(ITimeService), () => new Kingdee.BOS.Host.PlatformTimeService() },
-            { typeof(IDBService), () => new Kingdee.BOS.Host.PlatformDBService() },
             { typeof(IMetaDataService), () => new Kingdee.BOS.Host.PlatformMetaDataService() },
             { typeof(IViewService), () => new Kingdee.BOS.Host.PlatformViewService() },
             { typeof(ISMSService), () => new Kingdee.BOS.Host.PlatformMessageService() },

@@ -6,16 +6,6 @@ namespace Kingdee.BOS.VerificationHelper
 {
     public static class LicenseVerifier
     {
-        public static bool IsHaveLicense(Context ctx, LicenseVerifierArgs args)
-        {
-            return false;
-        }
-
-        public static bool IsHaveSystemLicense(Context ctx, string subSystemId)
-        {
-            return false;
-        }
-
         public static bool IsViewOnlyUser(Context ctx)
         {
             return true;

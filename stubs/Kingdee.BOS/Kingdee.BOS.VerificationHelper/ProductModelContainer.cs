@@ -13,10 +13,5 @@ namespace Kingdee.BOS.VerificationHelper
         }
 
         public KDProduct KDProduct { get; private set; }
-
-        public KDSubSystem FindSubSystemById(string subSystemId)
-        {
-            return null;
-        }
     }
 }

@@ -12,11 +12,8 @@ namespace Kingdee.BOS
         public Context()
         {
             UserLocale = CultureInfo.GetCultureInfo(2052);
-            LogLocale = UserLocale;
             CurrentOrganizationInfo = new OrganizationInfo();
             DatabaseType = DatabaseType.MySql;
-            ClientType = ClientType.Html;
-            UseLanguageIds = new List<int> { 2052 };
         }
 
         /// <summary>Database (schema) name on the server named in the host settings.</summary>
@@ -24,32 +21,12 @@ namespace Kingdee.BOS
         public string DataCenterName { get; set; }
         public long UserId { get; set; }
         public string UserName { get; set; }
-        public string UserPhone { get; set; }
         public string UserToken { get; set; }
         public string ServerUrl { get; set; }
-        public string IpAddress { get; set; }
-        public string ComputerName { get; set; }
-        public string Salt { get; set; }
-        public string ContextId { get; set; } = Guid.NewGuid().ToString("N");
         public bool IsMultiOrg { get; set; } = true;
         public CultureInfo UserLocale { get; set; }
-        public CultureInfo LogLocale { get; set; }
-        public List<int> UseLanguageIds { get; set; }
         public OrganizationInfo CurrentOrganizationInfo { get; set; }
         public DatabaseType DatabaseType { get; set; }
-        public ClientType ClientType { get; set; }
-        public KDTimeZone CurrentUserTimeZone { get; set; } = new KDTimeZone(TimeZoneInfo.Local);
-        public KDTimeZone SystemTimeZone { get; set; } = new KDTimeZone(TimeZoneInfo.Local);
-        public WebType ServiceType { get; set; }
-        public AppInfo ThirdApp { get; set; }
-        public AppInfo LightApp { get; set; }
-
-        /// <summary>The kinds of data centre databases.</summary>
-        public enum DataBaseCategory
-        {
-            Normal = 0,
-            Demo = 1
-        }
 
         /// <summary>Cache area key: one cache area per data centre database.</summary>
         public string GetAreaCacheKey()
@@ -65,13 +42,5 @@ namespace Kingdee.BOS
         public long ID { get; set; }
         public string Name { get; set; }
         public List<long> FunctionIds { get; set; } = new List<long>();
-    }
-
-    /// <summary>The third-party or light app the request came through.</summary>
-    [Serializable]
-    public class AppInfo
-    {
-        public string appid { get; set; }
-        public string eid { get; set; }
     }
 }

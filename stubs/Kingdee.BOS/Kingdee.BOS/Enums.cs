@@ -9,15 +9,6 @@ namespace Kingdee.BOS
         MySql = 2
     }
 
-    public enum ClientType
-    {
-        Html = 0,
-        Silverlight = 1,
-        WebApi = 2,
-        Mobile = 3,
-        WPF = 4
-    }
-
     public enum KDDbType
     {
         AnsiString, Binary, Byte, Boolean, Currency, Date, DateTime, Decimal, Double, Guid,

@@ -24,10 +24,4 @@ namespace Kingdee.BOS
         public string Code { get; private set; }
         public bool IsShowToUser { get; private set; }
     }
-
-    [Serializable]
-    public class KDBusinessException : KDException
-    {
-        public KDBusinessException(string code, string message) : base(code, message) { }
-    }
 }
