@@ -24,15 +24,5 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
         {
             CustomProperties[name] = value;
         }
-
-        public void SetVisible(bool visible)
-        {
-            Visible = visible;
-        }
-
-        public void SetEnabled(bool enabled)
-        {
-            Enabled = enabled;
-        }
     }
 }

@@ -20,7 +20,6 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn
 
         public virtual void OnPreparePropertys(PreparePropertysEventArgs e) { }
         public virtual void OnAddValidators(AddValidatorsEventArgs e) { }
-        public virtual void OnPrepareOperationServiceOption(OnPrepareOperationServiceEventArgs e) { }
         public virtual void BeforeExecuteOperationTransaction(BeforeExecuteOperationTransaction e) { }
         public virtual void BeginOperationTransaction(BeginOperationTransactionArgs e) { }
         public virtual void EndOperationTransaction(EndOperationTransactionArgs e) { }

@@ -18,23 +18,14 @@ namespace Kingdee.BOS.Core.DynamicForm
         void SetValue(string key, object value);
         void SetValue(string key, object value, int row);
         void SetItemValueByID(string key, object id, int row);
-        void SetItemValueByNumber(string key, string number, int row);
         int GetEntryRowCount(string entryKey);
         void CreateNewEntryRow(string entryKey);
-        void BatchCreateNewEntryRow(string entryKey, int count);
-        bool TryGetEntryCurrentRow(string entryKey, out DynamicObject rowData, out int rowIndex);
-        bool DataChanged { get; set; }
         void CreateNewEntryRow(Entity entity, int row, DynamicObject rowData);
         void DeleteEntryRow(string entryKey, int row);
-        void DeleteEntryData(string entryKey);
         int GetEntryCurrentRowIndex(string entryKey);
-        void SetEntryCurrentRowIndex(string entryKey, int row);
         DynamicObjectCollection GetEntityDataObject(Entity entity);
         DynamicObject GetEntityDataObject(Entity entity, int row);
-        object GetPKValue();
         string SubSytemId { get; }
         T GetService<T>();
-        void BeginIniti();
-        void EndIniti();
     }
 }

@@ -18,34 +18,24 @@ namespace Kingdee.BOS.Core.DynamicForm
         LayoutInfo LayoutInfo { get; }
         string PageId { get; }
         IDynamicFormView ParentFormView { get; }
-        Dictionary<string, object> Session { get; }
         IStyleManager StyleManager { get; }
         void ShowMessage(string msg, MessageBoxOptions options = MessageBoxOptions.OK, Action<MessageBoxResult> action = null, string title = "", MessageBoxType type = MessageBoxType.Notice);
         void ShowMessage(string msg, MessageBoxType type);
         void ShowErrMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Error);
-        void ShowWarnningMessage(string msg, string title = "", MessageBoxOptions options = MessageBoxOptions.OK, Action<MessageBoxResult> action = null, MessageBoxType type = MessageBoxType.Warning);
-        void ShowNotificationMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Notice, int closeSecond = 0, int width = 0, int height = 0);
-        void ShowOperateResult(OperateResultCollection results, string formId = "");
         void ShowForm(DynamicFormShowParameter param, Action<FormResult> action = null);
         void UpdateView(string key);
         void UpdateView(string key, int row);
         void UpdateView();
-        void SetEntityFocusRow(string entityKey, int row);
-        void SendDynamicFormAction(IDynamicFormView view);
         void InvokeFieldUpdateService(string key, int row);
-        void Refresh();
         void Close();
         void ReturnToParentWindow(FormResult result);
         void ReturnToParentWindow(object returnData);
         IDynamicFormView GetView(string pageId);
-        bool InvokeFormOperation(string operation);
         Control GetControl(string key);
         T GetControl<T>(string key) where T : Control;
         BarItemControl GetMainBarItem(string key);
-        BarItemControl GetBarItem(string entryKey, string key);
         FieldEditor GetFieldEditor(string key, int row);
         T GetFieldEditor<T>(string key, int row) where T : FieldEditor;
         void SetFormTitle(Kingdee.BOS.LocaleValue title);
-        void SetInnerTitle(Kingdee.BOS.LocaleValue title);
     }
 }

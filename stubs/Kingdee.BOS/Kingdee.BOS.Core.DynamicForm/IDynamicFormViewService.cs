@@ -7,8 +7,6 @@ namespace Kingdee.BOS.Core.DynamicForm
     public interface IDynamicFormViewService
     {
         void Initialize(DynamicFormOpenParameter openParameter, object formServiceProvider);
-        void LoadData();
-        void MainBarItemClick(string barItemKey);
         void CustomEvents(string key, string eventName, string eventArgs);
     }
 }

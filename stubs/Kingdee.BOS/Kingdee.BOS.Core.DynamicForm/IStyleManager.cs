@@ -6,6 +6,5 @@ namespace Kingdee.BOS.Core.DynamicForm
     public interface IStyleManager
     {
         void SetEnabled(string key, string reason, bool enabled);
-        void SetVisible(string key, string reason, bool visible);
     }
 }

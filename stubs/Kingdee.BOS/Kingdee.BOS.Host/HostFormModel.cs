@@ -1,6 +1,6 @@
 // Stand-in for the host platform: the data model of a form the host opened: the header object, its
 // entries (collection properties named by entry key), and the values set, in order. A change raises
-// ValueChanged unless between BeginIniti and EndIniti.
+// ValueChanged.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +16,6 @@ namespace Kingdee.BOS.Host
     public class HostFormModel : IDynamicFormModel
     {
         private readonly Dictionary<string, int> currentRows = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
-        private int initiDepth;
 
         public HostFormModel(Context ctx, BusinessInfo info)
         {
@@ -83,19 +82,13 @@ namespace Kingdee.BOS.Host
             if (o == null) throw new KDException("Model", string.Format("no row {0} for {1}", row, key));
             object old = o.DynamicObjectType.Properties.Contains(property) ? o[property] : null;
             o[property] = value;
-            DataChanged = true;
             ValuesSet.Add(string.Format("{0}{1} = {2}", key, row >= 0 ? "[" + row + "]" : string.Empty, value));
-            if (initiDepth == 0 && ValueChanged != null && !Equals(old, value)) ValueChanged(key, value, old, row);
+            if (ValueChanged != null && !Equals(old, value)) ValueChanged(key, value, old, row);
         }
 
         public void SetItemValueByID(string key, object id, int row)
         {
             SetValue(key, id, row);
-        }
-
-        public void SetItemValueByNumber(string key, string number, int row)
-        {
-            SetValue(key, number, row);
         }
 
         private Entity EntityOf(string entryKey)
@@ -119,21 +112,6 @@ namespace Kingdee.BOS.Host
             currentRows[entryKey] = rows.Count - 1;
         }
 
-        public void BatchCreateNewEntryRow(string entryKey, int count)
-        {
-            for (int i = 0; i < count; i++) CreateNewEntryRow(entryKey);
-        }
-
-        public bool TryGetEntryCurrentRow(string entryKey, out DynamicObject rowData, out int rowIndex)
-        {
-            rowIndex = GetEntryCurrentRowIndex(entryKey);
-            rowData = GetEntityDataObject(EntityOf(entryKey), rowIndex);
-            return rowData != null;
-        }
-
-        /// <summary>Whether the data was changed since it was made or loaded; set by each change.</summary>
-        public bool DataChanged { get; set; }
-
         /// <summary>Inserts the given row (a new one when null) at the position, which becomes the current row.</summary>
         public void CreateNewEntryRow(Entity entity, int row, DynamicObject rowData)
         {
@@ -149,11 +127,6 @@ namespace Kingdee.BOS.Host
         {
             var rows = GetEntityDataObject(EntityOf(entryKey));
             if (row >= 0 && row < rows.Count) rows.RemoveAt(row);
-        }
-
-        public void DeleteEntryData(string entryKey)
-        {
-            GetEntityDataObject(EntityOf(entryKey)).Clear();
         }
 
         public int GetEntryCurrentRowIndex(string entryKey)
@@ -184,25 +157,10 @@ namespace Kingdee.BOS.Host
             return row >= 0 && row < rows.Count ? rows[row] : null;
         }
 
-        public object GetPKValue()
-        {
-            return DataObject.PkValue;
-        }
-
         public T GetService<T>()
         {
             if (typeof(T) == typeof(IDBModelService)) return (T)(object)new ModelDBService();
             throw new KDException("Model", "the host stand-in has no model service " + typeof(T).FullName);
-        }
-
-        public void BeginIniti()
-        {
-            initiDepth++;
-        }
-
-        public void EndIniti()
-        {
-            if (initiDepth > 0) initiDepth--;
         }
     }
 }

@@ -31,7 +31,6 @@ namespace Kingdee.BOS.Host
             HostModel = model;
             PlugIns = new List<AbstractDynamicFormPlugIn>();
             Records = new List<string>();
-            Session = new Dictionary<string, object>();
             SelectedRowsInfo = new ListSelectedRowCollection();
             ShownForms = new List<DynamicFormShowParameter>();
             model.ValueChanged += OnValueChanged;
@@ -48,7 +47,6 @@ namespace Kingdee.BOS.Host
         public LayoutInfo LayoutInfo { get { return Metadata.LayoutInfo; } }
         public string PageId { get { return OpenParameter.PageId; } }
         public IDynamicFormView ParentFormView { get; set; }
-        public Dictionary<string, object> Session { get; private set; }
         public IStyleManager StyleManager { get { return styleManager; } }
         public ListSelectedRowCollection SelectedRowsInfo { get; private set; }
         public ListSelectedRowCollection CanDealWithRows { get { return SelectedRowsInfo; } }
@@ -105,22 +103,6 @@ namespace Kingdee.BOS.Host
             Record("error", msg);
         }
 
-        public void ShowWarnningMessage(string msg, string title = "", MessageBoxOptions options = MessageBoxOptions.OK, Action<MessageBoxResult> action = null, MessageBoxType type = MessageBoxType.Warning)
-        {
-            Record("warning", msg);
-            Answer(action);
-        }
-
-        public void ShowNotificationMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Notice, int closeSecond = 0, int width = 0, int height = 0)
-        {
-            Record("notification", msg);
-        }
-
-        public void ShowOperateResult(OperateResultCollection results, string formId = "")
-        {
-            foreach (var r in results) Record("operation result", string.Format("{0} {1}", r.SuccessStatus ? "ok" : "failed", r.Message));
-        }
-
         public void ShowForm(DynamicFormShowParameter param, Action<FormResult> action = null)
         {
             ShownForms.Add(param);
@@ -148,22 +130,6 @@ namespace Kingdee.BOS.Host
             Record("field update service", key + "[" + row + "]");
         }
 
-        public void SetEntityFocusRow(string entityKey, int row)
-        {
-            HostModel.SetEntryCurrentRowIndex(entityKey, row);
-            Record("focus row", entityKey + "[" + row + "]");
-        }
-
-        /// <summary>The host would send the other view's pending client actions along with this one's; nothing is pending here.</summary>
-        public void SendDynamicFormAction(IDynamicFormView view)
-        {
-        }
-
-        public void Refresh()
-        {
-            Record("refresh", PageId);
-        }
-
         public void Close()
         {
             Closed = true;
@@ -176,7 +142,6 @@ namespace Kingdee.BOS.Host
             Record("return to parent", result == null || result.ReturnData == null ? "(nothing)" : result.ReturnData.ToString());
         }
 
-        /// <summary>Runs an operation of the form: BeforeDoOperation (which may cancel), then AfterDoOperation.</summary>
         public void ReturnToParentWindow(object returnData)
         {
             ReturnToParentWindow(returnData as FormResult ?? new FormResult(returnData));
@@ -193,24 +158,13 @@ namespace Kingdee.BOS.Host
         {
         }
 
-        public void LoadData()
-        {
-            Record("load data", Convert.ToString(OpenParameter.PkValue));
-        }
-
-        public void MainBarItemClick(string barItemKey)
-        {
-            var e = new BarItemClickEventArgs(barItemKey);
-            foreach (var p in PlugIns) p.BarItemClick(e);
-            Record("bar item", barItemKey);
-        }
-
         public void CustomEvents(string key, string eventName, string eventArgs)
         {
             var e = new CustomEventsArgs(key, eventName, eventArgs);
             foreach (var p in PlugIns) p.CustomEvents(e);
         }
 
+        /// <summary>Runs an operation of the form: BeforeDoOperation (which may cancel), then AfterDoOperation.</summary>
         public bool InvokeFormOperation(string operation)
         {
             var op = new DynamicFormOperation(new Kingdee.BOS.Core.Metadata.FormElement.FormOperation { Operation = operation, OperationId = operation, Id = operation });
@@ -248,11 +202,6 @@ namespace Kingdee.BOS.Host
             return GetControl<BarItemControl>(key);
         }
 
-        public BarItemControl GetBarItem(string entryKey, string key)
-        {
-            return GetControl<BarItemControl>(entryKey + "." + key);
-        }
-
         public FieldEditor GetFieldEditor(string key, int row)
         {
             return BusinessInfo.GetField(key) is ComboField ? (FieldEditor)GetControl<ComboFieldEditor>(key) : GetControl<FieldEditor>(key);
@@ -271,11 +220,6 @@ namespace Kingdee.BOS.Host
         public void SetFormTitle(LocaleValue title)
         {
             Record("title", title == null ? string.Empty : title.ToString());
-        }
-
-        public void SetInnerTitle(LocaleValue title)
-        {
-            Record("inner title", title == null ? string.Empty : title.ToString());
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host platform: records what plug-ins enable, disable, show and hide.
+// Stand-in for the host platform: records what plug-ins enable and disable.
 using System;
 using System.Collections.Generic;
 using Kingdee.BOS.Core.DynamicForm;
@@ -17,11 +17,6 @@ namespace Kingdee.BOS.Host
         public void SetEnabled(string key, string reason, bool enabled)
         {
             Calls.Add(string.Format("{0} enabled={1}", key, enabled));
-        }
-
-        public void SetVisible(string key, string reason, bool visible)
-        {
-            Calls.Add(string.Format("{0} visible={1}", key, visible));
         }
     }
 }
