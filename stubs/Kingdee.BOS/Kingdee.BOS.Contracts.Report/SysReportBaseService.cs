@@ -60,16 +60,7 @@ namespace Kingdee.BOS.Contracts.Report
             return DBUtils.ExecuteDataSet(Context, "SELECT * FROM " + GetTableName()).Tables[0];
         }
 
-        public virtual int GetRowsCount(IRptParams filter)
-        {
-            return DBUtils.ExecuteScalar<int>(Context, "SELECT COUNT(1) FROM " + GetTableName(), 0);
-        }
-
         public virtual void CloseReport()
-        {
-        }
-
-        public virtual void CloseReportInstance()
         {
         }
     }

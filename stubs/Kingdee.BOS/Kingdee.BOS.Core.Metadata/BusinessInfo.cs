@@ -66,11 +66,6 @@ namespace Kingdee.BOS.Core.Metadata
             return Entrys.SelectMany(x => x.Fields).FirstOrDefault(f => string.Equals(f.Key, key, StringComparison.OrdinalIgnoreCase));
         }
 
-        public List<Field> GetFieldList()
-        {
-            return Entrys.SelectMany(x => x.Fields).ToList();
-        }
-
         public DynamicObjectType GetDynamicObjectType()
         {
             return Entrys.Count == 0 ? new DynamicObjectType(form.Id) : Entrys[0].DynamicObjectType;

@@ -15,22 +15,5 @@ namespace Kingdee.BOS.Core
             List<ExtendedDataEntity> list;
             return entityKey != null && byEntity.TryGetValue(entityKey, out list) ? list.ToArray() : new ExtendedDataEntity[0];
         }
-
-        public void AddExtendedDataEntities(string entityKey, ExtendedDataEntity[] entities)
-        {
-            List<ExtendedDataEntity> list;
-            if (!byEntity.TryGetValue(entityKey, out list))
-            {
-                list = new List<ExtendedDataEntity>();
-                byEntity[entityKey] = list;
-            }
-            list.AddRange(entities);
-        }
-
-        public void RemoveExtendedDataEntity(string entityKey, ExtendedDataEntity entity)
-        {
-            List<ExtendedDataEntity> list;
-            if (byEntity.TryGetValue(entityKey, out list)) list.RemoveAll(x => x.DataEntity == entity.DataEntity);
-        }
     }
 }

@@ -8,21 +8,10 @@ namespace Kingdee.BOS.JSON
     [Serializable]
     public class JSONObject : Dictionary<string, object>
     {
-        public void Put(string key, object value)
-        {
-            this[key] = value;
-        }
-
         public object Get(string key)
         {
             object v;
             return TryGetValue(key, out v) ? v : null;
-        }
-
-        public string GetString(string key)
-        {
-            object v = Get(key);
-            return v == null ? null : v.ToString();
         }
 
         /// <summary>The object of a JSON text; its values are plain values, or nested JSON as Newtonsoft reads it.</summary>

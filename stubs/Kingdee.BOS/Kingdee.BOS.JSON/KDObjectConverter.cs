@@ -15,10 +15,5 @@ namespace Kingdee.BOS.JSON
         {
             return JsonConvert.DeserializeObject<T>(json);
         }
-
-        public static object DeserializeObject(string json, Type type)
-        {
-            return JsonConvert.DeserializeObject(json, type);
-        }
     }
 }

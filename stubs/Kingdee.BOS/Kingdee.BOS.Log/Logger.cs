@@ -21,16 +21,6 @@ namespace Kingdee.BOS.Log
             Write("INFO", system, message, null);
         }
 
-        public static void Debug(string system, string message)
-        {
-            Write("DEBUG", system, message, null);
-        }
-
-        public static void Debug(string system, string message, Exception ex)
-        {
-            Write("DEBUG", system, message, ex);
-        }
-
         public static void Error(string system, string message, Exception ex)
         {
             Write("ERROR", system, message, ex);
@@ -51,11 +41,6 @@ namespace Kingdee.BOS.Log
             string line = string.Format("[{0}] {1}: {2}{3}", level, system, message, ex == null ? string.Empty : " | " + ex.Message);
             lock (entries) entries.Add(line);
             Console.Error.WriteLine(line);
-        }
-
-        public static void Clear()
-        {
-            lock (entries) entries.Clear();
         }
     }
 }

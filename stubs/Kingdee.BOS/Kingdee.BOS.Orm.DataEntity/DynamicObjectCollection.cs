@@ -24,10 +24,5 @@ namespace Kingdee.BOS.Orm.DataEntity
 
         public DynamicObjectType DynamicCollectionItemPropertyType { get; private set; }
         public object Parent { get; private set; }
-
-        public void AddRange(IEnumerable<DynamicObject> items)
-        {
-            foreach (DynamicObject o in items) Add(o);
-        }
     }
 }

@@ -48,11 +48,6 @@ namespace Kingdee.BOS.Orm.Metadata.DataEntity
             return p;
         }
 
-        public DynamicProperty RegisterProperty(string name, Type propertyType, object defaultValue = null, bool isReadonly = false, params object[] attributes)
-        {
-            return RegisterSimpleProperty(name, propertyType, defaultValue, isReadonly, attributes);
-        }
-
         public ComplexPropertyMetadata RegisterComplexProperty(string name, DynamicObjectType complexType, bool isReadonly = false, params object[] attributes)
         {
             var p = new ComplexPropertyMetadata(name, complexType);
@@ -72,11 +67,6 @@ namespace Kingdee.BOS.Orm.Metadata.DataEntity
             p.Ordinal = Properties.Count;
             Properties.Add(p);
             return p;
-        }
-
-        public Kingdee.BOS.Orm.DataEntity.DynamicObject CreateInstance()
-        {
-            return new Kingdee.BOS.Orm.DataEntity.DynamicObject(this);
         }
 
         public override string ToString()

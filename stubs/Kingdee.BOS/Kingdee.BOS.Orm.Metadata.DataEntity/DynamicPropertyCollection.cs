@@ -50,12 +50,6 @@ namespace Kingdee.BOS.Orm.Metadata.DataEntity
             return Contains(name);
         }
 
-        public bool TryGetValue(string name, out DynamicProperty property)
-        {
-            property = this[name];
-            return property != null;
-        }
-
         public IEnumerator<DynamicProperty> GetEnumerator()
         {
             return list.GetEnumerator();

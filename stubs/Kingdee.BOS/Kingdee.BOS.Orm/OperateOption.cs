@@ -1,4 +1,4 @@
-// Stand-in for the host platform: the options an operation runs with: named variables and
+// Stand-in for the host platform: the options an operation runs with: named variables.
 // interaction flags.
 using System;
 using System.Collections.Generic;
@@ -9,7 +9,6 @@ namespace Kingdee.BOS.Orm
     public class OperateOption
     {
         private readonly Dictionary<string, object> variables = new Dictionary<string, object>();
-        private readonly HashSet<string> flags = new HashSet<string>();
 
         public static OperateOption Create()
         {
@@ -31,21 +30,6 @@ namespace Kingdee.BOS.Orm
             }
             value = default(T);
             return false;
-        }
-
-        public string GetInteractionFlag()
-        {
-            return string.Join(";", flags);
-        }
-
-        public bool HasInteractionFlag(string flag)
-        {
-            return flags.Contains(flag);
-        }
-
-        public void AddInteractionFlag(string flag)
-        {
-            flags.Add(flag);
         }
 
         /// <summary>Whether the operation skips interaction (confirmation) prompts.</summary>

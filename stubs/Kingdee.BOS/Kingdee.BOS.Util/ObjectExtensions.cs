@@ -10,10 +10,5 @@ namespace Kingdee.BOS.Util
         {
             return ObjectUtils.IsNullOrEmpty(value);
         }
-
-        public static bool IsNullOrEmptyOrWhiteSpace(this object value)
-        {
-            return ObjectUtils.IsNullOrEmptyOrWhiteSpace(value);
-        }
     }
 }

@@ -21,10 +21,5 @@ namespace Kingdee.BOS.Util
             var s = value as string;
             return s != null && s.Trim().Length == 0;
         }
-
-        public static object Object2String(object value)
-        {
-            return value == null ? null : value.ToString();
-        }
     }
 }

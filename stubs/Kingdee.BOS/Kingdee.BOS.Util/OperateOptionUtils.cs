@@ -15,16 +15,5 @@ namespace Kingdee.BOS.Util
         {
             option.SetVariableValue("IgnoreScopeValidateFlag", ignore);
         }
-
-        public static void SetIsThrowValidationInfo(OperateOption option, bool isThrow)
-        {
-            option.SetVariableValue("IsThrowValidationInfo", isThrow);
-        }
-
-        public static bool GetIsFromImport(OperateOption option)
-        {
-            bool v;
-            return option != null && option.TryGetVariableValue("IsFromImport", out v) && v;
-        }
     }
 }

@@ -13,10 +13,5 @@ namespace Kingdee.BOS
 
         /// <summary>The address of the cloud platform's open API (appSettings "MCloudOpenAPI").</summary>
         public string MCloudOpenAPI { get { return ConfigurationManager.AppSettings["MCloudOpenAPI"] ?? string.Empty; } }
-
-        public string GetAppSettingItemValue(string key, string defaultValue = "")
-        {
-            return ConfigurationManager.AppSettings[key] ?? defaultValue;
-        }
     }
 }
