@@ -6,6 +6,5 @@ namespace Kingdee.BOS.Core.Base.PlugIn
     [Serializable]
     public abstract class AbstractBasePlugIn
     {
-        public virtual Context Context { get; set; }
     }
 }

@@ -10,6 +10,5 @@ namespace Kingdee.BOS.Core.Bill.PlugIn.Args
 {
     public class BeforeSaveEventArgs : CancelEventArgs
     {
-        public DynamicObject[] DynamicObjects { get; set; }
     }
 }

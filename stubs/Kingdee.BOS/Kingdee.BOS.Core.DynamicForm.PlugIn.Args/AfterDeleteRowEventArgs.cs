@@ -17,6 +17,5 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public string EntityKey { get; set; }
         public int Row { get; set; }
-        public DynamicObject DataEntity { get; set; }
     }
 }

@@ -17,6 +17,5 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public string FieldKey { get; set; }
         public int Row { get; set; }
-        public Kingdee.BOS.Core.List.ListSelectedRowCollection SelectRows { get; set; }
     }
 }

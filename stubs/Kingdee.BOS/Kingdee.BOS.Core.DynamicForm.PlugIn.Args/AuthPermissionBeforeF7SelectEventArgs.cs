@@ -16,6 +16,5 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public string FieldKey { get; set; }
         public bool IsAuthPermission { get; set; } = true;
-        public bool IsIsolationOrg { get; set; }
     }
 }

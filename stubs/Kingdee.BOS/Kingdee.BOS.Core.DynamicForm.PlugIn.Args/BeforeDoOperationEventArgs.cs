@@ -17,7 +17,5 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public DynamicFormOperation Operation { get; set; }
         public Kingdee.BOS.Orm.OperateOption Option { get; set; }
-        public object[] Ids { get; set; }
-        public IOperationResult Result { get; set; }
     }
 }

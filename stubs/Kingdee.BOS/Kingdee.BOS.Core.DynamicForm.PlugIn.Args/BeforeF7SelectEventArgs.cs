@@ -17,12 +17,6 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public string FieldKey { get; set; }
         public int Row { get; set; }
-        public string BaseDataFieldKey { get; set; }
-        public Kingdee.BOS.Core.Metadata.FieldElement.BaseDataField BaseDataField { get; set; }
-        public DynamicFormShowParameter DynamicFormShowParameter { get; set; }
         public Kingdee.BOS.Core.List.ListRegularFilterParameter ListFilterParameter { get; set; } = new Kingdee.BOS.Core.List.ListRegularFilterParameter();
-        public bool IsShowApproved { get; set; }
-        public bool IsShowUsed { get; set; }
-        public bool EnableUICache { get; set; }
     }
 }

@@ -17,10 +17,5 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public string FieldKey { get; set; }
         public int Row { get; set; }
-        public string Key { get; set; }
-        public Kingdee.BOS.Core.List.ListRegularFilterParameter ListFilterParameter { get; set; } = new Kingdee.BOS.Core.List.ListRegularFilterParameter();
-        public object CommonFilterModel { get; set; }
-        public bool IsShowApproved { get; set; }
-        public bool IsShowUsed { get; set; }
     }
 }

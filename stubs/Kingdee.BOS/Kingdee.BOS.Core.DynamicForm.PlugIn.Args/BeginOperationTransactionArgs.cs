@@ -15,7 +15,5 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         }
 
         public DynamicObject[] DataEntitys { get; set; }
-        public bool CancelOperation { get; set; }
-        public bool CancelFormService { get; set; }
     }
 }

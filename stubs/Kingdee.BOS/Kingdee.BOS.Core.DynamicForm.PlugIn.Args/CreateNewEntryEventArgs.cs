@@ -17,6 +17,5 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public Kingdee.BOS.Core.Metadata.EntityElement.Entity Entity { get; set; }
         public int Row { get; set; }
-        public DynamicObject DataEntity { get; set; }
     }
 }

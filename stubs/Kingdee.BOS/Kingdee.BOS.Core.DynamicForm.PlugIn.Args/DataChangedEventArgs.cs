@@ -21,7 +21,6 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         public object NewValue { get; set; }
         public object OldValue { get; set; }
         public int Row { get; set; }
-        public DynamicObject DataEntity { get; set; }
         public Kingdee.BOS.Core.Metadata.FieldElement.Field Field { get; set; }
     }
 }

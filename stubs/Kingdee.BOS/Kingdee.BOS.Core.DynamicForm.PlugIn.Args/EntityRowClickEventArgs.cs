@@ -17,7 +17,5 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public string Key { get; set; }
         public int Row { get; set; }
-        public string FieldKey { get; set; }
-        public string ColKey { get; set; }
     }
 }

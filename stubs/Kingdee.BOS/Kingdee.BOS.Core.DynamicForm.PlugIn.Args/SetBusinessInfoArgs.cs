@@ -15,7 +15,5 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         }
 
         public FormMetadata FormMetadata { get; set; }
-        public BusinessInfo BusinessInfo { get; set; }
-        public BusinessInfo BillBusinessInfo { get; set; }
     }
 }

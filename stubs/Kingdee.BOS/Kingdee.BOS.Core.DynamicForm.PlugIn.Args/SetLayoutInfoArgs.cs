@@ -15,7 +15,5 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         }
 
         public FormMetadata FormMetadata { get; set; }
-        public LayoutInfo LayoutInfo { get; set; }
-        public LayoutInfo BillLayoutInfo { get; set; }
     }
 }

@@ -17,6 +17,5 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public string Key { get; set; }
         public int TabIndex { get; set; }
-        public string TabKey { get; set; }
     }
 }

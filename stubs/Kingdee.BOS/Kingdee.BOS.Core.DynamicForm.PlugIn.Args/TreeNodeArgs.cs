@@ -17,6 +17,5 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public string Key { get; set; }
         public string NodeId { get; set; }
-        public List<string> SelectNodeIds { get; set; }
     }
 }

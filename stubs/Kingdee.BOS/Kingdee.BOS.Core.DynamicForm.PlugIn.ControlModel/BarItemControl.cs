@@ -7,6 +7,5 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
     {
         public BarItemControl(string key) : base(key) { }
 
-        public string Text { get; set; }
     }
 }

@@ -21,7 +21,6 @@ namespace Kingdee.BOS.Core.DynamicForm
         public string FormId { get; set; }
         public string PageId { get; set; }
         public string ParentPageId { get; set; }
-        public string LayoutId { get; set; }
         public string SubSystemId { get; set; }
         public OperationStatus Status { get; set; }
         public object PkValue { get; set; }

@@ -13,8 +13,5 @@ namespace Kingdee.BOS.Core.DynamicForm
         }
 
         public FormOperation FormOperation { get; private set; }
-        public string Operation { get { return FormOperation.Operation; } }
-        public string OperationId { get { return FormOperation.OperationId; } }
-        public string Id { get { return FormOperation.Id; } }
     }
 }

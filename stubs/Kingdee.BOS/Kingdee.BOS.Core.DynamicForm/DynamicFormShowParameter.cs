@@ -19,12 +19,10 @@ namespace Kingdee.BOS.Core.DynamicForm
         public string FormId { get; set; }
         public string PageId { get; set; }
         public string ParentPageId { get; set; }
-        public string LayoutId { get; set; }
         public OperationStatus Status { get; set; }
         public OpenStyle OpenStyle { get; set; }
         public Dictionary<string, string> CustomParams { get; private set; }
         public Dictionary<string, object> CustomComplexParams { get; private set; }
-        public bool MultiSelect { get; set; }
         public string PermissionItemId { get; set; }
     }
 }

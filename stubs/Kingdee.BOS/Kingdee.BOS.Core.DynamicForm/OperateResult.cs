@@ -7,11 +7,9 @@ namespace Kingdee.BOS.Core.DynamicForm
     public class OperateResult
     {
         public string Name { get; set; }
-        public string Number { get; set; }
         public object PKValue { get; set; }
         public bool SuccessStatus { get; set; }
         public string Message { get; set; }
-        public int RowIndex { get; set; }
         public MessageType MessageType { get; set; }
     }
 }

@@ -11,13 +11,9 @@ namespace Kingdee.BOS.Core.List.PlugIn.Args
     public class FilterArgs : EventArgs
     {
         public string FilterString { get; set; }
-        public string SortString { get; set; }
         public DynamicObject CustomFilter { get; set; }
-        public string AppendQueryOrderby { get; set; }
         public string StatusFilterString { get; set; }
         public List<Kingdee.BOS.Core.List.ColumnField> ColumnFields { get; set; } = new List<Kingdee.BOS.Core.List.ColumnField>();
-        public List<string> AppendLoadFieldList { get; set; } = new List<string>();
-        public List<object> SelectedEntities { get; set; }
 
         /// <summary>Adds a clause to the list's filter, joined by AND.</summary>
         public void AppendQueryFilter(string filter)

@@ -18,7 +18,5 @@ namespace Kingdee.BOS.Core.List.PlugIn.Args
 
         public string SourceFormId { get; set; }
         public string TargetFormId { get; set; }
-        public object Rule { get; set; }
-        public Kingdee.BOS.Core.List.ListSelectedRowCollection SelectedRows { get; set; }
     }
 }

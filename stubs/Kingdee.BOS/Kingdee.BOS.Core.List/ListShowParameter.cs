@@ -7,7 +7,6 @@ namespace Kingdee.BOS.Core.List
     [Serializable]
     public class ListShowParameter : DynamicFormShowParameter
     {
-        public bool IsLookUp { get; set; }
         public bool IsShowQuickFilter { get; set; }
         public bool IsIsolationOrg { get; set; }
         public int ListType { get; set; }

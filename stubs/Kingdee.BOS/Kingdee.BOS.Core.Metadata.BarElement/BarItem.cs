@@ -14,7 +14,6 @@ namespace Kingdee.BOS.Core.Metadata.BarElement
 
         public string Key { get; set; }
         public string ParentKey { get; set; }
-        public string Text { get; set; }
         /// <summary>The permission item the item's operation is checked against.</summary>
         public string PermissionItemId { get; set; }
         public List<BarItem> Children { get; private set; }

@@ -6,6 +6,5 @@ namespace Kingdee.BOS.Core.Metadata.EntityElement
     [Serializable]
     public class SubEntryEntity : EntryEntity
     {
-        public Entity ParentEntity { get; set; }
     }
 }

@@ -7,8 +7,6 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
     public class BaseDataField : Field, ILookUpField
     {
         public string LookUpObjectId { get; set; }
-        public string NameProperty { get; set; }
-        public string NumberProperty { get; set; }
         public LookUpObject LookUpObject { get; set; } = new LookUpObject();
         public Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType RefFormDynamicObjectType { get; set; }
     }

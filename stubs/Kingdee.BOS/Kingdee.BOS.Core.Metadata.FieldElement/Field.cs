@@ -13,7 +13,6 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
         public string FieldName { get; set; }
         public LocaleValue Name { get; set; }
         public Entity Entity { get; set; }
-        public string EntityKey { get { return Entity == null ? null : Entity.Key; } }
         public DynamicProperty DynamicProperty { get; set; }
     }
 }

@@ -11,7 +11,6 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
     {
         public string Operation { get; set; }
         public string OperationId { get; set; }
-        public string OperationName { get; set; }
         public string Id { get; set; }
 
         public static string GetPermissionItemIdByMenuBar(IDynamicFormView view, BarItem barItem)

@@ -7,7 +7,6 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
     [Serializable]
     public class LinkEntity
     {
-        public string Key { get; set; }
         public List<PlugIn> Plugins { get; set; } = new List<PlugIn>();
     }
 }

@@ -7,7 +7,6 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
     [Serializable]
     public class PlugIn
     {
-        public string ClassName { get; set; }
         public bool IsEnabled { get; set; } = true;
     }
 }

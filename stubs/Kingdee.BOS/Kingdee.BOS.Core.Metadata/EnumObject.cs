@@ -11,7 +11,6 @@ namespace Kingdee.BOS.Core.Metadata
             Items = new Kingdee.BOS.Orm.DataEntity.DynamicObjectViewCollection<EnumItem>();
         }
 
-        public string Id { get; set; }
         public Kingdee.BOS.Orm.DataEntity.DynamicObjectViewCollection<EnumItem> Items { get; private set; }
     }
 }

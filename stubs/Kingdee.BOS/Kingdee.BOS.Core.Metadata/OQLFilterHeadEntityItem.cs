@@ -6,7 +6,6 @@ namespace Kingdee.BOS.Core.Metadata
     [Serializable]
     public class OQLFilterHeadEntityItem
     {
-        public string EntityKey { get; set; } = "FBillHead";
         public string FilterString { get; set; }
     }
 }

@@ -19,6 +19,5 @@ namespace Kingdee.BOS.Core.Msg
         }
 
         public long Id { get { return Convert.ToInt64(DataEntity["Id"]); } }
-        public string Name { get { return Convert.ToString(DataEntity["Name"]); } }
     }
 }

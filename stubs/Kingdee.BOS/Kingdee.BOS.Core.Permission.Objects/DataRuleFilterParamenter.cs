@@ -12,8 +12,6 @@ namespace Kingdee.BOS.Core.Permission.Objects
 
         public string FormId { get; set; }
         public string PermissionItemId { get; set; }
-        public System.Collections.Generic.List<long> OrgIds { get; set; }
-        public string SubSystemId { get; set; }
         public bool IsLookUp { get; set; }
         public Kingdee.BOS.Core.Metadata.BusinessInfo BusinessInfo { get; set; }
     }

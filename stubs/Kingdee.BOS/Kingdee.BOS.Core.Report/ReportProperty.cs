@@ -17,8 +17,6 @@ namespace Kingdee.BOS.Core.Report
         public ReportType DetailReportType { get; set; }
         public LocaleValue ReportName { get; set; }
         public string BillKeyFieldName { get; set; }
-        public string PrimaryKeyFieldName { get; set; }
-        public string FormIdFieldName { get; set; }
         public string IdentityFieldName { get; set; }
         public bool SimpleAllCols { get; set; }
         public bool IsGroupSummary { get; set; }

@@ -21,7 +21,6 @@ namespace Kingdee.BOS.Core.SqlBuilder
         public string OrderByClauseWihtKey { get; set; }
         public List<long> IsolationOrgList { get; private set; }
         public List<Kingdee.BOS.Core.Metadata.SelectorItemInfo> SelectItems { get; set; }
-        public int TopRowCount { get; set; }
         /// <summary>Only approved rows (FDOCUMENTSTATUS 'C').</summary>
         public bool IsShowApproved { get; set; }
         /// <summary>Only rows in use (FFORBIDSTATUS 'A').</summary>

@@ -7,10 +7,6 @@ namespace Kingdee.BOS.Core.Validation
 {
     public abstract class AbstractValidator
     {
-        public string EntityKey { get; set; } = "FBillHead";
-        public bool AlwaysValidate { get; set; }
-        public string Description { get; set; }
-        public string TimingPointString { get; set; }
         public Context Context { get; set; }
 
         public virtual void InitializeConfiguration(ValidateContext validateContext, Context ctx)

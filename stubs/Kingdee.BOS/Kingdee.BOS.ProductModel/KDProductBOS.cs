@@ -6,6 +6,5 @@ namespace Kingdee.BOS.ProductModel
     public class KDProductBOS
     {
         public bool IsDemoVersion { get { return true; } }
-        public string ProductName { get; set; } = string.Empty;
     }
 }

@@ -7,10 +7,5 @@ namespace Kingdee.BOS.Rpc
     [DataContract]
     public class ServiceFault
     {
-        [DataMember]
-        public string Message { get; set; }
-
-        [DataMember]
-        public string StackTrace { get; set; }
     }
 }
