@@ -7,7 +7,6 @@ using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Host;
-using MySql.Data.MySqlClient;
 using Xunit;
 
 namespace BosHost.Tests
@@ -17,11 +16,7 @@ namespace BosHost.Tests
         private static Host NewHost()
         {
             Context ctx = Host.ContextFromSettings();
-            using (var conn = new MySqlConnection("Server=127.0.0.1;Port=3306;Uid=ixbeno;Pwd=ixbeno;SslMode=None"))
-            {
-                conn.Open();
-                new MySqlCommand("CREATE DATABASE IF NOT EXISTS " + ctx.DBId, conn).ExecuteNonQuery();
-            }
+            DBUtils.Execute(new Context(), "CREATE DATABASE IF NOT EXISTS " + ctx.DBId);
             return new Host(ctx);
         }
 
