@@ -5,13 +5,6 @@ namespace Kingdee.BOS.Core.DynamicForm
 {
     public class FormResult
     {
-        public FormResult() { }
-
-        public FormResult(object returnData)
-        {
-            ReturnData = returnData;
-        }
-
         public object ReturnData { get; set; }
     }
 }

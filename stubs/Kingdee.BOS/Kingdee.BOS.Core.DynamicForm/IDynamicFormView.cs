@@ -25,10 +25,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         void ShowForm(DynamicFormShowParameter param, Action<FormResult> action = null);
         void UpdateView(string key);
         void UpdateView(string key, int row);
-        void UpdateView();
         void InvokeFieldUpdateService(string key, int row);
         void Close();
-        void ReturnToParentWindow(FormResult result);
         void ReturnToParentWindow(object returnData);
         IDynamicFormView GetView(string pageId);
         Control GetControl(string key);

@@ -58,12 +58,7 @@ namespace Kingdee.BOS.Host
         public List<string> Records { get; private set; }
         public List<DynamicFormShowParameter> ShownForms { get; private set; }
         public List<string> StyleCalls { get { return styleManager.Calls; } }
-        public bool Closed { get; private set; }
         public bool OpenCancelled { get; set; }
-        public FormResult ReturnedResult { get; private set; }
-
-        /// <summary>The answer given to message boxes that ask one; none when null.</summary>
-        public MessageBoxResult? MessageAnswer { get; set; }
 
         public void AddPlugIn(AbstractDynamicFormPlugIn plugIn)
         {
@@ -82,15 +77,9 @@ namespace Kingdee.BOS.Host
             Records.Add(kind + ": " + text);
         }
 
-        private void Answer(Action<MessageBoxResult> action)
-        {
-            if (action != null && MessageAnswer.HasValue) action(MessageAnswer.Value);
-        }
-
         public void ShowMessage(string msg, MessageBoxOptions options = MessageBoxOptions.OK, Action<MessageBoxResult> action = null, string title = "", MessageBoxType type = MessageBoxType.Notice)
         {
             Record("message", msg);
-            Answer(action);
         }
 
         public void ShowMessage(string msg, MessageBoxType type)
@@ -119,11 +108,6 @@ namespace Kingdee.BOS.Host
             Record("update", key + "[" + row + "]");
         }
 
-        public void UpdateView()
-        {
-            Record("update", "(all)");
-        }
-
         /// <summary>The host would run the field's update services (metadata formulas); the stand-in has none and records the call.</summary>
         public void InvokeFieldUpdateService(string key, int row)
         {
@@ -132,19 +116,14 @@ namespace Kingdee.BOS.Host
 
         public void Close()
         {
-            Closed = true;
             Record("close", PageId);
-        }
-
-        public void ReturnToParentWindow(FormResult result)
-        {
-            ReturnedResult = result;
-            Record("return to parent", result == null || result.ReturnData == null ? "(nothing)" : result.ReturnData.ToString());
         }
 
         public void ReturnToParentWindow(object returnData)
         {
-            ReturnToParentWindow(returnData as FormResult ?? new FormResult(returnData));
+            var result = returnData as FormResult;
+            object data = result == null ? returnData : result.ReturnData;
+            Record("return to parent", data == null ? "(nothing)" : data.ToString());
         }
 
         public IDynamicFormView GetView(string pageId)

@@ -16,17 +16,7 @@ namespace Kingdee.BOS.Log
             Write("INFO", system, message, null);
         }
 
-        public static void Info(string system, string message, bool logAll)
-        {
-            Write("INFO", system, message, null);
-        }
-
         public static void Error(string system, string message, Exception ex)
-        {
-            Write("ERROR", system, message, ex);
-        }
-
-        public static void Error(string system, string message, Exception ex, bool logAll)
         {
             Write("ERROR", system, message, ex);
         }

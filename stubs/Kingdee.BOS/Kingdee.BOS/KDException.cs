@@ -8,20 +8,6 @@ namespace Kingdee.BOS
     {
         public KDException(string code, string message) : base(message)
         {
-            Code = code;
         }
-
-        public KDException(string code, string message, bool isShowToUser) : this(code, message)
-        {
-            IsShowToUser = isShowToUser;
-        }
-
-        public KDException(string code, string message, Exception inner) : base(message, inner)
-        {
-            Code = code;
-        }
-
-        public string Code { get; private set; }
-        public bool IsShowToUser { get; private set; }
     }
 }
