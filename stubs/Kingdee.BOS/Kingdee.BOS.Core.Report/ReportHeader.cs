@@ -1,4 +1,4 @@
-// Stand-in for the host platform: the columns of a report: key, caption, width, in order; a column
+// Stand-in for the host platform: the columns of a report: key, caption, type, in order; a column
 // may hold child columns.
 using System;
 using System.Collections.Generic;
@@ -16,20 +16,12 @@ namespace Kingdee.BOS.Core.Report
         public string Key { get; set; }
         public LocaleValue Caption { get; set; }
         public SqlStorageType ColType { get; set; }
-        public int Width { get; set; }
         public List<ReportHeader> Childs { get; private set; }
 
         public ReportHeader AddChild(string key, LocaleValue caption, SqlStorageType colType = SqlStorageType.Sqlvarchar, bool visible = true)
         {
             var h = new ReportHeader { Key = key, Caption = caption, ColType = colType };
             Childs.Add(h);
-            return h;
-        }
-
-        public ReportHeader AddChild(string key, LocaleValue caption, int width)
-        {
-            var h = AddChild(key, caption);
-            h.Width = width;
             return h;
         }
     }
