@@ -32,12 +32,6 @@ namespace Kingdee.BOS.Core.DynamicForm
         public Kingdee.BOS.Core.CommonFilter.FilterParameter FilterParameter { get; set; } = new Kingdee.BOS.Core.CommonFilter.FilterParameter();
         public FormMetadata FormMetaData { get; set; }
 
-        public object GetCustomParameter(string key)
-        {
-            object v;
-            return custom.TryGetValue(key, out v) ? v : null;
-        }
-
         public Dictionary<string, object> GetCustomParameters()
         {
             return custom;
