@@ -3,8 +3,6 @@ namespace Kingdee.BOS.Core.DynamicForm
 {
     public enum FormOperationEnum
     {
-        Add, AUDIT, Audit, BatchSave, BatchSubmit, BusinessFlowQuery, CancelFmOppTrace, Close,
-        ContainsServiceType, Create, CreateLinkDataSet, Draft, Forbid, NEW, NewAudit, NoteFlowPush,
-        Push, Refresh, Save, SaveAndSubmit, Select, SetBillStatus, Submit, TransferTo, UnSubmit, View
+        Add, Audit, Draft, Save, Submit
     }
 }

@@ -9,21 +9,12 @@ namespace Kingdee.BOS.Core.Enums
         /// <summary>What a flex (auxiliary) field's values are.</summary>
         public enum Enu_FlexValueType
         {
-            TEXT = 0,
-            DATETIME = 1,
-            BASEDATA = 2,
-            ASSISTANT = 3
         }
 
         /// <summary>How a report column is summed.</summary>
         public enum Enu_SummaryType
         {
-            NONE = 0,
-            SUM = 1,
-            AVG = 2,
-            MAX = 3,
-            MIN = 4,
-            COUNT = 5
+            SUM = 1
         }
     }
 }

@@ -6,11 +6,7 @@ namespace Kingdee.BOS.Core.Metadata
     public enum CreateFrom
     {
         Default = 0,
-        Copy = 1,
         Push = 2,
-        Draw = 3,
-        CreateBill = 4,
-        CopyAdd = 5,
-        CopyData = 6
+        Draw = 3
     }
 }

@@ -7,7 +7,6 @@ namespace Kingdee.BOS.Core.Metadata
     {
         ADDNEW = 0,
         EDIT = 1,
-        VIEW = 2,
-        DISASSEMBLY = 3
+        VIEW = 2
     }
 }

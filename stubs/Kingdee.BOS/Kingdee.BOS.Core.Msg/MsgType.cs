@@ -3,7 +3,6 @@ namespace Kingdee.BOS.Core.Msg
 {
     public enum MsgType
     {
-        Normal = 0,
         Task = 1
     }
 }

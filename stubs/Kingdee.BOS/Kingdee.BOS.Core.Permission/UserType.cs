@@ -6,7 +6,6 @@ namespace Kingdee.BOS.Core.Permission
     public enum UserType
     {
         Normal = 0,
-        Super = 1,
-        Admin = 2
+        Super = 1
     }
 }

@@ -6,7 +6,6 @@ namespace Kingdee.BOS.Core.Validation
     public enum ErrorLevel
     {
         Warning = 0,
-        Error = 1,
-        FatalError = 2
+        Error = 1
     }
 }

@@ -79,10 +79,6 @@ namespace Kingdee.BOS.Orm.Metadata.DataEntity
     public enum DataEntityTypeFlag
     {
         None = 0,
-        Class = 1,
-        Primitive = 2,
-        Abstract = 4,
-        Interface = 8,
-        Sealed = 16
+        Class = 1
     }
 }
