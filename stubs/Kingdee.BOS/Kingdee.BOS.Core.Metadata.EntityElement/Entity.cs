@@ -16,11 +16,9 @@ namespace Kingdee.BOS.Core.Metadata.EntityElement
         }
 
         public string Key { get; set; }
-        public string EntryName { get; set; }
         public string TableName { get; set; }
         public string EntryPkFieldName { get; set; } = "FEntryID";
         public List<Field> Fields { get; private set; }
         public DynamicObjectType DynamicObjectType { get; set; }
-        public DynamicProperty DynamicProperty { get; set; }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for the host platform: a field of a form entity.
 using System;
 using Kingdee.BOS.Core.Metadata.EntityElement;
-using Kingdee.BOS.Orm.Metadata.DataEntity;
 
 namespace Kingdee.BOS.Core.Metadata.FieldElement
 {
@@ -13,6 +12,5 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
         public string FieldName { get; set; }
         public LocaleValue Name { get; set; }
         public Entity Entity { get; set; }
-        public DynamicProperty DynamicProperty { get; set; }
     }
 }

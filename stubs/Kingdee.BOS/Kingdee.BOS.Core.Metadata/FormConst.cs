@@ -6,8 +6,5 @@ namespace Kingdee.BOS.Core.Metadata
     public static class FormConst
     {
         public const string PlugIns = "PlugIns";
-        public const string FORMTYPE = "FormType";
-        public const string MASTER = "Master";
-        public const long AdministratorID = 16394;
     }
 }

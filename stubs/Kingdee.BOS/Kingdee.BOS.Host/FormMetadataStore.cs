@@ -53,7 +53,6 @@ namespace Kingdee.BOS.Host
                 bool entry = (bool?)e["Entry"] ?? false;
                 Entity entity = entry ? (Entity)new EntryEntity() : new HeadEntity();
                 entity.Key = (string)e["Key"];
-                entity.EntryName = entity.Key;
                 entity.TableName = (string)e["TableName"];
                 entity.EntryPkFieldName = (string)e["PkFieldName"] ?? (entry ? "FEntryID" : "FID");
                 entity.DynamicObjectType = new DynamicObjectType(entry ? entity.Key : form.Id);
@@ -68,7 +67,7 @@ namespace Kingdee.BOS.Host
                     field.PropertyName = (string)f["PropertyName"] ?? field.Key;
                     field.Name = new LocaleValue((string)f["Name"] ?? field.Key);
                     field.Entity = entity;
-                    field.DynamicProperty = entity.DynamicObjectType.RegisterSimpleProperty(field.PropertyName, TypeOf((string)f["Type"]));
+                    entity.DynamicObjectType.RegisterSimpleProperty(field.PropertyName, TypeOf((string)f["Type"]));
                     entity.Fields.Add(field);
                 }
                 if (head == null)
@@ -77,7 +76,7 @@ namespace Kingdee.BOS.Host
                 }
                 else
                 {
-                    entity.DynamicProperty = head.DynamicObjectType.RegisterCollectionProperty(entity.Key, entity.DynamicObjectType);
+                    head.DynamicObjectType.RegisterCollectionProperty(entity.Key, entity.DynamicObjectType);
                 }
                 meta.BusinessInfo.Entrys.Add(entity);
             }
