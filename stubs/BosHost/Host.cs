@@ -58,7 +58,7 @@ namespace BosHost
         }
 
         /// <summary>Folders searched for the product's assemblies: beside BosHost, then every
-        /// PARTSROOT/*/bin/Debug and PARTSROOT/tests/*/bin/Debug.</summary>
+        /// PARTSROOT/*/bin/Debug.</summary>
         private static IEnumerable<string> SearchFolders()
         {
             yield return AppDomain.CurrentDomain.BaseDirectory;
@@ -66,7 +66,7 @@ namespace BosHost
             if (string.IsNullOrEmpty(root)) yield break;
             root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, root));
             if (!Directory.Exists(root)) yield break;
-            foreach (string d in Directory.GetDirectories(root).Concat(Directory.Exists(Path.Combine(root, "tests")) ? Directory.GetDirectories(Path.Combine(root, "tests")) : new string[0]))
+            foreach (string d in Directory.GetDirectories(root))
             {
                 string bin = Path.Combine(d, "bin", "Debug");
                 if (Directory.Exists(bin)) yield return bin;
