@@ -21,7 +21,6 @@ namespace Kingdee.BOS.Core.DynamicForm
         public string FormId { get; set; }
         public string PageId { get; set; }
         public string ParentPageId { get; set; }
-        public string LayoutId { get; set; }
         public string SubSystemId { get; set; }
         public OperationStatus Status { get; set; }
         public object PkValue { get; set; }
@@ -32,12 +31,6 @@ namespace Kingdee.BOS.Core.DynamicForm
         public string DefaultBusinessFlowId { get; set; }
         public Kingdee.BOS.Core.CommonFilter.FilterParameter FilterParameter { get; set; } = new Kingdee.BOS.Core.CommonFilter.FilterParameter();
         public FormMetadata FormMetaData { get; set; }
-
-        public object GetCustomParameter(string key)
-        {
-            object v;
-            return custom.TryGetValue(key, out v) ? v : null;
-        }
 
         public Dictionary<string, object> GetCustomParameters()
         {

@@ -48,11 +48,6 @@ namespace Kingdee.BOS.Orm.Metadata.DataEntity
             return p;
         }
 
-        public DynamicProperty RegisterProperty(string name, Type propertyType, object defaultValue = null, bool isReadonly = false, params object[] attributes)
-        {
-            return RegisterSimpleProperty(name, propertyType, defaultValue, isReadonly, attributes);
-        }
-
         public ComplexPropertyMetadata RegisterComplexProperty(string name, DynamicObjectType complexType, bool isReadonly = false, params object[] attributes)
         {
             var p = new ComplexPropertyMetadata(name, complexType);
@@ -74,11 +69,6 @@ namespace Kingdee.BOS.Orm.Metadata.DataEntity
             return p;
         }
 
-        public Kingdee.BOS.Orm.DataEntity.DynamicObject CreateInstance()
-        {
-            return new Kingdee.BOS.Orm.DataEntity.DynamicObject(this);
-        }
-
         public override string ToString()
         {
             return Name;
@@ -89,10 +79,6 @@ namespace Kingdee.BOS.Orm.Metadata.DataEntity
     public enum DataEntityTypeFlag
     {
         None = 0,
-        Class = 1,
-        Primitive = 2,
-        Abstract = 4,
-        Interface = 8,
-        Sealed = 16
+        Class = 1
     }
 }
