@@ -1,7 +1,7 @@
 // Stand-in for the host program: what the host does to a plug-in or service of the product. It makes
 // the Context from the host settings, finds a class by its "Namespace.Class, Assembly" name among the
 // built parts, and raises on it the events the host raises for an action: opening a form, changing a
-// field, clicking a button or bar item, building a report.
+// field, clicking a button or bar item, running an operation with its validators, building a report.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -22,8 +22,11 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Core.Metadata.FormElement;
 using Kingdee.BOS.Core.Report;
+using Kingdee.BOS.Core.Validation;
 using Kingdee.BOS.Host;
+using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
 
 namespace BosHost
@@ -48,6 +51,7 @@ namespace BosHost
             var ctx = new Context
             {
                 DBId = s["DBId"],
+                DataCenterName = s["DataCenterName"],
                 UserId = Convert.ToInt64(s["UserId"] ?? "0"),
                 UserName = s["UserName"],
                 UserToken = Guid.NewGuid().ToString("N"),
@@ -214,6 +218,58 @@ namespace BosHost
             foreach (var p in view.PlugIns) p.BarItemClick(e);
             if (e.Cancel) return;
             foreach (var p in view.PlugIns) p.AfterBarItemClick(new AfterBarItemClickEventArgs(key));
+        }
+
+        /// <summary>Runs an operation on data entities: the service plug-ins name their fields and add
+        /// validators; the validators (theirs and the given ones) check every entity; with no error the
+        /// transaction events follow. The result holds the validators' errors.</summary>
+        public IOperationResult RunOperation(string formId, string operation, IEnumerable<string> servicePlugInTypes, DynamicObject[] dataEntities, IEnumerable<string> validatorTypes = null)
+        {
+            FormMetadata meta = FormMetadataStore.Find(formId) ?? new FormMetadata();
+            var result = new OperationResult();
+            var option = OperateOption.Create();
+            var op = new FormOperation { Operation = operation, OperationId = operation };
+            var plugIns = servicePlugInTypes.Select(t => (AbstractOperationServicePlugIn)Create(t)).ToList();
+            foreach (var p in plugIns)
+            {
+                p.Context = Context;
+                p.BusinessInfo = meta.BusinessInfo;
+                p.FormOperation = op;
+                p.Option = option;
+                p.OperationResult = result;
+            }
+            var prepare = new PreparePropertysEventArgs { FieldKeys = new List<string>() };
+            foreach (var p in plugIns) p.OnPreparePropertys(prepare);
+            var add = new AddValidatorsEventArgs { Validators = new List<AbstractValidator>(), DataEntities = dataEntities };
+            foreach (var p in plugIns) p.OnAddValidators(add);
+            if (validatorTypes != null) add.Validators.AddRange(validatorTypes.Select(t => (AbstractValidator)Create(t)));
+
+            var extended = dataEntities.Select((d, i) => new ExtendedDataEntity(d, i, 0)).ToArray();
+            foreach (AbstractValidator v in add.Validators)
+            {
+                var vc = new ValidateContext { BusinessInfo = meta.BusinessInfo };
+                v.Context = Context;
+                v.InitializeConfiguration(vc, Context);
+                v.Validate(extended, vc, Context);
+                result.ValidationErrors.AddRange(vc.Errors);
+            }
+            if (result.ValidationErrors.Any(x => x.Level != ErrorLevel.Warning))
+            {
+                result.IsSuccess = false;
+                return result;
+            }
+            var beforeTx = new BeforeExecuteOperationTransaction(dataEntities) { SelectedRows = extended };
+            foreach (var p in plugIns) p.BeforeExecuteOperationTransaction(beforeTx);
+            if (beforeTx.Cancel)
+            {
+                result.IsSuccess = false;
+                return result;
+            }
+            foreach (var p in plugIns) p.BeginOperationTransaction(new BeginOperationTransactionArgs(dataEntities));
+            foreach (var p in plugIns) p.EndOperationTransaction(new EndOperationTransactionArgs(dataEntities));
+            foreach (var p in plugIns) p.AfterExecuteOperationTransaction(new AfterExecuteOperationTransaction(dataEntities) { SelectedRows = extended });
+            result.SuccessDataEnity = dataEntities;
+            return result;
         }
 
         /// <summary>Builds a report's data: Initialize, then BuilderReportSqlAndTempTable fills the work

@@ -4,6 +4,8 @@
 //   BosHost open      --form FORMID --plugin "Ns.Class, Asm" [--plugin ...] [--status ADDNEW|EDIT|VIEW]
 //                     [--pk VALUE] [--param KEY=VALUE] [--entry ENTRYKEY:PROPERTY=VALUE;...] then, in order: [--set KEY=VALUE[@ROW]]
 //                     [--button KEY] [--baritem KEY] [--formop OPERATION]
+//   BosHost operation --form FORMID --op OPERATION --service "Ns.Class, Asm" [--validator "Ns.Class, Asm"]
+//                     [--pk VALUE ...] [--row "KEY=VALUE;KEY=VALUE" ...]
 //   BosHost report    --service "Ns.Class, Asm" [--filter KEY=VALUE ...]
 //   BosHost call      --service "Ns.Class, Asm" --method NAME [--arg VALUE ...]
 using System;
@@ -17,6 +19,7 @@ using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Host;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
+using Kingdee.BOS.ServiceHelper;
 
 namespace BosHost
 {
@@ -26,7 +29,7 @@ namespace BosHost
         {
             if (args.Length == 0)
             {
-                Console.Error.WriteLine("usage: BosHost open|report|call --option value ... (see Program.cs)");
+                Console.Error.WriteLine("usage: BosHost open|operation|report|call --option value ... (see Program.cs)");
                 return 2;
             }
             var options = new List<KeyValuePair<string, string>>();
@@ -42,6 +45,7 @@ namespace BosHost
                 switch (args[0])
                 {
                     case "open": Open(host, options); break;
+                    case "operation": Operation(host, options); break;
                     case "report": Report(host, options); break;
                     case "call": Call(host, options); break;
                     default: throw new ArgumentException("unknown action " + args[0]);
@@ -115,6 +119,28 @@ namespace BosHost
                     string.Concat(c.CustomProperties.Select(p => string.Format(" {0}={1}", p.Key, p.Value))));
             }
             foreach (string l in Kingdee.BOS.Log.Logger.Entries) Console.WriteLine("  log: " + l);
+        }
+
+        private static void Operation(Host host, List<KeyValuePair<string, string>> options)
+        {
+            string formId = One(options, "form");
+            var entities = new List<DynamicObject>();
+            var pks = All(options, "pk").Cast<object>().ToArray();
+            FormMetadata meta = FormMetadataStore.Find(formId);
+            if (pks.Length > 0)
+            {
+                entities.AddRange(BusinessDataServiceHelper.Load(host.Context, pks, meta.BusinessInfo.GetDynamicObjectType()));
+            }
+            foreach (string row in All(options, "row"))
+            {
+                var o = new DynamicObject(meta == null ? new DynamicObjectType(formId) : meta.BusinessInfo.GetDynamicObjectType());
+                foreach (var kv in row.Split(';').Where(x => x.Length > 0).Select(Pair)) o[kv.Key] = kv.Value;
+                entities.Add(o);
+            }
+            IOperationResult result = host.RunOperation(formId, One(options, "op"), All(options, "service").ToList(), entities.ToArray(), All(options, "validator").ToList());
+            Console.WriteLine("operation {0} on {1} entities: {2}", One(options, "op"), entities.Count, result.IsSuccess ? "done" : "refused");
+            foreach (var e in result.ValidationErrors) Console.WriteLine("  error: [{0}] {1}", e.DataEntityIndex, e.Message);
+            foreach (var r in result.OperateResult) Console.WriteLine("  result: {0} {1}", r.SuccessStatus ? "ok" : "failed", r.Message);
         }
 
         private static void Report(Host host, List<KeyValuePair<string, string>> options)

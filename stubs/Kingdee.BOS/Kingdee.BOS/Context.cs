@@ -18,6 +18,7 @@ namespace Kingdee.BOS
 
         /// <summary>Database (schema) name on the server named in the host settings.</summary>
         public string DBId { get; set; }
+        public string DataCenterName { get; set; }
         public long UserId { get; set; }
         public string UserName { get; set; }
         public string UserToken { get; set; }
