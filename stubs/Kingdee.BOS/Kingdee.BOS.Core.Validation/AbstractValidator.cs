@@ -1,0 +1,18 @@
+// Stand-in for the host platform: the base of an operation's validators; the host hands it the
+// entities and collects its errors.
+using System;
+using Kingdee.BOS.Core;
+
+namespace Kingdee.BOS.Core.Validation
+{
+    public abstract class AbstractValidator
+    {
+        public Context Context { get; set; }
+
+        public virtual void InitializeConfiguration(ValidateContext validateContext, Context ctx)
+        {
+        }
+
+        public abstract void Validate(ExtendedDataEntity[] dataEntities, ValidateContext validateContext, Context ctx);
+    }
+}
