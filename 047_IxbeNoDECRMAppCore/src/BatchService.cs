@@ -171,7 +171,7 @@ namespace IxbeNo.DE.CRM.App.Core
                  ,new SqlParam("@FMAKECARDSTATUE", KDDbType.String , batchRule["FCARDMEDIUM"].ToString()=="1"?"2":"1")
              };
             // currentSeed is read but never used; the SQL below assigns its own key values.
-            long currentSeed = new SequenceReader(ctx).GetSequence<Int64>("t_CRM_GuestCard_L", 1);
+            long currentSeed = new SequenceReader(ctx).GetSequence<Int64>("t_CRM_GuestCard_L", 1).First();
             return DBUtils.Execute(ctx, sql, paramObj);
         }
         /// <summary>

@@ -3,7 +3,6 @@ using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Log;
 using IxbeNo.DE.CRM.Contracts;
-using IxbeNo.DE.CRM.Contracts.CRM;
 using IxbeNo.DE.CRM.ServiceHelper;
 using IxbeNo.DE.Core.Wechat;
 using System;

@@ -5,16 +5,12 @@ using System.Text.RegularExpressions;
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using IxbeNo.DE.CRM.Contracts;
-using IxbeNo.DE.CRM.Contracts.CRM;
 using System.Data;
 using Kingdee.BOS.Util;
-using IxbeNo.DE.Common.Util;
-using IxbeNo.DE.Core.Wechat.WechatUtils;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.ServiceHelper;
 using IxbeNo.DE.Common.BusinessEntity.CRM;
-using IxbeNo.DE.CRM.ServiceHelper.CRM;
 using IxbeNo.DE.CRM.ServiceHelper;
 
 namespace IxbeNo.DE.CRM.App.Core

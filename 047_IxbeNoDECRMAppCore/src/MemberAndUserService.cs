@@ -16,7 +16,6 @@ using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.SqlBuilder;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.CRM.Contracts;
 using IxbeNo.DE.Common.BusinessEntity;
@@ -263,7 +262,7 @@ namespace IxbeNo.DE.CRM.App.Core
         /// <returns></returns>
         private bool CreateMemberAndUser(Context ctx, int memberId, int userId)
         {
-            IDBService dbService = ServiceFactory.GetService<IDBService>(ctx);
+            IDBService dbService = Kingdee.BOS.Contracts.ServiceFactory.GetService<IDBService>(ctx);
             // One id is reserved from the table's sequence before the insert. If no id comes back,
             // the link is reported as not saved.
             List<long> seqids = dbService.GetSequenceInt64(ctx, "T_CRM_MemberAndUser", 1).ToList<long>();

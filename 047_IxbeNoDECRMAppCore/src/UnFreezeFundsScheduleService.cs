@@ -27,7 +27,7 @@ namespace IxbeNo.DE.CRM.App.Core
             }; 
 
             // The time is taken before the work starts, so the log records when the run began.
-            var sysDate = BOS.ServiceHelper.TimeServiceHelper.GetUserDateTime(ctx);
+            var sysDate = Kingdee.BOS.ServiceHelper.TimeServiceHelper.GetUserDateTime(ctx);
 
             try
             {
@@ -41,7 +41,7 @@ namespace IxbeNo.DE.CRM.App.Core
             }
             catch (Exception ex)
             {
-                BOS.Log.Logger.Error(this.GetType().Name, "冻结明细解冻", ex);
+                Kingdee.BOS.Log.Logger.Error(this.GetType().Name, "冻结明细解冻", ex);
                 res.Result = false;
                 res.ReturnValue = ex.Message;
                 SaveLog(ctx, res, sysDate);

@@ -13,7 +13,7 @@ namespace IxbeNo.DE.ExchangeData
         /// <param name="AcO">系统转储方案</param>
         /// <param name="task">需设置filter, PagerInfo.PageNo, PagerInfo.PageSize</param>
         /// <returns>待转储的数据</returns>
-        object GetData(BOS.Context ctx, Model.ActionOut AcO, Model.TaskInfo task);
+        object GetData(Kingdee.BOS.Context ctx, Model.ActionOut AcO, Model.TaskInfo task);
 
 
         /// <summary>
@@ -23,7 +23,7 @@ namespace IxbeNo.DE.ExchangeData
         /// <param name="AcI">系统转储方案</param>
         /// <param name="obj">待插入的数据</param>
         /// <returns>是否插入成功</returns>
-        bool InsertData(BOS.Context ctx, Model.ActionIn AcI, object obj);
+        bool InsertData(Kingdee.BOS.Context ctx, Model.ActionIn AcI, object obj);
         
         /// <summary>
         /// 更新数据版本

@@ -49,6 +49,31 @@ namespace Kingdee.BOS.App.Data
             return total;
         }
 
+        public static int ExecuteBatch(Context ctx, IEnumerable<string> sqlArray, int batchSize)
+        {
+            return ExecuteBatch(ctx, sqlArray.Select(sql => new SqlObject(sql, new List<SqlParam>())).ToList());
+        }
+
+        /// <summary>Runs the statements in order with their parameters, in one transaction; returns the rows they touched.</summary>
+        public static int ExecuteBatch(Context ctx, List<SqlObject> sqlObjects)
+        {
+            int total = 0;
+            using (MySqlConnection conn = HostDatabase.Open(ctx))
+            using (MySqlTransaction tx = System.Transactions.Transaction.Current == null ? conn.BeginTransaction() : null)
+            {
+                foreach (SqlObject o in sqlObjects)
+                {
+                    using (MySqlCommand cmd = HostDatabase.Command(conn, o.Sql, CommandType.Text, o.Param))
+                    {
+                        cmd.Transaction = tx;
+                        total += Math.Max(0, cmd.ExecuteNonQuery());
+                    }
+                }
+                if (tx != null) tx.Commit();
+            }
+            return total;
+        }
+
         public static T ExecuteScalar<T>(Context ctx, string strSQL, T defaultValue, params SqlParam[] paramList)
         {
             using (MySqlConnection conn = HostDatabase.Open(ctx))
@@ -65,6 +90,16 @@ namespace Kingdee.BOS.App.Data
         public static DataSet ExecuteDataSet(Context ctx, string strSQL)
         {
             return ExecuteDataSet(ctx, CommandType.Text, strSQL, null);
+        }
+
+        public static DataSet ExecuteDataSet(Context ctx, string strSQL, params SqlParam[] paramList)
+        {
+            return ExecuteDataSet(ctx, CommandType.Text, strSQL, paramList);
+        }
+
+        public static DataSet ExecuteDataSet(Context ctx, string strSQL, IEnumerable<SqlParam> paramList)
+        {
+            return ExecuteDataSet(ctx, CommandType.Text, strSQL, paramList);
         }
 
         public static DataSet ExecuteDataSet(Context ctx, CommandType cmdType, string strSQL, IEnumerable<SqlParam> paramList)

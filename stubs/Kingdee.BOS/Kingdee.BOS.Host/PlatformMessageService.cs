@@ -14,6 +14,19 @@ namespace Kingdee.BOS.Host
         /// <summary>The messages sent in this process, oldest first.</summary>
         public static List<MessageSend> Sent { get { lock (sent) return new List<MessageSend>(sent); } }
 
+        private static readonly List<KeyValuePair<string, string>> sentSMS = new List<KeyValuePair<string, string>>();
+
+        /// <summary>The text messages sent in this process, oldest first: mobile number and text.</summary>
+        public static List<KeyValuePair<string, string>> SentSMS { get { lock (sentSMS) return new List<KeyValuePair<string, string>>(sentSMS); } }
+
+        public void SendSMS(Context ctx, List<string> mobiles, string content)
+        {
+            lock (sentSMS)
+            {
+                foreach (string mobile in mobiles) sentSMS.Add(new KeyValuePair<string, string>(mobile, content));
+            }
+        }
+
         public bool SendMessage(Context ctx, MessageSend message, bool isSendNow)
         {
             lock (sent) sent.Add(message);

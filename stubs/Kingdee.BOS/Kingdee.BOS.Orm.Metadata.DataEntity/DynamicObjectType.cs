@@ -33,6 +33,12 @@ namespace Kingdee.BOS.Orm.Metadata.DataEntity
         public DynamicPropertyCollection Properties { get; private set; }
         public DynamicProperty PrimaryKey { get; set; }
 
+        /// <summary>A new, empty entity of this type.</summary>
+        public object CreateInstance()
+        {
+            return new Kingdee.BOS.Orm.DataEntity.DynamicObject(this);
+        }
+
         public SimplePropertyMetadata RegisterSimpleProperty(string name, Type propertyType, object defaultValue = null, bool isReadonly = false, params object[] attributes)
         {
             var p = new SimplePropertyMetadata(name, propertyType, defaultValue);

@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Kingdee.BOS;
+using Kingdee.BOS.ServiceHelper;
+using IxbeNo.DE.Core.O2O;
+
+namespace IxbeNo.DE.Core.Wechat
+{
+    /// <summary>
+    /// 线上会员平台消息管理：平台地址、账套与密钥取自开发参数（FOutUrl、FOutClientID、FOutToken），
+    /// 每个数据中心与平台一个服务商客户端，其令牌在进程内复用。
+    /// </summary>
+    public class WechatManager
+    {
+        private const string ParameterFormId = "JALMEREN_DevelopParameters";
+
+        private static readonly WechatManager instance = new WechatManager();
+
+        private readonly Dictionary<string, JALMERENCustomAdapter> adapters = new Dictionary<string, JALMERENCustomAdapter>();
+
+        public static WechatManager Instance
+        {
+            get { return instance; }
+        }
+
+        /// <summary>
+        /// 开发参数的值，未设置时为空串
+        /// </summary>
+        public static string GetSysParam(Context ctx, string key)
+        {
+            object value = SystemParameterServiceHelper.GetParamter(ctx, 0, 0, ParameterFormId, key);
+            return value == null ? string.Empty : value.ToString();
+        }
+
+        /// <summary>
+        /// 批量发送返还提醒（分期付款模板消息）：每行一条消息，字段名即列名。
+        /// 未设平台地址或未开启会员微信消息选项时不发送，返回null。
+        /// </summary>
+        public WechatContract ReMsgBatch(Context ctx, DataTable dt)
+        {
+            if (dt == null || dt.Rows.Count == 0) return null;
+            JALMERENCustomAdapter adapter = GetAdapter(ctx);
+            if (adapter == null || !adapter.IsSendMsgOptionOpened(ctx)) return null;
+            var rows = dt.Rows.Cast<DataRow>()
+                .Select(r => dt.Columns.Cast<DataColumn>().ToDictionary(c => c.ColumnName, c => r.IsNull(c) ? null : r[c]))
+                .ToList();
+            return adapter.SendWechatTemplateMsgBatch(rows);
+        }
+
+        private JALMERENCustomAdapter GetAdapter(Context ctx)
+        {
+            string server = GetSysParam(ctx, "FOutUrl");
+            if (string.IsNullOrEmpty(server)) return null;
+            string clientId = GetSysParam(ctx, "FOutClientID");
+            string key = ctx.DBId + "|" + server + "|" + clientId;
+            lock (adapters)
+            {
+                JALMERENCustomAdapter adapter;
+                if (!adapters.TryGetValue(key, out adapter))
+                {
+                    adapter = new JALMERENCustomAdapter(server, clientId, GetSysParam(ctx, "FOutToken"));
+                    adapters[key] = adapter;
+                }
+                return adapter;
+            }
+        }
+    }
+}
