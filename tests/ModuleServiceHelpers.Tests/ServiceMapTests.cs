@@ -11,8 +11,8 @@ namespace ModuleServiceHelpers.Tests
 {
     /// <summary>
     /// A plug-in's call through a service helper: helper, the part's ServiceFactory map, the host
-    /// stand-in's ServicesContainer, the mapped "Namespace.Class,Assembly". No App.Core part is built
-    /// yet, so resolution ends at loading the mapped assembly.
+    /// stand-in's ServicesContainer, the mapped "Namespace.Class,Assembly". The App.Core parts named
+    /// here are not built yet, so resolution ends at loading the mapped assembly.
     /// </summary>
     public class ServiceMapTests
     {
@@ -20,7 +20,6 @@ namespace ModuleServiceHelpers.Tests
 
         public static IEnumerable<object[]> HelperCalls()
         {
-            yield return new object[] { "IxbeNo.DE.CRM.App.Core", (Action<Context>)(c => CommonServiceHelper.CheckCardNo(c, "8001", 0)) };
             yield return new object[] { "IxbeNo.DE.CentralDistribution.App.Core", (Action<Context>)(c => IxbeNo.DE.CentralDistribution.ServiceHelper.DeliveryMethodServiceHelper.GetEntryData(c)) };
             yield return new object[] { "IxbeNo.DE.CentralKitchen.App.Core", (Action<Context>)(c => IxbeNo.DE.CentralKitchen.ServiceHelper.MOBillServiceHelper.IsExistPICKMTRL(c, "MO0001")) };
             yield return new object[] { "IxbeNo.DE.FIN.HS.App.Core", (Action<Context>)(c => IxbeNo.DE.FIN.HS.ServiceHelper.BatchEstimateExpandServiceHelper.GetPriceFromPriceList(c, new List<int> { 1 }, 1, 1, 1)) };
