@@ -25,6 +25,11 @@ using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FormElement;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.Validation;
+using Kingdee.BOS.Core.Metadata.EntityElement;
+using Kingdee.BOS.Core.Metadata.FieldElement;
+using Kingdee.BOS.Install.Core;
+using Kingdee.BOS.Core.List.PlugIn.Args;
+using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Host;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
@@ -113,10 +118,12 @@ namespace BosHost
         }
 
         /// <summary>Opens a form with the given plug-ins: PreOpenForm (which may cancel the open or
-        /// change its parameters), OnInitialize, then the data (CreateNewData for a new bill, LoadData
-        /// for a bill opened by key), OnLoad, BeforeBindData and AfterBindData. Entry rows given as
-        /// (entry key, "PROPERTY=VALUE;...") are put in the new data as the host puts loaded rows.</summary>
-        public HostFormView OpenForm(string formId, IEnumerable<string> plugInTypes, OperationStatus status = OperationStatus.ADDNEW, object pkValue = null, IDictionary<string, object> customParameters = null, IEnumerable<KeyValuePair<string, string>> entryRows = null)
+        /// change its parameters), OnInitialize, then the data (CreateNewData and AfterCreateNewData for a
+        /// new bill, LoadData for a bill opened by key: its header row and its entries' rows), OnLoad, for a
+        /// list PrepareFilterParameter, then BeforeBindData and AfterBindData. Entry rows given as
+        /// (entry key, "PROPERTY=VALUE;...") are put in the new data as the host puts loaded rows. A form
+        /// opened from another has that one as its parent view.</summary>
+        public HostFormView OpenForm(string formId, IEnumerable<string> plugInTypes, OperationStatus status = OperationStatus.ADDNEW, object pkValue = null, IDictionary<string, object> customParameters = null, IEnumerable<KeyValuePair<string, string>> entryRows = null, HostFormView parent = null)
         {
             FormMetadata meta = FormMetadataStore.Find(formId) ?? new FormMetadata();
             if (meta.BusinessInfo.GetForm().Id == null) meta.BusinessInfo.GetForm().Id = formId;
@@ -127,12 +134,13 @@ namespace BosHost
             param.Status = status;
             param.PkValue = pkValue;
             param.Context = Context;
+            if (parent != null) param.ParentPageId = parent.PageId;
             if (customParameters != null)
             {
                 foreach (var kv in customParameters) param.SetCustomParameter(kv.Key, kv.Value);
             }
             HostFormModel model = isList ? new ListModel(Context, meta.BusinessInfo) : new HostFormModel(Context, meta.BusinessInfo);
-            var view = new HostFormView(Context, meta, param, model);
+            var view = new HostFormView(Context, meta, param, model) { ParentFormView = parent };
             foreach (var p in plugIns) view.AddPlugIn(p);
 
             var pre = new PreOpenFormEventArgs(Context, param);
@@ -152,8 +160,7 @@ namespace BosHost
             {
                 var load = new LoadDataEventArgs(pkValue);
                 foreach (var p in plugIns.OfType<AbstractBillPlugIn>()) p.LoadData(load);
-                DynamicObject[] found = Kingdee.BOS.ServiceHelper.BusinessDataServiceHelper.Load(Context, new[] { pkValue }, meta.BusinessInfo.GetDynamicObjectType());
-                if (found.Length > 0) CopyInto(found[0], model.DataObject);
+                LoadBill(model, pkValue);
                 foreach (var p in plugIns.OfType<AbstractBillPlugIn>()) p.AfterLoadData(EventArgs.Empty);
             }
             else
@@ -163,28 +170,118 @@ namespace BosHost
                 if (create.BizDataObject != null) model.DataObject = create.BizDataObject;
                 foreach (var row in entryRows ?? new KeyValuePair<string, string>[0])
                 {
+                    Entity entity = meta.BusinessInfo.GetEntity(row.Key);
                     model.CreateNewEntryRow(row.Key);
-                    DynamicObject entry = model.GetEntityDataObject(meta.BusinessInfo.GetEntity(row.Key), model.GetEntryRowCount(row.Key) - 1);
+                    DynamicObject entry = model.GetEntityDataObject(entity, model.GetEntryRowCount(row.Key) - 1);
                     foreach (string pair in row.Value.Split(';').Where(x => x.Contains("=")))
                     {
-                        entry[pair.Substring(0, pair.IndexOf('='))] = pair.Substring(pair.IndexOf('=') + 1);
+                        string property = pair.Substring(0, pair.IndexOf('='));
+                        model.Put(entry, entity.Fields.FirstOrDefault(f => string.Equals(f.PropertyName, property, StringComparison.OrdinalIgnoreCase)), property, pair.Substring(pair.IndexOf('=') + 1));
                     }
                 }
                 foreach (var p in plugIns) p.AfterCreateNewData(EventArgs.Empty);
             }
             foreach (var p in plugIns) p.AfterCreateModelData(EventArgs.Empty);
             foreach (var p in plugIns) p.OnLoad(EventArgs.Empty);
+            if (isList) PrepareListFilter(view);
             foreach (var p in plugIns) p.BeforeBindData(EventArgs.Empty);
             foreach (var p in plugIns) p.AfterBindData(EventArgs.Empty);
             return view;
         }
 
-        private static void CopyInto(DynamicObject from, DynamicObject to)
+        /// <summary>Puts a bill's saved rows into the model: the header's row by key, and each entry's
+        /// rows (the entry table's rows of that header key, by entry key), column by field.</summary>
+        private void LoadBill(HostFormModel model, object pkValue)
         {
-            foreach (var prop in from.DynamicObjectType.Properties)
+            BusinessInfo info = model.BusinessInfo;
+            Entity head = info.Entrys[0];
+            foreach (Entity entity in info.Entrys)
             {
-                if (to.DynamicObjectType.Properties.Contains(prop.Name)) to[prop.Name] = from[prop];
+                bool isHead = entity == head;
+                string sql = string.Format("SELECT * FROM {0} WHERE {1} = @pk{2}", entity.TableName, head.EntryPkFieldName, isHead ? string.Empty : " ORDER BY " + entity.EntryPkFieldName);
+                foreach (DynamicObject row in DBUtils.ExecuteDynamicObject(Context, sql, null, null, CommandType.Text, new SqlParam("@pk", KDDbType.String, pkValue.ToString())))
+                {
+                    DynamicObject target = model.DataObject;
+                    if (!isHead)
+                    {
+                        model.CreateNewEntryRow(entity.Key);
+                        target = model.GetEntityDataObject(entity, model.GetEntryRowCount(entity.Key) - 1);
+                    }
+                    target[entity.EntryPkFieldName] = Convert.ToInt64(row[entity.EntryPkFieldName]);
+                    foreach (Field f in entity.Fields.Where(f => row.DynamicObjectType.Properties.Contains(f.FieldName)))
+                    {
+                        model.Put(target, f, f.PropertyName, row[f.FieldName] is DBNull ? null : row[f.FieldName]);
+                    }
+                    if (isHead) break;
+                }
             }
+        }
+
+        /// <summary>A list prepares its query: PrepareFilterParameter with the list's columns (the header
+        /// fields); the filter and the columns the plug-ins hid are recorded.</summary>
+        private void PrepareListFilter(HostFormView view)
+        {
+            var e = new FilterArgs { FilterString = string.Empty, StatusFilterString = string.Empty };
+            e.ColumnFields.AddRange(view.BusinessInfo.Entrys.Take(1).SelectMany(x => x.Fields).Select(f => new ColumnField { FieldName = f.Key }));
+            foreach (var p in view.PlugIns.OfType<AbstractListPlugIn>()) p.PrepareFilterParameter(e);
+            view.Records.Add("list filter: " + e.FilterString + (string.IsNullOrEmpty(e.StatusFilterString) ? string.Empty : " status: " + e.StatusFilterString));
+            foreach (ColumnField c in e.ColumnFields.Where(c => !c.Visible)) view.Records.Add("list column hidden: " + c.FieldName);
+        }
+
+        /// <summary>The user opens the lookup of a base data field (F7): AuthPermissionBeforeF7Select, then
+        /// BeforeF7Select (which may cancel it or set the list's filter); the lookup list is recorded, and a
+        /// chosen id is set as the host sets a returned row (SetItemValueByID).</summary>
+        public bool SelectF7(HostFormView view, string key, int row = -1, object chosenId = null)
+        {
+            var auth = new AuthPermissionBeforeF7SelectEventArgs(key);
+            foreach (var p in view.PlugIns) p.AuthPermissionBeforeF7Select(auth);
+            var e = new BeforeF7SelectEventArgs(key, row);
+            foreach (var p in view.PlugIns) p.BeforeF7Select(e);
+            if (e.Cancel)
+            {
+                view.Records.Add("F7 cancelled: " + key);
+                return false;
+            }
+            var field = view.BusinessInfo.GetField(key) as BaseDataField;
+            view.Records.Add(string.Format("F7 list: {0}{1} filter: {2}", field == null ? key : field.LookUpObjectId, auth.IsAuthPermission ? string.Empty : " (no permission check)", e.ListFilterParameter.Filter));
+            if (chosenId != null) view.Model.SetItemValueByID(key, chosenId, row);
+            return true;
+        }
+
+        /// <summary>The user opens the lookup of a field in a filter form's grid: BeforeFilterGridF7Select
+        /// (which may cancel it or set the list's filter).</summary>
+        public bool SelectFilterGridF7(HostFormView view, string key, int row = -1)
+        {
+            var e = new BeforeFilterGridF7SelectEventArgs(key, row);
+            foreach (var p in view.PlugIns) p.BeforeFilterGridF7Select(e);
+            view.Records.Add(e.Cancel ? "filter grid F7 cancelled: " + key : "filter grid F7 list: " + key + " filter: " + e.ListFilterParameter.Filter);
+            return !e.Cancel;
+        }
+
+        /// <summary>The user types a number into a base data field: BeforeSetItemValueByNumber (which may
+        /// cancel or add a filter); then the base data of that number (and filter) is looked up in the
+        /// field's lookup table and set by its id.</summary>
+        public bool EnterNumber(HostFormView view, string key, string number, int row = -1)
+        {
+            var e = new BeforeSetItemValueByNumberArgs(key, number, row);
+            foreach (var p in view.PlugIns) p.BeforeSetItemValueByNumber(e);
+            if (e.Cancel)
+            {
+                view.Records.Add("number cancelled: " + key);
+                return false;
+            }
+            view.Records.Add(string.Format("number {0} for {1} filter: {2}", number, key, e.Filter));
+            var look = (view.BusinessInfo.GetField(key) as BaseDataField)?.LookUpObject;
+            if (look == null || string.IsNullOrEmpty(look.TableName)) return true;
+            string sql = string.Format("SELECT {0} FROM {1} WHERE {2} = @number{3}", look.PkFieldName, look.TableName, look.NumberFieldName, string.IsNullOrWhiteSpace(e.Filter) ? string.Empty : " AND (" + e.Filter + ")");
+            object id = DBUtils.ExecuteScalar<object>(Context, sql, null, new SqlParam("@number", KDDbType.String, number));
+            if (id == null)
+            {
+                view.Records.Add("number not found: " + number);
+                return false;
+            }
+            view.Model.SetItemValueByID(key, id, row);
+            return true;
         }
 
         /// <summary>A user's edit of a field: BeforeUpdateValue (which may cancel it), then the value is
@@ -218,6 +315,97 @@ namespace BosHost
             foreach (var p in view.PlugIns) p.BarItemClick(e);
             if (e.Cancel) return;
             foreach (var p in view.PlugIns) p.AfterBarItemClick(new AfterBarItemClickEventArgs(key));
+        }
+
+        /// <summary>A click on a bar item of an entry's tool bar: EntryBarItemClick (which may cancel), then AfterEntryBarItemClick.</summary>
+        public void ClickEntryBarItem(HostFormView view, string key)
+        {
+            var e = new BarItemClickEventArgs(key);
+            foreach (var p in view.PlugIns) p.EntryBarItemClick(e);
+            if (e.Cancel) return;
+            foreach (var p in view.PlugIns) p.AfterEntryBarItemClick(new AfterBarItemClickEventArgs(key));
+        }
+
+        /// <summary>A click on a node of a tree control: TreeNodeClick.</summary>
+        public void ClickTreeNode(HostFormView view, string key, string nodeId)
+        {
+            var e = new TreeNodeArgs(key, nodeId);
+            foreach (var p in view.PlugIns) p.TreeNodeClick(e);
+        }
+
+        /// <summary>The user adds a row to an entry: the row is made, then AfterCreateNewEntryRow.</summary>
+        public int NewEntryRow(HostFormView view, string entryKey)
+        {
+            view.Model.CreateNewEntryRow(entryKey);
+            int row = view.Model.GetEntryRowCount(entryKey) - 1;
+            var e = new CreateNewEntryEventArgs(view.BusinessInfo.GetEntity(entryKey), row);
+            foreach (var p in view.PlugIns) p.AfterCreateNewEntryRow(e);
+            return row;
+        }
+
+        /// <summary>The user deletes an entry row: BeforeDeleteRow (which may cancel), the row goes, then AfterDeleteRow.</summary>
+        public bool DeleteEntryRow(HostFormView view, string entryKey, int row)
+        {
+            var before = new BeforeDeleteRowEventArgs(entryKey, row);
+            foreach (var p in view.PlugIns) p.BeforeDeleteRow(before);
+            if (before.Cancel)
+            {
+                view.Records.Add(string.Format("delete row cancelled: {0}[{1}]", entryKey, row));
+                return false;
+            }
+            view.Model.DeleteEntryRow(entryKey, row);
+            foreach (var p in view.PlugIns) p.AfterDeleteRow(new AfterDeleteRowEventArgs(entryKey, row));
+            return true;
+        }
+
+        /// <summary>A double click on an entry row (the row becomes the current one): EntityRowDoubleClick.</summary>
+        public void DoubleClickEntryRow(HostFormView view, string entryKey, int row)
+        {
+            view.HostModel.SetEntryCurrentRowIndex(entryKey, row);
+            var e = new EntityRowClickEventArgs(entryKey, row);
+            foreach (var p in view.PlugIns) p.EntityRowDoubleClick(e);
+        }
+
+        /// <summary>A click on a button cell of a grid row: EntryButtonCellClick.</summary>
+        public void ClickEntryButtonCell(HostFormView view, string fieldKey, int row)
+        {
+            view.SelectedCell = string.Format("{0}[{1}]", fieldKey, row);
+            var e = new EntryButtonCellClickEventArgs(fieldKey, row);
+            foreach (var p in view.PlugIns) p.EntryButtonCellClick(e);
+        }
+
+        /// <summary>A double click on a list row (the bill of that key becomes the selected row):
+        /// ListRowDoubleClick; unless cancelled, the host opens the bill.</summary>
+        public void DoubleClickListRow(HostFormView view, string pkValue)
+        {
+            view.SelectedRowsInfo.Clear();
+            view.SelectedRowsInfo.Add(new ListSelectedRow(pkValue, null, 0, view.OpenParameter.FormId));
+            var e = new ListRowDoubleClickArgs(0);
+            foreach (var p in view.PlugIns.OfType<AbstractListPlugIn>()) p.ListRowDoubleClick(e);
+            if (!e.Cancel) view.ShowForm(new BillShowParameter { FormId = view.OpenParameter.FormId, PKey = pkValue, Status = OperationStatus.EDIT, ParentPageId = view.PageId });
+        }
+
+        /// <summary>The user closes the form: BeforeClosed (which may cancel), then the form closes.</summary>
+        public bool CloseForm(HostFormView view)
+        {
+            var e = new BeforeClosedEventArgs();
+            foreach (var p in view.PlugIns) p.BeforeClosed(e);
+            if (e.Cancel)
+            {
+                view.Records.Add("close cancelled");
+                return false;
+            }
+            view.Close();
+            return true;
+        }
+
+        /// <summary>After a package is installed the host runs its install plug-in: OnPostInstall, with the
+        /// installing context.</summary>
+        public void Install(string installerType)
+        {
+            var installer = (AbstractKDInstaller)Create(installerType);
+            installer.Context = Context;
+            installer.OnPostInstall(this, installer);
         }
 
         /// <summary>Runs an operation on data entities: the service plug-ins name their fields and add
@@ -272,10 +460,10 @@ namespace BosHost
             return result;
         }
 
-        /// <summary>Builds a report's data: Initialize, then BuilderReportSqlAndTempTable fills the work
-        /// table the service names (GetTableName), whose rows GetList reads; the work table is dropped
-        /// afterwards.</summary>
-        public DataTable BuildReport(string serviceType, IRptParams filter)
+        /// <summary>Builds a report's data: Initialize, GetReportHeaders and GetReportTitles (the page's
+        /// columns and title lines), then BuilderReportSqlAndTempTable fills the work table the service
+        /// names (GetTableName), whose rows GetList reads; the work table is dropped afterwards.</summary>
+        public DataTable BuildReport(string serviceType, IRptParams filter, Action<ReportHeader, ReportTitles> laidOut = null)
         {
             var service = (SysReportBaseService)Create(serviceType);
             service.Context = Context;
@@ -283,6 +471,9 @@ namespace BosHost
             string table = service.GetTableName();
             try
             {
+                ReportHeader headers = service.GetReportHeaders(filter);
+                ReportTitles titles = service.GetReportTitles(filter);
+                if (laidOut != null) laidOut(headers, titles);
                 service.BuilderReportSqlAndTempTable(filter, table);
                 return service.GetList(filter);
             }
@@ -291,6 +482,21 @@ namespace BosHost
                 DBUtils.DropSessionTemplateTable(Context, table);
                 service.CloseReport();
             }
+        }
+
+        /// <summary>The filter a report is asked for: the values given, put into the filter form's model
+        /// (multi-select base data as comma-separated ids) as the user would set them, or as plain text
+        /// when no filter form is named.</summary>
+        public RptParams ReportFilter(string filterFormId, IEnumerable<KeyValuePair<string, string>> values)
+        {
+            var filter = new RptParams();
+            FormMetadata meta = filterFormId == null ? null : FormMetadataStore.Find(filterFormId);
+            if (filterFormId != null && meta == null) throw new KDException("BosHost", "no form description " + filterFormId);
+            var model = new HostFormModel(Context, meta == null ? new BusinessInfo() : meta.BusinessInfo);
+            if (meta == null) model.DataObject = new DynamicObject(new DynamicObjectType("Filter"));
+            foreach (var kv in values) model.SetValue(kv.Key, kv.Value);
+            filter.FilterParameter.CustomFilter = model.DataObject;
+            return filter;
         }
 
         /// <summary>Calls a public method of a service by name; Context parameters get the host's

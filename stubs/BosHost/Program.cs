@@ -2,11 +2,15 @@
 // makes a Context, runs one action on a plug-in or service of the product and prints what it did.
 //
 //   BosHost open      --form FORMID --plugin "Ns.Class, Asm" [--plugin ...] [--status ADDNEW|EDIT|VIEW]
-//                     [--pk VALUE] [--param KEY=VALUE] [--entry ENTRYKEY:PROPERTY=VALUE;...] then, in order: [--set KEY=VALUE[@ROW]]
-//                     [--button KEY] [--baritem KEY] [--formop OPERATION]
+//                     [--pk VALUE] [--param KEY=VALUE] [--entry ENTRYKEY:PROPERTY=VALUE;...] [--parent FORMID]
+//                     then, in order: [--set KEY=VALUE[@ROW]] [--f7 KEY[=ID][@ROW]] [--number KEY=NUMBER[@ROW]]
+//                     [--filterf7 KEY] [--button KEY] [--baritem KEY] [--entrybaritem KEY] [--treenode KEY=NODEID]
+//                     [--newrow ENTRY] [--deleterow ENTRY@ROW] [--rowdblclick ENTRY@ROW] [--cellclick KEY@ROW]
+//                     [--listdblclick PK] [--formop OPERATION] [--close]
 //   BosHost operation --form FORMID --op OPERATION --service "Ns.Class, Asm" [--validator "Ns.Class, Asm"]
 //                     [--pk VALUE ...] [--row "KEY=VALUE;KEY=VALUE" ...]
-//   BosHost report    --service "Ns.Class, Asm" [--filter KEY=VALUE ...]
+//   BosHost report    --service "Ns.Class, Asm" [--form FILTERFORMID] [--filter KEY=VALUE[,VALUE...] ...]
+//   BosHost install   --installer "Ns.Class, Asm"
 //   BosHost call      --service "Ns.Class, Asm" --method NAME [--arg VALUE ...]
 using System;
 using System.Collections.Generic;
@@ -29,7 +33,7 @@ namespace BosHost
         {
             if (args.Length == 0)
             {
-                Console.Error.WriteLine("usage: BosHost open|operation|report|call --option value ... (see Program.cs)");
+                Console.Error.WriteLine("usage: BosHost open|operation|report|install|call --option value ... (see Program.cs)");
                 return 2;
             }
             var options = new List<KeyValuePair<string, string>>();
@@ -47,6 +51,11 @@ namespace BosHost
                     case "open": Open(host, options); break;
                     case "operation": Operation(host, options); break;
                     case "report": Report(host, options); break;
+                    case "install":
+                        host.Install(One(options, "installer"));
+                        Console.WriteLine("installed: " + One(options, "installer"));
+                        foreach (string l in Kingdee.BOS.Log.Logger.Entries) Console.WriteLine("  log: " + l);
+                        break;
                     case "call": Call(host, options); break;
                     default: throw new ArgumentException("unknown action " + args[0]);
                 }
@@ -82,30 +91,47 @@ namespace BosHost
             var status = (OperationStatus)Enum.Parse(typeof(OperationStatus), One(options, "status") ?? "ADDNEW", true);
             var custom = All(options, "param").Select(Pair).ToDictionary(p => p.Key, p => (object)p.Value);
             var rows = All(options, "entry").Select(e => new KeyValuePair<string, string>(e.Substring(0, e.IndexOf(':')), e.Substring(e.IndexOf(':') + 1))).ToList();
-            HostFormView view = host.OpenForm(formId, All(options, "plugin").ToList(), status, One(options, "pk"), custom, rows);
+            string parentId = One(options, "parent");
+            HostFormView parent = parentId == null ? null : host.OpenForm(parentId, new string[0]);
+            HostFormView view = host.OpenForm(formId, All(options, "plugin").ToList(), status, One(options, "pk"), custom, rows, parent);
             Console.WriteLine("form {0} opened, status {1}{2}", formId, view.OpenParameter.Status, view.OpenCancelled ? " (cancelled)" : string.Empty);
             if (!view.OpenCancelled)
             {
                 foreach (var o in options)
                 {
+                    int row;
+                    string key = AtRow(o.Value, out row);
+                    var kv = Pair(key);
                     switch (o.Key)
                     {
-                        case "set":
-                            var kv = Pair(o.Value);
-                            int at = kv.Value.LastIndexOf('@');
-                            int row = -1;
-                            string value = kv.Value;
-                            if (at >= 0 && int.TryParse(kv.Value.Substring(at + 1), out row)) value = kv.Value.Substring(0, at);
-                            else row = -1;
-                            host.ChangeField(view, kv.Key, value, row);
-                            break;
+                        case "set": host.ChangeField(view, kv.Key, kv.Value, row); break;
+                        case "f7": host.SelectF7(view, kv.Key, row, kv.Value.Length == 0 ? null : kv.Value); break;
+                        case "number": host.EnterNumber(view, kv.Key, kv.Value, row); break;
+                        case "filterf7": host.SelectFilterGridF7(view, key, row); break;
                         case "button": host.ClickButton(view, o.Value); break;
                         case "baritem": host.ClickBarItem(view, o.Value); break;
+                        case "entrybaritem": host.ClickEntryBarItem(view, o.Value); break;
+                        case "treenode": host.ClickTreeNode(view, kv.Key, kv.Value); break;
+                        case "newrow": host.NewEntryRow(view, o.Value); break;
+                        case "deleterow": host.DeleteEntryRow(view, key, row); break;
+                        case "rowdblclick": host.DoubleClickEntryRow(view, key, row); break;
+                        case "cellclick": host.ClickEntryButtonCell(view, key, row); break;
+                        case "listdblclick": host.DoubleClickListRow(view, o.Value); break;
                         case "formop": view.InvokeFormOperation(o.Value); break;
+                        case "close": host.CloseForm(view); break;
                     }
                 }
             }
             Print(view);
+        }
+
+        /// <summary>"TEXT@ROW" as TEXT and ROW; -1 when no row is given.</summary>
+        private static string AtRow(string text, out int row)
+        {
+            int at = text.LastIndexOf('@');
+            if (at >= 0 && int.TryParse(text.Substring(at + 1), out row)) return text.Substring(0, at);
+            row = -1;
+            return text;
         }
 
         public static void Print(HostFormView view)
@@ -117,6 +143,10 @@ namespace BosHost
             {
                 Console.WriteLine("  control: {0} visible={1} enabled={2}{3}", c.Key, c.Visible, c.Enabled,
                     string.Concat(c.CustomProperties.Select(p => string.Format(" {0}={1}", p.Key, p.Value))));
+            }
+            foreach (var link in view.BusinessInfo.GetForm().LinkSet.LinkEntitys.SelectMany(x => x.Plugins))
+            {
+                Console.WriteLine("  link plug-in: {0} enabled={1}", link.ClassName, link.IsEnabled);
             }
             foreach (string l in Kingdee.BOS.Log.Logger.Entries) Console.WriteLine("  log: " + l);
         }
@@ -145,11 +175,20 @@ namespace BosHost
 
         private static void Report(Host host, List<KeyValuePair<string, string>> options)
         {
-            var filter = new RptParams();
-            var custom = new DynamicObject(new DynamicObjectType("Filter"));
-            foreach (var kv in All(options, "filter").Select(Pair)) custom[kv.Key] = kv.Value;
-            filter.FilterParameter.CustomFilter = custom;
-            DataTable rows = host.BuildReport(One(options, "service"), filter);
+            RptParams filter = host.ReportFilter(One(options, "form"), All(options, "filter").Select(Pair));
+            DataTable rows;
+            try
+            {
+                rows = host.BuildReport(One(options, "service"), filter, (headers, titles) =>
+                {
+                    foreach (ReportHeader h in headers.Childs) Console.WriteLine("column: {0} {1}", h.Key, h.Caption);
+                    foreach (ReportTitle t in titles) Console.WriteLine("title: {0} = {1}", t.TitleKey, t.TitleValue);
+                });
+            }
+            finally
+            {
+                foreach (string l in Kingdee.BOS.Log.Logger.Entries) Console.WriteLine("  log: " + l);
+            }
             Console.WriteLine(string.Join("\t", rows.Columns.Cast<DataColumn>().Select(c => c.ColumnName)));
             foreach (DataRow r in rows.Rows) Console.WriteLine(string.Join("\t", r.ItemArray.Select(Convert.ToString)));
             Console.WriteLine("{0} rows", rows.Rows.Count);

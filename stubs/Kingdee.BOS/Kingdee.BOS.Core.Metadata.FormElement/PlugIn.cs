@@ -7,6 +7,7 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
     [Serializable]
     public class PlugIn
     {
+        public string ClassName { get; set; }
         public bool IsEnabled { get; set; } = true;
     }
 }

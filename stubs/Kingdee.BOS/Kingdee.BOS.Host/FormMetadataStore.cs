@@ -1,14 +1,21 @@
 // Stand-in for the host platform: where the host keeps form metadata. The stand-in reads a plain
 // form description, METADATAPATH/FORMID.json:
-// {"Id","Name","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","Fields":[{"Key","FieldName","PropertyName","Type" (string, int, long, decimal, bool, datetime, object),"LookUpObjectId","LookUpTable"}]}]};
-// the first entity is the header.
+// {"Id","Name","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","Fields":[{"Key","FieldName","PropertyName",
+//   "Type" (string, int, long, decimal, bool, datetime, object),"LookUpObjectId","LookUpTable","LookUpPk","Multi":bool,
+//   "Items":[{"Value","Caption"}]}]}],
+//  "LinkEntities":[{"PlugIns":["CLASS"]}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
+// the first entity is the header. A field with LookUpObjectId is a base data field (with Multi, one of
+// several values; with LookUpTable, its objects' Number and Name are read from that table's row whose
+// LookUpPk (default FID) is the id); a field with Items is a drop-down.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Core.Metadata.BarElement;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
+using Kingdee.BOS.Core.Metadata.FormElement;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 
 namespace Kingdee.BOS.Host
@@ -61,13 +68,34 @@ namespace Kingdee.BOS.Host
                 foreach (JObject f in (JArray)e["Fields"] ?? new JArray())
                 {
                     string lookUp = (string)f["LookUpObjectId"];
-                    Field field = lookUp == null ? new Field() : new BaseDataField { LookUpObjectId = lookUp, LookUpObject = new LookUpObject { FormId = lookUp, TableName = (string)f["LookUpTable"] } };
+                    bool multi = (bool?)f["Multi"] ?? false;
+                    Field field = f["Items"] != null ? new ComboField() : lookUp == null ? new Field() : multi ? new MulBaseDataField() : new BaseDataField();
+                    var baseData = field as BaseDataField;
+                    if (baseData != null)
+                    {
+                        baseData.LookUpObjectId = lookUp;
+                        baseData.LookUpObject = new LookUpObject { FormId = lookUp, TableName = (string)f["LookUpTable"], PkFieldName = (string)f["LookUpPk"] ?? "FID", NumberFieldName = "FNUMBER", NameFieldName = "FNAME" };
+                    }
+                    foreach (JObject item in (JArray)f["Items"] ?? new JArray())
+                    {
+                        ((EnumObject)((ComboField)field).EnumObject).Items.Add(new EnumItem { EnumId = (string)item["Value"], Value = (string)item["Value"], Caption = new LocaleValue((string)item["Caption"] ?? (string)item["Value"]) });
+                    }
                     field.Key = (string)f["Key"];
                     field.FieldName = (string)f["FieldName"] ?? field.Key;
                     field.PropertyName = (string)f["PropertyName"] ?? field.Key;
                     field.Name = new LocaleValue((string)f["Name"] ?? field.Key);
                     field.Entity = entity;
-                    entity.DynamicObjectType.RegisterSimpleProperty(field.PropertyName, TypeOf((string)f["Type"]));
+                    if (multi)
+                    {
+                        var row = new DynamicObjectType(field.Key);
+                        row.RegisterSimpleProperty(field.PropertyName, typeof(object));
+                        row.RegisterSimpleProperty(field.PropertyName + "_Id", typeof(object));
+                        entity.DynamicObjectType.RegisterCollectionProperty(field.PropertyName, row);
+                    }
+                    else
+                    {
+                        entity.DynamicObjectType.RegisterSimpleProperty(field.PropertyName, baseData != null ? typeof(object) : TypeOf((string)f["Type"]));
+                    }
                     entity.Fields.Add(field);
                 }
                 if (head == null)
@@ -81,7 +109,26 @@ namespace Kingdee.BOS.Host
                 meta.BusinessInfo.Entrys.Add(entity);
             }
             if (head != null) form.PkFieldName = head.EntryPkFieldName;
+            foreach (JObject link in (JArray)o["LinkEntities"] ?? new JArray())
+            {
+                var linkEntity = new LinkEntity();
+                foreach (JToken c in (JArray)link["PlugIns"] ?? new JArray()) linkEntity.Plugins.Add(new PlugIn { ClassName = (string)c });
+                form.LinkSet.LinkEntitys.Add(linkEntity);
+            }
+            var appearance = meta.LayoutInfo.GetFormAppearance();
+            AddBarItems(appearance.Menu, (JArray)o["Menu"]);
+            AddBarItems(appearance.ListMenu, (JArray)o["ListMenu"]);
             return meta;
+        }
+
+        private static void AddBarItems(FormMenu menu, JArray items)
+        {
+            foreach (JObject b in items ?? new JArray())
+            {
+                var item = new BarItem { Key = (string)b["Key"] };
+                foreach (JToken c in (JArray)b["Children"] ?? new JArray()) item.Children.Add(new BarItem { Key = (string)c, ParentKey = item.Key });
+                menu.BarItems.Add(item);
+            }
         }
 
         private static Type TypeOf(string name)

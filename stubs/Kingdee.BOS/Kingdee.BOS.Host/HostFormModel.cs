@@ -1,9 +1,13 @@
 // Stand-in for the host platform: the data model of a form the host opened: the header object, its
 // entries (collection properties named by entry key), and the values set, in order. A change raises
-// ValueChanged.
+// ValueChanged. A base data field set by id holds the base data object (Id, Number, Name), a
+// multi-select one a row per id.
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
+using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.EntityElement;
@@ -80,15 +84,86 @@ namespace Kingdee.BOS.Host
             string property;
             DynamicObject o = Target(key, row, out property);
             if (o == null) throw new KDException("Model", string.Format("no row {0} for {1}", row, key));
-            object old = o.DynamicObjectType.Properties.Contains(property) ? o[property] : null;
-            o[property] = value;
-            ValuesSet.Add(string.Format("{0}{1} = {2}", key, row >= 0 ? "[" + row + "]" : string.Empty, value));
-            if (ValueChanged != null && !Equals(old, value)) ValueChanged(key, value, old, row);
+            string old = Shown(o.DynamicObjectType.Properties.Contains(property) ? o[property] : null);
+            object oldValue = o.DynamicObjectType.Properties.Contains(property) ? o[property] : null;
+            Field field = FieldOf(key);
+            Put(o, field, property, value);
+            // A base data field reports the ids it was given, other fields their value as held.
+            if (!(field is BaseDataField)) value = o[property];
+            ValuesSet.Add(string.Format("{0}{1} = {2}", key, row >= 0 ? "[" + row + "]" : string.Empty, Shown(value)));
+            if (ValueChanged != null && old != Shown(value)) ValueChanged(key, value, oldValue, row);
         }
 
         public void SetItemValueByID(string key, object id, int row)
         {
             SetValue(key, id, row);
+        }
+
+        /// <summary>Puts a value into a row as the field holds it, raising nothing (as loaded data is put).</summary>
+        public void Put(DynamicObject target, Field field, string property, object value)
+        {
+            var baseData = field as BaseDataField;
+            if (field is MulBaseDataField && !(value is DynamicObjectCollection))
+            {
+                var rows = (DynamicObjectCollection)target[property];
+                rows.Clear();
+                foreach (object id in Ids(value))
+                {
+                    var r = new DynamicObject(rows.DynamicCollectionItemPropertyType);
+                    r[property] = BaseDataObject(baseData, id);
+                    r[property + "_Id"] = ((DynamicObject)r[property])["Id"];
+                    rows.Add(r);
+                }
+                return;
+            }
+            var declared = target.DynamicObjectType.Properties[property];
+            Type type = declared == null ? typeof(object) : Nullable.GetUnderlyingType(declared.PropertyType) ?? declared.PropertyType;
+            if (baseData == null && value is string && type != typeof(string) && type != typeof(object))
+            {
+                value = ((string)value).Length == 0 ? null : Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            target[property] = baseData == null ? value : BaseDataObject(baseData, value);
+        }
+
+        private static IEnumerable<object> Ids(object value)
+        {
+            if (value == null) return new object[0];
+            var text = value as string;
+            if (text != null) return text.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            var many = value as IEnumerable;
+            return many == null ? new[] { value } : many.Cast<object>();
+        }
+
+        /// <summary>The base data object of the id: Id, and Number and Name from the lookup table's row
+        /// when the field names one. An empty id gives null; an object is kept.</summary>
+        private DynamicObject BaseDataObject(BaseDataField field, object id)
+        {
+            if (id is DynamicObject || id == null || id.ToString().Length == 0) return id as DynamicObject;
+            long n;
+            if (id is string && long.TryParse((string)id, out n)) id = n;
+            var o = new DynamicObject(new DynamicObjectType(field.LookUpObjectId));
+            o["Id"] = id;
+            o["Number"] = null;
+            o["Name"] = null;
+            LookUpObject look = field.LookUpObject;
+            if (look == null || string.IsNullOrEmpty(look.TableName)) return o;
+            string sql = string.Format("SELECT * FROM {0} WHERE {1} = @id", look.TableName, look.PkFieldName ?? "FID");
+            DynamicObject row = DBUtils.ExecuteDynamicObject(Context, sql, null, null, CommandType.Text, new SqlParam("@id", KDDbType.String, id.ToString())).FirstOrDefault();
+            if (row == null) return o;
+            if (row.DynamicObjectType.Properties.Contains(look.NumberFieldName)) o["Number"] = row[look.NumberFieldName];
+            if (row.DynamicObjectType.Properties.Contains(look.NameFieldName)) o["Name"] = row[look.NameFieldName];
+            return o;
+        }
+
+        /// <summary>A value as printed: a base data object by its id, several values comma-separated.</summary>
+        public static string Shown(object value)
+        {
+            var o = value as DynamicObject;
+            if (o != null) return o.DynamicObjectType.Properties.Contains("Id") ? Convert.ToString(o["Id"]) : o.DynamicObjectType.Name;
+            var rows = value as DynamicObjectCollection;
+            if (rows != null) return string.Join(",", rows.Select(r => Shown(r.DynamicObjectType.Properties.Count > 0 ? r[0] : null)));
+            if (value is IEnumerable && !(value is string)) return string.Join(",", ((IEnumerable)value).Cast<object>().Select(Shown));
+            return Convert.ToString(value);
         }
 
         private Entity EntityOf(string entryKey)

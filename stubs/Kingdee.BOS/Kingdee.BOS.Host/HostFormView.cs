@@ -60,6 +60,9 @@ namespace Kingdee.BOS.Host
         public List<string> StyleCalls { get { return styleManager.Calls; } }
         public bool OpenCancelled { get; set; }
 
+        /// <summary>The grid cell the user clicked last ("KEY[ROW]"), which a detail report shown from it is of.</summary>
+        public string SelectedCell { get; set; }
+
         public void AddPlugIn(AbstractDynamicFormPlugIn plugIn)
         {
             plugIn.View = this;
@@ -95,7 +98,9 @@ namespace Kingdee.BOS.Host
         public void ShowForm(DynamicFormShowParameter param, Action<FormResult> action = null)
         {
             ShownForms.Add(param);
-            Record("show form", param.FormId);
+            var report = param as Kingdee.BOS.Core.Report.SysReportShowParameter;
+            string from = param.ParentPageId == PageId && SelectedCell != null ? ", from " + SelectedCell : string.Empty;
+            Record("show form", param.FormId + (report == null ? string.Empty : string.Format(" (report{0}{1}{2})", report.IsShowFilter ? string.Empty : ", no filter form", report.IsConnDetail ? ", detail of this report's row" : string.Empty, from)));
         }
 
         public void UpdateView(string key)
@@ -143,7 +148,9 @@ namespace Kingdee.BOS.Host
             foreach (var p in PlugIns) p.CustomEvents(e);
         }
 
-        /// <summary>Runs an operation of the form: BeforeDoOperation (which may cancel), then AfterDoOperation.</summary>
+        /// <summary>Runs an operation of the form: BeforeDoOperation (which may cancel), then AfterDoOperation.
+        /// A bill's Save raises BeforeSave (which may cancel) and, after the save service wrote the bill,
+        /// AfterSave with its result.</summary>
         public bool InvokeFormOperation(string operation)
         {
             var op = new DynamicFormOperation(new Kingdee.BOS.Core.Metadata.FormElement.FormOperation { Operation = operation, OperationId = operation, Id = operation });
@@ -154,7 +161,22 @@ namespace Kingdee.BOS.Host
                 Record("operation cancelled", operation);
                 return false;
             }
-            var after = new AfterDoOperationEventArgs(op, new OperationResult()) { ExecuteResult = true };
+            IOperationResult result = new OperationResult { IsSuccess = true };
+            var bill = PlugIns.OfType<Kingdee.BOS.Core.Bill.PlugIn.AbstractBillPlugIn>().ToList();
+            if (bill.Count > 0 && string.Equals(operation, "Save", StringComparison.OrdinalIgnoreCase))
+            {
+                var beforeSave = new Kingdee.BOS.Core.Bill.PlugIn.Args.BeforeSaveEventArgs();
+                foreach (var p in bill) p.BeforeSave(beforeSave);
+                if (beforeSave.Cancel)
+                {
+                    Record("save cancelled", PageId);
+                    return false;
+                }
+                result = Kingdee.BOS.ServiceHelper.BusinessDataServiceHelper.Save(Context, BusinessInfo, Model.DataObject, null, operation);
+                Record("saved", BusinessInfo.GetForm().Id + " " + Model.DataObject.PkValue);
+                foreach (var p in bill) p.AfterSave(new Kingdee.BOS.Core.Bill.PlugIn.Args.AfterSaveEventArgs(result));
+            }
+            var after = new AfterDoOperationEventArgs(op, result) { ExecuteResult = true };
             foreach (var p in PlugIns) p.AfterDoOperation(after);
             Record("operation", operation);
             return true;

@@ -100,7 +100,7 @@ namespace Kingdee.BOS.ServiceHelper
         {
             Save(ctx, new[] { dataObject }, option);
             var result = new OperationResult { IsShowMessage = true, SuccessDataEnity = new[] { dataObject } };
-            result.OperateResult.Add(new OperateResult { PKValue = dataObject["Id"], SuccessStatus = true, Name = info.GetForm().Id });
+            result.OperateResult.Add(new OperateResult { PKValue = dataObject.PkValue, SuccessStatus = true, Name = info.GetForm().Id });
             return result;
         }
 
