@@ -218,10 +218,10 @@ namespace BosHost
         }
 
         /// <summary>A list prepares its query: PrepareFilterParameter with the list's columns (the header
-        /// fields); the filter and the columns the plug-ins hid are recorded.</summary>
+        /// fields) and no filter scheme values; the filter and the columns the plug-ins hid are recorded.</summary>
         private void PrepareListFilter(HostFormView view)
         {
-            var e = new FilterArgs { FilterString = string.Empty, StatusFilterString = string.Empty };
+            var e = new FilterArgs { FilterString = string.Empty, StatusFilterString = string.Empty, CustomFilter = new DynamicObject(new DynamicObjectType("Filter")) };
             e.ColumnFields.AddRange(view.BusinessInfo.Entrys.Take(1).SelectMany(x => x.Fields).Select(f => new ColumnField { FieldName = f.Key }));
             foreach (var p in view.PlugIns.OfType<AbstractListPlugIn>()) p.PrepareFilterParameter(e);
             view.Records.Add("list filter: " + e.FilterString + (string.IsNullOrEmpty(e.StatusFilterString) ? string.Empty : " status: " + e.StatusFilterString));

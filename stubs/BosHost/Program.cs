@@ -123,6 +123,11 @@ namespace BosHost
                 }
             }
             Print(view);
+            if (parent != null && parent.Records.Count > 0)
+            {
+                Console.WriteLine("parent form {0}:", parentId);
+                foreach (string r in parent.Records) Console.WriteLine("  " + r);
+            }
         }
 
         /// <summary>"TEXT@ROW" as TEXT and ROW; -1 when no row is given.</summary>

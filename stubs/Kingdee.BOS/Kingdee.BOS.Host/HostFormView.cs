@@ -100,7 +100,8 @@ namespace Kingdee.BOS.Host
             ShownForms.Add(param);
             var report = param as Kingdee.BOS.Core.Report.SysReportShowParameter;
             string from = param.ParentPageId == PageId && SelectedCell != null ? ", from " + SelectedCell : string.Empty;
-            Record("show form", param.FormId + (report == null ? string.Empty : string.Format(" (report{0}{1}{2})", report.IsShowFilter ? string.Empty : ", no filter form", report.IsConnDetail ? ", detail of this report's row" : string.Empty, from)));
+            var bill = param as BillShowParameter;
+            Record("show form", param.FormId + (bill == null || bill.PKey == null ? string.Empty : " " + bill.PKey) + (report == null ? string.Empty : string.Format(" (report{0}{1}{2})", report.IsShowFilter ? string.Empty : ", no filter form", report.IsConnDetail ? ", detail of this report's row" : string.Empty, from)));
         }
 
         public void UpdateView(string key)
@@ -144,6 +145,7 @@ namespace Kingdee.BOS.Host
 
         public void CustomEvents(string key, string eventName, string eventArgs)
         {
+            Record("custom event", string.Format("{0} {1} {2}", key, eventName, eventArgs));
             var e = new CustomEventsArgs(key, eventName, eventArgs);
             foreach (var p in PlugIns) p.CustomEvents(e);
         }
