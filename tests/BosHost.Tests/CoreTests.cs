@@ -13,7 +13,7 @@ namespace BosHost.Tests
 {
     public class CoreTests
     {
-        private static Host NewHost()
+        internal static Host NewHost()
         {
             Context ctx = Host.ContextFromSettings();
             DBUtils.Execute(new Context(), "CREATE DATABASE IF NOT EXISTS " + ctx.DBId);
@@ -47,7 +47,13 @@ namespace BosHost.Tests
 
         private static void CreateLicenceTables(Context ctx)
         {
-            string schema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", "licence_tables.sql"));
+            RunSql(ctx, "licence_tables.sql");
+        }
+
+        /// <summary>Runs a setup SQL file shipped beside the code (copied to sql/).</summary>
+        internal static void RunSql(Context ctx, string file)
+        {
+            string schema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", file));
             foreach (string stmt in schema.Split(';'))
             {
                 string sql = string.Join("\n", Array.FindAll(stmt.Split('\n'), l => !l.TrimStart().StartsWith("--")));

@@ -1,7 +1,7 @@
 // Stand-in for the host platform: where the host keeps form metadata. The stand-in reads a plain
 // form description, METADATAPATH/FORMID.json:
 // {"Id","Name","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","Fields":[{"Key","FieldName","PropertyName",
-//   "Type" (string, int, long, decimal, bool, datetime, object),"LookUpObjectId","LookUpTable","LookUpPk","Multi":bool,
+//   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"LookUpObjectId","LookUpTable","LookUpPk","Multi":bool,
 //   "Items":[{"Value","Caption"}]}]}],
 //  "LinkEntities":[{"PlugIns":["CLASS"]}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
 // the first entity is the header. A field with LookUpObjectId is a base data field (with Multi, one of
@@ -139,7 +139,7 @@ namespace Kingdee.BOS.Host
                 case "long": return typeof(long);
                 case "decimal": return typeof(decimal);
                 case "bool": return typeof(bool);
-                case "datetime": return typeof(DateTime);
+                case "datetime": return typeof(DateTime?);
                 case "object": return typeof(object);
                 default: return typeof(string);
             }
