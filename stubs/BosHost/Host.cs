@@ -285,9 +285,11 @@ namespace BosHost
         }
 
         /// <summary>A user's edit of a field: BeforeUpdateValue (which may cancel it), then the value is
-        /// set, which raises DataChanged.</summary>
+        /// set, which raises DataChanged (a multi-select base data field with the ids as a string[]).</summary>
         public bool ChangeField(HostFormView view, string key, object value, int row = -1)
         {
+            // A multi-select base data field is edited as a list of ids.
+            if (view.BusinessInfo.GetField(key) is MulBaseDataField && value is string) value = ((string)value).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             var before = new BeforeUpdateValueEventArgs(key, value, row) { Field = view.BusinessInfo.GetField(key) };
             foreach (var p in view.PlugIns) p.BeforeUpdateValue(before);
             if (before.Cancel)
