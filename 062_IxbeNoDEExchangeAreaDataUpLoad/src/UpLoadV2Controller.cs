@@ -287,15 +287,15 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
                 return GetJsonResult(responseMessage, sbLog);
             }
 
+            if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, ref responseMessage.ReturnCode, ref responseMessage.Message))
+            {
+                responseMessage.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
+                responseMessage.Message = "上传连接验证失败";
+                return GetJsonResult(responseMessage, sbLog);
+            }
+
             try
             {
-
-                if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, ref responseMessage.ReturnCode, ref responseMessage.Message))
-                {
-                    responseMessage.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
-                    responseMessage.Message = "上传连接验证失败";
-                    return GetJsonResult(responseMessage, sbLog);
-                }
 
                 // CloudDBId is always required here, whatever the connection mode; the last
                 // condition only picks the hint message below.

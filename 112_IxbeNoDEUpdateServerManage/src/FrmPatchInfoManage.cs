@@ -294,6 +294,7 @@ namespace IxbeNo.DE.Update.ServerManage
                     {
                         listPatchInfoControl.ForEach(p => p.Visible = false);
                     }));
+                    pager.DrawControl(0);
                 }
                 else if (result == 1)
                 {

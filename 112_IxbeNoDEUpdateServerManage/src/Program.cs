@@ -1,4 +1,5 @@
 using System;
+using IxbeNo.DE.Log;
 using System.Windows.Forms;
 using System.Text;
 using System.Threading;
@@ -8,11 +9,17 @@ namespace IxbeNo.DE.Update.ServerManage
     static class Program
     {
         /// <summary>
+        /// 日志写入
+        /// </summary>
+        private static LogMotion m_LogMotion = new LogMotion();
+
+        /// <summary>
         /// 应用程序的主入口点。
         /// </summary>
         [STAThread]
         static void Main()
         {
+            m_LogMotion.Start();
             // This must run before any form is created; it sends UI-thread exceptions to
             // ThreadException instead of ending the process.
             Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
@@ -22,6 +29,7 @@ namespace IxbeNo.DE.Update.ServerManage
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new FrmMain());
+            m_LogMotion.Stop();
         }
         private static void Application_ThreadException(object sender, ThreadExceptionEventArgs e)
         {

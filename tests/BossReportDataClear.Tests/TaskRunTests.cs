@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -25,6 +27,21 @@ namespace BossReportDataClear.Tests
             for (int i = 0; i < 100 && !done(); i++)
                 Thread.Sleep(50);
             return done();
+        }
+
+        // The tool's start runs the log writer: the failed database step is in its log.
+        [Fact]
+        public void Start_WritesAFailedDatabaseStepToItsLog()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory, log = Path.Combine(dir, "App_Data", "Log");
+            if (Directory.Exists(log)) Directory.Delete(log, true);
+            Func<bool> logged = () => Directory.Exists(log) && Directory.GetFiles(log, "DBMSSQLCmd_Error_*.log", SearchOption.AllDirectories).Any();
+            using (Process tool = Process.Start(new ProcessStartInfo("mono", "IxbeNo.DE.BossReport.DataClear.exe") { WorkingDirectory = dir, UseShellExecute = false }))
+            {
+                for (int i = 0; i < 150 && !logged(); i++) Thread.Sleep(200);
+                tool.Kill();
+            }
+            Assert.True(logged());
         }
 
         [Fact]

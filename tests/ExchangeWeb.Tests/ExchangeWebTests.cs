@@ -13,7 +13,7 @@ namespace ExchangeWeb.Tests
     [Collection("web")]
     public class ExchangeWebTests
     {
-        const int OK = 10200, ParameterError = 10401, NotExist = 10404;
+        const int OK = 10200, Empty = 10400, ParameterError = 10401, NotExist = 10404;
         private readonly ExchangeWebFixture web;
 
         public ExchangeWebTests(ExchangeWebFixture fixture)
@@ -40,6 +40,9 @@ namespace ExchangeWeb.Tests
             var r = web.PostJson("DataUpLoad/UpLoadV2/GetExchangeRetrans?requestConId=" + conId, ExchangeWebFixture.Body("202", "Junior", null));
             Assert.Equal(ParameterError, (int)r["ReturnCode"]);
             Assert.Equal("上传连接验证失败", (string)r["Message"]);
+            // The refusal leaves the id with its owner, who can still use it.
+            r = web.PostJson("DataUpLoad/UpLoadV2/GetExchangeRetrans?requestConId=" + conId, ExchangeWebFixture.Body("201", "Junior", null));
+            Assert.Equal(Empty, (int)r["ReturnCode"]);
 
             var missing = JObject.Parse(web.Get("RequestExchange/RequestConnectPool/Get?userKey=201&requestType=&dbId="));
             Assert.Equal(ParameterError, (int)missing["ReturnCode"]);

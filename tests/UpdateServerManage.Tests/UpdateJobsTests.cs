@@ -1,10 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using IxbeNo.DE.DataOper;
 using IxbeNo.DE.Update.BLL;
 using IxbeNo.DE.Update.Model;
+using IxbeNo.DE.Update.ServerManage;
+using IxbeNo.DE.Update.ServerManage.CustomControl;
 using Xunit;
 
 namespace IxbeNo.DE.UpdateServerManage.Tests
@@ -68,6 +75,41 @@ namespace IxbeNo.DE.UpdateServerManage.Tests
             Assert.Equal(-1, Sys_PatchInfoOper.SelectALLWeb(fx.Host, "100002", "0.0", "", out list));
             Assert.Equal(0, Sys_PatchInfoOper.SelectALLWeb(fx.Host, "100001", "9.9", "", out list));
             Assert.Null(list);
+        }
+
+        [Fact]
+        public void PatchInfo_SearchFindingNothingRedrawsThePager()
+        {
+            using (var form = new FrmPatchInfoManage(fx.Host))
+            {
+                _ = form.Handle; // the search's Invoke needs it
+                Func<string, FieldInfo> field = name => typeof(FrmPatchInfoManage).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+                field("orgID").SetValue(form, "100001");
+                field("cloudVer").SetValue(form, "0.0");
+                Label info = ((PagerControl)field("pager").GetValue(form)).Controls.OfType<Label>().Single();
+                MethodInfo search = typeof(FrmPatchInfoManage).GetMethod("pb_Search_Click", BindingFlags.NonPublic | BindingFlags.Instance);
+                search.Invoke(form, new object[] { null, null });
+                Assert.StartsWith("共6条", info.Text);
+                ((TextBox)field("txt_Search").GetValue(form)).Text = "没有这个补丁";
+                search.Invoke(form, new object[] { null, null });
+                Assert.StartsWith("共0条", info.Text);
+            }
+        }
+
+        // The tool's start runs the log writer: a failed database step is in its log.
+        [Fact]
+        public void Start_WritesAFailedDatabaseStepToItsLog()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory, log = Path.Combine(dir, "App_Data", "Log"), config = Path.Combine(dir, "IxbeNo.DE.Update.ServerManage.exe.config");
+            if (Directory.Exists(log)) Directory.Delete(log, true);
+            File.WriteAllText(config, File.ReadAllText(config).Replace("Database=ixbeno_update;", "Database=ixbeno_update_absent;"));
+            Func<bool> logged = () => Directory.Exists(log) && Directory.GetFiles(log, "MYSQLDBCmd_*.log", SearchOption.AllDirectories).Any();
+            using (Process tool = Process.Start(new ProcessStartInfo("mono", "IxbeNo.DE.Update.ServerManage.exe") { WorkingDirectory = dir, UseShellExecute = false }))
+            {
+                for (int i = 0; i < 150 && !logged(); i++) Thread.Sleep(200);
+                tool.Kill();
+            }
+            Assert.True(logged());
         }
 
         // Job 2: FrmTaskManage - enabled shops added to the current patch's task and started; statuses and log.
