@@ -4,7 +4,6 @@ using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.Operation;
-using Kingdee.BOS.Core.Interaction;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.ConvertElement;
@@ -206,14 +205,14 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
                 // The metadata service is closed on both paths before the push. The convert
                 // service is closed only after a successful push, so the catch below returns
                 // without closing it.
-                ServiceFactory.CloseService(IMetaDataService);
+                Kingdee.BOS.Contracts.ServiceFactory.CloseService(IMetaDataService);
                 string bill = targetMetadata.BusinessInfo.GetElement("_bill").ToString();
                 string newMsg = string.Format("{0}下推【{1}】失败：未设置单据转换规则！", pushMsg, bill);
                 AddMessage(result, "生成单据", newMsg, false, obj["FID"].ToString());
                 return result;
             }
 
-            ServiceFactory.CloseService(IMetaDataService);
+            Kingdee.BOS.Contracts.ServiceFactory.CloseService(IMetaDataService);
 
             //行集合
             ListSelectedRow[] selectdRows = new ListSelectedRow[1];
@@ -249,7 +248,7 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
 
             DynamicObject[] dynamicObjs = operationResult.TargetDataEntities.Select(p => p.DataEntity).ToArray();
 
-            ServiceFactory.CloseService(IConvertService);
+            Kingdee.BOS.Contracts.ServiceFactory.CloseService(IConvertService);
             //单据编号
             List<BillNoInfo> billNoInfos = GetBillNo(ctx, targetMetadata.BusinessInfo, dynamicObjs);
             for (int i = 0; i < dynamicObjs.Length; i++)

@@ -2,7 +2,6 @@ using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Orm.Operation;
 using IxbeNo.DE.CentralKitchen.Contracts;
 using IxbeNo.DE.Common.BusinessEntity;
 using IxbeNo.DE.Core;

@@ -2,8 +2,6 @@ using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Orm.DataEntity;
 using IxbeNo.DE.Core.FIN;
-using IxbeNo.DE.FIN.HS.App.ServicePlugIn.CostCal;
-using IxbeNo.DE.FIN.HS.App.ServicePlugIn.DM;
 using System.Collections.Generic;
 using System.Text;
 

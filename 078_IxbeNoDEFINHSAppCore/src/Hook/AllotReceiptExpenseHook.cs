@@ -19,7 +19,7 @@ namespace IxbeNo.DE.FIN.HS.App.Core.Hook
     /// Spreads expense-type payable lines over the internal transfer receipts linked to them, then
     /// feeds the result to the inherited hook check as SrcData and DesData.
     /// </summary>
-    public class AllotReceiptExpenseHook : K3.FIN.HS.App.Core.Hook.ExpenseDistribute
+    public class AllotReceiptExpenseHook : IxbeNo.FIN.HS.App.Core.Hook.ExpenseDistribute
     {
         /// <summary>
         /// 默认费用项目

@@ -16,13 +16,23 @@ namespace Kingdee.BOS.App.Data
     {
         public static int Execute(Context ctx, string strSQL)
         {
-            return Execute(ctx, strSQL, null);
+            return ExecuteWithTime(ctx, strSQL);
         }
 
         public static int Execute(Context ctx, string strSQL, IEnumerable<SqlParam> paramList)
         {
+            return ExecuteWithTime(ctx, strSQL, paramList, 0);
+        }
+
+        public static int Execute(Context ctx, string strSQL, SqlParam param)
+        {
+            return Execute(ctx, strSQL, new[] { param });
+        }
+
+        public static int ExecuteWithTime(Context ctx, string strSQL, IEnumerable<SqlParam> paramList = null, int timeout = 0)
+        {
             using (MySqlConnection conn = HostDatabase.Open(ctx))
-            using (MySqlCommand cmd = HostDatabase.Command(conn, strSQL, CommandType.Text, paramList))
+            using (MySqlCommand cmd = HostDatabase.Command(conn, strSQL, CommandType.Text, paramList, timeout))
             {
                 return cmd.ExecuteNonQuery();
             }
@@ -115,7 +125,7 @@ namespace Kingdee.BOS.App.Data
         }
 
         /// <summary>A reader over the result; closing it closes its connection.</summary>
-        public static IDataReader ExecuteReader(Context ctx, string strSQL, SqlParam param)
+        public static IDataReader ExecuteReader(Context ctx, string strSQL, SqlParam param = null)
         {
             MySqlConnection conn = HostDatabase.Open(ctx);
             try
@@ -167,6 +177,20 @@ namespace Kingdee.BOS.App.Data
         {
             if (string.IsNullOrWhiteSpace(tableName)) return;
             Execute(ctx, "DROP TABLE IF EXISTS " + tableName);
+        }
+
+        /// <summary>Creates a work table of the given columns ("(col type, ...)"), named after the
+        /// given name and made unique for this call; returns the name made.</summary>
+        public static string CreateSessionTemplateTable(Context ctx, string tableName, string tableDefine)
+        {
+            string name = (tableName + "_" + Guid.NewGuid().ToString("N").Substring(0, 12)).ToUpperInvariant();
+            Execute(ctx, "CREATE TABLE " + name + " " + tableDefine);
+            return name;
+        }
+
+        public static void CreateSessionTemplateTableIndex(Context ctx, string indexSql)
+        {
+            Execute(ctx, indexSql);
         }
     }
 }

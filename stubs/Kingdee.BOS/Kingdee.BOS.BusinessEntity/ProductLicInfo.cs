@@ -6,5 +6,7 @@ namespace Kingdee.BOS.BusinessEntity
     public class ProductLicInfo
     {
         public string UserName { get; set; }
+        public string ProductName { get; set; }
+        public string ServiceDate { get; set; }
     }
 }

@@ -3,6 +3,6 @@ namespace Kingdee.BOS.Core.DynamicForm
 {
     public enum FormOperationEnum
     {
-        Add, Audit, Draft, Save, Submit
+        Add, Audit, Create, Draft, Save, SetBillStatus, Submit
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for the host platform: sets bills' status by operation: Submit to B, Audit to C.
+// Stand-in for the host platform: sets bills' status by operation: Submit to B, Audit (or SetBillStatus
+// with the first parameter "1") to C.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,6 +18,7 @@ namespace Kingdee.BOS.Host
             object[] pks = billKeys.Select(k => k.Key).ToArray();
             if (string.Equals(operationNumber, "Audit", StringComparison.OrdinalIgnoreCase)) return BusinessDataServiceHelper.Audit(ctx, info, pks, option);
             if (string.Equals(operationNumber, "Submit", StringComparison.OrdinalIgnoreCase)) return BusinessDataServiceHelper.Submit(ctx, info, pks, operationNumber, option);
+            if (string.Equals(operationNumber, "SetBillStatus", StringComparison.OrdinalIgnoreCase) && parameters != null && parameters.Count > 0 && Convert.ToString(parameters[0]) == "1") return BusinessDataServiceHelper.Audit(ctx, info, pks, option);
             throw new KDException("SetStatusService", "the host stand-in sets no status by operation " + operationNumber);
         }
     }

@@ -14,6 +14,26 @@ namespace Kingdee.BOS.JSON
             return TryGetValue(key, out v) ? v : null;
         }
 
+        public string GetString(string key)
+        {
+            return Convert.ToString(Get(key));
+        }
+
+        public int GetInt(string key)
+        {
+            return Convert.ToInt32(Get(key));
+        }
+
+        public long GetLong(string key)
+        {
+            return Convert.ToInt64(Get(key));
+        }
+
+        public bool GetBool(string key)
+        {
+            return Convert.ToBoolean(Get(key));
+        }
+
         /// <summary>The object of a JSON text; its values are plain values, or nested JSON as Newtonsoft reads it.</summary>
         public static JSONObject Parse(string json)
         {

@@ -96,6 +96,12 @@ namespace Kingdee.BOS.ServiceHelper
             return SetStatus(ctx, info, dataObjects.Select(o => o["Id"]).ToArray(), "C");
         }
 
+        /// <summary>Sets audited bills back to re-audit (D).</summary>
+        internal static IOperationResult UnAudit(Context ctx, BusinessInfo info, object[] pkArray, OperateOption option)
+        {
+            return SetStatus(ctx, info, pkArray, "D");
+        }
+
         private static IOperationResult Write(Context ctx, BusinessInfo info, DynamicObject dataObject, OperateOption option)
         {
             Save(ctx, new[] { dataObject }, option);

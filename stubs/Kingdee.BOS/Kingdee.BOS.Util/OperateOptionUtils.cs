@@ -6,7 +6,7 @@ namespace Kingdee.BOS.Util
 {
     public static class OperateOptionUtils
     {
-        public static void SetIgnoreWarning(OperateOption option, bool ignore)
+        public static void SetIgnoreWarning(this OperateOption option, bool ignore)
         {
             option.SetVariableValue("IgnoreWarning", ignore);
         }

@@ -1,0 +1,17 @@
+// Stand-in for the host platform: the delete service: deletes bills' header rows.
+using System;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Orm;
+using Kingdee.BOS.ServiceHelper;
+
+namespace Kingdee.BOS.App.Core
+{
+    public class DeleteService
+    {
+        public IOperationResult Delete(Context ctx, BusinessInfo info, object[] pkValues, OperateOption option, string operationNumber)
+        {
+            return BusinessDataServiceHelper.Delete(ctx, info, pkValues, option, operationNumber);
+        }
+    }
+}

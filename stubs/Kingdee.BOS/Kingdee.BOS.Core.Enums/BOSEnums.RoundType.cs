@@ -1,0 +1,14 @@
+// Stand-in for the host platform: how a value is rounded to its digits.
+using System;
+
+namespace Kingdee.BOS.Core.Enums
+{
+    public static partial class BOSEnums
+    {
+        public enum Enu_RoundType
+        {
+            /// <summary>Half away from zero.</summary>
+            Common = 1
+        }
+    }
+}
