@@ -28,6 +28,7 @@ using Kingdee.BOS.Core.Validation;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Install.Core;
+using Kingdee.BOS.MC.App.ServiceValidate;
 using Kingdee.BOS.Core.List.PlugIn.Args;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Host;
@@ -410,6 +411,15 @@ namespace BosHost
             installer.OnPostInstall(this, installer);
         }
 
+        /// <summary>Before it installs a patch the management centre asks a service term whether the
+        /// environment may take it: Validate, with the management centre's context.</summary>
+        public ServiceTermResult CheckServiceTerm(string termType)
+        {
+            var term = (AbstractServiceTerm)Create(termType);
+            term.MgtCtx = Context;
+            return term.Validate();
+        }
+
         /// <summary>Runs an operation on data entities: the service plug-ins name their fields and add
         /// validators; the validators (theirs and the given ones) check every entity; with no error the
         /// transaction events follow. The result holds the validators' errors.</summary>
@@ -502,7 +512,7 @@ namespace BosHost
         }
 
         /// <summary>Calls a public method of a service by name; Context parameters get the host's
-        /// context, the others take the given texts in order, converted to their types.</summary>
+        /// context, the others take the given texts in order, converted to their types (an object type from JSON text).</summary>
         public object CallService(string serviceType, string method, IList<string> args)
         {
             SetResolver();
@@ -518,7 +528,8 @@ namespace BosHost
         private static object ConvertArg(string text, Type type)
         {
             Type t = Nullable.GetUnderlyingType(type) ?? type;
-            return t.IsEnum ? Enum.Parse(t, text, true) : Convert.ChangeType(text, t);
+            if (t.IsEnum) return Enum.Parse(t, text, true);
+            return t.IsPrimitive || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime) ? Convert.ChangeType(text, t) : Newtonsoft.Json.JsonConvert.DeserializeObject(text, t);
         }
     }
 }

@@ -11,6 +11,7 @@
 //                     [--pk VALUE ...] [--row "KEY=VALUE;KEY=VALUE" ...]
 //   BosHost report    --service "Ns.Class, Asm" [--form FILTERFORMID] [--filter KEY=VALUE[,VALUE...] ...]
 //   BosHost install   --installer "Ns.Class, Asm"
+//   BosHost serviceterm --term "Ns.Class, Asm"
 //   BosHost call      --service "Ns.Class, Asm" --method NAME [--arg VALUE ...]
 using System;
 using System.Collections.Generic;
@@ -33,7 +34,7 @@ namespace BosHost
         {
             if (args.Length == 0)
             {
-                Console.Error.WriteLine("usage: BosHost open|operation|report|install|call --option value ... (see Program.cs)");
+                Console.Error.WriteLine("usage: BosHost open|operation|report|install|serviceterm|call --option value ... (see Program.cs)");
                 return 2;
             }
             var options = new List<KeyValuePair<string, string>>();
@@ -55,6 +56,10 @@ namespace BosHost
                         host.Install(One(options, "installer"));
                         Console.WriteLine("installed: " + One(options, "installer"));
                         foreach (string l in Kingdee.BOS.Log.Logger.Entries) Console.WriteLine("  log: " + l);
+                        break;
+                    case "serviceterm":
+                        var term = host.CheckServiceTerm(One(options, "term"));
+                        Console.WriteLine("service term {0}: code {1} {2}", term.IsSuccessfull ? "passed" : "refused", term.Code, term.Message);
                         break;
                     case "call": Call(host, options); break;
                     default: throw new ArgumentException("unknown action " + args[0]);
@@ -202,6 +207,14 @@ namespace BosHost
         private static void Call(Host host, List<KeyValuePair<string, string>> options)
         {
             object result = host.CallService(One(options, "service"), One(options, "method"), All(options, "arg").ToList());
+            var rows = result as IEnumerable<DynamicObject>;
+            if (rows != null)
+            {
+                // Data rows: each row's values by property name.
+                foreach (DynamicObject r in rows) Console.WriteLine(string.Join("; ", r.DynamicObjectType.Properties.Select(p => p.Name + "=" + Convert.ToString(r[p.Name], System.Globalization.CultureInfo.InvariantCulture))));
+                Console.WriteLine("{0} rows", rows.Count());
+                return;
+            }
             Console.WriteLine(result == null ? "(no result)" : Kingdee.BOS.JSON.KDObjectConverter.SerializeObject(result));
         }
     }

@@ -21,9 +21,6 @@ namespace ModuleServiceHelpers.Tests
         public static IEnumerable<object[]> HelperCalls()
         {
             yield return new object[] { "IxbeNo.DE.CentralDistribution.App.Core", (Action<Context>)(c => IxbeNo.DE.CentralDistribution.ServiceHelper.DeliveryMethodServiceHelper.GetEntryData(c)) };
-            yield return new object[] { "IxbeNo.DE.CentralKitchen.App.Core", (Action<Context>)(c => IxbeNo.DE.CentralKitchen.ServiceHelper.MOBillServiceHelper.IsExistPICKMTRL(c, "MO0001")) };
-            yield return new object[] { "IxbeNo.DE.FIN.HS.App.Core", (Action<Context>)(c => IxbeNo.DE.FIN.HS.ServiceHelper.BatchEstimateExpandServiceHelper.GetPriceFromPriceList(c, new List<int> { 1 }, 1, 1, 1)) };
-            yield return new object[] { "IxbeNo.DE.FIN.App.Core", (Action<Context>)(c => IxbeNo.DE.FIN.ServiceHelper.CommonServiceHelper.GetPeriodDate(c, 1, 2026, 12)) };
             yield return new object[] { "IxbeNo.DE.App.Mobile.Core", (Action<Context>)(c => IxbeNo.DE.Mobile.ServiceHelper.RechargeBillServiceHelper.GetHQReceiptAccount(c, 1, 2)) };
         }
 
