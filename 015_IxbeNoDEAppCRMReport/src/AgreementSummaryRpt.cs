@@ -55,7 +55,7 @@ namespace IxbeNo.DE.App.CRM.Report
         public override void Initialize()
         {
             this.ReportProperty.IsGroupSummary = true;
-            this.ReportProperty.ReportType = BOS.Core.Report.ReportType.REPORTTYPE_NORMAL;
+            this.ReportProperty.ReportType = Kingdee.BOS.Core.Report.ReportType.REPORTTYPE_NORMAL;
             this.ReportProperty.SimpleAllCols = true;
             this.ReportProperty.IsGroupSummary = true;
             this.ReportProperty.ReportName = new LocaleValue(ResManager.LoadKDString("签单协议汇总报表", "016024000000531", Kingdee.BOS.Resource.SubSystemType.REPORT, new object[0]), base.Context.UserLocale.LCID);
@@ -97,7 +97,7 @@ namespace IxbeNo.DE.App.CRM.Report
         /// 获取报表标题
         /// </summary>
         /// <returns></returns>
-        public override BOS.Core.Report.ReportTitles GetReportTitles(Kingdee.BOS.Core.Report.IRptParams filter)
+        public override Kingdee.BOS.Core.Report.ReportTitles GetReportTitles(Kingdee.BOS.Core.Report.IRptParams filter)
         {
             return BuildRptTitle(filter);
         }
@@ -119,12 +119,12 @@ namespace IxbeNo.DE.App.CRM.Report
             header.AddChild("FAgreeName", new LocaleValue(ResManager.LoadKDString("协议名称", "", SubSystemType.REPORT), base.Context.UserLocale.LCID));
             header.AddChild("FCreditAmount", new LocaleValue(ResManager.LoadKDString("信用额度", "", SubSystemType.REPORT), base.Context.UserLocale.LCID));
 
-            header.AddChild("FAgreeBeginDate", new LocaleValue(BOS.Resource.ResManager.LoadKDString("协议起始日期", "", BOS.Resource.SubSystemType.REPORT), base.Context.UserLocale.LCID), SqlStorageType.Sqldatetime, true);
-            header.AddChild("FAgreeEndDate", new LocaleValue(BOS.Resource.ResManager.LoadKDString("协议结束日期", "", BOS.Resource.SubSystemType.REPORT), base.Context.UserLocale.LCID), SqlStorageType.Sqldatetime, true);
-            header.AddChild("FBillCount", new LocaleValue(BOS.Resource.ResManager.LoadKDString("账单数", "", BOS.Resource.SubSystemType.REPORT), base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            header.AddChild("FAOnAccountAmt", new LocaleValue(BOS.Resource.ResManager.LoadKDString("挂账总额", "", BOS.Resource.SubSystemType.REPORT), base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            header.AddChild("FCReceivedAmt", new LocaleValue(BOS.Resource.ResManager.LoadKDString("回款总额", "", BOS.Resource.SubSystemType.REPORT), base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            header.AddChild("FCReceivableAmt", new LocaleValue(BOS.Resource.ResManager.LoadKDString("未回款总额", "", BOS.Resource.SubSystemType.REPORT), base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            header.AddChild("FAgreeBeginDate", new LocaleValue(Kingdee.BOS.Resource.ResManager.LoadKDString("协议起始日期", "", Kingdee.BOS.Resource.SubSystemType.REPORT), base.Context.UserLocale.LCID), SqlStorageType.Sqldatetime, true);
+            header.AddChild("FAgreeEndDate", new LocaleValue(Kingdee.BOS.Resource.ResManager.LoadKDString("协议结束日期", "", Kingdee.BOS.Resource.SubSystemType.REPORT), base.Context.UserLocale.LCID), SqlStorageType.Sqldatetime, true);
+            header.AddChild("FBillCount", new LocaleValue(Kingdee.BOS.Resource.ResManager.LoadKDString("账单数", "", Kingdee.BOS.Resource.SubSystemType.REPORT), base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            header.AddChild("FAOnAccountAmt", new LocaleValue(Kingdee.BOS.Resource.ResManager.LoadKDString("挂账总额", "", Kingdee.BOS.Resource.SubSystemType.REPORT), base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            header.AddChild("FCReceivedAmt", new LocaleValue(Kingdee.BOS.Resource.ResManager.LoadKDString("回款总额", "", Kingdee.BOS.Resource.SubSystemType.REPORT), base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            header.AddChild("FCReceivableAmt", new LocaleValue(Kingdee.BOS.Resource.ResManager.LoadKDString("未回款总额", "", Kingdee.BOS.Resource.SubSystemType.REPORT), base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
             return header;
         }
 
@@ -298,7 +298,7 @@ namespace IxbeNo.DE.App.CRM.Report
         {
             StringBuilder mysql = new StringBuilder();
             DynamicObject objCustomFilter = filter.FilterParameter.CustomFilter;
-            DynamicObject parentFilter = filter.GetParentReportFilter();
+            var parentFilter = filter.GetParentReportFilter();
 
             //协议组织
             if (GetDataByKey(objCustomFilter, "FOrgId").Length > 0)

@@ -12,14 +12,12 @@ using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.List;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.App;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.BusinessEntity.Report;
 using Kingdee.BOS.Core;
 namespace IxbeNo.DE.App.CRM.Report
 {

@@ -11,7 +11,6 @@ using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.Core.Const;
 using Kingdee.BOS.Core.SqlBuilder;
 using IxbeNo.DE.Core.Report;
 using IxbeNo.DE.Core;

@@ -7,7 +7,6 @@ using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Contracts.Report;
-using Kingdee.BOS.Core.Manager;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Log;
@@ -166,7 +165,7 @@ namespace IxbeNo.DE.App.CRM.Report
         {
             StringBuilder builder = new StringBuilder();
             DynamicObject customFilter = filter.FilterParameter.CustomFilter;
-            DynamicObject parentFilter = filter.GetParentReportFilter();
+            var parentFilter = filter.GetParentReportFilter();
             if (GetDataByKey(customFilter, "FCreatorOrgId").Length > 0)
             {
                 // Organisation ids are passed through ToIdList, so only whole numbers reach the IN

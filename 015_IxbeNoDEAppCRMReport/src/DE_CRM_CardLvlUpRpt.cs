@@ -60,7 +60,7 @@ namespace IxbeNo.DE.App.CRM.Report
         public override ReportHeader GetReportHeaders(IRptParams filter)
         {
             ReportHeader header = new ReportHeader();
-            DynamicObject filterObj = filter.FilterParameter.ColumnInfo;
+            var filterObj = filter.FilterParameter.ColumnInfo;
             DynamicObject filterCusterm = filter.FilterParameter.CustomFilter;
 
             header.AddChild("FDate", new LocaleValue(ResManager.LoadKDString("日期", "016024000000465"), base.Context.UserLocale.LCID),
@@ -161,7 +161,7 @@ namespace IxbeNo.DE.App.CRM.Report
         {
             StringBuilder sbWhere = new StringBuilder();
             DynamicObject filterObj = filter.FilterParameter.CustomFilter;
-            DynamicObject parentFilter = filter.GetParentReportFilter();
+            var parentFilter = filter.GetParentReportFilter();
             //日期段
             if (this.GetDataByKey(filterObj, "FBeginDate").Length > 0)
             {

@@ -14,7 +14,6 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Resource;
-using Kingdee.BOS.Core.CommonFilter.Parameter;
 using Kingdee.BOS.Orm;
 using IxbeNo.DE.Core.Report;
 
@@ -74,7 +73,7 @@ namespace IxbeNo.DE.App.CRM.Report
         public override ReportHeader GetReportHeaders(IRptParams filter)
         {
             ReportHeader header = new ReportHeader();
-            DynamicObject pams = filter.FilterParameter.ColumnInfo;
+            var pams = filter.FilterParameter.ColumnInfo;
             DynamicObject customFilter = filter.FilterParameter.CustomFilter;
             // Every key here must equal a column alias in GetRptFieldSql, because the grid binds
             // each header to a result column by name.
@@ -219,7 +218,7 @@ namespace IxbeNo.DE.App.CRM.Report
         {
             StringBuilder sbWhere = new StringBuilder();
             DynamicObject customFilter = filter.FilterParameter.CustomFilter;
-            DynamicObject parentFilter = filter.GetParentReportFilter();
+            var parentFilter = filter.GetParentReportFilter();
             if (GetDataByKey(customFilter, "FDoneOrgId").Length > 0)
             {
                 string orgIds = JoinIdList(customFilter["FDoneOrgId"].ToString());

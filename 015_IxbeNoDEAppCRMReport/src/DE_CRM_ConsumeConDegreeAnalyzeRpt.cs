@@ -2,7 +2,7 @@ using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Contracts.Report;
 using Kingdee.BOS.Core.CommonFilter;
-using Kingdee.BOS.Core.Enums.BOSEnums;
+using static Kingdee.BOS.Core.Enums.BOSEnums;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.SqlBuilder;
 using Kingdee.BOS.Orm.DataEntity;

@@ -6,7 +6,6 @@ using Kingdee.BOS.Contracts.Report;
 using Kingdee.BOS.Core.Bill;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.Report;
-using Kingdee.BOS.Core.Report.PlugIn.Args;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.ServiceHelper;

@@ -165,7 +165,7 @@ namespace IxbeNo.DE.App.CRM.Report
         {
             StringBuilder whereString = new StringBuilder();
             DynamicObject customFilter = filter.FilterParameter.CustomFilter;
-            DynamicObject parentCustomFilter = filter.GetParentReportFilter();
+            var parentCustomFilter = filter.GetParentReportFilter();
             string orgIds = GetIdList(GetDataByKey(customFilter, "FDoneOrgId"));
             if (orgIds.Length > 0)
             {

@@ -58,7 +58,7 @@ namespace IxbeNo.DE.App.CRM.Report
         {
             ReportHeader header = new ReportHeader();
 
-            DynamicObjectCollection columnInfo = filter.FilterParameter.ColumnInfo;
+            var columnInfo = filter.FilterParameter.ColumnInfo;
             DynamicObject parameter = filter.FilterParameter.CustomFilter;
 
             header.AddChild("FDoneOrgName", new LocaleValue(ResManager.LoadKDString("业务发生组织", "016024000000476", SubSystemType.CRM), this.Context.UserLocale.LCID));
@@ -154,7 +154,7 @@ namespace IxbeNo.DE.App.CRM.Report
             StringBuilder strWhere = new StringBuilder();
 
             DynamicObject filterParameter = filter.FilterParameter.CustomFilter;
-            DynamicObject parentFilterParameter = filter.GetParentReportFilter();
+            var parentFilterParameter = filter.GetParentReportFilter();
 
             if (this.GetDataByKey(filterParameter, "FDoneOrgId").Length > 0)
             {

@@ -58,7 +58,7 @@ namespace IxbeNo.DE.App.CRM.Report
         {
             ReportHeader header = new ReportHeader();
 
-            DynamicObjectCollection columnInfo = filter.FilterParameter.ColumnInfo;
+            var columnInfo = filter.FilterParameter.ColumnInfo;
             DynamicObject parameter = filter.FilterParameter.CustomFilter;
 
             header.AddChild("FApplyOrgName", new LocaleValue("适用组织", this.Context.UserLocale.LCID));
@@ -117,7 +117,7 @@ namespace IxbeNo.DE.App.CRM.Report
         private void GetWhere(IRptParams filter)
         {
             DynamicObject filterParameter = filter.FilterParameter.CustomFilter;
-            DynamicObject parentFilterParameter = filter.GetParentReportFilter();
+            var parentFilterParameter = filter.GetParentReportFilter();
 
             string stime = "";
             string etime = "";

@@ -77,7 +77,7 @@ namespace IxbeNo.DE.App.CRM.Report
         public override ReportHeader GetReportHeaders(IRptParams filter)
         {
             ReportHeader header = new ReportHeader();
-            DynamicObject reportColumnInfo = filter.FilterParameter.ColumnInfo;
+            var reportColumnInfo = filter.FilterParameter.ColumnInfo;
             DynamicObject customFilter = filter.FilterParameter.CustomFilter;
             #region
             header.AddChild("FOrgIdName", new LocaleValue(ResManager.LoadKDString("储值组织", "016024000000467", SubSystemType.BOS, new object[0]), Context.UserLocale.LCID), SqlStorageType.Sqlvarchar, true);
@@ -266,7 +266,7 @@ where t.FOPTYPE='A' and t.FISCANCELED=0 and b.FLOCALEID='2052' and t.FWaiter!=0 
         {
             StringBuilder strSql = new StringBuilder();
             DynamicObject customFilter = filter.FilterParameter.CustomFilter;
-            DynamicObjectCollection parentReportFilter = filter.GetParentReportFilter();
+            var parentReportFilter = filter.GetParentReportFilter();
             // Keeps only the comma-separated parts that parse as long, so the IN list holds
             // numbers only. When none remain, "1<>1" returns no rows instead of every
             // organization.

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.Report.PlugIn;
@@ -58,13 +59,13 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
                             DynamicFormShowParameter parameter;
 
                             // 弹出有树形结构的表单
-                            if (reportProperty.DetailReportType == BOS.Core.Report.ReportType.TREEREPORT)
+                            if (reportProperty.DetailReportType == Kingdee.BOS.Core.Report.ReportType.TREEREPORT)
                             {
                                 parameter = new TreeReportShowParameter();
                                 (parameter as TreeReportShowParameter).FormType = FormConst.FORMTYPE_TREEREPORT;
                             }
                             // 弹出有滚动结构的表单
-                            else if (reportProperty.DetailReportType == BOS.Core.Report.ReportType.MOVEREPORT)
+                            else if (reportProperty.DetailReportType == Kingdee.BOS.Core.Report.ReportType.MOVEREPORT)
                             {
                                 parameter = new MoveReportShowParameter();
                                 (parameter as MoveReportShowParameter).FormType = FormConst.FORMTYPE_MOVEREPORT;

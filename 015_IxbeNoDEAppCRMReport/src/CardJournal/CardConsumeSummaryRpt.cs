@@ -10,14 +10,12 @@ using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs;
 using Kingdee.BOS.Core.Report;
-using Kingdee.BOS.Core.Report.PlugIn.Args;
 using Kingdee.BOS.Core.SqlBuilder;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.Core.Report;
-using IxbeNo.DE.Core.Utils;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -152,18 +150,18 @@ namespace IxbeNo.DE.App.CRM.Report.CardJournal
             {
                 return base.GetReportTitles(filter);
             }
-            headerTitle.AddTitle("FOrgId", GetOrgName(GetDataByKey(objs, "FOrgId").ToString()));
+            headerTitle.AddTitle("FOrgId", GetOrgName(this.GetDataByKey(objs, "FOrgId").ToString()));
             var field = "FBeginDate";
             var field1 = "FEndDate";
             // Dates are optional. An empty value shows no title rather than failing in
             // Convert.ToDateTime.
-            if (!string.IsNullOrWhiteSpace(GetDataByKey(objs, field)))
+            if (!string.IsNullOrWhiteSpace(this.GetDataByKey(objs, field)))
             {
-                headerTitle.AddTitle("FBeginDate", Convert.ToDateTime(GetDataByKey(objs, field)).ToShortDateString());
+                headerTitle.AddTitle("FBeginDate", Convert.ToDateTime(this.GetDataByKey(objs, field)).ToShortDateString());
             }
-            if (!string.IsNullOrWhiteSpace(GetDataByKey(objs, field1)))
+            if (!string.IsNullOrWhiteSpace(this.GetDataByKey(objs, field1)))
             {
-                headerTitle.AddTitle("FEndDate", Convert.ToDateTime(GetDataByKey(objs, field1)).ToShortDateString());
+                headerTitle.AddTitle("FEndDate", Convert.ToDateTime(this.GetDataByKey(objs, field1)).ToShortDateString());
             }
             headerTitle.AddTitle("FVIEWTYPE", (int)this.summaryType == 0 ? "账单列表" : "食品列表");
 

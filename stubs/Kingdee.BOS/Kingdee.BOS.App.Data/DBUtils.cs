@@ -173,6 +173,29 @@ namespace Kingdee.BOS.App.Data
             return result;
         }
 
+        /// <summary>Inserts every row of the table into the database table of the same name, in one transaction.</summary>
+        public static void BulkInserts(Context ctx, DataTable dt)
+        {
+            if (dt == null || dt.Rows.Count == 0) return;
+            string cols = string.Join(",", dt.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            string vals = string.Join(",", dt.Columns.Cast<DataColumn>().Select((c, i) => "@p" + i));
+            string sql = "INSERT INTO " + dt.TableName + " (" + cols + ") VALUES (" + vals + ")";
+            using (MySqlConnection conn = HostDatabase.Open(ctx))
+            using (MySqlTransaction tx = conn.BeginTransaction())
+            {
+                foreach (DataRow row in dt.Rows)
+                {
+                    var ps = dt.Columns.Cast<DataColumn>().Select((c, i) => new SqlParam("@p" + i, KDDbType.String, row.IsNull(i) ? null : row[i]));
+                    using (MySqlCommand cmd = HostDatabase.Command(conn, sql, CommandType.Text, ps))
+                    {
+                        cmd.Transaction = tx;
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                tx.Commit();
+            }
+        }
+
         public static void DropSessionTemplateTable(Context ctx, string tableName)
         {
             if (string.IsNullOrWhiteSpace(tableName)) return;

@@ -15,6 +15,7 @@ namespace Kingdee.BOS.App
             { typeof(IViewService), () => new Kingdee.BOS.Host.PlatformViewService() },
             { typeof(ISMSService), () => new Kingdee.BOS.Host.PlatformMessageService() },
             { typeof(ISetStatusService), () => new Kingdee.BOS.Host.PlatformSetStatusService() },
+            { typeof(IQueryService), () => new Kingdee.BOS.Host.PlatformQueryService() },
             { typeof(IDBService), () => new Kingdee.BOS.Host.PlatformDBService() },
         };
 

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.Report;
 
@@ -20,6 +21,10 @@ namespace Kingdee.BOS.Contracts.Report
 
         public Context Context { get; set; }
         public ReportProperty ReportProperty { get; private set; }
+        /// <summary>The report's business information, which its form plug-ins see (e.g. DTONS).</summary>
+        public Kingdee.BOS.Core.Metadata.BusinessInfo BusinessInfo { get; private set; } = new Kingdee.BOS.Core.Metadata.BusinessInfo();
+        /// <summary>Set by a report that makes its work table itself.</summary>
+        public bool IsCreateTempTableByPlugin { get; set; }
 
         /// <summary>The row-number expression the report orders its work table by.</summary>
         protected string KSQL_SEQ { get; set; }
@@ -57,11 +62,51 @@ namespace Kingdee.BOS.Contracts.Report
         /// <summary>The rows of the work table.</summary>
         public virtual DataTable GetList(IRptParams filter)
         {
-            return DBUtils.ExecuteDataSet(Context, "SELECT * FROM " + GetTableName()).Tables[0];
+            return GetReportData(filter);
         }
 
+        protected virtual DataTable GetReportData(IRptParams filter)
+        {
+            return GetReportData(GetTableName(), filter);
+        }
+
+        protected virtual DataTable GetReportData(string tablename, IRptParams filter)
+        {
+            return DBUtils.ExecuteDataSet(Context, "SELECT * FROM " + tablename).Tables[0];
+        }
+
+        /// <summary>The select list of the summary columns, each under its own name, by its summary type
+        /// (NONE: left out).</summary>
+        protected virtual string GetSummaryColumsSQL(List<SummaryField> summaryFields)
+        {
+            var cols = new List<string>();
+            foreach (SummaryField f in summaryFields)
+            {
+                switch (f.SummaryType)
+                {
+                    case BOSEnums.Enu_SummaryType.NONE: break;
+                    case BOSEnums.Enu_SummaryType.COUNT: cols.Add("COUNT(*) AS " + f.Key); break;
+                    case BOSEnums.Enu_SummaryType.SQLAVG: cols.Add(string.Format("AVG({0}) AS {0}", f.Key)); break;
+                    default: cols.Add(string.Format("{1}({0}) AS {0}", f.Key, f.SummaryType)); break;
+                }
+            }
+            return string.Join(",", cols);
+        }
+
+        /// <summary>Closing the report closes its instance, where the report drops its own work tables.</summary>
         public virtual void CloseReport()
         {
+            CloseReportInstance();
+        }
+
+        public virtual void CloseReportInstance()
+        {
+        }
+
+        /// <summary>Drops the report's work table.</summary>
+        protected void DropTempTable()
+        {
+            DBUtils.DropSessionTemplateTable(Context, GetTableName());
         }
     }
 }

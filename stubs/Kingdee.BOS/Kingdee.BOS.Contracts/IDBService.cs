@@ -1,4 +1,6 @@
-// Stand-in for the host platform: the platform's data service (primary key sequences).
+// Stand-in for the host platform: the platform's data service (primary key sequences), names for
+// work tables and their removal.
+using System;
 using System.Collections.Generic;
 
 namespace Kingdee.BOS.Contracts
@@ -6,5 +8,8 @@ namespace Kingdee.BOS.Contracts
     public interface IDBService
     {
         IEnumerable<long> GetSequenceInt64(Context ctx, string tableName, int count);
+        string CreateTemporaryTableName(Context ctx);
+        void DeleteTemporaryTableName(Context ctx, string[] tableNames);
+        int Execute(Context ctx, string sql);
     }
 }

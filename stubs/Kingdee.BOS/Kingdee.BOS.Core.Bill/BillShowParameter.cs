@@ -8,5 +8,6 @@ namespace Kingdee.BOS.Core.Bill
     public class BillShowParameter : DynamicFormShowParameter
     {
         public object PKey { get; set; }
+        public string DefaultBillTypeId { get; set; }
     }
 }

@@ -20,5 +20,7 @@ namespace Kingdee.BOS.Core.CommonFilter
         public string GroupbyString { get; set; }
         public string QuickFilterString { get; set; }
         public DynamicObject CustomFilter { get; set; }
+        /// <summary>The report columns chosen to be shown.</summary>
+        public System.Collections.Generic.List<Kingdee.BOS.Core.List.ColumnField> ColumnInfo { get; set; } = new System.Collections.Generic.List<Kingdee.BOS.Core.List.ColumnField>();
     }
 }

@@ -9,13 +9,13 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 {
     public class AfterDoOperationEventArgs : EventArgs
     {
-        public AfterDoOperationEventArgs(DynamicFormOperation operation, IOperationResult operationResult=null)
+        public AfterDoOperationEventArgs(Kingdee.BOS.Core.Metadata.FormElement.FormOperation operation, IOperationResult operationResult=null)
         {
             Operation = operation;
             OperationResult = operationResult;
         }
 
-        public DynamicFormOperation Operation { get; set; }
+        public Kingdee.BOS.Core.Metadata.FormElement.FormOperation Operation { get; set; }
         public IOperationResult OperationResult { get; set; }
         public bool ExecuteResult { get; set; }
     }

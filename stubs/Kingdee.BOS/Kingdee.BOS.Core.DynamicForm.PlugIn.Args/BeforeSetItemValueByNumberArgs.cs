@@ -20,5 +20,6 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         public string Number { get; set; }
         public int Row { get; set; }
         public string Filter { get; set; }
+        public Kingdee.BOS.Core.Metadata.FieldElement.BaseDataField BaseDataField { get; set; }
     }
 }

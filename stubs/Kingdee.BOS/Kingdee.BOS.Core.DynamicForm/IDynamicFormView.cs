@@ -17,6 +17,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         BusinessInfo BillBusinessInfo { get; }
         LayoutInfo LayoutInfo { get; }
         string PageId { get; }
+        string UserParameterKey { get; }
         IDynamicFormView ParentFormView { get; }
         IStyleManager StyleManager { get; }
         void ShowMessage(string msg, MessageBoxOptions options = MessageBoxOptions.OK, Action<MessageBoxResult> action = null, string title = "", MessageBoxType type = MessageBoxType.Notice);

@@ -22,6 +22,7 @@ namespace Kingdee.BOS.Core.DynamicForm
 
     public enum ShowType
     {
+        Floating = 1,
         MainNewTabPage = 3,
         Embedded = 8
     }

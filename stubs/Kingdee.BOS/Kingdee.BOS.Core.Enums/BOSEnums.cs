@@ -14,7 +14,13 @@ namespace Kingdee.BOS.Core.Enums
         /// <summary>How a report column is summed.</summary>
         public enum Enu_SummaryType
         {
-            SUM = 1
+            NONE = 0,
+            SUM = 1,
+            AVG = 2,
+            MAX = 3,
+            MIN = 4,
+            COUNT = 5,
+            SQLAVG = 6
         }
     }
 }

@@ -23,6 +23,8 @@ namespace Kingdee.BOS.Core.Metadata
         public List<Entity> Entrys { get; private set; }
         /// <summary>The field holding the bill's main business organization.</summary>
         public Field MainOrgField { get; set; }
+        /// <summary>The kind of data source the form shows (a report reads "BILLLIST" for bill lists); the stand-in's form descriptions name none.</summary>
+        public string DTONS { get; set; }
 
         public Form GetForm()
         {

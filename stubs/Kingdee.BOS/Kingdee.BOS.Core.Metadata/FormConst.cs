@@ -6,5 +6,7 @@ namespace Kingdee.BOS.Core.Metadata
     public static class FormConst
     {
         public const string PlugIns = "PlugIns";
+        public const string FORMTYPE_TREEREPORT = "TreeReport";
+        public const string FORMTYPE_MOVEREPORT = "MoveReport";
     }
 }

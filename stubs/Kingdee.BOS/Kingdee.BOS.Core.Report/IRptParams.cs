@@ -11,5 +11,10 @@ namespace Kingdee.BOS.Core.Report
         FilterParameter FilterParameter { get; set; }
         Dictionary<string, object> CustomParams { get; }
         FilterParameter GetParentReportFilter();
+        /// <summary>The row of the parent report the report was drilled from, by column.</summary>
+        Dictionary<string, object> GetParentReportCurrentRow();
+        /// <summary>The identity numbers of the first and last row of the page asked for.</summary>
+        int StartRow { get; }
+        int EndRow { get; }
     }
 }

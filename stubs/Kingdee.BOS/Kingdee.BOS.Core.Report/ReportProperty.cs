@@ -16,8 +16,12 @@ namespace Kingdee.BOS.Core.Report
         public ReportType ReportType { get; set; }
         public ReportType DetailReportType { get; set; }
         public LocaleValue ReportName { get; set; }
+        public string DetailReportId { get; set; }
         public string BillKeyFieldName { get; set; }
         public string IdentityFieldName { get; set; }
+        public string PrimaryKeyFieldName { get; set; }
+        public string FormIdFieldName { get; set; }
+        public bool IsDefaultOnlyDspSumAndDetailData { get; set; }
         public bool SimpleAllCols { get; set; }
         public bool IsGroupSummary { get; set; }
         public bool IsUIDesignerColumns { get; set; }

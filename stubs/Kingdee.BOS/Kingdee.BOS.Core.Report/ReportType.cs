@@ -6,6 +6,8 @@ namespace Kingdee.BOS.Core.Report
     public enum ReportType
     {
         REPORT_NORMAL = 0,
-        REPORTTYPE_NORMAL = 0
+        REPORTTYPE_NORMAL = 0,
+        TREEREPORT = 1,
+        MOVEREPORT = 2
     }
 }

@@ -22,5 +22,14 @@ namespace Kingdee.BOS.Core.Report
         {
             return ParentReportFilter;
         }
+
+        public Dictionary<string, object> ParentReportCurrentRow { get; set; }
+        public int StartRow { get; set; }
+        public int EndRow { get; set; }
+
+        public Dictionary<string, object> GetParentReportCurrentRow()
+        {
+            return ParentReportCurrentRow;
+        }
     }
 }

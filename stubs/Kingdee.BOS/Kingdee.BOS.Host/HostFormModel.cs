@@ -17,7 +17,7 @@ using Kingdee.BOS.Orm.Metadata.DataEntity;
 
 namespace Kingdee.BOS.Host
 {
-    public class HostFormModel : IDynamicFormModel
+    public class HostFormModel : IDynamicFormModel, Kingdee.BOS.Core.Report.ISysReportModel
     {
         private readonly Dictionary<string, int> currentRows = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 
@@ -34,6 +34,8 @@ namespace Kingdee.BOS.Host
         public BusinessInfo BillBusinessInfo { get { return BusinessInfo; } }
         public DynamicObject DataObject { get; set; }
         public string SubSytemId { get; set; }
+        /// <summary>On a report form: the report's description.</summary>
+        public Kingdee.BOS.Core.Report.ReportProperty ReportProperty { get; set; } = new Kingdee.BOS.Core.Report.ReportProperty();
 
         /// <summary>Each value set, as "key[row] = value".</summary>
         public List<string> ValuesSet { get; private set; }

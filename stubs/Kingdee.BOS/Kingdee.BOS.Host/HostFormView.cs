@@ -12,15 +12,17 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FieldElement;
+using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Web.Core;
 using Kingdee.BOS.Core.List.PlugIn.Args;
 
 namespace Kingdee.BOS.Host
 {
-    public class HostFormView : IBillView, IListView, IDynamicFormViewService
+    public class HostFormView : IBillView, IListView, IDynamicFormViewService, ISysReportView, ISysReportViewService
     {
         private readonly Dictionary<string, Control> controls = new Dictionary<string, Control>(StringComparer.OrdinalIgnoreCase);
         private readonly HostStyleManager styleManager = new HostStyleManager();
+        private string userParameterKey;
 
         public HostFormView(Context ctx, FormMetadata metadata, DynamicFormOpenParameter openParameter, HostFormModel model)
         {
@@ -46,11 +48,28 @@ namespace Kingdee.BOS.Host
         public BusinessInfo BillBusinessInfo { get { return Metadata.BusinessInfo; } }
         public LayoutInfo LayoutInfo { get { return Metadata.LayoutInfo; } }
         public string PageId { get { return OpenParameter.PageId; } }
+        /// <summary>The key the form's user settings are kept under: its form id unless the host names another.</summary>
+        public string UserParameterKey
+        {
+            get { return userParameterKey ?? OpenParameter.FormId; }
+            set { userParameterKey = value; }
+        }
         public IDynamicFormView ParentFormView { get; set; }
         public IStyleManager StyleManager { get { return styleManager; } }
         public ListSelectedRowCollection SelectedRowsInfo { get; private set; }
         public ListSelectedRowCollection CanDealWithRows { get { return SelectedRowsInfo; } }
         public ListSelectedRowCollection CurrentPageRowsInfo { get; private set; } = new ListSelectedRowCollection();
+
+        /// <summary>On a report form: the rows chosen, and the row whose values GetCurrentRowValue reads.</summary>
+        public ReportSelectedRowCollection ReportSelectedRows { get; private set; } = new ReportSelectedRowCollection();
+        public System.Data.DataRow CurrentReportRow { get; set; }
+        ReportSelectedRowCollection ISysReportView.CanDealWithRows { get { return ReportSelectedRows; } }
+        ISysReportModel ISysReportView.Model { get { return HostModel; } }
+
+        public object GetCurrentRowValue(string fieldKey)
+        {
+            return CurrentReportRow == null ? null : CurrentReportRow[fieldKey];
+        }
 
         public List<AbstractDynamicFormPlugIn> PlugIns { get; private set; }
 
@@ -178,7 +197,7 @@ namespace Kingdee.BOS.Host
                 Record("saved", BusinessInfo.GetForm().Id + " " + Model.DataObject.PkValue);
                 foreach (var p in bill) p.AfterSave(new Kingdee.BOS.Core.Bill.PlugIn.Args.AfterSaveEventArgs(result));
             }
-            var after = new AfterDoOperationEventArgs(op, result) { ExecuteResult = true };
+            var after = new AfterDoOperationEventArgs(op.FormOperation, result) { ExecuteResult = true };
             foreach (var p in PlugIns) p.AfterDoOperation(after);
             Record("operation", operation);
             return true;

@@ -1,4 +1,7 @@
-// Stand-in for the host platform: the data service: new key values through SequenceReader.
+// Stand-in for the host platform: the data service: new key values through SequenceReader; a work
+// table name unique to the call (the caller makes the table), and SQL run and work tables dropped
+// through DBUtils.
+using System;
 using System.Collections.Generic;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Contracts;
@@ -10,6 +13,21 @@ namespace Kingdee.BOS.Host
         public IEnumerable<long> GetSequenceInt64(Context ctx, string tableName, int count)
         {
             return new SequenceReader(ctx).GetSequence<long>(tableName, count);
+        }
+
+        public string CreateTemporaryTableName(Context ctx)
+        {
+            return "TMP" + Guid.NewGuid().ToString("N").Substring(0, 20).ToUpperInvariant();
+        }
+
+        public int Execute(Context ctx, string sql)
+        {
+            return DBUtils.Execute(ctx, sql);
+        }
+
+        public void DeleteTemporaryTableName(Context ctx, string[] tableNames)
+        {
+            foreach (string name in tableNames ?? new string[0]) DBUtils.DropSessionTemplateTable(ctx, name);
         }
     }
 }

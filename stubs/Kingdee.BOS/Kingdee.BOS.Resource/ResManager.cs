@@ -4,6 +4,11 @@ namespace Kingdee.BOS.Resource
 {
     public static class ResManager
     {
+        public static string LoadKDString(string text, string resourceId)
+        {
+            return text;
+        }
+
         public static string LoadKDString(string text, string resourceId, SubSystemType subSystem, params object[] args)
         {
             if (args == null || args.Length == 0 || text == null) return text;

@@ -13,6 +13,11 @@ namespace Kingdee.BOS.Util
             return string.Format("({0}) {1} ({2})", filter1, op, filter2);
         }
 
+        public static bool IsEmpty(string value)
+        {
+            return string.IsNullOrWhiteSpace(value);
+        }
+
         public static bool EqualsIgnoreCase(this string value, string other)
         {
             return string.Equals(value, other, StringComparison.OrdinalIgnoreCase);

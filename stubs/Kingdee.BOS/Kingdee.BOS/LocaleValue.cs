@@ -14,6 +14,11 @@ namespace Kingdee.BOS
             this[lcid] = value;
         }
 
+        public static explicit operator string(LocaleValue value)
+        {
+            return value == null ? null : value.ToString();
+        }
+
         public override string ToString()
         {
             foreach (var kv in this) return kv.Value;

@@ -2,14 +2,21 @@
 // two spellings).
 using System;
 
-namespace Kingdee.BOS.Core.Report
+namespace Kingdee.BOS
 {
     public enum SqlStorageType
     {
         Sqlvarchar = 0,
         SqlVarchar = 0,
         SqlDecimal = 1,
+        Sqldecimal = 1,
+        Sqlserver_Decimal = 1,
+        Sqlo_new_decimalN = 1,
+        SqlInt = 2,
+        Sqlserver_Int = 2,
         SqlDatetime = 4,
-        SqlDateTime = 4
+        SqlDateTime = 4,
+        Sqldatetime = 4,
+        SqlSmalldatetime = 5
     }
 }
