@@ -1,4 +1,3 @@
-using Kingdee.BOS.Core.ComboStringProperty;
 using Kingdee.BOS.Core.Metadata;
 using System;
 using System.Collections.Generic;

@@ -9,7 +9,6 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Metadata.ElementSupplyEntity;
 using Kingdee.BOS.ServiceHelper;
 using IxbeNo.DE.TALNOVEL.ServiceHelper;
 using IxbeNo.DE.Common;
@@ -110,7 +109,7 @@ namespace IxbeNo.BD.DE.Business.PlugIn
 
             try
             {
-                var accessParamInfo = CommonServiceHelper.GetPlatformAccessParameter(this.Context);
+                var accessParamInfo = IxbeNo.DE.ServiceHelper.CommonServiceHelper.GetPlatformAccessParameter(this.Context);
                 string msg = string.Empty;
                 // The portal token is fetched first. When it comes back empty, msg carries the
                 // reason and nothing is posted.

@@ -7,7 +7,6 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Metadata.ElementSupplyEntity;
 using Kingdee.BOS.ServiceHelper;
 using IxbeNo.DE.TALNOVEL.ServiceHelper;
 using System.ComponentModel;

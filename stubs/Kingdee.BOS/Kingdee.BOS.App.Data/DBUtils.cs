@@ -127,16 +127,31 @@ namespace Kingdee.BOS.App.Data
         /// <summary>A reader over the result; closing it closes its connection.</summary>
         public static IDataReader ExecuteReader(Context ctx, string strSQL, SqlParam param = null)
         {
+            return ExecuteReader(ctx, strSQL, new[] { param });
+        }
+
+        public static IDataReader ExecuteReader(Context ctx, string strSQL, IEnumerable<SqlParam> paramList)
+        {
             MySqlConnection conn = HostDatabase.Open(ctx);
             try
             {
-                MySqlCommand cmd = HostDatabase.Command(conn, strSQL, CommandType.Text, new[] { param });
+                MySqlCommand cmd = HostDatabase.Command(conn, strSQL, CommandType.Text, paramList);
                 return cmd.ExecuteReader(CommandBehavior.CloseConnection);
             }
             catch
             {
                 conn.Dispose();
                 throw;
+            }
+        }
+
+        /// <summary>The rows of the result, read when the call is made.</summary>
+        public static IEnumerable<IDataRecord> ExecuteEnumerable(Context ctx, string strSQL, CommandType cmdType = CommandType.Text, params SqlParam[] paramList)
+        {
+            using (DataSet ds = ExecuteDataSet(ctx, cmdType, strSQL, paramList))
+            {
+                DataTable table = ds.Tables.Count > 0 ? ds.Tables[ds.Tables.Count - 1] : new DataTable();
+                return table.Rows.Cast<DataRow>().Select(r => (IDataRecord)new RowRecord(r)).ToList();
             }
         }
 

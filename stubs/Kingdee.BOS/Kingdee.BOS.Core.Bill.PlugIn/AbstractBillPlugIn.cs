@@ -11,6 +11,8 @@ namespace Kingdee.BOS.Core.Bill.PlugIn
     [Serializable]
     public abstract class AbstractBillPlugIn : AbstractDynamicFormPlugIn
     {
+        public new IBillView View { get { return base.View as IBillView; } }
+
         public virtual void OnBillInitialize(BillInitializeEventArgs e) { }
         public virtual void OnGetConvertRule(GetConvertRuleEventArgs e) { }
         public virtual void OnShowConvertOpForm(ShowConvertOpFormEventArgs e) { }

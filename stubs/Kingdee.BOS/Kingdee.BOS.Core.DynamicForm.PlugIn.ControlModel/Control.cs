@@ -20,6 +20,16 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
         public string Text { get; set; }
         public System.Collections.Generic.Dictionary<string, object> CustomProperties { get; private set; }
 
+        public void SetTop(int top)
+        {
+            CustomProperties["top"] = top;
+        }
+
+        public void SetLeft(int left)
+        {
+            CustomProperties["left"] = left;
+        }
+
         public void SetCustomPropertyValue(string name, object value)
         {
             CustomProperties[name] = value;

@@ -31,6 +31,14 @@ namespace Kingdee.BOS.Core.DynamicForm
         public string DefaultBusinessFlowId { get; set; }
         public Kingdee.BOS.Core.CommonFilter.FilterParameter FilterParameter { get; set; } = new Kingdee.BOS.Core.CommonFilter.FilterParameter();
         public FormMetadata FormMetaData { get; set; }
+        public string LayoutId { get; set; }
+
+        /// <summary>The custom parameter of the name, or null.</summary>
+        public object GetCustomParameter(string key)
+        {
+            object v;
+            return custom.TryGetValue(key, out v) ? v : null;
+        }
 
         public Dictionary<string, object> GetCustomParameters()
         {

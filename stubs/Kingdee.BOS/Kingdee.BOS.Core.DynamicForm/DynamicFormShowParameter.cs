@@ -24,5 +24,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         public Dictionary<string, string> CustomParams { get; private set; }
         public Dictionary<string, object> CustomComplexParams { get; private set; }
         public string PermissionItemId { get; set; }
+        /// <summary>Whether the host calls the plug-in back only when the shown form closes.</summary>
+        public bool SyncCallBackAction { get; set; }
     }
 }

@@ -26,6 +26,13 @@ namespace Kingdee.BOS.Core.DynamicForm
         DynamicObjectCollection GetEntityDataObject(Entity entity);
         DynamicObject GetEntityDataObject(Entity entity, int row);
         string SubSytemId { get; }
+        DynamicFormOpenParameter OpenParameter { get; }
+        /// <summary>The id of the group tree element the list is grouped by.</summary>
+        string CurrGroupId { get; set; }
+        /// <summary>Whether the data was changed since it was loaded or saved.</summary>
+        bool DataChanged { get; set; }
+        object GetPKValue();
+        void DeleteEntryData(string entryKey);
         T GetService<T>();
     }
 }

@@ -23,6 +23,17 @@ namespace Kingdee.BOS.Core.DynamicForm
         void ShowMessage(string msg, MessageBoxOptions options = MessageBoxOptions.OK, Action<MessageBoxResult> action = null, string title = "", MessageBoxType type = MessageBoxType.Notice);
         void ShowMessage(string msg, MessageBoxType type);
         void ShowErrMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Error);
+        void ShowWarnningMessage(string msg, string title = "", MessageBoxOptions options = MessageBoxOptions.OK, Action<MessageBoxResult> action = null, MessageBoxType type = MessageBoxType.Advise);
+        void ShowOperateResult(OperateResultCollection results, string formId = "BOS_BatchTips");
+        /// <summary>Values kept for the session of the form's page.</summary>
+        Dictionary<string, object> Session { get; }
+        bool InvokeFormOperation(string operation);
+        bool InvokeFormOperation(FormOperationEnum operation);
+        /// <summary>Sends the client an action to run (e.g. a print preview) with its parameters.</summary>
+        void AddAction(string actionName, object parameter);
+        List<string> GetChildenPageIds();
+        void SendDynamicFormAction(IDynamicFormView view);
+        BarItemControl GetBarItem(string toolbarKey, string key);
         void ShowForm(DynamicFormShowParameter param, Action<FormResult> action = null);
         void UpdateView(string key);
         void UpdateView(string key, int row);

@@ -13,5 +13,6 @@ namespace Kingdee.BOS.Core.DynamicForm
         OperateResultCollection OperateResult { get; }
         List<ValidationErrorInfo> ValidationErrors { get; }
         DynamicObject[] SuccessDataEnity { get; set; }
+        void MergeValidateErrors();
     }
 }

@@ -6,5 +6,7 @@ namespace Kingdee.BOS.Core.DynamicForm
     public interface IStyleManager
     {
         void SetEnabled(string key, string reason, bool enabled);
+        /// <summary>Sets a field enabled or not on one entry row.</summary>
+        void SetEnabled(string key, object row, string reason, bool enabled);
     }
 }

@@ -13,17 +13,21 @@ namespace Kingdee.BOS.Core.DynamicForm
 
     public enum MessageBoxOptions
     {
-        OK = 0
+        OK = 0,
+        YesNo = 4
     }
 
     public enum MessageBoxResult
     {
+        Yes = 6,
+        No = 7
     }
 
     public enum ShowType
     {
         Floating = 1,
         MainNewTabPage = 3,
+        Modal = 6,
         Embedded = 8
     }
 }

@@ -21,5 +21,15 @@ namespace Kingdee.BOS.Core.DynamicForm
         public OperateResultCollection OperateResult { get; private set; }
         public List<ValidationErrorInfo> ValidationErrors { get; private set; }
         public DynamicObject[] SuccessDataEnity { get; set; }
+
+        /// <summary>Adds each validation error to the operation results as a failed result.</summary>
+        public void MergeValidateErrors()
+        {
+            foreach (ValidationErrorInfo e in ValidationErrors)
+            {
+                OperateResult.Add(new OperateResult { Name = e.Title, PKValue = e.BillPKID, SuccessStatus = false, Message = e.Message });
+            }
+            ValidationErrors.Clear();
+        }
     }
 }

@@ -11,5 +11,6 @@ namespace Kingdee.BOS.Core.List
     ListSelectedRowCollection CanDealWithRows { get; }
     ListSelectedRow CurrentSelectedRowInfo { get; }
     ListSelectedRowCollection CurrentPageRowsInfo { get; }
+    void Refresh();
     }
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Kingdee.BOS.Core.List
 {
-    public class ListModel : Kingdee.BOS.Host.HostFormModel
+    public class ListModel : Kingdee.BOS.Host.HostFormModel, ITreeListModel
     {
         public ListModel(Context ctx, Kingdee.BOS.Core.Metadata.BusinessInfo info) : base(ctx, info)
         {
@@ -13,5 +13,7 @@ namespace Kingdee.BOS.Core.List
 
         public long IsolationOrgId { get; set; }
         public List<long> IsolationOrgList { get; private set; }
+        /// <summary>The filter of the group chosen in the list's tree.</summary>
+        public object TreeViewFilterParameter { get; private set; } = new TreeViewFilterParameter();
     }
 }

@@ -7,7 +7,7 @@ using Kingdee.BOS.Orm.Metadata.DataEntity;
 namespace Kingdee.BOS.Core.Metadata.EntityElement
 {
     [Serializable]
-    public class Entity
+    public class Entity : Element
     {
         public Entity()
         {
@@ -15,7 +15,6 @@ namespace Kingdee.BOS.Core.Metadata.EntityElement
             DynamicObjectType = new DynamicObjectType();
         }
 
-        public string Key { get; set; }
         public string TableName { get; set; }
         public string EntryPkFieldName { get; set; } = "FEntryID";
         public List<Field> Fields { get; private set; }

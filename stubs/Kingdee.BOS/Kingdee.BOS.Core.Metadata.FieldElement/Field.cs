@@ -5,9 +5,8 @@ using Kingdee.BOS.Core.Metadata.EntityElement;
 namespace Kingdee.BOS.Core.Metadata.FieldElement
 {
     [Serializable]
-    public class Field
+    public class Field : Element
     {
-        public string Key { get; set; }
         public string PropertyName { get; set; }
         public string FieldName { get; set; }
         public LocaleValue Name { get; set; }

@@ -9,6 +9,10 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
     [Serializable]
     public class FormOperation
     {
+        public const string Operation_Save = "Save";
+        public const string Operation_DoNothing = "DoNothing";
+        public const string Operation_Close = "Close";
+
         public string Operation { get; set; }
         public string OperationId { get; set; }
         public string Id { get; set; }

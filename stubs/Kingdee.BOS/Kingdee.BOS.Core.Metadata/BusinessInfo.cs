@@ -58,9 +58,9 @@ namespace Kingdee.BOS.Core.Metadata
         }
 
     /// <summary>The entity or field of the key; null when there is none.</summary>
-    public object GetElement(string key)
+    public Element GetElement(string key)
     {
-        return (object)GetEntity(key) ?? GetField(key);
+        return (Element)GetEntity(key) ?? GetField(key);
     }
 
     public Field GetField(string key)

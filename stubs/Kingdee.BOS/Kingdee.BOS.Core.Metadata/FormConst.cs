@@ -6,6 +6,8 @@ namespace Kingdee.BOS.Core.Metadata
     public static class FormConst
     {
         public const string PlugIns = "PlugIns";
+        /// <summary>The user id of the stand-in's administrator account.</summary>
+        public const long AdministratorID = 1;
         public const string FORMTYPE_TREEREPORT = "TreeReport";
         public const string FORMTYPE_MOVEREPORT = "MoveReport";
     }

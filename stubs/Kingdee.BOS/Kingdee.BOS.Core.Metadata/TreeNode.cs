@@ -12,6 +12,9 @@ namespace Kingdee.BOS.Core.Metadata
             children = new List<TreeNode>();
         }
 
+        public string id { get; set; }
+        public string parentid { get; set; }
+        public string text { get; set; }
         public List<TreeNode> children { get; set; }
     }
 }

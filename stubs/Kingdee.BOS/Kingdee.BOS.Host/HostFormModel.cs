@@ -34,6 +34,21 @@ namespace Kingdee.BOS.Host
         public BusinessInfo BillBusinessInfo { get { return BusinessInfo; } }
         public DynamicObject DataObject { get; set; }
         public string SubSytemId { get; set; }
+        public DynamicFormOpenParameter OpenParameter { get; set; }
+        public string CurrGroupId { get; set; }
+        public bool DataChanged { get; set; }
+
+        /// <summary>The primary key value of the header object.</summary>
+        public object GetPKValue()
+        {
+            return DataObject.PkValue;
+        }
+
+        /// <summary>Removes every row of the entry.</summary>
+        public void DeleteEntryData(string entryKey)
+        {
+            GetEntityDataObject(EntityOf(entryKey)).Clear();
+        }
         /// <summary>On a report form: the report's description.</summary>
         public Kingdee.BOS.Core.Report.ReportProperty ReportProperty { get; set; } = new Kingdee.BOS.Core.Report.ReportProperty();
 
@@ -93,6 +108,7 @@ namespace Kingdee.BOS.Host
             // A base data field reports the ids it was given, other fields their value as held.
             if (!(field is BaseDataField)) value = o[property];
             ValuesSet.Add(string.Format("{0}{1} = {2}", key, row >= 0 ? "[" + row + "]" : string.Empty, Shown(value)));
+            if (old != Shown(value)) DataChanged = true;
             if (ValueChanged != null && old != Shown(value)) ValueChanged(key, value, oldValue, row);
         }
 

@@ -35,6 +35,7 @@ namespace Kingdee.BOS.Host
             Records = new List<string>();
             SelectedRowsInfo = new ListSelectedRowCollection();
             ShownForms = new List<DynamicFormShowParameter>();
+            model.OpenParameter = openParameter;
             model.ValueChanged += OnValueChanged;
             CommonSession.GetCurrent(ctx.UserToken).SessionManager.Add(PageId, this);
         }
@@ -112,6 +113,49 @@ namespace Kingdee.BOS.Host
         public void ShowErrMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Error)
         {
             Record("error", msg);
+        }
+
+        public void ShowWarnningMessage(string msg, string title = "", MessageBoxOptions options = MessageBoxOptions.OK, Action<MessageBoxResult> action = null, MessageBoxType type = MessageBoxType.Advise)
+        {
+            Record("warning", msg);
+        }
+
+        public void ShowOperateResult(OperateResultCollection results, string formId = "BOS_BatchTips")
+        {
+            foreach (OperateResult r in results) Record("operate result", (r.SuccessStatus ? "ok " : "failed ") + r.Message);
+        }
+
+        public Dictionary<string, object> Session { get; private set; } = new Dictionary<string, object>();
+
+        public void AddAction(string actionName, object parameter)
+        {
+            Record("action", actionName);
+        }
+
+        /// <summary>The pages this form opened (ShowForm), by page id.</summary>
+        public List<string> GetChildenPageIds()
+        {
+            return ShownForms.Select(f => f.PageId).ToList();
+        }
+
+        public void SendDynamicFormAction(IDynamicFormView view)
+        {
+            Record("send actions", view.PageId);
+        }
+
+        public BarItemControl GetBarItem(string toolbarKey, string key)
+        {
+            return GetControl<BarItemControl>(toolbarKey + "." + key);
+        }
+
+        public void Refresh()
+        {
+            Record("refresh", PageId);
+        }
+
+        public bool InvokeFormOperation(FormOperationEnum operation)
+        {
+            return InvokeFormOperation(operation.ToString());
         }
 
         public void ShowForm(DynamicFormShowParameter param, Action<FormResult> action = null)

@@ -18,5 +18,10 @@ namespace Kingdee.BOS.Host
         {
             Calls.Add(string.Format("{0} enabled={1}", key, enabled));
         }
+
+        public void SetEnabled(string key, object row, string reason, bool enabled)
+        {
+            Calls.Add(string.Format("{0} (row) enabled={1}", key, enabled));
+        }
     }
 }

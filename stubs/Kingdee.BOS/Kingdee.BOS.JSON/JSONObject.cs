@@ -8,6 +8,20 @@ namespace Kingdee.BOS.JSON
     [Serializable]
     public class JSONObject : Dictionary<string, object>
     {
+        public void Put(string key, object value)
+        {
+            this[key] = value;
+        }
+
+        /// <summary>The value of the key converted to T, or the default when there is none.</summary>
+        public T GetValue<T>(string key, T defaultValue)
+        {
+            object v = Get(key);
+            if (v == null) return defaultValue;
+            if (v is T) return (T)v;
+            return (T)Convert.ChangeType(v is Newtonsoft.Json.Linq.JToken ? v.ToString() : v, typeof(T));
+        }
+
         public object Get(string key)
         {
             object v;

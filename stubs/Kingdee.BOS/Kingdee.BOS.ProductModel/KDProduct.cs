@@ -17,5 +17,9 @@ namespace Kingdee.BOS.ProductModel
         public KDProductBOS BOS { get; private set; }
         public bool IsPublicCloud { get; set; }
         public bool IsSubscriptionRegControlPolicy { get; set; }
+        /// <summary>The product instance id of a registered product: none (the stand-in's product is unregistered).</summary>
+        public string K3CloudProductInstanceID { get; set; }
+        /// <summary>The registered users of the licence file: none.</summary>
+        public System.Collections.Generic.List<RegUser> RegUsers { get; private set; } = new System.Collections.Generic.List<RegUser>();
     }
 }

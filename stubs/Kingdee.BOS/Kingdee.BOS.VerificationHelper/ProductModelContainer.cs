@@ -13,5 +13,11 @@ namespace Kingdee.BOS.VerificationHelper
         }
 
         public KDProduct KDProduct { get; private set; }
+
+        /// <summary>Reads the installed product again: the stand-in's is always the unregistered demo.</summary>
+        public void SyncKDProduct(Context ctx)
+        {
+            KDProduct = new KDProduct();
+        }
     }
 }

@@ -1,0 +1,25 @@
+// Stand-in for the host platform: a tree control: the root node it shows and whether it is
+// expanded, kept for the caller to read.
+using System;
+using Kingdee.BOS.Core.Metadata;
+
+namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
+{
+    public class TreeView : Control
+    {
+        public TreeView(string key) : base(key) { }
+
+        public TreeNode RootNode { get; private set; }
+
+        public void SetRootNode(TreeNode node)
+        {
+            RootNode = node;
+            CustomProperties["root"] = node == null ? null : node.text;
+        }
+
+        public void SetExpanded(bool expanded)
+        {
+            CustomProperties["expanded"] = expanded;
+        }
+    }
+}

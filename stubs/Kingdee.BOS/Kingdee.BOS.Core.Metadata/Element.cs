@@ -1,0 +1,20 @@
+// Stand-in for the host platform: an element of a form's metadata (an entity or a field): its key
+// and its id, which is its key unless the description gives another.
+using System;
+
+namespace Kingdee.BOS.Core.Metadata
+{
+    [Serializable]
+    public class Element
+    {
+        private string id;
+
+        public string Key { get; set; }
+
+        public string Id
+        {
+            get { return id ?? Key; }
+            set { id = value; }
+        }
+    }
+}

@@ -1,0 +1,27 @@
+// Stand-in for the host platform: the data service helper of the client side: runs the SQL it is
+// handed through DBUtils.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using Kingdee.BOS.App.Data;
+
+namespace Kingdee.BOS.ServiceHelper
+{
+    public static class DBServiceHelper
+    {
+        public static int Execute(Context ctx, string sql)
+        {
+            return DBUtils.Execute(ctx, sql);
+        }
+
+        public static IDataReader ExecuteReader(Context ctx, string sql)
+        {
+            return DBUtils.ExecuteReader(ctx, sql, (SqlParam)null);
+        }
+
+        public static IDataReader ExecuteReader(Context ctx, string sql, List<SqlParam> paramList)
+        {
+            return DBUtils.ExecuteReader(ctx, sql, paramList);
+        }
+    }
+}
