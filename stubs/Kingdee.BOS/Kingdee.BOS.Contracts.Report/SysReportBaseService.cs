@@ -17,6 +17,7 @@ namespace Kingdee.BOS.Contracts.Report
         protected SysReportBaseService()
         {
             ReportProperty = new ReportProperty();
+            KSQL_SEQ = "ROW_NUMBER() OVER(ORDER BY {0}) FIDENTITYID";
         }
 
         public Context Context { get; set; }
@@ -26,7 +27,8 @@ namespace Kingdee.BOS.Contracts.Report
         /// <summary>Set by a report that makes its work table itself.</summary>
         public bool IsCreateTempTableByPlugin { get; set; }
 
-        /// <summary>The row-number expression the report orders its work table by.</summary>
+        /// <summary>The row-number expression the report orders its work table by: the report formats
+        /// its order into it and selects it as the identity column.</summary>
         protected string KSQL_SEQ { get; set; }
 
         public virtual void Initialize()
