@@ -191,7 +191,7 @@ namespace BosHost
             {
                 rows = host.BuildReport(One(options, "service"), filter, (headers, titles) =>
                 {
-                    foreach (ReportHeader h in headers.Childs) Console.WriteLine("column: {0} {1}", h.Key, h.Caption);
+                    foreach (ListHeader h in headers.Childs.SelectMany(c => c.Key == null ? c.Childs : new List<ListHeader> { c })) Console.WriteLine("column: {0} {1}", h.Key, h.Caption);
                     foreach (ReportTitle t in titles) Console.WriteLine("title: {0} = {1}", t.TitleKey, t.TitleValue);
                 });
             }

@@ -23,7 +23,7 @@ namespace Kingdee.BOS.ServiceHelper
             Entity head = Head(MetaDataServiceHelper.Load(ctx, formId).BusinessInfo);
             string cols = selector == null || selector.Count == 0
                 ? "*"
-                : string.Join(",", new[] { head.EntryPkFieldName }.Concat(selector.Select(s => ColumnOf(head, s.Key))).Distinct());
+                : string.Join(",", new[] { head.EntryPkFieldName }.Concat(selector.Select(s => SelectedAs(head, s.Key))).Distinct());
             return Query(ctx, cols, head.TableName, filter == null ? null : filter.ToFilterString(), null);
         }
 
@@ -150,6 +150,13 @@ namespace Kingdee.BOS.ServiceHelper
         {
             var f = head.Fields.FirstOrDefault(x => string.Equals(x.Key, key, StringComparison.OrdinalIgnoreCase));
             return f == null ? key : f.FieldName;
+        }
+
+        /// <summary>A selected field's column under its property name, as the form's objects hold it.</summary>
+        private static string SelectedAs(Entity head, string key)
+        {
+            var f = head.Fields.FirstOrDefault(x => string.Equals(x.Key, key, StringComparison.OrdinalIgnoreCase));
+            return f == null || string.IsNullOrEmpty(f.PropertyName) || f.PropertyName == f.FieldName ? ColumnOf(head, key) : f.FieldName + " AS " + f.PropertyName;
         }
 
         private static string ColumnOfProperty(Entity head, string propertyName)

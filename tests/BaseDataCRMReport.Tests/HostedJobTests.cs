@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BosHost;
+using Kingdee.BOS;
+using Kingdee.BOS.App.Data;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Core.Report;
+using Kingdee.BOS.Host;
+using MySql.Data.MySqlClient;
+using Xunit;
+
+namespace BaseDataCRMReport.Tests
+{
+    /// <summary>The jobs of 008 (base data bills and lists), 015 (CRM report services) and 050 (CRM report
+    /// filters) through BosHost's Host, on the data their setup SQL makes.</summary>
+    public class HostedJobTests
+    {
+        private const string Bd = ", IxbeNo.BD.DE.Business.PlugIn";
+        private const string CardActiveFilter = "IxbeNo.DE.CRM.Report.PlugIn.DE_CRM_CardActiveFilter, IxbeNo.DE.CRM.Report.PlugIn";
+        private const string CardActiveRpt = "IxbeNo.DE.App.CRM.Report.DE_CRM_CardActiveRpt, IxbeNo.DE.App.CRM.Report";
+
+        private static Host NewHost(string setup)
+        {
+            Context ctx = Host.ContextFromSettings();
+            DBUtils.Execute(new Context(), "CREATE DATABASE IF NOT EXISTS " + ctx.DBId);
+            string sql = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", setup));
+            foreach (string stmt in sql.Split(';'))
+            {
+                string text = string.Join("\n", stmt.Split('\n').Where(l => !l.TrimStart().StartsWith("--")));
+                if (text.Trim().Length > 0) DBUtils.Execute(ctx, text);
+            }
+            return new Host(ctx);
+        }
+
+        [Fact]
+        public void CardActivityFilterAsksForAnOrganisationUntilItsTreeNodeSetsTheUsersOwn()
+        {
+            var host = NewHost("filter_organisations.sql");
+            HostFormView view = host.OpenForm("DE_CRM_CardActiveFilter", new[] { CardActiveFilter });
+
+            Assert.False(host.SelectFilterGridF7(view, "FBeginCardNo"));
+            Assert.Contains("message: 请先选择组织！", view.Records);
+            host.ClickButton(view, "FBTNOK");
+            Assert.Contains("error: 开卡组织和使用组织必选一个！", view.Records);
+
+            host.ClickTreeNode(view, "FTree", "0");
+            Assert.Equal("1", Convert.ToString(view.Model.GetValue("FCreatorOrgId")));
+            Assert.Equal("1", Convert.ToString(view.Model.GetValue("FUseOrgId")));
+            Assert.True(host.SelectFilterGridF7(view, "FBeginCardNo"));
+            Assert.Equal("filter grid F7 list: FBeginCardNo filter:  FUSEORGID IN(1) ", view.Records.Last());
+        }
+
+        [Fact]
+        public void CardActivityReportTitlesItsFilterThenStopsAtItsSqlServerSelectInto()
+        {
+            var host = NewHost("filter_organisations.sql");
+            RptParams filter = host.ReportFilter("DE_CRM_CardActiveFilter", new Dictionary<string, string>
+            {
+                { "FCreatorOrgId", "1" }, { "FEndDate", "2024-03-10" }, { "FStopDays", "30" }, { "FStopActiveState", "2" },
+            });
+            ReportTitles titles = null;
+
+            var error = Assert.Throws<MySqlException>(() => host.BuildReport(CardActiveRpt, filter, (h, t) => titles = t));
+
+            Assert.Contains("INTO TMP", error.Message);
+            var shown = titles.ToDictionary(t => t.TitleKey, t => t.TitleValue);
+            Assert.Equal("30", shown["FStopDays"]);
+            Assert.Equal("只进未出", shown["FStopActiveState"]);
+        }
+
+        [Fact]
+        public void CardActivityReportWithoutACreatorOrganisationShowsNoFilterTitles()
+        {
+            var host = NewHost("filter_organisations.sql");
+            RptParams filter = host.ReportFilter("DE_CRM_CardActiveFilter", new Dictionary<string, string> { { "FStopActiveState", "2" } });
+            ReportTitles titles = null;
+
+            Assert.Throws<MySqlException>(() => host.BuildReport(CardActiveRpt, filter, (h, t) => titles = t));
+
+            Assert.Empty(titles);
+        }
+
+        [Fact]
+        public void WorkstationParameterLoadedByKeyRefusesANonNumericCodeAsItIsTyped()
+        {
+            var host = NewHost("base_data.sql");
+            HostFormView view = host.OpenForm("DE_BD_WorkStationParameter", new[] { "IxbeNo.BD.DE.Business.PlugIn.ParameterEdit" + Bd }, OperationStatus.EDIT, 1);
+
+            Assert.Equal("101", view.Model.GetValue("FNumber"));
+            host.ChangeField(view, "FNumber", "102");
+            Assert.DoesNotContain(view.Records, r => r.StartsWith("error:"));
+            host.ChangeField(view, "FNumber", "10a");
+            Assert.Equal("error: 参数代码[10a]格式错误，只能输入数字！", view.Records.Last());
+        }
+
+        [Fact]
+        public void FoodListFlagsFoodsWithMaterialOnOpeningThenStopsAtItsSqlServerConvert()
+        {
+            var host = NewHost("base_data.sql");
+
+            var error = Assert.Throws<MySqlException>(() => host.OpenForm("POS_FoodDef", new[] { "IxbeNo.BD.DE.Business.PlugIn.FoodList" + Bd }));
+
+            Assert.Contains("INT, FISDEFAULTFOOD", error.Message);
+            Assert.Equal("1", DBUtils.ExecuteScalar<string>(host.Context, "SELECT FHASFOODMATERIAL FROM POS_FOODDEF WHERE FOODID = 1", null));
+            Assert.Equal("0", DBUtils.ExecuteScalar<string>(host.Context, "SELECT FHASFOODMATERIAL FROM POS_FOODDEF WHERE FOODID = 2", null));
+            Assert.Equal("1", DBUtils.ExecuteScalar<string>(host.Context, "SELECT FOLDDEFAULT FROM POS_FOODCOMBINE WHERE FENTRYID = 1", null));
+        }
+
+        [Fact]
+        public void FoodBillOpensViewOnlyBehindTheLicenceCheck()
+        {
+            var host = NewHost("base_data.sql");
+
+            HostFormView view = host.OpenForm("POS_FoodDef", new[] { "IxbeNo.BD.DE.Business.PlugIn.FoodEdit" + Bd });
+
+            Assert.Equal(OperationStatus.VIEW, view.OpenParameter.Status);
+        }
+    }
+}
