@@ -7,7 +7,6 @@ using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.ServiceHelper;
-using IxbeNo.SCM.App.Stock.ServicePlugIn.SP.SpPickMtrl;
 using System;
 using System.ComponentModel;
 

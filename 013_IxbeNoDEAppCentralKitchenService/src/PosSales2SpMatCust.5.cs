@@ -9,7 +9,6 @@ using Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn.Args;
 using Kingdee.BOS.Core.Util;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using Kingdee.BOS.SqlBuilder;
 using Kingdee.BOS.Util;
 using IxbeNo.BD.ServiceHelper;
 using IxbeNo.Core.BD;

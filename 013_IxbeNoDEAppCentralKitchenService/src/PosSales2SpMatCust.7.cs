@@ -19,17 +19,14 @@ using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using IxbeNo.BD.ServiceHelper;
 using IxbeNo.Core.BD;
-using IxbeNo.Core.SCM.ENG;
 using IxbeNo.DE.CentralKitchen.ServiceHelper;
 using IxbeNo.DE.Common;
 using IxbeNo.DE.Core;
 using IxbeNo.DE.ServiceHelper;
-using IxbeNo.MFG.App.Core;
 
 namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
 {

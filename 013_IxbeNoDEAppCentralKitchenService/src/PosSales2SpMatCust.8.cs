@@ -17,7 +17,6 @@ using IxbeNo.Core.BD.ServiceArgs;
 using IxbeNo.Core.BD;
 using Kingdee.BOS.Core.Util;
 using Kingdee.BOS.Core.Enums;
-using Kingdee.BOS.DataEntity.Common;
 
 namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
 {

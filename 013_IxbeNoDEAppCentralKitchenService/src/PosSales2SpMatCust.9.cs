@@ -9,25 +9,16 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
     using Kingdee.BOS.Core.Bill.PlugIn.Args;
     using Kingdee.BOS.Core.DynamicForm;
     using Kingdee.BOS.Core.Enums;
-    using Kingdee.BOS.Core.ExtendService;
-    using Kingdee.BOS.Core.Interaction;
     using Kingdee.BOS.Core.Metadata;
     using Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn;
-    using Kingdee.BOS.Core.Metadata.Util;
     using Kingdee.BOS.Core.Util;
-    using Kingdee.BOS.DataEntity;
     using Kingdee.BOS.Orm;
     using Kingdee.BOS.Orm.DataEntity;
     using Kingdee.BOS.Orm.Metadata.DataEntity;
-    using Kingdee.BOS.Orm.Metadata.EntityElement;
-    using Kingdee.BOS.Orm.Metadata.FormElement;
     using Kingdee.BOS.ServiceHelper;
     using Kingdee.BOS.Util;
-    using IxbeNo.BD.App.Core.BaseData.ServicePlugIn.Args;
-    using IxbeNo.Core.MFG.EnumConst;
     using IxbeNo.DE.Common;
     using IxbeNo.DE.ServiceHelper;
-    using IxbeNo.SCM.App.Stock.ServicePlugIn;
     using System;
     using System.Collections.Generic;
     using System.Data;
@@ -282,7 +273,7 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
         /// </summary>
         private string whereSql = string.Empty;
         private string headGroupKey = string.Empty;
-        private IxbeNo.DE.Core.SubBillType billType = IxbeNo.DE.Core.SubBillType.商超零售订单;
+        private IxbeNo.DE.Core.SubBillType billType = IxbeNo.DE.Core.SubBillType.POSSales;
         private List<OrgDelegate> orgDelegateList = new List<OrgDelegate>(); //本次参与替代的门店与中央工厂的代配送关系集合
         private List<OrgSysParam> orgSysParamList = new List<OrgSysParam>(); //本次参与替代的门店的系统参数集合
 

@@ -24,13 +24,8 @@ using Kingdee.BOS.Contracts;
 using Kingdee.BOS.App.Core;
 using Kingdee.BOS.Core.BusinessFlow;
 using Kingdee.BOS.Core;
-using IxbeNo.MFG.App.SFC.Rework.PlugIn;
-using IxbeNo.MFG.App.Base;
-using IxbeNo.Core.MFG;
-using IxbeNo.MFG.App.ENG;
 using IxbeNo.DE.ServiceHelper;
 using IxbeNo.DE.CentralKitchen.ServiceHelper;
-using IxbeNo.MFG.App.SFC.ProductReceive.PlugIn;
 
 namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
 {

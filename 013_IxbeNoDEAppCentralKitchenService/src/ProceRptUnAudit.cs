@@ -13,15 +13,10 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
     using Kingdee.BOS.Orm.Metadata.DataEntity;
     using Kingdee.BOS.Core.Metadata.FieldElement;
     using Kingdee.BOS.Core.Metadata.EntityElement;
-    using Kingdee.BOS.Orm.Metadata.EntityElement;
     using Kingdee.BOS.Core.Permission;
     using Kingdee.BOS.Core.SqlBuilder;
     using Kingdee.BOS.Log;
     using IxbeNo.MFG.SFC.App;
-    using IxbeNo.Core.SFC.SFC_OPTRPT;
-    using IxbeNo.Core.MFG.ENG;
-    using Kingdee.BOS.Orm.MD.PK;
-    using IxbeNo.Core.MFG;
 
     /// <summary>
     /// Adds no behaviour of its own; the inherited un-audit logic is registered under this

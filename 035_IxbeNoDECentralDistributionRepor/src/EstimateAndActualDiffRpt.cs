@@ -12,7 +12,6 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.Enums;
-using Kingdee.BOS.Core.ListFilter;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Permission;
 using Kingdee.BOS.Core.Report.PlugIn;
@@ -24,6 +23,7 @@ using Kingdee.BOS.Util;
 
 namespace IxbeNo.DE.CentralDistribution.Report.PlugIn
 {
+#if LEFT_OUT_DUPLICATE
     #region 预估与实际营业额对比表客户端插件
     /// <summary>
     /// Report side of the estimate-versus-actual turnover comparison; it adds nothing to the system
@@ -34,6 +34,7 @@ namespace IxbeNo.DE.CentralDistribution.Report.PlugIn
     {
     }
     #endregion
+#endif
 
     #region 预估与实际营业额对比表过滤框插件
     /// <summary>

@@ -17,7 +17,6 @@ using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.Bill.PlugIn.Args;
 using Kingdee.BOS.Core.List.PlugIn.Args;
 using Kingdee.BOS.Core.Metadata.ConvertElement;
-using Kingdee.BOS.Core.Show;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.DynamicForm.Operation;
 using Kingdee.BOS.Util;

@@ -6,7 +6,6 @@ using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
-using Kingdee.BOS.Core.BusinessFlow.Batch;
 using Kingdee.BOS.Core.BusinessFlow;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Resource;

@@ -89,7 +89,7 @@ from T_PRD_MOENTRY m
 left join T_PRD_MOENTRY_Q mq on mq.FENTRYID=m.FENTRYID 
 where m.FENTRYID=@FENTRYID
 ");
-            DynamicObjectCollection objs = BOS.App.Data.DBUtils.ExecuteDynamicObject(this.Context,
+            DynamicObjectCollection objs = Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(this.Context,
                 sb.ToString(), null, null, CommandType.Text, new SqlParam("@FENTRYID", KDDbType.Int32, entryId));
             if (objs.Count > 0)
             {

@@ -1,5 +1,4 @@
 using Kingdee.BOS;
-using Kingdee.BOS.Business.PlugIn.Bill;
 using Kingdee.BOS.Core.Bill.PlugIn;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
@@ -13,7 +12,6 @@ using System.Linq;
 using Kingdee.BOS.Core.Validation;
 using Kingdee.BOS.JSON;
 using IxbeNo.Core.BD;
-using IxbeNo.Core.MFG;
 using DBServiceHelper = Kingdee.BOS.ServiceHelper.DBServiceHelper;
 
 namespace IxbeNo.DE.CentralKitchen.Business.PlugIn

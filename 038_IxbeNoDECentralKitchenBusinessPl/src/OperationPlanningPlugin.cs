@@ -89,7 +89,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                 SelectItems = SelectorItemInfo.CreateItems("", "","")
             };
 
-            DynamicObjectCollection result = BOS.ServiceHelper.QueryServiceHelper.GetDynamicObjectCollection(base.Context, param);
+            DynamicObjectCollection result = Kingdee.BOS.ServiceHelper.QueryServiceHelper.GetDynamicObjectCollection(base.Context, param);
             return result;
         }
     }

@@ -6,7 +6,6 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Util;
-using IxbeNo.DE.ServiceHelper.CentralKitchen;
 using IxbeNo.DE.Core.PlugIn;
 using System;
 using System.ComponentModel;

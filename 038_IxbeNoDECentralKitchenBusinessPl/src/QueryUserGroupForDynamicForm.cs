@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Kingdee.BOS.App.Param;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using IxbeNo.DE.Core.PlugIn;

@@ -9,7 +9,6 @@ using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Orm.Util;
 using Kingdee.BOS.Resource;
 using System.ComponentModel;
 using Kingdee.BOS.Core.CommonFilter;
@@ -18,7 +17,6 @@ using IxbeNo.DE.Core.Args;
 using Kingdee.BOS;
 using Kingdee.BOS.ServiceHelper;
 using IxbeNo.DE.CentralKitchen.Common;
-using IxbeNo.SCM.Business.PlugIn;
 
 namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
 {

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Linq;
 using Kingdee.BOS;
-using Kingdee.BOS.Context;
 using Kingdee.BOS.Core.Bill.PlugIn;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;

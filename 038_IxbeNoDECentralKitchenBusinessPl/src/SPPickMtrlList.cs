@@ -1,6 +1,5 @@
 using System;
 using Kingdee.BOS;
-using Kingdee.BOS.Context;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.List.PlugIn.Args;

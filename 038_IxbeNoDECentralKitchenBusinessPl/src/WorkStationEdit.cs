@@ -1,6 +1,4 @@
 using Kingdee.BOS;
-using Kingdee.BOS.App.Core.Utils;
-using Kingdee.BOS.Business.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.Bill.PlugIn;
 using Kingdee.BOS.Core.Bill.PlugIn.Args;
 using Kingdee.BOS.Core.DynamicForm;

@@ -22,6 +22,9 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn;
+using Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn.Args;
+using Kingdee.BOS.Core.DynamicForm.Operation;
 using Kingdee.BOS.Core.Metadata.FormElement;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.Validation;
@@ -470,6 +473,53 @@ namespace BosHost
             foreach (var p in plugIns) p.AfterExecuteOperationTransaction(new AfterExecuteOperationTransaction(dataEntities) { SelectedRows = extended });
             result.SuccessDataEnity = dataEntities;
             return result;
+        }
+
+        /// <summary>A push of source bills into target bills, as the host runs a conversion rule with
+        /// its plug-ins: OnInSelectedRow (the chosen rows and their SQL condition), OnParseFilterOptions
+        /// (a condition added to it), OnBeforeGetSourceData, the source bills read with both conditions,
+        /// OnBeforeGroupBy (the source property grouping bills, by default the key), one target bill a
+        /// group with the mapped values (target property = source property of the group's first bill),
+        /// OnAfterFieldMapping, OnAfterCreateLink, AfterConvert. The result holds the target bills.</summary>
+        public ConvertOperationResult Push(string sourceFormId, string targetFormId, IEnumerable<string> plugInTypes, IEnumerable<ListSelectedRow> selectedRows, IDictionary<string, string> fieldMap = null)
+        {
+            FormMetadata source = FormMetadataStore.Find(sourceFormId), target = FormMetadataStore.Find(targetFormId);
+            if (source == null || target == null) throw new KDException("BosHost", "no form description of " + (source == null ? sourceFormId : targetFormId));
+            var option = OperateOption.Create();
+            var plugIns = plugInTypes.Select(t => (AbstractConvertPlugIn)Create(t)).ToList();
+            foreach (var p in plugIns)
+            {
+                p.Context = Context;
+                p.Option = option;
+            }
+            Entity head = source.BusinessInfo.Entrys[0];
+            ListSelectedRow[] rows = selectedRows.ToArray();
+            var pks = rows.Select(r => r.PrimaryKeyValue).Distinct().ToArray();
+            string inSql = string.Format(" {0} IN ({1})", head.EntryPkFieldName, string.Join(",", pks.Select(pk => "'" + pk.Replace("'", "''") + "'")));
+            var inSelected = new InSelectedRowEventArgs(rows, head.EntryPkFieldName, inSql);
+            foreach (var p in plugIns) p.OnInSelectedRow(inSelected);
+            var parse = new ParseFilterOptionsEventArgs();
+            foreach (var p in plugIns) p.OnParseFilterOptions(parse);
+            foreach (var p in plugIns) p.OnBeforeGetSourceData(new BeforeGetSourceDataEventArgs());
+            string filter = string.IsNullOrWhiteSpace(parse.FilterOptionsSQL) ? inSelected.InSelectedRowsSQL : "(" + inSelected.InSelectedRowsSQL + ") AND (" + parse.FilterOptionsSQL + ")";
+            var sourceData = Kingdee.BOS.ServiceHelper.BusinessDataServiceHelper.Load(Context, source.BusinessInfo.GetDynamicObjectType(),
+                new Kingdee.BOS.Core.SqlBuilder.QueryBuilderParemeter { FormId = sourceFormId, FilterClauseWihtKey = filter }).ToList();
+            var groupBy = new BeforeGroupByEventArgs(sourceData, head.EntryPkFieldName);
+            foreach (var p in plugIns) p.OnBeforeGroupBy(groupBy);
+
+            string targetHead = target.BusinessInfo.Entrys[0].Key;
+            var set = new ExtendedDataEntitySet();
+            int index = 0;
+            foreach (var group in groupBy.SourceData.GroupBy(s => Convert.ToString(s.DynamicObjectType.Properties.Contains(groupBy.HeadGroupKey) ? s[groupBy.HeadGroupKey] : s.PkValue)))
+            {
+                var bill = new DynamicObject(target.BusinessInfo.GetDynamicObjectType());
+                foreach (var map in fieldMap ?? new Dictionary<string, string>()) bill[map.Key] = group.First()[map.Value];
+                set.AddExtendedDataEntities(targetHead, new[] { new ExtendedDataEntity(bill, index++, 0) });
+            }
+            foreach (var p in plugIns) p.OnAfterFieldMapping(new AfterFieldMappingEventArgs(set) { TargetBusinessInfo = target.BusinessInfo });
+            foreach (var p in plugIns) p.OnAfterCreateLink(new CreateLinkEventArgs(Context, source.BusinessInfo, target.BusinessInfo, set));
+            foreach (var p in plugIns) p.AfterConvert(new AfterConvertEventArgs(Context, source.BusinessInfo, target.BusinessInfo, set, null));
+            return new ConvertOperationResult { TargetDataEntities = set.FindByEntityKey(targetHead) };
         }
 
         /// <summary>Builds a report's data: Initialize, GetReportHeaders and GetReportTitles (the page's

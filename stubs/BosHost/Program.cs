@@ -10,6 +10,8 @@
 //   BosHost operation --form FORMID --op OPERATION --service "Ns.Class, Asm" [--validator "Ns.Class, Asm"]
 //                     [--pk VALUE ...] [--row "KEY=VALUE;KEY=VALUE" ...]
 //   BosHost report    --service "Ns.Class, Asm" [--form FILTERFORMID] [--filter KEY=VALUE[,VALUE...] ...]
+//   BosHost push      --source FORMID --target FORMID --plugin "Ns.Class, Asm" [--plugin ...] --row PK[:ENTRYPK] [--row ...]
+//                     [--map TARGETPROPERTY=SOURCEPROPERTY ...]
 //   BosHost install   --installer "Ns.Class, Asm"
 //   BosHost serviceterm --term "Ns.Class, Asm"
 //   BosHost call      --service "Ns.Class, Asm" --method NAME [--arg VALUE ...]
@@ -19,6 +21,7 @@ using System.Data;
 using System.Linq;
 using Kingdee.BOS;
 using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Host;
@@ -52,6 +55,7 @@ namespace BosHost
                     case "open": Open(host, options); break;
                     case "operation": Operation(host, options); break;
                     case "report": Report(host, options); break;
+                    case "push": Push(host, options); break;
                     case "install":
                         host.Install(One(options, "installer"));
                         Console.WriteLine("installed: " + One(options, "installer"));
@@ -181,6 +185,33 @@ namespace BosHost
             Console.WriteLine("operation {0} on {1} entities: {2}", One(options, "op"), entities.Count, result.IsSuccess ? "done" : "refused");
             foreach (var e in result.ValidationErrors) Console.WriteLine("  error: [{0}] {1}", e.DataEntityIndex, e.Message);
             foreach (var r in result.OperateResult) Console.WriteLine("  result: {0} {1}", r.SuccessStatus ? "ok" : "failed", r.Message);
+        }
+
+        private static void Push(Host host, List<KeyValuePair<string, string>> options)
+        {
+            string sourceFormId = One(options, "source");
+            var rows = All(options, "row").Select((r, i) => new ListSelectedRow(r.Split(':')[0], r.Contains(':') ? r.Substring(r.IndexOf(':') + 1) : null, i, sourceFormId)).ToList();
+            var map = All(options, "map").Select(Pair).ToDictionary(p => p.Key, p => p.Value);
+            var result = host.Push(sourceFormId, One(options, "target"), All(options, "plugin").ToList(), rows, map);
+            var bills = result.TargetDataEntities.ToList();
+            Console.WriteLine("push {0} -> {1}: {2} bills", sourceFormId, One(options, "target"), bills.Count);
+            foreach (var bill in bills)
+            {
+                Console.WriteLine("  bill [{0}]: {1}", bill.DataEntityIndex, Shown(bill.DataEntity));
+                foreach (var entry in bill.DataEntity.DynamicObjectType.Properties.OfType<DynamicCollectionProperty>())
+                {
+                    var entryRows = (DynamicObjectCollection)bill.DataEntity[entry.Name];
+                    for (int i = 0; i < entryRows.Count; i++) Console.WriteLine("    {0}[{1}]: {2}", entry.Name, i, Shown(entryRows[i]));
+                }
+            }
+            foreach (string l in Kingdee.BOS.Log.Logger.Entries) Console.WriteLine("  log: " + l);
+        }
+
+        /// <summary>An entity's set values, "KEY=VALUE; ..." (a base data object by its Number).</summary>
+        private static string Shown(DynamicObject o)
+        {
+            return string.Join("; ", o.DynamicObjectType.Properties.Where(p => !(p is DynamicCollectionProperty) && o[p] != null)
+                .Select(p => p.Name + "=" + (o[p] is DynamicObject ? Convert.ToString(((DynamicObject)o[p]).DynamicObjectType.Properties.Contains("Number") ? ((DynamicObject)o[p])["Number"] : ((DynamicObject)o[p]).PkValue) : Convert.ToString(o[p]))));
         }
 
         private static void Report(Host host, List<KeyValuePair<string, string>> options)

@@ -12,10 +12,7 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn.ProcWorkShop
     using Kingdee.BOS.Resource;
     using Kingdee.BOS.ServiceHelper;
     using Kingdee.BOS.Util;
-    using IxbeNo.MFG.App;
-    using IxbeNo.MFG.Contracts;
     using IxbeNo.MFG.SFC.App.ServicePlugIn.OptRpt;
-    using IxbeNo.MFG.SFC.App.ServicePlugIn.OptRpt.Validator;
 
     /// <summary>
     /// Standard approval with no changes. The write-back is done by ProceRptAuditCallBack.

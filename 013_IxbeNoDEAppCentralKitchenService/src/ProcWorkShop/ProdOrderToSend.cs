@@ -9,7 +9,6 @@ using Kingdee.BOS.App.Core.PlugInProxy;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.Bill;
-using Kingdee.BOS.Core.Cache;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.Operation;
 using Kingdee.BOS.Core.List;
@@ -23,8 +22,6 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
-using IxbeNo.Core.MFG.EnumConst;
-using IxbeNo.DE.Core.Cache;
 using Kingdee.BOS.App.Data;
 
 namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn.ProcWorkShop
@@ -213,7 +210,7 @@ where p.FMOBillNO=@MoBillNo and p.FMOEntryID={0}
             FormServiceProvider provider = new FormServiceProvider();
             // The default value calculator is registered so that BeginIniti can fill defaults on
             // the proxied data.
-            provider.Add(typeof(IDefaultValueCalculator), new BOS.App.Core.DefaultValueService.DefaultValueCalculator());
+            provider.Add(typeof(IDefaultValueCalculator), new Kingdee.BOS.App.Core.DefaultValueService.DefaultValueCalculator());
             modelProxy.SetContext(this.Context, e.TargetBusinessInfo, provider);
             //开始初始化
             modelProxy.BeginIniti();

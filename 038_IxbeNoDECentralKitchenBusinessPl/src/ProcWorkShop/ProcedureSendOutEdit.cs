@@ -2,7 +2,6 @@ using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.CentralKitchen.Common.Core;
-using IxbeNo.DE.CentralKitchen.ServiceHelper.CK;
 using IxbeNo.DE.Core;
 using System;
 using System.ComponentModel;

@@ -1,7 +1,6 @@
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.Business.PlugIn;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
@@ -16,7 +15,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Metadata.DynamicObjectSchemaElement;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using System.Text;
 using Kingdee.BOS.Orm;

@@ -1,5 +1,4 @@
 using IxbeNo.DE.CentralKitchen.Common.Core;
-using IxbeNo.DE.CentralKitchen.ServiceHelper.CK;
 using System.Collections.Generic;
 
 namespace IxbeNo.DE.CentralKitchen.Business.PlugIn.ProcWorkShop

@@ -15,8 +15,9 @@ namespace IxbeNo.BD.ServiceHelper
     {
         public static UnitConvert GetUnitConvertRate(Context ctx, GetUnitConvertRateArgs args)
         {
-            decimal from = ToBase(ctx, args.MaterialId, args.SourceUnitId);
-            decimal to = ToBase(ctx, args.MaterialId, args.DestUnitId);
+            long materialId = args.MaterialId != 0 ? args.MaterialId : args.MasterId;
+            decimal from = ToBase(ctx, materialId, args.SourceUnitId);
+            decimal to = ToBase(ctx, materialId, args.DestUnitId);
             return new UnitConvert { ConvertNumerator = from, ConvertDenominator = to };
         }
 

@@ -5,6 +5,8 @@ namespace IxbeNo.Core.BD.ServiceArgs
     public class GetUnitConvertRateArgs
     {
         public long MaterialId { get; set; }
+        /// <summary>The material by its master id (callers give one or the other).</summary>
+        public long MasterId { get; set; }
         public long SourceUnitId { get; set; }
         public long DestUnitId { get; set; }
     }

@@ -9,7 +9,7 @@ namespace IxbeNo.Core.BD
         public decimal ConvertDenominator { get; set; } = 1;
 
         /// <summary>A quantity in the source unit, in the destination unit.</summary>
-        public decimal ConvertQty(decimal qty, string roundType)
+        public decimal ConvertQty(decimal qty, string roundType = "")
         {
             return qty * ConvertNumerator / ConvertDenominator;
         }

@@ -7,7 +7,7 @@ using Kingdee.BOS.ServiceHelper;
 
 namespace Kingdee.BOS.App.Core
 {
-    public class DeleteService
+    public class DeleteService : Kingdee.BOS.Contracts.IDeleteService
     {
         public IOperationResult Delete(Context ctx, BusinessInfo info, object[] pkValues, OperateOption option, string operationNumber)
         {

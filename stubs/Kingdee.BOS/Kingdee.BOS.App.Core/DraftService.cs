@@ -8,7 +8,7 @@ using Kingdee.BOS.ServiceHelper;
 
 namespace Kingdee.BOS.App.Core
 {
-    public class DraftService
+    public class DraftService : Kingdee.BOS.Contracts.IDraftService
     {
         public IOperationResult Draft(Context ctx, BusinessInfo info, DynamicObject[] dataObjects, OperateOption option, string operationNumber)
         {

@@ -84,6 +84,11 @@ namespace Kingdee.BOS.App.Data
             return total;
         }
 
+        public static T ExecuteScalar<T>(Context ctx, string strSQL)
+        {
+            return ExecuteScalar(ctx, strSQL, default(T));
+        }
+
         public static T ExecuteScalar<T>(Context ctx, string strSQL, T defaultValue, params SqlParam[] paramList)
         {
             using (MySqlConnection conn = HostDatabase.Open(ctx))

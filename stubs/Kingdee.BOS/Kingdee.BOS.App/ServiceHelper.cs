@@ -17,6 +17,8 @@ namespace Kingdee.BOS.App
             { typeof(ISetStatusService), () => new Kingdee.BOS.Host.PlatformSetStatusService() },
             { typeof(IQueryService), () => new Kingdee.BOS.Host.PlatformQueryService() },
             { typeof(IDBService), () => new Kingdee.BOS.Host.PlatformDBService() },
+            { typeof(IDraftService), () => new Kingdee.BOS.App.Core.DraftService() },
+            { typeof(ITemporaryTableService), () => new Kingdee.BOS.Host.PlatformTemporaryTableService() },
         };
 
         public static T GetService<T>()

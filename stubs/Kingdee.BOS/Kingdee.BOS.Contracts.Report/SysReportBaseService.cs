@@ -110,5 +110,6 @@ namespace Kingdee.BOS.Contracts.Report
         {
             DBUtils.DropSessionTemplateTable(Context, GetTableName());
         }
+
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the host platform: the platform's data service (primary key sequences), names for
-// work tables and their removal.
+// work tables and their removal, queries.
 using System;
 using System.Collections.Generic;
 
@@ -11,5 +11,6 @@ namespace Kingdee.BOS.Contracts
         string CreateTemporaryTableName(Context ctx);
         void DeleteTemporaryTableName(Context ctx, string[] tableNames);
         int Execute(Context ctx, string sql);
+        Kingdee.BOS.Orm.DataEntity.DynamicObjectCollection ExecuteDynamicObject(Context ctx, string strSQL, Kingdee.BOS.Orm.Metadata.DataEntity.IDataEntityType dynamicObjectType = null, IDictionary<string, string> propertyMap = null, System.Data.CommandType cmdtype = System.Data.CommandType.Text, params SqlParam[] parameters);
     }
 }

@@ -11,6 +11,11 @@ namespace Kingdee.BOS.Contracts
             return Kingdee.BOS.App.ServiceHelper.GetService<T>();
         }
 
+        public static IDeleteService GetDeleteService(Context ctx)
+        {
+            return new Kingdee.BOS.App.Core.DeleteService();
+        }
+
         public static void CloseService(object service)
         {
             var d = service as IDisposable;

@@ -6,5 +6,7 @@ namespace Kingdee.BOS.Core.Bill
 {
     public interface IBillView : IDynamicFormView
     {
+        /// <summary>The kind of client the bill is shown in.</summary>
+        Kingdee.BOS.ClientType ClientType { get; }
     }
 }

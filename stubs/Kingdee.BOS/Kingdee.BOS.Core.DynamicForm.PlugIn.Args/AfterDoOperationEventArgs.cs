@@ -12,11 +12,12 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         public AfterDoOperationEventArgs(Kingdee.BOS.Core.Metadata.FormElement.FormOperation operation, IOperationResult operationResult=null)
         {
             Operation = operation;
-            OperationResult = operationResult;
+            OperationResult = operationResult as OperationResult;
         }
 
         public Kingdee.BOS.Core.Metadata.FormElement.FormOperation Operation { get; set; }
-        public IOperationResult OperationResult { get; set; }
+        /// <summary>The operation's result (the host's results are OperationResult objects).</summary>
+        public OperationResult OperationResult { get; set; }
         public bool ExecuteResult { get; set; }
     }
 }

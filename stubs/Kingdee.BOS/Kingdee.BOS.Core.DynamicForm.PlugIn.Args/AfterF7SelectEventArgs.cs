@@ -17,5 +17,7 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public string FieldKey { get; set; }
         public int Row { get; set; }
+        /// <summary>The rows chosen in the lookup list.</summary>
+        public Kingdee.BOS.Core.List.ListSelectedRowCollection SelectRows { get; set; } = new Kingdee.BOS.Core.List.ListSelectedRowCollection();
     }
 }

@@ -17,6 +17,7 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public string FieldKey { get; set; }
         public int Row { get; set; }
+        public Kingdee.BOS.Core.List.ListShowParameter DynamicFormShowParameter { get; set; } = new Kingdee.BOS.Core.List.ListShowParameter();
         public Kingdee.BOS.Core.List.ListRegularFilterParameter ListFilterParameter { get; set; } = new Kingdee.BOS.Core.List.ListRegularFilterParameter();
     }
 }

@@ -17,5 +17,7 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public string Key { get; set; }
         public int Row { get; set; }
+        /// <summary>The key of the clicked column.</summary>
+        public string ColKey { get; set; }
     }
 }

@@ -18,6 +18,7 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
         public virtual bool Visible { get; set; }
         public virtual bool Enabled { get; set; }
         public string Text { get; set; }
+        public Kingdee.BOS.Core.Metadata.ControlElement.ControlAppearance ControlAppearance { get; } = new Kingdee.BOS.Core.Metadata.ControlElement.ControlAppearance();
         public System.Collections.Generic.Dictionary<string, object> CustomProperties { get; private set; }
 
         public void SetTop(int top)
@@ -33,6 +34,18 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
         public void SetCustomPropertyValue(string name, object value)
         {
             CustomProperties[name] = value;
+        }
+
+        /// <summary>Enables or disables the control (the key names the control itself).</summary>
+        public void SetEnabled(string key, bool enabled)
+        {
+            Enabled = enabled;
+        }
+
+        /// <summary>Calls a method of the client control; kept as a custom property "method:NAME" with its arguments.</summary>
+        public void InvokeControlMethod(string methodName, params object[] args)
+        {
+            CustomProperties["method:" + methodName] = string.Join(",", args ?? new object[0]);
         }
     }
 }

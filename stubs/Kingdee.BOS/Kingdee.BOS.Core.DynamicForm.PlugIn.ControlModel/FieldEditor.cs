@@ -6,5 +6,13 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
     public class FieldEditor : Control
     {
         public FieldEditor(string key) : base(key) { }
+
+        /// <summary>The caption the plug-in gave the field.</summary>
+        public string Title { get; private set; }
+
+        public void SetTitle(string title)
+        {
+            Title = title;
+        }
     }
 }

@@ -26,6 +26,8 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn
         public virtual void OnLoad(EventArgs e) { }
         public virtual void BeforeBindData(EventArgs e) { }
         public virtual void AfterBindData(EventArgs e) { }
+        public virtual void AfterUpdateViewState(EventArgs e) { }
+        public virtual void OnQueryProgressValue(QueryProgressValueEventArgs e) { }
         public virtual void AfterShowForm(AfterShowFormEventArgs e) { }
         public virtual void AfterShowCustomerPage(AfterShowCustomerPageEventArgs e) { }
         public virtual void BeforeUpdateValue(BeforeUpdateValueEventArgs e) { }
@@ -52,7 +54,9 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn
         public virtual void AuthPermissionBeforeF7Select(AuthPermissionBeforeF7SelectEventArgs e) { }
         public virtual void BeforeFilterGridF7Select(BeforeFilterGridF7SelectEventArgs e) { }
         public virtual void BeforeFlexSelect(BeforeFlexSelectEventArgs e) { }
+        public virtual void BeforeCreateNewEntryRow(BeforeCreateNewEntryEventArgs e) { }
         public virtual void AfterCreateNewEntryRow(CreateNewEntryEventArgs e) { }
+        public virtual void EntryCellFocued(EntryCellFocuedEventArgs e) { }
         public virtual void BeforeDeleteRow(BeforeDeleteRowEventArgs e) { }
         public virtual void AfterDeleteRow(AfterDeleteRowEventArgs e) { }
         public virtual void AfterCopyRow(AfterCopyRowEventArgs e) { }

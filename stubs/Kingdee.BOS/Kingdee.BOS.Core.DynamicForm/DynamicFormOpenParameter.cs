@@ -22,6 +22,10 @@ namespace Kingdee.BOS.Core.DynamicForm
         public string PageId { get; set; }
         public string ParentPageId { get; set; }
         public string SubSystemId { get; set; }
+        /// <summary>The top class (menu) the form was opened under.</summary>
+        public string TopClassId { get; set; }
+        /// <summary>A list's kind (BOSEnums.Enu_ListType as a number).</summary>
+        public int ListType { get; set; }
         public OperationStatus Status { get; set; }
         public object PkValue { get; set; }
         public CreateFrom CreateFrom { get; set; }

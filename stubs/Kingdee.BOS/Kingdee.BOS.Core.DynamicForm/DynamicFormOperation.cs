@@ -13,5 +13,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         }
 
         public FormOperation FormOperation { get; private set; }
+        /// <summary>The operation's code (Save, Submit...).</summary>
+        public string Operation { get { return FormOperation.Operation; } }
     }
 }

@@ -5,6 +5,13 @@ namespace Kingdee.BOS.Core.DynamicForm
 {
     public class FormResult
     {
+        public FormResult() { }
+
+        public FormResult(object returnData)
+        {
+            ReturnData = returnData;
+        }
+
         public object ReturnData { get; set; }
     }
 }

@@ -21,7 +21,10 @@ namespace Kingdee.BOS.Core.DynamicForm
         int GetEntryRowCount(string entryKey);
         void CreateNewEntryRow(string entryKey);
         void CreateNewEntryRow(Entity entity, int row, DynamicObject rowData);
+        void CreateNewEntryRow(DynamicObject parentRow, EntryEntity entity, int row);
         void DeleteEntryRow(string entryKey, int row);
+        void DeleteEntryData(string entryKey);
+        string GetEntryCurrentFieldKey(string entryKey);
         int GetEntryCurrentRowIndex(string entryKey);
         DynamicObjectCollection GetEntityDataObject(Entity entity);
         DynamicObject GetEntityDataObject(Entity entity, int row);
@@ -32,7 +35,6 @@ namespace Kingdee.BOS.Core.DynamicForm
         /// <summary>Whether the data was changed since it was loaded or saved.</summary>
         bool DataChanged { get; set; }
         object GetPKValue();
-        void DeleteEntryData(string entryKey);
         T GetService<T>();
     }
 }

@@ -22,8 +22,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         IStyleManager StyleManager { get; }
         void ShowMessage(string msg, MessageBoxOptions options = MessageBoxOptions.OK, Action<MessageBoxResult> action = null, string title = "", MessageBoxType type = MessageBoxType.Notice);
         void ShowMessage(string msg, MessageBoxType type);
-        void ShowErrMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Error);
         void ShowWarnningMessage(string msg, string title = "", MessageBoxOptions options = MessageBoxOptions.OK, Action<MessageBoxResult> action = null, MessageBoxType type = MessageBoxType.Advise);
+        void ShowErrMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Error);
         void ShowOperateResult(OperateResultCollection results, string formId = "BOS_BatchTips");
         /// <summary>Values kept for the session of the form's page.</summary>
         Dictionary<string, object> Session { get; }
@@ -35,9 +35,13 @@ namespace Kingdee.BOS.Core.DynamicForm
         void SendDynamicFormAction(IDynamicFormView view);
         BarItemControl GetBarItem(string toolbarKey, string key);
         void ShowForm(DynamicFormShowParameter param, Action<FormResult> action = null);
+        void ShowOperateResult(OperateResultCollection results, Action<FormResult> action, string formId = "BOS_BatchTips");
+        void UpdateView();
         void UpdateView(string key);
         void UpdateView(string key, int row);
         void InvokeFieldUpdateService(string key, int row);
+        void UpdateViewState();
+        void SetEntityFocusRow(string entryKey, int row);
         void Close();
         void ReturnToParentWindow(object returnData);
         IDynamicFormView GetView(string pageId);
@@ -47,5 +51,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         FieldEditor GetFieldEditor(string key, int row);
         T GetFieldEditor<T>(string key, int row) where T : FieldEditor;
         void SetFormTitle(Kingdee.BOS.LocaleValue title);
+        Kingdee.BOS.LocaleValue GetFormTitle();
+        void SetInnerTitle(Kingdee.BOS.LocaleValue title);
     }
 }

@@ -8,7 +8,9 @@ namespace Kingdee.BOS.Core.Enums
         public enum Enu_RoundType
         {
             /// <summary>Half away from zero.</summary>
-            Common = 1
+            Common = 1,
+            /// <summary>Half away from zero, the Chinese rule.</summary>
+            RoundType_CN = 2
         }
     }
 }

@@ -11,6 +11,17 @@ namespace Kingdee.BOS.Core.Enums
         {
         }
 
+        /// <summary>The business functions of an organization.</summary>
+        public enum Enu_OrgFuncs
+        {
+        }
+
+        /// <summary>The kinds of list.</summary>
+        public enum Enu_ListType
+        {
+            BaseList = 1
+        }
+
         /// <summary>How a report column is summed.</summary>
         public enum Enu_SummaryType
         {

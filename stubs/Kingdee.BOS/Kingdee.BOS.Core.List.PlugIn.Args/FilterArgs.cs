@@ -21,5 +21,14 @@ namespace Kingdee.BOS.Core.List.PlugIn.Args
             if (string.IsNullOrWhiteSpace(filter)) return;
             FilterString = string.IsNullOrWhiteSpace(FilterString) ? filter : "(" + FilterString + ") AND (" + filter + ")";
         }
+
+        public string OrderByString { get; set; }
+
+        /// <summary>Adds an order to the list's order, after the ones given before.</summary>
+        public void AppendQueryOrderby(string orderBy)
+        {
+            if (string.IsNullOrWhiteSpace(orderBy)) return;
+            OrderByString = string.IsNullOrWhiteSpace(OrderByString) ? orderBy : OrderByString + "," + orderBy;
+        }
     }
 }

@@ -18,5 +18,6 @@ namespace Kingdee.BOS.Core.List.PlugIn.Args
 
         public string SourceFormId { get; set; }
         public string TargetFormId { get; set; }
+        public ListSelectedRow[] SelectedRows { get; set; }
     }
 }

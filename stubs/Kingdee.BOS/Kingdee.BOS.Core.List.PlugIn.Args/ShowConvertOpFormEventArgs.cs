@@ -10,5 +10,6 @@ namespace Kingdee.BOS.Core.List.PlugIn.Args
 {
     public class ShowConvertOpFormEventArgs : Kingdee.BOS.Core.DynamicForm.PlugIn.Args.CancelEventArgs
     {
+        public ListSelectedRow[] SelectedRows { get; set; }
     }
 }

@@ -12,8 +12,13 @@ namespace Kingdee.BOS.Core.List.PlugIn
     {
         public new IListView View { get { return base.View as IListView; } }
         public IListView ListView { get { return View; } }
+        public ListModel ListModel { get { return Model as ListModel; } }
 
+        public virtual void ListInitialize(ListInitializeEventArgs e) { }
+        public virtual void ListCreateColumns(ListCreateColumnsEventArgs e) { }
         public virtual void PrepareFilterParameter(FilterArgs e) { }
+        public virtual void OnGetConvertRule(GetConvertRuleEventArgs e) { }
+        public virtual void OnShowConvertOpForm(ShowConvertOpFormEventArgs e) { }
         public virtual void ListRowDoubleClick(ListRowDoubleClickArgs e) { }
     }
 }

@@ -7,5 +7,6 @@ namespace Kingdee.BOS.Core.List
     public class ListRegularFilterParameter
     {
         public string Filter { get; set; }
+        public bool FilterChanged { get; set; }
     }
 }

@@ -22,5 +22,6 @@ namespace Kingdee.BOS.Core.List
         public string Number { get; set; }
         /// <summary>The list row's values, by column.</summary>
         public Kingdee.BOS.Orm.DataEntity.DynamicObject DataRow { get; set; }
+        public string EntryEntityKey { get; set; }
     }
 }

@@ -10,6 +10,13 @@ namespace Kingdee.BOS.Core.List
         public bool IsShowQuickFilter { get; set; }
         public bool IsIsolationOrg { get; set; }
         public int ListType { get; set; }
+        public bool IsLookUp { get; set; }
+        public bool IsShowApproved { get; set; }
+        public bool IsShowUsed { get; set; }
+        public bool MultiSelect { get; set; }
+        /// <summary>The organisation the list is opened for, and the several ones (comma separated).</summary>
+        public long UseOrgId { get; set; }
+        public string MutilListUseOrgId { get; set; }
         public ListRegularFilterParameter ListFilterParameter { get; set; } = new ListRegularFilterParameter();
     }
 }

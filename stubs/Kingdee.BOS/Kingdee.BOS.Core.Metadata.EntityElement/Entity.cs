@@ -15,6 +15,8 @@ namespace Kingdee.BOS.Core.Metadata.EntityElement
             DynamicObjectType = new DynamicObjectType();
         }
 
+        /// <summary>The entity's name in the data: its key.</summary>
+        public string EntryName { get { return Key; } }
         public string TableName { get; set; }
         public string EntryPkFieldName { get; set; } = "FEntryID";
         public List<Field> Fields { get; private set; }

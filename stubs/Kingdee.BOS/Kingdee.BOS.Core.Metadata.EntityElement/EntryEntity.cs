@@ -6,5 +6,7 @@ namespace Kingdee.BOS.Core.Metadata.EntityElement
     [Serializable]
     public class EntryEntity : Entity
     {
+        /// <summary>The collection property holding the entry's rows on its parent's data.</summary>
+        public Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty DynamicProperty { get; set; }
     }
 }

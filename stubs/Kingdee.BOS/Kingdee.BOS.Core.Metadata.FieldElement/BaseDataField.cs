@@ -9,5 +9,17 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
         public string LookUpObjectId { get; set; }
         public LookUpObject LookUpObject { get; set; } = new LookUpObject();
         public Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType RefFormDynamicObjectType { get; set; }
+
+        /// <summary>The query of the looked-up form's rows (its table), without a filter yet.</summary>
+        public Kingdee.BOS.Core.SqlBuilder.QueryBuilderParemeter BuildQueryParemeter(Kingdee.BOS.Core.DynamicForm.IDynamicFormModel model, Kingdee.BOS.Orm.DataEntity.DynamicObject rowData)
+        {
+            return new Kingdee.BOS.Core.SqlBuilder.QueryBuilderParemeter { FormId = LookUpObjectId, TableName = LookUpObject.TableName };
+        }
+
+        /// <summary>Builds the field's lookup filters.</summary>
+        public Kingdee.BOS.Core.BasedataController.BaseDataController Controller
+        {
+            get { return new Kingdee.BOS.Core.BasedataController.BaseDataController(); }
+        }
     }
 }

@@ -9,5 +9,7 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
     {
         public string OrgBizRel { get; set; }
         public string OrgBizRelField { get; set; }
+        /// <summary>1 when the field holds the bill's main organization.</summary>
+        public int IsMainOrg { get; set; }
     }
 }

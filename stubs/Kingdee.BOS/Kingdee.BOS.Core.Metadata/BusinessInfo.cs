@@ -63,6 +63,12 @@ namespace Kingdee.BOS.Core.Metadata
         return (Element)GetEntity(key) ?? GetField(key);
     }
 
+    /// <summary>Every field of every entity.</summary>
+    public List<Field> GetFieldList()
+    {
+        return Entrys.SelectMany(x => x.Fields).ToList();
+    }
+
     public Field GetField(string key)
         {
             return Entrys.SelectMany(x => x.Fields).FirstOrDefault(f => string.Equals(f.Key, key, StringComparison.OrdinalIgnoreCase));

@@ -6,6 +6,7 @@ namespace Kingdee.BOS.Core.Metadata
     public enum CreateFrom
     {
         Default = 0,
+        Copy = 1,
         Push = 2,
         Draw = 3
     }

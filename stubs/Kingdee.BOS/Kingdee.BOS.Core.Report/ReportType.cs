@@ -8,6 +8,7 @@ namespace Kingdee.BOS.Core.Report
         REPORT_NORMAL = 0,
         REPORTTYPE_NORMAL = 0,
         TREEREPORT = 1,
-        MOVEREPORT = 2
+        MOVEREPORT = 2,
+        REPORT_SIMPLE = 3
     }
 }

@@ -8,6 +8,10 @@ namespace Kingdee.BOS.Core.Validation
     public abstract class AbstractValidator
     {
         public Context Context { get; set; }
+        /// <summary>The entity whose rows are checked (FBillHead: the bills).</summary>
+        public string EntityKey { get; set; }
+        /// <summary>Whether it checks even when the operation is told to skip validation.</summary>
+        public bool AlwaysValidate { get; set; }
 
         public virtual void InitializeConfiguration(ValidateContext validateContext, Context ctx)
         {

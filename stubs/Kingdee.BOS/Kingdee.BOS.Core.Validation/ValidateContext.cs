@@ -14,5 +14,10 @@ namespace Kingdee.BOS.Core.Validation
 
         public BusinessInfo BusinessInfo { get; set; }
         public List<ValidationErrorInfo> Errors { get; private set; }
+
+        public void AddError(object dataEntity, ValidationErrorInfo error)
+        {
+            Errors.Add(error);
+        }
     }
 }

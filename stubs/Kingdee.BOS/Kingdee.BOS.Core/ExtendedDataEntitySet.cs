@@ -10,6 +10,23 @@ namespace Kingdee.BOS.Core
     {
         private readonly Dictionary<string, List<ExtendedDataEntity>> byEntity = new Dictionary<string, List<ExtendedDataEntity>>(StringComparer.OrdinalIgnoreCase);
 
+        public void AddExtendedDataEntities(string entityKey, ExtendedDataEntity[] entities)
+        {
+            List<ExtendedDataEntity> list;
+            if (!byEntity.TryGetValue(entityKey, out list))
+            {
+                list = new List<ExtendedDataEntity>();
+                byEntity[entityKey] = list;
+            }
+            list.AddRange(entities);
+        }
+
+        public void RemoveExtendedDataEntity(string entityKey, ExtendedDataEntity entity)
+        {
+            List<ExtendedDataEntity> list;
+            if (byEntity.TryGetValue(entityKey, out list)) list.RemoveAll(x => x.DataEntity == entity.DataEntity);
+        }
+
         public ExtendedDataEntity[] FindByEntityKey(string entityKey)
         {
             List<ExtendedDataEntity> list;

@@ -4,7 +4,8 @@
 //   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"LookUpObjectId","LookUpTable","LookUpPk","Multi":bool,
 //   "Items":[{"Value","Caption"}]}]}],
 //  "LinkEntities":[{"PlugIns":["CLASS"]}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
-// the first entity is the header. A field with LookUpObjectId is a base data field (with Multi, one of
+// the first entity is the header. A field with LookUpObjectId is a base data field, holding its object and
+// its id (PROPERTY_Id) (with Multi, one of
 // several values; with LookUpTable, its objects' Number and Name are read from that table's row whose
 // LookUpPk (default FID) is the id); a field with Items is a drop-down.
 using System;
@@ -95,6 +96,8 @@ namespace Kingdee.BOS.Host
                     else
                     {
                         entity.DynamicObjectType.RegisterSimpleProperty(field.PropertyName, baseData != null ? typeof(object) : TypeOf((string)f["Type"]));
+                        // A base data field also holds its object's id (PROPERTY_Id).
+                        if (baseData != null) entity.DynamicObjectType.RegisterSimpleProperty(field.PropertyName + "_Id", typeof(long));
                     }
                     entity.Fields.Add(field);
                 }
@@ -104,7 +107,9 @@ namespace Kingdee.BOS.Host
                 }
                 else
                 {
-                    head.DynamicObjectType.RegisterCollectionProperty(entity.Key, entity.DynamicObjectType);
+                    var rows = head.DynamicObjectType.RegisterCollectionProperty(entity.Key, entity.DynamicObjectType);
+                    var entryEntity = entity as EntryEntity;
+                    if (entryEntity != null) entryEntity.DynamicProperty = rows;
                 }
                 meta.BusinessInfo.Entrys.Add(entity);
             }

@@ -141,6 +141,11 @@ namespace Kingdee.BOS.Host
                 value = ((string)value).Length == 0 ? null : Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
             }
             target[property] = baseData == null ? value : BaseDataObject(baseData, value);
+            if (baseData != null && target.DynamicObjectType.Properties.Contains(property + "_Id"))
+            {
+                var chosen = target[property] as DynamicObject;
+                target[property + "_Id"] = chosen == null ? 0L : Convert.ToInt64(chosen["Id"]);
+            }
         }
 
         private static IEnumerable<object> Ids(object value)
@@ -214,6 +219,21 @@ namespace Kingdee.BOS.Host
             int at = row < 0 || row > rows.Count ? rows.Count : row;
             rows.Insert(at, data);
             currentRows[entity.Key] = at;
+        }
+
+        /// <summary>Inserts a new row of a sub entry under the given row of its parent entry.</summary>
+        public void CreateNewEntryRow(DynamicObject parentRow, EntryEntity entity, int row)
+        {
+            var rows = (DynamicObjectCollection)parentRow[entity.Key];
+            var data = new DynamicObject(entity.DynamicObjectType) { Parent = parentRow };
+            rows.Insert(row < 0 || row > rows.Count ? rows.Count : row, data);
+        }
+
+        /// <summary>The field focused in an entry; the host stand-in focuses none.</summary>
+        public string GetEntryCurrentFieldKey(string entryKey)
+        {
+            EntityOf(entryKey);
+            return null;
         }
 
         public void DeleteEntryRow(string entryKey, int row)

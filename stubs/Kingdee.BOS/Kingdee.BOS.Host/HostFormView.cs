@@ -110,14 +110,14 @@ namespace Kingdee.BOS.Host
             Record("message", msg);
         }
 
-        public void ShowErrMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Error)
-        {
-            Record("error", msg);
-        }
-
         public void ShowWarnningMessage(string msg, string title = "", MessageBoxOptions options = MessageBoxOptions.OK, Action<MessageBoxResult> action = null, MessageBoxType type = MessageBoxType.Advise)
         {
             Record("warning", msg);
+        }
+
+        public void ShowErrMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Error)
+        {
+            Record("error", msg);
         }
 
         public void ShowOperateResult(OperateResultCollection results, string formId = "BOS_BatchTips")
@@ -167,6 +167,18 @@ namespace Kingdee.BOS.Host
             Record("show form", param.FormId + (bill == null || bill.PKey == null ? string.Empty : " " + bill.PKey) + (report == null ? string.Empty : string.Format(" (report{0}{1}{2})", report.IsShowFilter ? string.Empty : ", no filter form", report.IsConnDetail ? ", detail of this report's row" : string.Empty, from)));
         }
 
+        /// <summary>Shows operation results in a list form (recorded, one line a result), then calls back.</summary>
+        public void ShowOperateResult(OperateResultCollection results, Action<FormResult> action, string formId = "BOS_BatchTips")
+        {
+            foreach (OperateResult r in results) Record("result", (r.SuccessStatus ? "ok " : "failed ") + r.Message);
+            if (action != null) action(new FormResult());
+        }
+
+        public void UpdateView()
+        {
+            Record("update", "(all)");
+        }
+
         public void UpdateView(string key)
         {
             Record("update", key);
@@ -181,6 +193,37 @@ namespace Kingdee.BOS.Host
         public void InvokeFieldUpdateService(string key, int row)
         {
             Record("field update service", key + "[" + row + "]");
+        }
+
+        public void UpdateViewState()
+        {
+            Record("update view state", PageId);
+            foreach (var p in PlugIns) p.AfterUpdateViewState(EventArgs.Empty);
+        }
+
+        public void SetEntityFocusRow(string entryKey, int row)
+        {
+            HostModel.SetEntryCurrentRowIndex(entryKey, row);
+            Record("focus row", entryKey + "[" + row + "]");
+        }
+
+        /// <summary>The client kind from the open parameter's custom parameter "ClientType" (else Html).</summary>
+        public ClientType ClientType
+        {
+            get
+            {
+                object v = OpenParameter.GetCustomParameter("ClientType");
+                return v == null ? ClientType.Html : (ClientType)Enum.Parse(typeof(ClientType), v.ToString(), true);
+            }
+        }
+
+        /// <summary>A click on a main bar item the code makes: BarItemClick (which may cancel), then AfterBarItemClick.</summary>
+        public void MainBarItemClick(string key)
+        {
+            var e = new BarItemClickEventArgs(key);
+            foreach (var p in PlugIns) p.BarItemClick(e);
+            if (e.Cancel) return;
+            foreach (var p in PlugIns) p.AfterBarItemClick(new AfterBarItemClickEventArgs(key));
         }
 
         public void Close()
@@ -258,6 +301,7 @@ namespace Kingdee.BOS.Host
             if (!controls.TryGetValue(key, out c) || !(c is T))
             {
                 c = (Control)Activator.CreateInstance(typeof(T), key);
+                if (c is EntryGrid) ((EntryGrid)c).Model = HostModel;
                 controls[key] = c;
             }
             return (T)c;
@@ -283,8 +327,22 @@ namespace Kingdee.BOS.Host
         /// <summary>The controls plug-ins touched, by key.</summary>
         public IDictionary<string, Control> Controls { get { return controls; } }
 
+        private LocaleValue title;
+
+        /// <summary>The title set last, else the form's name.</summary>
+        public LocaleValue GetFormTitle()
+        {
+            return title ?? new LocaleValue(Metadata.BusinessInfo.GetForm().Name ?? OpenParameter.FormId);
+        }
+
+        public void SetInnerTitle(LocaleValue title)
+        {
+            Record("inner title", title == null ? string.Empty : title.ToString());
+        }
+
         public void SetFormTitle(LocaleValue title)
         {
+            this.title = title;
             Record("title", title == null ? string.Empty : title.ToString());
         }
     }

@@ -29,5 +29,10 @@ namespace Kingdee.BOS.Host
         {
             foreach (string name in tableNames ?? new string[0]) DBUtils.DropSessionTemplateTable(ctx, name);
         }
+
+        public Kingdee.BOS.Orm.DataEntity.DynamicObjectCollection ExecuteDynamicObject(Context ctx, string strSQL, Kingdee.BOS.Orm.Metadata.DataEntity.IDataEntityType dynamicObjectType = null, IDictionary<string, string> propertyMap = null, System.Data.CommandType cmdtype = System.Data.CommandType.Text, params SqlParam[] parameters)
+        {
+            return DBUtils.ExecuteDynamicObject(ctx, strSQL, dynamicObjectType, propertyMap, cmdtype, parameters);
+        }
     }
 }

@@ -58,7 +58,7 @@ namespace Kingdee.BOS.ServiceHelper
             return dataObjects;
         }
 
-        public static DynamicObject LoadSingle(Context ctx, object pk, DynamicObjectType type, OperateOption option)
+        public static DynamicObject LoadSingle(Context ctx, object pk, DynamicObjectType type, OperateOption option = null)
         {
             return Load(ctx, new[] { pk }, type).FirstOrDefault();
         }

@@ -14,6 +14,11 @@ namespace Kingdee.BOS.ServiceHelper
             return DBUtils.Execute(ctx, sql);
         }
 
+        public static Kingdee.BOS.Orm.DataEntity.DynamicObjectCollection ExecuteDynamicObject(Context ctx, string strSQL, Kingdee.BOS.Orm.Metadata.DataEntity.IDataEntityType dynamicObjectType = null, IDictionary<string, string> propertyMap = null, CommandType cmdtype = CommandType.Text, params SqlParam[] parameters)
+        {
+            return DBUtils.ExecuteDynamicObject(ctx, strSQL, dynamicObjectType, propertyMap, cmdtype, parameters);
+        }
+
         public static IDataReader ExecuteReader(Context ctx, string sql)
         {
             return DBUtils.ExecuteReader(ctx, sql, (SqlParam)null);

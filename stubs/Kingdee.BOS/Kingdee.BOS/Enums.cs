@@ -4,7 +4,15 @@ namespace Kingdee.BOS
     public enum DatabaseType
     {
         MS_SQL_Server = 0,
+        MSSqlServer = 0,
         MySql = 2
+    }
+
+    /// <summary>The kinds of client a form is shown in.</summary>
+    public enum ClientType
+    {
+        Html = 0,
+        Mobile = 4
     }
 
     public enum KDDbType

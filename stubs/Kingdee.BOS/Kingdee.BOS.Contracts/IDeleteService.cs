@@ -1,0 +1,13 @@
+// Stand-in for the host platform: the delete service contract (served by Kingdee.BOS.App.Core.DeleteService).
+using System;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Orm;
+
+namespace Kingdee.BOS.Contracts
+{
+    public interface IDeleteService
+    {
+        IOperationResult Delete(Context ctx, BusinessInfo info, object[] pkArray, OperateOption option, string operationNumber);
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for the host platform: what builds a base data field's lookup filters.
+using System;
+using Kingdee.BOS.Core.BasedataController.Args;
+
+namespace Kingdee.BOS.Core.BasedataController
+{
+    public class BaseDataController
+    {
+        /// <summary>The filter finding the row of the number: the looked-up form's number column
+        /// (LookUpObject.NumberFieldName, else FNUMBER) equal to it, quotes doubled.</summary>
+        public string BuildCoreFilterWithNumber(BuildCoreFilterWithNumberArgs args)
+        {
+            string column = args.Field.LookUpObject.NumberFieldName ?? "FNUMBER";
+            return string.Format("{0} = '{1}'", column, (args.Number ?? string.Empty).Replace("'", "''"));
+        }
+    }
+}

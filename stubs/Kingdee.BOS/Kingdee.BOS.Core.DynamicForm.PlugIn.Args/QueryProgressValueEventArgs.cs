@@ -1,0 +1,11 @@
+// Stand-in for the host platform: raised while a form's progress bar runs, to ask the plug-in for
+// its progress (0-100).
+using System;
+
+namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
+{
+    public class QueryProgressValueEventArgs : EventArgs
+    {
+        public int Value { get; set; }
+    }
+}

@@ -1,0 +1,41 @@
+// Stand-in for the host platform: the grid of an entry. The stand-in draws nothing: the focused and
+// selected row is the model's current row of the entry; headers and focus settings are kept.
+using System;
+using System.Collections.Generic;
+
+namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
+{
+    public class EntryGrid : Control
+    {
+        public EntryGrid(string key) : base(key)
+        {
+            Headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        }
+
+        /// <summary>The model whose current row of the entry is the focused one (set by the host's view).</summary>
+        public IDynamicFormModel Model { get; set; }
+        public Dictionary<string, string> Headers { get; private set; }
+
+        public int GetFocusRowIndex()
+        {
+            return Model == null ? 0 : Model.GetEntryCurrentRowIndex(Key);
+        }
+
+        public void SetFocusRowIndex(int row)
+        {
+            CustomProperties["FocusRowIndex"] = row;
+        }
+
+        /// <summary>The focused row, when the entry has rows.</summary>
+        public int[] GetSelectedRows()
+        {
+            return Model == null || Model.GetEntryRowCount(Key) == 0 ? new int[0] : new[] { GetFocusRowIndex() };
+        }
+
+        public void UpdateHeader(string fieldKey, string caption)
+        {
+            Headers[fieldKey] = caption;
+            CustomProperties["header:" + fieldKey] = caption;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the host platform: raised so a conversion plug-in adds a SQL condition to the
+// filter the source rows are read with.
+using System;
+
+namespace Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn.Args
+{
+    public class ParseFilterOptionsEventArgs : EventArgs
+    {
+        public string FilterOptionsSQL { get; set; }
+    }
+}

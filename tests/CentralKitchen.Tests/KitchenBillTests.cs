@@ -1,0 +1,47 @@
+using System.Linq;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Host;
+using Xunit;
+
+namespace CentralKitchen.Tests
+{
+    /// <summary>038's kitchen bill plug-ins on AbstractCKBillPlugin (behind 046's licence check).</summary>
+    public class KitchenBillTests
+    {
+        private const string Asm = "IxbeNo.DE.CentralKitchen.Business.PlugIn";
+        private const string KitchenTopClass = "60349f61a516b1";
+
+        [Fact]
+        public void WorkInstructionOpensViewOnlyAndItsTypeSetsTheUploadFilter()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "engineering_instruction.sql");
+            HostFormView view = host.OpenForm("CK_EngineeringInstruction", new[] { Asm + ".EngineeringInstructionEdit, " + Asm }, OperationStatus.EDIT, 1L);
+            Assert.Equal("图片|*.jpg;*.png;*.bmp;*.gif;*.jpeg", view.Controls["FInstructionFileName"].CustomProperties["UploadFilter"]);
+
+            host.ChangeField(view, "FInstructionType", 3);
+
+            Assert.Equal(OperationStatus.VIEW, view.OpenParameter.Status);
+            Assert.Equal("pdf文件|*.pdf", view.Controls["FInstructionFileName"].CustomProperties["UploadFilter"]);
+            Assert.Contains("update: FInstructionFileName", view.Records);
+        }
+
+        [Fact]
+        public void KitchenFormsTakeTheKitchenTitleOthersKeepTheirs()
+        {
+            var host = KitchenHost.New();
+            FormMetadataStore.Register(FormMetadataStore.Parse("{\"Id\":\"CK_Equipment\",\"Name\":\"设备\",\"Entities\":[{\"Key\":\"FBillHead\",\"TableName\":\"T_ENG_EQUIPMENT\"}]}"));
+            string[] plugIn = { Asm + ".EquipmentViewControl, " + Asm };
+            HostFormView kitchenMenu = host.OpenForm("DE_DemoBill", new string[0]);
+            kitchenMenu.OpenParameter.TopClassId = KitchenTopClass;
+
+            HostFormView kitchen = host.OpenForm("CK_Equipment", plugIn, parent: kitchenMenu);
+            HostFormView other = host.OpenForm("CK_Equipment", plugIn, parent: host.OpenForm("DE_DemoBill", new string[0]));
+
+            Assert.Contains("title: 加工设备 - 查看", kitchen.Records);
+            Assert.Contains("inner title: 加工设备", kitchen.Records);
+            Assert.DoesNotContain(other.Records, r => r.StartsWith("title:"));
+            Assert.Equal(false, other.Controls["FProjName"].CustomProperties["visible"]);
+        }
+    }
+}
