@@ -4,9 +4,7 @@ using System.Transactions;
 using Kingdee.BOS.App;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.Core.DataEntity;
 using Kingdee.BOS.Contracts;
-using Kingdee.BOS.Contracts.Manage;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Util;
@@ -18,10 +16,8 @@ using Kingdee.BOS.Core.SqlBuilder;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.Bill.PlugIn;
 using Kingdee.BOS.Core;
-using Kingdee.BOS.Core.Const;
 using System.Linq;
 using IxbeNo.DE.App.BusiAnalysis.Report.RptDetail;
-using IxbeNo.DE.Core.Utils;
 using IxbeNo.DE.Core;
 
 

@@ -1,7 +1,6 @@
 using System.Linq.Expressions;
 using Kingdee.BOS.App;
 using Kingdee.BOS.App.Data;
-using Kingdee.BOS.Cache;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.Bill;
 using Kingdee.BOS.Core.Bill.PlugIn;
@@ -17,19 +16,11 @@ using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.SqlBuilder;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Orm.Metadata.BusinessInfo;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.App.BusiAnalysis.Report.RptDetail;
-using IxbeNo.DE.Common.ExceptionHelper;
-using IxbeNo.DE.Core.Utils;
-using IxbeNo.FIN.App.Core.RealTimeInventory;
 using IxbeNo.FIN.Core;
-using IxbeNo.FIN.HS.App.Report.DifferenceReport;
-using IxbeNo.FIN.HS.App.Report.TrialBalance;
-using IxbeNo.SCM.App.Core.Utils;
-using IxbeNo.SCM.App.Stock.Report.AccRptCommon;
 namespace IxbeNo.DE.App.BusiAnalysis.Report
 {
     /// <summary>

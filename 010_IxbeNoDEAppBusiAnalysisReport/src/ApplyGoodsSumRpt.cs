@@ -9,9 +9,6 @@ using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
-using IxbeNo.FIN.Core.Datasnap;
-using IxbeNo.SCM.App.Stock.Report.StockBalance;
-using IxbeNo.SCM.Contracts.Report;
 using IxbeNo.FIN.HS.App.Report;
  
 
@@ -43,7 +40,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 
         public override void Initialize()
         {
-            this.ReportProperty.ReportType = BOS.Core.Report.ReportType.REPORTTYPE_NORMAL;
+            this.ReportProperty.ReportType = Kingdee.BOS.Core.Report.ReportType.REPORTTYPE_NORMAL;
             this.ReportProperty.ReportName = new LocaleValue(ResManager.LoadKDString("门店要货申请汇总报表", "016053000000032", SubSystemType.BASE, new object[0]), base.Context.UserLocale.LCID);
             this.ReportProperty.SimpleAllCols = false;
             SetDecimalControl();

@@ -5,7 +5,6 @@ using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Contracts.Report;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.CommonFilter;
-using Kingdee.BOS.Core.Enums.BOSEnums;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;

@@ -6,7 +6,7 @@ using Kingdee.BOS.Contracts;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FieldElement;
-using Kingdee.BOS.DataEntity;
+using Kingdee.BOS.Core.List;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -13,7 +13,6 @@ using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.List.PlugIn.Args;
 using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.Core.Report;
-using Kingdee.BOS.Core.Report.ReportFilter;
 using Kingdee.BOS.Core.SqlBuilder;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;

@@ -4,7 +4,6 @@ using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.Report;
-using Kingdee.BOS.DataEntity;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Resource;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 
 using Kingdee.BOS;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Contracts;
@@ -12,10 +11,7 @@ using Kingdee.BOS.Util;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Core.DynamicForm.Operation;
-using IxbeNo.SCM.App.Core.Pub;
 using Kingdee.BOS.App;
-using IxbeNo.BD.Contracts;
-using IxbeNo.SCM.App.Stock.Report;
 using IxbeNo.DE.Core;
 using IxbeNo.DE.Common;
 using Kingdee.BOS.Core.DynamicForm;

@@ -20,8 +20,6 @@ using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core;
-using Kingdee.BOS.Core.Interaction;
-using IxbeNo.Core.FIN;
 using IxbeNo.DE.Core.Report;
 
 

@@ -8,7 +8,6 @@ using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Contracts.Report;
 using Kingdee.BOS.Core.CommonFilter;
-using Kingdee.BOS.Core.CommonFilter.Config;
 using Kingdee.BOS.Core.Bill.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.List.PlugIn;
@@ -23,9 +22,7 @@ using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Core.Report.PlugIn;
 using Kingdee.BOS.Core.Report;
-using Kingdee.BOS.Core.Interaction;
 using System.ComponentModel;
-using Kingdee.BOS.Core.Permission.DataRule;
 namespace IxbeNo.DE.App.BusiAnalysis.Report
 {
     /// <summary>

@@ -7,7 +7,6 @@ using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.SqlBuilder;
-using Kingdee.BOS.DataEntity.Metadata.dataEntity;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.ServiceHelper;
@@ -380,7 +379,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         public override ReportHeader GetReportHeaders(IRptParams filter)
         {
             ReportHeader head = new ReportHeader();
-            DynamicObjectCollection fieldInfo = filter.FilterParameter.ColumnInfo;
+            var fieldInfo = filter.FilterParameter.ColumnInfo;
 
             bool isTable = true;
 

@@ -1,17 +1,13 @@
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
-using Kingdee.BOS.Core.Account;
 using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.Enums;
-using Kingdee.BOS.Core.ExceptionEx;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.SqlBuilder;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.Orm.DataEntity;
 using IxbeNo.DE.Core.Report;
-using IxbeNo.FIN.App.Core.HS;
 using IxbeNo.FIN.Core;
-using IxbeNo.FIN.Core.Utils;
 using IxbeNo.FIN.HS.App.Report;
 using System;
 using System.Collections.Generic;

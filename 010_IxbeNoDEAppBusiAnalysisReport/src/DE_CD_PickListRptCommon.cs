@@ -11,18 +11,11 @@ using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Resource;
 using System.Data;
-using Kingdee.BOS.Orm.Metadata.EntityAdapter;
 using Kingdee.BOS.JSON;
 using Kingdee.BOS.Util;
 using IxbeNo.BD.ServiceHelper;
-using Kingdee.BOS.Core.Const;
-using IxbeNo.DE.App.BaseData;
-using IxbeNo.SCM.App.Report.Plugin;
-using IxbeNo.SCM.App.Business.Report;
 using Kingdee.BOS.App;
 using Kingdee.BOS.Contracts;
-using IxbeNo.DE.App.Report.Plugin;
-using IxbeNo.DE.App.Report;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-using Kingdee.BOS.Core.DependencyInjection;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.App.Core;
@@ -12,7 +11,6 @@ using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
-using Kingdee.BOS.Core.Objects.Report;
 using IxbeNo.FIN.HS.App.Report;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;

@@ -4,27 +4,17 @@ using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.List;
-using Kingdee.BOS.Core.Metadata.ControlElement;
 using Kingdee.BOS.Core.Metadata;
-using IxbeNo.SCM.App.Core.Report.FIN;
 using System;
 using System.Collections.Generic;
 using System.Text;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
-using IxbeNo.FIN.Core.Report;
 using Kingdee.BOS.Core.SqlBuilder;
-using IxbeNo.SCM.App.Report;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
 using System.ComponentModel;
-using Kingdee.BOS.SqlBuilder;
-using IxbeNo.FIN.App.Core.Report;
-using Kingdee.BOS.ConnectionManagement;
 using Kingdee.BOS.Core.CommonFilter;
-using Kingdee.BOS.Authentication;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.App;
-using IxbeNo.SCM.App.Stock.Report;
 using IxbeNo.FIN.HS.App.Report;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report

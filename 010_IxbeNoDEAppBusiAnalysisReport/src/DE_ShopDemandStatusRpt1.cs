@@ -16,7 +16,6 @@ using Kingdee.BOS.Util;
 using Kingdee.BOS.BusinessEntity;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.App;
-using IxbeNo.Core.SCM.Report;
 using Kingdee.BOS.Core.Enums;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report

@@ -8,7 +8,6 @@ using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.Report.PlugIn;
-using Kingdee.BOS.Core.Report.PlugIn.Args;
 using Kingdee.BOS.Core.SqlBuilder;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
@@ -263,7 +262,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         {
             StringBuilder strSql = new StringBuilder();
             DynamicObject customFilter = filter.FilterParameter.CustomFilter;   // 反射对应的自定义参数类，主要是filter参数的集合
-            DynamicObject parentFilter = filter.GetParentReportFilter();
+            var parentFilter = filter.GetParentReportFilter();
 
             // With no organizations chosen, the always-false condition returns an empty report
             // instead of every shop.

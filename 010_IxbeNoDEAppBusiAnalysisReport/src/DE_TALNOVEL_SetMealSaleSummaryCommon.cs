@@ -16,31 +16,21 @@ using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
-using Kingdee.BOS.WebApi.ServicesStub;
 using IxbeNo.BD.ServiceHelper;
 using IxbeNo.Core.BD;
 using IxbeNo.Core.SCM;
 using IxbeNo.FIN.App.Core;
-using IxbeNo.FIN.ServiceHelper;
 using IxbeNo.SCM.App;
-using IxbeNo.SCM.App.Core.Business.Pricelist;
-using IxbeNo.SCM.App.Stock.Report;
 using IxbeNo.SCM.Common;
 using IxbeNo.SCM.Contracts;
 using IxbeNo.SCM.ServiceHelper;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Contracts.Report;
-using IxbeNo.Core.MFG;
 using Kingdee.BOS.Core.Metadata.FormElement;
 using IxbeNo.FIN.Core;
 using Kingdee.BOS.Resource;
 using IxbeNo.DE.Core;
-using IxbeNo.SCM.Contracts.Helper;
-using Kingdee.BOS.AlgoAuthInterface;
-using IxbeNo.BD.Contracts;
 using IxbeNo.DE.App.BusiAnalysis;
-using IxbeNo.SCM.Common.businessEnum;
-using Kingdee.BOS.Consts;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report
 {

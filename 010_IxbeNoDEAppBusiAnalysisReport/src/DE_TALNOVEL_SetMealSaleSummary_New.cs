@@ -13,9 +13,7 @@ using Kingdee.BOS.Resource;
 using IxbeNo.DE.Core.Report;
 using IxbeNo.SCM.Contracts;
 using Kingdee.BOS.App.Core;
-using Kingdee.BOS.App.Core.Report;
 using Kingdee.BOS.App.Data;
-using Kingdee.BOS.Authentication;
 using Kingdee.BOS.BusinessEntity;
 using Kingdee.BOS.Contracts.Report;
 using Kingdee.BOS.Core.Bill.PlugIn;
@@ -25,7 +23,6 @@ using Kingdee.BOS.Core.DynamicForm.Operation;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.Enums;
-using Kingdee.BOS.Core.GlobalParam;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.List.PlugIn.Args;
@@ -34,15 +31,12 @@ using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Metadata.FormElement;
-using Kingdee.BOS.Core.Metadata.PrintElement;
 using Kingdee.BOS.Core.Validation;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.ServiceHelper.ExtendedObject;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.Core;
-using IxbeNo.DE.Core.Dining.Model;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report
 {

@@ -5,9 +5,7 @@ using System.Text;
 using System.ComponentModel;//注释用到的命名空间
 using System.Globalization;
 using Kingdee.BOS;
-using Kingdee.BOS.Business.PlugIn;
 using Kingdee.BOS.Core.Bill;
-using Kingdee.BOS.Core.DataEntity;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.App;
@@ -17,10 +15,7 @@ using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.App.BusiAnalysis.Report;
 using Kingdee.BOS.Orm.DataEntity;
-using IxbeNo.SCM.App.Report.Plugin;
-using IxbeNo.DE.App.Report;
 using Kingdee.BOS.Core.List;
-using IxbeNo.FIN.App.HS.Report;
 using Kingdee.BOS.Core.Enums;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report

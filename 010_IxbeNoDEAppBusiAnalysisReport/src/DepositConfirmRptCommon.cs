@@ -1,18 +1,13 @@
 using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.Report;
-using Kingdee.BOS.LocaleConvertService;
-using Kingdee.BOS.Metadata.ReportElement;
 using Kingdee.BOS.Resource;
-using Kingdee.BOS.SqlBuilder;
 using Kingdee.BOS;
 using Kingdee.BOS.JSON;
-using Kingdee.BOS.Profile;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Contracts.Report;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Orm.ReportEntity;
 
 using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.Core.List;

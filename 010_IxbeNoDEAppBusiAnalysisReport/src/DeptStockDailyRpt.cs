@@ -5,14 +5,11 @@ using System.Text;
 using System.Data;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Core.List;
-using IxbeNo.SCM.Stock.Report.ServicePlugIn;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
-using IxbeNo.SCM.Core.Inv;
-using IxbeNo.SCM.Stock.Report.ServicePlugIn.Report.DeptStockDailyRptCommon;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using IxbeNo.Core.BD;
 using Kingdee.BOS.ServiceHelper;
@@ -25,7 +22,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
     /// 门店物料收发日报
     /// </summary>
     [Description("餐饮物料收发日报表服务端插件"), DisplayName("餐饮物料收发日报表")]
-    public class DeptStockDailyRpt : K3.DE.App.BusiAnalysis.Report.DeptStockDailyRptCommon
+    public class DeptStockDailyRpt : IxbeNo.DE.App.BusiAnalysis.Report.DeptStockDailyRptCommon
     {
         /// <summary>
         /// 只显示汇总行

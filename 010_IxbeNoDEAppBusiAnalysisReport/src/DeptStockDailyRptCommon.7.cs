@@ -12,7 +12,7 @@ using IxbeNo.DE.App.BusiAnalysis.Report.StockDetail;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report
 {
-    public class DeptStockDailyRptCommon : SysReportBaseService
+    public partial class DeptStockDailyRptCommon : SysReportBaseService
     {
         /// <summary>
         /// 报表取数单据集合
@@ -78,9 +78,11 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         /// 输入组织关账状态
         /// </summary>
         protected Dictionary<long, bool> dctOrgClosed = new Dictionary<long, bool>();
+#if LEFT_OUT_DUPLICATE
         protected Dictionary<string, string> auxPropValues;
         protected FormMetadata flexMetadata;
         protected IViewService iserver;
+#endif
 
         /// <summary>
         /// 获取单据组织数据

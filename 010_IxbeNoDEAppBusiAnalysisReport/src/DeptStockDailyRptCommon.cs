@@ -6,7 +6,6 @@ using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Contracts.Report;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.CommonFilter;
-using Kingdee.BOS.Core.DependencyAnalysis;
 using Kingdee.BOS.Core.DynamicForm.Operation;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FieldElement;
@@ -14,7 +13,6 @@ using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.Report.PlugIn;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
-using IxbeNo.Core.SCM.Enums;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report
 {

@@ -19,8 +19,6 @@ using IxbeNo.FIN.HS.App.Report;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.Contracts.Report.ReportData;
-using Kingdee.BOS.Core.Report.Export;
 
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report

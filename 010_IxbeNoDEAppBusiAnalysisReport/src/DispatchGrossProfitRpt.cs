@@ -7,7 +7,6 @@ using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS;
-using Kingdee.BOS.SqlBuilder;
 using System.Text.RegularExpressions;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.App;

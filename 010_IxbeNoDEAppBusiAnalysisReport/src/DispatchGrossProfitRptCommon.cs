@@ -16,7 +16,6 @@ using Kingdee.BOS.Resource;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.App.BusiAnalysis.Report.RptDetail;
 using IxbeNo.FIN.Core;
-using IxbeNo.SCM.App.Stock.Report;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -20,7 +20,6 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Util;
 using IxbeNo.SCM.Common;
-using IxbeNo.SCM.App.Core.BusinessQuery;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report
 {

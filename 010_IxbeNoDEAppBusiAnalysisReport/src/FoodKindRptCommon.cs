@@ -6,32 +6,24 @@ using System.Text;
 using Kingdee.BOS;
 using Kingdee.BOS.App;
 using Kingdee.BOS.App.Data;
-using Kingdee.BOS.App.DataEntity;
 using Kingdee.BOS.Contracts.Report;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.List.PlugIn.Args;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FieldElement;
-using Kingdee.BOS.Core.Native;
 using Kingdee.BOS.Core.Report;
-using Kingdee.BOS.DataEntity;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Performance;
 using Kingdee.BOS.ServiceHelper;
 using IxbeNo.Core.SCM;
-using IxbeNo.Core.SCM.Enums;
 using IxbeNo.DE.Core;
 using IxbeNo.DE.Core.Report;
 using IxbeNo.FIN.Core;
-using IxbeNo.SCM.App.Core.Export;
-using IxbeNo.SCM.App.Core.Report;
-using IxbeNo.SCM.App.Stock.Report.EntryBalRpt;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report
 {
-    public class FoodKindRptCommon : SimpleRptBase
+    public class FoodKindRptCommon : IxbeNo.DE.Core.Report.SimpleRptBase
     {
         protected override string DefaultOrder 
         {

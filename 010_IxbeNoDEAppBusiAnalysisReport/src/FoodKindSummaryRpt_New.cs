@@ -6,19 +6,14 @@ using System.Linq;
 using System.Text;
 using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.Report;
-using Kingdee.BOS.LocaleConvertService;
-using Kingdee.BOS.Metadata.ReportElement;
 using Kingdee.BOS.Resource;
-using Kingdee.BOS.SqlBuilder;
 using Kingdee.BOS;
 using Kingdee.BOS.JSON;
-using Kingdee.BOS.Profile;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Contracts.Report;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Orm.ReportEntity;
 
 using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.Core.List;
@@ -308,7 +303,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         public override ReportHeader GetReportHeaders(IRptParams filter)
         {
             ReportHeader header = new ReportHeader();
-            ColumnInfo column = filter.FilterParameter.ColumnInfo;
+            var column = filter.FilterParameter.ColumnInfo;
 
             header.AddChild("FOrgName", new LocaleValue(ResManager.LoadKDString("组织", "016032000000623", SubSystemType.DM), Context.UserLocale.LCID), SqlStorageType.Sqlvarchar, true);
             header.AddChild("FShopDay", new LocaleValue(ResManager.LoadKDString("营业日期", "016032000000624", SubSystemType.DM), Context.UserLocale.LCID), SqlStorageType.SqlSmalldatetime, true);

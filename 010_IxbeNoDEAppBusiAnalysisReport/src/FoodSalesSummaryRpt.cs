@@ -11,7 +11,6 @@ using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.App.Data;
-using IxbeNo.DE.App.BusiAnalysis.Common;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.App;
 

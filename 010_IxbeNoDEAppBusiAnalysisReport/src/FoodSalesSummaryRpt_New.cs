@@ -13,7 +13,6 @@ using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using System.Text;
 using Kingdee.BOS.Contracts;
-using Kingdee.BOS.Core.Report.PlugIn.Args;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report
 {

@@ -13,7 +13,6 @@ using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.Core.Bill;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Metadata.BizRuleElement;
 using Kingdee.BOS.Core.Bill.PlugIn;
 using Kingdee.BOS.Core.Bill.PlugIn.Args;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;

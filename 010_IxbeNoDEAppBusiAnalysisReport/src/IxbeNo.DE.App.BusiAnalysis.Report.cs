@@ -13,8 +13,6 @@ using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Util;
-using IxbeNo.BD.Contracts;
-using IxbeNo.SCM.App.Stock.Report;
 using SummaryField = Kingdee.BOS.Core.Report.SummaryField;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report

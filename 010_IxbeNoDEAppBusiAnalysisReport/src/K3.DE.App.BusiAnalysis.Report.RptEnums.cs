@@ -100,6 +100,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         /// </summary>
         public enum Enu_SummaryBasis_SupplyPriceAnalysis
         {
+            Enu_SummaryBasis_SupplyPriceAnalysis_0 = 0,
             /// <summary>
             /// 物料+申请部门
             /// </summary>

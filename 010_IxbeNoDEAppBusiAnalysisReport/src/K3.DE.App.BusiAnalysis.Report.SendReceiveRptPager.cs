@@ -7,7 +7,6 @@ using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.Enums;
-using Kingdee.BOS.Core.Const;
 using System.ComponentModel;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report

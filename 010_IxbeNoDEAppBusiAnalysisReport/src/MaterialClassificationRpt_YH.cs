@@ -10,15 +10,11 @@ using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Metadata.ControlElement;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Metadata.FormElement;
-using Kingdee.BOS.Core.Metadata.KdNoteElement;
-using Kingdee.BOS.Core.Metadata.QueryElement;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.SqlBuilder;
-using Kingdee.BOS.Core.Template;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
@@ -31,12 +27,8 @@ using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.List.PlugIn;
-using Kingdee.BOS.Orm.Metadata.PermissionService;
 using Kingdee.BOS.Core.Permission;
 using Kingdee.BOS.Log;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
-using Kingdee.BOS.KDThread;
-using Kingdee.BOS.Cache;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report
 {
@@ -46,7 +38,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         public override void Initialize()
         {
             this.ReportProperty.IsGroupSummary = true;
-            base.ReportProperty.ReportType = BOS.Core.Report.ReportType.REPORTTYPE_NORMAL;
+            base.ReportProperty.ReportType = Kingdee.BOS.Core.Report.ReportType.REPORTTYPE_NORMAL;
             base.ReportProperty.ReportName = new LocaleValue("分类领料明细报表", base.Context.UserLocale.LCID);
             SetDecimalControl();//设置小数位控制
             base.Initialize();
@@ -306,7 +298,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             StringBuilder strSql = new StringBuilder();
 
             DynamicObject FilterPara = filter.FilterParameter.CustomFilter;
-            IRptParams parentFilter = filter.GetParentReportFilter();
+            var parentFilter = filter.GetParentReportFilter();
 
             string orgIds = GetDataByKey(FilterPara, "FOrgId").Length > 0 ? ToIdList(FilterPara["FOrgId"]) : string.Empty;
             if (orgIds.Length > 0)

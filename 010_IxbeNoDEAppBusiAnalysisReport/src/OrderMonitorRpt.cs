@@ -12,7 +12,6 @@ using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Orm.DataEntity;
-using IxbeNo.Core.FIN.HS;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report
 {

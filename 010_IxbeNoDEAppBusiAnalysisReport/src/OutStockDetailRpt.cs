@@ -7,9 +7,7 @@ using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.App;
 using Kingdee.BOS.Core.Base;
-using Kingdee.BOS.Core.Const;
 using Kingdee.BOS.Core.CommonFilter;
-using Kingdee.BOS.Core.DataEntity;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Report;
@@ -18,9 +16,6 @@ using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Core.Enums;
-using Kingdee.BOS.DataEntity;
-using Kingdee.BOS.ServiceHelper.CommonFilter;
-using Kingdee.BOS.SqlBuilder;
 using Kingdee.BOS.Orm;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report

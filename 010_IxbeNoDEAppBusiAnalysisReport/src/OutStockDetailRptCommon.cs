@@ -14,7 +14,6 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
     using Kingdee.BOS.Orm;
     using Kingdee.BOS.Orm.DataEntity;
     using Kingdee.BOS.Orm.Metadata.DataEntity;
-    using Kingdee.BOS.Orm.Metadata.EntityElement;
     using Kingdee.BOS.ServiceHelper;
     using Kingdee.BOS.Util;
     using IxbeNo.DE.App.BusiAnalysis.Report.RptDetail;

@@ -21,7 +21,6 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.Common;
-using IxbeNo.SCM.Stock.Report.DataSources.NormalReport.Spec;
 using System.Text.RegularExpressions;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report {

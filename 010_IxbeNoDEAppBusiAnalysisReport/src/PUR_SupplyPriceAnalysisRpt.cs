@@ -5,7 +5,6 @@ using Kingdee.BOS;
 using Kingdee.BOS.App;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Contracts;
-using Kingdee.BOS.Core.DependencyInjection;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.SqlBuilder;
@@ -13,8 +12,6 @@ using Kingdee.BOS.Log;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
 using IxbeNo.FIN.App.Core;
-using IxbeNo.FIN.App.Core.Utils;
-using IxbeNo.FIN.Core.Parameter;
 using IxbeNo.DE.App.BusiAnalysis.Report;
 using Kingdee.BOS.Resource;
 

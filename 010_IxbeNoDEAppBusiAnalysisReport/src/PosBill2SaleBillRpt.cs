@@ -35,7 +35,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         public override void Initialize()
         {
             //报表类型
-            base.ReportProperty.ReportType = BOS.Core.Report.ReportType.REPORT_NORMAL;
+            base.ReportProperty.ReportType = Kingdee.BOS.Core.Report.ReportType.REPORT_NORMAL;
             this.ReportProperty.ReportName = new LocaleValue("POS账单-食品销售清单报表", base.Context.UserLocale.LCID);
             base.Initialize();
         }
@@ -47,10 +47,10 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         /// </summary>
         /// <param name="filter"></param>
         /// <returns></returns>
-        public override BOS.Core.Report.ReportTitles GetReportTitles(BOS.Core.Report.IRptParams filter)
+        public override Kingdee.BOS.Core.Report.ReportTitles GetReportTitles(Kingdee.BOS.Core.Report.IRptParams filter)
         {
             DynamicObject customFilter = filter.FilterParameter.CustomFilter;
-            BOS.Core.Report.ReportTitles reportTitles = new BOS.Core.Report.ReportTitles();
+            Kingdee.BOS.Core.Report.ReportTitles reportTitles = new Kingdee.BOS.Core.Report.ReportTitles();
             reportTitles.AddTitle("FBeginDate", Convert.ToDateTime(GetDataByKey(customFilter, "FBeginDate")).ToShortDateString());  //开始日期
             reportTitles.AddTitle("FEndDate", Convert.ToDateTime(GetDataByKey(customFilter, "FEndDate")).ToShortDateString());//截止日期
             return reportTitles;
@@ -63,7 +63,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         /// </summary>
         /// <param name="filter"></param>
         /// <returns></returns>
-        public override BOS.Core.Report.ReportHeader GetReportHeaders(BOS.Core.Report.IRptParams filter)
+        public override Kingdee.BOS.Core.Report.ReportHeader GetReportHeaders(Kingdee.BOS.Core.Report.IRptParams filter)
         {
             ReportHeader header = new ReportHeader();
             header.AddChild("ShopDay", new LocaleValue("营业日期", this.Context.UserLocale.LCID));
@@ -89,7 +89,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         /// </summary>
         /// <param name="filter"></param>
         /// <param name="tableName"></param>
-        public override void BuilderReportSqlAndTempTable(BOS.Core.Report.IRptParams filter, string tableName)
+        public override void BuilderReportSqlAndTempTable(Kingdee.BOS.Core.Report.IRptParams filter, string tableName)
         {
             DynamicObject objParams = filter.FilterParameter.CustomFilter;
             this.KSQL_SEQ = string.Format(this.KSQL_SEQ, "ShopDay");
@@ -109,7 +109,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         #endregion
 
         #region 查询SQL
-        private string GetRptDataSql(BOS.Core.Report.IRptParams filter)
+        private string GetRptDataSql(Kingdee.BOS.Core.Report.IRptParams filter)
         {
             IDBService iDBService = ServiceHelper.GetService<IDBService>();
             this.tmpRptTbl = iDBService.CreateTemporaryTableName(base.Context);
@@ -139,7 +139,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         /// <summary>
         /// 返回条件 带参数，已根据参数过滤
         /// </summary>
-        private string GetWhere(BOS.Core.Report.IRptParams filter)
+        private string GetWhere(Kingdee.BOS.Core.Report.IRptParams filter)
         {
             StringBuilder strSb = new StringBuilder();
             DynamicObject objParams = filter.FilterParameter.CustomFilter;
@@ -172,7 +172,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         /// <param name="filter"></param>
         /// <param name="field"></param>
         /// <returns></returns>
-        private string GetDateScopeFilter(BOS.Core.Report.IRptParams filter, string field)
+        private string GetDateScopeFilter(Kingdee.BOS.Core.Report.IRptParams filter, string field)
         {
             StringBuilder strSb = new StringBuilder();
             DynamicObject objParams = filter.FilterParameter.CustomFilter;

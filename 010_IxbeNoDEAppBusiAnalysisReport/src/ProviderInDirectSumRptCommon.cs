@@ -1,29 +1,23 @@
 using IxbeNo.DE.Common;
-using IxbeNo.DE.Core.BusiAnalysis.Entity;
 using IxbeNo.FIN.App.Core;
 using Kingdee.BOS;
 using Kingdee.BOS.App;
 using Kingdee.BOS.App.Data;
-using Kingdee.BOS.App.DataEntity;
 using Kingdee.BOS.Contracts;
-using Kingdee.BOS.Contracts.Common;
 using Kingdee.BOS.Contracts.Report;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.Report;
-using Kingdee.BOS.Core.ServiceFacade;
 using Kingdee.BOS.Core.SqlBuilder;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
 using System.Transactions;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using Kingdee.BOS.SqlParam;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Util;
-using IxbeNo.DE.Common.BusiDataInfo;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report
 {

@@ -25,7 +25,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         {
             base.Initialize();
             //报表类型
-            base.ReportProperty.ReportType = BOS.Core.Report.ReportType.REPORT_NORMAL;
+            base.ReportProperty.ReportType = Kingdee.BOS.Core.Report.ReportType.REPORT_NORMAL;
             //报表名称
             this.ReportProperty.ReportName = new LocaleValue(ResManager.LoadKDString("房台营业汇总报表",
                 "016003000000320", SubSystemType.REPORTCENTER), this.Context.UserLocale.LCID);
@@ -82,7 +82,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         /// </summary>
         /// <param name="filter"></param>
         /// <param name="tableName"></param>
-        public override void BuilderReportSqlAndTempTable(BOS.Core.Report.IRptParams filter, string tableName)
+        public override void BuilderReportSqlAndTempTable(Kingdee.BOS.Core.Report.IRptParams filter, string tableName)
         {
             bool isSqlServer = base.Context.DatabaseType == DatabaseType.MS_SQL_Server;
             if (isSqlServer)
@@ -100,7 +100,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 
         }
 
-        protected virtual List<string> BuildSQLArray(BOS.Core.Report.IRptParams filter, string tableName, string sql = "")
+        protected virtual List<string> BuildSQLArray(Kingdee.BOS.Core.Report.IRptParams filter, string tableName, string sql = "")
         {
             var execSql = new List<string>();
             if (!string.IsNullOrWhiteSpace(sql))
@@ -115,7 +115,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         /// </summary>
         /// <param name="filter"></param>
         /// <returns></returns>
-        protected string GetFilterString(BOS.Core.Report.IRptParams filter)
+        protected string GetFilterString(Kingdee.BOS.Core.Report.IRptParams filter)
         {
             //当前父报表的行数据转化为参数，再发起过滤条件的查询。  常见场景在：钻取子报表！
             var parentReportFilter = filter.GetParentReportFilter();

@@ -12,14 +12,12 @@ using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.App;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.App;
 using System.Text;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Util;
 using IxbeNo.SCM.Contracts;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Orm;
-using IxbeNo.DE.Common.Models;
 using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.SqlBuilder;
 using IxbeNo.DE.App.BusiAnalysis.Report.RptDetail;
@@ -1253,7 +1251,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         {
             // Falls back to the minimum system date when the stock start date parameter is absent.
             DateTime retDate = KDTimeZone.MinSystemDateTime;
-            ICommonService commonServ = ServiceFactory.GetCommonService(this.Context);
+            ICommonService commonServ = IxbeNo.SCM.Contracts.ServiceFactory.GetCommonService(this.Context);
             var value = commonServ.GetSystemProfile(this.Context, stockOrgId, "STK_StockParameter", "StockStartDate", null);
             if (value != null)
             {

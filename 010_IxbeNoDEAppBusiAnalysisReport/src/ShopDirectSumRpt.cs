@@ -8,16 +8,12 @@ using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
-using Kingdee.BOS.Core.Metadata.Util;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using IxbeNo.SCM.App.Core;
-using IxbeNo.SCM.App.Core.PER.Report;
 
-using IxbeNo.SCM.App.Stock.Report.Common;
-using IxbeNo.SCM.Contracts.Report;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -3,7 +3,6 @@ using Kingdee.BOS;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.ServiceHelper;
-using IxbeNo.SCM.Contracts.Report;
 using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.App.Data;
 

@@ -12,12 +12,10 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Text;
-using IxbeNo.DE.App.Common.Helper;
 using IxbeNo.Core.SCM;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.App;
 using System.Transactions;
-using IxbeNo.Core.Enums;
 namespace IxbeNo.DE.App.BusiAnalysis.Report
 {
     [Description("物料存储分布情况服务端插件"), DisplayName("物料存储分布情况")]

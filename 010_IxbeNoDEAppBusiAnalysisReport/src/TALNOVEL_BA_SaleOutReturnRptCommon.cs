@@ -238,7 +238,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             }
             else
             {
-                strRet = BOS.Resource.ResManager.LoadKDString("全部", "016053000000042", BOS.Resource.SubSystemType.REPORT);
+                strRet = Kingdee.BOS.Resource.ResManager.LoadKDString("全部", "016053000000042", Kingdee.BOS.Resource.SubSystemType.REPORT);
             }
             return strRet;
         }

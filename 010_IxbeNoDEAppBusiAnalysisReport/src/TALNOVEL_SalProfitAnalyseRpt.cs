@@ -2,8 +2,6 @@ using System.ComponentModel;
 using Kingdee.BOS.Core.Bill.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
-using Kingdee.BOS.Core.ReportFilter;
-using Kingdee.BOS.Core.ReportFilter.ParameterControl;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report
 {

@@ -13,8 +13,6 @@ using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Util;
-using IxbeNo.Core.HS.Common;
-using IxbeNo.Core.SCM.SplitTable;
 using Kingdee.BOS.Orm.DataEntity;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report

@@ -14,12 +14,8 @@ using Kingdee.BOS.Log;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Util;
-using IxbeNo.BD.Contracts;
-using IxbeNo.BD.Contracts.FIN;
 using IxbeNo.DE.Core;
 using IxbeNo.FIN.Core;
-using IxbeNo.SCM.App.Stock.Report;
-using IxbeNo.SCM.App.Stock.Report.StockRptEnums;
 using SummaryField = Kingdee.BOS.Core.Report.SummaryField;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report

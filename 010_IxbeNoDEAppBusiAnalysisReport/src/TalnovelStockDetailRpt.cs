@@ -18,7 +18,6 @@ using Kingdee.BOS.Resource;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Contracts;
 using IxbeNo.DE.Core;
-using IxbeNo.SCM.App.Stock.Report;
 using IxbeNo.SCM.App.Core;
 
 

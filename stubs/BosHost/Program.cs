@@ -10,6 +10,7 @@
 //   BosHost operation --form FORMID --op OPERATION --service "Ns.Class, Asm" [--validator "Ns.Class, Asm"]
 //                     [--pk VALUE ...] [--row "KEY=VALUE;KEY=VALUE" ...]
 //   BosHost report    --service "Ns.Class, Asm" [--form FILTERFORMID] [--filter KEY=VALUE[,VALUE...] ...]
+//                     [--filterstring "ADVANCED FILTER"]
 //   BosHost push      --source FORMID --target FORMID --plugin "Ns.Class, Asm" [--plugin ...] --row PK[:ENTRYPK] [--row ...]
 //                     [--map TARGETPROPERTY=SOURCEPROPERTY ...]
 //   BosHost install   --installer "Ns.Class, Asm"
@@ -217,6 +218,7 @@ namespace BosHost
         private static void Report(Host host, List<KeyValuePair<string, string>> options)
         {
             RptParams filter = host.ReportFilter(One(options, "form"), All(options, "filter").Select(Pair));
+            filter.FilterParameter.FilterString = One(options, "filterstring") ?? string.Empty;
             DataTable rows;
             try
             {

@@ -12,14 +12,11 @@ using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
-using Kingdee.BOS.Core.DB;
 using Kingdee.BOS.Core.BusinessFlow;
-using Kingdee.BOS.Core.Permission.FieldRule;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.List;
-using Kingdee.BOS.Cache.CacheHelper;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report.RptDetail
 {

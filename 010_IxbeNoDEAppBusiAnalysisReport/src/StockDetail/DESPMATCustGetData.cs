@@ -10,7 +10,6 @@ using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.ServiceHelper;
-using IxbeNo.SCM.App.Stock.Report;
 using Kingdee.BOS.Resource;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail

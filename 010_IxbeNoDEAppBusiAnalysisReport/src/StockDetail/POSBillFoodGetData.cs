@@ -2,7 +2,6 @@ using System;
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Resource;
-using IxbeNo.BD.App.STOCKREPORT;
 using System.Collections.Generic;
 using System.Text;
 using Kingdee.BOS.Util;

@@ -7,34 +7,19 @@ using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.List.PlugIn.Args;
 using Kingdee.BOS.Core.SqlBuilder;
 using Kingdee.BOS.App;
-using Kingdee.BOS.BusinessEntity.BillCommon;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Resource;
-using Kingdee.BOS.App.Param;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Filter.ClientModel;
-using Kingdee.BOS.Core.Filter;
-using Kingdee.BOS.Core.Interaction;
 using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.CommonFilter.PlugIn;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 
 using IxbeNo.Core.SCM;
-using IxbeNo.Core.SCM.Stock;
 
-using IxbeNo.CommonFilter.Core;
-using IxbeNo.CommonFilter.Core.FilterDialog;
 
 using IxbeNo.SCM.App.Core;
-using IxbeNo.SCM.App.Core.Filter;
-using IxbeNo.SCM.App.Stock;
-using IxbeNo.SCM.App.Stock.Report;
-using IxbeNo.SCM.MFG.Param;
-using IxbeNo.SCM.Stock.App.Report.ServicePlugIn.SubsidiaryLedgerStock;
-using IxbeNo.FIN.HS.App.Report.ServicePlugIn.SubsidiaryAccountBook;
 using Kingdee.BOS.App.Data;
-using IxbeNo.SCM.Stock.App.Report.ServicePlugIn.TransactionSummary;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
 {

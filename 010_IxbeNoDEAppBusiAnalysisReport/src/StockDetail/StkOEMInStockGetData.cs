@@ -8,7 +8,6 @@ using Kingdee.BOS.Log;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
-using IxbeNo.SCM.App.Stock.Report;
 using Kingdee.BOS.ServiceHelper;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail

@@ -6,7 +6,6 @@ using Kingdee.BOS.App;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Metadata.QueryElements;
 using Kingdee.BOS.Resource;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail

@@ -10,8 +10,6 @@ using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Report;
-using Kingdee.BOS.Core.Report.PlugIn.Args;
-using Kingdee.BOS.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Util;
 

@@ -19,6 +19,7 @@ namespace Kingdee.BOS.App
             { typeof(IDBService), () => new Kingdee.BOS.Host.PlatformDBService() },
             { typeof(IDraftService), () => new Kingdee.BOS.App.Core.DraftService() },
             { typeof(ITemporaryTableService), () => new Kingdee.BOS.Host.PlatformTemporaryTableService() },
+            { typeof(IPermissionService), () => new Kingdee.BOS.Host.PlatformPermissionService() },
         };
 
         public static T GetService<T>()

@@ -27,6 +27,10 @@ namespace Kingdee.BOS.Contracts.Report
         /// <summary>Set by a report that makes its work table itself.</summary>
         public bool IsCreateTempTableByPlugin { get; set; }
 
+        /// <summary>The rows of a paged report's page list (GetList), by their index; filled by the
+        /// host before it builds a page.</summary>
+        protected Dictionary<int, DataRow> CacheDataList { get; set; }
+
         /// <summary>The row-number expression the report orders its work table by: the report formats
         /// its order into it and selects it as the identity column.</summary>
         protected string KSQL_SEQ { get; set; }
@@ -61,7 +65,7 @@ namespace Kingdee.BOS.Contracts.Report
             return tableName;
         }
 
-        /// <summary>The rows of the work table.</summary>
+        /// <summary>The rows of the report: GetReportData.</summary>
         public virtual DataTable GetList(IRptParams filter)
         {
             return GetReportData(filter);

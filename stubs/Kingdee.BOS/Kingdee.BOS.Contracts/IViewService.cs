@@ -8,5 +8,6 @@ namespace Kingdee.BOS.Contracts
     public interface IViewService
     {
         DynamicObject[] LoadFromCache(Context ctx, object[] pkArray, DynamicObjectType type);
+        DynamicObject LoadSingle(Context ctx, object pk, DynamicObjectType type);
     }
 }

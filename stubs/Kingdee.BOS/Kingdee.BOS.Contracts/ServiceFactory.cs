@@ -16,6 +16,11 @@ namespace Kingdee.BOS.Contracts
             return new Kingdee.BOS.App.Core.DeleteService();
         }
 
+        public static IPermissionService GetPermissionService(Context ctx)
+        {
+            return GetService<IPermissionService>(ctx);
+        }
+
         public static void CloseService(object service)
         {
             var d = service as IDisposable;

@@ -1,5 +1,7 @@
 // Stand-in for the host platform: the filter chosen on a report or list filter form.
 using System;
+using System.Collections.Generic;
+using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Orm.DataEntity;
 
 namespace Kingdee.BOS.Core.CommonFilter
@@ -13,6 +15,9 @@ namespace Kingdee.BOS.Core.CommonFilter
             FilterString = string.Empty;
             GroupbyString = string.Empty;
             QuickFilterString = string.Empty;
+            ColumnInfo = new List<ColumnField>();
+            FilterRows = new List<FilterRow>();
+            SchemeEntity = new FilterSchemeEntity();
         }
 
         public string SortString { get; set; }
@@ -20,7 +25,11 @@ namespace Kingdee.BOS.Core.CommonFilter
         public string GroupbyString { get; set; }
         public string QuickFilterString { get; set; }
         public DynamicObject CustomFilter { get; set; }
-        /// <summary>The report columns chosen to be shown.</summary>
-        public System.Collections.Generic.List<Kingdee.BOS.Core.List.ColumnField> ColumnInfo { get; set; } = new System.Collections.Generic.List<Kingdee.BOS.Core.List.ColumnField>();
+        /// <summary>The columns chosen to show.</summary>
+        public List<ColumnField> ColumnInfo { get; set; }
+        /// <summary>The rows of the advanced filter.</summary>
+        public List<FilterRow> FilterRows { get; set; }
+        /// <summary>The saved filter scheme the filter came from.</summary>
+        public FilterSchemeEntity SchemeEntity { get; set; }
     }
 }

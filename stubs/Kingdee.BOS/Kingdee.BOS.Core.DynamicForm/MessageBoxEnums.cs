@@ -26,6 +26,7 @@ namespace Kingdee.BOS.Core.DynamicForm
     public enum ShowType
     {
         Floating = 1,
+        InCurrentForm = 2,
         MainNewTabPage = 3,
         Modal = 6,
         Embedded = 8

@@ -3,7 +3,7 @@ using System;
 
 namespace Kingdee.BOS.Core.Enums
 {
-    public static partial class BOSEnums
+    public partial class BOSEnums
     {
         public enum Enu_RoundType
         {

@@ -4,7 +4,7 @@ using System;
 
 namespace Kingdee.BOS.Core.Enums
 {
-    public static partial class BOSEnums
+    public partial class BOSEnums
     {
         /// <summary>What a flex (auxiliary) field's values are.</summary>
         public enum Enu_FlexValueType
@@ -26,12 +26,19 @@ namespace Kingdee.BOS.Core.Enums
         public enum Enu_SummaryType
         {
             NONE = 0,
+            NoSUMMARY = 0,
             SUM = 1,
             AVG = 2,
+            AGV = 2,
             MAX = 3,
             MIN = 4,
             COUNT = 5,
-            SQLAVG = 6
+            SQLAVG = 6,
+            AUTO = 7,
+            CUSTOMIZE = 8,
+            EXTEND = 9,
+            LIST = 10,
+            NotSupport = 11
         }
     }
 }

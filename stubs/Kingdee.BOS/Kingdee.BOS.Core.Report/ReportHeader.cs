@@ -1,7 +1,7 @@
 // Stand-in for the host platform: the columns of a report: key, caption, type, in order; a column
 // may hold child columns (a group of columns under one caption is added by AddChild()).
 using System;
-using System.Collections.Generic;
+using Kingdee.BOS.Core.List;
 
 namespace Kingdee.BOS.Core.Report
 {

@@ -11,6 +11,8 @@ namespace Kingdee.BOS.Core.Report
         {
             DecimalControlFieldList = new List<DecimalControlField>();
             IdentityFieldName = "FIDENTITYID";
+            DspInsteadColumnsInfo = new DspInsteadColumnsInfo();
+            GroupSummaryInfoData = new GroupSummaryInfo();
         }
 
         public ReportType ReportType { get; set; }
@@ -18,6 +20,10 @@ namespace Kingdee.BOS.Core.Report
         public LocaleValue ReportName { get; set; }
         public string DetailReportId { get; set; }
         public string BillKeyFieldName { get; set; }
+        /// <summary>Columns shown through other columns (id column to its name column).</summary>
+        public DspInsteadColumnsInfo DspInsteadColumnsInfo { get; set; }
+        /// <summary>The grouping the user chose for group summaries.</summary>
+        public GroupSummaryInfo GroupSummaryInfoData { get; set; }
         public string IdentityFieldName { get; set; }
         public string PrimaryKeyFieldName { get; set; }
         public string FormIdFieldName { get; set; }

@@ -25,7 +25,7 @@ namespace Kingdee.BOS.Host
             return DBUtils.Execute(ctx, sql);
         }
 
-        public void DeleteTemporaryTableName(Context ctx, string[] tableNames)
+        public void DeleteTemporaryTableName(Context ctx, params string[] tableNames)
         {
             foreach (string name in tableNames ?? new string[0]) DBUtils.DropSessionTemplateTable(ctx, name);
         }

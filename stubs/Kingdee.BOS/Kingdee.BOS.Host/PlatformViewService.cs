@@ -13,5 +13,10 @@ namespace Kingdee.BOS.Host
         {
             return BusinessDataServiceHelper.LoadFromCache(ctx, pkArray, type);
         }
+
+        public DynamicObject LoadSingle(Context ctx, object pk, DynamicObjectType type)
+        {
+            return BusinessDataServiceHelper.LoadSingle(ctx, pk, type, null);
+        }
     }
 }

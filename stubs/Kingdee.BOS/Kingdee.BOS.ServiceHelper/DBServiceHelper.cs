@@ -19,6 +19,11 @@ namespace Kingdee.BOS.ServiceHelper
             return DBUtils.ExecuteDynamicObject(ctx, strSQL, dynamicObjectType, propertyMap, cmdtype, parameters);
         }
 
+        public static DataSet ExecuteDataSet(Context ctx, string sql)
+        {
+            return DBUtils.ExecuteDataSet(ctx, sql);
+        }
+
         public static IDataReader ExecuteReader(Context ctx, string sql)
         {
             return DBUtils.ExecuteReader(ctx, sql, (SqlParam)null);

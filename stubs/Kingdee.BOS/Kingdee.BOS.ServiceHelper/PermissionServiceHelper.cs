@@ -16,9 +16,9 @@ namespace Kingdee.BOS.ServiceHelper
         }
 
         /// <summary>A function permission of a form: held, as the user holds it in the signed-in organisation.</summary>
-        public static Kingdee.BOS.Core.DynamicForm.PlugIn.Args.PermissionAuthResult FuncPermissionAuth(Context ctx, BusinessObject bizObject, string permissionItemId)
+        public static PermissionAuthResult FuncPermissionAuth(Context ctx, BusinessObject bizObject, string permissionItemId)
         {
-            return new Kingdee.BOS.Core.DynamicForm.PlugIn.Args.PermissionAuthResult { Passed = true };
+            return new PermissionAuthResult { Passed = true };
         }
 
         public static List<UserType> AbtainUserType(Context ctx)

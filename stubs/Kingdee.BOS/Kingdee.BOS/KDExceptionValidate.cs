@@ -7,5 +7,13 @@ namespace Kingdee.BOS
     public class KDExceptionValidate : KDException
     {
         public KDExceptionValidate(string code, string message) : base(code, message) { }
+
+        /// <summary>A validation failure of a named field or step: its code, caption and message.</summary>
+        public KDExceptionValidate(string code, string caption, string message) : base(code, message)
+        {
+            Caption = caption;
+        }
+
+        public string Caption { get; private set; }
     }
 }

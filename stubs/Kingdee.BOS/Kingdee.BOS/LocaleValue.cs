@@ -14,7 +14,7 @@ namespace Kingdee.BOS
             this[lcid] = value;
         }
 
-        public static explicit operator string(LocaleValue value)
+        public static implicit operator string(LocaleValue value)
         {
             return value == null ? null : value.ToString();
         }

@@ -475,7 +475,7 @@ namespace IxbeNo.DE.App.Dining.Report
         public override ReportHeader GetReportHeaders(IRptParams filter)
         {
             ReportHeader header = new ReportHeader();
-            List<SummaryField> list = filter.FilterParameter.ColumnInfo;
+            var list = filter.FilterParameter.ColumnInfo;
 
             header.AddChild("FOrgName", new LocaleValue(ResManager.LoadKDString("组织", "016032000000623", SubSystemType.TALNOVEL), base.Context.UserLocale.LCID));
             header.AddChild("FMainOrderId", new LocaleValue(ResManager.LoadKDString("主订单编码", "016032000000627", SubSystemType.TALNOVEL), base.Context.UserLocale.LCID));

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Data;
 using System.Text.RegularExpressions;
-using System.Dynamic;
 
 using Kingdee.BOS;
 using Kingdee.BOS.Core;
@@ -13,7 +12,6 @@ using Kingdee.BOS.Core.Bill.PlugIn;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Permission;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Metadata.ControlElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Orm.DataEntity;
@@ -468,7 +466,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         {
             StringBuilder strWhere = new StringBuilder();
             DynamicObject customFilter = filter.FilterParameter.CustomFilter;
-            DynamicObject parentDy = filter.GetParentReportFilter();
+            var parentDy = filter.GetParentReportFilter();
             //组织
             if (GetDataByKey(customFilter, "FOrgId").Length > 0)
             {

@@ -1,7 +1,7 @@
 // Stand-in for the host platform: the answer of a function permission check.
 using System;
 
-namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
+namespace Kingdee.BOS.Core.Permission
 {
     public class PermissionAuthResult
     {

@@ -1,0 +1,19 @@
+// Stand-in for the platform maker's standard modules: the supply chain's service factory.
+using System;
+using Kingdee.BOS;
+
+namespace IxbeNo.SCM.Contracts
+{
+    public static class ServiceFactory
+    {
+        public static ICommonService GetCommonService(Context ctx)
+        {
+            return new SystemProfileService();
+        }
+
+        public static IStartStockService GetStartStockService(Context ctx)
+        {
+            return new SystemProfileService();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the host platform: the permission service, as ServiceFactory serves it.
+using System;
+using Kingdee.BOS.Core.Permission;
+
+namespace Kingdee.BOS.Contracts
+{
+    public interface IPermissionService
+    {
+        PermissionAuthResult FuncPermissionAuth(Context ctx, BusinessObject bizObject, string permissionItemId);
+    }
+}

@@ -1,0 +1,131 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using Kingdee.BOS;
+using Kingdee.BOS.App.Data;
+using Kingdee.BOS.Contracts.Report;
+using Kingdee.BOS.Core.List;
+using Kingdee.BOS.Core.Report;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Orm.Metadata.DataEntity;
+using MySql.Data.MySqlClient;
+using Xunit;
+
+namespace BusiAnalysisReport.Tests
+{
+    /// <summary>The business analysis reports as BosHost's Host builds them, on the test database.</summary>
+    public class ReportJobTests
+    {
+        private const string Asm = ", IxbeNo.DE.App.BusiAnalysis.Report";
+
+        internal static BosHost.Host NewHost(params string[] sqlFiles)
+        {
+            Context ctx = BosHost.Host.ContextFromSettings();
+            DBUtils.Execute(new Context(), "CREATE DATABASE IF NOT EXISTS " + ctx.DBId);
+            foreach (string file in sqlFiles)
+            {
+                string text = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", file));
+                foreach (string stmt in text.Split(';'))
+                {
+                    string sql = string.Join("\n", stmt.Split('\n').Where(l => !l.TrimStart().StartsWith("--")));
+                    if (sql.Trim().Length > 0) DBUtils.Execute(ctx, sql);
+                }
+            }
+            return new BosHost.Host(ctx);
+        }
+
+        /// <summary>The accounting book and period of hs.sql, as the inventory accounting reports read them.</summary>
+        private static RptParams HsFilter()
+        {
+            var filter = new RptParams();
+            var custom = new DynamicObject(new DynamicObjectType("Filter"));
+            custom["ACCTGSYSTEMID_ID"] = 1L;
+            custom["ACCTGORGID_ID"] = 100001L;
+            custom["ACCTPOLICYID_ID"] = 1L;
+            custom["Year"] = 2024;
+            custom["Period"] = 3;
+            foreach (string key in new[] { "FACCTGRANGEID_DE", "FSTOCKID_DE", "FSTOCKORGID_DE", "FOwnerID_DE" })
+            {
+                custom[key] = new DynamicObjectCollection(new DynamicObjectType(key));
+            }
+            filter.FilterParameter.CustomFilter = custom;
+            return filter;
+        }
+
+        [Fact]
+        public void HsBillReportListsTheBooksRowsWithOutRowsNegated()
+        {
+            var host = NewHost("hs.sql");
+            RptParams filter = HsFilter();
+            filter.FilterParameter.CustomFilter["FIsInOutSumMinus"] = true;
+
+            DataTable rows = host.BuildReport("IxbeNo.DE.App.BusiAnalysis.Report.DE_HS_HSBillReport" + Asm, filter);
+
+            Assert.Equal(new[] { "IN-001", "OUT-001" }, rows.Rows.Cast<DataRow>().Select(r => (string)r["FBILLNO"]));
+            Assert.Equal(new[] { 10m, -4m }, rows.Rows.Cast<DataRow>().Select(r => Convert.ToDecimal(r["FBASEQTY"])));
+            Assert.Equal(new[] { 100m, -40m }, rows.Rows.Cast<DataRow>().Select(r => Convert.ToDecimal(r["FAMOUNT"])));
+            Assert.All(rows.Rows.Cast<DataRow>(), r => Assert.Equal("W01", r["FSTOCKNO"]));
+        }
+
+        [Fact]
+        public void HsBillReportExclusionStopsAtItsSqlServerDelete()
+        {
+            var host = NewHost("hs.sql");
+            RptParams filter = HsFilter();
+            filter.FilterParameter.CustomFilter["FIsInOutSumMinus"] = false;
+            var stock = new DynamicObject(new DynamicObjectType("Stock"));
+            stock["Number"] = "W01";
+            var chosen = new DynamicObject(new DynamicObjectType("FSTOCKID_DE"));
+            chosen["FSTOCKID_DE"] = stock;
+            ((DynamicObjectCollection)filter.FilterParameter.CustomFilter["FSTOCKID_DE"]).Add(chosen);
+
+            var e = Assert.Throws<MySqlException>(() => host.BuildReport("IxbeNo.DE.App.BusiAnalysis.Report.DE_HS_HSBillReport" + Asm, filter));
+            Assert.Contains("MERGE INTO", e.Message);
+        }
+
+        [Fact]
+        public void InOutStockDetailShowsTheStandardBalanceAndAddsTheCountColumns()
+        {
+            var host = NewHost("hs.sql");
+            var rpt = (SysReportBaseService)BosHost.Host.Create("IxbeNo.DE.App.BusiAnalysis.Report.DE_InOutStockDetail" + Asm);
+            rpt.Context = host.Context;
+            rpt.Initialize();
+
+            ReportHeader header = rpt.GetReportHeaders(HsFilter());
+
+            var groups = header.GetChilds().Where(h => h.Childs.Count > 0).Select(h => (string)h.Caption).ToList();
+            Assert.Equal(new[] { "收入", "发出", "标准结存", "盘盈", "盘亏", "盈亏", "实际结存" }, groups);
+            Assert.Contains(rpt.ReportProperty.DecimalControlFieldList, d => d.ByDecimalControlFieldName == "FYKAMOUNT" && d.DecimalControlFieldName == "FDIGITS");
+        }
+
+        [Theory]
+        [InlineData("1", "FSuppliorNumber = 'S001'", "【供应商】仅在单据类型为采购订单时才可作为条件，请确认!")]
+        [InlineData("3", "FRemarks = 'x'", "【备注】仅在单据类型为要货申请汇总单时才可作为条件，请确认!")]
+        [InlineData("3", "FSuppliorNumber = 'S001'", null)]
+        public void PickListRefusesAnAdvancedConditionItsBillTypeHasNoColumnFor(string billType, string advanced, string refusal)
+        {
+            var host = NewHost();
+            var filter = new RptParams();
+            var custom = new DynamicObject(new DynamicObjectType("Filter"));
+            custom["RptType"] = "2";
+            custom["PickOrgId_Id"] = "100001";
+            custom["SourceBillType"] = billType;
+            custom["DateType"] = "1";
+            filter.FilterParameter.CustomFilter = custom;
+            filter.FilterParameter.FilterString = advanced;
+
+            Exception e = Record.Exception(() => host.BuildReport("IxbeNo.DE.App.BusiAnalysis.Report.DE_CD_PickListRpt" + Asm, filter));
+
+            if (refusal != null)
+            {
+                Assert.IsType<KDExceptionValidate>(e);
+                Assert.Equal(refusal, e.Message);
+            }
+            else
+            {
+                Assert.IsNotType<KDExceptionValidate>(e);
+            }
+        }
+    }
+}
