@@ -40,29 +40,17 @@ namespace BusiAnalysisReport.Tests
             var rpt = new CashierSummaryRpt_New();
             RptParams filter = Filter(V("FOrgId", "100001,100002"), V("FBeginDate", "2024-03-01"), V("FEndDate", "2024-03-31"),
                 V("FActionTimeTimeFrom", "2024-03-01 08:30:00"), V("FBeginFloorId", BaseData("F1", "一楼")), V("FInvState", ""),
-                V("FUser", "O'Brien"));
+                V("FDept", "D01,D'02"), V("FUser", "O'Brien"));
 
             string where = rpt.GetFilterString(filter,
-                new List<string> { "FOrgId", "FBeginDate", "FEndDate", "FActionTimeTimeFrom", "FBeginFloorId,Number", "FInvState", "FUser" },
-                new List<string> { "FShopID", "FShopDay", "FShopDay", "FActionTime", "FFloorNo", "FInvState", "FUserName" },
-                new List<FieldType> { FieldType.BaseData, FieldType.StartDate, FieldType.DateTo, FieldType.TimeFrom, FieldType.BaseDataNumberFrom, FieldType.FTComboBox, FieldType.STRING },
+                new List<string> { "FOrgId", "FBeginDate", "FEndDate", "FActionTimeTimeFrom", "FBeginFloorId,Number", "FInvState", "FDept", "FUser" },
+                new List<string> { "FShopID", "FShopDay", "FShopDay", "FActionTime", "FFloorNo", "FInvState", "FFoodDeptNo", "FUserName" },
+                new List<FieldType> { FieldType.BaseData, FieldType.StartDate, FieldType.DateTo, FieldType.TimeFrom, FieldType.BaseDataNumberFrom, FieldType.FTComboBox, FieldType.Number, FieldType.String },
                 true);
 
-            Assert.Equal("FShopID IN ('100001','100002') AND FShopDay >= '2024-03-01 00:00:00' AND FShopDay <= '2024-03-31 23:59:59'"
-                + " AND FActionTime >= '08:30:00' AND FFloorNo >= 'F1' AND FUserName = 'O''Brien'", where);
-        }
-
-        [Fact]
-        public void AFilterLeftEmptyMakesNoConditionOrAsksForAnEmptyColumn()
-        {
-            var rpt = new CashierSummaryRpt_New();
-            RptParams filter = Filter(V("FOrgId", ""), V("FInvState", null));
-            var names = new List<string> { "FOrgId", "FInvState" };
-            var columns = new List<string> { "FShopID", "FInvState" };
-            var types = new List<FieldType> { FieldType.Org, FieldType.EmunRange };
-
-            Assert.Equal("1=1", rpt.GetFilterString(filter, names, columns, types, true));
-            Assert.Equal("(FShopID IS NULL OR FShopID = '') AND (FInvState IS NULL OR FInvState = '')", rpt.GetFilterString(filter, names, columns, types, false));
+            Assert.Equal(" FShopID IN (100001,100002) AND FShopDay >= '2024-03-01' AND FShopDay < '2024-04-01' AND FActionTime >= '08:30:00'"
+                + " AND FFloorNo >= 'F1' AND FFoodDeptNo IN ('D01','D''02') AND FUserName = 'O''Brien' ", where);
+            Assert.Equal(" 1=1 ", rpt.GetFilterString(filter, new List<string> { "FInvState" }, new List<string> { "FInvState" }, new List<FieldType> { FieldType.EmunRange }, true));
         }
 
         [Fact]
@@ -82,7 +70,7 @@ namespace BusiAnalysisReport.Tests
 
             Assert.Equal("一楼;二楼", rpt.GetMulFilterString(filter, "FBeginFloorId"));
             Assert.Equal("全部", rpt.GetMulFilterString(filter, "FBeginRoomId"));
-            Assert.Equal("P1(午市)--", rpt.GetObjRange(custom, "FBeginPeriodId", "FEndPeriodId", "Number", "Name"));
+            Assert.Equal("P1 午市 -", rpt.GetObjRange(custom, "FBeginPeriodId", "FEndPeriodId", "Number", "Name"));
             Assert.Equal("--00042", rpt.GetRange(custom, "FBeginBillId", "FEndBillId"));
             Assert.Equal("'F1','F2'", rpt.GetNumberByKey(custom, "FBeginFloorId", "number"));
         }

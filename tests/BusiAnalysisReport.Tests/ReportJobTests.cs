@@ -61,6 +61,8 @@ namespace BusiAnalysisReport.Tests
             filter.FilterParameter.CustomFilter["FIsInOutSumMinus"] = true;
 
             DataTable rows = host.BuildReport("IxbeNo.DE.App.BusiAnalysis.Report.DE_HS_HSBillReport" + Asm, filter);
+            rows.DefaultView.Sort = "FIDENTITYID";
+            rows = rows.DefaultView.ToTable();
 
             Assert.Equal(new[] { "IN-001", "OUT-001" }, rows.Rows.Cast<DataRow>().Select(r => (string)r["FBILLNO"]));
             Assert.Equal(new[] { 10m, -4m }, rows.Rows.Cast<DataRow>().Select(r => Convert.ToDecimal(r["FBASEQTY"])));
@@ -112,6 +114,7 @@ namespace BusiAnalysisReport.Tests
             custom["PickOrgId_Id"] = "100001";
             custom["SourceBillType"] = billType;
             custom["DateType"] = "1";
+            custom["OrgId"] = "";
             filter.FilterParameter.CustomFilter = custom;
             filter.FilterParameter.FilterString = advanced;
 
