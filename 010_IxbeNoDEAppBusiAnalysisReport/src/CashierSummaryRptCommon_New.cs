@@ -5,6 +5,7 @@ using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Contracts.Report;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Report;
+using Kingdee.BOS.KDThread;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;

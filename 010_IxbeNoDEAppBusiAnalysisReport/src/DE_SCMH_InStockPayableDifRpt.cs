@@ -4,6 +4,7 @@ using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.List;
+using Kingdee.BOS.Core.Metadata.ControlElement;
 using Kingdee.BOS.Core.Metadata;
 using System;
 using System.Collections.Generic;

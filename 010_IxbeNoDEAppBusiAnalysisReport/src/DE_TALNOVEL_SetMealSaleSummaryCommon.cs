@@ -20,6 +20,7 @@ using IxbeNo.BD.ServiceHelper;
 using IxbeNo.Core.BD;
 using IxbeNo.Core.SCM;
 using IxbeNo.FIN.App.Core;
+using IxbeNo.FIN.ServiceHelper;
 using IxbeNo.SCM.App;
 using IxbeNo.SCM.Common;
 using IxbeNo.SCM.Contracts;

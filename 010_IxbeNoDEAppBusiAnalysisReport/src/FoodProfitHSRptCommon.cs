@@ -286,7 +286,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         {
             // Only tmpRptTbl is released here. The other temporary table names held by this class
             // are not passed to the service.
-            IDBService dbSvr = ServiceHelper.GetService<IDBService>();
+            IDBService dbSvr = Kingdee.BOS.App.ServiceHelper.GetService<IDBService>();
             dbSvr.DeleteTemporaryTableName(Context, new string[] { this.tmpRptTbl });
         }
     }

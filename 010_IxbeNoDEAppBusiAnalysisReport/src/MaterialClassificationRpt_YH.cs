@@ -10,6 +10,7 @@ using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Core.Metadata.ControlElement;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Metadata.FormElement;
@@ -29,6 +30,7 @@ using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.Permission;
 using Kingdee.BOS.Log;
+using Kingdee.BOS.KDThread;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report
 {

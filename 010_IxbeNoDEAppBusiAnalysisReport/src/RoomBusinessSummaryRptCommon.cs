@@ -9,6 +9,7 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.JSON;
+using Kingdee.BOS.KDThread;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
@@ -293,7 +294,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         protected void DropTmpTbl()
         {
             //删除临时表
-            IDBService dbService = ServiceHelper.GetService<IDBService>();
+            IDBService dbService = Kingdee.BOS.App.ServiceHelper.GetService<IDBService>();
             // Only the table named in tmpRptTbl is released here.
             dbService.DeleteTemporaryTableName(this.Context, new[] { tmpRptTbl });
         }

@@ -15,6 +15,7 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.App;
+using Kingdee.BOS.KDThread;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;

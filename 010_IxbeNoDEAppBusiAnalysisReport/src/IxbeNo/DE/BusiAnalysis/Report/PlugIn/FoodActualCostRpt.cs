@@ -12,6 +12,7 @@ using Kingdee.BOS.Core.Bill.PlugIn;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Permission;
 using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Core.Metadata.ControlElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Orm.DataEntity;
