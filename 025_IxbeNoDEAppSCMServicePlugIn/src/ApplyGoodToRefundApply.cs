@@ -39,7 +39,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
             if (dynamicObjectCollection.Count > 0)
             {
                 List<string> srcBillNoList = dynamicObjectCollection.Select(p => p.GetDynamicValue<string>("FBILLNO", null)).ToList();
-                throw new BOS.KDException("", $"仅支持部分退款，门店要货申请单{string.Join(",",srcBillNoList)}未下推配送出库单，不允许下推!");
+                throw new Kingdee.BOS.KDException("", $"仅支持部分退款，门店要货申请单{string.Join(",",srcBillNoList)}未下推配送出库单，不允许下推!");
             }
         }
         public override void AfterConvert(AfterConvertEventArgs e)
@@ -126,7 +126,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
             catch(Exception ex)
             {
                 // Any failure is rethrown with only its message, which aborts the conversion.
-                throw new BOS.KDException("", $"门店要货申请单下推退款申请单转换插件错误，原因：{ex.Message}!");
+                throw new Kingdee.BOS.KDException("", $"门店要货申请单下推退款申请单转换插件错误，原因：{ex.Message}!");
             }
         }
         /// <summary>

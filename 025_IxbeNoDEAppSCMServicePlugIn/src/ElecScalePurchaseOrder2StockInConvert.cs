@@ -38,7 +38,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
                 // blocks manual pushes and pushes triggered by approval.
                 if (elecData == null || elecData.Count == 0)
                 {
-                    throw new BOS.KDException("", "当前设置了【电子秤数据生成单据（采购订单下推采购入库单）】参数，采购订单不能手工下推生成采购入库单或者审核自动生成采购入库单，请检查!");
+                    throw new Kingdee.BOS.KDException("", "当前设置了【电子秤数据生成单据（采购订单下推采购入库单）】参数，采购订单不能手工下推生成采购入库单或者审核自动生成采购入库单，请检查!");
                 }
                 // The entries are copied into an array first, so removing rows while looping does
                 // not disturb the iteration.
@@ -61,7 +61,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
             }
             catch(Exception ex)
             {
-                throw new BOS.KDException("", $"电子秤数据采购订单下推采购入库单单据转换错误，原因：{ex.Message}!");
+                throw new Kingdee.BOS.KDException("", $"电子秤数据采购订单下推采购入库单单据转换错误，原因：{ex.Message}!");
             }
         }
         /// <summary>
@@ -80,7 +80,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
                 DynamicObjectCollection elecData = ElecScaleDataServiceHelper.GetElecScaleDataDetail(base.Context, "PUR_PurchaseOrder", "STK_InStock");
                 if (elecData == null || elecData.Count == 0)
                 {
-                    throw new BOS.KDException("", "当前设置了【电子秤数据生成单据（采购订单下推采购入库单）】参数，采购订单不能手工下推生成采购入库单或者审核自动生成采购入库单，请检查!");
+                    throw new Kingdee.BOS.KDException("", "当前设置了【电子秤数据生成单据（采购订单下推采购入库单）】参数，采购订单不能手工下推生成采购入库单或者审核自动生成采购入库单，请检查!");
                 }
                 ExtendedDataEntity[] entrys = e.TargetExtendedDataEntities.FindByEntityKey("FInStockEntry");
                 foreach (var entry in entrys)
@@ -102,7 +102,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
             catch (Exception ex)
             {
 
-                throw new BOS.KDException("", $"电子秤数据采购订单下推采购入库单单据转换错误，原因：{ex.Message}!");
+                throw new Kingdee.BOS.KDException("", $"电子秤数据采购订单下推采购入库单单据转换错误，原因：{ex.Message}!");
             }
         }
         /// <summary>
@@ -140,7 +140,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
                 DynamicObjectCollection elecData = ElecScaleDataServiceHelper.GetElecScaleDataDetail(base.Context, "PUR_PurchaseOrder", "STK_InStock");
                 if (elecData == null || elecData.Count == 0)
                 {
-                    throw new BOS.KDException("", "当前设置了【电子秤数据生成单据（采购订单下推采购入库单）】参数，采购订单不能手工下推生成采购入库单或者审核自动生成采购入库单，请检查!");
+                    throw new Kingdee.BOS.KDException("", "当前设置了【电子秤数据生成单据（采购订单下推采购入库单）】参数，采购订单不能手工下推生成采购入库单或者审核自动生成采购入库单，请检查!");
                 }
                 foreach (ExtendedDataEntity extended in extendedDataEntitys)
                 {
@@ -165,7 +165,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
             catch (Exception ex)
             {
 
-                throw new BOS.KDException("", $"电子秤数据采购订单下推采购入库单单据转换错误，原因：{ex.Message}!");
+                throw new Kingdee.BOS.KDException("", $"电子秤数据采购订单下推采购入库单单据转换错误，原因：{ex.Message}!");
             }
         }
     }

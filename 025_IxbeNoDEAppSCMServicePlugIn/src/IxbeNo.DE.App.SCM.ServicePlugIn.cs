@@ -18,7 +18,6 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
     using Kingdee.BOS.Core.Metadata;
     using Kingdee.BOS.Core.SqlBuilder;
     using Kingdee.BOS.Core.Validation;
-    using Kingdee.BOS.DataEntity;
     using Kingdee.BOS.Orm;
     using Kingdee.BOS.Orm.DataEntity;
     using Kingdee.BOS.ServiceHelper;
@@ -76,12 +75,10 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.POSSalesBill
     using Kingdee.BOS.Core.Metadata;
     using Kingdee.BOS.Core.SqlBuilder;
     using Kingdee.BOS.Core.Validation;
-    using Kingdee.BOS.DataEntity;
     using Kingdee.BOS.Orm;
     using Kingdee.BOS.Orm.DataEntity;
     using Kingdee.BOS.ServiceHelper;
     using Kingdee.BOS.Util;
-    using IxbeNo.Core.SCM.SourceRelation;
     using IxbeNo.DE.Common;
     using IxbeNo.DE.Contracts;
     using IxbeNo.DE.ServiceHelper;

@@ -14,9 +14,9 @@ using System.Linq;
 namespace IxbeNo.DE.App.SCM.ServicePlugIn
 {
     [Description("盘点方案保存校验")]
-    public class STK_StockCountSchemeSave : BOS.Core.DynamicForm.PlugIn.AbstractOperationServicePlugIn
+    public class STK_StockCountSchemeSave : Kingdee.BOS.Core.DynamicForm.PlugIn.AbstractOperationServicePlugIn
     {
-        public override void OnAddValidators(BOS.Core.DynamicForm.PlugIn.Args.AddValidatorsEventArgs e)
+        public override void OnAddValidators(Kingdee.BOS.Core.DynamicForm.PlugIn.Args.AddValidatorsEventArgs e)
         {
             POSSalesBillValidator validator = new POSSalesBillValidator();
             validator.AlwaysValidate = true;
@@ -87,7 +87,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
                 return string.Empty;
             }
 
-            private DateTime GetBackDate(BOS.Core.ExtendedDataEntity dataEntity)
+            private DateTime GetBackDate(Kingdee.BOS.Core.ExtendedDataEntity dataEntity)
             {
                 var backupDateType = ((object)dataEntity["BackUpType"]).ToString();
                 DateTime date = DateTime.Now;

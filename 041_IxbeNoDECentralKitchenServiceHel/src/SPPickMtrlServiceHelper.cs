@@ -191,7 +191,7 @@ namespace IxbeNo.DE.CentralKitchen.ServiceHelper
         /// <summary>
         /// 获取基本单位和辅助单位数量互转倍数
         /// </summary>
-        public static decimal GetConvertTimes(Context ctx, long unit, long baseunit, long MaterialId)
+        public static decimal GetConvertTimes(Context ctx, long unit, long baseunit, long MaterialId = 0)
         {
             // The return value is a conversion multiplier between the unit and the base unit for
             // the material. For example, a factor of 12 would turn 3 units into 36 base units.

@@ -12,7 +12,6 @@ using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Metadata.FormElement;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.Enums;
-using IxbeNo.DE.FIN.HS.Common;
 using Kingdee.BOS.App;
 using Kingdee.BOS.App.Data;
 using System.ComponentModel;
@@ -21,7 +20,6 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Util;
-using Kingdee.BOS.SqlBuilder;
 
 namespace IxbeNo.DE.FIN.HS.App.Report
 {

@@ -52,7 +52,7 @@ namespace IxbeNo.DE.GM.Business.PlugIn
             base.EntityRowDoubleClick(e);
 
             // A double-click returns the ticked rows, not the row that was clicked.
-            View.ReturnToParentWindow(new BOS.Core.DynamicForm.FormResult(GetlistData()));
+            View.ReturnToParentWindow(new Kingdee.BOS.Core.DynamicForm.FormResult(GetlistData()));
             View.Close();
         }
         public override void BarItemClick(Kingdee.BOS.Core.DynamicForm.PlugIn.Args.BarItemClickEventArgs e)
@@ -64,7 +64,7 @@ namespace IxbeNo.DE.GM.Business.PlugIn
             switch (e.BarItemKey.ToUpperInvariant())
             {
                 case "TBRETURNDATA":
-                    View.ReturnToParentWindow(new BOS.Core.DynamicForm.FormResult(GetlistData()));
+                    View.ReturnToParentWindow(new Kingdee.BOS.Core.DynamicForm.FormResult(GetlistData()));
                     View.Close();
                     break;
 

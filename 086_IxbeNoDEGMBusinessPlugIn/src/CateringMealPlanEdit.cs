@@ -8,7 +8,6 @@ using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Metadata.DataEntity;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
@@ -30,6 +29,8 @@ using System.Data;
 using System.Globalization;
 using System.Linq;
 using CommonServiceHelper = IxbeNo.DE.ServiceHelper.CommonServiceHelper;
+using ExcelOperation = Kingdee.BOS.ServiceHelper.Excel.ExcelOperation;
+using SaveFileType = Kingdee.BOS.ServiceHelper.Excel.SaveFileType;
 
 using System.Text;
 

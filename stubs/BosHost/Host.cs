@@ -193,6 +193,14 @@ namespace BosHost
             return view;
         }
 
+        /// <summary>A saved bill as an operation gets it: its header row by key with its entries' rows.</summary>
+        public DynamicObject LoadDataEntity(string formId, object pkValue)
+        {
+            var model = new HostFormModel(Context, FormMetadataStore.Find(formId).BusinessInfo);
+            LoadBill(model, pkValue);
+            return model.DataObject;
+        }
+
         /// <summary>Puts a bill's saved rows into the model: the header's row by key, and each entry's
         /// rows (the entry table's rows of that header key, by entry key), column by field.</summary>
         private void LoadBill(HostFormModel model, object pkValue)
@@ -380,6 +388,12 @@ namespace BosHost
             foreach (var p in view.PlugIns) p.EntryButtonCellClick(e);
         }
 
+        /// <summary>The user ticks a row of a list: the bill of that key joins the selected rows.</summary>
+        public void SelectListRow(HostFormView view, string pkValue)
+        {
+            view.SelectedRowsInfo.Add(new ListSelectedRow(pkValue, null, 0, view.OpenParameter.FormId));
+        }
+
         /// <summary>A double click on a list row (the bill of that key becomes the selected row):
         /// ListRowDoubleClick; unless cancelled, the host opens the bill.</summary>
         public void DoubleClickListRow(HostFormView view, string pkValue)
@@ -478,8 +492,8 @@ namespace BosHost
         /// <summary>A push of source bills into target bills, as the host runs a conversion rule with
         /// its plug-ins: OnInSelectedRow (the chosen rows and their SQL condition), OnParseFilterOptions
         /// (a condition added to it), OnBeforeGetSourceData, the source bills read with both conditions,
-        /// OnBeforeGroupBy (the source property grouping bills, by default the key), one target bill a
-        /// group with the mapped values (target property = source property of the group's first bill),
+        /// OnGetSourceData (the rows read), OnBeforeGroupBy (the source property grouping bills, by default
+        /// the key), one target bill a group with the mapped values (target property = source property of the group's first bill),
         /// OnAfterFieldMapping, OnAfterCreateLink, AfterConvert. The result holds the target bills.</summary>
         public ConvertOperationResult Push(string sourceFormId, string targetFormId, IEnumerable<string> plugInTypes, IEnumerable<ListSelectedRow> selectedRows, IDictionary<string, string> fieldMap = null)
         {
@@ -504,6 +518,8 @@ namespace BosHost
             string filter = string.IsNullOrWhiteSpace(parse.FilterOptionsSQL) ? inSelected.InSelectedRowsSQL : "(" + inSelected.InSelectedRowsSQL + ") AND (" + parse.FilterOptionsSQL + ")";
             var sourceData = Kingdee.BOS.ServiceHelper.BusinessDataServiceHelper.Load(Context, source.BusinessInfo.GetDynamicObjectType(),
                 new Kingdee.BOS.Core.SqlBuilder.QueryBuilderParemeter { FormId = sourceFormId, FilterClauseWihtKey = filter }).ToList();
+            var got = new GetSourceDataEventArgs(sourceData);
+            foreach (var p in plugIns) p.OnGetSourceData(got);
             var groupBy = new BeforeGroupByEventArgs(sourceData, head.EntryPkFieldName);
             foreach (var p in plugIns) p.OnBeforeGroupBy(groupBy);
 
@@ -522,9 +538,11 @@ namespace BosHost
             return new ConvertOperationResult { TargetDataEntities = set.FindByEntityKey(targetHead) };
         }
 
-        /// <summary>Builds a report's data: Initialize, GetReportHeaders and GetReportTitles (the page's
-        /// columns and title lines), then BuilderReportSqlAndTempTable fills the work table the service
-        /// names (GetTableName), whose rows GetList reads; the work table is dropped afterwards.</summary>
+        /// <summary>Builds a report's data: Initialize, GetReportHeaders (the page's columns), then
+        /// BuilderReportSqlAndTempTable fills the work table the service names (GetTableName), then
+        /// GetReportTitles (the title lines, which may read what the build set; asked for even when the
+        /// build failed, whose error then stands before theirs), then GetList reads the rows; the work
+        /// table is dropped afterwards.</summary>
         public DataTable BuildReport(string serviceType, IRptParams filter, Action<ReportHeader, ReportTitles> laidOut = null)
         {
             var service = (SysReportBaseService)Create(serviceType);
@@ -534,9 +552,24 @@ namespace BosHost
             try
             {
                 ReportHeader headers = service.GetReportHeaders(filter);
-                ReportTitles titles = service.GetReportTitles(filter);
-                if (laidOut != null) laidOut(headers, titles);
-                service.BuilderReportSqlAndTempTable(filter, table);
+                bool built = false;
+                try
+                {
+                    service.BuilderReportSqlAndTempTable(filter, table);
+                    built = true;
+                }
+                finally
+                {
+                    ReportTitles titles = null;
+                    try
+                    {
+                        titles = service.GetReportTitles(filter);
+                    }
+                    catch (Exception) when (!built)
+                    {
+                    }
+                    if (laidOut != null) laidOut(headers, titles);
+                }
                 return service.GetList(filter);
             }
             finally

@@ -6,7 +6,7 @@
 //                     then, in order: [--set KEY=VALUE[@ROW]] [--f7 KEY[=ID][@ROW]] [--number KEY=NUMBER[@ROW]]
 //                     [--filterf7 KEY] [--button KEY] [--baritem KEY] [--entrybaritem KEY] [--treenode KEY=NODEID]
 //                     [--newrow ENTRY] [--deleterow ENTRY@ROW] [--rowdblclick ENTRY@ROW] [--cellclick KEY@ROW]
-//                     [--listdblclick PK] [--formop OPERATION] [--close]
+//                     [--select PK] [--listdblclick PK] [--formop OPERATION] [--close]
 //   BosHost operation --form FORMID --op OPERATION --service "Ns.Class, Asm" [--validator "Ns.Class, Asm"]
 //                     [--pk VALUE ...] [--row "KEY=VALUE;KEY=VALUE" ...]
 //   BosHost report    --service "Ns.Class, Asm" [--form FILTERFORMID] [--filter KEY=VALUE[,VALUE...] ...]
@@ -126,6 +126,7 @@ namespace BosHost
                         case "deleterow": host.DeleteEntryRow(view, key, row); break;
                         case "rowdblclick": host.DoubleClickEntryRow(view, key, row); break;
                         case "cellclick": host.ClickEntryButtonCell(view, key, row); break;
+                        case "select": host.SelectListRow(view, o.Value); break;
                         case "listdblclick": host.DoubleClickListRow(view, o.Value); break;
                         case "formop": view.InvokeFormOperation(o.Value); break;
                         case "close": host.CloseForm(view); break;
@@ -172,10 +173,7 @@ namespace BosHost
             var entities = new List<DynamicObject>();
             var pks = All(options, "pk").Cast<object>().ToArray();
             FormMetadata meta = FormMetadataStore.Find(formId);
-            if (pks.Length > 0)
-            {
-                entities.AddRange(BusinessDataServiceHelper.Load(host.Context, pks, meta.BusinessInfo.GetDynamicObjectType()));
-            }
+            entities.AddRange(pks.Select(pk => host.LoadDataEntity(formId, pk)));
             foreach (string row in All(options, "row"))
             {
                 var o = new DynamicObject(meta == null ? new DynamicObjectType(formId) : meta.BusinessInfo.GetDynamicObjectType());
@@ -225,7 +223,7 @@ namespace BosHost
                 rows = host.BuildReport(One(options, "service"), filter, (headers, titles) =>
                 {
                     foreach (ListHeader h in headers.Childs.SelectMany(c => c.Key == null ? c.Childs : new List<ListHeader> { c })) Console.WriteLine("column: {0} {1}", h.Key, h.Caption);
-                    foreach (ReportTitle t in titles) Console.WriteLine("title: {0} = {1}", t.TitleKey, t.TitleValue);
+                    foreach (ReportTitle t in titles ?? new ReportTitles()) Console.WriteLine("title: {0} = {1}", t.TitleKey, t.TitleValue);
                 });
             }
             finally

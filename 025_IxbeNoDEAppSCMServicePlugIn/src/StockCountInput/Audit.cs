@@ -9,9 +9,9 @@ using System.Linq;
 namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountInput
 {
     [Description("物料盘点作业表审核操作")]
-    public class Audit : BOS.Core.DynamicForm.PlugIn.AbstractOperationServicePlugIn
+    public class Audit : Kingdee.BOS.Core.DynamicForm.PlugIn.AbstractOperationServicePlugIn
     {
-        public override void OnPreparePropertys(BOS.Core.DynamicForm.PlugIn.Args.PreparePropertysEventArgs e)
+        public override void OnPreparePropertys(Kingdee.BOS.Core.DynamicForm.PlugIn.Args.PreparePropertysEventArgs e)
         {
             base.OnPreparePropertys(e);
             e.FieldKeys.Add("FId");
@@ -20,7 +20,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountInput
             e.FieldKeys.Add("FSource");
         }
 
-        public override void EndOperationTransaction(BOS.Core.DynamicForm.PlugIn.Args.EndOperationTransactionArgs e)
+        public override void EndOperationTransaction(Kingdee.BOS.Core.DynamicForm.PlugIn.Args.EndOperationTransactionArgs e)
         {
             base.EndOperationTransaction(e);
             foreach (var dataEntity in e.DataEntitys)

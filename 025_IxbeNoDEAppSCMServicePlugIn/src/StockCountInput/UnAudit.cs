@@ -11,14 +11,9 @@ using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.Validation;
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
-using Kingdee.BOS.Data;
 using Kingdee.BOS.Contracts;
-using Kingdee.BOS.KDThread;
 using IxbeNo.Core.SCM;
 using Kingdee.BOS.Orm;
-using IxbeNo.Core.SCM.BotpConvert;
-using IxbeNo.Core.Metadata;
-using IxbeNo.Core.Enums;
 
 namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountInput
 {

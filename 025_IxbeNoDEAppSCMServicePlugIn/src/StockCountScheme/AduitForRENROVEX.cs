@@ -8,7 +8,6 @@ using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Validation;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
-using IxbeNo.Core.SCM.BudgetStore.DataEntity;
 using IxbeNo.Core.SCM.STK;
 using IxbeNo.SCM.App.Core;
 using System;
@@ -74,7 +73,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountScheme
                     new SqlParam("@BeginDate", KDDbType.String, stockOrgDate.BeginDate.ToString()),
                     new SqlParam("@EndDate", KDDbType.String, stockOrgDate.EndDate.ToString())
                 };
-                DynamicObjectCollection dyBills = BOS.App.Data.DBUtils.ExecuteDynamicObject(ctx, chkMaxDateSql, null, null, System.Data.CommandType.Text, sqlParams);
+                DynamicObjectCollection dyBills = Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(ctx, chkMaxDateSql, null, null, System.Data.CommandType.Text, sqlParams);
                 if (dyBills != null && dyBills.Count > 0)
                 {
                     foreach (DynamicObject dyBill in dyBills)

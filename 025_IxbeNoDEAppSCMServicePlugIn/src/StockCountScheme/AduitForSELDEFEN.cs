@@ -81,14 +81,14 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountScheme
             var firstDate = startDate.Date;
             var nextMonthDate = firstDate.AddMonths(1);
             var sqlCount = $@"SELECT FID FROM T_STK_STKCOUNTINPUT WHERE FSOURCE=1 AND  FSTOCKORGID=@STOCKORGID AND FBACKUPDATE>=@STARTDATE AND FBACKUPDATE<@ENDDATA";
-            var sqlParams = new BOS.SqlParam[] {
-                  new BOS.SqlParam("@STOCKORGID", BOS.KDDbType.Int32, orgId),
-                  new BOS.SqlParam("@STARTDATE", BOS.KDDbType.DateTime, firstDate),
-                  new BOS.SqlParam("@ENDDATA", BOS.KDDbType.DateTime,nextMonthDate)
+            var sqlParams = new Kingdee.BOS.SqlParam[] {
+                  new Kingdee.BOS.SqlParam("@STOCKORGID", Kingdee.BOS.KDDbType.Int32, orgId),
+                  new Kingdee.BOS.SqlParam("@STARTDATE", Kingdee.BOS.KDDbType.DateTime, firstDate),
+                  new Kingdee.BOS.SqlParam("@ENDDATA", Kingdee.BOS.KDDbType.DateTime,nextMonthDate)
              };
             // Returns the first matching FID, or 0 when there is none, so any positive value means
             // a count already exists.
-            var ret = BOS.App.Data.DBUtils.ExecuteScalar(base.Context, sqlCount, (long)0, sqlParams);
+            var ret = Kingdee.BOS.App.Data.DBUtils.ExecuteScalar(base.Context, sqlCount, (long)0, sqlParams);
 
             return ret > 0;
         }

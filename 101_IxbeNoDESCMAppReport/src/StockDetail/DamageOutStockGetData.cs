@@ -4,10 +4,8 @@ using System.Text;
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Contracts.Report;
-using Kingdee.BOS.Core.Report.Column;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
-using Kingdee.BOS.Server;
 using IxbeNo.SCM.App.Stock.Report.StockDetail;
 
 namespace IxbeNo.DE.SCM.App.Report.StockDetail

@@ -1,8 +1,19 @@
 // Stand-in for the platform maker's standard modules: the finance module's common service helper:
-// an organization's default currency and exchange rate type, as the supply chain's helper reads them.
+// an organization's default currency and exchange rate type, as the supply chain's helper reads them;
+// over the finance common functions (IxbeNo.FIN.App.Core.CommonFunction) and the host database's
+// system profile (T_BAS_SYSTEMPROFILE: FCATEGORY = subsystem, FKEY, FVALUE per organisation,
+// accounting system and policy): a subsystem's ended initialisation (IsEndInitial = 1), its start
+// (StartYear, StartPeriod) and current (CurrentYear, CurrentPeriod) year and period. A year has the
+// periods 1 to 12.
 using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using IxbeNo.FIN.App.Core;
 using Kingdee.BOS;
+using Kingdee.BOS.App.Data;
 using Kingdee.BOS.JSON;
+using Kingdee.BOS.Orm.DataEntity;
 
 namespace IxbeNo.FIN.ServiceHelper
 {
@@ -12,6 +23,63 @@ namespace IxbeNo.FIN.ServiceHelper
         public static JSONObject GetDefCurrencyAndExchangeTypeByBizOrgID(Context ctx, long orgId, int acctType)
         {
             return IxbeNo.SCM.ServiceHelper.CommonServiceHelper.GetDefCurrencyAndExchangeTypeByBizOrgID(ctx, orgId);
+        }
+
+        public static long GetDefaultAccountSystemID(Context ctx)
+        {
+            return CommonFunction.GetDefaultAccountSystemID(ctx);
+        }
+
+        public static long GetMainOrgIDBySubOrgID(Context ctx, long orgId)
+        {
+            return CommonFunction.GetMainOrgIDBySubOrgID(ctx, orgId);
+        }
+
+        public static long GetDefaultAccountPolicyID(Context ctx, long mainOrgId, long acctSystemId)
+        {
+            return CommonFunction.GetDefaultAccountPolicyID(ctx, mainOrgId, acctSystemId);
+        }
+
+        /// <summary>The policies (FAcctPolicyID) whose subsystem initialisation has ended for the
+        /// accounting system and any of the organisations (ids separated by ',').</summary>
+        public static DynamicObjectCollection GetEndInitedPolicy(Context ctx, long acctSystemId, string acctOrgIds, string subSystem)
+        {
+            long[] orgs = acctOrgIds.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(long.Parse).ToArray();
+            var ps = orgs.Select((id, i) => new SqlParam("@Org" + i, KDDbType.Int64, id)).ToList();
+            ps.Add(new SqlParam("@SystemId", KDDbType.Int64, acctSystemId));
+            ps.Add(new SqlParam("@Category", KDDbType.String, subSystem));
+            string sql = string.Format(@"SELECT DISTINCT FACCTPOLICYID AS FAcctPolicyID FROM T_BAS_SYSTEMPROFILE
+                WHERE FCATEGORY = @Category AND FKEY = 'IsEndInitial' AND FVALUE = '1' AND FACCTSYSTEMID = @SystemId AND FORGID IN ({0})",
+                orgs.Length == 0 ? "NULL" : string.Join(",", ps.Take(orgs.Length).Select(p => p.Name)));
+            return DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, ps.ToArray());
+        }
+
+        /// <summary>The years from the subsystem's start year to its current one.</summary>
+        public static List<string> GetAcctYear(Context ctx, long acctSystemId, long orgId, long acctPolicyId, bool onlyStarted, string subSystem)
+        {
+            int start = Profile(ctx, acctSystemId, orgId, acctPolicyId, subSystem, "StartYear");
+            int current = Math.Max(start, Profile(ctx, acctSystemId, orgId, acctPolicyId, subSystem, "CurrentYear"));
+            if (start == 0) return new List<string>();
+            return Enumerable.Range(start, current - start + 1).Select(y => y.ToString()).ToList();
+        }
+
+        /// <summary>The periods of the year from the start period (in the start year) up to the current
+        /// one (in the current year; all twelve with onlyStarted false).</summary>
+        public static List<string> GetAccountPeriod(Context ctx, long acctSystemId, long orgId, long acctPolicyId, int year, bool onlyStarted, string subSystem)
+        {
+            int first = 1, last = 12;
+            if (year == Profile(ctx, acctSystemId, orgId, acctPolicyId, subSystem, "StartYear")) first = Profile(ctx, acctSystemId, orgId, acctPolicyId, subSystem, "StartPeriod");
+            if (onlyStarted && year == Profile(ctx, acctSystemId, orgId, acctPolicyId, subSystem, "CurrentYear")) last = Profile(ctx, acctSystemId, orgId, acctPolicyId, subSystem, "CurrentPeriod");
+            return first < 1 || last < first ? new List<string>() : Enumerable.Range(first, last - first + 1).Select(p => p.ToString()).ToList();
+        }
+
+        internal static int Profile(Context ctx, long acctSystemId, long orgId, long acctPolicyId, string category, string key)
+        {
+            string sql = @"SELECT FVALUE FROM T_BAS_SYSTEMPROFILE WHERE FCATEGORY = @Category AND FKEY = @Key
+                AND FORGID = @OrgId AND FACCTSYSTEMID = @SystemId AND FACCTPOLICYID = @PolicyId";
+            string value = DBUtils.ExecuteScalar<string>(ctx, sql, null, new SqlParam("@Category", KDDbType.String, category), new SqlParam("@Key", KDDbType.String, key),
+                new SqlParam("@OrgId", KDDbType.Int64, orgId), new SqlParam("@SystemId", KDDbType.Int64, acctSystemId), new SqlParam("@PolicyId", KDDbType.Int64, acctPolicyId));
+            return Convert.ToInt32(value ?? "0");
         }
     }
 }

@@ -1,8 +1,13 @@
 // Stand-in for the platform maker's standard modules: the supply chain's SQL helpers: the joins of a
 // report's rows to base data kept per using organisation (master id and using organisation of the
-// row's organisation) and to the views of multi-kind base data (kind and id).
+// row's organisation) and to the views of multi-kind base data (kind and id); the stock
+// organisations' last stock closing dates (T_STK_CLOSEPROFILE, category STK) and dropping a work table.
 using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
 using Kingdee.BOS;
+using Kingdee.BOS.App.Data;
 
 namespace IxbeNo.SCM.App.Core
 {
@@ -21,6 +26,25 @@ namespace IxbeNo.SCM.App.Core
             string sql = string.Format(" {0} JOIN {1} {2} ON {2}.FFORMID = {3}.{4} AND {2}.FITEMID = {3}.{5}", joinType, viewName, alias, mainAlias, typeFieldName, idFieldName);
             if (isUseOrg) sql += string.Format(" AND {0}.FUSEORGID = {1}.{2}", alias, mainAlias, orgFieldName);
             return sql + " ";
+        }
+
+        public static Dictionary<long, DateTime> GetStkCloseDate(Context ctx, List<long> orgIds)
+        {
+            var result = new Dictionary<long, DateTime>();
+            if (orgIds == null || orgIds.Count == 0) return result;
+            var ps = orgIds.Select((id, i) => new SqlParam("@Org" + i, KDDbType.Int64, id)).ToArray();
+            string sql = string.Format("SELECT FORGID, MAX(FCLOSEDATE) AS FCLOSEDATE FROM T_STK_CLOSEPROFILE WHERE FCATEGORY = 'STK' AND FORGID IN ({0}) GROUP BY FORGID",
+                string.Join(",", ps.Select(p => p.Name)));
+            foreach (var row in DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, ps))
+            {
+                result[Convert.ToInt64(row["FORGID"])] = Convert.ToDateTime(row["FCLOSEDATE"]);
+            }
+            return result;
+        }
+
+        public static void DropTmpTable(Context ctx, string tableName)
+        {
+            DBUtils.DropSessionTemplateTable(ctx, tableName);
         }
     }
 }

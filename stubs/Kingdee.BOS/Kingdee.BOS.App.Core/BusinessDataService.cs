@@ -13,7 +13,7 @@ namespace Kingdee.BOS.App.Core
         private static readonly Dictionary<string, int> last = new Dictionary<string, int>();
 
         /// <summary>One number per data object, in their order.</summary>
-        public List<BillNoInfo> GetBillNo(Context ctx, BusinessInfo info, DynamicObject[] dataObjects, Dictionary<string, object> options, string ruleId)
+        public List<BillNoInfo> GetBillNo(Context ctx, BusinessInfo info, DynamicObject[] dataObjects, Dictionary<string, object> options, string ruleId = null)
         {
             var result = new List<BillNoInfo>();
             string prefix = info.GetForm().Id + "-" + DateTime.Now.ToString("yyyyMMdd") + "-";

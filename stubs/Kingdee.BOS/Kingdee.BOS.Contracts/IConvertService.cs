@@ -10,5 +10,6 @@ namespace Kingdee.BOS.Contracts
     public interface IConvertService
     {
         ConvertOperationResult Push(Context ctx, PushArgs args, OperateOption option, bool isDraft);
+        ConvertOperationResult Push(Context ctx, IConvertPushArgs args, OperateOption option);
     }
 }

@@ -8,6 +8,7 @@ namespace Kingdee.BOS.Contracts
     public interface IDBService
     {
         IEnumerable<long> GetSequenceInt64(Context ctx, string tableName, int count);
+        IEnumerable<int> GetSequenceInt32(Context ctx, string tableName, int count);
         string CreateTemporaryTableName(Context ctx);
         void DeleteTemporaryTableName(Context ctx, params string[] tableNames);
         int Execute(Context ctx, string sql);

@@ -9,5 +9,6 @@ namespace Kingdee.BOS.Contracts
     {
         DynamicObject[] LoadFromCache(Context ctx, object[] pkArray, DynamicObjectType type);
         DynamicObject LoadSingle(Context ctx, object pk, DynamicObjectType type);
+        DynamicObject[] Load(Context ctx, string formId, System.Collections.Generic.List<Kingdee.BOS.Core.Metadata.SelectorItemInfo> selector, Kingdee.BOS.Core.Metadata.OQLFilter filter);
     }
 }

@@ -15,6 +15,7 @@ namespace Kingdee.BOS.Contracts
         {
             return new Kingdee.BOS.App.Core.DeleteService();
         }
+        public static IViewService GetViewService(Context ctx) { return GetService<IViewService>(ctx); }
 
         public static IPermissionService GetPermissionService(Context ctx)
         {

@@ -7,13 +7,10 @@ using Kingdee.BOS.Core.Metadata;
 
 namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 {
-    public class EndOperationTransactionArgs : EventArgs
+    public class EndOperationTransactionArgs : OperationTransactionArgs
     {
-        public EndOperationTransactionArgs(DynamicObject[] dataEntitys)
+        public EndOperationTransactionArgs(DynamicObject[] dataEntitys) : base(dataEntitys)
         {
-            DataEntitys = dataEntitys;
         }
-
-        public DynamicObject[] DataEntitys { get; set; }
     }
 }

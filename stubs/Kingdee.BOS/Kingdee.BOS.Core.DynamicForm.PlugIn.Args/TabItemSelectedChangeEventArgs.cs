@@ -17,5 +17,7 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public string Key { get; set; }
         public int TabIndex { get; set; }
+        /// <summary>The key of the tab chosen.</summary>
+        public string TabKey { get; set; }
     }
 }

@@ -1,6 +1,8 @@
-// Stand-in for the host platform: the editor of a drop-down field; keeps the items a plug-in sets.
+// Stand-in for the host platform: the editor of a drop-down field; keeps the items a plug-in sets (and
+// shows their values among its settings).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Kingdee.BOS.Core.Metadata;
 
 namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
@@ -17,6 +19,7 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
         public void SetComboItems(List<EnumItem> items)
         {
             Items = items ?? new List<EnumItem>();
+            CustomProperties["items"] = string.Join(",", Items.Select(i => i.Value));
         }
     }
 }

@@ -1,7 +1,9 @@
 // Stand-in for the host platform: the grid of an entry. The stand-in draws nothing: the focused and
-// selected row is the model's current row of the entry; headers and focus settings are kept.
+// selected row is the model's current row of the entry; headers, focus settings, row colours and
+// sorting are kept.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
 {
@@ -30,6 +32,17 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
         public int[] GetSelectedRows()
         {
             return Model == null || Model.GetEntryRowCount(Key) == 0 ? new int[0] : new[] { GetFocusRowIndex() };
+        }
+
+        /// <summary>Rows given a background colour (row, colour such as #FF0000).</summary>
+        public void SetRowBackcolor(List<KeyValuePair<int, string>> rowColors)
+        {
+            foreach (var rc in rowColors) CustomProperties["backcolor[" + rc.Key + "]"] = rc.Value;
+        }
+
+        public void SetSort(List<KeyValuePair<string, EntryGridFieldSortOrder>> sortFields)
+        {
+            CustomProperties["sort"] = string.Join(",", sortFields.Select(s => s.Key + " " + s.Value));
         }
 
         public void UpdateHeader(string fieldKey, string caption)

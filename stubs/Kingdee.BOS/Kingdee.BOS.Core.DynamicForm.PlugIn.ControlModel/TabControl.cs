@@ -19,6 +19,12 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
 
         public List<string> HiddenItems { get; private set; }
 
+        /// <summary>Whether choosing a tab raises TabItemSelectedChange on the plug-ins.</summary>
+        public void SetFireSelChanged(bool fire)
+        {
+            CustomProperties["FireSelChanged"] = fire;
+        }
+
         public void HideTabItem(string key)
         {
             HiddenItems.Add(key);

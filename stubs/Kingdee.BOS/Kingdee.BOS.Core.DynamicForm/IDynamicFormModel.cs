@@ -18,6 +18,11 @@ namespace Kingdee.BOS.Core.DynamicForm
         void SetValue(string key, object value);
         void SetValue(string key, object value, int row);
         void SetItemValueByID(string key, object id, int row);
+        /// <summary>Values set between BeginIniti and EndIniti raise no DataChanged.</summary>
+        void BeginIniti();
+        void EndIniti();
+        /// <summary>The id of a base data field's object (of its first row when several); 0 when empty.</summary>
+        long GetBaseDataID(string key, int row);
         int GetEntryRowCount(string entryKey);
         void CreateNewEntryRow(string entryKey);
         void CreateNewEntryRow(Entity entity, int row, DynamicObject rowData);

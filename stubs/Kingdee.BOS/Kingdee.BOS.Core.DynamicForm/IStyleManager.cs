@@ -8,5 +8,6 @@ namespace Kingdee.BOS.Core.DynamicForm
         void SetEnabled(string key, string reason, bool enabled);
         /// <summary>Sets a field enabled or not on one entry row.</summary>
         void SetEnabled(string key, object row, string reason, bool enabled);
+        void SetVisible(string key, string reason, bool visible);
     }
 }

@@ -29,6 +29,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         InCurrentForm = 2,
         MainNewTabPage = 3,
         Modal = 6,
+        InContainer = 7,
         Embedded = 8
     }
 }

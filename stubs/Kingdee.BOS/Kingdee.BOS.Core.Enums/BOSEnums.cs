@@ -30,6 +30,7 @@ namespace Kingdee.BOS.Core.Enums
             SUM = 1,
             AVG = 2,
             AGV = 2,
+            AVERAGE = 2,
             MAX = 3,
             MIN = 4,
             COUNT = 5,
@@ -38,7 +39,10 @@ namespace Kingdee.BOS.Core.Enums
             CUSTOMIZE = 8,
             EXTEND = 9,
             LIST = 10,
-            NotSupport = 11
+            NotSupport = 11,
+            /// <summary>Summed by the report's own expression (GetSummaryColumsSQL).</summary>
+            CUSTOM = 8,
+            SELFDEFINE = 8
         }
     }
 }

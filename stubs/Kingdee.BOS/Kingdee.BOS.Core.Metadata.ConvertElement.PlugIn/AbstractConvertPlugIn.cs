@@ -16,6 +16,7 @@ namespace Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn
         public virtual void OnParseFilterOptions(ParseFilterOptionsEventArgs e) { }
         public virtual void OnBeforeGetSourceData(BeforeGetSourceDataEventArgs e) { }
         public virtual void OnBeforeGroupBy(BeforeGroupByEventArgs e) { }
+        public virtual void OnGetSourceData(GetSourceDataEventArgs e) { }
         public virtual void OnAfterFieldMapping(AfterFieldMappingEventArgs e) { }
         public virtual void OnAfterCreateLink(CreateLinkEventArgs e) { }
         public virtual void AfterConvert(AfterConvertEventArgs e) { }

@@ -5,7 +5,7 @@ using Kingdee.BOS.Core.List;
 
 namespace Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs
 {
-    public class PushArgs
+    public class PushArgs : IConvertPushArgs
     {
         public PushArgs(ConvertRuleElement convertRule, ListSelectedRow[] selectedRows)
         {

@@ -1,6 +1,7 @@
 // Stand-in for the host platform: a field of a form entity.
 using System;
 using Kingdee.BOS.Core.Metadata.EntityElement;
+using Kingdee.BOS.Orm.Metadata.DataEntity;
 
 namespace Kingdee.BOS.Core.Metadata.FieldElement
 {
@@ -11,5 +12,17 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
         public string FieldName { get; set; }
         public LocaleValue Name { get; set; }
         public Entity Entity { get; set; }
+
+        /// <summary>The key of the field's entity.</summary>
+        public string EntityKey
+        {
+            get { return Entity == null ? null : Entity.Key; }
+        }
+
+        /// <summary>The property of the field on its entity's objects.</summary>
+        public DynamicProperty DynamicProperty
+        {
+            get { return Entity == null ? null : Entity.DynamicObjectType.Properties[PropertyName]; }
+        }
     }
 }

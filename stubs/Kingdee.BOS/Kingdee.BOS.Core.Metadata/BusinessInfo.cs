@@ -78,5 +78,10 @@ namespace Kingdee.BOS.Core.Metadata
         {
             return Entrys.Count == 0 ? new DynamicObjectType(form.Id) : Entrys[0].DynamicObjectType;
         }
+
+        public Kingdee.BOS.Core.Metadata.QueryElement.QueryInfo GetQueryInfo()
+        {
+            return new Kingdee.BOS.Core.Metadata.QueryElement.QueryInfo(this);
+        }
     }
 }

@@ -6,6 +6,7 @@ namespace Kingdee.BOS.Core.Metadata
     [Serializable]
     public class OQLFilterHeadEntityItem
     {
+        public string EntityKey { get; set; }
         public string FilterString { get; set; }
     }
 }

@@ -15,6 +15,7 @@ namespace Kingdee.BOS.Core.Report
         REPORTTYPE_MOVE = 2,
         REPORTTYPE_SUMMARY = 4,
         REPORT_LIST = 5,
-        REPORTTYPE_LIST = 5
+        REPORTTYPE_LIST = 5,
+        REPORT_MOVE = 2
     }
 }

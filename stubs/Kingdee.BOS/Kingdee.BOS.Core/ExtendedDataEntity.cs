@@ -18,6 +18,12 @@ namespace Kingdee.BOS.Core
         public int DataEntityIndex { get; set; }
         public int RowIndex { get; set; }
 
+        /// <summary>The bill number of the data entity (empty when it has none).</summary>
+        public string BillNo
+        {
+            get { return DataEntity.DynamicObjectType.Properties.Contains("BillNo") ? Convert.ToString(DataEntity["BillNo"]) : string.Empty; }
+        }
+
         public object this[string propertyName]
         {
             get { return DataEntity[propertyName]; }

@@ -109,12 +109,33 @@ namespace Kingdee.BOS.Host
             if (!(field is BaseDataField)) value = o[property];
             ValuesSet.Add(string.Format("{0}{1} = {2}", key, row >= 0 ? "[" + row + "]" : string.Empty, Shown(value)));
             if (old != Shown(value)) DataChanged = true;
-            if (ValueChanged != null && old != Shown(value)) ValueChanged(key, value, oldValue, row);
+            if (ValueChanged != null && initiating == 0 && old != Shown(value)) ValueChanged(key, value, oldValue, row);
+        }
+
+        private int initiating;
+
+        public void BeginIniti()
+        {
+            initiating++;
+        }
+
+        public void EndIniti()
+        {
+            if (initiating > 0) initiating--;
         }
 
         public void SetItemValueByID(string key, object id, int row)
         {
             SetValue(key, id, row);
+        }
+
+        public long GetBaseDataID(string key, int row)
+        {
+            object value = GetValue(key, row);
+            var rows = value as DynamicObjectCollection;
+            if (rows != null) value = rows.Count == 0 ? null : rows[0][FieldOf(key).PropertyName];
+            var o = value as DynamicObject;
+            return o == null ? 0 : Convert.ToInt64(o["Id"]);
         }
 
         /// <summary>Puts a value into a row as the field holds it, raising nothing (as loaded data is put).</summary>
@@ -144,7 +165,8 @@ namespace Kingdee.BOS.Host
             if (baseData != null && target.DynamicObjectType.Properties.Contains(property + "_Id"))
             {
                 var chosen = target[property] as DynamicObject;
-                target[property + "_Id"] = chosen == null ? 0L : Convert.ToInt64(chosen["Id"]);
+                // Assistant data (and other base data keyed by text) keeps its id as text.
+                target[property + "_Id"] = chosen == null ? 0L : chosen["Id"] is string ? chosen["Id"] : Convert.ToInt64(chosen["Id"]);
             }
         }
 
@@ -157,8 +179,9 @@ namespace Kingdee.BOS.Host
             return many == null ? new[] { value } : many.Cast<object>();
         }
 
-        /// <summary>The base data object of the id: Id, and Number and Name from the lookup table's row
-        /// when the field names one. An empty id gives null; an object is kept.</summary>
+        /// <summary>The base data object of the id: Id, and Number and Name (and the row's other columns by
+        /// their names) from the lookup table's row when the field names one. An empty id gives null; an
+        /// object is kept.</summary>
         private DynamicObject BaseDataObject(BaseDataField field, object id)
         {
             if (id is DynamicObject || id == null || id.ToString().Length == 0) return id as DynamicObject;
@@ -175,6 +198,7 @@ namespace Kingdee.BOS.Host
             if (row == null) return o;
             if (row.DynamicObjectType.Properties.Contains(look.NumberFieldName)) o["Number"] = row[look.NumberFieldName];
             if (row.DynamicObjectType.Properties.Contains(look.NameFieldName)) o["Name"] = row[look.NameFieldName];
+            foreach (var column in row.DynamicObjectType.Properties.Where(c => !o.DynamicObjectType.Properties.Contains(c.Name))) o[column.Name] = row[column.Name];
             return o;
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the host platform: records what plug-ins enable and disable.
+// Stand-in for the host platform: records what plug-ins enable, disable, show and hide.
 using System;
 using System.Collections.Generic;
 using Kingdee.BOS.Core.DynamicForm;
@@ -22,6 +22,11 @@ namespace Kingdee.BOS.Host
         public void SetEnabled(string key, object row, string reason, bool enabled)
         {
             Calls.Add(string.Format("{0} (row) enabled={1}", key, enabled));
+        }
+
+        public void SetVisible(string key, string reason, bool visible)
+        {
+            Calls.Add(string.Format("{0} visible={1}", key, visible));
         }
     }
 }

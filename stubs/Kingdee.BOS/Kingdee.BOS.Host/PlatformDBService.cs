@@ -15,6 +15,11 @@ namespace Kingdee.BOS.Host
             return new SequenceReader(ctx).GetSequence<long>(tableName, count);
         }
 
+        public IEnumerable<int> GetSequenceInt32(Context ctx, string tableName, int count)
+        {
+            return new SequenceReader(ctx).GetSequence<int>(tableName, count);
+        }
+
         public string CreateTemporaryTableName(Context ctx)
         {
             return "TMP" + Guid.NewGuid().ToString("N").Substring(0, 20).ToUpperInvariant();

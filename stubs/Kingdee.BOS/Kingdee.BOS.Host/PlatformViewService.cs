@@ -18,5 +18,10 @@ namespace Kingdee.BOS.Host
         {
             return BusinessDataServiceHelper.LoadSingle(ctx, pk, type, null);
         }
+
+        public DynamicObject[] Load(Context ctx, string formId, System.Collections.Generic.List<Kingdee.BOS.Core.Metadata.SelectorItemInfo> selector, Kingdee.BOS.Core.Metadata.OQLFilter filter)
+        {
+            return BusinessDataServiceHelper.Load(ctx, formId, selector, filter);
+        }
     }
 }

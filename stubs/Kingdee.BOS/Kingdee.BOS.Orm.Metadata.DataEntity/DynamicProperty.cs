@@ -26,6 +26,11 @@ namespace Kingdee.BOS.Orm.Metadata.DataEntity
             return dataEntity[Name];
         }
 
+        public T GetValue<T>(DynamicObject dataEntity)
+        {
+            return (T)dataEntity[Name];
+        }
+
         public void SetValue(DynamicObject dataEntity, object value)
         {
             dataEntity[Name] = value;

@@ -37,5 +37,12 @@ namespace Kingdee.BOS.Orm
         {
             SetVariableValue("IgnoreInteractionFlag", ignore);
         }
+
+        /// <summary>Marks the interaction (by its name) as raised, so that the operation run again on
+        /// the user's answer passes it.</summary>
+        public void AddInteractionFlag(string interactionName)
+        {
+            SetVariableValue("Interaction:" + interactionName, true);
+        }
     }
 }

@@ -18,13 +18,25 @@ namespace Kingdee.BOS.ServiceHelper
 {
     public static class BusinessDataServiceHelper
     {
+        /// <summary>The header rows as objects of the form: the key, and each field's column under the
+        /// field's property (a base data field holds its object).</summary>
         public static DynamicObject[] Load(Context ctx, string formId, List<SelectorItemInfo> selector, OQLFilter filter)
         {
-            Entity head = Head(MetaDataServiceHelper.Load(ctx, formId).BusinessInfo);
+            BusinessInfo info = MetaDataServiceHelper.Load(ctx, formId).BusinessInfo;
+            Entity head = Head(info);
             string cols = selector == null || selector.Count == 0
                 ? "*"
-                : string.Join(",", new[] { head.EntryPkFieldName }.Concat(selector.Select(s => SelectedAs(head, s.Key))).Distinct());
-            return Query(ctx, cols, head.TableName, filter == null ? null : filter.ToFilterString(), null);
+                : string.Join(",", new[] { head.EntryPkFieldName }.Concat(selector.Select(s => ColumnOf(head, s.Key))).Distinct());
+            return Query(ctx, cols, head.TableName, filter == null ? null : filter.ToFilterString(), null).Select(row =>
+            {
+                var model = new HostFormModel(ctx, info);
+                model.DataObject[head.EntryPkFieldName] = row[head.EntryPkFieldName];
+                foreach (var f in head.Fields.Where(f => row.DynamicObjectType.Properties.Contains(f.FieldName)))
+                {
+                    model.Put(model.DataObject, f, f.PropertyName, row[f.FieldName]);
+                }
+                return model.DataObject;
+            }).ToArray();
         }
 
         public static DynamicObject[] Load(Context ctx, DynamicObjectType type, QueryBuilderParemeter para)
@@ -150,13 +162,6 @@ namespace Kingdee.BOS.ServiceHelper
         {
             var f = head.Fields.FirstOrDefault(x => string.Equals(x.Key, key, StringComparison.OrdinalIgnoreCase));
             return f == null ? key : f.FieldName;
-        }
-
-        /// <summary>A selected field's column under its property name, as the form's objects hold it.</summary>
-        private static string SelectedAs(Entity head, string key)
-        {
-            var f = head.Fields.FirstOrDefault(x => string.Equals(x.Key, key, StringComparison.OrdinalIgnoreCase));
-            return f == null || string.IsNullOrEmpty(f.PropertyName) || f.PropertyName == f.FieldName ? ColumnOf(head, key) : f.FieldName + " AS " + f.PropertyName;
         }
 
         private static string ColumnOfProperty(Entity head, string propertyName)

@@ -9,6 +9,11 @@ namespace Kingdee.BOS.ServiceHelper
 {
     public static class DBServiceHelper
     {
+        public static T ExecuteScalar<T>(Context ctx, string sql, T defaultValue, params SqlParam[] paramList)
+        {
+            return DBUtils.ExecuteScalar(ctx, sql, defaultValue, paramList);
+        }
+
         public static int Execute(Context ctx, string sql)
         {
             return DBUtils.Execute(ctx, sql);

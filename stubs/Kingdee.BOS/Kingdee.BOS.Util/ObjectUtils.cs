@@ -1,6 +1,8 @@
-// Stand-in for the host platform: small checks on values.
+// Stand-in for the host platform: small checks on values; copies of entities.
 using System;
 using System.Collections;
+using System.Linq;
+using Kingdee.BOS.Orm.DataEntity;
 
 namespace Kingdee.BOS.Util
 {
@@ -13,6 +15,24 @@ namespace Kingdee.BOS.Util
             if (s != null) return s.Length == 0;
             var c = value as ICollection;
             return c != null && c.Count == 0;
+        }
+
+        /// <summary>A deep copy of an entity or a collection of them (their rows and entries copied
+        /// too); other values are returned as they are.</summary>
+        public static object CreateCopy(object value)
+        {
+            var rows = value as DynamicObjectCollection;
+            if (rows != null) return new DynamicObjectCollection(rows.DynamicCollectionItemPropertyType, rows.Parent, rows.Select(r => (DynamicObject)CreateCopy(r)));
+            var o = value as DynamicObject;
+            if (o == null) return value;
+            var copy = new DynamicObject(o.DynamicObjectType) { Parent = o.Parent };
+            foreach (var p in o.DynamicObjectType.Properties.ToList())
+            {
+                var items = o[p.Name] as DynamicObjectCollection;
+                if (items == null) copy[p.Name] = CreateCopy(o[p.Name]);
+                else foreach (DynamicObject r in items) ((DynamicObjectCollection)copy[p.Name]).Add((DynamicObject)CreateCopy(r));
+            }
+            return copy;
         }
 
         public static bool IsNullOrEmptyOrWhiteSpace(object value)

@@ -12,6 +12,7 @@ namespace Kingdee.BOS
         public Context()
         {
             UserLocale = CultureInfo.GetCultureInfo(2052);
+            LogLocale = UserLocale;
             CurrentOrganizationInfo = new OrganizationInfo();
             DatabaseType = DatabaseType.MySql;
         }
@@ -25,6 +26,8 @@ namespace Kingdee.BOS
         public string ServerUrl { get; set; }
         public bool IsMultiOrg { get; set; } = true;
         public CultureInfo UserLocale { get; set; }
+        /// <summary>The language the session writes logs and shared texts in.</summary>
+        public CultureInfo LogLocale { get; set; }
         public OrganizationInfo CurrentOrganizationInfo { get; set; }
         public DatabaseType DatabaseType { get; set; }
 

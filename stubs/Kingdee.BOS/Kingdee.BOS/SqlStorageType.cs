@@ -19,6 +19,7 @@ namespace Kingdee.BOS
         Sqlserver_Int = 2,
         SqlMoney = 3,
         Sqlmoney = 3,
+        Sqlserver_Money = 3,
         SqlDatetime = 4,
         SqlDateTime = 4,
         Sqldatetime = 4,

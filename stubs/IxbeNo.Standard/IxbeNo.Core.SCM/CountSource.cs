@@ -1,0 +1,9 @@
+// Stand-in for the platform maker's standard modules: where a stock count input came from (its
+// FSOURCE): made from a count scheme.
+namespace IxbeNo.Core.SCM
+{
+    public static class CountSource
+    {
+        public const string COUNTSCHEME = "1";
+    }
+}

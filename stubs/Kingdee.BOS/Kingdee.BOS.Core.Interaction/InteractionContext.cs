@@ -1,0 +1,12 @@
+// Stand-in for the host platform: what an interaction shows: its prompt form and the model of a
+// message list form.
+using System;
+
+namespace Kingdee.BOS.Core.Interaction
+{
+    public class InteractionContext
+    {
+        public string InteractionFormId { get; set; }
+        public K3DisplayerModel K3DisplayerModel { get; set; }
+    }
+}

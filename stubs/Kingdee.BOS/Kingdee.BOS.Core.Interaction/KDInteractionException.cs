@@ -1,0 +1,17 @@
+// Stand-in for the host platform: thrown by an operation's check to ask the user (a prompt form with
+// the model it shows); the operation stops, and the user's answer runs it again with the
+// interaction's flag set in its options.
+using System;
+
+namespace Kingdee.BOS.Core.Interaction
+{
+    public class KDInteractionException : KDException
+    {
+        public KDInteractionException(string interactionName) : base(interactionName, interactionName)
+        {
+            InteractionContext = new InteractionContext();
+        }
+
+        public InteractionContext InteractionContext { get; private set; }
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for the host platform: raised when a conversion has read the source rows it converts.
+using System;
+using System.Collections.Generic;
+using Kingdee.BOS.Orm.DataEntity;
+
+namespace Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn.Args
+{
+    public class GetSourceDataEventArgs : EventArgs
+    {
+        public GetSourceDataEventArgs(IList<DynamicObject> sourceData)
+        {
+            SourceData = sourceData;
+        }
+
+        /// <summary>The source rows, each with the source bill's columns (FId, ...).</summary>
+        public IList<DynamicObject> SourceData { get; private set; }
+    }
+}
