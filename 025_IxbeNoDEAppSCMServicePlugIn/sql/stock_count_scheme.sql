@@ -1,7 +1,7 @@
 -- Stock count schemes for the audit checks of 025 (BosHost's form STK_StockCountScheme), both backed up
 -- on 2024-05-31: scheme 100001 of shop 1, which already has a count input from a scheme (source 1) in
 -- May 2024, and whose stock was closed on 2024-04-30 while its food loss bill FD001 of 2024-05-10 is not
--- audited; scheme 100002 of shop 2 (stock started 2024-01-01, never closed, no count input in May) has
+-- audited, scheme 100002 of shop 2 (stock started 2024-01-01, never closed, no count input in May) has
 -- only the audited FD002 in its period.
 CREATE TABLE IF NOT EXISTS T_BAS_SYSTEMPROFILE (FCATEGORY VARCHAR(30) NOT NULL, FORGID BIGINT NOT NULL DEFAULT 0, FACCTSYSTEMID BIGINT NOT NULL DEFAULT 0,
   FACCTPOLICYID BIGINT NOT NULL DEFAULT 0, FACCOUNTBOOKID BIGINT NOT NULL DEFAULT 0, FKEY VARCHAR(80) NOT NULL, FVALUE VARCHAR(255));

@@ -1,6 +1,6 @@
 -- The food costs 079's food cost reports list: the cost accounting dimension 1 (accounting system 1,
 -- organisation 100, policy 1, see 082's accounting.sql), its food accounting 7 of 2024 period 5 and one
--- food's cost in shop 1; the foods, food kinds, organisations and departments the reports name.
+-- food's cost in shop 1, and the foods, food kinds, organisations and departments the reports name.
 CREATE TABLE IF NOT EXISTS T_HS_CalDimensions (FDIMENSIONID INT NOT NULL PRIMARY KEY, FACCTSYSTEMID BIGINT, FFINORGID BIGINT, FACCTPOLICYID BIGINT);
 CREATE TABLE IF NOT EXISTS T_DEHS_FOODACCTG (FID INT NOT NULL PRIMARY KEY, FYEAR INT, FPERIOD INT, FISACCTGING INT, FPERIODSTARTDATE DATETIME, FPERIODENDDATE DATETIME, FACCTGSTARTDATE DATETIME, FACCTGENDDATE DATETIME, FCOMPUTEID VARCHAR(36), FDIMENSIONID INT, FISACCTGFOROVER INT, FISFOODCOSTBILL CHAR(1));
 CREATE TABLE IF NOT EXISTS T_DEHS_FOODCOST (FID BIGINT NOT NULL PRIMARY KEY, FACCTGID INT, FORGID BIGINT, FDEPTID BIGINT, FFOODID BIGINT, FCOMBOID BIGINT);
