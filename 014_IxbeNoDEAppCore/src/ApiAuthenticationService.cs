@@ -8,7 +8,6 @@ using Kingdee.BOS.Util;
 using Kingdee.BOS.VerificationHelper;
 using IxbeNo.DE.Contracts;
 using IxbeNo.DE.Core;
-using IxbeNo.SCM.Common.BusinessEntity.SCMPublic;
 using System;
 using System.Collections.Generic;
 using System.Data;

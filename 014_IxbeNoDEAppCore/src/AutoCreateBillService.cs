@@ -45,13 +45,13 @@ namespace IxbeNo.DE.App.Core
             {
                 #region 转换生成
                 //获取转换服务接口（需要入参上下文）
-                var convertService = ServiceFactory.GetConvertService(ctx);
+                var convertService = Kingdee.BOS.Contracts.ServiceFactory.GetConvertService(ctx);
 
                 //获取保存服务接口（需要入参上下文）
-                var saveService = ServiceFactory.GetSaveService(ctx);
+                var saveService = Kingdee.BOS.Contracts.ServiceFactory.GetSaveService(ctx);
 
                 //获取删除服务接口（需要入参上下文）
-                var deleteService = ServiceFactory.GetDeleteService(ctx);
+                var deleteService = Kingdee.BOS.Contracts.ServiceFactory.GetDeleteService(ctx);
 
                 // The last argument turns off data interaction checks during conversion.
                 var operationResult = convertService.Push(

@@ -151,8 +151,8 @@ namespace IxbeNo.DE.App.Core
             IOperationResult result = new OperationResult();
             result.IsSuccess = true;
             result.OperateResult = new OperateResultCollection();
-            IMetaDataService iMetaData = ServiceFactory.GetService<IMetaDataService>(ctx);
-            ISaveService iSaveService = ServiceFactory.GetService<ISaveService>(ctx);
+            IMetaDataService iMetaData = Kingdee.BOS.Contracts.ServiceFactory.GetService<IMetaDataService>(ctx);
+            ISaveService iSaveService = Kingdee.BOS.Contracts.ServiceFactory.GetService<ISaveService>(ctx);
             // The out step runs before the in step on purpose: the out lists built here are handed
             // to SettleSTKIn, so an in entry can link to an out list created in the same call.
             FormMetadata settleForm = (FormMetadata)iMetaData.Load(ctx, "IOS_SettleTranLst", true);
@@ -952,7 +952,7 @@ OR (T_IR.FOUTACCTORGID = TIST.FMAINORGID AND T_IR.FRECEACCTORGID = TOST.FMAINORG
             List<SelectorItemInfo> sel = new List<SelectorItemInfo>();
             sel.Add(new SelectorItemInfo("FCURRENCYID"));
 
-            IQueryService qService = ServiceFactory.GetService<IQueryService>(ctx);
+            IQueryService qService = Kingdee.BOS.Contracts.ServiceFactory.GetService<IQueryService>(ctx);
             QueryBuilderParemeter builderParemeter = new QueryBuilderParemeter();
             builderParemeter.FormId = "BD_AccountBook";
             //当前核算组织和当前账套

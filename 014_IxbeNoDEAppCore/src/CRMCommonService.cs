@@ -1,7 +1,6 @@
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Contracts;
-using Kingdee.BOS.Core.Log;
 using Kingdee.BOS.JSON;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Util;
@@ -17,7 +16,7 @@ using System.Linq;
 
 namespace IxbeNo.DE.App.Core
 {
-    public class CRMCommonService : ICommonService
+    public class CRMCommonService : IxbeNo.DE.Contracts.CRM.ICommonService
     {
         public static List<string> FPosflowId = new List<string>();
 

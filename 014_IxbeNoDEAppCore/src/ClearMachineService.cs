@@ -14,7 +14,7 @@ using System.Text;
 
 namespace IxbeNo.DE.App.Core
 {
-    public class ClearMachineService : IClearMachineService
+    public class ClearMachineService : IClearMachineService, IClearMachine_StaticService
     {
         private string strWhere;
         private string strAdvancedWhere;

@@ -10,7 +10,6 @@ using Kingdee.BOS;
 using Kingdee.BOS.App;
 using Kingdee.BOS.App.Core;
 using Kingdee.BOS.App.Data;
-using Kingdee.BOS.Caching;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.DependencyRules;
@@ -22,10 +21,8 @@ using Kingdee.BOS.Core.Metadata.ControlElement;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Metadata.FormElement;
-using Kingdee.BOS.Core.Objects;
 using Kingdee.BOS.Core.Permission;
 using Kingdee.BOS.Core.SqlBuilder;
-using Kingdee.BOS.KDThread;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
@@ -35,32 +32,21 @@ using Kingdee.BOS.Serialization;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.VerificationHelper;
-using Kingdee.BOS.VerificationHelper.Result;
-using Kingdee.BOS.WebApi.Context;
 using Kingdee.BOS.JSON;
-using Kingdee.BOS.Security;
 using IxbeNo.Core.SCM;
 using IxbeNo.DE.LanviTro;
 using IxbeNo.DE.Common.BusinessEntity.CRM;
 using IxbeNo.DE.Core.O2O;
 using IxbeNo.DE.ExchangeData;
-using IxbeNo.DE.ExchangeDataImpl.Main;
-using IxbeNo.DE.ExchangeDataImpl.Main.DataEntity;
 using IxbeNo.DE.Contracts;
-using Kingdee.BOS.Cache;
 using IxbeNo.SCM.Common.BusinessEntity.STK;
 using IxbeNo.DE.CRM.ServiceHelper;
-using IxbeNo.FIN.ServiceHelper;
-using Kingdee.BOS.ServiceHelper.User;
 using IxbeNo.Core.SCM.SAL;
 using IxbeNo.DE.SCM.ServiceHelper;
-using IxbeNo.Core.Enums;
 
 using IxbeNo.BD.Contracts.FIN;
 
-using IxbeNo.DE.Common.BusinessEntity.BD;
 
-using Kingdee.BOS.ServiceHelper.Action;
 
 namespace IxbeNo.DE.App.Core
 {
@@ -74,7 +60,7 @@ namespace IxbeNo.DE.App.Core
         public DynamicObjectCollection GetDynamicObjectCollection(Context ctx, QueryBuilderParemeter param
       , List<SqlParam> sqlParam = null)
         {
-            IQueryService svrQuery = BOS.App.ServiceHelper.GetService<IQueryService>();
+            IQueryService svrQuery = Kingdee.BOS.App.ServiceHelper.GetService<IQueryService>();
             return svrQuery.GetDynamicObjectCollection(ctx, param, sqlParam);
         }
         /// <summary>
@@ -87,7 +73,7 @@ namespace IxbeNo.DE.App.Core
         public JSONArray GetSystemProfile(Context ctx, string category, string key, object defvalue)
         {
 
-            IMetaDataService svrMeta = BOS.App.ServiceHelper.GetService<IMetaDataService>();
+            IMetaDataService svrMeta = Kingdee.BOS.App.ServiceHelper.GetService<IMetaDataService>();
             FormMetadata meta = (FormMetadata)svrMeta.Load(ctx, category, true);
             Kingdee.BOS.Core.Metadata.BusinessInfo bizInfo = meta.BusinessInfo;
             // The serializer is bound to the parameter form's business info, so the stored
@@ -177,13 +163,13 @@ namespace IxbeNo.DE.App.Core
             // Builds the IN list by trimming the trailing comma. Example: {1,2,3} becomes "1,2,3".
             orgIdstr = orgIdstr.Length > 0 ? orgIdstr.Substring(0, orgIdstr.Length - 1) : orgIdstr;
             string sql = string.Format("select forgid, fparameters from {0}  where fparameterobjid=@objId and fOrgId in ({1})", "T_BAS_SYSPARAMETER", orgIdstr);
-            var result = BOS.App.Data.DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, new SqlParam("@objId", DbType.String, category));
+            var result = Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, new SqlParam("@objId", DbType.String, category));
             // With no matching rows, the method goes on and returns an empty dictionary.
             if (null == result && result.Count <= 0)
             {
                 return null;
             }
-            IMetaDataService svrMeta = BOS.App.ServiceHelper.GetService<IMetaDataService>();
+            IMetaDataService svrMeta = Kingdee.BOS.App.ServiceHelper.GetService<IMetaDataService>();
             FormMetadata meta = (FormMetadata)svrMeta.Load(ctx, category, true);
             Kingdee.BOS.Core.Metadata.BusinessInfo bizInfo = meta.BusinessInfo;
             DcxmlBinder binder = new DynamicObjectDcxmlBinder(bizInfo);
@@ -297,7 +283,7 @@ namespace IxbeNo.DE.App.Core
         /// <returns></returns>
         public IEnumerable<SystemProfileRecord> GetFinStartInfoByBizOrgID(Context ctx, IEnumerable<long> bizOrgIDs)
         {
-            IMetaDataService svrMeta = BOS.App.ServiceHelper.GetService<IMetaDataService>();
+            IMetaDataService svrMeta = Kingdee.BOS.App.ServiceHelper.GetService<IMetaDataService>();
             FormMetadata meta = (FormMetadata)svrMeta.Load(ctx, "STK_StockParameter", true);
             Kingdee.BOS.Core.Metadata.BusinessInfo bizInfo = meta.BusinessInfo;
             DcxmlBinder binder = new DynamicObjectDcxmlBinder(bizInfo);
@@ -447,7 +433,7 @@ namespace IxbeNo.DE.App.Core
         /// <returns>返回汇率信息</returns>
         public decimal GetExchangeRate(Context ctx, long iCurrencyFromId, long iCurrencyToId, long iRateType, DateTime dTime)
         {
-            IxbeNo.FIN.Contracts.ICommonService svrComm = BOS.App.ServiceHelper.GetService<IxbeNo.FIN.Contracts.ICommonService>();
+            IxbeNo.FIN.Contracts.ICommonService svrComm = Kingdee.BOS.App.ServiceHelper.GetService<IxbeNo.FIN.Contracts.ICommonService>();
             return svrComm.GetExchangeBusRate(ctx, iCurrencyFromId, iCurrencyToId, iRateType, dTime);
         }
 
@@ -540,7 +526,7 @@ namespace IxbeNo.DE.App.Core
         {
             // Null or empty input returns null, not an empty sequence.
             if (orgIds == null || orgIds.Count() < 1) return null;
-            IDBService dbService = BOS.App.ServiceHelper.GetService<IDBService>();
+            IDBService dbService = Kingdee.BOS.App.ServiceHelper.GetService<IDBService>();
             string tblTmpName = dbService.CreateTemporaryTableName(ctx);
             StringBuilder sbSql = new StringBuilder();
             List<string> lstSql = new List<string>();
@@ -621,7 +607,7 @@ namespace IxbeNo.DE.App.Core
             {
                 return dtMax;
             }
-            IDBService dbService = BOS.App.ServiceHelper.GetService<IDBService>();
+            IDBService dbService = Kingdee.BOS.App.ServiceHelper.GetService<IDBService>();
             string tblTmpName = dbService.CreateTemporaryTableName(ctx);
             StringBuilder sbSql = new StringBuilder();
             List<string> lstSql = new List<string>();
@@ -737,7 +723,7 @@ namespace IxbeNo.DE.App.Core
                 strTable = "T_PUR_PRICELIST";
             }
             //创建临时表，把数据写进来,目的为方便到数据库的价目表中去取没有维护过的币别Id
-            IDBService svrDB = BOS.App.ServiceHelper.GetService<IDBService>();
+            IDBService svrDB = Kingdee.BOS.App.ServiceHelper.GetService<IDBService>();
             string tempTableName = svrDB.CreateTemporaryTableName(context);
             StringBuilder strSql = new StringBuilder();
             strSql.AppendFormat("CREATE TABLE {0} (\n", tempTableName);
@@ -830,7 +816,7 @@ namespace IxbeNo.DE.App.Core
         /// <returns></returns>
         public string GetBillHookBillNo(Context ctx, string formID, IEnumerable<DynamicObject> dyBill)
         {
-            IDBService svrDB = BOS.App.ServiceHelper.GetService<IDBService>();
+            IDBService svrDB = Kingdee.BOS.App.ServiceHelper.GetService<IDBService>();
             string tempTableName = svrDB.CreateTemporaryTableName(ctx);
             StringBuilder strSql = new StringBuilder();
             long iBillId = 0;
@@ -1341,7 +1327,7 @@ namespace IxbeNo.DE.App.Core
 
             using (IDataReader reader = DBUtils.ExecuteReader(ctx, strSql.ToString(), sqlParams))
             {
-                IConvertService svrConvert = BOS.App.ServiceHelper.GetService<IConvertService>();
+                IConvertService svrConvert = Kingdee.BOS.App.ServiceHelper.GetService<IConvertService>();
                 // Each row read overwrites the quantities, so with several grouped rows the last
                 // one wins. Qty is derived from the summed base quantity, converted into
                 // StockUnitId for MaterialId.
@@ -1484,7 +1470,7 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
             string sql = string.Format(@"SELECT COUNT(1) FROM T_BAS_SYSTEMPROFILE  
                     WHERE FCATEGORY = 'STK' AND FACCOUNTBOOKID = 0 AND FORGID = {0} 
                     AND FKEY = 'IsInvEndInitial' AND FVALUE = '1'", orgId);
-            int iCount = BOS.App.Data.DBUtils.ExecuteScalar<int>(ctx,
+            int iCount = Kingdee.BOS.App.Data.DBUtils.ExecuteScalar<int>(ctx,
                 sql, 0);
             // True only when exactly one matching profile row exists.
             return iCount == 1 ? true : false;
@@ -1504,7 +1490,7 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
                 return false;
             }
             string sql = "select 1  as FID from t_bas_Voucher where FSourceBillKey=@SourceBillKey and FSourceBillID=@SourceBillID";
-            int iCount = BOS.App.Data.DBUtils.ExecuteScalar<int>(ctx,
+            int iCount = Kingdee.BOS.App.Data.DBUtils.ExecuteScalar<int>(ctx,
                  sql, 0, new SqlParam("@SourceBillKey", DbType.String, fromId),
                              new SqlParam("@SourceBillID", DbType.Int64, billId));
             // True if any voucher references this source form and bill id. A blank form id or a
@@ -1587,7 +1573,7 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
                 --WHERE T.FDistributeOrgId = TSDR.FDISTRIBUTEORGID AND T.FDocumentStatus = 'C' AND T.FForbidStatus  = 'A' 
                 --AND TE.FSHOPID = TSDRE.FSHOPID AND TE.FInValidDate = TSDRE.FValidDate 
                 --AND TE.FValidDate <= CONVERT(DATETIME,CONVERT(varchar(100), GETDATE(), 23)) AND TE.FInvalidDate >= CONVERT(DATETIME,CONVERT(varchar(100), GETDATE(), 23)) ) ;", string.Join(",", lstOutStockLine));
-            DynamicObjectCollection dyResult = BOS.App.Data.DBUtils.ExecuteDynamicObject(ctx, sqlWhere);
+            DynamicObjectCollection dyResult = Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(ctx, sqlWhere);
             // No matching route gives an empty list, never null.
             if (dyResult.Count == 0)
             {
@@ -1799,7 +1785,7 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
             string sqlWhere = string.Format(
                 @"/*dialect*/ select FDispatchOrgId from T_CRM_GUESTCARD_DISP where FCreatorOrgId={0} ",
                 creatorOrgId);
-            DynamicObjectCollection dyResult = BOS.App.Data.DBUtils.ExecuteDynamicObject(ctx, sqlWhere);
+            DynamicObjectCollection dyResult = Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(ctx, sqlWhere);
             // Only the first row is read. Its value is a comma-separated id list, and each part is
             // parsed with int.Parse. Example: "5,7" gives [5,7], and an empty value gives an empty
             // list.
@@ -1865,7 +1851,7 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
             Field field = businessInfo.GetField(key) as RelatedFlexGroupField;
             RelatedFlexGroupField relatedFlexField = (RelatedFlexGroupField)field;
 
-            IViewService svrView = BOS.App.ServiceHelper.GetService<IViewService>();
+            IViewService svrView = Kingdee.BOS.App.ServiceHelper.GetService<IViewService>();
             DynamicObject[] obj = svrView.LoadFromCache(ctx, ids, relatedFlexField.RefFormDynamicObjectType);
 
             if (obj.Count() <= 0)
@@ -1998,7 +1984,7 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
         }
 
 
-        private static BOS.App.Core.MetaDataService metaService = new BOS.App.Core.MetaDataService();
+        private static Kingdee.BOS.App.Core.MetaDataService metaService = new Kingdee.BOS.App.Core.MetaDataService();
 
         /// <summary>
         /// 删除临时表
@@ -2012,7 +1998,7 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
             {
                 return;
             }
-            IDBService dbService = BOS.App.ServiceHelper.GetService<IDBService>();
+            IDBService dbService = Kingdee.BOS.App.ServiceHelper.GetService<IDBService>();
             dbService.DeleteTemporaryTableName(ctx, new string[] { tableName });
         }
 
@@ -2026,7 +2012,7 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
             // Organizations without close rows are simply absent from the dictionary.
             string sqls = string.Format("SELECT MAX(FCLOSEDATE) AS FCLOSEDATE, FORGID FROM T_STK_CLOSEPROFILE WHERE FORGID in ({0}) GROUP BY FORGID", string.Join(",", stockOrgId.ToArray()));
             Dictionary<long, DateTime> result = new Dictionary<long, DateTime>();
-            var svrDB = BOS.App.ServiceHelper.GetService<IDBService>();
+            var svrDB = Kingdee.BOS.App.ServiceHelper.GetService<IDBService>();
             DynamicObjectCollection dyCol = svrDB.ExecuteDynamicObject(ctx, sqls);
             foreach (DynamicObject row in dyCol)
             {
@@ -2290,7 +2276,7 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
             string strValue = string.Empty;
             try
             {
-                IMetaDataService meteService = BOS.App.ServiceHelper.GetService<IMetaDataService>();
+                IMetaDataService meteService = Kingdee.BOS.App.ServiceHelper.GetService<IMetaDataService>();
                 FormMetadata meta = (FormMetadata)meteService.Load(ctx, sysParamId);
                 //针对错误输入的系统参数 如STK_StoctParameter1
                 if (meta.BusinessInfo.ContainsKey(key))
@@ -2318,7 +2304,7 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
             string strValue = string.Empty;
             try
             {
-                IMetaDataService meteService = BOS.App.ServiceHelper.GetService<IMetaDataService>();
+                IMetaDataService meteService = Kingdee.BOS.App.ServiceHelper.GetService<IMetaDataService>();
                 FormMetadata meta = (FormMetadata)meteService.Load(ctx, sysParamId);
                 //针对错误输入的系统参数 如STK_StoctParameter1
                 if (meta.BusinessInfo.ContainsKey(key))

@@ -397,7 +397,7 @@ namespace IxbeNo.DE.App.Core
                             }
                             else
                             {
-                                res.ReturnValue = cardJournalService.GetCardInfo(ctx, filter.GetValue<long>("FOrgId"), filter.GetValue<string>("FGuestCardID"),
+                                res.ReturnValue = cardJournalService.GetCardInfo(ctx, filter.GetValue<string>("FGuestCardID"), filter.GetValue<long>("FOrgId"),
                                                                              filter.GetValue<DateTime>("FDate"));
                             }
                             break;

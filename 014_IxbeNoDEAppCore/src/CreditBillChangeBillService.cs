@@ -2,7 +2,6 @@ using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
-using Kingdee.BOS.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using IxbeNo.DE.Contracts;
 using System;

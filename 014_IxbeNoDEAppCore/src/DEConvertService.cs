@@ -15,7 +15,6 @@ using IxbeNo.Core.SCM;
 using System.Reflection;
 using Kingdee.BOS.Contracts;
 using System.Data;
-using Kingdee.BOS.Core.Consts;
 using Kingdee.BOS.App;
 using IxbeNo.FIN.ServiceHelper;
 using Kingdee.BOS.JSON;
@@ -41,7 +40,7 @@ namespace IxbeNo.DE.App.Core
             string sql = GetBDCustomerId(ctx, listCustomerId);//根据备注过滤使用组织对应的客户信息
             DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text);
             BaseDataField contactUnit = contactUnitField as BaseDataField;
-            IViewService viewService = ServiceHelper.GetService<IViewService>();//缓存通知
+            IViewService viewService = Kingdee.BOS.App.ServiceHelper.GetService<IViewService>();//缓存通知
             for (int i = 0; i < bills.Length; i++)
             {
                 DynamicObject billHead = bills[i].DataEntity;
@@ -97,7 +96,7 @@ namespace IxbeNo.DE.App.Core
         public void SetCustmorByRecOrgId(Context ctx, IEnumerable<ExtendedDataEntity> bills, Dictionary<long, long> dicOrgId, string actOrgIdOrm, string OrgIdOrm, Field CustmorField)
         {
             BaseDataField Custmor = CustmorField as BaseDataField;
-            IViewService viewService = ServiceHelper.GetService<IViewService>();
+            IViewService viewService = Kingdee.BOS.App.ServiceHelper.GetService<IViewService>();
             IEnumerable<ExtendedDataEntity> EDataObject = bills.Where(p => p["CONTACTUNIT"] != null);//非空不为空时
             if (EDataObject.Count() > 0)
             {
@@ -183,7 +182,7 @@ namespace IxbeNo.DE.App.Core
                 }
             }
             BaseDataField Relationfield = AttorneyOrgIdField as BaseDataField;//对方组织
-            IViewService viewService = ServiceHelper.GetService<IViewService>();
+            IViewService viewService = Kingdee.BOS.App.ServiceHelper.GetService<IViewService>();
             for (int i = 0; i < bills.Length; i++)
             {
                 //客户端类型的字段是对象类型
@@ -424,7 +423,7 @@ namespace IxbeNo.DE.App.Core
             foreach (DynamicObject item in objCollection)
             {
                 #region 新增费用 结算类型和费用类型编码重复报错 很多新增操作
-                IMetaDataService metaService = ServiceFactory.GetMetaDataService(ctx);
+                IMetaDataService metaService = Kingdee.BOS.Contracts.ServiceFactory.GetMetaDataService(ctx);
                 FormMetadata meta2 = (FormMetadata)metaService.Load(ctx, "BD_EXPENSE", true);
 
 
@@ -454,13 +453,13 @@ namespace IxbeNo.DE.App.Core
                 fCostIdNew["CalBasis"] = "B";//计算基础
                 fCostIdNew["DisType"] = "A";//是否按门店控制
                 fCostIdNew["BusFunctions"] = "YF,CG,JB,FZ,XS,GL";//适用功能
-                fCostIdInfo = ServiceFactory.GetService<ISaveService>(ctx).Save(ctx, new DynamicObject[] { fCostIdNew }).FirstOrDefault();
+                fCostIdInfo = Kingdee.BOS.Contracts.ServiceFactory.GetService<ISaveService>(ctx).Save(ctx, new DynamicObject[] { fCostIdNew }).FirstOrDefault();
                 dicSettleType.Add(Convert.ToInt64(fCostIdNew["Id"]), fCostIdInfo);
                 #endregion
             }
 
             DynamicObjectCollection expenseObjs = GetExpenseBySettleTypeId(ctx, string.Join(",", listSettleTypeId));//已存在结算类型
-            IViewService viewService = ServiceHelper.GetService<IViewService>();
+            IViewService viewService = Kingdee.BOS.App.ServiceHelper.GetService<IViewService>();
             foreach (DynamicObject item in expenseObjs)
             {
                 fCostIdInfo = viewService.LoadFromCache(ctx, new object[] { item["FEXPID"] }, fCostId.RefFormDynamicObjectType).FirstOrDefault();
@@ -585,7 +584,7 @@ namespace IxbeNo.DE.App.Core
         private void SetFieldById(Context ctx, DynamicObject bill, Field contactUnitField, long CustomerId)
         {
             BaseDataField contactUnit = contactUnitField as BaseDataField;
-            IViewService viewService = ServiceHelper.GetService<IViewService>();//缓存通知
+            IViewService viewService = Kingdee.BOS.App.ServiceHelper.GetService<IViewService>();//缓存通知
             DynamicObject[] Customers = viewService.LoadFromCache(ctx, new Object[] { CustomerId }, contactUnit.RefFormDynamicObjectType);
             //水平转换 赋值给转换后单据的客户
             if (Customers.Length > 0)

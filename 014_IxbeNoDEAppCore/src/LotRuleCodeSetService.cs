@@ -2,7 +2,6 @@ using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using IxbeNo.Core.MFG.EntityElement;
 using IxbeNo.DE.Contracts;
 using System;
 using System.Collections.Generic;

@@ -13,7 +13,6 @@ using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs;
 using Kingdee.BOS.JSON;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using IxbeNo.FIN;
 using Kingdee.BOS.Core.Bill;
 using Kingdee.BOS.Orm.DataEntity;
 using IxbeNo.DE.Contracts;
@@ -28,6 +27,41 @@ namespace IxbeNo.DE.App.Core
     {
         private static CommonService common = new CommonService();
 
+        /// <summary>
+        /// 物料生成食品：每行物料（DE_TALNOVEL_Food 已有时按 FOODID 修改，否则新增）写入食品的编码、名称、
+        /// 组织、单位、条码、类型和价格后保存，结果汇总返回
+        /// </summary>
+        public IOperationResult AddFoodBill(Context ctx, DynamicObjectCollection dyResult)
+        {
+            IOperationResult result = new OperationResult();
+            result.IsSuccess = true;
+            foreach (DynamicObject material in dyResult)
+            {
+                Kingdee.BOS.Core.Bill.IBillView billView = CreateView(ctx);
+                if (material["FOODID"] != null)
+                {
+                    ModifyBill(billView, Convert.ToString(material["FOODID"]));
+                }
+                billView.Model.SetValue("FCreateOrgId", material["FCREATEORGID"]);
+                billView.Model.SetValue("FUseOrgId", material["FCREATEORGID"]);
+                billView.Model.SetValue("FMaterialId", material["FMATERIALID"]);
+                billView.Model.SetValue("FNumber", material["FNUMBER"]);
+                billView.Model.SetValue("FName", material["FNAME"]);
+                billView.Model.SetValue("FUnitId", material["FBASEUNITID"]);
+                billView.Model.SetValue("FBarCode", material["FBARCODE"]);
+                billView.Model.SetValue("FFoodType", material["FFOODTYPE"]);
+                billView.Model.SetValue("FFoodPrice", material["FFOODPRICE"]);
+                IOperationResult saveResult = BusinessDataServiceHelper.Save(ctx, billView.BillBusinessInfo, billView.Model.DataObject, OperateOption.Create(), "Save");
+                result.IsSuccess = result.IsSuccess && saveResult.IsSuccess;
+                result.OperateResult.AddRange(saveResult.OperateResult);
+                if (!saveResult.IsSuccess)
+                {
+                    result.IsShowMessage = true;
+                    result.ValidationErrors.AddRange(saveResult.ValidationErrors);
+                }
+            }
+            return result;
+        }
 		
 		private void ModifyBill(Kingdee.BOS.Core.Bill.IBillView billView, string pkValue)
 		{
@@ -322,7 +356,7 @@ namespace IxbeNo.DE.App.Core
         public IOperationResult SaveHistory(Context ctx, string billtype, Dictionary<string, object> billObject)
         {
 
-            IMetaDataService metaDataService = ServiceFactory.GetMetaDataService(ctx);
+            IMetaDataService metaDataService = Kingdee.BOS.Contracts.ServiceFactory.GetMetaDataService(ctx);
             FormMetadata meta = metaDataService.Load(ctx, billtype, true) as FormMetadata;//使用动态表单元数据
             BusinessInfo info = meta.BusinessInfo;
             DynamicObject inobj = new DynamicObject(info.GetDynamicObjectType());
@@ -332,7 +366,7 @@ namespace IxbeNo.DE.App.Core
             inobj["F_JALMEREN_UserId_Id"] = billObject["UserId"];
             inobj["F_JALMEREN_ShopId_Id"] = billObject["ShopId"];
             inobj["F_JALMEREN_AcctId_Id"] = billObject["AcctId"];
-            ISaveService service = ServiceFactory.GetSaveService(ctx);
+            ISaveService service = Kingdee.BOS.Contracts.ServiceFactory.GetSaveService(ctx);
             IOperationResult result = service.Save(ctx, info, new DynamicObject[] { inobj }, null, "Save");
 
             return result;
@@ -340,7 +374,7 @@ namespace IxbeNo.DE.App.Core
 
         public IOperationResult SaveBill(Context ctx, FormMetadata meta, DynamicObject[] billObject, string billName, SubSystemType sysType)
         {
-            var service = ServiceFactory.GetService<ISaveService>(ctx);
+            var service = Kingdee.BOS.Contracts.ServiceFactory.GetService<ISaveService>(ctx);
             var result = service.Save(ctx, meta.BusinessInfo, billObject, null, "Save");
             // Only success is logged; a failed result is returned to the caller without being
             // logged.

@@ -45,9 +45,9 @@ namespace IxbeNo.DE.App.Core
             // Complete rolls back the generated bills as well.
             using (KDTransactionScope scope = new KDTransactionScope(TransactionScopeOption.Required))
             {
-                IConvertService convertService = ServiceFactory.GetConvertService(ctx);
-                ISaveService saveService = ServiceFactory.GetSaveService(ctx);
-                IDeleteService deleteService = ServiceFactory.GetDeleteService(ctx);
+                IConvertService convertService = Kingdee.BOS.Contracts.ServiceFactory.GetConvertService(ctx);
+                ISaveService saveService = Kingdee.BOS.Contracts.ServiceFactory.GetSaveService(ctx);
+                IDeleteService deleteService = Kingdee.BOS.Contracts.ServiceFactory.GetDeleteService(ctx);
                 ConvertOperationResult ConvertOpResult = convertService.Push(ctx, new PushArgs(rule, selectRows.ToArray()), null);
                 Bills = ConvertOpResult.TargetDataEntities.Select(p => p.DataEntity).ToArray();
                 var option = OperateOption.Create();
@@ -79,7 +79,7 @@ namespace IxbeNo.DE.App.Core
                 }
                 else if (OpType == "S")
                 {
-                    var listDataService = ServiceFactory.GetListDataService(ctx);
+                    var listDataService = Kingdee.BOS.Contracts.ServiceFactory.GetListDataService(ctx);
                     // For a split, only the selected entry rows are removed from the source bills.
                     // tableName and primaryKey must name the entry table and its key.
                     listDataService.DeleteTableRows(ctx, tableName, primaryKey, selectRows.Select(p => p.EntryPrimaryKeyValue).ToArray());
@@ -122,11 +122,11 @@ namespace IxbeNo.DE.App.Core
 
         private DynamicObject[] GetBills(Context ctx, List<object> objlist, string formId)
         {
-            IMetaDataService service = ServiceFactory.GetMetaDataService(ctx);
+            IMetaDataService service = Kingdee.BOS.Contracts.ServiceFactory.GetMetaDataService(ctx);
             FormMetadata WorkSheetMetadata = (FormMetadata)service.Load(ctx, formId, true);
             BusinessInfo prdoinfo = WorkSheetMetadata.BusinessInfo;
             DynamicObjectType Type = prdoinfo.GetDynamicObjectType();
-            IViewService viewlsv = ServiceHelper.GetService<IViewService>();
+            IViewService viewlsv = Kingdee.BOS.App.ServiceHelper.GetService<IViewService>();
             var objects = viewlsv.Load(ctx, objlist.ToArray(), Type);
             return objects;
         }

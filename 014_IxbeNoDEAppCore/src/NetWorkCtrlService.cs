@@ -11,9 +11,6 @@ using Kingdee.BOS.Core.Metadata.FormElement;
 using Kingdee.BOS.Core.NetworkCtrl;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
-using IxbeNo.Core.MFG;
-using IxbeNo.Core.MFG.EntityElement;
-using IxbeNo.Core.MFG.Enu;
 using IxbeNo.DE.Contracts;
 using ICS = Kingdee.BOS.Contracts.ServiceFactory;
 namespace IxbeNo.DE.App.Core
@@ -210,7 +207,7 @@ namespace IxbeNo.DE.App.Core
 
         private static NetworkCtrlResult BeginNetCtrl(Context ctx, NetworkCtrlObject networkCtrlObj, NetWorkRunTimeParam para)
         {
-            return ServiceHelper.GetService<Kingdee.BOS.Contracts.INetworkCtrlService>().BeginNetCtrl(ctx, networkCtrlObj, para);
+            return Kingdee.BOS.App.ServiceHelper.GetService<Kingdee.BOS.Contracts.INetworkCtrlService>().BeginNetCtrl(ctx, networkCtrlObj, para);
         }
 
         private static NetworkCtrlObject AddNetCtrlObj(Context ctx, LocaleValue Name, string Number, string metaObject, NetworkCtrlType type = NetworkCtrlType.UNITIACTION, LocaleValue description = null, string operation = " ", bool isStart = true, bool isDefault = true)
@@ -229,7 +226,7 @@ namespace IxbeNo.DE.App.Core
             ncCtrl.IsDefault = isDefault;
             ncCtrl.Start = isStart;
             ncCtrl.MetaObjectId = metaObject;
-            return ServiceHelper.GetService<Kingdee.BOS.Contracts.INetworkCtrlService>().AddNetCtrlObj(ctx, ncCtrl);
+            return Kingdee.BOS.App.ServiceHelper.GetService<Kingdee.BOS.Contracts.INetworkCtrlService>().AddNetCtrlObj(ctx, ncCtrl);
         }
 
         private static NetworkCtrlObject GetNetCtrl(Context ctx, string metaObjectID, NetworkCtrlType type, string objectOperationID = " ")
@@ -237,7 +234,7 @@ namespace IxbeNo.DE.App.Core
             // Only started controls (FStart = '1') are matched, so a disabled control leads to a
             // new one being added.
             string filter = string.Format(" FMetaObjectID = '{0}' and FoperationID = '{1}'  and ftype={2}  and FStart = '1'  ", EscapeSql(metaObjectID), EscapeSql(objectOperationID), (int)type);
-            NetworkCtrlObject netCtlObj = ServiceHelper.GetService<Kingdee.BOS.Contracts.INetworkCtrlService>().GetNetCtrlList(ctx, filter).FirstOrDefault();
+            NetworkCtrlObject netCtlObj = Kingdee.BOS.App.ServiceHelper.GetService<Kingdee.BOS.Contracts.INetworkCtrlService>().GetNetCtrlList(ctx, filter).FirstOrDefault();
 
             return netCtlObj;
         }

@@ -1,8 +1,5 @@
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
-using Kingdee.BOS.Core.Login;
-using Kingdee.BOS.DataEntity.Metadata;
-using Kingdee.BOS.DataEntity.Metadata.BusinessEntity;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
 using System;

@@ -29,7 +29,7 @@ namespace IxbeNo.DE.App.Core
                 {
                     if (service == null)
                     {
-                        service = ServiceFactory.GetService<IDBService>(ctx);
+                        service = Kingdee.BOS.Contracts.ServiceFactory.GetService<IDBService>(ctx);
                     }
                 }
             }

@@ -83,7 +83,7 @@ namespace IxbeNo.DE.App.Core
         public List<PriceResult> GetDispatchPriceArray(Context ctx, PriceArgs priceArg, bool isCDPriceList = false)
         {
             List<PriceResult> priceResults = new List<PriceResult>();
-            ICommonService commonService = ServiceFactory.GetLocalService<ICommonService>();
+            ICommonService commonService = IxbeNo.DE.Contracts.ServiceFactory.GetLocalService<ICommonService>();
 
             if (isCDPriceList)
             {
@@ -525,7 +525,7 @@ namespace IxbeNo.DE.App.Core
             List<SqlParam> parameters = new List<SqlParam>();
             parameters.Add(new SqlParam("@materialId", System.Data.DbType.Int64, materialId));
             //调用服务
-            IQueryService qryService = ServiceHelper.GetService<IQueryService>();
+            IQueryService qryService = Kingdee.BOS.App.ServiceHelper.GetService<IQueryService>();
             DynamicObjectCollection objs = qryService.GetDynamicObjectCollection(ctx, paramter, parameters);
             return objs.FirstOrDefault();
         }
@@ -553,7 +553,7 @@ namespace IxbeNo.DE.App.Core
             List<SqlParam> parameters = new List<SqlParam>();
             parameters.Add(new SqlParam("@categoryId", System.Data.DbType.Int64, categoryId));
             //调用服务
-            IQueryService qryService = ServiceHelper.GetService<IQueryService>();
+            IQueryService qryService = Kingdee.BOS.App.ServiceHelper.GetService<IQueryService>();
             DynamicObjectCollection objs = qryService.GetDynamicObjectCollection(ctx, paramter, parameters);
             return objs.FirstOrDefault();
         }
@@ -632,7 +632,7 @@ namespace IxbeNo.DE.App.Core
                 hr.FilterString = string.Format(" FID = {0} and FForbidStatus='A' ", pricelistId);
                 filters.Add(hr);
 
-                IViewService viewService = ServiceHelper.GetService<IViewService>();
+                IViewService viewService = Kingdee.BOS.App.ServiceHelper.GetService<IViewService>();
                 var model = viewService.Load(ctx, "DE_SCMS_AllotPrice", selItemKeys, filters).FirstOrDefault();
                 if (cacheMgr != null)
                 {
@@ -677,7 +677,7 @@ namespace IxbeNo.DE.App.Core
                 hr.FilterString = string.Format(" FID = {0} and FForbidStatus='A' ", addlistId);
                 filters.Add(hr);
 
-                IViewService viewService = ServiceHelper.GetService<IViewService>();
+                IViewService viewService = Kingdee.BOS.App.ServiceHelper.GetService<IViewService>();
                 var model = viewService.Load(ctx, "kd_DE_CD_AdditionList", selItemKeys, filters).FirstOrDefault();
                 if (cacheMgr != null)
                 {

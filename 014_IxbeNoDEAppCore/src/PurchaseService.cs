@@ -258,7 +258,7 @@ namespace IxbeNo.DE.App.Core
 
             #region 执行sql --》返回DataRe没有数据就代表价目表正常
             // Each row returned is a conflicting list. No rows means the list may be saved.
-            using (var conn = BOS.App.Data.DBUtils.ExecuteReader(ctx, strSql.ToString()))
+            using (var conn = Kingdee.BOS.App.Data.DBUtils.ExecuteReader(ctx, strSql.ToString()))
             {
                 while (conn.Read())
                 {
@@ -411,7 +411,7 @@ namespace IxbeNo.DE.App.Core
             // The temp table is dropped in the same batch that created it, so each call starts
             // with no #TMPMATERIAL present.
             strSql.AppendLine(@" 	DROP TABLE #TMPMATERIAL");
-            using (var conn = BOS.App.Data.DBUtils.ExecuteReader(ctx, strSql.ToString()))
+            using (var conn = Kingdee.BOS.App.Data.DBUtils.ExecuteReader(ctx, strSql.ToString()))
             {
                 while (conn.Read())
                 {

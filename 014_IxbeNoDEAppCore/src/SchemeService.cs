@@ -77,7 +77,7 @@ namespace IxbeNo.DE.App.Core
         public bool IsCanViewValid(Context ctx, string fromId, string fItemId)
         {
             //权限校验服务对象
-            IPermissionService permissionService = ServiceFactory.GetPermissionService(ctx);
+            IPermissionService permissionService = Kingdee.BOS.Contracts.ServiceFactory.GetPermissionService(ctx);
             //权限服务校验
             var auth = permissionService.FuncPermissionAuth(ctx, new Kingdee.BOS.Core.Permission.BusinessObject()
             {
@@ -85,7 +85,7 @@ namespace IxbeNo.DE.App.Core
             }, fItemId);
             // The service is closed before the result is read, so the returned auth object must
             // not depend on the open service.
-            ServiceFactory.CloseService(permissionService);
+            Kingdee.BOS.Contracts.ServiceFactory.CloseService(permissionService);
             return auth.Passed;
         }
 

@@ -40,5 +40,26 @@ namespace IxbeNo.DE.Contracts
             return array;
         }
 
+        /// <summary>
+        /// 处理提交的数据：对象（或 JSON 文本）交给 action 一次，数组则每个元素一次；null 不处理
+        /// </summary>
+        public static void HandleToken(this object obj, Action<JToken> action)
+        {
+            if (obj == null)
+                return;
+            JToken token = obj as JToken;
+            if (token == null)
+                token = obj is string ? JToken.Parse((string)obj) : JToken.FromObject(obj);
+            if (token.Type == JTokenType.Array)
+            {
+                foreach (JToken item in token)
+                    action(item);
+            }
+            else
+            {
+                action(token);
+            }
+        }
+
     }
 }

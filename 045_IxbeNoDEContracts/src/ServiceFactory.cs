@@ -123,6 +123,8 @@ namespace IxbeNo.DE.Contracts
                 _mapServer.Add(typeof(IPermissionControlService).AssemblyQualifiedName, "IxbeNo.DE.App.Core.PermissionControlService,IxbeNo.DE.App.Core");
                 _mapServer.Add(typeof(IClearMachineService).AssemblyQualifiedName, "IxbeNo.DE.App.Core.ClearMachineService,IxbeNo.DE.App.Core");
                 _mapServer.Add(typeof(IClearMachine_NewService).AssemblyQualifiedName, "IxbeNo.DE.App.Core.ClearMachine_NewService,IxbeNo.DE.App.Core");
+                _mapServer.Add(typeof(IClearMachine_StaticService).AssemblyQualifiedName, "IxbeNo.DE.App.Core.ClearMachineService,IxbeNo.DE.App.Core");
+                _mapServer.Add(typeof(IAutoCreateBillService).AssemblyQualifiedName, "IxbeNo.DE.App.Core.AutoCreateBillService,IxbeNo.DE.App.Core");
                 _mapServer.Add(typeof(IMergeOrSplitBillService).AssemblyQualifiedName, "IxbeNo.DE.App.Core.MergeOrSplitBillService,IxbeNo.DE.App.Core");
                 _mapServer.Add(typeof(INetWorkCtrlService).AssemblyQualifiedName, "IxbeNo.DE.App.Core.NetWorkCtrlService,IxbeNo.DE.App.Core");
                 _mapServer.Add(typeof(ISchemeService).AssemblyQualifiedName, "IxbeNo.DE.App.Core.SchemeService,IxbeNo.DE.App.Core");

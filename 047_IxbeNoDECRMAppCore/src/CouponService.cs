@@ -17,6 +17,15 @@ namespace IxbeNo.DE.CRM.App.Core
     public class CouponService : ICouponService
     {
         /// <summary>
+        /// 优惠券状态变更类型（接触点上传的 FCouponState：1 发放，2 使用）
+        /// </summary>
+        public enum EM_CouponState
+        {
+            Distribute = 1,
+            Used = 2,
+        }
+
+        /// <summary>
         /// 普通产生券替换： 通过产生随机段来保证 ，保证高并发下不出现重复编码
         /// 产生券
         /// </summary>

@@ -568,11 +568,15 @@ namespace BosHost
             SetResolver();
             Type type = ServicesContainer.ResolveType(serviceType);
             if (type == null) throw new KDException("BosHost", "class not found: " + serviceType);
-            MethodInfo m = type.GetMethods().FirstOrDefault(x => x.Name == method && x.GetParameters().Count(p => p.ParameterType != typeof(Context)) == args.Count);
+            MethodInfo m = type.GetMethods().FirstOrDefault(x => x.Name == method && x.GetParameters().Count(p => p.ParameterType != typeof(Context) && !p.IsOut) == args.Count);
             if (m == null) throw new KDException("BosHost", string.Format("{0} has no method {1} taking {2} values", serviceType, method, args.Count));
             int i = 0;
-            object[] values = m.GetParameters().Select(p => p.ParameterType == typeof(Context) ? (object)Context : ConvertArg(args[i++], p.ParameterType)).ToArray();
-            return m.Invoke(m.IsStatic ? null : Activator.CreateInstance(type), values);
+            ParameterInfo[] parameters = m.GetParameters();
+            object[] values = parameters.Select(p => p.ParameterType == typeof(Context) ? (object)Context : p.IsOut ? null : ConvertArg(args[i++], p.ParameterType)).ToArray();
+            object result = m.Invoke(m.IsStatic ? null : Activator.CreateInstance(type), values);
+            // With out parameters, the result comes first, then each out value in order.
+            if (!parameters.Any(p => p.IsOut)) return result;
+            return new[] { result }.Concat(parameters.Where(p => p.IsOut).Select(p => values[p.Position])).ToArray();
         }
 
         private static object ConvertArg(string text, Type type)

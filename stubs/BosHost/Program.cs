@@ -14,7 +14,7 @@
 //                     [--map TARGETPROPERTY=SOURCEPROPERTY ...]
 //   BosHost install   --installer "Ns.Class, Asm"
 //   BosHost serviceterm --term "Ns.Class, Asm"
-//   BosHost call      --service "Ns.Class, Asm" --method NAME [--arg VALUE ...]
+//   BosHost call      --service "Ns.Class, Asm" --method NAME [--arg VALUE ...]   (out parameters: printed after the result)
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Kingdee.BOS;
 using Kingdee.BOS.Core.DynamicForm;
@@ -27,20 +26,6 @@ namespace Contracts.Tests
             var ctx = new Context { UserId = 1, UserName = "demo" };
             parent = new HostFormView(ctx, new FormMetadata(), new DynamicFormOpenParameter("PARENT", ""), new HostFormModel(ctx, new BusinessInfo()));
             return new PreOpenFormEventArgs(ctx, new DynamicFormOpenParameter("DE_TakeAwayBill", parent.PageId)) { ParentView = parent };
-        }
-
-        // The implementation part (IxbeNo.DE.App.Core, 014) is not built yet: the call reaches the
-        // map, the host resolves the mapped "Namespace.Class,Assembly" and fails to load the
-        // assembly, so the form does not open.
-        [Fact]
-        public void TrialCheckAsksTheMappedServiceAndDoesNotOpenWithoutIt()
-        {
-            HostFormView parent;
-            var e = OpenArgs(out parent);
-            var ex = Assert.ThrowsAny<Exception>(() => DECommon.VirifyWMDDGLFeature(e));
-            Assert.IsType<FileNotFoundException>(ex);
-            Assert.Contains("IxbeNo.DE.App.Core", ex.Message);
-            Assert.NotNull(ServiceFactory._mapServer);
         }
 
         // The trial limit itself, with the mapped class pointed at a service of this test that

@@ -49,6 +49,27 @@ namespace IxbeNo.DE.Core.Wechat
             return adapter.SendWechatTemplateMsgBatch(rows);
         }
 
+        /// <summary>
+        /// 发送一条会员模板消息（储值、消费等提醒）。
+        /// 未设平台地址或未开启会员微信消息选项时不发送，返回null。
+        /// </summary>
+        public WechatContract PostMessage(Context ctx, WechatTemplateMessage message)
+        {
+            JALMERENCustomAdapter adapter = GetAdapter(ctx);
+            if (adapter == null || !adapter.IsSendMsgOptionOpened(ctx)) return null;
+            return adapter.SendWechatTemplateMsg(message);
+        }
+
+        /// <summary>
+        /// 通知平台券已核销（券规则、券类型、券号及活动信息）。未设平台地址时不通知，返回null。
+        /// </summary>
+        public WechatContract ConsumeCoupon(Context ctx, int ruleId, int type, string code, string activeId = "", decimal publishDate = 0, decimal endTime = 0, string prizeString = "")
+        {
+            JALMERENCustomAdapter adapter = GetAdapter(ctx);
+            if (adapter == null) return null;
+            return adapter.ConsumeWxCoupon(ruleId, type, code, activeId, publishDate, endTime, prizeString);
+        }
+
         private JALMERENCustomAdapter GetAdapter(Context ctx)
         {
             string server = GetSysParam(ctx, "FOutUrl");

@@ -11,7 +11,12 @@ namespace Kingdee.BOS.App.Core
 {
     public class SaveService : ISaveService
     {
-        public IOperationResult Save(Context ctx, BusinessInfo info, DynamicObject[] dataObjects, OperateOption option, string operationNumber)
+        public DynamicObject[] Save(Context ctx, DynamicObject[] dataObjects, OperateOption option = null)
+        {
+            return BusinessDataServiceHelper.Save(ctx, dataObjects, option);
+        }
+
+        public IOperationResult Save(Context ctx, BusinessInfo info, DynamicObject[] dataObjects, OperateOption option = null, string operationNumber = "")
         {
             var result = new OperationResult { IsShowMessage = true, SuccessDataEnity = dataObjects };
             foreach (DynamicObject o in dataObjects) result.OperateResult.AddRange(BusinessDataServiceHelper.Save(ctx, info, o, option, operationNumber).OperateResult);

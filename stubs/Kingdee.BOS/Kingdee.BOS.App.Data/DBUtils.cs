@@ -130,7 +130,12 @@ namespace Kingdee.BOS.App.Data
         }
 
         /// <summary>A reader over the result; closing it closes its connection.</summary>
-        public static IDataReader ExecuteReader(Context ctx, string strSQL, SqlParam param = null)
+        public static IDataReader ExecuteReader(Context ctx, string strSQL)
+        {
+            return ExecuteReader(ctx, strSQL, (IEnumerable<SqlParam>)null);
+        }
+
+        public static IDataReader ExecuteReader(Context ctx, string strSQL, SqlParam param)
         {
             return ExecuteReader(ctx, strSQL, new[] { param });
         }
@@ -214,6 +219,11 @@ namespace Kingdee.BOS.App.Data
                 }
                 tx.Commit();
             }
+        }
+
+        public static DataSet ExecuteStoreProcedure(Context ctx, string procName, IEnumerable<SqlParam> paramList)
+        {
+            return ExecuteDataSet(ctx, CommandType.StoredProcedure, procName, paramList);
         }
 
         public static void DropSessionTemplateTable(Context ctx, string tableName)

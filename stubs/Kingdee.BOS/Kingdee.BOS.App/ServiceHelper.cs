@@ -1,7 +1,8 @@
 // Stand-in for the host platform: the platform's own services (time, data access, metadata), each
-// served here by a plain stand-in class.
+// served here by a plain stand-in class; the maker's modules' services by their stand-in classes.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Kingdee.BOS.Contracts;
 
 namespace Kingdee.BOS.App
@@ -19,16 +20,29 @@ namespace Kingdee.BOS.App
             { typeof(IDBService), () => new Kingdee.BOS.Host.PlatformDBService() },
             { typeof(IDraftService), () => new Kingdee.BOS.App.Core.DraftService() },
             { typeof(ITemporaryTableService), () => new Kingdee.BOS.Host.PlatformTemporaryTableService() },
+            { typeof(INetworkCtrlService), () => new Kingdee.BOS.Host.PlatformNetworkCtrlService() },
+            { typeof(ISaveService), () => new Kingdee.BOS.App.Core.SaveService() },
+            { typeof(IDeleteService), () => new Kingdee.BOS.App.Core.DeleteService() },
+            { typeof(IListDataService), () => new Kingdee.BOS.Host.PlatformListDataService() },
+            { typeof(IPermissionService), () => new Kingdee.BOS.Host.PlatformPermissionService() },
         };
 
         public static T GetService<T>()
         {
             Func<object> make;
-            if (!services.TryGetValue(typeof(T), out make))
+            if (services.TryGetValue(typeof(T), out make))
+            {
+                return (T)make();
+            }
+            // A service of the maker's modules is served by the class that implements it in the
+            // same stand-in assembly.
+            Type impl = typeof(T).Assembly == typeof(ServiceHelper).Assembly ? null
+                : typeof(T).Assembly.GetTypes().FirstOrDefault(t => t.IsClass && !t.IsAbstract && typeof(T).IsAssignableFrom(t));
+            if (impl == null)
             {
                 throw new KDException("ServiceHelper", "the host stand-in has no service " + typeof(T).FullName);
             }
-            return (T)make();
+            return (T)Activator.CreateInstance(impl);
         }
     }
 }

@@ -9,6 +9,7 @@ namespace Kingdee.BOS.Contracts
 {
     public interface IConvertService
     {
-        ConvertOperationResult Push(Context ctx, PushArgs args, OperateOption option, bool isDraft);
+        ConvertOperationResult Push(Context ctx, PushArgs args, OperateOption option, bool isDraft = false);
+        decimal GetDestUnitQtyByBaseQty(Context ctx, long materialId, long destUnitId, decimal baseQty);
     }
 }

@@ -2,6 +2,7 @@
 // work tables and their removal, queries.
 using System;
 using System.Collections.Generic;
+using Kingdee.BOS.Orm.DataEntity;
 
 namespace Kingdee.BOS.Contracts
 {

@@ -8,6 +8,6 @@ namespace Kingdee.BOS.Contracts
 {
     public interface IDeleteService
     {
-        IOperationResult Delete(Context ctx, BusinessInfo info, object[] pkArray, OperateOption option, string operationNumber);
+        IOperationResult Delete(Context ctx, BusinessInfo info, object[] pkArray, OperateOption option = null, string operationNumber = "");
     }
 }

@@ -9,6 +9,7 @@ namespace Kingdee.BOS.Contracts
 {
     public interface ISaveService : IOperationService
     {
-        IOperationResult Save(Context ctx, BusinessInfo info, DynamicObject[] dataObjects, OperateOption option, string operationNumber);
+        IOperationResult Save(Context ctx, BusinessInfo info, DynamicObject[] dataObjects, OperateOption option = null, string operationNumber = "");
+        DynamicObject[] Save(Context ctx, DynamicObject[] dataObjects, OperateOption option = null);
     }
 }

@@ -8,5 +8,7 @@ namespace Kingdee.BOS.Contracts
     public interface IViewService
     {
         DynamicObject[] LoadFromCache(Context ctx, object[] pkArray, DynamicObjectType type);
+        DynamicObject[] Load(Context ctx, object[] pkArray, DynamicObjectType type);
+        DynamicObject[] Load(Context ctx, string formId, System.Collections.Generic.List<Kingdee.BOS.Core.Metadata.SelectorItemInfo> selector, Kingdee.BOS.Core.Metadata.OQLFilter filter);
     }
 }

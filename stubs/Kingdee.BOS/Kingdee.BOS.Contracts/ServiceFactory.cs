@@ -6,6 +6,12 @@ namespace Kingdee.BOS.Contracts
 {
     public static class ServiceFactory
     {
+        public static IConvertService GetConvertService(Context ctx) { return GetService<IConvertService>(ctx); }
+        public static ISaveService GetSaveService(Context ctx) { return GetService<ISaveService>(ctx); }
+        public static IMetaDataService GetMetaDataService(Context ctx) { return GetService<IMetaDataService>(ctx); }
+        public static IListDataService GetListDataService(Context ctx) { return GetService<IListDataService>(ctx); }
+        public static IPermissionService GetPermissionService(Context ctx) { return GetService<IPermissionService>(ctx); }
+
         public static T GetService<T>(Context ctx)
         {
             return Kingdee.BOS.App.ServiceHelper.GetService<T>();

@@ -26,6 +26,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         void DeleteEntryData(string entryKey);
         string GetEntryCurrentFieldKey(string entryKey);
         int GetEntryCurrentRowIndex(string entryKey);
+        void SetEntryCurrentRowIndex(string entryKey, int row);
+        void InsertEntryRow(string entryKey, int row);
         DynamicObjectCollection GetEntityDataObject(Entity entity);
         DynamicObject GetEntityDataObject(Entity entity, int row);
         string SubSytemId { get; }

@@ -9,5 +9,6 @@ namespace Kingdee.BOS.Core.DynamicForm
         void Initialize(DynamicFormOpenParameter openParameter, object formServiceProvider);
         void CustomEvents(string key, string eventName, string eventArgs);
         void MainBarItemClick(string key);
+        void LoadData();
     }
 }

@@ -10,7 +10,8 @@ namespace Kingdee.BOS.Core.DynamicForm
     {
         bool IsSuccess { get; set; }
         bool IsShowMessage { get; set; }
-        OperateResultCollection OperateResult { get; }
+        OperateResultCollection OperateResult { get; set; }
+        IEnumerable<OperateResult> GetFatalErrorResults();
         List<ValidationErrorInfo> ValidationErrors { get; }
         DynamicObject[] SuccessDataEnity { get; set; }
         void MergeValidateErrors();

@@ -18,7 +18,7 @@ namespace Kingdee.BOS.Core.DynamicForm
 
         public bool IsSuccess { get; set; }
         public bool IsShowMessage { get; set; }
-        public OperateResultCollection OperateResult { get; private set; }
+        public OperateResultCollection OperateResult { get; set; }
         public List<ValidationErrorInfo> ValidationErrors { get; private set; }
         public DynamicObject[] SuccessDataEnity { get; set; }
 
@@ -30,6 +30,12 @@ namespace Kingdee.BOS.Core.DynamicForm
                 OperateResult.Add(new OperateResult { Name = e.Title, PKValue = e.BillPKID, SuccessStatus = false, Message = e.Message });
             }
             ValidationErrors.Clear();
+        }
+
+        /// <summary>The lines that failed.</summary>
+        public IEnumerable<OperateResult> GetFatalErrorResults()
+        {
+            foreach (OperateResult r in OperateResult) if (!r.SuccessStatus) yield return r;
         }
     }
 }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using Kingdee.BOS.Core.Metadata.FieldElement;
+using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 
 namespace Kingdee.BOS.Core.Metadata.EntityElement
@@ -15,8 +16,10 @@ namespace Kingdee.BOS.Core.Metadata.EntityElement
             DynamicObjectType = new DynamicObjectType();
         }
 
-        /// <summary>The entity's name in the data: its key.</summary>
+        /// <summary>The entity's property name on its parent data object (its key).</summary>
         public string EntryName { get { return Key; } }
+        /// <summary>The element kind the platform numbers entities by (e.g. 34 sub-header, 35 header, 38 entry).</summary>
+        public virtual int ElementType { get { return 35; } }
         public string TableName { get; set; }
         public string EntryPkFieldName { get; set; } = "FEntryID";
         public List<Field> Fields { get; private set; }

@@ -8,5 +8,9 @@ namespace Kingdee.BOS.Core.Metadata.EntityElement
     {
         /// <summary>The collection property holding the entry's rows on its parent's data.</summary>
         public Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty DynamicProperty { get; set; }
+        public override int ElementType { get { return 38; } }
+
+        /// <summary>The sub-entries whose rows hang under this entry's rows.</summary>
+        public System.Collections.Generic.List<SubEntryEntity> ChildEntitys { get; private set; } = new System.Collections.Generic.List<SubEntryEntity>();
     }
 }

@@ -6,5 +6,6 @@ namespace Kingdee.BOS.Core.Metadata.EntityElement
     [Serializable]
     public class SubHeadEntity : Entity
     {
+        public override int ElementType { get { return 34; } }
     }
 }

@@ -21,5 +21,7 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
         {
             get { return new Kingdee.BOS.Core.BasedataController.BaseDataController(); }
         }
+        /// <summary>The property holding the referred object's id (PROPERTY_Id).</summary>
+        public Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty RefIDDynamicProperty { get { return Entity == null ? null : Entity.DynamicObjectType.Properties[PropertyName + "_Id"]; } }
     }
 }

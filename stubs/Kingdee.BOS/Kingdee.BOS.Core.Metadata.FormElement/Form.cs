@@ -13,6 +13,8 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
     public LinkSet LinkSet { get; set; } = new LinkSet();
     public int IsCanIssue { get; set; }
     public string FormServiceName { get; set; }
+    /// <summary>The form's base data control strategy (1: allocated).</summary>
+    public int StrategyType { get; set; }
 
     public Kingdee.BOS.Core.IResourceServiceProvider GetFormServiceProvider(bool isWebService = false)
     {

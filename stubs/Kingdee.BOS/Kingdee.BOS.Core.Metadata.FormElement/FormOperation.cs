@@ -14,6 +14,7 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
         public const string Operation_Close = "Close";
 
         public string Operation { get; set; }
+        public LocaleValue OperationName { get; set; }
         public string OperationId { get; set; }
         public string Id { get; set; }
 

@@ -21,6 +21,12 @@ namespace Kingdee.BOS.Core.Metadata
         }
 
         public List<Entity> Entrys { get; private set; }
+
+        /// <summary>Every entity and field of the form.</summary>
+        public IEnumerable<Element> Elements
+        {
+            get { return Entrys.Cast<Element>().Concat(Entrys.SelectMany(x => x.Fields)); }
+        }
         /// <summary>The field holding the bill's main business organization.</summary>
         public Field MainOrgField { get; set; }
         /// <summary>The kind of data source the form shows (a report reads "BILLLIST" for bill lists); the stand-in's form descriptions name none.</summary>

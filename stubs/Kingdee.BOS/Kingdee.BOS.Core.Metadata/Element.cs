@@ -5,11 +5,9 @@ using System;
 namespace Kingdee.BOS.Core.Metadata
 {
     [Serializable]
-    public class Element
+    public class Element : AbstractElement
     {
         private string id;
-
-        public string Key { get; set; }
 
         public string Id
         {

@@ -10,5 +10,7 @@ namespace Kingdee.BOS.Core.Metadata
         public const long AdministratorID = 1;
         public const string FORMTYPE_TREEREPORT = "TreeReport";
         public const string FORMTYPE_MOVEREPORT = "MoveReport";
+        /// <summary>The master id property of a base data object.</summary>
+        public const string MASTER_ID = "msterID";
     }
 }

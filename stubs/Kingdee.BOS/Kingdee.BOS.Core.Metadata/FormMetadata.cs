@@ -14,8 +14,21 @@ namespace Kingdee.BOS.Core.Metadata
         }
 
         public string Id { get { return BusinessInfo.GetForm().Id; } }
-        public BusinessInfo BusinessInfo { get; set; }
-        public LayoutInfo LayoutInfo { get; set; }
+        public LocaleValue Name { get { return new LocaleValue(BusinessInfo.GetForm().Name); } }
+        private BusinessInfo businessInfo;
+        private LayoutInfo layoutInfo;
+
+        public BusinessInfo BusinessInfo
+        {
+            get { return businessInfo; }
+            set { businessInfo = value; if (layoutInfo != null) layoutInfo.BusinessInfo = value; }
+        }
+
+        public LayoutInfo LayoutInfo
+        {
+            get { return layoutInfo; }
+            set { layoutInfo = value; if (value != null) value.BusinessInfo = businessInfo; }
+        }
 
         public LayoutInfo GetLayoutInfo()
         {

@@ -11,6 +11,17 @@ namespace Kingdee.BOS.Core.Metadata
 
         public string Id { get; set; }
 
+        [NonSerialized]
+        internal BusinessInfo BusinessInfo;
+
+        /// <summary>The appearance of the form's field of the key; null when there is none.</summary>
+        public Kingdee.BOS.Core.Metadata.ControlElement.FieldAppearance GetFieldAppearance(string key)
+        {
+            var field = BusinessInfo == null ? null : BusinessInfo.GetField(key);
+            if (field == null) return null;
+            return new Kingdee.BOS.Core.Metadata.ControlElement.FieldAppearance { Key = field.Key, EntityKey = field.Entity == null ? null : field.Entity.Key, Field = field };
+        }
+
         public FormAppearance GetFormAppearance()
         {
             return appearance;

@@ -1,7 +1,7 @@
 // Stand-in for the host platform: where the host keeps form metadata. The stand-in reads a plain
 // form description, METADATAPATH/FORMID.json:
 // {"Id","Name","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","Fields":[{"Key","FieldName","PropertyName",
-//   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"LookUpObjectId","LookUpTable","LookUpPk","Multi":bool,
+//   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"LookUpObjectId","LookUpTable","LookUpPk","Multi":bool,"DefValue",
 //   "Items":[{"Value","Caption"}]}]}],
 //  "LinkEntities":[{"PlugIns":["CLASS"]}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
 // the first entity is the header. A field with LookUpObjectId is a base data field, holding its object and
@@ -86,6 +86,7 @@ namespace Kingdee.BOS.Host
                     field.PropertyName = (string)f["PropertyName"] ?? field.Key;
                     field.Name = new LocaleValue((string)f["Name"] ?? field.Key);
                     field.Entity = entity;
+                    field.DefValue.Value = (string)f["DefValue"];
                     if (multi)
                     {
                         var row = new DynamicObjectType(field.Key);

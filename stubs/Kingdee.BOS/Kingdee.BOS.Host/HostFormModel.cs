@@ -17,21 +17,22 @@ using Kingdee.BOS.Orm.Metadata.DataEntity;
 
 namespace Kingdee.BOS.Host
 {
-    public class HostFormModel : IDynamicFormModel, Kingdee.BOS.Core.Report.ISysReportModel
+    public class HostFormModel : AbstractDynamicFormModel, IDynamicFormModel, Kingdee.BOS.Core.Report.ISysReportModel
     {
         private readonly Dictionary<string, int> currentRows = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 
         public HostFormModel(Context ctx, BusinessInfo info)
         {
-            Context = ctx;
+            context = ctx;
             BusinessInfo = info ?? new BusinessInfo();
             DataObject = new DynamicObject(BusinessInfo.GetDynamicObjectType());
             ValuesSet = new List<string>();
         }
 
-        public Context Context { get; private set; }
+        private readonly Context context;
+        public override Context Context { get { return context; } }
         public BusinessInfo BusinessInfo { get; private set; }
-        public BusinessInfo BillBusinessInfo { get { return BusinessInfo; } }
+        public override BusinessInfo BillBusinessInfo { get { return BusinessInfo; } }
         public DynamicObject DataObject { get; set; }
         public string SubSytemId { get; set; }
         public DynamicFormOpenParameter OpenParameter { get; set; }
@@ -78,7 +79,7 @@ namespace Kingdee.BOS.Host
             return row >= 0 && row < rows.Count ? rows[row] : null;
         }
 
-        public object GetValue(string key)
+        public override object GetValue(string key)
         {
             return GetValue(key, -1);
         }
@@ -246,6 +247,12 @@ namespace Kingdee.BOS.Host
         {
             int r;
             return currentRows.TryGetValue(entryKey, out r) ? r : 0;
+        }
+
+        /// <summary>Inserts a new row at the position (after the rows when past the end).</summary>
+        public void InsertEntryRow(string entryKey, int row)
+        {
+            CreateNewEntryRow(EntityOf(entryKey), row, null);
         }
 
         public void SetEntryCurrentRowIndex(string entryKey, int row)

@@ -13,6 +13,7 @@ using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Report;
+using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Web.Core;
 using Kingdee.BOS.Core.List.PlugIn.Args;
 
@@ -108,6 +109,17 @@ namespace Kingdee.BOS.Host
         public void ShowMessage(string msg, MessageBoxType type)
         {
             Record("message", msg);
+        }
+
+        public Kingdee.BOS.Core.DependencyRules.RuleContainer RuleContainer { get; } = new Kingdee.BOS.Core.DependencyRules.RuleContainer();
+
+        /// <summary>Reloads the model from the record the open parameter names (a new record without one).</summary>
+        public void LoadData()
+        {
+            object pk = OpenParameter.PkValue;
+            DynamicObject data = pk == null ? null : Kingdee.BOS.ServiceHelper.BusinessDataServiceHelper.LoadSingle(Context, pk, BusinessInfo.GetDynamicObjectType(), null);
+            HostModel.DataObject = data ?? new DynamicObject(BusinessInfo.GetDynamicObjectType());
+            Record("load data", pk == null ? "(new)" : pk.ToString());
         }
 
         public void ShowWarnningMessage(string msg, string title = "", MessageBoxOptions options = MessageBoxOptions.OK, Action<MessageBoxResult> action = null, MessageBoxType type = MessageBoxType.Advise)

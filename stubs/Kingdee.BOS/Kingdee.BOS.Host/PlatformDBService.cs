@@ -1,10 +1,11 @@
 // Stand-in for the host platform: the data service: new key values through SequenceReader; a work
-// table name unique to the call (the caller makes the table), and SQL run and work tables dropped
-// through DBUtils.
+// table name unique to the call (the caller makes the table), and SQL run, queries and work tables
+// dropped through DBUtils.
 using System;
 using System.Collections.Generic;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Contracts;
+using Kingdee.BOS.Orm.DataEntity;
 
 namespace Kingdee.BOS.Host
 {

@@ -1,5 +1,5 @@
-// Stand-in for the host platform: the query service, served by QueryServiceHelper (a form's header
-// table by the query's filter and order). The stand-in's queries take no SQL parameters.
+// Stand-in for the host platform: the query service: a form's header table by the query's filter
+// and order, with the query's parameters (as QueryServiceHelper).
 using System;
 using System.Collections.Generic;
 using Kingdee.BOS.Contracts;
@@ -13,8 +13,9 @@ namespace Kingdee.BOS.Host
     {
         public DynamicObjectCollection GetDynamicObjectCollection(Context ctx, QueryBuilderParemeter para, List<SqlParam> paramList = null)
         {
-            if (paramList != null && paramList.Count > 0) throw new NotSupportedException("the host stand-in's queries take no SQL parameters");
-            return QueryServiceHelper.GetDynamicObjectCollection(ctx, para);
+            var result = new DynamicObjectCollection(null);
+            foreach (DynamicObject o in BusinessDataServiceHelper.Load(ctx, null, para, paramList == null ? new SqlParam[0] : paramList.ToArray())) result.Add(o);
+            return result;
         }
     }
 }

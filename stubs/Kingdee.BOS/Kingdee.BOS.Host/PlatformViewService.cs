@@ -9,6 +9,16 @@ namespace Kingdee.BOS.Host
 {
     public class PlatformViewService : IViewService
     {
+        public DynamicObject[] Load(Context ctx, object[] pkArray, DynamicObjectType type)
+        {
+            return BusinessDataServiceHelper.Load(ctx, pkArray, type);
+        }
+
+        public DynamicObject[] Load(Context ctx, string formId, System.Collections.Generic.List<Kingdee.BOS.Core.Metadata.SelectorItemInfo> selector, Kingdee.BOS.Core.Metadata.OQLFilter filter)
+        {
+            return BusinessDataServiceHelper.Load(ctx, formId, selector, filter);
+        }
+
         public DynamicObject[] LoadFromCache(Context ctx, object[] pkArray, DynamicObjectType type)
         {
             return BusinessDataServiceHelper.LoadFromCache(ctx, pkArray, type);

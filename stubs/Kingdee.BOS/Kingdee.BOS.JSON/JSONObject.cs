@@ -19,7 +19,12 @@ namespace Kingdee.BOS.JSON
             object v = Get(key);
             if (v == null) return defaultValue;
             if (v is T) return (T)v;
-            return (T)Convert.ChangeType(v is Newtonsoft.Json.Linq.JToken ? v.ToString() : v, typeof(T));
+            if (!typeof(IConvertible).IsAssignableFrom(Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T)))
+            {
+                // Objects and lists (e.g. a JSONArray) are read from their JSON form.
+                return Newtonsoft.Json.Linq.JToken.FromObject(v).ToObject<T>();
+            }
+            return (T)Convert.ChangeType(v is Newtonsoft.Json.Linq.JToken ? v.ToString() : v, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
         }
 
         public object Get(string key)
@@ -41,6 +46,14 @@ namespace Kingdee.BOS.JSON
         public long GetLong(string key)
         {
             return Convert.ToInt64(Get(key));
+        }
+
+        /// <summary>The nested object under the key (a JSON object value read as JSONObject).</summary>
+        public JSONObject GetJSONObject(string key)
+        {
+            object v = Get(key);
+            if (v == null || v is JSONObject) return (JSONObject)v;
+            return Parse(v is string ? (string)v : JsonConvert.SerializeObject(v));
         }
 
         public bool GetBool(string key)

@@ -16,6 +16,11 @@ namespace Kingdee.BOS.Log
             Write("INFO", system, message, null);
         }
 
+        public static void Debug(string system, string message)
+        {
+            Write("DEBUG", system, message, null);
+        }
+
         public static void Error(string system, string message, Exception ex)
         {
             Write("ERROR", system, message, ex);

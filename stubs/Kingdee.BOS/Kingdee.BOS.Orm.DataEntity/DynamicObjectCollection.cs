@@ -24,5 +24,20 @@ namespace Kingdee.BOS.Orm.DataEntity
 
         public DynamicObjectType DynamicCollectionItemPropertyType { get; private set; }
         public object Parent { get; private set; }
+
+        /// <summary>The rows removed from the collection since it was loaded.</summary>
+        public List<DynamicObject> DeleteRows { get; private set; } = new List<DynamicObject>();
+
+        protected override void RemoveItem(int index)
+        {
+            DeleteRows.Add(this[index]);
+            base.RemoveItem(index);
+        }
+
+        protected override void ClearItems()
+        {
+            DeleteRows.AddRange(this);
+            base.ClearItems();
+        }
     }
 }

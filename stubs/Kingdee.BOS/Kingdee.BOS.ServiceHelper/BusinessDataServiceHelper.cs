@@ -27,11 +27,11 @@ namespace Kingdee.BOS.ServiceHelper
             return Query(ctx, cols, head.TableName, filter == null ? null : filter.ToFilterString(), null);
         }
 
-        public static DynamicObject[] Load(Context ctx, DynamicObjectType type, QueryBuilderParemeter para)
+        public static DynamicObject[] Load(Context ctx, DynamicObjectType type, QueryBuilderParemeter para, params SqlParam[] parameters)
         {
             string table = para.TableName;
             if (string.IsNullOrEmpty(table)) table = Head(MetaDataServiceHelper.Load(ctx, para.FormId).BusinessInfo).TableName;
-            return Query(ctx, "*", table, para.FilterClauseWihtKey, para.OrderByClauseWihtKey);
+            return Query(ctx, "*", table, para.FilterClauseWihtKey, para.OrderByClauseWihtKey, parameters);
         }
 
         public static DynamicObject[] Load(Context ctx, object[] pkArray, DynamicObjectType type)
@@ -79,6 +79,13 @@ namespace Kingdee.BOS.ServiceHelper
             return Write(ctx, info, dataObject, option);
         }
 
+        public static IOperationResult Save(Context ctx, BusinessInfo info, DynamicObject[] dataObjects, OperateOption option, string operationNumber)
+        {
+            var result = new OperationResult { IsShowMessage = true, SuccessDataEnity = dataObjects };
+            foreach (DynamicObject o in dataObjects) result.OperateResult.AddRange(Write(ctx, info, o, option).OperateResult);
+            return result;
+        }
+
         /// <summary>Sets the bills' status to submitted (B).</summary>
         public static IOperationResult Submit(Context ctx, BusinessInfo info, object[] pkArray, string operationNumber, OperateOption option)
         {
@@ -97,7 +104,7 @@ namespace Kingdee.BOS.ServiceHelper
         }
 
         /// <summary>Sets audited bills back to re-audit (D).</summary>
-        internal static IOperationResult UnAudit(Context ctx, BusinessInfo info, object[] pkArray, OperateOption option)
+        public static IOperationResult UnAudit(Context ctx, BusinessInfo info, object[] pkArray, OperateOption option)
         {
             return SetStatus(ctx, info, pkArray, "D");
         }
@@ -132,12 +139,12 @@ namespace Kingdee.BOS.ServiceHelper
             return result;
         }
 
-        private static DynamicObject[] Query(Context ctx, string cols, string table, string filter, string order)
+        private static DynamicObject[] Query(Context ctx, string cols, string table, string filter, string order, params SqlParam[] parameters)
         {
             string sql = "SELECT " + cols + " FROM " + table;
             if (!string.IsNullOrWhiteSpace(filter)) sql += " WHERE " + filter;
             if (!string.IsNullOrWhiteSpace(order)) sql += " ORDER BY " + order;
-            return DBUtils.ExecuteDynamicObject(ctx, sql).ToArray();
+            return DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, parameters).ToArray();
         }
 
         private static Entity Head(BusinessInfo info)

@@ -19,6 +19,11 @@ namespace Kingdee.BOS.Util
             }
         }
 
+        public static void ClearCache(string areaKey, string region, string key)
+        {
+            lock (items) items.Remove(areaKey + "|" + region + "|" + key);
+        }
+
         public static void SetCache(string areaKey, string region, string key, object value)
         {
             SetCache(areaKey, region, key, value, TimeSpan.MaxValue);

@@ -6,6 +6,11 @@ namespace Kingdee.BOS.Util
 {
     public static class ObjectUtils
     {
+        public static string GetString(object value)
+        {
+            return value == null ? string.Empty : value.ToString();
+        }
+
         public static bool IsNullOrEmpty(object value)
         {
             if (value == null || value == DBNull.Value) return true;

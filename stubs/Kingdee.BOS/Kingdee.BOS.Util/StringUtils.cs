@@ -18,6 +18,20 @@ namespace Kingdee.BOS.Util
             return string.IsNullOrWhiteSpace(value);
         }
 
+        /// <summary>The split table of an id list parameter, with its cardinality hint, as the
+        /// platform writes it (SQL Server/Oracle table function fn_StrSplit).</summary>
+        public static string GetSqlWithCardinality(int cardinality, string paramName)
+        {
+            return string.Format("(select /*+ cardinality(b {0})*/ FID from table(fn_StrSplit({1},',',1)) b)", cardinality, paramName);
+        }
+
+        public static string ReplaceFirst(string value, string oldValue, string newValue)
+        {
+            if (string.IsNullOrEmpty(value) || string.IsNullOrEmpty(oldValue)) return value;
+            int i = value.IndexOf(oldValue, System.StringComparison.Ordinal);
+            return i < 0 ? value : value.Substring(0, i) + newValue + value.Substring(i + oldValue.Length);
+        }
+
         public static bool EqualsIgnoreCase(this string value, string other)
         {
             return string.Equals(value, other, StringComparison.OrdinalIgnoreCase);

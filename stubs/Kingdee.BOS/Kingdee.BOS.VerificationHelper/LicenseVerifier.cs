@@ -10,5 +10,15 @@ namespace Kingdee.BOS.VerificationHelper
         {
             return true;
         }
+
+        public static bool IsHaveSystemLicense(Context ctx, string systemName)
+        {
+            return false;
+        }
+
+        public static bool IsHaveLicense(Context ctx, LicenseVerifierArgs args)
+        {
+            return false;
+        }
     }
 }

@@ -23,10 +23,18 @@ namespace Kingdee.BOS
         public string UserName { get; set; }
         public string UserToken { get; set; }
         public string ServerUrl { get; set; }
+        public string IpAddress { get; set; }
+        public string ComputerName { get; set; }
+        public string Salt { get; set; }
+        public string ContextId { get; set; } = Guid.NewGuid().ToString("N");
         public bool IsMultiOrg { get; set; } = true;
         public CultureInfo UserLocale { get; set; }
         public OrganizationInfo CurrentOrganizationInfo { get; set; }
         public DatabaseType DatabaseType { get; set; }
+        public KDTimeZone CurrentUserTimeZone { get; set; } = new KDTimeZone(TimeZoneInfo.Local);
+        public KDTimeZone SystemTimeZone { get; set; } = new KDTimeZone(TimeZoneInfo.Local);
+        public AppInfo ThirdApp { get; set; }
+        public AppInfo LightApp { get; set; }
 
         /// <summary>Cache area key: one cache area per data centre database.</summary>
         public string GetAreaCacheKey()
@@ -42,5 +50,13 @@ namespace Kingdee.BOS
         public long ID { get; set; }
         public string Name { get; set; }
         public List<long> FunctionIds { get; set; } = new List<long>();
+    }
+
+    /// <summary>The third-party or light app the request came through.</summary>
+    [Serializable]
+    public class AppInfo
+    {
+        public string appid { get; set; }
+        public string eid { get; set; }
     }
 }

@@ -5,6 +5,7 @@ namespace Kingdee.BOS
     {
         MS_SQL_Server = 0,
         MSSqlServer = 0,
+        Oracle = 1,
         MySql = 2
     }
 

@@ -10,10 +10,13 @@ namespace Kingdee.BOS
             Value = value;
         }
 
-        /// <summary>A parameter typed by its ADO.NET type (Int32, Int64, else a string).</summary>
+        /// <summary>A parameter typed by the framework's DbType: the KDDbType of the same name (String if none).</summary>
         public SqlParam(string name, System.Data.DbType dbType, object value)
-            : this(name, dbType == System.Data.DbType.Int64 ? KDDbType.Int64 : dbType == System.Data.DbType.Int32 ? KDDbType.Int32 : KDDbType.String, value)
         {
+            KDDbType kdType;
+            Name = name;
+            KDDbType = System.Enum.TryParse(dbType.ToString(), out kdType) ? kdType : KDDbType.String;
+            Value = value;
         }
 
         public string Name { get; set; }

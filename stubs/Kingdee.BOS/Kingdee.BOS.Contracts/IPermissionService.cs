@@ -1,0 +1,11 @@
+// Stand-in for the host platform: the permission service.
+using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
+using Kingdee.BOS.Core.Permission;
+
+namespace Kingdee.BOS.Contracts
+{
+    public interface IPermissionService
+    {
+        PermissionAuthResult FuncPermissionAuth(Context ctx, BusinessObject bizObject, string permissionItemId);
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the host platform: kinds of network (concurrency) control.
+namespace Kingdee.BOS.Core.NetworkCtrl
+{
+    public enum NetworkCtrlType
+    {
+        BUSINESSOBJECT = 1,
+        UNITIACTION = 2,
+        BUSINESSOBJECT_OPERATION = 3,
+    }
+}

@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using System.Linq;
+using Kingdee.BOS;
+using Kingdee.BOS.App.Data;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Host;
+using IxbeNo.DE.Business;
+using IxbeNo.DE.ServiceHelper;
+using Xunit;
+
+namespace ModuleServiceHelpers.Tests
+{
+    /// <summary>
+    /// 014's services through 108's helpers and 045's map, on tables made here (database
+    /// ixbeno_appcore_test): a material query, and 031's trial limit on opening a form.
+    /// </summary>
+    public class AppCoreTests
+    {
+        private static Context Ctx(params string[] sqlFiles)
+        {
+            var ctx = new Context { DBId = "ixbeno_appcore_test", UserId = 100001 };
+            DBUtils.Execute(new Context(), "CREATE DATABASE IF NOT EXISTS " + ctx.DBId);
+            foreach (string f in sqlFiles) DBUtils.Execute(ctx, File.ReadAllText("sql/" + f));
+            return ctx;
+        }
+
+        [Fact]
+        public void MaterialBomPropertyQueryReachesTheAppCoreService()
+        {
+            var ctx = Ctx("material_tables.sql");
+            DBUtils.Execute(ctx, "REPLACE INTO t_BD_MaterialInvPty VALUES (1, 100001, 10003, '1'), (2, 100002, 10003, '0')");
+
+            Assert.Equal(1L, CommonServiceHelper.GetBomIsEnableByMaterialId(ctx, 100001));
+            Assert.Equal(0L, CommonServiceHelper.GetBomIsEnableByMaterialId(ctx, 100002));
+        }
+
+        // The licence stand-in grants no records of the feature: the group meal plan form opens
+        // while there are none, and not once there is one.
+        [Fact]
+        public void TrialLimitStopsTheMealPlanFormOnceItsBillsPassTheGrant()
+        {
+            var ctx = Ctx("demo_tables.sql");
+            DBUtils.Execute(ctx, "DELETE FROM T_GM_CateringMealPlan");
+            HostFormView parent;
+            var e = OpenArgs(ctx, out parent);
+            DECommon.VirifyTCDHTXFeature(e);
+            Assert.False(e.Cancel);
+
+            DBUtils.Execute(ctx, "INSERT INTO T_GM_CateringMealPlan VALUES (100001, 'CMP001', 1)");
+            e = OpenArgs(ctx, out parent);
+            DECommon.VirifyTCDHTXFeature(e);
+            Assert.True(e.Cancel);
+            Assert.Equal("error: 业务对象“JALMEREN_CateringMealPlan”超过软件授权0条记录的控制，不能打开！", parent.Records.Single());
+        }
+
+        private static PreOpenFormEventArgs OpenArgs(Context ctx, out HostFormView parent)
+        {
+            parent = new HostFormView(ctx, new FormMetadata(), new DynamicFormOpenParameter("PARENT", ""), new HostFormModel(ctx, new BusinessInfo()));
+            return new PreOpenFormEventArgs(ctx, new DynamicFormOpenParameter("JALMEREN_CateringMealPlan", parent.PageId)) { ParentView = parent };
+        }
+    }
+}
