@@ -33,7 +33,7 @@ namespace ModuleServiceHelpers.Tests
     /// Every entry of every ServiceFactory map names a class that loads and implements its contract.
     /// Entries whose assembly no part has built yet (no PART/bin/Debug/ASSEMBLY.dll) are passed over,
     /// and so are the entries of 045's map whose class no part holds and no helper call reaches
-    /// (they stay as they are).
+    /// (they stay as they are) or whose file is left out of the build (README).
     /// </summary>
     public class ServiceFactoryMapTests
     {
@@ -41,6 +41,7 @@ namespace ModuleServiceHelpers.Tests
         {
             "StockInvService", "StockInitService", "StockCloseService", "StockLockService", "QuickReceiveService", "StockCountService",
             "OverOrgSettleService", "LotService", "SaleService", "StockCheckService", "SettleListService", "StockBillDataService",
+            "ClearMachine_NewService", "RegisterWorkstationService",
         };
 
         [Fact]
