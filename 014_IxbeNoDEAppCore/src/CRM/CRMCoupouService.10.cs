@@ -4,7 +4,6 @@ using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using IxbeNo.DE.App.Core.Entry;
-using IxbeNo.DE.Common.BusinessEntity.Pos;
 using IxbeNo.DE.Contracts;
 using IxbeNo.DE.Contracts.CRM;
 using IxbeNo.DE.Core;

@@ -9,7 +9,6 @@ using Kingdee.BOS.Util;
 using IxbeNo.DE.Contracts.CRM;
 using IxbeNo.DE.Contracts;
 using Kingdee.BOS.ServiceHelper;
-using IxbeNo.Core.MFG;
 using Kingdee.BOS.App;
 using IxbeNo.DE.Common;
 using Kingdee.BOS.Resource;
@@ -18,15 +17,10 @@ using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using IxbeNo.DE.CRM.App.Core;
 using IxbeNo.DE.Common.BusinessEntity;
-using IxbeNo.SCM.Common.BusinessEntity.ENUM;
 using IxbeNo.SCM.Common.BusinessEntity;
 using Kingdee.BOS.Orm.DataEntity;
-using IxbeNo.CRM.App.Core;
 using IxbeNo.SCM.ServiceHelper;
-using IxbeNo.FIN.App.Core;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using IxbeNo.FIN.ServiceHelper;
-using IxbeNo.BD.App.Core;
 using System.Transactions;
 
 namespace IxbeNo.DE.App.Core.CRM

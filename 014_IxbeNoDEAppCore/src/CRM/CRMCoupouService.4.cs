@@ -3,26 +3,17 @@ using System.Collections.Generic;
 using System.Linq; 
 using System.Web; 
 using System.Transactions; 
-using Kingdee.BOS; using Kingdee.BOS.App; using Kingdee.BOS.App.Data; using Kingdee.BOS.BusinessEntity; using Kingdee.BOS.Contracts; using Kingdee.BOS.Core; using Kingdee.BOS.Core.BusinessFlow; using Kingdee.BOS.Core.DynamicForm; using Kingdee.BOS.Core.DynamicForm.PlugIn; using Kingdee.BOS.Core.DynamicForm.PlugIn.Args; using Kingdee.BOS.Core.Metadata; using Kingdee.BOS.Core.Metadata.ConvertElement; using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs; using Kingdee.BOS.Core.Metadata.FieldElement; using Kingdee.BOS.Core.Metadata.FormElement; using Kingdee.BOS.Core.Metadata.Operation; using Kingdee.BOS.Core.Metadata.ReportElement; using Kingdee.BOS.Core.Metadata.ServiceOperation; using Kingdee.BOS.Core.Metadata.TreeElement; using Kingdee.BOS.Core.Metadata.ValidationElement; using Kingdee.BOS.Core.Messages; using Kingdee.BOS.Core.Permission; using Kingdee.BOS.Core.Report; using Kingdee.BOS.Core.SqlBuilder; using Kingdee.BOS.Core.Validation; using Kingdee.BOS.DataEntity; using Kingdee.BOS.Orm; using Kingdee.BOS.Orm.DataEntity; using Kingdee.BOS.Orm.Metadata; using Kingdee.BOS.Orm.Metadata.DataEntity; using Kingdee.BOS.Orm.UnitOfWork; using Kingdee.BOS.Util; 
-using IxbeNo.FIN;
+using Kingdee.BOS; using Kingdee.BOS.App; using Kingdee.BOS.App.Data; using Kingdee.BOS.BusinessEntity; using Kingdee.BOS.Contracts; using Kingdee.BOS.Core; using Kingdee.BOS.Core.BusinessFlow; using Kingdee.BOS.Core.DynamicForm; using Kingdee.BOS.Core.DynamicForm.PlugIn; using Kingdee.BOS.Core.DynamicForm.PlugIn.Args; using Kingdee.BOS.Core.Metadata; using Kingdee.BOS.Core.Metadata.ConvertElement; using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs; using Kingdee.BOS.Core.Metadata.FieldElement; using Kingdee.BOS.Core.Metadata.FormElement; using Kingdee.BOS.Core.Permission; using Kingdee.BOS.Core.Report; using Kingdee.BOS.Core.SqlBuilder; using Kingdee.BOS.Core.Validation; using Kingdee.BOS.Orm; using Kingdee.BOS.Orm.DataEntity; using Kingdee.BOS.Orm.Metadata; using Kingdee.BOS.Orm.Metadata.DataEntity; using Kingdee.BOS.Util; 
 using System.Data;
-using IxbeNo.Core.SCM.SrvServices;
 
 using IxbeNo.DE.Contracts;
 using IxbeNo.DE.Contracts.CRM;
 using IxbeNo.DE.ExchangeData;
 using Newtonsoft.Json.Linq;
-using IxbeNo.Core.MFG.EnumConst;
 using Kingdee.BOS.App.Core;
 using System.Collections.Concurrent;
 using IxbeNo.DE.Core.CRM;
-using IxbeNo.Core.Common;
 using IxbeNo.DE.LanviTro;
-using IxbeNo.Core.CRM.ModelService;
-using IxbeNo.Core.CRM;
-using IxbeNo.DE.App.Core.CRM.SaleService;
-using IxbeNo.DE.Core.CRM.GuestStuct;
-using IxbeNo.DE.Contracts.CRM.CoupouParams;
 using IxbeNo.DE.ServiceHelper.CRM;
 using Kingdee.BOS.ServiceHelper;
 

@@ -12,20 +12,15 @@ using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
 
-using IxbeNo.Core.CRM;
 using IxbeNo.DE.Contracts;
 using IxbeNo.DE.Contracts.CRM;
 using IxbeNo.DE.Core.Wechat;
 using IxbeNo.DE.CRM.App.Core;
-using IxbeNo.DE.CRM.BusinessEntity;
-using Kingdee.BOS.Core.Sequence;
 using Kingdee.BOS.Core;
 using IxbeNo.DE.App.Core.Entry;
 using IxbeNo.DE.SCM.ServiceHelper;
 using Kingdee.BOS.App.Core;
 using Newtonsoft.Json.Linq;
-using IxbeNo.CRM.Core.CouponBatchCreate.ServiceArgs;
-using IxbeNo.CRM.Core.CouponBatchCreate.ServiceArgs.DataEntity;
 
 namespace IxbeNo.DE.App.Core.CRM
 {

@@ -2,8 +2,6 @@ using System.Text;
 using System.Linq;
 using Kingdee.BOS.App.Core;
 using Kingdee.BOS;
-using Kingdee.BOS.Core.DependencyValidation;
-using Kingdee.BOS.DataEntity;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Orm;
@@ -12,24 +10,14 @@ using Kingdee.BOS.Util;
 
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using Kingdee.Util;
 
 using IxbeNo.DE.Common;
-using IxbeNo.DE.Common.BusinessEntity.POS;
-using IxbeNo.DE.ExchangeData.POS;
 
-using IxbeNo.DE.Common.BusinessEntity.Base;
 using IxbeNo.DE.Contracts.CRM;
 using IxbeNo.DE.Common.BusinessEntity.CRM;
 
 using IxbeNo.DE.LanviTro;
-using IxbeNo.SCM.Common.BusinessEntity.Stock;
-using IxbeNo.DE.ServiceHelper.POS;
-using IxbeNo.SCM.ServiceHelper.Stock;
 using IxbeNo.SCM.ServiceHelper;
-using IxbeNo.DE.Common.BusinessEntity.ADV;
-using IxbeNo.DE.ExchangeDataImpl.POS;
-using IxbeNo.DE.Common.BusinessEntity.POS.Orderingthings;
 using Kingdee.BOS.Workflow.Contracts;
 
 namespace IxbeNo.DE.App.Core.CRM

@@ -1,4 +1,3 @@
-using Kingdee.BOS.Core.Metadata.DynamicObjectImpl;
 using Kingdee.BOS.ServiceHelper;
 using System;
 

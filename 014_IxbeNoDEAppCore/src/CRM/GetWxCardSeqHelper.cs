@@ -2,7 +2,6 @@ using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.SqlBuilder;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -13,18 +13,14 @@ using IxbeNo.DE.App.Core.Entry;
 using IxbeNo.DE.CRM.App.Core;
 using Newtonsoft.Json.Linq;
 using Kingdee.BOS.App.Data;
-using IxbeNo.DE.App.Contracts.CRM;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS;
-using Kingdee.BOS.Util.Cache;
-using Kingdee.BOS.ServiceFacade.KDServiceFx;
 using IxbeNo.DE.Core.Wechat;
 using IxbeNo.DE.Core.CRM;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.JSON;
 using Newtonsoft.Json;
-using IxbeNo.DE.CRM.Services.Notification;
 
 namespace IxbeNo.DE.App.Core.CRM
 {

@@ -12,38 +12,21 @@ using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.ConvertElement;
 using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs;
 using Kingdee.BOS.Core.SqlBuilder;
-using Kingdee.BOS.DataEntity.Entity;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.ServiceHelper.BusinessModelService;
-using Kingdee.BOS.ServiceHelper.CodeRuleService;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.Contracts;
-using IxbeNo.DE.Contracts.Consts;
 using IxbeNo.DE.Contracts.CRM;
 using IxbeNo.DE.ExchangeData;
-using IxbeNo.DE.ExchangeDataImpl;
-using IxbeNo.DE.ExchangeDataParser;
 using DbType = System.Data.DbType;
 using Kingdee.BOS.Core.Validation;
 using Kingdee.BOS.Log;
-using Kingdee.BOS.ServiceHelper.CommonServices;
 using IxbeNo.DE.CRM.ServiceHelper;
-using IxbeNo.DE.Core.Bill;
-using IxbeNo.FIN;
-using IxbeNo.FIN.PrivilegeParam;
 using IxbeNo.Core;
-using IxbeNo.DE.ExchangeDataParser.CRM;
-using IxbeNo.DE.ExchangeDataParser.CRM.PreMemberImport;
-using IxbeNo.DE.ExchangeDataParser.CRM.ImportCoupon;
-using IxbeNo.BD.Contracts;
 using IxbeNo.DE.SCM.ServiceHelper;
-using IxbeNo.FIN.Contracts;
-using IxbeNo.DE.ExchangeDataParser.CRM.SMSInterface;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using static IxbeNo.DE.ExchangeDataParser.CRM.SMSInterface.SMSParserVisitor;
 
 namespace IxbeNo.DE.App.Core.CRM
 {

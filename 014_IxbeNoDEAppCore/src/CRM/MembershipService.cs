@@ -10,15 +10,12 @@ using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.List;
-using Kingdee.BOS.Core.Model.PermissionEntity;
-using Kingdee.BOS.Model;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.VerificationHelper;
 
-using IxbeNo.BD.Contracts;
 using IxbeNo.DE.Common;
 using IxbeNo.DE.Contracts.CRM;
 using IxbeNo.DE.Contracts;

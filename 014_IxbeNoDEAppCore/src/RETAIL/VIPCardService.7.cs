@@ -7,8 +7,6 @@ using Kingdee.BOS.Util;
 using IxbeNo.DE.App.Core.CRM;
 using IxbeNo.DE.App.Core.Entry;
 using IxbeNo.DE.Contracts;
-using IxbeNo.DE.CRM.Core;
-using IxbeNo.DE.CRM.Core.Common.Excep;
 using IxbeNo.DE.Core;
 using IxbeNo.DE.Core.CRM;
 using IxbeNo.DE.Core.Wechat;

@@ -8,24 +8,16 @@ using Kingdee.BOS.ServiceHelper;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using Kingdee.BOS.Context;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.JSON;
-using Kingdee.BOS.Orm.Metadata.PrimaryKey;
 using Kingdee.BOS.Util;
-using IxbeNo.Core.MFG.EnumConst;
-using IxbeNo.Core.MFG.Enums;
 using IxbeNo.DE.Core;
-using IxbeNo.DE.Core.RETAIL.B2P;
-using IxbeNo.DE.Core.RETAIL.Enum;
 using IxbeNo.DE.SCM.ServiceHelper;
-using IxbeNo.SCM.Common.Enums;
 using IxbeNo.DE.App.Core.RETAIL;
 using Kingdee.BOS.Core;
 using IxbeNo.SCM.Common.BusinessEntity;
-using IxbeNo.DE.ExchangeDataImpl;
 using System.Net;
 using System.IO;
 using Newtonsoft.Json.Linq;
@@ -36,9 +28,7 @@ using IxbeNo.DE.App.Core.Entry;
 using System.Text;
 using Kingdee.BOS.Core.Bill.PlugIn.Args;
 using System.Net.Security;
-using IxbeNo.DE.Common.Business;
 using IxbeNo.DE.Common;
-using IxbeNo.DE.SCM.ServiceHelper.Util;
 using IxbeNo.DE.LanviTro;
 using IxbeNo.DE.Contracts;
 
@@ -55,7 +45,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
         /// <param name="ctx">上下文对象</param>
         /// <param name="posFlowId">交易流水号</param>
         /// <param name="datas">返回的交易数据</param>
-        public static void VIPCard(Newtonsoft.Json.Linq.JArray UpdatePosPayInfo, Kingdee.BOS.Context.Context ctx, string posFlowId, ref Newtonsoft.Json.Linq.JArray datas)
+        public static void VIPCard(Newtonsoft.Json.Linq.JArray UpdatePosPayInfo, Kingdee.BOS.Context ctx, string posFlowId, ref Newtonsoft.Json.Linq.JArray datas)
         {
             JArray resultDatas = datas;
             long orgId = ctx.CurrentOrganizationInfo.ID;
