@@ -33,7 +33,7 @@ namespace IxbeNo.DE.App.Core
     /// <summary>
     /// 会员卡流水
     /// </summary>
-    public class CardJournalService : ICardJournalService
+    public partial class CardJournalService : ICardJournalService
     {
         #region 公共定义
 

@@ -14,6 +14,8 @@ namespace IxbeNo.DE.Contracts
         /// 返回值
         /// </summary>
         public object ReturnValue { get; set; }
+
+        public string ErrorMessage { get; set; }
     }
 
     /// <summary>

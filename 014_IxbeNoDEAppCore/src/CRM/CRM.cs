@@ -53,6 +53,8 @@ namespace IxbeNo.DE.App.Core.CRM
     public enum GuestGender
     {
         MALE,
-        FEMALE
+        FEMALE,
+        Unknown,
+        Gender
     }
 }

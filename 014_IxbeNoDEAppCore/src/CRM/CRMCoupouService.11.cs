@@ -50,7 +50,7 @@ namespace IxbeNo.DE.App.Core.CRM
             List<SqlParam> sqlParams = new List<SqlParam> { new SqlParam("@FNumber", KDDbType.String, couponNo) };
             // A zero row count means no coupon has this number; the caller then gets Result false
             // plus a message instead of an exception.
-            if (BOS.App.Data.DBUtils.Execute(ctx, sql, sqlParams) > 0)
+            if (Kingdee.BOS.App.Data.DBUtils.Execute(ctx, sql, sqlParams) > 0)
             {
                 responseInfo.Result = true;
                 responseInfo.ReturnValue = couponNo;

@@ -53,7 +53,7 @@ namespace IxbeNo.DE.App.Core.CRM
             }
             else
             {
-                string vip = WechatManager.GetSysParam(ctx, "VipPlatform");
+                string vip = WechatManager.GetSysParam(ctx, "FVipPlatform");
                 if (String.IsNullOrEmpty(vip))
                 {
                     vip = "0";
@@ -1013,7 +1013,7 @@ and {1}
         /// <returns></returns>
         public static string GetGenderId(GuestGender gender)
         {
-            return gender == GuestGender.Male ? "eb28b65afd62405299f061c9173a81de" : "b589b771e6004d2282fddb03accc7b43";
+            return gender == GuestGender.MALE ? "eb28b65afd62405299f061c9173a81de" : "b589b771e6004d2282fddb03accc7b43";
         }
 
         /// <summary>

@@ -142,7 +142,7 @@ namespace IxbeNo.DE.App.Core.CRM
             string cardnomaxSql = string.Format(/*dialect*/@"/*dialect*/select max(cast(SUBSTRING(FNUMBER, LEN(@Prefix)+1, {0}) as int))+1
             			from T_CRM_GUESTCARD where FNUMBER like ISNULL(@Prefix,'')+'%'+ISNULL(@Appendix,'') and  ISNUMERIC( SUBSTRING(FNUMBER,LEN(@Prefix)+1,{0}))=1", valuelen);
 
-            long cardmaxno = BOS.App.Data.DBUtils.ExecuteScalar<long>(ctx, cardnomaxSql, 1L,
+            long cardmaxno = Kingdee.BOS.App.Data.DBUtils.ExecuteScalar<long>(ctx, cardnomaxSql, 1L,
                 new SqlParam("@Prefix", KDDbType.String, prefix),
                 new SqlParam("@Appendix", KDDbType.String, appendix));
             for (int i = 0; i < count; i++)
@@ -171,7 +171,7 @@ namespace IxbeNo.DE.App.Core.CRM
             // The max is compared as text, so it is only the numeric maximum while every WXC
             // number has the same width. "WXC0000099" becomes 100, giving "WXC0000100".
             string sql = "/*dialect*/select max(FNUMBER) from T_CRM_GUEST where FNUMBER like 'WXC%';";
-            string nomaxstr = BOS.App.Data.DBUtils.ExecuteScalar<string>(ctx, sql, string.Empty);
+            string nomaxstr = Kingdee.BOS.App.Data.DBUtils.ExecuteScalar<string>(ctx, sql, string.Empty);
 
             long maxno = 1;
             int len = 7;

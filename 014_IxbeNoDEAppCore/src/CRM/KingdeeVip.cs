@@ -31,12 +31,12 @@ namespace IxbeNo.DE.App.Core.CRM
                 {
                     return "";
                 }
-                BOS.Log.Logger.Info("CY_GetPhoneEntry", result);
+                Kingdee.BOS.Log.Logger.Info("CY_GetPhoneEntry", result);
                 pe = Newtonsoft.Json.JsonConvert.DeserializeObject<PhoneEntry>(result);
             }
             catch (Exception ex)
             {
-                BOS.Log.Logger.Error("CY_GetPhoneEntry_Error", result, ex);
+                Kingdee.BOS.Log.Logger.Error("CY_GetPhoneEntry_Error", result, ex);
                 return "";
             }
             // Only the first data entry is read; errcode 0 with a null or empty data list would
@@ -59,12 +59,12 @@ namespace IxbeNo.DE.App.Core.CRM
                 // Unlike GetUid, an empty response is not filtered out first; the code goes
                 // straight on to parse it.
                 result = IxbeNo.DE.Core.O2O.HttpHelper.HttpGetString(url, "application/json", 5000);
-                BOS.Log.Logger.Info("CY_GetUidEntry", "access token response received");
+                Kingdee.BOS.Log.Logger.Info("CY_GetUidEntry", "access token response received");
                 ue = Newtonsoft.Json.JsonConvert.DeserializeObject<UidEntry>(result);
             }
             catch (Exception ex)
             {
-                BOS.Log.Logger.Error("CY_GetUidEntry_Error", result, ex);
+                Kingdee.BOS.Log.Logger.Error("CY_GetUidEntry_Error", result, ex);
                 return "";
             }
             // A null data object with errcode 0 throws here, outside the try block.
@@ -87,7 +87,7 @@ namespace IxbeNo.DE.App.Core.CRM
             }
             catch (Exception ex)
             {
-                BOS.Log.Logger.Error("CY_GetImployeeEntry_Error", result, ex);
+                Kingdee.BOS.Log.Logger.Error("CY_GetImployeeEntry_Error", result, ex);
                 return false;
             }
             // True when any organization of the user has one of these fixed tid values; a null

@@ -314,7 +314,7 @@ namespace IxbeNo.DE.App.Core.CRM
                     //发放优惠券
                     if (couponId > 0 && couponQty > 0)
                     {
-                        CouponService couponService = new CouponService();
+                        IxbeNo.DE.CRM.App.Core.CouponService couponService = new IxbeNo.DE.CRM.App.Core.CouponService();
                         // Coupons are issued only when both the coupon id and the quantity are
                         // positive. The journal FID is cast to int here.
                         List<DynamicObject> couponList = couponService.DistributeCouponToGuest(ctx, couponId, couponQty, guestCardNo, (int)cardJournalEntry.FID, "", "");

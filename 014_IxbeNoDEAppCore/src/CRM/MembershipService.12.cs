@@ -16,6 +16,7 @@ using Kingdee.BOS.JSON;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Resource;
 using Kingdee.BOS.Orm.Metadata;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.ServiceHelper;
@@ -470,7 +471,7 @@ namespace IxbeNo.DE.App.Core.CRM
                     {
                         res.Result = false;
                         res.ReturnValue = string.Empty;
-                        throw new CustomerException(cex.ErrorCode, cex.ErrorMessage);
+                        throw new CustomerException(cex.errorCode, cex.errorMsg);
                     }
                     catch (Exception ex)
                     {

@@ -87,7 +87,7 @@ namespace IxbeNo.DE.App.Core.CRM
                     var pushJournals = new List<JournalEntry>();
 
                     #region 锁定当前卡 进行消费计算
-                    this.LockCard(ctx, guestCardNo, guestCardId, ref lockCardIds);
+                    LockCard(ctx, guestCardNo, guestCardId, ref lockCardIds);
                     #endregion
 
                     //1消费扣减

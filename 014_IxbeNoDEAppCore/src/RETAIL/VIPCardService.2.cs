@@ -364,7 +364,7 @@ LEFT JOIN CMK_LS_Branch_L  t5 ON t5.FID = t4.FID and t2.FLocaleID = 2052
                     // FFoodId. prdId and roomTypeId are shared by every line.
                     filter["FOrderDetail"].HandleToken(orderItem =>
                     {
-                        discInfos.Add(GetDiscInfols(ctx, orgId, shopDate, guestLvl, cardType, prdId, roomTypeId,
+                        discInfos.Add(DiscPrefSchemeService.GetDiscInfo(ctx, orgId, shopDate, guestLvl, cardType, prdId, roomTypeId,
                             orderItem.GetValue<decimal>("FAmt"), orderItem.GetValue<int>("FFoodId")));
                     });
 

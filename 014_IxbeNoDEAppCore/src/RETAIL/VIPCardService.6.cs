@@ -83,7 +83,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
                 result["Result"] = false;
                 result["Message"] = "";
                 JObject jd = JObject.Parse(strParams);
-                ITimeService ts = ServiceFactory.GetTimeService(ctx);
+                ITimeService ts = Kingdee.BOS.Contracts.ServiceFactory.GetTimeService(ctx);
                 // The server's system time, not a client value, drives the validity checks and the
                 // dates written to the action log.
                 DateTime systemDate = ts.GetSystemDateTime(ctx);

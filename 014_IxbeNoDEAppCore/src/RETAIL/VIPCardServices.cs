@@ -75,8 +75,8 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     throw new CustomerException(401, "");
                 }
                 cardid = Convert.ToString(ccard.First()["FCardID"]);
-                sbyte RE = FCORED(ctx, cardid);
-                sbyte DE = FCOREQ(ctx, cardid);
+                long RE = FCORED(ctx, cardid);
+                long DE = FCOREQ(ctx, cardid);
 
 
 

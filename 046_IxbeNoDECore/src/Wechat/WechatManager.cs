@@ -87,5 +87,14 @@ namespace IxbeNo.DE.Core.Wechat
                 return adapter;
             }
         }
+
+        /// <summary>
+        /// 解析会员二维码（卡券 code）；未设平台地址时返回null。
+        /// </summary>
+        public DecodeEntity DecodeWechatMembershipQRCode(Context ctx, string code, int orgId)
+        {
+            JALMERENCustomAdapter adapter = GetAdapter(ctx);
+            return adapter == null ? null : adapter.DecodeWechatCode(code, orgId);
+        }
     }
 }

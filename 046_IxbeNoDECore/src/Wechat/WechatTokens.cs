@@ -27,6 +27,15 @@ namespace IxbeNo.DE.Core.Wechat
         public int errcode { get; set; }
         public string errmsg { get; set; }
         public int customerType { get; set; }
+        public WechatCardInfo cardInfo { get; set; }
+    }
+
+    /// <summary>
+    /// 企业客户（customerType 3）二维码对应的会员卡。
+    /// </summary>
+    public class WechatCardInfo
+    {
+        public string card_id { get; set; }
     }
 
     /// <summary>

@@ -10,6 +10,10 @@ namespace Kingdee.BOS.App.Data
     {
         private readonly TransactionScope scope;
 
+        public KDTransactionScope() : this(TransactionScopeOption.Required)
+        {
+        }
+
         public KDTransactionScope(TransactionScopeOption scopeOption)
         {
             scope = new TransactionScope(scopeOption);

@@ -17,6 +17,11 @@ namespace Kingdee.BOS.App.Data
             this.ctx = ctx;
         }
 
+        public IEnumerable<long> GetSequence(string tableName, int count)
+        {
+            return GetSequence<long>(tableName, count);
+        }
+
         public IEnumerable<T> GetSequence<T>(string tableName, int count)
         {
             long last;

@@ -16,5 +16,8 @@ namespace Kingdee.BOS.App.Data
 
         public string Sql { get; set; }
         public List<SqlParam> Param { get; set; }
+
+        public string SqlText { get { return Sql; } }
+        public List<SqlParam> Parameters { get { return Param; } }
     }
 }

@@ -21,6 +21,7 @@ namespace Kingdee.BOS.Contracts
         {
             return new Kingdee.BOS.App.Core.DeleteService();
         }
+        public static ITimeService GetTimeService(Context ctx) { return GetService<ITimeService>(ctx); }
 
         public static void CloseService(object service)
         {

@@ -1,8 +1,9 @@
 // Stand-in for the host platform: the data service helper of the client side: runs the SQL it is
-// handed through DBUtils.
+// handed through DBUtils; new key values come from the host's sequences (SequenceReader).
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using Kingdee.BOS.App.Data;
 
 namespace Kingdee.BOS.ServiceHelper
@@ -27,6 +28,11 @@ namespace Kingdee.BOS.ServiceHelper
         public static IDataReader ExecuteReader(Context ctx, string sql, List<SqlParam> paramList)
         {
             return DBUtils.ExecuteReader(ctx, sql, paramList);
+        }
+
+        public static int[] GetSequenceInt32(Context ctx, string tableName, int count)
+        {
+            return new SequenceReader(ctx).GetSequence<int>(tableName, count).ToArray();
         }
     }
 }

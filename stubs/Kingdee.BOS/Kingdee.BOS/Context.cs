@@ -36,6 +36,12 @@ namespace Kingdee.BOS
         public AppInfo ThirdApp { get; set; }
         public AppInfo LightApp { get; set; }
 
+        /// <summary>The organisations the user works in: here the one signed in to.</summary>
+        public List<OrgInfo> OrgList
+        {
+            get { return new List<OrgInfo> { new OrgInfo { Id = CurrentOrganizationInfo.ID, Name = CurrentOrganizationInfo.Name } }; }
+        }
+
         /// <summary>Cache area key: one cache area per data centre database.</summary>
         public string GetAreaCacheKey()
         {
@@ -58,5 +64,13 @@ namespace Kingdee.BOS
     {
         public string appid { get; set; }
         public string eid { get; set; }
+    }
+
+    /// <summary>An organisation of the user's organisation list.</summary>
+    [Serializable]
+    public class OrgInfo
+    {
+        public long Id { get; set; }
+        public string Name { get; set; }
     }
 }

@@ -19,6 +19,7 @@ namespace Kingdee.BOS
     public enum KDDbType
     {
         Int32, Int64, String, udt_inttable,
-        Int, Int16, Boolean, Byte, Currency, DateTime, Decimal, Double, Guid, SByte, Single, UInt16, UInt32, UInt64
+        Int, Int16, Boolean, Byte, Currency, DateTime, Decimal, Double, Guid, SByte, Single, UInt16, UInt32, UInt64,
+        Date, NVarChar
     }
 }
