@@ -52,7 +52,7 @@ namespace IxbeNo.DE.App.Core.CRM
         /// <summary>
         /// 会员卡及其折扣：按 FCardIdType 找卡（CardCommon.GetFilterField），卡须可用，折扣取卡的客户级别、卡类别在营业日 FShopDay 的方案
         /// </summary>
-        private ResponseInfo GetCardAndDiscInfo(Context ctx, ContactInfo contactInfo)
+        public ResponseInfo GetCardAndDiscInfo(Context ctx, ContactInfo contactInfo)
         {
             var res = new ResponseInfo { Result = false, ReturnValue = string.Empty };
             contactInfo.PostData.HandleToken(filter =>
@@ -86,7 +86,7 @@ namespace IxbeNo.DE.App.Core.CRM
         /// 积分调整：卡（FGuestCardId）的可用积分与积分余额加 FPoint（负数为扣减），累计积分只加增加的；
         /// 扣减后可用积分不能小于0。返回调整后的可用积分
         /// </summary>
-        private ResponseInfo GuestCardPointChange(Context ctx, ContactInfo contactInfo)
+        public ResponseInfo GuestCardPointChange(Context ctx, ContactInfo contactInfo)
         {
             long guestCardId = 0;
             decimal point = 0;
