@@ -1,0 +1,82 @@
+using System.IO;
+using Kingdee.BOS;
+using Kingdee.BOS.App.Data;
+using Kingdee.BOS.JSON;
+using Kingdee.BOS.Orm.DataEntity;
+using IxbeNo.DE.Contracts;
+using IxbeNo.DE.ServiceHelper.CRM;
+using Xunit;
+
+namespace ModuleServiceHelpers.Tests
+{
+    /// <summary>
+    /// 014's membership service (CRM/) and the VIP platform card service behind it (RETAIL/), called
+    /// through 108's helper -> 045's map -> IxbeNo.DE.App.Core, on tables made here (database
+    /// ixbeno_appcorecrm_test). The test settings name the development parameter FVipPlatform = 1.
+    /// </summary>
+    public class AppCoreCrmTests
+    {
+        private static Context Setup()
+        {
+            var ctx = new Context { DBId = "ixbeno_appcorecrm_test", UserId = 100001 };
+            DBUtils.Execute(new Context(), "CREATE DATABASE IF NOT EXISTS " + ctx.DBId);
+            DBUtils.Execute(ctx, File.ReadAllText("sql/crm_membership.sql"));
+            DBUtils.Execute(ctx, File.ReadAllText("sql/retail_vipcard.sql"));
+            DBUtils.Execute(ctx, @"DELETE FROM T_ORG_ORGANIZATIONS_L; INSERT INTO T_ORG_ORGANIZATIONS_L VALUES (1, 2052, 'Demo shop');
+                REPLACE INTO T_CRM_PLEDGEBALANCETRANS (FID, FORGID, FGUESTCARDID, FGUESTCARDNO, FDIRECTION, FAMOUNT, FPLEDGEAMOUNT, FDATE)
+                  VALUES (100001, 1, 100001, '8800001', 1, 50, 50, '2024-01-05');
+                REPLACE INTO T_CRM_GUESTCARD (FID, FNUMBER, FUSABLETOTALSCORE, FTOTALSCORE, FACCUMULATIVETOTALSCORE) VALUES (100001, '8800001', 0, 0, 0);
+                REPLACE INTO CMK_T_VIP_CARD (FCardID, FNUMBER, FDOCUMENTSTATUS, FFORBIDSTATUS, FCARDSTATUS) VALUES (300001, 'V8800001', 'A', 'A', 'A'), (300002, 'V8800002', 'A', 'B', 'A')");
+            return ctx;
+        }
+
+        private static ResponseInfo Membership(Context ctx, string action, string postData)
+        {
+            return MembershipServiceHelper.Process(ctx, new ContactInfo { ActionName = "Membership/" + action, PostData = postData });
+        }
+
+        [Fact]
+        public void PledgeTransfersOfACardAreReadWithTheirOrganisation()
+        {
+            var res = Membership(Setup(), "gettransinfo", "{\"FGuestCardId\":100001}");
+
+            Assert.True(res.Result);
+            var row = Assert.Single((DynamicObjectCollection)res.ReturnValue);
+            Assert.Equal("Demo shop", row["FOrgName"]);
+            Assert.Equal(50m, row["FPledgeAmount"]);
+        }
+
+        [Fact]
+        public void OnTheVipPlatformAPosCardCheckReadsTheRetailCardAndRefusesAForbiddenOne()
+        {
+            Context ctx = Setup();
+
+            var usable = Membership(ctx, "checkposcardstatus", "{\"FGuestCardNo\":\"V8800001\"}");
+            var forbidden = Membership(ctx, "checkposcardstatus", "{\"FGuestCardNo\":\"V8800002\"}");
+            var unknown = Membership(ctx, "checkposcardstatus", "{\"FGuestCardNo\":\"8800001\"}");
+
+            Assert.Equal(300001, ((DynamicObject)usable.ReturnValue)["FGuestCardId"]);
+            Assert.False(forbidden.Result);
+            Assert.Contains("会员卡不是非禁用状态", ((JSONObject)forbidden.ReturnValue)["ErrorMessage"].ToString());
+            Assert.Equal("1", unknown.ReturnValue);
+        }
+
+        [Fact]
+        public void PointsAreAddedAndDeductedButNeverBelowZero()
+        {
+            Context ctx = Setup();
+
+            var added = Membership(ctx, "guestcardpointchange", "{\"FGuestCardId\":100001,\"FPoint\":30}");
+            var deducted = Membership(ctx, "guestcardpointchange", "{\"FGuestCardId\":100001,\"FPoint\":-20}");
+            var tooMany = Membership(ctx, "guestcardpointchange", "{\"FGuestCardId\":100001,\"FPoint\":-11}");
+            var noCard = Membership(ctx, "guestcardpointchange", "{\"FGuestCardId\":999,\"FPoint\":5}");
+
+            Assert.Equal(30m, added.ReturnValue);
+            Assert.Equal(10m, deducted.ReturnValue);
+            Assert.False(tooMany.Result);
+            Assert.Equal(430, ((JSONObject)tooMany.ReturnValue)["ErrorCode"]);
+            Assert.Equal(401, ((JSONObject)noCard.ReturnValue)["ErrorCode"]);
+            Assert.Equal(30m, DBUtils.ExecuteScalar(ctx, "SELECT FACCUMULATIVETOTALSCORE FROM T_CRM_GUESTCARD WHERE FID = 100001", 0m));
+        }
+    }
+}
