@@ -14,9 +14,9 @@ namespace IxbeNo.DE.App.Core
     public partial class CardJournalService
     {
         /// <summary>
-        /// 会员消费入账：errors 中有校验出的问题时不入账；否则把消费流水 cj 写入 T_CRM_CARDJOURNALACCOUNT（表有的列），
-        /// 卡（FGuestCardId）的余额减消费金额（本金减 FCardPrincipal 以外的部分记赠金）、可用积分减积分消耗点数。
-        /// 返回入账结果（本次未发券）；活动赠券不在此生成。
+        /// 会员消费入账：errors 中有校验出的问题时不入账；否则把消费流水 cj 写入其表（表有的列），卡（FGuestCardId）的
+        /// 余额减消费金额，其中本金减 FCardPrincipal（不超过消费金额）、赠金减其余，可用积分减积分消耗点数（FPointDecimal）。
+        /// 返回入账的流水；此处不发券。
         /// </summary>
         public void ConsumeCard(Context ctx, DynamicObject cj, DynamicObjectType objType, out List<ChargeCardResultInfo> resultInfos, out List<CouponMessage> coupons, StringBuilder errors)
         {
