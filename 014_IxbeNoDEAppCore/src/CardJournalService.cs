@@ -7,41 +7,33 @@ using Kingdee.BOS;
 using IxbeNo.DE.App.Core.Entry;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using System.Data;
-using IxbeNo.Core.SqlUtils;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using System.Transactions;
 using IxbeNo.DE.App.Core.CRM;
 using IxbeNo.DE.Contracts;
-using IxbeNo.DE.Common.BusinessEntity.SCM.HR;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using IxbeNo.DE.ExchangeData;
-using IxbeNo.DE.ExchangeDataImpl;
 using System.Net.NetworkInformation;
 using IxbeNo.DE.CRM.App.Core;
 using IxbeNo.DE.CRM.ServiceHelper;
 using IxbeNo.DE.LanviTro;
 using IxbeNo.DE.Core.CRM;
 using IxbeNo.DE.Core;
-using IxbeNo.Core.Bill.Tool;
 using Newtonsoft;
 using System.Web;
 using IxbeNo.DE.Common;
-using IxbeNo.FIN.ServiceHelper;
 using System.Data.SqlClient;
-using IxbeNo.Core.CommonFilter;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Core.DynamicForm.Operation;
-using IxbeNo.SCM.Common.BusinessEntity.INV;
 using Kingdee.BOS.Core.DynamicForm;
-using IxbeNo.Core;
 namespace IxbeNo.DE.App.Core
 {
     /// <summary>
     /// 会员卡流水
     /// </summary>
-    public class CardJournalService : ICardJournalService
+    public partial class CardJournalService : ICardJournalService
     {
         #region 公共定义
 

@@ -2,10 +2,8 @@ using IxbeNo.DE.App.Core.Entry;
 using IxbeNo.DE.Common.BusinessEntity;
 using IxbeNo.DE.SCM.ServiceHelper;
 using Kingdee.BOS;
-using Kingdee.BOS.App.Core.BusinessPolicy;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Contracts;
-using Kingdee.BOS.Core.Abstraction;
 using Kingdee.BOS.Core.Bill;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.EntityElement;
@@ -15,14 +13,10 @@ using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.ServiceHelper.Abstraction;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.App.Core.CRM;
 using IxbeNo.DE.CRM.ServiceHelper;
 using IxbeNo.DE.ExchangeData;
-using IxbeNo.DE.ExchangeData.Business;
-using IxbeNo.FIN;
-using IxbeNo.FIN.ServiceHelper;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
@@ -59,7 +53,7 @@ namespace IxbeNo.DE.App.Core.CRM
             }
             else
             {
-                string vip = WechatManager.GetSysParam(ctx, "VipPlatform");
+                string vip = WechatManager.GetSysParam(ctx, "FVipPlatform");
                 if (String.IsNullOrEmpty(vip))
                 {
                     vip = "0";
@@ -1019,7 +1013,7 @@ and {1}
         /// <returns></returns>
         public static string GetGenderId(GuestGender gender)
         {
-            return gender == GuestGender.Male ? "eb28b65afd62405299f061c9173a81de" : "b589b771e6004d2282fddb03accc7b43";
+            return gender == GuestGender.MALE ? "eb28b65afd62405299f061c9173a81de" : "b589b771e6004d2282fddb03accc7b43";
         }
 
         /// <summary>

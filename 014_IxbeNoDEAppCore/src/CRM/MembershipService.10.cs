@@ -13,18 +13,14 @@ using IxbeNo.DE.App.Core.Entry;
 using IxbeNo.DE.CRM.App.Core;
 using Newtonsoft.Json.Linq;
 using Kingdee.BOS.App.Data;
-using IxbeNo.DE.App.Contracts.CRM;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS;
-using Kingdee.BOS.Util.Cache;
-using Kingdee.BOS.ServiceFacade.KDServiceFx;
 using IxbeNo.DE.Core.Wechat;
 using IxbeNo.DE.Core.CRM;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.JSON;
 using Newtonsoft.Json;
-using IxbeNo.DE.CRM.Services.Notification;
 
 namespace IxbeNo.DE.App.Core.CRM
 {
@@ -318,7 +314,7 @@ namespace IxbeNo.DE.App.Core.CRM
                     //发放优惠券
                     if (couponId > 0 && couponQty > 0)
                     {
-                        CouponService couponService = new CouponService();
+                        IxbeNo.DE.CRM.App.Core.CouponService couponService = new IxbeNo.DE.CRM.App.Core.CouponService();
                         // Coupons are issued only when both the coupon id and the quantity are
                         // positive. The journal FID is cast to int here.
                         List<DynamicObject> couponList = couponService.DistributeCouponToGuest(ctx, couponId, couponQty, guestCardNo, (int)cardJournalEntry.FID, "", "");

@@ -5,39 +5,28 @@ using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
-using Kingdee.BOS.Core.Impt;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs;
-using Kingdee.BOS.Core.Metadata.ElementService;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Metadata.FormElement;
-using Kingdee.BOS.Core.Metadata.FunctionElement;
-using Kingdee.BOS.Core.MobilePush;
 using Kingdee.BOS.Core.Permission;
 using Kingdee.BOS.Core.SqlBuilder;
 using Kingdee.BOS.JSON;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.Orm;
-using Kingdee.BOS.Orm.Contracts;
 using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Resource;
 using Kingdee.BOS.Orm.Metadata;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using Kingdee.BOS.Orm.Metadata.DataManager;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.ServiceHelper.DataPermission;
 using Kingdee.BOS.Util;
-using IxbeNo.BD.Contracts;
-using IxbeNo.DE.Common.BusinessEntity.CRM.IM;
 using IxbeNo.DE.Contracts;
 using IxbeNo.DE.Contracts.CRM;
 using IxbeNo.DE.Core;
 using IxbeNo.DE.Core.CRM;
 using IxbeNo.DE.Core.Wechat;
 using IxbeNo.DE.CRM.ServiceHelper;
-using IxbeNo.FIN.Contracts;
-using IxbeNo.FIN.ServiceHelper.CRM.Helper;
-using IxbeNo.SCM.Common.BusinessEntity.ST.STK;
 using IxbeNo.SCM.ServiceHelper;
 using Newtonsoft.Json.Linq;
 using System;
@@ -482,7 +471,7 @@ namespace IxbeNo.DE.App.Core.CRM
                     {
                         res.Result = false;
                         res.ReturnValue = string.Empty;
-                        throw new CustomerException(cex.ErrorCode, cex.ErrorMessage);
+                        throw new CustomerException(cex.errorCode, cex.errorMsg);
                     }
                     catch (Exception ex)
                     {

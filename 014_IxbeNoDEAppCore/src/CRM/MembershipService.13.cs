@@ -9,11 +9,9 @@ using Kingdee.BOS.ServiceHelper;
 using IxbeNo.DE.App.Core.Entry;
 using IxbeNo.DE.Contracts;
 using IxbeNo.DE.Contracts.CRM;
-using IxbeNo.DE.Contracts.SCM;
 using IxbeNo.DE.Core.CRM;
 using IxbeNo.DE.Core.Wechat;
 using IxbeNo.DE.CRM.ServiceHelper;
-using IxbeNo.FIN.ServiceHelper;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
@@ -89,7 +87,7 @@ namespace IxbeNo.DE.App.Core.CRM
                     var pushJournals = new List<JournalEntry>();
 
                     #region 锁定当前卡 进行消费计算
-                    this.LockCard(ctx, guestCardNo, guestCardId, ref lockCardIds);
+                    LockCard(ctx, guestCardNo, guestCardId, ref lockCardIds);
                     #endregion
 
                     //1消费扣减

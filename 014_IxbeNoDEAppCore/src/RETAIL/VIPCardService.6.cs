@@ -1,44 +1,30 @@
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
-using Kingdee.BOS.BusinessEntity.Operation;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Core.Permission;
-using Kingdee.BOS.Core.Validation.ValueObject;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.Contracts;
-using IxbeNo.DE.Contracts.Enum;
-using IxbeNo.FIN.ServiceHelper;
-using IxbeNo.SCM.Common.Enum;
 //餐饮API
 using IxbeNo.DE.CRM.ServiceHelper;
 using IxbeNo.DE.SCM.ServiceHelper;
 using IxbeNo.DE.ExchangeData;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
 using Kingdee.BOS.App;
-using Kingdee.BOS.KDThread;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Kingdee.BOS.JSON;
-using Kingdee.BOS.Cache.Permission;
-using Kingdee.BOS.Core.Cache;
-using Kingdee.BOS.Orm.Cache;
 using IxbeNo.DE.Common;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Kingdee.BOS.Context;
-using Kingdee.BOS.Product;
 using Newtonsoft.Json.Converters;
 using Kingdee.BOS.ProductModel;
 using Kingdee.BOS.Workflow.Contracts;
-using IxbeNo.FIN.Contracts.PayCenter;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Orm;
-using Kingdee.BOS.Core.EntityElement;
 using IxbeNo.DE.Common.BusinessEntity;
 
 namespace IxbeNo.DE.App.Core.RETAIL
@@ -97,7 +83,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
                 result["Result"] = false;
                 result["Message"] = "";
                 JObject jd = JObject.Parse(strParams);
-                ITimeService ts = ServiceFactory.GetTimeService(ctx);
+                ITimeService ts = Kingdee.BOS.Contracts.ServiceFactory.GetTimeService(ctx);
                 // The server's system time, not a client value, drives the validity checks and the
                 // dates written to the action log.
                 DateTime systemDate = ts.GetSystemDateTime(ctx);

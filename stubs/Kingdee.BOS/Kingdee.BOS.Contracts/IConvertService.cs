@@ -9,7 +9,8 @@ namespace Kingdee.BOS.Contracts
 {
     public interface IConvertService
     {
-        ConvertOperationResult Push(Context ctx, PushArgs args, OperateOption option, bool isDraft);
+        ConvertOperationResult Push(Context ctx, PushArgs args, OperateOption option, bool isDraft = false);
         ConvertOperationResult Push(Context ctx, IConvertPushArgs args, OperateOption option);
+        decimal GetDestUnitQtyByBaseQty(Context ctx, long materialId, long destUnitId, decimal baseQty);
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the host platform: the permission service, as ServiceFactory serves it.
 using System;
+using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.Permission;
 
 namespace Kingdee.BOS.Contracts

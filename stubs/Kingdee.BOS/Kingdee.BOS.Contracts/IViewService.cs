@@ -9,6 +9,7 @@ namespace Kingdee.BOS.Contracts
     {
         DynamicObject[] LoadFromCache(Context ctx, object[] pkArray, DynamicObjectType type);
         DynamicObject LoadSingle(Context ctx, object pk, DynamicObjectType type);
+        DynamicObject[] Load(Context ctx, object[] pkArray, DynamicObjectType type);
         DynamicObject[] Load(Context ctx, string formId, System.Collections.Generic.List<Kingdee.BOS.Core.Metadata.SelectorItemInfo> selector, Kingdee.BOS.Core.Metadata.OQLFilter filter);
     }
 }

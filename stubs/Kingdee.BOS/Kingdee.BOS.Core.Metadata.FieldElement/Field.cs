@@ -24,5 +24,15 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
         {
             get { return Entity == null ? null : Entity.DynamicObjectType.Properties[PropertyName]; }
         }
+
+        /// <summary>The field's default value.</summary>
+        public DefaultValue DefValue { get; set; } = new DefaultValue();
+    }
+
+    /// <summary>A field's default value, as text.</summary>
+    [Serializable]
+    public class DefaultValue
+    {
+        public string Value { get; set; }
     }
 }

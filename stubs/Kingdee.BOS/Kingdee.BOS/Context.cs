@@ -24,12 +24,26 @@ namespace Kingdee.BOS
         public string UserName { get; set; }
         public string UserToken { get; set; }
         public string ServerUrl { get; set; }
+        public string IpAddress { get; set; }
+        public string ComputerName { get; set; }
+        public string Salt { get; set; }
+        public string ContextId { get; set; } = Guid.NewGuid().ToString("N");
         public bool IsMultiOrg { get; set; } = true;
         public CultureInfo UserLocale { get; set; }
         /// <summary>The language the session writes logs and shared texts in.</summary>
         public CultureInfo LogLocale { get; set; }
         public OrganizationInfo CurrentOrganizationInfo { get; set; }
         public DatabaseType DatabaseType { get; set; }
+        public KDTimeZone CurrentUserTimeZone { get; set; } = new KDTimeZone(TimeZoneInfo.Local);
+        public KDTimeZone SystemTimeZone { get; set; } = new KDTimeZone(TimeZoneInfo.Local);
+        public AppInfo ThirdApp { get; set; }
+        public AppInfo LightApp { get; set; }
+
+        /// <summary>The organisations the user works in: here the one signed in to.</summary>
+        public List<OrgInfo> OrgList
+        {
+            get { return new List<OrgInfo> { new OrgInfo { Id = CurrentOrganizationInfo.ID, Name = CurrentOrganizationInfo.Name } }; }
+        }
 
         /// <summary>Cache area key: one cache area per data centre database.</summary>
         public string GetAreaCacheKey()
@@ -45,5 +59,21 @@ namespace Kingdee.BOS
         public long ID { get; set; }
         public string Name { get; set; }
         public List<long> FunctionIds { get; set; } = new List<long>();
+    }
+
+    /// <summary>The third-party or light app the request came through.</summary>
+    [Serializable]
+    public class AppInfo
+    {
+        public string appid { get; set; }
+        public string eid { get; set; }
+    }
+
+    /// <summary>An organisation of the user's organisation list.</summary>
+    [Serializable]
+    public class OrgInfo
+    {
+        public long Id { get; set; }
+        public string Name { get; set; }
     }
 }
