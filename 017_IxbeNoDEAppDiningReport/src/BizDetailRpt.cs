@@ -5,7 +5,6 @@ using System.Data;
 using System.Text;
 using Kingdee.BOS;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core;
@@ -384,7 +383,7 @@ namespace IxbeNo.DE.App.Dining.Report
             int iClearReport = DBUtils.ExecuteScalar<int>(this.Context, "SELECT STRVALUE FROM SYS_OPTION WHERE FNUMBER = 'OptClearReport' AND FUSEORGID = 1", 0);
 
             ReportHeader header = new ReportHeader();
-            ListColumns listcolumns = filter.FilterParameter.ColumnInfo;
+            var listcolumns = filter.FilterParameter.ColumnInfo;
             header.AddChild("FOrgName", new LocaleValue(ResManager.LoadKDString("组织", "016032000000623", Kingdee.BOS.Resource.SubSystemType.D), Context.UserLocale.LCID), SqlStorageType.Sqlvarchar, true);
             header.AddChild("FShopDay", new LocaleValue(ResManager.LoadKDString("营业日期", "016032000000624", Kingdee.BOS.Resource.SubSystemType.D), Context.UserLocale.LCID), SqlStorageType.Sqldatetime, true);
             header.AddChild("FDateName", new LocaleValue(ResManager.LoadKDString("星期", "016032000000625", Kingdee.BOS.Resource.SubSystemType.D), Context.UserLocale.LCID), SqlStorageType.Sqlvarchar, true);

@@ -8,18 +8,14 @@ using System.Data;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS;
 using Kingdee.BOS.Resource;
-using Kingdee.BOS.LocaleElement;
 using IxbeNo.DE.Core.Report;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Log;
-using Kingdee.BOS.Msg.XmlMessage.XmlMsgBase;
-using IxbeNo.Core.SCM.Report;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.Enums;
 using System.ComponentModel;
-using IxbeNo.DE.App.Dining.Report.Model;
 
 namespace IxbeNo.DE.App.Dining.Report
 {

@@ -19,6 +19,7 @@ using IxbeNo.DE.TALNOVEL.ServiceHelper;
 using IxbeNo.FIN.Core;
 using System.Transactions;
 using System.Data;
+using IxbeNo.DE.Common;
 
 namespace IxbeNo.DE.App.Dining.Report
 {

@@ -13,6 +13,7 @@ using Kingdee.BOS.Orm.DataEntity;
 
 using IxbeNo.DE.Core.Report;
 using IxbeNo.FIN.Core;
+using IxbeNo.DE.Common;
 namespace IxbeNo.DE.App.Dining.Report
 {
     /// <summary>

@@ -7,9 +7,7 @@ using Kingdee.BOS;
 using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.SqlBuilder;
 using Kingdee.BOS.Contracts;
-using Kingdee.BOS.Core.Export;
 using Kingdee.BOS.Core.SqlBuilder;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Util;
@@ -266,7 +264,7 @@ namespace IxbeNo.DE.App.Dining.Report
         public override ReportHeader GetReportHeaders(IRptParams filter)
         {
             ReportHeader header = new ReportHeader();
-            List<SummaryField> columnInfo = filter.FilterParameter.ColumnInfo;
+            var columnInfo = filter.FilterParameter.ColumnInfo;
 
             // Columns appear in the order they are added here, not the order of QryString. For
             // example, FSchemeDeductedAmt is shown before FAbsQty even though it is selected after

@@ -9,9 +9,7 @@ using System.ComponentModel;
 using System.Text;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.Enums;
-using IxbeNo.DE.Core.Common;
 using IxbeNo.DE.Core.Report;
-using Kingdee.BOS.Algorithm.DataStructure;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core;
 

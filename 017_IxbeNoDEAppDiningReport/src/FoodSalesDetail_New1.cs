@@ -381,7 +381,7 @@ namespace IxbeNo.DE.App.Dining.Report
                             WHERE   FOODID IN ( @FoodId )
                             ");
 
-            DynamicObjectCollection numRet = BOS.App.Data.DBUtils.ExecuteDynamicObject(Context, sbSQL.ToString(), null, null, CommandType.Text,
+            DynamicObjectCollection numRet = Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(Context, sbSQL.ToString(), null, null, CommandType.Text,
                 new SqlParam[] { new SqlParam("@FoodId", KDDbType.String, Convert.ToString(currParentRow["FoodId"])) });
 
             string strId = "";

@@ -3,6 +3,7 @@ using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.Core.Report;
 using IxbeNo.FIN.Core;
+using Kingdee.BOS.Orm.DataEntity;
 using System;
 using System.Collections.Generic;
 using System.Linq;

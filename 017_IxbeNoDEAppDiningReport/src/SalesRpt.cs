@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.CommonFilter;
-using Kingdee.BOS.Core.Metadata.ElementService;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.Metadata;

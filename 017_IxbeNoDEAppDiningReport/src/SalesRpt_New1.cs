@@ -12,7 +12,6 @@ using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Contracts.Report;
 using System.Data.SqlClient;
 using Kingdee.BOS;
-using Kingdee.BOS.Orm.DataEntity.ComplexProperties;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Core.CommonFilter;

@@ -8,7 +8,6 @@ using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
-using IxbeNo.Core.MFG.EntityHelper;
 using IxbeNo.FIN.App.Core;
 using System;
 using System.Collections.Generic;
@@ -16,6 +15,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using System.Text;
+using IxbeNo.DE.Common;
 
 namespace IxbeNo.DE.App.Dining.Report
 {

@@ -9,7 +9,6 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Util;
-using IxbeNo.Core.MFG.EntityHelper;
 using IxbeNo.DE.Core.Report;
 using Newtonsoft.Json;
 using System;
@@ -18,6 +17,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using System.Text;
+using IxbeNo.DE.Common;
 
 namespace IxbeNo.DE.App.Dining.Report
 {

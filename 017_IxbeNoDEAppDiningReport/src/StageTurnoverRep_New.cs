@@ -17,6 +17,7 @@ using Kingdee.BOS.Orm.Metadata.DataEntity;
 using IxbeNo.FIN.Core;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using IxbeNo.DE.Common;
 
 
 namespace IxbeNo.DE.App.Dining.Report

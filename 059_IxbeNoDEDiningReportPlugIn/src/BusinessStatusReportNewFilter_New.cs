@@ -20,7 +20,7 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
             FStartDateKey = "FStartDate";
             FEndDateKey = "FEndDate";
         }
-        public override void BeforeF7Select(BOS.Core.DynamicForm.PlugIn.Args.BeforeF7SelectEventArgs e)
+        public override void BeforeF7Select(Kingdee.BOS.Core.DynamicForm.PlugIn.Args.BeforeF7SelectEventArgs e)
         {
             base.BeforeF7Select(e);
             switch (e.FieldKey.ToUpper())
@@ -77,7 +77,7 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                 }
             }
         }
-        public override void DataChanged(BOS.Core.DynamicForm.PlugIn.Args.DataChangedEventArgs e)
+        public override void DataChanged(Kingdee.BOS.Core.DynamicForm.PlugIn.Args.DataChangedEventArgs e)
         {
             base.DataChanged(e);
             // Keeps start no later than end: moving one bound past the other drags the other bound
@@ -109,7 +109,7 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                 }
             }
         }
-        public override void ButtonClick(BOS.Core.DynamicForm.PlugIn.Args.ButtonClickEventArgs e)
+        public override void ButtonClick(Kingdee.BOS.Core.DynamicForm.PlugIn.Args.ButtonClickEventArgs e)
         {
             base.ButtonClick(e);
             switch (e.Key.ToUpperInvariant())

@@ -4,7 +4,6 @@ using Kingdee.BOS.Util;
 using Kingdee.BOS;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.App.Data;
-using Kingdee.BOS.Cache;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Orm.DataEntity;
 using IxbeNo.DE.Dining.Report.PlugIn;

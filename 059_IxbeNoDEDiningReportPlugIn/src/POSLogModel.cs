@@ -1,6 +1,7 @@
 namespace IxbeNo.DE.Dining.Report.PlugIn
 {
     using Kingdee.BOS.Core;
+    using Kingdee.BOS.Core.Metadata;
     using System;
 
     /// <summary>

@@ -5,6 +5,7 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
     using Kingdee.BOS.App.Data;
     using Kingdee.BOS.Contracts;
     using Kingdee.BOS.Core;
+    using Kingdee.BOS.Core.Metadata;
     using Kingdee.BOS.Core.Log;
     using Kingdee.BOS.Util;
     using System.Collections.Generic;

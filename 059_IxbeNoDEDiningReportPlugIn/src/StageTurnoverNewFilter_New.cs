@@ -21,7 +21,7 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
             FStartDateKey = "F_BHR_Starttime";
             FEndDateKey = "F_BHR_EndTime";
         }
-        public override void BeforeF7Select(BOS.Core.DynamicForm.PlugIn.Args.BeforeF7SelectEventArgs e)
+        public override void BeforeF7Select(Kingdee.BOS.Core.DynamicForm.PlugIn.Args.BeforeF7SelectEventArgs e)
         {
             base.BeforeF7Select(e);
             switch (e.FieldKey.ToUpper())
@@ -88,7 +88,7 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                 }
             }
         }
-        public override void DataChanged(BOS.Core.DynamicForm.PlugIn.Args.DataChangedEventArgs e)
+        public override void DataChanged(Kingdee.BOS.Core.DynamicForm.PlugIn.Args.DataChangedEventArgs e)
         {
             base.DataChanged(e);
             // Keeps start no later than end: moving one bound past the other drags the other bound
@@ -120,7 +120,7 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                 }
             }
         }
-        public override void ButtonClick(BOS.Core.DynamicForm.PlugIn.Args.ButtonClickEventArgs e)
+        public override void ButtonClick(Kingdee.BOS.Core.DynamicForm.PlugIn.Args.ButtonClickEventArgs e)
         {
             base.ButtonClick(e);
             switch (e.Key.ToUpperInvariant())

@@ -6,7 +6,6 @@ using System.Text;
 using Kingdee.BOS;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.List;
-using Kingdee.BOS.Core.Caching;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Metadata.EntityElement;
@@ -19,10 +18,8 @@ using Kingdee.BOS.Core.Enums;
 
 using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.JSON;
-using Kingdee.BOS.SqlBuilder;
 using Kingdee.BOS.App;
 using IxbeNo.DE.Core.Report;
-using IxbeNo.DE.Core.SqlBuilder;
 
 namespace IxbeNo.DE.App.Dining.Report.FoodCause
 {

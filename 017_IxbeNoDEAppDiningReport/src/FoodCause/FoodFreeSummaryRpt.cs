@@ -238,7 +238,7 @@ namespace IxbeNo.DE.App.Dining.Report.FoodCause
             // FCauseQty, FCauseAmt and FCauseAmtRate are queried and summarised but are given no
             // header column here.
             ReportHeader reportHeader = new ReportHeader();
-            DynamicObject columnInfo = filter.FilterParameter.ColumnInfo;
+            var columnInfo = filter.FilterParameter.ColumnInfo;
 
             reportHeader.AddChild("FOrgName", new LocaleValue("组织", Context.UserLocale.LCID));
             reportHeader.AddChild("FFoodNo", new LocaleValue("食品编号", Context.UserLocale.LCID));

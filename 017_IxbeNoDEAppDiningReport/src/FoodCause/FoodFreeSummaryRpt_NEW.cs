@@ -14,14 +14,10 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Metadata.ElementService;
 using IxbeNo.DE.Core.Report;
 using IxbeNo.DE.Core;
 using Kingdee.BOS.Core.CommonFilter;
-using Kingdee.BOS.Core.Interaction;
 using IxbeNo.FIN.Core;
-using IxbeNo.DE.Core.Utils;
-using IxbeNo.DE.Core.Metadata.Export;
 
 namespace IxbeNo.DE.App.Dining.Report.FoodCause
 {
@@ -246,24 +242,24 @@ namespace IxbeNo.DE.App.Dining.Report.FoodCause
                 return base.GetReportTitles(filter);
             }
             ReportTitles tite = new ReportTitles();
-            if (GetDataByKey(filterObj, "FOrgId").Length > 0)
+            if (this.GetDataByKey(filterObj, "FOrgId").Length > 0)
             {
-                if (!string.IsNullOrWhiteSpace(GetDataByKey(filterObj, "FBeginDate")))
+                if (!string.IsNullOrWhiteSpace(this.GetDataByKey(filterObj, "FBeginDate")))
                 {
-                    tite.AddTitle("FBeginDate", Convert.ToDateTime(GetDataByKey(filterObj, "FBeginDate")).ToShortDateString());
+                    tite.AddTitle("FBeginDate", Convert.ToDateTime(this.GetDataByKey(filterObj, "FBeginDate")).ToShortDateString());
                 }
 
-                if (!string.IsNullOrWhiteSpace(GetDataByKey(filterObj, "FEndDate")))
+                if (!string.IsNullOrWhiteSpace(this.GetDataByKey(filterObj, "FEndDate")))
                 {
-                    tite.AddTitle("FEndDate", Convert.ToDateTime(GetDataByKey(filterObj, "FEndDate")).ToShortDateString());
+                    tite.AddTitle("FEndDate", Convert.ToDateTime(this.GetDataByKey(filterObj, "FEndDate")).ToShortDateString());
                 }
 
                 // Range titles are added even when the user left a range empty.
-                tite.AddTitle("FFloorRange", GetMulFilterString(filter, "FBeginFloorId"));
-                tite.AddTitle("FRoomRange", GetMulFilterString(filter, "FBeginRoomId"));
-                tite.AddTitle("FFoodDeptRange", GetMulFilterString(filter, "FBeginFoodDeptId"));
-                tite.AddTitle("FFoodKindRange", GetMulFilterString(filter, "FBeginFoodKindId"));
-                tite.AddTitle("FFoodRange", GetMulFilterString(filter, "FBeginFoodId"));
+                tite.AddTitle("FFloorRange", this.GetMulFilterString(filter, "FBeginFloorId"));
+                tite.AddTitle("FRoomRange", this.GetMulFilterString(filter, "FBeginRoomId"));
+                tite.AddTitle("FFoodDeptRange", this.GetMulFilterString(filter, "FBeginFoodDeptId"));
+                tite.AddTitle("FFoodKindRange", this.GetMulFilterString(filter, "FBeginFoodKindId"));
+                tite.AddTitle("FFoodRange", this.GetMulFilterString(filter, "FBeginFoodId"));
 
             }
             return tite;

@@ -9,9 +9,6 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Metadata.ElementService;
-using Kingdee.BOS.DataEntity;
-using Kingdee.BOS.Core.Metadata.BriefMetadata;
 using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core;
@@ -190,9 +187,9 @@ namespace IxbeNo.DE.App.Dining.Report.FoodCause
             AND DEPT.FDEPTID = KIND.FDEPTID
             WHERE (PB.ISREVOKED = 0) AND (PB.CASHEMPID > 0) AND {5}"
              , TMPFOODNAME, TMPBILLNAME, TMPSTATENAME
-             , type == CauseType_New.CANCEL ? "PC.CANCELQTY>0" : "PC.FREEQTY>0"
+             , type == CauseType_New.Cancel ? "PC.CANCELQTY>0" : "PC.FREEQTY>0"
              , Context.UserLocale.LCID
-             , type == CauseType_New.CANCEL ? "(BF.FCAUSEQTY > 0)" : "(BF.FFREEQTY > 0)"
+             , type == CauseType_New.Cancel ? "(BF.FCAUSEQTY > 0)" : "(BF.FFREEQTY > 0)"
             );
 
             // The result is only the select text; the caller wraps it and adds ordering.

@@ -19,7 +19,6 @@ using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.SQL;
-using IxbeNo.Core.MFG;
 using IxbeNo.DE.Core.Report;
 using IxbeNo.DE.Core;
 
@@ -360,7 +359,7 @@ where ISNULL(S0.FQTY,0)<>0 or ISNULL(S0.FSTOCKACTUALQTY,0)<>0 ";
                 // The seven lists line up by position: each filter key maps to the field name and
                 // field type at the same index. A range is expressed as a pair of FieldNumber and
                 // FieldNumberTo entries on one field.
-                StringBuilder sb = this.GetFilterString(filter, filterValues, fieldNames, fieldTypes, true);
+                StringBuilder sb = new StringBuilder(this.GetFilterString(filter, filterValues, fieldNames, fieldTypes, true));
 
                 string strReturn = sb.ToString();
                 return strReturn;

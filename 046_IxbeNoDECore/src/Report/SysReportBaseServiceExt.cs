@@ -9,15 +9,21 @@ using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Contracts.Report;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Resource;
 
 namespace IxbeNo.DE.Core.Report
 {
     /// <summary>
     /// 报表服务端插件通用方法：读过滤框的值、报表标题文本、由过滤框的值生成过滤条件、临时表名、按月分表的账单表。
-    /// 条件中的文本值单引号加倍，编码/内码只取数字。
+    /// 条件中的文本值单引号加倍，编码/内码只取数字，日期写为 yyyy-MM-dd（带时间时加 HH:mm:ss）。
     /// </summary>
     public static class SysReportBaseServiceExt
     {
+        private static string AllText
+        {
+            get { return ResManager.LoadKDString("全部", "016053000000042", SubSystemType.BD, new object[0]); }
+        }
+
         /// <summary>
         /// 获得动态对象值：对象、值为空或读取出错时返回空串
         /// </summary>
@@ -46,9 +52,35 @@ namespace IxbeNo.DE.Core.Report
 
         private static string Describe(DynamicObject filter, string key, string numberKey, string nameKey)
         {
-            var obj = filter == null || !filter.DynamicObjectType.Properties.Contains(key) ? null : filter[key] as DynamicObject;
+            var obj = ValueOf(filter, key) as DynamicObject;
             if (obj == null) return string.Empty;
-            return string.Format("{0} {1}", obj[numberKey], obj[nameKey]).Trim();
+            return string.Format("{0} {1}", ValueOf(obj, numberKey), ValueOf(obj, nameKey)).Trim();
+        }
+
+        /// <summary>
+        /// 文本标题，未录时为“全部”
+        /// </summary>
+        public static string GetTitle(this SysReportBaseService rpt, DynamicObject filter, string key)
+        {
+            string text = rpt.GetDataByKey(filter, key);
+            return text.Length > 0 ? text : AllText;
+        }
+
+        /// <summary>
+        /// 基础资料标题：所选资料的名称属性，未选时为“全部”
+        /// </summary>
+        public static string GetObjectTitle(this SysReportBaseService rpt, DynamicObject filter, string key, string nameKey)
+        {
+            string text = rpt.GetDataByKey(ValueOf(filter, key) as DynamicObject, nameKey);
+            return text.Length > 0 ? text : AllText;
+        }
+
+        /// <summary>
+        /// 多选辅助资料标题：各所选资料的"[编码]值"，以";"相连；未选时为“全部”
+        /// </summary>
+        public static string GetMulFilterAssistString(this SysReportBaseService rpt, IRptParams filter, string key)
+        {
+            return MulText(filter, key, "FNumber", "Number", "FDataValue", "Name");
         }
 
         /// <summary>
@@ -92,7 +124,7 @@ namespace IxbeNo.DE.Core.Report
             return ServiceHelper.GetService<IDBService>().CreateTemporaryTableName(rpt.Context);
         }
 
-        public static string GetSplitTableSQL(Context ctx, string tableName, DateTime beginDate, DateTime endDate)
+        public static string GetSplitTableSQL(this Context ctx, string tableName, DateTime beginDate, DateTime endDate)
         {
             return GetSplitTableSQL(ctx, tableName, beginDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), endDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
         }
@@ -101,7 +133,7 @@ namespace IxbeNo.DE.Core.Report
         /// 账单表在日期范围内的数据源：本表与起止日期所在各月已存在的分表（表名_yyyyMM）UNION ALL；
         /// 这些月都没有分表时就是本表
         /// </summary>
-        public static string GetSplitTableSQL(Context ctx, string tableName, string beginDate, string endDate)
+        public static string GetSplitTableSQL(this Context ctx, string tableName, string beginDate, string endDate)
         {
             DateTime begin = Date(beginDate), end = Date(endDate);
             var tables = new List<string> { tableName };
@@ -111,6 +143,11 @@ namespace IxbeNo.DE.Core.Report
                 if (TableExists(ctx, split)) tables.Add(split);
             }
             return tables.Count == 1 ? tableName : "(" + string.Join(" UNION ALL ", tables.Select(x => "SELECT * FROM " + x)) + ")";
+        }
+
+        public static string GetSplitTableSQL(this SysReportBaseService rpt, Context ctx, string tableName, string beginDate, string endDate)
+        {
+            return ctx.GetSplitTableSQL(tableName, beginDate, endDate);
         }
 
         private static bool TableExists(Context ctx, string tableName)
@@ -149,12 +186,6 @@ namespace IxbeNo.DE.Core.Report
             return from.Length == 0 && to.Length == 0 ? "全部" : from + "--" + to;
         }
 
-        private static string TimeText(string value)
-        {
-            DateTime d;
-            return value.Length > 0 && DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out d) ? d.ToString("HH:mm:ss", CultureInfo.InvariantCulture) : value;
-        }
-
         /// <summary>
         /// 过滤框中下拉（枚举）字段的值
         /// </summary>
@@ -173,7 +204,7 @@ namespace IxbeNo.DE.Core.Report
             {
                 return string.Empty;
             }
-            return string.Format(" {0} = {1} ", key, Quote(value.ToString()));
+            return string.Format(" {0} = {1} ", key, value is DateTime ? DateLiteral((DateTime)value) : Quote(value.ToString()));
         }
 
         /// <summary>
@@ -185,7 +216,7 @@ namespace IxbeNo.DE.Core.Report
         }
 
         /// <summary>
-        /// 单个过滤字段的条件（未选值时为 1=1）
+        /// 单个过滤字段的条件（未选值时为 1=1），默认为编码或内码（IN）
         /// </summary>
         public static string GetFilterString(this SysReportBaseService rpt, IRptParams filter, string field, string alias, FieldType type = FieldType.Long)
         {
@@ -195,48 +226,49 @@ namespace IxbeNo.DE.Core.Report
         /// <summary>
         /// 过滤条件：fields 为过滤框字段（"字段,属性"取基础资料的属性），alias 为对应的数据源字段（数值类型可逗号分隔多个），
         /// types 为比较方式，三者按位置对应。未选值的字段不加条件，全无条件时为 1=1。
-        /// withNumbers 为 false 时不加数值条件（无业务发生的行没有发生额）。
+        /// isQueryBaseinfoFiled 为 false 时不加数值条件（无业务发生的行没有发生额）。
         /// </summary>
-        public static string GetFilterString(this SysReportBaseService rpt, IRptParams filter, List<string> fields, List<string> alias, List<FieldType> types, bool withNumbers)
+        public static string GetFilterString(this SysReportBaseService rpt, IRptParams filter, List<string> fields, List<string> alias, List<FieldType> types, bool isQueryBaseinfoFiled = true)
         {
             DynamicObject custom = filter.FilterParameter.CustomFilter;
             var conditions = new List<string>();
-            for (int i = 0; i < fields.Count; i++)
+            for (int i = 0; i < alias.Count; i++)
             {
                 string[] keys = fields[i].Split(',');
-                object value = custom == null || !custom.DynamicObjectType.Properties.Contains(keys[0]) ? null : custom[keys[0]];
-                List<string> values = ValuesOf(value, keys[0], keys.Length > 1 ? keys[1] : null);
+                List<object> values = ValuesOf(ValueOf(custom, keys[0]), keys[0], keys.Length > 1 ? keys[1] : null);
                 if (values.Count == 0) continue;
-                string condition = Condition(alias[i], types[i], values, withNumbers);
+                string condition = Condition(alias[i], types[i], values, isQueryBaseinfoFiled);
                 if (!string.IsNullOrEmpty(condition)) conditions.Add(condition);
             }
             return conditions.Count == 0 ? " 1=1 " : " " + string.Join(" AND ", conditions) + " ";
         }
 
-        /// <summary>过滤框的值：多选基础资料的各内码、基础资料的属性（无属性时为内码）、或文本（逗号分隔的多个）。</summary>
-        private static List<string> ValuesOf(object value, string key, string property)
+        /// <summary>过滤框的值：多选基础资料的各所选资料（给出属性时取其属性，否则内码）、基础资料的属性（无属性时为内码）、
+        /// 日期、或文本（逗号分隔的多个）。</summary>
+        private static List<object> ValuesOf(object value, string key, string property)
         {
-            var result = new List<string>();
+            var result = new List<object>();
             var many = value as DynamicObjectCollection;
             if (many != null)
             {
                 foreach (DynamicObject o in many)
                 {
-                    object v = o.DynamicObjectType.Properties.Contains(key + "_Id") ? o[key + "_Id"] : o.DynamicObjectType.Properties.Contains("Id") ? o["Id"] : null;
-                    if (v != null) result.Add(v.ToString());
+                    var item = ValueOf(o, key) as DynamicObject;
+                    object v = property != null && item != null ? ValueOf(item, property) : ValueOf(o, key + "_Id") ?? ValueOf(o, "Id") ?? ValueOf(item, "Id");
+                    if (v != null && !string.IsNullOrWhiteSpace(v.ToString())) result.Add(v);
                 }
                 return result;
             }
             var one = value as DynamicObject;
             if (one != null)
             {
-                object v = one[property ?? "Id"];
-                if (v != null && !string.IsNullOrWhiteSpace(v.ToString())) result.Add(v.ToString());
+                object v = ValueOf(one, property ?? "Id");
+                if (v != null && !string.IsNullOrWhiteSpace(v.ToString())) result.Add(v);
                 return result;
             }
-            if (value is DateTime)
+            if (value is DateTime || value is bool)
             {
-                result.Add(((DateTime)value).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
+                result.Add(value);
                 return result;
             }
             if (value == null || string.IsNullOrWhiteSpace(value.ToString())) return result;
@@ -244,61 +276,115 @@ namespace IxbeNo.DE.Core.Report
             return result;
         }
 
-        private static string Condition(string column, FieldType type, List<string> values, bool withNumbers)
+        private static string Condition(string column, FieldType type, List<object> values, bool withNumbers)
         {
+            string first = Text(values[0]);
             switch (type)
             {
                 case FieldType.Long:
                     return string.Format("{0} IN ({1})", column, string.Join(",", values.Select(Literal)));
                 case FieldType.List:
-                    return string.Format("{0} IN ({1})", column, string.Join(",", values.Select(Quote)));
+                    return string.Format("{0} IN ({1})", column, string.Join(",", values.Select(v => Quote(Text(v)))));
                 case FieldType.String:
-                    return string.Format("{0} = {1}", column, Quote(values[0]));
+                    return string.Format("{0} = {1}", column, Quote(first));
                 case FieldType.BeginRange:
-                    return string.Format("{0} >= {1}", column, Quote(values[0]));
+                    return string.Format("{0} >= {1}", column, Quote(first));
                 case FieldType.EndRange:
-                    return string.Format("{0} <= {1}", column, Quote(values[0]));
+                    return string.Format("{0} <= {1}", column, Quote(first));
                 case FieldType.BeginDate:
-                    return string.Format("{0} >= {1}", column, Quote(Date(values[0]).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)));
+                    return string.Format("{0} >= {1}", column, DateLiteral(Date(values[0])));
                 case FieldType.EndDate:
-                    return string.Format("{0} < {1}", column, Quote(Date(values[0]).AddDays(1).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)));
-                case FieldType.Number:
-                    if (!withNumbers) return null;
-                    bool check;
-                    if (bool.TryParse(values[0], out check))
-                    {
-                        return check ? "(" + string.Join(" OR ", column.Split(',').Select(c => c.Trim() + " <> 0")) + ")" : null;
-                    }
-                    decimal number;
-                    if (values.Count == 1 && decimal.TryParse(values[0], NumberStyles.Number, CultureInfo.InvariantCulture, out number))
-                    {
-                        return string.Format("{0} = {1}", column, number.ToString(CultureInfo.InvariantCulture));
-                    }
-                    return string.Format("{0} IN ({1})", column, string.Join(",", values.Select(Quote)));
+                    DateTime end = Date(values[0]);
+                    return end.TimeOfDay == TimeSpan.Zero
+                        ? string.Format("{0} < {1}", column, DateLiteral(end.AddDays(1)))
+                        : string.Format("{0} <= {1}", column, DateLiteral(end));
                 case FieldType.BeginTime:
                     return string.Format("{0} >= {1}", column, Quote(TimeText(values[0])));
                 case FieldType.EndTime:
                     return string.Format("{0} <= {1}", column, Quote(TimeText(values[0])));
+                case FieldType.Text:
+                    return string.Format("{0} LIKE {1}", column, Quote("%" + first + "%"));
+                case FieldType.Number:
+                    if (!withNumbers) return null;
+                    bool check;
+                    if (values.Count == 1 && bool.TryParse(first, out check))
+                    {
+                        return check ? "(" + string.Join(" OR ", column.Split(',').Select(c => c.Trim() + " <> 0")) + ")" : null;
+                    }
+                    decimal number;
+                    if (values.Count == 1 && decimal.TryParse(first, NumberStyles.Number, CultureInfo.InvariantCulture, out number))
+                    {
+                        return string.Format("{0} = {1}", column, number.ToString(CultureInfo.InvariantCulture));
+                    }
+                    return string.Format("{0} IN ({1})", column, string.Join(",", values.Select(v => Quote(Text(v)))));
             }
             return null;
         }
 
-        private static DateTime Date(string text)
+        private static object ValueOf(DynamicObject dy, string key)
         {
+            if (dy == null || key == null || !dy.DynamicObjectType.Properties.Contains(key)) return null;
+            object value = dy[key];
+            return value == DBNull.Value ? null : value;
+        }
+
+        private static DateTime Date(object value)
+        {
+            if (value is DateTime) return (DateTime)value;
+            string text = Convert.ToString(value, CultureInfo.InvariantCulture);
             DateTime d;
-            return DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out d) ? d.Date : Convert.ToDateTime(text).Date;
+            return DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out d) ? d : Convert.ToDateTime(text);
+        }
+
+        private static string DateLiteral(DateTime date)
+        {
+            return Quote(Text(date));
+        }
+
+        /// <summary>A value as it is written in a condition: a date as yyyy-MM-dd (with HH:mm:ss when it has a time).</summary>
+        private static string Text(object value)
+        {
+            if (value is DateTime)
+            {
+                var date = (DateTime)value;
+                return date.ToString(date.TimeOfDay == TimeSpan.Zero ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            }
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>时刻 HH:mm:ss：日期时间取其时刻，文本能读作时间时亦然，其余原样。</summary>
+        private static string TimeText(object value)
+        {
+            if (value is DateTime) return ((DateTime)value).ToString("HH:mm:ss", CultureInfo.InvariantCulture);
+            string text = value == null ? string.Empty : value.ToString().Trim();
+            DateTime d;
+            return text.Length > 0 && DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out d) ? d.ToString("HH:mm:ss", CultureInfo.InvariantCulture) : text;
         }
 
         /// <summary>数字原样，其余作为文本。</summary>
-        private static string Literal(string value)
+        private static string Literal(object value)
         {
             long id;
-            return long.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out id) ? id.ToString(CultureInfo.InvariantCulture) : Quote(value);
+            string text = Text(value);
+            return long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out id) ? id.ToString(CultureInfo.InvariantCulture) : Quote(text);
         }
 
         private static string Quote(string value)
         {
             return "'" + value.Replace("'", "''") + "'";
+        }
+
+        private static string MulText(IRptParams filter, string key, params string[] properties)
+        {
+            var rows = ValueOf(filter.FilterParameter.CustomFilter, key) as DynamicObjectCollection;
+            var items = new List<string>();
+            foreach (DynamicObject row in rows ?? new DynamicObjectCollection(null))
+            {
+                var item = ValueOf(row, key) as DynamicObject;
+                if (item == null) continue;
+                items.Add(string.Format("[{0}]{1}", ValueOf(item, properties[0]) ?? ValueOf(item, properties[1]), ValueOf(item, properties[2]) ?? ValueOf(item, properties[3])));
+            }
+            return items.Count == 0 ? AllText : string.Join(";", items);
         }
     }
 }

@@ -38,12 +38,12 @@ namespace Kingdee.BOS.App.Data
             }
         }
 
-        /// <summary>Runs the statements in order, in one transaction; returns the rows they touched.</summary>
-        public static int ExecuteBatchWithTime(Context ctx, IEnumerable<string> sqlArray, int batchSize, int timeout)
+        /// <summary>Runs the statements in order, in one transaction (the ambient one when there is one); returns the rows they touched.</summary>
+        public static int ExecuteBatchWithTime(Context ctx, IEnumerable<string> sqlArray, int batchSize = 0, int timeout = 0)
         {
             int total = 0;
             using (MySqlConnection conn = HostDatabase.Open(ctx))
-            using (MySqlTransaction tx = conn.BeginTransaction())
+            using (MySqlTransaction tx = System.Transactions.Transaction.Current == null ? conn.BeginTransaction() : null)
             {
                 foreach (string sql in sqlArray)
                 {
@@ -54,7 +54,7 @@ namespace Kingdee.BOS.App.Data
                         total += Math.Max(0, cmd.ExecuteNonQuery());
                     }
                 }
-                tx.Commit();
+                if (tx != null) tx.Commit();
             }
             return total;
         }
@@ -198,7 +198,8 @@ namespace Kingdee.BOS.App.Data
             return result;
         }
 
-        /// <summary>Inserts every row of the table into the database table of the same name, in one transaction.</summary>
+        /// <summary>Inserts every row of the table into the database table of the same name, in one
+        /// transaction (the ambient one when there is one).</summary>
         public static void BulkInserts(Context ctx, DataTable dt)
         {
             if (dt == null || dt.Rows.Count == 0) return;
@@ -206,7 +207,7 @@ namespace Kingdee.BOS.App.Data
             string vals = string.Join(",", dt.Columns.Cast<DataColumn>().Select((c, i) => "@p" + i));
             string sql = "INSERT INTO " + dt.TableName + " (" + cols + ") VALUES (" + vals + ")";
             using (MySqlConnection conn = HostDatabase.Open(ctx))
-            using (MySqlTransaction tx = conn.BeginTransaction())
+            using (MySqlTransaction tx = System.Transactions.Transaction.Current == null ? conn.BeginTransaction() : null)
             {
                 foreach (DataRow row in dt.Rows)
                 {
@@ -217,7 +218,7 @@ namespace Kingdee.BOS.App.Data
                         cmd.ExecuteNonQuery();
                     }
                 }
-                tx.Commit();
+                if (tx != null) tx.Commit();
             }
         }
 

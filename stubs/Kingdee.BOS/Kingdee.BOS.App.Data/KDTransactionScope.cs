@@ -6,7 +6,7 @@ using System.Transactions;
 
 namespace Kingdee.BOS.App.Data
 {
-    public class KDTransactionScope : IDisposable
+    public class KDTransactionScope : CommonTransactionScope
     {
         private readonly TransactionScope scope;
 
@@ -19,12 +19,12 @@ namespace Kingdee.BOS.App.Data
             scope = new TransactionScope(scopeOption);
         }
 
-        public void Complete()
+        public override void Complete()
         {
             scope.Complete();
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             scope.Dispose();
         }

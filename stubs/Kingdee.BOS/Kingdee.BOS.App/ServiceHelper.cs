@@ -1,5 +1,6 @@
-// Stand-in for the host platform: the platform's own services (time, data access, metadata), each
-// served here by a plain stand-in class; the maker's modules' services by their stand-in classes.
+// Stand-in for the host platform: the platform's own services (time, data access, work tables,
+// queries, metadata), each served here by a plain stand-in class; the maker's modules' services by
+// their stand-in classes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,6 +26,7 @@ namespace Kingdee.BOS.App
             { typeof(IDeleteService), () => new Kingdee.BOS.App.Core.DeleteService() },
             { typeof(IListDataService), () => new Kingdee.BOS.Host.PlatformListDataService() },
             { typeof(IPermissionService), () => new Kingdee.BOS.Host.PlatformPermissionService() },
+            { typeof(IUserParameterService), () => new Kingdee.BOS.Host.PlatformUserParameterService() },
         };
 
         public static T GetService<T>()

@@ -9,5 +9,6 @@ namespace Kingdee.BOS.Contracts
         List<NetworkCtrlObject> GetNetCtrlList(Context ctx, string filter);
         NetworkCtrlObject AddNetCtrlObj(Context ctx, NetworkCtrlObject obj);
         NetworkCtrlResult BeginNetCtrl(Context ctx, NetworkCtrlObject obj, NetWorkRunTimeParam para);
+        void CommitNetCtrl(Context ctx, NetworkCtrlResult result);
     }
 }

@@ -19,7 +19,7 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         public string BaseDataFieldKey { get; set; }
         public string Number { get; set; }
         public int Row { get; set; }
-        public string Filter { get; set; }
         public Kingdee.BOS.Core.Metadata.FieldElement.BaseDataField BaseDataField { get; set; }
+        public string Filter { get; set; }
     }
 }

@@ -26,6 +26,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         public string TopClassId { get; set; }
         /// <summary>A list's kind (BOSEnums.Enu_ListType as a number).</summary>
         public int ListType { get; set; }
+        public string Caption { get; set; }
         public OperationStatus Status { get; set; }
         public object PkValue { get; set; }
         public CreateFrom CreateFrom { get; set; }

@@ -26,5 +26,9 @@ namespace Kingdee.BOS.Core.DynamicForm
         public string PermissionItemId { get; set; }
         /// <summary>Whether the host calls the plug-in back only when the shown form closes.</summary>
         public bool SyncCallBackAction { get; set; }
+        public string SubSystemId { get; set; }
+        /// <summary>The organisation a base data list shows the data of (0: none), or several, comma-separated.</summary>
+        public long UseOrgId { get; set; }
+        public string MutilListUseOrgId { get; set; }
     }
 }

@@ -42,6 +42,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         /// <summary>Whether the data was changed since it was loaded or saved.</summary>
         bool DataChanged { get; set; }
         object GetPKValue();
+        /// <summary>Writes an entry to the operation log.</summary>
+        void WriteLog(Kingdee.BOS.Core.Log.LogObject log);
         T GetService<T>();
     }
 }

@@ -34,6 +34,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         void AddAction(string actionName, object parameter);
         List<string> GetChildenPageIds();
         void SendDynamicFormAction(IDynamicFormView view);
+        void Refresh();
         BarItemControl GetBarItem(string toolbarKey, string key);
         void ShowForm(DynamicFormShowParameter param, Action<FormResult> action = null);
         void ShowOperateResult(OperateResultCollection results, Action<FormResult> action, string formId = "BOS_BatchTips");

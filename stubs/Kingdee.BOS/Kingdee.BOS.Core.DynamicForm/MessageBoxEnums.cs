@@ -19,6 +19,9 @@ namespace Kingdee.BOS.Core.DynamicForm
 
     public enum MessageBoxResult
     {
+        None = 0,
+        OK = 1,
+        Cancel = 2,
         Yes = 6,
         No = 7
     }

@@ -10,6 +10,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         public object PKValue { get; set; }
         public bool SuccessStatus { get; set; }
         public string Message { get; set; }
+        public int RowIndex { get; set; }
         public MessageType MessageType { get; set; }
     }
 }

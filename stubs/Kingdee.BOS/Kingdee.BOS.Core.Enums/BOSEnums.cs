@@ -22,18 +22,26 @@ namespace Kingdee.BOS.Core.Enums
             BaseList = 1
         }
 
-        /// <summary>How a report column is summed.</summary>
+        /// <summary>How a report column is summed (callers write some names in two spellings; the
+        /// report's own GetSummaryColumsSQL gives the kinds past COUNT their SQL).</summary>
         public enum Enu_SummaryType
         {
             NONE = 0,
             NoSUMMARY = 0,
+            None = 0,
+            NOTSUMMARY = 0,
             SUM = 1,
+            Sum = 1,
             AVG = 2,
             AGV = 2,
             AVERAGE = 2,
+            Avg = 2,
             MAX = 3,
+            Max = 3,
             MIN = 4,
+            Min = 4,
             COUNT = 5,
+            Count = 5,
             SQLAVG = 6,
             AUTO = 7,
             CUSTOMIZE = 8,
@@ -42,7 +50,15 @@ namespace Kingdee.BOS.Core.Enums
             NotSupport = 11,
             /// <summary>Summed by the report's own expression (GetSummaryColumsSQL).</summary>
             CUSTOM = 8,
-            SELFDEFINE = 8
+            SELFDEFINE = 8,
+            SUMNOLINK = 12,
+            AvgDecimal = 13,
+            FORMULA = 14,
+            CUSTOMIZE_FORMULA = 15,
+            PRIVATESQL = 16,
+            SUBTOTAL = 17,
+            TOTAL = 18,
+            UNGROUP = 19
         }
     }
 }

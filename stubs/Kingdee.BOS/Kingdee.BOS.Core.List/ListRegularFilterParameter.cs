@@ -4,7 +4,7 @@ using System;
 namespace Kingdee.BOS.Core.List
 {
     [Serializable]
-    public class ListRegularFilterParameter
+    public class ListRegularFilterParameter : IRegularFilterParameter
     {
         public string Filter { get; set; }
         public bool FilterChanged { get; set; }

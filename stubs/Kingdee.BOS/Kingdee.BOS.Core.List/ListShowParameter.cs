@@ -17,6 +17,8 @@ namespace Kingdee.BOS.Core.List
         /// <summary>The organisation the list is opened for, and the several ones (comma separated).</summary>
         public long UseOrgId { get; set; }
         public string MutilListUseOrgId { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
         public ListRegularFilterParameter ListFilterParameter { get; set; } = new ListRegularFilterParameter();
     }
 }

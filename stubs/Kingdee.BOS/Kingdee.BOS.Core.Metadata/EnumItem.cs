@@ -31,5 +31,6 @@ namespace Kingdee.BOS.Core.Metadata
         public string EnumId { get { return (string)DataEntity["EnumId"]; } set { DataEntity["EnumId"] = value; } }
         public string Value { get { return (string)DataEntity["Value"]; } set { DataEntity["Value"] = value; } }
         public LocaleValue Caption { get { return (LocaleValue)DataEntity["Caption"]; } set { DataEntity["Caption"] = value; } }
+        public int Seq { get { return (int)DataEntity["Seq"]; } set { DataEntity["Seq"] = value; } }
     }
 }

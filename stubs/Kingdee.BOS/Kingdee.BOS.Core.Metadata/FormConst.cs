@@ -12,5 +12,7 @@ namespace Kingdee.BOS.Core.Metadata
         public const string FORMTYPE_MOVEREPORT = "MoveReport";
         /// <summary>The master id property of a base data object.</summary>
         public const string MASTER_ID = "msterID";
+        /// <summary>The user parameter holding the operation log's archive rule.</summary>
+        public const string OperateLogBKRule = "OperateLogBKRule";
     }
 }

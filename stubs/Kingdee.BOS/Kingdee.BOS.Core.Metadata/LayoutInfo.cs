@@ -1,5 +1,7 @@
-// Stand-in for the host platform: a form's layout; holds its appearance.
+// Stand-in for the host platform: a form's layout; holds its appearance and its controls'
+// appearances (form descriptions declare no controls, so a form has none).
 using System;
+using System.Collections.Generic;
 using Kingdee.BOS.Core.Metadata.FormElement;
 
 namespace Kingdee.BOS.Core.Metadata
@@ -25,6 +27,14 @@ namespace Kingdee.BOS.Core.Metadata
         public FormAppearance GetFormAppearance()
         {
             return appearance;
+        }
+
+        public List<Appearance> Appearances { get; } = new List<Appearance>();
+
+        /// <summary>The appearance of the control with the key, or null when the layout has none.</summary>
+        public Appearance GetAppearance(string key)
+        {
+            return Appearances.Find(a => string.Equals(a.Key, key, StringComparison.OrdinalIgnoreCase));
         }
     }
 }

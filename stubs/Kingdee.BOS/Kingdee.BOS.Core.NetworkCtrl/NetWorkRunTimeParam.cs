@@ -10,5 +10,6 @@ namespace Kingdee.BOS.Core.NetworkCtrl
         public LocaleValue OperationName { get; set; }
         public string FuncDeatilID { get; set; }
         public string InterID { get; set; }
+        public string OperationDesc { get; set; }
     }
 }

@@ -6,5 +6,6 @@ namespace Kingdee.BOS.Core.NetworkCtrl
         BUSINESSOBJECT = 1,
         UNITIACTION = 2,
         BUSINESSOBJECT_OPERATION = 3,
+        BusinessObjOperateMutex = BUSINESSOBJECT_OPERATION,
     }
 }

@@ -1,6 +1,7 @@
-// Stand-in for the host platform: a report form as its plug-ins see it: the rows they may act on and
-// the report model.
+// Stand-in for the host platform: a report form as its plug-ins see it: the rows they may act on,
+// the rows of its grid the user selected and the report model.
 using System;
+using System.Data;
 using Kingdee.BOS.Core.DynamicForm;
 
 namespace Kingdee.BOS.Core.Report
@@ -9,5 +10,6 @@ namespace Kingdee.BOS.Core.Report
     {
         ReportSelectedRowCollection CanDealWithRows { get; }
         new ISysReportModel Model { get; }
+        DataRow[] SelectedDataRows { get; }
     }
 }

@@ -32,5 +32,7 @@ namespace Kingdee.BOS.Core.Report
         public bool IsGroupSummary { get; set; }
         public bool IsUIDesignerColumns { get; set; }
         public List<DecimalControlField> DecimalControlFieldList { get; set; }
+        /// <summary>The column naming, per row, the detail report the row opens.</summary>
+        public string DetailReportFormIdFieldName { get; set; }
     }
 }

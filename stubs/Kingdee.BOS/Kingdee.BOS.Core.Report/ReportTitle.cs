@@ -14,5 +14,6 @@ namespace Kingdee.BOS.Core.Report
 
         public string TitleKey { get; set; }
         public string TitleValue { get; set; }
+        public SqlStorageType ValueType { get; set; }
     }
 }

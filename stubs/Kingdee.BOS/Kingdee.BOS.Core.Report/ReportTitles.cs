@@ -11,5 +11,11 @@ namespace Kingdee.BOS.Core.Report
         {
             Add(new ReportTitle(titleKey, titleValue));
         }
+
+        /// <summary>A title whose value is shown as the given type.</summary>
+        public void AddTitle(string titleKey, string titleValue, SqlStorageType valueType)
+        {
+            Add(new ReportTitle(titleKey, titleValue) { ValueType = valueType });
+        }
     }
 }

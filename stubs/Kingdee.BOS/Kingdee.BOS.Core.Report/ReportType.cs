@@ -16,6 +16,7 @@ namespace Kingdee.BOS.Core.Report
         REPORTTYPE_SUMMARY = 4,
         REPORT_LIST = 5,
         REPORTTYPE_LIST = 5,
-        REPORT_MOVE = 2
+        REPORT_MOVE = 2,
+        REPORT_QUERY = 6
     }
 }

@@ -53,6 +53,11 @@ namespace Kingdee.BOS.Host
         /// <summary>On a report form: the report's description.</summary>
         public Kingdee.BOS.Core.Report.ReportProperty ReportProperty { get; set; } = new Kingdee.BOS.Core.Report.ReportProperty();
 
+        /// <summary>On a report form: the filter the report was built with, its rows and title lines.</summary>
+        public Kingdee.BOS.Core.CommonFilter.FilterParameter FilterParameter { get; set; } = new Kingdee.BOS.Core.CommonFilter.FilterParameter();
+        public System.Data.DataTable DataSource { get; set; }
+        public Kingdee.BOS.Core.Report.ReportTitles ReportTitles { get; set; } = new Kingdee.BOS.Core.Report.ReportTitles();
+
         /// <summary>Each value set, as "key[row] = value".</summary>
         public List<string> ValuesSet { get; private set; }
 
@@ -265,6 +270,12 @@ namespace Kingdee.BOS.Host
         {
             var rows = GetEntityDataObject(EntityOf(entryKey));
             if (row >= 0 && row < rows.Count) rows.RemoveAt(row);
+        }
+
+        /// <summary>The operation log is the host's log: the entry goes to Kingdee.BOS.Log.Logger.</summary>
+        public void WriteLog(Kingdee.BOS.Core.Log.LogObject log)
+        {
+            Kingdee.BOS.Log.Logger.Info("OperateLog", string.Format("{0} {1}: {2}", log.ObjectTypeId, log.OperateName, log.Description));
         }
 
         public int GetEntryCurrentRowIndex(string entryKey)

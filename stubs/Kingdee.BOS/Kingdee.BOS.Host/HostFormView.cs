@@ -62,8 +62,10 @@ namespace Kingdee.BOS.Host
         public ListSelectedRowCollection CanDealWithRows { get { return SelectedRowsInfo; } }
         public ListSelectedRowCollection CurrentPageRowsInfo { get; private set; } = new ListSelectedRowCollection();
 
-        /// <summary>On a report form: the rows chosen, and the row whose values GetCurrentRowValue reads.</summary>
+        /// <summary>On a report form: the rows chosen, the rows the user selected, and the row whose
+        /// values GetCurrentRowValue reads.</summary>
         public ReportSelectedRowCollection ReportSelectedRows { get; private set; } = new ReportSelectedRowCollection();
+        public System.Data.DataRow[] SelectedDataRows { get; set; } = new System.Data.DataRow[0];
         public System.Data.DataRow CurrentReportRow { get; set; }
         ReportSelectedRowCollection ISysReportView.CanDealWithRows { get { return ReportSelectedRows; } }
         ISysReportModel ISysReportView.Model { get { return HostModel; } }

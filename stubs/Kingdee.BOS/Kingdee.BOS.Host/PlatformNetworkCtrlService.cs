@@ -1,6 +1,6 @@
 // Stand-in for the host platform: network control objects in T_BAS_NETWORKCTRLOBJECT (the filter is
 // SQL over its columns); a lock is a row of T_BAS_NETWORKCTRLRECORDS, refused while another row holds
-// the same object and record.
+// the same object and record, until CommitNetCtrl deletes it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -69,6 +69,14 @@ namespace Kingdee.BOS.Host
                     new SqlParam("@func", KDDbType.String, para.FuncDeatilID),
                 });
             return new NetworkCtrlResult { StartSuccess = true, RecordId = id };
+        }
+
+        /// <summary>Releases the lock a BeginNetCtrl took (its record row).</summary>
+        public void CommitNetCtrl(Context ctx, NetworkCtrlResult result)
+        {
+            if (result == null || string.IsNullOrEmpty(result.RecordId)) return;
+            DBUtils.Execute(ctx, "DELETE FROM T_BAS_NETWORKCTRLRECORDS WHERE FID = @id",
+                new List<SqlParam> { new SqlParam("@id", KDDbType.String, result.RecordId) });
         }
     }
 }

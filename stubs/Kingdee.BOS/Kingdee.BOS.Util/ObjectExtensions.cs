@@ -22,5 +22,10 @@ namespace Kingdee.BOS.Util
             if (v is T) return (T)v;
             return (T)Convert.ChangeType(v, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
         }
+
+        public static bool IsNullOrEmptyOrWhiteSpace(this object value)
+        {
+            return ObjectUtils.IsNullOrEmptyOrWhiteSpace(value);
+        }
     }
 }

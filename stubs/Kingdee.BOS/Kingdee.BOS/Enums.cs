@@ -6,8 +6,11 @@ namespace Kingdee.BOS
         MS_SQL_Server = 0,
         MSSqlServer = 0,
         Sqlserver = 0,
+        MsSql = 0,
         Oracle = 1,
-        MySql = 2
+        MySql = 2,
+        Pg = 3,
+        MySql_5_6_Plus = 4
     }
 
     /// <summary>The kinds of client a form is shown in.</summary>
@@ -19,7 +22,7 @@ namespace Kingdee.BOS
 
     public enum KDDbType
     {
-        Int32, Int64, String, udt_inttable, udttStringList,
+        Int32, Int64, String, udt_inttable, udttStringList, udt_nvarchartable,
         Int, Int16, Boolean, Byte, Currency, DateTime, Decimal, Double, Guid, SByte, Single, UInt16, UInt32, UInt64,
         Date, NVarChar
     }

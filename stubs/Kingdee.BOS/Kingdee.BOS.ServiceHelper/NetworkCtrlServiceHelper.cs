@@ -1,0 +1,43 @@
+// Stand-in for the host platform: locks between users' sessions on a business object's operation,
+// through the network control service (Kingdee.BOS.Host.PlatformNetworkCtrlService).
+using System.Linq;
+using Kingdee.BOS.Contracts;
+using Kingdee.BOS.Core.NetworkCtrl;
+
+namespace Kingdee.BOS.ServiceHelper
+{
+    public static class NetworkCtrlServiceHelper
+    {
+        /// <summary>The control of a business object's operation of one kind; made (started) when none
+        /// is recorded yet.</summary>
+        public static NetworkCtrlObject GetNetCtrl(Context ctx, string objectId, NetworkCtrlType type, string operationId)
+        {
+            var service = Kingdee.BOS.App.ServiceHelper.GetService<INetworkCtrlService>();
+            string filter = string.Format("FMETAOBJECTID = '{0}' AND FTYPE = {1} AND FOPERATIONID = '{2}'",
+                objectId.Replace("'", "''"), (int)type, operationId.Replace("'", "''"));
+            NetworkCtrlObject ctrl = service.GetNetCtrlList(ctx, filter).FirstOrDefault();
+            if (ctrl != null) return ctrl;
+            return service.AddNetCtrlObj(ctx, new NetworkCtrlObject
+            {
+                NetCtrlName = new LocaleValue(objectId),
+                Type = type,
+                NetCtrlNumber = objectId + "_" + operationId,
+                OperationId = operationId,
+                Description = new LocaleValue(string.Empty),
+                IsDefault = true,
+                Start = true,
+                MetaObjectId = objectId,
+            });
+        }
+
+        public static NetworkCtrlResult BeginNetCtrl(Context ctx, NetworkCtrlObject ctrl, NetWorkRunTimeParam param)
+        {
+            return Kingdee.BOS.App.ServiceHelper.GetService<INetworkCtrlService>().BeginNetCtrl(ctx, ctrl, param);
+        }
+
+        public static void CommitNetCtrl(Context ctx, NetworkCtrlResult result)
+        {
+            Kingdee.BOS.App.ServiceHelper.GetService<INetworkCtrlService>().CommitNetCtrl(ctx, result);
+        }
+    }
+}
