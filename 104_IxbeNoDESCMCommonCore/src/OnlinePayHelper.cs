@@ -12,8 +12,8 @@ namespace IxbeNo.DE.SCM.Common.Core
     {
         public static bool IsOnlinePay(PayType payType)
         {
-            if (payType == PayType.WXMiniPay || payType == PayType.WXPublicPay || payType == PayType.AliH5Pay ||
-                payType == PayType.AliPagePay || payType == PayType.WXH5Pay)
+            if (payType == PayType.WXMiniProgram || payType == PayType.WXPublic || payType == PayType.AliH5 ||
+                payType == PayType.AliPagePay || payType == PayType.WXH5)
             {
                 return true;
             }

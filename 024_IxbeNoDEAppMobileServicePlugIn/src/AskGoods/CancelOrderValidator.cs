@@ -8,14 +8,12 @@ using Kingdee.BOS.Core.Validation;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Service;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Core.DynamicForm.Operation;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS;
 using IxbeNo.DE.SCM.Common.Core;
-using Kingdee.BOS.Core.Bill.Action;
 using Kingdee.BOS.Core.Util;
 using Kingdee.BOS.App.Data;
 
@@ -54,7 +52,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.AskGoods
                     // T_SCMS_ApplyGoolsEntry. The table name comes only from the fixed list above.
                     string sql = String.Format(@"SELECT 1 FROM {0} Where FSBILLID=@FID and FSTABLENAME='T_SCMS_ApplyGoolsEntry'", dltA.Item1);
                     Kingdee.BOS.SqlParam param = new Kingdee.BOS.SqlParam("@FID", KDDbType.Int64, Convert.ToInt64(e["Id"]));
-                    int er = BOS.App.Data.DBUtils.ExecuteScalar<int>(ctx, sql, 0, param);
+                    int er = Kingdee.BOS.App.Data.DBUtils.ExecuteScalar<int>(ctx, sql, 0, param);
                     if (er > 0)
                     {
                         var msg = String.Format(@"单据编号为“{0}”的门店要货申请单，要货申请单已下推{1}，不允许取消订单", e.BillNo, dltA.Item2);

@@ -9,9 +9,7 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.JSON;
 using System.Data;
-using Kingdee.BOS.SqlBuilder;
 using Kingdee.BOS.Util;
-using IxbeNo.SCM.App;
 
 namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords
 {

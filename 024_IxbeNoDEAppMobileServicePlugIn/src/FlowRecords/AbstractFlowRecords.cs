@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Text;
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.DynamicForm;
@@ -176,6 +177,42 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords {
                 sOAccount.Entitys.Add(dy);
             }
             return sOAccounts;
+        }
+
+        /// <summary>
+        /// 校验账户可用额：各账户类型下单据金额的合计不能超过账户当前的可用额，不足的组织写入错误信息。
+        /// </summary>
+        protected virtual bool ValidateAccountAvailable(List<StoreOrderAccount> balances, List<AccountType> accountTypes, ref string errorMessage)
+        {
+            StringBuilder sbErr = new StringBuilder();
+            foreach (StoreOrderAccount balance in balances)
+            {
+                foreach (AccountType accountType in accountTypes)
+                {
+                    decimal amount = balance.Entitys.Sum(e => GetAmountByKey(e, accountType));
+                    if (amount > 0 && balance.GetAvailableAmount(accountType) < amount)
+                    {
+                        sbErr.AppendLine(string.Format("{0}：{1}账户的可用余额不足。", balance.OrgName, accountType));
+                    }
+                }
+            }
+            errorMessage = sbErr.ToString();
+            return sbErr.Length == 0;
+        }
+
+        /// <summary>
+        /// 单据在某账户类型下的金额，取该账户类型的金额属性。
+        /// </summary>
+        protected virtual decimal GetAmountByKey(DynamicObject entity, AccountType accountType)
+        {
+            switch (accountType)
+            {
+                case AccountType.StoredValue: return Convert.ToDecimal(entity[StoredValueAmountKey]);
+                case AccountType.Credit: return Convert.ToDecimal(entity[CreditAmountKey]);
+                case AccountType.Points: return Convert.ToDecimal(entity[PointsKey]);
+                case AccountType.Balance: return Convert.ToDecimal(entity[BalanceAmountKey]);
+            }
+            return 0;
         }
 
         /// <summary>

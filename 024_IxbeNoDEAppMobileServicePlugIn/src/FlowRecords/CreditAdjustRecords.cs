@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Kingdee.BOS;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Core.Bill.PlugIn;
-using Kingdee.BOS.Core.Metadata.Util;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
 

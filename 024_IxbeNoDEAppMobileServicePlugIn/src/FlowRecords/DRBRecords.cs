@@ -4,7 +4,6 @@ using System.Linq;
 using Kingdee.BOS;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Core.Bill.PlugIn;
-using Kingdee.BOS.Core.Metadata.Util;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
 

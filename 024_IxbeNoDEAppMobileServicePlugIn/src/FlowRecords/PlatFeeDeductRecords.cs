@@ -9,10 +9,8 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using System.Text;
-using IxbeNo.DE.SCM.Common.BusinessEntity.Common;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using IxbeNo.DE.SCM.Common.BusinessEntity;
-using IxbeNo.DE.SCM.Common.Contracts;
 
 namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using Kingdee.BOS;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Core.Bill.PlugIn;
-using Kingdee.BOS.Core.Metadata.Util;
 using Kingdee.BOS.Orm.DataEntity;
 
 namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords

@@ -1,5 +1,4 @@
 using Kingdee.BOS;
-using Kingdee.BOS.Context;
 using Kingdee.BOS.Orm.DataEntity;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
 using System;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
-using Kingdee.BOS.Core.Exceptions;
 using Kingdee.BOS.Core.Validation;
 using IxbeNo.DE.Mobile.ServiceHelper;
 

@@ -14,7 +14,6 @@ using Kingdee.BOS.Core.Metadata.FormElement;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
-using IxbeNo.DE.Mobile.Common;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.App.Core.PlugInProxy;

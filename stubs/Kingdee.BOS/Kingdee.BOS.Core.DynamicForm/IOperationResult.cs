@@ -15,5 +15,6 @@ namespace Kingdee.BOS.Core.DynamicForm
         List<ValidationErrorInfo> ValidationErrors { get; }
         DynamicObject[] SuccessDataEnity { get; set; }
         void MergeValidateErrors();
+        Kingdee.BOS.Core.Interaction.InteractionContext InteractionContext { get; set; }
     }
 }

@@ -4,6 +4,9 @@ namespace Kingdee.BOS.Core.DynamicForm
     public enum MessageType
     {
         Normal = 0,
-        Warning = 1
+        Warning = 1,
+        Error = 2,
+        Simple = 3,
+        InnerMsg = 4
     }
 }

@@ -7,6 +7,8 @@ namespace Kingdee.BOS.Core.Interaction
     public class InteractionContext
     {
         public string InteractionFormId { get; set; }
+        /// <summary>The question in a line, as a message shows it.</summary>
+        public string SimpleMessage { get; set; }
         public K3DisplayerModel K3DisplayerModel { get; set; }
     }
 }

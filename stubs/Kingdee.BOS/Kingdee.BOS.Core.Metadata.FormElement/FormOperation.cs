@@ -15,7 +15,7 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
 
         public string Operation { get; set; }
         public LocaleValue OperationName { get; set; }
-        public string OperationId { get; set; }
+        public long OperationId { get; set; }
         public string Id { get; set; }
 
         public static string GetPermissionItemIdByMenuBar(IDynamicFormView view, BarItem barItem)

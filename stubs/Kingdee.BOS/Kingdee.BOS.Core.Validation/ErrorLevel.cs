@@ -6,6 +6,7 @@ namespace Kingdee.BOS.Core.Validation
     public enum ErrorLevel
     {
         Warning = 0,
-        Error = 1
+        Error = 1,
+        SYS = 2
     }
 }

@@ -275,7 +275,7 @@ namespace Kingdee.BOS.Host
         /// AfterSave with its result.</summary>
         public bool InvokeFormOperation(string operation)
         {
-            var op = new DynamicFormOperation(new Kingdee.BOS.Core.Metadata.FormElement.FormOperation { Operation = operation, OperationId = operation, Id = operation });
+            var op = new DynamicFormOperation(new Kingdee.BOS.Core.Metadata.FormElement.FormOperation { Operation = operation, Id = operation });
             var before = new BeforeDoOperationEventArgs(op);
             foreach (var p in PlugIns) p.BeforeDoOperation(before);
             if (before.Cancel)

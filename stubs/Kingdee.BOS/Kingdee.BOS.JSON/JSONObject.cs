@@ -61,6 +61,20 @@ namespace Kingdee.BOS.JSON
             return Convert.ToBoolean(Get(key));
         }
 
+        /// <summary>A nested object (held as a JSON object, as Newtonsoft read it, or as JSON text); null when absent.</summary>
+        public JSONObject GetJSONObject(string key)
+        {
+            object v = Get(key);
+            if (v == null || v is JSONObject) return (JSONObject)v;
+            return Parse(v is string ? (string)v : JsonConvert.SerializeObject(v));
+        }
+
+        /// <summary>A copy sharing no nested value with this object.</summary>
+        public JSONObject DeepClone()
+        {
+            return Parse(ToJSONString());
+        }
+
         /// <summary>The object of a JSON text; its values are plain values, or nested JSON as Newtonsoft reads it.</summary>
         public static JSONObject Parse(string json)
         {

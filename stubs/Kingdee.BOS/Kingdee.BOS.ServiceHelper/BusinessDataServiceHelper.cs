@@ -39,6 +39,11 @@ namespace Kingdee.BOS.ServiceHelper
             }).ToArray();
         }
 
+        public static DynamicObject[] Load(Context ctx, BusinessInfo info, List<SelectorItemInfo> selector, OQLFilter filter)
+        {
+            return Load(ctx, info.GetForm().Id, selector, filter);
+        }
+
         public static DynamicObject[] Load(Context ctx, DynamicObjectType type, QueryBuilderParemeter para, params SqlParam[] parameters)
         {
             string table = para.TableName;
@@ -68,6 +73,18 @@ namespace Kingdee.BOS.ServiceHelper
                 DBUtils.Execute(ctx, sql, ps);
             }
             return dataObjects;
+        }
+
+        public static DynamicObject Save(Context ctx, DynamicObject dataObject)
+        {
+            return Save(ctx, new[] { dataObject })[0];
+        }
+
+        public static IOperationResult Save(Context ctx, BusinessInfo info, DynamicObject[] dataObjects, OperateOption option = null, string operationNumber = "")
+        {
+            var result = new OperationResult { IsShowMessage = true, SuccessDataEnity = dataObjects };
+            foreach (DynamicObject o in dataObjects) result.OperateResult.AddRange(Write(ctx, info, o, option).OperateResult);
+            return result;
         }
 
         public static DynamicObject LoadSingle(Context ctx, object pk, DynamicObjectType type, OperateOption option = null)

@@ -22,7 +22,7 @@ namespace Kingdee.BOS
 
     public enum KDDbType
     {
-        Int32, Int64, String, udt_inttable, udttStringList, udt_nvarchartable,
+        Int32, Int64, String, AnsiString, udt_inttable, udttStringList, udt_nvarchartable,
         Int, Int16, Boolean, Byte, Currency, DateTime, Decimal, Double, Guid, SByte, Single, UInt16, UInt32, UInt64,
         Date, NVarChar
     }
