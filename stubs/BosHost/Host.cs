@@ -445,7 +445,7 @@ namespace BosHost
             FormMetadata meta = FormMetadataStore.Find(formId) ?? new FormMetadata();
             var result = new OperationResult();
             var option = OperateOption.Create();
-            var op = new FormOperation { Operation = operation };
+            var op = new FormOperation { Operation = operation, OperationId = FormOperation.IdOf(operation) };
             var plugIns = servicePlugInTypes.Select(t => (AbstractOperationServicePlugIn)Create(t)).ToList();
             foreach (var p in plugIns)
             {

@@ -20,7 +20,6 @@ using IxbeNo.Core.SCM.Args;
 using System.Data;
 using IxbeNo.DE.ServiceHelper;
 using Kingdee.BOS.App.Data;
-using IxbeNo.Core.MFG.ENG;
 
 
 

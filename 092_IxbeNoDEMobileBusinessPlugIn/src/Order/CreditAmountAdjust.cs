@@ -1,5 +1,7 @@
 using Kingdee.BOS;
 using Kingdee.BOS.Core.Bill;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Core.Bill.PlugIn;
 using Kingdee.BOS.Core.Bill.PlugIn.Args;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;

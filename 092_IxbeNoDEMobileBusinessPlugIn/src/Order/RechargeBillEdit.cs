@@ -299,7 +299,7 @@ namespace IxbeNo.DE.Mobile.Business.PlugIn.Order
                 this.View.Model.SetValue("FExchangeRate", 1);
                 return;
             }
-            var exchangeRate = CommonServiceHelper.GetExchangeRateAndDecimal(this.Context, currencyId, localCurrId, exchangeTypeId, exChangeDate, exChangeDate);
+            var exchangeRate = IxbeNo.DE.ServiceHelper.CommonServiceHelper.GetExchangeRateAndDecimal(this.Context, currencyId, localCurrId, exchangeTypeId, exChangeDate, exChangeDate);
             this.View.Model.SetValue("FExchangeRate", exchangeRate.Key);
             // The lookup also returns the decimal places, and the rate editor's scale is set to
             // match.

@@ -11,7 +11,6 @@ using Kingdee.BOS.Core.SqlBuilder;
 using System.ComponentModel;
 using IxbeNo.Core.SCM;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
-using IxbeNo.Core.MFG.ENG;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Metadata.FormElement;

@@ -15,12 +15,10 @@ using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.Metadata.FormElement;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Log;
-using Kingdee.BOS.ServiceHelper.Message;
 using IxbeNo.Core.SCM;
 using IxbeNo.Core.SCM.Args;
 using IxbeNo.DE.ServiceHelper;
 using IxbeNo.FIN.Core;
-using IxbeNo.Core.BD.BusinessData;
 using IxbeNo.DE.Mobile.ServiceHelper;
 using IxbeNo.SCM.Business;
 
@@ -200,7 +198,7 @@ namespace IxbeNo.DE.Mobile.Business.PlugIn.Order
             }
             // The same date is passed as start and end, so the rate for that one day is used;
             // Value holds the decimal places.
-            KeyValuePair<decimal, int> dExchangeRate = CommonServiceHelper.GetExchangeRateAndDecimal(this.Context, iCurrencyId, iSettleCurrLocalId, iExchangeTypeId, dtDate, dtDate);
+            KeyValuePair<decimal, int> dExchangeRate = IxbeNo.DE.ServiceHelper.CommonServiceHelper.GetExchangeRateAndDecimal(this.Context, iCurrencyId, iSettleCurrLocalId, iExchangeTypeId, dtDate, dtDate);
             this.View.Model.SetValue("FExchangeRate", dExchangeRate.Key);
             // The editor scale follows the rate's own precision, e.g. a Value of 6 shows six
             // decimals.

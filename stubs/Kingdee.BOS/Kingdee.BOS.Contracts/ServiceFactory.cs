@@ -25,11 +25,6 @@ namespace Kingdee.BOS.Contracts
 
         public static ITimeService GetTimeService(Context ctx) { return GetService<ITimeService>(ctx); }
 
-        public static ISaveService GetSaveService(Context ctx)
-        {
-            return GetService<ISaveService>(ctx);
-        }
-
         public static void CloseService(object service)
         {
             var d = service as IDisposable;

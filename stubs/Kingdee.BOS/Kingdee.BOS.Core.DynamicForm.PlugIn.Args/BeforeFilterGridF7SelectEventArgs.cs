@@ -17,6 +17,6 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public string FieldKey { get; set; }
         public int Row { get; set; }
-        public Kingdee.BOS.Core.List.ListRegularFilterParameter ListFilterParameter { get; set; } = new Kingdee.BOS.Core.List.ListRegularFilterParameter();
+        public Kingdee.BOS.Core.CommonFilter.ListRegularFilterParameter ListFilterParameter { get; set; } = new Kingdee.BOS.Core.CommonFilter.ListRegularFilterParameter();
     }
 }

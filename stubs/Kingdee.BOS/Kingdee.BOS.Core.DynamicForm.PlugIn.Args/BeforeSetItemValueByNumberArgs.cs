@@ -21,5 +21,9 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         public int Row { get; set; }
         public Kingdee.BOS.Core.Metadata.FieldElement.BaseDataField BaseDataField { get; set; }
         public string Filter { get; set; }
+        /// <summary>Whether only audited base data is found (the host's default).</summary>
+        public bool IsShowApproved { get; set; } = true;
+        /// <summary>Whether only base data in use (not forbidden) is found (the host's default).</summary>
+        public bool IsShowUsed { get; set; } = true;
     }
 }

@@ -31,6 +31,12 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
             CustomProperties["left"] = left;
         }
 
+        /// <summary>The value a display control shows.</summary>
+        public void SetValue(object value)
+        {
+            SetCustomPropertyValue("value", value);
+        }
+
         public void SetCustomPropertyValue(string name, object value)
         {
             CustomProperties[name] = value;

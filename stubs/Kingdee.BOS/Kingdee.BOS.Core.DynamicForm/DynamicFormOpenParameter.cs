@@ -50,6 +50,7 @@ namespace Kingdee.BOS.Core.DynamicForm
             return custom;
         }
 
+        /// <summary>The custom parameter of the key, or null.</summary>
         public void SetCustomParameter(string key, object value)
         {
             custom[key] = value;

@@ -30,6 +30,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         void DeleteEntryRow(string entryKey, int row);
         void DeleteEntryData(string entryKey);
         string GetEntryCurrentFieldKey(string entryKey);
+        void BatchCreateNewEntryRow(string entryKey, int count);
         int GetEntryCurrentRowIndex(string entryKey);
         void SetEntryCurrentRowIndex(string entryKey, int row);
         void InsertEntryRow(string entryKey, int row);

@@ -1,5 +1,6 @@
 // Stand-in for the host platform: what a plug-in asks the host to show when it opens a list.
 using System;
+using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.DynamicForm;
 
 namespace Kingdee.BOS.Core.List

@@ -21,6 +21,8 @@ namespace Kingdee.BOS.Core.Metadata.EntityElement
         /// <summary>The element kind the platform numbers entities by (e.g. 34 sub-header, 35 header, 38 entry).</summary>
         public virtual int ElementType { get { return 35; } }
         public string TableName { get; set; }
+        /// <summary>How many empty rows a new form's entry starts with.</summary>
+        public int DefaultRows { get; set; }
         public string EntryPkFieldName { get; set; } = "FEntryID";
         public List<Field> Fields { get; private set; }
         public DynamicObjectType DynamicObjectType { get; set; }

@@ -20,17 +20,10 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
         public Kingdee.BOS.Core.BasedataController.BaseDataController Controller
         {
             get { return new Kingdee.BOS.Core.BasedataController.BaseDataController(); }
-        /// <summary>The property holding the referred object's id (PROPERTY_Id).</summary>
-        public Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty RefIDDynamicProperty
-        {
-            get { return new Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty(PropertyName + "_Id", typeof(object), null); }
         }
 
         /// <summary>The property holding the referred object.</summary>
-        public Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty DynamicProperty
-        {
-            get { return new Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty(PropertyName, typeof(object), null); }
-        }
+        public Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty DynamicProperty { get { return Entity == null ? null : Entity.DynamicObjectType.Properties[PropertyName]; } }
         /// <summary>The property holding the referred object's id (PROPERTY_Id).</summary>
         public Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty RefIDDynamicProperty { get { return Entity == null ? null : Entity.DynamicObjectType.Properties[PropertyName + "_Id"]; } }
     }

@@ -10,6 +10,7 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
         public string Id { get; set; }
         public string Name { get; set; }
     public bool SupportPermissionControl { get; set; }
+    public string SubsysId { get; set; }
     public LinkSet LinkSet { get; set; } = new LinkSet();
     public int IsCanIssue { get; set; }
     public string FormServiceName { get; set; }

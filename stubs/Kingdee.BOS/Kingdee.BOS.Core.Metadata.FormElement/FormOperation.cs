@@ -18,6 +18,16 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
         public long OperationId { get; set; }
         public string Id { get; set; }
 
+        /// <summary>The operation id of the standard New operation.</summary>
+        public const long Operation_New = 1;
+
+        /// <summary>The id of a standard operation by its code (Operation_CODE); 0 for another.</summary>
+        public static long IdOf(string operation)
+        {
+            var f = typeof(FormOperation).GetField("Operation_" + operation, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.IgnoreCase);
+            return f == null ? 0 : Convert.ToInt64(f.GetValue(null));
+        }
+
         public static string GetPermissionItemIdByMenuBar(IDynamicFormView view, BarItem barItem)
         {
             return barItem == null ? null : barItem.PermissionItemId;

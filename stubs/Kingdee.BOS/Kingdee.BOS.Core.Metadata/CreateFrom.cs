@@ -7,6 +7,8 @@ namespace Kingdee.BOS.Core.Metadata
     {
         Default = 0,
         Copy = 1,
+        CopyData = Copy,
+        CopyCreate = Copy,
         Push = 2,
         Draw = 3
     }

@@ -9,18 +9,12 @@ namespace Kingdee.BOS.Core.Validation
     {
         public Context Context { get; set; }
         /// <summary>The entity whose rows are checked (FBillHead: the bills).</summary>
-        public string EntityKey { get; set; }
+        public virtual string EntityKey { get; set; }
         /// <summary>Whether it checks even when the operation is told to skip validation.</summary>
         public bool AlwaysValidate { get; set; }
 
-        /// <summary>The entity whose rows the validator is handed (the header when not set).</summary>
-        public virtual string EntityKey { get; set; }
-
         /// <summary>The rows the host hands to Validate.</summary>
         public ExtendedDataEntity[] DataEntities { get; set; }
-
-        /// <summary>Whether the validator runs even where the operation's options would skip validation.</summary>
-        public bool AlwaysValidate { get; set; }
 
         public virtual void InitializeConfiguration(ValidateContext validateContext, Context ctx)
         {

@@ -12,11 +12,7 @@ namespace Kingdee.BOS.Core
             DataEntity = dataEntity;
             DataEntityIndex = dataEntityIndex;
             RowIndex = rowIndex;
-            BillNo = dataEntity != null && dataEntity.DynamicObjectType.Properties.Contains("BillNo") ? Convert.ToString(dataEntity["BillNo"]) : null;
         }
-
-        /// <summary>The bill number of the entity (its BillNo value), shown in validation messages.</summary>
-        public string BillNo { get; set; }
 
         public DynamicObject DataEntity { get; set; }
         public int DataEntityIndex { get; set; }

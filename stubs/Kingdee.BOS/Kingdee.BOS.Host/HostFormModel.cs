@@ -266,6 +266,11 @@ namespace Kingdee.BOS.Host
             return null;
         }
 
+        public void BatchCreateNewEntryRow(string entryKey, int count)
+        {
+            for (int i = 0; i < count; i++) CreateNewEntryRow(entryKey);
+        }
+
         public void DeleteEntryRow(string entryKey, int row)
         {
             var rows = GetEntityDataObject(EntityOf(entryKey));

@@ -178,7 +178,26 @@ namespace Kingdee.BOS.Host
             var report = param as Kingdee.BOS.Core.Report.SysReportShowParameter;
             string from = param.ParentPageId == PageId && SelectedCell != null ? ", from " + SelectedCell : string.Empty;
             var bill = param as BillShowParameter;
-            Record("show form", param.FormId + (bill == null || bill.PKey == null ? string.Empty : " " + bill.PKey) + (report == null ? string.Empty : string.Format(" (report{0}{1}{2})", report.IsShowFilter ? string.Empty : ", no filter form", report.IsConnDetail ? ", detail of this report's row" : string.Empty, from)));
+            var mobile = param as Kingdee.BOS.Mobile.MobileShowParameter;
+            object pkey = bill != null ? bill.PKey : mobile != null ? mobile.PKey : null;
+            var list = param as Kingdee.BOS.Core.List.ListShowParameter;
+            string filter = list == null || string.IsNullOrEmpty(list.ListFilterParameter.Filter) ? string.Empty : " filter: " + list.ListFilterParameter.Filter;
+            Record("show form", param.FormId + (pkey == null ? string.Empty : " " + pkey) + Params(param) + filter + (report == null ? string.Empty : string.Format(" (report{0}{1}{2})", report.IsShowFilter ? string.Empty : ", no filter form", report.IsConnDetail ? ", detail of this report's row" : string.Empty, from)));
+        }
+
+        /// <summary>" params: K=V, ..." of a shown form's parameters (a dictionary as {K=V, ...}), or nothing.</summary>
+        private static string Params(DynamicFormShowParameter param)
+        {
+            var all = param.CustomParams.Select(kv => new KeyValuePair<string, object>(kv.Key, kv.Value)).Concat(param.CustomComplexParams).ToList();
+            if (all.Count == 0) return string.Empty;
+            Func<object, string> shown = v => v is IDictionary<string, string> ? "{" + string.Join(", ", ((IDictionary<string, string>)v).Select(x => x.Key + "=" + x.Value)) + "}" : Convert.ToString(v);
+            return " params: " + string.Join(", ", all.Select(kv => kv.Key + "=" + shown(kv.Value)));
+        }
+
+        /// <summary>The bill is shown read-only from now on.</summary>
+        public void LockBill()
+        {
+            Record("lock bill", PageId);
         }
 
         /// <summary>Shows operation results in a list form (recorded, one line a result), then calls back.</summary>
@@ -275,7 +294,7 @@ namespace Kingdee.BOS.Host
         /// AfterSave with its result.</summary>
         public bool InvokeFormOperation(string operation)
         {
-            var op = new DynamicFormOperation(new Kingdee.BOS.Core.Metadata.FormElement.FormOperation { Operation = operation, Id = operation });
+            var op = new DynamicFormOperation(new Kingdee.BOS.Core.Metadata.FormElement.FormOperation { Operation = operation, OperationId = Kingdee.BOS.Core.Metadata.FormElement.FormOperation.IdOf(operation), Id = operation });
             var before = new BeforeDoOperationEventArgs(op);
             foreach (var p in PlugIns) p.BeforeDoOperation(before);
             if (before.Cancel)

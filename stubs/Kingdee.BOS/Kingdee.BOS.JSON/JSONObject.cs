@@ -33,6 +33,7 @@ namespace Kingdee.BOS.JSON
             return TryGetValue(key, out v) ? v : null;
         }
 
+
         public string GetString(string key)
         {
             return Convert.ToString(Get(key));
@@ -62,13 +63,6 @@ namespace Kingdee.BOS.JSON
         }
 
         /// <summary>A nested object (held as a JSON object, as Newtonsoft read it, or as JSON text); null when absent.</summary>
-        public JSONObject GetJSONObject(string key)
-        {
-            object v = Get(key);
-            if (v == null || v is JSONObject) return (JSONObject)v;
-            return Parse(v is string ? (string)v : JsonConvert.SerializeObject(v));
-        }
-
         /// <summary>A copy sharing no nested value with this object.</summary>
         public JSONObject DeepClone()
         {

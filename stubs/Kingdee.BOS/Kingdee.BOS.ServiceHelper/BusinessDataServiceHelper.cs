@@ -80,13 +80,6 @@ namespace Kingdee.BOS.ServiceHelper
             return Save(ctx, new[] { dataObject })[0];
         }
 
-        public static IOperationResult Save(Context ctx, BusinessInfo info, DynamicObject[] dataObjects, OperateOption option = null, string operationNumber = "")
-        {
-            var result = new OperationResult { IsShowMessage = true, SuccessDataEnity = dataObjects };
-            foreach (DynamicObject o in dataObjects) result.OperateResult.AddRange(Write(ctx, info, o, option).OperateResult);
-            return result;
-        }
-
         public static DynamicObject LoadSingle(Context ctx, object pk, DynamicObjectType type, OperateOption option = null)
         {
             return Load(ctx, new[] { pk }, type).FirstOrDefault();
@@ -108,7 +101,7 @@ namespace Kingdee.BOS.ServiceHelper
             return Write(ctx, info, dataObject, option);
         }
 
-        public static IOperationResult Save(Context ctx, BusinessInfo info, DynamicObject[] dataObjects, OperateOption option, string operationNumber)
+        public static IOperationResult Save(Context ctx, BusinessInfo info, DynamicObject[] dataObjects, OperateOption option = null, string operationNumber = "")
         {
             var result = new OperationResult { IsShowMessage = true, SuccessDataEnity = dataObjects };
             foreach (DynamicObject o in dataObjects) result.OperateResult.AddRange(Write(ctx, info, o, option).OperateResult);

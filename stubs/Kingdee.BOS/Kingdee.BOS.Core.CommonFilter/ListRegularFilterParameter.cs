@@ -1,7 +1,7 @@
 // Stand-in for the host platform: the fixed filter a list is opened with.
 using System;
 
-namespace Kingdee.BOS.Core.List
+namespace Kingdee.BOS.Core.CommonFilter
 {
     [Serializable]
     public class ListRegularFilterParameter : IRegularFilterParameter
