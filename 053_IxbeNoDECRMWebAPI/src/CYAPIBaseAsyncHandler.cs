@@ -17,7 +17,6 @@ using Newtonsoft;
 using Newtonsoft.Json;
 using IxbeNo.DE.Core.CRM;
 using IxbeNo.DE.ServiceHelper.CRM;
-using Kingdee.BOS.BusinessEntity.Result;
 using IxbeNo.DE.CRM.Web.API.Operator;
 using System.Collections.Concurrent;
 

@@ -9,17 +9,16 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
     [Serializable]
     public class FormOperation
     {
-        public const string Operation_Save = "Save";
-        public const string Operation_DoNothing = "DoNothing";
-        public const string Operation_Close = "Close";
-
         public string Operation { get; set; }
         public LocaleValue OperationName { get; set; }
         public long OperationId { get; set; }
         public string Id { get; set; }
 
-        /// <summary>The operation id of the standard New operation.</summary>
+        /// <summary>The operation ids of the standard operations (OperationId).</summary>
         public const long Operation_New = 1;
+        public const long Operation_Save = 2;
+        public const long Operation_DoNothing = 3;
+        public const long Operation_Close = 4;
 
         /// <summary>The id of a standard operation by its code (Operation_CODE); 0 for another.</summary>
         public static long IdOf(string operation)

@@ -45,6 +45,12 @@ namespace Kingdee.BOS
             get { return new List<OrgInfo> { new OrgInfo { Id = CurrentOrganizationInfo.ID, Name = CurrentOrganizationInfo.Name } }; }
         }
 
+        /// <summary>The kinds of data centre database.</summary>
+        public enum DataBaseCategory
+        {
+            Normal = 0
+        }
+
         /// <summary>Cache area key: one cache area per data centre database.</summary>
         public string GetAreaCacheKey()
         {

@@ -54,6 +54,11 @@ namespace WebHost
         public override string GetHttpVerbName() { return m_Verb; }
         public override string GetHttpVersion() { return "HTTP/1.1"; }
         public override string GetUriPath() { return m_Path; }
+        // The whole path is the file path (SimpleWorkerRequest would take all after its first folder
+        // as path info), so a handler mapped by extension under a folder (CRM/X.json) is found.
+        public override string GetFilePath() { return m_Path; }
+        public override string GetPathInfo() { return string.Empty; }
+        public override string GetFilePathTranslated() { return Path.Combine(GetAppPathTranslated(), m_Path.TrimStart('/')); }
         public override string GetQueryString() { return m_Query; }
         public override string GetRawUrl() { return string.IsNullOrEmpty(m_Query) ? m_Path : m_Path + "?" + m_Query; }
         public override string GetRemoteAddress() { return m_Remote; }
