@@ -466,6 +466,7 @@ namespace BosHost
             {
                 var vc = new ValidateContext { BusinessInfo = meta.BusinessInfo };
                 v.Context = Context;
+                v.DataEntities = extended;
                 v.InitializeConfiguration(vc, Context);
                 v.Validate(extended, vc, Context);
                 result.ValidationErrors.AddRange(vc.Errors);

@@ -177,7 +177,14 @@ namespace BosHost
             foreach (string row in All(options, "row"))
             {
                 var o = new DynamicObject(meta == null ? new DynamicObjectType(formId) : meta.BusinessInfo.GetDynamicObjectType());
-                foreach (var kv in row.Split(';').Where(x => x.Length > 0).Select(Pair)) o[kv.Key] = kv.Value;
+                // A value of a described field is held as the field holds it (a base data field: its object and id).
+                var model = new HostFormModel(host.Context, meta == null ? null : meta.BusinessInfo);
+                foreach (var kv in row.Split(';').Where(x => x.Length > 0).Select(Pair))
+                {
+                    var field = meta == null ? null : meta.BusinessInfo.Entrys.Take(1).SelectMany(x => x.Fields).FirstOrDefault(f => string.Equals(f.PropertyName, kv.Key, StringComparison.OrdinalIgnoreCase));
+                    if (field == null) o[kv.Key] = kv.Value;
+                    else model.Put(o, field, field.PropertyName, kv.Value);
+                }
                 entities.Add(o);
             }
             IOperationResult result = host.RunOperation(formId, One(options, "op"), All(options, "service").ToList(), entities.ToArray(), All(options, "validator").ToList());

@@ -1,0 +1,43 @@
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Mobile.Tests
+{
+    public class CrmWebApiTests : IClassFixture<CrmWebApiFixture>
+    {
+        private readonly CrmWebApiFixture web;
+
+        public CrmWebApiTests(CrmWebApiFixture web)
+        {
+            this.web = web;
+        }
+
+        [Fact]
+        public void SignedInApplicationReachesTheCouponOperation()
+        {
+            string token = web.Login();
+
+            JObject coupon = web.Post("GETDATA", new { ActionName = "coupon/get", UserToken = token, PostData = new { } });
+
+            Assert.False((bool)coupon["Result"]);
+            Assert.Contains("IxbeNo.DE.App.Core", (string)coupon["ReturnValue"]);
+        }
+
+        [Fact]
+        public void SignInAndSessionsRefuseWhatTheyCannotVouchFor()
+        {
+            JObject wrongPassword = web.Post("LOGIN", CrmWebApiFixture.LoginBody("bad"));
+            JObject wrongSign = web.Post("LOGIN", CrmWebApiFixture.LoginBody(CrmWebApiFixture.Password, secret: "other"));
+            JObject unknownApp = web.Post("LOGIN", CrmWebApiFixture.LoginBody(CrmWebApiFixture.Password, appId: "nosuchapp"));
+            JObject noSession = web.Post("POSTDATA", new { ActionName = "membership/get", UserToken = "nosuchtoken" });
+            JObject unknownAction = web.Post("DELETE", new { ActionName = "coupon/get", UserToken = web.Login() });
+
+            Assert.Equal("用户名或密码错误！", (string)wrongPassword["ReturnValue"]);
+            Assert.Equal("参数签名错误！", (string)wrongSign["ReturnValue"]);
+            Assert.Equal("appId错误！", (string)unknownApp["ReturnValue"]);
+            Assert.Equal("101", (string)noSession["ReturnValue"]["ErrorCode"]);
+            Assert.Equal("未知请求！", (string)unknownAction["ReturnValue"]);
+            foreach (JObject r in new[] { wrongPassword, wrongSign, unknownApp, noSession, unknownAction }) Assert.False((bool)r["Result"]);
+        }
+    }
+}
