@@ -4,6 +4,7 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Orm.DataEntity;
 using IxbeNo.DE.SCM.ServiceHelper;
+using IxbeNo.SCM.App;
 using System;
 using System.Collections;
 using System.Collections.Generic;

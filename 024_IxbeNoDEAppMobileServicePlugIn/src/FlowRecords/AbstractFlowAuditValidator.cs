@@ -10,6 +10,7 @@ using Kingdee.BOS.App.Data;
 using Kingdee.BOS.JSON;
 using System.Data;
 using Kingdee.BOS.Util;
+using IxbeNo.SCM.App;
 
 namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords
 {
