@@ -80,14 +80,5 @@ namespace Kingdee.BOS.Orm.DataEntity
         }
 
         public object Parent { get; set; }
-
-        /// <summary>The named value as T; the given default when it is null or DBNull.</summary>
-        public T GetValue<T>(string propertyName, T defaultValue = default(T))
-        {
-            object v = this[propertyName];
-            if (v == null || v is DBNull) return defaultValue;
-            if (v is T) return (T)v;
-            return (T)Convert.ChangeType(v, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T), System.Globalization.CultureInfo.InvariantCulture);
-        }
     }
 }
