@@ -15,8 +15,9 @@ namespace Mobile.Tests
 {
     /// <summary>
     /// Makes a data centre database of this run (053's schema, a user demo/888888, the application
-    /// crmapp with its secret), copies the platform's web site (stubs/PlatformWeb) to a temporary root
-    /// and serves it on 127.0.0.1 at a free port through stubs/WebHost.
+    /// crmapp with its secret, 014's membership tables with a card's transfer), copies the platform's
+    /// web site (stubs/PlatformWeb) to a temporary root and serves it on 127.0.0.1 at a free port
+    /// through stubs/WebHost.
     /// </summary>
     public class CrmWebApiFixture : IDisposable
     {
@@ -35,6 +36,10 @@ namespace Mobile.Tests
             DBUtils.Execute(ctx, File.ReadAllText("sql/openapi_tables.sql"));
             DBUtils.Execute(ctx, string.Format("INSERT INTO T_SEC_USER (FUSERID, FNAME, FPASSWORD) VALUES (100001, '{0}', TO_BASE64(UNHEX(SHA2('{1}', 256))))", User, Password));
             DBUtils.Execute(ctx, string.Format("INSERT INTO openapiauthinfo VALUES ('{0}', '{1}')", AppId, AppSecret));
+            // 014's membership tables, a card and one pledge transfer of it.
+            DBUtils.Execute(ctx, File.ReadAllText("sql/crm_membership.sql"));
+            DBUtils.Execute(ctx, "INSERT INTO T_ORG_ORGANIZATIONS_L VALUES (1, 2052, 'Demo shop'); INSERT INTO T_CRM_GUESTCARD (FID, FNUMBER) VALUES (100001, '8800001');"
+                + " INSERT INTO T_CRM_PLEDGEBALANCETRANS (FID, FORGID, FGUESTCARDID, FGUESTCARDNO, FDIRECTION, FAMOUNT, FPLEDGEAMOUNT, FDATE) VALUES (100001, 1, 100001, '8800001', 1, 50, 50, '2024-01-05')");
 
             string repo = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(repo, "IxbeNoDE.slnx"))) repo = Path.GetDirectoryName(repo.TrimEnd('/'));

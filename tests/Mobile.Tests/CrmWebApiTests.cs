@@ -13,14 +13,17 @@ namespace Mobile.Tests
         }
 
         [Fact]
-        public void SignedInApplicationReachesTheCouponOperation()
+        public void SignedInApplicationReadsACardsTransfersThroughTheMembershipOperation()
         {
             string token = web.Login();
 
-            JObject coupon = web.Post("GETDATA", new { ActionName = "coupon/get", UserToken = token, PostData = new { } });
+            JObject membership = web.Post("POSTDATA", new { ActionName = "Membership/gettransinfo", UserToken = token, PostData = new { FGuestCardId = 100001 } });
 
-            Assert.False((bool)coupon["Result"]);
-            Assert.Contains("IxbeNo.DE.App.Core", (string)coupon["ReturnValue"]);
+            Assert.True((bool)membership["Result"], membership.ToString());
+            var transfer = (JObject)Assert.Single((JArray)membership["ReturnValue"]);
+            Assert.Equal("8800001", (string)transfer["FGuestCardNo"]);
+            Assert.Equal("Demo shop", (string)transfer["FOrgName"]);
+            Assert.Equal(50m, (decimal)transfer["FPledgeAmount"]);
         }
 
         [Fact]
