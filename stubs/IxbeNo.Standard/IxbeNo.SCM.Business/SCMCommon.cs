@@ -1,4 +1,4 @@
-// Stand-in for the platform maker's standard modules: the supply chain's common bill plug-in code.
+// Stand-in for the platform maker's standard modules: the supply chain's common bill plug-in checks.
 // The date range a stock organisation allows around a bill's creation date is a setting of the
 // supply chain module that the stand-in host does not define, so every date is within range.
 // A bill's default currencies: the organisation's default currency goes into the local and

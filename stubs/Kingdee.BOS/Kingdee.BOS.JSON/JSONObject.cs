@@ -33,7 +33,6 @@ namespace Kingdee.BOS.JSON
             return TryGetValue(key, out v) ? v : null;
         }
 
-
         public string GetString(string key)
         {
             return Convert.ToString(Get(key));
@@ -62,7 +61,6 @@ namespace Kingdee.BOS.JSON
             return Convert.ToBoolean(Get(key));
         }
 
-        /// <summary>A nested object (held as a JSON object, as Newtonsoft read it, or as JSON text); null when absent.</summary>
         /// <summary>A copy sharing no nested value with this object.</summary>
         public JSONObject DeepClone()
         {
