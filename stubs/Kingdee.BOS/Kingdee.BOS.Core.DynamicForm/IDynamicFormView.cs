@@ -40,7 +40,6 @@ namespace Kingdee.BOS.Core.DynamicForm
         void ShowOperateResult(OperateResultCollection results, Action<FormResult> action, string formId = "BOS_BatchTips");
         void UpdateView();
         void UpdateView(string key);
-        void Refresh();
         void LockBill();
         void UpdateView(string key, int row);
         void InvokeFieldUpdateService(string key, int row);
