@@ -1,11 +1,6 @@
-using Kingdee.BOS.BusinessEntity.Refactor.Common;
 using IxbeNo.Core.BD;
-using IxbeNo.Core.FM;
 using IxbeNo.BD.Contracts;
 using IxbeNo.DE.Contracts;
-using Kingdee.BOS.Core.FunctionSwitch.Contract;
-using Kingdee.BOS.Config.Contract;
-using Kingdee.BOS.Core.AT;
 
 namespace IxbeNo.DE.App
 {
@@ -15,15 +10,15 @@ namespace IxbeNo.DE.App
         public static T GetService<T>()
         {
             // Services are registered only on first use, while the factory map is still null.
-            if (ServiceFactory._mapServer == null)
+            if (IxbeNo.DE.Contracts.ServiceFactory._mapServer == null)
             {
-                ServiceFactory.RegisterService();
+                IxbeNo.DE.Contracts.ServiceFactory.RegisterService();
             }
 
             string text = string.Empty;
             // The service is resolved by the interface's assembly-qualified name, so T must be the
             // contract interface the service is registered under.
-            return new BOS.ServicesContainer().GetService<T>(typeof(T).AssemblyQualifiedName, text);
+            return new Kingdee.BOS.ServicesContainer().GetService<T>(typeof(T).AssemblyQualifiedName, text);
         }
 
         /// <summary>
@@ -43,13 +38,13 @@ namespace IxbeNo.DE.App
 
         public static IUnitConvertService GetUnitConvertService()
         {
-            return BOS.App.ServiceHelper.GetService<IUnitConvertService>();
+            return Kingdee.BOS.App.ServiceHelper.GetService<IUnitConvertService>();
         }
 
 
         public static IxbeNo.FIN.Contracts.ICommonService GetFinCommonService()
         {
-            return BOS.App.ServiceHelper.GetService <IxbeNo.FIN.Contracts.ICommonService>();
+            return Kingdee.BOS.App.ServiceHelper.GetService <IxbeNo.FIN.Contracts.ICommonService>();
         }
     }
 }

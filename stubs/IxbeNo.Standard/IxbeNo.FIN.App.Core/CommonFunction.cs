@@ -4,9 +4,11 @@
 // (T_ORG_ACCTSYSENTRY/T_ORG_ACCTSYSDETAIL), a subsystem's start and current period (system profile
 // FCATEGORY = subsystem, keys IsEndInitial, CurrentYear, CurrentPeriod, per organisation, system and
 // policy), the default purchase expense item (profile HS / DefaultPurchaseExpenseId) and exchange
-// rates (T_BD_RATE).
+// rates (T_BD_RATE); a business bill's vouchers (t_bas_Voucher: FSourceBillKey the bill's form, FSourceBillID
+// its key, FVoucherID the business voucher, FGlVoucherID the general ledger voucher it went on to).
 using System;
 using System.Collections.Generic;
+using IxbeNo.Core.FIN;
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 
@@ -77,6 +79,34 @@ namespace IxbeNo.FIN.App.Core
         public static string GetTempTableIndexName(string prefix)
         {
             return prefix + "IDX_" + Guid.NewGuid().ToString("N").Substring(0, 20).ToUpperInvariant();
+        }
+
+        /// <summary>The vouchers of the bills of the form; a bill whose voucher has not gone on to a
+        /// general ledger voucher can be unaudited (its voucher is deleted along).</summary>
+        public static List<BizBillVoucherInfor> GetBizBillVoucherInfor(Context ctx, string formId, List<long> billIds)
+        {
+            var result = new List<BizBillVoucherInfor>();
+            string sql = "SELECT FSourceBillID, FSOURCEBILLNO, FVoucherID, FGlVoucherID FROM t_bas_Voucher WHERE FSourceBillKey = @FormId AND FSourceBillID = @BillId";
+            foreach (long billId in billIds)
+            {
+                foreach (var row in DBUtils.ExecuteDynamicObject(ctx, sql, null, null, System.Data.CommandType.Text,
+                    new SqlParam("@FormId", KDDbType.String, formId), new SqlParam("@BillId", KDDbType.Int64, billId)))
+                {
+                    long gl = row["FGlVoucherID"] == null || row["FGlVoucherID"] is DBNull ? 0 : Convert.ToInt64(row["FGlVoucherID"]);
+                    result.Add(new BizBillVoucherInfor { BillPKID = billId, BillNo = Convert.ToString(row["FSOURCEBILLNO"]), VoucherID = Convert.ToInt64(row["FVoucherID"]), GlVoucherID = gl, CanUnAudit = gl == 0 });
+                }
+            }
+            return result;
+        }
+
+        /// <summary>Deletes the business vouchers of the bills of the form.</summary>
+        public static void DeleteBizBillBizVoucher(Context ctx, string formId, List<long> billIds)
+        {
+            foreach (long billId in billIds)
+            {
+                DBUtils.Execute(ctx, "DELETE FROM t_bas_Voucher WHERE FSourceBillKey = @FormId AND FSourceBillID = @BillId",
+                    new[] { new SqlParam("@FormId", KDDbType.String, formId), new SqlParam("@BillId", KDDbType.Int64, billId) });
+            }
         }
 
         private static string Profile(Context ctx, long acctSystemId, long orgId, long acctPolicyId, string category, string key)

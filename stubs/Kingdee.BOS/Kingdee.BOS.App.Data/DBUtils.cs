@@ -222,6 +222,17 @@ namespace Kingdee.BOS.App.Data
             }
         }
 
+        /// <summary>Makes the table (its create SQL), then runs the insert SQL once a row, each column
+        /// given as the parameter @COLUMN.</summary>
+        public static void BulkInserts(Context ctx, string insertSql, string createTableSql, DataTable dt)
+        {
+            Execute(ctx, createTableSql);
+            foreach (DataRow row in dt.Rows)
+            {
+                Execute(ctx, insertSql, dt.Columns.Cast<DataColumn>().Select(c => new SqlParam("@" + c.ColumnName, KDDbType.String, row.IsNull(c) ? null : row[c])));
+            }
+        }
+
         public static DataSet ExecuteStoreProcedure(Context ctx, string procName, IEnumerable<SqlParam> paramList)
         {
             return ExecuteDataSet(ctx, CommandType.StoredProcedure, procName, paramList);

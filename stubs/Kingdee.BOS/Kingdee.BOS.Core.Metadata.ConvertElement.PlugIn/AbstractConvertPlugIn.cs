@@ -12,11 +12,14 @@ namespace Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn
         public Context Context { get; set; }
         public OperateOption Option { get; set; }
 
+        public virtual void OnInitVariable(InitVariableEventArgs e) { }
         public virtual void OnInSelectedRow(InSelectedRowEventArgs e) { }
         public virtual void OnParseFilterOptions(ParseFilterOptionsEventArgs e) { }
         public virtual void OnBeforeGetSourceData(BeforeGetSourceDataEventArgs e) { }
         public virtual void OnBeforeGroupBy(BeforeGroupByEventArgs e) { }
         public virtual void OnGetSourceData(GetSourceDataEventArgs e) { }
+        public virtual void OnBeforeFieldMapping(BeforeFieldMappingEventArgs e) { }
+        public virtual void OnFieldMapping(FieldMappingEventArgs e) { }
         public virtual void OnAfterFieldMapping(AfterFieldMappingEventArgs e) { }
         public virtual void OnAfterCreateLink(CreateLinkEventArgs e) { }
         public virtual void AfterConvert(AfterConvertEventArgs e) { }

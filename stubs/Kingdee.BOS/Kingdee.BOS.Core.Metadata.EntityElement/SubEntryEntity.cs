@@ -6,6 +6,6 @@ namespace Kingdee.BOS.Core.Metadata.EntityElement
     [Serializable]
     public class SubEntryEntity : EntryEntity
     {
-        public Entity ParentEntity { get; set; }
+        public EntryEntity ParentEntity { get; set; }
     }
 }

@@ -9,6 +9,8 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
     {
         public string OrgBizRel { get; set; }
         public string OrgBizRelField { get; set; }
+        /// <summary>The business function an organization must have to be set here (empty: any).</summary>
+        public string OrgFuncs { get; set; }
         /// <summary>1 when the field holds the bill's main organization.</summary>
         public int IsMainOrg { get; set; }
     }

@@ -28,9 +28,15 @@ namespace Kingdee.BOS.Core.Metadata
             get { return Entrys.Cast<Element>().Concat(Entrys.SelectMany(x => x.Fields)); }
         }
         /// <summary>The field holding the bill's main business organization.</summary>
-        public Field MainOrgField { get; set; }
+        public OrgField MainOrgField { get; set; }
         /// <summary>The kind of data source the form shows (a report reads "BILLLIST" for bill lists); the stand-in's form descriptions name none.</summary>
         public string DTONS { get; set; }
+
+        /// <summary>The bill number field: the header field whose property is BillNo (as bills name it).</summary>
+        public Field GetBillNoField()
+        {
+            return Entrys.Count == 0 ? null : Entrys[0].Fields.FirstOrDefault(f => string.Equals(f.PropertyName, "BillNo", StringComparison.OrdinalIgnoreCase));
+        }
 
         public Form GetForm()
         {

@@ -6,7 +6,7 @@ using Kingdee.BOS.Orm.DataEntity;
 namespace Kingdee.BOS.Orm.Metadata.DataEntity
 {
     [Serializable]
-    public class DynamicProperty
+    public class DynamicProperty : IComplexProperty
     {
         public DynamicProperty(string name, Type propertyType, object defaultValue)
         {

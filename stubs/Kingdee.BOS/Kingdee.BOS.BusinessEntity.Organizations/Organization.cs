@@ -1,0 +1,23 @@
+// Stand-in for the host platform: an organization as read from ORG_Organizations (FOrgID, FNumber,
+// FName, FOrgFunctions: its business functions, comma-separated).
+using System;
+using Kingdee.BOS.Orm.DataEntity;
+
+namespace Kingdee.BOS.BusinessEntity.Organizations
+{
+    public class Organization
+    {
+        public Organization(DynamicObject obj)
+        {
+            Id = Convert.ToInt64(obj["FOrgID"]);
+            Number = Convert.ToString(obj["FNumber"]);
+            Name = Convert.ToString(obj["FName"]);
+            OrgFunctions = Convert.ToString(obj["FOrgFunctions"]);
+        }
+
+        public long Id { get; private set; }
+        public string Number { get; private set; }
+        public string Name { get; private set; }
+        public string OrgFunctions { get; private set; }
+    }
+}
