@@ -41,7 +41,7 @@ namespace ModuleServiceHelpers.Tests
         {
             "StockInvService", "StockInitService", "StockCloseService", "StockLockService", "QuickReceiveService", "StockCountService",
             "OverOrgSettleService", "LotService", "SaleService", "StockCheckService", "SettleListService", "StockBillDataService",
-            "ClearMachine_NewService", "RegisterWorkstationService",
+            "RegisterWorkstationService",
         };
 
         [Fact]

@@ -1,6 +1,7 @@
 // Stand-in for the host platform: what a query over a form reads: the form's entities and fields
 // (its header table and columns).
 using System;
+using System.Linq;
 
 namespace Kingdee.BOS.Core.Metadata.QueryElement
 {
@@ -12,5 +13,12 @@ namespace Kingdee.BOS.Core.Metadata.QueryElement
         }
 
         public BusinessInfo BusinessInfo { get; private set; }
+
+        /// <summary>The header field of the key as a select field; null when the form has none.</summary>
+        public SelectField GetSelectField(string key)
+        {
+            var f = BusinessInfo.Entrys[0].Fields.FirstOrDefault(x => string.Equals(x.Key, key, StringComparison.OrdinalIgnoreCase));
+            return f == null ? null : new SelectField { Key = f.Key, FieldName = f.FieldName };
+        }
     }
 }
