@@ -6,7 +6,6 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
-using Kingdee.BOS.SqlBuilder;
 using IxbeNo.DE.ServiceHelper;
 using System;
 using System.Linq;

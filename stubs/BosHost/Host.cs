@@ -462,6 +462,7 @@ namespace BosHost
             if (validatorTypes != null) add.Validators.AddRange(validatorTypes.Select(t => (AbstractValidator)Create(t)));
 
             var extended = dataEntities.Select((d, i) => new ExtendedDataEntity(d, i, 0)).ToArray();
+            result.Rows.AddRange(extended);
             foreach (AbstractValidator v in add.Validators)
             {
                 var vc = new ValidateContext { BusinessInfo = meta.BusinessInfo };
@@ -483,7 +484,13 @@ namespace BosHost
                 result.IsSuccess = false;
                 return result;
             }
-            foreach (var p in plugIns) p.BeginOperationTransaction(new BeginOperationTransactionArgs(dataEntities));
+            var begin = new BeginOperationTransactionArgs(dataEntities);
+            foreach (var p in plugIns) p.BeginOperationTransaction(begin);
+            if (begin.CancelOperation)
+            {
+                result.IsSuccess = false;
+                return result;
+            }
             foreach (var p in plugIns) p.EndOperationTransaction(new EndOperationTransactionArgs(dataEntities));
             foreach (var p in plugIns) p.AfterExecuteOperationTransaction(new AfterExecuteOperationTransaction(dataEntities) { SelectedRows = extended });
             result.SuccessDataEnity = dataEntities;
@@ -517,11 +524,11 @@ namespace BosHost
             foreach (var p in plugIns) p.OnParseFilterOptions(parse);
             foreach (var p in plugIns) p.OnBeforeGetSourceData(new BeforeGetSourceDataEventArgs());
             string filter = string.IsNullOrWhiteSpace(parse.FilterOptionsSQL) ? inSelected.InSelectedRowsSQL : "(" + inSelected.InSelectedRowsSQL + ") AND (" + parse.FilterOptionsSQL + ")";
-            var sourceData = Kingdee.BOS.ServiceHelper.BusinessDataServiceHelper.Load(Context, source.BusinessInfo.GetDynamicObjectType(),
-                new Kingdee.BOS.Core.SqlBuilder.QueryBuilderParemeter { FormId = sourceFormId, FilterClauseWihtKey = filter }).ToList();
+            var sourceData = new DynamicObjectCollection(source.BusinessInfo.GetDynamicObjectType(), null, Kingdee.BOS.ServiceHelper.BusinessDataServiceHelper.Load(Context, source.BusinessInfo.GetDynamicObjectType(),
+                new Kingdee.BOS.Core.SqlBuilder.QueryBuilderParemeter { FormId = sourceFormId, FilterClauseWihtKey = filter }));
             var got = new GetSourceDataEventArgs(sourceData);
             foreach (var p in plugIns) p.OnGetSourceData(got);
-            var groupBy = new BeforeGroupByEventArgs(sourceData, head.EntryPkFieldName);
+            var groupBy = new BeforeGroupByEventArgs(sourceData.ToList(), head.EntryPkFieldName);
             foreach (var p in plugIns) p.OnBeforeGroupBy(groupBy);
 
             string targetHead = target.BusinessInfo.Entrys[0].Key;

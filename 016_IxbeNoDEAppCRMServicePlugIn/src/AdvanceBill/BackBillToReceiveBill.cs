@@ -1,5 +1,4 @@
 using Kingdee.BOS;
-using Kingdee.BOS.App.Core.ConvertService;
 using Kingdee.BOS.App.Core.PlugInProxy;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Contracts;

@@ -2,7 +2,6 @@ using Kingdee.BOS;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
-using IxbeNo.DE.SqlBuilder.SCM;
 using Kingdee.BOS.Core.Validation;
 using System.ComponentModel;
 

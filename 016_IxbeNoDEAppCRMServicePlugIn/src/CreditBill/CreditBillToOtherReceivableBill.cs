@@ -1,5 +1,4 @@
 using Kingdee.BOS;
-using Kingdee.BOS.Context;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;

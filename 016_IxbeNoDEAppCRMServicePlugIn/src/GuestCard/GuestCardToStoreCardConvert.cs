@@ -3,12 +3,10 @@ using System.ComponentModel;
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core;
-using Kingdee.BOS.Core.Metadata.ConvertElement.ServicePara;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn;
 using Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn.Args;
 using Kingdee.BOS.Core.Metadata.ConvertElement;
-using Kingdee.BOS.Context;
 using IxbeNo.DE.ServiceHelper;
 
 namespace IxbeNo.DE.App.CRM.ServicePlugIn.GuestCard

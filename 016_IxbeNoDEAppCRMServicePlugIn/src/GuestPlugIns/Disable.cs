@@ -17,7 +17,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.GuestPlugIns
     /// 禁用会员卡
     /// </summary>
     [Description("禁用会员卡")]
-    public class Disable : BOS.Core.DynamicForm.PlugIn.AbstractOperationServicePlugIn
+    public class Disable : Kingdee.BOS.Core.DynamicForm.PlugIn.AbstractOperationServicePlugIn
     {
         /// <summary>
         /// 验证器

@@ -20,7 +20,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.GuestPlugIns
     /// 客户(餐饮)审核自动下推服务
     /// </summary>
     [Description("客户(餐饮)审核自动下推服务")]
-    public class GuestAudit : BOS.Core.DynamicForm.PlugIn.AbstractOperationServicePlugIn
+    public class GuestAudit : Kingdee.BOS.Core.DynamicForm.PlugIn.AbstractOperationServicePlugIn
     {
         /// <summary>
         /// After approval, each approved guest is pushed to a trading customer using the DEFAULT

@@ -17,7 +17,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.GuestPlugIns
     /// 转交易客户
     /// </summary>
     [Description("转交易客户")]
-    public class GuestTransfer : BOS.Core.DynamicForm.PlugIn.AbstractOperationServicePlugIn
+    public class GuestTransfer : Kingdee.BOS.Core.DynamicForm.PlugIn.AbstractOperationServicePlugIn
     {
         /// <summary>
         /// Cancels the whole batch if any selected guest has an Id different from its msterID. The

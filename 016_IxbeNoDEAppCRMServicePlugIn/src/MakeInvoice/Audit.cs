@@ -15,7 +15,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.MakeInvoice
     /// 开票单据审核操作时插件
     /// </summary>
     [Description("开票单据审核操作时插件")]
-    public class Audit : BOS.Core.DynamicForm.PlugIn.AbstractOperationServicePlugIn
+    public class Audit : Kingdee.BOS.Core.DynamicForm.PlugIn.AbstractOperationServicePlugIn
     {
 
         /// <summary>

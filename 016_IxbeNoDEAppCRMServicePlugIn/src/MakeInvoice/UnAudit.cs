@@ -12,7 +12,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.MakeInvoice
     /// 开票单据反审核操作时插件
     /// </summary>
     [Description("开票单据反审核操作时插件")]
-    public class UnAudit : BOS.Core.DynamicForm.PlugIn.AbstractOperationServicePlugIn
+    public class UnAudit : Kingdee.BOS.Core.DynamicForm.PlugIn.AbstractOperationServicePlugIn
     {
         /// <summary>
         /// Reverses Audit by moving each entry's amount from invoiced back to uninvoiced; running

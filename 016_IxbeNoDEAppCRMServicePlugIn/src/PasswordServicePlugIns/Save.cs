@@ -12,7 +12,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.PasswordServicePlugIns
     /// 会员卡密码操作表单插件
     /// </summary>
     [Description("会员卡密码操作表单插件")]
-    public class Save : BOS.Core.DynamicForm.PlugIn.AbstractOperationServicePlugIn
+    public class Save : Kingdee.BOS.Core.DynamicForm.PlugIn.AbstractOperationServicePlugIn
     {
         /// <summary>
         /// 验证器

@@ -1,13 +1,11 @@
 using System;
 using System.Linq;
 using Kingdee.BOS;
-using Kingdee.BOS.Core.MultiLanguage;
 using System.ComponentModel;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs;
 using Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn.Args;
 using Kingdee.BOS.Core.Metadata.EntityElement;
-using Kingdee.BOS.Core.Objects;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
 

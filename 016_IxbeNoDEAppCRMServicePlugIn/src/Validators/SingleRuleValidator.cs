@@ -19,7 +19,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.Validators
         /// </summary>
         private const string ACTIVEDCOUNTER = "select FNUMBER from t_crm_cardlvlup where FDOCUMENTSTATUS='C' and FFORBIDSTATUS='A' and FENABLE='1' and FNUMBER not in ('{0}')";
 
-        public override void Validate(ExtendedDataEntity[] dataEntities, ValidateContext validateContext, BOS.Context ctx)
+        public override void Validate(ExtendedDataEntity[] dataEntities, ValidateContext validateContext, Kingdee.BOS.Context ctx)
         {
         }
     }

@@ -70,6 +70,33 @@ namespace IxbeNo.DE.Core.Wechat
             return adapter.ConsumeWxCoupon(ruleId, type, code, activeId, publishDate, endTime, prizeString);
         }
 
+        /// <summary>
+        /// 在平台建立券规则（微信券）。未设平台地址时不建立，返回null。
+        /// </summary>
+        public WechatContract CreateWxCouponRule(Context ctx, IxbeNo.DE.Core.Wechat.Entity.WechatCouponEntity entity)
+        {
+            JALMERENCustomAdapter adapter = GetAdapter(ctx);
+            return adapter == null ? null : adapter.CreateWxCouponRule(entity);
+        }
+
+        /// <summary>
+        /// 删除平台上的券规则。未设平台地址时不删除，返回null。
+        /// </summary>
+        public WechatContract DeleteWxCouponRule(Context ctx, int ruleId, int type)
+        {
+            JALMERENCustomAdapter adapter = GetAdapter(ctx);
+            return adapter == null ? null : adapter.DeleteWxCouponRule(ruleId, type);
+        }
+
+        /// <summary>
+        /// 问平台券规则是否被营销活动引用。未设平台地址时返回null。
+        /// </summary>
+        public CRMQuoteResult CrmQuoteResult(Context ctx, string couponRuleId)
+        {
+            JALMERENCustomAdapter adapter = GetAdapter(ctx);
+            return adapter == null ? null : adapter.CrmQuoteResult(couponRuleId);
+        }
+
         private JALMERENCustomAdapter GetAdapter(Context ctx)
         {
             string server = GetSysParam(ctx, "FOutUrl");

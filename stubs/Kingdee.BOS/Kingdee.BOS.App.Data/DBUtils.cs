@@ -89,6 +89,12 @@ namespace Kingdee.BOS.App.Data
             return ExecuteScalar(ctx, strSQL, default(T));
         }
 
+        /// <summary>The first column of the first row; null when there is no row.</summary>
+        public static object ExecuteScalar(Context ctx, string strSQL, params SqlParam[] paramList)
+        {
+            return ExecuteScalar<object>(ctx, strSQL, null, paramList);
+        }
+
         public static T ExecuteScalar<T>(Context ctx, string strSQL, T defaultValue, params SqlParam[] paramList)
         {
             using (MySqlConnection conn = HostDatabase.Open(ctx))

@@ -15,5 +15,8 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         }
 
         public DynamicObject[] DataEntitys { get; set; }
+
+        /// <summary>Set by a plug-in: the operation stops before its transaction.</summary>
+        public bool CancelOperation { get; set; }
     }
 }

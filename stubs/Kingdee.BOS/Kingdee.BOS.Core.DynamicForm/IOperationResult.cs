@@ -1,6 +1,7 @@
 // Stand-in for the host platform: the result of running an operation.
 using System;
 using System.Collections.Generic;
+using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.Validation;
 using Kingdee.BOS.Orm.DataEntity;
 
@@ -14,6 +15,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         IEnumerable<OperateResult> GetFatalErrorResults();
         List<ValidationErrorInfo> ValidationErrors { get; }
         DynamicObject[] SuccessDataEnity { get; set; }
+        /// <summary>The rows the operation ran on.</summary>
+        List<ExtendedDataEntity> Rows { get; }
         void MergeValidateErrors();
         Kingdee.BOS.Core.Interaction.InteractionContext InteractionContext { get; set; }
     }

@@ -1,6 +1,7 @@
 // Stand-in for the host platform: the plain result of an operation.
 using System;
 using System.Collections.Generic;
+using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.Validation;
 using Kingdee.BOS.Orm.DataEntity;
 
@@ -14,6 +15,7 @@ namespace Kingdee.BOS.Core.DynamicForm
             IsSuccess = true;
             OperateResult = new OperateResultCollection();
             ValidationErrors = new List<ValidationErrorInfo>();
+            Rows = new List<ExtendedDataEntity>();
         }
 
         public bool IsSuccess { get; set; }
@@ -21,6 +23,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         public OperateResultCollection OperateResult { get; set; }
         public List<ValidationErrorInfo> ValidationErrors { get; private set; }
         public DynamicObject[] SuccessDataEnity { get; set; }
+        public List<ExtendedDataEntity> Rows { get; private set; }
 
         /// <summary>Adds each validation error to the operation results as a failed result.</summary>
         public void MergeValidateErrors()

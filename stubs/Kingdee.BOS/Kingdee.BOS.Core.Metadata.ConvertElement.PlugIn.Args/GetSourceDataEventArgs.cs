@@ -7,12 +7,12 @@ namespace Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn.Args
 {
     public class GetSourceDataEventArgs : EventArgs
     {
-        public GetSourceDataEventArgs(IList<DynamicObject> sourceData)
+        public GetSourceDataEventArgs(DynamicObjectCollection sourceData)
         {
             SourceData = sourceData;
         }
 
         /// <summary>The source rows, each with the source bill's columns (FId, ...).</summary>
-        public IList<DynamicObject> SourceData { get; private set; }
+        public DynamicObjectCollection SourceData { get; private set; }
     }
 }

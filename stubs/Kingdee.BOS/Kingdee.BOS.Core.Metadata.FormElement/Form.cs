@@ -29,5 +29,14 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
         }
         public object FormGroups { get; set; }
         public string PkFieldName { get; set; } = "FID";
+
+        /// <summary>The form's operations.</summary>
+        public List<FormOperation> FormOperations { get; set; } = new List<FormOperation>();
+
+        /// <summary>The operation by its key (Save, Audit, ...); null when the form has none such.</summary>
+        public FormOperation GetOperation(string operation)
+        {
+            return FormOperations.Find(o => string.Equals(o.Operation, operation, StringComparison.OrdinalIgnoreCase));
+        }
     }
 }

@@ -13,6 +13,9 @@ namespace Kingdee.BOS.Core.Validation
         /// <summary>Whether it checks even when the operation is told to skip validation.</summary>
         public bool AlwaysValidate { get; set; }
 
+        /// <summary>The operations (",tbSave,tbSubmit,") the validator runs at.</summary>
+        public string TimingPointString { get; set; }
+
         /// <summary>The rows the host hands to Validate.</summary>
         public ExtendedDataEntity[] DataEntities { get; set; }
 

@@ -32,6 +32,14 @@ namespace Kingdee.BOS.Orm
             return false;
         }
 
+        /// <summary>The variable's value; the type's default when it is not set.</summary>
+        public T GetVariableValue<T>(string name)
+        {
+            T value;
+            TryGetVariableValue(name, out value);
+            return value;
+        }
+
         /// <summary>Whether the operation skips interaction (confirmation) prompts.</summary>
         public void SetIgnoreInteractionFlag(bool ignore)
         {
