@@ -147,7 +147,7 @@ namespace BosHost
             var view = new HostFormView(Context, meta, param, model) { ParentFormView = parent };
             foreach (var p in plugIns) view.AddPlugIn(p);
 
-            var pre = new PreOpenFormEventArgs(Context, param);
+            var pre = new PreOpenFormEventArgs(Context, param) { ParentView = parent };
             foreach (var p in plugIns) p.PreOpenForm(pre);
             if (pre.Cancel)
             {
@@ -498,11 +498,11 @@ namespace BosHost
         }
 
         /// <summary>A push of source bills into target bills, as the host runs a conversion rule with
-        /// its plug-ins: OnInSelectedRow (the chosen rows and their SQL condition), OnParseFilterOptions
+        /// its plug-ins: OnInitVariable, OnInSelectedRow (the chosen rows and their SQL condition), OnParseFilterOptions
         /// (a condition added to it), OnBeforeGetSourceData, the source bills read with both conditions,
         /// OnGetSourceData (the rows read), OnBeforeGroupBy (the source property grouping bills, by default
-        /// the key), one target bill a group with the mapped values (target property = source property of the group's first bill),
-        /// OnAfterFieldMapping, OnAfterCreateLink, AfterConvert. The result holds the target bills.</summary>
+        /// the key), OnBeforeFieldMapping, one target bill a group with the mapped values (target property = source property of
+        /// the group's first bill; OnFieldMapping on each described target field when asked for), OnAfterFieldMapping, OnAfterCreateLink, AfterConvert. The result holds the target bills.</summary>
         public ConvertOperationResult Push(string sourceFormId, string targetFormId, IEnumerable<string> plugInTypes, IEnumerable<ListSelectedRow> selectedRows, IDictionary<string, string> fieldMap = null)
         {
             FormMetadata source = FormMetadataStore.Find(sourceFormId), target = FormMetadataStore.Find(targetFormId);
@@ -518,6 +518,8 @@ namespace BosHost
             ListSelectedRow[] rows = selectedRows.ToArray();
             var pks = rows.Select(r => r.PrimaryKeyValue).Distinct().ToArray();
             string inSql = string.Format(" {0} IN ({1})", head.EntryPkFieldName, string.Join(",", pks.Select(pk => "'" + pk.Replace("'", "''") + "'")));
+            var init = new InitVariableEventArgs { Rule = new Kingdee.BOS.Core.Metadata.ConvertElement.ConvertRuleElement(), SourceBusinessInfo = source.BusinessInfo, TargetBusinessInfo = target.BusinessInfo };
+            foreach (var p in plugIns) p.OnInitVariable(init);
             var inSelected = new InSelectedRowEventArgs(rows, head.EntryPkFieldName, inSql);
             foreach (var p in plugIns) p.OnInSelectedRow(inSelected);
             var parse = new ParseFilterOptionsEventArgs();
@@ -531,13 +533,21 @@ namespace BosHost
             var groupBy = new BeforeGroupByEventArgs(sourceData.ToList(), head.EntryPkFieldName);
             foreach (var p in plugIns) p.OnBeforeGroupBy(groupBy);
 
+            var beforeMapping = new BeforeFieldMappingEventArgs();
+            foreach (var p in plugIns) p.OnBeforeFieldMapping(beforeMapping);
             string targetHead = target.BusinessInfo.Entrys[0].Key;
             var set = new ExtendedDataEntitySet();
             int index = 0;
             foreach (var group in groupBy.SourceData.GroupBy(s => Convert.ToString(s.DynamicObjectType.Properties.Contains(groupBy.HeadGroupKey) ? s[groupBy.HeadGroupKey] : s.PkValue)))
             {
                 var bill = new DynamicObject(target.BusinessInfo.GetDynamicObjectType());
-                foreach (var map in fieldMap ?? new Dictionary<string, string>()) bill[map.Key] = group.First()[map.Value];
+                foreach (var map in fieldMap ?? new Dictionary<string, string>())
+                {
+                    var mapping = new FieldMappingEventArgs { MapValue = group.First()[map.Value],
+                        TargetField = target.BusinessInfo.Entrys[0].Fields.FirstOrDefault(f => string.Equals(f.PropertyName, map.Key, StringComparison.OrdinalIgnoreCase)) };
+                    if (beforeMapping.FireFieldMappingEvent && mapping.TargetField != null) foreach (var p in plugIns) p.OnFieldMapping(mapping);
+                    bill[map.Key] = mapping.MapValue;
+                }
                 set.AddExtendedDataEntities(targetHead, new[] { new ExtendedDataEntity(bill, index++, 0) });
             }
             foreach (var p in plugIns) p.OnAfterFieldMapping(new AfterFieldMappingEventArgs(set) { TargetBusinessInfo = target.BusinessInfo });

@@ -1,6 +1,7 @@
 // Stand-in for the host platform: the host's service map: interface (by its assembly-qualified
 // name) to the class that serves it ("Namespace.Class,Assembly"). The product's ServiceFactory classes
-// fill it; one map is shared by the process.
+// fill it; one map is shared by the process. A platform contract (Kingdee.BOS.*) no map names is served as
+// the platform serves it (Kingdee.BOS.App.ServiceHelper).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,7 +24,11 @@ namespace Kingdee.BOS
             string name;
             lock (map)
             {
-                if (!map.TryGetValue(key, out name)) return default(T);
+                if (!map.TryGetValue(key, out name))
+                {
+                    // The platform's own services stand in the same map.
+                    return typeof(T).Assembly == typeof(ServicesContainer).Assembly ? Kingdee.BOS.App.ServiceHelper.GetService<T>() : default(T);
+                }
             }
             Type type = ResolveType(name);
             if (type == null)

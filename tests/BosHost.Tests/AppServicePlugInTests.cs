@@ -1,0 +1,83 @@
+using System.IO;
+using System.Linq;
+using Kingdee.BOS.App.Data;
+using Kingdee.BOS.Core.DynamicForm;
+using Xunit;
+
+namespace BosHost.Tests
+{
+    /// <summary>
+    /// 009's operation plug-ins through BosHost's Host: the unaudit voucher control with its validator on
+    /// POS sales bills (t_bas_Voucher), and the POS password reset (014's POSPasswordPolicyService).
+    /// </summary>
+    public class AppServicePlugInTests
+    {
+        private const string UnAuditPlugIn = "IxbeNo.DE.App.ServicePlugIn.UnAuditVoucherControl, IxbeNo.DE.App";
+
+        private static Host Prepared(string sqlFile)
+        {
+            Host host = CoreTests.NewHost();
+            DBUtils.Execute(host.Context, File.ReadAllText(Path.Combine("sql", sqlFile)));
+            return host;
+        }
+
+        private static long[] VoucherBills(Host host)
+        {
+            return DBUtils.ExecuteDynamicObject(host.Context, "SELECT FSourceBillID FROM t_bas_Voucher WHERE FSourceBillKey = 'DE_POSSalesBill' ORDER BY FSourceBillID")
+                .Select(r => System.Convert.ToInt64(r["FSourceBillID"])).ToArray();
+        }
+
+        [Fact]
+        public void UnAuditDeletesTheBusinessVoucherOfABillWhoseVoucherStayedOutOfTheLedger()
+        {
+            Host host = Prepared("unaudit_voucher.sql");
+
+            IOperationResult result = host.RunOperation("DE_POSSalesBill", "UnAudit", new[] { UnAuditPlugIn }, new[] { host.LoadDataEntity("DE_POSSalesBill", 100001) });
+
+            Assert.True(result.IsSuccess);
+            Assert.Equal(new long[] { 100002 }, VoucherBills(host));
+        }
+
+        [Fact]
+        public void ValidatorRefusesABillWhoseVoucherWentToTheLedgerAndNothingIsDeleted()
+        {
+            Host host = Prepared("unaudit_voucher.sql");
+
+            IOperationResult result = host.RunOperation("DE_POSSalesBill", "UnAudit", new[] { UnAuditPlugIn },
+                new[] { host.LoadDataEntity("DE_POSSalesBill", 100001), host.LoadDataEntity("DE_POSSalesBill", 100002) });
+
+            Assert.False(result.IsSuccess);
+            var error = Assert.Single(result.ValidationErrors);
+            Assert.Equal(1, error.DataEntityIndex);
+            Assert.Equal("单据“POS0002”已生成凭证，不允许反审核！", error.Message);
+            Assert.Equal(new long[] { 100001, 100002 }, VoucherBills(host));
+        }
+
+        [Fact]
+        public void BillWithoutVoucherPassesAndNoVoucherIsTouched()
+        {
+            Host host = Prepared("unaudit_voucher.sql");
+            DBUtils.Execute(host.Context, "REPLACE INTO T_TALNOVEL_POSSalesBill (FID, FBILLNO) VALUES (100003, 'POS0003')");
+
+            IOperationResult result = host.RunOperation("DE_POSSalesBill", "UnAudit", new[] { UnAuditPlugIn }, new[] { host.LoadDataEntity("DE_POSSalesBill", 100003) });
+
+            Assert.True(result.IsSuccess);
+            Assert.Equal(new long[] { 100001, 100002 }, VoucherBills(host));
+        }
+
+        [Fact]
+        public void PasswordResetStoresTheNewPasswordsHashForThePosUser()
+        {
+            Host host = Prepared("pos_password.sql");
+            var meta = Kingdee.BOS.Host.FormMetadataStore.Find("SEC_ResetPOSPassword");
+            var user = new Kingdee.BOS.Orm.DataEntity.DynamicObject(meta.BusinessInfo.GetDynamicObjectType());
+            user["Id"] = 100001L;
+            user["NewPOSPassword"] = "8888";
+
+            IOperationResult result = host.RunOperation("SEC_ResetPOSPassword", "Save", new[] { "IxbeNo.DE.App.ServicePlugIn.ResetPOSPasswordSavePlugIn, IxbeNo.DE.App" }, new[] { user });
+
+            Assert.True(result.IsSuccess);
+            Assert.Equal("cf79ae6addba60ad018347359bd144d2", DBUtils.ExecuteScalar<string>(host.Context, "SELECT FPOSPASSWORD FROM T_SEC_USER WHERE FUSERID = 100001"));
+        }
+    }
+}
