@@ -8,5 +8,11 @@ namespace IxbeNo.BD.Contracts
         {
             return Kingdee.BOS.App.ServiceHelper.GetService<T>();
         }
+
+        /// <summary>The service in this process.</summary>
+        public static T GetLocalService<T>()
+        {
+            return Kingdee.BOS.App.ServiceHelper.GetService<T>();
+        }
     }
 }

@@ -4,6 +4,8 @@ namespace IxbeNo.Core.BD.ServiceArgs
 {
     public class GetUnitConvertRateArgs
     {
+        /// <summary>The caller's key of this request; the answers are keyed by it.</summary>
+        public long PrimaryKey { get; set; }
         public long MaterialId { get; set; }
         /// <summary>The material by its master id (callers give one or the other).</summary>
         public long MasterId { get; set; }

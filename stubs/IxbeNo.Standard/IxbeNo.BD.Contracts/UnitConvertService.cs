@@ -1,0 +1,38 @@
+// Stand-in for the platform maker's standard modules: the unit conversion service. A unit converts to
+// another by its row of T_BD_UNITCONVERTRATE (FCURRENTUNITID to FDESTUNITID, FCONVERTNUMERATOR /
+// FCONVERTDENOMINATOR), the material's own row (FMATERIALID, the master id) before the general one
+// (FMATERIALID 0); a unit converts to itself 1:1.
+using System;
+using System.Collections.Generic;
+using IxbeNo.Core.BD;
+using IxbeNo.Core.BD.ServiceArgs;
+using Kingdee.BOS;
+using Kingdee.BOS.App.Data;
+using Kingdee.BOS.Orm.DataEntity;
+
+namespace IxbeNo.BD.Contracts
+{
+    internal class UnitConvertService : IUnitConvertService
+    {
+        public Dictionary<long, UnitConvert> GetUnitConvertRateList(Context ctx, List<GetUnitConvertRateArgs> args)
+        {
+            var result = new Dictionary<long, UnitConvert>();
+            foreach (GetUnitConvertRateArgs arg in args)
+            {
+                if (arg.SourceUnitId == arg.DestUnitId)
+                {
+                    result[arg.PrimaryKey] = new UnitConvert();
+                    continue;
+                }
+                long materialId = arg.MaterialId != 0 ? arg.MaterialId : arg.MasterId;
+                DynamicObjectCollection rows = DBUtils.ExecuteDynamicObject(ctx,
+                    "SELECT FCONVERTNUMERATOR, FCONVERTDENOMINATOR FROM T_BD_UNITCONVERTRATE WHERE FCURRENTUNITID = @From AND FDESTUNITID = @To AND (FMATERIALID = @MaterialId OR FMATERIALID = 0) ORDER BY FMATERIALID DESC",
+                    null, null, System.Data.CommandType.Text, new SqlParam("@From", KDDbType.Int64, arg.SourceUnitId),
+                    new SqlParam("@To", KDDbType.Int64, arg.DestUnitId), new SqlParam("@MaterialId", KDDbType.Int64, materialId));
+                result[arg.PrimaryKey] = rows.Count == 0 ? new UnitConvert { ConvertNumerator = -1 }
+                    : new UnitConvert { ConvertNumerator = Convert.ToDecimal(rows[0]["FCONVERTNUMERATOR"]), ConvertDenominator = Convert.ToDecimal(rows[0]["FCONVERTDENOMINATOR"]) };
+            }
+            return result;
+        }
+    }
+}
