@@ -1,4 +1,4 @@
--- Two credit bills (CRM_CreditBill); GZ0001 already has a change bill (T_CRM_CreditBillChangeBill's
+-- Two credit bills (CRM_CreditBill), GZ0001 already has a change bill (T_CRM_CreditBillChangeBill's
 -- FSRCBILLID), so the push to a change bill (CreditBillChangeBillConvert) takes only GZ0002.
 DROP TABLE IF EXISTS T_CRM_CREDITBILLCHANGEBILL;
 CREATE TABLE T_CRM_CREDITBILLCHANGEBILL (FID bigint NOT NULL PRIMARY KEY, FBILLNO varchar(30), FSRCBILLID varchar(30));

@@ -21,7 +21,7 @@ namespace BaseDataCRMReport.Tests
         private const string CardActiveFilter = "IxbeNo.DE.CRM.Report.PlugIn.DE_CRM_CardActiveFilter, IxbeNo.DE.CRM.Report.PlugIn";
         private const string CardActiveRpt = "IxbeNo.DE.App.CRM.Report.DE_CRM_CardActiveRpt, IxbeNo.DE.App.CRM.Report";
 
-        private static Host NewHost(string setup)
+        internal static Host NewHost(string setup)
         {
             Context ctx = Host.ContextFromSettings();
             DBUtils.Execute(new Context(), "CREATE DATABASE IF NOT EXISTS " + ctx.DBId);

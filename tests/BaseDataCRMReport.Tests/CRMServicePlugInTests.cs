@@ -1,0 +1,89 @@
+using System;
+using System.Linq;
+using BosHost;
+using Kingdee.BOS.App.Data;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.List;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Orm.Metadata.DataEntity;
+using Xunit;
+
+namespace BaseDataCRMReport.Tests
+{
+    /// <summary>016's CRM operation and convert plug-ins and 026's base data operation plug-ins through
+    /// BosHost's Host, then the card balance rule and the unit check they rest on.</summary>
+    public class CRMServicePlugInTests
+    {
+        private const string Crm = "IxbeNo.DE.App.CRM.ServicePlugIn";
+        private const string Bd = "IxbeNo.DE.BD.App.Common.ServicePlugIn";
+
+        private static DynamicObject Row(string formId, params object[] keysAndValues)
+        {
+            var o = new DynamicObject(new DynamicObjectType(formId));
+            for (int i = 0; i < keysAndValues.Length; i += 2) o[(string)keysAndValues[i]] = keysAndValues[i + 1];
+            return o;
+        }
+
+        [Fact]
+        public void GuestDisableRefusesAGuestWhoseCardIsInUseAndDisablesTheOtherGuestsCards()
+        {
+            var host = HostedJobTests.NewHost("guest_disable.sql");
+            string[] disable = { Crm + ".GuestPlugIns.Disable, " + Crm };
+            Func<long, string, DynamicObject> guest = (id, number) => Row("CRM_GUEST", "Id", id, "GuestId", number, "ForbidStatus", "B",
+                "FForbidderId_Id", 100L, "FForbidDate", new DateTime(2024, 5, 1));
+
+            IOperationResult bad = host.RunOperation("CRM_GUEST", "Forbid", disable, new[] { guest(2, "KH002") });
+            IOperationResult good = host.RunOperation("CRM_GUEST", "Forbid", disable, new[] { guest(1, "KH001") });
+
+            Assert.False(bad.IsSuccess);
+            Assert.Equal("客户编码为“KH002”的客户下属会员卡21正在使用，禁用失败！", Assert.Single(bad.ValidationErrors).Message);
+            Assert.True(good.IsSuccess);
+            var cards = DBUtils.ExecuteDynamicObject(host.Context, "SELECT FID, FFORBIDSTATUS, FFORBIDDERID FROM T_CRM_GUESTCARD WHERE FID IN (11, 12, 21) ORDER BY FID");
+            Assert.Equal(new[] { "B", "B", "A" }, cards.Select(c => Convert.ToString(c["FFORBIDSTATUS"])).ToArray());
+            Assert.Equal(100L, Convert.ToInt64(cards[0]["FFORBIDDERID"]));
+        }
+
+        [Fact]
+        public void CreditBillPushToAChangeBillLeavesOutTheBillAlreadyChanged()
+        {
+            var host = HostedJobTests.NewHost("credit_bill_change.sql");
+
+            var result = host.Push("CRM_CreditBill", "CRM_CreditBillChangeBill", new[] { Crm + ".CreditBillChangeBill.CreditBillChangeBillConvert, " + Crm },
+                new[] { new ListSelectedRow("1", null, 0, "CRM_CreditBill"), new ListSelectedRow("2", null, 1, "CRM_CreditBill") },
+                new System.Collections.Generic.Dictionary<string, string> { { "SrcBillId", "FBILLNO" } });
+
+            Assert.Equal("GZ0002", Assert.Single(result.TargetDataEntities).DataEntity["SrcBillId"]);
+        }
+
+        [Fact]
+        public void MaterialDisableRefusesAMaterialInAFoodCostCardAndPassesAnother()
+        {
+            var host = HostedJobTests.NewHost("material_forbid.sql");
+            string[] forbid = { Bd + ".Material.Forbid, " + Bd };
+
+            IOperationResult bad = host.RunOperation("BD_MATERIAL", "Forbid", forbid, new[] { Row("BD_MATERIAL", "Id", 1L, "Number", "M001") });
+            IOperationResult good = host.RunOperation("BD_MATERIAL", "Forbid", forbid, new[] { Row("BD_MATERIAL", "Id", 2L, "Number", "M002") });
+
+            Assert.False(bad.IsSuccess);
+            Assert.Equal("编码为M001的物料已被食品成本卡引用", Assert.Single(bad.ValidationErrors).Message);
+            Assert.True(good.IsSuccess);
+        }
+
+        [Fact]
+        public void CardTransferAuditMovesBalanceAndPointsAndJournalsBothCards()
+        {
+            var host = HostedJobTests.NewHost("amt_transfer.sql");
+            var transfer = Row("CRM_AmtTransfer", "Id", 1L, "FOutPrincipalAmt", 30m, "FOutPresentAmt", 5m, "FOutScore", 10m,
+                "GuestCardId_Id", 11L, "FDestGuestCardId_Id", 12L);
+
+            IOperationResult result = host.RunOperation("CRM_AmtTransfer", "Audit", new[] { Crm + ".AmtTransfer.Audit, " + Crm }, new[] { transfer });
+
+            Assert.True(result.IsSuccess);
+            var cards = DBUtils.ExecuteDynamicObject(host.Context, "SELECT FPRINCIPALBALANCE, FPRESENTBALANCE, FCURRENTBALANCE, FUSABLETOTALSCORE FROM T_CRM_GUESTCARD WHERE FID IN (11, 12) ORDER BY FID");
+            Assert.Equal(new[] { 70m, 15m, 85m, 40m }, new[] { 0, 1, 2, 3 }.Select(i => Convert.ToDecimal(cards[0][i])).ToArray());
+            Assert.Equal(new[] { 40m, 5m, 45m, 10m }, new[] { 0, 1, 2, 3 }.Select(i => Convert.ToDecimal(cards[1][i])).ToArray());
+            var journal = DBUtils.ExecuteDynamicObject(host.Context, "SELECT FGUESTCARDID, FLASTCURRENTBALANCE, FCURRENTBALANCE FROM T_CRM_CARDJOURNALACCOUNT ORDER BY FGUESTCARDID");
+            Assert.Equal(new[] { 120m, 85m, 10m, 45m }, journal.SelectMany(j => new[] { Convert.ToDecimal(j["FLASTCURRENTBALANCE"]), Convert.ToDecimal(j["FCURRENTBALANCE"]) }).ToArray());
+        }
+    }
+}
