@@ -224,7 +224,7 @@ namespace IxbeNo.DE.CRM.Web
                         case "TRUNENDDATA":  //清台数据以及账单关闭,
                             {
                                 FoodsService foodHelper = new FoodsService();
-                                ResponseInfoV2 foodrep = foodHelper.GetData(requestCtx, contactInfo);
+                                ResponseInfo foodrep = foodHelper.GetData(requestCtx, contactInfo);
                                 result = KDObjectConverter.SerializeObject(foodrep);
                             }
                             break;

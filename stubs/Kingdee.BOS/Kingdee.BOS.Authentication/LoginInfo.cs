@@ -23,6 +23,7 @@ namespace Kingdee.BOS.Authentication
 
     public enum LoginType
     {
-        NormalERPLogin = 0
+        NormalERPLogin = 0,
+        API
     }
 }

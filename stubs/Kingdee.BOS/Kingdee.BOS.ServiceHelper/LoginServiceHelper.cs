@@ -2,7 +2,8 @@
 // host server; the user is found there by name in T_SEC_USER, whose FPASSWORD holds the password's
 // hash (ConfidentialDataSecurityUtil.HashString, or GenSecurityPW with the salt in FMEMO), as the
 // product's own password check reads it. A right password gives a new session context (user,
-// database, a new token); a wrong one, an unknown user or data centre is refused.
+// database, a new token); a wrong one, an unknown user or data centre is refused. Signing out ends
+// nothing the host keeps.
 using System;
 using System.Data;
 using System.Linq;
@@ -49,6 +50,12 @@ namespace Kingdee.BOS.ServiceHelper
             result.Context = ctx;
             result.IsSuccessByAPI = true;
             return result;
+        }
+
+        // The stand-in host keeps no sessions of its own (a session is the Context it handed out),
+        // so signing out leaves nothing to end here.
+        public static void Logout(Context ctx)
+        {
         }
     }
 }
