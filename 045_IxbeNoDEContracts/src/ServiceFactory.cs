@@ -166,6 +166,9 @@ namespace IxbeNo.DE.Contracts
                 _mapServer.Add(typeof(IApiAuthenticationService).AssemblyQualifiedName, "IxbeNo.DE.App.Core.ApiAuthenticationService,IxbeNo.DE.App.Core");
                 _mapServer.Add(typeof(IRegisterWorkstationService).AssemblyQualifiedName, "IxbeNo.DE.App.Core.RegisterWorkstationService,IxbeNo.DE.App.Core");
                 _mapServer.Add(typeof(ICyPermitListService).AssemblyQualifiedName, "IxbeNo.DE.App.Core.CyPermitListService,IxbeNo.DE.App.Core");
+                // IFoodsService stands in 099 (IxbeNo.DE.POS.Web), which builds on this part, so its key is
+                // written out as its assembly-qualified name; 099's FoodsServiceHelper asks for it.
+                _mapServer.Add("IxbeNo.DE.POS.Web.IFoodsService, IxbeNo.DE.POS.Web, Version=0.0.0.0, Culture=neutral, PublicKeyToken=null", "IxbeNo.DE.POS.Web.FoodsService,IxbeNo.DE.POS.Web");
                 notRegistered = false;
             }
         }

@@ -48,6 +48,7 @@ namespace Mobile.Tests
             Directory.CreateDirectory(Path.Combine(m_Root, "bin"));
             foreach (string f in Directory.GetFiles(Path.Combine(site, "bin"))) File.Copy(f, Path.Combine(m_Root, "bin", Path.GetFileName(f)));
             File.Copy(Path.Combine(site, "Web.config"), Path.Combine(m_Root, "Web.config"));
+            foreach (string f in Directory.GetFiles(site, "*.svc")) File.Copy(f, Path.Combine(m_Root, Path.GetFileName(f)));
 
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
