@@ -12,6 +12,16 @@ namespace IxbeNo.DE.Core
         ServiceCompany = 2,
         Area = 3,
         Brand = 4,
-        Material = 5
+        Material = 5,
+
+        /// <summary>
+        /// 订货预测合并规则：按渠道（服务公司）
+        /// </summary>
+        ChannelType = ServiceCompany,
+
+        /// <summary>
+        /// 订货预测合并规则：全部汇总（按物料）
+        /// </summary>
+        SumAll = Material
     }
 }

@@ -8,14 +8,10 @@ using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.SqlBuilder;
 using Kingdee.BOS.Util;
-using IxbeNo.Core.MFG.EnumConst;
-using IxbeNo.DE.Common.BusinessEntity.CentralKitchen;
 using IxbeNo.DE.TALNOVEL.Contracts;
 using IxbeNo.Core.BD;
 using IxbeNo.DE.CentralKitchen.ServiceHelper;
-using IxbeNo.Core.SCM.Common;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using IxbeNo.DE.CentralDistribution.ServiceHelper;
 

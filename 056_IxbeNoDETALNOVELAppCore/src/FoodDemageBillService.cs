@@ -2,7 +2,6 @@ using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Core;
-using Kingdee.BOS.DataEntity;
 using Kingdee.BOS.Orm.DataEntity;
 using System;
 using System.Collections.Generic;
@@ -203,7 +202,7 @@ UNION ALL
 
             DataTable dtSum = CreateMaterialSumTable(ctx, "T_TALNOVEL_FoodDemageMaterial"); // 物料汇单
             int k = 0;
-            IDBService dBServiceHelper = ServiceFactory.GetService<IDBService>(ctx);
+            IDBService dBServiceHelper = Kingdee.BOS.Contracts.ServiceFactory.GetService<IDBService>(ctx);
             // Reserves one entry ID per result row in a single call, so k indexes a key that
             // belongs to that row.
             List<int> fentryids = dBServiceHelper.GetSequenceInt32(ctx, "T_TALNOVEL_FoodDemageMaterial", dt.Count()).ToList();

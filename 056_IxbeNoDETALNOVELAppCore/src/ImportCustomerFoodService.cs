@@ -1,7 +1,6 @@
 using Kingdee.BOS;
 using Kingdee.BOS.App.Core;
 using Kingdee.BOS.App.Data;
-using Kingdee.BOS.DataEntity;
 using System.Text;
 using IxbeNo.DE.TALNOVEL.Contracts;
 

@@ -15,27 +15,18 @@ using Kingdee.BOS.JSON;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Orm.Metadata.BizDataEntity;
 using Kingdee.BOS.ServiceHelper;
 using IxbeNo.DE.App.Core;
 using IxbeNo.DE.App.Core.Entry;
 using IxbeNo.DE.Common.BusinessEntity;
 using IxbeNo.DE.Common.BusinessEntity.CRM;
 using IxbeNo.DE.Common.BusinessEntity.TALNOVEL;
-using IxbeNo.DE.Common.BusinessEntity.FDC;
 using IxbeNo.DE.Contracts;
 using IxbeNo.DE.Core.CRM;
-using IxbeNo.DE.Core.FDC;
 using IxbeNo.DE.Core.O2O;
-using IxbeNo.DE.Core.ORM.Foundation.BasicInformation;
-using IxbeNo.DE.Core.POS;
 using IxbeNo.DE.TALNOVEL.App.Core;
-using IxbeNo.DE.TALNOVEL.App.Core.Impl;
-using IxbeNo.DE.TALNOVEL.App.Core.Impl.O2O;
 using IxbeNo.DE.TALNOVEL.ServiceHelper;
-using IxbeNo.DE.TALNOVEL.ServiceHelper.CRM;
-using IxbeNo.DE.TALNOVEL.ServiceHelper.TALNOVEL;
-using IxbeNo.DE.TALNOVEL.ServiceHelper.O2O;
+using IxbeNo.DE.TALNOVEL.Contracts;
 
 namespace IxbeNo.DE.TALNOVEL.App.Core
 {

@@ -165,7 +165,7 @@ AND y.FSETTLECATEGORY IN ('20','110')  AND b.FORGID={0}", firstOrDefault.FSHOPID
 
             //支付对账表头：T_TALNOVEL_ThirdRetRecord
             //支付对账明细：T_TALNOVEL_ThirdRetRecordEntity
-            IDBService service = ServiceFactory.GetService<IDBService>(ctx);
+            IDBService service = Kingdee.BOS.Contracts.ServiceFactory.GetService<IDBService>(ctx);
 
             //业务单据表头ID
             List<long> billIds;
@@ -563,7 +563,7 @@ AND y.FSETTLECATEGORY IN ('20','110')  AND b.FORGID={0}", firstOrDefault.FSHOPID
                 // and the shop tag. A missing host makes the call return null with loadmsg set,
                 // and no bill is downloaded for that payment type.
                 string requestUrl = string.Format(@"http://o2o-gateway.example/OpenApi/public/getServiceUrl.action?nonce_str={0}&shopTag={1}&serviceType=account", DateTime.Now.ToString("yyyyMMddHHmmss"), device_info);
-                ApiPublicSerUrl pubUrlResponse = KDHttpUtility.Get.GetJson<ApiPublicSerUrl>(requestUrl);
+                ApiPublicSerUrl pubUrlResponse = Kingdee.BOS.KDHttpUtility.Get.GetJson<ApiPublicSerUrl>(requestUrl);
                 if (pubUrlResponse.code == 1)
                 {
                     serviceUrl = pubUrlResponse.serviceUrl;
@@ -600,7 +600,7 @@ AND y.FSETTLECATEGORY IN ('20','110')  AND b.FORGID={0}", firstOrDefault.FSHOPID
 
             try
             {
-                PayWaterEntity data = KDHttpUtility.Get.GetJson<PayWaterEntity>(requestCommandUrl);
+                PayWaterEntity data = Kingdee.BOS.KDHttpUtility.Get.GetJson<PayWaterEntity>(requestCommandUrl);
                 data.reqType = jsfslb;
                 data.jsfsid = Convert.ToInt32(dyAccount["FSETTLETYPE"]);
                 data.aymentAccountId = Convert.ToInt32(dyAccount["fid"]);

@@ -382,7 +382,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
         {
             // One sequence id is reserved for each log entry, so the ids and entries line up by
             // index.
-            IDBService dbService = ServiceFactory.GetService<IDBService>(ctx);
+            IDBService dbService = Kingdee.BOS.Contracts.ServiceFactory.GetService<IDBService>(ctx);
             //获取FIDS
             var fids = dbService.GetSequenceInt64(ctx, "T_TALNOVEL_WMBillDownloadLog", logList.Count).ToList();
             List<string> sqlList = new List<string>();

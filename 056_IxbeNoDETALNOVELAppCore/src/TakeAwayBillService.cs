@@ -673,7 +673,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
             try
             {
                 //获取ID
-                var dbService = ServiceFactory.GetService<IDBService>(ctx);
+                var dbService = Kingdee.BOS.Contracts.ServiceFactory.GetService<IDBService>(ctx);
                 // Exactly one ID per bill and one per entry is reserved. The loops below consume
                 // them by position, so these counts must equal the rows they create or the indexer
                 // runs out of range.
@@ -782,7 +782,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
             try
             {
                 //获取ID
-                var dbService = ServiceFactory.GetService<IDBService>(ctx);
+                var dbService = Kingdee.BOS.Contracts.ServiceFactory.GetService<IDBService>(ctx);
                 // One ID is reserved per bill and one per FEntityList item. The entry loop indexes
                 // entryIds[j] across all bills, so the totals must match.
                 var billIds = dbService.GetSequenceInt64(ctx, "T_TALNOVEL_ELMTakeAway", billList.Count).ToList();
@@ -892,13 +892,13 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
         /// <param name="ctx"></param>
         /// <param name="orderList"></param>
         /// <returns></returns>
-        public ResponseInfo AddMTTakeAwayOrderForRENMERIO(Context ctx, List<TakeAwayOrder> orderList)
+        public ResponseInfo AddMTTakeAwayOrderForCXJ(Context ctx, List<TakeAwayOrder> orderList)
         {
             ResponseInfo info = new ResponseInfo();
             try
             {
                 //获取ID
-                var dbService = ServiceFactory.GetService<IDBService>(ctx);
+                var dbService = Kingdee.BOS.Contracts.ServiceFactory.GetService<IDBService>(ctx);
                 var orderIds = dbService.GetSequenceInt64(ctx, "T_TALNOVEL_MTTakeAwayOrder", orderList.Count).ToList();
                 // One entry ID is reserved per item across all orders, matching the single-level
                 // item loop below.
@@ -999,7 +999,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
             try
             {
                 //获取ID
-                var dbService = ServiceFactory.GetService<IDBService>(ctx);
+                var dbService = Kingdee.BOS.Contracts.ServiceFactory.GetService<IDBService>(ctx);
                 var orderIds = dbService.GetSequenceInt64(ctx, "T_TALNOVEL_MTTakeAwayOrder", orderList.Count).ToList();
                 // The entry-ID count comes from GetFoodDetailCount, which must apply the same
                 // expand-or-keep rule as the loop below. Otherwise entryIds[j] runs out of range
@@ -1123,13 +1123,13 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
         /// <param name="ctx"></param>
         /// <param name="orderList"></param>
         /// <returns></returns>
-        public ResponseInfo AddELMTakeAwayOrderForRENMERIO(Context ctx, List<TakeAwayOrder> orderList)
+        public ResponseInfo AddELMTakeAwayOrderForCXJ(Context ctx, List<TakeAwayOrder> orderList)
         {
             ResponseInfo info = new ResponseInfo();
             try
             {
                 //获取ID
-                var dbService = ServiceFactory.GetService<IDBService>(ctx);
+                var dbService = Kingdee.BOS.Contracts.ServiceFactory.GetService<IDBService>(ctx);
                 var orderIds = dbService.GetSequenceInt64(ctx, "T_TALNOVEL_ELMTakeAwayOrder", orderList.Count).ToList();
                 var entryIds = dbService.GetSequenceInt64(ctx, "T_TALNOVEL_ELMTakeAwayOrderEntry", orderList.Sum(p => p.items.Count)).ToList();
 
@@ -1229,7 +1229,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
             try
             {
                 //获取ID
-                var dbService = ServiceFactory.GetService<IDBService>(ctx);
+                var dbService = Kingdee.BOS.Contracts.ServiceFactory.GetService<IDBService>(ctx);
                 var orderIds = dbService.GetSequenceInt64(ctx, "T_TALNOVEL_ELMTakeAwayOrder", orderList.Count).ToList();
                 var entryIds = dbService.GetSequenceInt64(ctx, "T_TALNOVEL_ELMTakeAwayOrderEntry", GetFoodDetailCount(orderList)).ToList();
 

@@ -68,7 +68,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                 // platform is skipped. One failure entry with org id 0 is logged.
                 if (accInfo == null)
                 {
-                    resultList.Add(NewTakeAwayResponseInfo(ctx, 0, BOS.App.ServiceHelper.GetService<ITimeService>().GetSystemDateTime(ctx),
+                    resultList.Add(NewTakeAwayResponseInfo(ctx, 0, Kingdee.BOS.App.ServiceHelper.GetService<ITimeService>().GetSystemDateTime(ctx),
                         string.Format("没有设置{0}收款账户！", planName), false));
                     return resultList;
                 }
@@ -81,7 +81,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                 // one.
                 if (!respinse.Result)
                 {
-                    resultList.Add(NewTakeAwayResponseInfo(ctx, 0, BOS.App.ServiceHelper.GetService<ITimeService>().GetSystemDateTime(ctx),
+                    resultList.Add(NewTakeAwayResponseInfo(ctx, 0, Kingdee.BOS.App.ServiceHelper.GetService<ITimeService>().GetSystemDateTime(ctx),
                         string.Format("{0}获取组织信息错误：{1}！", planName, respinse.ReturnValue), false));
                     return resultList;
                 }
@@ -246,7 +246,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
             // 获取外卖平台账户信息
             string strSql = $@"select FID,FACCOUNTIDENTIFICATION,FACCOUNTKEY,FServerUrl,FMCode,FTakeawayUrl,FOrderIntervalDays,FThirdPlat 
             from T_TALNOVEL_CollectionAccount where FDocumentStatus='C' and FForbidStatus='A' and FENABLESCHEDULE = '1' and FSETTLETYPE ={settleType}";
-            Kingdee.BOS.Orm.DataEntity.DynamicObjectCollection objs = BOS.App.Data.DBUtils.ExecuteDynamicObject(ctx, strSql);
+            Kingdee.BOS.Orm.DataEntity.DynamicObjectCollection objs = Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(ctx, strSql);
             // Only the first matching account is used if several are enabled for the same settle
             // type.
             if (objs != null && objs.Count > 0)
@@ -274,7 +274,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
             return new TakeAwayResponseInfo()
             {
                 FOrgID = orgId,
-                FExecuteTime = BOS.App.ServiceHelper.GetService<ITimeService>().GetSystemDateTime(ctx),
+                FExecuteTime = Kingdee.BOS.App.ServiceHelper.GetService<ITimeService>().GetSystemDateTime(ctx),
                 FDate = date,
                 FStatus = status,
                 FMessage = message
@@ -288,7 +288,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
         {
             List<DateTime> dateList = new List<DateTime>();
             int scInterval = schedule.ExecuteInterval;
-            DateTime now = BOS.App.ServiceHelper.GetService<ITimeService>().GetSystemDateTime(ctx);
+            DateTime now = Kingdee.BOS.App.ServiceHelper.GetService<ITimeService>().GetSystemDateTime(ctx);
 
             // 1.隔日获取外卖平台账户信息（订单间隔天数：1表示昨天、2表示前天、3表示大前天、0表示今天）
             // 2.获取外卖计划任务间隔天数，重新采集可能遗漏的订单
@@ -312,7 +312,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
         /// </summary>
         private void SaveLog(Context ctx, List<TakeAwayResponseInfo> logList)
         {
-            IDBService dbService = ServiceFactory.GetService<IDBService>(ctx);
+            IDBService dbService = Kingdee.BOS.Contracts.ServiceFactory.GetService<IDBService>(ctx);
             // One sequence id is reserved per log entry. The ids and entries are paired by index,
             // so the counts must match.
             List<long> ids = dbService.GetSequenceInt64(ctx, "T_TALNOVEL_WMOrderDownloadLog", logList.Count).ToList();
@@ -335,7 +335,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
             }
 
             // 1800：指定批处理超时时间
-            BOS.App.Data.DBUtils.ExecuteBatchWithTime(ctx, sqlList, sqlList.Count, 1800);
+            Kingdee.BOS.App.Data.DBUtils.ExecuteBatchWithTime(ctx, sqlList, sqlList.Count, 1800);
         }
 
         /// <summary>

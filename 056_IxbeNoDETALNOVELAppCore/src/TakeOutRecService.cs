@@ -12,7 +12,6 @@ using Kingdee.BOS.Core.Metadata.FormElement;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using IxbeNo.DE.Common.BusinessEntity.TALNOVEL;
-using IxbeNo.DE.Common.BusinessEntity.TALNOVEL.PosData;
 using IxbeNo.DE.TALNOVEL.Contracts;
 using IxbeNo.DE.App.Core;
 
@@ -349,9 +348,9 @@ inner join  T_BAS_ASSISTANTDATAENTRY_l tbal on tbal.FENTRYID = p.ftakeoutchannel
             var CurrentOrgId = ctx.CurrentOrganizationInfo.ID;
             // Today in the user's time, with the time part removed by a round trip through the
             // short date string. It is used as both the creation date and the reconciliation date.
-            DateTime t = Convert.ToDateTime(BOS.ServiceHelper.TimeServiceHelper.GetUserDateTime(ctx).ToShortDateString());
+            DateTime t = Convert.ToDateTime(Kingdee.BOS.ServiceHelper.TimeServiceHelper.GetUserDateTime(ctx).ToShortDateString());
             List<DynamicObject> sheetlist = new List<DynamicObject>();
-            FormMetadata meta = BOS.ServiceHelper.MetaDataServiceHelper.Load(ctx, "JALMEREN_TakeOutRecRecord", true) as FormMetadata;
+            FormMetadata meta = Kingdee.BOS.ServiceHelper.MetaDataServiceHelper.Load(ctx, "JALMEREN_TakeOutRecRecord", true) as FormMetadata;
             BusinessInfo dataEntity = meta.BusinessInfo;
             //批量获取单据编码
             List<BillNoInfo> list = common.GetBillNo(ctx, "JALMEREN_TakeOutRecRecord", TakeOutRecInfoList.Count(), null);
@@ -547,9 +546,9 @@ inner join  T_BAS_ASSISTANTDATAENTRY_l tbal on tbal.FENTRYID = p.ftakeoutchannel
         {
             var UserId = ctx.UserId;
             var CurrentOrgId = ctx.CurrentOrganizationInfo.ID;
-            DateTime t = Convert.ToDateTime(BOS.ServiceHelper.TimeServiceHelper.GetUserDateTime(ctx).ToShortDateString());
+            DateTime t = Convert.ToDateTime(Kingdee.BOS.ServiceHelper.TimeServiceHelper.GetUserDateTime(ctx).ToShortDateString());
             List<DynamicObject> sheetlist = new List<DynamicObject>();
-            FormMetadata meta = BOS.ServiceHelper.MetaDataServiceHelper.Load(ctx, "JALMEREN_TakeOutOrderRecRecord", true) as FormMetadata;
+            FormMetadata meta = Kingdee.BOS.ServiceHelper.MetaDataServiceHelper.Load(ctx, "JALMEREN_TakeOutOrderRecRecord", true) as FormMetadata;
             BusinessInfo dataEntity = meta.BusinessInfo;
 
             //批量获取单据编码

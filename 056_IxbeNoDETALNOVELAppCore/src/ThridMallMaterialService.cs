@@ -7,7 +7,6 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FormElement;
-using Kingdee.BOS.Metadata.EntityElement;
 using System;
 using Kingdee.BOS.Log;
 using System.Collections.Generic;
@@ -26,7 +25,7 @@ using Kingdee.BOS.Orm.Metadata.DataEntity;
 using static IxbeNo.DE.TALNOVEL.App.Core.ThridMallMaterialService;
 using Kingdee.BOS.ServiceHelper;
 using IxbeNo.DE.Contracts;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
+using IxbeNo.DE.TALNOVEL.Contracts;
 using System.Security.Cryptography;
 namespace IxbeNo.DE.TALNOVEL.App.Core
 {

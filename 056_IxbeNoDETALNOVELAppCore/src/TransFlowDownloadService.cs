@@ -9,8 +9,6 @@ using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using IxbeNo.DE.TALNOVEL.ServiceHelper;
-using Kingdee.BOS.Orm.Utils;
-using Kingdee.BOS.Core.Parameter;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Log;
 

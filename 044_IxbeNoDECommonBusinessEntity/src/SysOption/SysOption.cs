@@ -18,5 +18,10 @@ namespace IxbeNo.DE.Common.BusinessEntity.SysOption
         public string StringValue { get; set; }
 
         public int TypeId { get; set; }
+
+        /// <summary>
+        /// 参数值类型
+        /// </summary>
+        public SysOptionValueType ValueType { get; set; }
     }
 }

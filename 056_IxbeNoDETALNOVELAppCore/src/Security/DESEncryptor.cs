@@ -5,6 +5,7 @@ using Kingdee.BOS.App;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.ServiceHelper;
+using IxbeNo.DE.Utils;
 
 
 namespace IxbeNo.DE.TALNOVEL.App.Core.Security

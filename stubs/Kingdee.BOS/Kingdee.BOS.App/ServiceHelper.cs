@@ -13,6 +13,7 @@ namespace Kingdee.BOS.App
         private static readonly Dictionary<Type, Func<object>> services = new Dictionary<Type, Func<object>>
         {
             { typeof(ITimeService), () => new Kingdee.BOS.Host.PlatformTimeService() },
+            { typeof(IScheduleBusinessService), () => new Kingdee.BOS.Host.PlatformScheduleService() },
             { typeof(IMetaDataService), () => new Kingdee.BOS.Host.PlatformMetaDataService() },
             { typeof(IViewService), () => new Kingdee.BOS.Host.PlatformViewService() },
             { typeof(ISMSService), () => new Kingdee.BOS.Host.PlatformMessageService() },

@@ -24,6 +24,7 @@ namespace Kingdee.BOS.Contracts
         public static IViewService GetViewService(Context ctx) { return GetService<IViewService>(ctx); }
 
         public static ITimeService GetTimeService(Context ctx) { return GetService<ITimeService>(ctx); }
+        public static IScheduleBusinessService GetScheduleBusinessService(Context ctx) { return GetService<IScheduleBusinessService>(ctx); }
 
         public static void CloseService(object service)
         {

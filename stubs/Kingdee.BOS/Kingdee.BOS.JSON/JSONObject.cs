@@ -76,6 +76,12 @@ namespace Kingdee.BOS.JSON
             return result;
         }
 
+        /// <summary>The object as a T, its properties read from the JSON by name.</summary>
+        public T ConvertToObject<T>()
+        {
+            return JsonConvert.DeserializeObject<T>(ToJSONString());
+        }
+
         public string ToJSONString()
         {
             return JsonConvert.SerializeObject(this);

@@ -13,6 +13,12 @@ namespace Kingdee.BOS.KDHttpUtility
     {
         public static T PostGetJson<T>(string url, Dictionary<string, string> parameters, Dictionary<string, string> headers = null, string contentType = null, int timeout = 30000)
         {
+            return JsonConvert.DeserializeObject<T>(PostGetString(url, parameters, headers, contentType, timeout));
+        }
+
+        /// <summary>The same POST; the reply as text.</summary>
+        public static string PostGetString(string url, Dictionary<string, string> parameters, Dictionary<string, string> headers = null, string contentType = null, int timeout = 30000)
+        {
             using (var client = new TimeoutWebClient(timeout))
             {
                 client.Encoding = Encoding.UTF8;
@@ -20,7 +26,7 @@ namespace Kingdee.BOS.KDHttpUtility
                 var form = new NameValueCollection();
                 if (parameters != null) foreach (var p in parameters) form[p.Key] = p.Value;
                 byte[] reply = client.UploadValues(url, "POST", form);
-                return JsonConvert.DeserializeObject<T>(Encoding.UTF8.GetString(reply));
+                return Encoding.UTF8.GetString(reply);
             }
         }
     }

@@ -11,5 +11,11 @@ namespace Kingdee.BOS.Orm
             var pk = dataEntity.DynamicObjectType.PrimaryKey;
             return dataEntity[pk == null ? "Id" : pk.Name];
         }
+
+        /// <summary>The same; the second argument (the platform's own choice of key form) changes nothing here.</summary>
+        public static object GetPrimaryKeyValue(DynamicObject dataEntity, bool throwOnNull)
+        {
+            return GetPrimaryKeyValue(dataEntity);
+        }
     }
 }

@@ -108,6 +108,11 @@ namespace Kingdee.BOS.ServiceHelper
             return result;
         }
 
+        public static IOperationResult Save(Context ctx, BusinessInfo info, DynamicObject[] dataObjects, string operationNumber)
+        {
+            return Save(ctx, info, dataObjects, null, operationNumber);
+        }
+
         /// <summary>Sets the bills' status to submitted (B).</summary>
         public static IOperationResult Submit(Context ctx, BusinessInfo info, object[] pkArray, string operationNumber, OperateOption option)
         {

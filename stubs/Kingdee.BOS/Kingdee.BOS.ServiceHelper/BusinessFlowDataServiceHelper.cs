@@ -1,12 +1,14 @@
 // Stand-in for the host platform: business flow instances read from the link tables: an entry
 // table T has its links in T_LK (FENTRYID: the row; FSTABLENAME, FSID: the source row), and each
-// source row is followed the same way through its own table's links, as far as they go.
+// source row is followed the same way through its own table's links, as far as they go. A row is
+// pushed when some T_LK names it as a source.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.BusinessEntity.BusinessFlow;
 using Kingdee.BOS.Core.BusinessFlow.ServiceArgs;
+using Kingdee.BOS.Orm;
 
 namespace Kingdee.BOS.ServiceHelper
 {
@@ -27,6 +29,21 @@ namespace Kingdee.BOS.ServiceHelper
                 if (inst.Nodes.Count > 1) result.Add(inst);
             }
             return result;
+        }
+
+        /// <summary>Whether a target row's links (any table's T_LK) name this row of the entity's table as its source.</summary>
+        public static bool IsPush(Context ctx, IsPushArgs args)
+        {
+            var entity = args.BusinessInfo.GetEntity(args.EntityKey);
+            if (entity == null || args.DataEntity == null) return false;
+            var linkTables = DBUtils.ExecuteDynamicObject(ctx, "SELECT TABLE_NAME FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME LIKE '%\\_LK'");
+            foreach (var t in linkTables)
+            {
+                if (DBUtils.ExecuteScalar<long>(ctx, "SELECT COUNT(1) FROM " + t["TABLE_NAME"] + " WHERE FSTABLENAME = @t AND FSID = @id", 0L,
+                    new SqlParam("@t", KDDbType.String, entity.TableName), new SqlParam("@id", KDDbType.Int64, Convert.ToInt64(OrmUtils.GetPrimaryKeyValue(args.DataEntity)))) > 0)
+                    return true;
+            }
+            return false;
         }
 
         private static void AddSources(Context ctx, BusinessFlowInstance inst, RouteTreeNode node, HashSet<string> seen)

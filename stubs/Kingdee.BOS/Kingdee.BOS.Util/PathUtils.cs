@@ -25,6 +25,12 @@ namespace Kingdee.BOS.Util
             return Path.Combine(dir, name);
         }
 
+        /// <summary>The folder's place on the server (made).</summary>
+        public static string GetPhysicalPath(string folder)
+        {
+            return Path.GetDirectoryName(GetPhysicalPath(folder, "x"));
+        }
+
         public static string GetServerPath(string folder, string name)
         {
             return folder + "/" + name;
