@@ -150,6 +150,7 @@ namespace IxbeNo.DE.TALNOVEL.Contracts
                 _mapServer.Add(typeof(IDeviceLicenseService).AssemblyQualifiedName, "IxbeNo.DE.TALNOVEL.App.Core.DeviceLicenseService,IxbeNo.DE.TALNOVEL.App.Core");
                 _mapServer.Add(typeof(IReservationOrderService).AssemblyQualifiedName, "IxbeNo.DE.TALNOVEL.App.Core.ReservationOrderService,IxbeNo.DE.TALNOVEL.App.Core");
                 _mapServer.Add(typeof(IPrintTemplateService).AssemblyQualifiedName, "IxbeNo.DE.TALNOVEL.App.Core.PrintTemplateService,IxbeNo.DE.TALNOVEL.App.Core");
+                _mapServer.Add(typeof(IPredictOrderWizardService).AssemblyQualifiedName, "IxbeNo.DE.TALNOVEL.App.Core.PredictOrderWizardService,IxbeNo.DE.TALNOVEL.App.Core");
             }
         }
 
