@@ -5,14 +5,10 @@ using Kingdee.BOS.JSON;
 using Kingdee.BOS.Orm.DataEntity;
 using IxbeNo.DE.App.Core;
 using IxbeNo.DE.App.Core.Mobile;
-using IxbeNo.DE.Common.BusinessEntity.RedisCache;
 using IxbeNo.DE.Contracts;
 using IxbeNo.DE.Contracts.Mobile;
 using IxbeNo.DE.SCM.Common.BusinessEntity;
-using IxbeNo.DE.SCM.Common.BusinessEntity.Mobile;
-using IxbeNo.DE.SCM.Common.Constant;
 using IxbeNo.DE.SCM.Contracts;
-using IxbeNo.DE.SCM.Contracts.Mobile;
 using System;
 using System.Data;
 using System.Linq;
@@ -50,7 +46,7 @@ namespace IxbeNo.DE.SCM.App.Core
         /// <returns></returns>
         public JSONObject getTasks(TaskArg arg)
         {
-            IMobileOrderLicenseService licenseService = ServiceFactory.GetService<IMobileOrderLicenseService>(ctx);
+            IMobileOrderLicenseService licenseService = IxbeNo.DE.Contracts.ServiceFactory.GetService<IMobileOrderLicenseService>(ctx);
             JSONObject ret = new JSONObject();
             DynamicObjectCollection data = getOrderScheduling(arg);
             if (data.Count > 0)

@@ -123,7 +123,7 @@ namespace IxbeNo.DE.SCM.App.Core
                 return MobileCommonService.WrapError(msg, 1);
             }
 
-            return MobileCommonService.WrapSuccess();
+            return MobileCommonService.WrapSuccess(null);
         }
     }
 

@@ -13,7 +13,6 @@ using IxbeNo.Core.BD.ServiceArgs;
 using IxbeNo.DE.App.Core.Mobile;
 using IxbeNo.DE.SCM.Common.BusinessEntity;
 using IxbeNo.DE.SCM.Common.Core;
-using IxbeNo.SCM.Common.Constant;
 using System.Collections.Generic;
 
 

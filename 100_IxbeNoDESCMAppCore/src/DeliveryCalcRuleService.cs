@@ -8,8 +8,6 @@ using Kingdee.BOS.ServiceFacade.KDServiceFx;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.WebApi.ServicesStub;
 using IxbeNo.DE.SCM.App.Core.Common;
-using IxbeNo.DE.SCM.Common.Organization.NoDal.Model;
-using IxbeNo.DE.SCM.Contracts.Organization;
 using System;
 using System.Collections.Generic;
 using System.Linq;

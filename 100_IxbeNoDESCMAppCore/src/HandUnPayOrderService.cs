@@ -5,7 +5,6 @@ using Kingdee.BOS.JSON;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
-using IxbeNo.DE.Common.BusinessEntity.Const;
 using IxbeNo.DE.SCM.Common;
 using System;
 

@@ -10,7 +10,6 @@ using Kingdee.BOS.Util;
 using Kingdee.BOS.WebApi.ServicesStub;
 using IxbeNo.DE.App.Core.Mobile;
 using IxbeNo.DE.SCM.Common.Core;
-using IxbeNo.SCM.Common.Constant;
 using System;
 using System.Collections.Generic;
 using System.Data;

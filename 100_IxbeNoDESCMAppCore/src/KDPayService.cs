@@ -116,7 +116,7 @@ namespace IxbeNo.DE.SCM.App.Core
         }
 
         private JSONObject CommonRequest(string url, Dictionary<string, object> data, string kdAppId, string kdKey, bool aliH5Pay,
-            string logTitle = "", bool validateResult = true, HttpMethod httpMethod = HttpMethod.POST)
+            string logTitle = "", bool validateResult = true, HttpMethod httpMethod = HttpMethod.Post)
         {
             url = this.GenQueryUrl(url, data, kdAppId, kdKey, aliH5Pay);
             if (url == null)
@@ -126,7 +126,7 @@ namespace IxbeNo.DE.SCM.App.Core
             string response = string.Empty;
             try
             {
-                if (httpMethod == HttpMethod.POST)
+                if (httpMethod == HttpMethod.Post)
                 {
                     response = MobileCommonService.HttpPost(url, null, null);
                 }

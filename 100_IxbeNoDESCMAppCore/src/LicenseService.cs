@@ -78,7 +78,7 @@ namespace IxbeNo.DE.SCM.App.Core
             /*-------------判断用户是否在白名单里面---------------*/
             ICyPermitListService cyPermitListService = ServiceFactory.GetService<ICyPermitListService>(ctx);
             // The whitelist key is the module code joined directly to the user's phone number.
-            bool isPermit = cyPermitListService.isPermitted(ctx, "cloudMobileOrder", $"{licMenuID}{ctx.UserPhone}", out permitListResult);
+            bool isPermit = cyPermitListService.isPermitted(ctx, "cloudMobileOrder", $"{licMenuID}{ctx.UserPhone}", ref permitListResult);
             if (isPermit)
             {
                 CacheUtil.SetCache(ctx.GetAreaCacheKey(), cacheKey, licCacheKey, true, TimeSpan.FromSeconds(CacheExpire));

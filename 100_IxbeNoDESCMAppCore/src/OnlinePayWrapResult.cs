@@ -28,7 +28,7 @@ namespace IxbeNo.DE.SCM.App.Core
                 // Key names such as "wexinJsapi" and "refundOrerId" are the reply contract the
                 // client reads; renaming them changes what it receives.
                 data.Add("wexinJsapi", payResult.WeixinJsapi);
-                return MobileCommonService.WrapSuccess(data, message: payResult.Message);
+                return MobileCommonService.WrapSuccess(data, msg: payResult.Message);
             }
             return MobileCommonService.WrapError(payResult.Message);
         }
@@ -53,7 +53,7 @@ namespace IxbeNo.DE.SCM.App.Core
                 data.Add("transAmt", queryOrderResult.TransAmt);
                 data.Add("kdTransDate", queryOrderResult.TransDate);
                 data.Add("kdTransStatus", queryOrderResult.TransStatus);
-                return MobileCommonService.WrapSuccess(data, message: queryOrderResult.Message);
+                return MobileCommonService.WrapSuccess(data, msg: queryOrderResult.Message);
             }
             return MobileCommonService.WrapError(queryOrderResult.Message);
         }
@@ -75,7 +75,7 @@ namespace IxbeNo.DE.SCM.App.Core
                 data.Add("refundOrerId",refundResult.RefundOrerId);
                 data.Add("transAmt", refundResult.TransAmt);
                 data.Add("kdTransStatus", refundResult.TransStatus);
-                return MobileCommonService.WrapSuccess(data, message: refundResult.Message);
+                return MobileCommonService.WrapSuccess(data, msg: refundResult.Message);
             }
             return MobileCommonService.WrapError(refundResult.Message);
         }
@@ -99,7 +99,7 @@ namespace IxbeNo.DE.SCM.App.Core
                 data.Add("tradeOrderId", queryRefundResult.TradeOrderId);
                 data.Add("transAmt", queryRefundResult.TransAmt);
                 data.Add("kdTransStatus", queryRefundResult.TransStatus);
-                return MobileCommonService.WrapSuccess(data, message: queryRefundResult.Message);
+                return MobileCommonService.WrapSuccess(data, msg: queryRefundResult.Message);
             }
             return MobileCommonService.WrapError(queryRefundResult.Message);
         }

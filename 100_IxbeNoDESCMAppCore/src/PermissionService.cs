@@ -8,7 +8,6 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.WebApi.ServicesStub;
 using IxbeNo.DE.App.Core.Mobile;
-using IxbeNo.SCM.Common.Constant;
 using System;
 using System.Collections.Generic;
 using System.Data;

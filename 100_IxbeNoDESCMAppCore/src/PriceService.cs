@@ -19,13 +19,9 @@ using Kingdee.BOS.Orm;
 using Kingdee.BOS.ServiceHelper.Excel;
 using IxbeNo.SCM.ServiceHelper;
 using IxbeNo.DE.App.Core.Mobile;
-using Kingdee.BOS.Core.App.Base;
 using IxbeNo.Core.SCM.Args;
 using IxbeNo.DE.ServiceHelper;
-using IxbeNo.Core.SCM.SRM.PUR;
-using IxbeNo.DE.App.Core.Mobile.Entity;
 using IxbeNo.DE.Common;
-using IxbeNo.DE.SCM.App.Core.ScmApp.Mobile;
 using Newtonsoft.Json;
 using IxbeNo.DE.Core.Args;
 

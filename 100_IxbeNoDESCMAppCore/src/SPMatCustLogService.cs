@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Kingdee.BOS;
-using Kingdee.BOS.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.Bill;

@@ -5,7 +5,6 @@ using Kingdee.BOS.Core;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using Kingdee.BOS.SqlBuilder;
 using IxbeNo.DE.Contracts;
 using IxbeNo.DE.SCM.ServiceHelper;
 using System;

@@ -10,7 +10,6 @@ using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.Operation;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FieldElement;
-using Kingdee.BOS.Core.Parameters;
 using Kingdee.BOS.Core.SqlBuilder;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.Orm;
@@ -21,7 +20,6 @@ using Kingdee.BOS.Util;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using IxbeNo.Core.SCM.STK;
 using IxbeNo.Core.SCM;
-using IxbeNo.Core.SCM.Common;
 using IxbeNo.DE.Common;
 using IxbeNo.DE.Core;
 using IxbeNo.DE.Contracts;
@@ -35,7 +33,7 @@ using StockCountType = IxbeNo.DE.Core.StockCountType;
 
 namespace IxbeNo.DE.SCM.App.Core
 {
-    public class StockCountService: IStockCountService
+    public class StockCountService: IxbeNo.DE.SCM.Contracts.IStockCountService
     {
         private const string COUNTINPUTBILLTYPE = "10985d2448f14595bd8f5e8df82ba6cf";
         private string STANDGAINBILLTYPE = "8a8d6788913e4de087ca8547fc23af6d";

@@ -8,22 +8,18 @@ using Kingdee.BOS.Resource;
 using Kingdee.BOS.App;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata;
-using IxbeNo.Core.MFG.EntityElement;
 using IxbeNo.DE.App.Core.Mobile;
 using IxbeNo.DE.Contracts.Mobile;
 using Kingdee.BOS.JSON;
 using Kingdee.BOS.Resource;
 using System.Data;
-using IxbeNo.DE.Common.BusinessEntity.Mobile;
 using IxbeNo.Core.BD;
-using IxbeNo.Core.MFG.BPO;
 using IxbeNo.DE.SCM.Common.BusinessEntity;
 using IxbeNo.DE.CentralDistribution.ServiceHelper;
 using IxbeNo.DE.SCM.ServiceHelper;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.Common;
 using IxbeNo.DE.SCM.ServiceHelper;
-using Kingdee.BOS.SqlBuilder;
 
 namespace IxbeNo.DE.SCM.App.Core
 {

@@ -1,3 +1,4 @@
+using Kingdee.BOS.WebApi.ServicesStub;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,16 +14,12 @@ using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.JSON;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using Kingdee.BOS.Context;
 using Kingdee.BOS.App;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.App.Core;
-using Kingdee.BOS.Core.DB;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
-using IxbeNo.DE.App.Core.Common;
 using IxbeNo.DE.App.Core.Mobile;
-using IxbeNo.DE.Core.Utils;
 using IxbeNo.DE.Contracts.Mobile;
 using IxbeNo.DE.Contracts;
 using IxbeNo.DE.Mobile.Common.Core;
@@ -32,17 +29,11 @@ using IxbeNo.SCM.ServiceHelper;
 using IxbeNo.SCM.Contracts;
 using IxbeNo.DE.Common;
 using IxbeNo.DE.SCM.App.Core.Common;
-using IxbeNo.DE.SCM.App.Core.Common.Stock;
 using IxbeNo.DE.SCM.ServiceHelper;
-using IxbeNo.DE.Core.Metadata.ElectronicWorkbench;
-using IxbeNo.DE.SCM.ServiceHelper.Mobile;
 using IxbeNo.DE.ServiceHelper;
 using Kingdee.BOS.ServiceFacade.KDServiceFx;
-using Kingdee.BOS.WebApi.Client;
 using IxbeNo.DE.Common.BusinessEntity;
 
-using Kingdee.BOS.Contracts.WebApi;
-using Kingdee.BOS.WebApi.ServicesStub;
 
 
 namespace IxbeNo.DE.SCM.App.Core

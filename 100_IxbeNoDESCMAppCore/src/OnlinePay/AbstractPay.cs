@@ -1,5 +1,7 @@
 using Kingdee.BOS;
 using Kingdee.BOS.Orm.DataEntity;
+using IxbeNo.DE.SCM.Common.BusinessEntity;
+using System.Web;
 
 namespace IxbeNo.DE.SCM.App.Core.OnlinePay
 {
@@ -20,6 +22,27 @@ namespace IxbeNo.DE.SCM.App.Core.OnlinePay
             {
                 throw new KDException(LogSystem, "获取总部收款账户信息有误，参数为空！");
             }
+        }
+
+        /// <summary>Places the order with the pay platform; each payment class of a pay type gives its own.</summary>
+        public virtual PayResult Pay(Context ctx, PayParameter payParm, HttpContext httpContext)
+        {
+            throw new KDException(LogSystem, GetType().Name + "不支持下单支付！");
+        }
+
+        public virtual QueryOrderResult QueryOrder(Context ctx, QueryOrderParameter queryParm, HttpContext httpContext)
+        {
+            throw new KDException(LogSystem, GetType().Name + "不支持查询订单！");
+        }
+
+        public virtual RefundResult Refund(Context ctx, RefundParameter refundParm, HttpContext httpContext)
+        {
+            throw new KDException(LogSystem, GetType().Name + "不支持退款！");
+        }
+
+        public virtual QueryRefundResult QueryRefund(Context ctx, QueryRefundParameter queryParm, HttpContext httpContext)
+        {
+            throw new KDException(LogSystem, GetType().Name + "不支持退款查询！");
         }
     }
 }

@@ -376,15 +376,15 @@ namespace IxbeNo.DE.SCM.App.Core.OnlinePay
         protected string GetAppName(MobileAppType mobileAppType)
         {
             string appName = string.Empty;
-            if (mobileAppType == MobileAppType.YZJHTML5App)
+            if (mobileAppType == MobileAppType.CloudHub)
             {
                 appName = "云之家";
             }
-            else if (mobileAppType == MobileAppType.WEWORKHTML5App)
+            else if (mobileAppType == MobileAppType.CompanyWeChat)
             {
                 appName = "企业微信";
             }
-            else if (mobileAppType == MobileAppType.DINGTaLKHTML5App)
+            else if (mobileAppType == MobileAppType.DingTalk)
             {
                 appName = "钉钉";
             }
@@ -403,30 +403,30 @@ namespace IxbeNo.DE.SCM.App.Core.OnlinePay
             string appId = string.Empty;
             if (os.ToUpper() == "ANDROID")
             {
-                if (mobileAppType == MobileAppType.YZJHTML5App)
+                if (mobileAppType == MobileAppType.CloudHub)
                 {
                     appId = "com.kdweibo.client";
                 }
-                else if (mobileAppType == MobileAppType.WEWORKHTML5App)
+                else if (mobileAppType == MobileAppType.CompanyWeChat)
                 {
                     appId = "com.tencent.wework";
                 }
-                else if (mobileAppType == MobileAppType.DINGTaLKHTML5App)
+                else if (mobileAppType == MobileAppType.DingTalk)
                 {
                     appId = "com.alibaba.android.rimet";
                 }
             }
             else if (os.ToUpper() == "IOS")
             {
-                if (mobileAppType == MobileAppType.YZJHTML5App)
+                if (mobileAppType == MobileAppType.CloudHub)
                 {
                     appId = "com.kdweibo.client";
                 }
-                else if (mobileAppType == MobileAppType.WEWORKHTML5App)
+                else if (mobileAppType == MobileAppType.CompanyWeChat)
                 {
                     appId = "com.tencent.ww";
                 }
-                else if (mobileAppType == MobileAppType.DINGTaLKHTML5App)
+                else if (mobileAppType == MobileAppType.DingTalk)
                 {
                     appId = "com.laiwang.DingTalk";
                 }

@@ -17,7 +17,7 @@ namespace IxbeNo.DE.SCM.App.Core.OnlinePay
     /// </summary>
     public class KDWXH5Pay: BaseKDPay
     {
-        public override PayResult Pay(BOS.Context ctx, PayParameter payParm, HttpContext httpContext)
+        public override PayResult Pay(Kingdee.BOS.Context ctx, PayParameter payParm, HttpContext httpContext)
         {
             var orgId = payParm.OrgId;
             var settleTypeId = payParm.SettleTypeId;

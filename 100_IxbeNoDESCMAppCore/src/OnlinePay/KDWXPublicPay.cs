@@ -23,11 +23,11 @@ namespace IxbeNo.DE.SCM.App.Core.OnlinePay
             object openIdValue = httpContext.Session["openId"];
             string openId = openIdValue != null ? openIdValue.ToString() : string.Empty;
             if (string.IsNullOrWhiteSpace(openId))
-                throw new BOS.KDException(LogSystem, "缺少openId，无法进行支付，请重新进入本应用");
+                throw new Kingdee.BOS.KDException(LogSystem, "缺少openId，无法进行支付，请重新进入本应用");
            
             string wxAppId = System.Convert.ToString(httpContext.Session["wxAppId"]);
             if(string.IsNullOrWhiteSpace(wxAppId))
-                throw new BOS.KDException(LogSystem, "缺少wxAppId，无法进行支付，请重新进入本应用");
+                throw new Kingdee.BOS.KDException(LogSystem, "缺少wxAppId，无法进行支付，请重新进入本应用");
 
             var orgId = payParm.OrgId;
             var settleTypeId = payParm.SettleTypeId;
@@ -39,7 +39,7 @@ namespace IxbeNo.DE.SCM.App.Core.OnlinePay
             // Ordinal, case-sensitive match; the session app id must equal the account's sub-app
             // id exactly or the openId belongs to another account.
             if(!wxAppId.Equals(subAppId,StringComparison.Ordinal))
-                throw new BOS.KDException(LogSystem, "总部收款账户配置的微信公众号与登录的微信公众号不一致");
+                throw new Kingdee.BOS.KDException(LogSystem, "总部收款账户配置的微信公众号与登录的微信公众号不一致");
 
             var requestData = this.GetPayRequestData(httpContext, payParm, subAppId, openId);
             var redirectUrl = this.GetRequestUrl(KDPayOriginUrl, PayRelativeUri, requestData, payId, paySecret);
@@ -88,15 +88,15 @@ namespace IxbeNo.DE.SCM.App.Core.OnlinePay
             string number = ((object)receiptAccount["FNumber"]).ToString();
             if (string.IsNullOrWhiteSpace(Convert.ToString(receiptAccount["FPayId"])))
             {
-                throw new BOS.KDException(LogSystem, $"总部收款账户{number}没有设置金蝶支付AppId");
+                throw new Kingdee.BOS.KDException(LogSystem, $"总部收款账户{number}没有设置金蝶支付AppId");
             }
             if (string.IsNullOrWhiteSpace(Convert.ToString(receiptAccount["FPaySecret"])))
             {
-                throw new BOS.KDException(LogSystem, $"总部收款账户{number}没有设置金蝶支付Key");
+                throw new Kingdee.BOS.KDException(LogSystem, $"总部收款账户{number}没有设置金蝶支付Key");
             }
             if (string.IsNullOrWhiteSpace(Convert.ToString(receiptAccount["FSubAppId"])))
             {
-                throw new BOS.KDException(LogSystem, $"总部收款账户{number}没有设置微信公众号");
+                throw new Kingdee.BOS.KDException(LogSystem, $"总部收款账户{number}没有设置微信公众号");
             }
         }
 

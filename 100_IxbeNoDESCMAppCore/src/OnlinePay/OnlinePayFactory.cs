@@ -18,19 +18,19 @@ namespace IxbeNo.DE.SCM.App.Core.OnlinePay
             AbstractPay onlinePay = (AbstractPay)null;
             switch (payType)
             {
-                case PayType.ALIPAY_H5:
+                case PayType.AliH5:
                     onlinePay = (AbstractPay)new KDAliH5Pay();
                     break;
-                case PayType.WX_H5:
+                case PayType.WXH5:
                     onlinePay = (AbstractPay)new KDWXH5Pay();
                     break;
-                case PayType.WX_PUBLIC:
+                case PayType.WXPublic:
                     onlinePay = (AbstractPay)new KDWXPublicPay();
                     break;
-                case PayType.WX_MINIPROGRAM:
+                case PayType.WXMiniProgram:
                     onlinePay = (AbstractPay)new KDWXMiniProgramPay();
                     break;
-                case PayType.OTHER:
+                case PayType.OtherOnlinePay:
                     // Throws before reflection when the settlement type is missing, not audited,
                     // forbidden, or has no plugin name.
                     string str1 = OnlinePayFactory.LoadPluginConfig(ctx, settleTypeId);

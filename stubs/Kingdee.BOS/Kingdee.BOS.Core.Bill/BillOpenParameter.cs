@@ -8,5 +8,10 @@ namespace Kingdee.BOS.Core.Bill
     public class BillOpenParameter : DynamicFormOpenParameter
     {
         public BillOpenParameter(string formId, string parentPageId) : base(formId, parentPageId) { }
+
+        /// <summary>The group (list tree node) a new bill is made in.</summary>
+        public string GroupId { get; set; }
+        /// <summary>The parent bill's id, for a child bill.</summary>
+        public long ParentId { get; set; }
     }
 }

@@ -8,5 +8,7 @@ namespace Kingdee.BOS.Core.Bill
     {
         /// <summary>The kind of client the bill is shown in.</summary>
         Kingdee.BOS.ClientType ClientType { get; }
+        /// <summary>Releases the network control (concurrent edit locks) the view took; the stand-in takes none.</summary>
+        void CommitNetworkCtrl();
     }
 }

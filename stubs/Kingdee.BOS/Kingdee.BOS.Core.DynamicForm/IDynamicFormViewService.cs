@@ -10,5 +10,9 @@ namespace Kingdee.BOS.Core.DynamicForm
         void CustomEvents(string key, string eventName, string eventArgs);
         void MainBarItemClick(string key);
         void LoadData();
+        /// <summary>Sets a field's value as an entry in the form would.</summary>
+        void UpdateValue(string key, int row, object value);
+        /// <summary>Sets a base data field by its id.</summary>
+        void SetItemValueByID(string key, object id, int row);
     }
 }

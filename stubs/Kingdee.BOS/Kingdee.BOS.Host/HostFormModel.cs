@@ -241,6 +241,11 @@ namespace Kingdee.BOS.Host
         }
 
         /// <summary>Inserts the given row (a new one when null) at the position, which becomes the current row.</summary>
+        public void CreateNewEntryRow(Entity entity, int row)
+        {
+            CreateNewEntryRow(entity, row, null);
+        }
+
         public void CreateNewEntryRow(Entity entity, int row, DynamicObject rowData)
         {
             var rows = GetEntityDataObject(entity);

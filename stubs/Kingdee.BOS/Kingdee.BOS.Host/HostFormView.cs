@@ -223,6 +223,20 @@ namespace Kingdee.BOS.Host
         }
 
         /// <summary>The host would run the field's update services (metadata formulas); the stand-in has none and records the call.</summary>
+        public void UpdateValue(string key, int row, object value)
+        {
+            Model.SetValue(key, value, row);
+        }
+
+        public void SetItemValueByID(string key, object id, int row)
+        {
+            Model.SetItemValueByID(key, id, row);
+        }
+
+        public void CommitNetworkCtrl()
+        {
+        }
+
         public void InvokeFieldUpdateService(string key, int row)
         {
             Record("field update service", key + "[" + row + "]");

@@ -16,7 +16,7 @@ namespace Kingdee.BOS.JSON
             return JsonConvert.SerializeObject(value, Settings);
         }
 
-        public static T DeserializeObject<T>(string json)
+        public static T DeserializeObject<T>(this string json)
         {
             return JsonConvert.DeserializeObject<T>(json);
         }

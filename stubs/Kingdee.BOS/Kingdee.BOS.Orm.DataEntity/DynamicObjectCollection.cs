@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 
 namespace Kingdee.BOS.Orm.DataEntity
@@ -38,6 +39,14 @@ namespace Kingdee.BOS.Orm.DataEntity
         {
             DeleteRows.AddRange(this);
             base.ClearItems();
+        }
+
+        /// <summary>Puts the rows in the order of their keys (the comparer's, or the keys' own).</summary>
+        public void Sort<TKey>(Func<DynamicObject, TKey> keySelector, IComparer<TKey> comparer)
+        {
+            var sorted = this.OrderBy(keySelector, comparer ?? Comparer<TKey>.Default).ToList();
+            Items.Clear();
+            foreach (var row in sorted) Items.Add(row);
         }
     }
 }

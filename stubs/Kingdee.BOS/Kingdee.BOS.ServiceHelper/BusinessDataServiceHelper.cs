@@ -20,11 +20,11 @@ namespace Kingdee.BOS.ServiceHelper
     {
         /// <summary>The header rows as objects of the form: the key, and each field's column under the
         /// field's property (a base data field holds its object).</summary>
-        public static DynamicObject[] Load(Context ctx, string formId, List<SelectorItemInfo> selector, OQLFilter filter)
+        public static DynamicObject[] Load(Context ctx, string formId, IEnumerable<SelectorItemInfo> selector, OQLFilter filter)
         {
             BusinessInfo info = MetaDataServiceHelper.Load(ctx, formId).BusinessInfo;
             Entity head = Head(info);
-            string cols = selector == null || selector.Count == 0
+            string cols = selector == null || !selector.Any()
                 ? "*"
                 : string.Join(",", new[] { head.EntryPkFieldName }.Concat(selector.Select(s => ColumnOf(head, s.Key))).Distinct());
             return Query(ctx, cols, head.TableName, filter == null ? null : filter.ToFilterString(), null).Select(row =>
@@ -91,12 +91,22 @@ namespace Kingdee.BOS.ServiceHelper
             return Load(ctx, pkArray, type);
         }
 
+        public static DynamicObject[] LoadFromCache(Context ctx, string formId, List<SelectorItemInfo> selector, OQLFilter filter)
+        {
+            return Load(ctx, formId, selector, filter);
+        }
+
+        /// <summary>The host drops these entities from its data cache; the stand-in keeps none.</summary>
+        public static void ClearCache(Context ctx, DynamicObjectType type, object[] pkArray)
+        {
+        }
+
         public static IOperationResult Draft(Context ctx, BusinessInfo info, DynamicObject dataObject, OperateOption option, string operationNumber)
         {
             return Write(ctx, info, dataObject, option);
         }
 
-        public static IOperationResult Save(Context ctx, BusinessInfo info, DynamicObject dataObject, OperateOption option, string operationNumber)
+        public static IOperationResult Save(Context ctx, BusinessInfo info, DynamicObject dataObject, OperateOption option = null, string operationNumber = "")
         {
             return Write(ctx, info, dataObject, option);
         }

@@ -20,5 +20,11 @@ namespace Kingdee.BOS.ServiceHelper
                 new SqlParam("@type", KDDbType.String, bizRelationTypeId), new SqlParam("@org", KDDbType.String, orgId))
                 .Select(o => o["FORGID"]).ToArray();
         }
+
+        /// <summary>The same by ids; the last flag (default relations only) is not told apart.</summary>
+        public static object[] GetOrgByBizRelationship(Context ctx, long orgId, long bizRelationTypeId, bool isPositive, bool isDefault)
+        {
+            return GetOrgByBizRelationship(ctx, orgId.ToString(), bizRelationTypeId.ToString(), isPositive);
+        }
     }
 }

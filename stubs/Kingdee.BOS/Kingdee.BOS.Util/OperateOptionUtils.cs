@@ -11,6 +11,11 @@ namespace Kingdee.BOS.Util
             option.SetVariableValue("IgnoreWarning", ignore);
         }
 
+        public static void SetNotShowConfirmInfo(this OperateOption option, bool notShow)
+        {
+            option.SetVariableValue("NotShowConfirmInfo", notShow);
+        }
+
         public static void SetIgnoreScopeValidateFlag(OperateOption option, bool ignore)
         {
             option.SetVariableValue("IgnoreScopeValidateFlag", ignore);

@@ -23,6 +23,8 @@ namespace Kingdee.BOS
         public long UserId { get; set; }
         public string UserName { get; set; }
         public string UserToken { get; set; }
+        /// <summary>The signed-in user's mobile phone number.</summary>
+        public string UserPhone { get; set; }
         public string ServerUrl { get; set; }
         public string IpAddress { get; set; }
         public string ComputerName { get; set; }
@@ -73,6 +75,11 @@ namespace Kingdee.BOS
     {
         public string appid { get; set; }
         public string eid { get; set; }
+        /// <summary>The user's id in the third-party app (a mini program's openId).</summary>
+        public string thirdUserId { get; set; }
+        /// <summary>The third-party app's (suite's) own app id.</summary>
+        public string suiteid { get; set; }
+        public string accesstoken { get; set; }
     }
 
     /// <summary>An organisation of the user's organisation list.</summary>

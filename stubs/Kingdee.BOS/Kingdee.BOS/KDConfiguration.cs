@@ -13,5 +13,11 @@ namespace Kingdee.BOS
 
         /// <summary>The address of the cloud platform's open API (appSettings "MCloudOpenAPI").</summary>
         public string MCloudOpenAPI { get { return ConfigurationManager.AppSettings["MCloudOpenAPI"] ?? string.Empty; } }
+
+        /// <summary>A host setting (appSettings) by its key; null when the settings hold none.</summary>
+        public string GetAppSettingItemValue(string key)
+        {
+            return ConfigurationManager.AppSettings[key];
+        }
     }
 }
