@@ -1,5 +1,4 @@
 using Kingdee.BOS.Core.SqlBuilder;
-using Kingdee.BOS.DataEntity.Metadata.EntityElement;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;

@@ -2,7 +2,6 @@ using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper; 
 using IxbeNo.DE.Common.BusinessEntity;
-using IxbeNo.DE.Common.BusinessEntity.Cloud;
 
 namespace IxbeNo.DE.Dining.Business.PlugIn
 {

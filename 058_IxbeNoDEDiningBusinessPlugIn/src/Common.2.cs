@@ -12,7 +12,6 @@ using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
-using IxbeNo.Core.MFG;
 using IxbeNo.DE.Common;
 using IxbeNo.DE.Core;
 using IxbeNo.DE.Core.PlugIn;

@@ -28,7 +28,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
 
         public override void AfterCreateNewData(EventArgs e)
         {
-            View.OpenParameter.Status = BOS.Core.Metadata.OperationStatus.ADDNEW;
+            View.OpenParameter.Status = Kingdee.BOS.Core.Metadata.OperationStatus.ADDNEW;
             base.AfterCreateNewData(e);
         }
         public override void AfterBindData(EventArgs e)

@@ -18,12 +18,10 @@ using IxbeNo.SCM.Business;
 using IxbeNo.Core.SCM.Args;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FieldElement;
-using Kingdee.BOS.Core.Metadata.BusinessElement;
 using IxbeNo.DE.TALNOVEL.ServiceHelper;
 using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.JSON;
 using Kingdee.BOS.Core.List.PlugIn.Args;
-using IxbeNo.DE.Core.ControlExt;
 using IxbeNo.DE.Core.PlugIn;
 using Kingdee.BOS.Resource;
 

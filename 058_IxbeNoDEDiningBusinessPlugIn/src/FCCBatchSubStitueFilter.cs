@@ -7,7 +7,6 @@ using Kingdee.BOS.Core.CommonFilter.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
-using IxbeNo.Core.MFG.Utils;
 using Kingdee.BOS.Core.CommonFilter;
 
 namespace IxbeNo.DE.Dining.Business.PlugIn

@@ -32,7 +32,6 @@ using IxbeNo.DE.Core;
 using IxbeNo.BD.ServiceHelper;
 using IxbeNo.Core.BD;
 using IxbeNo.Core.BD.ServiceArgs;
-using IxbeNo.Core.MFG.EntityHelper;
 using IxbeNo.DE.GM.ServiceHelper;
 using Kingdee.BOS.ServiceHelper;
 
@@ -154,7 +153,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 {
                     long materialId = Convert.ToInt64(item["Materialid_Id"]);
                     long unitId = Convert.ToInt64(item["UnitID_Id"]);
-                    decimal price = K3.DE.GM.ServiceHelper.CateringMealServiceHelper.GetPrice(Context, orgId, materialId, unitId);
+                    decimal price = IxbeNo.DE.GM.ServiceHelper.CateringMealServiceHelper.GetPrice(Context, orgId, materialId, unitId);
                     // Row cost is unit price times quantity. Only ordered rows add to the food
                     // cost, while substitutes still show their own price and cost.
                     decimal costPrice = price * Convert.ToDecimal(item["Qty"]);
@@ -233,7 +232,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 {
                     long useOrgId = Convert.ToInt64(((DynamicObject)this.View.Model.GetValue("FUSEORGID"))["Id"]);//使用组织
 
-                    bool ifcanAlterDefault = K3.DE.TALNOVEL.ServiceHelper.FoodCostCardServiceHelper.ifCanAlterInformation(Context, "DE_TALNOVEL_FoodMaterialList", "FIsDefault", useOrgId);
+                    bool ifcanAlterDefault = IxbeNo.DE.TALNOVEL.ServiceHelper.FoodCostCardServiceHelper.ifCanAlterInformation(Context, "DE_TALNOVEL_FoodMaterialList", "FIsDefault", useOrgId);
 
                     if (!ifcanAlterDefault)
                     {
@@ -277,7 +276,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                                     // The default is set on the server for this use organization
                                     // and food before the card is saved again. Only FIsDefault is
                                     // refreshed in the view.
-                                    K3.DE.TALNOVEL.ServiceHelper.FoodCostCardServiceHelper.setDefault(Context, useOrgId, foodId, FId);
+                                    IxbeNo.DE.TALNOVEL.ServiceHelper.FoodCostCardServiceHelper.setDefault(Context, useOrgId, foodId, FId);
 
                                     BusinessDataServiceHelper.Save(Context, this.View.BusinessInfo, dyobj);
 
@@ -496,7 +495,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                         // The unit comes from the first materialProduce row of the material, so a
                         // material with no such row would fail at this index.
                         long iUnitId = Convert.ToInt64((materialId["materialProduce"] as DynamicObjectCollection)[0]["BomUnitid_id"]);
-                        Decimal price = K3.DE.TALNOVEL.ServiceHelper.FoodCostCardServiceHelper.GetPrice(this.Context, iMaterialId, iUnitId);
+                        Decimal price = IxbeNo.DE.TALNOVEL.ServiceHelper.FoodCostCardServiceHelper.GetPrice(this.Context, iMaterialId, iUnitId);
                         this.Model.SetValue("FBaseRefCost", price, e.Row);//基本参考成本
                     break;
                 case "FOrderGoods":
@@ -838,7 +837,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 int tmpRow = row;
                 try
                 {
-                    K3.DE.ServiceHelper.CommonServiceHelper.DoDataLookUpSetValueBatch(Context, this.View, e.FieldKey, "", ref tmpRow, e.SelectRows);
+                    IxbeNo.DE.ServiceHelper.CommonServiceHelper.DoDataLookUpSetValueBatch(Context, this.View, e.FieldKey, "", ref tmpRow, e.SelectRows);
                 }
                 finally
                 {
@@ -1105,7 +1104,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             List<long> ids = filterSelItems.Select(p => DE.Common.CommonExpand.GetDynamicValue<long>(p, "Id")).ToList();
             // When any row is selected, substitution is allowed only in the create organization,
             // because the first condition is true before hasAlloteEntry is reached.
-            if (ids.Count != 0 || K3.DE.TALNOVEL.ServiceHelper.FoodCostCardServiceHelper.hasAlloteEntry(this.Context, ids))
+            if (ids.Count != 0 || IxbeNo.DE.TALNOVEL.ServiceHelper.FoodCostCardServiceHelper.hasAlloteEntry(this.Context, ids))
             {
                 if (ValidateIsInCreateOrgId() == false)
                 {

@@ -12,7 +12,6 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
-using IxbeNo.DE.Common.BusinessEntity.TALNOVEL.Scheduled;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

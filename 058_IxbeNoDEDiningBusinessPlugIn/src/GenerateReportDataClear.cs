@@ -11,7 +11,6 @@ using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
-using IxbeNo.Core.MFG.EntityHelper;
 using System.ComponentModel;
 using System.Collections.Generic;
 

@@ -7,7 +7,6 @@ using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.Core;
-using IxbeNo.Core.MFG.EntityHelper;
 using IxbeNo.DE.TALNOVEL.ServiceHelper;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

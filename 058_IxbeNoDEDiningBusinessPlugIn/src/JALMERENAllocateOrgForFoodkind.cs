@@ -11,8 +11,6 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.Web.Form;
-using Kingdee.BOS.Web.List;
 
 namespace IxbeNo.DE.Dining.Business.PlugIn
 {

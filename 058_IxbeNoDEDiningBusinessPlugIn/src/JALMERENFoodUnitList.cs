@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using Kingdee.BOS.App.Data;
-using Kingdee.BOS.DataEntity.Entity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS;
 using Kingdee.BOS.Core.List;
@@ -17,7 +16,6 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
 using Kingdee.BOS.Core.CommonFilter;
-using IxbeNo.Core.MFG.EnumConst;
 using IxbeNo.DE.Core;
 using Kingdee.BOS.Core.List.PlugIn.Args;
 

@@ -3,7 +3,6 @@ using Kingdee.BOS.Mobile.PlugIn.Args;
 using IxbeNo.DE.Common;
 using IxbeNo.DE.Core.Mobile;
 using IxbeNo.DE.ServiceHelper.Mobile;
-using IxbeNo.SCM.Mobile.Business.PlugIn;
 using System;
 using System.ComponentModel;
 

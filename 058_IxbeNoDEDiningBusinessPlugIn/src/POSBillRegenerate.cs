@@ -310,7 +310,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         /// </summary>
         /// <param name="ctx"></param>
         /// <returns></returns>
-        protected List<Kingdee.BOS.Core.Metadata.EnumItem> GetOrganization(BOS.Context ctx)
+        protected List<Kingdee.BOS.Core.Metadata.EnumItem> GetOrganization(Kingdee.BOS.Context ctx)
         {
 
             List<EnumItem> listEnum = new List<EnumItem>();

@@ -74,13 +74,13 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 var loginMessage = string.Empty;
                 // An empty or whitespace token means the portal login failed. loginMessage is
                 // shown and nothing is posted.
-                string token = YunDianTongPosOnlineServiceHelper.GetPortalToken(this.Context, platformParameter, out loginMessage);
+                string token = YunDianTongPosOnlineServiceHelper.GetPortalToken(this.Context, platformParameter, ref loginMessage);
                 if (string.IsNullOrWhiteSpace(token))
                 {
                     this.View.ShowErrMessage(loginMessage, "");
                     return;
                 }
-                if (YunDianTongPosOnlineServiceHelper.PostRoom(this.Context, selectPKIds, token, platformParameter, out message))
+                if (YunDianTongPosOnlineServiceHelper.PostRoom(this.Context, selectPKIds, token, platformParameter, ref message))
                 {
                     // Status 1 is written only after PostRoom returns true. A failed post or an
                     // exception leaves the stored status as it was.

@@ -14,6 +14,7 @@ using IxbeNo.DE.Common;
 using IxbeNo.DE.Common.BusinessEntity.CRM;
 using IxbeNo.DE.Core.O2O;
 using IxbeNo.DE.ServiceHelper;
+using IxbeNo.DE.TALNOVEL.ServiceHelper;
 
 namespace IxbeNo.DE.Dining.Business.PlugIn
 {
@@ -254,13 +255,13 @@ CONVERT(VARCHAR(100),GETDATE(), 8) BETWEEN CONVERT(VARCHAR(100),STARTTIME, 8) AN
             {
                 var platformParameter = CommonServiceHelper.GetPlatformAccessParameter(this.Context);
                 var loginMessage = string.Empty;
-                string token = YunDianTongPosOnlineServiceHelper.GetPortalToken(this.Context, platformParameter, out loginMessage);
+                string token = YunDianTongPosOnlineServiceHelper.GetPortalToken(this.Context, platformParameter, ref loginMessage);
                 if (string.IsNullOrWhiteSpace(token))
                 {
                     this.View.ShowErrMessage(loginMessage, "");
                     return;
                 }
-                if (YunDianTongPosOnlineServiceHelper.PostRoomType(this.Context, selectPKIds, token, platformParameter, out message))
+                if (YunDianTongPosOnlineServiceHelper.PostRoomType(this.Context, selectPKIds, token, platformParameter, ref message))
                 {
                     // Only the platform flag in POS_RoomType is updated. Rooms belonging to these
                     // types keep their own status.

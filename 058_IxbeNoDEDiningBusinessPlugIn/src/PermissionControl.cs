@@ -22,7 +22,6 @@ using Kingdee.BOS.KDThread;
 using IxbeNo.DE.ServiceHelper;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.App;
-using Kingdee.BOS.Core.Metadata.ElementService;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Core.Permission;

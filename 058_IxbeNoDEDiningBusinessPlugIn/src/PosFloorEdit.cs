@@ -1,4 +1,3 @@
-using IxbeNo.SCM.Mobile.Business.PlugIn;
 using System.ComponentModel;
 
 namespace IxbeNo.DE.Dining.Business.PlugIn

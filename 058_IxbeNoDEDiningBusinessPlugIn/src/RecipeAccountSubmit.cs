@@ -11,7 +11,6 @@ using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.Common.BusinessEntity.TALNOVEL;
 using IxbeNo.DE.Core;
-using IxbeNo.DE.Core.ServiceArgs;
 using IxbeNo.DE.TALNOVEL.ServiceHelper;
 using System;
 using System.Collections.Generic;
@@ -78,12 +77,12 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                         }
                         else
                         {
-                            BOS.Log.Logger.Error("访问O2O餐饮业务子系统服务域名接口", apiPublicSerUrl.message);
+                            Kingdee.BOS.Log.Logger.Error("访问O2O餐饮业务子系统服务域名接口", apiPublicSerUrl.message);
                         }
                     }
                     catch (System.Exception ex)
                     {
-                        BOS.Log.Logger.Error("访问O2O餐饮业务子系统服务域名接口", ex.Message);
+                        Kingdee.BOS.Log.Logger.Error("访问O2O餐饮业务子系统服务域名接口", ex.Message);
                     }
                     //根据提取的收款账户域名 保存到收款账户
                     if (!string.IsNullOrEmpty(FPayServiceOpenUrl))
@@ -157,7 +156,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             }
             try
             {
-                PayWaterEntity qrcodeInfo = BOS.KDHttpUtility.Get.GetJson<PayWaterEntity>(uri);
+                PayWaterEntity qrcodeInfo = Kingdee.BOS.KDHttpUtility.Get.GetJson<PayWaterEntity>(uri);
                 if (qrcodeInfo.code == "9001")
                 {
                     resukt = true;
@@ -166,7 +165,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             catch (Exception ex)
             {
                 resukt = true;
-                BOS.Log.Logger.Error("访问O2O餐饮业务子系统服务域名接口", ex.Message);
+                Kingdee.BOS.Log.Logger.Error("访问O2O餐饮业务子系统服务域名接口", ex.Message);
             }
             return resukt;
         }

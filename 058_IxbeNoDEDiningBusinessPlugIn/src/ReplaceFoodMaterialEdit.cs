@@ -20,15 +20,12 @@ using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.Bill.PlugIn.Args;
 using Kingdee.BOS.Core.List.PlugIn.Args;
 using IxbeNo.DE.TALNOVEL.ServiceHelper;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Bill;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Core.DynamicForm.Operation;
-using Kingdee.BOS.DataEntity.CustomValidator;
-using Kingdee.BOS.Web.Import;
 using Kingdee.BOS.Cache;
 using IxbeNo.DE.Dining.Business.PlugIn;
 

@@ -14,7 +14,7 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn;
 namespace IxbeNo.DE.Dining.Business.PlugIn
 {
     [Description("门店预订单表单插件"), HotUpdate]
-    public class ReservationOrderEdit : K3.DE.Core.PlugIn.AbstractMDIBillPlugIn
+    public class ReservationOrderEdit : IxbeNo.DE.Core.PlugIn.AbstractMDIBillPlugIn
     {
         private const string CUST_FORMID = "CRM_GUEST";
 
@@ -101,7 +101,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             {
                 try
                 {
-                    BOS.Log.Logger.Info("ReserveEdit(req)", e.WebContext.RequestDTO.ToString());
+                    Kingdee.BOS.Log.Logger.Info("ReserveEdit(req)", e.WebContext.RequestDTO.ToString());
                 }
                 catch (Exception ex)
                 {

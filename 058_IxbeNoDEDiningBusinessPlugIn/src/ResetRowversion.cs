@@ -18,16 +18,12 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.ServiceHelper;
-using IxbeNo.Core.MFG.PLN;
-using IxbeNo.Core.MFG.ProNew;
 using System.Text;
 using Kingdee.BOS.Core.CommonFilter;
 using IxbeNo.DE.ServiceHelper;
 using Kingdee.BOS.App;
 using Kingdee.BOS.Core.Permission;
-using Kingdee.BOS.Core.DynamicForm.Parameter;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
-using Kingdee.BOS.Core.Filter;
 using Kingdee.BOS.Core.SqlBuilder;
 using Kingdee.BOS.Resource;
 

@@ -30,10 +30,7 @@ using Kingdee.BOS.Core.Permission;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
 using Kingdee.BOS.Core.DynamicForm.Operation;
-using Kingdee.BOS.Core.Filter;
 using System.Data.Common;
-using Kingdee.BOS.Mobile.DbHelp;
-using Kingdee.BOS.Orm.Utils;
 using Kingdee.BOS.Resource;
 
 namespace IxbeNo.DE.Dining.Business.PlugIn

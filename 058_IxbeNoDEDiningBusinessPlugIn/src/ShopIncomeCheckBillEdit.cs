@@ -16,7 +16,6 @@ using Kingdee.BOS.Core.Bill.PlugIn;
 using System.Data;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using IxbeNo.Core.MFG.EntityHelper;
 
 namespace IxbeNo.DE.Dining.Business.PlugIn
 {

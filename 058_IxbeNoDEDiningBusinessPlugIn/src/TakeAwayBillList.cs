@@ -13,7 +13,6 @@ using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Core.Validation;
 using IxbeNo.DE.Common;
-using IxbeNo.DE.Common.BusinessEntity.Common;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.App;
 using Kingdee.BOS.ServiceHelper;

@@ -14,7 +14,6 @@ using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.Business;
 using IxbeNo.DE.Common;
-using IxbeNo.DE.Common.BusinessEntity.Common;
 using IxbeNo.DE.Contracts;
 using IxbeNo.DE.TALNOVEL.ServiceHelper;
 using System;

@@ -23,7 +23,6 @@ using IxbeNo.DE.TALNOVEL.ServiceHelper;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Util;
-using Kingdee.BOS.Core.Metadata.Operate;
 
 namespace IxbeNo.DE.Dining.Business.PlugIn
 {

@@ -11,7 +11,6 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using IxbeNo.Core.BD;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
 using Kingdee.BOS.App.Data;
 using IxbeNo.DE.Business;
 using IxbeNo.DE.Core.PlugIn;

@@ -12,9 +12,7 @@ using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.VerificationHelper;
 using IxbeNo.DE.Core;
-using IxbeNo.DE.Core.Common.TYPE;
 using IxbeNo.DE.Core.PlugIn;
-using IxbeNo.DE.ServiceHelper.DE;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -32,7 +30,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         /// 按钮事件
         /// </summary>
         /// <param name="e"></param>
-        public override void ButtonClick(BOS.Core.DynamicForm.PlugIn.Args.ButtonClickEventArgs e)
+        public override void ButtonClick(Kingdee.BOS.Core.DynamicForm.PlugIn.Args.ButtonClickEventArgs e)
         {
             string key = e.Key.ToUpper();
             switch (key)
@@ -47,10 +45,10 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                         break;
                     // 当前对象的参数
 
-                    var tagEntries = tagObj["StationPara"] as BOS.Orm.DataEntity.DynamicObjectCollection;
+                    var tagEntries = tagObj["StationPara"] as Kingdee.BOS.Orm.DataEntity.DynamicObjectCollection;
                     // 目标实体
 
-                    var srcEntries = (BOS.Orm.DataEntity.DynamicObjectCollection)this.View.Model.DataObject["WSList"];
+                    var srcEntries = (Kingdee.BOS.Orm.DataEntity.DynamicObjectCollection)this.View.Model.DataObject["WSList"];
 
                     // wss is lazy. Count, the foreach and Save each enumerate it again and re-read
                     // the Select and Append flags. Item3 is the target workstation's own
@@ -66,7 +64,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     {
                         this.View.ShowMessage(ResManager.LoadKDString("请选择目标工作站。",
                             "016035000000026",
-                            BOS.Resource.SubSystemType.FORM));
+                            Kingdee.BOS.Resource.SubSystemType.FORM));
                         return;
                     }
                     // Merge takes the target first and the source second. Here the target is the
@@ -169,7 +167,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             var autos = (DynamicObjectCollection)entity.DynamicProperty.GetValue(newEntry);
             RefreshData(autos, entity);
         }
-        private void RefreshData(DynamicObjectCollection heads, BOS.Core.Metadata.EntityElement.Entity entity)
+        private void RefreshData(DynamicObjectCollection heads, Kingdee.BOS.Core.Metadata.EntityElement.Entity entity)
         {
             if (this.MainView != null)
             {

@@ -13,7 +13,6 @@ using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
-using IxbeNo.DE.Common.BusinessEntity.Forecast;
 using IxbeNo.DE.Common;
 using IxbeNo.DE.ServiceHelper;
 using IxbeNo.DE.ServiceHelper.SpecialService;

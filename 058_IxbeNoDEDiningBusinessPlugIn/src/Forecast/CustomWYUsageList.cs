@@ -8,7 +8,6 @@ using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.List.PlugIn.Args;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using IxbeNo.DE.Common.BusinessEntity.GM.GiftCardEdit;
 using IxbeNo.DE.ServiceHelper;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FormElement;

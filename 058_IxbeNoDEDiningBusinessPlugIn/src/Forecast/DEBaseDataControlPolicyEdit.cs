@@ -7,9 +7,7 @@ using Kingdee.BOS.Core.Bill.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.Operation;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
 using Kingdee.BOS.ServiceHelper;
-using IxbeNo.DE.Common.BusinessEntity.GM.GiftCardEdit;
 using IxbeNo.DE.Common;
 using IxbeNo.DE.ServiceHelper;
 

@@ -14,5 +14,10 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
         {
             Title = title;
         }
+
+        /// <summary>How a text field with a button takes its input.</summary>
+        public enum TextEditStyle
+        {
+        }
     }
 }
