@@ -12,7 +12,6 @@ using Kingdee.BOS.Orm.DataEntity;
 using System.Linq.Expressions;
 using System.Security.Cryptography;
 using Kingdee.BOS.App;
-using IxbeNo.DE.Common.BusiAnalysis.Report;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Metadata;

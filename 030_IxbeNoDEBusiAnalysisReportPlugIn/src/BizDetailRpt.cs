@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
-using Kingdee.BOS.Core.Metadata.ReportElement;
 using Kingdee.BOS.Core.Metadata.ControlElement;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;

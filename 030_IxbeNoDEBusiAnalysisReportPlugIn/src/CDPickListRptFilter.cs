@@ -25,7 +25,6 @@ using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Orm.DataEntity;
 using IxbeNo.SCM.Stock.Report.PlugIn;
 using Kingdee.BOS.Core.Report.PlugIn;
-using Kingdee.BOS.Core.Metadata.ElementService;
 using Kingdee.BOS.Cache;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.ServiceHelper;

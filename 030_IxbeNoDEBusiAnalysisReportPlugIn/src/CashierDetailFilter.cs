@@ -12,8 +12,6 @@ using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Util;
-using IxbeNo.DE.ServiceHelper.BusiAnalysis;
-using IxbeNo.DE.ServiceHelper.BusiAnalysis.BusiModel.Report;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -2,11 +2,9 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.ComponentModel.Composition;
 using System.Data;
 using System.Text;
 
-using IxbeNo.DE.Common.BusiAnalysis.Report.Kernel.DataFilter.LedgerFilter;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.DynamicForm;

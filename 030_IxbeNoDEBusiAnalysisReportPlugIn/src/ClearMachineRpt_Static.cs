@@ -17,17 +17,14 @@ using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.SqlBuilder;
-using Kingdee.BOS.Extension;
 using Kingdee.BOS.ExcelToolHelper;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Util;
-using Kingdee.BOS.Core.AttachmentManagement.Domain;
 using Kingdee.BOS.Orm;
 using IxbeNo.DE.ServiceHelper;
 using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Contracts;
-using Kingdee.BOS.SqlAdapterManager;
 
 namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 {

@@ -5,7 +5,6 @@ using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
-using Kingdee.BOS.Core.Filter.Define;
 using Kingdee.BOS.Core.List.PlugIn.Args;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.Report.PlugIn;
@@ -13,15 +12,11 @@ using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Orm.MetaData.SqlBuilder;
-using Kingdee.BOS.Orm.MetaData.SqlBuilder.Advance;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Util;
-using IxbeNo.DE.BusiAnalysis.Report.App;
 using Newtonsoft.Json;
 using BOS = Kingdee.BOS;
 using DE = IxbeNo.DE;
-using BOSSqlBuilder = Kingdee.BOS.Orm.MetaData.SqlBuilder.Advance.SqlBuilder;
 
 namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 {

@@ -11,7 +11,6 @@ using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
-using Kingdee.BOS.Core.Filter.Define;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs;
 using Kingdee.BOS.Core.Metadata.FieldElement;
@@ -20,8 +19,6 @@ using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.List.PlugIn.Args;
 using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.Metadata.EntityElement;
-using Kingdee.BOS.Orm.MetaData.SqlBuilder.Projection;
-using DE = IxbeNo.DE.BusiAnalysis.Report.App;
 
 namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 {

@@ -7,12 +7,10 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.List.PlugIn;
-using Kingdee.BOS.Orm.MetaData.SqlBuilder;
 using Kingdee.BOS.Core.Bill;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.List;
 using System.Data;
-using Kingdee.BOS.Orm.MetaData.SqlBuilder.Projection;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.Report.PlugIn;
 using Kingdee.BOS.Core.Metadata;
@@ -23,8 +21,6 @@ using Kingdee.BOS.Orm;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.Metadata.ControlElement;
 using Kingdee.BOS.Core.SqlBuilder;
-using Kingdee.BOS.Contracts.FormService;
-using DE_Rpt = IxbeNo.DE.BusiAnalysis.Report.App;
 
 namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 {

@@ -19,7 +19,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
     /// 配送毛利润表
     /// </summary>
     [Description("配送毛利润表表单插件")]
-    public class DistributionGrossProfitRptEdit : K3.DE.Core.PlugIn.AbstractCYSysReportPlugIn
+    public class DistributionGrossProfitRptEdit : IxbeNo.DE.Core.PlugIn.AbstractCYSysReportPlugIn
     {
         public override void OnLoad(EventArgs e)
         {

@@ -397,7 +397,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         {
             StringBuilder sb = new StringBuilder();
             DynamicObject customData = filter.FilterParameter.CustomFilter;
-            DynamicObject groupFilter = filter.GetParentReportFilter();
+            var groupFilter = filter.GetParentReportFilter();
             string orgIds = GetDataByKey(customData, "FOrgId").Length > 0 ? GetOrgIdList(customData["FOrgId"].ToString()) : string.Empty;
             if (orgIds.Length > 0)
             {

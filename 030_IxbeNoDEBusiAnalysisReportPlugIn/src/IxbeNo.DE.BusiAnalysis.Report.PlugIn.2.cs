@@ -12,15 +12,12 @@ using Kingdee.BOS.Util;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.CommonFilter;
-using Kingdee.BOS.Web.FormCommon.ToolButton;
-using Kingdee.BOS.Web.Export;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
 using Kingdee.BOS.Core.Report.PlugIn;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.Core.Metadata.ReportElement;
 using Kingdee.BOS.Core.Report.PlugIn.Args;
 using Kingdee.BOS.Resource;
 

@@ -12,8 +12,6 @@ using Kingdee.BOS.Util;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.CommonFilter;
-using Kingdee.BOS.Web.FormCommon.ToolButton;
-using Kingdee.BOS.Web.Export;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Resource;

@@ -18,8 +18,6 @@ using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.Core.Permission;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
-using Kingdee.BOS.DataEntity.Entity;
-using Kingdee.BOS.DataEntity.Metadata;
 
 
 namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn

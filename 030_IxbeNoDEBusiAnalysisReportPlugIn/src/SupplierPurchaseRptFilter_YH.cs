@@ -1,7 +1,6 @@
 using Kingdee.BOS;
 using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.CommonFilter.PlugIn;
-using Kingdee.BOS.Core.CommonFilter.PlugIn.ControlModel;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.List;

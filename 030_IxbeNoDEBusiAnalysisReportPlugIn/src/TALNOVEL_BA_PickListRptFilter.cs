@@ -15,8 +15,6 @@ using IxbeNo.DE.ServiceHelper;
 using IxbeNo.DE.Common;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using Kingdee.BOS.Web.FormCommon.ToolButton;
-using Kingdee.BOS.Web.Export;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Resource;

@@ -13,15 +13,10 @@ using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Bill;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.App.Data;
-using IxbeNo.FIN.HS.Business.PlugIn.CustomConvertPlugIn;
-using Kingdee.BOS.Web.Resources;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
-using IxbeNo.DE.Core.ServiceHelper;
-using IxbeNo.DE.Common.ErrorCode;
 
 namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 {

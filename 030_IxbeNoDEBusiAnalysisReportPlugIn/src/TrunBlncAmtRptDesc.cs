@@ -6,7 +6,6 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Util;
-using IxbeNo.FIN.HS.Business.PlugIn.CustomConvertPlugIn;
 using System;
 using System.ComponentModel;
 

@@ -1,6 +1,5 @@
 // Stand-in for the host platform: the fixed filter a list is opened with.
 using System;
-using Kingdee.BOS.Core.List;
 
 namespace Kingdee.BOS.Core.CommonFilter
 {

@@ -40,6 +40,23 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
             foreach (var rc in rowColors) CustomProperties["backcolor[" + rc.Key + "]"] = rc.Value;
         }
 
+        /// <summary>The columns the grid keeps in its simplified view (SimplizationAllColumns: every column).</summary>
+        public void SetSimplizationColumns(List<string> fieldKeys)
+        {
+            CustomProperties["SimplizationColumns"] = string.Join(",", fieldKeys);
+        }
+
+        public void SimplizationAllColumns()
+        {
+            CustomProperties["SimplizationColumns"] = "*";
+        }
+
+        /// <summary>A cell's background colour (field, colour such as #FF0000, row).</summary>
+        public void SetBackcolor(string fieldKey, string color, int row)
+        {
+            CustomProperties["backcolor:" + fieldKey + "[" + row + "]"] = color;
+        }
+
         public void SetSort(List<KeyValuePair<string, EntryGridFieldSortOrder>> sortFields)
         {
             CustomProperties["sort"] = string.Join(",", sortFields.Select(s => s.Key + " " + s.Value));

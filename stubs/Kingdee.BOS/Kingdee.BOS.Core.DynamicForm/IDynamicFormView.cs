@@ -22,6 +22,9 @@ namespace Kingdee.BOS.Core.DynamicForm
         IStyleManager StyleManager { get; }
         void ShowMessage(string msg, MessageBoxOptions options = MessageBoxOptions.OK, Action<MessageBoxResult> action = null, string title = "", MessageBoxType type = MessageBoxType.Notice);
         void ShowMessage(string msg, MessageBoxType type);
+        /// <summary>A value of the report grid's current row.</summary>
+        object GetCurrentRowValue(string fieldKey);
+        void ShowMessage(string msg, MessageBoxOptions options, string title, MessageBoxType type = MessageBoxType.Notice);
         Kingdee.BOS.Core.DependencyRules.RuleContainer RuleContainer { get; }
         void ShowWarnningMessage(string msg, string title = "", MessageBoxOptions options = MessageBoxOptions.OK, Action<MessageBoxResult> action = null, MessageBoxType type = MessageBoxType.Advise);
         void ShowErrMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Error);

@@ -31,6 +31,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         Floating = 1,
         InCurrentForm = 2,
         MainNewTabPage = 3,
+        NewTabPage = 4,
+        NonModal = 5,
         Modal = 6,
         InContainer = 7,
         Embedded = 8

@@ -8,5 +8,7 @@ namespace Kingdee.BOS.Core.DynamicForm
     {
         public ShowType ShowType { get; set; }
         public string TagetKey { get; set; }
+        /// <summary>The page the shown form is kept under (shown again, not made anew).</summary>
+        public string CacheId { get; set; }
     }
 }

@@ -48,6 +48,7 @@ namespace Kingdee.BOS.Core.Enums
             EXTEND = 9,
             LIST = 10,
             NotSupport = 11,
+            DIFF = 12,
             /// <summary>Summed by the report's own expression (GetSummaryColumsSQL).</summary>
             CUSTOM = 8,
             SELFDEFINE = 8,

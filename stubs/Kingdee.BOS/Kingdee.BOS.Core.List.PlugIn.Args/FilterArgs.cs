@@ -5,6 +5,7 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Core.CommonFilter;
 
 namespace Kingdee.BOS.Core.List.PlugIn.Args
 {
@@ -13,7 +14,7 @@ namespace Kingdee.BOS.Core.List.PlugIn.Args
         public string FilterString { get; set; }
         public DynamicObject CustomFilter { get; set; }
         public string StatusFilterString { get; set; }
-        public List<Kingdee.BOS.Core.List.ColumnField> ColumnFields { get; set; } = new List<Kingdee.BOS.Core.List.ColumnField>();
+        public List<ColumnField> ColumnFields { get; set; } = new List<ColumnField>();
 
         /// <summary>Adds a clause to the list's filter, joined by AND.</summary>
         public void AppendQueryFilter(string filter)

@@ -12,6 +12,7 @@ namespace Kingdee.BOS.Core.List
             EntryPrimaryKeyValue = entryPrimaryKeyValue;
             RowKey = rowKey;
             FormID = formId;
+            Selected = true;
         }
 
         public string PrimaryKeyValue { get; set; }
@@ -23,5 +24,7 @@ namespace Kingdee.BOS.Core.List
         /// <summary>The list row's values, by column.</summary>
         public Kingdee.BOS.Orm.DataEntity.DynamicObject DataRow { get; set; }
         public string EntryEntityKey { get; set; }
+        /// <summary>Ticked: the rows a list returns are the ticked ones.</summary>
+        public bool Selected { get; set; }
     }
 }

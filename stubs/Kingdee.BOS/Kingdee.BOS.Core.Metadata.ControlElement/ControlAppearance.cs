@@ -1,4 +1,5 @@
-// Stand-in for the host platform: how a control is laid out on its form: its caption.
+// Stand-in for the host platform: how a control is laid out on its form: its caption and where it
+// shows (Visible: the platform's flags of the places the control is visible in).
 using System;
 
 namespace Kingdee.BOS.Core.Metadata.ControlElement
@@ -7,5 +8,6 @@ namespace Kingdee.BOS.Core.Metadata.ControlElement
     public class ControlAppearance
     {
         public LocaleValue Caption { get; set; }
+        public int Visible { get; set; }
     }
 }

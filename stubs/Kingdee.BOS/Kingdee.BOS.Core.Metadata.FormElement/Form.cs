@@ -29,5 +29,7 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
         }
         public object FormGroups { get; set; }
         public string PkFieldName { get; set; } = "FID";
+        /// <summary>The form's filter form (empty: the platform's common filter).</summary>
+        public string FilterObject { get; set; }
     }
 }

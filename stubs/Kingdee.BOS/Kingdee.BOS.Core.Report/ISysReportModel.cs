@@ -13,5 +13,6 @@ namespace Kingdee.BOS.Core.Report
         FilterParameter FilterParameter { get; }
         DataTable DataSource { get; }
         ReportTitles ReportTitles { get; }
+        ReportTitles GetReportTitles();
     }
 }

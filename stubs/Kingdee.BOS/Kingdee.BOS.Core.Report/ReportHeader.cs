@@ -8,5 +8,7 @@ namespace Kingdee.BOS.Core.Report
     [Serializable]
     public class ReportHeader : ListHeader
     {
+        /// <summary>The data column the header shows.</summary>
+        public string FieldName { get; set; }
     }
 }

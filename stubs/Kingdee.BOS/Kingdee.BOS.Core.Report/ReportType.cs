@@ -9,6 +9,7 @@ namespace Kingdee.BOS.Core.Report
         REPORTTYPE_NORMAL = 0,
         REP_NORMAL = 0,
         TREEREPORT = 1,
+        REPORT_TREE = 1,
         MOVEREPORT = 2,
         REPORT_SIMPLE = 3,
         /// <summary>A paged report: GetList gives the pages, each page is built on its own.</summary>

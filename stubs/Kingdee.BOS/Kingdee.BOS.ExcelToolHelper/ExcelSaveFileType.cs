@@ -4,6 +4,8 @@ namespace Kingdee.BOS.ExcelToolHelper
     public enum ExcelSaveFileType
     {
         BK4 = 0,
-        RTF = 1
+        RTF = 1,
+        Xls = 2,
+        xls = 2
     }
 }

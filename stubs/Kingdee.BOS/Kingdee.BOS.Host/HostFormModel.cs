@@ -57,6 +57,7 @@ namespace Kingdee.BOS.Host
         public Kingdee.BOS.Core.CommonFilter.FilterParameter FilterParameter { get; set; } = new Kingdee.BOS.Core.CommonFilter.FilterParameter();
         public System.Data.DataTable DataSource { get; set; }
         public Kingdee.BOS.Core.Report.ReportTitles ReportTitles { get; set; } = new Kingdee.BOS.Core.Report.ReportTitles();
+        public Kingdee.BOS.Core.Report.ReportTitles GetReportTitles() { return ReportTitles; }
 
         /// <summary>Each value set, as "key[row] = value".</summary>
         public List<string> ValuesSet { get; private set; }

@@ -113,6 +113,11 @@ namespace Kingdee.BOS.Host
             Record("message", msg);
         }
 
+        public void ShowMessage(string msg, MessageBoxOptions options, string title, MessageBoxType type = MessageBoxType.Notice)
+        {
+            Record("message", msg);
+        }
+
         public Kingdee.BOS.Core.DependencyRules.RuleContainer RuleContainer { get; } = new Kingdee.BOS.Core.DependencyRules.RuleContainer();
 
         /// <summary>Reloads the model from the record the open parameter names (a new record without one).</summary>

@@ -4,6 +4,11 @@ namespace Kingdee.BOS.Resource
 {
     public static class ResManager
     {
+        public static string LoadKDString(string text)
+        {
+            return text;
+        }
+
         public static string LoadKDString(string text, string resourceId)
         {
             return text;

@@ -1,6 +1,7 @@
 // Stand-in for the host platform: the query service: reads a form's header table by the query's
 // filter and order, through the business data service.
 using System;
+using System.Collections.Generic;
 using Kingdee.BOS.Core.SqlBuilder;
 using Kingdee.BOS.Orm.DataEntity;
 
@@ -8,10 +9,11 @@ namespace Kingdee.BOS.ServiceHelper
 {
     public static class QueryServiceHelper
     {
-        public static DynamicObjectCollection GetDynamicObjectCollection(Context ctx, QueryBuilderParemeter para)
+        public static DynamicObjectCollection GetDynamicObjectCollection(Context ctx, QueryBuilderParemeter para, List<SqlParam> paramList = null)
         {
             var result = new DynamicObjectCollection(null);
-            foreach (DynamicObject o in BusinessDataServiceHelper.Load(ctx, null, para)) result.Add(o);
+            SqlParam[] parameters = paramList == null ? new SqlParam[0] : paramList.ToArray();
+            foreach (DynamicObject o in BusinessDataServiceHelper.Load(ctx, null, para, parameters)) result.Add(o);
             return result;
         }
     }

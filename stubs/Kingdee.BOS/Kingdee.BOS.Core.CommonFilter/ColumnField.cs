@@ -1,7 +1,7 @@
-// Stand-in for the host platform: a column of a list.
+// Stand-in for the host platform: a column of a list or report (the filter's column settings).
 using System;
 
-namespace Kingdee.BOS.Core.List
+namespace Kingdee.BOS.Core.CommonFilter
 {
     [Serializable]
     public class ColumnField

@@ -1,0 +1,10 @@
+// Stand-in for the platform maker's standard modules: the stock summary report's filter form plug-in;
+// the product's subclass adds nothing to it.
+using Kingdee.BOS.Core.CommonFilter.PlugIn;
+
+namespace IxbeNo.SCM.Stock.Report.PlugIn
+{
+    public class StockSummaryFilter : AbstractCommonFilterPlugIn
+    {
+    }
+}
