@@ -581,6 +581,31 @@ namespace BosHost
             }
         }
 
+        /// <summary>A report form shown its built report: its rows and titles bound (AfterBindData), then each
+        /// cell's text asked of its plug-ins (FormatCellValue, with the row's values); a text they change is
+        /// recorded ("cell: KEY[ROW] = TEXT").</summary>
+        public void BindReport(HostFormView view, ReportHeader headers, ReportTitles titles, DataTable rows)
+        {
+            view.HostModel.DataSource = rows;
+            view.HostModel.ReportTitles = titles ?? new ReportTitles();
+            foreach (var p in view.PlugIns) p.AfterBindData(EventArgs.Empty);
+            var rowType = new DynamicObjectType("ReportRow");
+            foreach (DataColumn c in rows.Columns) rowType.RegisterSimpleProperty(c.ColumnName, typeof(object));
+            var columns = headers.Childs.SelectMany(c => c.Key == null ? c.Childs : new List<ListHeader> { c }).Where(h => rows.Columns.Contains(h.Key)).ToList();
+            for (int i = 0; i < rows.Rows.Count; i++)
+            {
+                var data = new DynamicObject(rowType);
+                foreach (DataColumn c in rows.Columns) data[c.ColumnName] = rows.Rows[i][c];
+                foreach (ListHeader h in columns)
+                {
+                    string text = Convert.ToString(rows.Rows[i][h.Key]);
+                    var args = new Kingdee.BOS.Core.Report.PlugIn.Args.FormatCellValueArgs { Header = new ReportHeader { Key = h.Key, Caption = h.Caption, ColType = h.ColType, FieldName = h.Key }, DataRow = data, Value = rows.Rows[i][h.Key], FormateValue = text };
+                    foreach (var p in view.PlugIns.OfType<Kingdee.BOS.Core.Report.PlugIn.AbstractSysReportPlugIn>()) p.FormatCellValue(args);
+                    if (args.FormateValue != text) view.Records.Add(string.Format("cell: {0}[{1}] = {2}", h.Key, i, args.FormateValue));
+                }
+            }
+        }
+
         /// <summary>The filter a report is asked for: the values given, put into the filter form's model
         /// (multi-select base data as comma-separated ids) as the user would set them, or as plain text
         /// when no filter form is named.</summary>

@@ -10,7 +10,7 @@
 //   BosHost operation --form FORMID --op OPERATION --service "Ns.Class, Asm" [--validator "Ns.Class, Asm"]
 //                     [--pk VALUE ...] [--row "KEY=VALUE;KEY=VALUE" ...]
 //   BosHost report    --service "Ns.Class, Asm" [--form FILTERFORMID] [--filter KEY=VALUE[,VALUE...] ...]
-//                     [--filterstring "ADVANCED FILTER"]
+//                     [--filterstring "ADVANCED FILTER"] [--plugin "Ns.Class, Asm" ...] [--reportform FORMID]
 //   BosHost push      --source FORMID --target FORMID --plugin "Ns.Class, Asm" [--plugin ...] --row PK[:ENTRYPK] [--row ...]
 //                     [--map TARGETPROPERTY=SOURCEPROPERTY ...]
 //   BosHost install   --installer "Ns.Class, Asm"
@@ -224,18 +224,27 @@ namespace BosHost
         {
             RptParams filter = host.ReportFilter(One(options, "form"), All(options, "filter").Select(Pair));
             filter.FilterParameter.FilterString = One(options, "filterstring") ?? string.Empty;
+            // The report form's plug-ins (--plugin) are opened first, as the host opens the report form.
+            var plugIns = All(options, "plugin").ToList();
+            HostFormView view = plugIns.Count == 0 ? null : host.OpenForm(One(options, "reportform") ?? "SysReport", plugIns);
+            ReportHeader shownHeaders = null;
+            ReportTitles shownTitles = null;
             DataTable rows;
             try
             {
                 rows = host.BuildReport(One(options, "service"), filter, (headers, titles) =>
                 {
+                    shownHeaders = headers;
+                    shownTitles = titles;
                     foreach (ListHeader h in headers.Childs.SelectMany(c => c.Key == null ? c.Childs : new List<ListHeader> { c })) Console.WriteLine("column: {0} {1}", h.Key, h.Caption);
                     foreach (ReportTitle t in titles ?? new ReportTitles()) Console.WriteLine("title: {0} = {1}", t.TitleKey, t.TitleValue);
                 });
+                if (view != null) host.BindReport(view, shownHeaders, shownTitles, rows);
             }
             finally
             {
-                foreach (string l in Kingdee.BOS.Log.Logger.Entries) Console.WriteLine("  log: " + l);
+                if (view != null) Print(view);
+                else foreach (string l in Kingdee.BOS.Log.Logger.Entries) Console.WriteLine("  log: " + l);
             }
             Console.WriteLine(string.Join("\t", rows.Columns.Cast<DataColumn>().Select(c => c.ColumnName)));
             foreach (DataRow r in rows.Rows) Console.WriteLine(string.Join("\t", r.ItemArray.Select(Convert.ToString)));
