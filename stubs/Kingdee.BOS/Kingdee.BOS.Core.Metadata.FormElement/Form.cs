@@ -40,5 +40,7 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
         {
             return FormOperations.Find(o => string.Equals(o.Operation, operation, StringComparison.OrdinalIgnoreCase));
         }
+        /// <summary>The form's filter form (empty: the platform's common filter).</summary>
+        public string FilterObject { get; set; }
     }
 }
