@@ -113,6 +113,11 @@ namespace Kingdee.BOS.Host
             Record("message", msg);
         }
 
+        public void ShowMessage(string msg, MessageBoxOptions options, string title, MessageBoxType type = MessageBoxType.Notice)
+        {
+            Record("message", msg);
+        }
+
         public Kingdee.BOS.Core.DependencyRules.RuleContainer RuleContainer { get; } = new Kingdee.BOS.Core.DependencyRules.RuleContainer();
 
         /// <summary>Reloads the model from the record the open parameter names (a new record without one).</summary>
@@ -223,6 +228,20 @@ namespace Kingdee.BOS.Host
         }
 
         /// <summary>The host would run the field's update services (metadata formulas); the stand-in has none and records the call.</summary>
+        public void UpdateValue(string key, int row, object value)
+        {
+            Model.SetValue(key, value, row);
+        }
+
+        public void SetItemValueByID(string key, object id, int row)
+        {
+            Model.SetItemValueByID(key, id, row);
+        }
+
+        public void CommitNetworkCtrl()
+        {
+        }
+
         public void InvokeFieldUpdateService(string key, int row)
         {
             Record("field update service", key + "[" + row + "]");
