@@ -15,7 +15,7 @@ namespace ModuleServiceHelpers.Tests
 {
     /// <summary>
     /// 014's services through 108's helpers and 045's map, on tables made here (database
-    /// ixbeno_appcore_test): a material query, and 031's trial limit on opening a form.
+    /// ixbeno_appcore_test): a material query, a stock query, and 031's trial limit on opening a form.
     /// </summary>
     public class AppCoreTests
     {
@@ -35,6 +35,16 @@ namespace ModuleServiceHelpers.Tests
 
             Assert.Equal(1L, CommonServiceHelper.GetBomIsEnableByMaterialId(ctx, 100001));
             Assert.Equal(0L, CommonServiceHelper.GetBomIsEnableByMaterialId(ctx, 100002));
+        }
+
+        [Fact]
+        public void StockOnHandSumsTheMaterialsOfOneMasterInTheOrganisationOnly()
+        {
+            var ctx = Ctx("stock_qty.sql");
+
+            Assert.Equal(15m, IxbeNo.DE.ServiceHelper.Stock.GetStockQtyServiceHelper.GetStockQty(ctx, 1, 100001));
+            Assert.Equal(50m, IxbeNo.DE.ServiceHelper.Stock.GetStockQtyServiceHelper.GetStockQty(ctx, 2, 100002));
+            Assert.Equal(0m, IxbeNo.DE.ServiceHelper.Stock.GetStockQtyServiceHelper.GetStockQty(ctx, 3, 100001));
         }
 
         // The licence stand-in grants no records of the feature: the group meal plan form opens
