@@ -8,7 +8,8 @@ namespace BosHost.Tests
 {
     /// <summary>
     /// 009's operation plug-ins through BosHost's Host: the unaudit voucher control with its validator on
-    /// POS sales bills (t_bas_Voucher), and the POS password reset (014's POSPasswordPolicyService).
+    /// POS sales bills (t_bas_Voucher), and the POS password reset (014's POSPasswordPolicyService); its BOM
+    /// default on a push of production orders.
     /// </summary>
     public class AppServicePlugInTests
     {
@@ -63,6 +64,18 @@ namespace BosHost.Tests
 
             Assert.True(result.IsSuccess);
             Assert.Equal(new long[] { 100001, 100002 }, VoucherBills(host));
+        }
+
+        [Fact]
+        public void PushFillsAnEmptyBomWithTheOrganisationsDefaultBomForTheMaterialsClassAndKeepsAMappedOne()
+        {
+            Host host = Prepared("bom_default.sql");
+
+            var result = host.Push("PRD_MO", "PRD_PPBOM", new[] { "IxbeNo.DE.App.ServicePlugIn.ConvertBomDefaultValueService, IxbeNo.DE.App" },
+                new[] { new Kingdee.BOS.Core.List.ListSelectedRow("500001", null, 0, "PRD_MO"), new Kingdee.BOS.Core.List.ListSelectedRow("500002", null, 1, "PRD_MO") },
+                new System.Collections.Generic.Dictionary<string, string> { { "PrdOrgId", "FPRDORGID" }, { "MaterialId", "FMATERIALID" }, { "BomId", "FBOMID" } });
+
+            Assert.Equal(new long[] { 400002, 400001 }, result.TargetDataEntities.Select(b => System.Convert.ToInt64(b.DataEntity["BomId"])).ToArray());
         }
 
         [Fact]

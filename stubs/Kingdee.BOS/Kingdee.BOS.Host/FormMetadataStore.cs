@@ -1,13 +1,14 @@
 // Stand-in for the host platform: where the host keeps form metadata. The stand-in reads a plain
 // form description, METADATAPATH/FORMID.json:
 // {"Id","Name","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","Fields":[{"Key","FieldName","PropertyName",
-//   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"LookUpObjectId","LookUpTable","LookUpPk","Multi":bool,"DefValue",
+//   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"LookUpObjectId","LookUpTable","LookUpPk","Multi":bool,"MainOrg":bool,"DefValue",
 //   "Items":[{"Value","Caption"}]}]}],
 //  "LinkEntities":[{"PlugIns":["CLASS"]}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
 // the first entity is the header. A field with LookUpObjectId is a base data field, holding its object and
 // its id (PROPERTY_Id) (with Multi, one of
 // several values; with LookUpTable, its objects' Number and Name are read from that table's row whose
-// LookUpPk (default FID) is the id); a field with Items is a drop-down.
+// LookUpPk (default FID) is the id; with MainOrg, an organization field holding the bill's main organization);
+// a field with Items is a drop-down.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -70,7 +71,9 @@ namespace Kingdee.BOS.Host
                 {
                     string lookUp = (string)f["LookUpObjectId"];
                     bool multi = (bool?)f["Multi"] ?? false;
-                    Field field = f["Items"] != null ? new ComboField() : lookUp == null ? new Field() : multi ? new MulBaseDataField() : new BaseDataField();
+                    bool mainOrg = (bool?)f["MainOrg"] ?? false;
+                    Field field = f["Items"] != null ? new ComboField() : lookUp == null ? new Field() : multi ? new MulBaseDataField() : mainOrg ? new OrgField() : new BaseDataField();
+                    if (field is OrgField) meta.BusinessInfo.MainOrgField = (OrgField)field;
                     var baseData = field as BaseDataField;
                     if (baseData != null)
                     {
