@@ -85,5 +85,41 @@ namespace BaseDataCRMReport.Tests
             var journal = DBUtils.ExecuteDynamicObject(host.Context, "SELECT FGUESTCARDID, FLASTCURRENTBALANCE, FCURRENTBALANCE FROM T_CRM_CARDJOURNALACCOUNT ORDER BY FGUESTCARDID");
             Assert.Equal(new[] { 120m, 85m, 10m, 45m }, journal.SelectMany(j => new[] { Convert.ToDecimal(j["FLASTCURRENTBALANCE"]), Convert.ToDecimal(j["FCURRENTBALANCE"]) }).ToArray());
         }
+
+        [Fact]
+        public void SchemeCheckRefusesASchemeOverlappingAnAuditedOneInTheSameShopAndPassesTheNextDays()
+        {
+            var host = HostedJobTests.NewHost("buy_send_scheme.sql");
+            string[] check = { Crm + ".BuyTakeSendScheme.Checkout, " + Crm };
+            Func<long, string, int, DynamicObject> scheme = (id, number, startDay) => Row("CRM_BuySendScheme", "Id", id, "Number", number,
+                "FCbYunDT", true, "FStartDate", new DateTime(2099, 3, startDay), "FEndDate", new DateTime(2099, 3, 20));
+
+            IOperationResult bad = host.RunOperation("CRM_BuySendScheme", "Save", check, new[] { scheme(2, "MS002", 10) });
+            IOperationResult good = host.RunOperation("CRM_BuySendScheme", "Save", check, new[] { scheme(3, "MS003", 11) });
+
+            Assert.False(bad.IsSuccess);
+            Assert.Equal("方案编码:MS002与MS001中的适用组织(Demo shop)存在重叠的时间范围!", Assert.Single(bad.ValidationErrors).Message);
+            Assert.True(good.IsSuccess);
+        }
+
+        [Fact]
+        public void MaterialSubmitWarnsOfADiningUnitWithoutAFixedConversionToTheBaseUnit()
+        {
+            var host = HostedJobTests.NewHost("unit_convert.sql");
+            var material = Row("BD_MATERIAL", "Id", 1L, "Number", "M001", "MsterID", 1L);
+            Action<string, object[]> entry = (key, values) =>
+            {
+                var row = Row(key, values);
+                material.DynamicObjectType.RegisterCollectionProperty(key, row.DynamicObjectType);
+                ((DynamicObjectCollection)material[key]).Add(row);
+            };
+            entry("MaterialBase", new object[] { "BaseUnitId_Id", 1L });
+            entry("DEBD_MaterialDining", new object[] { "FGoodsUnitID_Id", 1L, "FFirstUnitID_Id", 2L, "FSecondUnitID_Id", 3L, "FProcessUnitID_Id", 0L });
+
+            IOperationResult result = host.RunOperation("BD_MATERIAL", "Submit", new[] { Bd + ".Submit, " + Bd }, new[] { material });
+
+            Assert.True(result.IsSuccess);
+            Assert.Equal("编码为M001的物料，第二单位与基本单位不存在固定换算关系！", Assert.Single(result.ValidationErrors).Message);
+        }
     }
 }
