@@ -11,5 +11,6 @@ namespace IxbeNo.BD.Contracts
         /// <summary>The conversions asked for, by each argument's PrimaryKey; a pair of units with
         /// no fixed conversion has ConvertNumerator -1.</summary>
         Dictionary<long, UnitConvert> GetUnitConvertRateList(Context ctx, List<GetUnitConvertRateArgs> args);
+        UnitConvert GetUnitConvertRate(Context ctx, GetUnitConvertRateArgs args);
     }
 }

@@ -1,9 +1,10 @@
 // Stand-in for the platform maker's standard modules: the unit conversion service. A unit converts to
 // another by its row of T_BD_UNITCONVERTRATE (FCURRENTUNITID to FDESTUNITID, FCONVERTNUMERATOR /
 // FCONVERTDENOMINATOR), the material's own row (FMATERIALID, the master id) before the general one
-// (FMATERIALID 0); a unit converts to itself 1:1.
+// (FMATERIALID 0); a unit converts to itself 1:1. One conversion is the base data module's service helper's.
 using System;
 using System.Collections.Generic;
+using IxbeNo.BD.ServiceHelper;
 using IxbeNo.Core.BD;
 using IxbeNo.Core.BD.ServiceArgs;
 using Kingdee.BOS;
@@ -12,8 +13,13 @@ using Kingdee.BOS.Orm.DataEntity;
 
 namespace IxbeNo.BD.Contracts
 {
-    internal class UnitConvertService : IUnitConvertService
+    public class UnitConvertService : IUnitConvertService
     {
+        public UnitConvert GetUnitConvertRate(Context ctx, GetUnitConvertRateArgs args)
+        {
+            return UnitConvertServiceHelper.GetUnitConvertRate(ctx, args);
+        }
+
         public Dictionary<long, UnitConvert> GetUnitConvertRateList(Context ctx, List<GetUnitConvertRateArgs> args)
         {
             var result = new Dictionary<long, UnitConvert>();
