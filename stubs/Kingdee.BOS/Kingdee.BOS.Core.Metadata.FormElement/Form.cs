@@ -31,5 +31,14 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
         public string PkFieldName { get; set; } = "FID";
         /// <summary>The form's filter form (empty: the platform's common filter).</summary>
         public string FilterObject { get; set; }
+
+        /// <summary>The form's operations.</summary>
+        public List<FormOperation> FormOperations { get; set; } = new List<FormOperation>();
+
+        /// <summary>The operation by its key (Save, Audit, ...); null when the form has none such.</summary>
+        public FormOperation GetOperation(string operation)
+        {
+            return FormOperations.Find(o => string.Equals(o.Operation, operation, StringComparison.OrdinalIgnoreCase));
+        }
     }
 }
