@@ -1,5 +1,5 @@
-// Stand-in for the host platform: a tree control: the root node it shows and whether it is
-// expanded, kept for the caller to read.
+// Stand-in for the host platform: a tree control: the root node it shows, whether it is expanded
+// and the node selected, kept for the caller to read.
 using System;
 using Kingdee.BOS.Core.Metadata;
 
@@ -15,6 +15,12 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
         {
             RootNode = node;
             CustomProperties["root"] = node == null ? null : node.text;
+        }
+
+        /// <summary>The node shown selected.</summary>
+        public void Select(string nodeId)
+        {
+            CustomProperties["selected"] = nodeId;
         }
 
         public void SetExpanded(bool expanded)

@@ -19,7 +19,7 @@ using Kingdee.BOS.Core.List.PlugIn.Args;
 
 namespace Kingdee.BOS.Host
 {
-    public class HostFormView : IBillView, IListView, IDynamicFormViewService, ISysReportView, ISysReportViewService
+    public class HostFormView : Kingdee.BOS.Web.DynamicForm.DynamicWebFormView, IBillView, IListView, IDynamicFormViewService, ISysReportView, ISysReportViewService
     {
         private readonly Dictionary<string, Control> controls = new Dictionary<string, Control>(StringComparer.OrdinalIgnoreCase);
         private readonly HostStyleManager styleManager = new HostStyleManager();
@@ -111,6 +111,22 @@ namespace Kingdee.BOS.Host
         public void ShowMessage(string msg, MessageBoxType type)
         {
             Record("message", msg);
+        }
+
+        /// <summary>A tree's nodes under a node: those the plug-ins give (GetTreeViewData), then, in a filter's
+        /// scheme list (FSchemeList), the schemes saved for the form, kept in the host database
+        /// (t_host_filterscheme: FSCHEMEID, FFORMID, FNAME, FSEQ; made on first use), in their order.</summary>
+        public override List<TreeNode> GetTreeViewData(string key, string parentId)
+        {
+            var nodes = PlugIns.SelectMany(p => p.GetTreeViewData(new TreeNodeArgs(key, parentId))).ToList();
+            if (key != "FSchemeList") return nodes;
+            Kingdee.BOS.App.Data.DBUtils.Execute(Context, "CREATE TABLE IF NOT EXISTS t_host_filterscheme (FSCHEMEID varchar(36) NOT NULL PRIMARY KEY, FFORMID varchar(100), FNAME varchar(100), FSEQ int)");
+            string sql = "SELECT FSCHEMEID, FNAME FROM t_host_filterscheme WHERE FFORMID = @form ORDER BY FSEQ";
+            foreach (DynamicObject r in Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(Context, sql, null, null, System.Data.CommandType.Text, new SqlParam("@form", KDDbType.String, BusinessInfo.GetForm().Id)))
+            {
+                nodes.Add(new TreeNode { id = r["FSCHEMEID"].ToString(), parentid = parentId, text = r["FNAME"].ToString() });
+            }
+            return nodes;
         }
 
         public void ShowMessage(string msg, MessageBoxOptions options, string title, MessageBoxType type = MessageBoxType.Notice)
