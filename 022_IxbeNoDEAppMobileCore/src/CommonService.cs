@@ -12,7 +12,6 @@ using System.Text;
 using System.Transactions;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Orm;
-using Kingdee.BOS.SqlBuilder;
 using Kingdee.BOS.App;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.ServiceHelper.FileServer;

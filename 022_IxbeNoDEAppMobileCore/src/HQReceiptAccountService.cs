@@ -6,7 +6,7 @@ using Kingdee.BOS.Orm.Metadata.DataEntity;
 
 namespace IxbeNo.DE.App.Mobile.Core
 {
-	public class HQReceiptAccountService : K3.DE.Mobile.Contracts.IHQReceiptAccountService
+	public class HQReceiptAccountService : IxbeNo.DE.Mobile.Contracts.IHQReceiptAccountService
 	{
 		/// <summary>
 		/// Returns the item organisations of every approved ('C'), not forbidden ('A') head-office

@@ -8,7 +8,7 @@ using System.Text;
 
 namespace IxbeNo.DE.App.Mobile.Core
 {
-	public class MobileCostRptService : K3.DE.Mobile.Contracts.IMobileCostRptService
+	public class MobileCostRptService : IxbeNo.DE.Mobile.Contracts.IMobileCostRptService
 	{
 		protected string sTempTableName;
 

@@ -8,7 +8,7 @@ using System.Text;
 
 namespace IxbeNo.DE.App.Mobile.Core
 {
-	public class MobileProfitRptService : K3.DE.Mobile.Contracts.IMobileProfitRptService
+	public class MobileProfitRptService : IxbeNo.DE.Mobile.Contracts.IMobileProfitRptService
 	{
 		protected string sTempTableName;
 

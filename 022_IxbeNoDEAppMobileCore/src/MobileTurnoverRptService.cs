@@ -24,7 +24,7 @@ namespace IxbeNo.DE.App.Mobile.Core
             StringBuilder sb = new StringBuilder();
             // The same service instance both creates the temporary table name here and releases it
             // after the query.
-            IDBService service = ServiceHelper.GetService<IDBService>();
+            IDBService service = Kingdee.BOS.App.ServiceHelper.GetService<IDBService>();
             sTempTableName = service.CreateTemporaryTableName(ctx);
             CommonService.CreateDataTable(ctx, sTempTableName);
             //获取数据写入临时表

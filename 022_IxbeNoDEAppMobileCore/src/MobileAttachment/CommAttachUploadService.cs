@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using Kingdee.BOS;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.ServiceHelper;
 using IxbeNo.DE.Mobile.Common.BusinessEntity;

@@ -1,6 +1,7 @@
 // Stand-in for the host platform: what builds a base data field's lookup filters.
 using System;
 using Kingdee.BOS.Core.BasedataController.Args;
+using Kingdee.BOS.Core.Metadata;
 
 namespace Kingdee.BOS.Core.BasedataController
 {

@@ -3,10 +3,9 @@ using System;
 
 namespace Kingdee.BOS.FileServer.Core
 {
-    public class FileUploadResult
+    public class FileUploadResult : FileServiceResult
     {
-        public bool Success { get; set; }
         public string FileId { get; set; }
-        public string Message { get; set; }
+        public string FileName { get; set; }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the host platform: the base data form a base data field looks up.
 using System;
 
-namespace Kingdee.BOS.Core.Metadata.FieldElement
+namespace Kingdee.BOS.Core.Metadata
 {
     [Serializable]
     public class LookUpObject
