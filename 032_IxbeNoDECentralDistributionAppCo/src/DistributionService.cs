@@ -50,7 +50,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
 
         private DynamicObject[] GetPurRequisition(Context ctx, List<object> objlist)
         {
-            var service = ServiceFactory.GetMetaDataService(ctx);
+            var service = Kingdee.BOS.Contracts.ServiceFactory.GetMetaDataService(ctx);
             var meta = (FormMetadata)service.Load(ctx, "DE_SCMS_ApplyGools");
             BusinessInfo businessInfo = meta.BusinessInfo;
             Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType dyn = businessInfo.GetDynamicObjectType();

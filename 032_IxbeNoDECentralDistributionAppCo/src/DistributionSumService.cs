@@ -46,7 +46,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
 
         private DynamicObject[] GetPurRequisition(Context ctx, List<object> objlist)
         {
-            var service = ServiceFactory.GetMetaDataService(ctx);
+            var service = Kingdee.BOS.Contracts.ServiceFactory.GetMetaDataService(ctx);
             var meta = (FormMetadata)service.Load(ctx, "DE_SCMH_ApplyGoodsSum");
             Kingdee.BOS.Core.Metadata.BusinessInfo businessInfo = meta.BusinessInfo;
             Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType dyn = businessInfo.GetDynamicObjectType();

@@ -37,7 +37,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
 
             List<ShopAccTypeExchangeSeq> lstResult = new List<ShopAccTypeExchangeSeq>();
             List<string> lstClearData = new List<string>();
-            IStoreOrderPaymentService service = ServiceFactory.GetService<IStoreOrderPaymentService>(ctx);
+            IStoreOrderPaymentService service = IxbeNo.DE.SCM.Contracts.ServiceFactory.GetService<IStoreOrderPaymentService>(ctx);
 
             foreach (ShopAccTypeSortEntity item in lstArgs)
             {

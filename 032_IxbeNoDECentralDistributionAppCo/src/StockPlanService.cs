@@ -5,7 +5,6 @@ using Kingdee.BOS.KDThread;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.VerificationHelper;
-using Kingdee.BOS.WaterMark;
 using IxbeNo.DE.CentralDistribution.Contracts;
 using IxbeNo.DE.Common.BusinessEntity.CD;
 using IxbeNo.SCM.ServiceHelper;

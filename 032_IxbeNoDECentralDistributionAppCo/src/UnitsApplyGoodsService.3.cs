@@ -90,7 +90,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                     applyDays = afterDate.Subtract(beforeDate).Days;
                 }
                 //参数是否顺延
-                ICommonService commonService = ServiceFactory.GetLocalService<ICommonService>();
+                ICommonService commonService = IxbeNo.DE.Contracts.ServiceFactory.GetLocalService<ICommonService>();
                 string registerParam = commonService.GetSystemProfile(ctx, orgId, "DE_CD_SystemParameter", "FIsPostPone", false).ToString();
                 if (StringUtils.EqualsIgnoreCase(registerParam, "true"))
                 {

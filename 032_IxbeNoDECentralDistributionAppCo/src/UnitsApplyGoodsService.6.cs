@@ -1,3 +1,4 @@
+using IxbeNo.DE.Core.SCM;
 using Kingdee.BOS;
 using Kingdee.BOS.Business.Bill;
 using Kingdee.BOS.App.Data;
@@ -16,8 +17,6 @@ using IxbeNo.DE.CentralKitchen.ServiceHelper;
 using IxbeNo.DE.Common;
 using IxbeNo.DE.Core;
 using IxbeNo.DE.Core.Args;
-using IxbeNo.DE.Core.BD;
-using IxbeNo.DE.Core.SCM;
 using IxbeNo.DE.SCM.Contracts;
 using IxbeNo.DE.ServiceHelper;
 using IxbeNo.SCM.ServiceHelper;
@@ -54,7 +53,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
             DynamicObject[] addApplyGoodes = new DynamicObject[billCount];
 
             //获取用户id
-            long userOptid = CommonServiceHelper.GetUserOperatorId(ctx, lOpUserID, lOrgID, "WHY");
+            long userOptid = IxbeNo.SCM.ServiceHelper.CommonServiceHelper.GetUserOperatorId(ctx, lOpUserID, lOrgID, "WHY");
 
             //获取默认币别
             JSONObject defaultCurrency = DECommon.GetDefaultCurrencyAndExchangeTypeByOrgId(ctx, lOrgID);

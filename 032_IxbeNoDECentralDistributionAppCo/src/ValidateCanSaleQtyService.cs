@@ -13,7 +13,6 @@ using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Validation;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using Kingdee.BOS.SqlBuilder;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.CentralDistribution.Contracts;
 using IxbeNo.DE.Common.BusinessEntity.CD;

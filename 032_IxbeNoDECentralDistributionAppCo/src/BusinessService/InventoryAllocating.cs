@@ -1,19 +1,16 @@
 using System;
 using Kingdee.BOS;
 using Kingdee.BOS.Core.Bill;
-using Kingdee.BOS.Core.Metadata.ElectionField;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using IxbeNo.Core.SCM.Args;
 using System.Collections.Generic;
 using System.Linq;
-using Kingdee.BOS.ServiceHelper.UserParameter;
 using IxbeNo.SCM.ServiceHelper;
 using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using Kingdee.BOS.App.Core.Report;
 using Kingdee.BOS.Orm;
 
 namespace IxbeNo.DE.CentralDistribution.App.Core.BusinessService

@@ -1,7 +1,8 @@
 // Stand-in for the platform maker's standard modules: the supply chain's common service helper.
 // It answers from the host database: an organization's default currency and exchange rate type from
 // the accounting book of its default accounting system, and whether the organization has closed its
-// stock initialisation (system profile STK / IsInvEndInitial).
+// stock initialisation (system profile STK / IsInvEndInitial), and the operator (T_BD_OPERATORENTRY) a user
+// is for an organization.
 using System;
 using System.Data;
 using Kingdee.BOS;
@@ -35,6 +36,17 @@ namespace IxbeNo.SCM.ServiceHelper
         {
             string sql = "SELECT COUNT(1) FROM T_BAS_SYSTEMPROFILE WHERE FCATEGORY = 'STK' AND FKEY = 'IsInvEndInitial' AND FORGID = @orgId AND FVALUE = '1'";
             return DBUtils.ExecuteScalar<long>(ctx, sql, 0L, new SqlParam("@orgId", KDDbType.Int64, orgId)) > 0;
+        }
+
+        /// <summary>The operator of the type (WHY: stock keeper...) in use at the organization whose staff
+        /// is the user's linked person (T_SEC_USER.FLINKOBJECT), 0 when there is none.</summary>
+        public static long GetUserOperatorId(Context ctx, long userId, long orgId, string operatorType)
+        {
+            string sql = @"SELECT A.FENTRYID FROM T_BD_OPERATORENTRY A INNER JOIN T_BD_STAFF S ON S.FSTAFFID = A.FSTAFFID
+                INNER JOIN T_SEC_USER U ON U.FLINKOBJECT = S.FPERSONID
+                WHERE U.FUSERID = @user AND A.FBIZORGID = @org AND A.FOPERATORTYPE = @type AND A.FISUSE = '1'";
+            return DBUtils.ExecuteScalar<long>(ctx, sql, 0L, new SqlParam("@user", KDDbType.Int64, userId),
+                new SqlParam("@org", KDDbType.Int64, orgId), new SqlParam("@type", KDDbType.String, operatorType));
         }
     }
 }

@@ -193,6 +193,7 @@ namespace Kingdee.BOS.App.Data
                     if (propertyMap != null && propertyMap.TryGetValue(name, out mapped)) name = mapped;
                     o[name] = row.IsNull(c) ? null : row[c];
                 }
+                o.DataEntityState.SetDirty(false);
                 result.Add(o);
             }
             return result;

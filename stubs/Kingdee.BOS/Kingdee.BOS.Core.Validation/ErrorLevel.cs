@@ -7,6 +7,7 @@ namespace Kingdee.BOS.Core.Validation
     {
         Warning = 0,
         Error = 1,
-        SYS = 2
+        SYS = 2,
+        FatalError = 3
     }
 }

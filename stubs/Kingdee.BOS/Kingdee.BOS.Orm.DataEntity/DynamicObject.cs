@@ -41,8 +41,12 @@ namespace Kingdee.BOS.Orm.DataEntity
                     DynamicObjectType.RegisterSimpleProperty(propertyName, value == null ? typeof(object) : value.GetType());
                 }
                 values[propertyName] = value;
+                DataEntityState.SetDirty(true);
             }
         }
+
+        /// <summary>Whether a value was set since the entity was read (a new entity is dirty).</summary>
+        public DataEntityState DataEntityState { get; } = new DataEntityState();
 
         public object this[int index]
         {

@@ -6,6 +6,8 @@ namespace Kingdee.BOS.Workflow.Models.EnumStatus
         NoValid = 0,
         Valid = 1,
         UnFit = 2,
-        Success = 3
+        Success = 3,
+        DocNotMatch = 4,
+        WorkflowStarted = 5
     }
 }

@@ -24,6 +24,8 @@ namespace Kingdee.BOS
     {
         Int32, Int64, String, AnsiString, udt_inttable, udttStringList, udt_nvarchartable,
         Int, Int16, Boolean, Byte, Currency, DateTime, Decimal, Double, Guid, SByte, Single, UInt16, UInt32, UInt64,
-        Date, NVarChar
+        Date, NVarChar,
+        /// <summary>A list of 64-bit ids (a table-valued parameter on the host).</summary>
+        Int64_2
     }
 }
