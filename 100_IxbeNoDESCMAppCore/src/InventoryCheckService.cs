@@ -42,7 +42,7 @@ namespace IxbeNo.DE.SCM.App.Core
 
         private JSONObject GenerateStockCountInput(Context ctx, InventoryCheckArg arg)
         {
-            IStockCountService stockCountService = IxbeNo.DE.SCM.Contracts.ServiceFactory.GetService<IStockCountService>(ctx);
+            IxbeNo.DE.SCM.Contracts.IStockCountService stockCountService = IxbeNo.DE.SCM.Contracts.ServiceFactory.GetService<IxbeNo.DE.SCM.Contracts.IStockCountService>(ctx);
             List<long> successIds = new List<long>();
             StringBuilder message = new StringBuilder();
             foreach (long id in arg.Ids)
@@ -111,7 +111,7 @@ namespace IxbeNo.DE.SCM.App.Core
                 templateIDs.Add(id);
 
                 ICommonService commonService = IxbeNo.DE.Contracts.ServiceFactory.GetLocalService<ICommonService>();
-                IStockCountService stockCountService = IxbeNo.DE.SCM.Contracts.ServiceFactory.GetService<IStockCountService>(ctx);
+                IxbeNo.DE.SCM.Contracts.IStockCountService stockCountService = IxbeNo.DE.SCM.Contracts.ServiceFactory.GetService<IxbeNo.DE.SCM.Contracts.IStockCountService>(ctx);
                 string allowEndDateRepeatConfig = ((object)commonService.GetSystemProfile(
                     ctx, ctx.CurrentOrganizationInfo.ID, "JALMEREN_StockParameter", "FIsAllowEndDateRepeat", false)).ToString();
                 if (StringUtils.EqualsIgnoreCase(allowEndDateRepeatConfig, "true"))

@@ -17,7 +17,7 @@ namespace ModuleServiceHelpers.Tests
     /// </summary>
     public class AppCoreServiceTests
     {
-        private static Context Ctx(params string[] schemas)
+        internal static Context Ctx(params string[] schemas)
         {
             var ctx = new Context { DBId = "ixbeno_modsvc_test", UserId = 100001 };
             DBUtils.Execute(new Context(), "CREATE DATABASE IF NOT EXISTS " + ctx.DBId);

@@ -44,6 +44,13 @@ namespace ModuleServiceHelpers.Tests
             "ClearMachine_NewService", "RegisterWorkstationService",
         };
 
+        /// <summary>Mapped classes of other parts whose files are left out of the build (README).</summary>
+        private static readonly string[] LeftOut =
+        {
+            "IxbeNo.DE.SCM.App.Core.StockCountService", "IxbeNo.DE.SCM.App.Core.SPMatCustService",
+            "IxbeNo.DE.CentralDistribution.App.Core.UnitsApplyGoodsService", "IxbeNo.DE.CentralDistribution.App.Core.ValidateCanSaleQtyService",
+        };
+
         [Fact]
         public void EveryBuiltEntryOfEveryMapLoadsAndImplementsItsContract()
         {
@@ -66,7 +73,7 @@ namespace ModuleServiceHelpers.Tests
             {
                 string[] name = entry.Value.Split(new[] { ',' }, 2);
                 string file = Directory.GetDirectories(root).Select(d => Path.Combine(d, "bin", "Debug", name[1].Trim() + ".dll")).FirstOrDefault(File.Exists);
-                if (file == null || NamedButNeverCalled.Any(c => name[0].Trim() == "IxbeNo.DE.App.Core." + c)) continue;
+                if (file == null || NamedButNeverCalled.Any(c => name[0].Trim() == "IxbeNo.DE.App.Core." + c) || LeftOut.Contains(name[0].Trim())) continue;
                 tried++;
                 Type impl;
                 try { impl = ServicesContainer.ResolveType(entry.Value); }

@@ -4,6 +4,10 @@ namespace Kingdee.BOS.Core
     public class Schedule
     {
         public ExecuteIntervalUnit ExecuteIntervalUnit { get; set; }
+        /// <summary>How many units of ExecuteIntervalUnit lie between two runs.</summary>
+        public int ExecuteInterval { get; set; }
+        /// <summary>The scheduled task's type (its settings' key).</summary>
+        public string ScheduleTypeId { get; set; }
     }
 
     public enum ExecuteIntervalUnit

@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Kingdee.BOS;
+using Kingdee.BOS.App.Data;
+using Kingdee.BOS.Orm.DataEntity;
+using IxbeNo.DE.SCM.App.Core.OnlinePay;
+using IxbeNo.DE.SCM.Common.BusinessEntity;
+using MySql.Data.MySqlClient;
+using Xunit;
+using DepInitHelper = IxbeNo.DE.CentralDistribution.ServiceHelper.DepInitServiceHelper;
+using OnlinePayHelper = IxbeNo.DE.SCM.ServiceHelper.OnlinePayServiceHelper;
+
+namespace ModuleServiceHelpers.Tests
+{
+    /// <summary>
+    /// 036's distribution helper to 032 and 107's SCM helper to 100, through 034's and 105's maps, on tables
+    /// made from the parts' sql/ files; then the pay type rules of 100's OnlinePayFactory.
+    /// </summary>
+    public class ScmCentralDistributionTests
+    {
+        private static Context Ctx(params string[] schemas)
+        {
+            return AppCoreServiceTests.Ctx(schemas);
+        }
+
+        [Fact]
+        public void DepartmentsStartedPerOrganisationComeBackThroughTheDistributionHelper()
+        {
+            Context ctx = Ctx("dep_init.sql");
+
+            var orgs = DepInitHelper.GetDepInitData(ctx, new List<long> { 1, 2, 3 });
+
+            Assert.Equal(new[] { 1L, 2L }, orgs.Select(o => o.FOrgId));
+            Assert.Equal(new[] { 11L, 12L }, orgs[0].FDeptIds);
+            Assert.Equal(new[] { 21L }, orgs[1].FDeptIds);
+            Assert.True(DepInitHelper.IsDepInit(ctx));
+        }
+
+        private static DynamicObject Row(long fid, int seq, long org, long dep, string start)
+        {
+            var row = new DynamicObject();
+            row["FID"] = fid;
+            row["Seq"] = seq;
+            row["FOrgId_Id"] = org;
+            row["FDepId_Id"] = dep;
+            row["FStartDate"] = start;
+            return row;
+        }
+
+        [Fact]
+        public void SavingInsertsNewRowsUpdatesChangedOnesByOrganisationAndDepartmentAndSkipsUnchangedOnes()
+        {
+            Context ctx = Ctx("dep_init.sql");
+            DynamicObject unchanged = Row(3, 9, 2, 21, "2030-01-01");
+            unchanged.DataEntityState.SetDirty(false);
+
+            DepInitHelper.SaveDepInit(ctx, new List<DynamicObject> { Row(0, 4, 3, 31, "2024-05-01"), Row(1, 5, 1, 11, "2024-06-01"), unchanged });
+
+            var rows = DepInitHelper.GetEntryDataDepInit(ctx).ToDictionary(r => Convert.ToInt64(r["FDepId"]));
+            Assert.Equal(4, rows.Count);
+            Assert.Equal("2024-05-01", rows[31]["FStartDate"]);
+            Assert.Equal(5L, Convert.ToInt64(rows[11]["FSeq"]));
+            Assert.Equal("2024-06-01", rows[11]["FStartDate"]);
+            Assert.Equal("2024-04-01", rows[21]["FStartDate"]);
+        }
+
+        [Fact]
+        public void NoDepartmentStartedMeansTheDistributionIsNotInitialised()
+        {
+            Context ctx = Ctx("dep_init.sql");
+            DBUtils.Execute(ctx, "DELETE FROM T_SCMS_DepInit");
+
+            Assert.False(DepInitHelper.IsDepInit(ctx));
+            Assert.Empty(DepInitHelper.GetDepInitData(ctx, new List<long> { 1 }));
+        }
+
+        private static QueryOrderParameter Query(PayType payType, int settleTypeId)
+        {
+            return new QueryOrderParameter { PayType = (int)payType, SettleTypeId = settleTypeId, ReceiptAccountId = 1, MerOrderId = "M0001" };
+        }
+
+        [Fact]
+        public void AnOtherOnlinePayTakesThePaymentClassItsSettlementTypeNames()
+        {
+            Context ctx = Ctx("online_pay.sql");
+
+            var ex = Assert.Throws<KDException>(() => OnlinePayHelper.QueryOrder(ctx, Query(PayType.OtherOnlinePay, 100002)));
+            Assert.Contains("无法创建支付插件【IxbeNo.DE.SCM.App.Core.OnlinePay.NoSuchPay, IxbeNo.DE.SCM.App.Core】", ex.Message);
+
+            // The class named (KDWXH5Pay) goes on to load the head office receipt account, whose query
+            // carries SQL Server comments (--text) MariaDB does not take.
+            var sqlEx = Assert.Throws<MySqlException>(() => OnlinePayHelper.QueryOrder(ctx, Query(PayType.OtherOnlinePay, 100001)));
+            Assert.Contains("--", sqlEx.Message);
+        }
+
+        [Theory]
+        [InlineData(PayType.WXH5, typeof(KDWXH5Pay))]
+        [InlineData(PayType.AliH5, typeof(KDAliH5Pay))]
+        [InlineData(PayType.WXPublic, typeof(KDWXPublicPay))]
+        [InlineData(PayType.WXMiniProgram, typeof(KDWXMiniProgramPay))]
+        public void EachOnlinePayTypeHasItsPaymentClass(PayType payType, Type payClass)
+        {
+            Assert.IsType(payClass, OnlinePayFactory.CreateOnlinePay(Ctx(), payType, 0));
+        }
+
+        [Fact]
+        public void AnOtherOnlinePayReadsItsClassFromAnAuditedSettlementTypeInUse()
+        {
+            Context ctx = Ctx("online_pay.sql");
+
+            Assert.IsType<KDWXH5Pay>(OnlinePayFactory.CreateOnlinePay(ctx, PayType.OtherOnlinePay, 100001));
+            Assert.Equal("结算方式无效！", Assert.Throws<KDException>(() => OnlinePayFactory.CreateOnlinePay(ctx, PayType.OtherOnlinePay, 100004)).Message);
+            Assert.Equal("结算方式无效！", Assert.Throws<KDException>(() => OnlinePayFactory.CreateOnlinePay(ctx, PayType.OtherOnlinePay, 999)).Message);
+            Assert.Equal("结算方式【JSFS_NOPLUGIN】插件配置错误！", Assert.Throws<KDException>(() => OnlinePayFactory.CreateOnlinePay(ctx, PayType.OtherOnlinePay, 100003)).Message);
+        }
+
+        [Theory]
+        [InlineData(PayType.AliPagePay)]
+        [InlineData(PayType.OtherPay)]
+        [InlineData(PayType.Unknow)]
+        public void PayTypesWithoutAPaymentClassAreRefused(PayType payType)
+        {
+            Assert.Equal("支付插件创建失败,PayType类型错误！", Assert.Throws<KDException>(() => OnlinePayFactory.CreateOnlinePay(Ctx(), payType, 0)).Message);
+        }
+    }
+}
