@@ -9,6 +9,10 @@ namespace Kingdee.BOS.Core
         public string Parameters { get; set; }
         public int ExecuteInterval { get; set; }
         public ExecuteIntervalUnit ExecuteIntervalUnit { get; set; }
+        /// <summary>How many units of ExecuteIntervalUnit lie between two runs.</summary>
+        public int ExecuteInterval { get; set; }
+        /// <summary>The scheduled task's type (its settings' key).</summary>
+        public string ScheduleTypeId { get; set; }
     }
 
     public enum ExecuteIntervalUnit
