@@ -10,10 +10,12 @@ namespace IxbeNo.DE.Core
         BL = 1,
         RawMaterial = 1,
         SubMaterial = 1,
+        FoodMainMaterial = 1,
         ReplaceMaterial = 2,
         TDL = 2,
         Replace = 2,
         SourceMaterial = 2,
-        B_Programme = 2
+        B_Programme = 2,
+        FoodSubMaterial = 2
     }
 }

@@ -5,6 +5,7 @@ using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Orm.DataEntity;
+using IxbeNo.Core.MFG.EntityHelper;
 using System;
 using System.ComponentModel;
 using System.Linq;

@@ -14,6 +14,7 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
+using IxbeNo.Core.MFG.EntityHelper;
 using IxbeNo.DE.Core;
 using IxbeNo.DE.Core.TALNOVEL;
 using System;

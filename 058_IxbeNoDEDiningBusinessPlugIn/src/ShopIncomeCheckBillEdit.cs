@@ -16,6 +16,7 @@ using Kingdee.BOS.Core.Bill.PlugIn;
 using System.Data;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
+using IxbeNo.Core.MFG.EntityHelper;
 
 namespace IxbeNo.DE.Dining.Business.PlugIn
 {

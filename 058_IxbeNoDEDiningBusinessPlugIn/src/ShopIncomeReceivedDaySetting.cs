@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Linq;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.App.Data;
+using IxbeNo.Core.MFG.EntityHelper;
 
 namespace IxbeNo.DE.Dining.Business.PlugIn
 {

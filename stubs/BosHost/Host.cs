@@ -247,7 +247,7 @@ namespace BosHost
         {
             var auth = new AuthPermissionBeforeF7SelectEventArgs(key);
             foreach (var p in view.PlugIns) p.AuthPermissionBeforeF7Select(auth);
-            var e = new BeforeF7SelectEventArgs(key, row);
+            var e = new BeforeF7SelectEventArgs(key, row) { BaseDataField = view.BusinessInfo.GetField(key) as BaseDataField };
             foreach (var p in view.PlugIns) p.BeforeF7Select(e);
             if (e.Cancel)
             {

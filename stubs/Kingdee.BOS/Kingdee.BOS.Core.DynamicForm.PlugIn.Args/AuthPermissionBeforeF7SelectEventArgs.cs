@@ -16,5 +16,7 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public string FieldKey { get; set; }
         public bool IsAuthPermission { get; set; } = true;
+        /// <summary>Whether the list is limited to the organisations the user may see (the host's default).</summary>
+        public bool IsIsolationOrg { get; set; } = true;
     }
 }

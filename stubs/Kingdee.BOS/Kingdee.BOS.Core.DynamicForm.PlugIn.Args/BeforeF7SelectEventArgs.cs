@@ -17,6 +17,10 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public string FieldKey { get; set; }
         public int Row { get; set; }
+        /// <summary>The base data field looked up.</summary>
+        public Kingdee.BOS.Core.Metadata.FieldElement.BaseDataField BaseDataField { get; set; }
+        /// <summary>Whether only audited base data is listed (the host's default).</summary>
+        public bool IsShowApproved { get; set; } = true;
         public Kingdee.BOS.Core.List.ListShowParameter DynamicFormShowParameter { get; set; } = new Kingdee.BOS.Core.List.ListShowParameter();
         public Kingdee.BOS.Core.CommonFilter.ListRegularFilterParameter ListFilterParameter { get; set; } = new Kingdee.BOS.Core.CommonFilter.ListRegularFilterParameter();
     }

@@ -21,6 +21,8 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         public int Row { get; set; }
         public Kingdee.BOS.Core.Metadata.FieldElement.BaseDataField BaseDataField { get; set; }
         public string Filter { get; set; }
+        /// <summary>The query the number is looked up with (its organisation isolation).</summary>
+        public Kingdee.BOS.Core.SqlBuilder.QueryBuilderParemeter QueryBuilderParemeter { get; } = new Kingdee.BOS.Core.SqlBuilder.QueryBuilderParemeter();
         /// <summary>Whether only audited base data is found (the host's default).</summary>
         public bool IsShowApproved { get; set; } = true;
         /// <summary>Whether only base data in use (not forbidden) is found (the host's default).</summary>

@@ -15,5 +15,8 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         }
 
         public DynamicObject[] DataEntitys { get; set; }
+
+        /// <summary>Stops the operation (the same as Cancel).</summary>
+        public bool CancelOperation { get { return Cancel; } set { Cancel = value; } }
     }
 }

@@ -21,6 +21,12 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
         public Kingdee.BOS.Core.Metadata.ControlElement.ControlAppearance ControlAppearance { get; } = new Kingdee.BOS.Core.Metadata.ControlElement.ControlAppearance();
         public System.Collections.Generic.Dictionary<string, object> CustomProperties { get; private set; }
 
+        /// <summary>Puts the input focus on the control; kept as the custom property "focus".</summary>
+        public void SetFocus()
+        {
+            CustomProperties["focus"] = true;
+        }
+
         public void SetTop(int top)
         {
             CustomProperties["top"] = top;

@@ -40,6 +40,23 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
             foreach (var rc in rowColors) CustomProperties["backcolor[" + rc.Key + "]"] = rc.Value;
         }
 
+        /// <summary>A row's text colour in one column (forecolor[COLUMN][ROW]).</summary>
+        public void SetForecolor(string fieldKey, string color, int row)
+        {
+            CustomProperties["forecolor[" + fieldKey + "][" + row + "]"] = color;
+        }
+
+        /// <summary>Cells' text colours in one column (row, colour).</summary>
+        public void SetCellsForecolor(string fieldKey, List<KeyValuePair<int, string>> rowColors)
+        {
+            foreach (var rc in rowColors) SetForecolor(fieldKey, rc.Value, rc.Key);
+        }
+
+        public void SetFireDoubleClickEvent(bool fire)
+        {
+            CustomProperties["FireDoubleClickEvent"] = fire;
+        }
+
         public void SetSort(List<KeyValuePair<string, EntryGridFieldSortOrder>> sortFields)
         {
             CustomProperties["sort"] = string.Join(",", sortFields.Select(s => s.Key + " " + s.Value));

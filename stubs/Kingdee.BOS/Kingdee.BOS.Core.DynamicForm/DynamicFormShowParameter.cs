@@ -30,5 +30,9 @@ namespace Kingdee.BOS.Core.DynamicForm
         /// <summary>The organisation a base data list shows the data of (0: none), or several, comma-separated.</summary>
         public long UseOrgId { get; set; }
         public string MutilListUseOrgId { get; set; }
+        /// <summary>The layout the form is shown in (none: the form's own).</summary>
+        public string LayoutId { get; set; }
+        /// <summary>Plug-ins added to the shown form for this showing only.</summary>
+        public List<Kingdee.BOS.Core.Metadata.FormElement.PlugIn> DynamicPlugins { get; private set; } = new List<Kingdee.BOS.Core.Metadata.FormElement.PlugIn>();
     }
 }

@@ -26,6 +26,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         int GetEntryRowCount(string entryKey);
         void CreateNewEntryRow(string entryKey);
         void CreateNewEntryRow(Entity entity, int row, DynamicObject rowData);
+        void CreateNewEntryRow(Entity entity, int row);
         void CreateNewEntryRow(DynamicObject parentRow, EntryEntity entity, int row);
         void DeleteEntryRow(string entryKey, int row);
         void DeleteEntryData(string entryKey);

@@ -25,6 +25,12 @@ namespace Kingdee.BOS.Core.DynamicForm
         Kingdee.BOS.Core.DependencyRules.RuleContainer RuleContainer { get; }
         void ShowWarnningMessage(string msg, string title = "", MessageBoxOptions options = MessageBoxOptions.OK, Action<MessageBoxResult> action = null, MessageBoxType type = MessageBoxType.Advise);
         void ShowErrMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Error);
+        /// <summary>A notice shown a moment at the form's corner.</summary>
+        void ShowNotificationMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Notice);
+        /// <summary>A menu bar of the form by its key (e.g. ToolBar): a click on its item is the bar item's click.</summary>
+        FormMenuControl GetMenu(string key);
+        /// <summary>The data rows of an entry's selected rows.</summary>
+        Kingdee.BOS.Orm.DataEntity.DynamicObject[] GetSelectedRowDatas(string entryKey);
         void ShowOperateResult(OperateResultCollection results, string formId = "BOS_BatchTips");
         /// <summary>Values kept for the session of the form's page.</summary>
         Dictionary<string, object> Session { get; }

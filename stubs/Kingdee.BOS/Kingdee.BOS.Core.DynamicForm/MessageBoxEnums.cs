@@ -8,13 +8,16 @@ namespace Kingdee.BOS.Core.DynamicForm
     {
         Notice = 0,
         Advise = 1,
-        Error = 2
+        Error = 2,
+        MsgBox = 3,
+        FormTips = 4
     }
 
     public enum MessageBoxOptions
     {
         OK = 0,
-        YesNo = 4
+        YesNo = 4,
+        YesNoCancel = 3
     }
 
     public enum MessageBoxResult
@@ -28,6 +31,7 @@ namespace Kingdee.BOS.Core.DynamicForm
 
     public enum ShowType
     {
+        Default = 0,
         Floating = 1,
         InCurrentForm = 2,
         MainNewTabPage = 3,

@@ -7,6 +7,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         Warning = 1,
         Error = 2,
         Simple = 3,
-        InnerMsg = 4
+        InnerMsg = 4,
+        KDMessageBox = 5
     }
 }

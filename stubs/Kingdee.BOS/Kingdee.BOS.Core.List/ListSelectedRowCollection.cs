@@ -11,5 +11,10 @@ namespace Kingdee.BOS.Core.List
         {
             return ConvertAll(x => x.PrimaryKeyValue).ToArray();
         }
+
+        public string[] GetEntryPrimaryKeyValues()
+        {
+            return ConvertAll(x => x.EntryPrimaryKeyValue).ToArray();
+        }
     }
 }

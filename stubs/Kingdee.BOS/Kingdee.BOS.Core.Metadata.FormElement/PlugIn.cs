@@ -7,6 +7,17 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
     [Serializable]
     public class PlugIn
     {
+        public PlugIn() { }
+
+        /// <summary>A plug-in element by its key.</summary>
+        public PlugIn(string key)
+        {
+            Key = key;
+        }
+
+        public string Key { get; set; }
+        public string Id { get; set; }
+        public int OrderId { get; set; }
         public string ClassName { get; set; }
         public bool IsEnabled { get; set; } = true;
     }

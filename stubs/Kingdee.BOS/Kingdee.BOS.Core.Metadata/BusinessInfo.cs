@@ -37,6 +37,12 @@ namespace Kingdee.BOS.Core.Metadata
             return form;
         }
 
+        /// <summary>The bill number field (key FBillNo).</summary>
+        public Field GetBillNoField()
+        {
+            return GetField("FBillNo");
+        }
+
         public Entity GetEntity(string key)
         {
             return Entrys.FirstOrDefault(x => string.Equals(x.Key, key, StringComparison.OrdinalIgnoreCase));

@@ -16,5 +16,7 @@ namespace Kingdee.BOS.Core.Metadata
         public string parentid { get; set; }
         public string text { get; set; }
         public List<TreeNode> children { get; set; }
+        /// <summary>The node's style class (e.g. parentnode).</summary>
+        public string cls { get; set; }
     }
 }

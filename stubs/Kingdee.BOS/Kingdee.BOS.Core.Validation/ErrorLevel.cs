@@ -7,6 +7,8 @@ namespace Kingdee.BOS.Core.Validation
     {
         Warning = 0,
         Error = 1,
-        SYS = 2
+        SYS = 2,
+        SimpleWarning = 3,
+        FatalError = 4
     }
 }

@@ -251,6 +251,11 @@ namespace Kingdee.BOS.Host
             currentRows[entity.Key] = at;
         }
 
+        public void CreateNewEntryRow(Entity entity, int row)
+        {
+            CreateNewEntryRow(entity, row, null);
+        }
+
         /// <summary>Inserts a new row of a sub entry under the given row of its parent entry.</summary>
         public void CreateNewEntryRow(DynamicObject parentRow, EntryEntity entity, int row)
         {

@@ -96,6 +96,10 @@ namespace Kingdee.BOS.Host
         {
             var e = new DataChangedEventArgs(key, newValue, oldValue, row) { Field = BusinessInfo.GetField(key) };
             foreach (var p in PlugIns) p.DataChanged(e);
+            if (e.Field != null && e.Field.Entity != null && row >= 0 && !(e.Field.Entity is Kingdee.BOS.Core.Metadata.EntityElement.HeadEntity))
+                RuleContainer.RaiseFieldChanged(key, Model.GetEntityDataObject(e.Field.Entity, row));
+            else
+                RuleContainer.RaiseFieldChanged(key, Model.DataObject);
         }
 
         private void Record(string kind, string text)
@@ -132,6 +136,22 @@ namespace Kingdee.BOS.Host
         public void ShowErrMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Error)
         {
             Record("error", msg);
+        }
+
+        public void ShowNotificationMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Notice)
+        {
+            Record("notification", msg);
+        }
+
+        public FormMenuControl GetMenu(string key)
+        {
+            return new FormMenuControl(key, MainBarItemClick);
+        }
+
+        public DynamicObject[] GetSelectedRowDatas(string entryKey)
+        {
+            var entity = BusinessInfo.GetEntity(entryKey);
+            return GetControl<EntryGrid>(entryKey).GetSelectedRows().Select(r => Model.GetEntityDataObject(entity, r)).ToArray();
         }
 
         public void ShowOperateResult(OperateResultCollection results, string formId = "BOS_BatchTips")

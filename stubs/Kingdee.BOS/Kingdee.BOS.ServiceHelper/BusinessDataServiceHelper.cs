@@ -96,6 +96,11 @@ namespace Kingdee.BOS.ServiceHelper
             return Write(ctx, info, dataObject, option);
         }
 
+        public static IOperationResult Save(Context ctx, BusinessInfo info, DynamicObject dataObject)
+        {
+            return Write(ctx, info, dataObject, null);
+        }
+
         public static IOperationResult Save(Context ctx, BusinessInfo info, DynamicObject dataObject, OperateOption option, string operationNumber)
         {
             return Write(ctx, info, dataObject, option);

@@ -29,6 +29,10 @@ namespace Kingdee.BOS
         public string Salt { get; set; }
         public string ContextId { get; set; } = Guid.NewGuid().ToString("N");
         public bool IsMultiOrg { get; set; } = true;
+        /// <summary>The kind of client the user works in (the stand-in host is the plain web client).</summary>
+        public WebType ServiceType { get; set; }
+        /// <summary>The signed-in user's mobile phone number.</summary>
+        public string UserPhone { get; set; }
         public CultureInfo UserLocale { get; set; }
         /// <summary>The language the session writes logs and shared texts in.</summary>
         public CultureInfo LogLocale { get; set; }

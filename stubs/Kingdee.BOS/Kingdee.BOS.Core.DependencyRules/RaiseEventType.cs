@@ -1,0 +1,8 @@
+// Stand-in for the host platform: when a dependency rule runs.
+namespace Kingdee.BOS.Core.DependencyRules
+{
+    public enum RaiseEventType
+    {
+        FieldChanged = 0
+    }
+}
