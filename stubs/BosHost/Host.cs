@@ -20,6 +20,7 @@ using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.List;
+using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn;
@@ -462,6 +463,7 @@ namespace BosHost
             if (validatorTypes != null) add.Validators.AddRange(validatorTypes.Select(t => (AbstractValidator)Create(t)));
 
             var extended = dataEntities.Select((d, i) => new ExtendedDataEntity(d, i, 0)).ToArray();
+            result.Rows.AddRange(extended);
             foreach (AbstractValidator v in add.Validators)
             {
                 var vc = new ValidateContext { BusinessInfo = meta.BusinessInfo };
@@ -483,7 +485,13 @@ namespace BosHost
                 result.IsSuccess = false;
                 return result;
             }
-            foreach (var p in plugIns) p.BeginOperationTransaction(new BeginOperationTransactionArgs(dataEntities));
+            var begin = new BeginOperationTransactionArgs(dataEntities);
+            foreach (var p in plugIns) p.BeginOperationTransaction(begin);
+            if (begin.CancelOperation)
+            {
+                result.IsSuccess = false;
+                return result;
+            }
             foreach (var p in plugIns) p.EndOperationTransaction(new EndOperationTransactionArgs(dataEntities));
             foreach (var p in plugIns) p.AfterExecuteOperationTransaction(new AfterExecuteOperationTransaction(dataEntities) { SelectedRows = extended });
             result.SuccessDataEnity = dataEntities;
@@ -517,11 +525,11 @@ namespace BosHost
             foreach (var p in plugIns) p.OnParseFilterOptions(parse);
             foreach (var p in plugIns) p.OnBeforeGetSourceData(new BeforeGetSourceDataEventArgs());
             string filter = string.IsNullOrWhiteSpace(parse.FilterOptionsSQL) ? inSelected.InSelectedRowsSQL : "(" + inSelected.InSelectedRowsSQL + ") AND (" + parse.FilterOptionsSQL + ")";
-            var sourceData = Kingdee.BOS.ServiceHelper.BusinessDataServiceHelper.Load(Context, source.BusinessInfo.GetDynamicObjectType(),
-                new Kingdee.BOS.Core.SqlBuilder.QueryBuilderParemeter { FormId = sourceFormId, FilterClauseWihtKey = filter }).ToList();
+            var sourceData = new DynamicObjectCollection(source.BusinessInfo.GetDynamicObjectType(), null, Kingdee.BOS.ServiceHelper.BusinessDataServiceHelper.Load(Context, source.BusinessInfo.GetDynamicObjectType(),
+                new Kingdee.BOS.Core.SqlBuilder.QueryBuilderParemeter { FormId = sourceFormId, FilterClauseWihtKey = filter }));
             var got = new GetSourceDataEventArgs(sourceData);
             foreach (var p in plugIns) p.OnGetSourceData(got);
-            var groupBy = new BeforeGroupByEventArgs(sourceData, head.EntryPkFieldName);
+            var groupBy = new BeforeGroupByEventArgs(sourceData.ToList(), head.EntryPkFieldName);
             foreach (var p in plugIns) p.OnBeforeGroupBy(groupBy);
 
             string targetHead = target.BusinessInfo.Entrys[0].Key;
@@ -577,6 +585,31 @@ namespace BosHost
             {
                 DBUtils.DropSessionTemplateTable(Context, table);
                 service.CloseReport();
+            }
+        }
+
+        /// <summary>A report form shown its built report: its rows and titles bound (AfterBindData), then each
+        /// cell's text asked of its plug-ins (FormatCellValue, with the row's values); a text they change is
+        /// recorded ("cell: KEY[ROW] = TEXT").</summary>
+        public void BindReport(HostFormView view, ReportHeader headers, ReportTitles titles, DataTable rows)
+        {
+            view.HostModel.DataSource = rows;
+            view.HostModel.ReportTitles = titles ?? new ReportTitles();
+            foreach (var p in view.PlugIns) p.AfterBindData(EventArgs.Empty);
+            var rowType = new DynamicObjectType("ReportRow");
+            foreach (DataColumn c in rows.Columns) rowType.RegisterSimpleProperty(c.ColumnName, typeof(object));
+            var columns = headers.Childs.SelectMany(c => c.Key == null ? c.Childs : new List<ListHeader> { c }).Where(h => rows.Columns.Contains(h.Key)).ToList();
+            for (int i = 0; i < rows.Rows.Count; i++)
+            {
+                var data = new DynamicObject(rowType);
+                foreach (DataColumn c in rows.Columns) data[c.ColumnName] = rows.Rows[i][c];
+                foreach (ListHeader h in columns)
+                {
+                    string text = Convert.ToString(rows.Rows[i][h.Key]);
+                    var args = new Kingdee.BOS.Core.Report.PlugIn.Args.FormatCellValueArgs { Header = new ReportHeader { Key = h.Key, Caption = h.Caption, ColType = h.ColType, FieldName = h.Key }, DataRow = data, Value = rows.Rows[i][h.Key], FormateValue = text };
+                    foreach (var p in view.PlugIns.OfType<Kingdee.BOS.Core.Report.PlugIn.AbstractSysReportPlugIn>()) p.FormatCellValue(args);
+                    if (args.FormateValue != text) view.Records.Add(string.Format("cell: {0}[{1}] = {2}", h.Key, i, args.FormateValue));
+                }
             }
         }
 

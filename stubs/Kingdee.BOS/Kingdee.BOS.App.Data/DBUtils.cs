@@ -89,6 +89,12 @@ namespace Kingdee.BOS.App.Data
             return ExecuteScalar(ctx, strSQL, default(T));
         }
 
+        /// <summary>The first column of the first row; null when there is no row.</summary>
+        public static object ExecuteScalar(Context ctx, string strSQL, params SqlParam[] paramList)
+        {
+            return ExecuteScalar<object>(ctx, strSQL, null, paramList);
+        }
+
         public static T ExecuteScalar<T>(Context ctx, string strSQL, T defaultValue, params SqlParam[] paramList)
         {
             using (MySqlConnection conn = HostDatabase.Open(ctx))
@@ -219,6 +225,17 @@ namespace Kingdee.BOS.App.Data
                     }
                 }
                 if (tx != null) tx.Commit();
+            }
+        }
+
+        /// <summary>Makes the table (its create SQL), then runs the insert SQL once a row, each column
+        /// given as the parameter @COLUMN.</summary>
+        public static void BulkInserts(Context ctx, string insertSql, string createTableSql, DataTable dt)
+        {
+            Execute(ctx, createTableSql);
+            foreach (DataRow row in dt.Rows)
+            {
+                Execute(ctx, insertSql, dt.Columns.Cast<DataColumn>().Select(c => new SqlParam("@" + c.ColumnName, KDDbType.String, row.IsNull(c) ? null : row[c])));
             }
         }
 

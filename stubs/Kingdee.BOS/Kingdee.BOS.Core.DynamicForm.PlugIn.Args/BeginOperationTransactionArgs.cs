@@ -16,7 +16,7 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public DynamicObject[] DataEntitys { get; set; }
 
-        /// <summary>Stops the operation (the same as Cancel).</summary>
-        public bool CancelOperation { get { return Cancel; } set { Cancel = value; } }
+        /// <summary>Set by a plug-in: the operation stops before its transaction.</summary>
+        public bool CancelOperation { get; set; }
     }
 }

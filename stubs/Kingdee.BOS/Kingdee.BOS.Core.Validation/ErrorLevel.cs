@@ -8,7 +8,7 @@ namespace Kingdee.BOS.Core.Validation
         Warning = 0,
         Error = 1,
         SYS = 2,
-        SimpleWarning = 3,
-        FatalError = 4
+        FatalError = 3,
+        SimpleWarning = 4
     }
 }
