@@ -10,7 +10,6 @@ using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Metadata.DataEntity.Operation;
 using Kingdee.BOS.Core.Metadata.FormElement;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;

@@ -8,7 +8,6 @@ using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.App;
 using Kingdee.BOS.App.Core;
-using Kingdee.BOS.Core.Const;
 using Kingdee.BOS.BusinessEntity.CloudPlatform;
 using Kingdee.BOS.Msg;
 using Kingdee.BOS.Log;

@@ -3,7 +3,6 @@ using Kingdee.BOS;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.Metadata;
 using IxbeNo.DE.Core.PlugIn;
-using IxbeNo.DE.Core.Utils;
 using Kingdee.BOS.Core.DynamicForm.Operation;
 using Kingdee.BOS.Resource;
 using IxbeNo.DE.Common;

@@ -12,7 +12,6 @@ using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.CRM.ServiceHelper;
 using IxbeNo.DE.Core.PlugIn;
-using IxbeNo.DE.Core.Utils;
 using IxbeNo.DE.Core.Wechat;
 using System;
 using System.Collections.Generic;

@@ -16,8 +16,6 @@ using IxbeNo.DE.CRM.ServiceHelper;
 using System;
 using System.ComponentModel;
 using System.Data;
-using Kingdee.BOS.Orm.DataEntity.Metadata;
-using Kingdee.BOS.Orm.DataEntity.Metadata.EntityElements;
 using Kingdee.BOS.Resource;
 
 namespace IxbeNo.DE.CRM.Business.PlugIn

@@ -78,7 +78,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
 
                         WechatTemplateMessage wtm = new WechatTemplateMessage();
                         wtm.ntype = 1;
-                        wtm.incode = BOS.App.Data.DBUtils.ExecuteScalar<string>(this.Context, str, "", numberParam);
+                        wtm.incode = Kingdee.BOS.App.Data.DBUtils.ExecuteScalar<string>(this.Context, str, "", numberParam);
                         wtm.itype = 8;
                         decimal addValue = new decimal(0);
                         // The notice amount is principal plus present adjustment, e.g. 50.00 +
@@ -98,7 +98,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                 }
                 catch (Exception ex)
                 {
-                    BOS.Log.Logger.Error("CY_ModulateCard", "卡金额积分调整推送微信消息失败。", ex);
+                    Kingdee.BOS.Log.Logger.Error("CY_ModulateCard", "卡金额积分调整推送微信消息失败。", ex);
                 }
             }
         }
@@ -110,7 +110,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
         {
             // 查询卡的详细信息
             string sql = $@"/*dialect*/select FCurrentBalance, FPrincipalBalance,FPresentBalance, FUsableTotalScore,FAccumulativeTotalScore,FFreezereal,FFreezepresent,FUNINVOICEDAMOUNT from T_CRM_GUESTCARD where FID={guestCardId};";
-            DynamicObjectCollection dyRet = BOS.App.Data.DBUtils.ExecuteDynamicObject(Context, sql);
+            DynamicObjectCollection dyRet = Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(Context, sql);
             if (dyRet.Count > 0)
             {
                 DynamicObject dyCardInfo = dyRet[0];

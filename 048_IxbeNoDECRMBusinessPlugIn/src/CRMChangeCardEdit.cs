@@ -3,7 +3,6 @@ using Kingdee.BOS.Core.DynamicForm;
 using IxbeNo.DE.Core.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using IxbeNo.DE.CRM.ServiceHelper;
-using Kingdee.BOS.Core.CommonOperation;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Report;

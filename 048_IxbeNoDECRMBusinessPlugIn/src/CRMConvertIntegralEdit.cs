@@ -19,8 +19,6 @@ using System;
 using System.ComponentModel;
 using System.Collections.Generic;
 using Kingdee.BOS.ServiceHelper;
-using IxbeNo.DE.ServiceHelper.CentralDistribution;
-using IxbeNo.DE.ServiceHelper.TALNOVEL;
 
 namespace IxbeNo.DE.CRM.Business.PlugIn
 {

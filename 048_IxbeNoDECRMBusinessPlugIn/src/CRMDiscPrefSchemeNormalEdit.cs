@@ -24,8 +24,6 @@ using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Resource;
 using System.Data;
 using IxbeNo.DE.Core.PlugIn;
-using IxbeNo.DE.ServiceHelper.TALNOVEL;
-using IxbeNo.DE.ServiceHelper.CentralDistribution;
 
 namespace IxbeNo.DE.CRM.Business.PlugIn
 {

@@ -9,7 +9,6 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Orm.DataEntity;
-using IxbeNo.DE.Common.Operation;
 using IxbeNo.DE.Core.PlugIn;
 namespace IxbeNo.DE.CRM.Business.PlugIn
 {

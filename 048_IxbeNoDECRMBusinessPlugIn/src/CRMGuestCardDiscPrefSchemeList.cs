@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.List.PlugIn;
-using IxbeNo.DE.Common.Operation;
 
 namespace IxbeNo.DE.CRM.Business.PlugIn
 {

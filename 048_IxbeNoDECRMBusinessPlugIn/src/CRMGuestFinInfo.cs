@@ -15,7 +15,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
         public override void AfterBindData(EventArgs e)
         {
             // Balances and scores start at zero only for a new record opened from a parent form.
-            if (View.OpenParameter.Status == BOS.Core.Metadata.OperationStatus.ADDNEW && View.ParentFormView != null)
+            if (View.OpenParameter.Status == Kingdee.BOS.Core.Metadata.OperationStatus.ADDNEW && View.ParentFormView != null)
             {
                 Model.SetValue("FCurrentBalance", 0);
                 Model.SetValue("FUsableTotalScore", 0);

@@ -1,5 +1,4 @@
 using Kingdee.BOS.App.Data;
-using Kingdee.BOS.Context;
 using Kingdee.BOS.Core.Bill.PlugIn;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;

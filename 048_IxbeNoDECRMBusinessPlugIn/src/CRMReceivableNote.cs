@@ -18,7 +18,6 @@ using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Orm.Metadata.EntityAdapter;
 using Kingdee.BOS.ServiceHelper;
 
 using Newtonsoft.Json;

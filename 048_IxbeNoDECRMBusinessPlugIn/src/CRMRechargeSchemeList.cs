@@ -15,7 +15,6 @@ using System;
 using IxbeNo.DE.CRM.ServiceHelper;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS;
-using IxbeNo.DE.ServiceHelper.TALNOVEL;
 
 namespace IxbeNo.DE.CRM.Business.PlugIn
 {

@@ -249,12 +249,12 @@ WHERE sc.FID IN ({2}))A GROUP BY A.FNUMBER,A.FNAME", judgeSql.TrimEnd('+'), Cont
                     }
 
                     string msg = string.Empty;
-                    CRMAccessParamInfo accessInfo = CommonServiceHelper.GetCRMAccessParameter(Context);
-                    string token = CommonServiceHelper.GetToken(Context, accessInfo);
+                    CRMAccessParamInfo accessInfo = IxbeNo.DE.ServiceHelper.CommonServiceHelper.GetCRMAccessParameter(Context);
+                    string token = IxbeNo.DE.ServiceHelper.CommonServiceHelper.GetToken(Context, accessInfo);
 
                     // On failure the service fills msg with the reason, which is shown as a
                     // warning instead of the success message.
-                    if (!SchemeCalendarServiceHelper.SyncToO2O(Context, ListView.SelectedRowsInfo, accessInfo.Url, token, ref msg))
+                    if (!SchemeCalendarServiceHelper.SyncToO2O(Context, ListView.SelectedRowsInfo, accessInfo.Url, token, out msg))
                     {
                         this.View.ShowWarnningMessage(msg);
                         return;

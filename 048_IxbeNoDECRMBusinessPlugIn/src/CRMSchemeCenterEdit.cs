@@ -3,7 +3,6 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
-using IxbeNo.DE.CRM.App.Core.Parameter;
 using IxbeNo.DE.ServiceHelper;
 using System;
 using System.ComponentModel;

@@ -13,7 +13,6 @@ using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Permission;
-using Kingdee.BOS.Core.Rule;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Orm.DataEntity;
@@ -23,7 +22,6 @@ using IxbeNo.DE.Core.PlugIn;
 using Kingdee.BOS.Contracts;
 using IxbeNo.DE.Common;
 using Kingdee.BOS.Core.Metadata.EntityElement;
-using Kingdee.BOS.Core.Contracts.Validation;
 using Kingdee.BOS.Core.Validation;
 
 namespace IxbeNo.DE.CRM.Business.PlugIn

@@ -14,7 +14,6 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.SqlBuilder;
 using IxbeNo.DE.App.Core.CRM;
 using IxbeNo.DE.Core.O2O;
 using IxbeNo.DE.Core.PlugIn;

@@ -6,18 +6,15 @@ using System.Text;
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Authentication;
-using Kingdee.BOS.BusinessEntity.BusinessFlow.DataService;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args.WizardForm;
-using Kingdee.BOS.Core.DynamicForm.PlugIn.MuliBaseData;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.NetworkCtrl;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.ServiceHelper.BusinessFlow;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.WizardForm;
 using Kingdee.BOS.Orm;
@@ -25,7 +22,6 @@ using Kingdee.BOS.Resource;
 using System.ComponentModel;
 using IxbeNo.DE.CRM.ServiceHelper;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Orm.MetaData.SqlORM;
 using Kingdee.BOS.Core.Bill.PlugIn.Args;
 
 namespace IxbeNo.DE.CRM.Business.PlugIn

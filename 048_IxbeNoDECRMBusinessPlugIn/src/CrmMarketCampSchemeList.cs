@@ -6,7 +6,6 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.App.Core;
 using Kingdee.BOS.Core.List;
 using System.ComponentModel;
-using IxbeNo.CRM.App.Core;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.Core.Log;
 

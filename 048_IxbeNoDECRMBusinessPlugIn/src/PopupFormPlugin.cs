@@ -4,8 +4,6 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Orm.DataEntity;
 using IxbeNo.DE.CentralDistribution.ServiceHelper;
-using IxbeNo.DE.Common.BusinessEntity.App;
-using IxbeNo.DE.Common.BusinessEntity.Service;
 using IxbeNo.DE.CRM.App.Core;
 using IxbeNo.DE.CRM.ServiceHelper;
 using IxbeNo.DE.ServiceHelper;

@@ -15,6 +15,10 @@ namespace IxbeNo.DE.App.Core.CRM
         ONLINECRM,
         RECHARGEPREF,
         GIVECOUPON,
+        /// <summary>优惠券领用方案引用。</summary>
+        REFTYPE_SCHEME,
+        /// <summary>充值方案引用（即充值优惠）。</summary>
+        RECHARGE = RECHARGEPREF,
         /// <summary>
         /// OTHER is pinned to 9, so 4 to 8 stay unassigned, and a member added after GIVECOUPON
         /// would take 4.

@@ -70,6 +70,24 @@ namespace IxbeNo.DE.Core.Wechat
             return adapter.ConsumeWxCoupon(ruleId, type, code, activeId, publishDate, endTime, prizeString);
         }
 
+        /// <summary>
+        /// 向平台申请 CRM 退款（原卡交易流水号、第三方标识）；未设平台地址时返回null。
+        /// </summary>
+        public WechatRefoundContract Refund(Context ctx, string flowId, string thirdPartyId)
+        {
+            JALMERENCustomAdapter adapter = GetAdapter(ctx);
+            return adapter == null ? null : adapter.RefundCrm(flowId, thirdPartyId);
+        }
+
+        /// <summary>
+        /// 平台上开通某模块的门店；未设平台地址时返回null。
+        /// </summary>
+        public IxbeNo.DE.Core.Wechat.Entity.OrgIdInfoPermit GetOrgIdInfoPermit(Context ctx, string moduleCode)
+        {
+            JALMERENCustomAdapter adapter = GetAdapter(ctx);
+            return adapter == null ? null : adapter.GetOrgIdInfoPermit(moduleCode);
+        }
+
         private JALMERENCustomAdapter GetAdapter(Context ctx)
         {
             string server = GetSysParam(ctx, "FOutUrl");

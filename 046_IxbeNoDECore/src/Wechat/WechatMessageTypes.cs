@@ -34,6 +34,14 @@ namespace IxbeNo.DE.Core.Wechat
     }
 
     /// <summary>
+    /// 会员业务消息（itype）：2 会员储值。
+    /// </summary>
+    public enum InfoTypeEnum
+    {
+        CrmStore = 2
+    }
+
+    /// <summary>
     /// 积分消息（itype）：13 积分兑换优惠券。
     /// </summary>
     public enum IntegralMessageType

@@ -265,7 +265,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn.DynamicForm
             catch (Exception ex)
             {
                 // Errors are only logged. The user sees no message and the list stays as it was.
-                BOS.Log.Logger.Error("CY_BatchDispatch", "DoDispatch", ex);
+                Kingdee.BOS.Log.Logger.Error("CY_BatchDispatch", "DoDispatch", ex);
             }
         }
 

@@ -28,13 +28,13 @@ namespace IxbeNo.DE.CRM.Business.PlugIn.DynamicForm
             Entity entity_entry = this.View.Model.BillBusinessInfo.GetEntryEntity("FBatchStoreEntity");
 
             //视图的行数据源
-            var selectRows = this.View.OpenParameter.GetCustomParameter("SelectedRows") as BOS.Core.List.ListSelectedRowCollection;
+            var selectRows = this.View.OpenParameter.GetCustomParameter("SelectedRows") as Kingdee.BOS.Core.List.ListSelectedRowCollection;
             ///把每一个行数据值添加到控件
             int index = 0;
             foreach (var item in selectRows)
             {
                 DynamicObjectType type = entity_entry.DynamicObjectType;
-                var row = new BOS.Orm.DataEntity.DynamicObject(type);
+                var row = new Kingdee.BOS.Orm.DataEntity.DynamicObject(type);
                 row["FGuestCardNo"] = item.Number;//填充卡号
                 row["FSerialNo"] = item.Name;//填充会员姓名
                 // Every row shows the current org's name as the opening store, not the card's own

@@ -17,5 +17,6 @@ namespace Kingdee.BOS.BusinessEntity.CloudPlatform
     {
         public string Phone { get; set; }
         public long ReceiverUser { get; set; }
+        public string ReceiverName { get; set; }
     }
 }

@@ -8,6 +8,8 @@ namespace Kingdee.BOS.Cache
     {
         object Get(string key);
         void Put(string key, object value);
+        /// <summary>Drops every item of the region.</summary>
+        void ClearRegion();
     }
 
     public class KCacheManagerFactory
@@ -38,6 +40,11 @@ namespace Kingdee.BOS.Cache
             public void Put(string key, object value)
             {
                 CacheUtil.SetCache(area, region, key, value);
+            }
+
+            public void ClearRegion()
+            {
+                CacheUtil.ClearRegion(area, region);
             }
         }
     }

@@ -11,6 +11,7 @@ namespace Kingdee.BOS.Contracts
         IEnumerable<long> GetSequenceInt64(Context ctx, string tableName, int count);
         IEnumerable<int> GetSequenceInt32(Context ctx, string tableName, int count);
         string CreateTemporaryTableName(Context ctx);
+        string[] CreateTemporaryTableName(Context ctx, int count);
         void DeleteTemporaryTableName(Context ctx, params string[] tableNames);
         int Execute(Context ctx, string sql);
         Kingdee.BOS.Orm.DataEntity.DynamicObjectCollection ExecuteDynamicObject(Context ctx, string strSQL, Kingdee.BOS.Orm.Metadata.DataEntity.IDataEntityType dynamicObjectType = null, IDictionary<string, string> propertyMap = null, System.Data.CommandType cmdtype = System.Data.CommandType.Text, params SqlParam[] parameters);

@@ -9,5 +9,9 @@ namespace Kingdee.BOS.Core.Bill
     {
         public object PKey { get; set; }
         public string DefaultBillTypeId { get; set; }
+        /// <summary>How the bill came to be opened (a push, a copy...).</summary>
+        public Kingdee.BOS.Core.Metadata.CreateFrom CreateFrom { get; set; }
+        /// <summary>Whether the bill form offers moving to the previous and next bills.</summary>
+        public bool AllowNavigation { get; set; } = true;
     }
 }

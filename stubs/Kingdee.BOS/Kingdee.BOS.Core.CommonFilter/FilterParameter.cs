@@ -31,5 +31,7 @@ namespace Kingdee.BOS.Core.CommonFilter
         public List<FilterRow> FilterRows { get; set; }
         /// <summary>The saved filter scheme the filter came from.</summary>
         public FilterSchemeEntity SchemeEntity { get; set; }
+        /// <summary>The list's bill status condition (SQL).</summary>
+        public string StatusFilterString { get; set; }
     }
 }

@@ -9,5 +9,6 @@ namespace Kingdee.BOS.Core.CommonFilter
     {
         public string Filter { get; set; }
         public bool FilterChanged { get; set; }
+            public string OrderBy { get; set; }
     }
 }

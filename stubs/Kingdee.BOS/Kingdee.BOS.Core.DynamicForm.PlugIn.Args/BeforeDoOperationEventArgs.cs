@@ -17,5 +17,7 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         public DynamicFormOperation Operation { get; set; }
         public Kingdee.BOS.Orm.OperateOption Option { get; set; }
+        /// <summary>The keys of the bills the operation runs on (an object[]).</summary>
+        public object Ids { get; set; }
     }
 }

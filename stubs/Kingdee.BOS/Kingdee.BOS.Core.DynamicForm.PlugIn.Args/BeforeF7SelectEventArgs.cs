@@ -19,5 +19,7 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         public int Row { get; set; }
         public Kingdee.BOS.Core.List.ListShowParameter DynamicFormShowParameter { get; set; } = new Kingdee.BOS.Core.List.ListShowParameter();
         public Kingdee.BOS.Core.CommonFilter.ListRegularFilterParameter ListFilterParameter { get; set; } = new Kingdee.BOS.Core.CommonFilter.ListRegularFilterParameter();
+        /// <summary>Whether the lookup list may be served from the client's cache.</summary>
+        public bool EnableUICache { get; set; } = true;
     }
 }

@@ -1,6 +1,8 @@
 // Stand-in for the host platform: a tree control: the root node it shows and whether it is
 // expanded, kept for the caller to read.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Kingdee.BOS.Core.Metadata;
 
 namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
@@ -21,5 +23,20 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
         {
             CustomProperties["expanded"] = expanded;
         }
+
+        /// <summary>Whether several nodes can be ticked.</summary>
+        public void SetMutliSelect(bool multi)
+        {
+            CustomProperties["multiselect"] = multi;
+        }
+
+        /// <summary>Adds nodes under the node of the given id (kept as that node's children).</summary>
+        public void AddNodes(string parentId, List<TreeNode> nodes)
+        {
+            AddedNodes[parentId] = new List<TreeNode>(nodes);
+            CustomProperties["nodes[" + parentId + "]"] = string.Join(",", nodes.Select(n => n.id));
+        }
+
+        public Dictionary<string, List<TreeNode>> AddedNodes { get; } = new Dictionary<string, List<TreeNode>>();
     }
 }

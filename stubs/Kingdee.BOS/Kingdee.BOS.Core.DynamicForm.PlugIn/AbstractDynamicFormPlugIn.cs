@@ -39,6 +39,7 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn
         public virtual void AfterButtonClick(AfterButtonClickEventArgs e) { }
         public virtual void BarItemClick(BarItemClickEventArgs e) { }
         public virtual void BeforeImportData(BeforeImportDataArgs e) { }
+        public virtual void BeforeExportDataNew(BeforeExportDataNewArgs e) { }
         public virtual void AfterBarItemClick(AfterBarItemClickEventArgs e) { }
         public virtual void ToolBarItemClick(BarItemClickEventArgs e) { }
         public virtual void AfterToolBarItemClick(AfterBarItemClickEventArgs e) { }

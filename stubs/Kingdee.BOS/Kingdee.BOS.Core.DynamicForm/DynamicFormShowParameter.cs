@@ -30,5 +30,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         /// <summary>The organisation a base data list shows the data of (0: none), or several, comma-separated.</summary>
         public long UseOrgId { get; set; }
         public string MutilListUseOrgId { get; set; }
+        /// <summary>The context the form is opened in.</summary>
+        public Context Context { get; set; }
     }
 }

@@ -3,6 +3,6 @@ namespace Kingdee.BOS.Core.DynamicForm
 {
     public enum FormOperationEnum
     {
-        Add, Audit, Create, Draft, Forbid, Save, SetBillStatus, Submit
+        Add, Audit, Create, Draft, Forbid, Refresh, Save, SetBillStatus, Submit
     }
 }

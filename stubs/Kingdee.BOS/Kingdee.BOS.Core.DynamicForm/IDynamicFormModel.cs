@@ -25,6 +25,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         long GetBaseDataID(string key, int row);
         int GetEntryRowCount(string entryKey);
         void CreateNewEntryRow(string entryKey);
+        void CreateNewEntryRow(Entity entity, int row);
         void CreateNewEntryRow(Entity entity, int row, DynamicObject rowData);
         void CreateNewEntryRow(DynamicObject parentRow, EntryEntity entity, int row);
         void DeleteEntryRow(string entryKey, int row);
@@ -43,6 +44,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         /// <summary>Whether the data was changed since it was loaded or saved.</summary>
         bool DataChanged { get; set; }
         object GetPKValue();
+        /// <summary>Saves the form's data (the Save operation without its plug-ins' events).</summary>
+        IOperationResult Save(Kingdee.BOS.Orm.OperateOption option = null);
         /// <summary>Writes an entry to the operation log.</summary>
         void WriteLog(Kingdee.BOS.Core.Log.LogObject log);
         T GetService<T>();

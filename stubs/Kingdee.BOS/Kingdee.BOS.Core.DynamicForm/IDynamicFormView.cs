@@ -22,9 +22,11 @@ namespace Kingdee.BOS.Core.DynamicForm
         IStyleManager StyleManager { get; }
         void ShowMessage(string msg, MessageBoxOptions options = MessageBoxOptions.OK, Action<MessageBoxResult> action = null, string title = "", MessageBoxType type = MessageBoxType.Notice);
         void ShowMessage(string msg, MessageBoxType type);
+        void ShowMessage(string msg, MessageBoxOptions options, string title, MessageBoxType type);
         Kingdee.BOS.Core.DependencyRules.RuleContainer RuleContainer { get; }
         void ShowWarnningMessage(string msg, string title = "", MessageBoxOptions options = MessageBoxOptions.OK, Action<MessageBoxResult> action = null, MessageBoxType type = MessageBoxType.Advise);
         void ShowErrMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Error);
+        void ShowNotificationMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Notice);
         void ShowOperateResult(OperateResultCollection results, string formId = "BOS_BatchTips");
         /// <summary>Values kept for the session of the form's page.</summary>
         Dictionary<string, object> Session { get; }

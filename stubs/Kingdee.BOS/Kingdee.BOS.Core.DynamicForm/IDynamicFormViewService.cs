@@ -9,6 +9,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         void Initialize(DynamicFormOpenParameter openParameter, object formServiceProvider);
         void CustomEvents(string key, string eventName, string eventArgs);
         void MainBarItemClick(string key);
+        void ButtonClick(string key, string value);
         void LoadData();
     }
 }

@@ -14,6 +14,10 @@ namespace Kingdee.BOS.Core.DynamicForm
         IEnumerable<OperateResult> GetFatalErrorResults();
         List<ValidationErrorInfo> ValidationErrors { get; }
         DynamicObject[] SuccessDataEnity { get; set; }
+        /// <summary>The saved bills as rows (each its bill and its place).</summary>
+        IEnumerable<Kingdee.BOS.Core.ExtendedDataEntity> Rows { get; }
+        /// <summary>The key of each saved bill with its place among them.</summary>
+        Dictionary<object, int> MapSuccessDataEnityIndex { get; }
         void MergeValidateErrors();
         Kingdee.BOS.Core.Interaction.InteractionContext InteractionContext { get; set; }
     }

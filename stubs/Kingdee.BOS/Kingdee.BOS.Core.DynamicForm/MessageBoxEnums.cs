@@ -8,12 +8,14 @@ namespace Kingdee.BOS.Core.DynamicForm
     {
         Notice = 0,
         Advise = 1,
-        Error = 2
+        Error = 2,
+        Warn = 3
     }
 
     public enum MessageBoxOptions
     {
         OK = 0,
+        OKCancel = 1,
         YesNo = 4
     }
 
@@ -33,6 +35,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         MainNewTabPage = 3,
         Modal = 6,
         InContainer = 7,
-        Embedded = 8
+        Embedded = 8,
+        EmbedIntoControl = 9
     }
 }

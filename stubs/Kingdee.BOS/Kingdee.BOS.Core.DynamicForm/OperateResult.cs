@@ -12,5 +12,6 @@ namespace Kingdee.BOS.Core.DynamicForm
         public string Message { get; set; }
         public int RowIndex { get; set; }
         public MessageType MessageType { get; set; }
+            public string Number { get; set; }
     }
 }

@@ -22,6 +22,26 @@ namespace Kingdee.BOS.Core.DynamicForm
         public List<ValidationErrorInfo> ValidationErrors { get; private set; }
         public DynamicObject[] SuccessDataEnity { get; set; }
 
+        public IEnumerable<Kingdee.BOS.Core.ExtendedDataEntity> Rows
+        {
+            get
+            {
+                var done = SuccessDataEnity ?? new DynamicObject[0];
+                for (int i = 0; i < done.Length; i++) yield return new Kingdee.BOS.Core.ExtendedDataEntity(done[i], i, 0);
+            }
+        }
+
+        public Dictionary<object, int> MapSuccessDataEnityIndex
+        {
+            get
+            {
+                var map = new Dictionary<object, int>();
+                var done = SuccessDataEnity ?? new DynamicObject[0];
+                for (int i = 0; i < done.Length; i++) map[done[i].PkValue] = i;
+                return map;
+            }
+        }
+
         /// <summary>Adds each validation error to the operation results as a failed result.</summary>
         public void MergeValidateErrors()
         {

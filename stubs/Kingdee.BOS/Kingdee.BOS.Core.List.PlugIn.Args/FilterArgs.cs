@@ -23,6 +23,10 @@ namespace Kingdee.BOS.Core.List.PlugIn.Args
         }
 
         public string OrderByString { get; set; }
+        /// <summary>The list's order (the order string).</summary>
+        public string SortString { get { return OrderByString; } set { OrderByString = value; } }
+        /// <summary>The entities whose rows the list shows (the header, entries ticked in the filter).</summary>
+        public List<Kingdee.BOS.Core.CommonFilter.FilterEntity> SelectedEntities { get; set; } = new List<Kingdee.BOS.Core.CommonFilter.FilterEntity>();
 
         /// <summary>Adds an order to the list's order, after the ones given before.</summary>
         public void AppendQueryOrderby(string orderBy)

@@ -20,5 +20,7 @@ namespace Kingdee.BOS.Core.List.PlugIn
         public virtual void OnGetConvertRule(GetConvertRuleEventArgs e) { }
         public virtual void OnShowConvertOpForm(ShowConvertOpFormEventArgs e) { }
         public virtual void ListRowDoubleClick(ListRowDoubleClickArgs e) { }
+        public virtual void FormatCellValue(FormatCellValueArgs args) { }
+        public virtual void OnFormatRowConditions(ListFormatConditionArgs args) { }
     }
 }

@@ -12,5 +12,7 @@ namespace Kingdee.BOS.Core.List
     ListSelectedRow CurrentSelectedRowInfo { get; }
     ListSelectedRowCollection CurrentPageRowsInfo { get; }
     void Refresh();
+    /// <summary>Reads the list's rows again with its current filter.</summary>
+    void RefreshByFilter();
     }
 }

@@ -15,6 +15,9 @@ namespace Kingdee.BOS.Core.List
         }
 
         public string Key { get; set; }
+        /// <summary>The field the column shows (its key where none was given).</summary>
+        public string FieldName { get { return fieldName ?? Key; } set { fieldName = value; } }
+        private string fieldName;
         public LocaleValue Caption { get; set; }
         public SqlStorageType ColType { get; set; }
         public bool Visible { get; set; }

@@ -23,5 +23,7 @@ namespace Kingdee.BOS.Core.List
         /// <summary>The list row's values, by column.</summary>
         public Kingdee.BOS.Orm.DataEntity.DynamicObject DataRow { get; set; }
         public string EntryEntityKey { get; set; }
+        /// <summary>The row's name (its bill's name column).</summary>
+        public string Name { get; set; }
     }
 }

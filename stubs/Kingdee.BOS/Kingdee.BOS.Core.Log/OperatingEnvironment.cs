@@ -6,6 +6,7 @@ namespace Kingdee.BOS.Core.Log
     public enum OperatingEnvironment
     {
         Client = 0,
-        Server = 1
+        Server = 1,
+        BizOperate = 2
     }
 }

@@ -27,6 +27,11 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
 
         /// <summary>The field's default value.</summary>
         public DefaultValue DefValue { get; set; } = new DefaultValue();
+
+        /// <summary>What the field allows: flags (FUNCONTROL_*).</summary>
+        public int FunControl { get; set; }
+        /// <summary>The field may be changed on many bills at once.</summary>
+        public const int FUNCONTROL_BULK_EDIT = 32;
     }
 
     /// <summary>A field's default value, as text.</summary>

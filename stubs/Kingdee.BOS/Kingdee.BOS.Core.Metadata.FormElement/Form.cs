@@ -9,7 +9,7 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
     {
         public string Id { get; set; }
         public string Name { get; set; }
-    public bool SupportPermissionControl { get; set; }
+    public int SupportPermissionControl { get; set; }
     public string SubsysId { get; set; }
     public LinkSet LinkSet { get; set; } = new LinkSet();
     public int IsCanIssue { get; set; }

@@ -19,6 +19,9 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
         public const long Operation_Save = 2;
         public const long Operation_DoNothing = 3;
         public const long Operation_Close = 4;
+        public const long Operation_Draft = 5;
+        public const long Operation_Audit = 6;
+        public const long Operation_Push = 7;
 
         /// <summary>The id of a standard operation by its code (Operation_CODE); 0 for another.</summary>
         public static long IdOf(string operation)

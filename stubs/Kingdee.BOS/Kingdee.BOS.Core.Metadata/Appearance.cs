@@ -7,5 +7,9 @@ namespace Kingdee.BOS.Core.Metadata
     public class Appearance
     {
         public string Key { get; set; }
+        /// <summary>Where the control is visible: flags, one a place (128: the bill's edit view).</summary>
+        public int Visible { get; set; } = -1;
+        /// <summary>Where the control is locked: flags, one a status (2: edit).</summary>
+        public int Locked { get; set; }
     }
 }

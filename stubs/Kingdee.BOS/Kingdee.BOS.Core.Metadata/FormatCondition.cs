@@ -8,5 +8,7 @@ namespace Kingdee.BOS.Core.Metadata
     {
         public string BackColor { get; set; }
         public string ForeColor { get; set; }
+        /// <summary>The format applies to the whole row (else to the cell).</summary>
+        public bool ApplayRow { get; set; }
     }
 }

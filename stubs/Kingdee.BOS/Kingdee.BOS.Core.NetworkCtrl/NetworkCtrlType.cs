@@ -7,5 +7,7 @@ namespace Kingdee.BOS.Core.NetworkCtrl
         UNITIACTION = 2,
         BUSINESSOBJECT_OPERATION = 3,
         BusinessObjOperateMutex = BUSINESSOBJECT_OPERATION,
+        CloseSystem = 4,
+        MoveCardBalanceCarry = 5,
     }
 }

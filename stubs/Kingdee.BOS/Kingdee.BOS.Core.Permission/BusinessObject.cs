@@ -6,7 +6,7 @@ namespace Kingdee.BOS.Core.Permission
     public class BusinessObject
     {
         public string Id { get; set; }
-        public bool PermissionControl { get; set; }
+        public int PermissionControl { get; set; }
         public string SubSystemId { get; set; }
     }
 }

@@ -13,6 +13,7 @@ namespace Kingdee.BOS.Core.Report.PlugIn
         public ISysReportView SysReportView { get { return View as ISysReportView; } }
         public ISysReportModel SysReportModel { get { return SysReportView == null ? null : SysReportView.Model; } }
 
+        public virtual void ReportInitialize(ReportInitializeEventArgs e) { }
         public virtual void FormatCellValue(FormatCellValueArgs args) { }
         public virtual void OnFormatRowConditions(ReportFormatConditionArgs args) { }
         public virtual void CellDbClick(CellEventArgs e) { }

@@ -9,5 +9,7 @@ namespace Kingdee.BOS.Core.Report
     {
         public bool IsShowFilter { get; set; } = true;
         public bool IsConnDetail { get; set; }
+        /// <summary>The filter the report opens with.</summary>
+        public ReportFilterParameter ReportFilterParameter { get; set; } = new ReportFilterParameter();
     }
 }

@@ -5,5 +5,7 @@ namespace Kingdee.BOS.Core
     {
         /// <summary>The folder of temporary files (exports to download).</summary>
         public const string TEMPFILEPATH = "TempFile";
+        /// <summary>The custom property of a field editor saying the field must be filled.</summary>
+        public const string MUSTINPUT = "mustinput";
     }
 }

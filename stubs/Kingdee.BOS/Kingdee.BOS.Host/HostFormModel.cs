@@ -17,7 +17,7 @@ using Kingdee.BOS.Orm.Metadata.DataEntity;
 
 namespace Kingdee.BOS.Host
 {
-    public class HostFormModel : AbstractDynamicFormModel, IDynamicFormModel, Kingdee.BOS.Core.Report.ISysReportModel
+    public class HostFormModel : AbstractDynamicFormModel, IDynamicFormModel, Kingdee.BOS.Core.Bill.IBillModel, Kingdee.BOS.Core.Report.ISysReportModel
     {
         private readonly Dictionary<string, int> currentRows = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 
@@ -238,6 +238,16 @@ namespace Kingdee.BOS.Host
             var row = new DynamicObject(e.DynamicObjectType) { Parent = DataObject };
             rows.Add(row);
             currentRows[entryKey] = rows.Count - 1;
+        }
+
+        public void CreateNewEntryRow(Entity entity, int row)
+        {
+            CreateNewEntryRow(entity, row, null);
+        }
+
+        public IOperationResult Save(Kingdee.BOS.Orm.OperateOption option = null)
+        {
+            return Kingdee.BOS.ServiceHelper.BusinessDataServiceHelper.Save(Context, BusinessInfo, DataObject, option, "Save");
         }
 
         /// <summary>Inserts the given row (a new one when null) at the position, which becomes the current row.</summary>

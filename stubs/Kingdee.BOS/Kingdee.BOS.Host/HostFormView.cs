@@ -113,6 +113,11 @@ namespace Kingdee.BOS.Host
             Record("message", msg);
         }
 
+        public void ShowMessage(string msg, MessageBoxOptions options, string title, MessageBoxType type)
+        {
+            Record("message", msg);
+        }
+
         public Kingdee.BOS.Core.DependencyRules.RuleContainer RuleContainer { get; } = new Kingdee.BOS.Core.DependencyRules.RuleContainer();
 
         /// <summary>Reloads the model from the record the open parameter names (a new record without one).</summary>
@@ -132,6 +137,11 @@ namespace Kingdee.BOS.Host
         public void ShowErrMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Error)
         {
             Record("error", msg);
+        }
+
+        public void ShowNotificationMessage(string msg, string title = "", MessageBoxType type = MessageBoxType.Notice)
+        {
+            Record("notification", msg);
         }
 
         public void ShowOperateResult(OperateResultCollection results, string formId = "BOS_BatchTips")
@@ -163,6 +173,11 @@ namespace Kingdee.BOS.Host
         }
 
         public void Refresh()
+        {
+            Record("refresh", PageId);
+        }
+
+        public void RefreshByFilter()
         {
             Record("refresh", PageId);
         }
@@ -257,6 +272,15 @@ namespace Kingdee.BOS.Host
             foreach (var p in PlugIns) p.BarItemClick(e);
             if (e.Cancel) return;
             foreach (var p in PlugIns) p.AfterBarItemClick(new AfterBarItemClickEventArgs(key));
+        }
+
+        /// <summary>A click on a button the code makes: ButtonClick (which may cancel), then AfterButtonClick.</summary>
+        public void ButtonClick(string key, string value)
+        {
+            var e = new ButtonClickEventArgs(key);
+            foreach (var p in PlugIns) p.ButtonClick(e);
+            if (e.Cancel) return;
+            foreach (var p in PlugIns) p.AfterButtonClick(new AfterButtonClickEventArgs(key));
         }
 
         public void Close()

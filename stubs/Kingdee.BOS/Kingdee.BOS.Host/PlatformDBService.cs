@@ -26,6 +26,13 @@ namespace Kingdee.BOS.Host
             return "TMP" + Guid.NewGuid().ToString("N").Substring(0, 20).ToUpperInvariant();
         }
 
+        public string[] CreateTemporaryTableName(Context ctx, int count)
+        {
+            var names = new string[count];
+            for (int i = 0; i < count; i++) names[i] = CreateTemporaryTableName(ctx);
+            return names;
+        }
+
         public int Execute(Context ctx, string sql)
         {
             return DBUtils.Execute(ctx, sql);

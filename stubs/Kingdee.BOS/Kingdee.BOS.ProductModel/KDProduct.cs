@@ -21,5 +21,12 @@ namespace Kingdee.BOS.ProductModel
         public string K3CloudProductInstanceID { get; set; }
         /// <summary>The registered users of the licence file: none.</summary>
         public System.Collections.Generic.List<RegUser> RegUsers { get; private set; } = new System.Collections.Generic.List<RegUser>();
+        /// <summary>The licensed subsystems: none in this stand-in.</summary>
+        public System.Collections.Generic.List<KDSubSystem> SubSystems { get; private set; } = new System.Collections.Generic.List<KDSubSystem>();
+
+        public KDSubSystem FindSubSystemById(string subSystemId)
+        {
+            return SubSystems.Find(s => s.SubSystemId == subSystemId);
+        }
     }
 }

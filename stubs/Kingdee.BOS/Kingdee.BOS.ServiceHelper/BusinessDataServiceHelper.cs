@@ -91,6 +91,16 @@ namespace Kingdee.BOS.ServiceHelper
             return Load(ctx, pkArray, type);
         }
 
+        /// <summary>The base data issues (distributions to other organisations) asked for. The stand-in
+        /// keeps each request here and copies no data to those organisations.</summary>
+        public static List<Kingdee.BOS.JSON.JSONObject> Issued { get; } = new List<Kingdee.BOS.JSON.JSONObject>();
+
+        public static IOperationResult Issue(Context ctx, Kingdee.BOS.JSON.JSONObject parameter)
+        {
+            lock (Issued) Issued.Add(parameter);
+            return new OperationResult();
+        }
+
         public static IOperationResult Draft(Context ctx, BusinessInfo info, DynamicObject dataObject, OperateOption option, string operationNumber)
         {
             return Write(ctx, info, dataObject, option);

@@ -30,6 +30,11 @@ namespace Kingdee.BOS.ServiceHelper
             return DBUtils.ExecuteDataSet(ctx, sql);
         }
 
+        public static DataSet ExecuteDataSet(Context ctx, string sql, params SqlParam[] paramList)
+        {
+            return DBUtils.ExecuteDataSet(ctx, sql, paramList);
+        }
+
         public static IDataReader ExecuteReader(Context ctx, string sql)
         {
             return DBUtils.ExecuteReader(ctx, sql, (SqlParam)null);

@@ -39,5 +39,37 @@ namespace Kingdee.BOS.ServiceHelper
         {
             Kingdee.BOS.App.ServiceHelper.GetService<INetworkCtrlService>().CommitNetCtrl(ctx, result);
         }
+
+        /// <summary>The control of the given number; made (started) when none is recorded yet.</summary>
+        public static NetworkCtrlObject AddNetCtrlObj(Context ctx, LocaleValue name, string objectId, string number, NetworkCtrlType type, string operationId, string description, bool isDefault, bool start)
+        {
+            var service = Kingdee.BOS.App.ServiceHelper.GetService<INetworkCtrlService>();
+            NetworkCtrlObject ctrl = service.GetNetCtrlList(ctx, string.Format("FNUMBER = '{0}'", number.Replace("'", "''"))).FirstOrDefault();
+            if (ctrl != null) return ctrl;
+            return service.AddNetCtrlObj(ctx, new NetworkCtrlObject
+            {
+                NetCtrlName = name,
+                Type = type,
+                NetCtrlNumber = number,
+                OperationId = operationId,
+                Description = new LocaleValue(description),
+                IsDefault = isDefault,
+                Start = start,
+                MetaObjectId = objectId,
+            });
+        }
+
+        /// <summary>Makes two controls exclude each other. The stand-in's locks already exclude a
+        /// control from itself, the only pair the product makes; other pairs are not kept.</summary>
+        public static void AddMutexNetCtrlObj(Context ctx, string ctrlId, string mutexCtrlId)
+        {
+        }
+
+        /// <summary>Releases every lock of the list (none when it is null).</summary>
+        public static void BatchCommitNetCtrl(Context ctx, System.Collections.Generic.List<NetworkCtrlResult> results)
+        {
+            if (results == null) return;
+            foreach (NetworkCtrlResult r in results) CommitNetCtrl(ctx, r);
+        }
     }
 }

@@ -24,6 +24,16 @@ namespace Kingdee.BOS.Util
             lock (items) items.Remove(areaKey + "|" + region + "|" + key);
         }
 
+        /// <summary>Drops every item of a region.</summary>
+        public static void ClearRegion(string areaKey, string region)
+        {
+            string prefix = areaKey + "|" + region + "|";
+            lock (items)
+            {
+                foreach (string k in new List<string>(items.Keys)) if (k.StartsWith(prefix)) items.Remove(k);
+            }
+        }
+
         public static void SetCache(string areaKey, string region, string key, object value)
         {
             SetCache(areaKey, region, key, value, TimeSpan.MaxValue);

@@ -11,5 +11,14 @@ namespace Kingdee.BOS.Util
         {
             return items == null || !items.Any();
         }
+
+        /// <summary>The MD5 of the bytes as hex.</summary>
+        public static string ToMD5String(this byte[] bytes)
+        {
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+            {
+                return string.Concat(md5.ComputeHash(bytes).Select(b => b.ToString("x2")));
+            }
+        }
     }
 }

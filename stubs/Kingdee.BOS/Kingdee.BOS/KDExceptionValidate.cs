@@ -15,5 +15,7 @@ namespace Kingdee.BOS
         }
 
         public string Caption { get; private set; }
+        /// <summary>The text of what failed the validation (the caption).</summary>
+        public string ValidateString { get { return Caption; } }
     }
 }

@@ -9,6 +9,11 @@ namespace Kingdee.BOS
     {
         public LocaleValue() { }
 
+        public void Add(KeyValuePair<int, string> item)
+        {
+            this[item.Key] = item.Value;
+        }
+
         public LocaleValue(string value, int lcid = 2052)
         {
             this[lcid] = value;

@@ -1,7 +1,7 @@
 // Stand-in for the host platform: a list's filter as SQL text.
 using System;
 
-namespace Kingdee.BOS.Core.List
+namespace Kingdee.BOS.Core.CommonFilter
 {
     public interface IRegularFilterParameter
     {

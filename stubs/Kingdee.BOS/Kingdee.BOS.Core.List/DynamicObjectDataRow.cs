@@ -1,0 +1,15 @@
+// Stand-in for the host platform: a list row's values as a data row: the row is its own entity.
+using System;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Orm.Metadata.DataEntity;
+
+namespace Kingdee.BOS.Core.List
+{
+    [Serializable]
+    public class DynamicObjectDataRow : DynamicObject
+    {
+        public DynamicObjectDataRow(DynamicObjectType dt) : base(dt) { }
+
+        public DynamicObject DynamicObject { get { return this; } }
+    }
+}
