@@ -388,10 +388,26 @@ namespace BosHost
             foreach (var p in view.PlugIns) p.EntryButtonCellClick(e);
         }
 
-        /// <summary>The user ticks a row of a list: the bill of that key joins the selected rows.</summary>
+        /// <summary>The user ticks a row of a list: the bill of that key joins the selected rows, with its
+        /// header row's values as the list row (DataRow, by column; Number and Name from FNUMBER, FNAME).</summary>
         public void SelectListRow(HostFormView view, string pkValue)
         {
-            view.SelectedRowsInfo.Add(new ListSelectedRow(pkValue, null, 0, view.OpenParameter.FormId));
+            var selected = new ListSelectedRow(pkValue, null, 0, view.OpenParameter.FormId);
+            Entity head = view.BillBusinessInfo.Entrys.FirstOrDefault();
+            if (head != null && !string.IsNullOrEmpty(head.TableName))
+            {
+                DynamicObject row = DBUtils.ExecuteDynamicObject(Context, string.Format("SELECT * FROM {0} WHERE {1} = @pk", head.TableName, head.EntryPkFieldName),
+                    null, null, CommandType.Text, new SqlParam("@pk", KDDbType.String, pkValue)).FirstOrDefault();
+                if (row != null)
+                {
+                    var dataRow = new DynamicObjectDataRow(row.DynamicObjectType);
+                    foreach (DynamicProperty p in row.DynamicObjectType.Properties) dataRow[p.Name] = row[p.Name];
+                    selected.DataRow = dataRow;
+                    if (row.DynamicObjectType.Properties.Contains("FNUMBER")) selected.Number = Convert.ToString(row["FNUMBER"]);
+                    if (row.DynamicObjectType.Properties.Contains("FNAME")) selected.Name = Convert.ToString(row["FNAME"]);
+                }
+            }
+            view.SelectedRowsInfo.Add(selected);
         }
 
         /// <summary>A double click on a list row (the bill of that key becomes the selected row):

@@ -1,0 +1,10 @@
+-- Card level upgrade (FUPDOWNTYPE 0) and downgrade (1) schemes as 048's list plug-in
+-- (CRMCardLvlUpList) reads them, and the log of schemes that have run.
+CREATE TABLE IF NOT EXISTS T_CRM_CARDLVLUP (FID int NOT NULL PRIMARY KEY, FNUMBER varchar(80) NOT NULL,
+  FENABLE int NOT NULL DEFAULT 0, FUPDOWNTYPE int NOT NULL DEFAULT 0, FDOCUMENTSTATUS char(1) DEFAULT 'C');
+CREATE TABLE IF NOT EXISTS T_CRM_CARDLVLUPLOG (FID int NOT NULL PRIMARY KEY, FNUMBER varchar(80) NOT NULL);
+
+-- SJ001 has run (a log line), SJ002 is enabled, SJ003 neither; JJ001 a downgrade scheme.
+REPLACE INTO T_CRM_CARDLVLUP (FID, FNUMBER, FENABLE, FUPDOWNTYPE, FDOCUMENTSTATUS)
+  VALUES (1, 'SJ001', 0, 0, 'C'), (2, 'SJ002', 1, 0, 'C'), (3, 'SJ003', 0, 0, 'C'), (4, 'JJ001', 0, 1, 'C');
+REPLACE INTO T_CRM_CARDLVLUPLOG (FID, FNUMBER) VALUES (1, 'SJ001');
