@@ -1,7 +1,7 @@
 -- Member cards as 048's card bill (CRMGuestCardEdit) reads them: number, password, balances and
--- frozen amounts, creating and using organisation, settlement currency and rate type; the card
--- journal the un-audit check reads; the organisations and their default account book (currency
--- and rate type of the organisation's default accounting system).
+-- frozen amounts, creating and using organisation, settlement currency and rate type. Also the card
+-- journal the un-audit check reads, the organisations and their default account book (currency
+-- and rate type of the organisation's default accounting system), and the card locks.
 CREATE TABLE IF NOT EXISTS T_CRM_GUESTCARD (FID int NOT NULL PRIMARY KEY, FNUMBER varchar(80) NOT NULL);
 ALTER TABLE T_CRM_GUESTCARD ADD COLUMN IF NOT EXISTS FPASSWORD varchar(80) DEFAULT '',
   ADD COLUMN IF NOT EXISTS FCURRENTBALANCE decimal(23,10) DEFAULT 0, ADD COLUMN IF NOT EXISTS FPRINCIPALBALANCE decimal(23,10) DEFAULT 0,
@@ -22,7 +22,12 @@ REPLACE INTO T_ORG_ACCOUNTSYSTEM VALUES (1, 1);
 REPLACE INTO T_ORG_ACCTSYSENTRY VALUES (1, 1);
 REPLACE INTO T_ORG_ACCTSYSDETAIL VALUES (1, 1, 2);
 REPLACE INTO T_BD_ACCOUNTBOOK VALUES (1, 1, 7, 1);
--- Card 8800001 of shop 1: 100 on it (80 paid, 20 given), 15 and 5 frozen; card 8800002 has a journal line.
+-- Card 8800001 of shop 1: 100 on it (80 paid, 20 given), 15 and 5 frozen, card 8800002 has a journal line.
 REPLACE INTO T_CRM_GUESTCARD (FID, FNUMBER, FPASSWORD, FCURRENTBALANCE, FPRINCIPALBALANCE, FPRESENTBALANCE, FFREEZEREAL, FFREEZEPRESENT, FORGID, FUSEORGID, FTHIRDPARTYID)
   VALUES (100001, '8800001', '', 100, 80, 20, 15, 5, 1, 1, ''), (100002, '8800002', '123456', 50, 50, 0, 0, 0, 1, 1, 'wx-openid-2');
 REPLACE INTO T_CRM_CARDJOURNALACCOUNT (FID, FGUESTCARDID) VALUES (1, 100002);
+-- Card 8800001 is locked by a bill in use (a network control record of a card lock).
+CREATE TABLE IF NOT EXISTS T_BAS_NETWORKCTRLRECORDS (FID varchar(36) NOT NULL PRIMARY KEY, FNETCTRLID varchar(36), FUSERID bigint,
+  FINTERID varchar(36), FDETAILFUNCID varchar(80), FTIME datetime);
+REPLACE INTO T_BAS_NETWORKCTRLRECORDS (FID, FNETCTRLID, FUSERID, FINTERID, FDETAILFUNCID, FTIME)
+  VALUES ('lock-8800001', 'card-lock', 100001, '100001', '锁卡', '2024-03-01 10:00:00');

@@ -1,13 +1,11 @@
-// Stand-in for the host platform: raised before a wizard moves from one step to another; a
-// cancel keeps it on the old step.
+// Stand-in for the host platform: raised when a wizard moves from one step to the next or back.
 using System;
-using Kingdee.BOS.Core.DynamicForm.PlugIn.WizardForm;
 
 namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args.WizardForm
 {
     public class WizardStepChangingEventArgs : CancelEventArgs
     {
-        public WizardStepChangingEventArgs(WizardStep oldWizardStep, WizardStep newWizardStep, WizardDirection upDownEnum)
+        public WizardStepChangingEventArgs(WizardStep oldWizardStep, WizardStep newWizardStep, UpDownEnum upDownEnum)
         {
             OldWizardStep = oldWizardStep;
             NewWizardStep = newWizardStep;
@@ -16,6 +14,17 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args.WizardForm
 
         public WizardStep OldWizardStep { get; private set; }
         public WizardStep NewWizardStep { get; private set; }
-        public WizardDirection UpDownEnum { get; private set; }
+        public UpDownEnum UpDownEnum { get; private set; }
+    }
+
+    /// <summary>One step (page) of a wizard, by its key.</summary>
+    public class WizardStep
+    {
+        public string Key { get; set; }
+    }
+
+    public enum UpDownEnum
+    {
+        Previous, Next
     }
 }

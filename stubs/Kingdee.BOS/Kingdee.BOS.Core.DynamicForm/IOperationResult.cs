@@ -1,6 +1,7 @@
 // Stand-in for the host platform: the result of running an operation.
 using System;
 using System.Collections.Generic;
+using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.Validation;
 using Kingdee.BOS.Orm.DataEntity;
 
@@ -14,8 +15,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         IEnumerable<OperateResult> GetFatalErrorResults();
         List<ValidationErrorInfo> ValidationErrors { get; }
         DynamicObject[] SuccessDataEnity { get; set; }
-        /// <summary>The saved bills as rows (each its bill and its place).</summary>
-        IEnumerable<Kingdee.BOS.Core.ExtendedDataEntity> Rows { get; }
+        /// <summary>The rows the operation ran on.</summary>
+        List<ExtendedDataEntity> Rows { get; }
         /// <summary>The key of each saved bill with its place among them.</summary>
         Dictionary<object, int> MapSuccessDataEnityIndex { get; }
         void MergeValidateErrors();

@@ -12,6 +12,7 @@ namespace Kingdee.BOS.Core.List
             EntryPrimaryKeyValue = entryPrimaryKeyValue;
             RowKey = rowKey;
             FormID = formId;
+            Selected = true;
         }
 
         public string PrimaryKeyValue { get; set; }
@@ -25,5 +26,7 @@ namespace Kingdee.BOS.Core.List
         public string EntryEntityKey { get; set; }
         /// <summary>The row's name (its bill's name column).</summary>
         public string Name { get; set; }
+        /// <summary>Ticked: the rows a list returns are the ticked ones.</summary>
+        public bool Selected { get; set; }
     }
 }

@@ -14,6 +14,8 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
     public LinkSet LinkSet { get; set; } = new LinkSet();
     public int IsCanIssue { get; set; }
     public string FormServiceName { get; set; }
+    /// <summary>The property holding the form id on the form's data; none on a form described to the stand-in.</summary>
+    public Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty FormIdDynamicProperty { get; set; }
     /// <summary>The form's base data control strategy (1: allocated).</summary>
     public int StrategyType { get; set; }
 
@@ -29,5 +31,16 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
         }
         public object FormGroups { get; set; }
         public string PkFieldName { get; set; } = "FID";
+
+        /// <summary>The form's operations.</summary>
+        public List<FormOperation> FormOperations { get; set; } = new List<FormOperation>();
+
+        /// <summary>The operation by its key (Save, Audit, ...); null when the form has none such.</summary>
+        public FormOperation GetOperation(string operation)
+        {
+            return FormOperations.Find(o => string.Equals(o.Operation, operation, StringComparison.OrdinalIgnoreCase));
+        }
+        /// <summary>The form's filter form (empty: the platform's common filter).</summary>
+        public string FilterObject { get; set; }
     }
 }

@@ -113,7 +113,7 @@ namespace Kingdee.BOS.Host
             Record("message", msg);
         }
 
-        public void ShowMessage(string msg, MessageBoxOptions options, string title, MessageBoxType type)
+        public void ShowMessage(string msg, MessageBoxOptions options, string title, MessageBoxType type = MessageBoxType.Notice)
         {
             Record("message", msg);
         }
@@ -238,6 +238,20 @@ namespace Kingdee.BOS.Host
         }
 
         /// <summary>The host would run the field's update services (metadata formulas); the stand-in has none and records the call.</summary>
+        public void UpdateValue(string key, int row, object value)
+        {
+            Model.SetValue(key, value, row);
+        }
+
+        public void SetItemValueByID(string key, object id, int row)
+        {
+            Model.SetItemValueByID(key, id, row);
+        }
+
+        public void CommitNetworkCtrl()
+        {
+        }
+
         public void InvokeFieldUpdateService(string key, int row)
         {
             Record("field update service", key + "[" + row + "]");
