@@ -8,5 +8,6 @@ namespace Kingdee.BOS.Core.CommonFilter
     {
         public string Filter { get; set; }
         public bool FilterChanged { get; set; }
+            public string OrderBy { get; set; }
     }
 }

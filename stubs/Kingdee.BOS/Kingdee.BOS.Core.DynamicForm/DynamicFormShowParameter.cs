@@ -34,5 +34,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         public string LayoutId { get; set; }
         /// <summary>Plug-ins added to the shown form for this showing only.</summary>
         public List<Kingdee.BOS.Core.Metadata.FormElement.PlugIn> DynamicPlugins { get; private set; } = new List<Kingdee.BOS.Core.Metadata.FormElement.PlugIn>();
+        /// <summary>The context the form is opened in.</summary>
+        public Context Context { get; set; }
     }
 }

@@ -208,6 +208,11 @@ namespace Kingdee.BOS.Host
             Record("refresh", PageId);
         }
 
+        public void RefreshByFilter()
+        {
+            Record("refresh", PageId);
+        }
+
         public bool InvokeFormOperation(FormOperationEnum operation)
         {
             return InvokeFormOperation(operation.ToString());
@@ -312,6 +317,15 @@ namespace Kingdee.BOS.Host
             foreach (var p in PlugIns) p.BarItemClick(e);
             if (e.Cancel) return;
             foreach (var p in PlugIns) p.AfterBarItemClick(new AfterBarItemClickEventArgs(key));
+        }
+
+        /// <summary>A click on a button the code makes: ButtonClick (which may cancel), then AfterButtonClick.</summary>
+        public void ButtonClick(string key, string value)
+        {
+            var e = new ButtonClickEventArgs(key);
+            foreach (var p in PlugIns) p.ButtonClick(e);
+            if (e.Cancel) return;
+            foreach (var p in PlugIns) p.AfterButtonClick(new AfterButtonClickEventArgs(key));
         }
 
         public void Close()

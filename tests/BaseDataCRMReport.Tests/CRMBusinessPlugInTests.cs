@@ -1,0 +1,90 @@
+using System;
+using System.Linq;
+using BosHost;
+using IxbeNo.DE.Core.CRM;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Host;
+using Xunit;
+
+namespace BaseDataCRMReport.Tests
+{
+    /// <summary>The jobs of 048 (CRM bill and list plug-ins) through BosHost's Host, on the data its setup
+    /// SQL makes, then the card rules they rest on (IxbeNo.DE.Core.CRM.CRMCommonHelper).</summary>
+    public class CRMBusinessPlugInTests
+    {
+        private const string Crm = ", IxbeNo.DE.CRM.Business.PlugIn";
+        private const string CardEdit = "IxbeNo.DE.CRM.Business.PlugIn.CRMGuestCardEdit" + Crm;
+        private const string LevelList = "IxbeNo.DE.CRM.Business.PlugIn.CRMCardLvlUpList" + Crm;
+
+        [Fact]
+        public void MemberCardOpensViewOnlyWithItsAvailableBalancesAndTakesTheOrganisationsCurrency()
+        {
+            var host = HostedJobTests.NewHost("guest_card.sql");
+            HostFormView view = host.OpenForm("CRM_GuestCard", new[] { CardEdit }, OperationStatus.EDIT, 100001);
+
+            Assert.Equal(OperationStatus.VIEW, view.OpenParameter.Status);
+            Assert.Equal(80m, Convert.ToDecimal(view.Model.GetValue("FAvaliAmt")));
+            Assert.Equal(65m, Convert.ToDecimal(view.Model.GetValue("FAvaliPrincipal")));
+            Assert.Equal(15m, Convert.ToDecimal(view.Model.GetValue("FAvaliPresent")));
+            Assert.False(view.GetControl("FPassword").Visible);
+
+            host.ChangeField(view, "FUseOrgId", "2");
+            host.ChangeField(view, "FORGID", "2");
+            Assert.Equal(7L, Convert.ToInt64(view.Model.GetValue("FSettleCurrId")));
+            Assert.Equal(1L, Convert.ToInt64(view.Model.GetValue("FExchangeTypeId")));
+        }
+
+        [Fact]
+        public void CardLevelListShowsUpgradesOnItsOwnFormAndDowngradesOnAnother()
+        {
+            var host = HostedJobTests.NewHost("card_level.sql");
+
+            HostFormView up = host.OpenForm("DE_CRM_CardLvlUp", new[] { LevelList });
+            HostFormView down = host.OpenForm("DE_CRM_CardLvlDown", new[] { LevelList });
+
+            Assert.Contains("list filter:  FUPDOWNTYPE = 0 ", up.Records);
+            Assert.Contains("list filter:  FUPDOWNTYPE = 1 ", down.Records);
+            Assert.False(up.GetMainBarItem("tbAllocate").Visible);
+        }
+
+        [Fact]
+        public void CardLevelSchemeThatRanOrIsEnabledCannotBeUnaudited()
+        {
+            var host = HostedJobTests.NewHost("card_level.sql");
+            foreach (var scheme in new[] { Tuple.Create("1", "error: 该方案已启用，不允许反审核操作！"), Tuple.Create("2", "error: 该方案已启用，请先停用此方案再进行反审核操作！"), Tuple.Create("3", (string)null) })
+            {
+                HostFormView view = host.OpenForm("DE_CRM_CardLvlUp", new[] { LevelList });
+                host.SelectListRow(view, scheme.Item1);
+                host.ClickBarItem(view, "tbreject");
+                if (scheme.Item2 == null) Assert.DoesNotContain(view.Records, r => r.StartsWith("error:"));
+                else Assert.Contains(scheme.Item2, view.Records);
+            }
+        }
+
+        [Fact]
+        public void CardWithJournalLinesRefusesUnauditFromItsBill()
+        {
+            var host = HostedJobTests.NewHost("guest_card.sql");
+            HostFormView view = host.OpenForm("CRM_GuestCard", new[] { CardEdit }, OperationStatus.EDIT, 100002);
+
+            host.ClickBarItem(view, "tbreject");
+
+            Assert.Contains("notification: 当前会员卡已有卡务操作记录，不允许执行反审核操作。", view.Records);
+        }
+
+        [Fact]
+        public void CardRulesReadJournalLinesThirdPartyBindingAndCardLocks()
+        {
+            var host = HostedJobTests.NewHost("guest_card.sql");
+
+            Assert.False(CRMCommonHelper.HasJournalOccurred(host.Context, 100001));
+            Assert.True(CRMCommonHelper.HasJournalOccurred(host.Context, 100002));
+            Assert.False(CRMCommonHelper.HasBindThirdPartyCard(host.Context, 100001));
+            Assert.True(CRMCommonHelper.HasBindThirdPartyCard(host.Context, 100002));
+            Assert.Contains(100001, CRMCommonHelper.GetLockedCardIds(host.Context));
+            Assert.DoesNotContain(100002, CRMCommonHelper.GetLockedCardIds(host.Context));
+            Assert.True(CRMCommonHelper.IsNumericFromTryParseDouble("1868"));
+            Assert.False(CRMCommonHelper.IsNumericFromTryParseDouble("18a8"));
+        }
+    }
+}
