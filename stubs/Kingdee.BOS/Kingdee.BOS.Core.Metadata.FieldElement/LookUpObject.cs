@@ -11,5 +11,7 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
         public string PkFieldName { get; set; }
         public string NumberFieldName { get; set; }
         public string NameFieldName { get; set; }
+        /// <summary>The object's entries: property name -> the query of its rows (the object's id as @id).</summary>
+        public System.Collections.Generic.Dictionary<string, string> Entries { get; } = new System.Collections.Generic.Dictionary<string, string>();
     }
 }

@@ -1,13 +1,15 @@
 // Stand-in for the host platform: where the host keeps form metadata. The stand-in reads a plain
 // form description, METADATAPATH/FORMID.json:
-// {"Id","Name","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","Fields":[{"Key","FieldName","PropertyName",
+// {"Id","Name","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","PropertyName","Fields":[{"Key","FieldName","PropertyName",
 //   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"LookUpObjectId","LookUpTable","LookUpPk","Multi":bool,"DefValue",
-//   "Items":[{"Value","Caption"}]}]}],
+//   "LookUpEntries":[{"Property","Sql"}],"Items":[{"Value","Caption"}]}]}],
 //  "LinkEntities":[{"PlugIns":["CLASS"]}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
 // the first entity is the header. A field with LookUpObjectId is a base data field, holding its object and
 // its id (PROPERTY_Id) (with Multi, one of
 // several values; with LookUpTable, its objects' Number and Name are read from that table's row whose
-// LookUpPk (default FID) is the id); a field with Items is a drop-down.
+// LookUpPk (default FID) is the id; each of LookUpEntries is an entry of the object, its rows read by
+// Sql with the id as @id); a field with Items is a drop-down; an entry's rows are the header's property
+// PropertyName (default its Key).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -76,6 +78,7 @@ namespace Kingdee.BOS.Host
                     {
                         baseData.LookUpObjectId = lookUp;
                         baseData.LookUpObject = new LookUpObject { FormId = lookUp, TableName = (string)f["LookUpTable"], PkFieldName = (string)f["LookUpPk"] ?? "FID", NumberFieldName = "FNUMBER", NameFieldName = "FNAME" };
+                        foreach (JObject sub in (JArray)f["LookUpEntries"] ?? new JArray()) baseData.LookUpObject.Entries[(string)sub["Property"]] = (string)sub["Sql"];
                     }
                     foreach (JObject item in (JArray)f["Items"] ?? new JArray())
                     {
@@ -108,7 +111,7 @@ namespace Kingdee.BOS.Host
                 }
                 else
                 {
-                    var rows = head.DynamicObjectType.RegisterCollectionProperty(entity.Key, entity.DynamicObjectType);
+                    var rows = head.DynamicObjectType.RegisterCollectionProperty((string)e["PropertyName"] ?? entity.Key, entity.DynamicObjectType);
                     var entryEntity = entity as EntryEntity;
                     if (entryEntity != null) entryEntity.DynamicProperty = rows;
                 }

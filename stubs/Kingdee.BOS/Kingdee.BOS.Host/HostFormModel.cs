@@ -187,7 +187,7 @@ namespace Kingdee.BOS.Host
         }
 
         /// <summary>The base data object of the id: Id, and Number and Name (and the row's other columns by
-        /// their names) from the lookup table's row when the field names one. An empty id gives null; an
+        /// their names) from the lookup table's row when the field names one, with the object's entries. An empty id gives null; an
         /// object is kept.</summary>
         private DynamicObject BaseDataObject(BaseDataField field, object id)
         {
@@ -206,6 +206,13 @@ namespace Kingdee.BOS.Host
             if (row.DynamicObjectType.Properties.Contains(look.NumberFieldName)) o["Number"] = row[look.NumberFieldName];
             if (row.DynamicObjectType.Properties.Contains(look.NameFieldName)) o["Name"] = row[look.NameFieldName];
             foreach (var column in row.DynamicObjectType.Properties.Where(c => !o.DynamicObjectType.Properties.Contains(c.Name))) o[column.Name] = row[column.Name];
+            foreach (var sub in look.Entries)
+            {
+                var rows = DBUtils.ExecuteDynamicObject(Context, sub.Value, null, null, CommandType.Text, new SqlParam("@id", KDDbType.String, id.ToString()));
+                var entryRows = new DynamicObjectCollection(rows.DynamicCollectionItemPropertyType, o);
+                foreach (DynamicObject r in rows) entryRows.Add(r);
+                o[sub.Key] = entryRows;
+            }
             return o;
         }
 
@@ -314,7 +321,8 @@ namespace Kingdee.BOS.Host
                 single.Add(DataObject);
                 return single;
             }
-            return (DynamicObjectCollection)DataObject[entity.Key];
+            var entry = entity as EntryEntity;
+            return (DynamicObjectCollection)DataObject[entry != null && entry.DynamicProperty != null ? entry.DynamicProperty.Name : entity.Key];
         }
 
         public DynamicObject GetEntityDataObject(Entity entity, int row)

@@ -1,0 +1,105 @@
+using System;
+using System.IO;
+using System.Linq;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Host;
+using Kingdee.BOS.Orm.DataEntity;
+using PosOnlinePlatform;
+using Xunit;
+
+namespace Dining.Tests
+{
+    /// <summary>058's jobs through BosHost's Host: the food cost card, the room list's post to the POS
+    /// online platform, the report data clear form's button and the business period's enable check.</summary>
+    public class DiningTests
+    {
+        private const string Platform = "http://127.0.0.1:8093/";
+
+        private static PosOnlinePlatformServer StartPlatform(string merchants)
+        {
+            var server = new PosOnlinePlatformServer(Platform, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, merchants));
+            server.Start();
+            return server;
+        }
+
+        [Fact]
+        public void FoodCostCardOpensWithoutTheGroupMealFieldsAndAMaterialGoesToItsPriceLookup()
+        {
+            var host = TestHost.New("food_cost_card.sql");
+            HostFormView view = host.OpenForm("DE_TALNOVEL_FoodMaterialList", new[] { TestHost.PlugIn("FoodCostCardEdit") }, OperationStatus.EDIT, 100001L);
+            Assert.Contains("FFoodCost visible=False", view.StyleCalls);
+            Assert.Equal(1, Convert.ToInt32(view.Model.GetValue("FReplaceGroup", 0)));
+
+            int row = host.NewEntryRow(view, "FEntityList");
+            Assert.Equal("00002", view.Model.GetValue("FEntryRowId", row));
+            // The reference cost is read by the TALNOVEL food cost card service with SQL Server's
+            // two-argument ISNULL, which MariaDB refuses.
+            var ex = Assert.ThrowsAny<Exception>(() => host.ChangeField(view, "FMaterialid", 30002L, row));
+            Assert.Contains("ISNULL", ex.Message);
+            Assert.Equal(0L, Convert.ToInt64(view.Model.GetValue("FBOMID", row)));
+        }
+
+        [Fact]
+        public void RoomListAsksForRoomsThenSignsInToThePlatformBeforeReadingThem()
+        {
+            var host = TestHost.New("pos_rooms.sql");
+            using (var platform = StartPlatform("merchants.json"))
+            {
+                HostFormView view = host.OpenForm("POS_Rooms", new[] { TestHost.PlugIn("POSRoomList") });
+                host.ClickBarItem(view, "tbSendCustomerPlatform");
+                Assert.Equal("warning: 请选择需发布房台！", view.Records.Last());
+
+                host.SelectListRow(view, "101");
+                host.ClickBarItem(view, "tbSendCustomerPlatform");
+                // Signed in: the rooms' query is the next step, with `--` comments MariaDB does not read.
+                Assert.StartsWith("error: 发布异常！You have an error in your SQL syntax", view.Records.Last());
+                Assert.Empty(platform.Received);
+            }
+        }
+
+        [Fact]
+        public void RoomListReportsAPlatformThatRefusesTheMerchant()
+        {
+            var host = TestHost.New("pos_rooms.sql");
+            using (StartPlatform("merchants_other.json"))
+            {
+                HostFormView view = host.OpenForm("POS_Rooms", new[] { TestHost.PlugIn("POSRoomList") });
+                host.SelectListRow(view, "101");
+                host.ClickBarItem(view, "tbSendCustomerPlatform");
+                Assert.Equal("error: 发布异常！登录商户平台失败：AppId或Token错误", view.Records.Last());
+            }
+            Assert.Equal(0, Convert.ToInt32(Kingdee.BOS.App.Data.DBUtils.ExecuteScalar<object>(host.Context, "SELECT FHASSENDPLATFORM FROM POS_Rooms WHERE FID = 101", null)));
+        }
+
+        [Fact]
+        public void ReportDataClearReturnsItsDatesOnlyInOrder()
+        {
+            var host = TestHost.New();
+            HostFormView view = host.OpenForm("JALMEREN_ReportDataClear", new[] { TestHost.PlugIn("ReportDataClear") });
+            host.ClickButton(view, "F_JALMEREN_RUN");
+            Assert.Equal("message: 营业开始日期！", view.Records.Last());
+
+            host.ChangeField(view, "FStartDate", new DateTime(2024, 5, 31));
+            host.ChangeField(view, "FEndDate", new DateTime(2024, 5, 1));
+            host.ClickButton(view, "F_JALMEREN_RUN");
+            Assert.Equal("message: 营业结束日期必须大于等于营业开始日期！", view.Records.Last());
+
+            host.ChangeField(view, "FEndDate", new DateTime(2024, 6, 30));
+            host.ClickButton(view, "F_JALMEREN_RUN");
+            Assert.Contains("return to parent: 2024-05-31|2024-06-30", view.Records);
+        }
+
+        [Theory]
+        [InlineData(100002L, false)]
+        [InlineData(100004L, false)]
+        [InlineData(100003L, true)]
+        public void BusinessPeriodEnablesOnlyWithoutOverlappingAnEnabledOne(long id, bool enabled)
+        {
+            var host = TestHost.New("shop_period.sql");
+            var result = host.RunOperation("POS_ShopPeriod", "Enable", new[] { TestHost.PlugIn("TimeSetEnablePlugin") }, new[] { host.LoadDataEntity("POS_ShopPeriod", id) });
+            Assert.Equal(enabled, result.IsSuccess);
+            if (!enabled) Assert.Equal("时段设置与【SD01】【午市】重叠，请重新设置时段！", result.ValidationErrors.Single().Message);
+        }
+    }
+}
