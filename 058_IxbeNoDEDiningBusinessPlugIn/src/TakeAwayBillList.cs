@@ -36,7 +36,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             base.PreOpenForm(e);
             // Runs before the form opens, so a failed feature check can stop the list from opening
             // at all.
-            DECommon.VirifyWMDDGLFeature(e);
+            IxbeNo.DE.Business.DECommon.VirifyWMDDGLFeature(e);
         }
         public override void BarItemClick(BarItemClickEventArgs e)
         {

@@ -9,6 +9,7 @@ namespace Kingdee.BOS.BusinessEntity
     {
         public string Id { get; set; }
         public string Number { get; set; }
+        public string DataCenterNumber { get; set; }
         public string Name { get; set; }
         public Context.DataBaseCategory DataBaseCategory { get; set; }
     }

@@ -22,6 +22,13 @@ namespace Kingdee.BOS.Core.CommonFilter
 
         public string SortString { get; set; }
         public string FilterString { get; set; }
+
+        /// <summary>Adds a clause to the filter, joined by AND.</summary>
+        public void AppendQueryFilter(string filter)
+        {
+            if (string.IsNullOrWhiteSpace(filter)) return;
+            FilterString = string.IsNullOrWhiteSpace(FilterString) ? filter : "(" + FilterString + ") AND (" + filter + ")";
+        }
         public string GroupbyString { get; set; }
         public string QuickFilterString { get; set; }
         public DynamicObject CustomFilter { get; set; }

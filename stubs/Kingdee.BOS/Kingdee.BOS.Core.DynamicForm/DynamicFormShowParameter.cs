@@ -32,6 +32,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         public string MutilListUseOrgId { get; set; }
         /// <summary>The layout the form is shown in (none: the form's own).</summary>
         public string LayoutId { get; set; }
+        /// <summary>The shown form's title.</summary>
+        public string Caption { get; set; }
         /// <summary>Plug-ins added to the shown form for this showing only.</summary>
         public List<Kingdee.BOS.Core.Metadata.FormElement.PlugIn> DynamicPlugins { get; private set; } = new List<Kingdee.BOS.Core.Metadata.FormElement.PlugIn>();
     }

@@ -6,8 +6,6 @@ namespace Kingdee.BOS.Core.Metadata.EntityElement
     [Serializable]
     public class EntryEntity : Entity
     {
-        /// <summary>The collection property holding the entry's rows on its parent's data.</summary>
-        public Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty DynamicProperty { get; set; }
         public override int ElementType { get { return 38; } }
 
         /// <summary>The sub-entries whose rows hang under this entry's rows.</summary>

@@ -7,6 +7,5 @@ namespace Kingdee.BOS.Core.Metadata.EntityElement
     public class SubHeadEntity : Entity
     {
         public override int ElementType { get { return 34; } }
-        public Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty DynamicProperty { get; set; }
     }
 }

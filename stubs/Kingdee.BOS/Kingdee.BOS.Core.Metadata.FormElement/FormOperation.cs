@@ -19,6 +19,7 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
         public const long Operation_Save = 2;
         public const long Operation_DoNothing = 3;
         public const long Operation_Close = 4;
+        public const long Operation_Draft = 5;
 
         /// <summary>The id of a standard operation by its code (Operation_CODE); 0 for another.</summary>
         public static long IdOf(string operation)

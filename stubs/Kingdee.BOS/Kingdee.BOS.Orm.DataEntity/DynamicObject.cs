@@ -20,6 +20,12 @@ namespace Kingdee.BOS.Orm.DataEntity
 
         public DynamicObjectType DynamicObjectType { get; private set; }
 
+        /// <summary>The entity's type (its DynamicObjectType).</summary>
+        public DynamicObjectType GetDataEntityType()
+        {
+            return DynamicObjectType;
+        }
+
         /// <summary>The value of the named property; a collection property starts as an empty collection.</summary>
         public object this[string propertyName]
         {

@@ -6,7 +6,7 @@ using Kingdee.BOS.Orm.DataEntity;
 namespace Kingdee.BOS.Orm.Metadata.DataEntity
 {
     [Serializable]
-    public class DynamicProperty : IComplexProperty
+    public class DynamicProperty : DynamicMetadata, IComplexProperty
     {
         public DynamicProperty(string name, Type propertyType, object defaultValue)
         {
@@ -15,7 +15,6 @@ namespace Kingdee.BOS.Orm.Metadata.DataEntity
             DefaultValue = defaultValue;
         }
 
-        public string Name { get; private set; }
         public Type PropertyType { get; private set; }
         public object DefaultValue { get; private set; }
         public int Ordinal { get; set; }

@@ -18,6 +18,12 @@ namespace Kingdee.BOS.ServiceHelper
             return DBUtils.ExecuteDynamicObject(new Context(), sql).Select(r => new DataCenter { Id = Convert.ToString(r["TABLE_SCHEMA"]), Number = Convert.ToString(r["TABLE_SCHEMA"]), Name = Convert.ToString(r["TABLE_SCHEMA"]), DataBaseCategory = category }).ToList();
         }
 
+        /// <summary>The data centre of a database: the stand-in's data centres are the host server's databases, numbered by name.</summary>
+        public static DataCenter GetBusinessDataCenterInfo(string dbId)
+        {
+            return new DataCenter { Id = dbId, Number = dbId, Name = dbId, DataCenterNumber = dbId };
+        }
+
         public static KDSimpleProduct GetSimpleProductInfo(Context ctx)
         {
             return new KDSimpleProduct();

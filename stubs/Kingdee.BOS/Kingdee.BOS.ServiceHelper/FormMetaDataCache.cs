@@ -10,5 +10,11 @@ namespace Kingdee.BOS.ServiceHelper
         {
             return MetaDataServiceHelper.Load(ctx, formId);
         }
+
+        /// <summary>A form in one of its layouts: the stand-in's descriptions have one layout each.</summary>
+        public static FormMetadata GetCachedFormMetaData(Context ctx, string formId, string layoutId)
+        {
+            return GetCachedFormMetaData(ctx, formId);
+        }
     }
 }
