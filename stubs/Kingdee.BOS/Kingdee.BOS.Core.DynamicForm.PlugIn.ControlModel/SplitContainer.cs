@@ -1,5 +1,5 @@
-// Stand-in for the host platform: a split container of a form: which panel is hidden is kept for
-// the caller to read.
+// Stand-in for the host platform: a container split in two panels; a hidden panel is kept as the
+// custom property "HideFirstPanel" or "SecondPanelHidden".
 using System;
 
 namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
@@ -11,6 +11,11 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
         public void HideSecondPanel(bool hide)
         {
             CustomProperties["SecondPanelHidden"] = hide;
+        }
+
+        public void HideFirstPanel(bool hide)
+        {
+            CustomProperties["HideFirstPanel"] = hide;
         }
     }
 }
