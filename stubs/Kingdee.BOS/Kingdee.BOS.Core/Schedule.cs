@@ -4,10 +4,8 @@ namespace Kingdee.BOS.Core
     public class Schedule
     {
         public string ScheduleId { get; set; }
-        public string ScheduleTypeId { get; set; }
         /// <summary>The task's own parameter text, as its settings hold it.</summary>
         public string Parameters { get; set; }
-        public int ExecuteInterval { get; set; }
         public ExecuteIntervalUnit ExecuteIntervalUnit { get; set; }
         /// <summary>How many units of ExecuteIntervalUnit lie between two runs.</summary>
         public int ExecuteInterval { get; set; }
