@@ -60,6 +60,19 @@ namespace BusiAnalysisReport.Tests
             Assert.Contains("F7 list: BD_MATERIAL filter:  FUSEORGID IN (1) ", view.Records);
         }
 
+        [Fact]
+        public void SchemeFilterSelectsTheUsersOwnSchemeAndTicksItOnlyForThatOne()
+        {
+            var host = ReportJobTests.NewHost("filter_base_data.sql");
+            HostFormView view = host.OpenForm("DE_BA_FoodApplyGoodsFilter", new[] { Ns + "FoodApplyGoodsFilter" + Asm });
+
+            Assert.Equal("S1", view.GetControl("FSchemeList").CustomProperties["selected"]);
+            host.ClickTreeNode(view, "FSchemeList", "S1");
+            Assert.Equal(true, view.Model.GetValue("Fchkschememy"));
+            host.ClickTreeNode(view, "FSchemeList", "S0");
+            Assert.Equal(false, view.Model.GetValue("Fchkschememy"));
+        }
+
         [Theory]
         [InlineData("FBTNLASTMONTH")]
         [InlineData("FBTNCURRENTMONTH")]
