@@ -6,7 +6,6 @@ using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
-using Kingdee.BOS.App.Core.DataConvert;
 using System;
 using System.ComponentModel;
 using System.Linq;
