@@ -41,14 +41,13 @@ namespace ModuleServiceHelpers.Tests
         {
             "StockInvService", "StockInitService", "StockCloseService", "StockLockService", "QuickReceiveService", "StockCountService",
             "OverOrgSettleService", "LotService", "SaleService", "StockCheckService", "SettleListService", "StockBillDataService",
-            "ClearMachine_NewService", "RegisterWorkstationService",
+            "RegisterWorkstationService",
         };
 
         /// <summary>Mapped classes of other parts whose files are left out of the build (README).</summary>
         private static readonly string[] LeftOut =
         {
             "IxbeNo.DE.SCM.App.Core.StockCountService", "IxbeNo.DE.SCM.App.Core.SPMatCustService",
-            "IxbeNo.DE.CentralDistribution.App.Core.UnitsApplyGoodsService", "IxbeNo.DE.CentralDistribution.App.Core.ValidateCanSaleQtyService",
         };
 
         [Fact]
