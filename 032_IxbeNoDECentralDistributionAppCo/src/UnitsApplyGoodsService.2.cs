@@ -12,6 +12,7 @@ using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using IxbeNo.Core.BD;
+using IxbeNo.Core.MFG;
 using IxbeNo.DE.CentralDistribution.Contracts;
 using IxbeNo.DE.Common;
 using IxbeNo.DE.Contracts;
