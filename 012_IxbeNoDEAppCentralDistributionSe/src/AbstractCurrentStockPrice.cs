@@ -1,4 +1,3 @@
-using IxbeNo.FIN.CN.App.ServicePlugIn;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

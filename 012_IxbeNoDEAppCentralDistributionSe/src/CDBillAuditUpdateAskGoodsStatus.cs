@@ -2,7 +2,6 @@ using Kingdee.BOS;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.SqlBuilder;
-using Kingdee.BOS.DataEntity;
 using Kingdee.BOS.KDThread;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;

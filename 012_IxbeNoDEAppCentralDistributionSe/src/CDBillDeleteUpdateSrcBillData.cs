@@ -6,7 +6,6 @@ using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS;
-using Kingdee.BOS.Core.Metadata.ElementEntity;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.App.Data;
@@ -14,7 +13,6 @@ using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.SqlBuilder;
 using IxbeNo.Core.MFG;
 using Kingdee.BOS.Core.List.PlugIn.Args;
-using Kingdee.BOS.Core.Metadata.BusinessFlow;
 using Kingdee.BOS.Core.Interaction;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 

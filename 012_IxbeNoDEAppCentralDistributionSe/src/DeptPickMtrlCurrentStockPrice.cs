@@ -1,7 +1,6 @@
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using System.Collections.Generic;

@@ -6,8 +6,6 @@ using Kingdee.BOS.Contracts.Report;
 using Kingdee.BOS.Core.Bill;
 using Kingdee.BOS.Core.Bill.PlugIn;
 using Kingdee.BOS.Core.Bill.PlugIn.Args;
-using Kingdee.BOS.Core.BusinessRule;
-using Kingdee.BOS.Core.Coupon;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
@@ -16,10 +14,7 @@ using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Metadata.FormElement;
-using Kingdee.BOS.Core.Metadata.KeyPropertyElement;
 using Kingdee.BOS.Core.Metadata.QueryElement;
-using Kingdee.BOS.Core.Metadata.TreeNodeElement;
-using Kingdee.BOS.Core.Metadata.ValidationElement;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.Report.PlugIn;
 using Kingdee.BOS.Core.Report.PlugIn.Args;
@@ -30,7 +25,6 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Util;
-using IxbeNo.Core.MFG.EnumConst;
 using IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators;
 
 namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn

@@ -14,7 +14,6 @@ using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.Bill.PlugIn;
 using Kingdee.BOS.App.Data;
-using Kingdee.BOS.Core.Metadata.EnumElement;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.KDThread;
@@ -22,7 +21,6 @@ using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.Validation;
 using Kingdee.BOS.Contracts;
-using Kingdee.BOS.Filter;
 using Kingdee.BOS.Core.Log;
 
 namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.SqlBuilder;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
 using IxbeNo.SCM.Common.BusinessEntity;
 using System.ComponentModel;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;

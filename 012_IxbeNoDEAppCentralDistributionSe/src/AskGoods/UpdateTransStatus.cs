@@ -3,7 +3,6 @@ using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using System.ComponentModel;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.ServiceHelper.DynamicForm;
 
 
 namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AskGoods

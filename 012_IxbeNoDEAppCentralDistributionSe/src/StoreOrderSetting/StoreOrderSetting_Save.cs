@@ -8,7 +8,6 @@ using Kingdee.BOS.Core.Validation;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using IxbeNo.DE.CentralDistribution.ServiceHelper;
-using IxbeNo.MFG.App;
 using System;
 using System.Data;
 using System.Linq;

@@ -12,7 +12,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.SubmitValidators
     /// </summary>
     public class STK_InStock_AbstractValidator : AbstractValidator
     {
-        public override void Validate(BOS.Core.ExtendedDataEntity[] dataEntities, ValidateContext validateContext, Context ctx)
+        public override void Validate(Kingdee.BOS.Core.ExtendedDataEntity[] dataEntities, ValidateContext validateContext, Context ctx)
         {
             foreach (var obj in dataEntities)
             {

@@ -30,7 +30,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
         /// only dates from today onward. The check has three steps: clashes inside this batch, then
         /// clashes with approved settings, then clashes with approved ordering-day rules.
         /// </summary>
-        public override void Validate(BOS.Core.ExtendedDataEntity[] dataEntities, ValidateContext validateContext, Context ctx)
+        public override void Validate(Kingdee.BOS.Core.ExtendedDataEntity[] dataEntities, ValidateContext validateContext, Context ctx)
         {
             // These ids feed an IN list in the first query.
             List<long> ids = dataEntities.Select(p => Convert.ToInt64(p["Id"])).ToList();

@@ -11,7 +11,6 @@ using Kingdee.BOS.JSON;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Core.DynamicForm.Operation;
-using Kingdee.BOS.App.Core.Operation;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Orm.DataEntity;
@@ -20,7 +19,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
-using Kingdee.BOS.Core.Exceptions;
 namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
 {
 	/// <summary>
