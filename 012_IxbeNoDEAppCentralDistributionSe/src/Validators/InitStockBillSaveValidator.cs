@@ -8,7 +8,6 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Resource;
 using IxbeNo.Core.SCM.STK;
-using IxbeNo.DE.ServiceHelper.CentralDistribution;
 
 namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
 {

@@ -1,7 +1,6 @@
 using Kingdee.BOS;
 using Kingdee.BOS.App;
 using Kingdee.BOS.App.Core;
-using Kingdee.BOS.App.Core.Validation;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.DynamicForm;
@@ -88,7 +87,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
             IQueryService queryService = Kingdee.BOS.App.ServiceHelper.GetService<IQueryService>();
             DynamicObjectCollection orgSet = queryService.GetDynamicObjectCollection(this.Context, para);
 
-            ICommonService commonService = ServiceFactory.GetCommonService(ctx);
+            ICommonService commonService = IxbeNo.SCM.Contracts.ServiceFactory.GetCommonService(ctx);
             IEnumerable<KeyValuePair<long, DateTime>> dicOrgStkCloseDate = commonService.GetStkCloseDateByOrgId(ctx, orgids);
             Dictionary<string, object> profiles = commonService.GetSystemProfileBatch(ctx, orgids.ToArray(), "STK_StockParameter", "StockStartDate");
 

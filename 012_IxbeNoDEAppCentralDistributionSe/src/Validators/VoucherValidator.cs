@@ -1,7 +1,6 @@
 using Kingdee.BOS;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.Validation;
-using Kingdee.BOS.Core.Validation.Rule;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
 using IxbeNo.SCM.Contracts;

@@ -8,6 +8,7 @@ namespace Kingdee.BOS.Core.Validation
         Warning = 0,
         Error = 1,
         SYS = 2,
-        FatalError = 3
+        FatalError = 3,
+        SuccessWithWarning = 4
     }
 }

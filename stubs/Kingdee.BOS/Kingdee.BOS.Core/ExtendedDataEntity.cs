@@ -17,6 +17,7 @@ namespace Kingdee.BOS.Core
         public DynamicObject DataEntity { get; set; }
         public int DataEntityIndex { get; set; }
         public int RowIndex { get; set; }
+        public int SubRowIndex { get; set; }
 
         /// <summary>The bill number of the data entity (empty when it has none).</summary>
         public string BillNo
