@@ -86,9 +86,5 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
         }
 
         /// <summary>Whether a double click on a row is raised to the plug-ins.</summary>
-        public void SetFireDoubleClickEvent(bool fire)
-        {
-            CustomProperties["FireDoubleClickEvent"] = fire;
-        }
     }
 }
