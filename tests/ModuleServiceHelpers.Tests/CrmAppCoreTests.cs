@@ -44,6 +44,15 @@ namespace ModuleServiceHelpers.Tests
             "RegisterWorkstationService",
         };
 
+        // Full names: classes whose file is left out of the build, or that no helper calls, or that
+        // are called but not written (see README's TALNOVEL/mobile section).
+        private static readonly string[] NotBuilt =
+        {
+            "IxbeNo.DE.TALNOVEL.App.Core.FCCSubStitueService", "IxbeNo.DE.TALNOVEL.App.Core.ThridMallMaterialService",
+            "IxbeNo.DE.TALNOVEL.App.Core.BusinessSettingService", "IxbeNo.DE.TALNOVEL.App.Core.PosBillInfoService",
+            "IxbeNo.DE.App.Mobile.Core.OrderParamService",
+        };
+
         [Fact]
         public void EveryBuiltEntryOfEveryMapLoadsAndImplementsItsContract()
         {
@@ -66,7 +75,7 @@ namespace ModuleServiceHelpers.Tests
             {
                 string[] name = entry.Value.Split(new[] { ',' }, 2);
                 string file = Directory.GetDirectories(root).Select(d => Path.Combine(d, "bin", "Debug", name[1].Trim() + ".dll")).FirstOrDefault(File.Exists);
-                if (file == null || NamedButNeverCalled.Any(c => name[0].Trim() == "IxbeNo.DE.App.Core." + c)) continue;
+                if (file == null || NamedButNeverCalled.Any(c => name[0].Trim() == "IxbeNo.DE.App.Core." + c) || NotBuilt.Contains(name[0].Trim())) continue;
                 tried++;
                 Type impl;
                 try { impl = ServicesContainer.ResolveType(entry.Value); }

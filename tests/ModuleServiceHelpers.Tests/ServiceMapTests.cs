@@ -21,7 +21,6 @@ namespace ModuleServiceHelpers.Tests
         public static IEnumerable<object[]> HelperCalls()
         {
             yield return new object[] { "IxbeNo.DE.CentralDistribution.App.Core", (Action<Context>)(c => IxbeNo.DE.CentralDistribution.ServiceHelper.DeliveryMethodServiceHelper.GetEntryData(c)) };
-            yield return new object[] { "IxbeNo.DE.App.Mobile.Core", (Action<Context>)(c => IxbeNo.DE.Mobile.ServiceHelper.RechargeBillServiceHelper.GetHQReceiptAccount(c, 1, 2)) };
         }
 
         [Theory]

@@ -11,8 +11,8 @@ namespace TALNOVELSCMContracts.Tests
     /// <summary>
     /// A plug-in's call through the TALNOVEL and SCM service helpers: the helper asks its part's
     /// ServiceFactory, whose map names the implementation as "Namespace.Class,Assembly", and the
-    /// host stand-in resolves that name. The App.Core parts the maps name (056, 100) are not built
-    /// yet, so the resolution ends at loading the named assembly.
+    /// host stand-in resolves that name. This test assembly does not carry the App.Core parts the
+    /// maps name (056, 100), so the resolution ends at loading the named assembly.
     /// </summary>
     public class ServiceHelperTests
     {
@@ -40,10 +40,19 @@ namespace TALNOVELSCMContracts.Tests
         }
 
         [Fact]
+        public void PredictOrderWizardContractIsResolvedThroughTheTalnovelMap()
+        {
+            var ex = Record.Exception(() => PredictOrderWizardServiceHelper.CancelNewPredictBill(NewContext(), 42L));
+
+            var notLoaded = Assert.IsType<FileNotFoundException>(ex);
+            Assert.Contains("IxbeNo.DE.TALNOVEL.App.Core", notLoaded.FileName ?? notLoaded.Message);
+        }
+
+        [Fact]
         public void ContractThatNoMapRegistersFailsWithKDExceptionInsteadOfNull()
         {
-            // IPredictOrderWizardService is declared in 057 but RegisterService never maps it.
-            var ex = Record.Exception(() => PredictOrderWizardServiceHelper.CancelNewPredictBill(NewContext(), 42L));
+            // 057's ISaveService is asked for by its factory but no map registers it (no part implements it).
+            var ex = Record.Exception(() => IxbeNo.DE.TALNOVEL.Contracts.ServiceFactory.GetSaveService(NewContext()));
 
             var kd = Assert.IsType<KDException>(ex);
             Assert.Contains("instance==null", kd.Message);
