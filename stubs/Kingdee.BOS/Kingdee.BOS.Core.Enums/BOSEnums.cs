@@ -9,6 +9,7 @@ namespace Kingdee.BOS.Core.Enums
         /// <summary>What a flex (auxiliary) field's values are.</summary>
         public enum Enu_FlexValueType
         {
+            Basedata = 0, Fixval = 1, NoSet = 2
         }
 
         /// <summary>The business functions of an organization.</summary>

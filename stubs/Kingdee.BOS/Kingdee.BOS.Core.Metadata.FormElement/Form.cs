@@ -31,6 +31,8 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
         }
         public object FormGroups { get; set; }
         public string PkFieldName { get; set; } = "FID";
+        public string NumberFieldKey { get; set; } = "FNumber";
+        public string NameFieldKey { get; set; } = "FName";
 
         /// <summary>The form's operations.</summary>
         public List<FormOperation> FormOperations { get; set; } = new List<FormOperation>();

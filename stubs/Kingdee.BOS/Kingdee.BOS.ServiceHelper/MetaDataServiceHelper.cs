@@ -1,6 +1,8 @@
 // Stand-in for the host platform: the platform's metadata service: form metadata from the host's
 // form descriptions.
 using System;
+using System.Collections.Generic;
+using System.IO;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Host;
 
@@ -16,6 +18,22 @@ namespace Kingdee.BOS.ServiceHelper
                 throw new KDException("MetaDataServiceHelper", "the host has no metadata for form " + formId);
             }
             return meta;
+        }
+
+        /// <summary>The base data forms the host has descriptions of (the filter's SQL on the platform's form
+        /// table is not read): each form's header table and key, numbers and names in FNUMBER, FNAME.</summary>
+        public static List<LookUpObject> GetLookupObjects(Context ctx, LookUpObjectFilter filter)
+        {
+            var result = new List<LookUpObject>();
+            if (HostSettings.MetadataPath == null || !Directory.Exists(HostSettings.MetadataPath)) return result;
+            foreach (string file in Directory.GetFiles(HostSettings.MetadataPath, "*.json"))
+            {
+                FormMetadata meta = FormMetadataStore.Find(Path.GetFileNameWithoutExtension(file));
+                if (meta == null || meta.BusinessInfo.Entrys.Count == 0) continue;
+                var head = meta.BusinessInfo.Entrys[0];
+                result.Add(new LookUpObject { FormId = meta.Id, TableName = head.TableName, PkFieldName = head.EntryPkFieldName, NumberFieldName = "FNUMBER", NameFieldName = "FNAME" });
+            }
+            return result;
         }
 
         public static FormMetadata GetFormMetaData(Context ctx, string formId)

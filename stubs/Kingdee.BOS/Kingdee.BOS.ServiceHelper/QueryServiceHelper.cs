@@ -12,7 +12,9 @@ namespace Kingdee.BOS.ServiceHelper
         public static DynamicObjectCollection GetDynamicObjectCollection(Context ctx, QueryBuilderParemeter para, List<SqlParam> paramList = null)
         {
             var result = new DynamicObjectCollection(null);
-            SqlParam[] parameters = paramList == null ? new SqlParam[0] : paramList.ToArray();
+            var all = new List<SqlParam>(para.SqlParams ?? new List<SqlParam>());
+            if (paramList != null) all.AddRange(paramList);
+            SqlParam[] parameters = all.ToArray();
             foreach (DynamicObject o in BusinessDataServiceHelper.Load(ctx, null, para, parameters)) result.Add(o);
             return result;
         }

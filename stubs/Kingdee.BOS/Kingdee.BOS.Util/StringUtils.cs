@@ -25,6 +25,12 @@ namespace Kingdee.BOS.Util
             return string.Format("(select /*+ cardinality(b {0})*/ FID from table(fn_StrSplit({1},',',1)) b)", cardinality, paramName);
         }
 
+        /// <summary>The same; the third argument says whether the list holds numbers (1) or text (2).</summary>
+        public static string GetSqlWithCardinality(int cardinality, string paramName, int valueType)
+        {
+            return GetSqlWithCardinality(cardinality, paramName);
+        }
+
         public static string ReplaceFirst(string value, string oldValue, string newValue)
         {
             if (string.IsNullOrEmpty(value) || string.IsNullOrEmpty(oldValue)) return value;

@@ -24,6 +24,6 @@ namespace Kingdee.BOS
     {
         Int32, Int64, String, AnsiString, udt_inttable, udttStringList, udt_nvarchartable,
         Int, Int16, Boolean, Byte, Currency, DateTime, Decimal, Double, Guid, SByte, Single, UInt16, UInt32, UInt64,
-        Date, NVarChar, Binary
+        Date, NVarChar, Binary, Int64_2, String_2
     }
 }
