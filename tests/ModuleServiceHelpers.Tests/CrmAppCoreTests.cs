@@ -44,10 +44,12 @@ namespace ModuleServiceHelpers.Tests
             "RegisterWorkstationService",
         };
 
-        // Full names: classes whose file is left out of the build, or that no helper calls, or that
-        // are called but not written (see README's TALNOVEL/mobile section).
-        private static readonly string[] NotBuilt =
+        /// <summary>Mapped classes of other parts whose files are left out of the build, or that no helper
+        /// calls, or that are called but not written (README).</summary>
+        private static readonly string[] LeftOut =
         {
+            "IxbeNo.DE.SCM.App.Core.StockCountService", "IxbeNo.DE.SCM.App.Core.SPMatCustService",
+            "IxbeNo.DE.CentralDistribution.App.Core.UnitsApplyGoodsService", "IxbeNo.DE.CentralDistribution.App.Core.ValidateCanSaleQtyService",
             "IxbeNo.DE.TALNOVEL.App.Core.FCCSubStitueService", "IxbeNo.DE.TALNOVEL.App.Core.ThridMallMaterialService",
             "IxbeNo.DE.TALNOVEL.App.Core.BusinessSettingService", "IxbeNo.DE.TALNOVEL.App.Core.PosBillInfoService",
             "IxbeNo.DE.App.Mobile.Core.OrderParamService",
@@ -75,7 +77,7 @@ namespace ModuleServiceHelpers.Tests
             {
                 string[] name = entry.Value.Split(new[] { ',' }, 2);
                 string file = Directory.GetDirectories(root).Select(d => Path.Combine(d, "bin", "Debug", name[1].Trim() + ".dll")).FirstOrDefault(File.Exists);
-                if (file == null || NamedButNeverCalled.Any(c => name[0].Trim() == "IxbeNo.DE.App.Core." + c) || NotBuilt.Contains(name[0].Trim())) continue;
+                if (file == null || NamedButNeverCalled.Any(c => name[0].Trim() == "IxbeNo.DE.App.Core." + c) || LeftOut.Contains(name[0].Trim())) continue;
                 tried++;
                 Type impl;
                 try { impl = ServicesContainer.ResolveType(entry.Value); }

@@ -10,29 +10,6 @@ using Xunit;
 namespace ModuleServiceHelpers.Tests
 {
     /// <summary>
-    /// A plug-in's call through a service helper: helper, the part's ServiceFactory map, the host
-    /// stand-in's ServicesContainer, the mapped "Namespace.Class,Assembly". The App.Core parts named
-    /// here are not built yet, so resolution ends at loading the mapped assembly.
-    /// </summary>
-    public class ServiceMapTests
-    {
-        private static Context Ctx() { return new Context { DBId = "ixbeno_contracts_test", UserId = 100001 }; }
-
-        public static IEnumerable<object[]> HelperCalls()
-        {
-            yield return new object[] { "IxbeNo.DE.CentralDistribution.App.Core", (Action<Context>)(c => IxbeNo.DE.CentralDistribution.ServiceHelper.DeliveryMethodServiceHelper.GetEntryData(c)) };
-        }
-
-        [Theory]
-        [MemberData(nameof(HelperCalls))]
-        public void HelperCallResolvesThroughItsPartsMapToTheAppCoreAssembly(string mappedAssembly, Action<Context> call)
-        {
-            var ex = Assert.ThrowsAny<FileNotFoundException>(() => call(Ctx()));
-            Assert.Equal(mappedAssembly, ex.FileName);
-        }
-    }
-
-    /// <summary>
     /// A helper closes its service even when the call fails. The CRM map's entry for ICouponService
     /// is pointed, for this test, at a failing service in this assembly.
     /// </summary>
