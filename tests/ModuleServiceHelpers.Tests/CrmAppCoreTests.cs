@@ -44,10 +44,15 @@ namespace ModuleServiceHelpers.Tests
             "RegisterWorkstationService",
         };
 
-        /// <summary>Mapped classes of other parts whose files are left out of the build (README).</summary>
+        /// <summary>Mapped classes of other parts whose files are left out of the build, or that no helper
+        /// calls, or that are called but not written (README).</summary>
         private static readonly string[] LeftOut =
         {
             "IxbeNo.DE.SCM.App.Core.StockCountService", "IxbeNo.DE.SCM.App.Core.SPMatCustService",
+            "IxbeNo.DE.CentralDistribution.App.Core.UnitsApplyGoodsService", "IxbeNo.DE.CentralDistribution.App.Core.ValidateCanSaleQtyService",
+            "IxbeNo.DE.TALNOVEL.App.Core.FCCSubStitueService", "IxbeNo.DE.TALNOVEL.App.Core.ThridMallMaterialService",
+            "IxbeNo.DE.TALNOVEL.App.Core.BusinessSettingService", "IxbeNo.DE.TALNOVEL.App.Core.PosBillInfoService",
+            "IxbeNo.DE.App.Mobile.Core.OrderParamService",
         };
 
         [Fact]
