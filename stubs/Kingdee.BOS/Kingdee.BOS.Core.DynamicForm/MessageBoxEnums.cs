@@ -9,13 +9,16 @@ namespace Kingdee.BOS.Core.DynamicForm
         Notice = 0,
         Advise = 1,
         Error = 2,
-        Warn = 3
+        MsgBox = 3,
+        FormTips = 4,
+        Warn = 5
     }
 
     public enum MessageBoxOptions
     {
         OK = 0,
         OKCancel = 1,
+        YesNoCancel = 3,
         YesNo = 4
     }
 
@@ -30,6 +33,7 @@ namespace Kingdee.BOS.Core.DynamicForm
 
     public enum ShowType
     {
+        Default = 0,
         Floating = 1,
         InCurrentForm = 2,
         MainNewTabPage = 3,
