@@ -83,12 +83,5 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
         {
             Headers[fieldKey] = caption;
             CustomProperties["header:" + fieldKey] = caption;
-        }
-
-        /// <summary>Whether a double click on a row is raised to the plug-ins.</summary>
-        public void SetFireDoubleClickEvent(bool fire)
-        {
-            CustomProperties["FireDoubleClickEvent"] = fire;
-        }
-    }
+        }    }
 }

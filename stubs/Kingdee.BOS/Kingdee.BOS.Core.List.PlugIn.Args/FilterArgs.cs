@@ -14,8 +14,6 @@ namespace Kingdee.BOS.Core.List.PlugIn.Args
         public string FilterString { get; set; }
         public DynamicObject CustomFilter { get; set; }
         public string StatusFilterString { get; set; }
-        /// <summary>The entities whose fields the list shows (the header, and entries chosen in the filter).</summary>
-        public List<Kingdee.BOS.Core.Metadata.EntityElement.Entity> SelectedEntities { get; set; } = new List<Kingdee.BOS.Core.Metadata.EntityElement.Entity>();
         public List<ColumnField> ColumnFields { get; set; } = new List<ColumnField>();
 
         /// <summary>Adds a clause to the list's filter, joined by AND.</summary>
