@@ -9,6 +9,8 @@ namespace Kingdee.BOS.Core.DynamicForm
 {
     public interface IDynamicFormModel
     {
+        /// <summary>The filter of the group chosen in a list's tree.</summary>
+        object TreeViewFilterParameter { get; }
         Context Context { get; }
         BusinessInfo BusinessInfo { get; }
         BusinessInfo BillBusinessInfo { get; }

@@ -23,7 +23,5 @@ namespace Kingdee.BOS.Core.List
 
         public long IsolationOrgId { get; set; }
         public List<long> IsolationOrgList { get; private set; }
-        /// <summary>The filter of the group chosen in the list's tree.</summary>
-        public object TreeViewFilterParameter { get; private set; } = new TreeViewFilterParameter();
     }
 }

@@ -37,6 +37,8 @@ namespace Kingdee.BOS.Host
         public string SubSytemId { get; set; }
         public DynamicFormOpenParameter OpenParameter { get; set; }
         public string CurrGroupId { get; set; }
+        /// <summary>The filter of the group chosen in a list's tree.</summary>
+        public object TreeViewFilterParameter { get; private set; } = new Kingdee.BOS.Core.List.TreeViewFilterParameter();
         public bool DataChanged { get; set; }
 
         /// <summary>The primary key value of the header object.</summary>
