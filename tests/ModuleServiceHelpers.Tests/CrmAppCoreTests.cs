@@ -48,7 +48,6 @@ namespace ModuleServiceHelpers.Tests
         private static readonly string[] LeftOut =
         {
             "IxbeNo.DE.SCM.App.Core.StockCountService", "IxbeNo.DE.SCM.App.Core.SPMatCustService",
-            "IxbeNo.DE.CentralDistribution.App.Core.UnitsApplyGoodsService", "IxbeNo.DE.CentralDistribution.App.Core.ValidateCanSaleQtyService",
         };
 
         [Fact]

@@ -17,6 +17,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         DynamicObject[] SuccessDataEnity { get; set; }
         /// <summary>The rows the operation ran on.</summary>
         List<ExtendedDataEntity> Rows { get; }
+        /// <summary>The key of each saved bill with its place among them.</summary>
+        Dictionary<object, int> MapSuccessDataEnityIndex { get; }
         void MergeValidateErrors();
         Kingdee.BOS.Core.Interaction.InteractionContext InteractionContext { get; set; }
     }
