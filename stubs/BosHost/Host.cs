@@ -502,7 +502,7 @@ namespace BosHost
         /// its plug-ins: OnInSelectedRow (the chosen rows and their SQL condition), OnParseFilterOptions
         /// (a condition added to it), OnBeforeGetSourceData, the source bills read with both conditions,
         /// OnGetSourceData (the rows read), OnBeforeGroupBy (the source property grouping bills, by default
-        /// the key), one target bill a group with the mapped values (target property = source property of the group's first bill),
+        /// the key), one target bill a group with the mapped values (target property = source property of the group's first bill, held as the target field holds it),
         /// OnAfterFieldMapping, OnAfterCreateLink, AfterConvert. The result holds the target bills.</summary>
         public ConvertOperationResult Push(string sourceFormId, string targetFormId, IEnumerable<string> plugInTypes, IEnumerable<ListSelectedRow> selectedRows, IDictionary<string, string> fieldMap = null)
         {
@@ -537,8 +537,16 @@ namespace BosHost
             int index = 0;
             foreach (var group in groupBy.SourceData.GroupBy(s => Convert.ToString(s.DynamicObjectType.Properties.Contains(groupBy.HeadGroupKey) ? s[groupBy.HeadGroupKey] : s.PkValue)))
             {
-                var bill = new DynamicObject(target.BusinessInfo.GetDynamicObjectType());
-                foreach (var map in fieldMap ?? new Dictionary<string, string>()) bill[map.Key] = group.First()[map.Value];
+                var model = new HostFormModel(Context, target.BusinessInfo);
+                var bill = model.DataObject;
+                foreach (var map in fieldMap ?? new Dictionary<string, string>())
+                {
+                    // A described target field holds the value as it holds it (a base data field: its object and id).
+                    Field field = target.BusinessInfo.Entrys[0].Fields.FirstOrDefault(f => string.Equals(f.PropertyName, map.Key, StringComparison.OrdinalIgnoreCase));
+                    object value = group.First()[map.Value];
+                    if (field == null) bill[map.Key] = value;
+                    else model.Put(bill, field, field.PropertyName, value is DBNull ? null : value);
+                }
                 set.AddExtendedDataEntities(targetHead, new[] { new ExtendedDataEntity(bill, index++, 0) });
             }
             foreach (var p in plugIns) p.OnAfterFieldMapping(new AfterFieldMappingEventArgs(set) { TargetBusinessInfo = target.BusinessInfo });

@@ -28,6 +28,7 @@ namespace Kingdee.BOS.App
             { typeof(IListDataService), () => new Kingdee.BOS.Host.PlatformListDataService() },
             { typeof(IPermissionService), () => new Kingdee.BOS.Host.PlatformPermissionService() },
             { typeof(IUserParameterService), () => new Kingdee.BOS.Host.PlatformUserParameterService() },
+            { typeof(IConvertService), () => new Kingdee.BOS.Host.PlatformConvertService() },
         };
 
         public static T GetService<T>()

@@ -1,5 +1,5 @@
-// Stand-in for the host platform: the bill conversion (push) service. The stand-in host has no
-// conversion engine: the platform's service map does not serve it.
+// Stand-in for the host platform: the bill conversion (push) service (served by
+// Kingdee.BOS.Host.PlatformConvertService over the form descriptions' conversion rules).
 using System;
 using Kingdee.BOS.Core.DynamicForm.Operation;
 using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs;

@@ -1,6 +1,7 @@
 // Stand-in for the host platform: one bill conversion rule (source bill to target bill) of the
 // conversion metadata.
 using System;
+using System.Collections.Generic;
 
 namespace Kingdee.BOS.Core.Metadata.ConvertElement
 {
@@ -9,5 +10,9 @@ namespace Kingdee.BOS.Core.Metadata.ConvertElement
     {
         public string Key { get; set; }
         public bool IsDefault { get; set; }
+        public string SourceFormId { get; set; }
+        public string TargetFormId { get; set; }
+        /// <summary>Target property = source property of the header, as the rule's field mapping sets it.</summary>
+        public Dictionary<string, string> FieldMap { get; set; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
     }
 }

@@ -3,7 +3,7 @@
 // {"Id","Name","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","Fields":[{"Key","FieldName","PropertyName",
 //   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"LookUpObjectId","LookUpTable","LookUpPk","Multi":bool,"DefValue",
 //   "Items":[{"Value","Caption"}]}]}],
-//  "LinkEntities":[{"PlugIns":["CLASS"]}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
+//  "LinkEntities":[{"PlugIns":["CLASS"]}],"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP"}}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
 // the first entity is the header. A field with LookUpObjectId is a base data field, holding its object and
 // its id (PROPERTY_Id) (with Multi, one of
 // several values; with LookUpTable, its objects' Number and Name are read from that table's row whose
@@ -24,6 +24,18 @@ namespace Kingdee.BOS.Host
     public static class FormMetadataStore
     {
         private static readonly Dictionary<string, FormMetadata> cache = new Dictionary<string, FormMetadata>(StringComparer.OrdinalIgnoreCase);
+        private static readonly Dictionary<string, List<Kingdee.BOS.Core.Metadata.ConvertElement.ConvertRuleElement>> convertRules = new Dictionary<string, List<Kingdee.BOS.Core.Metadata.ConvertElement.ConvertRuleElement>>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>The conversion rules whose source is the form (from its description).</summary>
+        public static IEnumerable<Kingdee.BOS.Core.Metadata.ConvertElement.ConvertRuleElement> ConvertRulesOf(string sourceFormId)
+        {
+            Find(sourceFormId);
+            lock (cache)
+            {
+                List<Kingdee.BOS.Core.Metadata.ConvertElement.ConvertRuleElement> rules;
+                return convertRules.TryGetValue(sourceFormId ?? string.Empty, out rules) ? rules.ToArray() : new Kingdee.BOS.Core.Metadata.ConvertElement.ConvertRuleElement[0];
+            }
+        }
 
         public static void Register(FormMetadata meta)
         {
@@ -115,6 +127,14 @@ namespace Kingdee.BOS.Host
                 meta.BusinessInfo.Entrys.Add(entity);
             }
             if (head != null) form.PkFieldName = head.EntryPkFieldName;
+            var rules = new List<Kingdee.BOS.Core.Metadata.ConvertElement.ConvertRuleElement>();
+            foreach (JObject r in (JArray)o["ConvertRules"] ?? new JArray())
+            {
+                var rule = new Kingdee.BOS.Core.Metadata.ConvertElement.ConvertRuleElement { Key = (string)r["Key"], IsDefault = (bool?)r["IsDefault"] ?? false, SourceFormId = form.Id, TargetFormId = (string)r["Target"] };
+                foreach (var m in (JObject)r["Map"] ?? new JObject()) rule.FieldMap[m.Key] = (string)m.Value;
+                rules.Add(rule);
+            }
+            lock (cache) convertRules[form.Id] = rules;
             foreach (JObject link in (JArray)o["LinkEntities"] ?? new JArray())
             {
                 var linkEntity = new LinkEntity();

@@ -13,10 +13,11 @@ namespace Kingdee.BOS.Host
             return MetaDataServiceHelper.Load(ctx, formId, loadAll);
         }
 
-        /// <summary>The form descriptions the stand-in reads carry no conversion rules: none.</summary>
+        /// <summary>The conversion rules the source form's description gives for the target form.</summary>
         public System.Collections.Generic.List<Kingdee.BOS.Core.Metadata.ConvertElement.ConvertRuleElement> GetConvertRules(Context ctx, string sourceFormId, string targetFormId)
         {
-            return new System.Collections.Generic.List<Kingdee.BOS.Core.Metadata.ConvertElement.ConvertRuleElement>();
+            return System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(FormMetadataStore.ConvertRulesOf(sourceFormId),
+                r => string.Equals(r.TargetFormId, targetFormId, StringComparison.OrdinalIgnoreCase)));
         }
     }
 }
