@@ -1,5 +1,5 @@
 -- Two distribution out-stock bills (SAL_OUTSTOCK) of stock organisation 1 for pushing to store
--- receipts (DE_SCMS_ALLOTRECEIPT): CKD0001 names the delivering organisation 2, CKD0002 none; and
+-- receipts (DE_SCMS_ALLOTRECEIPT): CKD0001 names the delivering organisation 2, CKD0002 none, and
 -- the supplier standing for organisation 2 (FCORRESPONDORGID) used by organisation 1.
 DROP TABLE IF EXISTS T_SAL_OUTSTOCK, T_BD_SUPPLIER;
 CREATE TABLE T_SAL_OUTSTOCK (FID BIGINT NOT NULL PRIMARY KEY, FBILLNO VARCHAR(30), FSTOCKORGID BIGINT, FDELIVERYORGID BIGINT);

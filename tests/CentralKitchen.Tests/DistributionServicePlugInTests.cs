@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Kingdee.BOS.App.Data;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.List;
+using Kingdee.BOS.Orm.DataEntity;
+using IxbeNo.DE.App.CentralDistribution.ServicePlugIn;
+using Xunit;
+
+namespace CentralKitchen.Tests
+{
+    /// <summary>012's operation plug-ins and validators, its automatic push on audit and a convert plug-in.</summary>
+    public class DistributionServicePlugInTests
+    {
+        private const string Asm = "IxbeNo.DE.App.CentralDistribution.ServicePlugIn";
+
+        private static BosHost.Host WithReturns()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "distribution_return.sql");
+            return host;
+        }
+
+        [Fact]
+        public void ReturnSubmitRefusesARowOfAmountZeroAndPassesTheGift()
+        {
+            var host = WithReturns();
+            var bills = new[] { host.LoadDataEntity("DE_SCMS_DRB", 1), host.LoadDataEntity("DE_SCMS_DRB", 2) };
+
+            IOperationResult result = host.RunOperation("DE_SCMS_DRB", "Submit", new[] { Asm + ".SubmitValidators.DE_SCMS_DRBSubmit, " + Asm }, bills);
+
+            Assert.False(result.IsSuccess);
+            var error = Assert.Single(result.ValidationErrors);
+            Assert.Equal(0, error.DataEntityIndex);
+            Assert.Equal("单据编号为DRB0001,第2行数量不为0,金额为0！", error.Message);
+        }
+
+        [Fact]
+        public void ReturnSubmitPassesABillWhoseOnlyZeroAmountRowIsAGift()
+        {
+            var host = WithReturns();
+
+            IOperationResult result = host.RunOperation("DE_SCMS_DRB", "Submit", new[] { Asm + ".SubmitValidators.DE_SCMS_DRBSubmit, " + Asm }, new[] { host.LoadDataEntity("DE_SCMS_DRB", 2) });
+
+            Assert.True(result.IsSuccess);
+            Assert.Empty(result.ValidationErrors);
+        }
+
+        [Fact]
+        public void AuditedReturnIsPushedToASalesReturnDraft()
+        {
+            var host = WithReturns();
+
+            IOperationResult result = host.RunOperation("DE_SCMS_DRB", "Audit", new[] { Asm + ".DistributionReturnAudit, " + Asm }, new[] { host.LoadDataEntity("DE_SCMS_DRB", 2) });
+
+            Assert.True(result.IsSuccess);
+            var returns = DBUtils.ExecuteDynamicObject(host.Context, "SELECT FBILLNO, FSTOCKORGID FROM T_SAL_RETURNSTOCK");
+            var draft = Assert.Single(returns);
+            Assert.StartsWith("SAL_RETURNSTOCK-", (string)draft["FBILLNO"]);
+            Assert.Equal(1L, Convert.ToInt64(draft["FSTOCKORGID"]));
+            Assert.Contains(result.OperateResult, r => r.SuccessStatus && r.Message == "下推【配送退货单】成功！单据编号：" + draft["FBILLNO"] + ",");
+        }
+
+        [Fact]
+        public void AutoPushWithoutAConversionRuleIsRefused()
+        {
+            var host = WithReturns();
+            DynamicObjectCollection bills = DBUtils.ExecuteDynamicObject(host.Context, "SELECT FID, FBILLNO FROM T_SCMS_DRB");
+
+            var e = Assert.ThrowsAny<Exception>(() => CDConvertCommon.AutoPush(host.Context, bills, "DE_SCMS_DRB", "DE_SCMS_ApplyGools", "下推", "DEFAULT", FormOperationEnum.Audit, ""));
+
+            Assert.Equal("未找到默认单据转换规则，请检查单据转换设置！", e.Message);
+            Assert.Null(CDConvertCommon.AutoPush(host.Context, new DynamicObjectCollection(bills.DynamicCollectionItemPropertyType), "DE_SCMS_DRB", "SAL_RETURNSTOCK", "下推"));
+        }
+
+        private static readonly Dictionary<string, string> OutStockMap = new Dictionary<string, string>
+        {
+            { "BillNo", "FBILLNO" }, { "StockOrgId", "FSTOCKORGID" }, { "DeliveryOrgId", "FDELIVERYORGID" }
+        };
+
+        [Fact]
+        public void OutStockPushWithoutDeliveringOrganisationLeavesTheSupplierUnset()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "outstock_to_receipt.sql");
+
+            var result = host.Push("SAL_OUTSTOCK", "DE_SCMS_ALLOTRECEIPT", new[] { Asm + ".OutStockToAllotRecipt, " + Asm },
+                new[] { new ListSelectedRow("2", null, 0, "SAL_OUTSTOCK") }, OutStockMap);
+
+            var bill = Assert.Single(result.TargetDataEntities).DataEntity;
+            Assert.Equal("CKD0002", bill["BillNo"]);
+            Assert.Equal(1L, bill["StockOrgId_Id"]);
+            Assert.Equal(0L, bill["FApplierID_Id"]);
+        }
+
+        [Fact]
+        public void OutStockPushWithDeliveringOrganisationStopsAtTheSupplierQueryOnMariaDb()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "outstock_to_receipt.sql");
+
+            var e = Assert.ThrowsAny<Exception>(() => host.Push("SAL_OUTSTOCK", "DE_SCMS_ALLOTRECEIPT", new[] { Asm + ".OutStockToAllotRecipt, " + Asm },
+                new[] { new ListSelectedRow("1", null, 0, "SAL_OUTSTOCK") }, OutStockMap));
+
+            Assert.Contains("near '1 FSUPPLIERID FROM", e.Message);
+        }
+    }
+}
