@@ -148,7 +148,7 @@ namespace BosHost
             var view = new HostFormView(Context, meta, param, model) { ParentFormView = parent };
             foreach (var p in plugIns) view.AddPlugIn(p);
 
-            var pre = new PreOpenFormEventArgs(Context, param);
+            var pre = new PreOpenFormEventArgs(Context, param) { ParentView = parent };
             foreach (var p in plugIns) p.PreOpenForm(pre);
             if (pre.Cancel)
             {
@@ -248,7 +248,7 @@ namespace BosHost
         {
             var auth = new AuthPermissionBeforeF7SelectEventArgs(key);
             foreach (var p in view.PlugIns) p.AuthPermissionBeforeF7Select(auth);
-            var e = new BeforeF7SelectEventArgs(key, row);
+            var e = new BeforeF7SelectEventArgs(key, row) { BaseDataField = view.BusinessInfo.GetField(key) as BaseDataField };
             foreach (var p in view.PlugIns) p.BeforeF7Select(e);
             if (e.Cancel)
             {
@@ -389,10 +389,26 @@ namespace BosHost
             foreach (var p in view.PlugIns) p.EntryButtonCellClick(e);
         }
 
-        /// <summary>The user ticks a row of a list: the bill of that key joins the selected rows.</summary>
+        /// <summary>The user ticks a row of a list: the bill of that key joins the selected rows, with its
+        /// header row's values as the list row (DataRow, by column; Number and Name from FNUMBER, FNAME).</summary>
         public void SelectListRow(HostFormView view, string pkValue)
         {
-            view.SelectedRowsInfo.Add(new ListSelectedRow(pkValue, null, 0, view.OpenParameter.FormId));
+            var selected = new ListSelectedRow(pkValue, null, 0, view.OpenParameter.FormId);
+            Entity head = view.BillBusinessInfo.Entrys.FirstOrDefault();
+            if (head != null && !string.IsNullOrEmpty(head.TableName))
+            {
+                DynamicObject row = DBUtils.ExecuteDynamicObject(Context, string.Format("SELECT * FROM {0} WHERE {1} = @pk", head.TableName, head.EntryPkFieldName),
+                    null, null, CommandType.Text, new SqlParam("@pk", KDDbType.String, pkValue)).FirstOrDefault();
+                if (row != null)
+                {
+                    var dataRow = new DynamicObjectDataRow(row.DynamicObjectType);
+                    foreach (DynamicProperty p in row.DynamicObjectType.Properties) dataRow[p.Name] = row[p.Name];
+                    selected.DataRow = dataRow;
+                    if (row.DynamicObjectType.Properties.Contains("FNUMBER")) selected.Number = Convert.ToString(row["FNUMBER"]);
+                    if (row.DynamicObjectType.Properties.Contains("FNAME")) selected.Name = Convert.ToString(row["FNAME"]);
+                }
+            }
+            view.SelectedRowsInfo.Add(selected);
         }
 
         /// <summary>A double click on a list row (the bill of that key becomes the selected row):
@@ -499,11 +515,11 @@ namespace BosHost
         }
 
         /// <summary>A push of source bills into target bills, as the host runs a conversion rule with
-        /// its plug-ins: OnInSelectedRow (the chosen rows and their SQL condition), OnParseFilterOptions
+        /// its plug-ins: OnInitVariable, OnInSelectedRow (the chosen rows and their SQL condition), OnParseFilterOptions
         /// (a condition added to it), OnBeforeGetSourceData, the source bills read with both conditions,
         /// OnGetSourceData (the rows read), OnBeforeGroupBy (the source property grouping bills, by default
-        /// the key), one target bill a group with the mapped values (target property = source property of the group's first bill, held as the target field holds it),
-        /// OnAfterFieldMapping, OnAfterCreateLink, AfterConvert. The result holds the target bills.</summary>
+        /// the key), OnBeforeFieldMapping, one target bill a group with the mapped values (target property = source property of
+        /// the group's first bill, held as the target field holds it; OnFieldMapping on each described target field when asked for), OnAfterFieldMapping, OnAfterCreateLink, AfterConvert. The result holds the target bills.</summary>
         public ConvertOperationResult Push(string sourceFormId, string targetFormId, IEnumerable<string> plugInTypes, IEnumerable<ListSelectedRow> selectedRows, IDictionary<string, string> fieldMap = null)
         {
             FormMetadata source = FormMetadataStore.Find(sourceFormId), target = FormMetadataStore.Find(targetFormId);
@@ -519,6 +535,8 @@ namespace BosHost
             ListSelectedRow[] rows = selectedRows.ToArray();
             var pks = rows.Select(r => r.PrimaryKeyValue).Distinct().ToArray();
             string inSql = string.Format(" {0} IN ({1})", head.EntryPkFieldName, string.Join(",", pks.Select(pk => "'" + pk.Replace("'", "''") + "'")));
+            var init = new InitVariableEventArgs { Rule = new Kingdee.BOS.Core.Metadata.ConvertElement.ConvertRuleElement(), SourceBusinessInfo = source.BusinessInfo, TargetBusinessInfo = target.BusinessInfo };
+            foreach (var p in plugIns) p.OnInitVariable(init);
             var inSelected = new InSelectedRowEventArgs(rows, head.EntryPkFieldName, inSql);
             foreach (var p in plugIns) p.OnInSelectedRow(inSelected);
             var parse = new ParseFilterOptionsEventArgs();
@@ -532,6 +550,8 @@ namespace BosHost
             var groupBy = new BeforeGroupByEventArgs(sourceData.ToList(), head.EntryPkFieldName);
             foreach (var p in plugIns) p.OnBeforeGroupBy(groupBy);
 
+            var beforeMapping = new BeforeFieldMappingEventArgs();
+            foreach (var p in plugIns) p.OnBeforeFieldMapping(beforeMapping);
             string targetHead = target.BusinessInfo.Entrys[0].Key;
             var set = new ExtendedDataEntitySet();
             int index = 0;
@@ -541,11 +561,12 @@ namespace BosHost
                 var bill = model.DataObject;
                 foreach (var map in fieldMap ?? new Dictionary<string, string>())
                 {
+                    var mapping = new FieldMappingEventArgs { MapValue = group.First()[map.Value],
+                        TargetField = target.BusinessInfo.Entrys[0].Fields.FirstOrDefault(f => string.Equals(f.PropertyName, map.Key, StringComparison.OrdinalIgnoreCase)) };
+                    if (beforeMapping.FireFieldMappingEvent && mapping.TargetField != null) foreach (var p in plugIns) p.OnFieldMapping(mapping);
                     // A described target field holds the value as it holds it (a base data field: its object and id).
-                    Field field = target.BusinessInfo.Entrys[0].Fields.FirstOrDefault(f => string.Equals(f.PropertyName, map.Key, StringComparison.OrdinalIgnoreCase));
-                    object value = group.First()[map.Value];
-                    if (field == null) bill[map.Key] = value;
-                    else model.Put(bill, field, field.PropertyName, value is DBNull ? null : value);
+                    if (mapping.TargetField == null) bill[map.Key] = mapping.MapValue;
+                    else model.Put(bill, mapping.TargetField, mapping.TargetField.PropertyName, mapping.MapValue is DBNull ? null : mapping.MapValue);
                 }
                 set.AddExtendedDataEntities(targetHead, new[] { new ExtendedDataEntity(bill, index++, 0) });
             }

@@ -44,6 +44,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         /// <summary>Whether the data was changed since it was loaded or saved.</summary>
         bool DataChanged { get; set; }
         object GetPKValue();
+        /// <summary>Saves the form's data (the Save operation without its plug-ins' events).</summary>
+        IOperationResult Save(Kingdee.BOS.Orm.OperateOption option = null);
         /// <summary>Writes an entry to the operation log.</summary>
         void WriteLog(Kingdee.BOS.Core.Log.LogObject log);
         T GetService<T>();

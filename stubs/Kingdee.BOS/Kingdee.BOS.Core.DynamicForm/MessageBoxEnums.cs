@@ -8,12 +8,17 @@ namespace Kingdee.BOS.Core.DynamicForm
     {
         Notice = 0,
         Advise = 1,
-        Error = 2
+        Error = 2,
+        MsgBox = 3,
+        FormTips = 4,
+        Warn = 5
     }
 
     public enum MessageBoxOptions
     {
         OK = 0,
+        OKCancel = 1,
+        YesNoCancel = 3,
         YesNo = 4
     }
 
@@ -28,6 +33,7 @@ namespace Kingdee.BOS.Core.DynamicForm
 
     public enum ShowType
     {
+        Default = 0,
         Floating = 1,
         InCurrentForm = 2,
         MainNewTabPage = 3,
@@ -35,6 +41,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         NonModal = 5,
         Modal = 6,
         InContainer = 7,
-        Embedded = 8
+        Embedded = 8,
+        EmbedIntoControl = 9
     }
 }

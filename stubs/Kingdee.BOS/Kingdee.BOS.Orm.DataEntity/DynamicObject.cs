@@ -20,6 +20,12 @@ namespace Kingdee.BOS.Orm.DataEntity
 
         public DynamicObjectType DynamicObjectType { get; private set; }
 
+        /// <summary>The entity's type (its DynamicObjectType).</summary>
+        public DynamicObjectType GetDataEntityType()
+        {
+            return DynamicObjectType;
+        }
+
         /// <summary>The value of the named property; a collection property starts as an empty collection.</summary>
         public object this[string propertyName]
         {
@@ -41,8 +47,12 @@ namespace Kingdee.BOS.Orm.DataEntity
                     DynamicObjectType.RegisterSimpleProperty(propertyName, value == null ? typeof(object) : value.GetType());
                 }
                 values[propertyName] = value;
+                DataEntityState.SetDirty(true);
             }
         }
+
+        /// <summary>Whether a value was set since the entity was read (a new entity is dirty).</summary>
+        public DataEntityState DataEntityState { get; } = new DataEntityState();
 
         public object this[int index]
         {
