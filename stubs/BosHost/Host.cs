@@ -438,7 +438,7 @@ namespace BosHost
             return term.Validate();
         }
 
-        /// <summary>Runs an operation on data entities: the service plug-ins name their fields and add
+        /// <summary>Runs an operation on data entities: the service plug-ins set the service's options, name their fields and add
         /// validators; the validators (theirs and the given ones) check every entity; with no error the
         /// transaction events follow. The result holds the validators' errors.</summary>
         public IOperationResult RunOperation(string formId, string operation, IEnumerable<string> servicePlugInTypes, DynamicObject[] dataEntities, IEnumerable<string> validatorTypes = null)
@@ -456,6 +456,7 @@ namespace BosHost
                 p.Option = option;
                 p.OperationResult = result;
             }
+            foreach (var p in plugIns) p.OnPrepareOperationServiceOption(new OnPrepareOperationServiceEventArgs());
             var prepare = new PreparePropertysEventArgs { FieldKeys = new List<string>() };
             foreach (var p in plugIns) p.OnPreparePropertys(prepare);
             var add = new AddValidatorsEventArgs { Validators = new List<AbstractValidator>(), DataEntities = dataEntities };

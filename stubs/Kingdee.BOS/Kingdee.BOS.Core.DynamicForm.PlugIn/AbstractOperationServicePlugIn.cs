@@ -18,6 +18,7 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn
         public OperateOption Option { get; set; }
         public IOperationResult OperationResult { get; set; }
 
+        public virtual void OnPrepareOperationServiceOption(OnPrepareOperationServiceEventArgs e) { }
         public virtual void OnPreparePropertys(PreparePropertysEventArgs e) { }
         public virtual void OnAddValidators(AddValidatorsEventArgs e) { }
         public virtual void BeforeExecuteOperationTransaction(BeforeExecuteOperationTransaction e) { }
