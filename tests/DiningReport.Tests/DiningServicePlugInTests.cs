@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Kingdee.BOS;
+using Kingdee.BOS.App.Data;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.List;
+using Xunit;
+
+namespace DiningReport.Tests
+{
+    /// <summary>018's jobs through BosHost's Host: the food cost card save check and the push of POS sales
+    /// bills into pick bills; then the group meal weight rule of the save check and the receivables start
+    /// date rule a push into other receivables rests on. App.config turns the group meal check on.</summary>
+    public class DiningServicePlugInTests
+    {
+        private const string Sp = "IxbeNo.DE.App.Dining.ServicePlugIn";
+        private const string Card = "DE_TALNOVEL_FoodMaterialList";
+
+        private static BosHost.Host NewHost(string setup)
+        {
+            Context ctx = BosHost.Host.ContextFromSettings();
+            DBUtils.Execute(new Context(), "CREATE DATABASE IF NOT EXISTS " + ctx.DBId);
+            string text = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", setup));
+            foreach (string stmt in text.Split(';'))
+            {
+                string sql = string.Join("\n", stmt.Split('\n').Where(l => !l.TrimStart().StartsWith("--")));
+                if (sql.Trim().Length > 0) DBUtils.Execute(ctx, sql);
+            }
+            return new BosHost.Host(ctx);
+        }
+
+        private static IOperationResult SaveCard(BosHost.Host host, long pk)
+        {
+            return host.RunOperation(Card, "Save", new string[0], new[] { host.LoadDataEntity(Card, pk) },
+                new[] { Sp + ".Validators.FoodCostCardSaveValidator, " + Sp });
+        }
+
+        private static ListSelectedRow[] Rows(string formId, params string[] pks)
+        {
+            return pks.Select((pk, i) => new ListSelectedRow(pk, null, i, formId)).ToArray();
+        }
+
+        [Fact]
+        public void FoodCostCardSaveRefusesTwoOrderedRowsInAReplaceGroupAndPassesOne()
+        {
+            var host = NewHost("food_cost_card_save.sql");
+
+            IOperationResult bad = SaveCard(host, 300001L);
+            IOperationResult good = SaveCard(host, 300002L);
+
+            Assert.False(bad.IsSuccess);
+            Assert.Equal("版本号为FC001的食品成本卡，明细项次1不满足订货标签各项次有且仅有一个条件！", Assert.Single(bad.ValidationErrors).Message);
+            Assert.True(good.IsSuccess);
+            Assert.Empty(good.ValidationErrors);
+        }
+
+        [Fact]
+        public void PosSalesBillsPushIntoOnePickBillEach()
+        {
+            var host = NewHost("pos_sales_pick.sql");
+
+            var result = host.Push("DE_POSSalesBill", "SP_PickMtrl", new[] { Sp + ".POSSalesBillToSPPickMtrl, " + Sp }, Rows("DE_POSSalesBill", "1", "2"),
+                new Dictionary<string, string> { { "SrcBillNo", "FBILLNO" }, { "StockOrgId", "FORGID" } });
+
+            Assert.Equal(new[] { "POS0001", "POS0002" }, result.TargetDataEntities.Select(b => (string)b.DataEntity["SrcBillNo"]).ToArray());
+            Assert.All(result.TargetDataEntities, b => Assert.Equal(1L, Convert.ToInt64(b.DataEntity["StockOrgId"])));
+        }
+
+        [Fact]
+        public void FoodCostCardSaveRefusesAStandardWeightOtherThanTheCountedRowsInIt()
+        {
+            var host = NewHost("food_cost_card_save.sql");
+
+            IOperationResult result = SaveCard(host, 300003L);
+
+            Assert.False(result.IsSuccess);
+            Assert.Equal("参与计算的物料的净料数量之和(150)不等于标准份量(200)，不能保存，请检查！", Assert.Single(result.ValidationErrors).Message);
+        }
+
+        [Fact]
+        public void RevenueFinancePushRefusesAShopWhoseReceivablesOrganisationHasNoStartDate()
+        {
+            var host = NewHost("revenue_financial.sql");
+
+            var ex = Assert.Throws<KDException>(() => host.Push("JALMEREN_RevenueFinancial", "AR_OtherRecAble", new[] { Sp + ".RevenueFin2OtherRec, " + Sp },
+                Rows("JALMEREN_RevenueFinancial", "2")));
+
+            Assert.Equal("组织(Third shop)未在应收款模块初始化启用日期设置，请先进行设置", ex.Message);
+        }
+    }
+}
