@@ -10,14 +10,16 @@ namespace Kingdee.BOS.Core.DynamicForm
         Advise = 1,
         Error = 2,
         MsgBox = 3,
-        FormTips = 4
+        FormTips = 4,
+        Warn = 5
     }
 
     public enum MessageBoxOptions
     {
         OK = 0,
-        YesNo = 4,
-        YesNoCancel = 3
+        OKCancel = 1,
+        YesNoCancel = 3,
+        YesNo = 4
     }
 
     public enum MessageBoxResult
@@ -39,6 +41,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         NonModal = 5,
         Modal = 6,
         InContainer = 7,
-        Embedded = 8
+        Embedded = 8,
+        EmbedIntoControl = 9
     }
 }

@@ -25,6 +25,17 @@ namespace Kingdee.BOS.Core.DynamicForm
         public DynamicObject[] SuccessDataEnity { get; set; }
         public List<ExtendedDataEntity> Rows { get; private set; }
 
+        public Dictionary<object, int> MapSuccessDataEnityIndex
+        {
+            get
+            {
+                var map = new Dictionary<object, int>();
+                var done = SuccessDataEnity ?? new DynamicObject[0];
+                for (int i = 0; i < done.Length; i++) map[done[i].PkValue] = i;
+                return map;
+            }
+        }
+
         /// <summary>Adds each validation error to the operation results as a failed result.</summary>
         public void MergeValidateErrors()
         {

@@ -14,8 +14,6 @@ namespace Kingdee.BOS.Core.List.PlugIn.Args
         public string FilterString { get; set; }
         public DynamicObject CustomFilter { get; set; }
         public string StatusFilterString { get; set; }
-        /// <summary>The entities whose fields the list shows (the header, and entries chosen in the filter).</summary>
-        public List<Kingdee.BOS.Core.Metadata.EntityElement.Entity> SelectedEntities { get; set; } = new List<Kingdee.BOS.Core.Metadata.EntityElement.Entity>();
         public List<ColumnField> ColumnFields { get; set; } = new List<ColumnField>();
 
         /// <summary>Adds a clause to the list's filter, joined by AND.</summary>
@@ -26,6 +24,10 @@ namespace Kingdee.BOS.Core.List.PlugIn.Args
         }
 
         public string OrderByString { get; set; }
+        /// <summary>The list's order (the order string).</summary>
+        public string SortString { get { return OrderByString; } set { OrderByString = value; } }
+        /// <summary>The entities whose rows the list shows (the header, entries ticked in the filter).</summary>
+        public List<Kingdee.BOS.Core.CommonFilter.FilterEntity> SelectedEntities { get; set; } = new List<Kingdee.BOS.Core.CommonFilter.FilterEntity>();
 
         /// <summary>Adds an order to the list's order, after the ones given before.</summary>
         public void AppendQueryOrderby(string orderBy)

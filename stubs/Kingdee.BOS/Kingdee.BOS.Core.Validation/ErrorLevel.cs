@@ -9,6 +9,7 @@ namespace Kingdee.BOS.Core.Validation
         Error = 1,
         SYS = 2,
         FatalError = 3,
-        SimpleWarning = 4
+        SimpleWarning = 4,
+        SuccessWithWarning = 5
     }
 }
