@@ -83,5 +83,6 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
         {
             Headers[fieldKey] = caption;
             CustomProperties["header:" + fieldKey] = caption;
-        }    }
+        }
+    }
 }
