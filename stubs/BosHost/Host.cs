@@ -401,9 +401,7 @@ namespace BosHost
                     null, null, CommandType.Text, new SqlParam("@pk", KDDbType.String, pkValue)).FirstOrDefault();
                 if (row != null)
                 {
-                    var dataRow = new DynamicObjectDataRow(row.DynamicObjectType);
-                    foreach (DynamicProperty p in row.DynamicObjectType.Properties) dataRow[p.Name] = row[p.Name];
-                    selected.DataRow = dataRow;
+                    selected.DataRow = new DynamicObjectDataRow(row);
                     if (row.DynamicObjectType.Properties.Contains("FNUMBER")) selected.Number = Convert.ToString(row["FNUMBER"]);
                     if (row.DynamicObjectType.Properties.Contains("FNAME")) selected.Name = Convert.ToString(row["FNAME"]);
                 }
