@@ -1,17 +1,16 @@
-// Stand-in for the host platform: a list row's data (ListSelectedRow.DataRow) over the entity it
-// shows: the row's values, and the entity itself.
+// Stand-in for the host platform: a list row's values as a data row: the row is its own entity (the
+// namespace as 058 names it, Kingdee.BOS.DynamicObjectDataRow).
+using System;
 using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Orm.Metadata.DataEntity;
 
 namespace Kingdee.BOS
 {
+    [Serializable]
     public class DynamicObjectDataRow : DynamicObject
     {
-        public DynamicObjectDataRow(DynamicObject dynamicObject) : base(dynamicObject.DynamicObjectType)
-        {
-            DynamicObject = dynamicObject;
-            foreach (var p in dynamicObject.DynamicObjectType.Properties) this[p.Name] = dynamicObject[p.Name];
-        }
+        public DynamicObjectDataRow(DynamicObjectType dt) : base(dt) { }
 
-        public DynamicObject DynamicObject { get; private set; }
+        public DynamicObject DynamicObject { get { return this; } }
     }
 }
