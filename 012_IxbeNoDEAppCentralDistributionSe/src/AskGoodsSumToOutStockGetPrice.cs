@@ -134,7 +134,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                 this.CDPriceSrc = CDPriceSrc;
             }
             //取ID 库存员
-            var StockerId = K3.SCM.ServiceHelper.CommonServiceHelper.GetUserOperatorId(Context, Context.UserId, StockOrgId, "WHY");
+            var StockerId = IxbeNo.SCM.ServiceHelper.CommonServiceHelper.GetUserOperatorId(Context, Context.UserId, StockOrgId, "WHY");
             billHeadData["StockerID_id"] = StockerId;
             billHeadData["StockerID"] = CommonServiceHelper.GetDynamicObjectValue(Context, "FStockerID", StockerId.ToString(), businessInfo);
 
@@ -480,7 +480,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 
             }
             //计算费率和额
-            var addtionresult = K3.DE.ServiceHelper.PriceServiceHelper.GetAddtionListArray(cxt, addtionarg);
+            var addtionresult = IxbeNo.DE.ServiceHelper.PriceServiceHelper.GetAddtionListArray(cxt, addtionarg);
             foreach (var item in addtionresult)
             {
                 var row1 = item.Row;

@@ -53,7 +53,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
             isError = false;
             errorStr = "";
             string sql = "";
-            IxbeNo.DE.Contracts.ICommonService commonCtrl = K3.DE.Contracts.ServiceFactory.GetLocalService<IxbeNo.DE.Contracts.ICommonService>();
+            IxbeNo.DE.Contracts.ICommonService commonCtrl = IxbeNo.DE.Contracts.ServiceFactory.GetLocalService<IxbeNo.DE.Contracts.ICommonService>();
             // Ids are joined into a comma list straight into IN (...). If e.DataEntitys is empty
             // this gives "IN ()", which is invalid SQL.
             string ids = GetIdString(e.DataEntitys);

@@ -7,18 +7,11 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Orm.DataEntity;
 using IxbeNo.DE.Contracts;
 using Kingdee.BOS.Resource;
-using IxbeNo.DE.Core.PushModel;
-using Kingdee.BOS.Server;
-using Kingdee.BOS.Threading;
-using IxbeNo.FIN.CN.App.ServicePlugIn;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core;
 using IxbeNo.FIN;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.ServiceHelper;
-using IxbeNo.Core.SCM.ReceiveAndDelivery;
-using IxbeNo.DE.Business.BusinessPlugIn;
-using IxbeNo.DE.CentralDistribution.Contracts.PlugIn.Args;
 using IxbeNo.DE.CentralDistribution.ServiceHelper;
 using IxbeNo.DE.Core;
 using Kingdee.BOS.App.Data;
@@ -50,7 +43,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
             {
                 return;
             }
-            IxbeNo.DE.Contracts.ICommonService commonCtrl = K3.DE.Contracts.ServiceFactory.GetLocalService<IxbeNo.DE.Contracts.ICommonService>();
+            IxbeNo.DE.Contracts.ICommonService commonCtrl = IxbeNo.DE.Contracts.ServiceFactory.GetLocalService<IxbeNo.DE.Contracts.ICommonService>();
             string ids = GetIdString(e.DataEntitys);
             // Deliveries whose bill type is in this fixed list are excluded, so no store receipt
             // is generated for them.

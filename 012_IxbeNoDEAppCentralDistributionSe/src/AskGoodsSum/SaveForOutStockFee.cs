@@ -144,7 +144,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AskGoodsSum
             WHERE TSA.FPushOutStockFee > 0 and TSA.FID in ({0}) ",
             string.Join(",", applyIds));
             // Each returned row is a linked request that is already marked as pushed.
-            DynamicObjectCollection appyGoolsPay = BOS.App.Data.DBUtils.ExecuteDynamicObject(Context, sql, null);
+            DynamicObjectCollection appyGoolsPay = Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(Context, sql, null);
             if (appyGoolsPay == null || appyGoolsPay.Count == 0)
             {
                 return;

@@ -48,7 +48,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.StoreOrderAccount
                 // The record's own FID is excluded, so saving an existing record again does not
                 // conflict with itself. A new record has Id 0, so it matches nothing.
                 string sql = @" select FID from T_SCMS_StoreOrderAccount  where FCreateOrgId=@CreateOrgId and FOpeningDepartment=@OpeningDepartment and FID!=@Id";
-                DynamicObjectCollection dynamics = BOS.App.Data.DBUtils.ExecuteDynamicObject(Context, sql, null, null, CommandType.Text,
+                DynamicObjectCollection dynamics = Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(Context, sql, null, null, CommandType.Text,
                     new SqlParam("@CreateOrgId", KDDbType.Int64, Convert.ToInt64(dataEntity["CreateOrgId_Id"])),
                     new SqlParam("@OpeningDepartment", KDDbType.Int64, Convert.ToInt64(dataEntity["FOpeningDepartment_Id"])),
                     new SqlParam("@Id", KDDbType.Int64, Convert.ToInt64(dataEntity.DataEntity["Id"])));
@@ -57,7 +57,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.StoreOrderAccount
                     // The department-init setting only changes the wording of the error,
                     // organisation alone or organisation plus department. The query checks both
                     // columns either way.
-                    var isDepInit = K3.DE.CentralDistribution.ServiceHelper.DepInitServiceHelper.IsDepInit(Context);
+                    var isDepInit = IxbeNo.DE.CentralDistribution.ServiceHelper.DepInitServiceHelper.IsDepInit(Context);
                     validateContext.AddError(dataEntity.DataEntity, new ValidationErrorInfo("", dataEntity.DataEntity["Id"].ToString(),
                         dataEntity.DataEntityIndex, 0, dataEntity.DataEntity["Id"].ToString(),
                         $"{(dataEntity["Number"] == null ? "" : ($"编码为“{dataEntity["Number"]}”的"))}{(isDepInit ? "开户组织+开户部门（门店）唯一！"

@@ -3,7 +3,6 @@ using Kingdee.BOS.Core;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
-using Kingdee.BOS.Core.Metadata.DataEntity;
 using Kingdee.BOS.Core.Validation;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
@@ -59,7 +58,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.StoreOrderPayment
                         // The record being saved is excluded by FID.
                         string sql = @" select top 1 b.FNumber from T_SCMS_OrderPaymentScope a inner join T_SCMS_OrderPayment b on a.FID=b.FID  
                         where a.FApplyOrgID=@ApplyOrgID and b.FID != @Id and b.FForbidStatus='A' ";
-                        DynamicObjectCollection dynamics = BOS.App.Data.DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text,
+                        DynamicObjectCollection dynamics = Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text,
                             new SqlParam("@ApplyOrgID", KDDbType.Int64, Convert.ToInt64(ApplyScope["FApplyOrgID_Id"])),
                             new SqlParam("@Id", KDDbType.Int64, Convert.ToInt64(dataEntity.DataEntity["Id"])));
                         if (dynamics != null && dynamics.Count > 0)
@@ -120,7 +119,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.StoreOrderPayment
                     {
                         string sql = @" select top 1 b.FNumber from T_SCMS_OrderPaymentScope a inner join T_SCMS_OrderPayment b on a.FID=b.FID  
                         where a.FApplyOrgID=@ApplyOrgID and b.FID != @Id and b.FForbidStatus='A' ";
-                        DynamicObjectCollection dynamics = BOS.App.Data.DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text,
+                        DynamicObjectCollection dynamics = Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text,
                             new SqlParam("@ApplyOrgID", KDDbType.Int64, Convert.ToInt64(ApplyScope["FApplyOrgID_Id"])),
                             new SqlParam("@Id", KDDbType.Int64, Convert.ToInt64(dataEntity.DataEntity["Id"])));
                         if (dynamics != null && dynamics.Count > 0)

@@ -20,6 +20,8 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn
 
         public virtual void OnPreparePropertys(PreparePropertysEventArgs e) { }
         public virtual void OnAddValidators(AddValidatorsEventArgs e) { }
+        public virtual void OnPrepareOperationServiceOption(OnPrepareOperationServiceEventArgs e) { }
+        public virtual void BeforeDoSaveExecute(Kingdee.BOS.Core.DynamicForm.BeforeDoSaveExecuteEventArgs e) { }
         public virtual void BeforeExecuteOperationTransaction(BeforeExecuteOperationTransaction e) { }
         public virtual void BeginOperationTransaction(BeginOperationTransactionArgs e) { }
         public virtual void EndOperationTransaction(EndOperationTransactionArgs e) { }

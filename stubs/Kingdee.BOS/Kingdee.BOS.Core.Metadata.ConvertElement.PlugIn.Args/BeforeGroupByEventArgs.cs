@@ -16,5 +16,6 @@ namespace Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn.Args
 
         public List<DynamicObject> SourceData { get; set; }
         public string HeadGroupKey { get; set; }
+        public Kingdee.BOS.Core.Metadata.ConvertElement.GroupByMode GroupByMode { get; set; } = Kingdee.BOS.Core.Metadata.ConvertElement.GroupByMode.All;
     }
 }

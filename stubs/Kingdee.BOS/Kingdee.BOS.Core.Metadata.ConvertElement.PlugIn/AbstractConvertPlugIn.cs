@@ -18,6 +18,7 @@ namespace Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn
         public virtual void OnBeforeGetSourceData(BeforeGetSourceDataEventArgs e) { }
         public virtual void OnBeforeGroupBy(BeforeGroupByEventArgs e) { }
         public virtual void OnGetSourceData(GetSourceDataEventArgs e) { }
+        public virtual void OnGetDrawSourceData(GetDrawSourceDataEventArgs e) { }
         public virtual void OnBeforeFieldMapping(BeforeFieldMappingEventArgs e) { }
         public virtual void OnFieldMapping(FieldMappingEventArgs e) { }
         public virtual void OnAfterFieldMapping(AfterFieldMappingEventArgs e) { }

@@ -10,6 +10,7 @@ namespace Kingdee.BOS.Core.Validation
         SYS = 2,
         FatalError = 3,
         SimpleWarning = 4,
-        SuccessWithWarning = 5
+        SuccessWithWarning = 5,
+        CannotSave = 6
     }
 }
