@@ -401,9 +401,7 @@ namespace BosHost
                     null, null, CommandType.Text, new SqlParam("@pk", KDDbType.String, pkValue)).FirstOrDefault();
                 if (row != null)
                 {
-                    var dataRow = new DynamicObjectDataRow(row.DynamicObjectType);
-                    foreach (DynamicProperty p in row.DynamicObjectType.Properties) dataRow[p.Name] = row[p.Name];
-                    selected.DataRow = dataRow;
+                    selected.DataRow = new DynamicObjectDataRow(row);
                     if (row.DynamicObjectType.Properties.Contains("FNUMBER")) selected.Number = Convert.ToString(row["FNUMBER"]);
                     if (row.DynamicObjectType.Properties.Contains("FNAME")) selected.Name = Convert.ToString(row["FNAME"]);
                 }
@@ -454,7 +452,7 @@ namespace BosHost
             return term.Validate();
         }
 
-        /// <summary>Runs an operation on data entities: the service plug-ins name their fields and add
+        /// <summary>Runs an operation on data entities: the service plug-ins set the service's options, name their fields and add
         /// validators; the validators (theirs and the given ones) check every entity; with no error the
         /// transaction events follow. The result holds the validators' errors.</summary>
         public IOperationResult RunOperation(string formId, string operation, IEnumerable<string> servicePlugInTypes, DynamicObject[] dataEntities, IEnumerable<string> validatorTypes = null)
@@ -472,6 +470,7 @@ namespace BosHost
                 p.Option = option;
                 p.OperationResult = result;
             }
+            foreach (var p in plugIns) p.OnPrepareOperationServiceOption(new OnPrepareOperationServiceEventArgs());
             var prepare = new PreparePropertysEventArgs { FieldKeys = new List<string>() };
             foreach (var p in plugIns) p.OnPreparePropertys(prepare);
             var add = new AddValidatorsEventArgs { Validators = new List<AbstractValidator>(), DataEntities = dataEntities };

@@ -1,5 +1,5 @@
-// Stand-in for the host platform: an operation service preparing its options (before the fields and
-// validators are asked for).
+// Stand-in for the host platform: raised first when an operation runs, so an operation plug-in sets
+// the options of the operation service.
 using System;
 
 namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args

@@ -26,6 +26,8 @@ namespace Kingdee.BOS
         Int, Int16, Boolean, Byte, Currency, DateTime, Decimal, Double, Guid, SByte, Single, UInt16, UInt32, UInt64,
         Date, NVarChar, Binary,
         /// <summary>A list of 64-bit ids (a table-valued parameter on the host).</summary>
-        Int64_2
+        Int64_2,
+        /// <summary>A list of strings (a table-valued parameter on the host).</summary>
+        String_2
     }
 }
