@@ -5,10 +5,8 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Orm.DataEntity;
 using IxbeNo.DE.Common.BusinessEntity.FIN;
-using IxbeNo.DE.Common.Constant.FIN;
 using IxbeNo.DE.Core.PlugIn;
 using IxbeNo.FIN.Business.PlugIn;
-using IxbeNo.FIN.HS.ServiceHelper;
 using System.ComponentModel;
 
 namespace IxbeNo.DE.FIN.HS.Business.PlugIn

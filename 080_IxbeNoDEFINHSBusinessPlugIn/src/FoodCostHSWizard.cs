@@ -29,12 +29,10 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FieldElement;
-using Kingdee.BOS.Core.OperatorOnLineCtrl.Parameter;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.ServiceHelper;
-using IxbeNo.FIN.Core.Enums;
 
 namespace IxbeNo.DE.FIN.HS.Business.PlugIn
 {
@@ -339,7 +337,7 @@ namespace IxbeNo.DE.FIN.HS.Business.PlugIn
 
             foreach (JSONObject p in lstPara)
             {
-                IxbeNo.DE.Core.FIN.FoodAcctgParameters parameters = new K3.DE.Core.FIN.FoodAcctgParameters();
+                IxbeNo.DE.Core.FIN.FoodAcctgParameters parameters = new IxbeNo.DE.Core.FIN.FoodAcctgParameters();
                 parameters.AcctSystemID = acctSystemId;
                 parameters.DefaultAcctSystem = isDefaultAcctSystem;
                 parameters.FinOrgID = p.GetLong("finOrgId");
@@ -1197,9 +1195,9 @@ namespace IxbeNo.DE.FIN.HS.Business.PlugIn
             }
             // The check passes only if no result is Fail. Other non-success results still get a
             // Detail link, but they do not block the computation.
-            return !checkResults.Any(p => p.CheckResult == K3.DE.Common.BusinessEntity.FIN.FoodAcctgCheckResultEnum.Fail);
+            return !checkResults.Any(p => p.CheckResult == IxbeNo.DE.Common.BusinessEntity.FIN.FoodAcctgCheckResultEnum.Fail);
         }
-        private void SetCheckResult(List<IxbeNo.DE.Common.BusinessEntity.FIN.FoodAcctgCheckResult> results, K3.DE.Core.FIN.FoodAcctgParameters foodAcctgParameters)
+        private void SetCheckResult(List<IxbeNo.DE.Common.BusinessEntity.FIN.FoodAcctgCheckResult> results, IxbeNo.DE.Core.FIN.FoodAcctgParameters foodAcctgParameters)
         {
             DynamicObjectType dynamicObjType = this.View.Model.BusinessInfo.GetEntity(FCHECKENTITY).DynamicObjectType;
             //关闭界面重绘
@@ -1213,7 +1211,7 @@ namespace IxbeNo.DE.FIN.HS.Business.PlugIn
                 queryResult.Add(rowData);
                 // Only rows that are not a success get the Detail button text, which
                 // EntryButtonCellClick uses for drill-down.
-                if (result.CheckResult != K3.DE.Common.BusinessEntity.FIN.FoodAcctgCheckResultEnum.Success)
+                if (result.CheckResult != IxbeNo.DE.Common.BusinessEntity.FIN.FoodAcctgCheckResultEnum.Success)
                 {
                     rowData["FShowReslut"] = ResManager.LoadKDString("明细", "003192000009337", SubSystemType.MFG);
                 }

@@ -45,6 +45,14 @@ namespace Kingdee.BOS.Core.DynamicForm
             return custom.TryGetValue(key, out v) ? v : null;
         }
 
+        /// <summary>The custom parameter of the name, or null; with remove, it is taken out.</summary>
+        public object GetCustomParameter(string key, bool remove)
+        {
+            object v = GetCustomParameter(key);
+            if (remove) custom.Remove(key);
+            return v;
+        }
+
         public Dictionary<string, object> GetCustomParameters()
         {
             return custom;
