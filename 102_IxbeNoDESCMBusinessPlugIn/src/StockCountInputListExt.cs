@@ -13,12 +13,9 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
 using Kingdee.BOS.Orm.DataEntity;
 using System.Data;
 using Kingdee.BOS.Core.SqlBuilder;
-using Kingdee.BOS.SqlBuilder;
 using Kingdee.BOS;
-using IxbeNo.SCM.Business.BomManageHelper;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.App.Data;
-using Kingdee.BOS.Contract;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.Core.Interaction;
@@ -294,7 +291,7 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
                 SelectItems = selectFieldInfo
             };
 
-            DynamicObjectCollection dimDimReportViewInfosArray = BOS.ServiceHelper.QueryServiceHelper.GetDynamicObjectCollection(this.Context, builder, null);
+            DynamicObjectCollection dimDimReportViewInfosArray = Kingdee.BOS.ServiceHelper.QueryServiceHelper.GetDynamicObjectCollection(this.Context, builder, null);
             if (dimDimReportViewInfosArray.Count == 0) { return; }
             long[] o_id = new long[dimDimReportViewInfosArray.Count];
             List<long> aa = new List<long>();

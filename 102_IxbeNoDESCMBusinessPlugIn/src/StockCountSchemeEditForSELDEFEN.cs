@@ -12,7 +12,6 @@ using Kingdee.BOS.Core.Metadata.FormElement;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
-using IxbeNo.DE.Common.Business.Helper;
 
 namespace IxbeNo.DE.SCM.Business.PlugIn
 {

@@ -11,19 +11,14 @@ using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.List.PlugIn.Args;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Metadata.CommonFilterElement;
 using Kingdee.BOS.Core.Metadata.ControlElement;
-using Kingdee.BOS.Core.Metadata.FilterElement;
 using Kingdee.BOS.Core.Metadata.FormElement;
-using Kingdee.BOS.Core.Metadata.SchemeElement;
-using Kingdee.BOS.Core.Ptc;
 using Kingdee.BOS.Core.SqlBuilder;
 using Kingdee.BOS.JSON;
 using Kingdee.BOS.Orm.DataEntity;
 using IxbeNo.DE.Common;
 using IxbeNo.DE.Contracts;
 using IxbeNo.DE.SCM.ServiceHelper;
-using Kingdee.BOS.Model;
 
 namespace IxbeNo.DE.SCM.Business.PlugIn
 {

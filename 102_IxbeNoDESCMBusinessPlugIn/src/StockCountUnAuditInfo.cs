@@ -78,7 +78,7 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
                     {
                         // The text is built at runtime, so the resource id is given with a text
                         // that is not a fixed string.
-                        this.View.ShowErrMessage(ResManager.LoadKDString(sb.ToString(), "016061000005016", Resource.SubSystemType.K3CLOUD, new Object[0]), "");
+                        this.View.ShowErrMessage(ResManager.LoadKDString(sb.ToString(), "016061000005016", Kingdee.BOS.Resource.SubSystemType.K3CLOUD, new Object[0]), "");
                     }
                     break;
                 default:

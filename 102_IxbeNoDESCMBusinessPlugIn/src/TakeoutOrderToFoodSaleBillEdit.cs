@@ -8,14 +8,12 @@ using Kingdee.BOS.Core.DynamicForm.Operation;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Service;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.Common;
 using IxbeNo.DE.Common.BusinessEntity;
 using IxbeNo.DE.ServiceHelper;
 using Kingdee.BOS.Core.List;
-using Kingdee.BOS.Core.Ptc;
 using Kingdee.BOS.Core.CommonFilter;
 using IxbeNo.DE.Contracts;
 using Kingdee.BOS.Orm.DataEntity;
@@ -25,7 +23,6 @@ using Kingdee.BOS.Core.Metadata.FormElement;
 using System.ComponentModel.Design;
 using Kingdee.BOS.Core.Metadata.ControlElement;
 using Kingdee.BOS.Core.List.PlugIn;
-using Kingdee.BOS.Core.CommonFilter.ConditionEntity;
 
 namespace IxbeNo.DE.SCM.Business.PlugIn
 {
