@@ -237,7 +237,8 @@ namespace BosHost
             var e = new FilterArgs { FilterString = string.Empty, StatusFilterString = string.Empty, CustomFilter = new DynamicObject(new DynamicObjectType("Filter")) };
             e.ColumnFields.AddRange(view.BusinessInfo.Entrys.Take(1).SelectMany(x => x.Fields).Select(f => new ColumnField { FieldName = f.Key }));
             foreach (var p in view.PlugIns.OfType<AbstractListPlugIn>()) p.PrepareFilterParameter(e);
-            view.Records.Add("list filter: " + e.FilterString + (string.IsNullOrEmpty(e.StatusFilterString) ? string.Empty : " status: " + e.StatusFilterString));
+            view.Records.Add("list filter: " + e.FilterString + (string.IsNullOrEmpty(e.StatusFilterString) ? string.Empty : " status: " + e.StatusFilterString)
+                + (string.IsNullOrEmpty(e.SortString) ? string.Empty : " sort: " + e.SortString));
             foreach (ColumnField c in e.ColumnFields.Where(c => !c.Visible)) view.Records.Add("list column hidden: " + c.FieldName);
         }
 

@@ -1,10 +1,11 @@
 // Stand-in for the platform maker's standard modules: the accounting checks on sales outbound bills:
-// the check item numbers of a sales bill without material consumption and without expanded cost card.
+// the check item numbers (as the error form numbers its blocks) of a sales bill without material consumption (3)
+// and without expanded cost card (4).
 namespace IxbeNo.FIN.Core
 {
     public enum EnumMatSaleMismatch
     {
-        NullMat = 21,
-        NullCostCard = 22
+        NullMat = 3,
+        NullCostCard = 4
     }
 }

@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Host;
+using Xunit;
+
+namespace SupplyFinanceGroupMeal.Tests
+{
+    /// <summary>080's food cost accounting error form, 102's refund application, count scheme template list
+    /// and stock count check message form.</summary>
+    public class PlugInPartsTests
+    {
+        private const string Hs = "IxbeNo.DE.FIN.HS.Business.PlugIn";
+        private const string Scm = "IxbeNo.DE.SCM.Business.PlugIn";
+
+        [Fact]
+        public void FoodAcctgErrorInfoFillsItsHeaderFromTheAccountingRunsDimension()
+        {
+            var host = TestHost.New("food_acctg_error.sql");
+            HostFormView view = host.OpenForm("JALMEREN_FIN_FoodAcctgErrorInfo", new[] { Hs + ".FoodAcctgErrorInfoEdit, " + Hs },
+                customParameters: new Dictionary<string, object> { { "AcctgId", "7" }, { "CheckItem", "1" } });
+
+            Assert.Equal(100L, Convert.ToInt64(view.Model.GetValue("FACCTORGID")));
+            Assert.Equal(2024, Convert.ToInt32(view.Model.GetValue("FYEAR")));
+            Assert.Equal(5, Convert.ToInt32(view.Model.GetValue("FPERIOD")));
+            var rows = (Kingdee.BOS.Orm.DataEntity.DynamicObjectCollection)view.Model.DataObject["FEntity"];
+            Assert.Equal("本期未进行出库成本核算，请先进行出库成本核算！", rows.Single()["FDescription"]);
+        }
+
+        [Fact]
+        public void FoodAcctgErrorInfoWithoutCheckItemStaysEmpty()
+        {
+            var host = TestHost.New("food_acctg_error.sql");
+            HostFormView view = host.OpenForm("JALMEREN_FIN_FoodAcctgErrorInfo", new[] { Hs + ".FoodAcctgErrorInfoEdit, " + Hs },
+                customParameters: new Dictionary<string, object> { { "AcctgId", "7" } });
+
+            Assert.Equal(0, Convert.ToInt32(view.Model.GetValue("FYEAR")));
+            Assert.Empty((Kingdee.BOS.Orm.DataEntity.DynamicObjectCollection)view.Model.DataObject["FEntity"]);
+        }
+
+        [Fact]
+        public void RefundApplyRefusesAQuantityAboveTheAppliedOneAndSavesWithoutEmptyRows()
+        {
+            var host = TestHost.New("refund_apply.sql");
+            HostFormView view = host.OpenForm("DE_SCMS_RefundApply", new[] { Scm + ".RefundApplyEdit, " + Scm });
+            host.ChangeField(view, "FRefundAppQty", 5m);
+            host.NewEntryRow(view, "FEntity");
+            host.ChangeField(view, "FSeq", 1, 0);
+            host.NewEntryRow(view, "FEntity");
+            host.ChangeField(view, "FSeq", 2, 1);
+
+            host.ChangeField(view, "FQty", 8m, 1);
+            Assert.Contains("notification: 退款数量不可大于退款申请数量！", view.Records);
+            host.ChangeField(view, "FQty", 2m, 1);
+            view.InvokeFormOperation("Save");
+
+            Assert.Equal(2m, Convert.ToDecimal(view.Model.GetValue("FQty", 0)));
+            Assert.Equal(1, view.Model.GetEntryRowCount("FEntity"));
+            Assert.Contains(view.Records, r => r.StartsWith("saved: DE_SCMS_RefundApply"));
+        }
+
+        [Fact]
+        public void RefundApplyWithOnlyEmptyRowsIsNotSaved()
+        {
+            var host = TestHost.New("refund_apply.sql");
+            HostFormView view = host.OpenForm("DE_SCMS_RefundApply", new[] { Scm + ".RefundApplyEdit, " + Scm });
+            host.NewEntryRow(view, "FEntity");
+            host.ChangeField(view, "FSeq", 1, 0);
+
+            view.InvokeFormOperation("Save");
+
+            Assert.Contains("error: 明细信息不可为空!", view.Records);
+            Assert.DoesNotContain(view.Records, r => r.StartsWith("saved:"));
+        }
+
+        [Fact]
+        public void CountSchemeTemplateListSortsByCreationDateNewestFirst()
+        {
+            var host = TestHost.New();
+            HostFormView view = host.OpenForm("DE_DemoBill", new[] { Scm + ".StockCountSchemeTempletList, " + Scm });
+
+            Assert.Contains(view.Records, r => r.StartsWith("list filter:") && r.EndsWith("sort:  FCreateDate DESC "));
+        }
+
+        [Fact]
+        public void CheckMessageOkReturnsTrueToTheParentAndCancelOnlyCloses()
+        {
+            var host = TestHost.New();
+            HostFormView ok = host.OpenForm("DE_DemoBill", new[] { Scm + ".StockCountCheckMessageEdit, " + Scm });
+            host.ClickButton(ok, "FbtnOK");
+            HostFormView cancel = host.OpenForm("DE_DemoBill", new[] { Scm + ".StockCountCheckMessageEdit, " + Scm });
+            host.ClickButton(cancel, "FbtnCancel");
+
+            Assert.Contains("return to parent: True", ok.Records);
+            Assert.Contains(ok.Records, r => r.StartsWith("close:"));
+            Assert.DoesNotContain(cancel.Records, r => r.StartsWith("return to parent"));
+            Assert.Contains(cancel.Records, r => r.StartsWith("close:"));
+        }
+    }
+}
