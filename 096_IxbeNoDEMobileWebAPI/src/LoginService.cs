@@ -7,17 +7,12 @@ using System.Text;
 using System.Web;
 using Kingdee.BOS.Authentication;
 using Kingdee.BOS.App;
-using Kingdee.BOS.Data;
 using Kingdee.BOS.ServiceHelper;
-using IxbeNo.DE.Common.Enum;
 using IxbeNo.DE.SCM.App.Core;
 using System.IO;
 using Kingdee.BOS.JSON;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
 using Kingdee.BOS.Core.Report;
-using Kingdee.BOS.Orm.DataModel;
 using Kingdee.BOS.App.Data;
-using Kingdee.BOS.Core.Metadata.PublicElement;
 
 namespace IxbeNo.DE.Mobile.Web.API
 {
@@ -53,7 +48,7 @@ namespace IxbeNo.DE.Mobile.Web.API
             // is set to true above; leaving either step out alone would make the credentials
             // mismatch.
             loginInfo.Password = Kingdee.BOS.Util.ConfidentialDataSecurityUtil.CipherText(loginInfo.Password);
-            var result = BOS.ServiceHelper.LoginServiceHelper.Login(performanceContext, "", loginInfo);
+            var result = Kingdee.BOS.ServiceHelper.LoginServiceHelper.Login(performanceContext, "", loginInfo);
 
             // A reported success without a context is treated as a failed login.
             if (result.IsSuccessByAPI && result.Context!=null)
@@ -76,7 +71,7 @@ namespace IxbeNo.DE.Mobile.Web.API
                     return;
                 }
                 context.Session.Add("mobilecontext", bosContext);               
-                BOS.Web.Core.CommonSession.AddOrUpdateContext(bosContext.UserToken, bosContext);
+                Kingdee.BOS.Web.Core.CommonSession.AddOrUpdateContext(bosContext.UserToken, bosContext);
                 BaseFunc.HandlerSuccessRespone(context, ResponseEnum.SUCCESS, null);
                 return;
             }

@@ -145,15 +145,15 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
         /// Maps the flex value type to the codes the app expects: DATETIME "0", TEXT "1", BASEDATA
         /// "2", anything else "-1".
         /// </summary>
-        private string GetvalueType(BOS.Core.Enums.BOSEnums.Enu_FlexValueType flexValueType)
+        private string GetvalueType(Kingdee.BOS.Core.Enums.BOSEnums.Enu_FlexValueType flexValueType)
         {
             switch (flexValueType)
             {
-                case BOS.Core.Enums.BOSEnums.Enu_FlexValueType.DATETIME:
+                case Kingdee.BOS.Core.Enums.BOSEnums.Enu_FlexValueType.DATETIME:
                     return "0";
-                case BOS.Core.Enums.BOSEnums.Enu_FlexValueType.TEXT:
+                case Kingdee.BOS.Core.Enums.BOSEnums.Enu_FlexValueType.TEXT:
                     return "1";
-                case BOS.Core.Enums.BOSEnums.Enu_FlexValueType.BASEDATA:
+                case Kingdee.BOS.Core.Enums.BOSEnums.Enu_FlexValueType.BASEDATA:
                     return "2";
                 default:
                     return "-1";

@@ -94,7 +94,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
         /// <param name="BOSContext">BOS上下文环境</param>
         /// <param name="context">HTTP请求上下文环境</param>
         /// <returns>返回统一的返回结构</returns>
-        public override JSONObject Execute(string formId, string posData, BOS.Context BOSContext, HttpContext context)
+        public override JSONObject Execute(string formId, string posData, Kingdee.BOS.Context BOSContext, HttpContext context)
         {
             JSONObject retObj = new JSONObject();
             try
@@ -118,7 +118,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
         /// <param name="ctx"></param>
         /// <param name="listArg"></param>
         /// <returns></returns>
-        private JSONObject SaveAttachment(BOS.Context ctx, List<AttachUploadArg> listArg)
+        private JSONObject SaveAttachment(Kingdee.BOS.Context ctx, List<AttachUploadArg> listArg)
         {
             // Handles each item on its own. A failing item adds a line to sbMsg and is skipped,
             // and the remaining items still run.

@@ -58,9 +58,9 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
             {
                 BaseDataResponse r = new BaseDataResponse();
                 // The metadata is loaded for each argument, with no caching across the list.
-                BOS.Core.Metadata.FormMetadata meta = BOS.ServiceHelper.MetaDataServiceHelper.Load(ctx, arg.FormId, true) as BOS.Core.Metadata.FormMetadata;
+                Kingdee.BOS.Core.Metadata.FormMetadata meta = Kingdee.BOS.ServiceHelper.MetaDataServiceHelper.Load(ctx, arg.FormId, true) as Kingdee.BOS.Core.Metadata.FormMetadata;
                 // A field that is missing or is not a base data field gives null here.
-                BOS.Core.Metadata.FieldElement.BaseDataField field = meta.BusinessInfo.GetField(arg.FieldId) as BOS.Core.Metadata.FieldElement.BaseDataField;
+                Kingdee.BOS.Core.Metadata.FieldElement.BaseDataField field = meta.BusinessInfo.GetField(arg.FieldId) as Kingdee.BOS.Core.Metadata.FieldElement.BaseDataField;
                 string id = string.Empty;
                 int type = 0;
                 // When the field is null, the response keeps Type 0 and an empty BaseTypeId.
@@ -69,7 +69,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
                     type = field.LookUpType;
                     // BD_B_BASEDATA fields report the form id of the lookup object; other lookup
                     // types report LookUpObjectID.
-                    if (type.Equals((int)BOS.Core.Enums.BOSEnums.Enu_FieldBusinType.BD_B_BASEDATA))
+                    if (type.Equals((int)Kingdee.BOS.Core.Enums.BOSEnums.Enu_FieldBusinType.BD_B_BASEDATA))
                     {
                         id = field.LookUpObject.FormId;
                     }

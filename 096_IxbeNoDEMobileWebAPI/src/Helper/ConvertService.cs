@@ -4,7 +4,6 @@ using Kingdee.BOS;
 using System.Web;
 using Kingdee.BOS.ServiceHelper;
 using IxbeNo.SCM.ServiceHelper;
-using Kingdee.BOS.Core.List.QueryService;
 
 namespace IxbeNo.DE.Mobile.Web.API.Helper
 {

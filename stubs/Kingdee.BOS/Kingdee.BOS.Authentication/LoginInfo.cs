@@ -18,12 +18,16 @@ namespace Kingdee.BOS.Authentication
 
     public enum AuthenticationType
     {
-        PwdAuthentication = 1
+        PwdAuthentication = 1,
+        UserPassword,
+        Normal
     }
 
     public enum LoginType
     {
         NormalERPLogin = 0,
-        API
+        API,
+        Form,
+        Custom
     }
 }

@@ -9,6 +9,9 @@ namespace Kingdee.BOS.Core.Enums
         /// <summary>What a flex (auxiliary) field's values are.</summary>
         public enum Enu_FlexValueType
         {
+            DATETIME,
+            TEXT,
+            BASEDATA
         }
 
         /// <summary>The business functions of an organization.</summary>

@@ -15,6 +15,15 @@ namespace Kingdee.BOS.Web.Core
 
         public SessionManager SessionManager { get; private set; }
 
+        /// <summary>The context signed in under this session's token.</summary>
+        public Context Context { get; private set; }
+
+        /// <summary>Keeps a signed-in context under its token.</summary>
+        public static void AddOrUpdateContext(string userToken, Context ctx)
+        {
+            GetCurrent(userToken).Context = ctx;
+        }
+
         public static CommonSession GetCurrent(string userToken)
         {
             lock (sessions)

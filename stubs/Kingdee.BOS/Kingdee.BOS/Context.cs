@@ -42,6 +42,15 @@ namespace Kingdee.BOS
         public KDTimeZone SystemTimeZone { get; set; } = new KDTimeZone(TimeZoneInfo.Local);
         public AppInfo ThirdApp { get; set; }
         public AppInfo LightApp { get; set; }
+        /// <summary>What the session reports of itself to a mobile client (the stand-in host fills none).</summary>
+        public string ClientType { get; set; }
+        public string CustomName { get; set; }
+        public string DisplayVersion { get; set; }
+        public string GDCID { get; set; }
+        public bool IsCH_ZH_AutoTrans { get; set; }
+        public string SessionId { get; set; }
+        public List<CultureInfo> UseLanguages { get; set; }
+        public string WeiboAuthInfo { get; set; }
 
         /// <summary>The organisations the user works in: here the one signed in to.</summary>
         public List<OrgInfo> OrgList
