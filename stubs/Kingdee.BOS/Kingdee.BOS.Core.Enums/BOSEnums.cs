@@ -9,9 +9,9 @@ namespace Kingdee.BOS.Core.Enums
         /// <summary>What a flex (auxiliary) field's values are.</summary>
         public enum Enu_FlexValueType
         {
-            DATETIME,
-            TEXT,
-            BASEDATA
+            Basedata = 0, Fixval = 1, NoSet = 2,
+            // the names 096's attribute service reads (a base data value is the same kind as Basedata)
+            BASEDATA = 0, DATETIME = 3, TEXT = 4
         }
 
         /// <summary>The business functions of an organization.</summary>
