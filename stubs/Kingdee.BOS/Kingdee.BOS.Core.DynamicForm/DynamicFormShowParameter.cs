@@ -24,6 +24,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         public Dictionary<string, string> CustomParams { get; private set; }
         public Dictionary<string, object> CustomComplexParams { get; private set; }
         public string PermissionItemId { get; set; }
+        /// <summary>Whether several rows may be chosen in the shown form.</summary>
+        public bool MultiSelect { get; set; }
         /// <summary>Whether the host calls the plug-in back only when the shown form closes.</summary>
         public bool SyncCallBackAction { get; set; }
         public string SubSystemId { get; set; }

@@ -34,6 +34,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         void BatchCreateNewEntryRow(string entryKey, int count);
         int GetEntryCurrentRowIndex(string entryKey);
         void SetEntryCurrentRowIndex(string entryKey, int row);
+        bool TryGetEntryCurrentRow(string entryKey, out DynamicObject row, out int rowIndex);
+        void SetValue(Kingdee.BOS.Core.Metadata.FieldElement.Field field, DynamicObject row, object value);
         void InsertEntryRow(string entryKey, int row);
         DynamicObjectCollection GetEntityDataObject(Entity entity);
         DynamicObject GetEntityDataObject(Entity entity, int row);

@@ -11,5 +11,9 @@ namespace Kingdee.BOS.Core.List.PlugIn.Args
     public class ShowConvertOpFormEventArgs : Kingdee.BOS.Core.DynamicForm.PlugIn.Args.CancelEventArgs
     {
         public ListSelectedRow[] SelectedRows { get; set; }
+        /// <summary>The conversion asked (push or draw).</summary>
+        public FormOperationEnum ConvertOperation { get; set; }
+        /// <summary>The target (push) or source (draw) bills offered, a List&lt;ConvertBillElement&gt;; plug-ins may remove or reorder them.</summary>
+        public object Bills { get; set; }
     }
 }

@@ -14,7 +14,8 @@ namespace Kingdee.BOS.Core.List
         public bool IsLookUp { get; set; }
         public bool IsShowApproved { get; set; }
         public bool IsShowUsed { get; set; }
-        public bool MultiSelect { get; set; }
+        public bool IsShowFilter { get; set; }
+        public bool HideListMenu { get; set; }
         /// <summary>The organisation the list is opened for, and the several ones (comma separated).</summary>
         public long UseOrgId { get; set; }
         public string MutilListUseOrgId { get; set; }

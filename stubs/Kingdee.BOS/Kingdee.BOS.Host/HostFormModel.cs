@@ -17,7 +17,7 @@ using Kingdee.BOS.Orm.Metadata.DataEntity;
 
 namespace Kingdee.BOS.Host
 {
-    public class HostFormModel : AbstractDynamicFormModel, IDynamicFormModel, Kingdee.BOS.Core.Bill.IBillModel, Kingdee.BOS.Core.Report.ISysReportModel
+    public class HostFormModel : DynamicFormModel, IDynamicFormModel, Kingdee.BOS.Core.Bill.IBillModel, Kingdee.BOS.Core.Report.ISysReportModel
     {
         private readonly Dictionary<string, int> currentRows = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 
@@ -33,7 +33,7 @@ namespace Kingdee.BOS.Host
         public override Context Context { get { return context; } }
         public BusinessInfo BusinessInfo { get; private set; }
         public override BusinessInfo BillBusinessInfo { get { return BusinessInfo; } }
-        public DynamicObject DataObject { get; set; }
+        public override DynamicObject DataObject { get; set; }
         public string SubSytemId { get; set; }
         public DynamicFormOpenParameter OpenParameter { get; set; }
         public string CurrGroupId { get; set; }
@@ -90,7 +90,7 @@ namespace Kingdee.BOS.Host
             return GetValue(key, -1);
         }
 
-        public object GetValue(string key, int row)
+        public override object GetValue(string key, int row)
         {
             string property;
             DynamicObject o = Target(key, row, out property);
@@ -98,12 +98,12 @@ namespace Kingdee.BOS.Host
             return o[property];
         }
 
-        public void SetValue(string key, object value)
+        public override void SetValue(string key, object value)
         {
             SetValue(key, value, -1);
         }
 
-        public void SetValue(string key, object value, int row)
+        public override void SetValue(string key, object value, int row)
         {
             string property;
             DynamicObject o = Target(key, row, out property);
@@ -121,12 +121,12 @@ namespace Kingdee.BOS.Host
 
         private int initiating;
 
-        public void BeginIniti()
+        public override void BeginIniti()
         {
             initiating++;
         }
 
-        public void EndIniti()
+        public override void EndIniti()
         {
             if (initiating > 0) initiating--;
         }
@@ -234,7 +234,7 @@ namespace Kingdee.BOS.Host
             return e;
         }
 
-        public int GetEntryRowCount(string entryKey)
+        public override int GetEntryRowCount(string entryKey)
         {
             return GetEntityDataObject(EntityOf(entryKey)).Count;
         }
@@ -289,7 +289,7 @@ namespace Kingdee.BOS.Host
             for (int i = 0; i < count; i++) CreateNewEntryRow(entryKey);
         }
 
-        public void DeleteEntryRow(string entryKey, int row)
+        public override void DeleteEntryRow(string entryKey, int row)
         {
             var rows = GetEntityDataObject(EntityOf(entryKey));
             if (row >= 0 && row < rows.Count) rows.RemoveAt(row);
@@ -311,6 +311,22 @@ namespace Kingdee.BOS.Host
         public void InsertEntryRow(string entryKey, int row)
         {
             CreateNewEntryRow(EntityOf(entryKey), row, null);
+        }
+
+        /// <summary>The entry's current row and its index; false when the entry has no rows.</summary>
+        public bool TryGetEntryCurrentRow(string entryKey, out DynamicObject row, out int rowIndex)
+        {
+            var rows = GetEntityDataObject(EntityOf(entryKey));
+            rowIndex = GetEntryCurrentRowIndex(entryKey);
+            row = rowIndex >= 0 && rowIndex < rows.Count ? rows[rowIndex] : null;
+            return row != null;
+        }
+
+        /// <summary>Sets the field's value in the given data row (no DataChanged).</summary>
+        public void SetValue(Field field, DynamicObject row, object value)
+        {
+            Put(row, field, field.PropertyName, value);
+            ValuesSet.Add(string.Format("{0}[{1}] = {2}", field.Key, GetEntityDataObject(field.Entity).IndexOf(row), Shown(row[field.PropertyName])));
         }
 
         public void SetEntryCurrentRowIndex(string entryKey, int row)

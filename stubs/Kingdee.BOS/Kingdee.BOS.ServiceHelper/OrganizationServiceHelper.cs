@@ -26,5 +26,22 @@ namespace Kingdee.BOS.ServiceHelper
         {
             return GetOrgByBizRelationship(ctx, orgId.ToString(), bizRelationTypeId.ToString(), isPositive);
         }
+
+        /// <summary>For each source base data object, its copy allocated to the destination organisation
+        /// (same master id, that use organisation): FSOURCEID, FDESTID. Materials (BD_MATERIAL) only.</summary>
+        public static Kingdee.BOS.Orm.DataEntity.DynamicObjectCollection GetAllocatedDestInfo(Context ctx,
+            System.Collections.Generic.List<Kingdee.BOS.BusinessEntity.Organizations.AllocateSourceInfo> infos, bool isAll)
+        {
+            var result = new Kingdee.BOS.Orm.DataEntity.DynamicObjectCollection(null);
+            foreach (var info in infos.Where(i => i.FormId == "BD_MATERIAL"))
+            {
+                foreach (var o in DBUtils.ExecuteDynamicObject(ctx,
+                    "SELECT S.FMATERIALID AS FSOURCEID, D.FMATERIALID AS FDESTID FROM T_BD_MATERIAL S INNER JOIN T_BD_MATERIAL D ON D.FMASTERID = S.FMASTERID WHERE S.FMATERIALID = @src AND D.FUSEORGID = @org",
+                    null, null, System.Data.CommandType.Text,
+                    new SqlParam("@src", KDDbType.Int64, Convert.ToInt64(info.SourceId)), new SqlParam("@org", KDDbType.Int64, Convert.ToInt64(info.DestOrgId))))
+                    result.Add(o);
+            }
+            return result;
+        }
     }
 }

@@ -20,6 +20,8 @@ namespace Kingdee.BOS
         /// <summary>Database (schema) name on the server named in the host settings.</summary>
         public string DBId { get; set; }
         public string DataCenterName { get; set; }
+        /// <summary>The kind of client the request came from.</summary>
+        public ClientType ClientType { get; set; }
         public long UserId { get; set; }
         public string UserName { get; set; }
         public string UserToken { get; set; }

@@ -17,7 +17,8 @@ namespace Kingdee.BOS
     public enum ClientType
     {
         Html = 0,
-        Mobile = 4
+        Mobile = 4,
+        WebApi = 8
     }
 
     public enum KDDbType
