@@ -26,7 +26,10 @@ namespace Kingdee.BOS.ServiceHelper
             Entity head = Head(info);
             string cols = selector == null || !selector.Any()
                 ? "*"
-                : string.Join(",", new[] { head.EntryPkFieldName }.Concat(selector.Select(s => ColumnOf(head, s.Key))).Distinct());
+                : string.Join(",", new[] { head.EntryPkFieldName }.Concat(selector.Where(s => !InEntry(info, head, s.Key)).Select(s => ColumnOf(head, s.Key))).Distinct());
+            // Entries with a selected field come with their rows (by the header's key).
+            var entries = selector == null ? new List<Entity>() : info.Entrys.Where(e => e != head && e is EntryEntity
+                && selector.Any(s => e.Fields.Any(f => string.Equals(f.Key, s.Key, StringComparison.OrdinalIgnoreCase)))).ToList();
             return Query(ctx, cols, head.TableName, filter == null ? null : filter.ToFilterString(), null).Select(row =>
             {
                 var model = new HostFormModel(ctx, info);
@@ -34,6 +37,18 @@ namespace Kingdee.BOS.ServiceHelper
                 foreach (var f in head.Fields.Where(f => row.DynamicObjectType.Properties.Contains(f.FieldName)))
                 {
                     model.Put(model.DataObject, f, f.PropertyName, row[f.FieldName]);
+                }
+                foreach (Entity e in entries)
+                {
+                    var rows = model.GetEntityDataObject(e);
+                    foreach (DynamicObject r in Query(ctx, "*", e.TableName, head.EntryPkFieldName + " = @pk", e.EntryPkFieldName,
+                        new SqlParam("@pk", KDDbType.Int64, Convert.ToInt64(row[head.EntryPkFieldName]))))
+                    {
+                        var o = new DynamicObject(e.DynamicObjectType);
+                        o[e.EntryPkFieldName] = r[e.EntryPkFieldName];
+                        foreach (var f in e.Fields.Where(f => r.DynamicObjectType.Properties.Contains(f.FieldName))) model.Put(o, f, f.PropertyName, r[f.FieldName]);
+                        rows.Add(o);
+                    }
                 }
                 return model.DataObject;
             }).ToArray();
@@ -198,6 +213,11 @@ namespace Kingdee.BOS.ServiceHelper
         {
             if (info.Entrys.Count == 0) throw new KDException("BusinessDataServiceHelper", "form " + info.GetForm().Id + " has no entity");
             return info.Entrys[0];
+        }
+
+        private static bool InEntry(BusinessInfo info, Entity head, string key)
+        {
+            return info.Entrys.Any(e => e != head && e.Fields.Any(f => string.Equals(f.Key, key, StringComparison.OrdinalIgnoreCase)));
         }
 
         private static string ColumnOf(Entity head, string key)
