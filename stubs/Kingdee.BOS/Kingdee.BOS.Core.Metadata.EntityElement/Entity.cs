@@ -23,8 +23,6 @@ namespace Kingdee.BOS.Core.Metadata.EntityElement
         public string TableName { get; set; }
         /// <summary>The table's alias in the list's query: the header's is t0, an entry's its key.</summary>
         public string TableAlias { get { return this is HeadEntity ? "t0" : Key; } }
-        /// <summary>The collection property holding an entry's rows on its parent's data.</summary>
-        public Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty DynamicProperty { get; set; }
         /// <summary>How many empty rows a new form's entry starts with.</summary>
         public int DefaultRows { get; set; }
         /// <summary>The collection property holding an entry's rows on its parent's data (none for the header).</summary>
