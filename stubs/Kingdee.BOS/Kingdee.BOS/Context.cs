@@ -20,6 +20,8 @@ namespace Kingdee.BOS
         /// <summary>Database (schema) name on the server named in the host settings.</summary>
         public string DBId { get; set; }
         public string DataCenterName { get; set; }
+        /// <summary>The kind of client the request came from.</summary>
+        public ClientType ClientType { get; set; }
         public long UserId { get; set; }
         public string UserName { get; set; }
         public string UserToken { get; set; }
@@ -42,6 +44,15 @@ namespace Kingdee.BOS
         public KDTimeZone SystemTimeZone { get; set; } = new KDTimeZone(TimeZoneInfo.Local);
         public AppInfo ThirdApp { get; set; }
         public AppInfo LightApp { get; set; }
+        /// <summary>What the session reports of itself to a mobile client (the stand-in host fills none).</summary>
+        public string ClientType { get; set; }
+        public string CustomName { get; set; }
+        public string DisplayVersion { get; set; }
+        public string GDCID { get; set; }
+        public bool IsCH_ZH_AutoTrans { get; set; }
+        public string SessionId { get; set; }
+        public List<CultureInfo> UseLanguages { get; set; }
+        public string WeiboAuthInfo { get; set; }
 
         /// <summary>The organisations the user works in: here the one signed in to.</summary>
         public List<OrgInfo> OrgList
