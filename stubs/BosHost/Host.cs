@@ -402,7 +402,9 @@ namespace BosHost
                     null, null, CommandType.Text, new SqlParam("@pk", KDDbType.String, pkValue)).FirstOrDefault();
                 if (row != null)
                 {
-                    selected.DataRow = new DynamicObjectDataRow(row);
+                    var dataRow = new DynamicObjectDataRow(row.DynamicObjectType);
+                    foreach (DynamicProperty p in row.DynamicObjectType.Properties) dataRow[p.Name] = row[p.Name];
+                    selected.DataRow = dataRow;
                     if (row.DynamicObjectType.Properties.Contains("FNUMBER")) selected.Number = Convert.ToString(row["FNUMBER"]);
                     if (row.DynamicObjectType.Properties.Contains("FNAME")) selected.Name = Convert.ToString(row["FNAME"]);
                 }

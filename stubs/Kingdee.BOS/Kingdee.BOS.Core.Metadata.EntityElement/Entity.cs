@@ -30,7 +30,5 @@ namespace Kingdee.BOS.Core.Metadata.EntityElement
         public string EntryPkFieldName { get; set; } = "FEntryID";
         public List<Field> Fields { get; private set; }
         public DynamicObjectType DynamicObjectType { get; set; }
-        /// <summary>The collection property holding an entry's rows on its parent's data (none for the header).</summary>
-        public Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty DynamicProperty { get; set; }
     }
 }
