@@ -44,8 +44,6 @@ namespace Kingdee.BOS
         public KDTimeZone SystemTimeZone { get; set; } = new KDTimeZone(TimeZoneInfo.Local);
         public AppInfo ThirdApp { get; set; }
         public AppInfo LightApp { get; set; }
-        /// <summary>What the session reports of itself to a mobile client (the stand-in host fills none).</summary>
-        public string ClientType { get; set; }
         public string CustomName { get; set; }
         public string DisplayVersion { get; set; }
         public string GDCID { get; set; }

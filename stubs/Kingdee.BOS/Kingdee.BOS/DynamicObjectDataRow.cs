@@ -11,6 +11,12 @@ namespace Kingdee.BOS
     {
         public DynamicObjectDataRow(DynamicObjectType dt) : base(dt) { }
 
+        /// <summary>A data row holding a list row's values.</summary>
+        public DynamicObjectDataRow(DynamicObject row) : base(row.DynamicObjectType)
+        {
+            foreach (DynamicProperty p in row.DynamicObjectType.Properties) this[p.Name] = row[p.Name];
+        }
+
         public DynamicObject DynamicObject { get { return this; } }
     }
 }
