@@ -25,6 +25,8 @@ namespace Kingdee.BOS.Core.Metadata.EntityElement
         public string TableAlias { get { return this is HeadEntity ? "t0" : Key; } }
         /// <summary>How many empty rows a new form's entry starts with.</summary>
         public int DefaultRows { get; set; }
+        /// <summary>The collection property holding an entry's rows on its parent's data (none for the header).</summary>
+        public Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty DynamicProperty { get; set; }
         public string EntryPkFieldName { get; set; } = "FEntryID";
         public List<Field> Fields { get; private set; }
         public DynamicObjectType DynamicObjectType { get; set; }
