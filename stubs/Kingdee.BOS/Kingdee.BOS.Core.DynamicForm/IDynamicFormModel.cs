@@ -32,6 +32,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         void CreateNewEntryRow(DynamicObject parentRow, EntryEntity entity, int row);
         void DeleteEntryRow(string entryKey, int row);
         void DeleteEntryData(string entryKey);
+        /// <summary>Takes the rows without data out of the entries.</summary>
+        void ClearNoDataRow();
         string GetEntryCurrentFieldKey(string entryKey);
         void BatchCreateNewEntryRow(string entryKey, int count);
         int GetEntryCurrentRowIndex(string entryKey);

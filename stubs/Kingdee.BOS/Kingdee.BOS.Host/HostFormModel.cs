@@ -52,6 +52,23 @@ namespace Kingdee.BOS.Host
         {
             GetEntityDataObject(EntityOf(entryKey)).Clear();
         }
+
+        /// <summary>Takes out of every entry the rows whose fields are all empty (null, blank or 0).</summary>
+        public void ClearNoDataRow()
+        {
+            foreach (var entity in BusinessInfo.Entrys.Skip(1))
+            {
+                var rows = GetEntityDataObject(entity);
+                foreach (var r in rows.Where(r => entity.Fields.All(f => IsEmpty(r.DynamicObjectType.Properties.Contains(f.PropertyName) ? r[f.PropertyName] : null))).ToList())
+                    rows.Remove(r);
+            }
+        }
+
+        private static bool IsEmpty(object v)
+        {
+            return v == null || v is DBNull || (v is string && string.IsNullOrWhiteSpace((string)v))
+                || (v is IConvertible && !(v is string) && !(v is bool) && !(v is DateTime) && Convert.ToDecimal(v) == 0m);
+        }
         /// <summary>On a report form: the report's description.</summary>
         public Kingdee.BOS.Core.Report.ReportProperty ReportProperty { get; set; } = new Kingdee.BOS.Core.Report.ReportProperty();
 
