@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Host;
+using Xunit;
+
+namespace CentralKitchen.Tests
+{
+    /// <summary>033's distribution bill, list and form plug-ins (the ask-goods bill behind 046's licence check).</summary>
+    public class DistributionBusinessTests
+    {
+        private const string Asm = "IxbeNo.DE.CentralDistribution.Business.PlugIn";
+
+        [Fact]
+        public void AskGoodsBillOpensViewOnlyAndLooksUpTheDispatchPriceListOfItsDate()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "ask_goods.sql");
+            HostFormView view = host.OpenForm("DE_SCMS_ApplyGools", new[] { Asm + ".AskGoodsEdit, " + Asm }, OperationStatus.EDIT, 1L);
+            Assert.Equal(OperationStatus.VIEW, view.OpenParameter.Status);
+
+            // The price list query writes the date as the culture gives it: a year-first date finds list 501,
+            // whose rows are read; the lot-related material query after it is written for SQL Server.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-CA");
+            try
+            {
+                Exception ex = Record.Exception(() => host.ChangeField(view, "FAppDate", new DateTime(2024, 3, 16)));
+                Assert.NotNull(ex);
+                Assert.Contains("fn_StrSplit", (ex.InnerException ?? ex).Message);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void AskGoodsBillOutsideEveryPriceListKeepsItsPrices()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "ask_goods.sql");
+            HostFormView view = host.OpenForm("DE_SCMS_ApplyGools", new[] { Asm + ".AskGoodsEdit, " + Asm }, OperationStatus.EDIT, 1L);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-CA");
+            try
+            {
+                host.ChangeField(view, "FAppDate", new DateTime(2025, 3, 16));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+            Assert.Equal(0m, Convert.ToDecimal(view.Model.GetValue("FTaxPrice", 0)));
+        }
+
+        [Fact]
+        public void DistributionQueryButtonShowsTheChosenShopOnly()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "distribution_query.sql");
+            var parameters = new Dictionary<string, object> { { "FTYPE", "JALMEREN_Announcement" }, { "FID", "1" } };
+            HostFormView view = host.OpenForm("JALMEREN_SCMS_DistributionQuery", new[] { Asm + ".DistributionQuery, " + Asm }, customParameters: parameters);
+            Assert.Equal(2, view.Model.GetEntryRowCount("FEntity"));
+
+            host.ChangeField(view, "FORGIDS", "3");
+            host.ClickButton(view, "FBUTTON");
+
+            Assert.Equal(1, view.Model.GetEntryRowCount("FEntity"));
+            Assert.Equal("S002", view.Model.GetValue("FOrgNumber", 0));
+            Assert.Equal("Spring menu", view.Model.GetValue("Ftitle", 0));
+        }
+
+        [Fact]
+        public void RouteRowMovesUpAndARowWithoutItsEndDateStopsTheSave()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "distribute_route.sql");
+            HostFormView view = host.OpenForm("SCMS_DistributeRoute", new[] { Asm + ".DistributeRouteEdit, " + Asm }, OperationStatus.EDIT, 1L);
+            host.DoubleClickEntryRow(view, "FDeliveryRoutesEntity", 1);
+            host.ClickEntryBarItem(view, "tbShiftUp");
+
+            Assert.Equal("2 Side St", view.Model.GetValue("FDeliveryAddress", 0));
+            Assert.Equal(1, Convert.ToInt32(view.Model.GetValue("Fseq", 0)));
+            Assert.Equal(2, Convert.ToInt32(view.Model.GetValue("Fseq", 1)));
+
+            Assert.False(view.InvokeFormOperation("Save"));
+            Assert.Contains(view.Records, r => r.Contains("明细第1行的有效期从、有效期至为必填项！"));
+        }
+
+        [Fact]
+        public void PriceListListOpenedFromAQueryTakesItsFilterAndHidesItsButtons()
+        {
+            var host = KitchenHost.New();
+            var parameters = new Dictionary<string, object> { { "IsFromPriceList", "True" }, { "QueryFilter", "FALLOTORGID = 2" } };
+            HostFormView view = host.OpenForm("DE_SCMS_AllotPrice", new[] { Asm + ".AllotPriceList, " + Asm }, customParameters: parameters);
+
+            Assert.Contains("list filter: FALLOTORGID = 2", view.Records);
+            Assert.False(view.Controls["tbSplitNew"].Visible);
+            Assert.False(view.Controls["tbSplitBussinessOpt"].Visible);
+        }
+    }
+}
