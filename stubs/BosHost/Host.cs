@@ -237,7 +237,8 @@ namespace BosHost
             var e = new FilterArgs { FilterString = string.Empty, StatusFilterString = string.Empty, CustomFilter = new DynamicObject(new DynamicObjectType("Filter")) };
             e.ColumnFields.AddRange(view.BusinessInfo.Entrys.Take(1).SelectMany(x => x.Fields).Select(f => new ColumnField { FieldName = f.Key }));
             foreach (var p in view.PlugIns.OfType<AbstractListPlugIn>()) p.PrepareFilterParameter(e);
-            view.Records.Add("list filter: " + e.FilterString + (string.IsNullOrEmpty(e.StatusFilterString) ? string.Empty : " status: " + e.StatusFilterString));
+            view.Records.Add("list filter: " + e.FilterString + (string.IsNullOrEmpty(e.StatusFilterString) ? string.Empty : " status: " + e.StatusFilterString)
+                + (string.IsNullOrEmpty(e.SortString) ? string.Empty : " sort: " + e.SortString));
             foreach (ColumnField c in e.ColumnFields.Where(c => !c.Visible)) view.Records.Add("list column hidden: " + c.FieldName);
         }
 
@@ -454,7 +455,7 @@ namespace BosHost
             return term.Validate();
         }
 
-        /// <summary>Runs an operation on data entities: the service plug-ins name their fields and add
+        /// <summary>Runs an operation on data entities: the service plug-ins set the service's options, name their fields and add
         /// validators; the validators (theirs and the given ones) check every entity; with no error the
         /// transaction events follow. The result holds the validators' errors.</summary>
         public IOperationResult RunOperation(string formId, string operation, IEnumerable<string> servicePlugInTypes, DynamicObject[] dataEntities, IEnumerable<string> validatorTypes = null)
@@ -472,6 +473,7 @@ namespace BosHost
                 p.Option = option;
                 p.OperationResult = result;
             }
+            foreach (var p in plugIns) p.OnPrepareOperationServiceOption(new OnPrepareOperationServiceEventArgs());
             var prepare = new PreparePropertysEventArgs { FieldKeys = new List<string>() };
             foreach (var p in plugIns) p.OnPreparePropertys(prepare);
             var add = new AddValidatorsEventArgs { Validators = new List<AbstractValidator>(), DataEntities = dataEntities };
@@ -519,7 +521,7 @@ namespace BosHost
         /// (a condition added to it), OnBeforeGetSourceData, the source bills read with both conditions,
         /// OnGetSourceData (the rows read), OnBeforeGroupBy (the source property grouping bills, by default
         /// the key), OnBeforeFieldMapping, one target bill a group with the mapped values (target property = source property of
-        /// the group's first bill; OnFieldMapping on each described target field when asked for), OnAfterFieldMapping, OnAfterCreateLink, AfterConvert. The result holds the target bills.</summary>
+        /// the group's first bill, held as the target field holds it; OnFieldMapping on each described target field when asked for), OnAfterFieldMapping, OnAfterCreateLink, AfterConvert. The result holds the target bills.</summary>
         public ConvertOperationResult Push(string sourceFormId, string targetFormId, IEnumerable<string> plugInTypes, IEnumerable<ListSelectedRow> selectedRows, IDictionary<string, string> fieldMap = null)
         {
             FormMetadata source = FormMetadataStore.Find(sourceFormId), target = FormMetadataStore.Find(targetFormId);
@@ -557,13 +559,16 @@ namespace BosHost
             int index = 0;
             foreach (var group in groupBy.SourceData.GroupBy(s => Convert.ToString(s.DynamicObjectType.Properties.Contains(groupBy.HeadGroupKey) ? s[groupBy.HeadGroupKey] : s.PkValue)))
             {
-                var bill = new DynamicObject(target.BusinessInfo.GetDynamicObjectType());
+                var model = new HostFormModel(Context, target.BusinessInfo);
+                var bill = model.DataObject;
                 foreach (var map in fieldMap ?? new Dictionary<string, string>())
                 {
                     var mapping = new FieldMappingEventArgs { MapValue = group.First()[map.Value],
                         TargetField = target.BusinessInfo.Entrys[0].Fields.FirstOrDefault(f => string.Equals(f.PropertyName, map.Key, StringComparison.OrdinalIgnoreCase)) };
                     if (beforeMapping.FireFieldMappingEvent && mapping.TargetField != null) foreach (var p in plugIns) p.OnFieldMapping(mapping);
-                    bill[map.Key] = mapping.MapValue;
+                    // A described target field holds the value as it holds it (a base data field: its object and id).
+                    if (mapping.TargetField == null) bill[map.Key] = mapping.MapValue;
+                    else model.Put(bill, mapping.TargetField, mapping.TargetField.PropertyName, mapping.MapValue is DBNull ? null : mapping.MapValue);
                 }
                 set.AddExtendedDataEntities(targetHead, new[] { new ExtendedDataEntity(bill, index++, 0) });
             }
