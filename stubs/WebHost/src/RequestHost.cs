@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using System.Transactions;
 using System.Web;
 using System.Web.Hosting;
 
@@ -26,6 +27,10 @@ namespace WebHost
 
         public HostResponse Process(string verb, string path, string query, string[] headers, byte[] body, string remote, int port)
         {
+            // Mono's service host leaves the transaction scope of its channel listener open on the thread
+            // that opened it (the first request to a .svc); a request starts with no ambient transaction,
+            // or its database work would join that one, which is never committed.
+            Transaction.Current = null;
             var wr = new HostWorkerRequest(verb, path, query, headers, body, remote, port);
             HttpRuntime.ProcessRequest(wr);
             wr.Done.WaitOne();
