@@ -9,9 +9,7 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
-using IxbeNo.Core.KEnum;
 using IxbeNo.FIN.App.Core;
-using IxbeNo.FIN.App.Core.ExtendedDataEntity;
 
 namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AskGoods
 {

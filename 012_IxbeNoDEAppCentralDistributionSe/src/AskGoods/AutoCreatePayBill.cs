@@ -3,10 +3,8 @@ using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.ServiceHelper.Operation;
 using Kingdee.BOS.Util;
 using IxbeNo.FIN.App.Core;
-using IxbeNo.FIN.CN.App.ServicePlugIn.Pay;
 using IxbeNo.FIN.Core;
 using System;
 using System.Collections.Generic;
@@ -33,7 +31,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AskGoods
         public override void OnInitTargetBillWithConvertRuleDic(long lngOrg = -1)
         {
             base.OnInitTargetBillWithConvertRuleDic(lngOrg);
-            long formId = this.BusinessInfo.GetForm().Id;
+            string formId = this.BusinessInfo.GetForm().Id;
             // Clears rules set by the base so only the request-to-payment-bill rule is used for
             // this org key.
             TargetBillWithCoventRuleDic.Clear();

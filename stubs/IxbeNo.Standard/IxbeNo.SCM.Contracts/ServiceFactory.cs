@@ -15,5 +15,11 @@ namespace IxbeNo.SCM.Contracts
         {
             return new SystemProfileService();
         }
+
+        /// <summary>The service in this process.</summary>
+        public static T GetLocalService<T>()
+        {
+            return Kingdee.BOS.App.ServiceHelper.GetService<T>();
+        }
     }
 }

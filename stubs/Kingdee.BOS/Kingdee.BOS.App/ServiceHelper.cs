@@ -29,6 +29,7 @@ namespace Kingdee.BOS.App
             { typeof(IPermissionService), () => new Kingdee.BOS.Host.PlatformPermissionService() },
             { typeof(IUserParameterService), () => new Kingdee.BOS.Host.PlatformUserParameterService() },
             { typeof(IConvertService), () => new Kingdee.BOS.Host.PlatformConvertService() },
+            { typeof(ISystemParameterService), () => new Kingdee.BOS.Host.PlatformSystemParameterService() },
         };
 
         public static T GetService<T>()

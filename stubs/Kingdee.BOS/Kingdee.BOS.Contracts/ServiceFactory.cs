@@ -21,6 +21,7 @@ namespace Kingdee.BOS.Contracts
         {
             return new Kingdee.BOS.App.Core.DeleteService();
         }
+        public static ISystemParameterService GetSystemParameterService(Context ctx) { return GetService<ISystemParameterService>(ctx); }
         public static IViewService GetViewService(Context ctx) { return GetService<IViewService>(ctx); }
 
         public static ITimeService GetTimeService(Context ctx) { return GetService<ITimeService>(ctx); }
