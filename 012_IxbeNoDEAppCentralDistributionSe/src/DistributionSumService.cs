@@ -40,7 +40,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 
         private DynamicObject[] GetPurRequisition(Context ctx, List<object> objlist)
         {
-            var bizObjFormData = (Kingdee.BOS.Core.Metadata.FormMetadata)ServiceFactory.GetMetaDataService(ctx).Load(ctx, "DE_SCMH_ApplyGoodsSum", true);
+            var bizObjFormData = (Kingdee.BOS.Core.Metadata.FormMetadata)Kingdee.BOS.Contracts.ServiceFactory.GetMetaDataService(ctx).Load(ctx, "DE_SCMH_ApplyGoodsSum", true);
             BusinessInfo bizObjBusinessInfo = bizObjFormData.BusinessInfo;
             DynamicObjectType dynamicObjectType = bizObjBusinessInfo.GetDynamicObjectType();
 

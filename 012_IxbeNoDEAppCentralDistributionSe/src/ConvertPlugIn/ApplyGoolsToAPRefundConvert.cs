@@ -27,7 +27,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.ConvertPlugIn
     /// 门店要货申请单下推付款单，转换规则为付款退款单，用于发起暂退货
     /// </summary>
     [Description("门店要货申请单-付款退款单单据转换插件")]
-    [HotUpdate]
+    [Kingdee.BOS.Util.HotUpdate]
     public class ApplyGoolsToAPRefundConvert : AbstractCNCommonConvert
     {
         private DynamicObjectCollection purpose;

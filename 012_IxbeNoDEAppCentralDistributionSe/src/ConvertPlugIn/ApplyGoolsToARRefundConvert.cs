@@ -31,7 +31,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.ConvertPlugIn
     /// 门店要货申请单-收款退款单单据转换插件
     /// </summary>
     [Description("门店要货申请单-收款退款单单据转换插件")]
-    [HotUpdate]
+    [Kingdee.BOS.Util.HotUpdate]
     public class ApplyGoolsToARRefundConvert : AbstractCNCommonConvert
     {
         protected const string REFUNDBILLENTRY = "REFUNDBILLENTRY";

@@ -32,7 +32,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.ConvertPlugIn
     /// <summary>
     /// 门店要货申请单(由门店下推生成)-付款单
     /// </summary>
-    [HotUpdate]
+    [Kingdee.BOS.Util.HotUpdate]
     [Description("门店要货申请单-付款单单据转换插件")]
     public class ApplyGoolsToPayBillConvert : AbstractCNCommonConvert
     {

@@ -24,7 +24,6 @@ using Kingdee.BOS.Contracts;
 using IxbeNo.FIN.Core;
 using IxbeNo.FIN.CN.App.ServicePlugIn;
 using IxbeNo.FIN.CN.App.ServicePlugIn.BillConvertPlugIn;
-using IxbeNo.SCM.App.Pur.ServicePlugIn;
 using System.ComponentModel;
 using IxbeNo.FIN.CN.App.Core;
 
@@ -33,7 +32,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.ConvertPlugIn
     /// <summary>
     /// 门店要货申请单-收款单单据转换插件
     /// </summary>
-    [Description("门店要货申请单-收款单单据转换插件"), HotUpdate]
+    [Description("门店要货申请单-收款单单据转换插件"), Kingdee.BOS.Util.HotUpdate]
     public class ApplyGoolsToReceiveBillConvert : AbstractCNCommonConvert
     {
         protected const string RECEIVEBILLENTRY = "RECEIVEBILLENTRY";

@@ -13,6 +13,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         bool IsShowMessage { get; set; }
         OperateResultCollection OperateResult { get; set; }
         IEnumerable<OperateResult> GetFatalErrorResults();
+        IEnumerable<OperateResult> GetWarningResults();
         List<ValidationErrorInfo> ValidationErrors { get; }
         DynamicObject[] SuccessDataEnity { get; set; }
         /// <summary>The rows the operation ran on.</summary>

@@ -51,6 +51,12 @@ namespace Kingdee.BOS.Core.DynamicForm
         {
             foreach (OperateResult r in OperateResult) if (!r.SuccessStatus) yield return r;
         }
+
+        /// <summary>The lines that passed with a warning.</summary>
+        public IEnumerable<OperateResult> GetWarningResults()
+        {
+            foreach (OperateResult r in OperateResult) if (r.SuccessStatus && r.MessageType == MessageType.Warning) yield return r;
+        }
         public Kingdee.BOS.Core.Interaction.InteractionContext InteractionContext { get; set; }
     }
 }

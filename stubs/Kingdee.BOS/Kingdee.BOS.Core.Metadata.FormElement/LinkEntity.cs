@@ -7,6 +7,8 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
     [Serializable]
     public class LinkEntity
     {
+        /// <summary>The key of the target entity the link rows stand in.</summary>
+        public string Key { get; set; }
         public List<PlugIn> Plugins { get; set; } = new List<PlugIn>();
     }
 }

@@ -3,7 +3,7 @@
 // {"Id","Name","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","PropertyName","Fields":[{"Key","FieldName","PropertyName",
 //   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"LookUpObjectId","LookUpTable","LookUpPk","Multi":bool,"MainOrg":bool,"DefValue",
 //   "LookUpEntries":[{"Property","Sql"}],"Items":[{"Value","Caption"}]}]}],
-//  "LinkEntities":[{"PlugIns":["CLASS"]}],"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP"}}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
+//  "LinkEntities":[{"Key","PlugIns":["CLASS"]}],"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP"}}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
 // the first entity is the header. A field with LookUpObjectId is a base data field, holding its object and
 // its id (PROPERTY_Id) (with Multi, one of
 // several values; with LookUpTable, its objects' Number and Name are read from that table's row whose
@@ -142,7 +142,7 @@ namespace Kingdee.BOS.Host
             lock (cache) convertRules[form.Id] = rules;
             foreach (JObject link in (JArray)o["LinkEntities"] ?? new JArray())
             {
-                var linkEntity = new LinkEntity();
+                var linkEntity = new LinkEntity { Key = (string)link["Key"] };
                 foreach (JToken c in (JArray)link["PlugIns"] ?? new JArray()) linkEntity.Plugins.Add(new PlugIn { ClassName = (string)c });
                 form.LinkSet.LinkEntitys.Add(linkEntity);
             }
