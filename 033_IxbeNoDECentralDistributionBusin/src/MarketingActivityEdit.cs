@@ -10,9 +10,7 @@ using System.ComponentModel;
 using System.Linq;
 using IxbeNo.DE.Common;
 using IxbeNo.DE.Core.PlugIn;
-using IxbeNo.SCM.Stock.Business.PlugIn;
 using Kingdee.BOS.App.Data;
-using Kingdee.BOS.Core.Const;
 using Kingdee.BOS.Orm.DataEntity;
 
 namespace IxbeNo.DE.CentralDistribution.Business.PlugIn

@@ -5,8 +5,6 @@ using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Business.PlugIn;
-using Kingdee.BOS.Business.PlugIn.Args;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.Metadata.EntityElement;

@@ -14,25 +14,15 @@ using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Permission;
 using Kingdee.BOS.Core.Report;
-using Kingdee.BOS.Core.NotePar;
-using Kingdee.BOS.Core.Function.FormatOption;
-using Kingdee.BOS.DataEntity;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Log;
-using Kingdee.BOS.Core.Metadata.BusinessFlowElement;
-using Kingdee.BOS.BusinessEntity.BusinessFlow.Conversion;
-using Kingdee.BOS.BusinessEntity.BusinessFlow.Conversion.Converter;
-using Kingdee.BOS.BusinessEntity.BusinessFlow.Conversion.ConvertElement.ServiceArgs;
 using IxbeNo.Core;
 using IxbeNo.Core.SCM;
-using IxbeNo.SCM.Stock.Business.PlugIn;
-using IxbeNo.SCM.Stock.Business.PlugIn.List;
 using IxbeNo.SCM.Business;
 
 using IxbeNo.DE.Core;
 using IxbeNo.DE.CentralKitchen.Business.PlugIn;
 using IxbeNo.DE.Core.Args;
-using IxbeNo.DE.ServiceHelper.CentralDistribution;
 using IxbeNo.DE.ServiceHelper;
 
 namespace IxbeNo.DE.CentralDistribution.Business.PlugIn

@@ -18,14 +18,9 @@ using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.ControlElement;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
-using Kingdee.BOS.Web.List;
 
 using Kingdee.BOS.ServiceHelper;
-using IxbeNo.SCM.Stock.Business.PlugIn;
-using IxbeNo.SCM.Purchase.Business.PlugIn;
-using IxbeNo.DE.Core.Metadata.BilltypeControlEntity;
 using Kingdee.BOS.App.Data;
-using IxbeNo.DE.Common.App.Core.Utils;
 using IxbeNo.DE.Business.PlugIn;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -34,12 +29,8 @@ using IxbeNo.SCM.Business;
 using IxbeNo.DE.ServiceHelper;
 using IxbeNo.DE.Core.PlugIn;
 using Kingdee.BOS.Contracts;
-using IxbeNo.DE.Common.App;
 using Kingdee.BOS.Core.Bill.PlugIn;
-using Kingdee.BOS.Business.List;
 using Kingdee.BOS.Resource;
-using IxbeNo.DE.Common.Web;
-using IxbeNo.DE.Common.App.Core;
 
 namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
 {

@@ -4,7 +4,6 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.List.PlugIn.Args;
-using Kingdee.BOS.DataEntity.ComponentModel;
 using Kingdee.BOS.KDThread;
 using IxbeNo.DE.Core;
 using System;

@@ -8,15 +8,9 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.Bill.PlugIn;
 using Kingdee.BOS.Core.Metadata.FormElement;
 using Kingdee.BOS.Core;
-using IxbeNo.Core.Scm.SubSystemParam;
 using IxbeNo.DE.Core;
-using Kingdee.BOS.Core.Metadata.DataEntity.Operation;
-using Kingdee.BOS.Orm.DataEntity.Operation;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
-using IxbeNo.SCM.Stock.Business.PlugIn.StockTransferEditEx;
-using IxbeNo.SCM.Stock.Business.BillPlugInEx.StockOperation;
 using IxbeNo.BD.ServiceHelper;
-using IxbeNo.Core.MFG.EnumConst;
 using IxbeNo.DE.Core.PlugIn;
 
 namespace IxbeNo.DE.CentralDistribution.Business.PlugIn

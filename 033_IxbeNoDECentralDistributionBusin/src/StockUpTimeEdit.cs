@@ -13,7 +13,6 @@ using IxbeNo.Core.SCM;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Kingdee.BOS.Orm.Utils;
 using System.ComponentModel;
 using System.Data;
 using Kingdee.BOS.ServiceHelper;
@@ -21,7 +20,6 @@ using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.List.PlugIn.Args;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
 using Kingdee.BOS.ServiceHelper.Excel;
 using Kingdee.BOS.App.Data;
 

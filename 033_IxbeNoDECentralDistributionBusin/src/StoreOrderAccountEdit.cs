@@ -17,7 +17,6 @@ using System.ComponentModel;
 using IxbeNo.DE.Common.BusinessEntity.CD;
 using IxbeNo.DE.CentralDistribution.ServiceHelper;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
-using Kingdee.BOS.Core.Metadata.UserParam;
 using System.Linq;
 
 namespace IxbeNo.DE.CentralDistribution.Business.PlugIn

@@ -10,8 +10,6 @@ using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.List.PlugIn.Args;
 using Kingdee.BOS;
-using Kingdee.BOS.Core.List.PlugIn.ControlModel;
-using Kingdee.BOS.Business.PlugIn;
 using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.Enums;
 using System.ComponentModel;

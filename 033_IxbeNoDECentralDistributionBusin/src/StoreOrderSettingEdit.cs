@@ -8,7 +8,6 @@ using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
 using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Metadata.UserParam;
 using Kingdee.BOS.Core.Validation;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;

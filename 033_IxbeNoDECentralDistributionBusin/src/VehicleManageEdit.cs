@@ -22,13 +22,10 @@ using IxbeNo.DE.Common;
 using IxbeNo.DE.Contracts;
 using IxbeNo.DE.Core;
 using IxbeNo.DE.Core.PlugIn;
-using IxbeNo.DE.DataBase;
-using IxbeNo.SCM.Business.PurBusiness.Core;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.ServiceHelper;
 using IxbeNo.DE.CentralDistribution.ServiceHelper;
 using System.Data;
-using IxbeNo.DE.Common.Enums;
 
 namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
 {

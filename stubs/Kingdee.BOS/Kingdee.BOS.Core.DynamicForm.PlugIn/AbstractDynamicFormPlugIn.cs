@@ -79,9 +79,12 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn
         public virtual void ListViewClearClick(ListViewClickArgs e) { }
         public virtual void NaviOperAction(NaviOperActionArgs e) { }
         public virtual void TreeNodeClick(TreeNodeArgs e) { }
+        public virtual void TreeNodeDoubleClick(TreeNodeArgs e) { }
         public virtual void TreeLoadData(TreeLoadDataArgs e) { }
         public virtual void TreeDragDrop(TreeDragDropEventArgs e) { }
         public virtual List<TreeNode> GetTreeViewData(TreeNodeArgs treeNodeArgs) { return new List<TreeNode>(); }
+        public virtual void OnPrepareNotePrintData(PreparePrintDataEventArgs e) { }
+        public virtual void OnQueryDynamicColumns(QueryDynamicColumnsEventArgs e) { }
         public virtual void LanguageChanged(EventArgs e) { }
         public virtual void BeforeClosed(BeforeClosedEventArgs e) { }
         public virtual void BeforeFlexClosed(BeforeClosedEventArgs e) { }
