@@ -50,8 +50,7 @@ namespace ModuleServiceHelpers.Tests
         {
             "IxbeNo.DE.SCM.App.Core.StockCountService", "IxbeNo.DE.SCM.App.Core.SPMatCustService",
             "IxbeNo.DE.TALNOVEL.App.Core.FCCSubStitueService", "IxbeNo.DE.TALNOVEL.App.Core.ThridMallMaterialService",
-            "IxbeNo.DE.TALNOVEL.App.Core.BusinessSettingService", "IxbeNo.DE.TALNOVEL.App.Core.PosBillInfoService",
-            "IxbeNo.DE.App.Mobile.Core.OrderParamService",
+            "IxbeNo.DE.TALNOVEL.App.Core.BusinessSettingService",
         };
 
         [Fact]
