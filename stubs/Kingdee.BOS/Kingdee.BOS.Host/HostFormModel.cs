@@ -183,7 +183,12 @@ namespace Kingdee.BOS.Host
             }
             var declared = target.DynamicObjectType.Properties[property];
             Type type = declared == null ? typeof(object) : Nullable.GetUnderlyingType(declared.PropertyType) ?? declared.PropertyType;
-            if (baseData == null && value is string && type != typeof(string) && type != typeof(object))
+            if (baseData == null && type == typeof(bool) && (value == null || value is string && ((string)value).Length <= 1))
+            {
+                // A check box: the database's '1' or '0' (nothing: not ticked).
+                value = "1".Equals(value);
+            }
+            else if (baseData == null && value is string && type != typeof(string) && type != typeof(object))
             {
                 value = ((string)value).Length == 0 ? null : Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
             }
