@@ -407,6 +407,7 @@ namespace BosHost
                     selected.DataRow = dataRow;
                     if (row.DynamicObjectType.Properties.Contains("FNUMBER")) selected.Number = Convert.ToString(row["FNUMBER"]);
                     if (row.DynamicObjectType.Properties.Contains("FNAME")) selected.Name = Convert.ToString(row["FNAME"]);
+                    if (row.DynamicObjectType.Properties.Contains("FBILLTYPEID")) selected.BillTypeID = Convert.ToString(row["FBILLTYPEID"]);
                 }
             }
             view.SelectedRowsInfo.Add(selected);

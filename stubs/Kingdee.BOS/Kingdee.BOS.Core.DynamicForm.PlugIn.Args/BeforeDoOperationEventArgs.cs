@@ -13,11 +13,14 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         {
             Operation = operation;
             Option = option;
+            Result = new OperationResult();
         }
 
         public DynamicFormOperation Operation { get; set; }
         public Kingdee.BOS.Orm.OperateOption Option { get; set; }
-        /// <summary>The keys of the bills the operation runs on (an object[]).</summary>
-        public object Ids { get; set; }
+        /// <summary>The keys of the bills the operation runs on (a list's ticked rows).</summary>
+        public object[] Ids { get; set; }
+        /// <summary>The operation's result so far (successful until a handler fails it).</summary>
+        public OperationResult Result { get; set; }
     }
 }

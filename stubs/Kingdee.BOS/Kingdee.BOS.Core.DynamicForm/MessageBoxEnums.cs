@@ -17,6 +17,7 @@ namespace Kingdee.BOS.Core.DynamicForm
     public enum MessageBoxOptions
     {
         OK = 0,
+        Ok = OK,
         OKCancel = 1,
         YesNoCancel = 3,
         YesNo = 4
@@ -42,6 +43,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         Modal = 6,
         InContainer = 7,
         Embedded = 8,
-        EmbedIntoControl = 9
+        EmbedIntoControl = 9,
+        NewWindow = 10
     }
 }

@@ -14,5 +14,7 @@ namespace Kingdee.BOS.Core.List
     void Refresh();
     /// <summary>Reads the list's rows again with its current filter.</summary>
     void RefreshByFilter();
+    /// <summary>Clicks a main bar item as the user would.</summary>
+    void MainBarItemClick(string key);
     }
 }

@@ -10,6 +10,8 @@ namespace Kingdee.BOS.Core.Metadata
         CopyData = Copy,
         CopyCreate = Copy,
         Push = 2,
+        /// <summary>Made by converting another bill.</summary>
+        Turnover = Push,
         Draw = 3
     }
 }

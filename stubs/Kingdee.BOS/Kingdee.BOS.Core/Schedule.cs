@@ -11,6 +11,8 @@ namespace Kingdee.BOS.Core
         public ExecuteIntervalUnit ExecuteIntervalUnit { get; set; }
         /// <summary>How many units of ExecuteIntervalUnit lie between two runs.</summary>
         public int ExecuteInterval { get; set; }
+        /// <summary>A run asked by hand (a test run), not by the timer.</summary>
+        public bool IsDebug { get; set; }
     }
 
     public enum ExecuteIntervalUnit

@@ -364,7 +364,7 @@ namespace Kingdee.BOS.Host
         public bool InvokeFormOperation(string operation)
         {
             var op = new DynamicFormOperation(new Kingdee.BOS.Core.Metadata.FormElement.FormOperation { Operation = operation, OperationId = Kingdee.BOS.Core.Metadata.FormElement.FormOperation.IdOf(operation), Id = operation });
-            var before = new BeforeDoOperationEventArgs(op);
+            var before = new BeforeDoOperationEventArgs(op) { Ids = SelectedRowsInfo.Select(r => (object)r.PrimaryKeyValue).ToArray() };
             foreach (var p in PlugIns) p.BeforeDoOperation(before);
             if (before.Cancel)
             {

@@ -201,6 +201,15 @@ namespace Kingdee.BOS.ServiceHelper
             return result;
         }
 
+        /// <summary>Writes one value into a column of the rows of a table whose key column holds one of the keys.</summary>
+        public static void SetState(Context ctx, string tableName, string fieldName, string value, string pkFieldName, object[] pkValues)
+        {
+            if (pkValues == null || pkValues.Length == 0) return;
+            var ps = pkValues.Select((v, i) => new SqlParam("@pk" + i, KDDbType.String, v)).ToList();
+            DBUtils.Execute(ctx, string.Format("UPDATE {0} SET {1} = @value WHERE {2} IN ({3})", tableName, fieldName, pkFieldName, string.Join(",", ps.Select(p => p.Name))),
+                ps.Concat(new[] { new SqlParam("@value", KDDbType.String, value) }).ToList());
+        }
+
         private static DynamicObject[] Query(Context ctx, string cols, string table, string filter, string order, params SqlParam[] parameters)
         {
             string sql = "SELECT " + cols + " FROM " + table;

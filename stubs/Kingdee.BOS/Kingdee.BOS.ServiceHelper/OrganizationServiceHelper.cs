@@ -21,6 +21,12 @@ namespace Kingdee.BOS.ServiceHelper
                 .Select(o => o["FORGID"]).ToArray();
         }
 
+        /// <summary>The organizations related to orgId (the related side) by the relation type.</summary>
+        public static object[] GetOrgByBizRelationship(Context ctx, long orgId, long bizRelationTypeId)
+        {
+            return GetOrgByBizRelationship(ctx, orgId.ToString(), bizRelationTypeId.ToString(), true);
+        }
+
         /// <summary>The same by ids; the last flag (default relations only) is not told apart.</summary>
         public static object[] GetOrgByBizRelationship(Context ctx, long orgId, long bizRelationTypeId, bool isPositive, bool isDefault)
         {

@@ -1,0 +1,29 @@
+// Stand-in for the platform maker's standard modules: the stock service helper's restore of a
+// stock count input's book quantities: each entry row (T_STK_STKCOUNTINPUTENTRY of the input)
+// takes as its book quantity (FBASEACCTQTY) the stock organization's inventory of its material in
+// its warehouse (T_STK_INVENTORY). The stand-in keeps no dated stock ledger, so the count scheme's
+// restore as of the backup date reads the same balance.
+using System;
+using Kingdee.BOS;
+using Kingdee.BOS.App.Data;
+
+namespace IxbeNo.SCM.ServiceHelper
+{
+    public static class StockServiceHelper
+    {
+        /// <summary>The restore for an input made from a cycle count plan; true when it ran.</summary>
+        public static bool GetBackUpQty(Context ctx, long inputId, long stockOrgId)
+        {
+            DBUtils.Execute(ctx, @"UPDATE T_STK_STKCOUNTINPUTENTRY SET FBASEACCTQTY = (SELECT COALESCE(SUM(I.FBASEQTY), 0) FROM T_STK_INVENTORY I
+                WHERE I.FSTOCKORGID = @org AND I.FMATERIALID = T_STK_STKCOUNTINPUTENTRY.FMATERIALID AND I.FSTOCKID = T_STK_STKCOUNTINPUTENTRY.FSTOCKID)
+                WHERE FID = @fid", new[] { new SqlParam("@org", KDDbType.Int64, stockOrgId), new SqlParam("@fid", KDDbType.Int64, inputId) });
+            return true;
+        }
+
+        /// <summary>The restore for an input made from a count scheme (as of its backup date).</summary>
+        public static bool GetDateBackInputUpQty(Context ctx, long inputId, long stockOrgId)
+        {
+            return GetBackUpQty(ctx, inputId, stockOrgId);
+        }
+    }
+}
