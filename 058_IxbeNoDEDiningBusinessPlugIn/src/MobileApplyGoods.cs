@@ -3,6 +3,7 @@ using Kingdee.BOS.Mobile.PlugIn.Args;
 using IxbeNo.DE.Common;
 using IxbeNo.DE.Core.Mobile;
 using IxbeNo.DE.ServiceHelper.Mobile;
+using IxbeNo.SCM.Mobile.Business.PlugIn;
 using System;
 using System.ComponentModel;
 

@@ -81,7 +81,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             {
                 // The filter comes from the binding entry and the row being edited; it is appended
                 // with AND so a filter already on the lookup is narrowed, not replaced.
-                string filter = GetSubEntityFilter(dict[key], e.Row);
+                string filter = this.GetSubEntityFilter(dict[key], e.Row);
                 if (string.IsNullOrEmpty(e.ListFilterParameter.Filter))
                 {
                     e.ListFilterParameter.Filter += filter;

@@ -47,7 +47,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     string strMsgExt = string.Format(ResManager.LoadKDString("印机：{0} {1}", "016035000000015", SubSystemType.POS), printer["Number"], printer["Name"]);
                     // This assignment replaces e.Cancel, so a false result clears a cancel set
                     // earlier by the department check or an earlier printer group.
-                    e.Cancel = this.IsNullMutex(rows, new List<string>() { "FFloorInfo" }, strMsgExt);
+                    e.Cancel = this.IsNullMutex(group, new List<string>() { "FFloorInfo" }, strMsgExt);
                 }
                 // The organisation check runs only when the rows have not already cancelled the
                 // save.

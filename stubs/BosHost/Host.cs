@@ -247,17 +247,7 @@ namespace BosHost
         /// chosen id is set as the host sets a returned row (SetItemValueByID).</summary>
         public bool SelectF7(HostFormView view, string key, int row = -1, object chosenId = null)
         {
-            var auth = new AuthPermissionBeforeF7SelectEventArgs(key);
-            foreach (var p in view.PlugIns) p.AuthPermissionBeforeF7Select(auth);
-            var e = new BeforeF7SelectEventArgs(key, row) { BaseDataField = view.BusinessInfo.GetField(key) as BaseDataField };
-            foreach (var p in view.PlugIns) p.BeforeF7Select(e);
-            if (e.Cancel)
-            {
-                view.Records.Add("F7 cancelled: " + key);
-                return false;
-            }
-            var field = view.BusinessInfo.GetField(key) as BaseDataField;
-            view.Records.Add(string.Format("F7 list: {0}{1} filter: {2}", field == null ? key : field.LookUpObjectId, auth.IsAuthPermission ? string.Empty : " (no permission check)", e.ListFilterParameter.Filter));
+            if (!view.SelectF7(key, row)) return false;
             if (chosenId != null) view.Model.SetItemValueByID(key, chosenId, row);
             return true;
         }

@@ -13,9 +13,12 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         {
             Key = key;
             NodeId = nodeId;
+            SelectNodeIds = new List<string> { nodeId };
         }
 
         public string Key { get; set; }
         public string NodeId { get; set; }
+        /// <summary>The nodes selected: the one clicked.</summary>
+        public List<string> SelectNodeIds { get; set; }
     }
 }

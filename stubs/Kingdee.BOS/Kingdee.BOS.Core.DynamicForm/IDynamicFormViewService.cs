@@ -10,6 +10,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         void CustomEvents(string key, string eventName, string eventArgs);
         void MainBarItemClick(string key);
         void ButtonClick(string key, string value);
+        /// <summary>Opens the lookup of a base data field as its button would.</summary>
+        void F7ButtonClick(string key, string value, int row);
         void LoadData();
         /// <summary>Sets a field's value as an entry in the form would.</summary>
         void UpdateValue(string key, int row, object value);

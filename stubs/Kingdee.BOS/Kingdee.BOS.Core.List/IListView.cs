@@ -4,9 +4,8 @@ using Kingdee.BOS.Core.DynamicForm;
 
 namespace Kingdee.BOS.Core.List
 {
-    public interface IListView : IDynamicFormView
+    public interface IListView : IAbstractListView
     {
-        ListSelectedRowCollection SelectedRowsInfo { get; }
         Kingdee.BOS.Core.Metadata.LayoutInfo BillLayoutInfo { get; }
     ListSelectedRowCollection CanDealWithRows { get; }
     ListSelectedRow CurrentSelectedRowInfo { get; }

@@ -95,5 +95,29 @@ namespace Kingdee.BOS.Core.Metadata
         {
             return new Kingdee.BOS.Core.Metadata.QueryElement.QueryInfo(this);
         }
+
+        /// <summary>A new type for the header's data: its own values, without the entries' rows.</summary>
+        public static DynamicObjectType BuilderHeaderDataType(Form form, HeadEntity head)
+        {
+            return BuildDataType(form.Id, head);
+        }
+
+        /// <summary>A new type for an entry's rows: the entry's own values.</summary>
+        public static DynamicObjectType BuilderEntryDataType(Entity entity)
+        {
+            return BuildDataType(entity.Key, entity);
+        }
+
+        private static DynamicObjectType BuildDataType(string name, Entity entity)
+        {
+            var type = new DynamicObjectType(name);
+            foreach (DynamicProperty p in entity.DynamicObjectType.Properties)
+            {
+                if (p is DynamicCollectionProperty) continue;
+                var copy = type.RegisterSimpleProperty(p.Name, p.PropertyType, p.DefaultValue);
+                if (p == entity.DynamicObjectType.PrimaryKey) type.PrimaryKey = copy;
+            }
+            return type;
+        }
     }
 }

@@ -19,7 +19,7 @@ using Kingdee.BOS.Core.List.PlugIn.Args;
 
 namespace Kingdee.BOS.Host
 {
-    public class HostFormView : Kingdee.BOS.Web.DynamicForm.DynamicWebFormView, IBillView, IListView, IDynamicFormViewService, ISysReportView, ISysReportViewService
+    public class HostFormView : Kingdee.BOS.Web.List.ListView, IBillView, IListView, IDynamicFormViewService, ISysReportView, ISysReportViewService
     {
         private readonly Dictionary<string, Control> controls = new Dictionary<string, Control>(StringComparer.OrdinalIgnoreCase);
         private readonly HostStyleManager styleManager = new HostStyleManager();
@@ -58,7 +58,7 @@ namespace Kingdee.BOS.Host
         }
         public IDynamicFormView ParentFormView { get; set; }
         public IStyleManager StyleManager { get { return styleManager; } }
-        public ListSelectedRowCollection SelectedRowsInfo { get; private set; }
+        public new ListSelectedRowCollection SelectedRowsInfo { get; private set; }
         public ListSelectedRowCollection CanDealWithRows { get { return SelectedRowsInfo; } }
         public ListSelectedRowCollection CurrentPageRowsInfo { get; private set; } = new ListSelectedRowCollection();
 
@@ -320,6 +320,29 @@ namespace Kingdee.BOS.Host
         }
 
         /// <summary>A click on a button the code makes: ButtonClick (which may cancel), then AfterButtonClick.</summary>
+        /// <summary>The user opens the lookup of a base data field (F7): AuthPermissionBeforeF7Select, then
+        /// BeforeF7Select (which may cancel it or set the list's filter); the lookup list is recorded.</summary>
+        public bool SelectF7(string key, int row)
+        {
+            var auth = new AuthPermissionBeforeF7SelectEventArgs(key);
+            foreach (var p in PlugIns) p.AuthPermissionBeforeF7Select(auth);
+            var field = BusinessInfo.GetField(key) as BaseDataField;
+            var e = new BeforeF7SelectEventArgs(key, row) { BaseDataField = field };
+            foreach (var p in PlugIns) p.BeforeF7Select(e);
+            if (e.Cancel)
+            {
+                Records.Add("F7 cancelled: " + key);
+                return false;
+            }
+            Records.Add(string.Format("F7 list: {0}{1} filter: {2}", field == null ? key : field.LookUpObjectId, auth.IsAuthPermission ? string.Empty : " (no permission check)", e.ListFilterParameter.Filter));
+            return true;
+        }
+
+        public void F7ButtonClick(string key, string value, int row)
+        {
+            SelectF7(key, row);
+        }
+
         public void ButtonClick(string key, string value)
         {
             var e = new ButtonClickEventArgs(key);

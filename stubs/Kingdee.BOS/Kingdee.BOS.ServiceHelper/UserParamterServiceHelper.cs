@@ -12,6 +12,11 @@ namespace Kingdee.BOS.ServiceHelper
             return Kingdee.BOS.App.ServiceHelper.GetService<IUserParameterService>().Load(ctx, parameterKey, userId, defaultValue);
         }
 
+        public static void Save(Context ctx, string parameterKey, long userId, string value)
+        {
+            Kingdee.BOS.App.ServiceHelper.GetService<IUserParameterService>().Save(ctx, parameterKey, userId, value);
+        }
+
         /// <summary>Saves the value; the description and the flag the caller passes are not kept.</summary>
         public static void Save(Context ctx, string parameterKey, long userId, string value, string description, bool isShared)
         {
