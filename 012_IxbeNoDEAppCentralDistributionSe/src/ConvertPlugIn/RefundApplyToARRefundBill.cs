@@ -1,7 +1,6 @@
 using Kingdee.BOS;
 using Kingdee.BOS.App.Core.PlugInProxy;
 using Kingdee.BOS.Core;
-using Kingdee.BOS.Core.BusinessFlow.BillConvert;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn.Args;

@@ -9,17 +9,27 @@ using Kingdee.BOS.Orm.DataEntity;
 
 namespace Kingdee.BOS.App.Core.PlugInProxy
 {
-    public class DynamicFormModelProxy
+    public class DynamicFormModelProxy : AbstractDynamicFormModel
     {
         private FormServiceProvider provider;
 
-        public Context Context { get; private set; }
+        private Context context;
+
+        public override Context Context { get { return context; } }
         public BusinessInfo BusinessInfo { get; private set; }
-        public DynamicObject DataObject { get; set; }
+        public override BusinessInfo BillBusinessInfo { get { return BusinessInfo; } }
+        public override DynamicObject DataObject { get; set; }
+
+        /// <summary>A header value of the data object, by field key or property name.</summary>
+        public override object GetValue(string key)
+        {
+            var field = BusinessInfo.GetField(key);
+            return DataObject[field == null ? key : field.PropertyName];
+        }
 
         public void SetContext(Context ctx, BusinessInfo info, FormServiceProvider provider)
         {
-            Context = ctx;
+            context = ctx;
             BusinessInfo = info;
             this.provider = provider;
         }
@@ -31,7 +41,7 @@ namespace Kingdee.BOS.App.Core.PlugInProxy
         }
 
         /// <summary>Inserts a new row of the entry at the position (appended past the end).</summary>
-        public void CreateNewEntryRow(Entity entity, int row)
+        public override void CreateNewEntryRow(Entity entity, int row)
         {
             var rows = (DynamicObjectCollection)DataObject[entity.Key];
             var data = new DynamicObject(entity.DynamicObjectType) { Parent = DataObject };

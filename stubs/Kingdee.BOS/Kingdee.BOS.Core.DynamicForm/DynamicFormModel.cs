@@ -5,7 +5,6 @@ namespace Kingdee.BOS.Core.DynamicForm
 {
     public abstract class DynamicFormModel : AbstractDynamicFormModel
     {
-        public abstract DynamicObject DataObject { get; set; }
         public abstract object GetValue(string key, int row);
         public abstract void SetValue(string key, object value);
         public abstract void SetValue(string key, object value, int row);

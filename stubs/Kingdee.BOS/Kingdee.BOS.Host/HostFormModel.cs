@@ -278,7 +278,7 @@ namespace Kingdee.BOS.Host
         }
 
         /// <summary>Inserts the given row (a new one when null) at the position, which becomes the current row.</summary>
-        public void CreateNewEntryRow(Entity entity, int row)
+        public override void CreateNewEntryRow(Entity entity, int row)
         {
             CreateNewEntryRow(entity, row, null);
         }
