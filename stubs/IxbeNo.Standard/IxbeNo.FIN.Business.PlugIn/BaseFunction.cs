@@ -2,7 +2,7 @@
 // accounting organisations of an accounting system (its main organisations, T_ORG_ACCTSYSENTRY) and
 // the accounting policies of an accounting range (T_HS_ACCTGRANGE), limited to the policies whose
 // cost accounting initialisation has ended. The stand-in grants every permission, so the
-// organisations are not narrowed by one.
+// organisations are not narrowed by one; a permission item is held in the signed-in organisation.
 using System.Collections.Generic;
 using System.Linq;
 using IxbeNo.FIN.ServiceHelper;
@@ -13,6 +13,12 @@ namespace IxbeNo.FIN.Business.PlugIn
 {
     public static class BaseFunction
     {
+        /// <summary>Whether the user holds the form's permission item in the organisation.</summary>
+        public static bool IsAuthorizePermission(Context ctx, string subSystemId, string formId, string permissionItemId, long orgId)
+        {
+            return Kingdee.BOS.ServiceHelper.PermissionServiceHelper.GetPermissionOrg(ctx, new Kingdee.BOS.Core.Permission.BusinessObject { Id = formId, SubSystemId = subSystemId }, permissionItemId).Contains(orgId);
+        }
+
         public static string GetAcctOrgFilter(Context ctx, IDynamicFormView view, long acctSystemId, bool checkPermission, List<string> permissionItemIds)
         {
             return string.Format("FDOCUMENTSTATUS = 'C' AND FFORBIDSTATUS = 'A' AND EXISTS (SELECT 1 FROM T_ORG_ACCTSYSENTRY E WHERE E.FMAINORGID = FORGID AND E.FACCTSYSTEMID = {0})", acctSystemId);

@@ -40,6 +40,13 @@ namespace IxbeNo.FIN.ServiceHelper
             return CommonFunction.GetDefaultAccountPolicyID(ctx, mainOrgId, acctSystemId);
         }
 
+        /// <summary>The cost accounting dimensions (T_HS_CALDIMENSIONS: FDIMENSIONID, FACCTSYSTEMID,
+        /// FFINORGID, FACCTPOLICYID).</summary>
+        public static DynamicObjectCollection GetCalDimensionsData(Context ctx)
+        {
+            return DBUtils.ExecuteDynamicObject(ctx, "SELECT FDIMENSIONID, FACCTSYSTEMID, FFINORGID, FACCTPOLICYID FROM T_HS_CALDIMENSIONS");
+        }
+
         /// <summary>The policies (FAcctPolicyID) whose subsystem initialisation has ended for the
         /// accounting system and any of the organisations (ids separated by ',').</summary>
         public static DynamicObjectCollection GetEndInitedPolicy(Context ctx, long acctSystemId, string acctOrgIds, string subSystem)
@@ -71,6 +78,50 @@ namespace IxbeNo.FIN.ServiceHelper
             if (year == Profile(ctx, acctSystemId, orgId, acctPolicyId, subSystem, "StartYear")) first = Profile(ctx, acctSystemId, orgId, acctPolicyId, subSystem, "StartPeriod");
             if (onlyStarted && year == Profile(ctx, acctSystemId, orgId, acctPolicyId, subSystem, "CurrentYear")) last = Profile(ctx, acctSystemId, orgId, acctPolicyId, subSystem, "CurrentPeriod");
             return first < 1 || last < first ? new List<string>() : Enumerable.Range(first, last - first + 1).Select(p => p.ToString()).ToList();
+        }
+
+        /// <summary>Whether the subsystem is enabled for the dimension (it has a start year).</summary>
+        public static bool IsSystemEnabled(Context ctx, long acctSystemId, long orgId, long acctPolicyId, string subSystem)
+        {
+            return Profile(ctx, acctSystemId, orgId, acctPolicyId, subSystem, "StartYear") > 0;
+        }
+
+        /// <summary>Whether the subsystem's initialisation has ended for the dimension.</summary>
+        public static bool IsEndInit(Context ctx, long orgId, long acctSystemId, long acctPolicyId, string subSystem)
+        {
+            return CommonFunction.IsSystemStarted(ctx, acctSystemId, orgId, acctPolicyId, subSystem);
+        }
+
+        /// <summary>The subsystem's current year and period (CurYear, CurPeriod); null when it has none.</summary>
+        public static JSONObject GetSystemCurYearPeriod(Context ctx, long acctSystemId, long orgId, long acctPolicyId, string subSystem)
+        {
+            Tuple<int, int> current = CommonFunction.GetSystemCurrYearPeriod(ctx, acctSystemId, orgId, acctPolicyId, subSystem);
+            if (current.Item1 == 0) return null;
+            var result = new JSONObject();
+            result["CurYear"] = current.Item1;
+            result["CurPeriod"] = current.Item2;
+            return result;
+        }
+
+        /// <summary>Whether the accounting system is the main (default) one.</summary>
+        public static bool IsMainAcctSystem(Context ctx, long acctSystemId)
+        {
+            return acctSystemId != 0 && CommonFunction.GetDefaultAccountSystemID(ctx) == acctSystemId;
+        }
+
+        /// <summary>The subsystem's profile rows (FKEY, FVALUE) for the dimension.</summary>
+        public static DynamicObjectCollection GetSystemEnableInfo(Context ctx, long acctSystemId, long orgId, long acctPolicyId, string subSystem)
+        {
+            return DBUtils.ExecuteDynamicObject(ctx, @"SELECT FKEY, FVALUE FROM T_BAS_SYSTEMPROFILE WHERE FCATEGORY = @Category
+                AND FORGID = @OrgId AND FACCTSYSTEMID = @SystemId AND FACCTPOLICYID = @PolicyId", null, null, CommandType.Text,
+                new SqlParam("@Category", KDDbType.String, subSystem), new SqlParam("@OrgId", KDDbType.Int64, orgId),
+                new SqlParam("@SystemId", KDDbType.Int64, acctSystemId), new SqlParam("@PolicyId", KDDbType.Int64, acctPolicyId));
+        }
+
+        /// <summary>The organisations where the user holds the form's permission item.</summary>
+        public static List<long> GetPermissionOrgIdList(Context ctx, string formId, string permissionItemId)
+        {
+            return Kingdee.BOS.ServiceHelper.PermissionServiceHelper.GetPermissionOrg(ctx, new Kingdee.BOS.Core.Permission.BusinessObject { Id = formId }, permissionItemId);
         }
 
         internal static int Profile(Context ctx, long acctSystemId, long orgId, long acctPolicyId, string category, string key)

@@ -9,6 +9,7 @@ namespace Kingdee.BOS.Core.CommonFilter
         public string Key { get; set; }
         public int ColIndex { get; set; }
         public string FieldName { get; set; }
+        public string Caption { get; set; }
         public bool Visible { get; set; } = true;
     }
 }

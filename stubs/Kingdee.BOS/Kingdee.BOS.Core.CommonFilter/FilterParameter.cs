@@ -18,6 +18,8 @@ namespace Kingdee.BOS.Core.CommonFilter
             ColumnInfo = new List<ColumnField>();
             FilterRows = new List<FilterRow>();
             SchemeEntity = new FilterSchemeEntity();
+            QuickFilter = new Dictionary<string, object>();
+            SelectedGroupIds = new Dictionary<string, object>();
         }
 
         public string SortString { get; set; }
@@ -40,5 +42,9 @@ namespace Kingdee.BOS.Core.CommonFilter
         public FilterSchemeEntity SchemeEntity { get; set; }
         /// <summary>The list's bill status condition (SQL).</summary>
         public string StatusFilterString { get; set; }
+        /// <summary>The quick filter's values, by field.</summary>
+        public Dictionary<string, object> QuickFilter { get; set; }
+        /// <summary>The groups chosen in the list's group tree (group id to the field it groups by).</summary>
+        public Dictionary<string, object> SelectedGroupIds { get; set; }
     }
 }

@@ -3,6 +3,8 @@ namespace Kingdee.BOS.Core.DependencyRules
 {
     public enum RaiseEventType
     {
-        FieldChanged = 0
+        FieldChanged = 0,
+        /// <summary>Any field of the entity changed.</summary>
+        EntityChanged = 1
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the host platform: a form's dependency rules. The stand-in host describes no rules:
 // while suspended, changes are only counted; resuming hands them back to the view. Rules a plug-in
-// adds (AddPluginRule) run when one of their fields changes: the action gets the changed row.
+// adds (AddPluginRule) run when one of their fields changes (an EntityChanged rule on any change):
+// the action gets the changed row.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,7 +25,7 @@ namespace Kingdee.BOS.Core.DependencyRules
         public void RaiseFieldChanged(string fieldKey, DynamicObject row)
         {
             if (IsSuspended || row == null) return;
-            foreach (var r in pluginRules.Where(r => r.Item1 == RaiseEventType.FieldChanged && r.Item3.Any(k => string.Equals(k, fieldKey, StringComparison.OrdinalIgnoreCase))).ToList())
+            foreach (var r in pluginRules.Where(r => (r.Item1 == RaiseEventType.EntityChanged || r.Item3.Any(k => string.Equals(k, fieldKey, StringComparison.OrdinalIgnoreCase)))).ToList())
                 r.Item2(row, null);
         }
 

@@ -7,6 +7,7 @@ namespace Kingdee.BOS.Core.Log
     {
         Client = 0,
         Server = 1,
-        BizOperate = 2
+        BizOperate = 2,
+        MPP = 3
     }
 }

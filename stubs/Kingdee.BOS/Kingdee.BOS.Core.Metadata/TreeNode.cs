@@ -18,5 +18,7 @@ namespace Kingdee.BOS.Core.Metadata
         public List<TreeNode> children { get; set; }
         /// <summary>The node's style class (e.g. parentnode).</summary>
         public string cls { get; set; }
+        /// <summary>The node's kind, as its tree's owner names it.</summary>
+        public string xtype { get; set; }
     }
 }
