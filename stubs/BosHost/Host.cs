@@ -408,6 +408,9 @@ namespace BosHost
                     if (row.DynamicObjectType.Properties.Contains("FNUMBER")) selected.Number = Convert.ToString(row["FNUMBER"]);
                     if (row.DynamicObjectType.Properties.Contains("FNAME")) selected.Name = Convert.ToString(row["FNAME"]);
                     if (row.DynamicObjectType.Properties.Contains("FBILLTYPEID")) selected.BillTypeID = Convert.ToString(row["FBILLTYPEID"]);
+                    // A base data field's id stands in the list row under its key with "_ID".
+                    foreach (var f in head.Fields.OfType<BaseDataField>().Where(f => row.DynamicObjectType.Properties.Contains(f.FieldName ?? string.Empty)))
+                        dataRow[f.Key + "_ID"] = row[f.FieldName];
                 }
             }
             view.SelectedRowsInfo.Add(selected);

@@ -7,8 +7,8 @@ using Xunit;
 
 namespace SupplyFinanceGroupMeal.Tests
 {
-    /// <summary>080's food cost accounting error form, 102's refund application, count scheme template list
-    /// and stock count check message form.</summary>
+    /// <summary>080's food cost accounting error form, 102's refund application, count scheme template list,
+    /// stock count check message form and material consumption plan list.</summary>
     public class PlugInPartsTests
     {
         private const string Hs = "IxbeNo.DE.FIN.HS.Business.PlugIn";
@@ -96,6 +96,30 @@ namespace SupplyFinanceGroupMeal.Tests
             Assert.Contains(ok.Records, r => r.StartsWith("close:"));
             Assert.DoesNotContain(cancel.Records, r => r.StartsWith("return to parent"));
             Assert.Contains(cancel.Records, r => r.StartsWith("close:"));
+        }
+
+        [Fact]
+        public void ScheduleMatcustListSetsTheTickedPlansScheduleReadyAndLeavesTheOther()
+        {
+            var host = TestHost.New("schedule_matcust.sql");
+            HostFormView view = host.OpenForm("JALMEREN_ScheduleMatcust", new[] { Scm + ".ScheduleMatcustList, " + Scm });
+            host.SelectListRow(view, "1");
+            host.ClickBarItem(view, "tbSetToReady");
+            view.InvokeFormOperation("SetStatus");
+
+            Assert.Equal("1", TestHost.Row(host.Context, "SELECT FSTATUS FROM T_BAS_SCHEDULEINFO WHERE FID = 'SI1'")["FSTATUS"]);
+            Assert.Equal("2", TestHost.Row(host.Context, "SELECT FSTATUS FROM T_BAS_SCHEDULEINFO WHERE FID = 'SI2'")["FSTATUS"]);
+        }
+
+        [Fact]
+        public void ScheduleMatcustListWithNothingTickedAsksForASelection()
+        {
+            var host = TestHost.New("schedule_matcust.sql");
+            HostFormView view = host.OpenForm("JALMEREN_ScheduleMatcust", new[] { Scm + ".ScheduleMatcustList, " + Scm });
+            host.ClickBarItem(view, "tbSetToStop");
+
+            Assert.False(view.InvokeFormOperation("SetStatus"));
+            Assert.Contains(view.Records, r => r.Contains("没有选择任何数据，请先选择数据！"));
         }
     }
 }
