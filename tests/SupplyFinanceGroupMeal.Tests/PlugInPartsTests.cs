@@ -7,7 +7,7 @@ using Xunit;
 
 namespace SupplyFinanceGroupMeal.Tests
 {
-    /// <summary>080's food cost accounting error form, 102's refund application, count scheme template list,
+    /// <summary>080's food cost accounting error form and wizard, 102's refund application, count scheme template list,
     /// stock count check message form and material consumption plan list.</summary>
     public class PlugInPartsTests
     {
@@ -120,6 +120,19 @@ namespace SupplyFinanceGroupMeal.Tests
 
             Assert.False(view.InvokeFormOperation("SetStatus"));
             Assert.Contains(view.Records, r => r.Contains("没有选择任何数据，请先选择数据！"));
+        }
+
+        [Fact]
+        public void FoodCostWizardFillsTheDefaultSystemOnAChangeButNoOrganisationTheUserLacks()
+        {
+            var host = TestHost.New("accounting.sql");
+            HostFormView view = host.OpenForm("DE_FIN_FoodCostHS", new[] { Hs + ".FoodCostHSWizard, " + Hs });
+            host.ChangeField(view, "FYear", "2023");
+            host.SelectF7(view, "FFinOrgID");
+
+            Assert.Equal(1L, view.Model.GetBaseDataID("FAcctgSysId", -1));
+            Assert.Null(view.Model.GetValue("FYear"));
+            Assert.Contains(view.Records, r => r.StartsWith("F7 list: ORG_Organizations") && r.EndsWith("E.FACCTSYSTEMID = 1)"));
         }
     }
 }

@@ -23,13 +23,13 @@ namespace Kingdee.BOS.ServiceHelper
             Kingdee.BOS.App.ServiceHelper.GetService<IUserParameterService>().Save(ctx, parameterKey, userId, value);
         }
     
-        /// <summary>The user's saved data object of the form (a new object with the values saved),
-        /// or null when none was saved.</summary>
+        /// <summary>The user's saved data object of the form: a new object of the form with the values
+        /// saved (none when nothing was saved).</summary>
         public static DynamicObject Load(Context ctx, BusinessInfo info, long userId, string formId)
         {
             string json = Load(ctx, formId, userId, null);
-            if (string.IsNullOrEmpty(json)) return null;
             var obj = new DynamicObject(info.GetDynamicObjectType());
+            if (string.IsNullOrEmpty(json)) return obj;
             foreach (var kv in Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, object>>(json))
             {
                 if (obj.DynamicObjectType.Properties.Contains(kv.Key)) obj[kv.Key] = kv.Value;
