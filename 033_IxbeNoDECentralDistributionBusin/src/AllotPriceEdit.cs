@@ -142,7 +142,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     // Only the first MaterialBase entry supplies the tax rate id.
                     DynamicObject materialBase = materialBaseCol[0];
                     string taxrateId = materialBase["TaxRateId_Id"].ToString();
-                    DynamicObjectCollection dyCol = this.GetTaxRateInfo(this.Context, taxrateId);
+                    DynamicObjectCollection dyCol = GetTaxRateInfo(this.Context, taxrateId);
                     // The rate stays 0 when the query returns no row for this id and locale.
                     decimal taxrate = 0;
                     if (dyCol.Count > 0)

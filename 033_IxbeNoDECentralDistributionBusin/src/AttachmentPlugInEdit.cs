@@ -16,7 +16,6 @@ using Kingdee.BOS.JSON;
 using System.Linq;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
 
 namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
 {

@@ -12,7 +12,6 @@ using System.ComponentModel;
 using IxbeNo.DE.Core.PlugIn;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.Common.BusinessEntity;
-using IxbeNo.DE.Common.Enums;
 using IxbeNo.DE.TALNOVEL.ServiceHelper;
 using IxbeNo.DE.Contracts;
 using IxbeNo.SCM.ServiceHelper;

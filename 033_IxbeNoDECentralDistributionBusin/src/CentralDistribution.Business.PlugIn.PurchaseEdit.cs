@@ -10,7 +10,6 @@ using Kingdee.BOS.Core.SqlBuilder;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Orm.DataEntity;
 using IxbeNo.DE.Common.BusinessEntity;
-using IxbeNo.DE.Common.Enums;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Core.List.PlugIn.Args;

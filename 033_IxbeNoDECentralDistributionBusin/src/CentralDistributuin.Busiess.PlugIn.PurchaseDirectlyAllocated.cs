@@ -13,7 +13,6 @@ using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.List.PlugIn.Args;
 using IxbeNo.DE.Core.PlugIn;
-using IxbeNo.DE.Common.Enums;
 using Kingdee.BOS.Core.SqlBuilder;
 using IxbeNo.DE.ServiceHelper;
 using IxbeNo.BD.ServiceHelper;
@@ -24,8 +23,6 @@ using IxbeNo.DE.Common.BusinessEntity;
 using IxbeNo.SCM.ServiceHelper;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.List;
-using IxbeNo.Core.Enums;
-using IxbeNo.DECD.ServiceHelper;
 using Kingdee.BOS.Core.Bill;
 
 namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
@@ -143,7 +140,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 LocaleValue title;
                 LocaleValue innerTitle;
                 //判断单据是修改还是新增
-                if (this.View.OpenParameter.Status == BOS.Core.Metadata.OperationStatus.ADDNEW)
+                if (this.View.OpenParameter.Status == Kingdee.BOS.Core.Metadata.OperationStatus.ADDNEW)
                 {
                     title = new LocaleValue(ResManager.LoadKDString("门店采购入库单 - 新增", "016061000001033", SubSystemType.SCM));
                     innerTitle = new LocaleValue(ResManager.LoadKDString("门店采购入库单", "016061000001034", SubSystemType.SCM));
@@ -271,7 +268,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     {
                         // After a save, the title switches to the "edit" caption only when the
                         // form's open status is EDIT.
-                        if (this.View.OpenParameter.Status == BOS.Core.Metadata.OperationStatus.EDIT)
+                        if (this.View.OpenParameter.Status == Kingdee.BOS.Core.Metadata.OperationStatus.EDIT)
                         {
                             LocaleValue title;
                             LocaleValue innerTitle;

@@ -133,10 +133,10 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                         e.Cancel = true;
                         return;
                     }
-                    BOS.Core.List.ListShowParameter listParameter = new BOS.Core.List.ListShowParameter();
+                    Kingdee.BOS.Core.List.ListShowParameter listParameter = new Kingdee.BOS.Core.List.ListShowParameter();
                     listParameter.FormId = "SAL_OUTSTOCK";
                     listParameter.OpenStyle.ShowType = ShowType.MainNewTabPage;
-                    listParameter.PageId = BOS.Util.SequentialGuid.NewGuid().ToString();
+                    listParameter.PageId = Kingdee.BOS.Util.SequentialGuid.NewGuid().ToString();
                     listParameter.ListFilterParameter.Filter = string.Format("Fid IN ({0})", string.Join(",", FIDList));
                     listParameter.IsIsolationOrg = false;
                     this.View.ShowForm(listParameter);
@@ -173,10 +173,10 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                         e.Cancel = true;
                         return;
                     }
-                    BOS.Core.List.ListShowParameter listApplyParameter = new BOS.Core.List.ListShowParameter();
+                    Kingdee.BOS.Core.List.ListShowParameter listApplyParameter = new Kingdee.BOS.Core.List.ListShowParameter();
                     listApplyParameter.FormId = "DE_SCMS_ApplyGools";
                     listApplyParameter.OpenStyle.ShowType = ShowType.MainNewTabPage;
-                    listApplyParameter.PageId = BOS.Util.SequentialGuid.NewGuid().ToString();
+                    listApplyParameter.PageId = Kingdee.BOS.Util.SequentialGuid.NewGuid().ToString();
                     listApplyParameter.ListFilterParameter.Filter = string.Format("Fid IN ({0})", string.Join(",", FIDList));
                     listApplyParameter.IsIsolationOrg = false;
                     this.View.ShowForm(listApplyParameter);

@@ -356,7 +356,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             ListShowParameter para = new ListShowParameter();
             para.FormId = "JALMEREN_ElectronicScaleData";
 
-            Common.SetFormOpenStyle(this.View, para);
+            IxbeNo.Core.SCM.Common.SetFormOpenStyle(this.View, para);
 
             para.CustomParams.Add("SourceBillId", "PUR_PurchaseOrder");
             para.CustomParams.Add("TargetBillId", "STK_InStock");

@@ -5,7 +5,6 @@ using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.Metadata;
-using IxbeNo.DE.Common.App.Core.Constant;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 
 namespace IxbeNo.DE.CentralDistribution.Business.PlugIn

@@ -1,7 +1,6 @@
 using System;
 using Kingdee.BOS;
 using Kingdee.BOS.Business.PlugIn;
-using Kingdee.BOS.Business.PlugIn.Args;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using IxbeNo.DE.CentralKitchen.ServiceHelper;
 using IxbeNo.DE.ServiceHelper;

@@ -16,7 +16,6 @@ using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using IxbeNo.DE.CentralDistribution.ServiceHelper;
-using IxbeNo.DE.Common.App.Core.Constant;
 
 namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
 {

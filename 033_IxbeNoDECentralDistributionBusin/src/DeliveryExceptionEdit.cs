@@ -233,7 +233,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 this.View.Model.SetValue("FExchangeRate", 1);
                 return;
             }
-            KeyValuePair<decimal, int> keyValue = K3.DE.ServiceHelper.CommonServiceHelper.GetExchangeRateAndDecimal(this.Context, settleId, localId, exchangeID, date, date);
+            KeyValuePair<decimal, int> keyValue = IxbeNo.DE.ServiceHelper.CommonServiceHelper.GetExchangeRateAndDecimal(this.Context, settleId, localId, exchangeID, date, date);
             this.View.Model.SetValue("FExchangeRate", keyValue.Key);
             // The returned decimal count sets the rate field's displayed precision to match the
             // rate table.

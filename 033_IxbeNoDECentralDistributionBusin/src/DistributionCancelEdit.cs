@@ -19,21 +19,13 @@ using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Metadata.FormElement;
-using Kingdee.BOS.Core.Metadata.QingElement;
 using Kingdee.BOS.Core.Metadata.QueryElement;
-using Kingdee.BOS.Core.Orm.QueryModel;
-using Kingdee.BOS.Core.Resource;
 using Kingdee.BOS.Core.SqlBuilder;
 using Kingdee.BOS.Core.Validation;
-using Kingdee.BOS.Core.Validation.ValidationResult;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.ServiceHelper.Metadata.ReportConverter;
-using Kingdee.BOS.ServiceHelper.Metadata.ReportConverter.Util;
-using IxbeNo.DE.Core.Business.Log;
-using IxbeNo.DE.Core.Common;
 using IxbeNo.Core.SCM;
 
 namespace IxbeNo.DE.CentralDistribution.Business.PlugIn

@@ -519,7 +519,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
         /// </summary>
         private void SetDefault()
         {
-            var o = new K3.Core.SCM.Args.GetLocalCurrencyArgs("1", "FSettleOrgId", "FExchangeTypeId", "FLocalCurrId", "FSettleCurrId");
+            var o = new IxbeNo.Core.SCM.Args.GetLocalCurrencyArgs("1", "FSettleOrgId", "FExchangeTypeId", "FLocalCurrId", "FSettleCurrId");
             SCMCommon.SetDefCurrencyAndExchangeType(this,o);
             SetExchangeRate();
         }

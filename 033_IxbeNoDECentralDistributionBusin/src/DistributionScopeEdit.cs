@@ -176,7 +176,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
         private void Save(Context ctx)
         {
             DynamicObjectCollection dycData = View.Model.DataObject["FEntity"] as DynamicObjectCollection;
-            List<BOS.App.Data.SqlObject> appdata = new List<BOS.App.Data.SqlObject>();
+            List<Kingdee.BOS.App.Data.SqlObject> appdata = new List<Kingdee.BOS.App.Data.SqlObject>();
 
             // The table name is fixed, so two users saving at the same moment share and overwrite
             // the same work table.
@@ -185,7 +185,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             string strsql = string.Format(@"IF EXISTS (SELECT 1 FROM KSQL_USERTABLES WHERE KSQL_TABNAME = '{0}')
                 DROP TABLE {0};
                 CREATE TABLE {0}(FORGID INT,FProvinceID varchar(36),FCityID varchar(36),FAreaID varchar(36))", tableName);
-            appdata.Add(new BOS.App.Data.SqlObject(strsql, new List<SqlParam>()));
+            appdata.Add(new Kingdee.BOS.App.Data.SqlObject(strsql, new List<SqlParam>()));
 
             foreach (var item in dycData)
             {
@@ -195,7 +195,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                             tableName);
                 // Each grid row becomes one insert in the same batch, after the create statement.
                 // An empty grid therefore empties the target table through the merge.
-                appdata.Add(new BOS.App.Data.SqlObject(inserttempsql,
+                appdata.Add(new Kingdee.BOS.App.Data.SqlObject(inserttempsql,
                        new List<SqlParam>()
                        {
                                 new SqlParam("@FORGID", KDDbType.Int32, item["FOrgId_Id"]),

@@ -36,7 +36,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                         // selection that hold at least one material whose delivery flag equals its
                         // own-purchase flag, and that have no push way set yet (FAutoPushWay = 0).
                         // The ids are converted to Int64 before being placed into the IN list.
-                        var haveTwoWayDyCol = BOS.App.Data.DBUtils.ExecuteDynamicObject(this.Context, $@"select distinct TDE.fid,TDE.FREQUIREORGID
+                        var haveTwoWayDyCol = Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(this.Context, $@"select distinct TDE.fid,TDE.FREQUIREORGID
                     FROM T_DE_EstimateGoods TDE 
                  INNER JOIN T_DE_EstimateGoodsEntry TDEE ON TDE.FID = TDEE.FID 
                  INNER JOIN T_DEBD_MaterialDining TDMD ON TDMD.FMATERIALID = TDEE.FMATERIALID 
@@ -59,7 +59,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                         // again. This update runs before base.BarItemClick and whether or not the
                         // reject itself goes on.
                         var updateSql = $@"Update T_DE_EstimateGoods SET FAutoPushWay = 0  WHERE fid IN ({string.Join(",", billIds.Select(id => Convert.ToInt64(id)))})";
-                        BOS.App.Data.DBUtils.Execute(Context, updateSql);
+                        Kingdee.BOS.App.Data.DBUtils.Execute(Context, updateSql);
                     }
                     break;
             }

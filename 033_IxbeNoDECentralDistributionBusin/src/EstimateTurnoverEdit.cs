@@ -82,7 +82,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
         private bool doInfoVerify()
         {
             // Assumes an organization is set. A null FOrgId would throw here.
-            long orgId = Convert.ToInt64((View.Model.GetValue("FOrgId") as BOS.Orm.DataEntity.DynamicObject)["id"]);
+            long orgId = Convert.ToInt64((View.Model.GetValue("FOrgId") as Kingdee.BOS.Orm.DataEntity.DynamicObject)["id"]);
             var selDate = View.Model.GetValue("FDate", 0).ToString();
             string sql = " SELECT COUNT(1) FROM T_DE_EstimateTurnover WHERE FDATASOURCE = 2 AND fbillstatus = 'C' AND fcancelstatus = 'A' AND FOrgId = @FOrgId AND FDate = @FDate  ";
             int count = DBUtils.ExecuteScalar<int>(Context, sql, 0, new SqlParam("@FOrgId", KDDbType.Int64, orgId), new SqlParam("@FDate", KDDbType.String, selDate));
@@ -107,7 +107,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             {
                 return;
             }
-            long orgId = Convert.ToInt64((orgData as BOS.Orm.DataEntity.DynamicObject)["id"]);
+            long orgId = Convert.ToInt64((orgData as Kingdee.BOS.Orm.DataEntity.DynamicObject)["id"]);
 
             int days = DateTime.DaysInMonth(selDate.Year, selDate.Month);
             int index = 0;

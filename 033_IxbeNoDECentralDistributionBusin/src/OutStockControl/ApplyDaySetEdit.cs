@@ -5,7 +5,6 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.ServiceHelper;
-using Kingdee.BOS.SqlParam;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.Common;
 using IxbeNo.DE.ServiceHelper;

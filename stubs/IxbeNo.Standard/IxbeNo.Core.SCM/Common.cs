@@ -1,4 +1,5 @@
-// Stand-in for the platform maker's standard modules: the supply chain's common form helpers.
+// Stand-in for the platform maker's standard modules: the supply chain's common form helpers and
+// lookup filters.
 using System;
 using Kingdee.BOS.Core.DynamicForm;
 
@@ -10,6 +11,13 @@ namespace IxbeNo.Core.SCM
         public static void SetFormOpenStyle(IDynamicFormView view, DynamicFormShowParameter param)
         {
             param.OpenStyle.ShowType = ShowType.MainNewTabPage;
+        }
+
+        /// <summary>The supplier filter of a business type: suppliers of that supply class or of the
+        /// general one (ZH).</summary>
+        public static string GetSupplyClassifyFilter(string businessType)
+        {
+            return string.Format("FSupplyClassify IN ('{0}', 'ZH')", (businessType ?? string.Empty).Replace("'", "''"));
         }
     }
 }

@@ -14,5 +14,13 @@ namespace Kingdee.BOS.Core.BasedataController
             string column = args.Field.LookUpObject.NumberFieldName ?? "FNUMBER";
             return string.Format("{0} = '{1}'", column, (args.Number ?? string.Empty).Replace("'", "''"));
         }
+
+        /// <summary>The filter finding the row of the id: the looked-up form's key column
+        /// (LookUpObject.PkFieldName, else FID) equal to it, quotes doubled.</summary>
+        public string BuildCoreFilterWithId(BuildCoreFilterWithIdArgs args)
+        {
+            string column = args.Field.LookUpObject.PkFieldName ?? "FID";
+            return string.Format("{0} = '{1}'", column, Convert.ToString(args.Id).Replace("'", "''"));
+        }
     }
 }

@@ -10,5 +10,14 @@ namespace Kingdee.BOS.Core.Bill.PlugIn.Args
 {
     public class BeforeSaveEventArgs : CancelEventArgs
     {
+        public BeforeSaveEventArgs() { }
+
+        public BeforeSaveEventArgs(DynamicObject[] dynamicObjects)
+        {
+            DynamicObjects = dynamicObjects;
+        }
+
+        /// <summary>The bills about to be saved.</summary>
+        public DynamicObject[] DynamicObjects { get; private set; }
     }
 }

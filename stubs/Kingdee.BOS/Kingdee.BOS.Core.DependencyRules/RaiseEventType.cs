@@ -3,6 +3,7 @@ namespace Kingdee.BOS.Core.DependencyRules
 {
     public enum RaiseEventType
     {
-        FieldChanged = 0
+        FieldChanged = 0,
+        ValueChanged = 1
     }
 }

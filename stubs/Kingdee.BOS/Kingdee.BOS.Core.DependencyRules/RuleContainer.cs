@@ -13,6 +13,9 @@ namespace Kingdee.BOS.Core.DependencyRules
     {
         public bool IsSuspended { get; private set; }
 
+        /// <summary>The form's own dependency rules.</summary>
+        public System.Collections.ObjectModel.Collection<BOSRule> Rules { get; private set; } = new System.Collections.ObjectModel.Collection<BOSRule>();
+
         private readonly List<Tuple<RaiseEventType, Action<DynamicObject, object>, string[]>> pluginRules = new List<Tuple<RaiseEventType, Action<DynamicObject, object>, string[]>>();
 
         public void AddPluginRule(string entityKey, RaiseEventType raiseEventType, Action<DynamicObject, object> action, params string[] fieldKeys)

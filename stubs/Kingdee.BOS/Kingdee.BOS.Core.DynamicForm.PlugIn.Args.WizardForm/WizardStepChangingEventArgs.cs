@@ -23,8 +23,28 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args.WizardForm
         public string Key { get; set; }
     }
 
-    public enum UpDownEnum
+    /// <summary>The way the wizard moves: Next (1) or Previous (2); plug-ins compare it with its
+    /// names or with the numbers.</summary>
+    public struct UpDownEnum
     {
-        Previous, Next
+        public static readonly UpDownEnum Next = new UpDownEnum(1);
+        public static readonly UpDownEnum Previous = new UpDownEnum(2);
+
+        private readonly int value;
+
+        private UpDownEnum(int value)
+        {
+            this.value = value;
+        }
+
+        public static implicit operator int(UpDownEnum direction)
+        {
+            return direction.value;
+        }
+
+        public override string ToString()
+        {
+            return value == 1 ? "Next" : "Previous";
+        }
     }
 }

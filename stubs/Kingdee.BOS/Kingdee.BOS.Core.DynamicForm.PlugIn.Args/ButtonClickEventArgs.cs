@@ -14,6 +14,11 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
             Key = key;
         }
 
+        /// <summary>A click raised by code, with the button's text (which no caller reads).</summary>
+        public ButtonClickEventArgs(string key, string text) : this(key)
+        {
+        }
+
         public string Key { get; set; }
     }
 }

@@ -68,6 +68,12 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
             CustomProperties["SimplizationColumns"] = "*";
         }
 
+        /// <summary>Cells' background colours in one column (row, colour).</summary>
+        public void SetCellsBackcolor(string fieldKey, List<KeyValuePair<int, string>> rowColors)
+        {
+            foreach (var rc in rowColors) SetBackcolor(fieldKey, rc.Value, rc.Key);
+        }
+
         /// <summary>A cell's background colour (field, colour such as #FF0000, row).</summary>
         public void SetBackcolor(string fieldKey, string color, int row)
         {

@@ -7,7 +7,7 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.WizardForm
 {
     public static class WizardDirection
     {
-        public const UpDownEnum Up = UpDownEnum.Previous;
-        public const UpDownEnum Down = UpDownEnum.Next;
+        public static readonly UpDownEnum Up = UpDownEnum.Previous;
+        public static readonly UpDownEnum Down = UpDownEnum.Next;
     }
 }

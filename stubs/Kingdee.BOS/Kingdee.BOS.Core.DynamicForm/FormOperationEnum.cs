@@ -4,6 +4,7 @@ namespace Kingdee.BOS.Core.DynamicForm
     public enum FormOperationEnum
     {
         Add, Audit, Create, Draft, Forbid, Push, Refresh, Save, SetBillStatus, Submit,
-        BatchSave, BatchSubmit, Close, View, NEW, NewAudit, AUDIT_F, ContainsServiceType
+        BatchSave, BatchSubmit, Close, View, NEW, NewAudit, AUDIT_F, ContainsServiceType,
+        BusinessFlowQuery, CancelFmOppTrace, TransferTo, Select, NoteFlowPush, CreateLinkDataSet
     }
 }

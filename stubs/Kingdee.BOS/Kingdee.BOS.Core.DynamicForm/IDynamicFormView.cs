@@ -45,6 +45,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         void SendDynamicFormAction(IDynamicFormView view);
         void Refresh();
         BarItemControl GetBarItem(string toolbarKey, string key);
+        T GetBarItem<T>(string toolbarKey, string key) where T : BarItemControl;
         void ShowForm(DynamicFormShowParameter param, Action<FormResult> action = null);
         void ShowOperateResult(OperateResultCollection results, Action<FormResult> action, string formId = "BOS_BatchTips");
         void UpdateView();

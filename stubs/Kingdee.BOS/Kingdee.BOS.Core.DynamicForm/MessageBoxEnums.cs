@@ -11,7 +11,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         Error = 2,
         MsgBox = 3,
         FormTips = 4,
-        Warn = 5
+        Warn = 5,
+        Tips = 6
     }
 
     public enum MessageBoxOptions

@@ -10,7 +10,13 @@ namespace Kingdee.BOS.Core.Enums
             /// <summary>Half away from zero.</summary>
             Common = 1,
             /// <summary>Half away from zero, the Chinese rule.</summary>
-            RoundType_CN = 2
+            RoundType_CN = 2,
+            /// <summary>Half away from zero (a material unit's rounding "1").</summary>
+            Round = 1,
+            /// <summary>Any remainder rounds away from zero (a material unit's rounding "2").</summary>
+            Up = 2,
+            /// <summary>Any remainder is dropped (a material unit's rounding "3").</summary>
+            roundDown = 3
         }
     }
 }

@@ -23,6 +23,9 @@ namespace Kingdee.BOS.Core.List.PlugIn.Args
             FilterString = string.IsNullOrWhiteSpace(FilterString) ? filter : "(" + FilterString + ") AND (" + filter + ")";
         }
 
+        /// <summary>Fields the list loads besides its columns.</summary>
+        public List<string> AppendLoadFieldList { get; private set; } = new List<string>();
+
         public string OrderByString { get; set; }
         /// <summary>The list's order (the order string).</summary>
         public string SortString { get { return OrderByString; } set { OrderByString = value; } }

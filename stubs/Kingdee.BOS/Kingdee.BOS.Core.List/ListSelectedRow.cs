@@ -20,6 +20,8 @@ namespace Kingdee.BOS.Core.List
         public int RowKey { get; set; }
         public string FormID { get; set; }
         public string BillNo { get; set; }
+        /// <summary>The bill type of the row's bill.</summary>
+        public string BillTypeID { get; set; }
         public string Number { get; set; }
         /// <summary>The list row's values, by column.</summary>
         public Kingdee.BOS.Orm.DataEntity.DynamicObject DataRow { get; set; }

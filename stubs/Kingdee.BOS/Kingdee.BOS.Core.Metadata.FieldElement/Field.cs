@@ -10,7 +10,6 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
     {
         public string PropertyName { get; set; }
         public string FieldName { get; set; }
-        public LocaleValue Name { get; set; }
         public Entity Entity { get; set; }
 
         /// <summary>The key of the field's entity.</summary>

@@ -10,6 +10,13 @@ namespace Kingdee.BOS.Core.Metadata
         CopyData = Copy,
         CopyCreate = Copy,
         Push = 2,
-        Draw = 3
+        Draw = 3,
+        CreateBill = 4,
+        CopyBill = 5,
+        CopyAndAddNew = 6,
+        CopyAdd = 7,
+        FromList = 8,
+        Rule = 9,
+        ConvertOpenFormBySelected = 10
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for the host platform: an element of a form's metadata (an entity or a field): its key
-// and its id, which is its key unless the description gives another.
+// Stand-in for the host platform: an element of a form's metadata (an entity or a field): its key,
+// its id, which is its key unless the description gives another, and its caption.
 using System;
 
 namespace Kingdee.BOS.Core.Metadata
@@ -14,5 +14,7 @@ namespace Kingdee.BOS.Core.Metadata
             get { return id ?? Key; }
             set { id = value; }
         }
+
+        public LocaleValue Name { get; set; }
     }
 }

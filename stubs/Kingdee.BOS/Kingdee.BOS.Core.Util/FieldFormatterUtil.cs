@@ -8,7 +8,16 @@ namespace Kingdee.BOS.Core.Util
     {
         public static decimal MathRound(decimal value, BOSEnums.Enu_RoundType roundType, int digits)
         {
-            return Math.Round(value, digits, MidpointRounding.AwayFromZero);
+            decimal scale = (decimal)Math.Pow(10, digits);
+            switch (roundType)
+            {
+                case BOSEnums.Enu_RoundType.Up:
+                    return (value < 0 ? Math.Floor(value * scale) : Math.Ceiling(value * scale)) / scale;
+                case BOSEnums.Enu_RoundType.roundDown:
+                    return Math.Truncate(value * scale) / scale;
+                default:
+                    return Math.Round(value, digits, MidpointRounding.AwayFromZero);
+            }
         }
     }
 }

@@ -203,6 +203,11 @@ namespace Kingdee.BOS.Host
             return GetControl<BarItemControl>(toolbarKey + "." + key);
         }
 
+        public T GetBarItem<T>(string toolbarKey, string key) where T : BarItemControl
+        {
+            return GetControl<T>(toolbarKey + "." + key);
+        }
+
         public void Refresh()
         {
             Record("refresh", PageId);
@@ -375,7 +380,7 @@ namespace Kingdee.BOS.Host
             var bill = PlugIns.OfType<Kingdee.BOS.Core.Bill.PlugIn.AbstractBillPlugIn>().ToList();
             if (bill.Count > 0 && string.Equals(operation, "Save", StringComparison.OrdinalIgnoreCase))
             {
-                var beforeSave = new Kingdee.BOS.Core.Bill.PlugIn.Args.BeforeSaveEventArgs();
+                var beforeSave = new Kingdee.BOS.Core.Bill.PlugIn.Args.BeforeSaveEventArgs(new[] { Model.DataObject });
                 foreach (var p in bill) p.BeforeSave(beforeSave);
                 if (beforeSave.Cancel)
                 {

@@ -7,7 +7,7 @@ using Kingdee.BOS.Orm.Metadata.DataEntity;
 namespace Kingdee.BOS.Orm.DataEntity
 {
     [Serializable]
-    public class DynamicObject
+    public class DynamicObject : IDataRow
     {
         private readonly Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
@@ -49,6 +49,12 @@ namespace Kingdee.BOS.Orm.DataEntity
                 values[propertyName] = value;
                 DataEntityState.SetDirty(true);
             }
+        }
+
+        /// <summary>Whether the entity has the property (a list row: whether the column is shown).</summary>
+        public bool ColumnContains(string propertyName)
+        {
+            return DynamicObjectType.Properties.Contains(propertyName);
         }
 
         /// <summary>Whether a value was set since the entity was read (a new entity is dirty).</summary>
