@@ -5,6 +5,8 @@ using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.DynamicForm.PlugIn;
 using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Business.PlugIn;
+using Kingdee.BOS.Business.PlugIn.Args;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.Metadata.EntityElement;
@@ -253,7 +255,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             this.View.Model.CreateNewEntryRow(entryKey);
 
             Entity taskEntity = this.View.Model.BillBusinessInfo.GetEntity(entryKey);
-            DynamicObject rowData = this.View.Model.GetEntityDataObject(taskEntity);
+            DynamicObjectCollection rowData = this.View.Model.GetEntityDataObject(taskEntity);
 
             // 当前新行数-1即为新行行号
             return this.View.Model.GetEntryRowCount(entryKey) - 1;

@@ -1,6 +1,8 @@
 using Kingdee.BOS;
 using Kingdee.BOS.App;
 using Kingdee.BOS.App.Data;
+using Kingdee.BOS.Business.PlugIn;
+using Kingdee.BOS.Business.PlugIn.Args;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;

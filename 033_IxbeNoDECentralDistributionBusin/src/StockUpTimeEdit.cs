@@ -69,7 +69,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             switch (e.BarItemKey)
             {
                 case "tbSave":
-                    if (!Common.DECommon.CheckCustomBarItemHasPermission(this.View, e.BarItemKey))
+                    if (!IxbeNo.DE.Common.DECommon.CheckCustomBarItemHasPermission(this.View, e.BarItemKey))
                     {
                         View.ShowMessage("您没有“门店备货时长”的“修改”权限！");
                         e.Cancel = true;

@@ -10,6 +10,7 @@ using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.List.PlugIn.Args;
 using Kingdee.BOS;
+using Kingdee.BOS.Business.PlugIn;
 using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.Enums;
 using System.ComponentModel;
@@ -35,7 +36,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 case "tbBatchCreation":
                     // The permission check uses the business object id and permission item as
                     // given. When the check fails, nothing is shown.
-                    var permissonResult = PermissionServiceHelper.FuncPermissionAuth(this.Context, new BOS.Core.Permission.BusinessObject() { Id = "JALMEREN_SCMS_StoreOrderAccount" }, "5f3b867f161204");
+                    var permissonResult = PermissionServiceHelper.FuncPermissionAuth(this.Context, new Kingdee.BOS.Core.Permission.BusinessObject() { Id = "JALMEREN_SCMS_StoreOrderAccount" }, "5f3b867f161204");
                     if (permissonResult.Passed)
                     {
                         DynamicFormShowParameter parameter1 = new DynamicFormShowParameter();

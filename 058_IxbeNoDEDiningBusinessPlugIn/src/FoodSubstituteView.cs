@@ -25,7 +25,6 @@ using IxbeNo.Core.BD.ServiceArgs;
 using IxbeNo.DE.Common;
 using IxbeNo.DE.TALNOVEL.ServiceHelper;
 using IxbeNo.DE.ServiceHelper;
-using IxbeNo.MFG.BusinessCommon;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.Metadata.DataEntity;

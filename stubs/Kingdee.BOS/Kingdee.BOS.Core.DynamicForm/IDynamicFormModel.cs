@@ -19,6 +19,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         object GetValue(string key, int row);
         void SetValue(string key, object value);
         void SetValue(string key, object value, int row);
+        /// <summary>Sets a base data field to the object of the number.</summary>
+        void SetItemValueByNumber(string key, string number, int row);
         void SetItemValueByID(string key, object id, int row);
         /// <summary>Values set between BeginIniti and EndIniti raise no DataChanged.</summary>
         void BeginIniti();

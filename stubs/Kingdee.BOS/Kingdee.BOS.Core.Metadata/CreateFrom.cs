@@ -10,6 +10,8 @@ namespace Kingdee.BOS.Core.Metadata
         CopyData = Copy,
         CopyCreate = Copy,
         Push = 2,
-        Draw = 3
+        Draw = 3,
+        DefaultAddNew = Default,
+        CopyAdd = Copy
     }
 }

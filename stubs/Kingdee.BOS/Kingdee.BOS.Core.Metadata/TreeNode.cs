@@ -18,5 +18,7 @@ namespace Kingdee.BOS.Core.Metadata
         public List<TreeNode> children { get; set; }
         /// <summary>The node's style class (e.g. parentnode).</summary>
         public string cls { get; set; }
+        /// <summary>The node's kind (e.g. leaf).</summary>
+        public string xtype { get; set; }
     }
 }

@@ -205,6 +205,18 @@ namespace Kingdee.BOS.Host
             return many == null ? new[] { value } : many.Cast<object>();
         }
 
+        /// <summary>A base data field set by number: the id of the lookup table's row whose number it is
+        /// (none found: the field is emptied).</summary>
+        public void SetItemValueByNumber(string key, string number, int row)
+        {
+            var field = FieldOf(key) as BaseDataField;
+            LookUpObject look = field == null ? null : field.LookUpObject;
+            if (look == null || string.IsNullOrEmpty(look.TableName)) throw new KDException("Model", key + " is no base data field with a lookup table");
+            string sql = string.Format("SELECT {0} FROM {1} WHERE {2} = @number", look.PkFieldName ?? "FID", look.TableName, look.NumberFieldName);
+            DynamicObject found = DBUtils.ExecuteDynamicObject(Context, sql, null, null, CommandType.Text, new SqlParam("@number", KDDbType.String, number)).FirstOrDefault();
+            SetValue(key, found == null ? null : found[0], row);
+        }
+
         /// <summary>The base data object of the id: Id, and Number and Name (and the row's other columns by
         /// their names) from the lookup table's row when the field names one, with the object's entries. An empty id gives null; an
         /// object is kept.</summary>

@@ -28,7 +28,7 @@ namespace Kingdee.BOS.ServiceHelper.Excel
         }
 
         /// <summary>Adds the data set's tables; the headers (when given) are not written as a row.</summary>
-        public void ExportToFile(DataSet dataSet, List<ExcelField> headers)
+        public void ExportToFile(DataSet dataSet, List<ExcelField> headers = null)
         {
             foreach (DataTable t in dataSet.Tables) tables.Add(t);
         }
@@ -46,6 +46,37 @@ namespace Kingdee.BOS.ServiceHelper.Excel
                 }
             }
             using (var file = File.Create(filePath)) book.Write(file);
+        }
+
+        /// <summary>Reads a sheet (by index) of an Excel file into a table: the last of the first
+        /// titleRowCount rows names the columns, each later row is a row of text cells.</summary>
+        public DataSet ReadFromFileCustom(string filePath, int titleRowCount, int sheetIndex)
+        {
+            IWorkbook book;
+            using (var file = File.OpenRead(filePath)) book = WorkbookFactory.Create(file);
+            ISheet sheet = book.GetSheetAt(sheetIndex);
+            var table = new DataTable(sheet.SheetName);
+            IRow title = titleRowCount > 0 ? sheet.GetRow(titleRowCount - 1) : null;
+            int width = title != null ? title.LastCellNum : 0;
+            for (int r = titleRowCount; r <= sheet.LastRowNum; r++)
+                if (sheet.GetRow(r) != null) width = Math.Max(width, sheet.GetRow(r).LastCellNum);
+            for (int c = 0; c < width; c++)
+            {
+                ICell cell = title == null ? null : title.GetCell(c);
+                string name = cell == null || string.IsNullOrEmpty(cell.ToString()) ? "Column" + (c + 1) : cell.ToString();
+                table.Columns.Add(table.Columns.Contains(name) ? name + "_" + c : name);
+            }
+            for (int r = titleRowCount; r <= sheet.LastRowNum; r++)
+            {
+                IRow row = sheet.GetRow(r);
+                if (row == null) continue;
+                DataRow data = table.NewRow();
+                for (int c = 0; c < width; c++) data[c] = row.GetCell(c) == null ? "" : row.GetCell(c).ToString();
+                table.Rows.Add(data);
+            }
+            var set = new DataSet();
+            set.Tables.Add(table);
+            return set;
         }
     }
 }
