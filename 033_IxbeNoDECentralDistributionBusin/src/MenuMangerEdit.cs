@@ -255,7 +255,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             this.View.Model.CreateNewEntryRow(entryKey);
 
             Entity taskEntity = this.View.Model.BillBusinessInfo.GetEntity(entryKey);
-            DynamicObject rowData = this.View.Model.GetEntityDataObject(taskEntity);
+            DynamicObjectCollection rowData = this.View.Model.GetEntityDataObject(taskEntity);
 
             // 当前新行数-1即为新行行号
             return this.View.Model.GetEntryRowCount(entryKey) - 1;

@@ -13,7 +13,6 @@ using IxbeNo.Core.SCM;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Kingdee.BOS.Orm.Utils;
 using System.ComponentModel;
 using System.Data;
 using Kingdee.BOS.ServiceHelper;
@@ -21,7 +20,6 @@ using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.List.PlugIn.Args;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
 using Kingdee.BOS.ServiceHelper.Excel;
 using Kingdee.BOS.App.Data;
 
@@ -71,7 +69,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             switch (e.BarItemKey)
             {
                 case "tbSave":
-                    if (!Common.DECommon.CheckCustomBarItemHasPermission(this.View, e.BarItemKey))
+                    if (!IxbeNo.DE.Common.DECommon.CheckCustomBarItemHasPermission(this.View, e.BarItemKey))
                     {
                         View.ShowMessage("您没有“门店备货时长”的“修改”权限！");
                         e.Cancel = true;

@@ -14,9 +14,10 @@ namespace Kingdee.BOS.Core.Metadata
         CreateBill = 4,
         CopyBill = 5,
         CopyAndAddNew = 6,
-        CopyAdd = 7,
         FromList = 8,
         Rule = 9,
-        ConvertOpenFormBySelected = 10
+        ConvertOpenFormBySelected = 10,
+        DefaultAddNew = Default,
+        CopyAdd = Copy
     }
 }
