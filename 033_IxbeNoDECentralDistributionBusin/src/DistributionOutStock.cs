@@ -16,6 +16,7 @@ using Kingdee.BOS.Resource;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.Core.Args;
+using IxbeNo.DE.Core.Enums;
 using IxbeNo.DE.Core.PlugIn;
 using IxbeNo.DE.ServiceHelper;
 using System;

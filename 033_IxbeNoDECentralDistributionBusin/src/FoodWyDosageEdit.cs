@@ -147,7 +147,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                         {
                             // The helper moves currentRow by ref, so rowIndex keeps the starting
                             // row for restoring focus afterwards.
-                            CommonServiceHelper.DoDataLookUpSetValueBatch(Context, View, e.FieldKey, "", ref currentRow, e.SelectRows);
+                            IxbeNo.DE.ServiceHelper.CommonServiceHelper.DoDataLookUpSetValueBatch(Context, View, e.FieldKey, "", ref currentRow, e.SelectRows);
                         }
                         finally
                         {
@@ -169,7 +169,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                         try
                         {
                             //循环写入物料相关字段信息
-                            CommonServiceHelper.DoDataLookUpSetValueBatch(Context, View, e.FieldKey, "FDepartmentId", ref currentRow, e.SelectRows);
+                            IxbeNo.DE.ServiceHelper.CommonServiceHelper.DoDataLookUpSetValueBatch(Context, View, e.FieldKey, "FDepartmentId", ref currentRow, e.SelectRows);
                         }
                         finally
                         {

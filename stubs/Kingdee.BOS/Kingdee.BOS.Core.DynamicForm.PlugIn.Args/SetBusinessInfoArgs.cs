@@ -15,5 +15,8 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         }
 
         public FormMetadata FormMetadata { get; set; }
+        /// <summary>The business info the form's model takes, when a plug-in sets one.</summary>
+        public BusinessInfo BusinessInfo { get; set; }
+        public BusinessInfo BillBusinessInfo { get; set; }
     }
 }

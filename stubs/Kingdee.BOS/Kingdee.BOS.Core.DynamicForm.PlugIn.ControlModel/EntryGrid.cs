@@ -68,6 +68,13 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
             CustomProperties["SimplizationColumns"] = "*";
         }
 
+        /// <summary>Builds the grid's columns again from the entity's appearance (kept as
+        /// DynamicList: the entity's key).</summary>
+        public void CreateDyanmicList(Kingdee.BOS.Core.Metadata.ControlElement.EntityAppearance appearance)
+        {
+            CustomProperties["DynamicList"] = appearance == null ? null : appearance.Key;
+        }
+
         /// <summary>Cells' background colours in one column (row, colour).</summary>
         public void SetCellsBackcolor(string fieldKey, List<KeyValuePair<int, string>> rowColors)
         {

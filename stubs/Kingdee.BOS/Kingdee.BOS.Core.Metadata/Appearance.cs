@@ -1,4 +1,5 @@
-// Stand-in for the host platform: how a control of a form's layout looks; its key names it.
+// Stand-in for the host platform: how a control of a form's layout looks; its key names it,
+// its caption titles it.
 using System;
 
 namespace Kingdee.BOS.Core.Metadata
@@ -11,5 +12,6 @@ namespace Kingdee.BOS.Core.Metadata
         public int Visible { get; set; } = -1;
         /// <summary>Where the control is locked: flags, one a status (2: edit).</summary>
         public int Locked { get; set; }
+        public LocaleValue Caption { get; set; }
     }
 }

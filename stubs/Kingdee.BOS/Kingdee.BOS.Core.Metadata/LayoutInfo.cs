@@ -24,6 +24,14 @@ namespace Kingdee.BOS.Core.Metadata
             return new Kingdee.BOS.Core.Metadata.ControlElement.FieldAppearance { Key = field.Key, EntityKey = field.Entity == null ? null : field.Entity.Key, Field = field };
         }
 
+        /// <summary>The appearance of the form's entity of the key; null when there is none.</summary>
+        public Kingdee.BOS.Core.Metadata.ControlElement.EntityAppearance GetEntityAppearance(string key)
+        {
+            var entity = BusinessInfo == null ? null : BusinessInfo.GetEntity(key);
+            if (entity == null) return null;
+            return new Kingdee.BOS.Core.Metadata.ControlElement.EntityAppearance { Key = entity.Key, Entity = entity };
+        }
+
         public FormAppearance GetFormAppearance()
         {
             return appearance;

@@ -8,6 +8,14 @@ namespace Kingdee.BOS.JSON
     [Serializable]
     public class JSONArray : List<object>
     {
+        public JSONArray() { }
+
+        /// <summary>The array of a JSON text (as Parse reads it).</summary>
+        public JSONArray(string json)
+        {
+            AddRange(Parse(json));
+        }
+
         public string ToJSONString()
         {
             return JsonConvert.SerializeObject(this);

@@ -38,6 +38,12 @@ namespace Kingdee.BOS.Util
             return i < 0 ? value : value.Substring(0, i) + newValue + value.Substring(i + oldValue.Length);
         }
 
+        /// <summary>string.Format with the string as the format.</summary>
+        public static string FormatWith(this string format, params object[] args)
+        {
+            return string.Format(format, args);
+        }
+
         public static bool EqualsIgnoreCase(this string value, string other)
         {
             return string.Equals(value, other, StringComparison.OrdinalIgnoreCase);
