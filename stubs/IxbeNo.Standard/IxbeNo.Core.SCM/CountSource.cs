@@ -5,7 +5,6 @@ namespace IxbeNo.Core.SCM
     public static class CountSource
     {
         public const string COUNTSCHEME = "1";
-
         public const string CYCLECOUNTPLAN = "2";
     }
 }

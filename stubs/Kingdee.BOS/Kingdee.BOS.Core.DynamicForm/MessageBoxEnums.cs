@@ -18,6 +18,7 @@ namespace Kingdee.BOS.Core.DynamicForm
     public enum MessageBoxOptions
     {
         OK = 0,
+        Ok = OK,
         OKCancel = 1,
         YesNoCancel = 3,
         YesNo = 4
@@ -43,6 +44,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         Modal = 6,
         InContainer = 7,
         Embedded = 8,
-        EmbedIntoControl = 9
+        EmbedIntoControl = 9,
+        NewWindow = 10
     }
 }
