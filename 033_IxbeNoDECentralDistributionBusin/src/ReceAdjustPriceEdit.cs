@@ -20,6 +20,7 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
 
 using Kingdee.BOS.ServiceHelper;
+using IxbeNo.SCM.Purchase.Business.PlugIn;
 using Kingdee.BOS.App.Data;
 using IxbeNo.DE.Business.PlugIn;
 using Newtonsoft.Json;

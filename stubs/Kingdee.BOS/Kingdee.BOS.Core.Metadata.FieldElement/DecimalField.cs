@@ -1,4 +1,4 @@
-// Stand-in for the host platform: a decimal field of a bill.
+// Stand-in for the host platform: a decimal field of a bill, with its decimal places.
 using System;
 
 namespace Kingdee.BOS.Core.Metadata.FieldElement
@@ -6,5 +6,6 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
     [Serializable]
     public class DecimalField : Field
     {
+        public int FieldScale { get; set; }
     }
 }

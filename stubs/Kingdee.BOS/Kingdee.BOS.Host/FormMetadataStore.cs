@@ -1,7 +1,7 @@
 // Stand-in for the host platform: where the host keeps form metadata. The stand-in reads a plain
 // form description, METADATAPATH/FORMID.json:
 // {"Id","Name","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","PropertyName","Fields":[{"Key","FieldName","PropertyName",
-//   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"LookUpObjectId","LookUpTable","LookUpPk","Multi":bool,"MainOrg":bool,"DefValue",
+//   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"Scale" (a decimal's places, default 10),"LookUpObjectId","LookUpTable","LookUpPk","Multi":bool,"MainOrg":bool,"DefValue",
 //   "LookUpEntries":[{"Property","Sql"}],"Items":[{"Value","Caption"}]}]}],
 //  "LinkEntities":[{"PlugIns":["CLASS"]}],"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP"}}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
 // the first entity is the header. A field with LookUpObjectId is a base data field, holding its object and
@@ -13,6 +13,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.BarElement;
@@ -37,6 +38,12 @@ namespace Kingdee.BOS.Host
                 List<Kingdee.BOS.Core.Metadata.ConvertElement.ConvertRuleElement> rules;
                 return convertRules.TryGetValue(sourceFormId ?? string.Empty, out rules) ? rules.ToArray() : new Kingdee.BOS.Core.Metadata.ConvertElement.ConvertRuleElement[0];
             }
+        }
+
+        /// <summary>The entity of a described form (among those read) whose rows have the type; null when none.</summary>
+        public static Entity EntityOf(DynamicObjectType type)
+        {
+            lock (cache) return cache.Values.SelectMany(m => m.BusinessInfo.Entrys).FirstOrDefault(e => e.DynamicObjectType == type);
         }
 
         public static void Register(FormMetadata meta)
@@ -85,7 +92,7 @@ namespace Kingdee.BOS.Host
                     string lookUp = (string)f["LookUpObjectId"];
                     bool multi = (bool?)f["Multi"] ?? false;
                     bool mainOrg = (bool?)f["MainOrg"] ?? false;
-                    Field field = f["Items"] != null ? new ComboField() : lookUp == null ? new Field() : multi ? new MulBaseDataField() : mainOrg ? new OrgField() : new BaseDataField();
+                    Field field = f["Items"] != null ? new ComboField() : lookUp == null ? ((string)f["Type"] == "decimal" ? new DecimalField { FieldScale = (int?)f["Scale"] ?? 10 } : new Field()) : multi ? new MulBaseDataField() : mainOrg ? new OrgField() : new BaseDataField();
                     if (field is OrgField) meta.BusinessInfo.MainOrgField = (OrgField)field;
                     var baseData = field as BaseDataField;
                     if (baseData != null)

@@ -222,6 +222,11 @@ namespace Kingdee.BOS.Host
         /// object is kept.</summary>
         private DynamicObject BaseDataObject(BaseDataField field, object id)
         {
+            return BaseDataObject(Context, field, id);
+        }
+
+        internal static DynamicObject BaseDataObject(Context Context, BaseDataField field, object id)
+        {
             if (id is DynamicObject || id == null || id.ToString().Length == 0) return id as DynamicObject;
             long n;
             if (id is string && long.TryParse((string)id, out n)) id = n;

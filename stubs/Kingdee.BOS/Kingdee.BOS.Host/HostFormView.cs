@@ -404,6 +404,7 @@ namespace Kingdee.BOS.Host
             {
                 c = (Control)Activator.CreateInstance(typeof(T), key);
                 if (c is EntryGrid) ((EntryGrid)c).Model = HostModel;
+                if (c is DecimalFieldEditor) ((DecimalFieldEditor)c).ControlAppearance.Field = BusinessInfo.GetField(key) as DecimalField;
                 controls[key] = c;
             }
             return (T)c;

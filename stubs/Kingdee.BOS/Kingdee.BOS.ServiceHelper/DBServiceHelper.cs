@@ -25,6 +25,21 @@ namespace Kingdee.BOS.ServiceHelper
             return DBUtils.ExecuteDynamicObject(ctx, strSQL, dynamicObjectType, propertyMap, cmdtype, parameters);
         }
 
+        /// <summary>Puts into each row the base data objects of its base data fields whose ids (PROPERTY_Id) it
+        /// holds, as the described form whose entity has the rows' type reads them.</summary>
+        public static void LoadReferenceObject(Context ctx, Kingdee.BOS.Orm.DataEntity.DynamicObject[] dataObjects, Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType dt, bool isRecursive)
+        {
+            var entity = Kingdee.BOS.Host.FormMetadataStore.EntityOf(dt);
+            if (entity == null) throw new KDException("DBServiceHelper", "no described form has rows of " + dt.Name);
+            foreach (var field in entity.Fields.OfType<Kingdee.BOS.Core.Metadata.FieldElement.BaseDataField>().Where(f => !(f is Kingdee.BOS.Core.Metadata.FieldElement.MulBaseDataField)))
+            {
+                foreach (var o in dataObjects.Where(o => o.DynamicObjectType.Properties.Contains(field.PropertyName + "_Id")))
+                {
+                    o[field.PropertyName] = Kingdee.BOS.Host.HostFormModel.BaseDataObject(ctx, field, o[field.PropertyName + "_Id"]);
+                }
+            }
+        }
+
         public static DataSet ExecuteDataSet(Context ctx, string sql)
         {
             return DBUtils.ExecuteDataSet(ctx, sql);
