@@ -12,6 +12,12 @@ namespace Kingdee.BOS.Core.Metadata
         Push = 2,
         Draw = 3,
         DefaultAddNew = Default,
-        CopyAdd = Copy
+        CreateBill = 4,
+        CopyBill = 5,
+        CopyAndAddNew = 6,
+        CopyAdd = 7,
+        FromList = 8,
+        Rule = 9,
+        ConvertOpenFormBySelected = 10
     }
 }
