@@ -4,9 +4,8 @@ using Kingdee.BOS.Core.DynamicForm;
 
 namespace Kingdee.BOS.Core.List
 {
-    public interface IListView : IDynamicFormView
+    public interface IListView : IAbstractListView
     {
-        ListSelectedRowCollection SelectedRowsInfo { get; }
         Kingdee.BOS.Core.Metadata.LayoutInfo BillLayoutInfo { get; }
     ListSelectedRowCollection CanDealWithRows { get; }
     ListSelectedRow CurrentSelectedRowInfo { get; }
@@ -14,5 +13,7 @@ namespace Kingdee.BOS.Core.List
     void Refresh();
     /// <summary>Reads the list's rows again with its current filter.</summary>
     void RefreshByFilter();
+    /// <summary>Clicks a main bar item as the user would.</summary>
+    void MainBarItemClick(string key);
     }
 }
