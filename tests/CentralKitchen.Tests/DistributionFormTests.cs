@@ -1,10 +1,11 @@
 using System;
+using System.Collections.Generic;
 using Kingdee.BOS.Host;
 using Xunit;
 
 namespace CentralKitchen.Tests
 {
-    /// <summary>033's dynamic forms: the shops' stock-up times and the console menu manager.</summary>
+    /// <summary>033's forms: the shops' stock-up times, the order account setting and the console menu manager.</summary>
     public class DistributionFormTests
     {
         private const string Asm = "IxbeNo.DE.CentralDistribution.Business.PlugIn";
@@ -39,6 +40,22 @@ namespace CentralKitchen.Tests
             // The save's staging table statement is written for SQL Server; the form reports it.
             Assert.DoesNotContain(view.Records, r => r.StartsWith("operate result"));
             Assert.Contains(view.Records, r => r.StartsWith("error: 保存失败，原因："));
+        }
+
+        [Fact]
+        public void OrderSettingOffersTheDepartmentsSetUpForTheRowsShopOnly()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "store_order_setting.sql");
+            var rows = new[] { new KeyValuePair<string, string>("FEntity", "ApplyOrgId=1"), new KeyValuePair<string, string>("FEntity", "ApplyOrgId=3") };
+            HostFormView view = host.OpenForm("DE_StoreOrderSetting", new[] { Asm + ".StoreOrderSettingEdit, " + Asm }, entryRows: rows);
+
+            host.SelectF7(view, "FApplyDepId", 0);
+            host.SelectF7(view, "FApplyDepId", 1);
+
+            Assert.Contains("F7 list: BD_Department filter:  FDEPTID in (11,12) ", view.Records);
+            // A shop with no departments set up can choose none.
+            Assert.Contains("F7 list: BD_Department filter:  1<>1 ", view.Records);
         }
 
         [Fact]
