@@ -4,6 +4,9 @@ namespace Kingdee.BOS.Core.DependencyRules
     public enum RaiseEventType
     {
         FieldChanged = 0,
-        ValueChanged = 1
+        /// <summary>Any field of the entity changed.</summary>
+        EntityChanged = 1,
+        /// <summary>One of the rule's fields changed.</summary>
+        ValueChanged = 2
     }
 }
