@@ -6,7 +6,7 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn
 {
     public static class WizardFormPageUpDownEnum
     {
-        public const UpDownEnum Previous = UpDownEnum.Previous;
-        public const UpDownEnum Next = UpDownEnum.Next;
+        public static readonly UpDownEnum Previous = UpDownEnum.Previous;
+        public static readonly UpDownEnum Next = UpDownEnum.Next;
     }
 }
