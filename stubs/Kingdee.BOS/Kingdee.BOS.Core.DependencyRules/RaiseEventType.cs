@@ -5,6 +5,8 @@ namespace Kingdee.BOS.Core.DependencyRules
     {
         FieldChanged = 0,
         /// <summary>Any field of the entity changed.</summary>
-        EntityChanged = 1
+        EntityChanged = 1,
+        /// <summary>One of the rule's fields changed.</summary>
+        ValueChanged = 2
     }
 }

@@ -12,6 +12,14 @@ namespace Kingdee.BOS.Core.Metadata
         Push = 2,
         /// <summary>Made by converting another bill.</summary>
         Turnover = Push,
-        Draw = 3
+        Draw = 3,
+        DefaultAddNew = Default,
+        CreateBill = 4,
+        CopyBill = 5,
+        CopyAndAddNew = 6,
+        CopyAdd = 7,
+        FromList = 8,
+        Rule = 9,
+        ConvertOpenFormBySelected = 10
     }
 }

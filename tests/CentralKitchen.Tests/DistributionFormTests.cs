@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using Kingdee.BOS.Host;
+using Xunit;
+
+namespace CentralKitchen.Tests
+{
+    /// <summary>033's forms: the shops' stock-up times, the order account setting and the console menu manager.</summary>
+    public class DistributionFormTests
+    {
+        private const string Asm = "IxbeNo.DE.CentralDistribution.Business.PlugIn";
+
+        [Fact]
+        public void StockUpTimesShowEveryShopsRowAndTheSaveListsEachBadRow()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "stock_up_time.sql");
+            HostFormView view = host.OpenForm("TALNOVEL_StockUpTime", new[] { Asm + ".StockUpTimeEdit, " + Asm });
+            Assert.Equal(3, view.Model.GetEntryRowCount("FEntity"));
+            Assert.Equal(12, Convert.ToInt32(view.Model.GetValue("FStockUpTime", 0)));
+
+            host.ClickBarItem(view, "tbSave");
+
+            Assert.Contains("operate result: failed 序号3行与序号1行有重复的记录，重复的字段：组织编码！", view.Records);
+            Assert.Contains("operate result: failed 序号2行，备货时长字段必须大于0！", view.Records);
+            Assert.DoesNotContain(view.Records, r => r.Contains("保存"));
+        }
+
+        [Fact]
+        public void StockUpTimesWithoutBadRowsGoOnToTheSave()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "stock_up_time.sql");
+            HostFormView view = host.OpenForm("TALNOVEL_StockUpTime", new[] { Asm + ".StockUpTimeEdit, " + Asm });
+            host.DeleteEntryRow(view, "FEntity", 2);
+            host.ChangeField(view, "FStockUpTime", "4", 1);
+
+            host.ClickBarItem(view, "tbSave");
+
+            // The save's staging table statement is written for SQL Server; the form reports it.
+            Assert.DoesNotContain(view.Records, r => r.StartsWith("operate result"));
+            Assert.Contains(view.Records, r => r.StartsWith("error: 保存失败，原因："));
+        }
+
+        [Fact]
+        public void OrderSettingOffersTheDepartmentsSetUpForTheRowsShopOnly()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "store_order_setting.sql");
+            var rows = new[] { new KeyValuePair<string, string>("FEntity", "ApplyOrgId=1"), new KeyValuePair<string, string>("FEntity", "ApplyOrgId=3") };
+            HostFormView view = host.OpenForm("DE_StoreOrderSetting", new[] { Asm + ".StoreOrderSettingEdit, " + Asm }, entryRows: rows);
+
+            host.SelectF7(view, "FApplyDepId", 0);
+            host.SelectF7(view, "FApplyDepId", 1);
+
+            Assert.Contains("F7 list: BD_Department filter:  FDEPTID in (11,12) ", view.Records);
+            // A shop with no departments set up can choose none.
+            Assert.Contains("F7 list: BD_Department filter:  1<>1 ", view.Records);
+        }
+
+        [Fact]
+        public void MenuManagerFollowsTheClickedRowsDownToTheObjects()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "menu_manager.sql");
+            HostFormView view = host.OpenForm("DE_MenuManger", new[] { Asm + ".MenuMangerEdit, " + Asm });
+            Assert.Equal(2, view.Model.GetEntryRowCount("FTopClassEntity"));
+            Assert.Equal("Purchase", view.Model.GetValue("FSubSystemName", 0));
+            Assert.Equal("Purchase order", view.Model.GetValue("FObjectName", 0));
+
+            host.ClickEntryRow(view, "FSubSystemEntity", 1);
+            Assert.Equal("Receipts", view.Model.GetValue("FSubFuncName", 0));
+            // The objects stay those of the function chosen first until a function row is clicked.
+            Assert.Equal("Purchase order", view.Model.GetValue("FObjectName", 0));
+
+            host.ClickEntryRow(view, "FSubFuncEntity", 1);
+            Assert.Equal(2, view.Model.GetEntryRowCount("FEntity"));
+            Assert.Equal("Transfer out", view.Model.GetValue("FObjectName", 1));
+        }
+    }
+}
