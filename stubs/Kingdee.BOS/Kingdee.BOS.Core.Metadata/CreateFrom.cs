@@ -13,13 +13,13 @@ namespace Kingdee.BOS.Core.Metadata
         /// <summary>Made by converting another bill.</summary>
         Turnover = Push,
         Draw = 3,
-        DefaultAddNew = Default,
         CreateBill = 4,
         CopyBill = 5,
         CopyAndAddNew = 6,
-        CopyAdd = 7,
         FromList = 8,
         Rule = 9,
-        ConvertOpenFormBySelected = 10
+        ConvertOpenFormBySelected = 10,
+        DefaultAddNew = Default,
+        CopyAdd = Copy
     }
 }
