@@ -163,7 +163,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
 
 
                 //取价目表ID
-                long priceListId = PriceServiceHelper.GetPriceList(ctx, useOrgID, FRecOrgID, applyDate, 1).FirstOrDefault();
+                long priceListId = IxbeNo.DE.ServiceHelper.PriceServiceHelper.GetPriceList(ctx, useOrgID, FRecOrgID, applyDate, 1).FirstOrDefault();
                 DynamicObject priceList = CommonServiceHelper.GetDynamicObjectValue(ctx, "FCDPriceListId", priceListId.ToString(), info);
                 if (priceList != null)
                 {
@@ -172,7 +172,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                 }
                 // The id is set even when the price list object was not found.
                 financeRow["CDPriceListId_id"] = priceListId;
-                financeRow["CDAddtionListId_Id"] = PriceServiceHelper.GetAddtionList(ctx, useOrgID, FRecOrgID, applyDate, 1).FirstOrDefault();
+                financeRow["CDAddtionListId_Id"] = IxbeNo.DE.ServiceHelper.PriceServiceHelper.GetAddtionList(ctx, useOrgID, FRecOrgID, applyDate, 1).FirstOrDefault();
                 financeRow["IsPriceExcludeTax"] = 1;//见价不见税
                 finEntity.Add(financeRow);
 

@@ -445,7 +445,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
             }
             int detailRowIndex = 0;
             //获取附加费列表，并设置附加费率和价格
-            List<AddtionResult> results = PriceServiceHelper.GetAddtionListArray(cxt, addtionArgs);
+            List<AddtionResult> results = IxbeNo.DE.ServiceHelper.PriceServiceHelper.GetAddtionListArray(cxt, addtionArgs);
             foreach (AddtionResult result in results)
             {
                 detailRowIndex = result.Row;

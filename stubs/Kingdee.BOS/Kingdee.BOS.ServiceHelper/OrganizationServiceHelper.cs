@@ -22,7 +22,7 @@ namespace Kingdee.BOS.ServiceHelper
         }
 
         /// <summary>The same by ids; the last flag (default relations only) is not told apart.</summary>
-        public static object[] GetOrgByBizRelationship(Context ctx, long orgId, long bizRelationTypeId, bool isPositive, bool isDefault)
+        public static object[] GetOrgByBizRelationship(Context ctx, long orgId, long bizRelationTypeId, bool isPositive, bool isDefault = false)
         {
             return GetOrgByBizRelationship(ctx, orgId.ToString(), bizRelationTypeId.ToString(), isPositive);
         }
