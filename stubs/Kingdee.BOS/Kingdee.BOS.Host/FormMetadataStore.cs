@@ -85,7 +85,7 @@ namespace Kingdee.BOS.Host
                     string lookUp = (string)f["LookUpObjectId"];
                     bool multi = (bool?)f["Multi"] ?? false;
                     bool mainOrg = (bool?)f["MainOrg"] ?? false;
-                    Field field = f["Items"] != null ? new ComboField() : lookUp == null ? new Field() : multi ? new MulBaseDataField() : mainOrg ? new OrgField() : new BaseDataField();
+                    Field field = f["Items"] != null ? new ComboField() : lookUp == null ? (TypeOf((string)f["Type"]) == typeof(string) ? new TextField() : new Field()) : multi ? new MulBaseDataField() : mainOrg ? new OrgField() : new BaseDataField();
                     if (field is OrgField) meta.BusinessInfo.MainOrgField = (OrgField)field;
                     var baseData = field as BaseDataField;
                     if (baseData != null)

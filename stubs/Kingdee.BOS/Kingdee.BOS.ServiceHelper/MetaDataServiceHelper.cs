@@ -36,6 +36,12 @@ namespace Kingdee.BOS.ServiceHelper
             return result;
         }
 
+        /// <summary>Keeps the changed metadata as the form's: later loads of the form get it.</summary>
+        public static void Save(Context ctx, FormMetadata meta)
+        {
+            FormMetadataStore.Register(meta);
+        }
+
         public static FormMetadata GetFormMetaData(Context ctx, string formId)
         {
             return Load(ctx, formId);
