@@ -20,6 +20,9 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
+using IxbeNo.Core.MFG;
+using IxbeNo.Core.MFG.EntityHelper;
+using IxbeNo.Core.MFG.Utils;
 using IxbeNo.DE.TALNOVEL.ServiceHelper;
 
 

@@ -7,6 +7,7 @@ using Kingdee.BOS.Core.CommonFilter.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
+using IxbeNo.Core.MFG.Utils;
 using Kingdee.BOS.Core.CommonFilter;
 
 namespace IxbeNo.DE.Dining.Business.PlugIn

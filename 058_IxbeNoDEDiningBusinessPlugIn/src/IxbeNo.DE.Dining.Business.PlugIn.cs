@@ -12,6 +12,8 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
+using IxbeNo.Core.MFG.EntityHelper;
+using IxbeNo.Core.MFG.Utils;
 using IxbeNo.DE.Core.TALNOVEL;
 using IxbeNo.DE.TALNOVEL.ServiceHelper;
 

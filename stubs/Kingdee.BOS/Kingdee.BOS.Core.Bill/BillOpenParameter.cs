@@ -13,5 +13,7 @@ namespace Kingdee.BOS.Core.Bill
         public string GroupId { get; set; }
         /// <summary>The parent bill's id, for a child bill.</summary>
         public long ParentId { get; set; }
+        /// <summary>The ids of the list the bill was opened from.</summary>
+        public IDList IdList { get; set; }
     }
 }

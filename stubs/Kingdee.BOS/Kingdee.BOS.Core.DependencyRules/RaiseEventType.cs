@@ -3,6 +3,8 @@ namespace Kingdee.BOS.Core.DependencyRules
 {
     public enum RaiseEventType
     {
-        FieldChanged = 0
+        FieldChanged = 0,
+        /// <summary>A value's change (the stand-in runs such rules as FieldChanged ones).</summary>
+        OnPropertyChanged = FieldChanged
     }
 }

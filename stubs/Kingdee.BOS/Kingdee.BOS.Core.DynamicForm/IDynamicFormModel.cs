@@ -43,6 +43,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         void InsertEntryRow(string entryKey, int row);
         DynamicObjectCollection GetEntityDataObject(Entity entity);
         DynamicObject GetEntityDataObject(Entity entity, int row);
+        int GetRowIndex(Entity entity, DynamicObject row);
         string SubSytemId { get; }
         DynamicFormOpenParameter OpenParameter { get; }
         /// <summary>The id of the group tree element the list is grouped by.</summary>

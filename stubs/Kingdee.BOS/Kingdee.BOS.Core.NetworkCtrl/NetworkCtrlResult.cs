@@ -8,6 +8,8 @@ namespace Kingdee.BOS.Core.NetworkCtrl
     {
         public bool StartSuccess { get; set; }
         public string RecordId { get; set; }
+        /// <summary>The id of the business object locked.</summary>
+        public string InterID { get; set; }
         public string Message { get; set; }
     }
 }

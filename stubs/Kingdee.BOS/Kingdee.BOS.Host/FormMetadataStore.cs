@@ -13,6 +13,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.BarElement;
@@ -42,6 +43,12 @@ namespace Kingdee.BOS.Host
         public static void Register(FormMetadata meta)
         {
             lock (cache) cache[meta.Id] = meta;
+        }
+
+        /// <summary>The form metadata loaded so far whose entity has this data type (null: none).</summary>
+        public static FormMetadata OfEntityType(DynamicObjectType type)
+        {
+            lock (cache) return cache.Values.FirstOrDefault(m => m.BusinessInfo.Entrys.Any(e => e.DynamicObjectType == type));
         }
 
         /// <summary>The form's metadata, or null when the host has no description of it.</summary>

@@ -17,7 +17,7 @@ using Kingdee.BOS.Orm.Metadata.DataEntity;
 
 namespace Kingdee.BOS.Host
 {
-    public class HostFormModel : DynamicFormModel, IDynamicFormModel, Kingdee.BOS.Core.Bill.IBillModel, Kingdee.BOS.Core.Report.ISysReportModel
+    public class HostFormModel : DynamicFormModel, IDynamicFormModel, Kingdee.BOS.Core.Bill.IBillModel, Kingdee.BOS.Core.Report.ISysReportModel, Kingdee.BOS.Core.CommonFilter.ICommonFilterModelService
     {
         private readonly Dictionary<string, int> currentRows = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 
@@ -37,6 +37,8 @@ namespace Kingdee.BOS.Host
         public string SubSytemId { get; set; }
         public DynamicFormOpenParameter OpenParameter { get; set; }
         public string CurrGroupId { get; set; }
+        /// <summary>The form a filter form's model filters (a filter form's).</summary>
+        public string FormId { get; set; }
         /// <summary>The filter of the group chosen in a list's tree.</summary>
         public object TreeViewFilterParameter { get; private set; } = new Kingdee.BOS.Core.List.TreeViewFilterParameter();
         public bool DataChanged { get; set; }
@@ -369,6 +371,12 @@ namespace Kingdee.BOS.Host
         {
             var rows = GetEntityDataObject(entity);
             return row >= 0 && row < rows.Count ? rows[row] : null;
+        }
+
+        /// <summary>The row's index in its entry (-1 when the entry does not hold it).</summary>
+        public int GetRowIndex(Entity entity, DynamicObject row)
+        {
+            return GetEntityDataObject(entity).IndexOf(row);
         }
 
         public T GetService<T>()

@@ -56,7 +56,7 @@ namespace Kingdee.BOS.Host
                 new SqlParam("@ctrl", KDDbType.String, obj.Id), new SqlParam("@inter", KDDbType.String, para.InterID));
             if (taken > 0)
             {
-                return new NetworkCtrlResult { StartSuccess = false, Message = string.Format("{0} {1} is in use", para.BillName, para.OperationName) };
+                return new NetworkCtrlResult { StartSuccess = false, InterID = para.InterID, Message = string.Format("{0} {1} is in use", para.BillName, para.OperationName) };
             }
             string id = Guid.NewGuid().ToString();
             DBUtils.Execute(ctx, "INSERT INTO T_BAS_NETWORKCTRLRECORDS (FID, FNETCTRLID, FUSERID, FINTERID, FDETAILFUNCID, FTIME) VALUES (@id, @ctrl, @user, @inter, @func, NOW())",
@@ -68,7 +68,7 @@ namespace Kingdee.BOS.Host
                     new SqlParam("@inter", KDDbType.String, para.InterID),
                     new SqlParam("@func", KDDbType.String, para.FuncDeatilID),
                 });
-            return new NetworkCtrlResult { StartSuccess = true, RecordId = id };
+            return new NetworkCtrlResult { StartSuccess = true, RecordId = id, InterID = para.InterID };
         }
 
         /// <summary>Releases the lock a BeginNetCtrl took (its record row).</summary>

@@ -25,6 +25,25 @@ namespace Kingdee.BOS.ServiceHelper
             return DBUtils.ExecuteDynamicObject(ctx, strSQL, dynamicObjectType, propertyMap, cmdtype, parameters);
         }
 
+        /// <summary>Fills the base data objects of rows that hold only their ids (PROPERTY_Id), for the
+        /// base data fields of the entity of that data type (in the forms the host has loaded).</summary>
+        public static void LoadReferenceObject(Context ctx, Kingdee.BOS.Orm.DataEntity.DynamicObject[] dataObjects, Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType type, bool isRecursion)
+        {
+            var meta = Kingdee.BOS.Host.FormMetadataStore.OfEntityType(type);
+            if (meta == null) return;
+            var model = new Kingdee.BOS.Host.HostFormModel(ctx, meta.BusinessInfo);
+            var fields = meta.BusinessInfo.Entrys.First(e => e.DynamicObjectType == type).Fields.OfType<Kingdee.BOS.Core.Metadata.FieldElement.BaseDataField>()
+                .Where(f => !(f is Kingdee.BOS.Core.Metadata.FieldElement.MulBaseDataField)).ToList();
+            foreach (var row in dataObjects)
+            {
+                foreach (var f in fields)
+                {
+                    if (row[f.PropertyName] is Kingdee.BOS.Orm.DataEntity.DynamicObject) continue;
+                    model.Put(row, f, f.PropertyName, row[f.PropertyName + "_Id"]);
+                }
+            }
+        }
+
         public static DataSet ExecuteDataSet(Context ctx, string sql)
         {
             return DBUtils.ExecuteDataSet(ctx, sql);

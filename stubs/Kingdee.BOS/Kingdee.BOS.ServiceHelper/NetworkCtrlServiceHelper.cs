@@ -65,6 +65,17 @@ namespace Kingdee.BOS.ServiceHelper
         {
         }
 
+        public static System.Collections.Generic.List<NetworkCtrlObject> GetNetCtrlList(Context ctx, string filter)
+        {
+            return Kingdee.BOS.App.ServiceHelper.GetService<INetworkCtrlService>().GetNetCtrlList(ctx, filter).ToList();
+        }
+
+        /// <summary>Takes a lock for each business object of the list, one result each.</summary>
+        public static System.Collections.Generic.List<NetworkCtrlResult> BatchBeginNetCtrl(Context ctx, NetworkCtrlObject ctrl, System.Collections.Generic.List<NetWorkRunTimeParam> paras, bool isOnlyRead)
+        {
+            return paras.Select(p => BeginNetCtrl(ctx, ctrl, p)).ToList();
+        }
+
         /// <summary>Releases every lock of the list (none when it is null).</summary>
         public static void BatchCommitNetCtrl(Context ctx, System.Collections.Generic.List<NetworkCtrlResult> results)
         {
