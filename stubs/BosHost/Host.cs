@@ -364,6 +364,14 @@ namespace BosHost
             return true;
         }
 
+        /// <summary>A click on an entry row (the row becomes the current one): EntityRowClick.</summary>
+        public void ClickEntryRow(HostFormView view, string entryKey, int row)
+        {
+            view.HostModel.SetEntryCurrentRowIndex(entryKey, row);
+            var e = new EntityRowClickEventArgs(entryKey, row);
+            foreach (var p in view.PlugIns) p.EntityRowClick(e);
+        }
+
         /// <summary>A double click on an entry row (the row becomes the current one): EntityRowDoubleClick.</summary>
         public void DoubleClickEntryRow(HostFormView view, string entryKey, int row)
         {

@@ -5,7 +5,7 @@
 //                     [--pk VALUE] [--param KEY=VALUE] [--entry ENTRYKEY:PROPERTY=VALUE;...] [--parent FORMID]
 //                     then, in order: [--set KEY=VALUE[@ROW]] [--f7 KEY[=ID][@ROW]] [--number KEY=NUMBER[@ROW]]
 //                     [--filterf7 KEY] [--button KEY] [--baritem KEY] [--entrybaritem KEY] [--treenode KEY=NODEID]
-//                     [--newrow ENTRY] [--deleterow ENTRY@ROW] [--rowdblclick ENTRY@ROW] [--cellclick KEY@ROW]
+//                     [--newrow ENTRY] [--deleterow ENTRY@ROW] [--rowclick ENTRY@ROW] [--rowdblclick ENTRY@ROW] [--cellclick KEY@ROW]
 //                     [--select PK] [--listdblclick PK] [--formop OPERATION] [--close]
 //   BosHost operation --form FORMID --op OPERATION --service "Ns.Class, Asm" [--validator "Ns.Class, Asm"]
 //                     [--pk VALUE ...] [--row "KEY=VALUE;KEY=VALUE" ...]
@@ -124,6 +124,7 @@ namespace BosHost
                         case "treenode": host.ClickTreeNode(view, kv.Key, kv.Value); break;
                         case "newrow": host.NewEntryRow(view, o.Value); break;
                         case "deleterow": host.DeleteEntryRow(view, key, row); break;
+                        case "rowclick": host.ClickEntryRow(view, key, row); break;
                         case "rowdblclick": host.DoubleClickEntryRow(view, key, row); break;
                         case "cellclick": host.ClickEntryButtonCell(view, key, row); break;
                         case "select": host.SelectListRow(view, o.Value); break;

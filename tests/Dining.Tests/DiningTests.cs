@@ -101,5 +101,36 @@ namespace Dining.Tests
             Assert.Equal(enabled, result.IsSuccess);
             if (!enabled) Assert.Equal("时段设置与【SD01】【午市】重叠，请重新设置时段！", result.ValidationErrors.Single().Message);
         }
+
+        [Fact]
+        public void FeastLooksUpDishesNotYetOnItsRowsAndReplacementsOtherThanTheClickedDish()
+        {
+            var host = TestHost.New();
+            HostFormView view = host.OpenForm("POS_Feast", new[] { TestHost.PlugIn("POSFeastEdit") });
+            host.SelectF7(view, "FFOOD", host.NewEntryRow(view, "FENTITY"), "1001");
+            host.SelectF7(view, "FFOOD", host.NewEntryRow(view, "FENTITY"), "1002");
+            host.SelectF7(view, "FFOOD", 1);
+            Assert.Equal("F7 list: POS_Food filter:  FDOCUMENTSTATUS='C' and FoodID NOT IN (1001)", view.Records.Last());
+
+            // The clicked row's dish is the one replacements are chosen for: it and the replacements
+            // already chosen are left out.
+            host.ClickEntryRow(view, "FENTITY", 0);
+            host.SelectF7(view, "FCHANGEFOOD", host.NewEntryRow(view, "FSubEntity"), "2001");
+            host.SelectF7(view, "FCHANGEFOOD", host.NewEntryRow(view, "FSubEntity"));
+            Assert.Equal("F7 list: POS_Food filter:  FDOCUMENTSTATUS='C' and FoodID not in (1001) and FoodID NOT IN (2001)", view.Records.Last());
+        }
+
+        [Fact]
+        public void FeastDishChangeDropsTheReplacementsOfThePreviousDish()
+        {
+            var host = TestHost.New();
+            HostFormView view = host.OpenForm("POS_Feast", new[] { TestHost.PlugIn("POSFeastEdit") });
+            host.SelectF7(view, "FFOOD", host.NewEntryRow(view, "FENTITY"), "1001");
+            host.ClickEntryRow(view, "FENTITY", 0);
+            host.SelectF7(view, "FCHANGEFOOD", host.NewEntryRow(view, "FSubEntity"), "2001");
+            Assert.Equal(1, view.Model.GetEntryRowCount("FSubEntity"));
+            host.SelectF7(view, "FFOOD", 0, "1003");
+            Assert.Equal(0, view.Model.GetEntryRowCount("FSubEntity"));
+        }
     }
 }
