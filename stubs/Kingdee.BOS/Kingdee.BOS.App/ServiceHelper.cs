@@ -18,6 +18,7 @@ namespace Kingdee.BOS.App
             { typeof(IViewService), () => new Kingdee.BOS.Host.PlatformViewService() },
             { typeof(ISMSService), () => new Kingdee.BOS.Host.PlatformMessageService() },
             { typeof(ISetStatusService), () => new Kingdee.BOS.Host.PlatformSetStatusService() },
+            { typeof(ISubmitService), () => new Kingdee.BOS.Host.PlatformSubmitService() },
             { typeof(IQueryService), () => new Kingdee.BOS.Host.PlatformQueryService() },
             { typeof(IDBService), () => new Kingdee.BOS.Host.PlatformDBService() },
             { typeof(IDraftService), () => new Kingdee.BOS.App.Core.DraftService() },

@@ -21,5 +21,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         Dictionary<object, int> MapSuccessDataEnityIndex { get; }
         void MergeValidateErrors();
         Kingdee.BOS.Core.Interaction.InteractionContext InteractionContext { get; set; }
+        /// <summary>Who raised the interaction the result carries.</summary>
+        object Sponsor { get; set; }
     }
 }

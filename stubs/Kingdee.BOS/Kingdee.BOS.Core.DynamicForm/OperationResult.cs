@@ -52,5 +52,6 @@ namespace Kingdee.BOS.Core.DynamicForm
             foreach (OperateResult r in OperateResult) if (!r.SuccessStatus) yield return r;
         }
         public Kingdee.BOS.Core.Interaction.InteractionContext InteractionContext { get; set; }
+        public object Sponsor { get; set; }
     }
 }

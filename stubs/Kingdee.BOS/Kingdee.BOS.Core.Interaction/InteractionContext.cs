@@ -10,5 +10,9 @@ namespace Kingdee.BOS.Core.Interaction
         /// <summary>The question in a line, as a message shows it.</summary>
         public string SimpleMessage { get; set; }
         public K3DisplayerModel K3DisplayerModel { get; set; }
+        /// <summary>The options of the operation that asked (with the interactions already answered).</summary>
+        public Kingdee.BOS.Orm.OperateOption Option { get; set; }
+        /// <summary>Whether the user is asked (a prompt form shown).</summary>
+        public bool IsInteractive { get; set; }
     }
 }

@@ -30,5 +30,6 @@ namespace Kingdee.BOS.Core.Interaction
     public class K3DisplayerButton
     {
         public LocaleValue Caption { get; set; }
+        public bool Visible { get; set; }
     }
 }

@@ -12,6 +12,12 @@ namespace Kingdee.BOS.Core.Interaction
             InteractionContext = new InteractionContext();
         }
 
+        /// <summary>Asked by an operation run with these options.</summary>
+        public KDInteractionException(Kingdee.BOS.Orm.OperateOption option, string interactionName) : this(interactionName)
+        {
+            InteractionContext.Option = option;
+        }
+
         public InteractionContext InteractionContext { get; private set; }
     }
 }

@@ -52,5 +52,27 @@ namespace Kingdee.BOS.Orm
         {
             SetVariableValue("Interaction:" + interactionName, true);
         }
+
+        public bool HasInteractionFlag(string interactionName)
+        {
+            return variables.ContainsKey("Interaction:" + interactionName);
+        }
+
+        /// <summary>The interactions marked as raised, by name.</summary>
+        public HashSet<string> GetInteractionFlag()
+        {
+            var flags = new HashSet<string>();
+            foreach (string name in variables.Keys)
+            {
+                if (name.StartsWith("Interaction:", StringComparison.Ordinal)) flags.Add(name.Substring("Interaction:".Length));
+            }
+            return flags;
+        }
+
+        /// <summary>Marks each of the interactions as raised.</summary>
+        public void SetInteractionFlag(IEnumerable<string> interactionNames)
+        {
+            foreach (string name in interactionNames) AddInteractionFlag(name);
+        }
     }
 }
