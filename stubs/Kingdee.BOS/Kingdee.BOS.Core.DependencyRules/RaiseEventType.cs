@@ -4,6 +4,8 @@ namespace Kingdee.BOS.Core.DependencyRules
     public enum RaiseEventType
     {
         FieldChanged = 0,
+        /// <summary>Any field of the entity changed.</summary>
+        EntityChanged = 1,
         /// <summary>A value's change (the stand-in runs such rules as FieldChanged ones).</summary>
         OnPropertyChanged = FieldChanged
     }
