@@ -14,9 +14,12 @@ namespace Kingdee.BOS.App.Data
     {
         public const string SettingName = "KingdeeBOS";
 
+        // Read once: outside a web site, Mono's System.Web hides the program's config file once an HttpContext is made.
+        private static ConnectionStringSettings setting;
+
         public static MySqlConnection Open(Context ctx)
         {
-            ConnectionStringSettings setting = ConfigurationManager.ConnectionStrings[SettingName];
+            setting = setting ?? ConfigurationManager.ConnectionStrings[SettingName];
             if (setting == null || string.IsNullOrEmpty(setting.ConnectionString))
             {
                 throw new KDException("DBUtils", "host settings name no database (connection string " + SettingName + ")");

@@ -1,5 +1,5 @@
 // Stand-in for the host platform: an organization as read from ORG_Organizations (FOrgID, FNumber,
-// FName, FOrgFunctions: its business functions, comma-separated).
+// FName, FOrgFunctions: its business functions, comma-separated; FAcctOrgType where the row has it).
 using System;
 using Kingdee.BOS.Orm.DataEntity;
 
@@ -13,11 +13,13 @@ namespace Kingdee.BOS.BusinessEntity.Organizations
             Number = Convert.ToString(obj["FNumber"]);
             Name = Convert.ToString(obj["FName"]);
             OrgFunctions = Convert.ToString(obj["FOrgFunctions"]);
+            if (obj.DynamicObjectType.Properties.Contains("FAcctOrgType")) AcctOrgType = Convert.ToString(obj["FAcctOrgType"]);
         }
 
         public long Id { get; private set; }
         public string Number { get; private set; }
         public string Name { get; private set; }
         public string OrgFunctions { get; private set; }
+        public string AcctOrgType { get; private set; }
     }
 }

@@ -7,6 +7,10 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
     public class BaseDataField : Field, ILookUpField
     {
         public string LookUpObjectId { get; set; }
+        /// <summary>The same id under the name the web API's callers read.</summary>
+        public string LookUpObjectID { get { return LookUpObjectId; } }
+        /// <summary>The kind of object looked up (a BOSEnums.Enu_FieldBusinType value; the form description's "LookUpType").</summary>
+        public int LookUpType { get; set; }
         public LookUpObject LookUpObject { get; set; } = new LookUpObject();
         public Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType RefFormDynamicObjectType { get; set; }
 

@@ -1,7 +1,7 @@
 // Stand-in for the host platform: where the host keeps form metadata. The stand-in reads a plain
 // form description, METADATAPATH/FORMID.json:
 // {"Id","Name","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","PropertyName","Fields":[{"Key","FieldName","PropertyName",
-//   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"LookUpObjectId","LookUpTable","LookUpPk","Multi":bool,"MainOrg":bool,"DefValue",
+//   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"LookUpObjectId","LookUpType","LookUpTable","LookUpPk","Multi":bool,"MainOrg":bool,"DefValue",
 //   "LookUpEntries":[{"Property","Sql"}],"Items":[{"Value","Caption"}]}]}],
 //  "LinkEntities":[{"PlugIns":["CLASS"]}],"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP"}}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
 // the first entity is the header. A field with LookUpObjectId is a base data field, holding its object and
@@ -14,6 +14,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json.Linq;
+using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.BarElement;
 using Kingdee.BOS.Core.Metadata.EntityElement;
@@ -91,6 +92,7 @@ namespace Kingdee.BOS.Host
                     if (baseData != null)
                     {
                         baseData.LookUpObjectId = lookUp;
+                        baseData.LookUpType = (int?)f["LookUpType"] ?? (int)BOSEnums.Enu_FieldBusinType.BD_B_BASEDATA;
                         baseData.LookUpObject = new LookUpObject { FormId = lookUp, TableName = (string)f["LookUpTable"], PkFieldName = (string)f["LookUpPk"] ?? "FID", NumberFieldName = "FNUMBER", NameFieldName = "FNAME" };
                         foreach (JObject sub in (JArray)f["LookUpEntries"] ?? new JArray()) baseData.LookUpObject.Entries[(string)sub["Property"]] = (string)sub["Sql"];
                     }

@@ -8,11 +8,14 @@ namespace Kingdee.BOS.Host
 {
     public static class HostSettings
     {
+        // Read once, as the connection string (HostDatabase).
+        private static string metadataPath;
+
         public static string MetadataPath
         {
             get
             {
-                string p = ConfigurationManager.AppSettings["MetadataPath"];
+                string p = metadataPath = metadataPath ?? ConfigurationManager.AppSettings["MetadataPath"];
                 if (string.IsNullOrEmpty(p)) return null;
                 return Path.IsPathRooted(p) ? p : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, p);
             }

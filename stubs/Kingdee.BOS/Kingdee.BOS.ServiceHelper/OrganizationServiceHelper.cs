@@ -43,5 +43,13 @@ namespace Kingdee.BOS.ServiceHelper
             }
             return result;
         }
+
+        /// <summary>The organisation row (T_ORG_ORGANIZATIONS) of the id; null when there is none.</summary>
+        public static Kingdee.BOS.BusinessEntity.Organizations.Organization ReadOrgInfoByOrgId(Context ctx, long orgId)
+        {
+            var row = DBUtils.ExecuteDynamicObject(ctx, "SELECT * FROM T_ORG_ORGANIZATIONS WHERE FORGID = @org", null, null,
+                System.Data.CommandType.Text, new SqlParam("@org", KDDbType.Int64, orgId)).FirstOrDefault();
+            return row == null ? null : new Kingdee.BOS.BusinessEntity.Organizations.Organization(row);
+        }
     }
 }

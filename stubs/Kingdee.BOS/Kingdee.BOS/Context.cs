@@ -78,6 +78,8 @@ namespace Kingdee.BOS
         public long ID { get; set; }
         public string Name { get; set; }
         public List<long> FunctionIds { get; set; } = new List<long>();
+        /// <summary>The accounting system the organisation belongs to (its organisation row's FACCTORGTYPE).</summary>
+        public string AcctOrgType { get; set; }
     }
 
     /// <summary>The third-party or light app the request came through.</summary>
