@@ -118,5 +118,18 @@ namespace Mobile.Tests
             Assert.Equal("ORG_Organizations", (string)field["data"][0]["BaseTypeId"]);
             Assert.Equal(0, (int)field["data"][1]["Type"]);
         }
+
+        [Fact]
+        public void TheDeliveryPriceActionAsksThePriceServiceForTheShopsDispatchPrice()
+        {
+            // 033's ask-goods data and 100's dispatch price list 501 (dated 2024)
+            foreach (string f in new[] { "ask_goods.sql", "delivery_price.sql" }) DBUtils.Execute(ctx, File.ReadAllText("sql/" + f));
+
+            JToken price = Run("DeliveryPriceService", null, new { OrgId = 1, DeliveryOrgId = 2, Date = "2025-03-15",
+                Materials = new[] { new { MaterialId = 3001, MasterId = 3001, LotNumber = "" } } });
+
+            // out of the list's dates: no list, no price
+            Assert.Equal(0m, (decimal)price.SelectToken("$..FPrice"));
+        }
     }
 }
