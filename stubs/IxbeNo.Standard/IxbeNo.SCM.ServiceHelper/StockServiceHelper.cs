@@ -2,8 +2,11 @@
 // stock count input's book quantities: each entry row (T_STK_STKCOUNTINPUTENTRY of the input)
 // takes as its book quantity (FBASEACCTQTY) the stock organization's inventory of its material in
 // its warehouse (T_STK_INVENTORY). The stand-in keeps no dated stock ledger, so the count scheme's
-// restore as of the backup date reads the same balance.
+// restore as of the backup date reads the same balance. On-hand stock of a row (GetInvStock): the
+// sum of the stock organisation's inventory of the material in base units, over all its warehouses.
 using System;
+using System.Collections.Generic;
+using IxbeNo.Core.SCM.Args;
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 
@@ -24,6 +27,18 @@ namespace IxbeNo.SCM.ServiceHelper
         public static bool GetDateBackInputUpQty(Context ctx, long inputId, long stockOrgId)
         {
             return GetBackUpQty(ctx, inputId, stockOrgId);
+        }
+    
+        public static List<GetInvStockResult> GetInvStock(Context ctx, GetInvStockArgs args)
+        {
+            var results = new List<GetInvStockResult>();
+            foreach (GetInvStockDetailArg row in args.StockDetailArg)
+            {
+                decimal qty = DBUtils.ExecuteScalar<decimal>(ctx, "SELECT COALESCE(SUM(FBASEQTY), 0) FROM T_STK_INVENTORY WHERE FSTOCKORGID = @org AND FMATERIALID = @material", 0m,
+                    new SqlParam("@org", KDDbType.Int64, row.StockOrgId), new SqlParam("@material", KDDbType.Int64, row.MaterialId));
+                results.Add(new GetInvStockResult { Row = row.Row, StockBaseUnitQty = qty });
+            }
+            return results;
         }
     }
 }

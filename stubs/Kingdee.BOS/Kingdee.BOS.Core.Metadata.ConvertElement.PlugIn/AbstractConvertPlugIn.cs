@@ -24,6 +24,7 @@ namespace Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn
         public virtual void OnFieldMapping(FieldMappingEventArgs e) { }
         public virtual void OnAfterFieldMapping(AfterFieldMappingEventArgs e) { }
         public virtual void OnAfterCreateLink(CreateLinkEventArgs e) { }
+        public virtual void OnGetConvertBusinessService(ConvertBusinessServiceEventArgs e) { }
         public virtual void AfterConvert(AfterConvertEventArgs e) { }
     }
 }

@@ -12,7 +12,17 @@ namespace Kingdee.BOS.Core
             DataEntity = dataEntity;
             DataEntityIndex = dataEntityIndex;
             RowIndex = rowIndex;
+            billNo = null;
         }
+
+        /// <summary>A row made for a bill whose number is given.</summary>
+        public ExtendedDataEntity(DynamicObject dataEntity, int dataEntityIndex, int rowIndex, int subRowIndex, string billNo) : this(dataEntity, dataEntityIndex, rowIndex)
+        {
+            SubRowIndex = subRowIndex;
+            this.billNo = billNo;
+        }
+
+        private string billNo;
 
         public DynamicObject DataEntity { get; set; }
         public int DataEntityIndex { get; set; }
@@ -22,7 +32,7 @@ namespace Kingdee.BOS.Core
         /// <summary>The bill number of the data entity (empty when it has none).</summary>
         public string BillNo
         {
-            get { return DataEntity.DynamicObjectType.Properties.Contains("BillNo") ? Convert.ToString(DataEntity["BillNo"]) : string.Empty; }
+            get { return billNo != null ? billNo : DataEntity.DynamicObjectType.Properties.Contains("BillNo") ? Convert.ToString(DataEntity["BillNo"]) : string.Empty; }
         }
 
         public object this[string propertyName]

@@ -1,0 +1,11 @@
+// Stand-in for the platform maker's standard modules: a query of on-hand stock for a bill's rows.
+using System.Collections.Generic;
+
+namespace IxbeNo.Core.SCM.Args
+{
+    public class GetInvStockArgs
+    {
+        public string BillFormId { get; set; }
+        public List<GetInvStockDetailArg> StockDetailArg { get; set; }
+    }
+}

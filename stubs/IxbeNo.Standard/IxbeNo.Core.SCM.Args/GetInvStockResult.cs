@@ -1,0 +1,10 @@
+// Stand-in for the platform maker's standard modules: the on-hand stock of one queried row, in the
+// material's base unit.
+namespace IxbeNo.Core.SCM.Args
+{
+    public class GetInvStockResult
+    {
+        public int Row { get; set; }
+        public decimal StockBaseUnitQty { get; set; }
+    }
+}
