@@ -58,5 +58,6 @@ namespace Kingdee.BOS.Core.DynamicForm
             foreach (OperateResult r in OperateResult) if (r.SuccessStatus && r.MessageType == MessageType.Warning) yield return r;
         }
         public Kingdee.BOS.Core.Interaction.InteractionContext InteractionContext { get; set; }
+        public object Sponsor { get; set; }
     }
 }

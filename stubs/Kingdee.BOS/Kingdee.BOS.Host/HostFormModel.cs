@@ -17,7 +17,7 @@ using Kingdee.BOS.Orm.Metadata.DataEntity;
 
 namespace Kingdee.BOS.Host
 {
-    public class HostFormModel : DynamicFormModel, IDynamicFormModel, Kingdee.BOS.Core.Bill.IBillModel, Kingdee.BOS.Core.Report.ISysReportModel
+    public class HostFormModel : DynamicFormModel, IDynamicFormModel, Kingdee.BOS.Core.Bill.IBillModel, Kingdee.BOS.Core.Report.ISysReportModel, Kingdee.BOS.Core.CommonFilter.ICommonFilterModelService
     {
         private readonly Dictionary<string, int> currentRows = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 
@@ -37,6 +37,8 @@ namespace Kingdee.BOS.Host
         public string SubSytemId { get; set; }
         public DynamicFormOpenParameter OpenParameter { get; set; }
         public string CurrGroupId { get; set; }
+        /// <summary>The form a filter form's model filters (a filter form's).</summary>
+        public string FormId { get; set; }
         /// <summary>The filter of the group chosen in a list's tree.</summary>
         public object TreeViewFilterParameter { get; private set; } = new Kingdee.BOS.Core.List.TreeViewFilterParameter();
         public bool DataChanged { get; set; }
@@ -210,10 +212,27 @@ namespace Kingdee.BOS.Host
             return many == null ? new[] { value } : many.Cast<object>();
         }
 
+        /// <summary>A base data field set by number: the id of the lookup table's row whose number it is
+        /// (none found: the field is emptied).</summary>
+        public void SetItemValueByNumber(string key, string number, int row)
+        {
+            var field = FieldOf(key) as BaseDataField;
+            LookUpObject look = field == null ? null : field.LookUpObject;
+            if (look == null || string.IsNullOrEmpty(look.TableName)) throw new KDException("Model", key + " is no base data field with a lookup table");
+            string sql = string.Format("SELECT {0} FROM {1} WHERE {2} = @number", look.PkFieldName ?? "FID", look.TableName, look.NumberFieldName);
+            DynamicObject found = DBUtils.ExecuteDynamicObject(Context, sql, null, null, CommandType.Text, new SqlParam("@number", KDDbType.String, number)).FirstOrDefault();
+            SetValue(key, found == null ? null : found[0], row);
+        }
+
         /// <summary>The base data object of the id: Id, and Number and Name (and the row's other columns by
         /// their names) from the lookup table's row when the field names one, with the object's entries. An empty id gives null; an
         /// object is kept.</summary>
         private DynamicObject BaseDataObject(BaseDataField field, object id)
+        {
+            return BaseDataObject(Context, field, id);
+        }
+
+        internal static DynamicObject BaseDataObject(Context Context, BaseDataField field, object id)
         {
             if (id is DynamicObject || id == null || id.ToString().Length == 0) return id as DynamicObject;
             long n;
@@ -374,6 +393,12 @@ namespace Kingdee.BOS.Host
         {
             var rows = GetEntityDataObject(entity);
             return row >= 0 && row < rows.Count ? rows[row] : null;
+        }
+
+        /// <summary>The row's index in its entry (-1 when the entry does not hold it).</summary>
+        public int GetRowIndex(Entity entity, DynamicObject row)
+        {
+            return GetEntityDataObject(entity).IndexOf(row);
         }
 
         public T GetService<T>()
