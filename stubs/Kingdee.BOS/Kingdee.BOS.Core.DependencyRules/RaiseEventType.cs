@@ -7,6 +7,8 @@ namespace Kingdee.BOS.Core.DependencyRules
         /// <summary>Any field of the entity changed.</summary>
         EntityChanged = 1,
         /// <summary>One of the rule's fields changed.</summary>
-        ValueChanged = 2
+        ValueChanged = 2,
+        /// <summary>A value's change (the stand-in runs such rules as FieldChanged ones).</summary>
+        OnPropertyChanged = FieldChanged
     }
 }
