@@ -1,7 +1,7 @@
 // Stand-in for the platform maker's standard modules: the supply chain's common service helper.
 // It answers from the host database: an organization's default currency and exchange rate type from
 // the accounting book of its default accounting system, and whether the organization has closed its
-// stock initialisation (system profile STK / IsInvEndInitial), and the operator (T_BD_OPERATORENTRY) a user
+// stock initialisation (system profile STK / IsInvEndInitial) and its last stock closing date, and the operator (T_BD_OPERATORENTRY) a user
 // is for an organization.
 using System;
 using System.Data;
@@ -36,6 +36,20 @@ namespace IxbeNo.SCM.ServiceHelper
         {
             string sql = "SELECT COUNT(1) FROM T_BAS_SYSTEMPROFILE WHERE FCATEGORY = 'STK' AND FKEY = 'IsInvEndInitial' AND FORGID = @orgId AND FVALUE = '1'";
             return DBUtils.ExecuteScalar<long>(ctx, sql, 0L, new SqlParam("@orgId", KDDbType.Int64, orgId)) > 0;
+        }
+
+        /// <summary>Whether the stock organisation has closed its stock initialisation (as CheckForStockStartDate).</summary>
+        public static bool HaveStockInitCloseRecord(Context ctx, long orgId)
+        {
+            return CheckForStockStartDate(ctx, orgId);
+        }
+
+        /// <summary>The stock organisation's last stock closing date (T_STK_CLOSEPROFILE, category STK): one
+        /// row FORGID, FCLOSEDATE, none when it never closed.</summary>
+        public static DataTable GetStockOrgAcctLastCloseDate(Context ctx, string orgId)
+        {
+            string sql = "SELECT FORGID, MAX(FCLOSEDATE) AS FCLOSEDATE FROM T_STK_CLOSEPROFILE WHERE FCATEGORY = 'STK' AND FORGID = @orgId GROUP BY FORGID";
+            return DBUtils.ExecuteDataSet(ctx, sql, new SqlParam("@orgId", KDDbType.Int64, Convert.ToInt64(orgId))).Tables[0];
         }
 
         /// <summary>The operator of the type (WHY: stock keeper...) in use at the organization whose staff

@@ -2,8 +2,14 @@
 // stock count input's book quantities: each entry row (T_STK_STKCOUNTINPUTENTRY of the input)
 // takes as its book quantity (FBASEACCTQTY) the stock organization's inventory of its material in
 // its warehouse (T_STK_INVENTORY). The stand-in keeps no dated stock ledger, so the count scheme's
-// restore as of the backup date reads the same balance.
+// restore as of the backup date reads the same balance. Also the stock on hand records of a list row
+// (T_STK_INVENTORY by its key) and a stock organisation's stock start date (as
+// IxbeNo.SCM.App.Core.StartStockService reads it).
 using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using IxbeNo.Core.SCM.STK;
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 
@@ -24,6 +30,28 @@ namespace IxbeNo.SCM.ServiceHelper
         public static bool GetDateBackInputUpQty(Context ctx, long inputId, long stockOrgId)
         {
             return GetBackUpQty(ctx, inputId, stockOrgId);
+        }
+
+        /// <summary>The stock on hand record of the key (the last argument, a material, is not regarded).</summary>
+        public static IEnumerable<InvQueryRetRecord> GetInventoryDatas(Context ctx, string inventoryId, long materialId)
+        {
+            string sql = "SELECT FSTOCKORGID FROM T_STK_INVENTORY WHERE FID = @id";
+            return DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, new SqlParam("@id", KDDbType.String, inventoryId))
+                .Select(r => new InvQueryRetRecord { StockOrgID = Convert.ToInt64(r["FSTOCKORGID"]) }).ToList();
+        }
+
+        /// <summary>The records of a summary list row: the summary row is keyed as the record it sums.</summary>
+        public static IEnumerable<InvQueryRetRecord> GetSumInventoryDatas(Context ctx, string inventoryId, long materialId)
+        {
+            return GetInventoryDatas(ctx, inventoryId, materialId);
+        }
+
+        /// <summary>The organisation's stock start date (null when it has none).</summary>
+        public static object GetUpdateStockDate(Context ctx, long orgId)
+        {
+            object date;
+            new IxbeNo.SCM.App.Core.StartStockService().GetBatchStockDate(ctx, new List<long> { orgId }).TryGetValue(orgId.ToString(), out date);
+            return date;
         }
     }
 }

@@ -11,6 +11,8 @@ namespace Kingdee.BOS.Core.DynamicForm
     {
         /// <summary>The filter of the group chosen in a list's tree.</summary>
         object TreeViewFilterParameter { get; }
+        /// <summary>The filter chosen for the form (a list: its columns, ColumnInfo).</summary>
+        Kingdee.BOS.Core.CommonFilter.FilterParameter FilterParameter { get; }
         Context Context { get; }
         BusinessInfo BusinessInfo { get; }
         BusinessInfo BillBusinessInfo { get; }

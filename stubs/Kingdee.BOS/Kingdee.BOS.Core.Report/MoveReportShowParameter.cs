@@ -7,5 +7,8 @@ namespace Kingdee.BOS.Core.Report
     public class MoveReportShowParameter : SysReportShowParameter
     {
         public string FormType { get; set; }
+        /// <summary>The report window's size.</summary>
+        public int Height { get; set; }
+        public int Width { get; set; }
     }
 }
