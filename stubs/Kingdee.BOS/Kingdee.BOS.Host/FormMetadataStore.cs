@@ -1,9 +1,9 @@
 // Stand-in for the host platform: where the host keeps form metadata. The stand-in reads a plain
 // form description, METADATAPATH/FORMID.json:
 // {"Id","Name","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","PropertyName","Fields":[{"Key","FieldName","PropertyName",
-//   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"Scale" (a decimal's places, default 10),"LookUpObjectId","LookUpTable","LookUpPk","Multi":bool,"MainOrg":bool,"DefValue",
+//   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"Scale" (a decimal's places, default 10),"LookUpObjectId","LookUpType","LookUpTable","LookUpPk","Multi":bool,"MainOrg":bool,"DefValue",
 //   "LookUpEntries":[{"Property","Sql"}],"Items":[{"Value","Caption"}]}]}],
-//  "LinkEntities":[{"PlugIns":["CLASS"]}],"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP"}}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
+//  "LinkEntities":[{"Key","PlugIns":["CLASS"]}],"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP"}}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
 // the first entity is the header. A field with LookUpObjectId is a base data field, holding its object and
 // its id (PROPERTY_Id) (with Multi, one of
 // several values; with LookUpTable, its objects' Number and Name are read from that table's row whose
@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
+using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.BarElement;
 using Kingdee.BOS.Core.Metadata.EntityElement;
@@ -92,12 +93,13 @@ namespace Kingdee.BOS.Host
                     string lookUp = (string)f["LookUpObjectId"];
                     bool multi = (bool?)f["Multi"] ?? false;
                     bool mainOrg = (bool?)f["MainOrg"] ?? false;
-                    Field field = f["Items"] != null ? new ComboField() : lookUp == null ? ((string)f["Type"] == "decimal" ? new DecimalField { FieldScale = (int?)f["Scale"] ?? 10 } : new Field()) : multi ? new MulBaseDataField() : mainOrg ? new OrgField() : new BaseDataField();
+                    Field field = f["Items"] != null ? new ComboField() : lookUp == null ? ((string)f["Type"] == "decimal" ? new DecimalField { FieldScale = (int?)f["Scale"] ?? 10 } : TypeOf((string)f["Type"]) == typeof(string) ? new TextField() : new Field()) : multi ? new MulBaseDataField() : mainOrg ? new OrgField() : new BaseDataField();
                     if (field is OrgField) meta.BusinessInfo.MainOrgField = (OrgField)field;
                     var baseData = field as BaseDataField;
                     if (baseData != null)
                     {
                         baseData.LookUpObjectId = lookUp;
+                        baseData.LookUpType = (int?)f["LookUpType"] ?? (int)BOSEnums.Enu_FieldBusinType.BD_B_BASEDATA;
                         baseData.LookUpObject = new LookUpObject { FormId = lookUp, TableName = (string)f["LookUpTable"], PkFieldName = (string)f["LookUpPk"] ?? "FID", NumberFieldName = "FNUMBER", NameFieldName = "FNAME" };
                         foreach (JObject sub in (JArray)f["LookUpEntries"] ?? new JArray()) baseData.LookUpObject.Entries[(string)sub["Property"]] = (string)sub["Sql"];
                     }
@@ -149,7 +151,7 @@ namespace Kingdee.BOS.Host
             lock (cache) convertRules[form.Id] = rules;
             foreach (JObject link in (JArray)o["LinkEntities"] ?? new JArray())
             {
-                var linkEntity = new LinkEntity();
+                var linkEntity = new LinkEntity { Key = (string)link["Key"] };
                 foreach (JToken c in (JArray)link["PlugIns"] ?? new JArray()) linkEntity.Plugins.Add(new PlugIn { ClassName = (string)c });
                 form.LinkSet.LinkEntitys.Add(linkEntity);
             }

@@ -28,7 +28,7 @@ namespace Kingdee.BOS.ServiceHelper
         }
 
         /// <summary>The same by ids; the last flag (default relations only) is not told apart.</summary>
-        public static object[] GetOrgByBizRelationship(Context ctx, long orgId, long bizRelationTypeId, bool isPositive, bool isDefault)
+        public static object[] GetOrgByBizRelationship(Context ctx, long orgId, long bizRelationTypeId, bool isPositive, bool isDefault = false)
         {
             return GetOrgByBizRelationship(ctx, orgId.ToString(), bizRelationTypeId.ToString(), isPositive);
         }
@@ -48,6 +48,14 @@ namespace Kingdee.BOS.ServiceHelper
                     result.Add(o);
             }
             return result;
+        }
+
+        /// <summary>The organisation row (T_ORG_ORGANIZATIONS) of the id; null when there is none.</summary>
+        public static Kingdee.BOS.BusinessEntity.Organizations.Organization ReadOrgInfoByOrgId(Context ctx, long orgId)
+        {
+            var row = DBUtils.ExecuteDynamicObject(ctx, "SELECT * FROM T_ORG_ORGANIZATIONS WHERE FORGID = @org", null, null,
+                System.Data.CommandType.Text, new SqlParam("@org", KDDbType.Int64, orgId)).FirstOrDefault();
+            return row == null ? null : new Kingdee.BOS.BusinessEntity.Organizations.Organization(row);
         }
     }
 }
