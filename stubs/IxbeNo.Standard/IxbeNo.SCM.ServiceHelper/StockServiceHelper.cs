@@ -4,9 +4,14 @@
 // its warehouse (T_STK_INVENTORY). The stand-in keeps no dated stock ledger, so the count scheme's
 // restore as of the backup date reads the same balance. On-hand stock of a row (GetInvStock): the
 // sum of the stock organisation's inventory of the material in base units, over all its warehouses.
+// Also the stock on hand records of a list row (T_STK_INVENTORY by its key) and a stock
+// organisation's stock start date (as IxbeNo.SCM.App.Core.StartStockService reads it).
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Linq;
 using IxbeNo.Core.SCM.Args;
+using IxbeNo.Core.SCM.STK;
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 
@@ -39,6 +44,28 @@ namespace IxbeNo.SCM.ServiceHelper
                 results.Add(new GetInvStockResult { Row = row.Row, StockBaseUnitQty = qty });
             }
             return results;
+        }
+
+        /// <summary>The stock on hand record of the key (the last argument, a material, is not regarded).</summary>
+        public static IEnumerable<InvQueryRetRecord> GetInventoryDatas(Context ctx, string inventoryId, long materialId)
+        {
+            string sql = "SELECT FSTOCKORGID FROM T_STK_INVENTORY WHERE FID = @id";
+            return DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, new SqlParam("@id", KDDbType.String, inventoryId))
+                .Select(r => new InvQueryRetRecord { StockOrgID = Convert.ToInt64(r["FSTOCKORGID"]) }).ToList();
+        }
+
+        /// <summary>The records of a summary list row: the summary row is keyed as the record it sums.</summary>
+        public static IEnumerable<InvQueryRetRecord> GetSumInventoryDatas(Context ctx, string inventoryId, long materialId)
+        {
+            return GetInventoryDatas(ctx, inventoryId, materialId);
+        }
+
+        /// <summary>The organisation's stock start date (null when it has none).</summary>
+        public static object GetUpdateStockDate(Context ctx, long orgId)
+        {
+            object date;
+            new IxbeNo.SCM.App.Core.StartStockService().GetBatchStockDate(ctx, new List<long> { orgId }).TryGetValue(orgId.ToString(), out date);
+            return date;
         }
     }
 }
