@@ -69,6 +69,17 @@ namespace DiningReport.Tests
         }
 
         [Fact]
+        public void PurchaseReceivePushesOnlyBillsWithAQuantityNeitherStockedInNorReturned()
+        {
+            var host = NewHost("pur_receive_mrb.sql");
+
+            var result = host.Push("PUR_ReceiveBill", "PUR_MRB", new[] { Sp + ".PurReceiveToMRBConvertService, " + Sp }, Rows("PUR_ReceiveBill", "1", "2"),
+                new Dictionary<string, string> { { "SrcBillNo", "FBILLNO" } });
+
+            Assert.Equal(new[] { "CGSL001" }, result.TargetDataEntities.Select(b => (string)b.DataEntity["SrcBillNo"]).ToArray());
+        }
+
+        [Fact]
         public void FoodCostCardSaveRefusesAStandardWeightOtherThanTheCountedRowsInIt()
         {
             var host = NewHost("food_cost_card_save.sql");

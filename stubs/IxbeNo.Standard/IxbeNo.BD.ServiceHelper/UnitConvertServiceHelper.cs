@@ -1,13 +1,10 @@
 // Stand-in for the platform maker's standard modules: the base data module's unit conversion. Each
-// unit converts to its group's base unit by the rows of T_BD_UNITCONVERTRATE (FCURRENTUNITID to
-// FDESTUNITID, FCONVERTNUMERATOR / FCONVERTDENOMINATOR), the material's own row before the general
-// one (FMATERIALID 0); a unit with no row is the base unit itself.
+// unit converts to its group's base unit as the platform's conversion service reads it
+// (Kingdee.BOS.Host.PlatformConvertService.UnitToBase, on T_BD_UNITCONVERTRATE).
 using System;
 using IxbeNo.Core.BD;
 using IxbeNo.Core.BD.ServiceArgs;
 using Kingdee.BOS;
-using Kingdee.BOS.App.Data;
-using Kingdee.BOS.Orm.DataEntity;
 
 namespace IxbeNo.BD.ServiceHelper
 {
@@ -23,12 +20,7 @@ namespace IxbeNo.BD.ServiceHelper
 
         private static decimal ToBase(Context ctx, long materialId, long unitId)
         {
-            DynamicObjectCollection rows = DBUtils.ExecuteDynamicObject(ctx,
-                "SELECT FCONVERTNUMERATOR, FCONVERTDENOMINATOR FROM T_BD_UNITCONVERTRATE WHERE FCURRENTUNITID = @UnitId AND (FMATERIALID = @MaterialId OR FMATERIALID = 0) ORDER BY FMATERIALID DESC",
-                null, null, System.Data.CommandType.Text,
-                new SqlParam("@UnitId", KDDbType.Int64, unitId), new SqlParam("@MaterialId", KDDbType.Int64, materialId));
-            if (rows.Count == 0) return 1;
-            return Convert.ToDecimal(rows[0]["FCONVERTNUMERATOR"]) / Convert.ToDecimal(rows[0]["FCONVERTDENOMINATOR"]);
+            return Kingdee.BOS.Host.PlatformConvertService.UnitToBase(ctx, materialId, unitId);
         }
     }
 }

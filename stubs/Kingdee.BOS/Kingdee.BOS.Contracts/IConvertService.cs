@@ -12,5 +12,7 @@ namespace Kingdee.BOS.Contracts
         ConvertOperationResult Push(Context ctx, PushArgs args, OperateOption option, bool isDraft = false);
         ConvertOperationResult Push(Context ctx, IConvertPushArgs args, OperateOption option);
         decimal GetDestUnitQtyByBaseQty(Context ctx, long materialId, long destUnitId, decimal baseQty);
+        /// <summary>A quantity of the material in one unit as a quantity in another.</summary>
+        decimal GetUnitTransQty(Context ctx, long materialId, long srcUnitId, long destUnitId, decimal qty);
     }
 }

@@ -15,6 +15,7 @@ namespace Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn
         public virtual void OnInitVariable(InitVariableEventArgs e) { }
         public virtual void OnInSelectedRow(InSelectedRowEventArgs e) { }
         public virtual void OnParseFilterOptions(ParseFilterOptionsEventArgs e) { }
+        public virtual void OnParseFilter(ParseFilterEventArgs e) { }
         public virtual void OnBeforeGetSourceData(BeforeGetSourceDataEventArgs e) { }
         public virtual void OnBeforeGroupBy(BeforeGroupByEventArgs e) { }
         public virtual void OnGetSourceData(GetSourceDataEventArgs e) { }

@@ -30,6 +30,8 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
 
         /// <summary>What the field allows: flags (FUNCONTROL_*).</summary>
         public int FunControl { get; set; }
+        /// <summary>Key of the field governing this one (a unit's material, a quantity's unit, a lot's material).</summary>
+        public string ControlFieldKey { get; set; }
         /// <summary>The field may be changed on many bills at once.</summary>
         public const int FUNCONTROL_BULK_EDIT = 32;
     }

@@ -6,8 +6,6 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
     [Serializable]
     public class LotField : BaseDataField
     {
-        /// <summary>Key of the material field whose lot settings govern this lot.</summary>
-        public string ControlFieldKey { get; set; }
         /// <summary>Key of the organisation field the lot belongs to.</summary>
         public string OrgFieldKey { get; set; }
         /// <summary>The lot number as typed (property PropertyName + "_Text").</summary>

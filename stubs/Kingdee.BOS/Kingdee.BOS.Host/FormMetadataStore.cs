@@ -1,7 +1,7 @@
 // Stand-in for the host platform: where the host keeps form metadata. The stand-in reads a plain
 // form description, METADATAPATH/FORMID.json:
 // {"Id","Name","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","PropertyName","Fields":[{"Key","FieldName","PropertyName",
-//   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"LookUpObjectId","LookUpTable","LookUpPk","Multi":bool,"MainOrg":bool,"DefValue",
+//   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"LookUpObjectId","LookUpTable","LookUpPk","Multi":bool,"MainOrg":bool,"DefValue","ControlFieldKey","BaseQtyFieldKey" (a quantity field),
 //   "LookUpEntries":[{"Property","Sql"}],"Items":[{"Value","Caption"}]}]}],
 //  "LinkEntities":[{"PlugIns":["CLASS"]}],"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP"}}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
 // the first entity is the header. A field with LookUpObjectId is a base data field, holding its object and
@@ -105,6 +105,8 @@ namespace Kingdee.BOS.Host
                     {
                         ((EnumObject)((ComboField)field).EnumObject).Items.Add(new EnumItem { EnumId = (string)item["Value"], Value = (string)item["Value"], Caption = new LocaleValue((string)item["Caption"] ?? (string)item["Value"]) });
                     }
+                    if (f["BaseQtyFieldKey"] != null) field = new QtyField { BaseQtyFieldKey = (string)f["BaseQtyFieldKey"] };
+                    field.ControlFieldKey = (string)f["ControlFieldKey"];
                     field.Key = (string)f["Key"];
                     field.FieldName = (string)f["FieldName"] ?? field.Key;
                     field.PropertyName = (string)f["PropertyName"] ?? field.Key;

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.DynamicForm.Operation;
@@ -51,6 +52,25 @@ namespace Kingdee.BOS.Host
         public decimal GetDestUnitQtyByBaseQty(Context ctx, long materialId, long destUnitId, decimal baseQty)
         {
             throw new KDException("PlatformConvertService", "the push stand-in converts no units");
+        }
+
+        /// <summary>The quantity in the source unit taken to the group's base unit, then to the destination unit.</summary>
+        public decimal GetUnitTransQty(Context ctx, long materialId, long srcUnitId, long destUnitId, decimal qty)
+        {
+            return qty * UnitToBase(ctx, materialId, srcUnitId) / UnitToBase(ctx, materialId, destUnitId);
+        }
+
+        /// <summary>How many base units of its group one unit is: the unit's row of T_BD_UNITCONVERTRATE
+        /// (FCURRENTUNITID to FDESTUNITID, FCONVERTNUMERATOR / FCONVERTDENOMINATOR), the material's own row
+        /// before the general one (FMATERIALID 0); a unit with no row is the base unit itself.</summary>
+        public static decimal UnitToBase(Context ctx, long materialId, long unitId)
+        {
+            DynamicObjectCollection rows = DBUtils.ExecuteDynamicObject(ctx,
+                "SELECT FCONVERTNUMERATOR, FCONVERTDENOMINATOR FROM T_BD_UNITCONVERTRATE WHERE FCURRENTUNITID = @UnitId AND (FMATERIALID = @MaterialId OR FMATERIALID = 0) ORDER BY FMATERIALID DESC",
+                null, null, System.Data.CommandType.Text,
+                new SqlParam("@UnitId", KDDbType.Int64, unitId), new SqlParam("@MaterialId", KDDbType.Int64, materialId));
+            if (rows.Count == 0) return 1;
+            return Convert.ToDecimal(rows[0]["FCONVERTNUMERATOR"]) / Convert.ToDecimal(rows[0]["FCONVERTDENOMINATOR"]);
         }
     }
 }
