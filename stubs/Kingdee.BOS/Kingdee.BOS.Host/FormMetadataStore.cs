@@ -1,9 +1,9 @@
 // Stand-in for the host platform: where the host keeps form metadata. The stand-in reads a plain
 // form description, METADATAPATH/FORMID.json:
 // {"Id","Name","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","PropertyName","Fields":[{"Key","FieldName","PropertyName",
-//   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"LookUpObjectId","LookUpTable","LookUpPk","Multi":bool,"MainOrg":bool,"DefValue","ControlFieldKey","BaseQtyFieldKey" (a quantity field),
+//   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"Scale" (a decimal's places, default 10),"LookUpObjectId","LookUpType","LookUpTable","LookUpPk","Multi":bool,"MainOrg":bool,"DefValue","ControlFieldKey","BaseQtyFieldKey" (a quantity field),
 //   "LookUpEntries":[{"Property","Sql"}],"Items":[{"Value","Caption"}]}]}],
-//  "LinkEntities":[{"PlugIns":["CLASS"]}],"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP"}}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
+//  "LinkEntities":[{"Key","PlugIns":["CLASS"]}],"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP"}}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
 // the first entity is the header. A field with LookUpObjectId is a base data field, holding its object and
 // its id (PROPERTY_Id) (with Multi, one of
 // several values; with LookUpTable, its objects' Number and Name are read from that table's row whose
@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
+using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.BarElement;
 using Kingdee.BOS.Core.Metadata.EntityElement;
@@ -40,15 +41,15 @@ namespace Kingdee.BOS.Host
             }
         }
 
+        /// <summary>The entity of a described form (among those read) whose rows have the type; null when none.</summary>
+        public static Entity EntityOf(DynamicObjectType type)
+        {
+            lock (cache) return cache.Values.SelectMany(m => m.BusinessInfo.Entrys).FirstOrDefault(e => e.DynamicObjectType == type);
+        }
+
         public static void Register(FormMetadata meta)
         {
             lock (cache) cache[meta.Id] = meta;
-        }
-
-        /// <summary>The form metadata loaded so far whose entity has this data type (null: none).</summary>
-        public static FormMetadata OfEntityType(DynamicObjectType type)
-        {
-            lock (cache) return cache.Values.FirstOrDefault(m => m.BusinessInfo.Entrys.Any(e => e.DynamicObjectType == type));
         }
 
         /// <summary>The form's metadata, or null when the host has no description of it.</summary>
@@ -92,12 +93,13 @@ namespace Kingdee.BOS.Host
                     string lookUp = (string)f["LookUpObjectId"];
                     bool multi = (bool?)f["Multi"] ?? false;
                     bool mainOrg = (bool?)f["MainOrg"] ?? false;
-                    Field field = f["Items"] != null ? new ComboField() : lookUp == null ? (TypeOf((string)f["Type"]) == typeof(string) ? new TextField() : new Field()) : multi ? new MulBaseDataField() : mainOrg ? new OrgField() : new BaseDataField();
+                    Field field = f["Items"] != null ? new ComboField() : lookUp == null ? ((string)f["Type"] == "decimal" ? new DecimalField { FieldScale = (int?)f["Scale"] ?? 10 } : TypeOf((string)f["Type"]) == typeof(string) ? new TextField() : new Field()) : multi ? new MulBaseDataField() : mainOrg ? new OrgField() : new BaseDataField();
                     if (field is OrgField) meta.BusinessInfo.MainOrgField = (OrgField)field;
                     var baseData = field as BaseDataField;
                     if (baseData != null)
                     {
                         baseData.LookUpObjectId = lookUp;
+                        baseData.LookUpType = (int?)f["LookUpType"] ?? (int)BOSEnums.Enu_FieldBusinType.BD_B_BASEDATA;
                         baseData.LookUpObject = new LookUpObject { FormId = lookUp, TableName = (string)f["LookUpTable"], PkFieldName = (string)f["LookUpPk"] ?? "FID", NumberFieldName = "FNUMBER", NameFieldName = "FNAME" };
                         foreach (JObject sub in (JArray)f["LookUpEntries"] ?? new JArray()) baseData.LookUpObject.Entries[(string)sub["Property"]] = (string)sub["Sql"];
                     }
@@ -105,7 +107,7 @@ namespace Kingdee.BOS.Host
                     {
                         ((EnumObject)((ComboField)field).EnumObject).Items.Add(new EnumItem { EnumId = (string)item["Value"], Value = (string)item["Value"], Caption = new LocaleValue((string)item["Caption"] ?? (string)item["Value"]) });
                     }
-                    if (f["BaseQtyFieldKey"] != null) field = new QtyField { BaseQtyFieldKey = (string)f["BaseQtyFieldKey"] };
+                    if (f["BaseQtyFieldKey"] != null) field = new QtyField { BaseQtyFieldKey = (string)f["BaseQtyFieldKey"], FieldScale = (int?)f["Scale"] ?? 10 };
                     field.ControlFieldKey = (string)f["ControlFieldKey"];
                     field.Key = (string)f["Key"];
                     field.FieldName = (string)f["FieldName"] ?? field.Key;
@@ -151,7 +153,7 @@ namespace Kingdee.BOS.Host
             lock (cache) convertRules[form.Id] = rules;
             foreach (JObject link in (JArray)o["LinkEntities"] ?? new JArray())
             {
-                var linkEntity = new LinkEntity();
+                var linkEntity = new LinkEntity { Key = (string)link["Key"] };
                 foreach (JToken c in (JArray)link["PlugIns"] ?? new JArray()) linkEntity.Plugins.Add(new PlugIn { ClassName = (string)c });
                 form.LinkSet.LinkEntitys.Add(linkEntity);
             }

@@ -203,6 +203,11 @@ namespace Kingdee.BOS.Host
             return GetControl<BarItemControl>(toolbarKey + "." + key);
         }
 
+        public T GetBarItem<T>(string toolbarKey, string key) where T : BarItemControl
+        {
+            return GetControl<T>(toolbarKey + "." + key);
+        }
+
         public void Refresh()
         {
             Record("refresh", PageId);
@@ -398,7 +403,7 @@ namespace Kingdee.BOS.Host
             var bill = PlugIns.OfType<Kingdee.BOS.Core.Bill.PlugIn.AbstractBillPlugIn>().ToList();
             if (bill.Count > 0 && string.Equals(operation, "Save", StringComparison.OrdinalIgnoreCase))
             {
-                var beforeSave = new Kingdee.BOS.Core.Bill.PlugIn.Args.BeforeSaveEventArgs();
+                var beforeSave = new Kingdee.BOS.Core.Bill.PlugIn.Args.BeforeSaveEventArgs(new[] { Model.DataObject });
                 foreach (var p in bill) p.BeforeSave(beforeSave);
                 if (beforeSave.Cancel)
                 {
@@ -427,6 +432,7 @@ namespace Kingdee.BOS.Host
             {
                 c = (Control)Activator.CreateInstance(typeof(T), key);
                 if (c is EntryGrid) ((EntryGrid)c).Model = HostModel;
+                if (c is DecimalFieldEditor) ((DecimalFieldEditor)c).ControlAppearance.Field = BusinessInfo.GetField(key) as DecimalField;
                 controls[key] = c;
             }
             return (T)c;

@@ -25,21 +25,17 @@ namespace Kingdee.BOS.ServiceHelper
             return DBUtils.ExecuteDynamicObject(ctx, strSQL, dynamicObjectType, propertyMap, cmdtype, parameters);
         }
 
-        /// <summary>Fills the base data objects of rows that hold only their ids (PROPERTY_Id), for the
-        /// base data fields of the entity of that data type (in the forms the host has loaded).</summary>
-        public static void LoadReferenceObject(Context ctx, Kingdee.BOS.Orm.DataEntity.DynamicObject[] dataObjects, Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType type, bool isRecursion)
+        /// <summary>Puts into each row the base data objects of its base data fields whose ids (PROPERTY_Id) it
+        /// holds, as the described form whose entity has the rows' type reads them.</summary>
+        public static void LoadReferenceObject(Context ctx, Kingdee.BOS.Orm.DataEntity.DynamicObject[] dataObjects, Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType dt, bool isRecursive)
         {
-            var meta = Kingdee.BOS.Host.FormMetadataStore.OfEntityType(type);
-            if (meta == null) return;
-            var model = new Kingdee.BOS.Host.HostFormModel(ctx, meta.BusinessInfo);
-            var fields = meta.BusinessInfo.Entrys.First(e => e.DynamicObjectType == type).Fields.OfType<Kingdee.BOS.Core.Metadata.FieldElement.BaseDataField>()
-                .Where(f => !(f is Kingdee.BOS.Core.Metadata.FieldElement.MulBaseDataField)).ToList();
-            foreach (var row in dataObjects)
+            var entity = Kingdee.BOS.Host.FormMetadataStore.EntityOf(dt);
+            if (entity == null) throw new KDException("DBServiceHelper", "no described form has rows of " + dt.Name);
+            foreach (var field in entity.Fields.OfType<Kingdee.BOS.Core.Metadata.FieldElement.BaseDataField>().Where(f => !(f is Kingdee.BOS.Core.Metadata.FieldElement.MulBaseDataField)))
             {
-                foreach (var f in fields)
+                foreach (var o in dataObjects.Where(o => o.DynamicObjectType.Properties.Contains(field.PropertyName + "_Id")))
                 {
-                    if (row[f.PropertyName] is Kingdee.BOS.Orm.DataEntity.DynamicObject) continue;
-                    model.Put(row, f, f.PropertyName, row[f.PropertyName + "_Id"]);
+                    o[field.PropertyName] = Kingdee.BOS.Host.HostFormModel.BaseDataObject(ctx, field, o[field.PropertyName + "_Id"]);
                 }
             }
         }

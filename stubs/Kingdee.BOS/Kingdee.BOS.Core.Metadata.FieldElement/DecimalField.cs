@@ -1,0 +1,11 @@
+// Stand-in for the host platform: a decimal field of a bill, with its decimal places.
+using System;
+
+namespace Kingdee.BOS.Core.Metadata.FieldElement
+{
+    [Serializable]
+    public class DecimalField : Field
+    {
+        public int FieldScale { get; set; }
+    }
+}
