@@ -2,13 +2,15 @@
 // stock count input's book quantities: each entry row (T_STK_STKCOUNTINPUTENTRY of the input)
 // takes as its book quantity (FBASEACCTQTY) the stock organization's inventory of its material in
 // its warehouse (T_STK_INVENTORY). The stand-in keeps no dated stock ledger, so the count scheme's
-// restore as of the backup date reads the same balance. Also the stock on hand records of a list row
-// (T_STK_INVENTORY by its key) and a stock organisation's stock start date (as
-// IxbeNo.SCM.App.Core.StartStockService reads it).
+// restore as of the backup date reads the same balance. On-hand stock of a row (GetInvStock): the
+// sum of the stock organisation's inventory of the material in base units, over all its warehouses.
+// Also the stock on hand records of a list row (T_STK_INVENTORY by its key) and a stock
+// organisation's stock start date (as IxbeNo.SCM.App.Core.StartStockService reads it).
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using IxbeNo.Core.SCM.Args;
 using IxbeNo.Core.SCM.STK;
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
@@ -52,6 +54,18 @@ namespace IxbeNo.SCM.ServiceHelper
             object date;
             new IxbeNo.SCM.App.Core.StartStockService().GetBatchStockDate(ctx, new List<long> { orgId }).TryGetValue(orgId.ToString(), out date);
             return date;
+        }
+
+        public static List<GetInvStockResult> GetInvStock(Context ctx, GetInvStockArgs args)
+        {
+            var results = new List<GetInvStockResult>();
+            foreach (GetInvStockDetailArg row in args.StockDetailArg)
+            {
+                decimal qty = DBUtils.ExecuteScalar<decimal>(ctx, "SELECT COALESCE(SUM(FBASEQTY), 0) FROM T_STK_INVENTORY WHERE FSTOCKORGID = @org AND FMATERIALID = @material", 0m,
+                    new SqlParam("@org", KDDbType.Int64, row.StockOrgId), new SqlParam("@material", KDDbType.Int64, row.MaterialId));
+                results.Add(new GetInvStockResult { Row = row.Row, StockBaseUnitQty = qty });
+            }
+            return results;
         }
     }
 }
