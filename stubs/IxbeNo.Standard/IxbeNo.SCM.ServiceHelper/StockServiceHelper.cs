@@ -33,18 +33,6 @@ namespace IxbeNo.SCM.ServiceHelper
         {
             return GetBackUpQty(ctx, inputId, stockOrgId);
         }
-    
-        public static List<GetInvStockResult> GetInvStock(Context ctx, GetInvStockArgs args)
-        {
-            var results = new List<GetInvStockResult>();
-            foreach (GetInvStockDetailArg row in args.StockDetailArg)
-            {
-                decimal qty = DBUtils.ExecuteScalar<decimal>(ctx, "SELECT COALESCE(SUM(FBASEQTY), 0) FROM T_STK_INVENTORY WHERE FSTOCKORGID = @org AND FMATERIALID = @material", 0m,
-                    new SqlParam("@org", KDDbType.Int64, row.StockOrgId), new SqlParam("@material", KDDbType.Int64, row.MaterialId));
-                results.Add(new GetInvStockResult { Row = row.Row, StockBaseUnitQty = qty });
-            }
-            return results;
-        }
 
         /// <summary>The stock on hand record of the key (the last argument, a material, is not regarded).</summary>
         public static IEnumerable<InvQueryRetRecord> GetInventoryDatas(Context ctx, string inventoryId, long materialId)
@@ -66,6 +54,18 @@ namespace IxbeNo.SCM.ServiceHelper
             object date;
             new IxbeNo.SCM.App.Core.StartStockService().GetBatchStockDate(ctx, new List<long> { orgId }).TryGetValue(orgId.ToString(), out date);
             return date;
+        }
+
+        public static List<GetInvStockResult> GetInvStock(Context ctx, GetInvStockArgs args)
+        {
+            var results = new List<GetInvStockResult>();
+            foreach (GetInvStockDetailArg row in args.StockDetailArg)
+            {
+                decimal qty = DBUtils.ExecuteScalar<decimal>(ctx, "SELECT COALESCE(SUM(FBASEQTY), 0) FROM T_STK_INVENTORY WHERE FSTOCKORGID = @org AND FMATERIALID = @material", 0m,
+                    new SqlParam("@org", KDDbType.Int64, row.StockOrgId), new SqlParam("@material", KDDbType.Int64, row.MaterialId));
+                results.Add(new GetInvStockResult { Row = row.Row, StockBaseUnitQty = qty });
+            }
+            return results;
         }
     }
 }
