@@ -13,6 +13,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         bool IsShowMessage { get; set; }
         OperateResultCollection OperateResult { get; set; }
         IEnumerable<OperateResult> GetFatalErrorResults();
+        IEnumerable<OperateResult> GetWarningResults();
         List<ValidationErrorInfo> ValidationErrors { get; }
         DynamicObject[] SuccessDataEnity { get; set; }
         /// <summary>The rows the operation ran on.</summary>
@@ -21,5 +22,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         Dictionary<object, int> MapSuccessDataEnityIndex { get; }
         void MergeValidateErrors();
         Kingdee.BOS.Core.Interaction.InteractionContext InteractionContext { get; set; }
+        /// <summary>Who raised the interaction the result carries.</summary>
+        object Sponsor { get; set; }
     }
 }
