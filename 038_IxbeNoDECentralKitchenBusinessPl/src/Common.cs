@@ -8,6 +8,7 @@ using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.JSON;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FieldElement;
+using Kingdee.BOS.Core.Metadata.ControlElement;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Core.Bill.PlugIn;
 using Kingdee.BOS.ServiceHelper;
@@ -314,6 +315,32 @@ where  a.FDOCUMENTSTATUS='C' and a.FFORBIDSTATUS='A' and a.FEFFECTIVEDATE<='{0}'
                 return 3;
             }
             return 0;
+        }
+
+        /// <summary>
+        /// 创建字段及其外观
+        /// </summary>
+        public static FieldAppearance CreateFiled<TField, TAppearance>(Context ctx, BusinessInfo businessInfo, string key, string propertyName, string caption, string entityKey, int labelWidth, int width, int left, int top)
+            where TField : Field, new()
+            where TAppearance : FieldAppearance, new()
+        {
+            int lcid = ctx.UserLocale.LCID;
+            TField field = new TField();
+            field.Key = key;
+            field.PropertyName = propertyName;
+            field.Name = new LocaleValue(caption, lcid);
+            field.Entity = businessInfo.GetEntity(entityKey);
+
+            TAppearance appearance = new TAppearance();
+            appearance.Key = key;
+            appearance.EntityKey = entityKey;
+            appearance.Caption = new LocaleValue(caption, lcid);
+            appearance.LabelWidth = new LocaleValue(labelWidth.ToString(), lcid);
+            appearance.Width = new LocaleValue(width.ToString(), lcid);
+            appearance.Left = new LocaleValue(left.ToString(), lcid);
+            appearance.Top = new LocaleValue(top.ToString(), lcid);
+            appearance.Field = field;
+            return appearance;
         }
 
         public static void SetPropertyValue(object obj, string propName, object value)

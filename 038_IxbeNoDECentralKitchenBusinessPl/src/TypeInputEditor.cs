@@ -54,7 +54,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                 layoutInfo.Remove(textFieldAppearance);
             }
 
-            Container panelArea = View.GetControl<Container>("F_JALMEREN_PanelClient");
+            Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel.Container panelArea = View.GetControl<Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel.Container>("F_JALMEREN_PanelClient");
             // The custom parameters come from the handover sheet's row click; a missing
             // ItemOptionValue or ItemDefaultValue would throw on ToString.
             int itemValueType = Convert.ToInt32(this.View.OpenParameter.GetCustomParameter("ItemValueType"));

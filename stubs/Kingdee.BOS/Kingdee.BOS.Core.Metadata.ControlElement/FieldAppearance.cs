@@ -1,13 +1,17 @@
 // Stand-in for the host platform: how a field appears on a form's layout: its key, its entity and
-// the field; a proxy appearance stands for another field's control.
+// the field, how it shows its value; a proxy appearance stands for another field's control.
 using System;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 
 namespace Kingdee.BOS.Core.Metadata.ControlElement
 {
     [Serializable]
-    public class FieldAppearance
+    public class FieldAppearance : ControlAppearance
     {
+        /// <summary>How the field shows its value (a date's pattern).</summary>
+        public string DisplayFormatString { get; set; }
+        /// <summary>The pattern the editor takes input in.</summary>
+        public string Mask { get; set; }
         public string Key { get; set; }
         public string EntityKey { get; set; }
         public Field Field { get; set; }

@@ -1,4 +1,4 @@
-// Stand-in for the host platform: a decimal field of a bill, with its decimal places.
+// Stand-in for the host platform: a decimal field of a bill, with its decimal places and digits.
 using System;
 
 namespace Kingdee.BOS.Core.Metadata.FieldElement
@@ -7,5 +7,7 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
     public class DecimalField : Field
     {
         public int FieldScale { get; set; }
+        /// <summary>How many digits the value holds in all.</summary>
+        public int FieldPrecision { get; set; }
     }
 }

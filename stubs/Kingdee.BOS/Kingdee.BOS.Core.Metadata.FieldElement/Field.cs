@@ -40,5 +40,10 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
     public class DefaultValue
     {
         public string Value { get; set; }
+
+        public static implicit operator DefaultValue(string value)
+        {
+            return new DefaultValue { Value = value };
+        }
     }
 }

@@ -5,7 +5,7 @@ using Kingdee.BOS.Core.Metadata.BarElement;
 namespace Kingdee.BOS.Core.Metadata.FormElement
 {
     [Serializable]
-    public class FormAppearance
+    public class FormAppearance : Appearance
     {
         public FormAppearance()
         {

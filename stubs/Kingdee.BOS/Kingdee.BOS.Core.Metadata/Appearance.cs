@@ -1,5 +1,5 @@
 // Stand-in for the host platform: how a control of a form's layout looks; its key names it,
-// its caption titles it.
+// its caption titles it, its width sizes it.
 using System;
 
 namespace Kingdee.BOS.Core.Metadata
@@ -13,5 +13,7 @@ namespace Kingdee.BOS.Core.Metadata
         /// <summary>Where the control is locked: flags, one a status (2: edit).</summary>
         public int Locked { get; set; }
         public LocaleValue Caption { get; set; }
+        /// <summary>The control's width by locale.</summary>
+        public LocaleValue Width { get; set; } = new LocaleValue();
     }
 }

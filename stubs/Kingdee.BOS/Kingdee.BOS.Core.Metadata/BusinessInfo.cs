@@ -86,6 +86,31 @@ namespace Kingdee.BOS.Core.Metadata
             return Entrys.SelectMany(x => x.Fields).FirstOrDefault(f => string.Equals(f.Key, key, StringComparison.OrdinalIgnoreCase));
         }
 
+        /// <summary>Adds a field to the entity it names.</summary>
+        public void Add(Field field)
+        {
+            GetEntity(field.EntityKey).Fields.Add(field);
+        }
+
+        /// <summary>Takes a field off its entity.</summary>
+        public void Remove(Field field)
+        {
+            foreach (Entity entity in Entrys) entity.Fields.Remove(field);
+        }
+
+        /// <summary>The header's type; when refreshed, first gives each entity's type the fields it lacks.</summary>
+        public DynamicObjectType GetDynamicObjectType(bool refresh)
+        {
+            if (refresh)
+            {
+                foreach (Entity entity in Entrys)
+                    foreach (Field field in entity.Fields)
+                        if (!entity.DynamicObjectType.Properties.ContainsKey(field.PropertyName))
+                            entity.DynamicObjectType.RegisterSimpleProperty(field.PropertyName, typeof(object));
+            }
+            return GetDynamicObjectType();
+        }
+
         public DynamicObjectType GetDynamicObjectType()
         {
             return Entrys.Count == 0 ? new DynamicObjectType(form.Id) : Entrys[0].DynamicObjectType;

@@ -16,9 +16,24 @@ namespace Kingdee.BOS.Core.Metadata
         [NonSerialized]
         internal BusinessInfo BusinessInfo;
 
-        /// <summary>The appearance of the form's field of the key; null when there is none.</summary>
+        private readonly List<Kingdee.BOS.Core.Metadata.ControlElement.FieldAppearance> fieldAppearances = new List<Kingdee.BOS.Core.Metadata.ControlElement.FieldAppearance>();
+
+        /// <summary>Adds a field's appearance; it is the one the layout gives for its key.</summary>
+        public void Add(Kingdee.BOS.Core.Metadata.ControlElement.FieldAppearance appearance)
+        {
+            fieldAppearances.Add(appearance);
+        }
+
+        public void Remove(Kingdee.BOS.Core.Metadata.ControlElement.FieldAppearance appearance)
+        {
+            fieldAppearances.RemoveAll(a => string.Equals(a.Key, appearance.Key, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>The appearance of the form's field of the key (an added one first); null when there is none.</summary>
         public Kingdee.BOS.Core.Metadata.ControlElement.FieldAppearance GetFieldAppearance(string key)
         {
+            var added = fieldAppearances.Find(a => string.Equals(a.Key, key, StringComparison.OrdinalIgnoreCase));
+            if (added != null) return added;
             var field = BusinessInfo == null ? null : BusinessInfo.GetField(key);
             if (field == null) return null;
             return new Kingdee.BOS.Core.Metadata.ControlElement.FieldAppearance { Key = field.Key, EntityKey = field.Entity == null ? null : field.Entity.Key, Field = field };
