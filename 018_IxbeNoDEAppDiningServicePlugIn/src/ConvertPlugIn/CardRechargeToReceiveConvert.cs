@@ -1,5 +1,4 @@
 using Kingdee.BOS;
-using Kingdee.BOS.App.Core.DynamicForm.Operation;
 using Kingdee.BOS.App.Core.PlugInProxy;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.Metadata;
