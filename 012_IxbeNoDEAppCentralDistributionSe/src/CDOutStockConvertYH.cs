@@ -2,7 +2,6 @@ using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn.Args;
 using System;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
 
 namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 {

@@ -13,5 +13,11 @@ namespace Kingdee.BOS.App.Core
         {
             return OrganizationServiceHelper.GetOrgByBizRelationship(ctx, orgId.ToString(), bizRelationTypeId.ToString(), isPositive);
         }
+
+        /// <summary>The same by ids given as text.</summary>
+        public object[] GetOrgByBizRelationship(Context ctx, string orgId, string bizRelationTypeId, bool isPositive)
+        {
+            return OrganizationServiceHelper.GetOrgByBizRelationship(ctx, orgId, bizRelationTypeId, isPositive);
+        }
     }
 }
