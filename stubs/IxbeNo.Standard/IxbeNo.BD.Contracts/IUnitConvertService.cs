@@ -12,5 +12,8 @@ namespace IxbeNo.BD.Contracts
         /// no fixed conversion has ConvertNumerator -1.</summary>
         Dictionary<long, UnitConvert> GetUnitConvertRateList(Context ctx, List<GetUnitConvertRateArgs> args);
         UnitConvert GetUnitConvertRate(Context ctx, GetUnitConvertRateArgs args);
+        /// <summary>A query of each row of the table: its key, FCONVERTNUMERATOR and FCONVERTDENOMINATOR from
+        /// the source unit to the destination unit; the caller may add a WHERE on the table's alias.</summary>
+        string GetUnitConvertSql(UnitConvertParam param);
     }
 }

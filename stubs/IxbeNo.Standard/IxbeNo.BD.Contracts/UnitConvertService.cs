@@ -1,7 +1,7 @@
 // Stand-in for the platform maker's standard modules: the unit conversion service. A unit converts to
 // another by its row of T_BD_UNITCONVERTRATE (FCURRENTUNITID to FDESTUNITID, FCONVERTNUMERATOR /
 // FCONVERTDENOMINATOR), the material's own row (FMATERIALID, the master id) before the general one
-// (FMATERIALID 0); a unit converts to itself 1:1. One conversion is the base data module's service helper's.
+// (FMATERIALID 0); a unit converts to itself 1:1; also as a query over a table's rows. One conversion is the base data module's service helper's.
 using System;
 using System.Collections.Generic;
 using IxbeNo.BD.ServiceHelper;
@@ -18,6 +18,17 @@ namespace IxbeNo.BD.Contracts
         public UnitConvert GetUnitConvertRate(Context ctx, GetUnitConvertRateArgs args)
         {
             return UnitConvertServiceHelper.GetUnitConvertRate(ctx, args);
+        }
+
+        public string GetUnitConvertSql(UnitConvertParam p)
+        {
+            string master = p.IsMasterId ? p.TableNameAlias + "." + p.MaterialFieldName : "TUCM.FMASTERID";
+            string rate = string.Format("(SELECT R.{{0}} FROM T_BD_UNITCONVERTRATE R WHERE R.FCURRENTUNITID = {0}.{1} AND R.FDESTUNITID = {0}.{2} AND (R.FMATERIALID = {3} OR R.FMATERIALID = 0) ORDER BY R.FMATERIALID DESC LIMIT 1)",
+                p.TableNameAlias, p.SrcUnitFieldName, p.DstUntiFieldName, master);
+            string same = string.Format("{0}.{1} = {0}.{2}", p.TableNameAlias, p.SrcUnitFieldName, p.DstUntiFieldName);
+            return string.Format("SELECT {0}.{1}, CASE WHEN {2} THEN 1 ELSE {3} END AS FCONVERTNUMERATOR, CASE WHEN {2} THEN 1 ELSE {4} END AS FCONVERTDENOMINATOR FROM {5} {0}{6}",
+                p.TableNameAlias, p.TablePrimaryKey, same, string.Format(rate, "FCONVERTNUMERATOR"), string.Format(rate, "FCONVERTDENOMINATOR"), p.TableName,
+                p.IsMasterId ? "" : string.Format(" LEFT JOIN T_BD_MATERIAL TUCM ON TUCM.FMATERIALID = {0}.{1}", p.TableNameAlias, p.MaterialFieldName));
         }
 
         public Dictionary<long, UnitConvert> GetUnitConvertRateList(Context ctx, List<GetUnitConvertRateArgs> args)

@@ -8,6 +8,7 @@ namespace IxbeNo.Core.ExpectQty
         public long StockOrgId { get; set; }
         public long MaterialId { get; set; }
         public long StockId { get; set; }
+        public long AuxPropId { get; set; }
         public decimal ExpectQty { get; set; }
     }
 }

@@ -28,6 +28,12 @@ namespace IxbeNo.SCM.App.Core
             return sql + " ";
         }
 
+        /// <summary>The joins' organisation filters for shared base data: base data here is kept per using
+        /// organisation, so the filters stay as they are.</summary>
+        public static void GetBaseDataShareString(Context ctx, ref string stockOrgFilter, ref string keeperFilter, ref string ownerFilter)
+        {
+        }
+
         public static Dictionary<long, DateTime> GetStkCloseDate(Context ctx, List<long> orgIds)
         {
             var result = new Dictionary<long, DateTime>();

@@ -20,7 +20,7 @@ namespace IxbeNo.SCM.ServiceHelper
             {
                 decimal qty = DBUtils.ExecuteScalar<decimal>(ctx, "SELECT COALESCE(SUM(FBASEQTY), 0) FROM T_STK_INVENTORY WHERE FSTOCKORGID = @org AND FMATERIALID = @material AND (@stock = 0 OR FSTOCKID = @stock)", 0m,
                     new SqlParam("@org", KDDbType.Int64, arg.StockOrgId), new SqlParam("@material", KDDbType.Int64, arg.MaterialId), new SqlParam("@stock", KDDbType.Int64, arg.StockId));
-                results.Add(new GetExpectQtyResult { Row = arg.Row, StockOrgId = arg.StockOrgId, MaterialId = arg.MaterialId, StockId = arg.StockId, ExpectQty = qty });
+                results.Add(new GetExpectQtyResult { Row = arg.Row, StockOrgId = arg.StockOrgId, MaterialId = arg.MaterialId, StockId = arg.StockId, AuxPropId = arg.AuxPropId, ExpectQty = qty });
             }
             return results;
         }

@@ -13,5 +13,11 @@ namespace Kingdee.BOS.App.Core
         {
             return BusinessDataServiceHelper.Delete(ctx, info, pkValues, option, operationNumber);
         }
+
+        /// <summary>Deletes the bills of the form whose data has the type (a header type is named after its form).</summary>
+        public IOperationResult Delete(Context ctx, object[] pkValues, Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType type)
+        {
+            return BusinessDataServiceHelper.Delete(ctx, MetaDataServiceHelper.Load(ctx, type.Name).BusinessInfo, pkValues);
+        }
     }
 }

@@ -14,6 +14,7 @@ namespace Kingdee.BOS.Contracts
         string[] CreateTemporaryTableName(Context ctx, int count);
         void DeleteTemporaryTableName(Context ctx, params string[] tableNames);
         int Execute(Context ctx, string sql);
+        void LoadReferenceObject(Context ctx, DynamicObject[] dataObjects, Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType dt, bool isRecursive);
         Kingdee.BOS.Orm.DataEntity.DynamicObjectCollection ExecuteDynamicObject(Context ctx, string strSQL, Kingdee.BOS.Orm.Metadata.DataEntity.IDataEntityType dynamicObjectType = null, IDictionary<string, string> propertyMap = null, System.Data.CommandType cmdtype = System.Data.CommandType.Text, params SqlParam[] parameters);
     }
 }

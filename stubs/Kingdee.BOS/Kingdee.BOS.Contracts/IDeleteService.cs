@@ -9,5 +9,6 @@ namespace Kingdee.BOS.Contracts
     public interface IDeleteService
     {
         IOperationResult Delete(Context ctx, BusinessInfo info, object[] pkArray, OperateOption option = null, string operationNumber = "");
+        IOperationResult Delete(Context ctx, object[] pkArray, Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType type);
     }
 }

@@ -13,6 +13,8 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
         public int LookUpType { get; set; }
         public LookUpObject LookUpObject { get; set; } = new LookUpObject();
         public Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType RefFormDynamicObjectType { get; set; }
+        /// <summary>The properties of the looked-up object the field carries (the form descriptions name none).</summary>
+        public System.Collections.Generic.List<RefProperty> RefProperties { get; set; } = new System.Collections.Generic.List<RefProperty>();
 
         /// <summary>The query of the looked-up form's rows (its table), without a filter yet.</summary>
         public Kingdee.BOS.Core.SqlBuilder.QueryBuilderParemeter BuildQueryParemeter(Kingdee.BOS.Core.DynamicForm.IDynamicFormModel model, Kingdee.BOS.Orm.DataEntity.DynamicObject rowData)

@@ -6,5 +6,14 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
     [Serializable]
     public class RelatedFlexGroupField : BaseDataField
     {
+        /// <summary>The flex form's business metadata (the looked-up form's description; empty when the host has none).</summary>
+        public BusinessInfo RelateFlexBusinessInfo
+        {
+            get
+            {
+                var meta = Kingdee.BOS.Host.FormMetadataStore.Find(LookUpObjectId);
+                return meta == null ? new BusinessInfo() : meta.BusinessInfo;
+            }
+        }
     }
 }

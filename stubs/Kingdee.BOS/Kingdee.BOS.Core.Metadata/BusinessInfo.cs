@@ -116,6 +116,12 @@ namespace Kingdee.BOS.Core.Metadata
             return Entrys.Count == 0 ? new DynamicObjectType(form.Id) : Entrys[0].DynamicObjectType;
         }
 
+        /// <summary>The metadata for loading the listed fields: the form's own (a load reads every column of its rows).</summary>
+        public BusinessInfo GetSubBusinessInfo(List<string> fieldKeys)
+        {
+            return this;
+        }
+
         public Kingdee.BOS.Core.Metadata.QueryElement.QueryInfo GetQueryInfo()
         {
             return new Kingdee.BOS.Core.Metadata.QueryElement.QueryInfo(this);

@@ -38,6 +38,11 @@ namespace Kingdee.BOS.Host
             return DBUtils.Execute(ctx, sql);
         }
 
+        public void LoadReferenceObject(Context ctx, Kingdee.BOS.Orm.DataEntity.DynamicObject[] dataObjects, Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType dt, bool isRecursive)
+        {
+            Kingdee.BOS.ServiceHelper.DBServiceHelper.LoadReferenceObject(ctx, dataObjects, dt, isRecursive);
+        }
+
         public void DeleteTemporaryTableName(Context ctx, params string[] tableNames)
         {
             foreach (string name in tableNames ?? new string[0]) DBUtils.DropSessionTemplateTable(ctx, name);

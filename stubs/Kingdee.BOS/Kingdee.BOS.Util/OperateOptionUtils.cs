@@ -16,6 +16,11 @@ namespace Kingdee.BOS.Util
             option.SetVariableValue("NotShowConfirmInfo", notShow);
         }
 
+        public static void SetIsThrowValidationInfo(OperateOption option, bool isThrow)
+        {
+            option.SetVariableValue("IsThrowValidationInfo", isThrow);
+        }
+
         public static void SetIgnoreScopeValidateFlag(OperateOption option, bool ignore)
         {
             option.SetVariableValue("IgnoreScopeValidateFlag", ignore);
