@@ -97,7 +97,7 @@ namespace IxbeNo.DE.SCM.App.Core
             // The parameters are loaded for ctx.UserId, so whether zero rows are cleared follows
             // the user running the service. If nothing is saved for that user, parameterData may
             // be null and ClearZeroRow then keeps every row.
-            IUserParameterService userParameterService = ServiceFactory.GetUserParameterService(ctx);
+            IUserParameterService userParameterService = Kingdee.BOS.Contracts.ServiceFactory.GetUserParameterService(ctx);
             //加载当前用户下设置的参数信息
             DynamicObject parameterData = userParameterService.Load(ctx, parameterFormMetaData.BusinessInfo, ctx.UserId, formMetaData.BusinessInfo.GetForm().Id, UserParameter);
 
@@ -607,7 +607,7 @@ namespace IxbeNo.DE.SCM.App.Core
             MessageSend messageObject = (MessageSend)new DynamicObject(MessageSend.MessageSendType);
             messageObject.Content = content;
             messageObject.CreateTime = dateNow;
-            messageObject.MsgType = Kingdee.BOS.Msg.MsgType.CommonMessage;
+            messageObject.MsgType = Kingdee.BOS.Core.Msg.MsgType.CommonMessage;
             messageObject.SenderId = senderId;
             messageObject.Title = title;
             messageObject.KeyValue = billId;

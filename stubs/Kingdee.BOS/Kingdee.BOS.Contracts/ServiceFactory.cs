@@ -11,6 +11,7 @@ namespace Kingdee.BOS.Contracts
         public static IMetaDataService GetMetaDataService(Context ctx) { return GetService<IMetaDataService>(ctx); }
         public static IListDataService GetListDataService(Context ctx) { return GetService<IListDataService>(ctx); }
         public static IPermissionService GetPermissionService(Context ctx) { return GetService<IPermissionService>(ctx); }
+        public static IUserParameterService GetUserParameterService(Context ctx) { return GetService<IUserParameterService>(ctx); }
 
         public static T GetService<T>(Context ctx)
         {

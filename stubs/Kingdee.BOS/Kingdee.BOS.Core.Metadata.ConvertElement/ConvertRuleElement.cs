@@ -14,5 +14,7 @@ namespace Kingdee.BOS.Core.Metadata.ConvertElement
         public string TargetFormId { get; set; }
         /// <summary>Target property = source property of the header, as the rule's field mapping sets it.</summary>
         public Dictionary<string, string> FieldMap { get; set; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        /// <summary>The rule's policies (a bill type map from the description's "BillTypeMap").</summary>
+        public List<ConvertPolicyElement> Policies { get; set; } = new List<ConvertPolicyElement>();
     }
 }

@@ -14,6 +14,8 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
     public LinkSet LinkSet { get; set; } = new LinkSet();
     public int IsCanIssue { get; set; }
     public string FormServiceName { get; set; }
+    /// <summary>The form holding the form's user parameters (the description's "ParameterObjectId").</summary>
+    public string ParameterObjectId { get; set; }
     /// <summary>The property holding the form id on the form's data; none on a form described to the stand-in.</summary>
     public Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty FormIdDynamicProperty { get; set; }
     /// <summary>The form's base data control strategy (1: allocated).</summary>

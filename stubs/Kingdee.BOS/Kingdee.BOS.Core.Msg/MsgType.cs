@@ -3,6 +3,7 @@ namespace Kingdee.BOS.Core.Msg
 {
     public enum MsgType
     {
-        Task = 1
+        Task = 1,
+        CommonMessage = 0
     }
 }

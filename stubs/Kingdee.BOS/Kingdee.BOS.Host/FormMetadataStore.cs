@@ -1,9 +1,9 @@
 // Stand-in for the host platform: where the host keeps form metadata. The stand-in reads a plain
 // form description, METADATAPATH/FORMID.json:
-// {"Id","Name","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","PropertyName","Fields":[{"Key","FieldName","PropertyName",
+// {"Id","Name","ParameterObjectId","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","PropertyName","Fields":[{"Key","FieldName","PropertyName",
 //   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"Scale" (a decimal's places, default 10),"LookUpObjectId","LookUpType","LookUpTable","LookUpPk","Multi":bool,"MainOrg":bool,"DefValue","ControlFieldKey","BaseQtyFieldKey" (a quantity field),
 //   "LookUpEntries":[{"Property","Sql"}],"Items":[{"Value","Caption"}]}]}],
-//  "LinkEntities":[{"Key","PlugIns":["CLASS"]}],"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP"}}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
+//  "LinkEntities":[{"Key","PlugIns":["CLASS"]}],"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP"},"BillTypeMap":{"SOURCETYPE":"TARGETTYPE"}}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
 // the first entity is the header. A field with LookUpObjectId is a base data field, holding its object and
 // its id (PROPERTY_Id) (with Multi, one of
 // several values; with LookUpTable, its objects' Number and Name are read from that table's row whose
@@ -77,6 +77,7 @@ namespace Kingdee.BOS.Host
             var form = meta.BusinessInfo.GetForm();
             form.Id = (string)o["Id"];
             form.Name = (string)o["Name"] ?? form.Id;
+            form.ParameterObjectId = (string)o["ParameterObjectId"];
             Entity head = null;
             foreach (JObject e in (JArray)o["Entities"] ?? new JArray())
             {
@@ -148,6 +149,9 @@ namespace Kingdee.BOS.Host
             {
                 var rule = new Kingdee.BOS.Core.Metadata.ConvertElement.ConvertRuleElement { Key = (string)r["Key"], IsDefault = (bool?)r["IsDefault"] ?? false, SourceFormId = form.Id, TargetFormId = (string)r["Target"] };
                 foreach (var m in (JObject)r["Map"] ?? new JObject()) rule.FieldMap[m.Key] = (string)m.Value;
+                var billTypes = new Kingdee.BOS.Core.Metadata.ConvertElement.BillTypeMapPolicyElement();
+                foreach (var m in (JObject)r["BillTypeMap"] ?? new JObject()) billTypes.BillTypeMaps.Add(new Kingdee.BOS.Core.Metadata.ConvertElement.BillTypeMapElement { SourceBillTypeId = m.Key, TargetBillTypeId = (string)m.Value });
+                if (r["BillTypeMap"] != null) rule.Policies.Add(billTypes);
                 rules.Add(rule);
             }
             lock (cache) convertRules[form.Id] = rules;
