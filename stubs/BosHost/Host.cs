@@ -332,9 +332,11 @@ namespace BosHost
             foreach (var p in view.PlugIns) p.AfterEntryBarItemClick(new AfterBarItemClickEventArgs(key));
         }
 
-        /// <summary>A click on a node of a tree control: TreeNodeClick.</summary>
+        /// <summary>A click on a node of a tree control: TreeNodeClick (on a list's group tree, the node is
+        /// first made its model's chosen group).</summary>
         public void ClickTreeNode(HostFormView view, string key, string nodeId)
         {
+            if (key == "FGroupTreeView" && view.Model is ListModel) ((ListModel)view.Model).SelectGroupNode(nodeId);
             var e = new TreeNodeArgs(key, nodeId);
             foreach (var p in view.PlugIns) p.TreeNodeClick(e);
         }

@@ -36,7 +36,7 @@ namespace BosHost.Tests
         {
             var host = NewHost();
             FormMetadata meta = FormMetadataStore.Parse("{\"Id\":\"DE_GroupedList\",\"Entities\":[{\"Key\":\"FBillHead\",\"TableName\":\"T_DE_GROUPED\"}]}");
-            meta.BusinessInfo.GetForm().FormGroups = new List<string> { "ByShop" };
+            meta.BusinessInfo.GetForm().FormGroups = new List<Kingdee.BOS.Core.Metadata.FormElement.FormGroup> { new Kingdee.BOS.Core.Metadata.FormElement.FormGroup { Id = "ByShop" } };
             FormMetadataStore.Register(meta);
 
             HostFormView view = host.OpenForm("DE_GroupedList", new[] { "IxbeNo.DE.Core.PlugIn.CoerceListView, IxbeNo.DE.Core" }, OperationStatus.EDIT);

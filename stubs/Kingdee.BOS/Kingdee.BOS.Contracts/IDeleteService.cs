@@ -8,6 +8,8 @@ namespace Kingdee.BOS.Contracts
 {
     public interface IDeleteService
     {
+        /// <summary>Deletes groups of a form's rows (the group field of the id; groups by key), a result each.</summary>
+        OperateResultCollection DeleteFormGroup(Context ctx, BusinessInfo info, string groupFieldId, object[] groupIds);
         IOperationResult Delete(Context ctx, BusinessInfo info, object[] pkArray, OperateOption option = null, string operationNumber = "");
     }
 }

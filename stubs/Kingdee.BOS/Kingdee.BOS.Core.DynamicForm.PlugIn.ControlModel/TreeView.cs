@@ -43,6 +43,13 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
             CustomProperties["nodes[" + parentId + "]"] = string.Join(",", nodes.Select(n => n.id));
         }
 
+        /// <summary>Takes the node of the id off the tree (from the nodes added; kept as removed).</summary>
+        public void RemoveNode(string nodeId)
+        {
+            foreach (var nodes in AddedNodes.Values) nodes.RemoveAll(n => n.id == nodeId);
+            CustomProperties["removed"] = nodeId;
+        }
+
         public Dictionary<string, List<TreeNode>> AddedNodes { get; } = new Dictionary<string, List<TreeNode>>();
     }
 }

@@ -12,7 +12,21 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
         /// <summary>The kind of object looked up (a BOSEnums.Enu_FieldBusinType value; the form description's "LookUpType").</summary>
         public int LookUpType { get; set; }
         public LookUpObject LookUpObject { get; set; } = new LookUpObject();
-        public Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType RefFormDynamicObjectType { get; set; }
+        /// <summary>The referred form's data type: the one set, else the described form's (null when not described).</summary>
+        public Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType RefFormDynamicObjectType
+        {
+            get
+            {
+                var meta = refType == null ? Kingdee.BOS.Host.FormMetadataStore.Find(LookUpObjectId) : null;
+                return refType ?? (meta == null ? null : meta.BusinessInfo.GetDynamicObjectType());
+            }
+            set { refType = value; }
+        }
+        private Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType refType;
+
+        /// <summary>The referred form's number and name columns (FNUMBER, FNAME), as its loaded rows name them.</summary>
+        public Field NumberProperty { get { return new Field { Key = LookUpObject.NumberFieldName, PropertyName = LookUpObject.NumberFieldName, FieldName = LookUpObject.NumberFieldName }; } }
+        public Field NameProperty { get { return new Field { Key = LookUpObject.NameFieldName, PropertyName = LookUpObject.NameFieldName, FieldName = LookUpObject.NameFieldName }; } }
 
         /// <summary>The query of the looked-up form's rows (its table), without a filter yet.</summary>
         public Kingdee.BOS.Core.SqlBuilder.QueryBuilderParemeter BuildQueryParemeter(Kingdee.BOS.Core.DynamicForm.IDynamicFormModel model, Kingdee.BOS.Orm.DataEntity.DynamicObject rowData)

@@ -6,5 +6,8 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
     public interface ILookUpField
     {
         DynamicObjectType RefFormDynamicObjectType { get; }
+        /// <summary>The referred form's number and name, as properties of its loaded rows.</summary>
+        Field NumberProperty { get; }
+        Field NameProperty { get; }
     }
 }

@@ -29,7 +29,14 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
         {
             return new System.Collections.Generic.List<Kingdee.BOS.Core.DynamicForm.PlugIn.AbstractDynamicFormPlugIn>();
         }
-        public object FormGroups { get; set; }
+        /// <summary>The groups of the form's rows (a described group field each); none: a plain list.</summary>
+        public List<FormGroup> FormGroups { get; set; } = new List<FormGroup>();
+
+        /// <summary>The group of the id; null when the form has none such.</summary>
+        public FormGroup GetFormGroup(string id)
+        {
+            return FormGroups == null ? null : FormGroups.Find(g => g.Id == id);
+        }
         public string PkFieldName { get; set; } = "FID";
         public string NumberFieldKey { get; set; } = "FNumber";
         public string NameFieldKey { get; set; } = "FName";

@@ -1,7 +1,7 @@
 // Stand-in for the host platform: where the host keeps form metadata. The stand-in reads a plain
 // form description, METADATAPATH/FORMID.json:
 // {"Id","Name","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","PropertyName","Fields":[{"Key","FieldName","PropertyName",
-//   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"Scale" (a decimal's places, default 10),"LookUpObjectId","LookUpType","LookUpTable","LookUpPk","Multi":bool,"MainOrg":bool,"DefValue","ControlFieldKey","BaseQtyFieldKey" (a quantity field),
+//   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"Scale" (a decimal's places, default 10),"LookUpObjectId","LookUpType","LookUpTable","LookUpPk","Multi":bool,"MainOrg":bool,"Group":bool,"DefValue","ControlFieldKey","BaseQtyFieldKey" (a quantity field),
 //   "LookUpEntries":[{"Property","Sql"}],"Items":[{"Value","Caption"}]}]}],
 //  "LinkEntities":[{"Key","PlugIns":["CLASS"]}],"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP"}}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
 // the first entity is the header. A field with LookUpObjectId is a base data field, holding its object and
@@ -9,6 +9,7 @@
 // several values; with LookUpTable, its objects' Number and Name are read from that table's row whose
 // LookUpPk (default FID) is the id; each of LookUpEntries is an entry of the object, its rows read by
 // Sql with the id as @id; with MainOrg, an organization field holding the bill's main organization);
+// with Group, the field holding a row's group: the form gets a group of that id (the field's key);
 // a field with Items is a drop-down; an entry's rows are the header's property PropertyName (default its Key).
 using System;
 using System.Collections.Generic;
@@ -93,7 +94,7 @@ namespace Kingdee.BOS.Host
                     string lookUp = (string)f["LookUpObjectId"];
                     bool multi = (bool?)f["Multi"] ?? false;
                     bool mainOrg = (bool?)f["MainOrg"] ?? false;
-                    Field field = f["Items"] != null ? new ComboField() : lookUp == null ? ((string)f["Type"] == "decimal" ? new DecimalField { FieldScale = (int?)f["Scale"] ?? 10 } : TypeOf((string)f["Type"]) == typeof(string) ? new TextField() : new Field()) : multi ? new MulBaseDataField() : mainOrg ? new OrgField() : new BaseDataField();
+                    Field field = f["Items"] != null ? new ComboField() : lookUp == null ? ((string)f["Type"] == "decimal" ? new DecimalField { FieldScale = (int?)f["Scale"] ?? 10 } : TypeOf((string)f["Type"]) == typeof(string) ? new TextField() : new Field()) : multi ? new MulBaseDataField() : mainOrg ? new OrgField() : (bool?)f["Group"] == true ? new GroupField() : new BaseDataField();
                     if (field is OrgField) meta.BusinessInfo.MainOrgField = (OrgField)field;
                     var baseData = field as BaseDataField;
                     if (baseData != null)
@@ -129,6 +130,7 @@ namespace Kingdee.BOS.Host
                         if (baseData != null) entity.DynamicObjectType.RegisterSimpleProperty(field.PropertyName + "_Id", typeof(long));
                     }
                     entity.Fields.Add(field);
+                    if (field is GroupField) form.FormGroups.Add(new FormGroup { Id = field.Key, GroupField = field });
                 }
                 if (head == null)
                 {

@@ -117,12 +117,14 @@ namespace Kingdee.BOS.Host
             Record("message", msg);
         }
 
-        /// <summary>A tree's nodes under a node: those the plug-ins give (GetTreeViewData), then, in a filter's
+        /// <summary>A tree's nodes under a node: those the plug-ins give (GetTreeViewData), in a list's group
+        /// tree (FGroupTreeView) the groups under that node (ListModel.LoadGroupNodes), then, in a filter's
         /// scheme list (FSchemeList), the schemes saved for the form, kept in the host database
         /// (t_host_filterscheme: FSCHEMEID, FFORMID, FNAME, FSEQ; made on first use), in their order.</summary>
         public override List<TreeNode> GetTreeViewData(string key, string parentId)
         {
             var nodes = PlugIns.SelectMany(p => p.GetTreeViewData(new TreeNodeArgs(key, parentId))).ToList();
+            if (key == "FGroupTreeView" && Model is Kingdee.BOS.Core.List.ListModel) nodes.AddRange(((Kingdee.BOS.Core.List.ListModel)Model).LoadGroupNodes(parentId));
             if (key != "FSchemeList") return nodes;
             Kingdee.BOS.App.Data.DBUtils.Execute(Context, "CREATE TABLE IF NOT EXISTS t_host_filterscheme (FSCHEMEID varchar(36) NOT NULL PRIMARY KEY, FFORMID varchar(100), FNAME varchar(100), FSEQ int)");
             string sql = "SELECT FSCHEMEID, FNAME FROM t_host_filterscheme WHERE FFORMID = @form ORDER BY FSEQ";
