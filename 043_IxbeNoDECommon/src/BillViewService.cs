@@ -50,6 +50,19 @@ namespace IxbeNo.DE.Common
         }
 
         /// <summary>
+        /// 构建新增单据窗体，并加载新单据数据
+        /// </summary>
+        /// <param name="ctx">上下文</param>
+        /// <param name="formId">单据类型标识</param>
+        /// <returns>单据窗体</returns>
+        public IBillView InitBillView(Context ctx, string formId)
+        {
+            IBillView billView = this.CreateView(ctx, formId);
+            ((IDynamicFormViewService)billView).LoadData();
+            return billView;
+        }
+
+        /// <summary>
         /// 创建动态窗体页面打开参数 
         /// </summary>
         /// <param name="ctx">上下文</param>
@@ -173,6 +186,17 @@ namespace IxbeNo.DE.Common
 
                 }
             }
+            return CurrentResult;
+        }
+
+        /// <summary>
+        /// 保存单据（失败信息前冠以单据名称）
+        /// </summary>
+        public bool SaveOperation(Context ctx, DynamicObject dyObj, string billFormId, string billName, ref StringBuilder tipMessage)
+        {
+            StringBuilder msg = new StringBuilder();
+            bool CurrentResult = this.SaveOperation(ctx, dyObj, billFormId, false, ref msg);
+            tipMessage.Append(CurrentResult ? msg.ToString() : $"{billName}{msg}");
             return CurrentResult;
         }
 
@@ -308,6 +332,17 @@ namespace IxbeNo.DE.Common
 
                 }
             }
+            return CurrentResult;
+        }
+
+        /// <summary>
+        /// 审核单据（失败信息前冠以单据名称）
+        /// </summary>
+        public bool AuditOperation(Context ctx, List<DynamicObject> dyObjList, string billFormId, string billName, ref StringBuilder tipMessage)
+        {
+            StringBuilder msg = new StringBuilder();
+            bool CurrentResult = this.AuditOperation(ctx, dyObjList.ToArray(), billFormId, false, ref msg);
+            tipMessage.Append(CurrentResult ? msg.ToString() : $"{billName}{msg}");
             return CurrentResult;
         }
 

@@ -22,6 +22,14 @@ namespace IxbeNo.DE.Core
         /// <summary>
         /// 订货预测合并规则：全部汇总（按物料）
         /// </summary>
-        SumAll = Material
+        SumAll = Material,
+
+        /// <summary>
+        /// 备货预测向导的合并规则：按区域、品牌、服务公司、物料
+        /// </summary>
+        GoupByArea = Area,
+        GroupByBrand = Brand,
+        GroupByServiceCompany = ServiceCompany,
+        GroupByMaterial = Material
     }
 }

@@ -323,6 +323,16 @@ namespace BosHost
             foreach (var p in view.PlugIns) p.AfterBarItemClick(new AfterBarItemClickEventArgs(key));
         }
 
+        /// <summary>A click on a bar item of a tool bar beside the main menu (a list's group tool bar):
+        /// ToolBarItemClick (which may cancel), then AfterToolBarItemClick.</summary>
+        public void ClickToolBarItem(HostFormView view, string key)
+        {
+            var e = new BarItemClickEventArgs(key);
+            foreach (var p in view.PlugIns) p.ToolBarItemClick(e);
+            if (e.Cancel) return;
+            foreach (var p in view.PlugIns) p.AfterToolBarItemClick(new AfterBarItemClickEventArgs(key));
+        }
+
         /// <summary>A click on a bar item of an entry's tool bar: EntryBarItemClick (which may cancel), then AfterEntryBarItemClick.</summary>
         public void ClickEntryBarItem(HostFormView view, string key)
         {

@@ -4,7 +4,7 @@
 //   BosHost open      --form FORMID --plugin "Ns.Class, Asm" [--plugin ...] [--status ADDNEW|EDIT|VIEW]
 //                     [--pk VALUE] [--param KEY=VALUE] [--entry ENTRYKEY:PROPERTY=VALUE;...] [--parent FORMID]
 //                     then, in order: [--set KEY=VALUE[@ROW]] [--f7 KEY[=ID][@ROW]] [--number KEY=NUMBER[@ROW]]
-//                     [--filterf7 KEY] [--button KEY] [--baritem KEY] [--entrybaritem KEY] [--treenode KEY=NODEID]
+//                     [--filterf7 KEY] [--button KEY] [--baritem KEY] [--entrybaritem KEY] [--toolbaritem KEY] [--treenode KEY=NODEID]
 //                     [--newrow ENTRY] [--deleterow ENTRY@ROW] [--rowclick ENTRY@ROW] [--rowdblclick ENTRY@ROW] [--cellclick KEY@ROW]
 //                     [--select PK] [--listdblclick PK] [--formop OPERATION] [--close]
 //   BosHost operation --form FORMID --op OPERATION --service "Ns.Class, Asm" [--validator "Ns.Class, Asm"]
@@ -121,6 +121,7 @@ namespace BosHost
                         case "button": host.ClickButton(view, o.Value); break;
                         case "baritem": host.ClickBarItem(view, o.Value); break;
                         case "entrybaritem": host.ClickEntryBarItem(view, o.Value); break;
+                        case "toolbaritem": host.ClickToolBarItem(view, o.Value); break;
                         case "treenode": host.ClickTreeNode(view, kv.Key, kv.Value); break;
                         case "newrow": host.NewEntryRow(view, o.Value); break;
                         case "deleterow": host.DeleteEntryRow(view, key, row); break;

@@ -20,6 +20,8 @@ namespace Kingdee.BOS.Core.Metadata
         CopyAdd = 7,
         FromList = 8,
         Rule = 9,
-        ConvertOpenFormBySelected = 10
+        ConvertOpenFormBySelected = 10,
+        /// <summary>A new bill opened on a saved one's values (the saved bill's key as the open key).</summary>
+        ShareToOpenNewBill = 11
     }
 }
