@@ -15,10 +15,13 @@ using Kingdee.BOS.Resource;
 using Kingdee.BOS.Util;
 using IxbeNo.Core.BD;
 using IxbeNo.Core.BD.ServiceArgs;
+using IxbeNo.Core.MFG;
 using IxbeNo.DE.Common;
 using IxbeNo.DE.Core;
 using IxbeNo.DE.Core.TALNOVEL;
 using IxbeNo.DE.TALNOVEL.Contracts;
+using IxbeNo.MFG.App;
+using IxbeNo.MFG.Contracts;
 
 namespace IxbeNo.DE.TALNOVEL.App.Core
 {

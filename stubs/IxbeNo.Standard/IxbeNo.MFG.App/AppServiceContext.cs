@@ -1,5 +1,6 @@
 // Stand-in for the platform maker's standard modules: the manufacturing module's access to the
-// application server's services, as properties.
+// application server's services, as properties (the host's services; units by the base data module's).
+using IxbeNo.BD.Contracts;
 using Kingdee.BOS.Contracts;
 
 namespace IxbeNo.MFG.App
@@ -9,6 +10,38 @@ namespace IxbeNo.MFG.App
         public static IMetaDataService MetadataService
         {
             get { return Kingdee.BOS.App.ServiceHelper.GetService<IMetaDataService>(); }
+        }
+
+        public static IViewService ViewService
+        {
+            get { return Kingdee.BOS.App.ServiceHelper.GetService<IViewService>(); }
+        }
+
+        public static ISaveService SaveService
+        {
+            get { return Kingdee.BOS.App.ServiceHelper.GetService<ISaveService>(); }
+        }
+
+        public static IDBService DBService
+        {
+            get { return Kingdee.BOS.App.ServiceHelper.GetService<IDBService>(); }
+        }
+
+        /// <summary>Queries run as handed (the data service).</summary>
+        public static IDBService DbUtils
+        {
+            get { return DBService; }
+        }
+
+        /// <summary>The base data module's unit conversion.</summary>
+        public static IUnitConvertService BDService
+        {
+            get { return Kingdee.BOS.App.ServiceHelper.GetService<IUnitConvertService>(); }
+        }
+
+        public static T GetService<T>()
+        {
+            return Kingdee.BOS.App.ServiceHelper.GetService<T>();
         }
     }
 }

@@ -31,6 +31,7 @@ namespace Kingdee.BOS.App
             { typeof(IUserParameterService), () => new Kingdee.BOS.Host.PlatformUserParameterService() },
             { typeof(IConvertService), () => new Kingdee.BOS.Host.PlatformConvertService() },
             { typeof(ISystemParameterService), () => new Kingdee.BOS.Host.PlatformSystemParameterService() },
+            { typeof(Kingdee.BOS.Core.DynamicForm.ITaskProgressService), () => new Kingdee.BOS.Host.PlatformTaskProgressService() },
         };
 
         public static T GetService<T>()

@@ -1,7 +1,7 @@
 // Stand-in for the host platform: form helpers of the client side: an operation's results shown; a
 // task run behind a loading form. The stand-in host runs the task in place (its class loaded by name,
 // the method called with the task's parameters) and then calls back with the operation result the
-// parameters hold.
+// task's progress holds (else the one its parameters hold).
 using System;
 using System.Linq;
 
@@ -20,7 +20,8 @@ namespace Kingdee.BOS.Core.DynamicForm
             if (type == null) throw new KDException("FormUtils", "no class " + task.ClassName + " for the task " + task.Title);
             object service = Activator.CreateInstance(type);
             type.GetMethod(task.MethodName).Invoke(service, task.Parameters);
-            IOperationResult result = task.Parameters.OfType<IOperationResult>().FirstOrDefault();
+            IOperationResult result = Kingdee.BOS.App.ServiceHelper.GetService<ITaskProgressService>().GetTaskProgress(view.Context, task.TaskId).Result
+                ?? task.Parameters.OfType<IOperationResult>().FirstOrDefault();
             if (showResult && result != null) view.ShowOperateResult(result.OperateResult, closeCallBack);
             if (callBack != null) callBack(result);
         }

@@ -47,5 +47,10 @@ namespace Kingdee.BOS.Host
         {
             return DBUtils.ExecuteDynamicObject(ctx, strSQL, dynamicObjectType, propertyMap, cmdtype, parameters);
         }
+    
+        public void LoadReferenceObject(Context ctx, DynamicObject[] dataObjects, Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType dt, bool isRecursive)
+        {
+            Kingdee.BOS.ServiceHelper.DBServiceHelper.LoadReferenceObject(ctx, dataObjects, dt, isRecursive);
+        }
     }
 }
