@@ -1,0 +1,9 @@
+-- The platform's attachment table (form BOS_Attachment) the mobile attachment services write, query and
+-- delete: a row a file, on the bill's form id (FBILLTYPE) and id (FINTERID); the file's bytes in FATTACHMENT
+-- or, with a file server, its id there (FFILEID). FID is the next number when a new row comes with none.
+CREATE TABLE IF NOT EXISTS T_BAS_ATTACHMENT (FID BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, FFILEID VARCHAR(100),
+  FFILESTORAGE VARCHAR(10), FATTACHMENT LONGBLOB, FATTACHMENTNAME VARCHAR(255), FATTACHMENTSIZE DECIMAL(23,2),
+  FEXTNAME VARCHAR(50), FBILLTYPE VARCHAR(100), FBILLNO VARCHAR(100), FINTERID VARCHAR(100), FENTRYKEY VARCHAR(100),
+  FENTRYINTERID VARCHAR(100), FCREATEMEN BIGINT, FCREATETIME DATETIME, FMODIFYTIME DATETIME) AUTO_INCREMENT = 100001;
+-- The WeChat public accounts whose secret the WeChat attachment service asks the platform's token with.
+CREATE TABLE IF NOT EXISTS T_BAS_WXOFFICIALACC (FID INT PRIMARY KEY, FACCID VARCHAR(64), FSECRET VARCHAR(128));
