@@ -33,6 +33,16 @@ namespace IxbeNo.DE.Mobile.Common.Core
         /// <summary>
         /// 通用客户端 = 101
         /// </summary>
-        CommonClient = 101
+        CommonClient = 101,
+
+        /// <summary>
+        /// 企业微信（公众号方式） = 6
+        /// </summary>
+        EnterpriseWeChat = 6,
+
+        /// <summary>
+        /// 企业微信（第三方应用） = 7
+        /// </summary>
+        WeChatCompany = 7
     }
 }

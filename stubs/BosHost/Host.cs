@@ -165,7 +165,7 @@ namespace BosHost
             {
                 var load = new LoadDataEventArgs(pkValue);
                 foreach (var p in plugIns.OfType<AbstractBillPlugIn>()) p.LoadData(load);
-                LoadBill(model, pkValue);
+                model.LoadBill(pkValue);
                 foreach (var p in plugIns.OfType<AbstractBillPlugIn>()) p.AfterLoadData(EventArgs.Empty);
             }
             else
@@ -198,36 +198,8 @@ namespace BosHost
         public DynamicObject LoadDataEntity(string formId, object pkValue)
         {
             var model = new HostFormModel(Context, FormMetadataStore.Find(formId).BusinessInfo);
-            LoadBill(model, pkValue);
+            model.LoadBill(pkValue);
             return model.DataObject;
-        }
-
-        /// <summary>Puts a bill's saved rows into the model: the header's row by key, and each entry's
-        /// rows (the entry table's rows of that header key, by entry key), column by field.</summary>
-        private void LoadBill(HostFormModel model, object pkValue)
-        {
-            BusinessInfo info = model.BusinessInfo;
-            Entity head = info.Entrys[0];
-            foreach (Entity entity in info.Entrys)
-            {
-                bool isHead = entity == head;
-                string sql = string.Format("SELECT * FROM {0} WHERE {1} = @pk{2}", entity.TableName, head.EntryPkFieldName, isHead ? string.Empty : " ORDER BY " + entity.EntryPkFieldName);
-                foreach (DynamicObject row in DBUtils.ExecuteDynamicObject(Context, sql, null, null, CommandType.Text, new SqlParam("@pk", KDDbType.String, pkValue.ToString())))
-                {
-                    DynamicObject target = model.DataObject;
-                    if (!isHead)
-                    {
-                        model.CreateNewEntryRow(entity.Key);
-                        target = model.GetEntityDataObject(entity, model.GetEntryRowCount(entity.Key) - 1);
-                    }
-                    target[entity.EntryPkFieldName] = Convert.ToInt64(row[entity.EntryPkFieldName]);
-                    foreach (Field f in entity.Fields.Where(f => row.DynamicObjectType.Properties.Contains(f.FieldName)))
-                    {
-                        model.Put(target, f, f.PropertyName, row[f.FieldName] is DBNull ? null : row[f.FieldName]);
-                    }
-                    if (isHead) break;
-                }
-            }
         }
 
         /// <summary>A list prepares its query: PrepareFilterParameter with the list's columns (the header
@@ -457,65 +429,11 @@ namespace BosHost
             return term.Validate();
         }
 
-        /// <summary>Runs an operation on data entities: the service plug-ins set the service's options, name their fields and add
-        /// validators; the validators (theirs and the given ones) check every entity; with no error the
-        /// transaction events follow. The result holds the validators' errors.</summary>
+        /// <summary>Runs an operation on data entities as the host does (HostOperation.Run): the service plug-ins, their
+        /// validators and the given ones, then the transaction events. The result holds the validators' errors.</summary>
         public IOperationResult RunOperation(string formId, string operation, IEnumerable<string> servicePlugInTypes, DynamicObject[] dataEntities, IEnumerable<string> validatorTypes = null)
         {
-            FormMetadata meta = FormMetadataStore.Find(formId) ?? new FormMetadata();
-            var result = new OperationResult();
-            var option = OperateOption.Create();
-            var op = new FormOperation { Operation = operation, OperationId = FormOperation.IdOf(operation) };
-            var plugIns = servicePlugInTypes.Select(t => (AbstractOperationServicePlugIn)Create(t)).ToList();
-            foreach (var p in plugIns)
-            {
-                p.Context = Context;
-                p.BusinessInfo = meta.BusinessInfo;
-                p.FormOperation = op;
-                p.Option = option;
-                p.OperationResult = result;
-            }
-            foreach (var p in plugIns) p.OnPrepareOperationServiceOption(new OnPrepareOperationServiceEventArgs());
-            var prepare = new PreparePropertysEventArgs { FieldKeys = new List<string>() };
-            foreach (var p in plugIns) p.OnPreparePropertys(prepare);
-            var add = new AddValidatorsEventArgs { Validators = new List<AbstractValidator>(), DataEntities = dataEntities };
-            foreach (var p in plugIns) p.OnAddValidators(add);
-            if (validatorTypes != null) add.Validators.AddRange(validatorTypes.Select(t => (AbstractValidator)Create(t)));
-
-            var extended = dataEntities.Select((d, i) => new ExtendedDataEntity(d, i, 0)).ToArray();
-            result.Rows.AddRange(extended);
-            foreach (AbstractValidator v in add.Validators)
-            {
-                var vc = new ValidateContext { BusinessInfo = meta.BusinessInfo };
-                v.Context = Context;
-                v.DataEntities = extended;
-                v.InitializeConfiguration(vc, Context);
-                v.Validate(extended, vc, Context);
-                result.ValidationErrors.AddRange(vc.Errors);
-            }
-            if (result.ValidationErrors.Any(x => x.Level != ErrorLevel.Warning))
-            {
-                result.IsSuccess = false;
-                return result;
-            }
-            var beforeTx = new BeforeExecuteOperationTransaction(dataEntities) { SelectedRows = extended };
-            foreach (var p in plugIns) p.BeforeExecuteOperationTransaction(beforeTx);
-            if (beforeTx.Cancel)
-            {
-                result.IsSuccess = false;
-                return result;
-            }
-            var begin = new BeginOperationTransactionArgs(dataEntities);
-            foreach (var p in plugIns) p.BeginOperationTransaction(begin);
-            if (begin.CancelOperation)
-            {
-                result.IsSuccess = false;
-                return result;
-            }
-            foreach (var p in plugIns) p.EndOperationTransaction(new EndOperationTransactionArgs(dataEntities));
-            foreach (var p in plugIns) p.AfterExecuteOperationTransaction(new AfterExecuteOperationTransaction(dataEntities) { SelectedRows = extended });
-            result.SuccessDataEnity = dataEntities;
-            return result;
+            return HostOperation.Run(Context, formId, operation, servicePlugInTypes, dataEntities, validatorTypes);
         }
 
         /// <summary>A push of source bills into target bills, as the host runs a conversion rule with

@@ -106,6 +106,20 @@ namespace Mobile.Tests
         }
 
         [Fact]
+        public void CancelOrderRunsTheFormsOperationPlugInAndItsValidator()
+        {
+            // two audited orders; YH0112 was pushed to a distribution outbound bill
+            DBUtils.Execute(ctx, File.ReadAllText("sql/cancel_order.sql"));
+            JToken refused = Run("CancelOrder", Form, new { Numbers = new[] { "YH0112" } });
+            JToken passed = Run("CancelOrder", Form, new { Numbers = new[] { "YH0111" } });
+
+            Assert.False((bool)refused["Result"]["ResponseStatus"]["IsSuccess"]);
+            Assert.Equal("单据编号为“YH0112”的门店要货申请单，要货申请单已下推配送出库单，不允许取消订单", (string)refused["Result"]["ResponseStatus"]["Errors"][0]["Message"]);
+            Assert.True((bool)passed["Result"]["ResponseStatus"]["IsSuccess"], passed.ToString());
+            Assert.Equal(100011L, (long)passed["Result"]["Id"]);
+        }
+
+        [Fact]
         public void SwitchingOrganisationAndAskingABaseDataField()
         {
             JToken org = Run("SwitchOrgService", null, new { OrgId = 101 });

@@ -75,7 +75,7 @@ namespace Mobile.Tests
             Login(client, CrmWebApiFixture.Password);
 
             // no light app edition and no licence in the stand-in host: every action, known or not, is refused
-            foreach (string action in new[] { "SYSTEMPARAMSERVICE", "SYSTEMPROFILEQUERY", "NOSUCH" })
+            foreach (string action in new[] { "SYSTEMPARAMSERVICE", "SYSTEMPROFILEQUERY", "CancelOrder", "NOSUCH" })
             {
                 JObject r = Action(client, action, new { OrgId = 101 });
                 Assert.Equal(1, (int)r["code"]);

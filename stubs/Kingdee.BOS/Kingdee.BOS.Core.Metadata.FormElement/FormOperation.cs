@@ -1,6 +1,7 @@
 // Stand-in for the host platform: the operation being run, by its code and id; and the permission
 // item a bar item (menu button) is checked against, read from the bar item's operation.
 using System;
+using System.Collections.Generic;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.Metadata.BarElement;
 
@@ -13,6 +14,8 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
         public LocaleValue OperationName { get; set; }
         public long OperationId { get; set; }
         public string Id { get; set; }
+        /// <summary>The operation's service plug-ins (a custom operation's, from the form description).</summary>
+        public List<PlugIn> PlugIns { get; } = new List<PlugIn>();
 
         /// <summary>The operation ids of the standard operations (OperationId).</summary>
         public const long Operation_New = 1;

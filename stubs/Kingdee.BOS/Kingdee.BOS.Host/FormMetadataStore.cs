@@ -3,7 +3,7 @@
 // {"Id","Name","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","PropertyName","Fields":[{"Key","FieldName","PropertyName",
 //   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"Scale" (a decimal's places, default 10),"LookUpObjectId","LookUpType","LookUpTable","LookUpPk","Multi":bool,"MainOrg":bool,"DefValue","ControlFieldKey","BaseQtyFieldKey" (a quantity field),
 //   "LookUpEntries":[{"Property","Sql"}],"Items":[{"Value","Caption"}]}]}],
-//  "LinkEntities":[{"Key","PlugIns":["CLASS"]}],"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP"}}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
+//  "LinkEntities":[{"Key","PlugIns":["CLASS"]}],"Operations":[{"Key","PlugIns":["CLASS"]}] (an operation's service plug-ins),"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP"}}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
 // the first entity is the header. A field with LookUpObjectId is a base data field, holding its object and
 // its id (PROPERTY_Id) (with Multi, one of
 // several values; with LookUpTable, its objects' Number and Name are read from that table's row whose
@@ -151,6 +151,12 @@ namespace Kingdee.BOS.Host
                 rules.Add(rule);
             }
             lock (cache) convertRules[form.Id] = rules;
+            foreach (JObject operation in (JArray)o["Operations"] ?? new JArray())
+            {
+                var formOperation = new FormOperation { Operation = (string)operation["Key"], OperationId = FormOperation.IdOf((string)operation["Key"]) };
+                foreach (JToken c in (JArray)operation["PlugIns"] ?? new JArray()) formOperation.PlugIns.Add(new PlugIn { ClassName = (string)c });
+                form.FormOperations.Add(formOperation);
+            }
             foreach (JObject link in (JArray)o["LinkEntities"] ?? new JArray())
             {
                 var linkEntity = new LinkEntity { Key = (string)link["Key"] };

@@ -43,6 +43,33 @@ namespace Kingdee.BOS.Host
         public object TreeViewFilterParameter { get; private set; } = new Kingdee.BOS.Core.List.TreeViewFilterParameter();
         public bool DataChanged { get; set; }
 
+        /// <summary>Puts a bill's saved rows into the model: the header's row by key, and each entry's
+        /// rows (the entry table's rows of that header key, by entry key), column by field.</summary>
+        public void LoadBill(object pkValue)
+        {
+            Entity head = BusinessInfo.Entrys[0];
+            foreach (Entity entity in BusinessInfo.Entrys)
+            {
+                bool isHead = entity == head;
+                string sql = string.Format("SELECT * FROM {0} WHERE {1} = @pk{2}", entity.TableName, head.EntryPkFieldName, isHead ? string.Empty : " ORDER BY " + entity.EntryPkFieldName);
+                foreach (DynamicObject row in DBUtils.ExecuteDynamicObject(Context, sql, null, null, CommandType.Text, new SqlParam("@pk", KDDbType.String, pkValue.ToString())))
+                {
+                    DynamicObject target = DataObject;
+                    if (!isHead)
+                    {
+                        CreateNewEntryRow(entity.Key);
+                        target = GetEntityDataObject(entity, GetEntryRowCount(entity.Key) - 1);
+                    }
+                    target[entity.EntryPkFieldName] = Convert.ToInt64(row[entity.EntryPkFieldName]);
+                    foreach (Field f in entity.Fields.Where(f => row.DynamicObjectType.Properties.Contains(f.FieldName)))
+                    {
+                        Put(target, f, f.PropertyName, row[f.FieldName] is DBNull ? null : row[f.FieldName]);
+                    }
+                    if (isHead) break;
+                }
+            }
+        }
+
         /// <summary>The primary key value of the header object.</summary>
         public object GetPKValue()
         {

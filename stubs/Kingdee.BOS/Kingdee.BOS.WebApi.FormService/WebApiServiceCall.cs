@@ -1,6 +1,7 @@
 // Stand-in for the host platform: the web API's form services, called in the host's process. They run
 // on the stand-in's business data service (header and entry tables of the form descriptions) and
 // answer as the web API does: {"Result":{"ResponseStatus":{"IsSuccess","Errors","SuccessEntitys"},"Id","Number"}}.
+// A custom operation (Execute) runs the form's operation plug-ins as the host does (HostOperation).
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -11,6 +12,9 @@ using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.ConvertElement.ServiceArgs;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
+using Kingdee.BOS.Core.Metadata.FormElement;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Host;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Newtonsoft.Json.Linq;
@@ -147,6 +151,20 @@ namespace Kingdee.BOS.WebApi.FormService
             var ids = converted.TargetDataEntities.Select(e => BusinessDataServiceHelper.Draft(ctx, target, e.DataEntity, null, "Draft"))
                 .SelectMany(r => r.OperateResult).Select(r => Convert.ToInt64(r.PKValue)).ToList();
             return Answer(ids, null, null);
+        }
+
+        /// <summary>Runs the form's custom operation (its service plug-ins in the form description, with their validators)
+        /// on the bills {"Ids"|"Numbers"}, each read with its entries' rows, as BosHost's `operation` runs one.</summary>
+        public static object Execute(Context ctx, string formId, string operation, string data)
+        {
+            return Operate(ctx, formId, data, (info, pks) =>
+            {
+                FormOperation op = info.GetForm().GetOperation(operation);
+                var bills = pks.Select(pk => { var model = new HostFormModel(ctx, info); model.LoadBill(pk); return model.DataObject; }).ToArray();
+                var result = HostOperation.Run(ctx, formId, operation, op == null ? new string[0] : op.PlugIns.Select(p => p.ClassName), bills);
+                OperationResultExt.MergeValidateErrors(result);
+                return result;
+            });
         }
 
         private static object Operate(Context ctx, string formId, string data, Func<BusinessInfo, object[], Kingdee.BOS.Core.DynamicForm.IOperationResult> run)
