@@ -244,112 +244,112 @@ namespace IxbeNo.DE.Mobile.Web.API
                         HandlerCommonResponse(context, resultObj, PosData);
                         break;
                     case "CONVERTSERVICE":
-                        var convertService = new ConvertService();
+                        var convertService = new IxbeNo.DE.SCM.App.Core.ConvertService();
                         var result3 = convertService.ExecuteService(PosData, this.BOSContext);
                         var commonResult4 = KDObjectConverter.SerializeObject(result3);
                         context.Response.ContentType = "application/json";
                         context.Response.Write(commonResult4);
                         break;
                     case "INVENTORYSERVICE":
-                        var inventoryService = new InventoryService();
+                        var inventoryService = new IxbeNo.DE.SCM.App.Core.InventoryService();
                         var result4 = inventoryService.ExecuteService(PosData, this.BOSContext);
                         var commonResult5 = KDObjectConverter.SerializeObject(result4);
                         context.Response.ContentType = "application/json";
                         context.Response.Write(commonResult5);
                         break;
                     case "PERMISSIONSERVICE":
-                        var permissionService = new PermissionService();
+                        var permissionService = new IxbeNo.DE.SCM.App.Core.PermissionService();
                         var result5 = permissionService.ExecuteService(PosData, this.BOSContext);
                         var commonResult6 = KDObjectConverter.SerializeObject(result5);
                         context.Response.ContentType = "application/json";
                         context.Response.Write(commonResult6);
                         break;
                     case "DELIVERYPRICESERVICE":
-                        var priceService = new PriceService();
+                        var priceService = new IxbeNo.DE.SCM.App.Core.PriceService();
                         var result6 = priceService.GetDeliveryPrice(PosData, this.BOSContext);
                         var commonResult7 = KDObjectConverter.SerializeObject(result6);
                         context.Response.ContentType = "application/json";
                         context.Response.Write(commonResult7);
                         break;
                     case "PURCHASEPRICESERVICE":
-                        var priceService2 = new PriceService();
+                        var priceService2 = new IxbeNo.DE.SCM.App.Core.PriceService();
                         var result7 = priceService2.GetPurchasePrice(PosData, this.BOSContext);
                         var commonResult8 = KDObjectConverter.SerializeObject(result7);
                         context.Response.ContentType = "application/json";
                         context.Response.Write(commonResult8);
                         break;
                     case "ORDERDATESERVICE":
-                        var orderDateService = new OrderDateService();
+                        var orderDateService = new IxbeNo.DE.SCM.App.Core.OrderDateService();
                         var orderDateResult = orderDateService.ExecuteService(PosData, this.BOSContext);
                         var orderDateResultjson = KDObjectConverter.SerializeObject(orderDateResult);
                         context.Response.ContentType = "application/json";
                         context.Response.Write(orderDateResultjson);
                         break;
                     case "TASKSERVICE":
-                        var taskService = new TaskService();
+                        var taskService = new IxbeNo.DE.SCM.App.Core.TaskService();
                         var taskResult = taskService.ExecuteService(PosData, this.BOSContext);
                         var taskResultjosn = KDObjectConverter.SerializeObject(taskResult);
                         context.Response.ContentType = "application/json";
                         context.Response.Write(taskResultjosn);
                         break;
                     case "BRIEFTASKSERVICE":
-                        var briefTaskService = new BriefTaskService();
+                        var briefTaskService = new IxbeNo.DE.SCM.App.Core.BriefTaskService();
                         var briefTaskResult = briefTaskService.ExecuteService(PosData, this.BOSContext);
                         var briefTaskResultjson = KDObjectConverter.SerializeObject(briefTaskResult);
                         context.Response.ContentType = "application/json";
                         context.Response.Write(briefTaskResultjson);
                         break;
                     case "BALANCEACCOUNTSERVICE":
-                        var balanceAccountService = new BalanceAccountService();
+                        var balanceAccountService = new IxbeNo.DE.SCM.App.Core.BalanceAccountService();
                         var balanceAccountResult = balanceAccountService.ExecuteService(PosData, this.BOSContext);
                         var balanceAccountResultjson = KDObjectConverter.SerializeObject(balanceAccountResult);
                         context.Response.ContentType = "application/json";
                         context.Response.Write(balanceAccountResultjson);
                         break;
                     case "BALANCEDETAILSERVICE":
-                        var balanceDetailService = new BalanceDetailService();
+                        var balanceDetailService = new IxbeNo.DE.SCM.App.Core.BalanceDetailService();
                         var balanceDetailResult = balanceDetailService.ExecuteService(PosData, this.BOSContext);
                         var balanceDetailResultjson = KDObjectConverter.SerializeObject(balanceDetailResult);
                         context.Response.ContentType = "application/json";
                         context.Response.Write(balanceDetailResultjson);
                         break;
                     case "ORDERPARAMSERVICE":
-                        var orderParamService = new OrderParamService();
+                        var orderParamService = new IxbeNo.DE.SCM.App.Core.OrderParamService();
                         var orderParamResult = orderParamService.ExecuteService(PosData, this.BOSContext);
                         var orderParamResultjson = KDObjectConverter.SerializeObject(orderParamResult);
                         context.Response.ContentType = "application/json";
                         context.Response.Write(orderParamResultjson);
                         break;
                     case "RECHARGESERVICE":
-                        var rechargeService = new OnlinePayService();
+                        var rechargeService = new IxbeNo.DE.SCM.App.Core.OnlinePayService();
                         var rechargeResult = rechargeService.Recharge(PosData, this.BOSContext, context);
                         var rechargeResultjson = KDObjectConverter.SerializeObject(rechargeResult);
                         context.Response.ContentType = "application/json";
                         context.Response.Write(rechargeResultjson);
                         break;
                     case "RECHARGERESULTSERVICE":
-                        var rechargeService2 = new OnlinePayService();
+                        var rechargeService2 = new IxbeNo.DE.SCM.App.Core.OnlinePayService();
                         var rechargeResult2 = rechargeService2.QueryRechargeOrder(PosData, this.BOSContext, context);
                         var rechargeResultjson2 = KDObjectConverter.SerializeObject(rechargeResult2);
                         context.Response.ContentType = "application/json";
                         context.Response.Write(rechargeResultjson2);
                         break;
                     case "ONLINEPAYSERVICE":
-                        var onlinePayService = new OnlinePayService();
+                        var onlinePayService = new IxbeNo.DE.SCM.App.Core.OnlinePayService();
                         var onlineResult2 = onlinePayService.OnlinePay(PosData, this.BOSContext, context);
                         var onlineResultjson = KDObjectConverter.SerializeObject(onlineResult2);
                         context.Response.ContentType = "application/json";
                         context.Response.Write(onlineResultjson);
                         break;
                     case "ONLINEPAYRESULTSERVICE":
-                        var onlinePayService2 = new OnlinePayService();
+                        var onlinePayService2 = new IxbeNo.DE.SCM.App.Core.OnlinePayService();
                         var onlineResult = onlinePayService2.QueryOrder(PosData, this.BOSContext, context);
                         var onlineResultjson2 = KDObjectConverter.SerializeObject(onlineResult);
                         context.Response.ContentType = "application/json";
                         context.Response.Write(onlineResultjson2);
                         break;
                     case "INVENTORYCHECKSERVICE":
-                        var inventoryCheckService = new InventoryCheckService();
+                        var inventoryCheckService = new IxbeNo.DE.SCM.App.Core.InventoryCheckService();
                         var result9 = inventoryCheckService.ExecuteService(PosData, this.BOSContext);
                         var commonResult9 = KDObjectConverter.SerializeObject(result9);
                         context.Response.ContentType = "application/json";
@@ -396,7 +396,7 @@ namespace IxbeNo.DE.Mobile.Web.API
                         CreditAccountInitHelper.Select(PosData, this.BOSContext, context);
                         break;
                     case "CANSALEQTYSERVICE":
-                        var canSaleQtyService = new CanSaleQtyService();
+                        var canSaleQtyService = new IxbeNo.DE.SCM.App.Core.CanSaleQtyService();
                         var result17 = canSaleQtyService.ExecuteService(PosData, this.BOSContext);
                         var commonResult12 = KDObjectConverter.SerializeObject(result17);
                         context.Response.ContentType = "application/json";
@@ -438,7 +438,7 @@ namespace IxbeNo.DE.Mobile.Web.API
                         context.Response.Write(briefTaskResultjson2);
                         break;
                     case "ISCANSALEQTYENOUGHSERVICE":
-                        var serviceapp = new CanSaleQtyService();
+                        var serviceapp = new IxbeNo.DE.SCM.App.Core.CanSaleQtyService();
                         var resultapp = serviceapp.CheckIsEnough(PosData, this.BOSContext);
                         var resultappjson = KDObjectConverter.SerializeObject(resultapp);
                         context.Response.ContentType = "application/json";
@@ -451,13 +451,13 @@ namespace IxbeNo.DE.Mobile.Web.API
                         context.Response.Write(marketcontrolResult);
                         break;
                     case "NOTICESERVICE":
-                        var noticeservice = new NoticeService();
+                        var noticeservice = new IxbeNo.DE.SCM.App.Core.NoticeService();
                         var noticeqResult = KDObjectConverter.SerializeObject(noticeservice.ExecuteService(PosData, this.BOSContext));
                         context.Response.ContentType = "application/json";
                         context.Response.Write(noticeqResult);
                         break;
                     case "ADVERTISEIMGSERVICE":
-                        var advertiseimgservice = new AdvertiseImgService();
+                        var advertiseimgservice = new IxbeNo.DE.SCM.App.Core.AdvertiseImgService();
                         var advertiseimgResult = KDObjectConverter.SerializeObject(advertiseimgservice.ExecuteService(PosData, this.BOSContext));
                         context.Response.ContentType = "application/json";
                         context.Response.Write(advertiseimgResult);

@@ -120,6 +120,17 @@ namespace Mobile.Tests
         }
 
         [Fact]
+        public void TheJsSdkConfigAsksThePublicAccountOrTheContextsEnterprise()
+        {
+            DBUtils.Execute(ctx, "CREATE TABLE T_BAS_WXOFFICIALACC (FACCID VARCHAR(50), FSECRET VARCHAR(100))");
+            JToken noAccount = Run("GetJssdkConfig", null, new { MobileAppType = 6, OrgId = 101, AppId = "wx01", PageUrl = "http://127.0.0.1/m" });
+            var noEnterprise = Assert.ThrowsAny<Exception>(() => Run("GetJssdkConfig", null, new { MobileAppType = 7, PageUrl = "http://127.0.0.1/m" }));
+
+            Assert.Equal("请在业务云平台-微信公众号中配置当前公众号的信息", (string)noAccount["msg"]);
+            Assert.Equal("企业id不存在或者为空字符串", noEnterprise.Message);
+        }
+
+        [Fact]
         public void SwitchingOrganisationAndAskingABaseDataField()
         {
             JToken org = Run("SwitchOrgService", null, new { OrgId = 101 });
