@@ -38,11 +38,6 @@ namespace Kingdee.BOS.Host
             return DBUtils.Execute(ctx, sql);
         }
 
-        public void LoadReferenceObject(Context ctx, Kingdee.BOS.Orm.DataEntity.DynamicObject[] dataObjects, Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType dt, bool isRecursive)
-        {
-            Kingdee.BOS.ServiceHelper.DBServiceHelper.LoadReferenceObject(ctx, dataObjects, dt, isRecursive);
-        }
-
         public void DeleteTemporaryTableName(Context ctx, params string[] tableNames)
         {
             foreach (string name in tableNames ?? new string[0]) DBUtils.DropSessionTemplateTable(ctx, name);
@@ -51,6 +46,11 @@ namespace Kingdee.BOS.Host
         public Kingdee.BOS.Orm.DataEntity.DynamicObjectCollection ExecuteDynamicObject(Context ctx, string strSQL, Kingdee.BOS.Orm.Metadata.DataEntity.IDataEntityType dynamicObjectType = null, IDictionary<string, string> propertyMap = null, System.Data.CommandType cmdtype = System.Data.CommandType.Text, params SqlParam[] parameters)
         {
             return DBUtils.ExecuteDynamicObject(ctx, strSQL, dynamicObjectType, propertyMap, cmdtype, parameters);
+        }
+    
+        public void LoadReferenceObject(Context ctx, DynamicObject[] dataObjects, Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType dt, bool isRecursive)
+        {
+            Kingdee.BOS.ServiceHelper.DBServiceHelper.LoadReferenceObject(ctx, dataObjects, dt, isRecursive);
         }
     }
 }
