@@ -4,17 +4,11 @@ using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.List.PlugIn.Args;
 using Kingdee.BOS.Log;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
-using Kingdee.BOS.ServiceHelper.DataImport.KeyValuePair;
 using Kingdee.BOS.Util;
 using IxbeNo.Core.SCM;
 using IxbeNo.Core.SCM.Args;
-using IxbeNo.Core.SCM.Parameter;
 using IxbeNo.MFG.App.ConvertPlugIn;
 using IxbeNo.SCM.App.Pur.ServicePlugIn;
-using IxbeNo.SCM.App.Pur.ServicePlugIn.QueryFilter;
-using IxbeNo.SCM.Common.BusinessEntity.Operation;
-using IxbeNo.SCM.Common.BusinessEntity.Operation.DynamicOperates;
 using IxbeNo.SCM.Contracts;
 using System;
 using System.Collections.Generic;
@@ -22,16 +16,10 @@ using Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn.Args;
 using Kingdee.BOS.Core.Metadata.ConvertElement;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.Metadata;
-using IxbeNo.Core.BD.ConvertElement.ServicePlugIn.Args;
-using Kingdee.BOS.BusinessEntity.BusinessImplement;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Core.Metadata.FormElement;
-using Kingdee.BOS.Util.Expression;
 using IxbeNo.Core.MFG;
-using Kingdee.BOS.Orm.Persistence;
 using Kingdee.BOS.Core.Metadata.EntityElement;
-using IxbeNo.Core.MFG.PPBom;
-using IxbeNo.Core.SCM.ConvertService.DomainModel;
 
 namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 {

@@ -566,7 +566,7 @@ namespace BosHost
             {
                 var model = new HostFormModel(Context, target.BusinessInfo);
                 var bill = model.DataObject;
-                foreach (var map in fieldMap ?? new Dictionary<string, string>())
+                foreach (var map in (fieldMap ?? new Dictionary<string, string>()).Where(m => !m.Key.Contains('.')))
                 {
                     var mapping = new FieldMappingEventArgs { MapValue = group.First()[map.Value],
                         TargetField = target.BusinessInfo.Entrys[0].Fields.FirstOrDefault(f => string.Equals(f.PropertyName, map.Key, StringComparison.OrdinalIgnoreCase)) };
@@ -575,12 +575,43 @@ namespace BosHost
                     if (mapping.TargetField == null) bill[map.Key] = mapping.MapValue;
                     else model.Put(bill, mapping.TargetField, mapping.TargetField.PropertyName, mapping.MapValue is DBNull ? null : mapping.MapValue);
                 }
+                MapBelowHead(model, source, target, group, rows, fieldMap, set, index);
                 set.AddExtendedDataEntities(targetHead, new[] { new ExtendedDataEntity(bill, index++, 0) });
             }
             foreach (var p in plugIns) p.OnAfterFieldMapping(new AfterFieldMappingEventArgs(set) { TargetBusinessInfo = target.BusinessInfo });
             foreach (var p in plugIns) p.OnAfterCreateLink(new CreateLinkEventArgs(Context, source.BusinessInfo, target.BusinessInfo, set));
             foreach (var p in plugIns) p.AfterConvert(new AfterConvertEventArgs(Context, source.BusinessInfo, target.BusinessInfo, set, null));
             return new ConvertOperationResult { TargetDataEntities = set.FindByEntityKey(targetHead) };
+        }
+
+        /// <summary>The mapped entities below the target's header (map keys ENTITYKEY.PROPERTY, values source
+        /// columns): a sub-head gets its one row from the group's first bill; an entry one row a row of the
+        /// source's entry (table rows of the group's bills, those chosen when the rows name entries).</summary>
+        private void MapBelowHead(HostFormModel model, FormMetadata source, FormMetadata target, IEnumerable<DynamicObject> group, ListSelectedRow[] chosen, IDictionary<string, string> fieldMap, ExtendedDataEntitySet set, int index)
+        {
+            Entity head = source.BusinessInfo.Entrys[0], sourceEntry = source.BusinessInfo.Entrys.OfType<EntryEntity>().FirstOrDefault();
+            var entryKeys = chosen.Where(r => !string.IsNullOrEmpty(r.EntryPrimaryKeyValue)).Select(r => r.EntryPrimaryKeyValue).ToList();
+            foreach (var maps in (fieldMap ?? new Dictionary<string, string>()).Where(m => m.Key.Contains('.')).GroupBy(m => m.Key.Substring(0, m.Key.IndexOf('.'))))
+            {
+                Entity entity = target.BusinessInfo.Entrys.First(x => string.Equals(x.Key, maps.Key, StringComparison.OrdinalIgnoreCase));
+                var targetRows = model.DataObject.DynamicObjectType.Properties.Select(p => model.DataObject[p.Name]).OfType<DynamicObjectCollection>().First(c => c.DynamicCollectionItemPropertyType == entity.DynamicObjectType);
+                var sourceRows = !(entity is EntryEntity) ? group.Take(1) : group.SelectMany(b => DBUtils.ExecuteDynamicObject(Context, string.Format("SELECT * FROM {0} WHERE {1} = @pk ORDER BY {2}", sourceEntry.TableName, head.EntryPkFieldName, sourceEntry.EntryPkFieldName),
+                    null, null, CommandType.Text, new SqlParam("@pk", KDDbType.Int64, Convert.ToInt64(b[head.EntryPkFieldName])))).Where(r => entryKeys.Count == 0 || entryKeys.Contains(Convert.ToString(r[sourceEntry.EntryPkFieldName])));
+                foreach (DynamicObject s in sourceRows)
+                {
+                    var row = new DynamicObject(entity.DynamicObjectType);
+                    foreach (var map in maps)
+                    {
+                        string property = map.Key.Substring(map.Key.IndexOf('.') + 1);
+                        Field field = entity.Fields.FirstOrDefault(f => string.Equals(f.PropertyName, property, StringComparison.OrdinalIgnoreCase));
+                        object value = s[map.Value] is DBNull ? null : s[map.Value];
+                        if (field == null) row[property] = value;
+                        else model.Put(row, field, field.PropertyName, value);
+                    }
+                    targetRows.Add(row);
+                }
+                if (entity is EntryEntity) set.AddExtendedDataEntities(entity.Key, targetRows.Select((r, i) => new ExtendedDataEntity(r, index, i)).ToArray());
+            }
         }
 
         /// <summary>Builds a report's data: Initialize, GetReportHeaders (the page's columns), then

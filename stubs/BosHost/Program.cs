@@ -12,7 +12,7 @@
 //   BosHost report    --service "Ns.Class, Asm" [--form FILTERFORMID] [--filter KEY=VALUE[,VALUE...] ...]
 //                     [--filterstring "ADVANCED FILTER"] [--plugin "Ns.Class, Asm" ...] [--reportform FORMID]
 //   BosHost push      --source FORMID --target FORMID --plugin "Ns.Class, Asm" [--plugin ...] --row PK[:ENTRYPK] [--row ...]
-//                     [--map TARGETPROPERTY=SOURCEPROPERTY ...]
+//                     [--map TARGETPROPERTY=SOURCEPROPERTY ...] [--map ENTITYKEY.TARGETPROPERTY=SOURCECOLUMN ...]
 //   BosHost install   --installer "Ns.Class, Asm"
 //   BosHost serviceterm --term "Ns.Class, Asm"
 //   BosHost call      --service "Ns.Class, Asm" --method NAME [--arg VALUE ...]   (out parameters: printed after the result)

@@ -100,5 +100,63 @@ namespace DiningReport.Tests
 
             Assert.Equal("组织(Third shop)未在应收款模块初始化启用日期设置，请先进行设置", ex.Message);
         }
+
+        private static readonly Dictionary<string, string> EstimateMap = new Dictionary<string, string>
+        {
+            { "Date", "FESTIMATEDATE" }, { "PurchaseOrgId", "FPURCHASEORGID" }, { "DemandOrgId", "FREQUIREORGID" }, { "SupplierId", "FSUPPLIERID" },
+            { "FInStockFin.SettleCurrId", "FSETTLECURRID" }, { "FInStockFin.LocalCurrId", "FSETTLECURRID" }, { "FInStockFin.IsIncludedTax", "FISINCLUDEDTAX" },
+            { "FInStockFin.ISPRICEEXCLUDETAX", "FISPRICEEXCLUDETAX" }, { "FInStockFin.ExchangeRate", "FEXCHANGERATE" },
+            { "FInStockEntry.MaterialId", "FMATERIALID" }, { "FInStockEntry.PriceUnitId", "FUNITID" }, { "FInStockEntry.PriceUnitQty", "FESTIMATEQTY" },
+        };
+
+        private static Kingdee.BOS.Orm.DataEntity.DynamicObject PushEstimate(BosHost.Host host)
+        {
+            var result = host.Push("DE_CD_EstimateGoods", "STK_InStock", new[] { Sp + ".EstimateToPurInstockGetPrice, " + Sp }, Rows("DE_CD_EstimateGoods", "1"), EstimateMap);
+            return Assert.Single(result.TargetDataEntities).DataEntity;
+        }
+
+        private static Kingdee.BOS.Orm.DataEntity.DynamicObjectCollection Of(Kingdee.BOS.Orm.DataEntity.DynamicObject bill, string entry)
+        {
+            return (Kingdee.BOS.Orm.DataEntity.DynamicObjectCollection)bill[entry];
+        }
+
+        [Fact]
+        public void EstimatePushedToAnInStockTakesThePricesOfTheSuppliersPriceListAndWorksOutTheAmounts()
+        {
+            var bill = PushEstimate(NewHost("estimate_pur_instock.sql"));
+
+            var rows = Of(bill, "InStockEntry");
+            Assert.Equal(11.30m, Convert.ToDecimal(rows[0]["TaxPrice"]));
+            Assert.Equal(5011L, Convert.ToInt64(rows[0]["PriLstEntryId"]));
+            Assert.Equal(new[] { 100m, 13m, 113m }, new[] { "Amount", "TaxAmount", "AllAmount" }.Select(k => Convert.ToDecimal(rows[0][k])).ToArray());
+            Assert.Equal(0m, Convert.ToDecimal(rows[1]["TaxPrice"]));
+            Assert.Equal(0m, Convert.ToDecimal(rows[2]["TaxPrice"]));
+            Assert.Equal(501L, Convert.ToInt64(Of(bill, "InStockFin")[0]["PriceListId_Id"]));
+            Assert.Equal(113m, Convert.ToDecimal(Of(bill, "InStockFin")[0]["BillAllAmount"]));
+        }
+
+        [Fact]
+        public void EstimatePriceIsTheListEntryInForceOnTheBillDate()
+        {
+            var host = NewHost("estimate_pur_instock.sql");
+            DBUtils.Execute(host.Context, "UPDATE T_DE_EstimateGoods SET FESTIMATEDATE = '2024-04-10'");
+
+            var rows = Of(PushEstimate(host), "InStockEntry");
+
+            Assert.Equal(9.00m, Convert.ToDecimal(rows[0]["TaxPrice"]));
+            Assert.Equal(5012L, Convert.ToInt64(rows[0]["PriLstEntryId"]));
+        }
+
+        [Fact]
+        public void EstimateOfASupplierWithoutADefaultPriceListIsLeftUnpriced()
+        {
+            var host = NewHost("estimate_pur_instock.sql");
+            DBUtils.Execute(host.Context, "DELETE FROM T_BD_SUPPLIERBUSINESS");
+
+            var bill = PushEstimate(host);
+
+            Assert.All(Of(bill, "InStockEntry"), r => Assert.Equal(0m, Convert.ToDecimal(r["TaxPrice"])));
+            Assert.Equal(0L, Convert.ToInt64(Of(bill, "InStockFin")[0]["PriceListId_Id"]));
+        }
     }
 }

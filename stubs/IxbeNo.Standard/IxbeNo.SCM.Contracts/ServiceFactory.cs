@@ -11,6 +11,11 @@ namespace IxbeNo.SCM.Contracts
             return new SystemProfileService();
         }
 
+        public static IPriceService GetPriceService(Context ctx)
+        {
+            return new IxbeNo.SCM.App.Core.PriceService();
+        }
+
         public static IStartStockService GetStartStockService(Context ctx)
         {
             return new SystemProfileService();

@@ -24,6 +24,12 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
             get { return Entity == null ? null : Entity.DynamicObjectType.Properties[PropertyName]; }
         }
 
+        /// <summary>The field's value on a row of its entity.</summary>
+        public object GetFieldValue(Kingdee.BOS.Orm.DataEntity.DynamicObject data)
+        {
+            return data[PropertyName];
+        }
+
         /// <summary>The field's default value.</summary>
         public DefaultValue DefValue { get; set; } = new DefaultValue();
 
