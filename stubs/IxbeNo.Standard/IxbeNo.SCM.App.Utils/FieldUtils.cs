@@ -2,17 +2,21 @@
 using Kingdee.BOS;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.ServiceHelper;
 
 namespace IxbeNo.SCM.App.Utils
 {
     public static class FieldUtils
     {
-        /// <summary>Sets a base data field of the row to the id and its loaded object.</summary>
+        /// <summary>Sets a base data field of the row to the id and its loaded object (id 0: no object).</summary>
         public static void SetBaseDataFieldValue(Context ctx, BaseDataField field, DynamicObject data, long id)
         {
-            data[field.PropertyName + "_Id"] = id;
-            DBServiceHelper.LoadReferenceObject(ctx, new[] { data }, data.DynamicObjectType, false);
+            if (id == 0)
+            {
+                data[field.PropertyName] = null;
+                data[field.PropertyName + "_Id"] = 0L;
+                return;
+            }
+            new Kingdee.BOS.Host.HostFormModel(ctx, null).Put(data, field, field.PropertyName, id);
         }
     }
 }
