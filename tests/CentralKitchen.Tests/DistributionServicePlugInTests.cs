@@ -105,5 +105,44 @@ namespace CentralKitchen.Tests
 
             Assert.Contains("near '1 FSUPPLIERID FROM", e.Message);
         }
+
+        private static DynamicObject PushToPurchaseOrder(Action<BosHost.Host> change = null)
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "pur_order_price.sql");
+            if (change != null) change(host);
+            var map = new Dictionary<string, string>
+            {
+                { "Date", "FESTIMATEDATE" }, { "FPOOrderFinance.PriceListtId", "FPRICELISTID" }, { "FPOOrderFinance.SettleCurrID", "FSETTLECURRID" },
+                { "FPOOrderFinance.IsIncludedTax", "FISINCLUDEDTAX" }, { "FPOOrderFinance.ExchangeRate", "FEXCHANGERATE" }, { "FPOOrderEntry.Seq", "FSEQ" },
+                { "FPOOrderEntry.MaterialId", "FMATERIALID" }, { "FPOOrderEntry.UnitId", "FUNITID" }, { "FPOOrderEntry.PriceUnitId", "FUNITID" }, { "FPOOrderEntry.Qty", "FESTIMATEQTY" },
+            };
+            var result = host.Push("DE_CD_EstimateGoods", "PUR_PurchaseOrder", new[] { Asm + ".PurConvert, " + Asm }, new[] { new ListSelectedRow("2", null, 0, "DE_CD_EstimateGoods") }, map);
+            return Assert.Single(result.TargetDataEntities).DataEntity;
+        }
+
+        [Fact]
+        public void PurchaseOrderPushTakesEachRowsPriceFromThePriceListAndSumsTheOrder()
+        {
+            DynamicObject order = PushToPurchaseOrder();
+
+            var rows = (DynamicObjectCollection)order["POOrderEntry"];
+            var finance = ((DynamicObjectCollection)order["POOrderFinance"])[0];
+            Assert.Equal(new[] { 11.30m, 56.50m, 0m }, rows.Select(r => Convert.ToDecimal(r["TaxPrice"])).ToArray());
+            Assert.Equal(new[] { 113m, 113m, 0m }, rows.Select(r => Convert.ToDecimal(r["AllAmount"])).ToArray());
+            Assert.Equal(13m, Convert.ToDecimal(rows[0]["TaxAmount"]));
+            Assert.Equal(226m, Convert.ToDecimal(finance["BillAllAmount"]));
+            Assert.Equal(200m, Convert.ToDecimal(finance["BillAmount"]));
+        }
+
+        [Fact]
+        public void PurchaseOrderPushLeavesPricesAloneWithoutAPriceListOrWithAListNotAudited()
+        {
+            DynamicObject noList = PushToPurchaseOrder(h => DBUtils.Execute(h.Context, "UPDATE T_DE_EstimateGoods SET FPRICELISTID = 0"));
+            DynamicObject draftList = PushToPurchaseOrder(h => DBUtils.Execute(h.Context, "UPDATE T_PUR_PRICELIST SET FDOCUMENTSTATUS = 'A'"));
+
+            Assert.All(new[] { noList, draftList }, order => Assert.All((DynamicObjectCollection)order["POOrderEntry"], r => Assert.Equal(0m, Convert.ToDecimal(r["Price"]))));
+            Assert.Equal(0m, Convert.ToDecimal(((DynamicObjectCollection)draftList["POOrderFinance"])[0]["BillAllAmount"]));
+        }
     }
 }
