@@ -106,6 +106,31 @@ namespace Mobile.Tests
         }
 
         [Fact]
+        public void CancelOrderRunsTheFormsOperationPlugInAndItsValidator()
+        {
+            // two audited orders; YH0112 was pushed to a distribution outbound bill
+            DBUtils.Execute(ctx, File.ReadAllText("sql/cancel_order.sql"));
+            JToken refused = Run("CancelOrder", Form, new { Numbers = new[] { "YH0112" } });
+            JToken passed = Run("CancelOrder", Form, new { Numbers = new[] { "YH0111" } });
+
+            Assert.False((bool)refused["Result"]["ResponseStatus"]["IsSuccess"]);
+            Assert.Equal("单据编号为“YH0112”的门店要货申请单，要货申请单已下推配送出库单，不允许取消订单", (string)refused["Result"]["ResponseStatus"]["Errors"][0]["Message"]);
+            Assert.True((bool)passed["Result"]["ResponseStatus"]["IsSuccess"], passed.ToString());
+            Assert.Equal(100011L, (long)passed["Result"]["Id"]);
+        }
+
+        [Fact]
+        public void TheJsSdkConfigAsksThePublicAccountOrTheContextsEnterprise()
+        {
+            DBUtils.Execute(ctx, "CREATE TABLE T_BAS_WXOFFICIALACC (FACCID VARCHAR(50), FSECRET VARCHAR(100))");
+            JToken noAccount = Run("GetJssdkConfig", null, new { MobileAppType = 6, OrgId = 101, AppId = "wx01", PageUrl = "http://127.0.0.1/m" });
+            var noEnterprise = Assert.ThrowsAny<Exception>(() => Run("GetJssdkConfig", null, new { MobileAppType = 7, PageUrl = "http://127.0.0.1/m" }));
+
+            Assert.Equal("请在业务云平台-微信公众号中配置当前公众号的信息", (string)noAccount["msg"]);
+            Assert.Equal("企业id不存在或者为空字符串", noEnterprise.Message);
+        }
+
+        [Fact]
         public void SwitchingOrganisationAndAskingABaseDataField()
         {
             JToken org = Run("SwitchOrgService", null, new { OrgId = 101 });
