@@ -13,5 +13,12 @@ namespace IxbeNo.SCM.ServiceHelper
         {
             return ServiceFactory.GetPriceService(ctx).GetNewPurchasePriceFromPriceList(ctx, package);
         }
+
+        /// <summary>The same lookup for a bill made by conversion (a package without a head price list
+        /// takes the lists of each row's supplier).</summary>
+        public static List<PurPriceResult> GetNewPurchasePriceForBillConvert(Context ctx, PurPriceArgsPackage package)
+        {
+            return ServiceFactory.GetPriceService(ctx).GetNewPurchasePriceFromPriceList(ctx, package);
+        }
     }
 }
