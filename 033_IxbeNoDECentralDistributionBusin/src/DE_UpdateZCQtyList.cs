@@ -39,7 +39,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
         public override void BeforeDoOperation(BeforeDoOperationEventArgs e)
         {
             base.BeforeDoOperation(e);
-            var service = Contracts.ServiceFactory.GetLocalService<Contracts.ICommonService>();
+            var service = IxbeNo.DE.Contracts.ServiceFactory.GetLocalService<IxbeNo.DE.Contracts.ICommonService>();
             // 反审核单据
             if (e.Operation.FormOperation.Id == "ad221364-f04e-4b31-8a69-debd8f5066bc")
             {
