@@ -10,5 +10,10 @@ namespace Kingdee.BOS.App.Data
         {
             get { return Kingdee.BOS.App.ServiceHelper.GetService<IDBService>(); }
         }
+
+        public static IMetaDataService MetadataService
+        {
+            get { return Kingdee.BOS.App.ServiceHelper.GetService<IMetaDataService>(); }
+        }
     }
 }

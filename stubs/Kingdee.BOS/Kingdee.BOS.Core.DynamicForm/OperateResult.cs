@@ -11,6 +11,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         public bool SuccessStatus { get; set; }
         public string Message { get; set; }
         public int RowIndex { get; set; }
+        /// <summary>The bill's place among those operated on (from 0).</summary>
+        public int DataEntityIndex { get; set; }
         public MessageType MessageType { get; set; }
             public string Number { get; set; }
     }

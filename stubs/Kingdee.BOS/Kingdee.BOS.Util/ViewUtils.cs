@@ -16,5 +16,14 @@ namespace Kingdee.BOS.Util
             param.CustomParams["Caption"] = caption;
             view.ShowForm(param, callback);
         }
+
+        /// <summary>Shows the progress form and hands back its show parameter (its PageId finds the form).</summary>
+        public static DynamicFormShowParameter ShowProcessForm(IDynamicFormView view, Action<FormResult> callback, bool canClose, string caption)
+        {
+            var param = new DynamicFormShowParameter { FormId = ProcessFormId };
+            param.CustomParams["Caption"] = caption;
+            view.ShowForm(param, callback);
+            return param;
+        }
     }
 }
