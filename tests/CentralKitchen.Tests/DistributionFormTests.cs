@@ -77,5 +77,22 @@ namespace CentralKitchen.Tests
             Assert.Equal(2, view.Model.GetEntryRowCount("FEntity"));
             Assert.Equal("Transfer out", view.Model.GetValue("FObjectName", 1));
         }
+    
+
+        [Fact]
+        public void CreateScopeRefusesRowsOfTheSameShopAndDepartment()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "store_order_setting.sql");
+            var rows = new[] { new KeyValuePair<string, string>("F_JALMEREN_CreateScopeEntity", "FOrgId_Id=1;FDepId_Id=11;Seq=1"),
+                               new KeyValuePair<string, string>("F_JALMEREN_CreateScopeEntity", "FOrgId_Id=1;FDepId_Id=11;Seq=2") };
+            HostFormView view = host.OpenForm("JALMEREN_CreateScope", new[] { Asm + ".CreateScopeEdit, " + Asm }, entryRows: rows);
+
+            host.ClickButton(view, "FOK");
+
+            // Shop 1 has departments set up, so a shop and department pair may stand once only.
+            Assert.Contains(view.Records, r => r.StartsWith("error: 第1,2行,组织+部门唯一！"));
+            Assert.DoesNotContain(view.Records, r => r.StartsWith("show form: BOS_ProcessForm"));
+        }
     }
 }
