@@ -84,6 +84,20 @@ namespace Mobile.Tests
         }
 
         [Fact]
+        public void TheOlderSingleHandlerSignsInAndStopsAtTheLicenceToo()
+        {
+            HttpClient client = Client();
+            JObject wrong = Post(client, "single/Mobile.cymapi", JObject.FromObject(new { Action = "LOGIN", PosData = JObject.FromObject(new { AcctId = CrmWebApiFixture.Database, UserName = CrmWebApiFixture.User, Password = "bad" }).ToString() }).ToString());
+            JObject right = Post(client, "single/Mobile.cymapi", JObject.FromObject(new { Action = "LOGIN", PosData = JObject.FromObject(new { AcctId = CrmWebApiFixture.Database, UserName = CrmWebApiFixture.User, Password = CrmWebApiFixture.Password }).ToString() }).ToString());
+            JObject cancel = Post(client, "single/Mobile.cymapi", JObject.FromObject(new { Action = "CANCELORDER", PosData = "{\"Numbers\":[\"YH0112\"]}" }).ToString());
+
+            Assert.Equal(5, (int)wrong["code"]);
+            Assert.Equal(0, (int)right["code"]);
+            Assert.Equal(1, (int)cancel["code"]);
+            Assert.Equal("版本信息有误，无法占用许可", (string)cancel["msg"]);
+        }
+
+        [Fact]
         public void TheActionPicksItsHelperWhichQueriesTheSystemParameters()
         {
             JSONObject param = Run("SYSTEMPARAMSERVICE", null, new { OrgId = 101 });
