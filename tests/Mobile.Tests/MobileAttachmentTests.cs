@@ -63,6 +63,18 @@ namespace Mobile.Tests
         }
 
         [Fact]
+        public void TheJsSdkConfigIsSignedWithThePublicAccountsTicket()
+        {
+            DBUtils.Execute(ctx, "INSERT INTO T_BAS_WXOFFICIALACC VALUES (1, @id, @secret)", new System.Collections.Generic.List<SqlParam> {
+                new SqlParam("@id", KDDbType.String, "wx0001"), new SqlParam("@secret", KDDbType.String, "wxsecret") });
+            JToken config = Run("GetJssdkConfig", new { MobileAppType = 6, OrgId = 101, AppId = "wx0001", PageUrl = "http://127.0.0.1/m" });
+
+            Assert.Equal(0, (int)config["code"]);
+            Assert.Equal("wx0001", (string)config["data"]["appId"]);
+            Assert.Matches("^[0-9A-F]{40}$", (string)config["data"]["signature"]);
+        }
+
+        [Fact]
         public void ACloudHubMediumIsKeptAsTheBillsAttachmentFoundAndDeleted()
         {
             JToken upload = Run("AttachmentUpload", new { MobileAppType = "2", MediaIdList = new[] { "m001" }, FormId = Form, BillId = "100001", BillNO = "YH0101" });

@@ -3,6 +3,8 @@
 // it serves:
 //   GET /cgi-bin/token?appid=A&secret=S&grant_type=client_credential
 //       an app of the apps file gets {access_token, expires_in}
+//   GET /cgi-bin/ticket/getticket?access_token=T&type=jsapi   (WeChat: a token it gave)
+//       a JS-SDK ticket {errcode 0, errmsg, ticket, expires_in}
 //   GET /cgi-bin/media/get?access_token=T&media_id=M   (WeChat, company WeChat: a token it gave)
 //   GET /openfile/download/media/M                      (cloud hub: no token)
 //       the file M.* of the media folder, with its name in Content-Disposition
@@ -67,6 +69,18 @@ namespace MobilePlatform
                 string token = Guid.NewGuid().ToString("N");
                 lock (tokens) tokens.Add(token);
                 Json(context, new JObject { ["access_token"] = token, ["expires_in"] = 7200 });
+                return;
+            }
+            if (path == "/cgi-bin/ticket/getticket")
+            {
+                bool given;
+                lock (tokens) given = tokens.Contains(request.QueryString["access_token"] ?? string.Empty);
+                if (!given)
+                {
+                    Error(context, 40001, "invalid credential, access_token is invalid");
+                    return;
+                }
+                Json(context, new JObject { ["errcode"] = 0, ["errmsg"] = "ok", ["ticket"] = Guid.NewGuid().ToString("N"), ["expires_in"] = 7200 });
                 return;
             }
             if (path == "/cgi-bin/media/get")
