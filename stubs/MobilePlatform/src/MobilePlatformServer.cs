@@ -71,19 +71,7 @@ namespace MobilePlatform
                 Json(context, new JObject { ["access_token"] = token, ["expires_in"] = 7200 });
                 return;
             }
-            if (path == "/cgi-bin/ticket/getticket")
-            {
-                bool given;
-                lock (tokens) given = tokens.Contains(request.QueryString["access_token"] ?? string.Empty);
-                if (!given)
-                {
-                    Error(context, 40001, "invalid credential, access_token is invalid");
-                    return;
-                }
-                Json(context, new JObject { ["errcode"] = 0, ["errmsg"] = "ok", ["ticket"] = Guid.NewGuid().ToString("N"), ["expires_in"] = 7200 });
-                return;
-            }
-            if (path == "/cgi-bin/media/get")
+            if (path == "/cgi-bin/ticket/getticket" || path == "/cgi-bin/media/get")
             {
                 bool valid;
                 lock (tokens) valid = tokens.Contains(request.QueryString["access_token"] ?? string.Empty);
@@ -92,7 +80,8 @@ namespace MobilePlatform
                     Error(context, 40001, "invalid credential, access_token is invalid");
                     return;
                 }
-                Media(context, request.QueryString["media_id"]);
+                if (path == "/cgi-bin/media/get") Media(context, request.QueryString["media_id"]);
+                else Json(context, new JObject { ["errcode"] = 0, ["errmsg"] = "ok", ["ticket"] = Guid.NewGuid().ToString("N"), ["expires_in"] = 7200 });
                 return;
             }
             if (path.StartsWith("/openfile/download/media/"))
