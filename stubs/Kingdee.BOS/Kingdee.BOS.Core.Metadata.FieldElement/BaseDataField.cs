@@ -27,6 +27,8 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
         /// <summary>The referred form's number and name columns (FNUMBER, FNAME), as its loaded rows name them.</summary>
         public Field NumberProperty { get { return new Field { Key = LookUpObject.NumberFieldName, PropertyName = LookUpObject.NumberFieldName, FieldName = LookUpObject.NumberFieldName }; } }
         public Field NameProperty { get { return new Field { Key = LookUpObject.NameFieldName, PropertyName = LookUpObject.NameFieldName, FieldName = LookUpObject.NameFieldName }; } }
+        /// <summary>The properties of the looked-up object the field carries (the form descriptions name none).</summary>
+        public System.Collections.Generic.List<RefProperty> RefProperties { get; set; } = new System.Collections.Generic.List<RefProperty>();
 
         /// <summary>The query of the looked-up form's rows (its table), without a filter yet.</summary>
         public Kingdee.BOS.Core.SqlBuilder.QueryBuilderParemeter BuildQueryParemeter(Kingdee.BOS.Core.DynamicForm.IDynamicFormModel model, Kingdee.BOS.Orm.DataEntity.DynamicObject rowData)
