@@ -206,28 +206,7 @@ namespace BosHost
         /// rows (the entry table's rows of that header key, by entry key), column by field.</summary>
         private void LoadBill(HostFormModel model, object pkValue)
         {
-            BusinessInfo info = model.BusinessInfo;
-            Entity head = info.Entrys[0];
-            foreach (Entity entity in info.Entrys)
-            {
-                bool isHead = entity == head;
-                string sql = string.Format("SELECT * FROM {0} WHERE {1} = @pk{2}", entity.TableName, head.EntryPkFieldName, isHead ? string.Empty : " ORDER BY " + entity.EntryPkFieldName);
-                foreach (DynamicObject row in DBUtils.ExecuteDynamicObject(Context, sql, null, null, CommandType.Text, new SqlParam("@pk", KDDbType.String, pkValue.ToString())))
-                {
-                    DynamicObject target = model.DataObject;
-                    if (!isHead)
-                    {
-                        model.CreateNewEntryRow(entity.Key);
-                        target = model.GetEntityDataObject(entity, model.GetEntryRowCount(entity.Key) - 1);
-                    }
-                    target[entity.EntryPkFieldName] = Convert.ToInt64(row[entity.EntryPkFieldName]);
-                    foreach (Field f in entity.Fields.Where(f => row.DynamicObjectType.Properties.Contains(f.FieldName)))
-                    {
-                        model.Put(target, f, f.PropertyName, row[f.FieldName] is DBNull ? null : row[f.FieldName]);
-                    }
-                    if (isHead) break;
-                }
-            }
+            model.Load(pkValue);
         }
 
         /// <summary>A list prepares its query: PrepareFilterParameter with the list's columns (the header

@@ -132,5 +132,55 @@ namespace Dining.Tests
             host.SelectF7(view, "FFOOD", 0, "1003");
             Assert.Equal(0, view.Model.GetEntryRowCount("FSubEntity"));
         }
+
+        private static HostFormView OpenSubstituteBatch(BosHost.Host host)
+        {
+            string option = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", "fcc_substitute_option.json"));
+            return host.OpenForm("JALMEREN_SubBatchSet", new[] { TestHost.PlugIn("FCCBatchSubStitueEdit") }, OperationStatus.ADDNEW, null,
+                new System.Collections.Generic.Dictionary<string, object> { { "FCCBatchSubStitueOption", option } });
+        }
+
+        private static DynamicObjectCollection CardRows(BosHost.Host host)
+        {
+            return Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(host.Context,
+                "SELECT FMATERIALID, FMATERIALTYPE, FPARENTROWID, FREPLACENO, FQTY, FNETQTY FROM t_TALNOVEL_MaterialList WHERE FID = 100011 ORDER BY FSEQ");
+        }
+
+        [Fact]
+        public void SubstituteBatchSettingPutsTheSchemesSubstituteUnderTheTickedMainRow()
+        {
+            var host = TestHost.New("fcc_substitute.sql");
+            HostFormView view = OpenSubstituteBatch(host);
+            host.ChangeField(view, "FIsSelect", true, 0);
+            host.ClickButton(view, "FBTNOK");
+            Assert.Contains("result: ok ", view.Records);
+
+            // Potato at rate 50 for the card's 0.4 kg net chicken: 0.5 kg net, 1 kg gross, in jin 1 and 2.
+            var rows = CardRows(host);
+            Assert.Equal(2, rows.Count);
+            Assert.Equal(9001L, Convert.ToInt64(rows[0]["FREPLACENO"]));
+            DynamicObject sub = rows[1];
+            Assert.Equal(30002L, Convert.ToInt64(sub["FMATERIALID"]));
+            Assert.Equal(2, Convert.ToInt32(sub["FMATERIALTYPE"]));
+            Assert.Equal("R11", sub["FPARENTROWID"]);
+            Assert.Equal(2m, Convert.ToDecimal(sub["FQTY"]));
+            Assert.Equal(1m, Convert.ToDecimal(sub["FNETQTY"]));
+
+            // A second run replaces the group's substitutes instead of adding them again.
+            view = OpenSubstituteBatch(host);
+            host.ChangeField(view, "FIsSelect", true, 0);
+            host.ClickButton(view, "FBTNOK");
+            Assert.Equal(2, CardRows(host).Count);
+        }
+
+        [Fact]
+        public void SubstituteBatchSettingWithNoRowTickedSetsNothing()
+        {
+            var host = TestHost.New("fcc_substitute.sql");
+            HostFormView view = OpenSubstituteBatch(host);
+            host.ClickButton(view, "FBTNOK");
+            Assert.Equal("message: 没有数据可进行成本卡替代关系批量设置！", view.Records.Last());
+            Assert.Equal(1, CardRows(host).Count);
+        }
     }
 }

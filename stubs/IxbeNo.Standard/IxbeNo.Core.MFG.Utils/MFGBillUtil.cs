@@ -1,5 +1,5 @@
 // Stand-in for the maker's manufacturing module: a form's open parameter read as the type asked for
-// (the default when the form was not given it); the parent form's session, field values and user
+// (given as text: from its JSON; the default when the form was not given it); the parent form's session, field values and user
 // parameters read as the type asked for; a row's field enabled; a filter form opened.
 using System;
 using Kingdee.BOS.Core.DynamicForm;
@@ -13,6 +13,8 @@ namespace IxbeNo.Core.MFG.Utils
         public static T GetParam<T>(IDynamicFormView view, string key, T defValue)
         {
             object value = view.OpenParameter.GetCustomParameter(key);
+            // A parameter the host was handed as text (a command line) is read from its JSON.
+            if (value is string && typeof(T) != typeof(string)) value = Newtonsoft.Json.JsonConvert.DeserializeObject<T>((string)value, new Kingdee.BOS.JSON.DynamicObjectJsonConverter());
             return value is T ? (T)value : defValue;
         }
 

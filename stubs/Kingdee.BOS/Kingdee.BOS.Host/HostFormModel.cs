@@ -49,6 +49,33 @@ namespace Kingdee.BOS.Host
             return DataObject.PkValue;
         }
 
+        /// <summary>Loads the bill of the key: its header row and its entries' rows (by the header's key,
+        /// in their key order), each field's column under its property.</summary>
+        public void Load(object pkValue)
+        {
+            Entity head = BusinessInfo.Entrys[0];
+            foreach (Entity entity in BusinessInfo.Entrys)
+            {
+                bool isHead = entity == head;
+                string sql = string.Format("SELECT * FROM {0} WHERE {1} = @pk{2}", entity.TableName, head.EntryPkFieldName, isHead ? string.Empty : " ORDER BY " + entity.EntryPkFieldName);
+                foreach (DynamicObject row in DBUtils.ExecuteDynamicObject(Context, sql, null, null, CommandType.Text, new SqlParam("@pk", KDDbType.String, pkValue.ToString())))
+                {
+                    DynamicObject target = DataObject;
+                    if (!isHead)
+                    {
+                        CreateNewEntryRow(entity.Key);
+                        target = GetEntityDataObject(entity, GetEntryRowCount(entity.Key) - 1);
+                    }
+                    target[entity.EntryPkFieldName] = Convert.ToInt64(row[entity.EntryPkFieldName]);
+                    foreach (Field f in entity.Fields.Where(f => row.DynamicObjectType.Properties.Contains(f.FieldName)))
+                    {
+                        Put(target, f, f.PropertyName, row[f.FieldName] is DBNull ? null : row[f.FieldName]);
+                    }
+                    if (isHead) break;
+                }
+            }
+        }
+
         /// <summary>Removes every row of the entry.</summary>
         public void DeleteEntryData(string entryKey)
         {

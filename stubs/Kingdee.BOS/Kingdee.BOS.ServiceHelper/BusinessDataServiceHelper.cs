@@ -1,5 +1,6 @@
 // Stand-in for the host platform: the platform's business data service: loads, saves and deletes
-// the header rows of a form in the table its metadata names, through DBUtils.
+// the header rows of a form in the table its metadata names, through DBUtils (a form described with
+// entries: whole bills, by key).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -66,10 +67,21 @@ namespace Kingdee.BOS.ServiceHelper
             return Query(ctx, "*", table, para.FilterClauseWihtKey, para.OrderByClauseWihtKey, parameters);
         }
 
+        /// <summary>The header rows of the keys; a form described with entries: its bills, as the host's model loads them.</summary>
         public static DynamicObject[] Load(Context ctx, object[] pkArray, DynamicObjectType type)
         {
-            Entity head = Head(MetaDataServiceHelper.Load(ctx, type.Name).BusinessInfo);
+            BusinessInfo info = MetaDataServiceHelper.Load(ctx, type.Name).BusinessInfo;
+            Entity head = Head(info);
             if (pkArray == null || pkArray.Length == 0) return new DynamicObject[0];
+            if (HasEntries(info))
+            {
+                return pkArray.Select(pk =>
+                {
+                    var model = new HostFormModel(ctx, info);
+                    model.Load(pk);
+                    return model.DataObject;
+                }).Where(o => o[head.EntryPkFieldName] != null).ToArray();
+            }
             var ps = pkArray.Select((v, i) => new SqlParam("@pk" + i, KDDbType.String, v)).ToArray();
             string sql = string.Format("SELECT * FROM {0} WHERE {1} IN ({2})", head.TableName, head.EntryPkFieldName, string.Join(",", ps.Select(p => p.Name)));
             return DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, ps).ToArray();
@@ -173,7 +185,8 @@ namespace Kingdee.BOS.ServiceHelper
 
         private static IOperationResult Write(Context ctx, BusinessInfo info, DynamicObject dataObject, OperateOption option)
         {
-            Save(ctx, new[] { dataObject }, option);
+            if (HasEntries(info)) SaveBill(ctx, info, dataObject);
+            else Save(ctx, new[] { dataObject }, option);
             var result = new OperationResult { IsShowMessage = true, SuccessDataEnity = new[] { dataObject } };
             result.OperateResult.Add(new OperateResult { PKValue = dataObject.PkValue, SuccessStatus = true, Name = info.GetForm().Id });
             return result;
@@ -216,6 +229,52 @@ namespace Kingdee.BOS.ServiceHelper
             if (!string.IsNullOrWhiteSpace(filter)) sql += " WHERE " + filter;
             if (!string.IsNullOrWhiteSpace(order)) sql += " ORDER BY " + order;
             return DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, parameters).ToArray();
+        }
+
+        private static bool HasEntries(BusinessInfo info)
+        {
+            return info.Entrys.Skip(1).Any(e => e is EntryEntity && !string.IsNullOrEmpty(e.TableName));
+        }
+
+        /// <summary>A bill of a form described with entries: its header row and its entries' rows written
+        /// (inserted, or their described columns updated; new rows get keys from the host's sequences), the
+        /// entries' rows the bill no longer holds deleted; each described field's property into its column,
+        /// a base data field's id.</summary>
+        private static void SaveBill(Context ctx, BusinessInfo info, DynamicObject bill)
+        {
+            Entity head = Head(info);
+            object pk = bill[head.EntryPkFieldName];
+            var model = new HostFormModel(ctx, info) { DataObject = bill };
+            foreach (Entity e in info.Entrys.Where(e => e == head || e is EntryEntity && !string.IsNullOrEmpty(e.TableName)))
+            {
+                var rows = model.GetEntityDataObject(e);
+                foreach (DynamicObject row in rows.Where(r => e != head && Convert.ToInt64((r.DynamicObjectType.Properties.Contains(e.EntryPkFieldName) ? r[e.EntryPkFieldName] : null) ?? 0L) == 0))
+                {
+                    row[e.EntryPkFieldName] = new SequenceReader(ctx).GetSequence<long>(e.TableName, 1).First();
+                }
+                if (e != head)
+                {
+                    var kept = rows.Select((r, i) => new SqlParam("@k" + i, KDDbType.Int64, r[e.EntryPkFieldName])).ToList();
+                    DBUtils.Execute(ctx, string.Format("DELETE FROM {0} WHERE {1} = @pk{2}", e.TableName, head.EntryPkFieldName,
+                        kept.Count == 0 ? string.Empty : string.Format(" AND {0} NOT IN ({1})", e.EntryPkFieldName, string.Join(",", kept.Select(k => k.Name)))),
+                        kept.Concat(new[] { new SqlParam("@pk", KDDbType.String, pk) }).ToList());
+                }
+                foreach (DynamicObject row in rows)
+                {
+                    var cols = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase) { { e.EntryPkFieldName, row[e.EntryPkFieldName] } };
+                    if (e != head) cols[head.EntryPkFieldName] = pk;
+                    foreach (var f in e.Fields.Where(f => !string.IsNullOrEmpty(f.FieldName) && row.DynamicObjectType.Properties.Contains(f.PropertyName)))
+                    {
+                        object v = row[f.PropertyName];
+                        if (f is Kingdee.BOS.Core.Metadata.FieldElement.BaseDataField) v = row.DynamicObjectType.Properties.Contains(f.PropertyName + "_Id") ? row[f.PropertyName + "_Id"] : v is DynamicObject ? ((DynamicObject)v)["Id"] : null;
+                        if (v is bool) v = (bool)v ? 1 : 0;
+                        if (!cols.ContainsKey(f.FieldName)) cols[f.FieldName] = v;
+                    }
+                    var ps = cols.Values.Select((v, i) => new SqlParam("@v" + i, KDDbType.String, v)).ToArray();
+                    DBUtils.Execute(ctx, string.Format("INSERT INTO {0} ({1}) VALUES ({2}) ON DUPLICATE KEY UPDATE {3}", e.TableName, string.Join(",", cols.Keys),
+                        string.Join(",", ps.Select(p => p.Name)), string.Join(",", cols.Keys.Select(c => c + " = VALUES(" + c + ")"))), ps);
+                }
+            }
         }
 
         private static Entity Head(BusinessInfo info)
