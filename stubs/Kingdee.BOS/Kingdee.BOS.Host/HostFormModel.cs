@@ -43,15 +43,9 @@ namespace Kingdee.BOS.Host
         public object TreeViewFilterParameter { get; private set; } = new Kingdee.BOS.Core.List.TreeViewFilterParameter();
         public bool DataChanged { get; set; }
 
-        /// <summary>The primary key value of the header object.</summary>
-        public object GetPKValue()
-        {
-            return DataObject.PkValue;
-        }
-
-        /// <summary>Loads the bill of the key: its header row and its entries' rows (by the header's key,
-        /// in their key order), each field's column under its property.</summary>
-        public void Load(object pkValue)
+        /// <summary>Puts a bill's saved rows into the model: the header's row by key, and each entry's
+        /// rows (the entry table's rows of that header key, by entry key), column by field.</summary>
+        public void LoadBill(object pkValue)
         {
             Entity head = BusinessInfo.Entrys[0];
             foreach (Entity entity in BusinessInfo.Entrys)
@@ -74,6 +68,12 @@ namespace Kingdee.BOS.Host
                     if (isHead) break;
                 }
             }
+        }
+
+        /// <summary>The primary key value of the header object.</summary>
+        public object GetPKValue()
+        {
+            return DataObject.PkValue;
         }
 
         /// <summary>Removes every row of the entry.</summary>
