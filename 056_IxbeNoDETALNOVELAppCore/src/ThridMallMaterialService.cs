@@ -176,7 +176,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                                 // type 1 adds FID, FEntryID, FSeq, FCOMPARISON and FMATERIALID
                                 // ahead of the material columns to match the entry table.
                                 DataTable entryTable = CreateBillTable("T_DE_ThridMlMaterialEntry", 1);
-                                IDBService service = ServiceFactory.GetService<IDBService>(ctx);
+                                IDBService service = Kingdee.BOS.Contracts.ServiceFactory.GetService<IDBService>(ctx);
                                 // Entry IDs for all new rows are reserved in one call. The count
                                 // equals newItemColl, so dataArr[index] never runs past the list.
                                 List<int> dataArr = service.GetSequenceInt32(ctx, "T_DE_ThridMlMaterialEntry", newItemColl.Count()).ToList();
@@ -446,7 +446,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                             string sql3 = $@"select max(fseq) FROM  T_DE_ThridMlMaterialEntry WHERE fid={tid}";
                             int maxFseq = DBUtils.ExecuteScalar<int>(ctx, sql3, 0);
                             DataTable entryTable = CreateBillTable("T_DE_ThridMlMaterialEntry", 1);
-                            IDBService service = ServiceFactory.GetService<IDBService>(ctx);
+                            IDBService service = Kingdee.BOS.Contracts.ServiceFactory.GetService<IDBService>(ctx);
                             List<int> dataArr = service.GetSequenceInt32(ctx, "T_DE_ThridMlMaterialEntry", newItemColl.Count()).ToList();
                             int index = 0;
                             foreach (var itemRes in newItemColl)

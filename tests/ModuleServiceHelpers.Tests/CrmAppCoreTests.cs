@@ -49,7 +49,6 @@ namespace ModuleServiceHelpers.Tests
         private static readonly string[] LeftOut =
         {
             "IxbeNo.DE.SCM.App.Core.StockCountService", "IxbeNo.DE.SCM.App.Core.SPMatCustService",
-            "IxbeNo.DE.TALNOVEL.App.Core.ThridMallMaterialService",
             "IxbeNo.DE.TALNOVEL.App.Core.BusinessSettingService",
         };
 
