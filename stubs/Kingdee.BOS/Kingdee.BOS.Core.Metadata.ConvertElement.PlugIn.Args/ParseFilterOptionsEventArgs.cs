@@ -7,5 +7,7 @@ namespace Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn.Args
     public class ParseFilterOptionsEventArgs : EventArgs
     {
         public string FilterOptionsSQL { get; set; }
+        /// <summary>The target bill a draw fills (none in a push).</summary>
+        public Kingdee.BOS.Orm.DataEntity.DynamicObject TargetData { get; set; }
     }
 }
