@@ -32,6 +32,21 @@ namespace CentralKitchen.Tests
         }
 
         [Fact]
+        public void PreparationPushToMaterialRequestKeepsOnlyRowsStillToPick()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "prepare_mtrl.sql");
+            string[] plugIn = { Asm + ".MO2AskGoods, " + Asm };
+            var map = new System.Collections.Generic.Dictionary<string, string> { { "MaterialId", "FMATERIALID" } };
+
+            var result = host.Push("PRD_PREPAREMTRL", "DE_SCMS_ApplyGools", plugIn, new[] { new ListSelectedRow("1", null, 0, "PRD_PREPAREMTRL") }, map);
+
+            Assert.Equal(3002L, Convert.ToInt64(Assert.Single(result.TargetDataEntities).DataEntity["MaterialId"]));
+            // PM0002's only row is picked in full.
+            Assert.Empty(host.Push("PRD_PREPAREMTRL", "DE_SCMS_ApplyGools", plugIn, new[] { new ListSelectedRow("2", null, 0, "PRD_PREPAREMTRL") }).TargetDataEntities);
+        }
+
+        [Fact]
         public void UnAuditOfScaleDataSetsOnlyItsRecordBackToNotExecuted()
         {
             var host = KitchenHost.New();
