@@ -14,6 +14,12 @@ namespace Kingdee.BOS.App.Core
             return BusinessDataServiceHelper.Delete(ctx, info, pkValues, option, operationNumber);
         }
 
+        /// <summary>Deletes the bills of the form whose data has the type (a header type is named after its form).</summary>
+        public IOperationResult Delete(Context ctx, object[] pkValues, Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType type)
+        {
+            return BusinessDataServiceHelper.Delete(ctx, MetaDataServiceHelper.Load(ctx, type.Name).BusinessInfo, pkValues);
+        }
+
         /// <summary>Each group's row goes from the group form's table, unless groups lie under it (FPARENTID)
         /// or the form's rows hold it (the group field's column): then it stays, refused.</summary>
         public OperateResultCollection DeleteFormGroup(Context ctx, BusinessInfo info, string groupFieldId, object[] groupIds)
