@@ -14,12 +14,10 @@ using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
 using Kingdee.BOS.Core.List.PlugIn;
-using Kingdee.BOS.Core.Services;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Core.Warn;
 using Kingdee.BOS.Core.Warn.PlugIn;
 using Kingdee.BOS.Util;
-using Kingdee.BOS.Core.DynamicForm.Permission;
 using BOSEnums = Kingdee.BOS.Core.Enums.BOSEnums;
 using Kingdee.BOS.Core.Bill.PlugIn;
 

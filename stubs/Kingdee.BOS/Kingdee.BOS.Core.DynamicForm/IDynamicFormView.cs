@@ -43,6 +43,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         void AddAction(string actionName, object parameter);
         List<string> GetChildenPageIds();
         void SendDynamicFormAction(IDynamicFormView view);
+        /// <summary>Sends the view's actions to the client without waiting for it.</summary>
+        void SendAynDynamicFormAction(IDynamicFormView view);
         void Refresh();
         BarItemControl GetBarItem(string toolbarKey, string key);
         T GetBarItem<T>(string toolbarKey, string key) where T : BarItemControl;

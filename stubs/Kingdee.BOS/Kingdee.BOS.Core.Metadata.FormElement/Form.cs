@@ -8,7 +8,9 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
     public class Form
     {
         public string Id { get; set; }
-        public string Name { get; set; }
+        public LocaleValue Name { get; set; }
+        /// <summary>The form's element kind (the description's "ElementType"; 900: a report form).</summary>
+        public int ElementType { get; set; }
     public int SupportPermissionControl { get; set; }
     public string SubsysId { get; set; }
     public LinkSet LinkSet { get; set; } = new LinkSet();

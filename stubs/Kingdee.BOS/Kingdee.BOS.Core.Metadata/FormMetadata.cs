@@ -15,6 +15,8 @@ namespace Kingdee.BOS.Core.Metadata
 
         public string Id { get { return BusinessInfo.GetForm().Id; } }
         public LocaleValue Name { get { return new LocaleValue(BusinessInfo.GetForm().Name); } }
+        /// <summary>The sub kind of the form's model (a list: None; the description's "ModelTypeSubId").</summary>
+        public Kingdee.BOS.Core.Enums.BOSEnums.Enu_ModelTypeSub ModelTypeSubId { get; set; }
         private BusinessInfo businessInfo;
         private LayoutInfo layoutInfo;
 

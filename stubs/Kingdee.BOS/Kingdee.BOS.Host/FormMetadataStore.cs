@@ -79,6 +79,7 @@ namespace Kingdee.BOS.Host
             form.Id = (string)o["Id"];
             form.Name = (string)o["Name"] ?? form.Id;
             form.ParameterObjectId = (string)o["ParameterObjectId"];
+            form.ElementType = (int?)o["ElementType"] ?? 0;
             Entity head = null;
             foreach (JObject e in (JArray)o["Entities"] ?? new JArray())
             {

@@ -200,6 +200,11 @@ namespace Kingdee.BOS.Host
             Record("send actions", view.PageId);
         }
 
+        public void SendAynDynamicFormAction(IDynamicFormView view)
+        {
+            Record("send actions", view.PageId);
+        }
+
         public BarItemControl GetBarItem(string toolbarKey, string key)
         {
             return GetControl<BarItemControl>(toolbarKey + "." + key);

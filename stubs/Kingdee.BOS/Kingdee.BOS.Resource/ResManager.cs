@@ -19,5 +19,11 @@ namespace Kingdee.BOS.Resource
             if (args == null || args.Length == 0 || text == null) return text;
             return string.Format(text, args);
         }
+
+        /// <summary>The text (formatted with the args) in the named culture; no resource files: the text given.</summary>
+        public static string LoadResFormat(string text, string resourceId, string cultureName, SubSystemType subSystem, params object[] args)
+        {
+            return LoadKDString(text, resourceId, subSystem, args);
+        }
     }
 }

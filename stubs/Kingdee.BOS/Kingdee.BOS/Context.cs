@@ -38,6 +38,8 @@ namespace Kingdee.BOS
         public CultureInfo UserLocale { get; set; }
         /// <summary>The language the session writes logs and shared texts in.</summary>
         public CultureInfo LogLocale { get; set; }
+        /// <summary>The languages the data is kept in (the stand-in: the user's language).</summary>
+        public int[] UseLanguageIds { get { return new[] { UserLocale.LCID }; } }
         public OrganizationInfo CurrentOrganizationInfo { get; set; }
         public DatabaseType DatabaseType { get; set; }
         public KDTimeZone CurrentUserTimeZone { get; set; } = new KDTimeZone(TimeZoneInfo.Local);

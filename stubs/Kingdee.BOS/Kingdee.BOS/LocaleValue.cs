@@ -24,6 +24,11 @@ namespace Kingdee.BOS
             return value == null ? null : value.ToString();
         }
 
+        public static implicit operator LocaleValue(string value)
+        {
+            return value == null ? null : new LocaleValue(value);
+        }
+
         public override string ToString()
         {
             foreach (var kv in this) return kv.Value;
