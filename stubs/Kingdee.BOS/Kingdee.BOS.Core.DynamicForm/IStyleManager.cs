@@ -9,5 +9,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         /// <summary>Sets a field enabled or not on one entry row.</summary>
         void SetEnabled(string key, object row, string reason, bool enabled);
         void SetVisible(string key, string reason, bool visible);
+        /// <summary>Sets the whole form enabled or not.</summary>
+        void SetFormEnabled(string reason, bool enabled);
     }
 }

@@ -11,6 +11,8 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
         public LocaleValue Name { get; set; }
         /// <summary>The form's element kind (the description's "ElementType"; 900: a report form).</summary>
         public int ElementType { get; set; }
+        /// <summary>The form's key: its id.</summary>
+        public string Key { get { return Id; } }
     public int SupportPermissionControl { get; set; }
     public string SubsysId { get; set; }
     public LinkSet LinkSet { get; set; } = new LinkSet();

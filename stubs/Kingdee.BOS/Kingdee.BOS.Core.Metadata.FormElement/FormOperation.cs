@@ -25,6 +25,11 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
         public const long Operation_Draft = 5;
         public const long Operation_Audit = 6;
         public const long Operation_Push = 7;
+        public const long Operation_StatusConvert = 8;
+        public const long Operation_First = 9;
+        public const long Operation_Previous = 10;
+        public const long Operation_Next = 11;
+        public const long Operation_Last = 12;
 
         /// <summary>The id of a standard operation by its code (Operation_CODE); 0 for another.</summary>
         public static long IdOf(string operation)

@@ -28,5 +28,10 @@ namespace Kingdee.BOS.Host
         {
             Calls.Add(string.Format("{0} visible={1}", key, visible));
         }
+
+        public void SetFormEnabled(string reason, bool enabled)
+        {
+            Calls.Add(string.Format("form enabled={0}", enabled));
+        }
     }
 }

@@ -100,6 +100,11 @@ namespace Kingdee.BOS.ServiceHelper
             return Load(ctx, new[] { pk }, type).FirstOrDefault();
         }
 
+        public static DynamicObject LoadSingle(Context ctx, object pk, BusinessInfo info)
+        {
+            return LoadSingle(ctx, pk, info.GetDynamicObjectType());
+        }
+
         /// <summary>The host reads through its data cache; the stand-in reads the database.</summary>
         public static DynamicObject[] LoadFromCache(Context ctx, object[] pkArray, DynamicObjectType type)
         {
