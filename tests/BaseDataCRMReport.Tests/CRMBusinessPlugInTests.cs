@@ -15,6 +15,32 @@ namespace BaseDataCRMReport.Tests
         private const string Crm = ", IxbeNo.DE.CRM.Business.PlugIn";
         private const string CardEdit = "IxbeNo.DE.CRM.Business.PlugIn.CRMGuestCardEdit" + Crm;
         private const string LevelList = "IxbeNo.DE.CRM.Business.PlugIn.CRMCardLvlUpList" + Crm;
+        private const string MessageEdit = "IxbeNo.DE.CRM.Business.PlugIn.CRMMessageEdit" + Crm;
+        private const string MessageSetEdit = "IxbeNo.DE.CRM.Business.PlugIn.CRMMessageSetEdit" + Crm;
+
+        [Fact]
+        public void MessageTemplateOpensTheBodyFormOfTheChosenObject()
+        {
+            var host = HostedJobTests.NewHost("crm_message.sql");
+            HostFormView view = host.OpenForm("DE_CRM_Message", new[] { MessageEdit });
+
+            host.ChangeField(view, "FSmsObject", "CRM_GUEST");
+
+            Assert.Contains(view.Records, r => r.StartsWith("show form: DE_CRM_MessageSet") && r.Contains("FSmsObject=CRM_GUEST"));
+        }
+
+        [Fact]
+        public void MessageBodyOfAnExistingTemplateIsEditableOnlyWhileTheTemplateRuns()
+        {
+            var host = HostedJobTests.NewHost("crm_message.sql");
+            foreach (var run in new[] { Tuple.Create("1", OperationStatus.EDIT), Tuple.Create("0", OperationStatus.VIEW) })
+            {
+                HostFormView parent = host.OpenForm("DE_CRM_Message", new string[0]);
+                parent.Model.SetValue("FRun", run.Item1);
+                HostFormView body = host.OpenForm("DE_CRM_MessageSet", new[] { MessageSetEdit }, OperationStatus.EDIT, null, null, null, parent);
+                Assert.Equal(run.Item2, body.OpenParameter.Status);
+            }
+        }
 
         [Fact]
         public void MemberCardOpensViewOnlyWithItsAvailableBalancesAndTakesTheOrganisationsCurrency()
