@@ -5,7 +5,8 @@
 // restore as of the backup date reads the same balance. On-hand stock of a row (GetInvStock): the
 // sum of the stock organisation's inventory of the material in base units, over all its warehouses.
 // Also the stock on hand records of a list row (T_STK_INVENTORY by its key) and a stock
-// organisation's stock start date (as IxbeNo.SCM.App.Core.StartStockService reads it).
+// organisation's stock start date (as IxbeNo.SCM.App.Core.StartStockService reads it). The rule options a
+// count sheet may be separated by (GetCountSepBillItem): the rows of T_STK_COUNTSEPBILLITEM of a source type.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -66,6 +67,14 @@ namespace IxbeNo.SCM.ServiceHelper
                 results.Add(new GetInvStockResult { Row = row.Row, StockBaseUnitQty = qty });
             }
             return results;
+        }
+
+        /// <summary>The count sheet separation rule options of the type (e.g. "Table"), in their order.</summary>
+        public static Kingdee.BOS.Orm.DataEntity.DynamicObjectCollection GetCountSepBillItem(Context ctx, string type)
+        {
+            string sql = @"SELECT FKEY AS FKey, FCAPTION AS Caption, FENUMID AS EnumId, FVALUE AS Value, FSEQ AS Seq, FSRCFIELDNAME, FTABLENAME AS FTableName, FTABLERELATION
+                FROM T_STK_COUNTSEPBILLITEM WHERE FTYPE = @type ORDER BY FSEQ";
+            return DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, new SqlParam("@type", KDDbType.String, type));
         }
     }
 }

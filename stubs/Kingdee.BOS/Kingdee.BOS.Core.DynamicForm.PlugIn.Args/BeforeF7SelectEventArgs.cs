@@ -21,6 +21,7 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         public Kingdee.BOS.Core.Metadata.FieldElement.BaseDataField BaseDataField { get; set; }
         /// <summary>Whether only audited base data is listed (the host's default).</summary>
         public bool IsShowApproved { get; set; } = true;
+        public bool IsShowUsed { get; set; } = true;
         public Kingdee.BOS.Core.List.ListShowParameter DynamicFormShowParameter { get; set; } = new Kingdee.BOS.Core.List.ListShowParameter();
         public Kingdee.BOS.Core.CommonFilter.ListRegularFilterParameter ListFilterParameter { get; set; } = new Kingdee.BOS.Core.CommonFilter.ListRegularFilterParameter();
         /// <summary>Whether the lookup list may be served from the client's cache.</summary>

@@ -25,6 +25,8 @@ namespace Kingdee.BOS
         SqlDatetime = 4,
         SqlDateTime = 4,
         Sqldatetime = 4,
-        SqlSmalldatetime = 5
+        SqlSmalldatetime = 5,
+        Sqlsmalldatetime = 5,
+        SqlTimestamp = 7
     }
 }
