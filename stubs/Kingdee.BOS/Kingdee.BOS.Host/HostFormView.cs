@@ -422,9 +422,10 @@ namespace Kingdee.BOS.Host
             return true;
         }
 
+        /// <summary>A control by key; a drop-down field's is its combo editor.</summary>
         public Control GetControl(string key)
         {
-            return GetControl<Control>(key);
+            return BusinessInfo.GetField(key) is ComboField ? GetControl<ComboFieldEditor>(key) : GetControl<Control>(key);
         }
 
         public T GetControl<T>(string key) where T : Control
