@@ -99,6 +99,19 @@ namespace SupplyFinanceGroupMeal.Tests
         }
 
         [Fact]
+        public void CountSchemeTempletTurnsTheFilterGridsRowsIntoItsFilterString()
+        {
+            var host = TestHost.New("count_templet.sql");
+            HostFormView view = host.OpenForm("JALMEREN_StockCountSchemeTemplet", new[] { Scm + ".StockCountSchemeTempletEdit, " + Scm });
+            host.ChangeField(view, "FFilterGrid", "[{\"FieldName\":\"FStockId\",\"Compare\":\"=\",\"Value\":\"1001\",\"Logic\":1},"
+                + "{\"FieldName\":\"FMaterialId\",\"Compare\":\"LIKE\",\"Value\":\"O'K\"}]");
+
+            Assert.Equal("FSTOCKID = '1001' OR FMATERIALID LIKE '%O''K%'", view.Model.GetValue("FFilterString"));
+            Assert.Equal(2, view.Model.GetEntryRowCount("FFilterEntity"));
+            Assert.Equal(new[] { "1", "2" }, view.GetControl<Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel.ComboFieldEditor>("FSepBillItemId").Items.Select(i => i.Value));
+        }
+
+        [Fact]
         public void ScheduleMatcustListSetsTheTickedPlansScheduleReadyAndLeavesTheOther()
         {
             var host = TestHost.New("schedule_matcust.sql");
