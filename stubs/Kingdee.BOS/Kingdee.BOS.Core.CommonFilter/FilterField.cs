@@ -1,4 +1,5 @@
-// Stand-in for the host platform: a field a filter offers: its key, caption and entity.
+// Stand-in for the host platform: a field a filter offers or compares: its key, caption, entity, column
+// and type.
 using System;
 
 namespace Kingdee.BOS.Core.CommonFilter
@@ -11,5 +12,6 @@ namespace Kingdee.BOS.Core.CommonFilter
         public LocaleValue Caption { get; set; }
         public string EntityKey { get; set; }
         public LocaleValue EntityCaption { get; set; }
+        public SqlStorageType FieldType { get; set; }
     }
 }

@@ -21,7 +21,7 @@ namespace Kingdee.BOS.Model.CommonFilter
             BusinessInfo = info;
         }
 
-        public void InitFieldList(FormMetadata formMetadata, FormMetadata filterMetadata)
+        public virtual void InitFieldList(FormMetadata formMetadata, FormMetadata filterMetadata)
         {
             FieldList.Clear();
             FieldList.AddRange(formMetadata.BusinessInfo.GetFieldList());
