@@ -15,7 +15,6 @@ using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using IxbeNo.Core.BD;
 using IxbeNo.Core.SCM;
-using IxbeNo.Core.SCM.BillPolicy.App.StandardPolicy;
 using Kingdee.BOS.App;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Util;

@@ -4,7 +4,6 @@ using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn.Args;
 using Kingdee.BOS.Core.Validation;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;

@@ -25,6 +25,7 @@ namespace Kingdee.BOS.App
             { typeof(ITemporaryTableService), () => new Kingdee.BOS.Host.PlatformTemporaryTableService() },
             { typeof(INetworkCtrlService), () => new Kingdee.BOS.Host.PlatformNetworkCtrlService() },
             { typeof(ISaveService), () => new Kingdee.BOS.App.Core.SaveService() },
+            { typeof(ILogService), () => new Kingdee.BOS.App.Core.LogService() },
             { typeof(IDeleteService), () => new Kingdee.BOS.App.Core.DeleteService() },
             { typeof(IListDataService), () => new Kingdee.BOS.Host.PlatformListDataService() },
             { typeof(IPermissionService), () => new Kingdee.BOS.Host.PlatformPermissionService() },

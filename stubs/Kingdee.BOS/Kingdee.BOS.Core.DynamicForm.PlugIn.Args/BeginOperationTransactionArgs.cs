@@ -18,5 +18,8 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
 
         /// <summary>Set by a plug-in: the operation stops before its transaction.</summary>
         public bool CancelOperation { get; set; }
+
+        /// <summary>Set by a plug-in with CancelOperation: the form's service after the operation is skipped too.</summary>
+        public bool CancelFormService { get; set; }
     }
 }
