@@ -1,6 +1,6 @@
 // Stand-in for the platform maker's standard modules: the supply chain's check that each row's
 // auxiliary property value names only properties its material has enabled. The row's value object
-// carries one field per property (F + the property's id, e.g. F100001); a filled field whose property
+// carries one field per property (F + the property's id, e.g. F100001, or its column FF100001); a filled field whose property
 // the material does not enable (T_BD_MATERIALAUXPTY: FMATERIALID, FAUXPROPERTYID, FISENABLE = '1')
 // is an error on that row.
 using System;
@@ -37,7 +37,7 @@ namespace IxbeNo.SCM.App.Validator
                     {
                         long propId;
                         object v = p.GetValue(aux);
-                        if (!p.Name.StartsWith("F") || !long.TryParse(p.Name.Substring(1), out propId) || v == null || string.IsNullOrWhiteSpace(Convert.ToString(v)) || Convert.ToString(v) == "0") continue;
+                        if (!p.Name.StartsWith("F") || !long.TryParse(p.Name.TrimStart('F'), out propId) || v == null || string.IsNullOrWhiteSpace(Convert.ToString(v)) || Convert.ToString(v) == "0") continue;
                         enabled = enabled ?? EnabledProperties(ctx, Convert.ToInt64(material["Id"]));
                         if (enabled.Contains(propId.ToString())) continue;
                         validateContext.AddError(bill.DataEntity, new ValidationErrorInfo(AuxPtyName, Convert.ToString(bill.DataEntity["Id"]), bill.DataEntityIndex, i, "MaterialAuxPtyItemsValue",
