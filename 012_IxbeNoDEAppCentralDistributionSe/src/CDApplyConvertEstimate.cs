@@ -13,17 +13,13 @@ using Kingdee.BOS.Core.Util;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
-using IxbeNo.Core.CommonFilter;
 using IxbeNo.Core.SCM;
-using IxbeNo.DE.CentralDistribution.EnumConst;
 using IxbeNo.DE.CentralDistribution.ServiceHelper;
 using IxbeNo.DE.Common;
 using IxbeNo.DE.Contracts;
 using IxbeNo.DE.ServiceHelper;
 using IxbeNo.DE.ServiceHelper.Stock;
 using IxbeNo.SCM.Common.BusinessEntity.STK;
-using IxbeNo.SCM.Common.ModelBase;
-using IxbeNo.SCM.STK;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -31,7 +27,7 @@ using System.Linq;
 
 namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 {
-    public class CDApplyConvertEstimate : AbstractConvertPlugIn
+    public class CDApplyConvertEstimate : Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn.AbstractConvertPlugIn
     {
         List<string> BillTypeIDList = new List<string>();
         public override void OnInSelectedRow(Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn.Args.InSelectedRowEventArgs e)
@@ -77,7 +73,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                 //需求组织Id
                 long requireOrgId = Convert.ToInt64(extendedDataEntity["RequireOrgId"] != null ? Convert.ToInt64(((DynamicObject)extendedDataEntity["RequireOrgId"])["Id"]) : 0);
 
-                ICommonService commonService = ServiceFactory.GetLocalService<ICommonService>();
+                ICommonService commonService = IxbeNo.DE.Contracts.ServiceFactory.GetLocalService<ICommonService>();
 
                 string FIsInInvStock = commonService.GetSystemProfile(Context, requireOrgId, "DE_CD_SystemParameter", "FIsInInvStock", false).ToString();
                 string FIsInMinStock = commonService.GetSystemProfile(Context, requireOrgId, "DE_CD_SystemParameter", "FIsInMinStock", false).ToString();

@@ -16,6 +16,7 @@ namespace IxbeNo.SCM.Common.BusinessEntity.STK
         public long StockId { get; set; }
         public long StockLocId { get; set; }
         public long StockUnitId { get; set; }
+        public long BaseUnitID { get; set; }
         public long AuxPropId { get; set; }
         public long BOMID { get; set; }
         public string LotText { get; set; }
