@@ -2,8 +2,9 @@
 -- filter form looks its multi-select shops up in), the POS day totals per shop and business day,
 -- and the day's takings per payment method. Sample data: shop 101 on 1 and 2 March 2024 (the
 -- report's range), the same shop on 1 April and shop 102 in March (both outside the filter).
-CREATE TABLE IF NOT EXISTS T_ORG_Organizations (FORGID BIGINT NOT NULL PRIMARY KEY, FNUMBER VARCHAR(30), FNAME VARCHAR(80));
-ALTER TABLE T_ORG_Organizations ADD COLUMN IF NOT EXISTS FNUMBER VARCHAR(30), ADD COLUMN IF NOT EXISTS FNAME VARCHAR(80);
+CREATE TABLE IF NOT EXISTS T_ORG_Organizations (FORGID BIGINT NOT NULL PRIMARY KEY, FNUMBER VARCHAR(30),
+  FNAME VARCHAR(80), FFORBIDSTATUS CHAR(1), FDOCUMENTSTATUS CHAR(1), FORGFUNCTIONS VARCHAR(255),
+  FACCTORGTYPE VARCHAR(10));
 REPLACE INTO T_ORG_Organizations (FORGID, FNUMBER, FNAME) VALUES (101, 'S101', 'Riverside'), (102, 'S102', 'Station');
 
 CREATE TABLE IF NOT EXISTS POS_BILL_SHOPDAY (

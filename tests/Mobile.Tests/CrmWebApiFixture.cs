@@ -38,7 +38,7 @@ namespace Mobile.Tests
             DBUtils.Execute(ctx, string.Format("INSERT INTO openapiauthinfo VALUES ('{0}', '{1}')", AppId, AppSecret));
             // 014's membership tables, a card and one pledge transfer of it.
             DBUtils.Execute(ctx, File.ReadAllText("sql/crm_membership.sql"));
-            DBUtils.Execute(ctx, "INSERT INTO T_ORG_ORGANIZATIONS_L VALUES (1, 2052, 'Demo shop'); INSERT INTO T_CRM_GUESTCARD (FID, FNUMBER) VALUES (100001, '8800001');"
+            DBUtils.Execute(ctx, "INSERT INTO T_ORG_ORGANIZATIONS_L (FORGID, FLOCALEID, FNAME) VALUES (1, 2052, 'Demo shop'); INSERT INTO T_CRM_GUESTCARD (FID, FNUMBER) VALUES (100001, '8800001');"
                 + " INSERT INTO T_CRM_PLEDGEBALANCETRANS (FID, FORGID, FGUESTCARDID, FGUESTCARDNO, FDIRECTION, FAMOUNT, FPLEDGEAMOUNT, FDATE) VALUES (100001, 1, 100001, '8800001', 1, 50, 50, '2024-01-05')");
 
             string repo = AppDomain.CurrentDomain.BaseDirectory;

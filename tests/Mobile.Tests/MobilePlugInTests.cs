@@ -47,7 +47,7 @@ namespace Mobile.Tests
         {
             var host = NewHost();
             DBUtils.Execute(host.Context, File.ReadAllText("sql/order_param_tables.sql"));
-            DBUtils.Execute(host.Context, "REPLACE INTO T_ORG_Organizations VALUES (1, 'S001', 'Demo shop'), (2, 'S002', 'Second shop'); REPLACE INTO T_MOB_OrderParam VALUES (1, '1', '2024-01-01'), (2, '0', NULL)");
+            DBUtils.Execute(host.Context, "REPLACE INTO T_ORG_Organizations (FORGID, FNUMBER, FNAME) VALUES (1, 'S001', 'Demo shop'), (2, 'S002', 'Second shop'); REPLACE INTO T_MOB_OrderParam (FORGID, FPAYONLINE, FFIRSTENABLEPAYONLINEDATE) VALUES (1, '1', '2024-01-01'), (2, '0', NULL)");
 
             IOperationResult refused = host.RunOperation("JALMEREN_Mobile_WithdrawCash", "Audit", new[] { AuditMobilePay }, new[] { WithdrawBill(host, 1001, 1), WithdrawBill(host, 1002, 2) });
             Assert.False(refused.IsSuccess);

@@ -22,7 +22,7 @@ namespace ModuleServiceHelpers.Tests
             DBUtils.Execute(new Context(), "CREATE DATABASE IF NOT EXISTS " + ctx.DBId);
             DBUtils.Execute(ctx, File.ReadAllText("sql/crm_membership.sql"));
             DBUtils.Execute(ctx, File.ReadAllText("sql/retail_vipcard.sql"));
-            DBUtils.Execute(ctx, @"DELETE FROM T_ORG_ORGANIZATIONS_L; INSERT INTO T_ORG_ORGANIZATIONS_L VALUES (1, 2052, 'Demo shop');
+            DBUtils.Execute(ctx, @"DELETE FROM T_ORG_ORGANIZATIONS_L; INSERT INTO T_ORG_ORGANIZATIONS_L (FORGID, FLOCALEID, FNAME) VALUES (1, 2052, 'Demo shop');
                 REPLACE INTO T_CRM_PLEDGEBALANCETRANS (FID, FORGID, FGUESTCARDID, FGUESTCARDNO, FDIRECTION, FAMOUNT, FPLEDGEAMOUNT, FDATE)
                   VALUES (100001, 1, 100001, '8800001', 1, 50, 50, '2024-01-05');
                 REPLACE INTO T_CRM_GUESTCARD (FID, FNUMBER, FUSABLETOTALSCORE, FTOTALSCORE, FACCUMULATIVETOTALSCORE) VALUES (100001, '8800001', 0, 0, 0);

@@ -31,7 +31,7 @@ namespace ModuleServiceHelpers.Tests
         public void MaterialBomPropertyQueryReachesTheAppCoreService()
         {
             var ctx = Ctx("material_tables.sql");
-            DBUtils.Execute(ctx, "REPLACE INTO t_BD_MaterialInvPty VALUES (1, 100001, 10003, '1'), (2, 100002, 10003, '0')");
+            DBUtils.Execute(ctx, "REPLACE INTO t_BD_MaterialInvPty (FENTRYID, FMATERIALID, FINVPTYID, FISENABLE) VALUES (1, 100001, 10003, '1'), (2, 100002, 10003, '0')");
 
             Assert.Equal(1L, CommonServiceHelper.GetBomIsEnableByMaterialId(ctx, 100001));
             Assert.Equal(0L, CommonServiceHelper.GetBomIsEnableByMaterialId(ctx, 100002));
@@ -59,7 +59,7 @@ namespace ModuleServiceHelpers.Tests
             DECommon.VirifyTCDHTXFeature(e);
             Assert.False(e.Cancel);
 
-            DBUtils.Execute(ctx, "INSERT INTO T_GM_CateringMealPlan VALUES (100001, 'CMP001', 1)");
+            DBUtils.Execute(ctx, "INSERT INTO T_GM_CateringMealPlan (FID, FBILLNO, FORGID) VALUES (100001, 'CMP001', 1)");
             e = OpenArgs(ctx, out parent);
             DECommon.VirifyTCDHTXFeature(e);
             Assert.True(e.Cancel);

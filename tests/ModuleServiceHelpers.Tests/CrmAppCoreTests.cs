@@ -22,7 +22,7 @@ namespace ModuleServiceHelpers.Tests
             var ctx = new Context { DBId = "ixbeno_crmcore_test", UserId = 100001 };
             DBUtils.Execute(new Context(), "CREATE DATABASE IF NOT EXISTS " + ctx.DBId);
             DBUtils.Execute(ctx, File.ReadAllText("sql/guestcard_tables.sql"));
-            DBUtils.Execute(ctx, "REPLACE INTO T_CRM_GUESTCARD VALUES (100001, '8800001')");
+            DBUtils.Execute(ctx, "REPLACE INTO T_CRM_GUESTCARD (FID, FNUMBER) VALUES (100001, '8800001')");
 
             Assert.True(CommonServiceHelper.CheckCardNo(ctx, "8800001", 0));
             Assert.False(CommonServiceHelper.CheckCardNo(ctx, "8800001", 100001));

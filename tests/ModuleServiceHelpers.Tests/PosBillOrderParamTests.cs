@@ -69,7 +69,7 @@ namespace ModuleServiceHelpers.Tests
         private static Context OrderParamCtx()
         {
             return Ctx("ixbeno_orderparam_test", "order_param.sql", @"INSERT INTO T_ORG_ORGANIZATIONS (FORGID, FNUMBER) VALUES (1, 'S001'), (2, 'S002');
-                INSERT INTO T_ORG_ORGANIZATIONS_L VALUES (1, 2052, 'Demo shop'), (2, 2052, 'Second shop');
+                INSERT INTO T_ORG_ORGANIZATIONS_L (FORGID, FLOCALEID, FNAME) VALUES (1, 2052, 'Demo shop'), (2, 2052, 'Second shop');
                 INSERT INTO T_MOB_OrderParam (FORGID, FShowPrice, FShowPriceBills, FPAYONLINE) VALUES (1, '1', '1,2', '0');
                 INSERT INTO T_SCMS_StoreOrderAccount VALUES (100001, 'ZH001', 1, 0, 'C', 'A')");
         }
