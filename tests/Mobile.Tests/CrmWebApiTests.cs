@@ -27,6 +27,19 @@ namespace Mobile.Tests
         }
 
         [Fact]
+        public void EveryQuickRequestToAnOperationIsAnswered()
+        {
+            string token = web.Login();
+
+            // the operation's Response.End() on its own thread left some of these unanswered
+            for (int i = 0; i < 100; i++)
+            {
+                JObject r = web.Post("POSTDATA", new { ActionName = "Membership/nosuch", UserToken = token, PostData = new { } });
+                Assert.Equal("303", (string)r["ReturnValue"]["ErrorCode"]);
+            }
+        }
+
+        [Fact]
         public void SignInAndSessionsRefuseWhatTheyCannotVouchFor()
         {
             JObject wrongPassword = web.Post("LOGIN", CrmWebApiFixture.LoginBody("bad"));

@@ -58,9 +58,15 @@ namespace IxbeNo.DE.CRM.Web.API.Operator
 
 
         //启动异步操作
+        //(Mono's System.Web aborts the thread at an operation's Response.End() while the pipeline is still in
+        // BeginProcessRequest: the operation completes the request all the same)
         public void StartAsyncWork()
         {
-            System.Threading.ThreadPool.QueueUserWorkItem(StartAsyncTask, _state);
+            System.Threading.ThreadPool.QueueUserWorkItem(s =>
+            {
+                try { StartAsyncTask(s); }
+                catch (ThreadAbortException) { Thread.ResetAbort(); _completed = true; _callback(this); }
+            }, _state);
         }
 
 
