@@ -1,8 +1,9 @@
 using System;
 using System.IO;
 using System.Net.Http;
-using System.ServiceModel;
+using System.Linq;
 using System.Text;
+using System.Xml.Linq;
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using IxbeNo.DE.Contracts;
@@ -83,24 +84,33 @@ namespace Mobile.Tests
             Assert.Equal(120.5m, PayAmt("2024-03-01", "01"));
         }
 
-        [Fact]
-        public void WcfServicesAnswerTheirCallsInTheSite()
+        /// <summary>Posts 099's request file of the service's GetData (README) with this run's data centre; the answer's Result and ReturnValue.</summary>
+        private Tuple<bool, string> Soap(string service)
         {
-            var foods = new ChannelFactory<IFoodsService>(new BasicHttpBinding(), new EndpointAddress(web.BaseUrl + "FoodsService.svc")).CreateChannel();
-            var pos = new ChannelFactory<IPosService>(new BasicHttpBinding(), new EndpointAddress(web.BaseUrl + "PosService.svc")).CreateChannel();
-            var count = new ContactInfo { ActionName = "TRUNENDDATA", PostData = JObject.FromObject(DayCount("2024-03-02", "01", 99m)).ToString() };
+            string envelope = File.ReadAllText("requests/" + service + ".GetData.xml").Replace("ixbeno_galvivio", CrmWebApiFixture.Database);
+            var req = new HttpRequestMessage(HttpMethod.Post, web.BaseUrl + service + ".svc") { Content = new StringContent(envelope, Encoding.UTF8, "text/xml") };
+            req.Headers.Add("SOAPAction", "\"http://tempuri.org/I" + service + "/GetData\"");
+            XDocument answer = XDocument.Parse(client.SendAsync(req).Result.Content.ReadAsStringAsync().Result);
+            XNamespace c = "http://schemas.datacontract.org/2004/07/IxbeNo.DE.Contracts";
+            XElement result = answer.Descendants(c + "Result").FirstOrDefault();
+            Assert.True(result != null, answer.ToString());
+            return Tuple.Create((bool)result, (string)answer.Descendants(c + "ReturnValue").Single());
+        }
 
-            ResponseInfo stored = foods.GetData(ctx, count);
-            ResponseInfo again = foods.GetData(ctx, count);
-            ResponseInfo posAnswer = pos.GetData(ctx, new ContactInfo { ActionName = "any" });
+        [Fact]
+        public void WcfServicesAnswerTheRequestFilesInTheSite()
+        {
+            var stored = Soap("FoodsService");
+            var again = Soap("FoodsService");
+            var posAnswer = Soap("PosService");
 
-            Assert.True(stored.Result);
-            Assert.Equal("插入数据成功！", stored.ReturnValue);
-            Assert.Equal(99m, PayAmt("2024-03-02", "01"));
+            Assert.True(stored.Item1);
+            Assert.Equal("插入数据成功！", stored.Item2);
+            Assert.Equal(66m, PayAmt("2024-03-04", "01"));
             // the same shop, day, station and shift again: the key refuses the row
-            Assert.False(again.Result);
-            Assert.Equal("插入数据失败！请检查数据格式是否正确，是否主键重复！", again.ReturnValue);
-            Assert.True(posAnswer.Result);
+            Assert.False(again.Item1);
+            Assert.Equal("插入数据失败！请检查数据格式是否正确，是否主键重复！", again.Item2);
+            Assert.True(posAnswer.Item1);
         }
 
         [Fact]
