@@ -202,7 +202,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             lstSql.Add(new SqlObject(sbSql.ToString(), new List<SqlParam>()));
         }
 
-        protected void GetMoreDeleteSql(List<SqlObject> lstSql)
+        protected virtual void GetMoreDeleteSql(List<SqlObject> lstSql)
         {
             var sbSql = new StringBuilder();
             if (moreFilter.Length > 0)

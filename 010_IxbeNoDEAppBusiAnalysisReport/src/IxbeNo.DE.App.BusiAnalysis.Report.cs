@@ -13,7 +13,8 @@ using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Util;
-using SummaryField = Kingdee.BOS.Core.Report.SummaryField;
+using IxbeNo.BD.Contracts;
+using IxbeNo.SCM.App.Stock.Report;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report
 {

@@ -14,9 +14,12 @@ using Kingdee.BOS.Log;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.Util;
+using IxbeNo.BD.Contracts;
+using IxbeNo.BD.Contracts.FIN;
 using IxbeNo.DE.Core;
 using IxbeNo.FIN.Core;
-using SummaryField = Kingdee.BOS.Core.Report.SummaryField;
+using IxbeNo.SCM.App.Stock.Report;
+using static IxbeNo.SCM.App.Stock.Report.StockRptEnums;
 
 namespace IxbeNo.DE.App.BusiAnalysis.Report
 {

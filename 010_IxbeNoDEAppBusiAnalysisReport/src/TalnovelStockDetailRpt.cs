@@ -18,6 +18,7 @@ using Kingdee.BOS.Resource;
 using Kingdee.BOS.Util;
 using Kingdee.BOS.Contracts;
 using IxbeNo.DE.Core;
+using IxbeNo.SCM.App.Stock.Report;
 using IxbeNo.SCM.App.Core;
 
 
@@ -64,7 +65,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             SetDspInsteadColumns();
             SetDecimalControl();
             RegisterRptBill("DE_BA_TalnovelDetailRpt");
-            this._rptType = RptType.Detail;
+            this._rptType = StockRptCommon.RptType.Detail;
         }
 
         /// <summary>

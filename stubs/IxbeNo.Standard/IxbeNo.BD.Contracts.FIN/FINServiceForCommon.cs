@@ -1,10 +1,12 @@
 // Stand-in for the platform maker's standard modules: the finance services of the base data module,
 // from the host database: an organisation's default currency and rate type (as the SCM common
 // helper reads them; an accounting system other than the default is not looked at) and the exchange
-// rate in force (T_BD_RATE) with its currency's price digits (T_BD_CURRENCY).
+// rate in force (T_BD_RATE) with its currency's price digits (T_BD_CURRENCY); the organisations'
+// local currencies as a table of the same books.
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.JSON;
@@ -32,6 +34,19 @@ namespace IxbeNo.BD.Contracts.FIN
                 new SqlParam("@type", KDDbType.Int64, rateTypeId), new SqlParam("@begin", KDDbType.DateTime, beginDate),
                 new SqlParam("@end", KDDbType.DateTime, endDate));
             return new KeyValuePair<decimal, int>(rate, digits);
+        }
+
+        /// <summary>A table of the organisations' (ids separated by ',') local currency and rate type in
+        /// their accounting system (0: the default one), columns FSETTLEORGID, FLOCALCURRENCYID,
+        /// FRATETYPEID, for a caller's FROM.</summary>
+        public string GetDefaultRateTypeAndCurrDataBySubOrgIds(Context ctx, string subOrgIds, long acctSystemId)
+        {
+            string ids = string.Join(",", subOrgIds.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(long.Parse).DefaultIfEmpty(0L));
+            return string.Format(@"(SELECT TOAD.FSUBORGID AS FSETTLEORGID, TBA.FCURRENCYID AS FLOCALCURRENCYID, TBA.FEXCHANGERATETYPE AS FRATETYPEID
+                FROM T_BD_ACCOUNTBOOK TBA INNER JOIN T_ORG_ACCOUNTSYSTEM TOA ON TOA.FACCTSYSTEMID = TBA.FACCTSYSTEMID
+                INNER JOIN T_ORG_ACCTSYSENTRY TOAE ON TOAE.FACCTSYSTEMID = TBA.FACCTSYSTEMID
+                INNER JOIN T_ORG_ACCTSYSDETAIL TOAD ON TOAD.FENTRYID = TOAE.FENTRYID
+                WHERE {0} AND TOAD.FSUBORGID IN ({1}))", acctSystemId == 0 ? "TOA.FISDEFAULT = 1" : "TOA.FACCTSYSTEMID = " + acctSystemId, ids);
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the platform maker's standard modules: the finance services the base data module
-// offers (default currency, exchange rates).
+// offers (default currency, exchange rates, the organisations' local currencies as a table).
 using System;
 using System.Collections.Generic;
 using Kingdee.BOS;
@@ -11,5 +11,6 @@ namespace IxbeNo.BD.Contracts.FIN
     {
         JSONObject GetDefCurrencyAndExchangeTypeByBizOrgID(Context ctx, long subOrgId, long acctSystemId = 0);
         KeyValuePair<decimal, int> GetExchangeBusRateAndDecimal(Context ctx, long currencyFromId, long currencyToId, long rateTypeId, DateTime beginDate, DateTime endDate);
+        string GetDefaultRateTypeAndCurrDataBySubOrgIds(Context ctx, string subOrgIds, long acctSystemId);
     }
 }

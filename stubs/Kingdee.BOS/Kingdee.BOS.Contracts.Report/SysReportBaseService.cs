@@ -110,9 +110,53 @@ namespace Kingdee.BOS.Contracts.Report
         }
 
         /// <summary>Drops the report's work table.</summary>
-        protected void DropTempTable()
+        public virtual void DropTempTable()
         {
             DBUtils.DropSessionTemplateTable(Context, GetTableName());
+        }
+
+        /// <summary>A paged report's pages built so far, by their index in the page list: the work
+        /// table each was built into. The host keeps them, with the page shown (CurrentListPosition).</summary>
+        protected List<MoveRptCurrentInfo> CacheMapTempTableNameList { get; set; }
+        protected int CurrentListPosition { get; set; }
+
+        /// <summary>The host's part of a paged report's page: the page list (GetList's rows) kept as
+        /// CacheDataList, the page at the filter's CurrentPosition built into the work table and kept
+        /// as built, then its rows read (GetReportData).</summary>
+        public DataTable BuildPage(IRptParams filter, DataTable pages)
+        {
+            CacheDataList = new Dictionary<int, DataRow>();
+            for (int i = 0; i < pages.Rows.Count; i++) CacheDataList[i] = pages.Rows[i];
+            CurrentListPosition = filter.CurrentPosition;
+            CacheMapTempTableNameList = new List<MoveRptCurrentInfo>();
+            for (int i = 0; i <= CurrentListPosition; i++) CacheMapTempTableNameList.Add(null);
+            BuilderReportSqlAndTempTable(filter, GetTableName());
+            CacheMapTempTableNameList[CurrentListPosition] = new MoveRptCurrentInfo { TableName = GetTableName() };
+            return GetReportData(GetTableName(), filter);
+        }
+
+        /// <summary>The rows of the work table.</summary>
+        public virtual int GetRowsCount(IRptParams filter)
+        {
+            return DBUtils.ExecuteScalar<int>(Context, "SELECT COUNT(1) FROM " + GetTableName(), 0);
+        }
+
+        /// <summary>The index the host puts on a work table's identity column.</summary>
+        protected virtual string GetIdentityFieldIndexSQL(string tableName)
+        {
+            return string.Format("CREATE INDEX IX_{0} ON {0} ({1})", tableName, ReportProperty.IdentityFieldName);
+        }
+
+        /// <summary>Whether the user chose to hide the group summary's subtotal rows.</summary>
+        protected bool IsNoDspSubtotalRow(IRptParams filter)
+        {
+            return filter.FilterParameter.IsNoDspSubtotalRow;
+        }
+
+        /// <summary>Whether the user chose to hide the group summary's grand total row.</summary>
+        protected bool IsNoDspSumtotalRow(IRptParams filter)
+        {
+            return filter.FilterParameter.IsNoDspSumtotalRow;
         }
 
     }

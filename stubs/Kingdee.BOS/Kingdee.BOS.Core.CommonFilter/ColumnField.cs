@@ -11,5 +11,8 @@ namespace Kingdee.BOS.Core.CommonFilter
         public string FieldName { get; set; }
         public string Caption { get; set; }
         public bool Visible { get; set; } = true;
+        /// <summary>For a column of one flex item (an auxiliary property or stock location part),
+        /// the flex field it belongs to.</summary>
+        public string FlexParentFieldKey { get; set; }
     }
 }

@@ -20,6 +20,7 @@ namespace Kingdee.BOS.Core.CommonFilter
             SchemeEntity = new FilterSchemeEntity();
             QuickFilter = new Dictionary<string, object>();
             SelectedGroupIds = new Dictionary<string, object>();
+            SummaryRows = new List<SummaryField>();
         }
 
         public string SortString { get; set; }
@@ -46,5 +47,10 @@ namespace Kingdee.BOS.Core.CommonFilter
         public Dictionary<string, object> QuickFilter { get; set; }
         /// <summary>The groups chosen in the list's group tree (group id to the field it groups by).</summary>
         public Dictionary<string, object> SelectedGroupIds { get; set; }
+        /// <summary>The fields a report's rows are summed by (its summary rows).</summary>
+        public List<SummaryField> SummaryRows { get; set; }
+        /// <summary>The group summary's subtotal rows, and its grand total row, hidden.</summary>
+        public bool IsNoDspSubtotalRow { get; set; }
+        public bool IsNoDspSumtotalRow { get; set; }
     }
 }

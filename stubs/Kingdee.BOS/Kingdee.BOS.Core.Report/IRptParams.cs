@@ -23,5 +23,11 @@ namespace Kingdee.BOS.Core.Report
         /// <summary>The identity numbers of the first and last row of the page asked for.</summary>
         int StartRow { get; }
         int EndRow { get; }
+        /// <summary>Only the summary rows of the group summary asked for.</summary>
+        bool IsOnlyQuerySumData { get; set; }
+        /// <summary>The work tables of the base data the user may see, which the host made for the report.</summary>
+        List<Kingdee.BOS.Core.Permission.Objects.BaseDataTempTable> BaseDataTempTable { get; }
+        /// <summary>The filter form's fields the report shows.</summary>
+        FilterFieldInfo FilterFieldInfo { get; }
     }
 }

@@ -20,6 +20,8 @@ namespace Kingdee.BOS.Core.Report
         public LocaleValue ReportName { get; set; }
         public string DetailReportId { get; set; }
         public string BillKeyFieldName { get; set; }
+        /// <summary>The column holding a row's bill type, which opens the bill with its layout.</summary>
+        public string BillTypeFieldName { get; set; }
         /// <summary>Columns shown through other columns (id column to its name column).</summary>
         public DspInsteadColumnsInfo DspInsteadColumnsInfo { get; set; }
         /// <summary>The grouping the user chose for group summaries.</summary>

@@ -14,7 +14,13 @@ namespace Kingdee.BOS.Core.Report
         {
             FilterParameter = new FilterParameter();
             CustomParams = new Dictionary<string, object>();
+            BaseDataTempTable = new List<Kingdee.BOS.Core.Permission.Objects.BaseDataTempTable>();
+            FilterFieldInfo = new FilterFieldInfo();
         }
+
+        public bool IsOnlyQuerySumData { get; set; }
+        public List<Kingdee.BOS.Core.Permission.Objects.BaseDataTempTable> BaseDataTempTable { get; private set; }
+        public FilterFieldInfo FilterFieldInfo { get; private set; }
 
         public FilterParameter FilterParameter { get; set; }
         public Dictionary<string, object> CustomParams { get; private set; }

@@ -21,7 +21,7 @@ namespace Kingdee.BOS.Orm
 
         /// <summary>A copy of an entity with copies of its entries' rows; clearPrimaryKeyValue empties the
         /// keys of the copy and its rows (a new entity to save).</summary>
-        public static object Clone(DynamicObject dataEntity, bool onlyDbProperty, bool clearPrimaryKeyValue)
+        public static DynamicObject Clone(DynamicObject dataEntity, bool onlyDbProperty, bool clearPrimaryKeyValue)
         {
             var copy = new DynamicObject(dataEntity.DynamicObjectType);
             foreach (var p in dataEntity.DynamicObjectType.Properties)

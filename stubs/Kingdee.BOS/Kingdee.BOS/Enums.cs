@@ -5,6 +5,7 @@ namespace Kingdee.BOS
     {
         MS_SQL_Server = 0,
         MSSqlServer = 0,
+        MsSqlServer = 0,
         Sqlserver = 0,
         MsSql = 0,
         Oracle = 1,
