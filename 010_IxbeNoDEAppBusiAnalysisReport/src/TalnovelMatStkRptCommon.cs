@@ -12,7 +12,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
     /// 餐饮物料收发报表通用类(新): the base of the newer catering receipt and issue summary and detail
     /// (TalnovelMatStkSumRpt, TalnovelMatStkDetRpt): TalnovelStockRptCommon with their further options
     /// (a drill-down's parent filter text, opening rows hidden where nothing happened and nothing was
-    /// held), flex values read as text, the page table's indexes and the build's own work tables.
+    /// held), titles before there are pages, flex values read as text, the page table's indexes and
+    /// the build's own work tables.
     /// </summary>
     public class TalnovelMatStkRptCommon : TalnovelStockRptCommon
     {
@@ -35,6 +36,12 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             DynamicObject shown = ShownFilter(filter);
             isNoHappenNoQCNoShow = Flag(shown, "NoHappenNoQCNoShow");
             IsHsStockFields = Flag(shown, "IsHsStockFields");
+        }
+
+        /// <summary>The titles of the page shown; none (an empty list) before there are pages.</summary>
+        protected new ReportTitles BuildRptTitle(IRptParams filter)
+        {
+            return base.BuildRptTitle(filter) ?? new ReportTitles();
         }
 
         /// <summary>The name of an opening price source, as the stock daily report names them.</summary>

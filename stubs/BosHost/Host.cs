@@ -548,8 +548,9 @@ namespace BosHost
         /// BuilderReportSqlAndTempTable fills the work table the service names (GetTableName), then
         /// GetReportTitles (the title lines, which may read what the build set; asked for even when the
         /// build failed, whose error then stands before theirs), then GetList reads the rows; the work
-        /// table is dropped afterwards.</summary>
-        public DataTable BuildReport(string serviceType, IRptParams filter, Action<ReportHeader, ReportTitles> laidOut = null)
+        /// table is dropped afterwards. A paged report (page given) gives its page list first (GetList),
+        /// then that page is built and its rows read (SysReportBaseService.BuildPage).</summary>
+        public DataTable BuildReport(string serviceType, IRptParams filter, Action<ReportHeader, ReportTitles> laidOut = null, int? page = null)
         {
             var service = (SysReportBaseService)Create(serviceType);
             service.Context = Context;
@@ -559,9 +560,15 @@ namespace BosHost
             {
                 ReportHeader headers = service.GetReportHeaders(filter);
                 bool built = false;
+                DataTable rows = null;
                 try
                 {
-                    service.BuilderReportSqlAndTempTable(filter, table);
+                    if (page == null) service.BuilderReportSqlAndTempTable(filter, table);
+                    else
+                    {
+                        filter.CurrentPosition = page.Value;
+                        rows = service.BuildPage(filter, service.GetList(filter));
+                    }
                     built = true;
                 }
                 finally
@@ -576,7 +583,7 @@ namespace BosHost
                     }
                     if (laidOut != null) laidOut(headers, titles);
                 }
-                return service.GetList(filter);
+                return rows ?? service.GetList(filter);
             }
             finally
             {
@@ -622,6 +629,8 @@ namespace BosHost
             if (meta == null) model.DataObject = new DynamicObject(new DynamicObjectType("Filter"));
             foreach (var kv in values) model.SetValue(kv.Key, kv.Value);
             filter.FilterParameter.CustomFilter = model.DataObject;
+            // The report form's open parameters, which the host always hands a report.
+            filter.CustomParams["OpenParameter"] = new Dictionary<string, object>();
             return filter;
         }
 

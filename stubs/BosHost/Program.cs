@@ -10,7 +10,7 @@
 //   BosHost operation --form FORMID --op OPERATION --service "Ns.Class, Asm" [--validator "Ns.Class, Asm"]
 //                     [--pk VALUE ...] [--row "KEY=VALUE;KEY=VALUE" ...]
 //   BosHost report    --service "Ns.Class, Asm" [--form FILTERFORMID] [--filter KEY=VALUE[,VALUE...] ...]
-//                     [--filterstring "ADVANCED FILTER"] [--plugin "Ns.Class, Asm" ...] [--reportform FORMID]
+//                     [--filterstring "ADVANCED FILTER"] [--plugin "Ns.Class, Asm" ...] [--reportform FORMID] [--page N]
 //   BosHost push      --source FORMID --target FORMID --plugin "Ns.Class, Asm" [--plugin ...] --row PK[:ENTRYPK] [--row ...]
 //                     [--map TARGETPROPERTY=SOURCEPROPERTY ...] [--map ENTITYKEY.TARGETPROPERTY=SOURCECOLUMN ...]
 //   BosHost install   --installer "Ns.Class, Asm"
@@ -234,13 +234,14 @@ namespace BosHost
             DataTable rows;
             try
             {
+                string page = One(options, "page");
                 rows = host.BuildReport(One(options, "service"), filter, (headers, titles) =>
                 {
                     shownHeaders = headers;
                     shownTitles = titles;
                     foreach (ListHeader h in headers.Childs.SelectMany(c => c.Key == null ? c.Childs : new List<ListHeader> { c })) Console.WriteLine("column: {0} {1}", h.Key, h.Caption);
                     foreach (ReportTitle t in titles ?? new ReportTitles()) Console.WriteLine("title: {0} = {1}", t.TitleKey, t.TitleValue);
-                });
+                }, page == null ? (int?)null : int.Parse(page));
                 if (view != null) host.BindReport(view, shownHeaders, shownTitles, rows);
             }
             finally

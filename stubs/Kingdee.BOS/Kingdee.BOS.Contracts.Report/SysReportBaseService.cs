@@ -122,9 +122,10 @@ namespace Kingdee.BOS.Contracts.Report
 
         /// <summary>The host's part of a paged report's page: the page list (GetList's rows) kept as
         /// CacheDataList, the page at the filter's CurrentPosition built into the work table and kept
-        /// as built, then its rows read (GetReportData).</summary>
+        /// as built, then its rows read (GetReportData). Without pages nothing is built (no rows).</summary>
         public DataTable BuildPage(IRptParams filter, DataTable pages)
         {
+            if (pages == null || pages.Rows.Count == 0) return new DataTable();
             CacheDataList = new Dictionary<int, DataRow>();
             for (int i = 0; i < pages.Rows.Count; i++) CacheDataList[i] = pages.Rows[i];
             CurrentListPosition = filter.CurrentPosition;
