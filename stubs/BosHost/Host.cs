@@ -50,6 +50,8 @@ namespace BosHost
         {
             Context = ctx;
             SetResolver();
+            // The plug-ins run in the culture of the context's locale, as on the platform.
+            System.Threading.Thread.CurrentThread.CurrentCulture = ctx.UserLocale;
         }
 
         public Context Context { get; private set; }
@@ -234,12 +236,12 @@ namespace BosHost
             return !e.Cancel;
         }
 
-        /// <summary>The user types a number into a base data field: BeforeSetItemValueByNumber (which may
-        /// cancel or add a filter); then the base data of that number (and filter) is looked up in the
+        /// <summary>The user types a number into a base data field: BeforeSetItemValueByNumber (with the field;
+        /// it may cancel or add a filter); then the base data of that number (and filter) is looked up in the
         /// field's lookup table and set by its id.</summary>
         public bool EnterNumber(HostFormView view, string key, string number, int row = -1)
         {
-            var e = new BeforeSetItemValueByNumberArgs(key, number, row);
+            var e = new BeforeSetItemValueByNumberArgs(key, number, row) { BaseDataField = view.BusinessInfo.GetField(key) as BaseDataField };
             foreach (var p in view.PlugIns) p.BeforeSetItemValueByNumber(e);
             if (e.Cancel)
             {
@@ -247,7 +249,7 @@ namespace BosHost
                 return false;
             }
             view.Records.Add(string.Format("number {0} for {1} filter: {2}", number, key, e.Filter));
-            var look = (view.BusinessInfo.GetField(key) as BaseDataField)?.LookUpObject;
+            var look = e.BaseDataField?.LookUpObject;
             if (look == null || string.IsNullOrEmpty(look.TableName)) return true;
             string sql = string.Format("SELECT {0} FROM {1} WHERE {2} = @number{3}", look.PkFieldName, look.TableName, look.NumberFieldName, string.IsNullOrWhiteSpace(e.Filter) ? string.Empty : " AND (" + e.Filter + ")");
             object id = DBUtils.ExecuteScalar<object>(Context, sql, null, new SqlParam("@number", KDDbType.String, number));

@@ -190,7 +190,7 @@ namespace BosHost
                 entities.Add(o);
             }
             IOperationResult result = host.RunOperation(formId, One(options, "op"), All(options, "service").ToList(), entities.ToArray(), All(options, "validator").ToList());
-            Console.WriteLine("operation {0} on {1} entities: {2}", One(options, "op"), entities.Count, result.IsSuccess ? "done" : "refused");
+            Console.WriteLine("operation {0} on {1} entities: {2}", One(options, "op"), entities.Count, result.IsSuccess ? "done" : result.SuccessDataEnity == null ? "refused" : result.SuccessDataEnity.Length + " done, the rest refused");
             foreach (var e in result.ValidationErrors) Console.WriteLine("  error: [{0}] {1}", e.DataEntityIndex, e.Message);
             foreach (var r in result.OperateResult) Console.WriteLine("  result: {0} {1}", r.SuccessStatus ? "ok" : "failed", r.Message);
         }

@@ -32,12 +32,12 @@ namespace BaseDataCRMReport.Tests
             Func<long, string, DynamicObject> guest = (id, number) => Row("CRM_GUEST", "Id", id, "GuestId", number, "ForbidStatus", "B",
                 "FForbidderId_Id", 100L, "FForbidDate", new DateTime(2024, 5, 1));
 
-            IOperationResult bad = host.RunOperation("CRM_GUEST", "Forbid", disable, new[] { guest(2, "KH002") });
-            IOperationResult good = host.RunOperation("CRM_GUEST", "Forbid", disable, new[] { guest(1, "KH001") });
+            // One batch: the refused guest is left out, the operation runs on the other.
+            IOperationResult result = host.RunOperation("CRM_GUEST", "Forbid", disable, new[] { guest(1, "KH001"), guest(2, "KH002") });
 
-            Assert.False(bad.IsSuccess);
-            Assert.Equal("客户编码为“KH002”的客户下属会员卡21正在使用，禁用失败！", Assert.Single(bad.ValidationErrors).Message);
-            Assert.True(good.IsSuccess);
+            Assert.False(result.IsSuccess);
+            Assert.Equal("客户编码为“KH002”的客户下属会员卡21正在使用，禁用失败！", Assert.Single(result.ValidationErrors).Message);
+            Assert.Equal("KH001", Assert.Single(result.SuccessDataEnity)["GuestId"]);
             var cards = DBUtils.ExecuteDynamicObject(host.Context, "SELECT FID, FFORBIDSTATUS, FFORBIDDERID FROM T_CRM_GUESTCARD WHERE FID IN (11, 12, 21) ORDER BY FID");
             Assert.Equal(new[] { "B", "B", "A" }, cards.Select(c => Convert.ToString(c["FFORBIDSTATUS"])).ToArray());
             Assert.Equal(100L, Convert.ToInt64(cards[0]["FFORBIDDERID"]));

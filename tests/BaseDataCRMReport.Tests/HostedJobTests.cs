@@ -53,6 +53,19 @@ namespace BaseDataCRMReport.Tests
         }
 
         [Fact]
+        public void CardNumberTypedIntoTheActivityFilterIsLookedUpInTheChosenOrganisation()
+        {
+            var host = NewHost("filter_organisations.sql");
+            HostFormView view = host.OpenForm("DE_CRM_CardActiveFilter", new[] { CardActiveFilter });
+            host.ChangeField(view, "FCreatorOrgId", "2");
+
+            Assert.False(host.EnterNumber(view, "FBeginCardNo", "VIP0051"));
+            Assert.True(host.EnterNumber(view, "FBeginCardNo", "VIP0052"));
+            Assert.Contains("number VIP0052 for FBeginCardNo filter:  FUSEORGID IN(2) ", view.Records);
+            Assert.Contains("FBeginCardNo = 52", view.HostModel.ValuesSet);
+        }
+
+        [Fact]
         public void CardActivityReportTitlesItsFilterThenStopsAtItsSqlServerSelectInto()
         {
             var host = NewHost("filter_organisations.sql");

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -68,6 +69,21 @@ namespace BusiAnalysisReport.Tests
             Assert.Equal(new[] { 10m, -4m }, rows.Rows.Cast<DataRow>().Select(r => Convert.ToDecimal(r["FBASEQTY"])));
             Assert.Equal(new[] { 100m, -40m }, rows.Rows.Cast<DataRow>().Select(r => Convert.ToDecimal(r["FAMOUNT"])));
             Assert.All(rows.Rows.Cast<DataRow>(), r => Assert.Equal("W01", r["FSTOCKNO"]));
+        }
+
+        [Fact]
+        public void CashierReportKeysEachSettlementTypesColumnByItsNumber()
+        {
+            var host = NewHost("pos.sql");
+            RptParams filter = host.ReportFilter("DE_BA_DiningRptFilter", new Dictionary<string, string>
+                { { "FOrgId", "100001" }, { "FBeginDate", "2024-03-01" }, { "FEndDate", "2024-03-31" }, { "FBillStatus", "1" } });
+            ReportHeader shown = null;
+
+            Record.Exception(() => host.BuildReport("IxbeNo.DE.App.BusiAnalysis.Report.CashierSummaryRpt" + Asm, filter, (h, t) => shown = h));
+
+            var keys = shown.Childs.SelectMany(c => c.Key == null ? c.Childs : new List<ListHeader> { c }).Select(h => h.Key).ToList();
+            Assert.Contains("ColCASH", keys);
+            Assert.Contains("ColCARD", keys);
         }
 
         [Fact]

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
-using System.Threading;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Host;
 using Xunit;
@@ -22,20 +20,11 @@ namespace CentralKitchen.Tests
             HostFormView view = host.OpenForm("DE_SCMS_ApplyGools", new[] { Asm + ".AskGoodsEdit, " + Asm }, OperationStatus.EDIT, 1L);
             Assert.Equal(OperationStatus.VIEW, view.OpenParameter.Status);
 
-            // The price list query writes the date as the culture gives it: a year-first date finds list 501,
-            // whose rows are read; the lot-related material query after it is written for SQL Server.
-            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-CA");
-            try
-            {
-                Exception ex = Record.Exception(() => host.ChangeField(view, "FAppDate", new DateTime(2024, 3, 16)));
-                Assert.NotNull(ex);
-                Assert.Contains("fn_StrSplit", (ex.InnerException ?? ex).Message);
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+            // The price list query writes the date in the context's culture: list 501 is found, its rows
+            // read; the lot-related material query after it is written for SQL Server.
+            Exception ex = Record.Exception(() => host.ChangeField(view, "FAppDate", new DateTime(2024, 3, 16)));
+            Assert.NotNull(ex);
+            Assert.Contains("fn_StrSplit", (ex.InnerException ?? ex).Message);
         }
 
         [Fact]
@@ -44,16 +33,7 @@ namespace CentralKitchen.Tests
             var host = KitchenHost.New();
             KitchenHost.RunSql(host.Context, "ask_goods.sql");
             HostFormView view = host.OpenForm("DE_SCMS_ApplyGools", new[] { Asm + ".AskGoodsEdit, " + Asm }, OperationStatus.EDIT, 1L);
-            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-CA");
-            try
-            {
-                host.ChangeField(view, "FAppDate", new DateTime(2025, 3, 16));
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+            host.ChangeField(view, "FAppDate", new DateTime(2025, 3, 16));
             Assert.Equal(0m, Convert.ToDecimal(view.Model.GetValue("FTaxPrice", 0)));
         }
 

@@ -94,5 +94,20 @@ namespace CentralKitchen.Tests
             Assert.Contains(view.Records, r => r.StartsWith("error: 第1,2行,组织+部门唯一！"));
             Assert.DoesNotContain(view.Records, r => r.StartsWith("show form: BOS_ProcessForm"));
         }
+
+        [Fact]
+        public void CreateScopeShowsTheErrorOfAFailedImport()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "store_order_setting.sql");
+            var rows = new[] { new KeyValuePair<string, string>("F_JALMEREN_CreateScopeEntity", "FOrgId_Id=1;FDepId_Id=11;Seq=1"),
+                               new KeyValuePair<string, string>("F_JALMEREN_CreateScopeEntity", "FOrgId_Id=1;FDepId_Id=12;Seq=2") };
+            HostFormView view = host.OpenForm("JALMEREN_CreateScope", new[] { Asm + ".CreateScopeEdit, " + Asm }, entryRows: rows);
+
+            host.ClickButton(view, "FOK");
+
+            // The queued import fails (no store order account form here); its fail callback shows why.
+            Assert.Contains("error: the host has no metadata for form JALMEREN_SCMS_StoreOrderAccount", view.Records);
+        }
     }
 }

@@ -33,6 +33,19 @@ namespace SupplyFinanceGroupMeal.Tests
         }
 
         [Fact]
+        public void SchemeWhosePeriodHoldsAFoodLossBillNotAuditedIsRefused()
+        {
+            var host = TestHost.New("stock_count_scheme.sql");
+
+            IOperationResult result = host.RunOperation("STK_StockCountScheme", "Audit", new[] { Scm + ".StockCountScheme.AduitForRENROVEX, " + Scm },
+                new[] { host.LoadDataEntity("STK_StockCountScheme", 100001), host.LoadDataEntity("STK_StockCountScheme", 100002) });
+
+            // The dates go to SQL as text in the context's culture.
+            Assert.Equal("食品报损单中单据FD001未审核，不允许审核此盘点方案！", Assert.Single(result.ValidationErrors).Message);
+            Assert.Equal(0, result.ValidationErrors[0].DataEntityIndex);
+        }
+
+        [Fact]
         public void GoodsApplicationWithNothingDeliveredIsNotPushedToARefund()
         {
             var host = TestHost.New("apply_goods.sql");

@@ -32,6 +32,8 @@ namespace Kingdee.BOS.App.Data
             builder.AllowUserVariables = true;
             var conn = new MySqlConnection(builder.ConnectionString);
             conn.Open();
+            // The platform's own SQL joins text with ||, which MariaDB reads as OR unless told.
+            new MySqlCommand("SET SESSION sql_mode = CONCAT(@@SESSION.sql_mode, ',PIPES_AS_CONCAT')", conn).ExecuteNonQuery();
             return conn;
         }
 

@@ -20,8 +20,8 @@ namespace Kingdee.BOS.Host
     public static class HostOperation
     {
         /// <summary>Runs an operation on data entities: the service plug-ins set the service's options, name their fields and add
-        /// validators; the validators (theirs and the given ones) check every entity; with no error the
-        /// transaction events follow. The result holds the validators' errors.</summary>
+        /// validators; the validators (theirs and the given ones) check every entity; the transaction events
+        /// follow on the entities with no error. The result holds the validators' errors.</summary>
         public static IOperationResult Run(Context ctx, string formId, string operation, IEnumerable<string> servicePlugInTypes, DynamicObject[] dataEntities, IEnumerable<string> validatorTypes = null)
         {
             FormMetadata meta = FormMetadataStore.Find(formId) ?? new FormMetadata();
@@ -55,11 +55,12 @@ namespace Kingdee.BOS.Host
                 v.Validate(extended, vc, ctx);
                 result.ValidationErrors.AddRange(vc.Errors);
             }
-            if (result.ValidationErrors.Any(x => x.Level != ErrorLevel.Warning))
-            {
-                result.IsSuccess = false;
-                return result;
-            }
+            // A bill that fails a validator (its DataEntityIndex) is left out; the operation runs on the rest.
+            var refused = result.ValidationErrors.Where(x => x.Level != ErrorLevel.Warning).Select(x => x.DataEntityIndex).ToList();
+            result.IsSuccess = refused.Count == 0;
+            extended = extended.Where(x => !refused.Contains(x.DataEntityIndex)).ToArray();
+            dataEntities = extended.Select(x => x.DataEntity).ToArray();
+            if (dataEntities.Length == 0) return result;
             var beforeTx = new BeforeExecuteOperationTransaction(dataEntities) { SelectedRows = extended };
             foreach (var p in plugIns) p.BeforeExecuteOperationTransaction(beforeTx);
             if (beforeTx.Cancel)

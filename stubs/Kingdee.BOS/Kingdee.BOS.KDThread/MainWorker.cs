@@ -1,6 +1,6 @@
 // Stand-in for the host platform: the host's background task queue. The stand-in runs a queued
-// task at once on the caller's thread, then hands its outcome (the exception it threw, if any) to
-// the callback.
+// task at once on the caller's thread, then hands its outcome to the callback: a failure as the
+// platform's task result holds it, with the thrown exception as the inner one.
 using System;
 
 namespace Kingdee.BOS.KDThread
@@ -16,7 +16,7 @@ namespace Kingdee.BOS.KDThread
             }
             catch (Exception ex)
             {
-                result.Exception = ex;
+                result.Exception = new Exception(ex.Message, ex);
             }
             if (callback != null) callback(result);
         }
