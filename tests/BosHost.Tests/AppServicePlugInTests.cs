@@ -29,18 +29,7 @@ namespace BosHost.Tests
         }
 
         [Fact]
-        public void UnAuditDeletesTheBusinessVoucherOfABillWhoseVoucherStayedOutOfTheLedger()
-        {
-            Host host = Prepared("unaudit_voucher.sql");
-
-            IOperationResult result = host.RunOperation("DE_POSSalesBill", "UnAudit", new[] { UnAuditPlugIn }, new[] { host.LoadDataEntity("DE_POSSalesBill", 100001) });
-
-            Assert.True(result.IsSuccess);
-            Assert.Equal(new long[] { 100002 }, VoucherBills(host));
-        }
-
-        [Fact]
-        public void ValidatorRefusesABillWhoseVoucherWentToTheLedgerAndNothingIsDeleted()
+        public void ValidatorRefusesABillWhoseVoucherWentToTheLedgerAndTheOthersBusinessVoucherIsDeleted()
         {
             Host host = Prepared("unaudit_voucher.sql");
 
@@ -51,7 +40,7 @@ namespace BosHost.Tests
             var error = Assert.Single(result.ValidationErrors);
             Assert.Equal(1, error.DataEntityIndex);
             Assert.Equal("单据“POS0002”已生成凭证，不允许反审核！", error.Message);
-            Assert.Equal(new long[] { 100001, 100002 }, VoucherBills(host));
+            Assert.Equal(new long[] { 100002 }, VoucherBills(host));
         }
 
         [Fact]

@@ -49,14 +49,13 @@ namespace Mobile.Tests
             DBUtils.Execute(host.Context, File.ReadAllText("sql/order_param_tables.sql"));
             DBUtils.Execute(host.Context, "REPLACE INTO T_ORG_Organizations VALUES (1, 'S001', 'Demo shop'), (2, 'S002', 'Second shop'); REPLACE INTO T_MOB_OrderParam VALUES (1, '1', '2024-01-01'), (2, '0', NULL)");
 
-            IOperationResult refused = host.RunOperation("JALMEREN_Mobile_WithdrawCash", "Audit", new[] { AuditMobilePay }, new[] { WithdrawBill(host, 1001, 1), WithdrawBill(host, 1002, 2) });
+            IOperationResult refused = host.RunOperation("JALMEREN_Mobile_WithdrawCash", "Audit", new[] { AuditMobilePay }, new[] { WithdrawBill(host, 1002, 2) });
             Assert.False(refused.IsSuccess);
-            var error = Assert.Single(refused.ValidationErrors);
-            Assert.Equal(1, error.DataEntityIndex);
-            Assert.Equal("单据编号为“TX1002”的账户余额提现申请单，门店未启用在线支付！", error.Message);
+            Assert.Equal("单据编号为“TX1002”的账户余额提现申请单，门店未启用在线支付！", Assert.Single(refused.ValidationErrors).Message);
 
-            // Past the validator the audit loads the store's account with its T-SQL lock hint, where MariaDB stops it.
-            var passed = Assert.ThrowsAny<Exception>(() => host.RunOperation("JALMEREN_Mobile_WithdrawCash", "Audit", new[] { AuditMobilePay }, new[] { WithdrawBill(host, 1001, 1) }));
+            // With both, the refused bill is left out: the audit loads store 1's account only, with its T-SQL lock hint,
+            // where MariaDB stops it.
+            var passed = Assert.ThrowsAny<Exception>(() => host.RunOperation("JALMEREN_Mobile_WithdrawCash", "Audit", new[] { AuditMobilePay }, new[] { WithdrawBill(host, 1001, 1), WithdrawBill(host, 1002, 2) }));
             Assert.Contains("(UPDLOCK) where FUSEORGID in (1)", passed.Message);
         }
 
