@@ -50,8 +50,9 @@ namespace BosHost
         {
             Context = ctx;
             SetResolver();
-            // The plug-ins run in the culture of the context's locale, as on the platform.
-            System.Threading.Thread.CurrentThread.CurrentCulture = ctx.UserLocale;
+            // The plug-ins run in the culture of the context's locale, as on the platform (a copy: a culture
+            // that has formatted holds its calendar, which the context's WCF contract cannot carry).
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(ctx.UserLocale.LCID);
         }
 
         public Context Context { get; private set; }
