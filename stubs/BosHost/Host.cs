@@ -453,7 +453,8 @@ namespace BosHost
         /// and OnParseFilter (conditions added to it), OnBeforeGetSourceData, the source bills read with both conditions,
         /// OnGetSourceData (the rows read), OnBeforeGroupBy (the source property grouping bills, by default
         /// the key), OnBeforeFieldMapping, one target bill a group with the mapped values (target property = source property of
-        /// the group's first bill, held as the target field holds it; OnFieldMapping on each described target field when asked for), OnAfterFieldMapping, OnAfterCreateLink, AfterConvert. The result holds the target bills.</summary>
+        /// the group's first bill, or of its first entry row, held as the target field holds it; OnFieldMapping on each described target field when asked for), OnAfterFieldMapping,
+        /// OnGetConvertBusinessService (the rule's business services), the push business services they name run on the target bills, OnAfterCreateLink, AfterConvert. The result holds the target bills.</summary>
         public ConvertOperationResult Push(string sourceFormId, string targetFormId, IEnumerable<string> plugInTypes, IEnumerable<ListSelectedRow> selectedRows, IDictionary<string, string> fieldMap = null)
         {
             FormMetadata source = FormMetadataStore.Find(sourceFormId), target = FormMetadataStore.Find(targetFormId);
@@ -469,7 +470,9 @@ namespace BosHost
             ListSelectedRow[] rows = selectedRows.ToArray();
             var pks = rows.Select(r => r.PrimaryKeyValue).Distinct().ToArray();
             string inSql = string.Format(" {0} IN ({1})", head.EntryPkFieldName, string.Join(",", pks.Select(pk => "'" + pk.Replace("'", "''") + "'")));
-            var init = new InitVariableEventArgs { Rule = new Kingdee.BOS.Core.Metadata.ConvertElement.ConvertRuleElement(), SourceBusinessInfo = source.BusinessInfo, TargetBusinessInfo = target.BusinessInfo };
+            var rule = FormMetadataStore.ConvertRulesOf(sourceFormId).Where(r => string.Equals(r.TargetFormId, targetFormId, StringComparison.OrdinalIgnoreCase)).OrderBy(r => !r.IsDefault).FirstOrDefault()
+                ?? new Kingdee.BOS.Core.Metadata.ConvertElement.ConvertRuleElement();
+            var init = new InitVariableEventArgs { Rule = rule, SourceBusinessInfo = source.BusinessInfo, TargetBusinessInfo = target.BusinessInfo };
             foreach (var p in plugIns) p.OnInitVariable(init);
             var inSelected = new InSelectedRowEventArgs(rows, head.EntryPkFieldName, inSql);
             foreach (var p in plugIns) p.OnInSelectedRow(inSelected);
@@ -498,7 +501,7 @@ namespace BosHost
                 var bill = model.DataObject;
                 foreach (var map in (fieldMap ?? new Dictionary<string, string>()).Where(m => !m.Key.Contains('.')))
                 {
-                    var mapping = new FieldMappingEventArgs { MapValue = group.First()[map.Value],
+                    var mapping = new FieldMappingEventArgs { MapValue = HeadValue(source, group.First(), map.Value, rows),
                         TargetField = target.BusinessInfo.Entrys[0].Fields.FirstOrDefault(f => string.Equals(f.PropertyName, map.Key, StringComparison.OrdinalIgnoreCase)) };
                     if (beforeMapping.FireFieldMappingEvent && mapping.TargetField != null) foreach (var p in plugIns) p.OnFieldMapping(mapping);
                     // A described target field holds the value as it holds it (a base data field: its object and id).
@@ -509,9 +512,36 @@ namespace BosHost
                 set.AddExtendedDataEntities(targetHead, new[] { new ExtendedDataEntity(bill, index++, 0) });
             }
             foreach (var p in plugIns) p.OnAfterFieldMapping(new AfterFieldMappingEventArgs(set) { TargetBusinessInfo = target.BusinessInfo });
+            var services = new ConvertBusinessServiceEventArgs();
+            services.FormBusinessServices.AddRange(rule.BusinessServices);
+            foreach (var p in plugIns) p.OnGetConvertBusinessService(services);
+            foreach (var named in services.FormBusinessServices.Where(b => !string.IsNullOrEmpty(b.PushClassName)))
+            {
+                var service = (AbstractPushBusinessService)Create(named.PushClassName);
+                service.Context = Context;
+                service.DoActionBatch(new PushBusinessServiceArgs { DataEntitySet = set });
+            }
             foreach (var p in plugIns) p.OnAfterCreateLink(new CreateLinkEventArgs(Context, source.BusinessInfo, target.BusinessInfo, set));
             foreach (var p in plugIns) p.AfterConvert(new AfterConvertEventArgs(Context, source.BusinessInfo, target.BusinessInfo, set, null));
             return new ConvertOperationResult { TargetDataEntities = set.FindByEntityKey(targetHead) };
+        }
+
+        /// <summary>A header value from the source bill: its column, else (the platform's source rows join header and
+        /// entry) the column of its first entry row (of the chosen entry keys, if given).</summary>
+        private object HeadValue(FormMetadata source, DynamicObject bill, string column, ListSelectedRow[] chosen)
+        {
+            if (bill.DynamicObjectType.Properties.Contains(column)) return bill[column];
+            var row = SourceEntryRows(source, new[] { bill }, chosen).FirstOrDefault();
+            return row == null ? null : row[column];
+        }
+
+        /// <summary>The rows of the source's entry of the bills (those chosen when the rows name entries).</summary>
+        private IEnumerable<DynamicObject> SourceEntryRows(FormMetadata source, IEnumerable<DynamicObject> bills, ListSelectedRow[] chosen)
+        {
+            Entity head = source.BusinessInfo.Entrys[0], sourceEntry = source.BusinessInfo.Entrys.OfType<EntryEntity>().FirstOrDefault();
+            var entryKeys = chosen.Where(r => !string.IsNullOrEmpty(r.EntryPrimaryKeyValue)).Select(r => r.EntryPrimaryKeyValue).ToList();
+            return bills.SelectMany(b => DBUtils.ExecuteDynamicObject(Context, string.Format("SELECT * FROM {0} WHERE {1} = @pk ORDER BY {2}", sourceEntry.TableName, head.EntryPkFieldName, sourceEntry.EntryPkFieldName),
+                null, null, CommandType.Text, new SqlParam("@pk", KDDbType.Int64, Convert.ToInt64(b[head.EntryPkFieldName])))).Where(r => entryKeys.Count == 0 || entryKeys.Contains(Convert.ToString(r[sourceEntry.EntryPkFieldName])));
         }
 
         /// <summary>The mapped entities below the target's header (map keys ENTITYKEY.PROPERTY, values source
@@ -519,14 +549,11 @@ namespace BosHost
         /// source's entry (table rows of the group's bills, those chosen when the rows name entries).</summary>
         private void MapBelowHead(HostFormModel model, FormMetadata source, FormMetadata target, IEnumerable<DynamicObject> group, ListSelectedRow[] chosen, IDictionary<string, string> fieldMap, ExtendedDataEntitySet set, int index)
         {
-            Entity head = source.BusinessInfo.Entrys[0], sourceEntry = source.BusinessInfo.Entrys.OfType<EntryEntity>().FirstOrDefault();
-            var entryKeys = chosen.Where(r => !string.IsNullOrEmpty(r.EntryPrimaryKeyValue)).Select(r => r.EntryPrimaryKeyValue).ToList();
             foreach (var maps in (fieldMap ?? new Dictionary<string, string>()).Where(m => m.Key.Contains('.')).GroupBy(m => m.Key.Substring(0, m.Key.IndexOf('.'))))
             {
                 Entity entity = target.BusinessInfo.Entrys.First(x => string.Equals(x.Key, maps.Key, StringComparison.OrdinalIgnoreCase));
                 var targetRows = model.DataObject.DynamicObjectType.Properties.Select(p => model.DataObject[p.Name]).OfType<DynamicObjectCollection>().First(c => c.DynamicCollectionItemPropertyType == entity.DynamicObjectType);
-                var sourceRows = !(entity is EntryEntity) ? group.Take(1) : group.SelectMany(b => DBUtils.ExecuteDynamicObject(Context, string.Format("SELECT * FROM {0} WHERE {1} = @pk ORDER BY {2}", sourceEntry.TableName, head.EntryPkFieldName, sourceEntry.EntryPkFieldName),
-                    null, null, CommandType.Text, new SqlParam("@pk", KDDbType.Int64, Convert.ToInt64(b[head.EntryPkFieldName])))).Where(r => entryKeys.Count == 0 || entryKeys.Contains(Convert.ToString(r[sourceEntry.EntryPkFieldName])));
+                var sourceRows = !(entity is EntryEntity) ? group.Take(1) : SourceEntryRows(source, group, chosen);
                 foreach (DynamicObject s in sourceRows)
                 {
                     var row = new DynamicObject(entity.DynamicObjectType);

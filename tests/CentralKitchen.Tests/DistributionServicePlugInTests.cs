@@ -74,6 +74,39 @@ namespace CentralKitchen.Tests
             Assert.Null(CDConvertCommon.AutoPush(host.Context, new DynamicObjectCollection(bills.DynamicCollectionItemPropertyType), "DE_SCMS_DRB", "SAL_RETURNSTOCK", "下推"));
         }
 
+        [Fact]
+        public void AskGoodsAuditDraftsAPurchaseOrderOfTheRowsTheShopBuysItself()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "self_purchase.sql");
+
+            IOperationResult result = host.RunOperation("DE_SCMS_ApplyGools", "Audit", new[] { Asm + ".AskGoods.AuditAutoCreatePurchaseOrder, " + Asm },
+                new[] { host.LoadDataEntity("DE_SCMS_ApplyGools", 101), host.LoadDataEntity("DE_SCMS_ApplyGools", 102) });
+
+            var order = Assert.Single(DBUtils.ExecuteDynamicObject(host.Context, "SELECT FBILLNO, FDATE FROM T_PUR_POORDER"));
+            Assert.Equal(new DateTime(2024, 3, 15), Convert.ToDateTime(order["FDATE"]));
+            Assert.Contains(result.OperateResult, r => r.SuccessStatus && r.Message == "下推【门店自采订单】成功！单据编号：" + order["FBILLNO"] + ",");
+        }
+
+        [Fact]
+        public void OutStockPushAllocatesTheKitchensStockToTheReceivingOrganisationsInNumberOrder()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "inventory_allocating.sql");
+            var map = new Dictionary<string, string>
+            {
+                { "StockOrgId", "FDISPATCHORGIDDETAIL" }, { "FRecOrgId", "FAPPLICATIONORGID" }, { "FEntity.MaterialID", "FMATERIALID" }, { "FEntity.BaseUnitQty", "FAPPROVEQTY" }
+            };
+
+            var result = host.Push("DE_SCMS_ApplyGools", "SAL_OUTSTOCK", new[] { Asm + ".CDOutStock.ConvertForInventoryAllocating, " + Asm },
+                new[] { new ListSelectedRow("201", null, 0, "DE_SCMS_ApplyGools"), new ListSelectedRow("202", null, 1, "DE_SCMS_ApplyGools") }, map);
+
+            var qty = result.TargetDataEntities.Select(b => b.DataEntity).ToDictionary(b => Convert.ToInt64(b["FRecOrgId_Id"]),
+                b => Convert.ToDecimal(((DynamicObjectCollection)b["SAL_OUTSTOCKENTRY"])[0]["BaseUnitQty"]));
+            Assert.Equal(10m, qty[1]);
+            Assert.Equal(5m, qty[3]);
+        }
+
         private static readonly Dictionary<string, string> OutStockMap = new Dictionary<string, string>
         {
             { "BillNo", "FBILLNO" }, { "StockOrgId", "FSTOCKORGID" }, { "DeliveryOrgId", "FDELIVERYORGID" }

@@ -3,7 +3,8 @@
 // takes as its book quantity (FBASEACCTQTY) the stock organization's inventory of its material in
 // its warehouse (T_STK_INVENTORY). The stand-in keeps no dated stock ledger, so the count scheme's
 // restore as of the backup date reads the same balance. On-hand stock of a row (GetInvStock): the
-// sum of the stock organisation's inventory of the material in base units, over all its warehouses.
+// sum of the stock organisation's inventory of the material in base units, in the row's warehouse when it
+// names one, else over all its warehouses (the stock table keeps base units only: no secondary unit stock).
 // Also the stock on hand records of a list row (T_STK_INVENTORY by its key) and a stock
 // organisation's stock start date (as IxbeNo.SCM.App.Core.StartStockService reads it). The rule options a
 // count sheet may be separated by (GetCountSepBillItem): the rows of T_STK_COUNTSEPBILLITEM of a source type.
@@ -62,8 +63,8 @@ namespace IxbeNo.SCM.ServiceHelper
             var results = new List<GetInvStockResult>();
             foreach (GetInvStockDetailArg row in args.StockDetailArg)
             {
-                decimal qty = DBUtils.ExecuteScalar<decimal>(ctx, "SELECT COALESCE(SUM(FBASEQTY), 0) FROM T_STK_INVENTORY WHERE FSTOCKORGID = @org AND FMATERIALID = @material", 0m,
-                    new SqlParam("@org", KDDbType.Int64, row.StockOrgId), new SqlParam("@material", KDDbType.Int64, row.MaterialId));
+                decimal qty = DBUtils.ExecuteScalar<decimal>(ctx, "SELECT COALESCE(SUM(FBASEQTY), 0) FROM T_STK_INVENTORY WHERE FSTOCKORGID = @org AND FMATERIALID = @material AND @stock IN (0, FSTOCKID)", 0m,
+                    new SqlParam("@org", KDDbType.Int64, row.StockOrgId), new SqlParam("@material", KDDbType.Int64, row.MaterialId), new SqlParam("@stock", KDDbType.Int64, row.StockId));
                 results.Add(new GetInvStockResult { Row = row.Row, StockBaseUnitQty = qty });
             }
             return results;

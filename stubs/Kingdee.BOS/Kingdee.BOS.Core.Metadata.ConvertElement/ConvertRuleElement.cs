@@ -2,6 +2,7 @@
 // conversion metadata.
 using System;
 using System.Collections.Generic;
+using Kingdee.BOS.Core.Metadata.FormElement;
 
 namespace Kingdee.BOS.Core.Metadata.ConvertElement
 {
@@ -16,5 +17,7 @@ namespace Kingdee.BOS.Core.Metadata.ConvertElement
         public Dictionary<string, string> FieldMap { get; set; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         /// <summary>The rule's policies (a bill type map from the description's "BillTypeMap").</summary>
         public List<ConvertPolicyElement> Policies { get; set; } = new List<ConvertPolicyElement>();
+        /// <summary>The business services run on the target bills, in order (action ids from the description's "BusinessServices").</summary>
+        public List<FormBusinessService> BusinessServices { get; set; } = new List<FormBusinessService>();
     }
 }

@@ -3,7 +3,7 @@
 // {"Id","Name","ParameterObjectId","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","PropertyName","Fields":[{"Key","FieldName","PropertyName",
 //   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"Scale" (a decimal's places, default 10),"LookUpObjectId","LookUpType","LookUpTable","LookUpPk","Multi":bool,"MainOrg":bool,"Group":bool,"DefValue","ControlFieldKey","BaseQtyFieldKey" (a quantity field),
 //   "LookUpEntries":[{"Property","Sql"}],"Items":[{"Value","Caption"}]}]}],
-//  "LinkEntities":[{"Key","PlugIns":["CLASS"]}],"Operations":[{"Key","PlugIns":["CLASS"]}] (an operation's service plug-ins),"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP"},"BillTypeMap":{"SOURCETYPE":"TARGETTYPE"}}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
+//  "LinkEntities":[{"Key","PlugIns":["CLASS"]}],"Operations":[{"Key","PlugIns":["CLASS"]}] (an operation's service plug-ins),"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP"},"BillTypeMap":{"SOURCETYPE":"TARGETTYPE"},"BusinessServices":[ACTIONID]}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
 // the first entity is the header. A field with LookUpObjectId is a base data field, holding its object and
 // its id (PROPERTY_Id) (with Multi, one of
 // several values; with LookUpTable, its objects' Number and Name are read from that table's row whose
@@ -155,6 +155,7 @@ namespace Kingdee.BOS.Host
                 var billTypes = new Kingdee.BOS.Core.Metadata.ConvertElement.BillTypeMapPolicyElement();
                 foreach (var m in (JObject)r["BillTypeMap"] ?? new JObject()) billTypes.BillTypeMaps.Add(new Kingdee.BOS.Core.Metadata.ConvertElement.BillTypeMapElement { SourceBillTypeId = m.Key, TargetBillTypeId = (string)m.Value });
                 if (r["BillTypeMap"] != null) rule.Policies.Add(billTypes);
+                foreach (JToken id in (JArray)r["BusinessServices"] ?? new JArray()) rule.BusinessServices.Add(new FormBusinessService { ActionId = (long)id });
                 rules.Add(rule);
             }
             lock (cache) convertRules[form.Id] = rules;

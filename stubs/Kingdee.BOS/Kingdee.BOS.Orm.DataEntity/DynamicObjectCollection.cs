@@ -29,6 +29,13 @@ namespace Kingdee.BOS.Orm.DataEntity
         /// <summary>The rows removed from the collection since it was loaded.</summary>
         public List<DynamicObject> DeleteRows { get; private set; } = new List<DynamicObject>();
 
+        /// <summary>A row added without a parent gets the collection's (an entry row: its bill).</summary>
+        protected override void InsertItem(int index, DynamicObject item)
+        {
+            if (item != null && item.Parent == null) item.Parent = Parent;
+            base.InsertItem(index, item);
+        }
+
         protected override void RemoveItem(int index)
         {
             DeleteRows.Add(this[index]);
