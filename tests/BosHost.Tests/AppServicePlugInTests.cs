@@ -9,7 +9,7 @@ namespace BosHost.Tests
     /// <summary>
     /// 009's operation plug-ins through BosHost's Host: the unaudit voucher control with its validator on
     /// POS sales bills (t_bas_Voucher), and the POS password reset (014's POSPasswordPolicyService); its BOM
-    /// default on a push of production orders.
+    /// and organisation defaults on a push of production orders.
     /// </summary>
     public class AppServicePlugInTests
     {
@@ -76,6 +76,18 @@ namespace BosHost.Tests
                 new System.Collections.Generic.Dictionary<string, string> { { "PrdOrgId", "FPRDORGID" }, { "MaterialId", "FMATERIALID" }, { "BomId", "FBOMID" } });
 
             Assert.Equal(new long[] { 400002, 400001 }, result.TargetDataEntities.Select(b => System.Convert.ToInt64(b.DataEntity["BomId"])).ToArray());
+        }
+
+        [Fact]
+        public void PushFillsTheSupplyOrganisationFromTheDefaultBusinessRelationWhereTheShopLacksItsFunction()
+        {
+            Host host = Prepared("org_default.sql");
+
+            var result = host.Push("PRD_MO", "PRD_PPBOM", new[] { "IxbeNo.DE.App.ServicePlugIn.ConvertOrgDefaultService, IxbeNo.DE.App" },
+                new[] { new Kingdee.BOS.Core.List.ListSelectedRow("700001", null, 0, "PRD_MO"), new Kingdee.BOS.Core.List.ListSelectedRow("700002", null, 1, "PRD_MO") },
+                new System.Collections.Generic.Dictionary<string, string> { { "PrdOrgId", "FPRDORGID" } });
+
+            Assert.Equal(new long[] { 703, 704 }, result.TargetDataEntities.Select(b => System.Convert.ToInt64(b.DataEntity["SupplyOrgId_Id"])).ToArray());
         }
 
         [Fact]

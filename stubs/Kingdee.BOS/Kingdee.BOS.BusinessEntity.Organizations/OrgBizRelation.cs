@@ -1,8 +1,9 @@
-// Stand-in for the host platform: an organization's business relation of one type, as read from
-// ORG_BizRelation (FOrgID, FBRTypeID, and per row the related organization FRelationOrgID and
-// whether it is the default, FIsDefault): one row, one entry.
+// Stand-in for the host platform: a business relation of one type, as read from ORG_BizRelation
+// (FBRTypeID, and its entry FEntity's rows of the organization asked for: the related organization
+// FRelationOrgID and whether it is the default, FIsDefault).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Kingdee.BOS.Orm.DataEntity;
 
 namespace Kingdee.BOS.BusinessEntity.Organizations
@@ -11,15 +12,14 @@ namespace Kingdee.BOS.BusinessEntity.Organizations
     {
         public OrgBizRelation(DynamicObject obj)
         {
-            OrgId = Convert.ToInt64(obj["FOrgID"]);
             BRTypeId = Convert.ToString(obj["FBRTypeID"]);
-            OrgBizRelationEntrys = new List<OrgBizRelationEntry>
+            OrgBizRelationEntrys = ((DynamicObjectCollection)obj["FEntity"]).Select(row => new OrgBizRelationEntry
             {
-                new OrgBizRelationEntry { RelationOrgId = Convert.ToInt64(obj["FRelationOrgID"]), IsDefault = Convert.ToString(obj["FIsDefault"]) == "1" || Convert.ToString(obj["FIsDefault"]) == "True" }
-            };
+                RelationOrgId = Convert.ToInt64(row["FRelationOrgID"]),
+                IsDefault = Convert.ToString(row["FIsDefault"]) == "1" || Convert.ToString(row["FIsDefault"]) == "True"
+            }).ToList();
         }
 
-        public long OrgId { get; private set; }
         public string BRTypeId { get; private set; }
         public List<OrgBizRelationEntry> OrgBizRelationEntrys { get; private set; }
     }

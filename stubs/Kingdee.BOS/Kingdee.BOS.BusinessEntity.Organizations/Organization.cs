@@ -10,8 +10,9 @@ namespace Kingdee.BOS.BusinessEntity.Organizations
         public Organization(DynamicObject obj)
         {
             Id = Convert.ToInt64(obj["FOrgID"]);
-            Number = Convert.ToString(obj["FNumber"]);
-            Name = Convert.ToString(obj["FName"]);
+            // A row of the table has columns FNumber, FName; the form's loaded object the properties Number, Name.
+            Number = Convert.ToString(obj[obj.DynamicObjectType.Properties.Contains("FNumber") ? "FNumber" : "Number"]);
+            Name = Convert.ToString(obj[obj.DynamicObjectType.Properties.Contains("FName") ? "FName" : "Name"]);
             OrgFunctions = Convert.ToString(obj["FOrgFunctions"]);
             if (obj.DynamicObjectType.Properties.Contains("FAcctOrgType")) AcctOrgType = Convert.ToString(obj["FAcctOrgType"]);
         }

@@ -1,14 +1,15 @@
 // Stand-in for the host platform: where the host keeps form metadata. The stand-in reads a plain
 // form description, METADATAPATH/FORMID.json:
 // {"Id","Name","ParameterObjectId","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","PropertyName","Fields":[{"Key","FieldName","PropertyName",
-//   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"Scale" (a decimal's places, default 10),"LookUpObjectId","LookUpType","LookUpTable","LookUpPk","Multi":bool,"MainOrg":bool,"Group":bool,"DefValue","ControlFieldKey","BaseQtyFieldKey" (a quantity field),
+//   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"Scale" (a decimal's places, default 10),"LookUpObjectId","LookUpType","LookUpTable","LookUpPk","Multi":bool,"MainOrg":bool,"OrgBizRel","OrgFuncs","Group":bool,"DefValue","ControlFieldKey","BaseQtyFieldKey" (a quantity field),
 //   "LookUpEntries":[{"Property","Sql"}],"Items":[{"Value","Caption"}]}]}],
 //  "LinkEntities":[{"Key","PlugIns":["CLASS"]}],"Operations":[{"Key","PlugIns":["CLASS"]}] (an operation's service plug-ins),"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP"},"BillTypeMap":{"SOURCETYPE":"TARGETTYPE"}}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
 // the first entity is the header. A field with LookUpObjectId is a base data field, holding its object and
 // its id (PROPERTY_Id) (with Multi, one of
 // several values; with LookUpTable, its objects' Number and Name are read from that table's row whose
 // LookUpPk (default FID) is the id; each of LookUpEntries is an entry of the object, its rows read by
-// Sql with the id as @id; with MainOrg, an organization field holding the bill's main organization);
+// Sql with the id as @id; with MainOrg, an organization field holding the bill's main organization; with
+// OrgBizRel, one the main organization's relation of that type fills, OrgFuncs the function it needs);
 // with Group, the field holding a row's group: the form gets a group of that id (the field's key);
 // a field with Items is a drop-down; an entry's rows are the header's property PropertyName (default its Key).
 using System;
@@ -96,8 +97,8 @@ namespace Kingdee.BOS.Host
                     string lookUp = (string)f["LookUpObjectId"];
                     bool multi = (bool?)f["Multi"] ?? false;
                     bool mainOrg = (bool?)f["MainOrg"] ?? false;
-                    Field field = f["Items"] != null ? new ComboField() : lookUp == null ? ((string)f["Type"] == "decimal" ? new DecimalField { FieldScale = (int?)f["Scale"] ?? 10 } : TypeOf((string)f["Type"]) == typeof(string) ? new TextField() : new Field()) : multi ? new MulBaseDataField() : mainOrg ? new OrgField() : (bool?)f["Group"] == true ? new GroupField() : new BaseDataField();
-                    if (field is OrgField) meta.BusinessInfo.MainOrgField = (OrgField)field;
+                    Field field = f["Items"] != null ? new ComboField() : lookUp == null ? ((string)f["Type"] == "decimal" ? new DecimalField { FieldScale = (int?)f["Scale"] ?? 10 } : TypeOf((string)f["Type"]) == typeof(string) ? new TextField() : new Field()) : multi ? new MulBaseDataField() : mainOrg || f["OrgBizRel"] != null ? new OrgField { OrgBizRel = (string)f["OrgBizRel"], OrgFuncs = (string)f["OrgFuncs"] } : (bool?)f["Group"] == true ? new GroupField() : new BaseDataField();
+                    if (field is OrgField && mainOrg) meta.BusinessInfo.MainOrgField = (OrgField)field;
                     var baseData = field as BaseDataField;
                     if (baseData != null)
                     {
@@ -130,6 +131,8 @@ namespace Kingdee.BOS.Host
                         entity.DynamicObjectType.RegisterSimpleProperty(field.PropertyName, baseData != null ? typeof(object) : TypeOf((string)f["Type"]));
                         // A base data field also holds its object's id (PROPERTY_Id).
                         if (baseData != null) entity.DynamicObjectType.RegisterSimpleProperty(field.PropertyName + "_Id", typeof(long));
+                        // A related organization field's object is loaded as its form's row.
+                        if (f["OrgBizRel"] != null) entity.DynamicObjectType.Properties[field.PropertyName].ComplexPropertyType = Find(lookUp).BusinessInfo.GetDynamicObjectType();
                     }
                     entity.Fields.Add(field);
                     if (field is GroupField) form.FormGroups.Add(new FormGroup { Id = field.Key, GroupField = field });

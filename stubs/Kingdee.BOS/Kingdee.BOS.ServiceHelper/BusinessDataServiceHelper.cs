@@ -30,7 +30,11 @@ namespace Kingdee.BOS.ServiceHelper
             // Entries with a selected field come with their rows (by the header's key).
             var entries = selector == null ? new List<Entity>() : info.Entrys.Where(e => e != head && e is EntryEntity
                 && selector.Any(s => e.Fields.Any(f => string.Equals(f.Key, s.Key, StringComparison.OrdinalIgnoreCase)))).ToList();
-            return Query(ctx, cols, head.TableName, filter == null ? null : filter.ToFilterString(), null).Select(row =>
+            // A filter naming an entry's field gives the headers that have such rows, with those rows only.
+            string where = filter == null ? null : filter.ToFilterString();
+            Entity filtered = entries.FirstOrDefault(e => where != null && e.Fields.Any(f => System.Text.RegularExpressions.Regex.IsMatch(where, @"\b" + f.Key + @"\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase)));
+            if (filtered != null) where = string.Format("EXISTS (SELECT 1 FROM {0} WHERE {0}.{1} = {2}.{1} AND {3})", filtered.TableName, head.EntryPkFieldName, head.TableName, filter.ToFilterString());
+            return Query(ctx, cols, head.TableName, where, null).Select(row =>
             {
                 var model = new HostFormModel(ctx, info);
                 model.DataObject[head.EntryPkFieldName] = row[head.EntryPkFieldName];
@@ -41,7 +45,7 @@ namespace Kingdee.BOS.ServiceHelper
                 foreach (Entity e in entries)
                 {
                     var rows = model.GetEntityDataObject(e);
-                    foreach (DynamicObject r in Query(ctx, "*", e.TableName, head.EntryPkFieldName + " = @pk", e.EntryPkFieldName,
+                    foreach (DynamicObject r in Query(ctx, "*", e.TableName, head.EntryPkFieldName + " = @pk" + (e == filtered ? " AND " + filter.ToFilterString() : ""), e.EntryPkFieldName,
                         new SqlParam("@pk", KDDbType.Int64, Convert.ToInt64(row[head.EntryPkFieldName]))))
                     {
                         var o = new DynamicObject(e.DynamicObjectType);
