@@ -1,6 +1,6 @@
--- 009's organisation defaults on conversion: production orders of shop 701 (without the function 103 the
--- target's supply organisation needs) and shop 704 (with it); 701's business relations of type 104 (purchase
--- centre 703 the default, 702 not) and of type 106.
+-- The organisation defaults of 009 on conversion: production orders of shop 701 (without the function 103
+-- the supply organisation of the target needs) and of shop 704 (with it), the business relations of 701:
+-- of type 104 (purchase centre 703 the default, 702 not) and of type 106.
 CREATE TABLE IF NOT EXISTS T_PRD_MO (FID BIGINT NOT NULL PRIMARY KEY, FBILLNO VARCHAR(30), FPRDORGID BIGINT,
   FMATERIALID BIGINT, FBOMID BIGINT, FDOCUMENTSTATUS CHAR(1), FCANCELSTATUS CHAR(1));
 CREATE TABLE IF NOT EXISTS T_ORG_Organizations (FORGID BIGINT NOT NULL PRIMARY KEY, FNUMBER VARCHAR(30),

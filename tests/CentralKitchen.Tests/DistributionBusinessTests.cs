@@ -58,6 +58,19 @@ namespace CentralKitchen.Tests
         }
 
         [Fact]
+        public void AskGoodsMaterialOnANewRowGivesTheShopsCopyOfItsDefaultVendor()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "ask_goods.sql");
+            HostFormView view = host.OpenForm("DE_SCMS_ApplyGools", new[] { Asm + ".AskGoodsEdit, " + Asm }, OperationStatus.EDIT, 1L);
+            host.NewEntryRow(view, "FEntity");
+
+            host.ChangeField(view, "FMaterialId", 3001L, 1);
+
+            Assert.Equal(32L, Convert.ToInt64(((Kingdee.BOS.Orm.DataEntity.DynamicObject)view.Model.GetValue("FDefSupplierID", 1))["Id"]));
+        }
+
+        [Fact]
         public void DistributionQueryButtonShowsTheChosenShopOnly()
         {
             var host = KitchenHost.New();
