@@ -71,6 +71,20 @@ namespace BusiAnalysisReport.Tests
         }
 
         [Fact]
+        public void CashierReportWithoutABillStatusTitlesAllBillsAndStopsAtItsDataStatement()
+        {
+            var host = NewHost("pos.sql");
+            RptParams filter = host.ReportFilter("DE_BA_DiningRptFilter", new[] { "FOrgId=100001", "FBeginDate=2024-03-01", "FEndDate=2024-03-31" }
+                .Select(v => new System.Collections.Generic.KeyValuePair<string, string>(v.Split('=')[0], v.Split('=')[1])));
+            ReportTitles titles = null;
+
+            var e = Assert.Throws<MySqlException>(() => host.BuildReport("IxbeNo.DE.App.BusiAnalysis.Report.CashierSummaryRpt" + Asm, filter, (h, t) => titles = t));
+
+            Assert.Contains("FCashierID,--", e.Message);
+            Assert.Equal("全部", titles.Single(t => t.TitleKey == "FBillStatus").TitleValue);
+        }
+
+        [Fact]
         public void HsBillReportExclusionStopsAtItsSqlServerDelete()
         {
             var host = NewHost("hs.sql");

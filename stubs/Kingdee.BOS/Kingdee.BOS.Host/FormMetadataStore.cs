@@ -128,7 +128,9 @@ namespace Kingdee.BOS.Host
                     }
                     else
                     {
-                        entity.DynamicObjectType.RegisterSimpleProperty(field.PropertyName, baseData != null ? typeof(object) : TypeOf((string)f["Type"]));
+                        // A new object holds the field's default (DefValue).
+                        Type type = baseData != null ? typeof(object) : TypeOf((string)f["Type"]);
+                        entity.DynamicObjectType.RegisterSimpleProperty(field.PropertyName, type, baseData != null || f["DefValue"] == null ? null : Convert.ChangeType((string)f["DefValue"], Nullable.GetUnderlyingType(type) ?? type, System.Globalization.CultureInfo.InvariantCulture));
                         // A base data field also holds its object's id (PROPERTY_Id).
                         if (baseData != null) entity.DynamicObjectType.RegisterSimpleProperty(field.PropertyName + "_Id", typeof(long));
                         // A related organization field's object is loaded as its form's row.
