@@ -156,12 +156,19 @@ namespace BosHost
                 view.Records.Add("open cancelled: " + pre.CancelMessage);
                 return view;
             }
+            // A plug-in may give the form business info and a layout of its own (a copy it changes).
+            var setInfo = new SetBusinessInfoArgs(meta);
+            foreach (var p in plugIns) p.OnSetBusinessInfo(setInfo);
+            if (setInfo.BusinessInfo != null) view.BusinessInfo = setInfo.BusinessInfo;
+            var setLayout = new SetLayoutInfoArgs(meta);
+            foreach (var p in plugIns) p.OnSetLayoutInfo(setLayout);
+            if (setLayout.LayoutInfo != null) view.LayoutInfo = setLayout.LayoutInfo;
             foreach (var p in plugIns) p.OnInitialize(new InitializeEventArgs(param, Context));
             if (isBill)
             {
                 foreach (var p in plugIns.OfType<AbstractBillPlugIn>()) p.OnBillInitialize(new BillInitializeEventArgs());
             }
-            if (pkValue != null && meta.BusinessInfo.Entrys.Count > 0)
+            if (pkValue != null && view.BusinessInfo.Entrys.Count > 0)
             {
                 var load = new LoadDataEventArgs(pkValue);
                 foreach (var p in plugIns.OfType<AbstractBillPlugIn>()) p.LoadData(load);
@@ -175,7 +182,7 @@ namespace BosHost
                 if (create.BizDataObject != null) model.DataObject = create.BizDataObject;
                 foreach (var row in entryRows ?? new KeyValuePair<string, string>[0])
                 {
-                    Entity entity = meta.BusinessInfo.GetEntity(row.Key);
+                    Entity entity = view.BusinessInfo.GetEntity(row.Key);
                     model.CreateNewEntryRow(row.Key);
                     DynamicObject entry = model.GetEntityDataObject(entity, model.GetEntryRowCount(row.Key) - 1);
                     foreach (string pair in row.Value.Split(';').Where(x => x.Contains("=")))

@@ -52,6 +52,12 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel
             foreach (var rc in rowColors) SetForecolor(fieldKey, rc.Value, rc.Key);
         }
 
+        /// <summary>Whether the user may change the grid's column layout (kept as AllowLayoutSetting).</summary>
+        public void SetAllowLayoutSetting(bool allow)
+        {
+            CustomProperties["AllowLayoutSetting"] = allow;
+        }
+
         public void SetFireDoubleClickEvent(bool fire)
         {
             CustomProperties["FireDoubleClickEvent"] = fire;

@@ -5,6 +5,6 @@ namespace Kingdee.BOS.Core.DynamicForm
     {
         Add, Audit, Create, Draft, Forbid, Push, Refresh, Save, SetBillStatus, Submit,
         BatchSave, BatchSubmit, Close, View, NEW, NewAudit, AUDIT_F, ContainsServiceType,
-        BusinessFlowQuery, CancelFmOppTrace, TransferTo, Select, NoteFlowPush, CreateLinkDataSet, UnSubmit
+        BusinessFlowQuery, CancelFmOppTrace, TransferTo, Select, NoteFlowPush, CreateLinkDataSet, UnSubmit, SaveAndSubmit
     }
 }

@@ -25,6 +25,8 @@ namespace Kingdee.BOS.Core.DynamicForm
         void SetItemValueByNumber(string key, string number, int row);
         void SetItemValueByID(string key, object id, int row);
         /// <summary>Values set between BeginIniti and EndIniti raise no DataChanged.</summary>
+        /// <summary>New, empty data of the form's business info in place of the data held.</summary>
+        void CreateNewData();
         void BeginIniti();
         void EndIniti();
         /// <summary>The id of a base data field's object (of its first row when several); 0 when empty.</summary>

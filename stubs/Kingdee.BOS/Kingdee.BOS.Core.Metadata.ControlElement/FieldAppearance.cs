@@ -12,7 +12,6 @@ namespace Kingdee.BOS.Core.Metadata.ControlElement
         public string DisplayFormatString { get; set; }
         /// <summary>The pattern the editor takes input in.</summary>
         public string Mask { get; set; }
-        public string Key { get; set; }
         public string EntityKey { get; set; }
         public Field Field { get; set; }
     }

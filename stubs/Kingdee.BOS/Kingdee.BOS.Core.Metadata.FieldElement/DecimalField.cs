@@ -9,5 +9,7 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
         public int FieldScale { get; set; }
         /// <summary>How many digits the value holds in all.</summary>
         public int FieldPrecision { get; set; }
+        /// <summary>The value is shown with the places it really has, not padded to FieldScale.</summary>
+        public bool DisplayByReallyPrecision { get; set; }
     }
 }

@@ -12,11 +12,20 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
         public string FieldName { get; set; }
         public Entity Entity { get; set; }
 
-        /// <summary>The key of the field's entity.</summary>
+        private string entityKey;
+
+        /// <summary>The key of the field's entity (the one set until the field has its entity).</summary>
         public string EntityKey
         {
-            get { return Entity == null ? null : Entity.Key; }
+            get { return Entity == null ? entityKey : Entity.Key; }
+            set { entityKey = value; }
         }
+
+        /// <summary>The field's element kind (22: a quantity field), the kind of filter condition it
+        /// offers, and whether a change runs its update events (1).</summary>
+        public int ElementType { get; set; }
+        public string ConditionType { get; set; }
+        public int FireUpdateEvent { get; set; }
 
         /// <summary>The property of the field on its entity's objects.</summary>
         public DynamicProperty DynamicProperty

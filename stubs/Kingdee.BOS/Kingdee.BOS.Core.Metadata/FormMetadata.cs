@@ -32,6 +32,13 @@ namespace Kingdee.BOS.Core.Metadata
             set { layoutInfo = value; if (value != null) value.BusinessInfo = businessInfo; }
         }
 
+        /// <summary>A copy's layout knows the copy's business info again.</summary>
+        [System.Runtime.Serialization.OnDeserialized]
+        private void Relink(System.Runtime.Serialization.StreamingContext context)
+        {
+            if (layoutInfo != null) layoutInfo.BusinessInfo = businessInfo;
+        }
+
         public LayoutInfo GetLayoutInfo()
         {
             return LayoutInfo;

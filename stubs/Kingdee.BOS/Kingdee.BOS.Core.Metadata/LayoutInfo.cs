@@ -16,23 +16,22 @@ namespace Kingdee.BOS.Core.Metadata
         [NonSerialized]
         internal BusinessInfo BusinessInfo;
 
-        private readonly List<Kingdee.BOS.Core.Metadata.ControlElement.FieldAppearance> fieldAppearances = new List<Kingdee.BOS.Core.Metadata.ControlElement.FieldAppearance>();
-
         /// <summary>Adds a field's appearance; it is the one the layout gives for its key.</summary>
         public void Add(Kingdee.BOS.Core.Metadata.ControlElement.FieldAppearance appearance)
         {
-            fieldAppearances.Add(appearance);
+            Appearances.Add(appearance);
         }
 
-        public void Remove(Kingdee.BOS.Core.Metadata.ControlElement.FieldAppearance appearance)
+        /// <summary>Takes the control's appearance (that of its key) off the layout.</summary>
+        public void Remove(Appearance appearance)
         {
-            fieldAppearances.RemoveAll(a => string.Equals(a.Key, appearance.Key, StringComparison.OrdinalIgnoreCase));
+            if (appearance != null) Appearances.RemoveAll(a => string.Equals(a.Key, appearance.Key, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>The appearance of the form's field of the key (an added one first); null when there is none.</summary>
         public Kingdee.BOS.Core.Metadata.ControlElement.FieldAppearance GetFieldAppearance(string key)
         {
-            var added = fieldAppearances.Find(a => string.Equals(a.Key, key, StringComparison.OrdinalIgnoreCase));
+            var added = GetAppearance(key) as Kingdee.BOS.Core.Metadata.ControlElement.FieldAppearance;
             if (added != null) return added;
             var field = BusinessInfo == null ? null : BusinessInfo.GetField(key);
             if (field == null) return null;
@@ -52,6 +51,7 @@ namespace Kingdee.BOS.Core.Metadata
             return appearance;
         }
 
+        /// <summary>The controls' appearances the layout holds (those added to it).</summary>
         public List<Appearance> Appearances { get; } = new List<Appearance>();
 
         /// <summary>The appearance of the control with the key, or null when the layout has none.</summary>

@@ -31,7 +31,14 @@ namespace Kingdee.BOS.Host
 
         private readonly Context context;
         public override Context Context { get { return context; } }
-        public BusinessInfo BusinessInfo { get; private set; }
+        private BusinessInfo businessInfo;
+
+        /// <summary>The form's business info; one put in its place (a plug-in's own) gives the model new data of it.</summary>
+        public BusinessInfo BusinessInfo
+        {
+            get { return businessInfo; }
+            set { businessInfo = value; if (DataObject != null) CreateNewData(); }
+        }
         public override BusinessInfo BillBusinessInfo { get { return BusinessInfo; } }
         public override DynamicObject DataObject { get; set; }
         public string SubSytemId { get; set; }
@@ -68,6 +75,14 @@ namespace Kingdee.BOS.Host
                     if (isHead) break;
                 }
             }
+        }
+
+        /// <summary>New, empty data of the business info (its type as it now stands) in place of the data held.</summary>
+        public void CreateNewData()
+        {
+            DataObject = new DynamicObject(BusinessInfo.GetDynamicObjectType());
+            currentRows.Clear();
+            DataChanged = false;
         }
 
         /// <summary>The primary key value of the header object.</summary>

@@ -46,9 +46,18 @@ namespace Kingdee.BOS.Host
         public HostFormModel HostModel { get; private set; }
         public IDynamicFormModel Model { get { return HostModel; } }
         public DynamicFormOpenParameter OpenParameter { get; private set; }
-        public BusinessInfo BusinessInfo { get { return Metadata.BusinessInfo; } }
-        public BusinessInfo BillBusinessInfo { get { return Metadata.BusinessInfo; } }
-        public LayoutInfo LayoutInfo { get { return Metadata.LayoutInfo; } }
+        private BusinessInfo businessInfo;
+        private LayoutInfo layoutInfo;
+
+        /// <summary>The form's business info and layout: its metadata's, unless a plug-in set its own
+        /// (OnSetBusinessInfo, OnSetLayoutInfo); the model takes the business info set.</summary>
+        public BusinessInfo BusinessInfo
+        {
+            get { return businessInfo ?? Metadata.BusinessInfo; }
+            set { businessInfo = value; HostModel.BusinessInfo = value; }
+        }
+        public BusinessInfo BillBusinessInfo { get { return BusinessInfo; } set { BusinessInfo = value; } }
+        public LayoutInfo LayoutInfo { get { return layoutInfo ?? Metadata.LayoutInfo; } set { layoutInfo = value; } }
         public string PageId { get { return OpenParameter.PageId; } }
         /// <summary>The key the form's user settings are kept under: its form id unless the host names another.</summary>
         public string UserParameterKey
@@ -456,7 +465,7 @@ namespace Kingdee.BOS.Host
             return BusinessInfo.GetField(key) is ComboField ? (FieldEditor)GetControl<ComboFieldEditor>(key) : GetControl<FieldEditor>(key);
         }
 
-        public LayoutInfo BillLayoutInfo { get { return LayoutInfo; } }
+        public LayoutInfo BillLayoutInfo { get { return LayoutInfo; } set { LayoutInfo = value; } }
 
         public T GetFieldEditor<T>(string key, int row) where T : FieldEditor
         {

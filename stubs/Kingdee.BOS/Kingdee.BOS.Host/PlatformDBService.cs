@@ -3,6 +3,7 @@
 // dropped through DBUtils.
 using System;
 using System.Collections.Generic;
+using Kingdee.BOS.App.Core;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Orm.DataEntity;

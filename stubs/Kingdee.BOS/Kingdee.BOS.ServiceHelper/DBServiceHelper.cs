@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using Kingdee.BOS.App.Core;
 using Kingdee.BOS.App.Data;
 
 namespace Kingdee.BOS.ServiceHelper

@@ -4,9 +4,10 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using Kingdee.BOS.App.Data;
 using MySql.Data.MySqlClient;
 
-namespace Kingdee.BOS.App.Data
+namespace Kingdee.BOS.App.Core
 {
     public class SequenceReader
     {
