@@ -54,6 +54,9 @@ namespace BosHost
 
         public Context Context { get; private set; }
 
+        /// <summary>What forms shown by the opened forms return to their callbacks, by form id.</summary>
+        public Dictionary<string, object> Replies { get; } = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+
         /// <summary>The session context from the host settings (appSettings DBId, UserId, UserName, OrgId, OrgName).</summary>
         public static Context ContextFromSettings()
         {
@@ -145,7 +148,7 @@ namespace BosHost
                 foreach (var kv in customParameters) param.SetCustomParameter(kv.Key, kv.Value);
             }
             HostFormModel model = isList ? new ListModel(Context, meta.BusinessInfo) : new HostFormModel(Context, meta.BusinessInfo);
-            var view = new HostFormView(Context, meta, param, model) { ParentFormView = parent };
+            var view = new HostFormView(Context, meta, param, model) { ParentFormView = parent, Replies = Replies };
             foreach (var p in plugIns) view.AddPlugIn(p);
 
             var pre = new PreOpenFormEventArgs(Context, param) { ParentView = parent };

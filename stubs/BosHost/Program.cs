@@ -3,6 +3,7 @@
 //
 //   BosHost open      --form FORMID --plugin "Ns.Class, Asm" [--plugin ...] [--status ADDNEW|EDIT|VIEW]
 //                     [--pk VALUE] [--param KEY=VALUE] [--entry ENTRYKEY:PROPERTY=VALUE;...] [--parent FORMID]
+//                     [--reply FILTERFORMID --filter KEY=VALUE ...] (the filter that filter form returns when shown)
 //                     then, in order: [--set KEY=VALUE[@ROW]] [--f7 KEY[=ID][@ROW]] [--number KEY=NUMBER[@ROW]]
 //                     [--filterf7 KEY] [--button KEY] [--baritem KEY] [--entrybaritem KEY] [--toolbaritem KEY] [--treenode KEY=NODEID]
 //                     [--newrow ENTRY] [--deleterow ENTRY@ROW] [--rowclick ENTRY@ROW] [--rowdblclick ENTRY@ROW] [--cellclick KEY@ROW]
@@ -102,6 +103,8 @@ namespace BosHost
             var custom = All(options, "param").Select(Pair).ToDictionary(p => p.Key, p => (object)p.Value);
             var rows = All(options, "entry").Select(e => new KeyValuePair<string, string>(e.Substring(0, e.IndexOf(':')), e.Substring(e.IndexOf(':') + 1))).ToList();
             string parentId = One(options, "parent");
+            string reply = One(options, "reply");
+            if (reply != null) host.Replies[reply] = host.ReportFilter(reply, All(options, "filter").Select(Pair)).FilterParameter;
             HostFormView parent = parentId == null ? null : host.OpenForm(parentId, new string[0]);
             HostFormView view = host.OpenForm(formId, All(options, "plugin").ToList(), status, One(options, "pk"), custom, rows, parent);
             Console.WriteLine("form {0} opened, status {1}{2}", formId, view.OpenParameter.Status, view.OpenCancelled ? " (cancelled)" : string.Empty);

@@ -94,5 +94,25 @@ namespace CentralKitchen.Tests
             Assert.Contains(view.Records, r => r.StartsWith("error: 第1,2行,组织+部门唯一！"));
             Assert.DoesNotContain(view.Records, r => r.StartsWith("show form: BOS_ProcessForm"));
         }
+
+        [Fact]
+        public void PickListReadsTheShopsOfItsFilterOrOffersTheUnfinishedPick()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "pick_list.sql");
+            string[] plugIn = { Asm + ".PickListEdit, " + Asm };
+            var filter = new Dictionary<string, string> { { "FPickOrgId", "2" }, { "FDateType", "1" }, { "FOrgIdMul", "1,3" } };
+            host.Replies["JALMEREN_PickListRptFilter"] = host.ReportFilter("JALMEREN_PickListRptFilter", filter).FilterParameter;
+
+            // The user's latest pick is finished: the filter form's return is read, and the shops of the
+            // asks it selects are queried in SQL Server's dialect (ISNULL with two arguments).
+            Exception error = Assert.ThrowsAny<Exception>(() => host.OpenForm("JALMEREN_PickList", plugIn));
+            Assert.Contains("ISNULL", error.Message);
+
+            Kingdee.BOS.App.Data.DBUtils.Execute(host.Context, "DELETE FROM T_JALMEREN_PickList WHERE FID = 2");
+            HostFormView view = host.OpenForm("JALMEREN_PickList", plugIn);
+            Assert.Contains("message: 上次拣货未确认拣货完成,是否进入上次拣货?", view.Records);
+            Assert.DoesNotContain(view.Records, r => r.StartsWith("show form"));
+        }
     }
 }

@@ -250,7 +250,12 @@ namespace Kingdee.BOS.Host
             var list = param as Kingdee.BOS.Core.List.ListShowParameter;
             string filter = list == null || string.IsNullOrEmpty(list.ListFilterParameter.Filter) ? string.Empty : " filter: " + list.ListFilterParameter.Filter;
             Record("show form", param.FormId + (pkey == null ? string.Empty : " " + pkey) + Params(param) + filter + (report == null ? string.Empty : string.Format(" (report{0}{1}{2})", report.IsShowFilter ? string.Empty : ", no filter form", report.IsConnDetail ? ", detail of this report's row" : string.Empty, from)));
+            object reply;
+            if (action != null && Replies != null && Replies.TryGetValue(param.FormId, out reply)) action(new FormResult(reply));
         }
+
+        /// <summary>What the forms this form shows return when they close (by form id): their callbacks get it.</summary>
+        public IDictionary<string, object> Replies { get; set; }
 
         /// <summary>" params: K=V, ..." of a shown form's parameters (a dictionary as {K=V, ...}), or nothing.</summary>
         private static string Params(DynamicFormShowParameter param)

@@ -9,6 +9,9 @@ namespace Kingdee.BOS
     {
         public LocaleValue() { }
 
+        /// <summary>A copy's text (a form's metadata is copied by serialization).</summary>
+        protected LocaleValue(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context) { }
+
         public void Add(KeyValuePair<int, string> item)
         {
             this[item.Key] = item.Value;
