@@ -109,5 +109,25 @@ namespace CentralKitchen.Tests
             // The queued import fails (no store order account form here); its fail callback shows why.
             Assert.Contains("error: the host has no metadata for form JALMEREN_SCMS_StoreOrderAccount", view.Records);
         }
+
+        [Fact]
+        public void PickListReadsTheShopsOfItsFilterOrOffersTheUnfinishedPick()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "pick_list.sql");
+            string[] plugIn = { Asm + ".PickListEdit, " + Asm };
+            var filter = new Dictionary<string, string> { { "FPickOrgId", "2" }, { "FDateType", "1" }, { "FOrgIdMul", "1,3" } };
+            host.Replies["JALMEREN_PickListRptFilter"] = host.ReportFilter("JALMEREN_PickListRptFilter", filter).FilterParameter;
+
+            // The user's latest pick is finished: the filter form's return is read, and the shops of the
+            // asks it selects are queried in SQL Server's dialect (ISNULL with two arguments).
+            Exception error = Assert.ThrowsAny<Exception>(() => host.OpenForm("JALMEREN_PickList", plugIn));
+            Assert.Contains("ISNULL", error.Message);
+
+            Kingdee.BOS.App.Data.DBUtils.Execute(host.Context, "DELETE FROM T_JALMEREN_PickList WHERE FID = 2");
+            HostFormView view = host.OpenForm("JALMEREN_PickList", plugIn);
+            Assert.Contains("message: 上次拣货未确认拣货完成,是否进入上次拣货?", view.Records);
+            Assert.DoesNotContain(view.Records, r => r.StartsWith("show form"));
+        }
     }
 }
