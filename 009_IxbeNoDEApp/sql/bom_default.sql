@@ -1,5 +1,5 @@
 -- 009's BOM default on conversion: production orders (T_PRD_MO) of material 300001 (enabled, BOM inventory
--- property 10003, ERP class 2) pushed into production material lists; its approved default BOMs of
+-- property 10003, ERP class 2) pushed into production material lists (T_PRD_PPBOM, which 014's AutoCreateBillService saves); its approved default BOMs of
 -- organisation 1: a general one (use 99) and one for its class (use 2); organisation 2's does not count.
 CREATE TABLE IF NOT EXISTS T_PRD_MO (FID BIGINT PRIMARY KEY, FBILLNO VARCHAR(80), FPRDORGID BIGINT, FMATERIALID BIGINT, FBOMID BIGINT);
 CREATE TABLE IF NOT EXISTS T_BD_MATERIAL (FMATERIALID BIGINT PRIMARY KEY, FMASTERID BIGINT);
@@ -11,3 +11,4 @@ REPLACE INTO T_BD_MATERIAL (FMATERIALID, FMASTERID, FISENABLE, FINVPTYID, FErpCl
 REPLACE INTO T_ENG_BOM VALUES (400001, 'BOM-GEN', 300001, 1, 'C', 'A', '1', '99', '1'), (400002, 'BOM-CLS', 300001, 1, 'C', 'A', '1', '2', '1'),
   (400003, 'BOM-ORG2', 300001, 2, 'C', 'A', '1', '2', '1');
 REPLACE INTO T_PRD_MO VALUES (500001, 'MO0001', 1, 300001, 0), (500002, 'MO0002', 1, 300001, 400001);
+CREATE TABLE IF NOT EXISTS T_PRD_PPBOM (FID BIGINT PRIMARY KEY, FBILLNO VARCHAR(80), FPRDORGID BIGINT, FMATERIALID BIGINT, FBOMID BIGINT);

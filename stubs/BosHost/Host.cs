@@ -450,7 +450,7 @@ namespace BosHost
 
         /// <summary>A push of source bills into target bills, as the host runs a conversion rule with
         /// its plug-ins: OnInitVariable, OnInSelectedRow (the chosen rows and their SQL condition), OnParseFilterOptions
-        /// and OnParseFilter (conditions added to it), OnBeforeGetSourceData, the source bills read with both conditions,
+        /// and OnParseFilter (conditions added to it), OnBeforeGetSourceData, the source bills' rows read (by column) with both conditions,
         /// OnGetSourceData (the rows read), OnBeforeGroupBy (the source property grouping bills, by default
         /// the key), OnBeforeFieldMapping, one target bill a group with the mapped values (target property = source property of
         /// the group's first bill, held as the target field holds it; OnFieldMapping on each described target field when asked for), OnAfterFieldMapping, OnAfterCreateLink, AfterConvert. The result holds the target bills.</summary>
@@ -480,7 +480,7 @@ namespace BosHost
             if (!string.IsNullOrWhiteSpace(policy.FilterPolicySQL)) parse.FilterOptionsSQL = string.IsNullOrWhiteSpace(parse.FilterOptionsSQL) ? policy.FilterPolicySQL : "(" + parse.FilterOptionsSQL + ") AND (" + policy.FilterPolicySQL + ")";
             foreach (var p in plugIns) p.OnBeforeGetSourceData(new BeforeGetSourceDataEventArgs());
             string filter = string.IsNullOrWhiteSpace(parse.FilterOptionsSQL) ? inSelected.InSelectedRowsSQL : "(" + inSelected.InSelectedRowsSQL + ") AND (" + parse.FilterOptionsSQL + ")";
-            var sourceData = new DynamicObjectCollection(source.BusinessInfo.GetDynamicObjectType(), null, Kingdee.BOS.ServiceHelper.BusinessDataServiceHelper.Load(Context, source.BusinessInfo.GetDynamicObjectType(),
+            var sourceData = new DynamicObjectCollection(source.BusinessInfo.GetDynamicObjectType(), null, Kingdee.BOS.ServiceHelper.BusinessDataServiceHelper.Load(Context, null,
                 new Kingdee.BOS.Core.SqlBuilder.QueryBuilderParemeter { FormId = sourceFormId, FilterClauseWihtKey = filter }));
             var got = new GetSourceDataEventArgs(sourceData);
             foreach (var p in plugIns) p.OnGetSourceData(got);

@@ -1,5 +1,4 @@
-// Stand-in for the host platform: the save service: writes each bill's header row (a form described
-// with entries: the whole bill).
+// Stand-in for the host platform: the save service: writes each bill, its header row with its entries' rows.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,11 +26,6 @@ namespace Kingdee.BOS.App.Core
             var result = new OperationResult { IsShowMessage = true, SuccessDataEnity = dataObjects };
             foreach (DynamicObject o in dataObjects)
             {
-                if (!HasEntries(info))
-                {
-                    result.OperateResult.AddRange(BusinessDataServiceHelper.Save(ctx, info, o, option, operationNumber).OperateResult);
-                    continue;
-                }
                 SaveBill(ctx, info, o);
                 result.OperateResult.Add(new OperateResult { PKValue = o.PkValue, SuccessStatus = true, Name = info.GetForm().Id });
             }
@@ -44,13 +38,16 @@ namespace Kingdee.BOS.App.Core
             return info.Entrys.Skip(1).Any(e => e is EntryEntity && !string.IsNullOrEmpty(e.TableName));
         }
 
-        /// <summary>A bill of a form described with entries: its header row and its entries' rows written
-        /// (inserted, or their described columns updated; new rows get keys from the host's sequences), the
+        /// <summary>A bill: its header row and its entries' rows written
+        /// (inserted, or their described columns updated; new rows and a new bill get keys from the host's sequences), the
         /// entries' rows the bill no longer holds deleted; each described field's property into its column,
         /// a base data field's id.</summary>
         public static void SaveBill(Context ctx, BusinessInfo info, DynamicObject bill)
         {
+            // Metadata without entities: the bill is written as its own type's form describes it.
+            if (info.Entrys.Count == 0) info = MetaDataServiceHelper.Load(ctx, bill.DynamicObjectType.Name).BusinessInfo;
             Entity head = info.Entrys[0];
+            if (Convert.ToInt64(bill[head.EntryPkFieldName] ?? 0L) == 0) bill[head.EntryPkFieldName] = new SequenceReader(ctx).GetSequence<long>(head.TableName, 1).First();
             object pk = bill[head.EntryPkFieldName];
             var model = new HostFormModel(ctx, info) { DataObject = bill };
             foreach (Entity e in info.Entrys.Where(e => e == head || e is EntryEntity && !string.IsNullOrEmpty(e.TableName)))

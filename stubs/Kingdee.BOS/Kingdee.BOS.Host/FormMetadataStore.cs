@@ -127,7 +127,8 @@ namespace Kingdee.BOS.Host
                     }
                     else
                     {
-                        entity.DynamicObjectType.RegisterSimpleProperty(field.PropertyName, baseData != null ? typeof(object) : TypeOf((string)f["Type"]));
+                        // A drop-down holds text: empty ("") until an item is chosen.
+                        entity.DynamicObjectType.RegisterSimpleProperty(field.PropertyName, baseData != null ? typeof(object) : TypeOf((string)f["Type"]), field is ComboField ? string.Empty : null);
                         // A base data field also holds its object's id (PROPERTY_Id).
                         if (baseData != null) entity.DynamicObjectType.RegisterSimpleProperty(field.PropertyName + "_Id", typeof(long));
                     }

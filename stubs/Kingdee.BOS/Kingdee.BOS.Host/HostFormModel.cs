@@ -1,5 +1,5 @@
 // Stand-in for the host platform: the data model of a form the host opened: the header object, its
-// entries (collection properties named by entry key), and the values set, in order. A change raises
+// entries (collection properties named by entry key; a row's Seq is its place, 1..n), and the values set, in order. A change raises
 // ValueChanged. A base data field set by id holds the base data object (Id, Number, Name), a
 // multi-select one a row per id.
 using System;
@@ -315,6 +315,7 @@ namespace Kingdee.BOS.Host
             var rows = GetEntityDataObject(e);
             var row = new DynamicObject(e.DynamicObjectType) { Parent = DataObject };
             rows.Add(row);
+            row["Seq"] = rows.Count;
             currentRows[entryKey] = rows.Count - 1;
         }
 
@@ -336,6 +337,7 @@ namespace Kingdee.BOS.Host
             data.Parent = DataObject;
             int at = row < 0 || row > rows.Count ? rows.Count : row;
             rows.Insert(at, data);
+            for (int i = at; i < rows.Count; i++) rows[i]["Seq"] = i + 1;
             currentRows[entity.Key] = at;
         }
 
@@ -363,6 +365,7 @@ namespace Kingdee.BOS.Host
         {
             var rows = GetEntityDataObject(EntityOf(entryKey));
             if (row >= 0 && row < rows.Count) rows.RemoveAt(row);
+            for (int i = Math.Max(row, 0); i < rows.Count; i++) rows[i]["Seq"] = i + 1;
         }
 
         /// <summary>The operation log is the host's log: the entry goes to Kingdee.BOS.Log.Logger.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for the host platform: the platform's business data service: loads, saves and deletes
-// the header rows of a form in the table its metadata names, through DBUtils.
+// the rows of a form in the tables its metadata names, through DBUtils.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,6 +8,7 @@ using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.EntityElement;
+using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.SqlBuilder;
 using Kingdee.BOS.Host;
 using Kingdee.BOS.Orm;
@@ -32,12 +33,7 @@ namespace Kingdee.BOS.ServiceHelper
                 && selector.Any(s => e.Fields.Any(f => string.Equals(f.Key, s.Key, StringComparison.OrdinalIgnoreCase)))).ToList();
             return Query(ctx, cols, head.TableName, filter == null ? null : filter.ToFilterString(), null).Select(row =>
             {
-                var model = new HostFormModel(ctx, info);
-                model.DataObject[head.EntryPkFieldName] = row[head.EntryPkFieldName];
-                foreach (var f in head.Fields.Where(f => row.DynamicObjectType.Properties.Contains(f.FieldName)))
-                {
-                    model.Put(model.DataObject, f, f.PropertyName, row[f.FieldName]);
-                }
+                var model = ObjectOf(ctx, info, row);
                 foreach (Entity e in entries)
                 {
                     var rows = model.GetEntityDataObject(e);
@@ -59,11 +55,25 @@ namespace Kingdee.BOS.ServiceHelper
             return Load(ctx, info.GetForm().Id, selector, filter);
         }
 
+        /// <summary>The rows of the query; asked for a described form's type, as objects of it (as Load by form gives them).</summary>
         public static DynamicObject[] Load(Context ctx, DynamicObjectType type, QueryBuilderParemeter para, params SqlParam[] parameters)
         {
             string table = para.TableName;
+            FormMetadata meta = type == null ? null : FormMetadataStore.Find(para.FormId);
             if (string.IsNullOrEmpty(table)) table = Head(MetaDataServiceHelper.Load(ctx, para.FormId).BusinessInfo).TableName;
-            return Query(ctx, "*", table, para.FilterClauseWihtKey, para.OrderByClauseWihtKey, parameters);
+            var rows = Query(ctx, "*", table, para.FilterClauseWihtKey, para.OrderByClauseWihtKey, parameters);
+            return meta == null ? rows : rows.Select(row => ObjectOf(ctx, meta.BusinessInfo, row).DataObject).ToArray();
+        }
+
+        /// <summary>A model holding a header row as an object of the form: the key, and each field's column under the
+        /// field's property (a base data field holds its object).</summary>
+        private static HostFormModel ObjectOf(Context ctx, BusinessInfo info, DynamicObject row)
+        {
+            Entity head = Head(info);
+            var model = new HostFormModel(ctx, info);
+            model.DataObject[head.EntryPkFieldName] = row[head.EntryPkFieldName];
+            foreach (var f in head.Fields.Where(f => row.DynamicObjectType.Properties.Contains(f.FieldName))) model.Put(model.DataObject, f, f.PropertyName, row[f.FieldName]);
+            return model;
         }
 
         public static DynamicObject[] Load(Context ctx, object[] pkArray, DynamicObjectType type)
@@ -75,16 +85,20 @@ namespace Kingdee.BOS.ServiceHelper
             return DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, ps).ToArray();
         }
 
-        /// <summary>Writes each object's simple values to its form's header table (insert, or replace the row of the same key).</summary>
+        /// <summary>Writes each object's simple values to its form's header table (insert, or update the columns of the row
+        /// of the same key; a new object gets its key from the host's sequence), a base data field's id into its column.</summary>
         public static DynamicObject[] Save(Context ctx, DynamicObject[] dataObjects, OperateOption option = null)
         {
             foreach (DynamicObject o in dataObjects)
             {
                 Entity head = Head(MetaDataServiceHelper.Load(ctx, o.DynamicObjectType.Name).BusinessInfo);
-                var props = o.DynamicObjectType.Properties.Where(p => !(p is DynamicCollectionProperty) && p.ComplexPropertyType == null).ToList();
+                if (Convert.ToInt64(o.PkValue ?? 0L) == 0) o[o.DynamicObjectType.PrimaryKey] = new SequenceReader(ctx).GetSequence<long>(head.TableName, 1).First();
+                var props = o.DynamicObjectType.Properties.Where(p => !(p is DynamicCollectionProperty) && p.ComplexPropertyType == null
+                    && !(head.Fields.FirstOrDefault(f => string.Equals(f.PropertyName, p.Name, StringComparison.OrdinalIgnoreCase)) is BaseDataField)).ToList();
                 var cols = props.Select(p => ColumnOfProperty(head, p.Name)).ToList();
                 var ps = props.Select((p, i) => new SqlParam("@v" + i, KDDbType.String, o[p])).ToArray();
-                string sql = string.Format("REPLACE INTO {0} ({1}) VALUES ({2})", head.TableName, string.Join(",", cols), string.Join(",", ps.Select(p => p.Name)));
+                string sql = string.Format("INSERT INTO {0} ({1}) VALUES ({2}) ON DUPLICATE KEY UPDATE {3}", head.TableName, string.Join(",", cols), string.Join(",", ps.Select(p => p.Name)),
+                    string.Join(",", cols.Select(c => c + " = VALUES(" + c + ")")));
                 DBUtils.Execute(ctx, sql, ps);
             }
             return dataObjects;
@@ -178,7 +192,7 @@ namespace Kingdee.BOS.ServiceHelper
 
         private static IOperationResult Write(Context ctx, BusinessInfo info, DynamicObject dataObject, OperateOption option)
         {
-            Save(ctx, new[] { dataObject }, option);
+            Kingdee.BOS.App.Core.SaveService.SaveBill(ctx, info, dataObject);
             var result = new OperationResult { IsShowMessage = true, SuccessDataEnity = new[] { dataObject } };
             result.OperateResult.Add(new OperateResult { PKValue = dataObject.PkValue, SuccessStatus = true, Name = info.GetForm().Id });
             return result;
@@ -242,7 +256,8 @@ namespace Kingdee.BOS.ServiceHelper
 
         private static string ColumnOfProperty(Entity head, string propertyName)
         {
-            var f = head.Fields.FirstOrDefault(x => string.Equals(x.PropertyName, propertyName, StringComparison.OrdinalIgnoreCase));
+            var f = head.Fields.FirstOrDefault(x => string.Equals(x.PropertyName, propertyName, StringComparison.OrdinalIgnoreCase)
+                || x is BaseDataField && string.Equals(x.PropertyName + "_Id", propertyName, StringComparison.OrdinalIgnoreCase));
             return f == null ? propertyName : f.FieldName;
         }
     }
