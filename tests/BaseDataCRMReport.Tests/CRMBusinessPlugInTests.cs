@@ -30,6 +30,15 @@ namespace BaseDataCRMReport.Tests
         }
 
         [Fact]
+        public void NewMessageBodyIsSentByTheSignedInUser()
+        {
+            var host = HostedJobTests.NewHost("crm_message.sql");
+            HostFormView body = host.OpenForm("DE_CRM_MessageSet", new[] { MessageSetEdit }, OperationStatus.ADDNEW, null, null, null, host.OpenForm("DE_CRM_Message", new string[0]));
+
+            Assert.Equal(100001L, body.Model.GetBaseDataID("FSender", -1));
+        }
+
+        [Fact]
         public void MessageBodyOfAnExistingTemplateIsEditableOnlyWhileTheTemplateRuns()
         {
             var host = HostedJobTests.NewHost("crm_message.sql");

@@ -79,6 +79,20 @@ namespace BosHost.Tests
         }
 
         [Fact]
+        public void AutoCreateBillSavesEachConvertedBillUnderItsOwnKeyWithItsOrganisation()
+        {
+            Host host = Prepared("bom_default.sql");
+            DBUtils.Execute(host.Context, "DELETE FROM T_PRD_PPBOM");
+
+            host.CallService("IxbeNo.DE.App.Core.AutoCreateBillService, IxbeNo.DE.App.Core", "AutoCreateBill", new[] {
+                "{\"SourceFormId\":\"PRD_MO\",\"TargetFormId\":\"PRD_PPBOM\",\"FieldMap\":{\"BillNo\":\"BillNo\",\"PrdOrgId\":\"PrdOrgId\"}}", "{}",
+                "[{\"PrimaryKeyValue\":\"500001\"},{\"PrimaryKeyValue\":\"500002\"}]", "", "" });
+
+            Assert.Equal(new[] { "MO0001 1", "MO0002 1" }, DBUtils.ExecuteDynamicObject(host.Context, "SELECT FBILLNO, FPRDORGID FROM T_PRD_PPBOM ORDER BY FID")
+                .Select(r => r["FBILLNO"] + " " + r["FPRDORGID"]).ToArray());
+        }
+
+        [Fact]
         public void PasswordResetStoresTheNewPasswordsHashForThePosUser()
         {
             Host host = Prepared("pos_password.sql");

@@ -127,7 +127,7 @@ namespace BosHost.Tests
             var host = NewHost();
             Context ctx = host.Context;
             CreateLicenceTables(ctx);
-            DBUtils.Execute(ctx, "CREATE TABLE IF NOT EXISTS T_SEC_user (FUSERID INT NOT NULL PRIMARY KEY, FNAME VARCHAR(80), FPHONE VARCHAR(30))");
+            DBUtils.Execute(ctx, "CREATE TABLE IF NOT EXISTS T_SEC_user (FUSERID INT NOT NULL PRIMARY KEY, FNAME VARCHAR(80), FPHONE VARCHAR(30)); ALTER TABLE T_SEC_user ADD COLUMN IF NOT EXISTS FPHONE VARCHAR(30)");
             DBUtils.Execute(ctx, "DELETE FROM T_SEC_user; DELETE FROM T_SCM_YddhSnCdkey; DELETE FROM t_SCM_YddhMapLisence;");
             DBUtils.Execute(ctx, "INSERT INTO T_SEC_user (FUSERID, FNAME, FPHONE) VALUES (100001, 'shop manager', '13800000000'), (100002, 'clerk', NULL)");
             DBUtils.Execute(ctx, "INSERT INTO t_SCM_YddhMapLisence (MODULEID, GROUPCODE, FAPPLICATIONTYPE, GROUPNUM) VALUES ('YDDH', 'CY_YDDH', 'YDDH', '0')");

@@ -46,10 +46,11 @@ namespace BosHost.Tests
 
             Assert.True(alone.InvokeFormOperation("Save"));
             Assert.False(alone.BusinessInfo.GetForm().LinkSet.LinkEntitys[0].Plugins[0].IsEnabled);
-            Assert.Equal("SKD-T1", DBUtils.ExecuteScalar<string>(host.Context, "SELECT FBILLNO FROM T_AR_RECEIVEBILL WHERE FID = 0", null));
+            Assert.Equal("SKD-T1", DBUtils.ExecuteScalar<string>(host.Context, "SELECT FBILLNO FROM T_AR_RECEIVEBILL WHERE FID = (SELECT MAX(FID) FROM T_AR_RECEIVEBILL)", null));
             HostFormView fromReceivable = host.OpenForm("AR_RECEIVEBILL", new[] { "IxbeNo.DE.FIN.Business.PlugIn.ReceiveBillEdit" + Fin }, parent: Blank(host, "AR_receivable"));
             fromReceivable.InvokeFormOperation("Save");
             Assert.True(fromReceivable.BusinessInfo.GetForm().LinkSet.LinkEntitys[0].Plugins[0].IsEnabled);
+            Assert.Equal("SKD-T1", DBUtils.ExecuteScalar<string>(host.Context, "SELECT FBILLNO FROM T_AR_RECEIVEBILL WHERE FID = (SELECT MAX(FID) - 1 FROM T_AR_RECEIVEBILL)", null));
         }
 
         [Fact]

@@ -76,6 +76,19 @@ namespace SupplyFinanceGroupMeal.Tests
         }
 
         [Fact]
+        public void MealCalendarSaveKeepsTheColumnsItsFormDoesNotDescribeAndItsDays()
+        {
+            var host = TestHost.New("meal_calendar.sql");
+            HostFormView view = host.OpenForm("JALMEREN_MealCalendar", new[] { Biz + ".CateringMealCalendarEdit, " + Biz }, OperationStatus.EDIT, 100001L);
+
+            Assert.True(view.InvokeFormOperation("Save"));
+
+            var head = TestHost.Row(host.Context, "SELECT FNUMBER, FUSEORGID, FDOCUMENTSTATUS FROM T_GM_MealCalendar WHERE FID = 100001");
+            Assert.Equal(new object[] { "BCRL001", 1L, "A" }, new[] { head["FNUMBER"], head["FUSEORGID"], head["FDOCUMENTSTATUS"] });
+            Assert.Equal(2L, Convert.ToInt64(TestHost.Row(host.Context, "SELECT COUNT(*) AS N FROM T_GM_MealCalendarEntry WHERE FID = 100001")["N"]));
+        }
+
+        [Fact]
         public void MealPlanListAsksForASelectionAndGeneratesNothingForUnauditedPlans()
         {
             var host = TestHost.New("meal_plan.sql");

@@ -46,9 +46,7 @@ namespace SupplyFinanceGroupMeal.Tests
             HostFormView view = host.OpenForm("DE_SCMS_RefundApply", new[] { Scm + ".RefundApplyEdit, " + Scm });
             host.ChangeField(view, "FRefundAppQty", 5m);
             host.NewEntryRow(view, "FEntity");
-            host.ChangeField(view, "FSeq", 1, 0);
             host.NewEntryRow(view, "FEntity");
-            host.ChangeField(view, "FSeq", 2, 1);
 
             host.ChangeField(view, "FQty", 8m, 1);
             Assert.Contains("notification: 退款数量不可大于退款申请数量！", view.Records);
@@ -58,6 +56,9 @@ namespace SupplyFinanceGroupMeal.Tests
             Assert.Equal(2m, Convert.ToDecimal(view.Model.GetValue("FQty", 0)));
             Assert.Equal(1, view.Model.GetEntryRowCount("FEntity"));
             Assert.Contains(view.Records, r => r.StartsWith("saved: DE_SCMS_RefundApply"));
+            var row = TestHost.Row(host.Context, "SELECT FSEQ, FQTY FROM T_SCMS_REFUNDAPPLYENTRY WHERE FID = (SELECT MAX(FID) FROM T_SCMS_REFUNDAPPLY)");
+            Assert.Equal(1, Convert.ToInt32(row["FSEQ"]));
+            Assert.Equal(2m, Convert.ToDecimal(row["FQTY"]));
         }
 
         [Fact]
@@ -66,7 +67,6 @@ namespace SupplyFinanceGroupMeal.Tests
             var host = TestHost.New("refund_apply.sql");
             HostFormView view = host.OpenForm("DE_SCMS_RefundApply", new[] { Scm + ".RefundApplyEdit, " + Scm });
             host.NewEntryRow(view, "FEntity");
-            host.ChangeField(view, "FSeq", 1, 0);
 
             view.InvokeFormOperation("Save");
 
@@ -96,6 +96,19 @@ namespace SupplyFinanceGroupMeal.Tests
             Assert.Contains(ok.Records, r => r.StartsWith("close:"));
             Assert.DoesNotContain(cancel.Records, r => r.StartsWith("return to parent"));
             Assert.Contains(cancel.Records, r => r.StartsWith("close:"));
+        }
+
+        [Fact]
+        public void CountSchemeTempletTakesEachSeparationRuleOnce()
+        {
+            var host = TestHost.New("count_templet.sql");
+            HostFormView view = host.OpenForm("JALMEREN_StockCountSchemeTemplet", new[] { Scm + ".StockCountSchemeTempletEdit, " + Scm });
+            host.NewEntryRow(view, "FSepEntity");
+            Assert.True(host.ChangeField(view, "FSepBillItemId", "1", 0));
+            host.NewEntryRow(view, "FSepEntity");
+
+            Assert.False(host.ChangeField(view, "FSepBillItemId", "1", 1));
+            Assert.Contains("error: 不允许添加重复的规则选项！", view.Records);
         }
 
         [Fact]
