@@ -128,9 +128,9 @@ namespace Kingdee.BOS.Host
                     }
                     else
                     {
-                        // A new object holds the field's default (DefValue).
+                        // A new object holds the field's default (DefValue); a drop-down holds text: empty ("") until an item is chosen.
                         Type type = baseData != null ? typeof(object) : TypeOf((string)f["Type"]);
-                        entity.DynamicObjectType.RegisterSimpleProperty(field.PropertyName, type, baseData != null || f["DefValue"] == null ? null : Convert.ChangeType((string)f["DefValue"], Nullable.GetUnderlyingType(type) ?? type, System.Globalization.CultureInfo.InvariantCulture));
+                        entity.DynamicObjectType.RegisterSimpleProperty(field.PropertyName, type, baseData != null ? null : f["DefValue"] != null ? Convert.ChangeType((string)f["DefValue"], Nullable.GetUnderlyingType(type) ?? type, System.Globalization.CultureInfo.InvariantCulture) : field is ComboField ? string.Empty : null);
                         // A base data field also holds its object's id (PROPERTY_Id).
                         if (baseData != null) entity.DynamicObjectType.RegisterSimpleProperty(field.PropertyName + "_Id", typeof(long));
                         // A related organization field's object is loaded as its form's row.
