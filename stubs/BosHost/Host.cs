@@ -123,7 +123,8 @@ namespace BosHost
         }
 
         /// <summary>Opens a form with the given plug-ins: PreOpenForm (which may cancel the open or
-        /// change its parameters), OnInitialize, then the data (CreateNewData and AfterCreateNewData for a
+        /// change its parameters), OnSetBusinessInfo and OnSetLayoutInfo (the form takes the business
+        /// info and layout they set), OnInitialize, then the data (CreateNewData and AfterCreateNewData for a
         /// new bill, LoadData for a bill opened by key: its header row and its entries' rows), OnLoad, for a
         /// list PrepareFilterParameter, then BeforeBindData and AfterBindData. Entry rows given as
         /// (entry key, "PROPERTY=VALUE;...") are put in the new data as the host puts loaded rows. A form
@@ -156,6 +157,11 @@ namespace BosHost
                 view.Records.Add("open cancelled: " + pre.CancelMessage);
                 return view;
             }
+            var setInfo = new SetBusinessInfoArgs(meta);
+            foreach (var p in plugIns) p.OnSetBusinessInfo(setInfo);
+            var setLayout = new SetLayoutInfoArgs(meta);
+            foreach (var p in plugIns) p.OnSetLayoutInfo(setLayout);
+            view.SetInfo(setInfo.BusinessInfo, setLayout.LayoutInfo);
             foreach (var p in plugIns) p.OnInitialize(new InitializeEventArgs(param, Context));
             if (isBill)
             {

@@ -1,8 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using BosHost;
 using IxbeNo.DE.Core.CRM;
+using Kingdee.BOS.App.Data;
+using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
 using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Core.Metadata.ControlElement;
+using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Host;
 using Xunit;
 
@@ -17,6 +22,38 @@ namespace BaseDataCRMReport.Tests
         private const string LevelList = "IxbeNo.DE.CRM.Business.PlugIn.CRMCardLvlUpList" + Crm;
         private const string MessageEdit = "IxbeNo.DE.CRM.Business.PlugIn.CRMMessageEdit" + Crm;
         private const string MessageSetEdit = "IxbeNo.DE.CRM.Business.PlugIn.CRMMessageSetEdit" + Crm;
+        private const string ChangeField = "IxbeNo.DE.CRM.Business.PlugIn.DynamicForm.ChangeFieldContent" + Crm;
+        private const string ExportList = "Kingdee.BOS.Business.PlugIn.Organizations.ExportCustomList" + Crm;
+
+        [Fact]
+        public void FieldEditorShowsTheCardsValueWithTheFieldItsControlledByBelowIt()
+        {
+            var host = HostedJobTests.NewHost("guest_card.sql");
+            HostFormView view = host.OpenForm("JALMEREN_ChangeFieldContent", new[] { ChangeField }, OperationStatus.ADDNEW, null,
+                new Dictionary<string, object> { { "FormId", "CRM_GuestCard" }, { "FieldKey", "FUseOrgId" }, { "FPKValue", "100001" } });
+
+            Assert.Equal(1L, Convert.ToInt64(((DynamicObject)view.Model.GetValue("FUseOrgId"))["Id"]));
+            var added = view.GetControl<Container>("FPanel").AddedLayouts.Single().Appearances.Cast<FieldAppearance>().ToList();
+            Assert.Equal(new[] { "FUseOrgId", "FORGID" }, added.Select(a => a.Key));
+            Assert.Equal(new[] { "0", "32" }, added.Select(a => a.Top.ToString()));
+            Assert.Equal(new[] { "0", "85" }, added.Select(a => a.LabelWidth.ToString()));
+        }
+
+        [Fact]
+        public void GenerateSavesTheUserExperienceItemsOfTheCollectedForms()
+        {
+            var host = HostedJobTests.NewHost("export_custom_list.sql");
+            HostFormView view = host.OpenForm("DE_UserExperienceItem", new[] { ExportList });
+
+            host.ClickBarItem(view, "TBGEN");
+
+            var models = DBUtils.ExecuteDynamicObject(host.Context, "SELECT FMODEL FROM T_DE_USEREXPERIENCEITEM ORDER BY FID").Select(r => Convert.ToString(r["FMODEL"])).ToList();
+            Assert.Equal(25, models.Count);
+            Assert.Contains("DE_SCMH_DamageOutStock.F8BClick.FNote", models);
+            Assert.Contains("DamageOutStockHelp.F1Click.StockOrgHelp", models);
+            Assert.Contains("DE_SCMH_DamageOutStock.EBIClick.FEntity.tbAddLine", models);
+            Assert.Equal("DE_CK_MachiningPlan..", models.Last());
+        }
 
         [Fact]
         public void MessageTemplateOpensTheBodyFormOfTheChosenObject()

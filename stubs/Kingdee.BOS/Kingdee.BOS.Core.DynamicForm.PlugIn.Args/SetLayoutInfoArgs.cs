@@ -15,5 +15,8 @@ namespace Kingdee.BOS.Core.DynamicForm.PlugIn.Args
         }
 
         public FormMetadata FormMetadata { get; set; }
+        /// <summary>The layout the form takes, when a plug-in sets one.</summary>
+        public LayoutInfo LayoutInfo { get; set; }
+        public LayoutInfo BillLayoutInfo { get; set; }
     }
 }

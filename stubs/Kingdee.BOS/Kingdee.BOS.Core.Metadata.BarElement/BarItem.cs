@@ -1,4 +1,4 @@
-// Stand-in for the host platform: an item of a menu bar.
+// Stand-in for the host platform: an item of a menu bar: its key, caption and where it shows.
 using System;
 using System.Collections.Generic;
 
@@ -13,6 +13,9 @@ namespace Kingdee.BOS.Core.Metadata.BarElement
         }
 
         public string Key { get; set; }
+        public LocaleValue Caption { get; set; }
+        /// <summary>Where the item shows: flags, one a place (0: nowhere).</summary>
+        public int Visible { get; set; } = -1;
         public string ParentKey { get; set; }
         /// <summary>The permission item the item's operation is checked against.</summary>
         public string PermissionItemId { get; set; }

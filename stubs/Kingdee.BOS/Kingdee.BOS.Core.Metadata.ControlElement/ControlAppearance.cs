@@ -1,18 +1,15 @@
-// Stand-in for the host platform: how a control is laid out on its form: its caption, its place and size, and where it
-// shows (Visible: the platform's flags of the places the control is visible in).
+// Stand-in for the host platform: how a control is laid out on its form: an appearance (key, caption, where it shows,
+// width) with its place and its label's width.
 using System;
 
 namespace Kingdee.BOS.Core.Metadata.ControlElement
 {
     [Serializable]
-    public class ControlAppearance
+    public class ControlAppearance : Kingdee.BOS.Core.Metadata.Appearance
     {
-        public LocaleValue Caption { get; set; }
-        public int Visible { get; set; }
-        /// <summary>Where the control sits and how wide it and its label are, by locale.</summary>
-        public LocaleValue Left { get; set; }
-        public LocaleValue Top { get; set; }
-        public LocaleValue Width { get; set; }
-        public LocaleValue LabelWidth { get; set; }
+        /// <summary>Where the control sits and how wide its label is, by locale.</summary>
+        public LocaleValue Left { get; set; } = new LocaleValue();
+        public LocaleValue Top { get; set; } = new LocaleValue();
+        public LocaleValue LabelWidth { get; set; } = new LocaleValue();
     }
 }

@@ -7,6 +7,8 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
     public class BaseDataField : Field, ILookUpField
     {
         public string LookUpObjectId { get; set; }
+        /// <summary>The condition the lookup's rows meet (empty: all).</summary>
+        public string Filter { get; set; }
         /// <summary>The same id under the name the web API's callers read.</summary>
         public string LookUpObjectID { get { return LookUpObjectId; } }
         /// <summary>The kind of object looked up (a BOSEnums.Enu_FieldBusinType value; the form description's "LookUpType").</summary>

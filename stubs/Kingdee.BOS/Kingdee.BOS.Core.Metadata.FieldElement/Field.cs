@@ -12,11 +12,17 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
         public string FieldName { get; set; }
         public Entity Entity { get; set; }
 
-        /// <summary>The key of the field's entity.</summary>
+        private string entityKey;
+
+        /// <summary>The key of the field's entity: the one set, else its entity's.</summary>
         public string EntityKey
         {
-            get { return Entity == null ? null : Entity.Key; }
+            get { return entityKey ?? (Entity == null ? null : Entity.Key); }
+            set { entityKey = value; }
         }
+
+        /// <summary>The business services run when the field's value changes.</summary>
+        public System.Collections.Generic.List<Kingdee.BOS.Core.Metadata.FormElement.FormBusinessService> UpdateActions { get; private set; } = new System.Collections.Generic.List<Kingdee.BOS.Core.Metadata.FormElement.FormBusinessService>();
 
         /// <summary>The property of the field on its entity's objects.</summary>
         public DynamicProperty DynamicProperty

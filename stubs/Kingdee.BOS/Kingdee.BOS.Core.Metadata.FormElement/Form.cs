@@ -8,6 +8,8 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
     public class Form
     {
         public string Id { get; set; }
+        /// <summary>The form's help topic (empty: its id).</summary>
+        public string HelpContextId { get; set; }
         public LocaleValue Name { get; set; }
         /// <summary>The form's element kind (the description's "ElementType"; 900: a report form).</summary>
         public int ElementType { get; set; }

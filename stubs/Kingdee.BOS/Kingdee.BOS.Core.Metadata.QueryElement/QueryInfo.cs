@@ -14,6 +14,12 @@ namespace Kingdee.BOS.Core.Metadata.QueryElement
 
         public BusinessInfo BusinessInfo { get; private set; }
 
+        /// <summary>The fields the query selects: the header's.</summary>
+        public System.Collections.Generic.List<SelectField> SelectFields
+        {
+            get { return BusinessInfo.Entrys.Take(1).SelectMany(e => e.Fields).Select(f => new SelectField { Key = f.Key, FieldName = f.FieldName, Caption = f.Name }).ToList(); }
+        }
+
         /// <summary>The header field of the key as a select field; null when the form has none.</summary>
         public SelectField GetSelectField(string key)
         {

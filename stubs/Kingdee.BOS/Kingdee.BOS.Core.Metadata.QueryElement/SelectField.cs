@@ -5,6 +5,7 @@ namespace Kingdee.BOS.Core.Metadata.QueryElement
     {
         public string Key { get; set; }
         public string FieldName { get; set; }
+        public LocaleValue Caption { get; set; }
 
         /// <summary>The select item: the column under the field's key.</summary>
         public string GetSelectFieldName()

@@ -48,6 +48,12 @@ namespace Kingdee.BOS.Core.Metadata
             return Entrys.FirstOrDefault(x => string.Equals(x.Key, key, StringComparison.OrdinalIgnoreCase));
         }
 
+        /// <summary>How many entities the form has (the header among them).</summary>
+        public int GetEntryCount()
+        {
+            return Entrys.Count;
+        }
+
         public Entity GetEntity(int index)
         {
             return Entrys[index];

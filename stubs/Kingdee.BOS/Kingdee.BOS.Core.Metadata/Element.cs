@@ -16,5 +16,7 @@ namespace Kingdee.BOS.Core.Metadata
         }
 
         public LocaleValue Name { get; set; }
+        /// <summary>The help topic of the element (empty: its key).</summary>
+        public string HelpContextId { get; set; }
     }
 }

@@ -32,6 +32,12 @@ namespace Kingdee.BOS.Core.Metadata
             set { layoutInfo = value; if (value != null) value.BusinessInfo = businessInfo; }
         }
 
+        /// <summary>The form's layouts: the stand-in's descriptions have one each.</summary>
+        public System.Collections.Generic.List<LayoutInfo> LayoutInfos
+        {
+            get { return new System.Collections.Generic.List<LayoutInfo> { LayoutInfo }; }
+        }
+
         public LayoutInfo GetLayoutInfo()
         {
             return LayoutInfo;

@@ -1,7 +1,8 @@
 // Stand-in for the host platform: a form's layout; holds its appearance and its controls'
-// appearances (form descriptions declare no controls, so a form has none).
+// appearances (the description's fields, entities and controls, and those added).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Kingdee.BOS.Core.Metadata.FormElement;
 
 namespace Kingdee.BOS.Core.Metadata
@@ -16,23 +17,21 @@ namespace Kingdee.BOS.Core.Metadata
         [NonSerialized]
         internal BusinessInfo BusinessInfo;
 
-        private readonly List<Kingdee.BOS.Core.Metadata.ControlElement.FieldAppearance> fieldAppearances = new List<Kingdee.BOS.Core.Metadata.ControlElement.FieldAppearance>();
-
         /// <summary>Adds a field's appearance; it is the one the layout gives for its key.</summary>
         public void Add(Kingdee.BOS.Core.Metadata.ControlElement.FieldAppearance appearance)
         {
-            fieldAppearances.Add(appearance);
+            Appearances.Add(appearance);
         }
 
         public void Remove(Kingdee.BOS.Core.Metadata.ControlElement.FieldAppearance appearance)
         {
-            fieldAppearances.RemoveAll(a => string.Equals(a.Key, appearance.Key, StringComparison.OrdinalIgnoreCase));
+            Appearances.RemoveAll(a => string.Equals(a.Key, appearance.Key, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>The appearance of the form's field of the key (an added one first); null when there is none.</summary>
         public Kingdee.BOS.Core.Metadata.ControlElement.FieldAppearance GetFieldAppearance(string key)
         {
-            var added = fieldAppearances.Find(a => string.Equals(a.Key, key, StringComparison.OrdinalIgnoreCase));
+            var added = GetAppearance(key) as Kingdee.BOS.Core.Metadata.ControlElement.FieldAppearance;
             if (added != null) return added;
             var field = BusinessInfo == null ? null : BusinessInfo.GetField(key);
             if (field == null) return null;
@@ -47,6 +46,16 @@ namespace Kingdee.BOS.Core.Metadata
             return new Kingdee.BOS.Core.Metadata.ControlElement.EntityAppearance { Key = entity.Key, Entity = entity };
         }
 
+        public IEnumerable<Kingdee.BOS.Core.Metadata.ControlElement.EntityAppearance> GetEntityAppearances()
+        {
+            return Appearances.OfType<Kingdee.BOS.Core.Metadata.ControlElement.EntityAppearance>();
+        }
+
+        public IEnumerable<Kingdee.BOS.Core.Metadata.ControlElement.ToolbarCtrlAppearance> GetToolbarCtrlAppearances()
+        {
+            return Appearances.OfType<Kingdee.BOS.Core.Metadata.ControlElement.ToolbarCtrlAppearance>();
+        }
+
         public FormAppearance GetFormAppearance()
         {
             return appearance;
@@ -54,10 +63,10 @@ namespace Kingdee.BOS.Core.Metadata
 
         public List<Appearance> Appearances { get; } = new List<Appearance>();
 
-        /// <summary>The appearance of the control with the key, or null when the layout has none.</summary>
+        /// <summary>The appearance of the control with the key (the one added last), or null when the layout has none.</summary>
         public Appearance GetAppearance(string key)
         {
-            return Appearances.Find(a => string.Equals(a.Key, key, StringComparison.OrdinalIgnoreCase));
+            return Appearances.FindLast(a => string.Equals(a.Key, key, StringComparison.OrdinalIgnoreCase));
         }
     }
 }

@@ -1,10 +1,12 @@
 // Stand-in for the host platform: where the host keeps form metadata. The stand-in reads a plain
 // form description, METADATAPATH/FORMID.json:
-// {"Id","Name","ParameterObjectId","Entities":[{"Key","TableName","Entry":bool,"PkFieldName","PropertyName","Fields":[{"Key","FieldName","PropertyName",
+// {"Id","Name","ParameterObjectId","HelpContextId","Entities":[{"Key","Name","HelpContextId","Menu" (an entry's tool bar),"TableName","Entry":bool,"PkFieldName","PropertyName","Fields":[{"Key","FieldName","PropertyName","HelpContextId","Height","ShowEditButton":bool,
 //   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"Scale" (a decimal's places, default 10),"LookUpObjectId","LookUpType","LookUpTable","LookUpPk","Multi":bool,"MainOrg":bool,"Group":bool,"DefValue","ControlFieldKey","BaseQtyFieldKey" (a quantity field),
 //   "LookUpEntries":[{"Property","Sql"}],"Items":[{"Value","Caption"}]}]}],
-//  "LinkEntities":[{"Key","PlugIns":["CLASS"]}],"Operations":[{"Key","PlugIns":["CLASS"]}] (an operation's service plug-ins),"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP"},"BillTypeMap":{"SOURCETYPE":"TARGETTYPE"}}],"Menu":[{"Key","Children":["KEY"]}],"ListMenu":[...]};
-// the first entity is the header. A field with LookUpObjectId is a base data field, holding its object and
+//  "LinkEntities":[{"Key","PlugIns":["CLASS"]}],"Operations":[{"Key","PlugIns":["CLASS"]}] (an operation's service plug-ins),"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP"},"BillTypeMap":{"SOURCETYPE":"TARGETTYPE"}}],"Menu":[{"Key","Caption","Visible","Children":["KEY"]}],"ListMenu":[...],
+//  "Controls":[{"Key","Kind" (Panel, Button, Toolbar),"Caption","HelpContextId","Menu"}]};
+// the first entity is the header. Each field and entity has an appearance on the layout (a base data field's its own kind, an
+// entry's its grid's) captioned by its name. A field with LookUpObjectId is a base data field, holding its object and
 // its id (PROPERTY_Id) (with Multi, one of
 // several values; with LookUpTable, its objects' Number and Name are read from that table's row whose
 // LookUpPk (default FID) is the id; each of LookUpEntries is an entry of the object, its rows read by
@@ -19,6 +21,7 @@ using Newtonsoft.Json.Linq;
 using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.BarElement;
+using Kingdee.BOS.Core.Metadata.ControlElement;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Metadata.FormElement;
@@ -80,12 +83,20 @@ namespace Kingdee.BOS.Host
             form.Name = (string)o["Name"] ?? form.Id;
             form.ParameterObjectId = (string)o["ParameterObjectId"];
             form.ElementType = (int?)o["ElementType"] ?? 0;
+            form.HelpContextId = (string)o["HelpContextId"];
             Entity head = null;
             foreach (JObject e in (JArray)o["Entities"] ?? new JArray())
             {
                 bool entry = (bool?)e["Entry"] ?? false;
                 Entity entity = entry ? (Entity)new EntryEntity() : new HeadEntity();
                 entity.Key = (string)e["Key"];
+                entity.Name = new LocaleValue((string)e["Name"] ?? entity.Key);
+                entity.HelpContextId = (string)e["HelpContextId"];
+                var entityAppearance = entry ? new EntryEntityAppearance { Menu = Bar((JArray)e["Menu"]) } : new EntityAppearance();
+                entityAppearance.Key = entity.Key;
+                entityAppearance.Caption = entity.Name;
+                entityAppearance.Entity = entity;
+                meta.LayoutInfo.Appearances.Add(entityAppearance);
                 entity.TableName = (string)e["TableName"];
                 entity.EntryPkFieldName = (string)e["PkFieldName"] ?? (entry ? "FEntryID" : "FID");
                 entity.DynamicObjectType = new DynamicObjectType(entry ? entity.Key : form.Id);
@@ -132,6 +143,15 @@ namespace Kingdee.BOS.Host
                         if (baseData != null) entity.DynamicObjectType.RegisterSimpleProperty(field.PropertyName + "_Id", typeof(long));
                     }
                     entity.Fields.Add(field);
+                    field.HelpContextId = (string)f["HelpContextId"];
+                    var fieldAppearance = baseData != null ? new BaseDataFieldAppearance() : new FieldAppearance();
+                    fieldAppearance.Key = field.Key;
+                    fieldAppearance.Caption = new LocaleValue(field.Name);
+                    fieldAppearance.EntityKey = entity.Key;
+                    fieldAppearance.Field = field;
+                    fieldAppearance.Height = (int?)f["Height"] ?? 0;
+                    fieldAppearance.ShowEditButton = (bool?)f["ShowEditButton"] ?? false;
+                    meta.LayoutInfo.Appearances.Add(fieldAppearance);
                     if (field is GroupField) form.FormGroups.Add(new FormGroup { Id = field.Key, GroupField = field });
                 }
                 if (head == null)
@@ -173,14 +193,32 @@ namespace Kingdee.BOS.Host
             var appearance = meta.LayoutInfo.GetFormAppearance();
             AddBarItems(appearance.Menu, (JArray)o["Menu"]);
             AddBarItems(appearance.ListMenu, (JArray)o["ListMenu"]);
+            foreach (JObject c in (JArray)o["Controls"] ?? new JArray())
+            {
+                string kind = (string)c["Kind"];
+                ControlAppearance control = kind == "Button" ? new ButtonAppearance { Menu = Bar((JArray)c["Menu"]) }
+                    : kind == "Toolbar" ? new ToolbarCtrlAppearance { Menu = Bar((JArray)c["Menu"]) } : (ControlAppearance)new PanelAppearance { HelpContextId = (string)c["HelpContextId"] };
+                control.Key = (string)c["Key"];
+                control.Caption = new LocaleValue((string)c["Caption"] ?? control.Key);
+                meta.LayoutInfo.Appearances.Add(control);
+            }
             return meta;
         }
 
-        private static void AddBarItems(FormMenu menu, JArray items)
+        /// <summary>The bar items described (null: none described).</summary>
+        private static BarDataManager Bar(JArray items)
+        {
+            if (items == null) return null;
+            var bar = new BarDataManager();
+            AddBarItems(bar, items);
+            return bar;
+        }
+
+        private static void AddBarItems(BarDataManager menu, JArray items)
         {
             foreach (JObject b in items ?? new JArray())
             {
-                var item = new BarItem { Key = (string)b["Key"] };
+                var item = new BarItem { Key = (string)b["Key"], Caption = new LocaleValue((string)b["Caption"] ?? (string)b["Key"]), Visible = (int?)b["Visible"] ?? -1 };
                 foreach (JToken c in (JArray)b["Children"] ?? new JArray()) item.Children.Add(new BarItem { Key = (string)c, ParentKey = item.Key });
                 menu.BarItems.Add(item);
             }

@@ -31,7 +31,7 @@ namespace Kingdee.BOS.Host
 
         private readonly Context context;
         public override Context Context { get { return context; } }
-        public BusinessInfo BusinessInfo { get; private set; }
+        public BusinessInfo BusinessInfo { get; set; }
         public override BusinessInfo BillBusinessInfo { get { return BusinessInfo; } }
         public override DynamicObject DataObject { get; set; }
         public string SubSytemId { get; set; }

@@ -46,9 +46,21 @@ namespace Kingdee.BOS.Host
         public HostFormModel HostModel { get; private set; }
         public IDynamicFormModel Model { get { return HostModel; } }
         public DynamicFormOpenParameter OpenParameter { get; private set; }
-        public BusinessInfo BusinessInfo { get { return Metadata.BusinessInfo; } }
-        public BusinessInfo BillBusinessInfo { get { return Metadata.BusinessInfo; } }
-        public LayoutInfo LayoutInfo { get { return Metadata.LayoutInfo; } }
+        public BusinessInfo BusinessInfo { get { return businessInfo ?? Metadata.BusinessInfo; } }
+        public BusinessInfo BillBusinessInfo { get { return BusinessInfo; } }
+        public LayoutInfo LayoutInfo { get { return layoutInfo ?? Metadata.LayoutInfo; } }
+        private BusinessInfo businessInfo;
+        private LayoutInfo layoutInfo;
+
+        /// <summary>The business info (its model's too, with new data) and the layout the form takes in place of its
+        /// metadata's, where given (as plug-ins set them when the form opens).</summary>
+        public void SetInfo(BusinessInfo info, LayoutInfo layout)
+        {
+            layoutInfo = layout ?? layoutInfo;
+            if (info == null) return;
+            businessInfo = HostModel.BusinessInfo = info;
+            HostModel.DataObject = new DynamicObject(info.GetDynamicObjectType());
+        }
         public string PageId { get { return OpenParameter.PageId; } }
         /// <summary>The key the form's user settings are kept under: its form id unless the host names another.</summary>
         public string UserParameterKey

@@ -6,9 +6,10 @@ namespace Kingdee.BOS.ServiceHelper
 {
     public static class FormMetaDataCache
     {
+        /// <summary>The form's metadata; none (null) for no form id.</summary>
         public static FormMetadata GetCachedFormMetaData(Context ctx, string formId)
         {
-            return MetaDataServiceHelper.Load(ctx, formId);
+            return string.IsNullOrEmpty(formId) ? null : MetaDataServiceHelper.Load(ctx, formId);
         }
 
         /// <summary>A form in one of its layouts: the stand-in's descriptions have one layout each.</summary>

@@ -23,9 +23,20 @@ namespace Kingdee.BOS.Util
         }
 
         /// <summary>A deep copy of an entity or a collection of them (their rows and entries copied
-        /// too); other values are returned as they are.</summary>
+        /// too), or of a form's metadata (business info, layout, a field, an appearance: all it holds
+        /// copied); other values are returned as they are.</summary>
         public static object CreateCopy(object value)
         {
+            if (value != null && value.GetType().IsSerializable && (value.GetType().Namespace ?? string.Empty).StartsWith("Kingdee.BOS.Core.Metadata"))
+            {
+                var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                using (var stream = new System.IO.MemoryStream())
+                {
+                    formatter.Serialize(stream, value);
+                    stream.Position = 0;
+                    return formatter.Deserialize(stream);
+                }
+            }
             var rows = value as DynamicObjectCollection;
             if (rows != null) return new DynamicObjectCollection(rows.DynamicCollectionItemPropertyType, rows.Parent, rows.Select(r => (DynamicObject)CreateCopy(r)));
             var o = value as DynamicObject;

@@ -9,6 +9,8 @@ namespace Kingdee.BOS
     {
         public LocaleValue() { }
 
+        protected LocaleValue(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context) { }
+
         public void Add(KeyValuePair<int, string> item)
         {
             this[item.Key] = item.Value;
