@@ -129,7 +129,8 @@ namespace BosHost
         }
 
         /// <summary>Opens a form with the given plug-ins: PreOpenForm (which may cancel the open or
-        /// change its parameters), OnInitialize, then the data (CreateNewData and AfterCreateNewData for a
+        /// change its parameters), OnSetBusinessInfo and OnSetLayoutInfo (the form takes the business
+        /// info and layout they set), OnInitialize, then the data (CreateNewData and AfterCreateNewData for a
         /// new bill, LoadData for a bill opened by key: its header row and its entries' rows), OnLoad, for a
         /// list PrepareFilterParameter, then BeforeBindData and AfterBindData. Entry rows given as
         /// (entry key, "PROPERTY=VALUE;...") are put in the new data as the host puts loaded rows. A form

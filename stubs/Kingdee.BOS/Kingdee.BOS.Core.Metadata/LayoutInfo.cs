@@ -1,7 +1,8 @@
 // Stand-in for the host platform: a form's layout; holds its appearance and its controls'
-// appearances (form descriptions declare no controls, so a form has none).
+// appearances (the description's fields, entities and controls, and those added).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Kingdee.BOS.Core.Metadata.FormElement;
 
 namespace Kingdee.BOS.Core.Metadata
@@ -46,6 +47,16 @@ namespace Kingdee.BOS.Core.Metadata
             return new Kingdee.BOS.Core.Metadata.ControlElement.EntityAppearance { Key = entity.Key, Entity = entity };
         }
 
+        public IEnumerable<Kingdee.BOS.Core.Metadata.ControlElement.EntityAppearance> GetEntityAppearances()
+        {
+            return Appearances.OfType<Kingdee.BOS.Core.Metadata.ControlElement.EntityAppearance>();
+        }
+
+        public IEnumerable<Kingdee.BOS.Core.Metadata.ControlElement.ToolbarCtrlAppearance> GetToolbarCtrlAppearances()
+        {
+            return Appearances.OfType<Kingdee.BOS.Core.Metadata.ControlElement.ToolbarCtrlAppearance>();
+        }
+
         public FormAppearance GetFormAppearance()
         {
             return appearance;
@@ -54,10 +65,10 @@ namespace Kingdee.BOS.Core.Metadata
         /// <summary>The controls' appearances the layout holds (those added to it).</summary>
         public List<Appearance> Appearances { get; } = new List<Appearance>();
 
-        /// <summary>The appearance of the control with the key, or null when the layout has none.</summary>
+        /// <summary>The appearance of the control with the key (the one added last), or null when the layout has none.</summary>
         public Appearance GetAppearance(string key)
         {
-            return Appearances.Find(a => string.Equals(a.Key, key, StringComparison.OrdinalIgnoreCase));
+            return Appearances.FindLast(a => string.Equals(a.Key, key, StringComparison.OrdinalIgnoreCase));
         }
     }
 }

@@ -23,11 +23,11 @@ namespace Kingdee.BOS.Util
         }
 
         /// <summary>A deep copy of an entity or a collection of them (their rows and entries copied
-        /// too), or of a form's metadata (its business info and layout, to be changed for one form
-        /// alone); other values are returned as they are.</summary>
+        /// too), or of a form's metadata (business info, layout, a field, an appearance: all it holds
+        /// copied); other values are returned as they are.</summary>
         public static object CreateCopy(object value)
         {
-            if (value is Kingdee.BOS.Core.Metadata.FormMetadata)
+            if (value != null && value.GetType().IsSerializable && (value.GetType().Namespace ?? string.Empty).StartsWith("Kingdee.BOS.Core.Metadata"))
             {
                 var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
                 using (var stream = new System.IO.MemoryStream())
