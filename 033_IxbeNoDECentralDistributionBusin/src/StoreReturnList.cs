@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Data;
 using Kingdee.BOS;
-using Kingdee.BOS.Business.Bill.PlugIn.Args;
 using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Contracts.Report;
 using Kingdee.BOS.Core;
@@ -23,7 +22,7 @@ using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
-using Kingdee.BOS.Web.DataEntity;
+using Kingdee.BOS.ExcelToolHelper;
 
 
 namespace IxbeNo.DE.CentralDistribution.Business.PlugIn

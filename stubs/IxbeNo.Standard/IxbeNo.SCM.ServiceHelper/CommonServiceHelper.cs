@@ -13,6 +13,12 @@ namespace IxbeNo.SCM.ServiceHelper
 {
     public static class CommonServiceHelper
     {
+        /// <summary>A system profile value of the organisation (T_BAS_SYSTEMPROFILE), else the default.</summary>
+        public static object GetSystemProfile(Context ctx, long orgId, string category, string key, object defaultValue)
+        {
+            return new IxbeNo.SCM.Contracts.SystemProfileService().GetSystemProfile(ctx, orgId, category, key, defaultValue);
+        }
+
         /// <summary>FCyForID (currency) and FRateType (exchange rate type) of the organization, or
         /// null when it belongs to no default accounting system.</summary>
         public static JSONObject GetDefCurrencyAndExchangeTypeByBizOrgID(Context ctx, long orgId)

@@ -64,7 +64,7 @@ namespace IxbeNo.SCM.ServiceHelper
             {
                 decimal qty = DBUtils.ExecuteScalar<decimal>(ctx, "SELECT COALESCE(SUM(FBASEQTY), 0) FROM T_STK_INVENTORY WHERE FSTOCKORGID = @org AND FMATERIALID = @material", 0m,
                     new SqlParam("@org", KDDbType.Int64, row.StockOrgId), new SqlParam("@material", KDDbType.Int64, row.MaterialId));
-                results.Add(new GetInvStockResult { Row = row.Row, StockBaseUnitQty = qty });
+                results.Add(new GetInvStockResult { Row = row.Row, StockBaseUnitQty = qty, StockQty = qty });
             }
             return results;
         }

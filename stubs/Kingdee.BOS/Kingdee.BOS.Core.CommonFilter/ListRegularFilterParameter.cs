@@ -9,5 +9,7 @@ namespace Kingdee.BOS.Core.CommonFilter
         public string Filter { get; set; }
         public bool FilterChanged { get; set; }
             public string OrderBy { get; set; }
+        /// <summary>The entities whose rows the list shows (the header's when none).</summary>
+        public System.Collections.Generic.List<string> SelectEntitys { get; set; }
     }
 }

@@ -21,6 +21,7 @@ namespace Kingdee.BOS.Core.List.PlugIn
         public virtual void OnShowConvertOpForm(ShowConvertOpFormEventArgs e) { }
         public virtual void ListRowDoubleClick(ListRowDoubleClickArgs e) { }
         public virtual void FormatCellValue(FormatCellValueArgs args) { }
+        public virtual void BeforeExportData(BeforeExportDataArgs e) { }
         public virtual void OnFormatRowConditions(ListFormatConditionArgs args) { }
     }
 }

@@ -131,6 +131,17 @@ namespace Kingdee.BOS.ServiceHelper
         {
         }
 
+        /// <summary>One number per data object, in their order (the host's bill numbering).</summary>
+        public static List<Kingdee.BOS.Core.Metadata.FormElement.BillNoInfo> GetBillNo(Context ctx, BusinessInfo info, DynamicObject[] dataObjects, Dictionary<string, object> options, string ruleId)
+        {
+            return new Kingdee.BOS.App.Core.BusinessDataService().GetBillNo(ctx, info, dataObjects, options, ruleId);
+        }
+
+        public static IOperationResult Draft(Context ctx, BusinessInfo info, DynamicObject[] dataObjects, OperateOption option, string operationNumber)
+        {
+            return Save(ctx, info, dataObjects, option, operationNumber);
+        }
+
         public static IOperationResult Draft(Context ctx, BusinessInfo info, DynamicObject dataObject, OperateOption option, string operationNumber)
         {
             return Write(ctx, info, dataObject, option);
