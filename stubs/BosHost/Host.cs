@@ -389,6 +389,7 @@ namespace BosHost
                     selected.DataRow = dataRow;
                     if (row.DynamicObjectType.Properties.Contains("FNUMBER")) selected.Number = Convert.ToString(row["FNUMBER"]);
                     if (row.DynamicObjectType.Properties.Contains("FNAME")) selected.Name = Convert.ToString(row["FNAME"]);
+                    if (row.DynamicObjectType.Properties.Contains("FBILLNO")) selected.BillNo = Convert.ToString(row["FBILLNO"]);
                     if (row.DynamicObjectType.Properties.Contains("FBILLTYPEID")) selected.BillTypeID = Convert.ToString(row["FBILLTYPEID"]);
                     // A base data field's id stands in the list row under its key with "_ID".
                     foreach (var f in head.Fields.OfType<BaseDataField>().Where(f => row.DynamicObjectType.Properties.Contains(f.FieldName ?? string.Empty)))
@@ -396,6 +397,26 @@ namespace BosHost
                 }
             }
             view.SelectedRowsInfo.Add(selected);
+        }
+
+        /// <summary>The form shown last with a callback (e.g. a list to pick bills from) returns the rows of
+        /// these keys as chosen. The callback runs as the request it is: what it throws is recorded
+        /// ("return failed: ..."), and the form stays as the callback left it.</summary>
+        public void ReturnRows(HostFormView view, string pkValues)
+        {
+            var callback = view.ShownFormCallback;
+            if (callback == null) throw new KDException("BosHost", "no form shown to return from");
+            string formId = view.ShownForms.Last().FormId;
+            var rows = new ListSelectedRowCollection();
+            foreach (string pk in pkValues.Split(',')) rows.Add(new ListSelectedRow(pk, null, 0, formId));
+            try
+            {
+                callback(new FormResult(rows));
+            }
+            catch (Exception ex)
+            {
+                view.Records.Add("return failed: " + ex.GetType().Name + ": " + ex.Message);
+            }
         }
 
         /// <summary>A double click on a list row (the bill of that key becomes the selected row):

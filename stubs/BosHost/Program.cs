@@ -130,6 +130,7 @@ namespace BosHost
                         case "cellclick": host.ClickEntryButtonCell(view, key, row); break;
                         case "select": host.SelectListRow(view, o.Value); break;
                         case "listdblclick": host.DoubleClickListRow(view, o.Value); break;
+                        case "return": host.ReturnRows(view, o.Value); break;
                         case "formop": view.InvokeFormOperation(o.Value); break;
                         case "close": host.CloseForm(view); break;
                     }

@@ -230,9 +230,13 @@ namespace Kingdee.BOS.Host
             return InvokeFormOperation(operation.ToString());
         }
 
+        /// <summary>What the form shown last with a callback hands its return to (null when none was).</summary>
+        public Action<FormResult> ShownFormCallback { get; set; }
+
         public void ShowForm(DynamicFormShowParameter param, Action<FormResult> action = null)
         {
             ShownForms.Add(param);
+            if (action != null) ShownFormCallback = action;
             var report = param as Kingdee.BOS.Core.Report.SysReportShowParameter;
             string from = param.ParentPageId == PageId && SelectedCell != null ? ", from " + SelectedCell : string.Empty;
             var bill = param as BillShowParameter;
@@ -407,6 +411,7 @@ namespace Kingdee.BOS.Host
                 return false;
             }
             IOperationResult result = new OperationResult { IsSuccess = true };
+            if (string.Equals(operation, "Export", StringComparison.OrdinalIgnoreCase) && PlugIns.OfType<Kingdee.BOS.Core.List.PlugIn.AbstractListPlugIn>().Any()) ExportList();
             var bill = PlugIns.OfType<Kingdee.BOS.Core.Bill.PlugIn.AbstractBillPlugIn>().ToList();
             if (bill.Count > 0 && string.Equals(operation, "Save", StringComparison.OrdinalIgnoreCase))
             {
@@ -425,6 +430,50 @@ namespace Kingdee.BOS.Host
             foreach (var p in PlugIns) p.AfterDoOperation(after);
             Record("operation", operation);
             return true;
+        }
+
+        /// <summary>A list's export: its columns (the header's fields) as export fields, BeforeExportData (which may
+        /// cancel or change them; the columns are recorded), then the rows of its table (the ticked ones, else all),
+        /// each cell of a column the list reads as FormatCellValue gives it (a changed text recorded), written to an
+        /// Excel file in the host's temporary folder and offered for download.</summary>
+        private void ExportList()
+        {
+            var head = BusinessInfo.Entrys.First();
+            var e = new BeforeExportDataArgs();
+            e.Headers.AddRange(head.Fields.Select(f => new Kingdee.BOS.ExcelToolHelper.ExcelField { FieldName = f.Key, Caption = Convert.ToString(f.Name) }));
+            foreach (var p in PlugIns.OfType<Kingdee.BOS.Core.List.PlugIn.AbstractListPlugIn>()) p.BeforeExportData(e);
+            if (e.Cancel)
+            {
+                Record("export cancelled", PageId);
+                return;
+            }
+            Record("export columns", string.Join(", ", e.Headers.Select(h => h.FieldName + (h.ForeColor == null ? string.Empty : " (" + h.ForeColor + ")"))));
+            string where = SelectedRowsInfo.Count == 0 ? string.Empty : string.Format(" WHERE {0} IN ({1})", head.EntryPkFieldName, string.Join(",", SelectedRowsInfo.Select(r => "'" + r.PrimaryKeyValue.Replace("'", "''") + "'")));
+            var table = new System.Data.DataTable(Convert.ToString(GetFormTitle()));
+            foreach (var h in e.Headers) table.Columns.Add(h.FieldName);
+            var rows = Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(Context, string.Format("SELECT * FROM {0}{1} ORDER BY {2}", head.TableName, where, head.EntryPkFieldName));
+            for (int i = 0; i < rows.Count; i++)
+            {
+                var data = table.NewRow();
+                foreach (var h in e.Headers)
+                {
+                    Field field = BusinessInfo.GetField(h.FieldName);
+                    object value = field != null && rows[i].DynamicObjectType.Properties.Contains(field.FieldName) ? rows[i][field.FieldName] : null;
+                    var cell = new FormatCellValueArgs { Header = new ListHeader { Key = h.FieldName }, DataRow = rows[i], Value = value, FormateValue = Convert.ToString(value) };
+                    foreach (var p in PlugIns.OfType<Kingdee.BOS.Core.List.PlugIn.AbstractListPlugIn>()) p.FormatCellValue(cell);
+                    if (cell.FormateValue != Convert.ToString(value)) Record("cell", string.Format("{0}[{1}] = {2}", h.FieldName, i, cell.FormateValue));
+                    data[h.FieldName] = cell.FormateValue;
+                }
+                table.Rows.Add(data);
+            }
+            var excel = new Kingdee.BOS.ServiceHelper.Excel.ExcelOperation(this);
+            excel.BeginExport();
+            excel.ExportToFile(new System.Data.DataSet { Tables = { table } }, e.Headers);
+            string name = table.TableName + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".xlsx";
+            excel.EndExport(Kingdee.BOS.Util.PathUtils.GetPhysicalPath(Kingdee.BOS.Core.KeyConst.TEMPFILEPATH, name), Kingdee.BOS.ServiceHelper.Excel.SaveFileType.XLSX);
+            var download = new DynamicFormShowParameter { FormId = "BOS_FileDownLoad" };
+            download.CustomParams.Add("url", Kingdee.BOS.Util.PathUtils.GetServerPath(Kingdee.BOS.Core.KeyConst.TEMPFILEPATH, name));
+            ShowForm(download);
         }
 
         /// <summary>A control by key; a drop-down field's is its combo editor.</summary>
