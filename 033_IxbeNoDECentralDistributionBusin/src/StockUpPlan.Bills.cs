@@ -1,8 +1,10 @@
 using Kingdee.BOS;
+using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
@@ -10,7 +12,8 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
 {
     /// <summary>
     /// 备货计划生成单据: the application bill and the production plan made from the ticked result rows of
-    /// positive need, and the general setting of which bill a BOM-based plan makes.
+    /// positive need (numbered and drafted as the purchase requisitions are), and the general setting of which
+    /// bill a BOM-based plan makes.
     /// </summary>
     public partial class StockUpPlan
     {
@@ -59,19 +62,19 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 tipMessage.AppendLine("无可生成申请单的物料!");
                 return;
             }
-            DraftOperation(bill, meta, "DE_SCMS_ApplyGools", "申请单", ref tipMessage);
+            DraftBill(ctx, meta, bill, "申请单", ref tipMessage);
         }
 
         /// <summary>
         /// 生成生产计划单: one production plan of the stock-up organisation for the self-made (class "2")
-        /// materials of the result, saved. True when it was saved or nothing was to be made.
+        /// materials of the result. True when it was drafted or nothing was to be made.
         /// </summary>
         private bool AddProductPlanBill(Context ctx, ref StringBuilder tipMessage)
         {
             long applyOrgId = Convert.ToInt64((this.View.Model.GetValue("FApplicationOrgId") as DynamicObject)["Id"]);
             FormMetadata meta = MetaDataServiceHelper.GetFormMetaData(ctx, "DE_CK_MachiningPlan");
             DynamicObject bill = new DynamicObject(meta.BusinessInfo.GetDynamicObjectType());
-            bill["DocumentStatus"] = "A";
+            bill["DocumentStatus"] = "Z";
             bill["CancelStatus"] = "A";
             bill["PlanOrgId_Id"] = applyOrgId;
             bill["Date"] = TimeServiceHelper.GetSystemDateTime(ctx);
@@ -94,8 +97,18 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 tipMessage.AppendLine("无可生成生产计划单的物料!");
                 return true;
             }
-            bill["BillNo"] = IxbeNo.DE.ServiceHelper.CommonServiceHelper.GetBillNo(ctx, "DE_CK_MachiningPlan", 1, null).First().BillNo;
-            return SaveOperation(bill, meta, ref tipMessage, "生产计划单");
+            return DraftBill(ctx, meta, bill, "生产计划单", ref tipMessage);
+        }
+
+        /// <summary>Numbers and drafts the bill; the tip names it, or the errors when the draft fails.</summary>
+        private bool DraftBill(Context ctx, FormMetadata meta, DynamicObject bill, string billName, ref StringBuilder tipMessage)
+        {
+            DynamicObject[] bills = new DynamicObject[] { bill };
+            bill["BillNo"] = BusinessDataServiceHelper.GetBillNo(ctx, meta.BusinessInfo, bills, new Dictionary<string, object>(), "")[0].BillNo;
+            IOperationResult result = BusinessDataServiceHelper.Draft(ctx, meta.BusinessInfo, bills, null, "");
+            tipMessage.AppendLine(result.IsSuccess ? string.Format("生成{0}{1}成功!", billName, bill["BillNo"]) : string.Format("生成{0}失败!", billName));
+            foreach (var error in result.ValidationErrors) tipMessage.AppendLine(error.Message);
+            return result.IsSuccess;
         }
 
         /// <summary>The result rows ticked and of positive need, in their order.</summary>

@@ -137,9 +137,10 @@ namespace Kingdee.BOS.ServiceHelper
             return new Kingdee.BOS.App.Core.BusinessDataService().GetBillNo(ctx, info, dataObjects, options, ruleId);
         }
 
+        /// <summary>Bills drafted as the save service writes them (a form described with entries: whole bills).</summary>
         public static IOperationResult Draft(Context ctx, BusinessInfo info, DynamicObject[] dataObjects, OperateOption option, string operationNumber)
         {
-            return Save(ctx, info, dataObjects, option, operationNumber);
+            return new Kingdee.BOS.App.Core.SaveService().Save(ctx, info, dataObjects, option, operationNumber);
         }
 
         public static IOperationResult Draft(Context ctx, BusinessInfo info, DynamicObject dataObject, OperateOption option, string operationNumber)
@@ -187,11 +188,9 @@ namespace Kingdee.BOS.ServiceHelper
             return SetStatus(ctx, info, pkArray, "D");
         }
 
-        /// <summary>A bill of a form described with entries is written whole (SaveService.SaveBill), else its header row.</summary>
         private static IOperationResult Write(Context ctx, BusinessInfo info, DynamicObject dataObject, OperateOption option)
         {
-            if (Kingdee.BOS.App.Core.SaveService.HasEntries(info)) Kingdee.BOS.App.Core.SaveService.SaveBill(ctx, info, dataObject);
-            else Save(ctx, new[] { dataObject }, option);
+            Save(ctx, new[] { dataObject }, option);
             var result = new OperationResult { IsShowMessage = true, SuccessDataEnity = new[] { dataObject } };
             result.OperateResult.Add(new OperateResult { PKValue = dataObject.PkValue, SuccessStatus = true, Name = info.GetForm().Id });
             return result;
