@@ -1,5 +1,6 @@
 // Stand-in for the platform maker's standard modules: one row of an on-hand stock query: a material
-// at a stock organisation (and the row's other stock dimensions), and the row number its result carries back.
+// at a stock organisation (its stock and base unit, and the row's other stock dimensions), and the row number its
+// result carries back.
 using System;
 
 namespace IxbeNo.Core.SCM.Args
@@ -23,5 +24,7 @@ namespace IxbeNo.Core.SCM.Args
         public DateTime ProductDate { get; set; }
         public DateTime ExpiryDate { get; set; }
         public long BomId { get; set; }
+        public long UnitId { get; set; }
+        public long BaseUnitId { get; set; }
     }
 }
