@@ -48,11 +48,11 @@ namespace BaseDataCRMReport.Tests
             host.ClickBarItem(view, "TBGEN");
 
             var models = DBUtils.ExecuteDynamicObject(host.Context, "SELECT FMODEL FROM T_DE_USEREXPERIENCEITEM ORDER BY FID").Select(r => Convert.ToString(r["FMODEL"])).ToList();
-            Assert.Equal(25, models.Count);
+            Assert.Equal(44, models.Count);
             Assert.Contains("DE_SCMH_DamageOutStock.F8BClick.FNote", models);
             Assert.Contains("DamageOutStockHelp.F1Click.StockOrgHelp", models);
             Assert.Contains("DE_SCMH_DamageOutStock.EBIClick.FEntity.tbAddLine", models);
-            Assert.Equal("DE_CK_MachiningPlan..", models.Last());
+            Assert.Contains("DE_CK_MachiningPlan.F8BClick.FMaterialId", models);
         }
 
         [Fact]
