@@ -94,6 +94,8 @@ namespace BosHost
             AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
             {
                 string name = new AssemblyName(args.Name).Name;
+                // The platform's web assembly (its import bill view) is part of the stand-in's.
+                if (name == "Kingdee.BOS.Web") return typeof(Context).Assembly;
                 Assembly a = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(x => string.Equals(x.GetName().Name, name, StringComparison.OrdinalIgnoreCase));
                 if (a != null) return a;
                 lock (loaded)
@@ -473,7 +475,7 @@ namespace BosHost
             foreach (var p in plugIns) p.OnInitVariable(init);
             var inSelected = new InSelectedRowEventArgs(rows, head.EntryPkFieldName, inSql);
             foreach (var p in plugIns) p.OnInSelectedRow(inSelected);
-            var parse = new ParseFilterOptionsEventArgs();
+            var parse = new ParseFilterOptionsEventArgs { SourceBusinessInfo = source.BusinessInfo };
             foreach (var p in plugIns) p.OnParseFilterOptions(parse);
             var policy = new ParseFilterEventArgs();
             foreach (var p in plugIns) p.OnParseFilter(policy);
@@ -530,6 +532,8 @@ namespace BosHost
                 foreach (DynamicObject s in sourceRows)
                 {
                     var row = new DynamicObject(entity.DynamicObjectType);
+                    // The conversion marks the entry rows it made.
+                    if (entity is EntryEntity) row["_Convert_IsNewEntity_"] = true;
                     foreach (var map in maps)
                     {
                         string property = map.Key.Substring(map.Key.IndexOf('.') + 1);

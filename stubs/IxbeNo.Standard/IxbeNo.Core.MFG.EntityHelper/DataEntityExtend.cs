@@ -23,6 +23,11 @@ namespace IxbeNo.Core.MFG.EntityHelper
             return GetDynamicValue(dataEntity, propertyName, defValue);
         }
 
+        public static void SetDynamicObjectItemValue(this DynamicObject dataEntity, string propertyName, object value)
+        {
+            dataEntity[propertyName] = value;
+        }
+
         /// <summary>The value of that property of each row, as the type asked for.</summary>
         public static List<T> GetDynamicObjectColumnValues<T>(this DynamicObjectCollection rows, string propertyName)
         {

@@ -2,10 +2,14 @@
 // the rows selected (OnInSelectedRow: a conversion handed selected source rows is a push; the host
 // only pushes), asks its plug-ins for the fields to read when the source query is built
 // (OnQueryBuilderParemeter -> OnPrepareProperty) and gives them the selected keys, the source form and
-// AND-joined SQL conditions; otherwise it adds nothing to the host's conversion events.
+// AND-joined SQL conditions, and runs the module's business services it is handed (the date calculation
+// by work calendar) on the rows CanDoCustomBusinessService lets through; otherwise it adds nothing to the host's conversion events.
 using System.Collections.Generic;
 using System.Linq;
+using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.List;
+using Kingdee.BOS.Core.Metadata.FormElement;
+using IxbeNo.Core.MFG;
 using Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn;
 using Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn.Args;
 using IxbeNo.Core.MFG.EntityHelper.ConvertStrategies;
@@ -52,6 +56,26 @@ namespace IxbeNo.MFG.App.ConvertPlugIn
         {
             var row = rows.FirstOrDefault(r => r != null && !string.IsNullOrWhiteSpace(r.FormID));
             return row == null ? null : row.FormID;
+        }
+
+        /// <summary>Whether the business service runs on the target entity (by default it does).</summary>
+        protected virtual bool CanDoCustomBusinessService(PushBusinessServiceArgs e)
+        {
+            return true;
+        }
+
+        /// <summary>Runs the business services on the rows of the converted bills they set, where
+        /// CanDoCustomBusinessService lets them.</summary>
+        protected void DoCustomBusinessService(AfterConvertEventArgs e, List<FormBusinessService> services)
+        {
+            foreach (var service in services.OfType<DateCalcWithWorkCalService>())
+            {
+                foreach (ExtendedDataEntity row in e.Result.FindByEntityKey(service.EntityKey(e.TargetBusinessInfo)))
+                {
+                    var args = new PushBusinessServiceArgs { FormBusinessService = service, BusinessInfo = e.TargetBusinessInfo, DataEntity = row };
+                    if (CanDoCustomBusinessService(args)) service.DoAction(Context, e.TargetBusinessInfo, row.DataEntity);
+                }
+            }
         }
 
         /// <summary>The two conditions joined by AND (either alone when the other is empty).</summary>

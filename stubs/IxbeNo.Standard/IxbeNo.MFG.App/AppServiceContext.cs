@@ -39,6 +39,34 @@ namespace IxbeNo.MFG.App
             get { return Kingdee.BOS.App.ServiceHelper.GetService<IUnitConvertService>(); }
         }
 
+        public static IQueryService QueryService
+        {
+            get { return Kingdee.BOS.App.ServiceHelper.GetService<IQueryService>(); }
+        }
+
+        /// <summary>The platform's bill services (bill type parameters).</summary>
+        public static Kingdee.BOS.App.Core.BusinessDataService BusinessDataService
+        {
+            get { return new Kingdee.BOS.App.Core.BusinessDataService(); }
+        }
+
+        public static ENGService ENGService
+        {
+            get { return new ENGService(); }
+        }
+
+        /// <summary>The server's date (the host's time service).</summary>
+        public static System.DateTime GetSysDate(Kingdee.BOS.Context ctx)
+        {
+            return GetService<ITimeService>().GetSystemDateTime(ctx).Date;
+        }
+
+        /// <summary>A service of the manufacturing module.</summary>
+        public static T GetMFGService<T>()
+        {
+            return GetService<T>();
+        }
+
         public static T GetService<T>()
         {
             return Kingdee.BOS.App.ServiceHelper.GetService<T>();

@@ -1,5 +1,6 @@
 // Stand-in for the host platform: bill numbering: FORMID-yyyyMMdd-NNNN, numbered on from the
-// last number this process handed out for the form and day.
+// last number this process handed out for the form and day; a bill type's parameters: the row of the
+// bill type's id in the parameter form's description (its fields under their properties).
 using System;
 using System.Collections.Generic;
 using Kingdee.BOS.Core.Metadata;
@@ -25,6 +26,15 @@ namespace Kingdee.BOS.App.Core
                 last[prefix] = n;
             }
             return result;
+        }
+
+        /// <summary>The parameters of the bill type (the parameter form's row of its id); with loadDefault,
+        /// an empty object of the form when the type has none, else null.</summary>
+        public DynamicObject LoadBillTypePara(Context ctx, string paraFormId, string billTypeId, bool loadDefault)
+        {
+            var model = new Kingdee.BOS.Host.HostFormModel(ctx, Kingdee.BOS.ServiceHelper.MetaDataServiceHelper.Load(ctx, paraFormId).BusinessInfo);
+            if (!string.IsNullOrEmpty(billTypeId)) model.LoadBill(billTypeId);
+            return model.DataObject.PkValue != null && Convert.ToString(model.DataObject.PkValue) == billTypeId || loadDefault ? model.DataObject : null;
         }
     }
 }

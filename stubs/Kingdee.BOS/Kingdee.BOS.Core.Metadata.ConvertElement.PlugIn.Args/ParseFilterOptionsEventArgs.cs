@@ -9,5 +9,6 @@ namespace Kingdee.BOS.Core.Metadata.ConvertElement.PlugIn.Args
         public string FilterOptionsSQL { get; set; }
         /// <summary>The target bill a draw fills (none in a push).</summary>
         public Kingdee.BOS.Orm.DataEntity.DynamicObject TargetData { get; set; }
+        public Kingdee.BOS.Core.Metadata.BusinessInfo SourceBusinessInfo { get; set; }
     }
 }

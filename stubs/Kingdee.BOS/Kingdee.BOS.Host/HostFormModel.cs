@@ -29,6 +29,16 @@ namespace Kingdee.BOS.Host
             ValuesSet = new List<string>();
         }
 
+        /// <summary>A model told its form later (a model proxy's SetContext).</summary>
+        protected HostFormModel() : this(null, null)
+        {
+        }
+
+        protected void SetBusinessInfo(BusinessInfo info)
+        {
+            BusinessInfo = info;
+        }
+
         private readonly Context context;
         public override Context Context { get { return context; } }
         public BusinessInfo BusinessInfo { get; private set; }

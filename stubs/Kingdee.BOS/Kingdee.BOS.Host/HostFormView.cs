@@ -27,6 +27,16 @@ namespace Kingdee.BOS.Host
 
         public HostFormView(Context ctx, FormMetadata metadata, DynamicFormOpenParameter openParameter, HostFormModel model)
         {
+            Open(ctx, metadata, openParameter, model);
+        }
+
+        /// <summary>A view opened later (the import bill view: by Initialize).</summary>
+        protected HostFormView()
+        {
+        }
+
+        protected void Open(Context ctx, FormMetadata metadata, DynamicFormOpenParameter openParameter, HostFormModel model)
+        {
             Context = ctx;
             Metadata = metadata ?? new FormMetadata();
             OpenParameter = openParameter;

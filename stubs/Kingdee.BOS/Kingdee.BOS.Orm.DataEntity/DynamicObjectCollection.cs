@@ -29,6 +29,13 @@ namespace Kingdee.BOS.Orm.DataEntity
         /// <summary>The rows removed from the collection since it was loaded.</summary>
         public List<DynamicObject> DeleteRows { get; private set; } = new List<DynamicObject>();
 
+        /// <summary>A row put into an entry belongs to the entry's owner.</summary>
+        protected override void InsertItem(int index, DynamicObject item)
+        {
+            if (Parent != null && item != null) item.Parent = Parent;
+            base.InsertItem(index, item);
+        }
+
         protected override void RemoveItem(int index)
         {
             DeleteRows.Add(this[index]);

@@ -40,6 +40,13 @@ namespace Kingdee.BOS.Orm
             return value;
         }
 
+        /// <summary>The variable's value; the default given when it is not set.</summary>
+        public T GetVariableValue<T>(string name, T defaultValue)
+        {
+            T value;
+            return TryGetVariableValue(name, out value) ? value : defaultValue;
+        }
+
         /// <summary>Whether the operation skips interaction (confirmation) prompts.</summary>
         public void SetIgnoreInteractionFlag(bool ignore)
         {

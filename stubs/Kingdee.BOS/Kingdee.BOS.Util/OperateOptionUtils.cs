@@ -21,6 +21,12 @@ namespace Kingdee.BOS.Util
             option.SetVariableValue("IsThrowValidationInfo", isThrow);
         }
 
+        /// <summary>Whether the operation runs on imported data.</summary>
+        public static bool GetIsFromImport(OperateOption option)
+        {
+            return option.GetVariableValue<bool>("IsFromImport");
+        }
+
         public static void SetIgnoreScopeValidateFlag(OperateOption option, bool ignore)
         {
             option.SetVariableValue("IgnoreScopeValidateFlag", ignore);
