@@ -532,8 +532,9 @@ namespace BosHost
                 foreach (DynamicObject s in sourceRows)
                 {
                     var row = new DynamicObject(entity.DynamicObjectType);
-                    // The conversion marks the entry rows it made.
+                    // The conversion marks the entry rows it made; they start with their fields' default values.
                     if (entity is EntryEntity) row["_Convert_IsNewEntity_"] = true;
+                    foreach (Field d in entity.Fields.Where(x => !string.IsNullOrEmpty(x.DefValue.Value))) model.Put(row, d, d.PropertyName, d.DefValue.Value);
                     foreach (var map in maps)
                     {
                         string property = map.Key.Substring(map.Key.IndexOf('.') + 1);

@@ -25,7 +25,7 @@ namespace IxbeNo.BD.App.Core.Validator.SCM
                 if (ValidatorRows.IsEmpty(org) || date == null) continue;
                 DateTime closed;
                 if (!IxbeNo.SCM.App.Core.CommonService.GetStkCloseDate(ctx, new List<long> { Convert.ToInt64(org) }).TryGetValue(Convert.ToInt64(org), out closed) || Convert.ToDateTime(date).Date > closed.Date) continue;
-                validateContext.AddError(bill.DataEntity, new ValidationErrorInfo(FDate, Convert.ToString(bill.DataEntity["Id"]), bill.DataEntityIndex, 0, "StockBillDateRange",
+                validateContext.AddError(bill.DataEntity, new ValidationErrorInfo(FDate, Convert.ToString(bill.DataEntity.PkValue), bill.DataEntityIndex, 0, "StockBillDateRange",
                     string.Format("单据日期{0:yyyy-MM-dd}不能早于或等于库存组织的关账日期{1:yyyy-MM-dd}！", Convert.ToDateTime(date), closed), "单据日期检查"));
             }
         }

@@ -23,10 +23,10 @@ namespace IxbeNo.MFG.SFC.App.ServicePlugIn.OptRpt.Validator
             if (option == null || !option.TryGetVariableValue("OldData", out stored)) return;
             foreach (ExtendedDataEntity bill in dataEntities)
             {
-                var copy = stored.FirstOrDefault(o => Convert.ToString(o["Id"]) == Convert.ToString(bill.DataEntity["Id"]));
+                var copy = stored.FirstOrDefault(o => Convert.ToString(o.PkValue) == Convert.ToString(bill.DataEntity.PkValue));
                 string status = copy == null ? null : Convert.ToString(copy["DocumentStatus"]);
                 if (status != "B" && status != "C") continue;
-                validateContext.AddError(bill.DataEntity, new ValidationErrorInfo("DocumentStatus", Convert.ToString(bill.DataEntity["Id"]), bill.DataEntityIndex, 0, "CheckCanSave",
+                validateContext.AddError(bill.DataEntity, new ValidationErrorInfo("DocumentStatus", Convert.ToString(bill.DataEntity.PkValue), bill.DataEntityIndex, 0, "CheckCanSave",
                     string.Format("工序汇报{0}已提交或审核，不能保存！", bill.BillNo), "保存检查"));
             }
         }

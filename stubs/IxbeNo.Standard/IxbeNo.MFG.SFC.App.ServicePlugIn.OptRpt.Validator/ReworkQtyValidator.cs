@@ -22,7 +22,7 @@ namespace IxbeNo.MFG.SFC.App.ServicePlugIn.OptRpt.Validator
                 {
                     decimal rework = OptRptRows.Decimal(rows[i], "ReworkQty"), finished = OptRptRows.Decimal(rows[i], "FinishQty");
                     if (rework <= finished) continue;
-                    validateContext.AddError(bill.DataEntity, new ValidationErrorInfo("ReworkQty", Convert.ToString(bill.DataEntity["Id"]), bill.DataEntityIndex, i, "ReworkQty",
+                    validateContext.AddError(bill.DataEntity, new ValidationErrorInfo("ReworkQty", Convert.ToString(bill.DataEntity.PkValue), bill.DataEntityIndex, i, "ReworkQty",
                         string.Format("第{0}行：返工数量{1:0.##}不能大于完工数量{2:0.##}！", i + 1, rework, finished), "返工数量检查"));
                 }
             }

@@ -26,7 +26,7 @@ namespace IxbeNo.MFG.SFC.App.ServicePlugIn.OptRpt.Validator
                 {
                     object material = rows[i].DynamicObjectType.Properties.Contains("MaterialId") ? rows[i]["MaterialId"] : null;
                     if (material != null && Convert.ToString(material is DynamicObject ? ((DynamicObject)material)["Id"] : material) != "0") continue;
-                    validateContext.AddError(bill.DataEntity, new ValidationErrorInfo("MaterialId", Convert.ToString(bill.DataEntity["Id"]), bill.DataEntityIndex, i, "RptPickMtrl",
+                    validateContext.AddError(bill.DataEntity, new ValidationErrorInfo("MaterialId", Convert.ToString(bill.DataEntity.PkValue), bill.DataEntityIndex, i, "RptPickMtrl",
                         string.Format("领料明细第{0}行：物料不能为空！", i + 1), "领料检查"));
                 }
             }

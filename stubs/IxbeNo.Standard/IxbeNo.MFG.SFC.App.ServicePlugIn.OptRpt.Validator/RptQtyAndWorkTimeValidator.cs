@@ -23,7 +23,7 @@ namespace IxbeNo.MFG.SFC.App.ServicePlugIn.OptRpt.Validator
                 {
                     decimal qty = OptRptRows.Decimal(rows[i], "FinishQty"), time = OptRptRows.Decimal(rows[i], "WorkTime");
                     if (qty > 0 && time >= 0 || qty == 0 && time > 0) continue;
-                    validateContext.AddError(bill.DataEntity, new ValidationErrorInfo("FinishQty", Convert.ToString(bill.DataEntity["Id"]), bill.DataEntityIndex, i, "RptQtyAndWorkTime",
+                    validateContext.AddError(bill.DataEntity, new ValidationErrorInfo("FinishQty", Convert.ToString(bill.DataEntity.PkValue), bill.DataEntityIndex, i, "RptQtyAndWorkTime",
                         string.Format("第{0}行：汇报数量和工时不能小于0，也不能同时为0！", i + 1), "汇报数量和工时检查"));
                 }
             }

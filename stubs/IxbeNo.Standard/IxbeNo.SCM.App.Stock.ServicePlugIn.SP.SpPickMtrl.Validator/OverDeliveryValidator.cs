@@ -25,7 +25,7 @@ namespace IxbeNo.SCM.App.Stock.ServicePlugIn.SP.SpPickMtrl.Validator
                         if (!rows[i].DynamicObjectType.Properties.Contains("AppQty") || !rows[i].DynamicObjectType.Properties.Contains("ActualQty")) continue;
                         decimal app = Convert.ToDecimal(rows[i]["AppQty"] ?? 0m), actual = Convert.ToDecimal(rows[i]["ActualQty"] ?? 0m);
                         if (app <= 0 || actual <= app) continue;
-                        validateContext.AddError(bill.DataEntity, new ValidationErrorInfo("ActualQty", Convert.ToString(bill.DataEntity["Id"]), bill.DataEntityIndex, i, "OverDelivery",
+                        validateContext.AddError(bill.DataEntity, new ValidationErrorInfo("ActualQty", Convert.ToString(bill.DataEntity.PkValue), bill.DataEntityIndex, i, "OverDelivery",
                             string.Format("第{0}行：实发数量{1:0.##}超过申请数量{2:0.##}！", i + 1, actual, app), "超发检查"));
                     }
                 }

@@ -32,7 +32,7 @@ namespace IxbeNo.SCM.App.Stock.ServicePlugIn.SP.Validators
                     int used = DBUtils.ExecuteScalar(ctx, @"SELECT COUNT(1) FROM T_BD_MATERIAL M JOIN T_BD_MATERIAL A ON A.FMASTERID = M.FMASTERID
                         WHERE M.FMATERIALID = @m AND A.FUSEORGID = @org", 0, new SqlParam("@m", KDDbType.Int64, Convert.ToInt64(material)), new SqlParam("@org", KDDbType.Int64, Convert.ToInt64(prdOrg)));
                     if (used > 0) continue;
-                    validateContext.AddError(bill.DataEntity, new ValidationErrorInfo(ORM_MaterialId, Convert.ToString(bill.DataEntity["Id"]), bill.DataEntityIndex, i, "MtrlHasAllocatedToPrdOrg",
+                    validateContext.AddError(bill.DataEntity, new ValidationErrorInfo(ORM_MaterialId, Convert.ToString(bill.DataEntity.PkValue), bill.DataEntityIndex, i, "MtrlHasAllocatedToPrdOrg",
                         string.Format("第{0}行：物料未分配到生产组织！", i + 1), "分配至生产组织检查"));
                 }
             }

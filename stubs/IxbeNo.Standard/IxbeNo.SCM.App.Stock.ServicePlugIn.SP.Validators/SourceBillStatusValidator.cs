@@ -27,7 +27,7 @@ namespace IxbeNo.SCM.App.Stock.ServicePlugIn.SP.Validators
                     if (source == null || ValidatorRows.IsEmpty(number)) continue;
                     string sql = string.Format("SELECT COUNT(1) FROM {0} WHERE FBILLNO = @no AND FCANCELSTATUS = 'B'", source.BusinessInfo.Entrys[0].TableName);
                     if (DBUtils.ExecuteScalar(ctx, sql, 0, new SqlParam("@no", KDDbType.String, Convert.ToString(number))) == 0) continue;
-                    validateContext.AddError(bill.DataEntity, new ValidationErrorInfo("SrcBillNo", Convert.ToString(bill.DataEntity["Id"]), bill.DataEntityIndex, i, "SourceBillStatus",
+                    validateContext.AddError(bill.DataEntity, new ValidationErrorInfo("SrcBillNo", Convert.ToString(bill.DataEntity.PkValue), bill.DataEntityIndex, i, "SourceBillStatus",
                         string.Format("第{0}行：源单{1}已作废！", i + 1, number), "源单状态检查"));
                 }
             }

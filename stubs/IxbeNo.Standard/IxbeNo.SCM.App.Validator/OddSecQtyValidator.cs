@@ -29,7 +29,7 @@ namespace IxbeNo.SCM.App.Validator
                         if (ValidatorRows.IsEmpty(qty) || ValidatorRows.IsEmpty(ValidatorRows.Value(rows[i], validateContext.BusinessInfo, f.SecUnitFieldKey))) continue;
                         decimal hundredths = Convert.ToDecimal(qty) * 100;
                         if (hundredths == decimal.Truncate(hundredths)) continue;
-                        validateContext.AddError(bill.DataEntity, new ValidationErrorInfo(f.SecQtyFieldKey, Convert.ToString(bill.DataEntity["Id"]), bill.DataEntityIndex, i, "OddSecQty",
+                        validateContext.AddError(bill.DataEntity, new ValidationErrorInfo(f.SecQtyFieldKey, Convert.ToString(bill.DataEntity.PkValue), bill.DataEntityIndex, i, "OddSecQty",
                             string.Format("{0}第{1}行：辅助数量{2}不是0.01、0.1、0.5、1、2、5或10的整数倍！", EntryName, ValidatorRows.Value(rows[i], null, SeqPtyName) ?? i + 1, qty), "辅助数量检查"));
                     }
                 }

@@ -26,7 +26,7 @@ namespace IxbeNo.SCM.App.Validator
                     if (ValidatorRows.IsEmpty(stock) || !ValidatorRows.IsEmpty(ValidatorRows.Value(rows[i], validateContext.BusinessInfo, StockLocKey))) continue;
                     string open = DBUtils.ExecuteScalar(ctx, "SELECT FISOPENLOCATION FROM T_BD_STOCK WHERE FSTOCKID = @s", "0", new SqlParam("@s", KDDbType.Int64, Convert.ToInt64(stock)));
                     if (open != "1") continue;
-                    validateContext.AddError(bill.DataEntity, new ValidationErrorInfo(StockLocKey, Convert.ToString(bill.DataEntity["Id"]), bill.DataEntityIndex, i, "StockLocValue",
+                    validateContext.AddError(bill.DataEntity, new ValidationErrorInfo(StockLocKey, Convert.ToString(bill.DataEntity.PkValue), bill.DataEntityIndex, i, "StockLocValue",
                         string.Format("第{0}行：仓库启用了仓位管理，仓位不能为空！", i + 1), "仓位检查"));
                 }
             }

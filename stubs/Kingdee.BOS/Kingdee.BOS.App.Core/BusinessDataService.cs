@@ -3,6 +3,7 @@
 // bill type's id in the parameter form's description (its fields under their properties).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FormElement;
 using Kingdee.BOS.Orm.DataEntity;
@@ -32,9 +33,15 @@ namespace Kingdee.BOS.App.Core
         /// an empty object of the form when the type has none, else null.</summary>
         public DynamicObject LoadBillTypePara(Context ctx, string paraFormId, string billTypeId, bool loadDefault)
         {
-            var model = new Kingdee.BOS.Host.HostFormModel(ctx, Kingdee.BOS.ServiceHelper.MetaDataServiceHelper.Load(ctx, paraFormId).BusinessInfo);
-            if (!string.IsNullOrEmpty(billTypeId)) model.LoadBill(billTypeId);
-            return model.DataObject.PkValue != null && Convert.ToString(model.DataObject.PkValue) == billTypeId || loadDefault ? model.DataObject : null;
+            var info = Kingdee.BOS.ServiceHelper.MetaDataServiceHelper.Load(ctx, paraFormId).BusinessInfo;
+            var model = new Kingdee.BOS.Host.HostFormModel(ctx, info);
+            var head = info.Entrys[0];
+            if (string.IsNullOrEmpty(billTypeId)) return loadDefault ? model.DataObject : null;
+            DynamicObject row = Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(ctx, string.Format("SELECT * FROM {0} WHERE {1} = @id", head.TableName, head.EntryPkFieldName),
+                null, null, System.Data.CommandType.Text, new SqlParam("@id", KDDbType.String, billTypeId)).FirstOrDefault();
+            if (row == null) return loadDefault ? model.DataObject : null;
+            foreach (var f in head.Fields.Where(f => row.DynamicObjectType.Properties.Contains(f.FieldName))) model.Put(model.DataObject, f, f.PropertyName, row[f.FieldName] is DBNull ? null : row[f.FieldName]);
+            return model.DataObject;
         }
     }
 }

@@ -34,9 +34,10 @@ namespace Kingdee.BOS.Host
             return BusinessDataServiceHelper.LoadFromCache(ctx, pkArray, type);
         }
 
+        /// <summary>The record of the key, as Load gives it.</summary>
         public DynamicObject LoadSingle(Context ctx, object pk, DynamicObjectType type)
         {
-            return BusinessDataServiceHelper.LoadSingle(ctx, pk, type, null);
+            return Load(ctx, new[] { pk }, type).FirstOrDefault();
         }
     }
 }
