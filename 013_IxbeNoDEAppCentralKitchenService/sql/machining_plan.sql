@@ -1,9 +1,9 @@
 -- A goods request summary (DE_SCMH_ApplyGoodsSum) of organisation 1 whose row 11 asks workshop 21 to
 -- make 200 of material 3401 from 2024-03-01, for MachiningPlan2PRDMO's push into production orders
--- (PRD_MO); YHHZ0002's only row is already processed in full. The summary's rows are read through
+-- (PRD_MO). YHHZ0002's only row is already processed in full. The summary's rows are read through
 -- V_SCMH_APPLYGOOLSSUM_ENTRY (header and entry). Material 3401's BOMs in organisation 1: BOM3401-V2 (the
--- highest version, yield 95) has co-product 3402 (30 per 100 of 3401) and an expired one; its lead time is
--- 1 day plus 1 per 100, and workshop 21's calendar rests on the weekend; 3402 may be received 10% over or
+-- highest version, yield 95) has co-product 3402 (30 per 100 of 3401) and an expired one. 3401's lead time is
+-- 1 day plus 1 per 100, workshop 21's calendar rests on the weekend, and 3402 may be received 10% over or
 -- 5% short. Orders of bill type MOTYPE02 get no co-product rows.
 DROP VIEW IF EXISTS V_SCMH_APPLYGOOLSSUM_ENTRY, V_BD_MATERIALMASTER;
 DROP TABLE IF EXISTS T_ENG_BOMCOBY, T_BD_MATERIALPLAN, T_ENG_WORKCAL, T_ENG_WORKCALDATA, T_PRD_MOBILLTYPEPARA;

@@ -1,6 +1,6 @@
 -- Food material consumption bills (DE_SP_MATCUST) of stock organisation 31 for their save (MatCustSave
 -- with the supply chain's validators): XHD0001 takes 3 of the 4 asked for of material 3301 (allocated to
--- its production organisation 32 as 3311) from stock 1031, its source POS0008 open; XHD0002 takes 5 of
+-- its production organisation 32 as 3311) from stock 1031, its source POS0008 open. XHD0002 takes 5 of
 -- 4 of material 3302 (not allocated to 32) from stock 1032, which keeps locations, names none, comes from
 -- the cancelled POS0009 and is dated on organisation 31's stock closing day, 2024-02-29.
 DROP TABLE IF EXISTS T_SP_MATCUST, T_SP_MATCUSTDATA;

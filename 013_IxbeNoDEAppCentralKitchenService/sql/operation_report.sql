@@ -1,5 +1,5 @@
 -- Operation reports (SFC_OPTRPT) for their save (OperationReportSave with the manufacturing module's
--- validators): GXHB0001 reports 10 finished; GXHB0002 is audited already; GXHB0003's first row reports
+-- validators): GXHB0001 reports 10 finished. GXHB0002 is audited already. GXHB0003's first row reports
 -- nothing and its second reworks 3 of 2 finished.
 DROP TABLE IF EXISTS T_SFC_OPTRPT, T_SFC_OPTRPTENTRY;
 CREATE TABLE T_SFC_OPTRPT (FID BIGINT NOT NULL PRIMARY KEY, FBILLNO VARCHAR(30), FDOCUMENTSTATUS CHAR(1));

@@ -1,9 +1,9 @@
 -- Procedure direct sends (JALMEREN_ProcedureSendOut) for their audit (ProceSendAudit), which makes a
 -- production receipt (PRD_INSTOCK), a direct transfer (STK_TransferDirect) and a production pick
 -- (PRD_PickMtrl) of each: GXZS0001 sends 4 kg of product 3001 from workshop 21 (process 71) to workshop
--- 22 (process 72) for production order MO0001's row 501 and its material list PPBOM0001's row 601;
+-- 22 (process 72) for production order MO0001's row 501 and its material list PPBOM0001's row 601.
 -- GXZS0002 comes from workshop 23, which has no department stock. The workshops' department stocks
--- (organisation 1) and their default stock statuses; the bills made are keyed from the host's sequences.
+-- (organisation 1) and their default stock statuses. The bills made are keyed from the host's sequences.
 DROP TABLE IF EXISTS T_CK_PROCESENDOUT, T_CK_PROCESENDOUTENTRY, T_PRD_INSTOCK, T_PRD_INSTOCKENTRY, T_STK_TRANSFERDIRECT,
   T_STK_TRANSFERDIRECTENTRY, T_PRD_PICKMTRL, T_PRD_PICKMTRLDATA;
 CREATE TABLE T_CK_PROCESENDOUT (FID BIGINT NOT NULL PRIMARY KEY, FBILLNO VARCHAR(30), FDOCUMENTSTATUS CHAR(1), FOUTDEPT BIGINT,

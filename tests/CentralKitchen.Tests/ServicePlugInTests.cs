@@ -99,5 +99,73 @@ namespace CentralKitchen.Tests
             Assert.Equal("物料明细中的【M3002】在父项物料【薯条】的物料清单中不存在，不允许保存！", Assert.Single(bad.ValidationErrors).Message);
             Assert.True(good.IsSuccess);
         }
+
+        [Fact]
+        public void MachiningPlanPushGivesTheOrderItsHighestBomItsCoProductAndTheCalendarsFinishDate()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "machining_plan.sql");
+            var map = new System.Collections.Generic.Dictionary<string, string> { { "PrdOrgId", "FPRDORGID" }, { "FTreeEntity.MaterialId", "FMATERIALID" },
+                { "FTreeEntity.BaseUnitQty", "FPRODBASEQTY" }, { "FTreeEntity.UnitId", "FUNITID" }, { "FTreeEntity.BaseUnitId", "FUNITID" },
+                { "FTreeEntity.WorkShopID", "FWORKSHOPID" }, { "FTreeEntity.PlanStartDate", "FDELIVERYDATE" } };
+
+            var result = host.Push("DE_SCMH_ApplyGoodsSum", "PRD_MO", new[] { Asm + ".MachiningPlan2PRDMO, " + Asm },
+                new[] { new ListSelectedRow("1", "11", 0, "DE_SCMH_ApplyGoodsSum") }, map);
+
+            var rows = (DynamicObjectCollection)Assert.Single(result.TargetDataEntities).DataEntity["TreeEntity"];
+            Assert.Equal(new object[] { 3401L, 3402L }, rows.Select(r => r["MaterialId_Id"]).ToArray());
+            Assert.Equal(4402L, rows[0]["BomId_Id"]);
+            // 30 of the co-product per 100 of 200 made, received up to 10% over and 5% short.
+            Assert.Equal(new[] { 60m, 66m, 57m }, new[] { "BaseUnitQty", "BaseStockInLimitH", "BaseStockInLimitL" }.Select(p => Convert.ToDecimal(rows[1][p])).ToArray());
+            // Lead time 3 working days from Friday 2024-03-01 over the workshop's weekend.
+            Assert.All(rows, r => Assert.Equal(new DateTime(2024, 3, 6), r["PlanFinishDate"]));
+        }
+
+        [Fact]
+        public void OperationReportSaveRefusesAnAuditedReportAndRowsReportingNothingOrReworkingMoreThanFinished()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "operation_report.sql");
+
+            IOperationResult result = host.RunOperation("SFC_OPTRPT", "Save", new[] { Asm + ".ProcWorkShop.OperationReportSave, " + Asm },
+                new[] { 1, 2, 3 }.Select(pk => host.LoadDataEntity("SFC_OPTRPT", pk)).ToArray());
+
+            Assert.False(result.IsSuccess);
+            Assert.Equal(new[] { "1 工序汇报GXHB0002已提交或审核，不能保存！", "2 第1行：汇报数量和工时不能小于0，也不能同时为0！", "2 第2行：返工数量3不能大于完工数量2！" },
+                result.ValidationErrors.Select(e => e.DataEntityIndex + " " + e.Message).ToArray());
+        }
+
+        [Fact]
+        public void MatCustSaveChecksTheSupplyChainRulesAndSetsTheOrganisationsNonStockFlag()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "mat_cust_save.sql");
+            string[] save = { Asm + ".MatCustSave, " + Asm };
+            DynamicObject good = host.LoadDataEntity("DE_SP_MATCUST", 1);
+
+            Assert.True(host.RunOperation("DE_SP_MATCUST", "Save", save, new[] { good }).IsSuccess);
+            Assert.False((bool)good["NonStock"]);
+            IOperationResult bad = host.RunOperation("DE_SP_MATCUST", "Save", save, new[] { host.LoadDataEntity("DE_SP_MATCUST", 2) });
+            Assert.Equal(new[] { "第1行：物料未分配到生产组织！", "第1行：源单POS0009已作废！", "第1行：实发数量5超过申请数量4！",
+                "第1行：仓库启用了仓位管理，仓位不能为空！", "单据日期2024-02-29不能早于或等于库存组织的关账日期2024-02-29！" }, bad.ValidationErrors.Select(e => e.Message).ToArray());
+        }
+
+        [Fact]
+        public void ProcedureSendAuditMakesTheReceiptTransferAndPickOfTheWorkshopsStocks()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "procedure_send_out.sql");
+            string[] audit = { Asm + ".ProcWorkShop.ProceSendAudit, " + Asm };
+
+            Assert.True(host.RunOperation("JALMEREN_ProcedureSendOut", "Audit", audit, new[] { host.LoadDataEntity("JALMEREN_ProcedureSendOut", 1) }).IsSuccess);
+            // GXZS0002's out workshop has no stock: nothing more is made.
+            Assert.False(host.RunOperation("JALMEREN_ProcedureSendOut", "Audit", audit, new[] { host.LoadDataEntity("JALMEREN_ProcedureSendOut", 2) }).IsSuccess);
+
+            string rows = string.Join(" | ", DBUtils.ExecuteDynamicObject(host.Context, @"SELECT CONCAT_WS(',', H.FDOCUMENTSTATUS, H.FBILLTYPE, E.FSTOCKID, E.FSTOCKSTATUSID, ROUND(E.FREALQTY)) R
+                FROM T_PRD_INSTOCK H JOIN T_PRD_INSTOCKENTRY E ON E.FID = H.FID UNION ALL SELECT CONCAT_WS(',', H.FDOCUMENTSTATUS, H.FBILLTYPEID, E.FSRCSTOCKID, E.FDESTSTOCKID, ROUND(E.FQTY))
+                FROM T_STK_TRANSFERDIRECT H JOIN T_STK_TRANSFERDIRECTENTRY E ON E.FID = H.FID UNION ALL SELECT CONCAT_WS(',', H.FDOCUMENTSTATUS, E.FSTOCKID, E.FWORKSHOPID, E.FMOENTRYID, E.FPPBOMENTRYID, ROUND(E.FACTUALQTY))
+                FROM T_PRD_PICKMTRL H JOIN T_PRD_PICKMTRLDATA E ON E.FID = H.FID").Select(r => (string)r["R"]));
+            Assert.Equal("C,de29f16214744c21b374044d629595f2,1021,10000,4 | C,ce8f49055c5c4782b65463a3f863bb4a,1021,1022,4 | C,1022,22,501,601,4", rows);
+        }
     }
 }

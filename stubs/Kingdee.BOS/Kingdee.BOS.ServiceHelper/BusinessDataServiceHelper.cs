@@ -176,10 +176,11 @@ namespace Kingdee.BOS.ServiceHelper
             return SetStatus(ctx, info, pkArray, "D");
         }
 
-        /// <summary>A bill of a form described with entries is saved whole (the save service's SaveBill), another's header row.</summary>
+        /// <summary>A bill holding rows of entries its form describes is saved whole (the save service's SaveBill), another as its header row.</summary>
         private static IOperationResult Write(Context ctx, BusinessInfo info, DynamicObject dataObject, OperateOption option)
         {
-            if (Kingdee.BOS.App.Core.SaveService.HasEntries(info)) Kingdee.BOS.App.Core.SaveService.SaveBill(ctx, info, dataObject);
+            var model = new Kingdee.BOS.Host.HostFormModel(ctx, info) { DataObject = dataObject };
+            if (info.Entrys.Skip(1).OfType<EntryEntity>().Any(e => !string.IsNullOrEmpty(e.TableName) && model.GetEntityDataObject(e).Count > 0)) Kingdee.BOS.App.Core.SaveService.SaveBill(ctx, info, dataObject);
             else Save(ctx, new[] { dataObject }, option);
             var result = new OperationResult { IsShowMessage = true, SuccessDataEnity = new[] { dataObject } };
             result.OperateResult.Add(new OperateResult { PKValue = dataObject.PkValue, SuccessStatus = true, Name = info.GetForm().Id });
