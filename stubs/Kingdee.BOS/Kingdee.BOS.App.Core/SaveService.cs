@@ -45,13 +45,13 @@ namespace Kingdee.BOS.App.Core
         }
 
         /// <summary>A bill of a form described with entries: its header row and its entries' rows written
-        /// (inserted, or their described columns updated; a new bill and new rows get keys from the host's sequences), the
+        /// (inserted, or their described columns updated; new rows get keys from the host's sequences), the
         /// entries' rows the bill no longer holds deleted; each described field's property into its column,
         /// a base data field's id.</summary>
         public static void SaveBill(Context ctx, BusinessInfo info, DynamicObject bill)
         {
             Entity head = info.Entrys[0];
-            if (Convert.ToString(bill[head.EntryPkFieldName] ?? 0) == "0") bill[head.EntryPkFieldName] = new SequenceReader(ctx).GetSequence<long>(head.TableName, 1).First();
+            if (Convert.ToInt64(bill[head.EntryPkFieldName] ?? 0L) == 0) bill[head.EntryPkFieldName] = new SequenceReader(ctx).GetSequence<long>(head.TableName, 1).First();
             object pk = bill[head.EntryPkFieldName];
             var model = new HostFormModel(ctx, info) { DataObject = bill };
             foreach (Entity e in info.Entrys.Where(e => e == head || e is EntryEntity && !string.IsNullOrEmpty(e.TableName)))
