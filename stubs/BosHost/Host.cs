@@ -50,9 +50,15 @@ namespace BosHost
         {
             Context = ctx;
             SetResolver();
+            // The plug-ins run in the culture of the context's locale, as on the platform (a copy: a culture
+            // that has formatted holds its calendar, which the context's WCF contract cannot carry).
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(ctx.UserLocale.LCID);
         }
 
         public Context Context { get; private set; }
+
+        /// <summary>What forms shown by the opened forms return to their callbacks, by form id.</summary>
+        public Dictionary<string, object> Replies { get; } = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>The session context from the host settings (appSettings DBId, UserId, UserName, OrgId, OrgName).</summary>
         public static Context ContextFromSettings()
@@ -147,7 +153,7 @@ namespace BosHost
                 foreach (var kv in customParameters) param.SetCustomParameter(kv.Key, kv.Value);
             }
             HostFormModel model = isList ? new ListModel(Context, meta.BusinessInfo) : new HostFormModel(Context, meta.BusinessInfo);
-            var view = new HostFormView(Context, meta, param, model) { ParentFormView = parent };
+            var view = new HostFormView(Context, meta, param, model) { ParentFormView = parent, Replies = Replies };
             foreach (var p in plugIns) view.AddPlugIn(p);
 
             var pre = new PreOpenFormEventArgs(Context, param) { ParentView = parent };
@@ -158,12 +164,19 @@ namespace BosHost
                 view.Records.Add("open cancelled: " + pre.CancelMessage);
                 return view;
             }
+            // A plug-in may give the form business info and a layout of its own (a copy it changes).
+            var setInfo = new SetBusinessInfoArgs(meta);
+            foreach (var p in plugIns) p.OnSetBusinessInfo(setInfo);
+            if (setInfo.BusinessInfo != null) view.BusinessInfo = setInfo.BusinessInfo;
+            var setLayout = new SetLayoutInfoArgs(meta);
+            foreach (var p in plugIns) p.OnSetLayoutInfo(setLayout);
+            if (setLayout.LayoutInfo != null) view.LayoutInfo = setLayout.LayoutInfo;
             foreach (var p in plugIns) p.OnInitialize(new InitializeEventArgs(param, Context));
             if (isBill)
             {
                 foreach (var p in plugIns.OfType<AbstractBillPlugIn>()) p.OnBillInitialize(new BillInitializeEventArgs());
             }
-            if (pkValue != null && meta.BusinessInfo.Entrys.Count > 0)
+            if (pkValue != null && view.BusinessInfo.Entrys.Count > 0)
             {
                 var load = new LoadDataEventArgs(pkValue);
                 foreach (var p in plugIns.OfType<AbstractBillPlugIn>()) p.LoadData(load);
@@ -177,7 +190,7 @@ namespace BosHost
                 if (create.BizDataObject != null) model.DataObject = create.BizDataObject;
                 foreach (var row in entryRows ?? new KeyValuePair<string, string>[0])
                 {
-                    Entity entity = meta.BusinessInfo.GetEntity(row.Key);
+                    Entity entity = view.BusinessInfo.GetEntity(row.Key);
                     model.CreateNewEntryRow(row.Key);
                     DynamicObject entry = model.GetEntityDataObject(entity, model.GetEntryRowCount(row.Key) - 1);
                     foreach (string pair in row.Value.Split(';').Where(x => x.Contains("=")))
@@ -236,12 +249,12 @@ namespace BosHost
             return !e.Cancel;
         }
 
-        /// <summary>The user types a number into a base data field: BeforeSetItemValueByNumber (which may
-        /// cancel or add a filter); then the base data of that number (and filter) is looked up in the
+        /// <summary>The user types a number into a base data field: BeforeSetItemValueByNumber (with the field;
+        /// it may cancel or add a filter); then the base data of that number (and filter) is looked up in the
         /// field's lookup table and set by its id.</summary>
         public bool EnterNumber(HostFormView view, string key, string number, int row = -1)
         {
-            var e = new BeforeSetItemValueByNumberArgs(key, number, row);
+            var e = new BeforeSetItemValueByNumberArgs(key, number, row) { BaseDataField = view.BusinessInfo.GetField(key) as BaseDataField };
             foreach (var p in view.PlugIns) p.BeforeSetItemValueByNumber(e);
             if (e.Cancel)
             {
@@ -249,7 +262,7 @@ namespace BosHost
                 return false;
             }
             view.Records.Add(string.Format("number {0} for {1} filter: {2}", number, key, e.Filter));
-            var look = (view.BusinessInfo.GetField(key) as BaseDataField)?.LookUpObject;
+            var look = e.BaseDataField?.LookUpObject;
             if (look == null || string.IsNullOrEmpty(look.TableName)) return true;
             string sql = string.Format("SELECT {0} FROM {1} WHERE {2} = @number{3}", look.PkFieldName, look.TableName, look.NumberFieldName, string.IsNullOrWhiteSpace(e.Filter) ? string.Empty : " AND (" + e.Filter + ")");
             object id = DBUtils.ExecuteScalar<object>(Context, sql, null, new SqlParam("@number", KDDbType.String, number));
@@ -455,7 +468,8 @@ namespace BosHost
         /// and OnParseFilter (conditions added to it), OnBeforeGetSourceData, the source bills read with both conditions,
         /// OnGetSourceData (the rows read), OnBeforeGroupBy (the source property grouping bills, by default
         /// the key), OnBeforeFieldMapping, one target bill a group with the mapped values (target property = source property of
-        /// the group's first bill, held as the target field holds it; OnFieldMapping on each described target field when asked for), OnAfterFieldMapping, OnAfterCreateLink, AfterConvert. The result holds the target bills.</summary>
+        /// the group's first bill, or of its first entry row, held as the target field holds it; OnFieldMapping on each described target field when asked for), OnAfterFieldMapping,
+        /// OnGetConvertBusinessService (the rule's business services), the push business services they name run on the target bills, OnAfterCreateLink, AfterConvert. The result holds the target bills.</summary>
         public ConvertOperationResult Push(string sourceFormId, string targetFormId, IEnumerable<string> plugInTypes, IEnumerable<ListSelectedRow> selectedRows, IDictionary<string, string> fieldMap = null)
         {
             FormMetadata source = FormMetadataStore.Find(sourceFormId), target = FormMetadataStore.Find(targetFormId);
@@ -471,7 +485,9 @@ namespace BosHost
             ListSelectedRow[] rows = selectedRows.ToArray();
             var pks = rows.Select(r => r.PrimaryKeyValue).Distinct().ToArray();
             string inSql = string.Format(" {0} IN ({1})", head.EntryPkFieldName, string.Join(",", pks.Select(pk => "'" + pk.Replace("'", "''") + "'")));
-            var init = new InitVariableEventArgs { Rule = new Kingdee.BOS.Core.Metadata.ConvertElement.ConvertRuleElement(), SourceBusinessInfo = source.BusinessInfo, TargetBusinessInfo = target.BusinessInfo };
+            var rule = FormMetadataStore.ConvertRulesOf(sourceFormId).Where(r => string.Equals(r.TargetFormId, targetFormId, StringComparison.OrdinalIgnoreCase)).OrderBy(r => !r.IsDefault).FirstOrDefault()
+                ?? new Kingdee.BOS.Core.Metadata.ConvertElement.ConvertRuleElement();
+            var init = new InitVariableEventArgs { Rule = rule, SourceBusinessInfo = source.BusinessInfo, TargetBusinessInfo = target.BusinessInfo };
             foreach (var p in plugIns) p.OnInitVariable(init);
             var inSelected = new InSelectedRowEventArgs(rows, head.EntryPkFieldName, inSql);
             foreach (var p in plugIns) p.OnInSelectedRow(inSelected);
@@ -500,7 +516,7 @@ namespace BosHost
                 var bill = model.DataObject;
                 foreach (var map in (fieldMap ?? new Dictionary<string, string>()).Where(m => !m.Key.Contains('.')))
                 {
-                    var mapping = new FieldMappingEventArgs { MapValue = group.First()[map.Value],
+                    var mapping = new FieldMappingEventArgs { MapValue = HeadValue(source, group.First(), map.Value, rows),
                         TargetField = target.BusinessInfo.Entrys[0].Fields.FirstOrDefault(f => string.Equals(f.PropertyName, map.Key, StringComparison.OrdinalIgnoreCase)) };
                     if (beforeMapping.FireFieldMappingEvent && mapping.TargetField != null) foreach (var p in plugIns) p.OnFieldMapping(mapping);
                     // A described target field holds the value as it holds it (a base data field: its object and id).
@@ -511,9 +527,36 @@ namespace BosHost
                 set.AddExtendedDataEntities(targetHead, new[] { new ExtendedDataEntity(bill, index++, 0) });
             }
             foreach (var p in plugIns) p.OnAfterFieldMapping(new AfterFieldMappingEventArgs(set) { TargetBusinessInfo = target.BusinessInfo });
+            var services = new ConvertBusinessServiceEventArgs();
+            services.FormBusinessServices.AddRange(rule.BusinessServices);
+            foreach (var p in plugIns) p.OnGetConvertBusinessService(services);
+            foreach (var named in services.FormBusinessServices.Where(b => !string.IsNullOrEmpty(b.PushClassName)))
+            {
+                var service = (AbstractPushBusinessService)Create(named.PushClassName);
+                service.Context = Context;
+                service.DoActionBatch(new PushBusinessServiceArgs { DataEntitySet = set });
+            }
             foreach (var p in plugIns) p.OnAfterCreateLink(new CreateLinkEventArgs(Context, source.BusinessInfo, target.BusinessInfo, set));
             foreach (var p in plugIns) p.AfterConvert(new AfterConvertEventArgs(Context, source.BusinessInfo, target.BusinessInfo, set, null));
             return new ConvertOperationResult { TargetDataEntities = set.FindByEntityKey(targetHead) };
+        }
+
+        /// <summary>A header value from the source bill: its column, else (the platform's source rows join header and
+        /// entry) the column of its first entry row (of the chosen entry keys, if given).</summary>
+        private object HeadValue(FormMetadata source, DynamicObject bill, string column, ListSelectedRow[] chosen)
+        {
+            if (bill.DynamicObjectType.Properties.Contains(column)) return bill[column];
+            var row = SourceEntryRows(source, new[] { bill }, chosen).FirstOrDefault();
+            return row == null ? null : row[column];
+        }
+
+        /// <summary>The rows of the source's entry of the bills (those chosen when the rows name entries).</summary>
+        private IEnumerable<DynamicObject> SourceEntryRows(FormMetadata source, IEnumerable<DynamicObject> bills, ListSelectedRow[] chosen)
+        {
+            Entity head = source.BusinessInfo.Entrys[0], sourceEntry = source.BusinessInfo.Entrys.OfType<EntryEntity>().FirstOrDefault();
+            var entryKeys = chosen.Where(r => !string.IsNullOrEmpty(r.EntryPrimaryKeyValue)).Select(r => r.EntryPrimaryKeyValue).ToList();
+            return bills.SelectMany(b => DBUtils.ExecuteDynamicObject(Context, string.Format("SELECT * FROM {0} WHERE {1} = @pk ORDER BY {2}", sourceEntry.TableName, head.EntryPkFieldName, sourceEntry.EntryPkFieldName),
+                null, null, CommandType.Text, new SqlParam("@pk", KDDbType.Int64, Convert.ToInt64(b[head.EntryPkFieldName])))).Where(r => entryKeys.Count == 0 || entryKeys.Contains(Convert.ToString(r[sourceEntry.EntryPkFieldName])));
         }
 
         /// <summary>The mapped entities below the target's header (map keys ENTITYKEY.PROPERTY, values source
@@ -521,14 +564,11 @@ namespace BosHost
         /// source's entry (table rows of the group's bills, those chosen when the rows name entries).</summary>
         private void MapBelowHead(HostFormModel model, FormMetadata source, FormMetadata target, IEnumerable<DynamicObject> group, ListSelectedRow[] chosen, IDictionary<string, string> fieldMap, ExtendedDataEntitySet set, int index)
         {
-            Entity head = source.BusinessInfo.Entrys[0], sourceEntry = source.BusinessInfo.Entrys.OfType<EntryEntity>().FirstOrDefault();
-            var entryKeys = chosen.Where(r => !string.IsNullOrEmpty(r.EntryPrimaryKeyValue)).Select(r => r.EntryPrimaryKeyValue).ToList();
             foreach (var maps in (fieldMap ?? new Dictionary<string, string>()).Where(m => m.Key.Contains('.')).GroupBy(m => m.Key.Substring(0, m.Key.IndexOf('.'))))
             {
                 Entity entity = target.BusinessInfo.Entrys.First(x => string.Equals(x.Key, maps.Key, StringComparison.OrdinalIgnoreCase));
                 var targetRows = model.DataObject.DynamicObjectType.Properties.Select(p => model.DataObject[p.Name]).OfType<DynamicObjectCollection>().First(c => c.DynamicCollectionItemPropertyType == entity.DynamicObjectType);
-                var sourceRows = !(entity is EntryEntity) ? group.Take(1) : group.SelectMany(b => DBUtils.ExecuteDynamicObject(Context, string.Format("SELECT * FROM {0} WHERE {1} = @pk ORDER BY {2}", sourceEntry.TableName, head.EntryPkFieldName, sourceEntry.EntryPkFieldName),
-                    null, null, CommandType.Text, new SqlParam("@pk", KDDbType.Int64, Convert.ToInt64(b[head.EntryPkFieldName])))).Where(r => entryKeys.Count == 0 || entryKeys.Contains(Convert.ToString(r[sourceEntry.EntryPkFieldName])));
+                var sourceRows = !(entity is EntryEntity) ? group.Take(1) : SourceEntryRows(source, group, chosen);
                 foreach (DynamicObject s in sourceRows)
                 {
                     var row = new DynamicObject(entity.DynamicObjectType);
@@ -553,8 +593,9 @@ namespace BosHost
         /// BuilderReportSqlAndTempTable fills the work table the service names (GetTableName), then
         /// GetReportTitles (the title lines, which may read what the build set; asked for even when the
         /// build failed, whose error then stands before theirs), then GetList reads the rows; the work
-        /// table is dropped afterwards.</summary>
-        public DataTable BuildReport(string serviceType, IRptParams filter, Action<ReportHeader, ReportTitles> laidOut = null)
+        /// table is dropped afterwards. A paged report (page given) gives its page list first (GetList),
+        /// then that page is built and its rows read (SysReportBaseService.BuildPage).</summary>
+        public DataTable BuildReport(string serviceType, IRptParams filter, Action<ReportHeader, ReportTitles> laidOut = null, int? page = null)
         {
             var service = (SysReportBaseService)Create(serviceType);
             service.Context = Context;
@@ -564,9 +605,15 @@ namespace BosHost
             {
                 ReportHeader headers = service.GetReportHeaders(filter);
                 bool built = false;
+                DataTable rows = null;
                 try
                 {
-                    service.BuilderReportSqlAndTempTable(filter, table);
+                    if (page == null) service.BuilderReportSqlAndTempTable(filter, table);
+                    else
+                    {
+                        filter.CurrentPosition = page.Value;
+                        rows = service.BuildPage(filter, service.GetList(filter));
+                    }
                     built = true;
                 }
                 finally
@@ -581,7 +628,7 @@ namespace BosHost
                     }
                     if (laidOut != null) laidOut(headers, titles);
                 }
-                return service.GetList(filter);
+                return rows ?? service.GetList(filter);
             }
             finally
             {
@@ -627,6 +674,8 @@ namespace BosHost
             if (meta == null) model.DataObject = new DynamicObject(new DynamicObjectType("Filter"));
             foreach (var kv in values) model.SetValue(kv.Key, kv.Value);
             filter.FilterParameter.CustomFilter = model.DataObject;
+            // The report form's open parameters, which the host always hands a report.
+            filter.CustomParams["OpenParameter"] = new Dictionary<string, object>();
             return filter;
         }
 

@@ -3,6 +3,7 @@
 //
 //   BosHost open      --form FORMID --plugin "Ns.Class, Asm" [--plugin ...] [--status ADDNEW|EDIT|VIEW]
 //                     [--pk VALUE] [--param KEY=VALUE] [--entry ENTRYKEY:PROPERTY=VALUE;...] [--parent FORMID]
+//                     [--reply FILTERFORMID --filter KEY=VALUE ...] (the filter that filter form returns when shown)
 //                     then, in order: [--set KEY=VALUE[@ROW]] [--f7 KEY[=ID][@ROW]] [--number KEY=NUMBER[@ROW]]
 //                     [--filterf7 KEY] [--button KEY] [--baritem KEY] [--entrybaritem KEY] [--toolbaritem KEY] [--treenode KEY=NODEID]
 //                     [--newrow ENTRY] [--deleterow ENTRY@ROW] [--rowclick ENTRY@ROW] [--rowdblclick ENTRY@ROW] [--cellclick KEY@ROW]
@@ -10,7 +11,7 @@
 //   BosHost operation --form FORMID --op OPERATION --service "Ns.Class, Asm" [--validator "Ns.Class, Asm"]
 //                     [--pk VALUE ...] [--row "KEY=VALUE;KEY=VALUE" ...]
 //   BosHost report    --service "Ns.Class, Asm" [--form FILTERFORMID] [--filter KEY=VALUE[,VALUE...] ...]
-//                     [--filterstring "ADVANCED FILTER"] [--plugin "Ns.Class, Asm" ...] [--reportform FORMID]
+//                     [--filterstring "ADVANCED FILTER"] [--plugin "Ns.Class, Asm" ...] [--reportform FORMID] [--page N]
 //   BosHost push      --source FORMID --target FORMID --plugin "Ns.Class, Asm" [--plugin ...] --row PK[:ENTRYPK] [--row ...]
 //                     [--map TARGETPROPERTY=SOURCEPROPERTY ...] [--map ENTITYKEY.TARGETPROPERTY=SOURCECOLUMN ...]
 //   BosHost install   --installer "Ns.Class, Asm"
@@ -102,6 +103,8 @@ namespace BosHost
             var custom = All(options, "param").Select(Pair).ToDictionary(p => p.Key, p => (object)p.Value);
             var rows = All(options, "entry").Select(e => new KeyValuePair<string, string>(e.Substring(0, e.IndexOf(':')), e.Substring(e.IndexOf(':') + 1))).ToList();
             string parentId = One(options, "parent");
+            string reply = One(options, "reply");
+            if (reply != null) host.Replies[reply] = host.ReportFilter(reply, All(options, "filter").Select(Pair)).FilterParameter;
             HostFormView parent = parentId == null ? null : host.OpenForm(parentId, new string[0]);
             HostFormView view = host.OpenForm(formId, All(options, "plugin").ToList(), status, One(options, "pk"), custom, rows, parent);
             Console.WriteLine("form {0} opened, status {1}{2}", formId, view.OpenParameter.Status, view.OpenCancelled ? " (cancelled)" : string.Empty);
@@ -190,7 +193,7 @@ namespace BosHost
                 entities.Add(o);
             }
             IOperationResult result = host.RunOperation(formId, One(options, "op"), All(options, "service").ToList(), entities.ToArray(), All(options, "validator").ToList());
-            Console.WriteLine("operation {0} on {1} entities: {2}", One(options, "op"), entities.Count, result.IsSuccess ? "done" : "refused");
+            Console.WriteLine("operation {0} on {1} entities: {2}", One(options, "op"), entities.Count, result.IsSuccess ? "done" : result.SuccessDataEnity == null ? "refused" : result.SuccessDataEnity.Length + " done, the rest refused");
             foreach (var e in result.ValidationErrors) Console.WriteLine("  error: [{0}] {1}", e.DataEntityIndex, e.Message);
             foreach (var r in result.OperateResult) Console.WriteLine("  result: {0} {1}", r.SuccessStatus ? "ok" : "failed", r.Message);
         }
@@ -234,13 +237,14 @@ namespace BosHost
             DataTable rows;
             try
             {
+                string page = One(options, "page");
                 rows = host.BuildReport(One(options, "service"), filter, (headers, titles) =>
                 {
                     shownHeaders = headers;
                     shownTitles = titles;
                     foreach (ListHeader h in headers.Childs.SelectMany(c => c.Key == null ? c.Childs : new List<ListHeader> { c })) Console.WriteLine("column: {0} {1}", h.Key, h.Caption);
                     foreach (ReportTitle t in titles ?? new ReportTitles()) Console.WriteLine("title: {0} = {1}", t.TitleKey, t.TitleValue);
-                });
+                }, page == null ? (int?)null : int.Parse(page));
                 if (view != null) host.BindReport(view, shownHeaders, shownTitles, rows);
             }
             finally

@@ -9,7 +9,7 @@ namespace BosHost.Tests
     /// <summary>
     /// 009's operation plug-ins through BosHost's Host: the unaudit voucher control with its validator on
     /// POS sales bills (t_bas_Voucher), and the POS password reset (014's POSPasswordPolicyService); its BOM
-    /// default on a push of production orders.
+    /// and organisation defaults on a push of production orders.
     /// </summary>
     public class AppServicePlugInTests
     {
@@ -29,18 +29,7 @@ namespace BosHost.Tests
         }
 
         [Fact]
-        public void UnAuditDeletesTheBusinessVoucherOfABillWhoseVoucherStayedOutOfTheLedger()
-        {
-            Host host = Prepared("unaudit_voucher.sql");
-
-            IOperationResult result = host.RunOperation("DE_POSSalesBill", "UnAudit", new[] { UnAuditPlugIn }, new[] { host.LoadDataEntity("DE_POSSalesBill", 100001) });
-
-            Assert.True(result.IsSuccess);
-            Assert.Equal(new long[] { 100002 }, VoucherBills(host));
-        }
-
-        [Fact]
-        public void ValidatorRefusesABillWhoseVoucherWentToTheLedgerAndNothingIsDeleted()
+        public void ValidatorRefusesABillWhoseVoucherWentToTheLedgerAndTheOthersBusinessVoucherIsDeleted()
         {
             Host host = Prepared("unaudit_voucher.sql");
 
@@ -51,7 +40,7 @@ namespace BosHost.Tests
             var error = Assert.Single(result.ValidationErrors);
             Assert.Equal(1, error.DataEntityIndex);
             Assert.Equal("单据“POS0002”已生成凭证，不允许反审核！", error.Message);
-            Assert.Equal(new long[] { 100001, 100002 }, VoucherBills(host));
+            Assert.Equal(new long[] { 100002 }, VoucherBills(host));
         }
 
         [Fact]
@@ -76,6 +65,18 @@ namespace BosHost.Tests
                 new System.Collections.Generic.Dictionary<string, string> { { "PrdOrgId", "FPRDORGID" }, { "MaterialId", "FMATERIALID" }, { "BomId", "FBOMID" } });
 
             Assert.Equal(new long[] { 400002, 400001 }, result.TargetDataEntities.Select(b => System.Convert.ToInt64(b.DataEntity["BomId"])).ToArray());
+        }
+
+        [Fact]
+        public void PushFillsTheSupplyOrganisationFromTheDefaultBusinessRelationWhereTheShopLacksItsFunction()
+        {
+            Host host = Prepared("org_default.sql");
+
+            var result = host.Push("PRD_MO", "PRD_PPBOM", new[] { "IxbeNo.DE.App.ServicePlugIn.ConvertOrgDefaultService, IxbeNo.DE.App" },
+                new[] { new Kingdee.BOS.Core.List.ListSelectedRow("700001", null, 0, "PRD_MO"), new Kingdee.BOS.Core.List.ListSelectedRow("700002", null, 1, "PRD_MO") },
+                new System.Collections.Generic.Dictionary<string, string> { { "PrdOrgId", "FPRDORGID" } });
+
+            Assert.Equal(new long[] { 703, 704 }, result.TargetDataEntities.Select(b => System.Convert.ToInt64(b.DataEntity["SupplyOrgId_Id"])).ToArray());
         }
 
         [Fact]

@@ -56,9 +56,18 @@ namespace Kingdee.BOS.Host
         public HostFormModel HostModel { get; private set; }
         public IDynamicFormModel Model { get { return HostModel; } }
         public DynamicFormOpenParameter OpenParameter { get; private set; }
-        public BusinessInfo BusinessInfo { get { return Metadata.BusinessInfo; } }
-        public BusinessInfo BillBusinessInfo { get { return Metadata.BusinessInfo; } }
-        public LayoutInfo LayoutInfo { get { return Metadata.LayoutInfo; } }
+        private BusinessInfo businessInfo;
+        private LayoutInfo layoutInfo;
+
+        /// <summary>The form's business info and layout: its metadata's, unless a plug-in set its own
+        /// (OnSetBusinessInfo, OnSetLayoutInfo); the model takes the business info set.</summary>
+        public BusinessInfo BusinessInfo
+        {
+            get { return businessInfo ?? Metadata.BusinessInfo; }
+            set { businessInfo = value; HostModel.BusinessInfo = value; }
+        }
+        public BusinessInfo BillBusinessInfo { get { return BusinessInfo; } set { BusinessInfo = value; } }
+        public LayoutInfo LayoutInfo { get { return layoutInfo ?? Metadata.LayoutInfo; } set { layoutInfo = value; } }
         public string PageId { get { return OpenParameter.PageId; } }
         /// <summary>The key the form's user settings are kept under: its form id unless the host names another.</summary>
         public string UserParameterKey
@@ -251,7 +260,12 @@ namespace Kingdee.BOS.Host
             var list = param as Kingdee.BOS.Core.List.ListShowParameter;
             string filter = list == null || string.IsNullOrEmpty(list.ListFilterParameter.Filter) ? string.Empty : " filter: " + list.ListFilterParameter.Filter;
             Record("show form", param.FormId + (pkey == null ? string.Empty : " " + pkey) + Params(param) + filter + (report == null ? string.Empty : string.Format(" (report{0}{1}{2})", report.IsShowFilter ? string.Empty : ", no filter form", report.IsConnDetail ? ", detail of this report's row" : string.Empty, from)));
+            object reply;
+            if (action != null && Replies != null && Replies.TryGetValue(param.FormId, out reply)) action(new FormResult(reply));
         }
+
+        /// <summary>What the forms this form shows return when they close (by form id): their callbacks get it.</summary>
+        public IDictionary<string, object> Replies { get; set; }
 
         /// <summary>" params: K=V, ..." of a shown form's parameters (a dictionary as {K=V, ...}), or nothing.</summary>
         private static string Params(DynamicFormShowParameter param)
@@ -466,7 +480,7 @@ namespace Kingdee.BOS.Host
             return BusinessInfo.GetField(key) is ComboField ? (FieldEditor)GetControl<ComboFieldEditor>(key) : GetControl<FieldEditor>(key);
         }
 
-        public LayoutInfo BillLayoutInfo { get { return LayoutInfo; } }
+        public LayoutInfo BillLayoutInfo { get { return LayoutInfo; } set { LayoutInfo = value; } }
 
         public T GetFieldEditor<T>(string key, int row) where T : FieldEditor
         {

@@ -29,10 +29,10 @@ namespace Kingdee.BOS.Orm.DataEntity
         /// <summary>The rows removed from the collection since it was loaded.</summary>
         public List<DynamicObject> DeleteRows { get; private set; } = new List<DynamicObject>();
 
-        /// <summary>A row put into an entry belongs to the entry's owner.</summary>
+        /// <summary>A row added without a parent gets the collection's (an entry row: its bill).</summary>
         protected override void InsertItem(int index, DynamicObject item)
         {
-            if (Parent != null && item != null) item.Parent = Parent;
+            if (item != null && item.Parent == null) item.Parent = Parent;
             base.InsertItem(index, item);
         }
 
