@@ -131,7 +131,8 @@ namespace BosHost
         }
 
         /// <summary>Opens a form with the given plug-ins: PreOpenForm (which may cancel the open or
-        /// change its parameters), OnInitialize, then the data (CreateNewData and AfterCreateNewData for a
+        /// change its parameters), OnSetBusinessInfo and OnSetLayoutInfo (the form takes the business
+        /// info and layout they set), OnInitialize, then the data (CreateNewData and AfterCreateNewData for a
         /// new bill, LoadData for a bill opened by key: its header row and its entries' rows), OnLoad, for a
         /// list PrepareFilterParameter, then BeforeBindData and AfterBindData. Entry rows given as
         /// (entry key, "PROPERTY=VALUE;...") are put in the new data as the host puts loaded rows. A form
@@ -404,6 +405,7 @@ namespace BosHost
                     selected.DataRow = dataRow;
                     if (row.DynamicObjectType.Properties.Contains("FNUMBER")) selected.Number = Convert.ToString(row["FNUMBER"]);
                     if (row.DynamicObjectType.Properties.Contains("FNAME")) selected.Name = Convert.ToString(row["FNAME"]);
+                    if (row.DynamicObjectType.Properties.Contains("FBILLNO")) selected.BillNo = Convert.ToString(row["FBILLNO"]);
                     if (row.DynamicObjectType.Properties.Contains("FBILLTYPEID")) selected.BillTypeID = Convert.ToString(row["FBILLTYPEID"]);
                     // A base data field's id stands in the list row under its key with "_ID".
                     foreach (var f in head.Fields.OfType<BaseDataField>().Where(f => row.DynamicObjectType.Properties.Contains(f.FieldName ?? string.Empty)))
@@ -411,6 +413,26 @@ namespace BosHost
                 }
             }
             view.SelectedRowsInfo.Add(selected);
+        }
+
+        /// <summary>The form shown last with a callback (e.g. a list to pick bills from) returns the rows of
+        /// these keys as chosen. The callback runs as the request it is: what it throws is recorded
+        /// ("return failed: ..."), and the form stays as the callback left it.</summary>
+        public void ReturnRows(HostFormView view, string pkValues)
+        {
+            var callback = view.ShownFormCallback;
+            if (callback == null) throw new KDException("BosHost", "no form shown to return from");
+            string formId = view.ShownForms.Last().FormId;
+            var rows = new ListSelectedRowCollection();
+            foreach (string pk in pkValues.Split(',')) rows.Add(new ListSelectedRow(pk, null, 0, formId));
+            try
+            {
+                callback(new FormResult(rows));
+            }
+            catch (Exception ex)
+            {
+                view.Records.Add("return failed: " + ex.GetType().Name + ": " + ex.Message);
+            }
         }
 
         /// <summary>A double click on a list row (the bill of that key becomes the selected row):
@@ -465,7 +487,7 @@ namespace BosHost
 
         /// <summary>A push of source bills into target bills, as the host runs a conversion rule with
         /// its plug-ins: OnInitVariable, OnInSelectedRow (the chosen rows and their SQL condition), OnParseFilterOptions
-        /// and OnParseFilter (conditions added to it), OnBeforeGetSourceData, the source bills read with both conditions,
+        /// and OnParseFilter (conditions added to it), OnBeforeGetSourceData, the source bills' rows read (by column) with both conditions,
         /// OnGetSourceData (the rows read), OnBeforeGroupBy (the source property grouping bills, by default
         /// the key), OnBeforeFieldMapping, one target bill a group with the mapped values (target property = source property of
         /// the group's first bill, or of its first entry row, held as the target field holds it; OnFieldMapping on each described target field when asked for), OnAfterFieldMapping,
@@ -498,7 +520,7 @@ namespace BosHost
             if (!string.IsNullOrWhiteSpace(policy.FilterPolicySQL)) parse.FilterOptionsSQL = string.IsNullOrWhiteSpace(parse.FilterOptionsSQL) ? policy.FilterPolicySQL : "(" + parse.FilterOptionsSQL + ") AND (" + policy.FilterPolicySQL + ")";
             foreach (var p in plugIns) p.OnBeforeGetSourceData(new BeforeGetSourceDataEventArgs());
             string filter = string.IsNullOrWhiteSpace(parse.FilterOptionsSQL) ? inSelected.InSelectedRowsSQL : "(" + inSelected.InSelectedRowsSQL + ") AND (" + parse.FilterOptionsSQL + ")";
-            var sourceData = new DynamicObjectCollection(source.BusinessInfo.GetDynamicObjectType(), null, Kingdee.BOS.ServiceHelper.BusinessDataServiceHelper.Load(Context, source.BusinessInfo.GetDynamicObjectType(),
+            var sourceData = new DynamicObjectCollection(source.BusinessInfo.GetDynamicObjectType(), null, Kingdee.BOS.ServiceHelper.BusinessDataServiceHelper.Load(Context, null,
                 new Kingdee.BOS.Core.SqlBuilder.QueryBuilderParemeter { FormId = sourceFormId, FilterClauseWihtKey = filter }));
             var got = new GetSourceDataEventArgs(sourceData);
             foreach (var p in plugIns) p.OnGetSourceData(got);

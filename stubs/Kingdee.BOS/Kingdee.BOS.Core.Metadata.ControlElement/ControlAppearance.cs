@@ -5,12 +5,12 @@ using System;
 namespace Kingdee.BOS.Core.Metadata.ControlElement
 {
     [Serializable]
-    public class ControlAppearance : Appearance
+    public class ControlAppearance : Kingdee.BOS.Core.Metadata.Appearance
     {
         /// <summary>Where the control sits, how wide its label is (by locale), and its place in the tab order.</summary>
-        public LocaleValue Left { get; set; }
-        public LocaleValue Top { get; set; }
-        public LocaleValue LabelWidth { get; set; }
+        public LocaleValue Left { get; set; } = new LocaleValue();
+        public LocaleValue Top { get; set; } = new LocaleValue();
+        public LocaleValue LabelWidth { get; set; } = new LocaleValue();
         public int Tabindex { get; set; }
     }
 }

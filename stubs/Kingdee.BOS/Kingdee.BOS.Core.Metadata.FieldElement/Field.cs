@@ -14,12 +14,15 @@ namespace Kingdee.BOS.Core.Metadata.FieldElement
 
         private string entityKey;
 
-        /// <summary>The key of the field's entity (the one set until the field has its entity).</summary>
+        /// <summary>The key of the field's entity: the one set, else its entity's.</summary>
         public string EntityKey
         {
-            get { return Entity == null ? entityKey : Entity.Key; }
+            get { return entityKey ?? (Entity == null ? null : Entity.Key); }
             set { entityKey = value; }
         }
+
+        /// <summary>The business services run when the field's value changes.</summary>
+        public System.Collections.Generic.List<Kingdee.BOS.Core.Metadata.FormElement.FormBusinessService> UpdateActions { get; private set; } = new System.Collections.Generic.List<Kingdee.BOS.Core.Metadata.FormElement.FormBusinessService>();
 
         /// <summary>The field's element kind (22: a quantity field), the kind of filter condition it
         /// offers, and whether a change runs its update events (1).</summary>

@@ -39,6 +39,12 @@ namespace Kingdee.BOS.Core.Metadata
             if (layoutInfo != null) layoutInfo.BusinessInfo = businessInfo;
         }
 
+        /// <summary>The form's layouts: the stand-in's descriptions have one each.</summary>
+        public System.Collections.Generic.List<LayoutInfo> LayoutInfos
+        {
+            get { return new System.Collections.Generic.List<LayoutInfo> { LayoutInfo }; }
+        }
+
         public LayoutInfo GetLayoutInfo()
         {
             return LayoutInfo;
