@@ -100,6 +100,8 @@ namespace BosHost
             AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
             {
                 string name = new AssemblyName(args.Name).Name;
+                // The platform's web assembly (its import bill view) is part of the stand-in's.
+                if (name == "Kingdee.BOS.Web") return typeof(Context).Assembly;
                 Assembly a = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(x => string.Equals(x.GetName().Name, name, StringComparison.OrdinalIgnoreCase));
                 if (a != null) return a;
                 lock (loaded)
@@ -511,7 +513,7 @@ namespace BosHost
             foreach (var p in plugIns) p.OnInitVariable(init);
             var inSelected = new InSelectedRowEventArgs(rows, head.EntryPkFieldName, inSql);
             foreach (var p in plugIns) p.OnInSelectedRow(inSelected);
-            var parse = new ParseFilterOptionsEventArgs();
+            var parse = new ParseFilterOptionsEventArgs { SourceBusinessInfo = source.BusinessInfo };
             foreach (var p in plugIns) p.OnParseFilterOptions(parse);
             var policy = new ParseFilterEventArgs();
             foreach (var p in plugIns) p.OnParseFilter(policy);
@@ -592,6 +594,9 @@ namespace BosHost
                 foreach (DynamicObject s in sourceRows)
                 {
                     var row = new DynamicObject(entity.DynamicObjectType);
+                    // The conversion marks the entry rows it made; they start with their fields' default values.
+                    if (entity is EntryEntity) row["_Convert_IsNewEntity_"] = true;
+                    foreach (Field d in entity.Fields.Where(x => !string.IsNullOrEmpty(x.DefValue.Value))) model.Put(row, d, d.PropertyName, d.DefValue.Value);
                     foreach (var map in maps)
                     {
                         string property = map.Key.Substring(map.Key.IndexOf('.') + 1);
