@@ -17,7 +17,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Text;
-using SummaryField = Kingdee.BOS.Core.Report.SummaryField;
 using DocumentStatus = IxbeNo.FIN.Core.DocumentStatus;
 
 

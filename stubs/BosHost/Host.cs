@@ -610,7 +610,8 @@ namespace BosHost
         /// BuilderReportSqlAndTempTable fills the work table the service names (GetTableName), then
         /// GetReportTitles (the title lines, which may read what the build set; asked for even when the
         /// build failed, whose error then stands before theirs), then GetList reads the rows; the work
-        /// table is dropped afterwards. A paged report (page given) gives its page list first (GetList),
+        /// table is dropped and the report closed afterwards (after a failed build, the build's error is
+        /// the one that stands). A paged report (page given) gives its page list first (GetList),
         /// then that page is built and its rows read (SysReportBaseService.BuildPage).</summary>
         public DataTable BuildReport(string serviceType, IRptParams filter, Action<ReportHeader, ReportTitles> laidOut = null, int? page = null)
         {
@@ -618,10 +619,10 @@ namespace BosHost
             service.Context = Context;
             service.Initialize();
             string table = service.GetTableName();
+            bool built = false;
             try
             {
                 ReportHeader headers = service.GetReportHeaders(filter);
-                bool built = false;
                 DataTable rows = null;
                 try
                 {
@@ -650,7 +651,13 @@ namespace BosHost
             finally
             {
                 DBUtils.DropSessionTemplateTable(Context, table);
-                service.CloseReport();
+                try
+                {
+                    service.CloseReport();
+                }
+                catch (Exception) when (!built)
+                {
+                }
             }
         }
 

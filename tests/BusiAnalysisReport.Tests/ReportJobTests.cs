@@ -131,6 +131,21 @@ namespace BusiAnalysisReport.Tests
             Assert.Contains(rpt.ReportProperty.DecimalControlFieldList, d => d.ByDecimalControlFieldName == "FYKAMOUNT" && d.DecimalControlFieldName == "FDIGITS");
         }
 
+        [Fact]
+        public void InOutStockSummaryShowsTheStandardBalanceAndStopsAtItsColumnStep()
+        {
+            var host = NewHost("hs.sql");
+            RptParams filter = host.ReportFilter("DE_BA_HSRptFilter", new Dictionary<string, string> { { "ACCTGSYSTEMID_ID", "1" },
+                { "ACCTGORGID_ID", "100001" }, { "ACCTPOLICYID_ID", "1" }, { "Year", "2024" }, { "Period", "3" }, { "EndYear", "2024" }, { "EndPeriod", "3" } });
+            ReportHeader shown = null;
+
+            var e = Assert.Throws<MySqlException>(() => host.BuildReport("IxbeNo.DE.App.BusiAnalysis.Report.DE_InOutStockSummary" + Asm, filter, (h, t) => shown = h));
+
+            Assert.Contains("BEGIN ALTER TABLE", e.Message);
+            Assert.Equal(new[] { "期初结存", "本期收入", "本期发出", "标准结存", "盘盈", "盘亏", "盈亏", "实际结存", "本期消耗" },
+                shown.GetChilds().Where(h => h.Childs.Count > 0).Select(h => (string)h.Caption));
+        }
+
         [Theory]
         [InlineData("1", "FSuppliorNumber = 'S001'", "【供应商】仅在单据类型为采购订单时才可作为条件，请确认!")]
         [InlineData("3", "FRemarks = 'x'", "【备注】仅在单据类型为要货申请汇总单时才可作为条件，请确认!")]

@@ -6,6 +6,13 @@ namespace Kingdee.BOS.Core.CommonFilter
     [Serializable]
     public class SummaryField
     {
+        public SummaryField(LocaleValue caption, string key)
+        {
+            Caption = caption;
+            Key = key;
+        }
+
+        public LocaleValue Caption { get; set; }
         public string Key { get; set; }
     }
 }
