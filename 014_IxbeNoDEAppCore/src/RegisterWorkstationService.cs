@@ -17,13 +17,10 @@ using Kingdee.BOS.Core.Enums;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Metadata.FormElement;
-using Kingdee.BOS.Core.Metadata.ServicElement;
 using Kingdee.BOS.JSON;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
-using IxbeNo.Core.Base;
 using System.Data;
-using Kingdee.BOS.Contracts.Permission;
 using Kingdee.BOS.Core.Permission;
 using Kingdee.BOS.Orm;
 using IxbeNo.DE.Contracts;
@@ -32,10 +29,6 @@ using Kingdee.BOS.Core.Metadata.EntityElement;
 using IxbeNo.BD.Contracts;
 using Kingdee.BOS.Core.Bill.PlugIn;
 using Kingdee.BOS.Core.Validation;
-using IxbeNo.DE.Core.Metadata;
-using IxbeNo.NEW.Core;
-using Kingdee.BOS.Core.Metadata.DataEntity;
-using IxbeNo.SCM.Common.BusinessEntity.InterIDAssignment;
 
 namespace IxbeNo.DE.App.Core
 {

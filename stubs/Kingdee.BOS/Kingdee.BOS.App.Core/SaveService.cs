@@ -39,7 +39,7 @@ namespace Kingdee.BOS.App.Core
         }
 
         /// <summary>A bill: its header row and its entries' rows written
-        /// (inserted, or their described columns updated; new rows and a new bill get keys from the host's sequences), the
+        /// (inserted, or their described columns updated; new rows and a new bill get keys from the host's sequences, a new bill's Id too), the
         /// entries' rows the bill no longer holds deleted; each described field's property into its column,
         /// a base data field's id.</summary>
         public static void SaveBill(Context ctx, BusinessInfo info, DynamicObject bill)
@@ -49,6 +49,8 @@ namespace Kingdee.BOS.App.Core
             Entity head = info.Entrys[0];
             if (Convert.ToInt64(bill[head.EntryPkFieldName] ?? 0L) == 0) bill[head.EntryPkFieldName] = new SequenceReader(ctx).GetSequence<long>(head.TableName, 1).First();
             object pk = bill[head.EntryPkFieldName];
+            // A field described on the key's column (the bill's Id) holds the key too.
+            foreach (var f in head.Fields.Where(f => string.Equals(f.FieldName, head.EntryPkFieldName, StringComparison.OrdinalIgnoreCase) && f.PropertyName != head.EntryPkFieldName)) bill[f.PropertyName] = pk;
             var model = new HostFormModel(ctx, info) { DataObject = bill };
             foreach (Entity e in info.Entrys.Where(e => e == head || e is EntryEntity && !string.IsNullOrEmpty(e.TableName)))
             {

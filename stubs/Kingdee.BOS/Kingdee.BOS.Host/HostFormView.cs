@@ -27,6 +27,14 @@ namespace Kingdee.BOS.Host
 
         public HostFormView(Context ctx, FormMetadata metadata, DynamicFormOpenParameter openParameter, HostFormModel model)
         {
+            Open(ctx, metadata, openParameter, model);
+        }
+
+        /// <summary>A view made by its class name (the import bill view) opens in Initialize.</summary>
+        protected HostFormView() { }
+
+        protected void Open(Context ctx, FormMetadata metadata, DynamicFormOpenParameter openParameter, HostFormModel model)
+        {
             Context = ctx;
             Metadata = metadata ?? new FormMetadata();
             OpenParameter = openParameter;
@@ -400,7 +408,7 @@ namespace Kingdee.BOS.Host
 
         public ListSelectedRow CurrentSelectedRowInfo { get { return SelectedRowsInfo.Count == 0 ? null : SelectedRowsInfo[0]; } }
 
-        public void Initialize(DynamicFormOpenParameter openParameter, object formServiceProvider)
+        public virtual void Initialize(DynamicFormOpenParameter openParameter, object formServiceProvider)
         {
         }
 
