@@ -1,5 +1,5 @@
--- Workstations (DE_POS_StationMacIP) for 014's RegisterWorkstationService: shop 1 has four audited, enabled POS
--- stations (licence group 1) and one forbidden; its registrations are counted against the trial's five a group.
+-- Workstations (DE_POS_StationMacIP) for RegisterWorkstationService of 014: shop 1 has four audited, enabled POS
+-- stations (licence group 1) and one forbidden: a registration is counted against the five a group of the trial.
 CREATE TABLE IF NOT EXISTS POS_StationMacIP (FID BIGINT NOT NULL PRIMARY KEY, FNUMBER VARCHAR(30), FCREATEORGID BIGINT,
   FUSEORGID BIGINT, FDEVICEID VARCHAR(100), FDEVICENAME VARCHAR(100), FDEVICTYPE VARCHAR(10), FAPPLICATIONTYPE VARCHAR(10),
   HOSTMACIP VARCHAR(100), FLICENSEGROUP VARCHAR(10), FDOCUMENTSTATUS CHAR(1), FFORBIDSTATUS CHAR(1));

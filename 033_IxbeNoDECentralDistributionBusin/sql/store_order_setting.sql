@@ -12,7 +12,7 @@ DROP TABLE IF EXISTS T_SCMS_DepInit;
 CREATE TABLE T_SCMS_DepInit (FID INT AUTO_INCREMENT PRIMARY KEY, FSeq INT, FOrgId INT, FDepId INT,
   FStartDate VARCHAR(30), FDataType VARCHAR(10));
 INSERT INTO T_SCMS_DepInit (FORGID, FDEPID) VALUES (1, 11), (1, 12);
--- The store order accounts (033's CreateScopeEdit makes one a scope row; none yet).
+-- The store order accounts (CreateScopeEdit of 033 makes one a scope row, none yet).
 CREATE TABLE IF NOT EXISTS T_SCMS_StoreOrderAccount (FID BIGINT NOT NULL PRIMARY KEY, FNUMBER VARCHAR(30), FCREATEORGID BIGINT,
   FOPENINGDEPARTMENT BIGINT, FDOCUMENTSTATUS CHAR(1), FFORBIDSTATUS CHAR(1));
 DELETE FROM T_SCMS_StoreOrderAccount;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Kingdee.BOS.Host;
 using Xunit;
 
@@ -96,18 +97,24 @@ namespace CentralKitchen.Tests
         }
 
         [Fact]
-        public void CreateScopeShowsTheErrorOfAFailedImport()
+        public void CreateScopeImportsAnAuditedStoreOrderAccountPerRow()
         {
             var host = KitchenHost.New();
             KitchenHost.RunSql(host.Context, "store_order_setting.sql");
             var rows = new[] { new KeyValuePair<string, string>("F_JALMEREN_CreateScopeEntity", "FOrgId_Id=1;FDepId_Id=11;Seq=1"),
                                new KeyValuePair<string, string>("F_JALMEREN_CreateScopeEntity", "FOrgId_Id=1;FDepId_Id=12;Seq=2") };
-            HostFormView view = host.OpenForm("JALMEREN_CreateScope", new[] { Asm + ".CreateScopeEdit, " + Asm }, entryRows: rows);
+            HostFormView parent = host.OpenForm("JALMEREN_SCMS_StoreOrderAccount", new string[0]);
+            HostFormView view = host.OpenForm("JALMEREN_CreateScope", new[] { Asm + ".CreateScopeEdit, " + Asm }, entryRows: rows, parent: parent);
 
             host.ClickButton(view, "FOK");
 
-            // The queued import fails (no store order account form here); its fail callback shows why.
-            Assert.Contains("error: the host has no metadata for form JALMEREN_SCMS_StoreOrderAccount", view.Records);
+            // Each row's account is made in the platform's import bill view, then saved, submitted and audited;
+            // with nothing reported the list is refreshed and the form closed.
+            var accounts = Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(host.Context,
+                "SELECT FCREATEORGID, FOPENINGDEPARTMENT, FDOCUMENTSTATUS FROM T_SCMS_StoreOrderAccount ORDER BY FOPENINGDEPARTMENT");
+            Assert.Equal(new[] { "1 11 C", "1 12 C" }, accounts.Select(a => a["FCREATEORGID"] + " " + a["FOPENINGDEPARTMENT"] + " " + a["FDOCUMENTSTATUS"]));
+            Assert.Contains(parent.Records, r => r.StartsWith("refresh: "));
+            Assert.Contains(view.Records, r => r.StartsWith("close: "));
         }
 
         [Fact]

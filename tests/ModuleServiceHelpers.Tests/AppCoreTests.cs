@@ -15,7 +15,7 @@ namespace ModuleServiceHelpers.Tests
 {
     /// <summary>
     /// 014's services through 108's helpers and 045's map, on tables made here (database
-    /// ixbeno_appcore_test): a material query, a stock query, and 031's trial limit on opening a form.
+    /// ixbeno_appcore_test): a material query, a stock query, 031's trial limit on opening a form and a workstation's registration.
     /// </summary>
     public class AppCoreTests
     {
@@ -64,6 +64,26 @@ namespace ModuleServiceHelpers.Tests
             DECommon.VirifyTCDHTXFeature(e);
             Assert.True(e.Cancel);
             Assert.Equal("error: 业务对象“JALMEREN_CateringMealPlan”超过软件授权0条记录的控制，不能打开！", parent.Records.Single());
+        }
+
+        // The stand-in's product is a demo, so the device licence is the trial's: five enabled stations a licence
+        // group, no scales. The fifth POS station is registered (saved, submitted, audited), the sixth refused.
+        [Fact]
+        public void WorkstationRegistrationStandsBehindTheTrialDeviceLicence()
+        {
+            var ctx = Ctx("licence_tables.sql", "register_workstation.sql");
+            Func<string, IxbeNo.DE.Contracts.ResponseInfo> add = type => RegisterWorkstationServiceHelper.Process(ctx, new IxbeNo.DE.Contracts.ContactInfo
+            {
+                ActionName = "registerworkstation/add",
+                PostData = "{\"shopID\":1,\"machineID\":\"M06\",\"applicationType\":\"" + type + "\",\"workStationNO\":\"06\"}"
+            });
+
+            Assert.Equal("没有许可,请在门店许可引入页面确认许可情况！", add("10").ReturnValue);
+            var added = add("1");
+            Assert.True(added.Result);
+            var row = DBUtils.ExecuteDynamicObject(ctx, "SELECT * FROM POS_StationMacIP WHERE FID = " + added.ReturnValue).Single();
+            Assert.Equal("1 M06 1 1 C A", string.Join(" ", new[] { "FUSEORGID", "FDEVICEID", "FAPPLICATIONTYPE", "FLICENSEGROUP", "FDOCUMENTSTATUS", "FFORBIDSTATUS" }.Select(c => row[c])));
+            Assert.Equal("POS注册站点数已满,请在门店许可引入页面查看许可信息使用情况！", add("1").ReturnValue);
         }
 
         private static PreOpenFormEventArgs OpenArgs(Context ctx, out HostFormView parent)
