@@ -100,8 +100,6 @@ namespace BosHost
             AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
             {
                 string name = new AssemblyName(args.Name).Name;
-                // The platform's web assembly (its import bill view) is part of the stand-in's.
-                if (name == "Kingdee.BOS.Web") return typeof(Context).Assembly;
                 Assembly a = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(x => string.Equals(x.GetName().Name, name, StringComparison.OrdinalIgnoreCase));
                 if (a != null) return a;
                 lock (loaded)

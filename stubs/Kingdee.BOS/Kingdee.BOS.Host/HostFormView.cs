@@ -30,10 +30,8 @@ namespace Kingdee.BOS.Host
             Open(ctx, metadata, openParameter, model);
         }
 
-        /// <summary>A view opened later (the import bill view: by Initialize).</summary>
-        protected HostFormView()
-        {
-        }
+        /// <summary>A view made by its class name (the import bill view) opens in Initialize.</summary>
+        protected HostFormView() { }
 
         protected void Open(Context ctx, FormMetadata metadata, DynamicFormOpenParameter openParameter, HostFormModel model)
         {
@@ -410,7 +408,7 @@ namespace Kingdee.BOS.Host
 
         public ListSelectedRow CurrentSelectedRowInfo { get { return SelectedRowsInfo.Count == 0 ? null : SelectedRowsInfo[0]; } }
 
-        public void Initialize(DynamicFormOpenParameter openParameter, object formServiceProvider)
+        public virtual void Initialize(DynamicFormOpenParameter openParameter, object formServiceProvider)
         {
         }
 
