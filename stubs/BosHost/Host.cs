@@ -100,6 +100,8 @@ namespace BosHost
             AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
             {
                 string name = new AssemblyName(args.Name).Name;
+                // The platform's web assembly (its import bill view) is part of the stand-in's.
+                if (name == "Kingdee.BOS.Web") return typeof(Context).Assembly;
                 Assembly a = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(x => string.Equals(x.GetName().Name, name, StringComparison.OrdinalIgnoreCase));
                 if (a != null) return a;
                 lock (loaded)
@@ -511,7 +513,7 @@ namespace BosHost
             foreach (var p in plugIns) p.OnInitVariable(init);
             var inSelected = new InSelectedRowEventArgs(rows, head.EntryPkFieldName, inSql);
             foreach (var p in plugIns) p.OnInSelectedRow(inSelected);
-            var parse = new ParseFilterOptionsEventArgs();
+            var parse = new ParseFilterOptionsEventArgs { SourceBusinessInfo = source.BusinessInfo };
             foreach (var p in plugIns) p.OnParseFilterOptions(parse);
             var policy = new ParseFilterEventArgs();
             foreach (var p in plugIns) p.OnParseFilter(policy);
@@ -592,6 +594,9 @@ namespace BosHost
                 foreach (DynamicObject s in sourceRows)
                 {
                     var row = new DynamicObject(entity.DynamicObjectType);
+                    // The conversion marks the entry rows it made; they start with their fields' default values.
+                    if (entity is EntryEntity) row["_Convert_IsNewEntity_"] = true;
+                    foreach (Field d in entity.Fields.Where(x => !string.IsNullOrEmpty(x.DefValue.Value))) model.Put(row, d, d.PropertyName, d.DefValue.Value);
                     foreach (var map in maps)
                     {
                         string property = map.Key.Substring(map.Key.IndexOf('.') + 1);
@@ -610,7 +615,8 @@ namespace BosHost
         /// BuilderReportSqlAndTempTable fills the work table the service names (GetTableName), then
         /// GetReportTitles (the title lines, which may read what the build set; asked for even when the
         /// build failed, whose error then stands before theirs), then GetList reads the rows; the work
-        /// table is dropped afterwards. A paged report (page given) gives its page list first (GetList),
+        /// table is dropped and the report closed afterwards (after a failed build, the build's error is
+        /// the one that stands). A paged report (page given) gives its page list first (GetList),
         /// then that page is built and its rows read (SysReportBaseService.BuildPage).</summary>
         public DataTable BuildReport(string serviceType, IRptParams filter, Action<ReportHeader, ReportTitles> laidOut = null, int? page = null)
         {
@@ -618,10 +624,10 @@ namespace BosHost
             service.Context = Context;
             service.Initialize();
             string table = service.GetTableName();
+            bool built = false;
             try
             {
                 ReportHeader headers = service.GetReportHeaders(filter);
-                bool built = false;
                 DataTable rows = null;
                 try
                 {
@@ -650,7 +656,13 @@ namespace BosHost
             finally
             {
                 DBUtils.DropSessionTemplateTable(Context, table);
-                service.CloseReport();
+                try
+                {
+                    service.CloseReport();
+                }
+                catch (Exception) when (!built)
+                {
+                }
             }
         }
 
