@@ -88,8 +88,8 @@ namespace CentralKitchen.Tests
         {
             var host = KitchenHost.New();
             DBUtils.Execute(host.Context, "DROP TABLE IF EXISTS T_ENG_BOMCHILD");
-            DBUtils.Execute(host.Context, "CREATE TABLE T_ENG_BOMCHILD (FID BIGINT, FMATERIALID BIGINT)");
-            DBUtils.Execute(host.Context, "INSERT INTO T_ENG_BOMCHILD VALUES (9, 3001)");
+            DBUtils.Execute(host.Context, "CREATE TABLE T_ENG_BOMCHILD (FID BIGINT, FMATERIALID BIGINT, FENTRYID BIGINT, FUNITID BIGINT, FNUMERATOR DECIMAL(23,10), FDENOMINATOR DECIMAL(23,10), FSCRAPRATE DECIMAL(23,10), FFIXSCRAPQTY DECIMAL(23,10))");
+            DBUtils.Execute(host.Context, "INSERT INTO T_ENG_BOMCHILD (FID, FMATERIALID) VALUES (9, 3001)");
             string[] save = { Asm + ".ProcessSequenceSetSave, " + Asm };
 
             IOperationResult bad = host.RunOperation("JALMEREN_ProcessSequenceSet", "Save", save, new[] { ProcessSequence(2, 3001L, 2, 3002L) });
