@@ -477,7 +477,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     TarEntry tarEntry = TarEntry.CreateEntryFromFile(filename);
                     // The entry is given only the file name, without directories, so extraction
                     // yields a flat set of files.
-                    tarEntry.Name = filename.Substring(filename.LastIndexOf('\\') + 1); //需对获取名称进行截取
+                    tarEntry.Name = Path.GetFileName(filename); //需对获取名称进行截取
                     tarArchive.WriteEntry(tarEntry, true);
 
                 }

@@ -503,6 +503,8 @@ namespace BosHost
             }
             Entity head = source.BusinessInfo.Entrys[0];
             ListSelectedRow[] rows = selectedRows.ToArray();
+            // With no row chosen the push makes nothing.
+            if (rows.Length == 0) return new ConvertOperationResult();
             var pks = rows.Select(r => r.PrimaryKeyValue).Distinct().ToArray();
             string inSql = string.Format(" {0} IN ({1})", head.EntryPkFieldName, string.Join(",", pks.Select(pk => "'" + pk.Replace("'", "''") + "'")));
             var rule = FormMetadataStore.ConvertRulesOf(sourceFormId).Where(r => string.Equals(r.TargetFormId, targetFormId, StringComparison.OrdinalIgnoreCase)).OrderBy(r => !r.IsDefault).FirstOrDefault()
@@ -518,8 +520,12 @@ namespace BosHost
             if (!string.IsNullOrWhiteSpace(policy.FilterPolicySQL)) parse.FilterOptionsSQL = string.IsNullOrWhiteSpace(parse.FilterOptionsSQL) ? policy.FilterPolicySQL : "(" + parse.FilterOptionsSQL + ") AND (" + policy.FilterPolicySQL + ")";
             foreach (var p in plugIns) p.OnBeforeGetSourceData(new BeforeGetSourceDataEventArgs());
             string filter = string.IsNullOrWhiteSpace(parse.FilterOptionsSQL) ? inSelected.InSelectedRowsSQL : "(" + inSelected.InSelectedRowsSQL + ") AND (" + parse.FilterOptionsSQL + ")";
+            // A source whose head is a row per entry (a view of header and entry) is read as the chosen entry rows.
+            string entryPk = source.BusinessInfo.Entrys.OfType<EntryEntity>().Select(x => x.EntryPkFieldName).FirstOrDefault();
+            var entryKeys = rows.Where(r => !string.IsNullOrEmpty(r.EntryPrimaryKeyValue)).Select(r => r.EntryPrimaryKeyValue).ToList();
             var sourceData = new DynamicObjectCollection(source.BusinessInfo.GetDynamicObjectType(), null, Kingdee.BOS.ServiceHelper.BusinessDataServiceHelper.Load(Context, null,
-                new Kingdee.BOS.Core.SqlBuilder.QueryBuilderParemeter { FormId = sourceFormId, FilterClauseWihtKey = filter }));
+                new Kingdee.BOS.Core.SqlBuilder.QueryBuilderParemeter { FormId = sourceFormId, FilterClauseWihtKey = filter })
+                .Where(s => entryKeys.Count == 0 || entryPk == null || !s.DynamicObjectType.Properties.Contains(entryPk) || entryKeys.Contains(Convert.ToString(s[entryPk]))));
             var got = new GetSourceDataEventArgs(sourceData);
             foreach (var p in plugIns) p.OnGetSourceData(got);
             var groupBy = new BeforeGroupByEventArgs(sourceData.ToList(), head.EntryPkFieldName);
@@ -543,7 +549,7 @@ namespace BosHost
                     if (mapping.TargetField == null) bill[map.Key] = mapping.MapValue;
                     else model.Put(bill, mapping.TargetField, mapping.TargetField.PropertyName, mapping.MapValue is DBNull ? null : mapping.MapValue);
                 }
-                MapBelowHead(model, source, target, group, rows, fieldMap, set, index);
+                PlatformConvertService.MapBelowHead(Context, model, source.BusinessInfo, target.BusinessInfo, group, rows, fieldMap, set, index);
                 set.AddExtendedDataEntities(targetHead, new[] { new ExtendedDataEntity(bill, index++, 0) });
             }
             foreach (var p in plugIns) p.OnAfterFieldMapping(new AfterFieldMappingEventArgs(set) { TargetBusinessInfo = target.BusinessInfo });
@@ -566,47 +572,8 @@ namespace BosHost
         private object HeadValue(FormMetadata source, DynamicObject bill, string column, ListSelectedRow[] chosen)
         {
             if (bill.DynamicObjectType.Properties.Contains(column)) return bill[column];
-            var row = SourceEntryRows(source, new[] { bill }, chosen).FirstOrDefault();
+            var row = PlatformConvertService.SourceEntryRows(Context, source.BusinessInfo, new[] { bill }, chosen).FirstOrDefault();
             return row == null ? null : row[column];
-        }
-
-        /// <summary>The rows of the source's entry of the bills (those chosen when the rows name entries).</summary>
-        private IEnumerable<DynamicObject> SourceEntryRows(FormMetadata source, IEnumerable<DynamicObject> bills, ListSelectedRow[] chosen)
-        {
-            Entity head = source.BusinessInfo.Entrys[0], sourceEntry = source.BusinessInfo.Entrys.OfType<EntryEntity>().FirstOrDefault();
-            var entryKeys = chosen.Where(r => !string.IsNullOrEmpty(r.EntryPrimaryKeyValue)).Select(r => r.EntryPrimaryKeyValue).ToList();
-            return bills.SelectMany(b => DBUtils.ExecuteDynamicObject(Context, string.Format("SELECT * FROM {0} WHERE {1} = @pk ORDER BY {2}", sourceEntry.TableName, head.EntryPkFieldName, sourceEntry.EntryPkFieldName),
-                null, null, CommandType.Text, new SqlParam("@pk", KDDbType.Int64, Convert.ToInt64(b[head.EntryPkFieldName])))).Where(r => entryKeys.Count == 0 || entryKeys.Contains(Convert.ToString(r[sourceEntry.EntryPkFieldName])));
-        }
-
-        /// <summary>The mapped entities below the target's header (map keys ENTITYKEY.PROPERTY, values source
-        /// columns): a sub-head gets its one row from the group's first bill; an entry one row a row of the
-        /// source's entry (table rows of the group's bills, those chosen when the rows name entries).</summary>
-        private void MapBelowHead(HostFormModel model, FormMetadata source, FormMetadata target, IEnumerable<DynamicObject> group, ListSelectedRow[] chosen, IDictionary<string, string> fieldMap, ExtendedDataEntitySet set, int index)
-        {
-            foreach (var maps in (fieldMap ?? new Dictionary<string, string>()).Where(m => m.Key.Contains('.')).GroupBy(m => m.Key.Substring(0, m.Key.IndexOf('.'))))
-            {
-                Entity entity = target.BusinessInfo.Entrys.First(x => string.Equals(x.Key, maps.Key, StringComparison.OrdinalIgnoreCase));
-                var targetRows = model.DataObject.DynamicObjectType.Properties.Select(p => model.DataObject[p.Name]).OfType<DynamicObjectCollection>().First(c => c.DynamicCollectionItemPropertyType == entity.DynamicObjectType);
-                var sourceRows = !(entity is EntryEntity) ? group.Take(1) : SourceEntryRows(source, group, chosen);
-                foreach (DynamicObject s in sourceRows)
-                {
-                    var row = new DynamicObject(entity.DynamicObjectType);
-                    // The conversion marks the entry rows it made; they start with their fields' default values.
-                    if (entity is EntryEntity) row["_Convert_IsNewEntity_"] = true;
-                    foreach (Field d in entity.Fields.Where(x => !string.IsNullOrEmpty(x.DefValue.Value))) model.Put(row, d, d.PropertyName, d.DefValue.Value);
-                    foreach (var map in maps)
-                    {
-                        string property = map.Key.Substring(map.Key.IndexOf('.') + 1);
-                        Field field = entity.Fields.FirstOrDefault(f => string.Equals(f.PropertyName, property, StringComparison.OrdinalIgnoreCase));
-                        object value = s[map.Value] is DBNull ? null : s[map.Value];
-                        if (field == null) row[property] = value;
-                        else model.Put(row, field, field.PropertyName, value);
-                    }
-                    targetRows.Add(row);
-                }
-                if (entity is EntryEntity) set.AddExtendedDataEntities(entity.Key, targetRows.Select((r, i) => new ExtendedDataEntity(r, index, i)).ToArray());
-            }
         }
 
         /// <summary>Builds a report's data: Initialize, GetReportHeaders (the page's columns), then

@@ -1,6 +1,6 @@
 // Stand-in for the Office Excel interop assembly: the members 033's ExportAttachments calls, so it
-// compiles. Nothing implements them: the program asks COM for Excel by class id, which Mono can't start,
-// and the code's own error path answers. Values Excel hands back untyped are dynamic, as under embedded
+// compiles. Nothing implements them: the program asks COM for Excel by class id, which Mono can't start
+// (DllNotFoundException: ole32.dll), before any try of the code, so each such call fails there. Values Excel hands back untyped are dynamic, as under embedded
 // interop types.
 namespace Microsoft.Office.Interop.Excel
 {

@@ -81,11 +81,16 @@ namespace CentralKitchen.Tests
             KitchenHost.RunSql(host.Context, "self_purchase.sql");
 
             IOperationResult result = host.RunOperation("DE_SCMS_ApplyGools", "Audit", new[] { Asm + ".AskGoods.AuditAutoCreatePurchaseOrder, " + Asm },
-                new[] { host.LoadDataEntity("DE_SCMS_ApplyGools", 101), host.LoadDataEntity("DE_SCMS_ApplyGools", 102) });
+                new[] { 101, 102, 103 }.Select(pk => host.LoadDataEntity("DE_SCMS_ApplyGools", pk)).ToArray());
 
-            var order = Assert.Single(DBUtils.ExecuteDynamicObject(host.Context, "SELECT FBILLNO, FDATE FROM T_PUR_POORDER"));
-            Assert.Equal(new DateTime(2024, 3, 15), Convert.ToDateTime(order["FDATE"]));
-            Assert.Contains(result.OperateResult, r => r.SuccessStatus && r.Message == "下推【门店自采订单】成功！单据编号：" + order["FBILLNO"] + ",");
+            var orders = DBUtils.ExecuteDynamicObject(host.Context, "SELECT FID, FBILLNO, FDATE, FPURCHASEORGID FROM T_PUR_POORDER ORDER BY FDATE");
+            Assert.Equal(new[] { new DateTime(2024, 3, 15), new DateTime(2024, 3, 17) }, orders.Select(o => Convert.ToDateTime(o["FDATE"])).ToArray());
+            Assert.All(orders, o => Assert.Equal(1L, Convert.ToInt64(o["FPURCHASEORGID"])));
+            // YH0101's one row the shop buys itself, YH0103's two: material, unit and quantity.
+            Assert.Equal(new[] { "3001 10 10", "3001 10 6|3002 10 3" }, orders.Select(o => string.Join("|", DBUtils.ExecuteDynamicObject(host.Context,
+                "SELECT FMATERIALID, FUNITID, FQTY FROM T_PUR_POORDERENTRY WHERE FID = " + o["FID"] + " ORDER BY FMATERIALID")
+                .Select(r => r["FMATERIALID"] + " " + r["FUNITID"] + " " + Convert.ToDecimal(r["FQTY"]).ToString("0.##")))).ToArray());
+            Assert.Contains(result.OperateResult, r => r.SuccessStatus && r.Message.StartsWith("下推【门店自采订单】成功！单据编号：" + orders[0]["FBILLNO"] + ","));
         }
 
         [Fact]

@@ -79,9 +79,11 @@ namespace CentralKitchen.Tests
 
             var names = new List<string>();
             using (var tar = new TarInputStream(File.OpenRead(archive), null))
-                for (TarEntry e = tar.GetNextEntry(); e != null; e = tar.GetNextEntry()) names.Add(Path.GetFileName(e.Name));
+                for (TarEntry e = tar.GetNextEntry(); e != null; e = tar.GetNextEntry()) names.Add(e.Name);
             Assert.Equal(new[] { "DRB0011_01.jpg", "DRB0011_02.pdf" }, names);
-            Assert.Contains(view.Records, r => r.StartsWith("show form: BOS_FileDownload params: url=TempFile/"));
+            // The download offered leads to the archive.
+            string url = view.Records.Single(r => r.StartsWith("show form: BOS_FileDownload params: url=")).Substring("show form: BOS_FileDownload params: url=".Length);
+            Assert.True(File.Exists(AppDomain.CurrentDomain.BaseDirectory + url), url);
             Assert.Contains(view.Records, r => r.StartsWith("export columns:") && r.Contains(", 附件10 (FENCLOSURE10)"));
         }
     }

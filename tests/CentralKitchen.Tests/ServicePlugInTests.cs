@@ -121,6 +121,14 @@ namespace CentralKitchen.Tests
             Assert.Equal(new[] { 60m, 66m, 57m }, new[] { "BaseUnitQty", "BaseStockInLimitH", "BaseStockInLimitL" }.Select(p => Convert.ToDecimal(rows[1][p])).ToArray());
             // Lead time 3 working days from Friday 2024-03-01 over the workshop's weekend.
             Assert.All(rows, r => Assert.Equal(new DateTime(2024, 3, 6), r["PlanFinishDate"]));
+
+            // Two rows of one summary: one order, each row once with its co-product; a row asking for nothing, or no row, none.
+            var two = host.Push("DE_SCMH_ApplyGoodsSum", "PRD_MO", new[] { Asm + ".MachiningPlan2PRDMO, " + Asm },
+                new[] { new ListSelectedRow("3", "31", 0, "DE_SCMH_ApplyGoodsSum"), new ListSelectedRow("3", "32", 1, "DE_SCMH_ApplyGoodsSum") }, map);
+            Assert.Equal(new object[] { 3401L, 3402L, 3501L, 3502L }, ((DynamicObjectCollection)Assert.Single(two.TargetDataEntities).DataEntity["TreeEntity"]).Select(r => r["MaterialId_Id"]).ToArray());
+            Assert.Empty(host.Push("DE_SCMH_ApplyGoodsSum", "PRD_MO", new[] { Asm + ".MachiningPlan2PRDMO, " + Asm },
+                new[] { new ListSelectedRow("3", "33", 0, "DE_SCMH_ApplyGoodsSum") }, map).TargetDataEntities);
+            Assert.Empty(host.Push("DE_SCMH_ApplyGoodsSum", "PRD_MO", new[] { Asm + ".MachiningPlan2PRDMO, " + Asm }, new ListSelectedRow[0], map).TargetDataEntities);
         }
 
         [Fact]

@@ -3,8 +3,8 @@ namespace Kingdee.BOS.Core
 {
     public static class KeyConst
     {
-        /// <summary>The folder of temporary files (exports to download).</summary>
-        public const string TEMPFILEPATH = "TempFile";
+        /// <summary>The folder of temporary files (exports to download), as the product's files name it.</summary>
+        public const string TEMPFILEPATH = "tempfilePath";
         /// <summary>The custom property of a field editor saying the field must be filled.</summary>
         public const string MUSTINPUT = "mustinput";
     }

@@ -3,7 +3,7 @@
 // {"Id","Name","ParameterObjectId","HelpContextId","Entities":[{"Key","Name","HelpContextId","Menu" (an entry's tool bar),"TableName","Entry":bool,"PkFieldName","PropertyName","Fields":[{"Key","FieldName","PropertyName","HelpContextId","Height","ShowEditButton":bool,
 //   "Type" (string, int, long, decimal, bool, datetime (empty: null), object),"Scale" (a decimal's places, default 10),"LookUpObjectId","LookUpType","LookUpTable","LookUpPk","Multi":bool,"MainOrg":bool,"OrgBizRel","OrgFuncs","Group":bool,"DefValue","ControlFieldKey","BaseQtyFieldKey" (a quantity field),
 //   "LookUpEntries":[{"Property","Sql"}],"Items":[{"Value","Caption"}]}]}],
-//  "LinkEntities":[{"Key","PlugIns":["CLASS"]}],"Operations":[{"Key","PlugIns":["CLASS"]}] (an operation's service plug-ins),"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP"},"BillTypeMap":{"SOURCETYPE":"TARGETTYPE"},"BusinessServices":[ACTIONID]}],"Menu":[{"Key","Caption","Visible","Children":["KEY"]}],"ListMenu":[...],
+//  "LinkEntities":[{"Key","PlugIns":["CLASS"]}],"Operations":[{"Key","PlugIns":["CLASS"]}] (an operation's service plug-ins),"ConvertRules":[{"Key","Target","IsDefault":bool,"Map":{"TARGETPROP":"SOURCEPROP","ENTITYKEY.TARGETPROP":"SOURCE ENTRY COLUMN"},"BillTypeMap":{"SOURCETYPE":"TARGETTYPE"},"BusinessServices":[ACTIONID]}],"Menu":[{"Key","Caption","Visible","Children":["KEY"]}],"ListMenu":[...],
 //  "Controls":[{"Key","Kind" (Panel, Button, Toolbar),"Caption","HelpContextId","Menu"}]};
 // the first entity is the header. Each field and entity has an appearance on the layout (a base data field's its own kind, an
 // entry's its grid's) captioned by its name. A field with LookUpObjectId is a base data field, holding its object and

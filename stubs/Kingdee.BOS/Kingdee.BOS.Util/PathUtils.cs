@@ -1,8 +1,7 @@
 // Stand-in for the host platform: where the host keeps files it serves (e.g. exported ones): a folder
-// under the host's file folder (appSettings "FileServerPath", else the temp folder) and the same
-// path as the URL the client downloads it from.
+// under the program's base directory (the server's root, where the product's files place tempfilePath)
+// and the same path as the URL the client downloads it from.
 using System;
-using System.Configuration;
 using System.IO;
 using System.Linq;
 
@@ -19,8 +18,7 @@ namespace Kingdee.BOS.Util
         /// <summary>The file's place on the server (its folder is made).</summary>
         public static string GetPhysicalPath(string folder, string name)
         {
-            string root = ConfigurationManager.AppSettings["FileServerPath"];
-            string dir = Path.Combine(string.IsNullOrEmpty(root) ? Path.GetTempPath() : root, folder);
+            string dir = AppDomain.CurrentDomain.BaseDirectory + folder;
             Directory.CreateDirectory(dir);
             return Path.Combine(dir, name);
         }
