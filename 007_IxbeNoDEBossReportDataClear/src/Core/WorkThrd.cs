@@ -23,6 +23,8 @@ namespace IxbeNo.DE.BossReport.DataClear.Core
         private ITaskEntry m_TaskEntry;
         protected bool m_ThrdFlag = false;
         private AutoResetEvent waitEvent;
+        // Incremented by each Start; only the loop started with the latest value keeps running.
+        private int m_LoopGen = 0;
 
 
         public  WorkThrd(TaskInfo taskInfo,ITaskEntry taskEntry)
@@ -40,8 +42,9 @@ namespace IxbeNo.DE.BossReport.DataClear.Core
                 if (m_ThrdFlag == true)
                     return false;
 
+                int loopGen = Interlocked.Increment(ref m_LoopGen);
                 m_ThrdFlag = true;
-                Task.Factory.StartNew(ThrdMethod);
+                Task.Factory.StartNew(() => ThrdMethod(loopGen));
                 return true;
             }
             catch (Exception)
@@ -75,13 +78,13 @@ namespace IxbeNo.DE.BossReport.DataClear.Core
         }
        
 
-        protected void ThrdMethod()
+        protected void ThrdMethod(int loopGen)
         {
            
      
-            while (m_ThrdFlag)
+            while (m_ThrdFlag && loopGen == Volatile.Read(ref m_LoopGen))
             {
-                if (m_ThrdFlag == false)
+                if (m_ThrdFlag == false || loopGen != Volatile.Read(ref m_LoopGen))
                 {
                     break;
                 }
