@@ -101,6 +101,10 @@ namespace IxbeNo.BD.DE.Business.PlugIn
             // Every check below cancels on a match, and none of them resets Cancel, so any one of
             // them rejecting the value is final.
             var currObj = e.Value as DynamicObject;
+            if (currObj == null)
+            {
+                return;
+            }
             var entity = plugIn.View.Model.BillBusinessInfo.GetEntity(ice.HostEntry);
             var entryData = plugIn.View.Model.GetEntityDataObject(entity);
             if(!string.IsNullOrEmpty(ice.ForeignKey))
@@ -108,7 +112,7 @@ namespace IxbeNo.BD.DE.Business.PlugIn
                 var foreignField = (e.Value as DynamicObject)[ice.ForeignKey] as DynamicObject;
                 // Rejects values whose parent id differs from ForeignKeyValue; both sides are
                 // compared as strings.
-                if(foreignField["ID"].ToString() != ice.ForeignKeyValue)
+                if(foreignField == null || foreignField["ID"].ToString() != ice.ForeignKeyValue)
                 {
                     e.Cancel = true;
                 }
@@ -116,9 +120,9 @@ namespace IxbeNo.BD.DE.Business.PlugIn
             if (!string.IsNullOrEmpty(ice.MutexValue))
             {
                 var foreignField = e.Value as DynamicObject;
-                // This is a substring test on the raw list, so "12" also matches a MutexValue of
-                // "112".
-                if (ice.MutexValue.IndexOf(foreignField["ID"].ToString()) > -1)
+                // Compares whole ids from the comma-separated list, so "12" does not match a
+                // MutexValue of "112".
+                if (ice.MutexValue.Split(',').Any(v => v.Trim(' ', '\'') == foreignField["ID"].ToString()))
                 {
                     e.Cancel = true;
                 }
