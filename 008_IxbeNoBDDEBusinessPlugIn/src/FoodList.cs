@@ -242,8 +242,8 @@ and def.FOODID IN ({0})", string.Join(",", combinefood.Count() == 0 ? nrows.Sele
                             // Each selected food is keyed by id and mapped to its kind. OnLoad
                             // then rebuilds the group field after the bulk edit has refreshed the
                             // list. If an id is already in the dictionary because of an earlier
-                            // click that OnLoad has not yet handled, Add throws.
-                            dicBatchUpdateFoodKind.Add(Convert.ToInt32(row.PrimaryKeyValue), Convert.ToInt32(row.DataRow["FKindNo_Id"]));
+                            // click that OnLoad has not yet handled, its entry is overwritten.
+                            dicBatchUpdateFoodKind[Convert.ToInt32(row.PrimaryKeyValue)] = Convert.ToInt32(row.DataRow["FKindNo_Id"]);
                         }
                     }
                     break;
@@ -712,7 +712,7 @@ FROM    POS_FOODDEF f");
             sb.AppendFormat(" INNER JOIN POS_FOODDEF_L l ON l.FOODID = f.FOODID AND l.FLOCALEID = {0}", context.UserLocale.LCID);
             sb.AppendLine(@"INNER JOIN POS_FOODKIND fk ON fk.FID = f.KINDNO
 LEFT JOIN SYS_OPTION OPT ON OPT.FUSEORGID = f.FUSEORGID AND OPT.FNUMBER = 'OptIsUseVipPrice'
-LEFT JOIN T_BD_UNIT_l U ON F.FUnit = U.FUNITID");
+LEFT JOIN T_BD_UNIT_l U ON F.FUnit = U.FUNITID AND U.FLOCALEID = " + context.UserLocale.LCID);
             sb.AppendLine(" WHERE  f.FDOCUMENTSTATUS = 'C' AND f.FFORBIDSTATUS = 'A' ");
             if (selectFoodIds != null && selectFoodIds.Count() > 0)
             {
@@ -1096,7 +1096,7 @@ INNER JOIN POS_FOODDEF FOOD ON FOOD.FOODID = FGF.FOODID", lcid);
 INNER JOIN POS_FOODKIND fk ON def.KINDNO = fk.FID WHERE def.FMASTERID in ({0})", string.Join(",", dicBatchUpdateFoodKind.Keys));
 
             var sqlList = new List<SqlObject>();
-            // 批量修改字段只有一个KindNo，通过内码替换第一个节点即可
+            // 批量修改字段只有一个KindNo，通过编码替换第一个节点即可
             var foodInfo = DBUtils.ExecuteEnumerable(this.Context, sql, CommandType.Text).Select(x => new
             {
                 foodId = x.GetInt32(0),
@@ -1107,18 +1107,18 @@ INNER JOIN POS_FOODKIND fk ON def.KINDNO = fk.FID WHERE def.FMASTERID in ({0})",
             foodInfo.ForEach(x =>
             {
                 // The pattern matches a dot, a run of letters or digits, and one optional trailing
-                // dot. Every match begins with a dot, so the callback always returns ".{kindNo}.".
+                // dot. Every match begins with a dot, so the callback always returns ".{code}.".
                 // This rewrites the kind segment of each ".kind.group;" entry and leaves the group
-                // part as it is. Example: field ".K01.G05;.K01.G07;" with kindNo 12 becomes
-                // ".12.G05;.12.G07;". The value substituted is the kind's internal id from KINDNO,
-                // not its number.
+                // part as it is. Example: field ".K01.G05;.K01.G07;" with kind number K02 becomes
+                // ".K02.G05;.K02.G07;". The value substituted is the kind's number, not its
+                // internal id from KINDNO.
                 var regex = new System.Text.RegularExpressions.Regex(@"\.[a-zA-Z0-9]+\.?", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                 var result = regex.Replace(x.field, (match) =>
                 {
                     var value = match.Value;
                     if (value.LastIndexOf(".") > -1)
-                        return string.Format(".{0}.", x.kindNo);
-                    return string.Format(".{0}", x.kindNo);
+                        return string.Format(".{0}.", x.code);
+                    return string.Format(".{0}", x.code);
                 });
 
                 var updatesql = string.Format("update pos_fooddef set FPOSGROUPHIDEFIELD = @FIELD where foodid = {0}", x.foodId);
