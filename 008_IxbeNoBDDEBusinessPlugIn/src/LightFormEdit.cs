@@ -39,7 +39,7 @@ namespace IxbeNo.BD.DE.Business.PlugIn
                     string fidList = $"'{string.Join(",", this.filterBillList).Replace(",", "','")}'";
                     // Appended with a leading "and", so it relies on the existing list filter
                     // being non-empty; it hides every object type whose FID is in the list.
-                    e.ListFilterParameter.Filter += string.Format(" and not exists(select 1 from T_META_OBJECTTYPE obj where obj.FID = FID and obj.FID in ({0})) ", fidList);
+                    e.ListFilterParameter.Filter += string.Format(" and FID not in ({0}) ", fidList);
                     break;
                 default:
                     break;
