@@ -195,12 +195,11 @@ namespace IxbeNo.BD.DE.Business.PlugIn
             {
                 DateTime dtStart = System.Convert.ToDateTime(entityDyns[i]["FStartTime"]);
                 DateTime dtEnd = System.Convert.ToDateTime(entityDyns[i]["FEndTime"]);
-                // This keeps only the last eight characters of the default DateTime text (the time
-                // of day) and pins the date to 1899-12-30. With every row on the same day, a pure
-                // time comparison is possible. For example, a start of 2020-05-01 10:00:00 becomes
-                // 1899-12-30 10:00:00.
-                this.View.Model.SetValue("FStartTime", System.DateTime.Parse("1899-12-30 " + dtStart.ToString().Substring(dtStart.ToString().Length - 8)), i);
-                this.View.Model.SetValue("FEndTime", System.DateTime.Parse("1899-12-30 " + dtEnd.ToString().Substring(dtEnd.ToString().Length - 8)), i);
+                // This keeps only the time of day and pins the date to 1899-12-30. With every row
+                // on the same day, a pure time comparison is possible. For example, a start of
+                // 2020-05-01 10:00:00 becomes 1899-12-30 10:00:00.
+                this.View.Model.SetValue("FStartTime", new System.DateTime(1899, 12, 30).Add(dtStart.TimeOfDay), i);
+                this.View.Model.SetValue("FEndTime", new System.DateTime(1899, 12, 30).Add(dtEnd.TimeOfDay), i);
                 // The values are read back after SetValue, so the comparison uses the stored,
                 // date-stripped times.
                 DateTime dtStart1 = System.Convert.ToDateTime(entityDyns[i]["FStartTime"]);
@@ -227,8 +226,8 @@ namespace IxbeNo.BD.DE.Business.PlugIn
             {
                 DateTime dtStart = System.Convert.ToDateTime(entityDyns[i]["FBeginTimeAuto"]);
                 DateTime dtEnd = System.Convert.ToDateTime(entityDyns[i]["FEndTimeAuto"]);
-                this.View.Model.SetValue("FBeginTimeAuto", System.DateTime.Parse("1899-12-30 " + dtStart.ToString().Substring(dtStart.ToString().Length - 8)), i);
-                this.View.Model.SetValue("FEndTimeAuto", System.DateTime.Parse("1899-12-30 " + dtEnd.ToString().Substring(dtEnd.ToString().Length - 8)), i);
+                this.View.Model.SetValue("FBeginTimeAuto", new System.DateTime(1899, 12, 30).Add(dtStart.TimeOfDay), i);
+                this.View.Model.SetValue("FEndTimeAuto", new System.DateTime(1899, 12, 30).Add(dtEnd.TimeOfDay), i);
                 DateTime dtStart1 = System.Convert.ToDateTime(entityDyns[i]["FBeginTimeAuto"]);
                 DateTime dtEnd1 = System.Convert.ToDateTime(entityDyns[i]["FEndTimeAuto"]);
                 if (dtEnd1 <= dtStart1)
@@ -243,14 +242,14 @@ namespace IxbeNo.BD.DE.Business.PlugIn
                 {
                     DateTime dtStartA = System.Convert.ToDateTime(entityDyns[j]["FBeginTimeAuto"]);
                     DateTime dtEndA = System.Convert.ToDateTime(entityDyns[j]["FEndTimeAuto"]);
-                    this.View.Model.SetValue("FBeginTimeAuto", System.DateTime.Parse("1899-12-30 " + dtStartA.ToString().Substring(dtStartA.ToString().Length - 8)), j);
-                    this.View.Model.SetValue("FEndTimeAuto", System.DateTime.Parse("1899-12-30 " + dtEndA.ToString().Substring(dtEndA.ToString().Length - 8)), j);
+                    this.View.Model.SetValue("FBeginTimeAuto", new System.DateTime(1899, 12, 30).Add(dtStartA.TimeOfDay), j);
+                    this.View.Model.SetValue("FEndTimeAuto", new System.DateTime(1899, 12, 30).Add(dtEndA.TimeOfDay), j);
                     DateTime dtStartB = System.Convert.ToDateTime(entityDyns[j]["FBeginTimeAuto"]);
                     DateTime dtEndB = System.Convert.ToDateTime(entityDyns[j]["FEndTimeAuto"]);
-                    // A later row is flagged when it has a forward range and starts at or before
-                    // row i ends. Touching ends count as overlap: 10:00–12:00 followed by
-                    // 12:00–14:00 is rejected.
-                    if (dtEndB > dtStartB && dtStartB <= dtEnd1)
+                    // A later row is flagged when it has a forward range, starts at or before
+                    // row i ends and ends at or after row i starts. Touching ends count as
+                    // overlap: 10:00–12:00 followed by 12:00–14:00 is rejected.
+                    if (dtEndB > dtStartB && dtStartB <= dtEnd1 && dtEndB >= dtStart1)
                     {
                         bIsGoOn = false;
                         sbMsg.AppendLine(string.Format(ResManager.LoadKDString("同一房台类型下，不允许自动打折的时间段重叠", ""), 
@@ -285,7 +284,7 @@ namespace IxbeNo.BD.DE.Business.PlugIn
                         decimal dtEndB = System.Convert.ToDecimal(entityDyns[j]["FBounsEnd"]);
                         // Touching amounts count as overlap here too: 0–100 followed by 100–200 is
                         // rejected, so the next range must start above 100.
-                        if (dtEndB > dtStartB && dtStartB <= dtEnd)
+                        if (dtEndB > dtStartB && dtStartB <= dtEnd && dtEndB >= dtStart)
                         {
                             bIsGoOn = false;
                             sbMsg.AppendLine(string.Format(ResManager.LoadKDString("同一房台类型下，不允许账单金额的起止范围重叠", ""),
