@@ -130,10 +130,10 @@ namespace IxbeNo.BD.DE.Business.PlugIn
             // Setting this record as the category default is allowed. Other records that hold the
             // flag lose it, and the user is told which one.
             string paytypename = SelAutoPayType();
-            if (paytypename != "")
+            if (paytypename != "" && !e.Cancel)
             {
-                // This update runs straight away inside BeforeSave, whether or not an earlier
-                // check has set Cancel.
+                // This update runs straight away inside BeforeSave, only when no earlier check
+                // has set Cancel.
                 CancelDefSettleType();
                 string displayInfo = string.Format("保存成功！由于同一\"结算方式类别\"下不允许设置多个\"类别默认结算方式\"；已覆盖并取消\"{0}\"的\"类别默认结算方式\"。", paytypename);
                 this.View.ShowMessage(ResManager.LoadKDString(displayInfo, "016035000000005", SubSystemType.SYC), Kingdee.BOS.Core.DynamicForm.MessageBoxType.Notice);
