@@ -21,30 +21,21 @@ namespace IxbeNo.BD.DE.Business.PlugIn
         /// <param name="e"></param>
         public override void BarItemClick(BarItemClickEventArgs e)
         {
-            // Takes the current row only as the key to pass on. The count check below decides
-            // whether a reset is allowed.
-            IListView listView = this.View as IListView;
-            string[] selData = new string[] { };
-            if (listView.CurrentSelectedRowInfo != null)
-            {
-                selData = new string[] { listView.CurrentSelectedRowInfo.PrimaryKeyValue };
-            }
-
             // 按钮事件
             switch (e.BarItemKey)
             {
                 // 重置POS密码
                 case "tbResetPOSPassword":
-                    // Exactly one selected row is required. Zero or several rows show the error
-                    // instead.
+                    // Exactly one selected row is required, and its key is passed on. Zero or
+                    // several rows show the error instead.
                     if (this.ListView.SelectedRowsInfo.Count == 1)
                     {
                         BillShowParameter parm = new BillShowParameter();
                         parm.FormId = "SEC_ResetPOSPassword";
                         parm.ParentPageId = View.OpenParameter.PageId;
-                        // Uses the current row, not the selected row. Unlike the form plugin, no
+                        // Uses the selected row. Unlike the form plugin, no
                         // salt parameter is passed.
-                        parm.PKey = selData[0];
+                        parm.PKey = this.ListView.SelectedRowsInfo[0].PrimaryKeyValue;
                         parm.Status = Kingdee.BOS.Core.Metadata.OperationStatus.VIEW;
                         this.View.ShowForm(parm);
                     }
