@@ -232,9 +232,13 @@ namespace IxbeNo.DE.App.ServicePlugIn
 			{
 				SubHeadEntity subHeadEntity = (SubHeadEntity)entity;
 				DynamicObjectCollection value = subHeadEntity.DynamicProperty.GetValue<DynamicObjectCollection>(headdata);
-				// FirstOrDefault gives null when the sub-head has no row; SetSingleOrg is still
-				// called with that null row.
+				// FirstOrDefault gives null when the sub-head has no row; such a sub-head is
+				// skipped.
 				DynamicObject arg = value.FirstOrDefault<DynamicObject>();
+				if (arg == null)
+				{
+					return;
+				}
 				using (List<OrgField>.Enumerator enumerator = this._entityorgfields[entity.Key].GetEnumerator())
 				{
 					while (enumerator.MoveNext())
@@ -330,6 +334,10 @@ namespace IxbeNo.DE.App.ServicePlugIn
 		{
 			bool result = true;
 			Organization organization = this.ReadOrgInfo(orgId);
+			if (organization == null)
+			{
+				return false;
+			}
 			string orgFunctions = organization.OrgFunctions;
 			result = this.CheckContainsOrgFunsinfo(orgField.OrgFuncs, orgFunctions);
 			return result;
