@@ -287,13 +287,13 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 sumOrderby = sumOrderby + "," + filter.FilterParameter.SortString;
             }
 
-            KSQL_SEQ = string.Format(KSQL_SEQ, sumOrderby);
+            string seqSql = string.Format(KSQL_SEQ, sumOrderby);
 
             sbSql.AppendLine(" SELECT FORGNUMBER,FORGNAME,FBUSINESSDATE,FMoreCont,FBILLNUMBER,FFLOORNUMBER");
             sbSql.AppendLine(",FFLOORNAME,FROOMNUMBER,FROOMNAME,FBillStatus,FFOODNO,FFOODNAME,FQTY,FFREEQTY");
             sbSql.AppendLine(",FCANCELQTY,FCAUSEID,FCAUSENAME,FTOTALAMT,FORDEREMPNO,FORDEREMPNAME,FActionTime,FCheckoutTime,FFEEL,FRateAMOUNT,FTAXAMOUNT,FNOTAXSALEAMT,");
             sbSql.AppendLine(" FPriceDecimal, FAmountDecimal, FQtyDecimal, FORDER, FSUMSORT ");
-            sbSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2}", this.KSQL_SEQ, tableName, tmpRptTbl));
+            sbSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2}", seqSql, tableName, tmpRptTbl));
             //清空表
             sbSql.AppendLine(string.Format(" TRUNCATE TABLE {0} ", tmpRptTbl));
 
@@ -375,11 +375,11 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             //食品
             if (!string.IsNullOrEmpty(GetDataByKey(custFilter, "FBeginFoodNo")))
             {
-                sbSql.AppendLine(string.Format(" AND  bf.FoodNo>={0} ", ToNumberText(getNumberByKey(custFilter, "FBeginFoodNo", "number"))));
+                sbSql.AppendLine(string.Format(" AND  bf.FoodNo>='{0}' ", getNumberByKey(custFilter, "FBeginFoodNo", "number").Replace("'", "''")));
             }
             if (!string.IsNullOrEmpty(GetDataByKey(custFilter, "FEndFoodNo")))
             {
-                sbSql.AppendLine(string.Format(" AND  bf.FoodNo<={0} ", ToNumberText(getNumberByKey(custFilter, "FEndFoodNo", "number"))));
+                sbSql.AppendLine(string.Format(" AND  bf.FoodNo<='{0}' ", getNumberByKey(custFilter, "FEndFoodNo", "number").Replace("'", "''")));
             }
 
 
@@ -447,7 +447,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             filterWhere = filterWhere.Replace("FROOMNUMBER", "B.ROOMNO");
             filterWhere = filterWhere.Replace("FROOMNAME", "RL.FNAME");
 
-            filterWhere = filterWhere.Replace("FFOODNO", "BF.FOODID");
+            filterWhere = filterWhere.Replace("FFOODNO", "BF.FOODNO");
             filterWhere = filterWhere.Replace("FFOODNAME", "BF.FOODNAME");
             filterWhere = filterWhere.Replace("FQTY", "BF.QTY");
             filterWhere = filterWhere.Replace("FFREEQTY", "BF.FREEQTY");
@@ -456,7 +456,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             filterWhere = filterWhere.Replace("FCAUSENAME", "T5C.FNAME");
 
             filterWhere = filterWhere.Replace("FORDEREMPNO", "TST.FNUMBER");
-            filterWhere = filterWhere.Replace("FORDEREMPNAME", "TS.FNAME");
+            filterWhere = filterWhere.Replace("FORDEREMPNAME", "TST.FNAME");
             filterWhere = filterWhere.Replace("FFEEL", "BF.FEEL"); 
 
 
