@@ -300,13 +300,13 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             {
                 sumOrderby = sumOrderby + "," + filter.FilterParameter.SortString;
             }
-            KSQL_SEQ = string.Format(KSQL_SEQ, sumOrderby);
+            string seqSql = string.Format(KSQL_SEQ, sumOrderby);
 
             dataSql.AppendLine("SELECT FORGNUMBER,FORGNAME,FBUSINESSDATE,FMoreCont,FBILLNUMBER,FFLOORNUMBER");
             dataSql.AppendLine(",FFLOORNAME,FROOMNUMBER,FROOMNAME,FBillStatus,FFOODNO,FFOODNAME,FQTY,FFREEQTY");
             dataSql.AppendLine(",FCANCELQTY,FCAUSEID,FCAUSENAME,FTOTALAMT,FORDEREMPNO,FORDEREMPNAME,FActionTime,FCheckoutTime,FFEEL,FRateAMOUNT,FTAXAMOUNT,FNOTAXSALEAMT,");
             dataSql.AppendLine(" FPriceDecimal, FAmountDecimal, FQtyDecimal, FORDER, FSUMSORT ");
-            dataSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2}", KSQL_SEQ, tableName, this.tmpRptTbl));
+            dataSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2}", seqSql, tableName, this.tmpRptTbl));
             dataSql.AppendLine(string.Format(" TRUNCATE TABLE {0} ", this.tmpRptTbl));
             return dataSql.ToString();
         }
@@ -467,7 +467,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sAdvancedWhere = sAdvancedWhere.Replace("FROOMNAME", "RL.FNAME");
 
             //食品编码
-            sAdvancedWhere = sAdvancedWhere.Replace("FFOODNO", "BF.FOODID");
+            sAdvancedWhere = sAdvancedWhere.Replace("FFOODNO", "BF.FOODNO");
             //食品名称
             sAdvancedWhere = sAdvancedWhere.Replace("FFOODNAME", "BF.FOODNAME");
             //下单数量
