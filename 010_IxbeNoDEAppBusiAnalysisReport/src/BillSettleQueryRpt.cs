@@ -49,6 +49,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         private IDBService service = ServiceHelper.GetService<IDBService>();
         private DynamicObject custFilter;
         private string orderBy;
+        private string seqSql;
         private int flag;
         #endregion
 
@@ -114,7 +115,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             {
                 sequence = "  FSUMSORT,FBILLNUMBER,FFLOORNUMBER,FROOMNUMBER";
             }
-            KSQL_SEQ = string.Format(KSQL_SEQ, sequence);
+            seqSql = string.Format(KSQL_SEQ, sequence);
             if (custFilter["FOrgId"] == null || string.IsNullOrWhiteSpace(custFilter["FOrgId"].ToString()))
             {
                 //未选择组织时不显示任何数据
@@ -185,8 +186,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             string result = "";
             result = filter.FilterParameter.FilterString.Trim();
 
-            result = result.Replace("FOrgNumber", "org.FNUMBER");
-            result = result.Replace("FOrgName", "orgl.FNAME");
+            result = result.Replace("FOrgNumber", "o.FNUMBER");
+            result = result.Replace("FOrgName", "ol.FNAME");
             result = result.Replace("FMoreCont", "bs.MoreCont");
             result = result.Replace("FBillNumber", "substring(convert(char(6),100000 + bs.streamID),2,5)");
             result = result.Replace("FFloorNumber", "f.FNUMBER");
@@ -308,12 +309,12 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 sb.AppendLine(" AND 1<>1");
             }
 
-            if (customFilter["FBeginDate"].ToString() != "0")
+            if (customFilter["FBeginDate"] != null && customFilter["FBeginDate"].ToString() != "0")
             {
                 sb.AppendLine(string.Format(" AND b.SHOPDAY >= '{0}'", Convert.ToDateTime(this.GetDataByKey(customFilter, "FBeginDate"))));
             }
 
-            if (customFilter["FEndDate"].ToString() != "0")
+            if (customFilter["FEndDate"] != null && customFilter["FEndDate"].ToString() != "0")
             {
                 sb.AppendLine(string.Format(" AND b.SHOPDAY <= '{0}'", Convert.ToDateTime(this.GetDataByKey(customFilter, "FEndDate"))));
             }
@@ -391,7 +392,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sb = new StringBuilder();
             sb.AppendLine(" SELECT ");
             sb.AppendLine(this.GetRptFieldSql());
-            sb.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", KSQL_SEQ, tableName, tmpRptTbl));
+            sb.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", seqSql, tableName, tmpRptTbl));
             DBUtils.Execute(Context, sb.ToString());
             sb.Clear();
             sb.AppendLine(string.Format(" TRUNCATE TABLE {0} ", this.tmpRptTbl));
