@@ -30,6 +30,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
     {
         private DynamicObject custFilter;
         private string orderBy;
+        private string seqSql;
         private int flag;
         string tempStatusTable = string.Empty;
         string tOrderTable = string.Empty;
@@ -118,7 +119,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 sOrderBy = string.Format(" FSUMSORT,{0} ", orderBy);
             else
                 sOrderBy = "  FSUMSORT,FBILLNUMBER,FFLOORNUMBER,FROOMNUMBER";
-            KSQL_SEQ = string.Format(KSQL_SEQ, sOrderBy);
+            seqSql = string.Format(KSQL_SEQ, sOrderBy);
 
             //MOREY-530 报表查询没有组织的情况下默认显示为空，判断当前过滤是否带有组织则
             //不带组织直接跳出报表取数逻辑
@@ -282,7 +283,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sbSql.AppendLine(" btl.FName as FSETTLETYPENAME,bb.OrgAmt, bb.Rate, bb.Debit, bb.Credit, bb.Debit - bb.Credit AS ActPay ");
             sbSql.AppendLine(string.Format(" FROM {0} bb ", sPOS_BillBalance));
             sbSql.AppendLine(" LEFT JOIN T_BD_SETTLETYPE bt with (nolock) ON bb.BlncType = bt.FNumber ");
-            sbSql.AppendLine(" LEFT JOIN T_BD_SETTLETYPE_L btl with (nolock) ON btl.FID = bt.FID  ");
+            sbSql.AppendLine(string.Format(" LEFT JOIN T_BD_SETTLETYPE_L btl with (nolock) ON btl.FID = bt.FID and btl.FLocaleID = {0} ", base.Context.UserLocale.LCID.ToString()));
             sbSql.AppendLine(" WHERE bb.BlncType <>'BAMT' ) t1 ON b.BillID = t1.BillID AND b.FSHOPID = t1.FSHOPID ");
             sbSql.AppendLine("LEFT OUTER JOIN (SELECT b.BillID, ABS(SUM(bf.TotalAmt)) AS freeamt");
             sbSql.AppendLine(string.Format("                 FROM {0} b INNER JOIN {1} bf ON b.BillID = bf.BillID", sPOS_Bill, sPOS_BillFood));
@@ -323,10 +324,10 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             else
                 sbWher.AppendLine(" AND 1<>1");
 
-            if (CustomFilter["FBeginDate"].ToString() != "0")
+            if (CustomFilter["FBeginDate"] != null && CustomFilter["FBeginDate"].ToString() != "0")
                 sbWher.AppendLine(string.Format(" AND b.SHOPDAY >= \'{0}\'", Convert.ToDateTime(GetDataByKey(CustomFilter, "FBeginDate"))));
 
-            if (CustomFilter["FEndDate"].ToString() != "0")
+            if (CustomFilter["FEndDate"] != null && CustomFilter["FEndDate"].ToString() != "0")
                 sbWher.AppendLine(string.Format(" AND b.SHOPDAY <= \'{0}\'", Convert.ToDateTime(GetDataByKey(CustomFilter, "FEndDate"))));
 
             //更次
@@ -412,7 +413,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             StringBuilder sbInsert = new StringBuilder();
             sbInsert.AppendLine(" SELECT ");
             sbInsert.AppendLine(GetRptFieldSql());   //获取账单序号以及选中的字段名
-            sbInsert.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", KSQL_SEQ, tableName, this.tmpRptTbl));
+            sbInsert.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", seqSql, tableName, this.tmpRptTbl));
             DBUtils.Execute(this.Context, sbInsert.ToString()); //将选中的字段的账单数据插入到tableName表中，用于在报表界面取数
 
             sbInsert.Clear();
