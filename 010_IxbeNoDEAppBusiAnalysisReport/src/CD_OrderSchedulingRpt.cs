@@ -57,7 +57,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             string CurLocalID = this.Context.UserLocale.LCID.ToString();
 
             fromSql.Append($@" FROM T_CD_OrderScheduling TOS 
-            LEFT JOIN (SELECT TSDR.FID,TSDR.FDISTRIBUTEORGID,TSDRE.FSHOPID,TSDRE.fSeq,FValidDate,FInValidDate
+            LEFT JOIN (SELECT TSDR.FID,TSDR.FNUMBER,TSDR.FDISTRIBUTEORGID,TSDRE.FSHOPID,TSDRE.fSeq,FValidDate,FInValidDate
 			            FROM T_SCMS_DistributeRoute TSDR		
 			            INNER JOIN t_SCMS_DistributeRouteEntity TSDRE ON TSDRE.FID = TSDR.FID 
 			             AND '{arg.BeginDate}' <= FInValidDate and FValidDate <= '{arg.EndDate}' 
