@@ -37,6 +37,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             {
                 if (arg.RptType == "1")
                 {
+                    if (outStockLine.Count() > 0)
+                    {
                     sw.AppendLine(string.Format(@"select FID,FNAME from T_SCMS_DistributeRoute_L
                     WHERE FID in ({0})
                     AND FLOCALEID={1} ",
@@ -44,10 +46,11 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                        Context.UserLocale.LCID.ToString()));
 
                     var Name = DBUtils.ExecuteDataSet(this.Context, sw.ToString()).Tables[0];
-                    sOrderScope = Name.Rows[0]["FNAME"].ToString();
+                    sOrderScope = Name.Rows.Count > 0 ? Name.Rows[0]["FNAME"].ToString() : string.Empty;
                     for (int i = 1; i < Name.Rows.Count; i++)
                     {
                         sOrderScope = string.Format("{0};{1}", sOrderScope, Name.Rows[i]["FNAME"].ToString());
+                    }
                     }
                 }
                 else
