@@ -106,7 +106,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         {
             var parentFilter = filter.GetParentReportFilter();
             
-            if (parentFilter != null && flag == 0)
+            if (parentFilter != null)
             {
                 filter.FilterParameter.CustomFilter = parentFilter.CustomFilter;
                 
@@ -324,7 +324,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             // 插入临时表
             sb.AppendLine($"into {this.tmpRptTbl}");
             sb.AppendLine($"from {this.tmpRptTblA} a");
-            sb.AppendLine($"left join {this.tmpRptTblB} b on b.FORGID = a.FORGID and b.FCashierNumber = a.FCashierNumber and b.FRoomNumber = a.FRoomNumber and b.FStationNumber = a.FStationNumber and  b.FBusinessDate = a.FBusinessDate and b.FPeriod = a.FPeriod and b.FBillNumber = a.FBillNumber");
+            sb.AppendLine($"left join {this.tmpRptTblB} b on b.FORGID = a.FORGID and (b.FCashierNumber = a.FCashierNumber or (b.FCashierNumber is null and a.FCashierNumber is null)) and b.FRoomNumber = a.FRoomNumber and b.FStationNumber = a.FStationNumber and  b.FBusinessDate = a.FBusinessDate and (b.FPeriod = a.FPeriod or (b.FPeriod is null and a.FPeriod is null)) and (b.FBillNumber = a.FBillNumber or (b.FBillNumber is null and a.FBillNumber is null))");
 
             this.sumOrderby = " FSUMSORT";
             if (filter.FilterParameter.SortString.Length > 0)
@@ -372,12 +372,12 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 }
 
                 //营业日期过滤
-                if (para["FBeginDate"].ToString() != "0")
+                if (para["FBeginDate"] != null && para["FBeginDate"].ToString() != "0")
                 {
                     sql.AppendLine(string.Format(" AND b.SHOPDAY >= '{0}'", Convert.ToDateTime(GetDataByKey(para, "FBeginDate"))));
                 }
 
-                if (para["FEndDate"].ToString() != "0")
+                if (para["FEndDate"] != null && para["FEndDate"].ToString() != "0")
                 {
                     sql.AppendLine(string.Format(" AND b.SHOPDAY <= '{0}'", Convert.ToDateTime(GetDataByKey(para, "FEndDate"))));
                 }
