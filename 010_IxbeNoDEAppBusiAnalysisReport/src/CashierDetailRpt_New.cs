@@ -105,7 +105,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         {
 
             FilterParameter FilterParameter1 = filter.GetParentReportFilter();
-            if (FilterParameter1 != null && this.flag == 0)
+            if (FilterParameter1 != null)
             {
                 // 表单上过滤条件
                 string whereSql = this.FilterWhere(filter);
@@ -362,7 +362,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             strSql.AppendLine(" 0 AS FSUMSORT");
             strSql.AppendLine(string.Format("into {0}", tmpRptTbl));
             strSql.AppendLine(string.Format("from {0} a", tmpRptTblA));
-            strSql.AppendLine(string.Format("left join {0} b on b.FORGID = a.FORGID and b.FCashierNumber = a.FCashierNumber and b.FRoomNumber = a.FRoomNumber and b.FStationNumber = a.FStationNumber and  b.FBusinessDate = a.FBusinessDate and b.FPeriod = a.FPeriod and b.FBillNumber = a.FBillNumber", tmpRptTblB));
+            strSql.AppendLine(string.Format("left join {0} b on b.FORGID = a.FORGID and isnull(b.FCashierNumber,'') = isnull(a.FCashierNumber,'') and b.FRoomNumber = a.FRoomNumber and b.FStationNumber = a.FStationNumber and  b.FBusinessDate = a.FBusinessDate and isnull(b.FPeriod,'') = isnull(a.FPeriod,'') and isnull(b.FBillNumber,'') = isnull(a.FBillNumber,'')", tmpRptTblB));
             #endregion
             sumOrderby = " FSUMSORT";//排序规则
 
@@ -403,12 +403,12 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 strSql.AppendLine(" 1<>1");
             }
 
-            if (filterCustom["FBeginDate"].ToString() != "0")
+            if (filterCustom["FBeginDate"] != null && filterCustom["FBeginDate"].ToString() != "0")
             {
                 strSql.AppendLine(string.Format(" AND b.SHOPDAY >= '{0}'", Convert.ToDateTime(GetDataByKey(filterCustom, "FBeginDate"))));
             }
 
-            if (filterCustom["FEndDate"].ToString() != "0")
+            if (filterCustom["FEndDate"] != null && filterCustom["FEndDate"].ToString() != "0")
             {
                 strSql.AppendLine(string.Format(" AND b.SHOPDAY <= '{0}'", Convert.ToDateTime(GetDataByKey(filterCustom, "FEndDate"))));
             }
@@ -514,7 +514,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         {
             string whereSql = "";
             FilterParameter FilterParameter = filter.GetParentReportFilter();
-            if (FilterParameter != null && this.flag == 0)
+            if (FilterParameter != null)
             {
                 whereSql = FilterParameter.QuickFilterString;
 
@@ -531,7 +531,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 whereSql = whereSql.Replace("FCashierName", "ee.FNAME");
 
 
-                whereSql = whereSql.Replace("FPeriodNumber", "T.FTimePeriodNo");
+                whereSql = whereSql.Replace("FPeriodNumber", "FTimePeriodNo");
                 whereSql = whereSql.Replace("FTimePeriodNo", "T.FTimePeriodNo");
                 whereSql = whereSql.Replace("FPeriodName", "T.FTimePeriodName");
                 whereSql = whereSql.Replace("FBillNumber", "substring(convert(char(6),100000 + bs.streamID),2,5)");
