@@ -214,6 +214,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sbSql.AppendLine(string.Format("into {0}", this.tmpRptTblA));
             sbSql.AppendLine("from POS_Bill B  ");
             sbSql.AppendLine(string.Format(" LEFT join T_ORG_ORGANIZATIONS_L orgl on orgl.FORGID =b.FShopID and orgl.FLOCALEID = {0}  ", this.Context.UserLocale.LCID.ToString()));
+            sbSql.AppendLine(" LEFT JOIN T_ORG_ORGANIZATIONS org on org.FORGID = b.FShopID ");
             sbSql.AppendLine("LEFT JOIN POS_BillState BS on b.FSHOPID= bs.FSHOPID AND B.BillStateID = BS.BillStateID AND B.BillID = BS.BillID AND bs.BillState = 49 ");
             sbSql.AppendLine("LEFT JOIN POS_Rooms r ON b.RoomNo = r.FNumber  and r.FUseOrgID = b.FShopID  ");
             sbSql.AppendLine(string.Format("LEFT JOIN  POS_Rooms_L rl on rl.FID=r.FID and rl.FlocaleID = {0} ", base.Context.UserLocale.LCID.ToString()));
@@ -252,6 +253,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sbSql.AppendLine(string.Format("into {0}", this.tmpRptTblB));
             sbSql.AppendLine(" from POS_Bill B  ");
             sbSql.AppendLine(string.Format(" LEFT JOIN T_ORG_ORGANIZATIONS_L orgl on orgl.FORGID =b.FShopID and orgl.FLOCALEID = {0}  ", base.Context.UserLocale.LCID.ToString()));
+            sbSql.AppendLine(" LEFT JOIN T_ORG_ORGANIZATIONS org on org.FORGID = b.FShopID ");
             sbSql.AppendLine("LEFT JOIN POS_BillState BS on b.fshopid= bs.fshopid and  B.BillStateID = BS.BillStateID and   B.BillID = BS.BillID AND bs.BillState = 49 ");
             sbSql.AppendLine("LEFT JOIN POS_Rooms r ON b.RoomNo = r.FNumber  and r.FUseOrgID = b.FShopID  ");
             sbSql.AppendLine(string.Format("LEFT JOIN  POS_Rooms_L rl on rl.FID=r.FID and rl.FlocaleID = {0} ", base.Context.UserLocale.LCID.ToString()));
@@ -318,11 +320,11 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             {
                 sbSql.AppendLine(" AND 1<>1");
             }
-            if (custFilter["FBeginDate"].ToString() != "0")
+            if (custFilter["FBeginDate"] != null && custFilter["FBeginDate"].ToString() != "0")
             {
                 sbSql.AppendLine(string.Format(" AND b.SHOPDAY >= '{0}'", Convert.ToDateTime(this.GetDataByKey(custFilter, "FBeginDate"))));
             }
-            if (custFilter["FEndDate"].ToString() != "0")
+            if (custFilter["FEndDate"] != null && custFilter["FEndDate"].ToString() != "0")
             {
                 sbSql.AppendLine(string.Format(" AND b.SHOPDAY <= '{0}'", Convert.ToDateTime(this.GetDataByKey(custFilter, "FEndDate"))));
             }
