@@ -327,7 +327,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report {
             DynamicObject dy = null;
             // A multi-select field returns a comma list of quoted values for use in an IN clause.
             // For example, A and O'B give 'A','O''B'. An empty collection gives "".
-            if (dyFilter[sFidldID].GetType() == typeof(DynamicObjectCollection)) {
+            if (dyFilter[sFidldID] is DynamicObjectCollection) {
                 StringBuilder ids = new StringBuilder();
                 DynamicObjectCollection dks = (DynamicObjectCollection)dyFilter[sFidldID];
                 foreach (DynamicObject dynamicObject in dks) {
