@@ -91,10 +91,10 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         private string GetQryString(string groupbyString)
         {
             StringBuilder strSql = new StringBuilder();
-            // When the grouping names shop or cashier, every amount is summed and the column that
+            // When any grouping is given, every amount is summed and the column that
             // is not grouped is filled with a constant, keeping the select list the same shape as
             // the ungrouped branch.
-            if (groupbyString.ToLower().Contains("forgid") || groupbyString.ToLower().Contains("fcashierno"))
+            if (!string.IsNullOrWhiteSpace(groupbyString))
             {
                 if (groupbyString.ToLower().Contains("forgid"))
                 {
@@ -235,12 +235,12 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 where.Append("  AND 1<>1");
             }
             // "0" marks an unset date; then no bound is added on that side.
-            if (customfilter["FBeginDate"].ToString() != "0")
+            if (GetDataByKey(customfilter, "FBeginDate").Length > 0 && GetDataByKey(customfilter, "FBeginDate") != "0")
             {
                 where.Append(string.Format(" AND FSHOPDAY >= '{0}'", Convert.ToDateTime(GetDataByKey(customfilter, "FBeginDate"))));
             }
 
-            if (customfilter["FEndDate"].ToString() != "0")
+            if (GetDataByKey(customfilter, "FEndDate").Length > 0 && GetDataByKey(customfilter, "FEndDate") != "0")
             {
                 where.Append(string.Format(" AND FSHOPDAY <= '{0}'", Convert.ToDateTime(GetDataByKey(customfilter, "FEndDate"))));
             }
@@ -357,11 +357,11 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             {
 
 
-                if (!string.IsNullOrWhiteSpace(GetDataByKey(customfilter, "FBeginDate")))
+                if (!string.IsNullOrWhiteSpace(GetDataByKey(customfilter, "FBeginDate")) && GetDataByKey(customfilter, "FBeginDate") != "0")
                 {
                     reportTitles.AddTitle("FBeginDate", Convert.ToDateTime(GetDataByKey(customfilter, "FBeginDate")).ToShortDateString());
                 }
-                if (!string.IsNullOrWhiteSpace(GetDataByKey(customfilter, "FEndDate")))
+                if (!string.IsNullOrWhiteSpace(GetDataByKey(customfilter, "FEndDate")) && GetDataByKey(customfilter, "FEndDate") != "0")
                 {
                     reportTitles.AddTitle("FEndDate", Convert.ToDateTime(GetDataByKey(customfilter, "FEndDate")).ToShortDateString());
                 }
