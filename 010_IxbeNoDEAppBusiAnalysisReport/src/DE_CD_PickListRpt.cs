@@ -108,7 +108,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sbSql.AppendLine(string.Format(" FROM {0} INS ", HEADTABLE));
             sbSql.AppendLine(string.Format(" INNER JOIN {0} INSE ON INS.FID=INSE.FID", ENTRYTABLE));
             sbSql.AppendLine(@" LEFT JOIN T_BD_MATERIAL TBM ON INSE.FMATERIALID = TBM.FMATERIALID");
-            sbSql.AppendLine(@" LEFT JOIN T_BD_MATERIAL_L TBM_L ON INSE.FMATERIALID = TBM_L.FMATERIALID ");
+            sbSql.AppendLine(string.Format(@" LEFT JOIN T_BD_MATERIAL_L TBM_L ON INSE.FMATERIALID = TBM_L.FMATERIALID AND TBM_L.FLOCALEID = {0} ", Context.UserLocale.LCID.ToString()));
             sbSql.AppendLine(string.Format(" LEFT JOIN T_ORG_Organizations Org ON {0}=Org.FORGID", RECORGID));
             sbSql.AppendLine(string.Format(@" LEFT JOIN T_ORG_Organizations_L Org_L ON Org.FORGID=Org_L.FORGID AND Org_L.FLOCALEID = {0} ", Context.UserLocale.LCID.ToString()));
             sbSql.AppendLine(" LEFT JOIN t_BD_MaterialBase TBMB ON TBM.FMATERIALID= TBMB.FMATERIALID");
@@ -303,10 +303,10 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             // INNER JOIN. Materials without a matching conversion rate row are dropped from the
             // report, not shown with zero.
             sb.AppendLine(" INNER JOIN T_BD_UNIT e ON e.FUNITGROUPID IN (SELECT FUNITGROUPID FROM T_BD_UNIT WHERE FUNITID = TMS.FSTOREUNITID) AND e.FISBASEUNIT = 1 ");
-            // A rate row with FMATERIALID 0 applies to every material. If both a general and a
-            // material-specific rate match, the material yields more than one row.
-            sb.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU ON e.FUNITID = TBU.FDestUnitId AND sst.FBASEUNITID = TBU.FCurrentUnitid AND (TBU.FMATERIALID = 0 OR TBU.FMATERIALID = sst.FMASTERID) ");
-            sb.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU2 ON e.FUNITID  = TBU2.FDestUnitId AND TMS.FSTOREUNITID = TBU2.FCurrentUnitid AND (TBU2.FMATERIALID = 0 OR TBU2.FMATERIALID = sst.FMASTERID) ");
+            // A rate row with FMATERIALID 0 applies to every material. If a material-specific
+            // rate also matches, only the material-specific rate is used.
+            sb.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU ON e.FUNITID = TBU.FDestUnitId AND sst.FBASEUNITID = TBU.FCurrentUnitid AND (TBU.FMATERIALID = sst.FMASTERID OR (TBU.FMATERIALID = 0 AND NOT EXISTS (SELECT 1 FROM T_BD_UNITCONVERTRATE R1 WHERE R1.FDestUnitId = TBU.FDestUnitId AND R1.FCurrentUnitid = TBU.FCurrentUnitid AND R1.FMATERIALID = sst.FMASTERID))) ");
+            sb.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU2 ON e.FUNITID  = TBU2.FDestUnitId AND TMS.FSTOREUNITID = TBU2.FCurrentUnitid AND (TBU2.FMATERIALID = sst.FMASTERID OR (TBU2.FMATERIALID = 0 AND NOT EXISTS (SELECT 1 FROM T_BD_UNITCONVERTRATE R2 WHERE R2.FDestUnitId = TBU2.FDestUnitId AND R2.FCurrentUnitid = TBU2.FCurrentUnitid AND R2.FMATERIALID = sst.FMASTERID))) ");
             // The second branch covers rates stored in the opposite direction, from e to the
             // document's base unit, so the first factor is inverted. UNION rather than UNION ALL
             // drops rows that come out identical in both branches.
@@ -323,8 +323,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sb.AppendLine(" LEFT JOIN t_BD_Unit TU ON TU.FUNITID=TMS.FSTOREUNITID ");
             sb.AppendLine(string.Format(" LEFT JOIN t_BD_Unit_L T27 ON TMS.FSTOREUNITID=T27.FUNITID AND T27.FLOCALEID = {0} ", localId));
             sb.AppendLine(" INNER JOIN T_BD_UNIT e ON e.FUNITGROUPID IN (SELECT FUNITGROUPID FROM T_BD_UNIT WHERE FUNITID = TMS.FSTOREUNITID) AND e.FISBASEUNIT = 1 ");
-            sb.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU ON sst.FBASEUNITID = TBU.FDestUnitId AND e.FUNITID = TBU.FCurrentUnitid AND (TBU.FMATERIALID = 0 OR TBU.FMATERIALID = sst.FMASTERID) ");
-            sb.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU2 ON e.FUNITID  = TBU2.FDestUnitId AND TMS.FSTOREUNITID = TBU2.FCurrentUnitid AND (TBU2.FMATERIALID = 0 OR TBU2.FMATERIALID = sst.FMASTERID) ) mt");
+            sb.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU ON sst.FBASEUNITID = TBU.FDestUnitId AND e.FUNITID = TBU.FCurrentUnitid AND (TBU.FMATERIALID = sst.FMASTERID OR (TBU.FMATERIALID = 0 AND NOT EXISTS (SELECT 1 FROM T_BD_UNITCONVERTRATE R1 WHERE R1.FDestUnitId = TBU.FDestUnitId AND R1.FCurrentUnitid = TBU.FCurrentUnitid AND R1.FMATERIALID = sst.FMASTERID))) ");
+            sb.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU2 ON e.FUNITID  = TBU2.FDestUnitId AND TMS.FSTOREUNITID = TBU2.FCurrentUnitid AND (TBU2.FMATERIALID = sst.FMASTERID OR (TBU2.FMATERIALID = 0 AND NOT EXISTS (SELECT 1 FROM T_BD_UNITCONVERTRATE R2 WHERE R2.FDestUnitId = TBU2.FDestUnitId AND R2.FCurrentUnitid = TBU2.FCurrentUnitid AND R2.FMATERIALID = sst.FMASTERID))) ) mt");
             // 插入之后清空在进行操作
             sb.AppendLine(string.Format(" TRUNCATE TABLE {0} ;", tmpFullRptTbl));
 
@@ -347,7 +347,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sb.AppendLine(string.Format(" FROM {0} INS  ", HEADTABLE));
             sb.AppendLine(string.Format(" INNER JOIN {0} INSE ON INS.FID=INSE.FID ", ENTRYTABLE));
             sb.AppendLine(" LEFT JOIN T_BD_MATERIAL TBM ON INSE.FMATERIALID = TBM.FMATERIALID ");
-            sb.AppendLine(" LEFT JOIN T_BD_MATERIAL_L TBM_L ON INSE.FMATERIALID = TBM_L.FMATERIALID  ");
+            sb.AppendLine(string.Format(" LEFT JOIN T_BD_MATERIAL_L TBM_L ON INSE.FMATERIALID = TBM_L.FMATERIALID AND TBM_L.FLOCALEID = {0} ", Context.UserLocale.LCID.ToString()));
             sb.AppendLine(" LEFT JOIN t_BD_MaterialBase TBMB ON TBM.FMATERIALID= TBMB.FMATERIALID ");
             sb.AppendLine(" LEFT JOIN T_BD_MATERIALCATEGORY TMC ON TBMB.FCATEGORYID = TMC.FCATEGORYID ");
             sb.AppendLine(string.Format(" LEFT JOIN T_BD_MATERIALCATEGORY_L TMC_L ON TBMB.FCATEGORYID = TMC_L.FCATEGORYID AND TMC_L.FLOCALEID = {0} ", Context.UserLocale.LCID.ToString()));
@@ -400,8 +400,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sb.AppendLine(string.Format(" LEFT JOIN t_BD_Unit_L T28 ON sst.FBaseUNITID=T28.FUNITID AND T28.FLOCALEID = {0} ", localId));
             sb.AppendLine(string.Format(" LEFT JOIN T_BD_DEPARTMENT_L Dpt_L ON TMP.FWORKSHOPID=Dpt_L.FDEPTID AND Dpt_L.FLOCALEID = {0} ", localId));
             sb.AppendLine(" INNER JOIN T_BD_UNIT e ON e.FUNITGROUPID IN (SELECT FUNITGROUPID FROM T_BD_UNIT WHERE FUNITID = TMS.FSTOREUNITID) AND e.FISBASEUNIT = 1 ");
-            sb.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU ON e.FUNITID = TBU.FDestUnitId AND sst.FBASEUNITID = TBU.FCurrentUnitid AND (TBU.FMATERIALID = 0 OR TBU.FMATERIALID = sst.FMASTERID) ");
-            sb.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU2 ON e.FUNITID  = TBU2.FDestUnitId AND TMS.FSTOREUNITID = TBU2.FCurrentUnitid AND (TBU2.FMATERIALID = 0 OR TBU2.FMATERIALID = sst.FMASTERID) ");
+            sb.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU ON e.FUNITID = TBU.FDestUnitId AND sst.FBASEUNITID = TBU.FCurrentUnitid AND (TBU.FMATERIALID = sst.FMASTERID OR (TBU.FMATERIALID = 0 AND NOT EXISTS (SELECT 1 FROM T_BD_UNITCONVERTRATE R1 WHERE R1.FDestUnitId = TBU.FDestUnitId AND R1.FCurrentUnitid = TBU.FCurrentUnitid AND R1.FMATERIALID = sst.FMASTERID))) ");
+            sb.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU2 ON e.FUNITID  = TBU2.FDestUnitId AND TMS.FSTOREUNITID = TBU2.FCurrentUnitid AND (TBU2.FMATERIALID = sst.FMASTERID OR (TBU2.FMATERIALID = 0 AND NOT EXISTS (SELECT 1 FROM T_BD_UNITCONVERTRATE R2 WHERE R2.FDestUnitId = TBU2.FDestUnitId AND R2.FCurrentUnitid = TBU2.FCurrentUnitid AND R2.FMATERIALID = sst.FMASTERID))) ");
 
                              
             sb.AppendLine(" Union SELECT TMP.FWORKSHOPID,Dpt_L.FNAME, sst.FMASTERID,FMATERIALNO,FMATERIALNAME,FMATERIALMODEL,FMATERIALTYPEID,FMATERIALTYPENAME,");
@@ -417,8 +417,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sb.AppendLine(string.Format(" LEFT JOIN t_BD_Unit_L T28 ON sst.FBaseUNITID=T28.FUNITID AND T28.FLOCALEID = {0} ", localId));
             sb.AppendLine(string.Format(" LEFT JOIN T_BD_DEPARTMENT_L Dpt_L ON TMP.FWORKSHOPID=Dpt_L.FDEPTID AND Dpt_L.FLOCALEID = {0} ", localId));
             sb.AppendLine(" INNER JOIN T_BD_UNIT e ON e.FUNITGROUPID IN (SELECT FUNITGROUPID FROM T_BD_UNIT WHERE FUNITID = TMS.FSTOREUNITID) AND e.FISBASEUNIT = 1 ");
-            sb.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU ON sst.FBASEUNITID = TBU.FDestUnitId AND e.FUNITID = TBU.FCurrentUnitid AND (TBU.FMATERIALID = 0 OR TBU.FMATERIALID = sst.FMASTERID) ");
-            sb.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU2 ON e.FUNITID  = TBU2.FDestUnitId AND TMS.FSTOREUNITID = TBU2.FCurrentUnitid AND (TBU2.FMATERIALID = 0 OR TBU2.FMATERIALID = sst.FMASTERID) ) mt;");
+            sb.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU ON sst.FBASEUNITID = TBU.FDestUnitId AND e.FUNITID = TBU.FCurrentUnitid AND (TBU.FMATERIALID = sst.FMASTERID OR (TBU.FMATERIALID = 0 AND NOT EXISTS (SELECT 1 FROM T_BD_UNITCONVERTRATE R1 WHERE R1.FDestUnitId = TBU.FDestUnitId AND R1.FCurrentUnitid = TBU.FCurrentUnitid AND R1.FMATERIALID = sst.FMASTERID))) ");
+            sb.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU2 ON e.FUNITID  = TBU2.FDestUnitId AND TMS.FSTOREUNITID = TBU2.FCurrentUnitid AND (TBU2.FMATERIALID = sst.FMASTERID OR (TBU2.FMATERIALID = 0 AND NOT EXISTS (SELECT 1 FROM T_BD_UNITCONVERTRATE R2 WHERE R2.FDestUnitId = TBU2.FDestUnitId AND R2.FCurrentUnitid = TBU2.FCurrentUnitid AND R2.FMATERIALID = sst.FMASTERID))) ) mt;");
 
             return sb;
         }
