@@ -96,11 +96,15 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             if (GetDataByKey(customFilter, "OrgId").Length > 0)
             {
                 sbSql.AppendLine("select FORGID,FNAME from T_ORG_Organizations_L");
-                sbSql.AppendLine(string.Format("WHERE FORGID in ({0})", GetSafeIdList(customFilter["OrgId"].ToString())));
+                string safeOrgIds = GetSafeIdList(customFilter["OrgId"].ToString());
+                sbSql.AppendLine(string.Format("WHERE FORGID in ({0})", safeOrgIds.Length > 0 ? safeOrgIds : "0"));
                 sbSql.AppendLine(string.Format("AND FLOCALEID={0} ", Context.UserLocale.LCID.ToString()));
                 DataTable dt = DBUtils.ExecuteDataSet(Context, sbSql.ToString()).Tables[0];
 
-                strOrgName = dt.Rows[0]["FNAME"].ToString();
+                if (dt.Rows.Count > 0)
+                {
+                    strOrgName = dt.Rows[0]["FNAME"].ToString();
+                }
                 for (int i = 1; i < dt.Rows.Count; i++)
                 {
                     strOrgName = string.Format("{0};{1}", strOrgName, dt.Rows[i]["FNAME"]);
