@@ -263,6 +263,10 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                     dimType = 1;
                 }
             }
+            if (filterDyo == null)
+            {
+                return;
+            }
             if (currData != null)
             {
                 var acctgSystemId = filterDyo["ACCTGSYSTEMID"] as DynamicObject;
