@@ -313,7 +313,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sb.AppendLine(" --LEFT JOIN T_STK_INSTOCKFIN TISF ON TISF.FID = TIS.FID");
             sb.AppendLine(" LEFT JOIN T_STK_INSTOCKENTRY TISE ON TISE.FID = TIS.FID ");
             sb.AppendLine(" LEFT JOIN T_STK_INSTOCKENTRY_F TISEF ON TISE.FENTRYID = TISEF.FENTRYID");
-            sb.AppendLine(" LEFT JOIN T_AP_PAYABLE_LK TAPLK ON TISE.FENTRYID = TAPLK.FSID ");
+            sb.AppendLine(" LEFT JOIN T_AP_PAYABLE_LK TAPLK ON TISE.FENTRYID = TAPLK.FSID AND TAPLK.FSTABLENAME = 'T_STK_INSTOCKENTRY' ");
             sb.AppendLine(" LEFT JOIN T_AP_PAYABLEENTRY TPE ON TAPLK.FENTRYID = TPE.FENTRYID");
             sb.AppendLine(" LEFT JOIN T_AP_PAYABLE TAP ON TPE.FID = TAP.FID");
             sb.AppendLine(" ");
@@ -394,11 +394,11 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 sql.AppendLine(" AND 1<>1");
             }
             //时间项单据日期
-            if (((object)customFilter["BeginDate"]).ToString() != "0")
+            if (customFilter["BeginDate"] != null)
             {
                 sql.AppendLine(string.Format(" AND TIS.FDATE >= \'{0}\'", Convert.ToDateTime(GetDataByKey(customFilter, "BeginDate"))));
             }
-            if (((object)customFilter["EndDate"]).ToString() != "0")
+            if (customFilter["EndDate"] != null)
             {
                 sql.AppendLine(string.Format(" AND TIS.FDATE <= \'{0}\'", Convert.ToDateTime(GetDataByKey(customFilter, "EndDate"))));
             }
