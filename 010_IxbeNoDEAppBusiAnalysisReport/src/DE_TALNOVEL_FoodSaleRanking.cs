@@ -98,10 +98,9 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             {
                 radioGroup = string.Empty;
             }
-            // KSQL_SEQ is rewritten in place with the ranking order. Once its placeholder has been
-            // replaced, a later call on the same instance formats a string that has no placeholder
-            // left and keeps the first order.
-            KSQL_SEQ = string.Format(KSQL_SEQ, string.IsNullOrEmpty(radioGroup) ? "FSaleAmt DESC" : radioGroup + " DESC ");
+            // KSQL_SEQ is formatted into a local copy with the ranking order, so its placeholder
+            // stays available for later calls on the same instance.
+            string seqSql = string.Format(KSQL_SEQ, string.IsNullOrEmpty(radioGroup) ? "FSaleAmt DESC" : radioGroup + " DESC ");
 
             StringBuilder strSql = new StringBuilder();
             // The dialect marker sends the batch to the database as written, so the SELECT INTO
@@ -115,7 +114,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             strSql.AppendLine(GetRptFieldSql());
             // KSQL_SEQ supplies the row-number column that ranks each row by the chosen measure.
             // The result is written into the table name the framework passed in.
-            strSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", KSQL_SEQ, tableName, tmpRptTbl));
+            strSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", seqSql, tableName, tmpRptTbl));
             DBUtils.Execute(base.Context, strSql.ToString());
 
             strSql.Clear();
