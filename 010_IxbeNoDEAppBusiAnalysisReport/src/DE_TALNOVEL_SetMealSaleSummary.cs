@@ -39,6 +39,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
     {
         protected RptEnums.Enu_SummaryBasis_GrossProfit summaryBasis;
         private string orderBy;
+        private string[] tmpTblNames;
         public override void Initialize()
         {
             //报表类型(通用列表)
@@ -128,6 +129,11 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sql.AppendLine(GetRptDataSql(tableName, filter));
             lstSql.Add(new SqlObject(sql.ToString(), new List<SqlParam>()));
             DBUtils.ExecuteBatch(Context, lstSql);
+            if (tmpTblNames != null)
+            {
+                service.DeleteTemporaryTableName(Context, tmpTblNames);
+                tmpTblNames = null;
+            }
         }
         protected void CreateDataTable()
         {
@@ -278,7 +284,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             str.AppendLine($@"  FFreeAmt,FSCHEMEDEDUCTEDAMT,FNetSalesQty,FNetSalesAmt,ROUND((CASE WHEN FNetSalesQty = 0 THEN 0 ELSE (FNetSalesAmt/FNetSalesQty) END),2) AS FNetAvgPrice,FDiscAmt,FAfterDiscAmt,FPriceDecimal, FAmountDecimal ,FQtyDecimal,FSUMSORT, FFoodDeptNumber, FFoodGroupNumber");
             str.AppendLine($" , {KSQL_SEQ} INTO {tableName} FROM {tmpRptTbl}");
             str.AppendLine($" {orderBy}");
-            service.DeleteTemporaryTableName(Context, new string[] { tmpRptTbl1, billFoodTbl, tmpRptTbl });
+            tmpTblNames = new string[] { tmpRptTbl1, billFoodTbl, tmpRptTbl };
             #endregion
             return str.ToString();
         }
@@ -307,12 +313,12 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             }
 
             //开始日期
-            if (customParam["FBeginDate"].ToString() != "0")
+            if (GetDataByKey(customParam, "FBeginDate").Length > 0 && customParam["FBeginDate"].ToString() != "0")
             {
                 strb.Append($" AND b.SHOPDAY >= '{Convert.ToDateTime(GetDataByKey(customParam, "FBeginDate"))}'");
             }
             //结束日期
-            if (customParam["FEndDate"].ToString() != "0")
+            if (GetDataByKey(customParam, "FEndDate").Length > 0 && customParam["FEndDate"].ToString() != "0")
             {
                 strb.Append($" AND b.SHOPDAY <= '{Convert.ToDateTime(GetDataByKey(customParam, "FEndDate"))}'");
             }
