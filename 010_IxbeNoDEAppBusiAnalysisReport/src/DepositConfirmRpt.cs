@@ -94,12 +94,12 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             else
                 sbSql.AppendLine(" AND 1<>1");
             //存款日期从
-            if (customFilter["FBeginDate"].ToString() != "0")
+            if (customFilter["FBeginDate"] != null && customFilter["FBeginDate"].ToString() != "0")
             {
                 sbSql.AppendLine(string.Format(" AND DT.FDATE >= '{0}'", Convert.ToDateTime(GetDataByKey(customFilter, "FBeginDate"))));
             }
             //存款日期到
-            if (customFilter["FEndDate"].ToString() != "0")
+            if (customFilter["FEndDate"] != null && customFilter["FEndDate"].ToString() != "0")
             {
                 sbSql.AppendLine(string.Format(" AND DT.FDATE <= '{0}'", Convert.ToDateTime(GetDataByKey(customFilter, "FEndDate"))));
             }
@@ -261,14 +261,16 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sbSql.AppendLine(string.Format(" and {0}", GetInFilter(" a.FPAYUNIT", GetSafeIdList(customFilter["FOrgId"].ToString()))));
             sbSql.AppendLine(" group by a.FPAYUNIT,a.FDATE ");
 
-            sbSql.AppendLine(" select a.FOrgID,OL.FName FOrgName,isnull(b.ShopDay,c.FStoreDate) FShopDay,d.FDate,a.FBeginAmount,c.FStoreAmount,b.FBusinessAmount,");
+            sbSql.AppendLine(" select a.FOrgID,OL.FName FOrgName,isnull(b.ShopDay,c.FStoreDate) FShopDay,d.FDate,");
+            sbSql.AppendLine(" (case when row_number() over(partition by a.FOrgID order by x.FDay)=1 then a.FBeginAmount else 0 end) FBeginAmount,c.FStoreAmount,b.FBusinessAmount,");
             sbSql.AppendLine(" isnull(c.FStoreAmount,0)+isnull(b.FBusinessAmount,0) FTotalAmount,d.FDepositAmount,");
-            sbSql.AppendLine(" a.FBeginAmount+isnull(c.FStoreAmount,0)+isnull(b.FBusinessAmount,0)-isnull(d.FDepositAmount,0) FEndAmount ");
+            sbSql.AppendLine(" (case when row_number() over(partition by a.FOrgID order by x.FDay)=1 then a.FBeginAmount else 0 end)+isnull(c.FStoreAmount,0)+isnull(b.FBusinessAmount,0)-isnull(d.FDepositAmount,0) FEndAmount ");
             sbSql.AppendLine(string.Format("INTO {0}", tmpRptTbl));
             sbSql.AppendLine(" from #TableBegin a ");
-            sbSql.AppendLine(" left join #TablePos b on a.FOrgID=b.FOrgID ");
-            sbSql.AppendLine(" left join #TableStore c on a.FOrgID=c.FOrgID ");
-            sbSql.AppendLine(" left join #TableDeposit d on a.FOrgID=d.FOrgID ");
+            sbSql.AppendLine(" left join (select FOrgID,ShopDay FDay from #TablePos union select FOrgID,FStoreDate from #TableStore union select FOrgID,FDATE from #TableDeposit) x on a.FOrgID=x.FOrgID ");
+            sbSql.AppendLine(" left join #TablePos b on x.FOrgID=b.FOrgID and x.FDay=b.ShopDay ");
+            sbSql.AppendLine(" left join #TableStore c on x.FOrgID=c.FOrgID and x.FDay=c.FStoreDate ");
+            sbSql.AppendLine(" left join #TableDeposit d on x.FOrgID=d.FOrgID and x.FDay=d.FDATE ");
             sbSql.AppendLine(" INNER JOIN T_ORG_ORGANIZATIONS O ON A.FORGID=O.FORGID");
             sbSql.AppendLine(string.Format(" INNER JOIN T_ORG_ORGANIZATIONS_L OL ON O.FORGID=OL.FORGID AND OL.FLOCALEID={0}", base.Context.UserLocale.LCID));
 
