@@ -365,7 +365,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             strSql.AppendLine(" ) TCLHY ON TCLHY.FSTOCKORGID = T0.FSTOCKORGID AND TCLHY.FMATERIALID = T0.FMATERIALID AND TCLHY.FSTOCKID = T0.FSTOCKID AND TCLHY.FDATE = T0.FDATE");
             strSql.AppendLine(" LEFT JOIN ");
             strSql.AppendLine(" ( ");
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEINQTY) AS FBASEJDSCRKQTY, SUM(FSECOUTQTY) AS FSECJDSCRKQTY, SUM(FIOAMOUNT) AS FJDSCRKAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEINQTY) AS FBASEJDSCRKQTY, SUM(FSECINQTY) AS FSECJDSCRKQTY, SUM(FIOAMOUNT) AS FJDSCRKAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "SP_InStock");//简单生产入库单
@@ -387,7 +387,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             strSql.AppendLine(" ( ");
             // This column is a net figure, in minus out, because one direct transfer can move
             // stock both into and out of warehouses of the same organisation.
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEINQTY - FBASEOUTQTY) AS FBASEZJDBQTY, SUM(FSECOUTQTY) AS FSECZJDBQTY, SUM(FIOAMOUNT) AS FZJDBAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEINQTY - FBASEOUTQTY) AS FBASEZJDBQTY, SUM(FSECINQTY - FSECOUTQTY) AS FSECZJDBQTY, SUM(FIOAMOUNT) AS FZJDBAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "STK_TransferDirect");//直接调拔单
@@ -539,7 +539,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             // kept with default id and name.
             strSql.AppendLine(" LEFT JOIN T_BD_MATERIALCATEGORY TMT ON TMB.FCATEGORYID=TMT.FCATEGORYID ");
             strSql.AppendLine(string.Format(" LEFT JOIN T_BD_MATERIALCATEGORY_L TMTL ON TMT.FCATEGORYID=TMTL.FCATEGORYID AND TMTL.FLOCALEID={0} ", Context.UserLocale.LCID.ToString()));
-            strSql.AppendLine(string.Format(" LEFT JOIN T_BD_MATERIALGROUP_L TMGL ON TM.FMATERIALGROUP = TMGL.FID AND TMTL.FLOCALEID={0} ", Context.UserLocale.LCID.ToString()));
+            strSql.AppendLine(string.Format(" LEFT JOIN T_BD_MATERIALGROUP_L TMGL ON TM.FMATERIALGROUP = TMGL.FID AND TMGL.FLOCALEID={0} ", Context.UserLocale.LCID.ToString()));
 
             // The warehouse name is LEFT joined, so a warehouse with no name in the user's locale
             // still appears, with a NULL name.
