@@ -234,6 +234,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sbOut.AppendLine(" 0 AS FSUMSORT");
             sbOut.AppendLine(" FROM T_SAL_OUTSTOCK T1");
             sbOut.AppendLine(" LEFT JOIN T_SAL_OUTSTOCKENTRY T2 ON T1.FID = T2.FID");
+            sbOut.AppendLine(" LEFT JOIN T_BD_STOCK TBS ON T2.FSTOCKID = TBS.FSTOCKID");
             sbOut.AppendLine(" LEFT JOIN T_SAL_OUTSTOCKENTRY_F T3 ON T2.FENTRYID = T3.FENTRYID");
             sbOut.AppendLine(" LEFT OUTER JOIN T_SAL_OUTSTOCKFIN T4 ON T1.FID = T4.FID");
             sbOut.AppendLine(" LEFT JOIN T_ORG_Organizations TORG ON T1.FRECORGID = TORG.FORGID");
@@ -266,6 +267,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sbOut.AppendLine(" 0 AS FSUMSORT");
             sbOut.AppendLine(" FROM T_SAL_RETURNSTOCK T1");
             sbOut.AppendLine(" LEFT JOIN T_SAL_RETURNSTOCKENTRY T2 ON T1.FID = T2.FID");
+            sbOut.AppendLine(" LEFT JOIN T_BD_STOCK TBS ON T2.FSTOCKID = TBS.FSTOCKID");
             sbOut.AppendLine(" LEFT JOIN T_SAL_RETURNSTOCKENTRY_F T3 ON T2.FENTRYID = T3.FENTRYID");
             sbOut.AppendLine(" LEFT OUTER JOIN T_SAL_RETURNSTOCKFIN T4 ON T1.FID = T4.FID");
             sbOut.AppendLine(" LEFT JOIN T_ORG_Organizations TORG ON T1.FRECORGID = TORG.FORGID");
@@ -378,7 +380,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sbOut.AppendLine(string.Format(" , {0} INTO {1} FROM {2}", KSQL_SEQ, tableName, tmpRptTbl));
             if (parameter["OnlyShowSummary"].ToString().ToUpper() == "TRUE")
             {
-                sbOut.AppendLine(" WHERE FORDERBY IN (1,2)");
+                sbOut.AppendLine(" WHERE FORDERBY IN (1,2,3)");
             }
             sbOut.AppendLine(string.Format(" {0}", orderBy));
             #endregion
