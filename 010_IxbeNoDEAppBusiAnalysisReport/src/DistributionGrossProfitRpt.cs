@@ -687,7 +687,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         {
             get
             {
-                List<DecimalControlField> list = DecimalControlList;
+                List<DecimalControlField> list = new List<DecimalControlField>();
                 DecimalControlField control = null;
                 var fields = new List<string> { "FSALQTY", "FOUTSTOCKQTY", "FSALRECEIPT", "FCOST", "FPRICE", "FPERCOST", "FSALPROFIT", "FSALPROFITRATE" };
                 foreach (var field in fields)
