@@ -439,7 +439,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             left join (select FOODID,FNAME from POS_FOODDEF_L where FLOCALEID=2052) FDL on FM.FFOODID= FDL.FOODID
             left join POS_FOODKIND PFK on PFK.FID=FD.KINDNO
             left join (select FID,FNAME from POS_FOODKIND_L where FLOCALEID=2052) PFKL on PFKL.FID=FD.KINDNO
-            LEFT JOIN T_BD_MATERIAL_L BML ON MSUM.FMASTERID=BML.FMATERIALID
+            LEFT JOIN T_BD_MATERIAL_L BML ON MSUM.FMASTERID=BML.FMATERIALID AND BML.FLOCALEID=2052
             left join T_BD_MATERIAL BM on MSUM.FMASTERID=BM.FMATERIALID 
             left join T_BD_CURRENCY BC on BC.FCURRENCYID=1 ";
             return string.Format(@"({0}) tmpTbl  truncate table {1}   truncate table {2} ", string.Format(sql, tmpRptTbl, tmpRptTb2, Convert.ToDateTime(this.GetDataByKey(filter.FilterParameter.CustomFilter, "FBusinessDateFrom")).ToShortDateString(), this.GetKsqlDatetime(Convert.ToDateTime(this.GetDataByKey(filter.FilterParameter.CustomFilter, "FBusinessDateFrom")))), tmpRptTbl, tmpRptTb2);
@@ -549,7 +549,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             {
                 WhereString.AppendLine(string.Format(" AND fmd.FNUMBER <= '{0}' ", EscapeSqlText(((DynamicObject)customFilter["FEndNumber"])["Number"].ToString())));
             }
-            if (customFilter["FIsShowForbiddenFood"] != null && Boolean.Parse(customFilter["FIsShowForbiddenFood"].ToString()))
+            if (customFilter["FIsShowForbiddenFood"] != null && !Boolean.Parse(customFilter["FIsShowForbiddenFood"].ToString()))
             {
                 WhereString.AppendLine(string.Format(" AND FD.FFORBIDSTATUS='A' "));
             }
