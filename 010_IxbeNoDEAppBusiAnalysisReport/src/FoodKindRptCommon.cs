@@ -101,7 +101,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             }
         }
 
-        private static string lastOrgFilterString = string.Empty;
+        private string lastOrgFilterString = string.Empty;
         protected override string GetOrgFilterString(Kingdee.BOS.Core.Report.IRptParams filter)
         {
             return (this as SysReportBaseService).GetFilterString(filter, "FOrgId", "FUseOrgID", FieldType.Int);
@@ -113,8 +113,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             get
             {
                 // The column set is rebuilt whenever the org filter changes. lastOrgFilterString
-                // is static, so every instance of this report shares it. A filter change seen by
-                // one instance makes another instance rebuild its columns too.
+                // belongs to this instance, so each report tracks its own filter.
                 if (crossKindInfo == null || lastOrgFilterString!= OrgFilterString)
                 {
                     lastOrgFilterString = OrgFilterString;
@@ -149,16 +148,17 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                             string kindNo = (kind.KindNo ?? string.Empty).Replace("'", "''");
                             kindColSelect.Add(new Tuple<string, string, string>(string.Format("{0}", kind.FName), string.Format("FKind{0}", i), string.Format("FKindDisc{0}", i)));
                             // The shop IDs sharing this kind number and name are joined with two
-                            // quotes, which the SQL literal reads as one quote. QUOTENAME then
-                            // wraps both the list and the bill's shop ID in quotes. For example,
-                            // shops 100 and 200 give the list '100''200', and shop 100 gives
+                            // quotes, which the SQL literal reads as one quote. The literal adds a
+                            // quote at each end of the list, and QUOTENAME wraps the bill's shop
+                            // ID in quotes. For example,
+                            // shops 100 and 200 give the list '100'200', and shop 100 gives
                             // '100', which CHARINDEX finds inside it. Lines with Qty 0 are left
                             // out. The amount is net of scheme deductions.
-                            sbLoss.AppendFormat(",sum(case when (KindNo='{1}' and CHARINDEX(QUOTENAME(bf.fshopid,''''),QUOTENAME('{2}',''''))>0 and Qty<>0) then TotalAmt-FSchemeDeductedAmt else 0 end) FKind{0}", i++, kindNo, kind.NameGrp);
+                            sbLoss.AppendFormat(",sum(case when (KindNo='{1}' and CHARINDEX(QUOTENAME(bf.fshopid,''''),'''{2}''')>0 and Qty<>0) then TotalAmt-FSchemeDeductedAmt else 0 end) FKind{0}", i++, kindNo, kind.NameGrp);
                             // i and j always advance together, so FKind{n} and FKindDisc{n}
                             // describe the same kind and name pair. ViewTable selects both by the
                             // names stored in Item1.
-                            sbLoss.AppendFormat(",sum(case when (KindNo='{1}' and CHARINDEX(QUOTENAME(bf.fshopid,''''),QUOTENAME('{2}',''''))>0 and Qty<>0) then FFoodDiscAmt+isnull(bff.FFEELDISCAMT,0) else 0 end) FKindDisc{0}", j++, kindNo, kind.NameGrp);
+                            sbLoss.AppendFormat(",sum(case when (KindNo='{1}' and CHARINDEX(QUOTENAME(bf.fshopid,''''),'''{2}''')>0 and Qty<>0) then FFoodDiscAmt+isnull(bff.FFEELDISCAMT,0) else 0 end) FKindDisc{0}", j++, kindNo, kind.NameGrp);
                         }
                     }
                     crossKindInfo = new Tuple<List<Tuple<string, string, string>>, string>(kindColSelect, sbLoss.ToString());
