@@ -40,8 +40,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         {
             get
             {                            
-                // The cache key lastOrgFilterString is static, so an instance whose filter differs
-                // from the last one built by any instance rebuilds its own cache.
+                // The cache key lastOrgFilterString is per instance, so the cache is rebuilt when
+                // this instance's filter differs from the one it was last built for.
                 if (crossKindInfo == null || lastOrgFilterString!= OrgFilterString)
                 {
                     lastOrgFilterString = OrgFilterString;
@@ -88,7 +88,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             }
         }
 
-        private static string lastOrgFilterString = string.Empty;
+        private string lastOrgFilterString = string.Empty;
 
         /// <summary>
         /// Builds an OR of CHARINDEX tests matching the row's shop id inside the quoted org id
@@ -118,6 +118,11 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                     // Each cut extends past 100 characters to the next two-quote separator so no
                     // org id is split.
                     int nIndex = cstr.Substring(100, cstr.Length - 100).IndexOf("''");
+                    if (nIndex < 0)
+                    {
+                        strBuider.Append(string.Format("CHARINDEX(QUOTENAME(aa.fshopid,''''),QUOTENAME('{0}',''''))>0", cstr));
+                        break;
+                    }
                     string subStr = cstr.Substring(0, 100 + nIndex);
                     strBuider.Append(string.Format("CHARINDEX(QUOTENAME(aa.fshopid,''''),QUOTENAME('{0}',''''))>0", subStr));
                     cstr = cstr.Substring(100 + nIndex, cstr.Length - (100 + nIndex));
