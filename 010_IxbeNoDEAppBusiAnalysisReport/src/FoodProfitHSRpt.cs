@@ -547,11 +547,11 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 {
                     sbSql.AppendLine(" AND 1<>1");  //如果未选择则都不显示
                 }
-                if ((customFilter["BeginDate"]).ToString() != "0")
+                if (customFilter["BeginDate"] != null && (customFilter["BeginDate"]).ToString() != "0")
                 {
                     sbSql.AppendLine(string.Format(" AND PB.SHOPDAY >= '{0}'", ((customFilter["BeginDate"]).ToString()).Replace("'", "''")));
                 }
-                if ((customFilter["EndDate"]).ToString() != "0")
+                if (customFilter["EndDate"] != null && (customFilter["EndDate"]).ToString() != "0")
                 {
                     sbSql.AppendLine(string.Format(" AND PB.SHOPDAY < DATEADD(DD, 1, '{0}')", ((customFilter["EndDate"]).ToString()).Replace("'", "''")));
                 }
@@ -610,10 +610,10 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                     dic.TryGetValue("EndPeriodID", out endPeriod);
 
                     sbSql.AppendLine(string.Format(" AND TACORG.FMAINORGID IN ({0})", Convert.ToInt64(acctOrgId)));
-                    sbSql.AppendLine(string.Format(" AND TBF.FACCOUNTYEAR >= '{0}'", Convert.ToInt32(beginYear)));
-                    sbSql.AppendLine(string.Format(" AND TBF.FACCOUNTYEAR <= '{0}'", Convert.ToInt32(endYear)));
-                    sbSql.AppendLine(string.Format(" AND TBF.FACCOUNTPERIOD >= '{0}'", Convert.ToInt32(beginPeriod)));
-                    sbSql.AppendLine(string.Format(" AND TBF.FACCOUNTPERIOD <= '{0}'", Convert.ToInt32(endPeriod)));
+                    sbSql.AppendLine(string.Format(" AND TACE.FYEAR >= '{0}'", Convert.ToInt32(beginYear)));
+                    sbSql.AppendLine(string.Format(" AND TACE.FYEAR <= '{0}'", Convert.ToInt32(endYear)));
+                    sbSql.AppendLine(string.Format(" AND TACE.FPERIOD >= '{0}'", Convert.ToInt32(beginPeriod)));
+                    sbSql.AppendLine(string.Format(" AND TACE.FPERIOD <= '{0}'", Convert.ToInt32(endPeriod)));
                 }
                 else
                 {
@@ -645,7 +645,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sFilterWhere = sFilterWhere.Replace("FFOODKINDNO", "PFK.FNUMBER");
             sFilterWhere = sFilterWhere.Replace("FFOODKINDNAME", "PFKL.FNAME");
             sFilterWhere = sFilterWhere.Replace("FFOODNO", "PFD.FNUMBER");
-            sFilterWhere = sFilterWhere.Replace("FFOODNAME", "TBF.FFOODNAME");
+            sFilterWhere = sFilterWhere.Replace("FFOODNAME", "PBF.FOODNAME");
 
             if (sFilterWhere != "")
             {
