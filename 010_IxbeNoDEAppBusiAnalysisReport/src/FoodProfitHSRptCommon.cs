@@ -180,7 +180,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                         openParams.TryGetValue("ACCTGORGName", out name);
                         object number = "0";
                         openParams.TryGetValue("ACCTGORGNumber", out number);
-                        rptTitle.AddTitle("FOrgName", string.Format("{0}({1})", number.ToString(), name.ToString()));
+                        rptTitle.AddTitle("FOrgName", string.Format("{0}({1})", Convert.ToString(number), Convert.ToString(name)));
                         // Begin and end dates are written as passed, unformatted, unlike the
                         // custom-filter branch, which uses yyyy-MM-dd.
                         rptTitle.AddTitle("FAccountYear", string.Format("{0}--{1}", beginDate.ToString(), endDate.ToString()));
