@@ -245,6 +245,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 
             innerSql.AppendLine(" LEFT JOIN POS_Floor f ON f.FID = Rm.FFloorInfo and f.FUseOrgID = rm.FUseOrgID ");
 
+            innerSql.AppendLine(string.Format("LEFT JOIN POS_Floor_L fl ON fl.FID = f.FID and fl.FLocaleID={0} ", base.Context.UserLocale.LCID.ToString()));
+
             innerSql.AppendLine(" LEFT JOIN (SELECT PF.FOODID,PF.FOODTYPE,bul.FNAME as FUnit,fdg.FNUMBER FFoodSubKindNo,fdgl.FNAME FFoodSubKindName from POS_FoodDef PF left join POS_FOODGROUPFOOD fdgf  ");
             innerSql.AppendLine("  on PF.FOODID = fdgf.FOODID left join POS_FOODGROUP fdg on fdgf.fid = fdg.FID LEFT JOIN POS_FOODGROUP_L fdgl on fdg.FID=fdgl.FID AND fdgl.FLOCALEID=2052  left join T_BD_UNIT_L bul on bul.FUNITID=pf.FUnit  and bul.FLOCALEID=2052) G ON bf.FOODID=G.FOODID    ");
 
@@ -314,13 +316,13 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 WhereString.Append("  AND 1<>1");
             }
 
-            if (filterObj["FBeginDate"].ToString() != "0")
+            if (filterObj["FBeginDate"] != null && filterObj["FBeginDate"].ToString() != "0")
             {
                 WhereString.Append(string.Format(" AND b.SHOPDAY >= '{0}'", Convert.ToDateTime(GetDataByKey(filterObj, "FBeginDate"))));
             }
 
 
-            if (filterObj["FEndDate"].ToString() != "0")
+            if (filterObj["FEndDate"] != null && filterObj["FEndDate"].ToString() != "0")
             {
                 WhereString.Append(string.Format(" AND b.SHOPDAY <= '{0}'", Convert.ToDateTime(GetDataByKey(filterObj, "FEndDate"))));
             }
@@ -510,7 +512,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             {
                 list1 = list1 + item["FFoodId"] + ",";
             }
-            list1 = list1.Substring(0, list1.Length - 1);
+            list1 = list1.Length > 0 ? list1.Substring(0, list1.Length - 1) : "NULL";
 
             sbSql.Clear();
             sbSql.Append(string.Format(@"/*dialect*/
@@ -527,7 +529,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             {
                 list2 = list2 + item["MAINORDERID"] + ",";
             }
-            list2 = list2.Substring(0, list2.Length - 1);
+            list2 = list2.Length > 0 ? list2.Substring(0, list2.Length - 1) : "NULL";
 
             resultStr = string.Format(" {0} and bf.FoodID IN ( {1} ) and MAINORDERID IN ( {2} ) ", parentFilterParm.QuickFilterString, list1, list2);
 
