@@ -162,12 +162,15 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             {
                 //列表报表的汇总行QueryCurrentRowData函数无法正确获取
                 parentCustomValue = filter.GetParentReportCurrentRow();
-                // The parent's current row is indexed directly, so the row must contain FSHOPID
-                // and FShopDay; a summary row from a list parent may not provide them.
-                filter.FilterParameter.CustomFilter["FOrgId"] = parentCustomValue["FSHOPID"];
-                //父报表是跟班核算，营业汇总的经营日要回填到当前报表
-                filter.FilterParameter.CustomFilter["FBeginDate"] = parentCustomValue["FShopDay"];
-                filter.FilterParameter.CustomFilter["FEndDate"] = parentCustomValue["FShopDay"];
+                // The parent's current row is only used when it contains FSHOPID and FShopDay;
+                // a summary row from a list parent may not provide them.
+                if (parentCustomValue != null && parentCustomValue.ContainsKey("FSHOPID") && parentCustomValue.ContainsKey("FShopDay"))
+                {
+                    filter.FilterParameter.CustomFilter["FOrgId"] = parentCustomValue["FSHOPID"];
+                    //父报表是跟班核算，营业汇总的经营日要回填到当前报表
+                    filter.FilterParameter.CustomFilter["FBeginDate"] = parentCustomValue["FShopDay"];
+                    filter.FilterParameter.CustomFilter["FEndDate"] = parentCustomValue["FShopDay"];
+                }
             }
 
             // These three lists are matched by position: filter key, table column and comparison
