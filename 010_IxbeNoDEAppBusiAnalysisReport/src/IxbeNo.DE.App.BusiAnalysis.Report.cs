@@ -492,9 +492,9 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             strSql.AppendLine(" (SUM(CASE WHEN T0.FORDERBY = 0 AND T0.FSTOCKIO = 'O' AND T0.FBASEOUTQTY <> 0 THEN T0.FIOAMOUNT ELSE 0 END) ");
             // The issued amount for a receive bill is its amount spread over the quantity received
             // and then scaled by the quantity issued. A row with amount 100, received 10 and
-            // issued 4 adds 40. A receive-bill row whose received quantity is 0 would divide by
-            // zero here.
-            strSql.AppendLine(" + TO_DECIMAL(SUM(CASE WHEN T0.FORDERBY = 0 AND T0.FFORMID = 'PUR_ReceiveBill' THEN T0.FIOAMOUNT/T0.FBASEINQTY*T0.FBASEOUTQTY ELSE 0 END), 23,10)) AS FOUTAMOUNT, ");
+            // issued 4 adds 40. A receive-bill row whose received quantity is 0 adds nothing
+            // here.
+            strSql.AppendLine(" + TO_DECIMAL(SUM(CASE WHEN T0.FORDERBY = 0 AND T0.FFORMID = 'PUR_ReceiveBill' AND T0.FBASEINQTY <> 0 THEN T0.FIOAMOUNT/T0.FBASEINQTY*T0.FBASEOUTQTY ELSE 0 END), 23,10)) AS FOUTAMOUNT, ");
             // The gain/loss price is worked out again after grouping, from the summed amount over
             // the summed quantity, and it is 0 when the net quantity is 0.
             strSql.AppendLine(" SUM(T0.FBASEYKQTY) AS FBASEYKQTY, CASE SUM(T0.FBASEYKQTY) WHEN 0 THEN 0 ELSE SUM(T0.FYKAMOUNT) / SUM(T0.FBASEYKQTY) END AS FBASEYKPRICE,");
@@ -531,7 +531,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 {
                     strSql.AppendLine(string.Format(@" (T0.FSTOCKORGID={0} ",Convert.ToInt64(row["FSTOCKORGID"])));
                     strSql.AppendLine(string.Format(
-                        " AND (T0.FORDERBY=-200 AND T0.FFORMID is null AND T0.FDATE>={0} AND T0.FDATE<{1}) OR (T0.FORDERBY=-200 AND T0.FFORMID='STKINV' AND T0.FDATE={0})) OR",
+                        " AND ((T0.FORDERBY=-200 AND T0.FFORMID is null AND T0.FDATE>={0} AND T0.FDATE<{1}) OR (T0.FORDERBY=-200 AND T0.FFORMID='STKINV' AND T0.FDATE={0}))) OR",
                         this.GetKsqlDatetime(this.dctOrgDate[Convert.ToInt64(row["FSTOCKORGID"])]), this.GetKsqlDatetime(this.beginDate)));
                 }
                 strSql.AppendLine(" T0.FORDERBY=0) ");
@@ -581,7 +581,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             strSql.AppendLine(" SUM(T0.FSECOUTQTY),CASE WHEN SUM(T0.FSECOUTQTY) <> 0 THEN TO_DECIMAL((SUM(CASE WHEN T0.FORDERBY = 0 AND T0.FSTOCKIO = 'O' THEN T0.FIOAMOUNT ELSE 0 END) ");
             strSql.AppendLine(" + SUM(CASE WHEN T0.FORDERBY = 0 AND T0.FFORMID = 'PUR_ReceiveBill' THEN T0.FIOPRICE*T0.FBASEOUTQTY ELSE 0 END)) / SUM(T0.FSECOUTQTY), 23,10) ELSE 0 END AS FSECOUTPRICE,");
             strSql.AppendLine(" (SUM(CASE WHEN T0.FORDERBY = 0 AND T0.FSTOCKIO = 'O' THEN T0.FIOAMOUNT ELSE 0 END) ");
-            strSql.AppendLine(" + TO_DECIMAL(SUM(CASE WHEN T0.FORDERBY = 0 AND T0.FFORMID = 'PUR_ReceiveBill' THEN T0.FIOAMOUNT/T0.FBASEINQTY*T0.FBASEOUTQTY ELSE 0 END), 23,10)) AS FOUTAMOUNT, ");
+            strSql.AppendLine(" + TO_DECIMAL(SUM(CASE WHEN T0.FORDERBY = 0 AND T0.FFORMID = 'PUR_ReceiveBill' AND T0.FBASEINQTY <> 0 THEN T0.FIOAMOUNT/T0.FBASEINQTY*T0.FBASEOUTQTY ELSE 0 END), 23,10)) AS FOUTAMOUNT, ");
             strSql.AppendLine(" SUM(T0.FBASEYKQTY) AS FBASEYKQTY, CASE SUM(T0.FBASEYKQTY) WHEN 0 THEN 0 ELSE SUM(T0.FYKAMOUNT) / SUM(T0.FBASEYKQTY) END AS FBASEYKPRICE,");
             strSql.AppendLine(" SUM(T0.FSECYKQTY) AS FSECYKQTY, CASE SUM(T0.FSECYKQTY) WHEN 0 THEN 0 ELSE SUM(T0.FYKAMOUNT) / SUM(T0.FSECYKQTY) END AS FSECYKPRICE,");
             strSql.AppendLine(" SUM(T0.FYKAMOUNT) AS FYKAMOUNT ");
