@@ -150,9 +150,9 @@ namespace IxbeNo.DE.App.Dining.Report
                                         bf.QTY ,
                                         FreeCancID ,
                                         cancelqty ,
-                                        isnull(bf.TotalAmt,0) + a.TotalAmt as TotalAmt,
+                                        isnull(bf.TotalAmt,0) + isnull(a.TotalAmt,0) as TotalAmt,
                                         freeqty ,
-                                        isnull(bf.FFoodDiscAmt,0) + a.FFoodDiscAmt as FFoodDiscAmt,
+                                        isnull(bf.FFoodDiscAmt,0) + isnull(a.FFoodDiscAmt,0) as FFoodDiscAmt,
                                         bf.FSCHEMEDEDUCTEDAMT ,
                                         bf.FFoodGroupID ,
                                         bf.FFoodDeptID ,
@@ -192,17 +192,17 @@ namespace IxbeNo.DE.App.Dining.Report
                             )
                             A ");
                     // Cancel rows (B) and free rows (C) point back at the ordered line through
-                    // FreeCancID. Only rows with CancelQty > 0 or FreeQty > 0 join. Because
-                    // CAUSEID of each is grouped, one line with two different cancel or free
-                    // causes yields two BD rows.
-                    ssb.Append(" LEFT JOIN POS_BILLFOOD B ON A.OrderId = b.FreeCancID AND B.CancelQty>0 AND A.FShopID=B.FShopID LEFT JOIN POS_BILLFOOD C ON A.OrderId = C.FreeCancID AND C.FreeQty>0 AND A.FShopID =C.FShopID WHERE A.qty>0 GROUP BY A.BillID,A.DRAWMONEYEMPID,A.FOODID,A.ORDERID,a.mainorderid,A.FFreeCommissionAmt,A.FNoFreeCommissionAmt,A.FOODNO,A.FOODNAME,A.KINDNO,A.FSHOPID,A.FSchemeEntryName, A.sendtokittime,B.CAUSEID,C.CAUSEID) BD ON B.BillID=BD.BillID AND B.FShopID=BD.FShopID ");
+                    // FreeCancID. Only rows with CancelQty > 0 or FreeQty > 0 count; they are
+                    // summed per ordered line before the join, so each line joins at most one B
+                    // and one C row (with the highest cause) and its own sums are not repeated.
+                    ssb.Append(" LEFT JOIN (SELECT FreeCancID,FShopID,MAX(CAUSEID) CAUSEID,SUM(CancelQty) CancelQty,SUM(TOTALAMT) TOTALAMT FROM POS_BILLFOOD WHERE CancelQty>0 GROUP BY FreeCancID,FShopID) B ON A.OrderId = b.FreeCancID AND A.FShopID=B.FShopID LEFT JOIN (SELECT FreeCancID,FShopID,MAX(CAUSEID) CAUSEID,SUM(FreeQty) FreeQty,SUM(TOTALAMT) TOTALAMT FROM POS_BILLFOOD WHERE FreeQty>0 GROUP BY FreeCancID,FShopID) C ON A.OrderId = C.FreeCancID AND A.FShopID =C.FShopID WHERE A.qty>0 GROUP BY A.BillID,A.DRAWMONEYEMPID,A.FOODID,A.ORDERID,a.mainorderid,A.FFreeCommissionAmt,A.FNoFreeCommissionAmt,A.FOODNO,A.FOODNAME,A.KINDNO,A.FSHOPID,A.FSchemeEntryName, A.sendtokittime,B.CAUSEID,C.CAUSEID) BD ON B.BillID=BD.BillID AND B.FShopID=BD.FShopID ");
                     // Feel discounts are pre-summed per order and shop, so several feel rows on
                     // one order add to one value instead of multiplying BD rows.
                     ssb.Append(" LEFT JOIN (select sum(FFeelDiscAmt) FFeelDiscAmt,orderid,fshopid from pos_billfoodfeel group by orderid,fshopid) PBFF on BD.FSHOPID = PBFF.FSHOPID and BD.ORDERID = PBFF.ORDERID");
                     // Cancel and free cause names are matched by cause number within the same
                     // shop. CC serves cancel causes and CF serves free causes.
-                    ssb.Append(" LEFT JOIN (SELECT C.FID,FUSEORGID,C.FNUMBER FCAUSENO,CL.FNAME FCAUSENAME FROM POS_CAUSE C LEFT JOIN POS_CAUSE_L CL ON C.FID=CL.FID ) CC ON BD.FSHOPID=CC.FUSEORGID AND  BD.CAUSEID=CC.FCAUSENO ");
-                    ssb.Append(" LEFT JOIN (SELECT C.FID,FUSEORGID,C.FNUMBER FCAUSENO,CL.FNAME FCAUSENAME FROM POS_CAUSE C LEFT JOIN POS_CAUSE_L CL ON C.FID=CL.FID ) CF ON BD.FSHOPID=CF.FUSEORGID AND  BD.FreeId=CF.FCAUSENO ");
+                    ssb.Append(" LEFT JOIN (SELECT C.FID,FUSEORGID,C.FNUMBER FCAUSENO,CL.FNAME FCAUSENAME FROM POS_CAUSE C LEFT JOIN POS_CAUSE_L CL ON C.FID=CL.FID AND CL.FLOCALEID={0} ) CC ON BD.FSHOPID=CC.FUSEORGID AND  BD.CAUSEID=CC.FCAUSENO ");
+                    ssb.Append(" LEFT JOIN (SELECT C.FID,FUSEORGID,C.FNUMBER FCAUSENO,CL.FNAME FCAUSENAME FROM POS_CAUSE C LEFT JOIN POS_CAUSE_L CL ON C.FID=CL.FID AND CL.FLOCALEID={0} ) CF ON BD.FSHOPID=CF.FUSEORGID AND  BD.FreeId=CF.FCAUSENO ");
                     // In the payer branch, the user is BD.DrawMoneyEmpID. When that is NULL or 0,
                     // the bill's orderempid is used instead, so lines with no recorded payer still
                     // land on the ordering waiter.
@@ -266,9 +266,9 @@ namespace IxbeNo.DE.App.Dining.Report
                                             bf.QTY ,
                                             FreeCancID ,
                                             cancelqty ,
-                                            isnull(bf.TotalAmt,0) + a.TotalAmt as TotalAmt,
+                                            isnull(bf.TotalAmt,0) + isnull(a.TotalAmt,0) as TotalAmt,
                                             freeqty ,
-                                            isnull(bf.FFoodDiscAmt,0) + a.FFoodDiscAmt as FFoodDiscAmt,
+                                            isnull(bf.FFoodDiscAmt,0) + isnull(a.FFoodDiscAmt,0) as FFoodDiscAmt,
                                             bf.FSCHEMEDEDUCTEDAMT ,
                                             bf.FFoodGroupID ,
                                             bf.FFoodDeptID ,
@@ -308,10 +308,10 @@ namespace IxbeNo.DE.App.Dining.Report
                                 A ");
                 // OrderEmpID must stay in this GROUP BY because BD selects it and the user join on
                 // U depends on it. The payer branch uses DrawMoneyEmpID in the same place.
-                sb.Append(" LEFT JOIN POS_BILLFOOD B ON A.OrderId = b.FreeCancID AND B.CancelQty>0 AND A.FShopID=B.FShopID LEFT JOIN POS_BILLFOOD C ON A.OrderId = C.FreeCancID AND C.FreeQty>0 AND A.FShopID =C.FShopID WHERE A.qty>0 GROUP BY A.BillID,A.OrderEmpID,A.FOODID,A.ORDERID,a.mainorderid,A.FFreeCommissionAmt,A.FNoFreeCommissionAmt,A.FOODNO,A.FOODNAME,A.KINDNO,A.FSHOPID,A.FSchemeEntryName, A.sendtokittime,B.CAUSEID,C.CAUSEID) BD ON B.BillID=BD.BillID AND B.FShopID=BD.FShopID ");
+                sb.Append(" LEFT JOIN (SELECT FreeCancID,FShopID,MAX(CAUSEID) CAUSEID,SUM(CancelQty) CancelQty,SUM(TOTALAMT) TOTALAMT FROM POS_BILLFOOD WHERE CancelQty>0 GROUP BY FreeCancID,FShopID) B ON A.OrderId = b.FreeCancID AND A.FShopID=B.FShopID LEFT JOIN (SELECT FreeCancID,FShopID,MAX(CAUSEID) CAUSEID,SUM(FreeQty) FreeQty,SUM(TOTALAMT) TOTALAMT FROM POS_BILLFOOD WHERE FreeQty>0 GROUP BY FreeCancID,FShopID) C ON A.OrderId = C.FreeCancID AND A.FShopID =C.FShopID WHERE A.qty>0 GROUP BY A.BillID,A.OrderEmpID,A.FOODID,A.ORDERID,a.mainorderid,A.FFreeCommissionAmt,A.FNoFreeCommissionAmt,A.FOODNO,A.FOODNAME,A.KINDNO,A.FSHOPID,A.FSchemeEntryName, A.sendtokittime,B.CAUSEID,C.CAUSEID) BD ON B.BillID=BD.BillID AND B.FShopID=BD.FShopID ");
                 sb.Append(" LEFT JOIN (select sum(FFeelDiscAmt) FFeelDiscAmt,orderid,fshopid from pos_billfoodfeel group by orderid,fshopid) PBFF on BD.FSHOPID = PBFF.FSHOPID and BD.ORDERID = PBFF.ORDERID");
-                sb.Append(" LEFT JOIN (SELECT C.FID,FUSEORGID,C.FNUMBER FCAUSENO,CL.FNAME FCAUSENAME FROM POS_CAUSE C LEFT JOIN POS_CAUSE_L CL ON C.FID=CL.FID ) CC ON BD.FSHOPID=CC.FUSEORGID AND  BD.CAUSEID=CC.FCAUSENO ");
-                sb.Append(" LEFT JOIN (SELECT C.FID,FUSEORGID,C.FNUMBER FCAUSENO,CL.FNAME FCAUSENAME FROM POS_CAUSE C LEFT JOIN POS_CAUSE_L CL ON C.FID=CL.FID ) CF ON BD.FSHOPID=CF.FUSEORGID AND  BD.FreeId=CF.FCAUSENO ");
+                sb.Append(" LEFT JOIN (SELECT C.FID,FUSEORGID,C.FNUMBER FCAUSENO,CL.FNAME FCAUSENAME FROM POS_CAUSE C LEFT JOIN POS_CAUSE_L CL ON C.FID=CL.FID AND CL.FLOCALEID={0} ) CC ON BD.FSHOPID=CC.FUSEORGID AND  BD.CAUSEID=CC.FCAUSENO ");
+                sb.Append(" LEFT JOIN (SELECT C.FID,FUSEORGID,C.FNUMBER FCAUSENO,CL.FNAME FCAUSENAME FROM POS_CAUSE C LEFT JOIN POS_CAUSE_L CL ON C.FID=CL.FID AND CL.FLOCALEID={0} ) CF ON BD.FSHOPID=CF.FUSEORGID AND  BD.FreeId=CF.FCAUSENO ");
                 // In the waiter branch, the user is the line's OrderEmpID. This matches the
                 // OrderEmpID carried in BD's select and GROUP BY.
                 sb.Append(" LEFT JOIN (SELECT U.FUSERID,U.FNUMBER FUSERNO,U.FNAME FUserName,D.FDEPTID FUserDeptID,D.FNUMBER FUserDeptNo,DL.FNAME FUserDeptName,UO.FORGID AS FUSEORGID FROM T_SEC_USER U LEFT JOIN T_SEC_USERORG UO ON U.FUSERID = UO.FUSERID LEFT JOIN T_BD_STAFF S ON U.FLINKOBJECT=S.FPERSONID AND UO.FORGID = S.FUSEORGID LEFT JOIN T_BD_DEPARTMENT D ON (S.FDEPTID=D.FDEPTID AND D.FUseOrgId=S.FUseOrgId) LEFT JOIN T_BD_DEPARTMENT_L Dl ON D.FDEPTID=DL.FDEPTID AND DL.FLOCALEID={0}) U ON B.FShopID=U.FUseOrgId And U.FUSERID= BD.OrderEmpID");
