@@ -226,9 +226,9 @@ namespace IxbeNo.DE.App.Dining.Report
                                         bf.QTY ,
                                         FreeCancID ,
                                         cancelqty ,
-                                        isnull(bf.TotalAmt,0) + a.TotalAmt as TotalAmt,
+                                        isnull(bf.TotalAmt,0) + isnull(a.TotalAmt,0) as TotalAmt,
                                         freeqty ,
-                                        isnull(bf.FFoodDiscAmt,0) + a.FFoodDiscAmt as FFoodDiscAmt,
+                                        isnull(bf.FFoodDiscAmt,0) + isnull(a.FFoodDiscAmt,0) as FFoodDiscAmt,
                                         bf.FSCHEMEDEDUCTEDAMT ,
                                         bf.FFoodGroupID ,
                                         bf.FFoodDeptID ,
@@ -248,7 +248,7 @@ namespace IxbeNo.DE.App.Dining.Report
 
                 builder.AppendLine(string.Format(@"SELECT  CONVERT(DATETIME,  CONVERT(varchar(100), A.ORDERTIME, 120) ) FORDERTIME, datepart(hour,a.ORDERTIME) FORDERTIMEHour,A.BillID,A.DRAWMONEYEMPID,A.ORDERID,A.mainorderid, B.CAUSEID,C.CAUSEID AS FreeId ,ISNULL(A.FFreeCommissionAmt,0) FFreeCommissionAmt,ISNULL(A.FNoFreeCommissionAmt,0) FNoFreeCommissionAmt,A.FOODID,A.FOODNO,A.FOODNAME,A.KINDNO,A.FSHOPID,sum(A.QTY) FQty,sum(A.TOTALAMT) FTotalAmt,A.FSchemeEntryName,sum(A.FSchemeDeductedAmt) FSchemeDeductedAmt,sum(A.FFoodDiscAmt) FFoodDiscAmt,sum(ISNULL(B.CancelQTY,0)) FCancelQty,0-sum(ISNULL(b.TOTALAMT,0)) FCancelAmt,sum(ISNULL(C.FREEQTY,0)) FFreeQty,0-sum(ISNULL(C.TOTALAMT,0)) FFreeAmt 
                             INTO {0} FROM {1} A 
-                            LEFT JOIN {2} B ON A.OrderId = b.FreeCancID AND B.CancelQty>0 AND A.FShopID=B.FShopID LEFT JOIN {2} C ON A.OrderId = C.FreeCancID AND C.FreeQty>0 AND A.FShopID =C.FShopID WHERE A.qty>0 GROUP BY A.BillID,A.DRAWMONEYEMPID,A.FOODID,A.ORDERID,a.mainorderid,A.FFreeCommissionAmt,A.FNoFreeCommissionAmt,A.FOODNO,A.FOODNAME,A.KINDNO,A.FSHOPID,A.FSchemeEntryName, A.ORDERTIME,B.CAUSEID,C.CAUSEID", tmBF, tmPOS_BillFoodinfo, tmPOS_BillFood));
+                            LEFT JOIN (SELECT FreeCancID,FShopID,MAX(CAUSEID) CAUSEID,SUM(CancelQty) CancelQty,SUM(TOTALAMT) TOTALAMT FROM {2} WHERE CancelQty>0 GROUP BY FreeCancID,FShopID) B ON A.OrderId = b.FreeCancID AND A.FShopID=B.FShopID LEFT JOIN (SELECT FreeCancID,FShopID,MAX(CAUSEID) CAUSEID,SUM(FreeQty) FreeQty,SUM(TOTALAMT) TOTALAMT FROM {2} WHERE FreeQty>0 GROUP BY FreeCancID,FShopID) C ON A.OrderId = C.FreeCancID AND A.FShopID =C.FShopID WHERE A.qty>0 GROUP BY A.BillID,A.DRAWMONEYEMPID,A.FOODID,A.ORDERID,a.mainorderid,A.FFreeCommissionAmt,A.FNoFreeCommissionAmt,A.FOODNO,A.FOODNAME,A.KINDNO,A.FSHOPID,A.FSchemeEntryName, A.ORDERTIME,B.CAUSEID,C.CAUSEID", tmBF, tmPOS_BillFoodinfo, tmPOS_BillFood));
 
 
                 builder.AppendLine(string.Format(@"select sum(FFeelDiscAmt) FFeelDiscAmt,orderid,fshopid INTO {0} from {1} aa group by orderid,fshopid", tmPOS_BillFee, FPOS_BillFoodFeel));
@@ -282,8 +282,8 @@ namespace IxbeNo.DE.App.Dining.Report
                 builder.AppendLine(string.Format(" LEFT JOIN {0} T ON  CONVERT(varchar,B.DONETIME,108) BETWEEN FTimeStart AND FTimeEnd AND B.FShopID=T.FUseOrgId", tmTimePeriod));
                 builder.AppendLine(string.Format(" LEFT JOIN {0} BD ON B.BillID=BD.BillID AND B.FShopID=BD.FShopID ", tmBF));
                 builder.AppendLine(string.Format(" LEFT JOIN {0} PBFF on BD.FSHOPID = PBFF.FSHOPID and BD.ORDERID = PBFF.ORDERID", tmPOS_BillFee));
-                builder.AppendLine(" LEFT JOIN (SELECT C.FID,FUSEORGID,C.FNUMBER FCAUSENO,CL.FNAME FCAUSENAME FROM POS_CAUSE C with (nolock) LEFT JOIN POS_CAUSE_L CL with (nolock) ON C.FID=CL.FID ) CC ON BD.FSHOPID=CC.FUSEORGID AND  BD.CAUSEID=CC.FCAUSENO ");
-                builder.AppendLine(" LEFT JOIN (SELECT C.FID,FUSEORGID,C.FNUMBER FCAUSENO,CL.FNAME FCAUSENAME FROM POS_CAUSE C with (nolock) LEFT JOIN POS_CAUSE_L CL with (nolock) ON C.FID=CL.FID ) CF ON BD.FSHOPID=CF.FUSEORGID AND  BD.FreeId=CF.FCAUSENO ");
+                builder.AppendLine(string.Format(" LEFT JOIN (SELECT C.FID,FUSEORGID,C.FNUMBER FCAUSENO,CL.FNAME FCAUSENAME FROM POS_CAUSE C with (nolock) LEFT JOIN POS_CAUSE_L CL with (nolock) ON C.FID=CL.FID AND CL.FLOCALEID={0} ) CC ON BD.FSHOPID=CC.FUSEORGID AND  BD.CAUSEID=CC.FCAUSENO ", this.Context.UserLocale.LCID));
+                builder.AppendLine(string.Format(" LEFT JOIN (SELECT C.FID,FUSEORGID,C.FNUMBER FCAUSENO,CL.FNAME FCAUSENAME FROM POS_CAUSE C with (nolock) LEFT JOIN POS_CAUSE_L CL with (nolock) ON C.FID=CL.FID AND CL.FLOCALEID={0} ) CF ON BD.FSHOPID=CF.FUSEORGID AND  BD.FreeId=CF.FCAUSENO ", this.Context.UserLocale.LCID));
                 builder.AppendLine(string.Format(" LEFT JOIN {0} U ON B.FShopID=U.FUseOrgId And U.FUSERID= (case when IsNull(BD.DrawMoneyEmpID,0)=0 then B.orderempid else BD.DrawMoneyEmpID end)", tmUser));
                 builder.AppendLine(string.Format(" LEFT JOIN (SELECT a.FORGID,FNUMBER FOrgNumber,FNAME FOrgName FROM T_ORG_ORGANIZATIONS a with (nolock) LEFT JOIN T_ORG_ORGANIZATIONS_L al with (nolock) ON (a.FORGID=al.FORGID and al.FLOCALEID={0})) O ON B.FShopId=O.FOrgID ", this.Context.UserLocale.LCID));
                 builder.AppendLine(string.Format(" LEFT JOIN {0} R ON B.FShopID =R.FUseOrgID AND R.FRoomNo=B.RoomNo ", tmRoom));
@@ -358,7 +358,7 @@ namespace IxbeNo.DE.App.Dining.Report
 
                 builder.AppendLine(string.Format(@"SELECT CONVERT(DATETIME,  CONVERT(varchar(100), A.ORDERTIME, 120) ) FORDERTIME, datepart(hour,a.ORDERTIME) FORDERTIMEHour,A.BillID,A.OrderEmpID,A.ORDERID,A.mainorderid, B.CAUSEID,C.CAUSEID AS FreeId ,ISNULL(A.FFreeCommissionAmt,0) FFreeCommissionAmt,ISNULL(A.FNoFreeCommissionAmt,0) FNoFreeCommissionAmt,A.FOODID,A.FOODNO,A.FOODNAME,A.KINDNO,A.FSHOPID,sum(A.QTY) FQty,sum(A.TOTALAMT) FTotalAmt,A.FSchemeEntryName,sum(A.FSchemeDeductedAmt) FSchemeDeductedAmt,sum(A.FFoodDiscAmt) FFoodDiscAmt,sum(ISNULL(B.CancelQTY,0)) FCancelQty,0-sum(ISNULL(b.TOTALAMT,0)) FCancelAmt,sum(ISNULL(C.FREEQTY,0)) FFreeQty,0-sum(ISNULL(C.TOTALAMT,0)) FFreeAmt 
                                 INTO {0} FROM {1} A 
-                                LEFT JOIN {2} B ON A.OrderId = b.FreeCancID AND B.CancelQty>0 AND A.FShopID=B.FShopID LEFT JOIN {2} C ON A.OrderId = C.FreeCancID AND C.FreeQty>0 AND A.FShopID =C.FShopID WHERE A.qty>0 GROUP BY A.BillID,A.OrderEmpID,A.FOODID,A.ORDERID,a.mainorderid,A.FFreeCommissionAmt,A.FNoFreeCommissionAmt,A.FOODNO,A.FOODNAME,A.KINDNO,A.FSHOPID,A.FSchemeEntryName, A.ORDERTIME,B.CAUSEID,C.CAUSEID", tmBF, tmPOS_BillFoodinfo, tmPOS_BillFood));
+                                LEFT JOIN (SELECT FreeCancID,FShopID,MAX(CAUSEID) CAUSEID,SUM(CancelQty) CancelQty,SUM(TOTALAMT) TOTALAMT FROM {2} WHERE CancelQty>0 GROUP BY FreeCancID,FShopID) B ON A.OrderId = b.FreeCancID AND A.FShopID=B.FShopID LEFT JOIN (SELECT FreeCancID,FShopID,MAX(CAUSEID) CAUSEID,SUM(FreeQty) FreeQty,SUM(TOTALAMT) TOTALAMT FROM {2} WHERE FreeQty>0 GROUP BY FreeCancID,FShopID) C ON A.OrderId = C.FreeCancID AND A.FShopID =C.FShopID WHERE A.qty>0 GROUP BY A.BillID,A.OrderEmpID,A.FOODID,A.ORDERID,a.mainorderid,A.FFreeCommissionAmt,A.FNoFreeCommissionAmt,A.FOODNO,A.FOODNAME,A.KINDNO,A.FSHOPID,A.FSchemeEntryName, A.ORDERTIME,B.CAUSEID,C.CAUSEID", tmBF, tmPOS_BillFoodinfo, tmPOS_BillFood));
 
 
                 builder.AppendLine(string.Format(@"select sum(FFeelDiscAmt) FFeelDiscAmt,orderid,fshopid INTO {0} from {1} aa group by orderid,fshopid", tmPOS_BillFee, FPOS_BillFoodFeel));
@@ -395,8 +395,8 @@ namespace IxbeNo.DE.App.Dining.Report
                 builder.AppendLine(string.Format(" LEFT JOIN {0} T ON  CONVERT(varchar,B.DONETIME,108) BETWEEN FTimeStart AND FTimeEnd AND B.FShopID=T.FUseOrgId", tmTimePeriod));
                 builder.AppendLine(string.Format(" LEFT JOIN {0} BD ON B.BillID=BD.BillID AND B.FShopID=BD.FShopID ", tmBF));
                 builder.AppendLine(string.Format(" LEFT JOIN {0} PBFF on BD.FSHOPID = PBFF.FSHOPID and BD.ORDERID = PBFF.ORDERID", tmPOS_BillFee));
-                builder.AppendLine(" LEFT JOIN (SELECT C.FID,FUSEORGID,C.FNUMBER FCAUSENO,CL.FNAME FCAUSENAME FROM POS_CAUSE C with (nolock) LEFT JOIN POS_CAUSE_L CL with (nolock) ON C.FID=CL.FID ) CC ON BD.FSHOPID=CC.FUSEORGID AND  BD.CAUSEID=CC.FCAUSENO ");
-                builder.AppendLine(" LEFT JOIN (SELECT C.FID,FUSEORGID,C.FNUMBER FCAUSENO,CL.FNAME FCAUSENAME FROM POS_CAUSE C with (nolock) LEFT JOIN POS_CAUSE_L CL with (nolock) ON C.FID=CL.FID ) CF ON BD.FSHOPID=CF.FUSEORGID AND  BD.FreeId=CF.FCAUSENO ");
+                builder.AppendLine(string.Format(" LEFT JOIN (SELECT C.FID,FUSEORGID,C.FNUMBER FCAUSENO,CL.FNAME FCAUSENAME FROM POS_CAUSE C with (nolock) LEFT JOIN POS_CAUSE_L CL with (nolock) ON C.FID=CL.FID AND CL.FLOCALEID={0} ) CC ON BD.FSHOPID=CC.FUSEORGID AND  BD.CAUSEID=CC.FCAUSENO ", this.Context.UserLocale.LCID));
+                builder.AppendLine(string.Format(" LEFT JOIN (SELECT C.FID,FUSEORGID,C.FNUMBER FCAUSENO,CL.FNAME FCAUSENAME FROM POS_CAUSE C with (nolock) LEFT JOIN POS_CAUSE_L CL with (nolock) ON C.FID=CL.FID AND CL.FLOCALEID={0} ) CF ON BD.FSHOPID=CF.FUSEORGID AND  BD.FreeId=CF.FCAUSENO ", this.Context.UserLocale.LCID));
                 builder.AppendLine(string.Format(" LEFT JOIN {0} U ON B.FShopID=U.FUseOrgId And U.FUSERID= BD.OrderEmpID", tmUser));
                 builder.AppendLine(string.Format(" LEFT JOIN (SELECT a.FORGID,FNUMBER FOrgNumber,FNAME FOrgName FROM T_ORG_ORGANIZATIONS a with (nolock) LEFT JOIN T_ORG_ORGANIZATIONS_L al with (nolock) ON (a.FORGID=al.FORGID and al.FLOCALEID={0})) O ON B.FShopId=O.FOrgID ", this.Context.UserLocale.LCID));
                 builder.AppendLine(string.Format(" LEFT JOIN {0} R ON B.FShopID =R.FUseOrgID AND R.FRoomNo=B.RoomNo ", tmRoom));
