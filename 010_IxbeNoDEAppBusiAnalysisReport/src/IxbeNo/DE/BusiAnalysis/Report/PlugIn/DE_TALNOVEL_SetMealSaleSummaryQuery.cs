@@ -29,7 +29,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     break;
 
                 case "TBFOODDETAIL_NEW":
-                    // This button opens the drill-down with an empty form ID.
+                    // This button opens the drill-down report named by the report or the selected row.
                     this.SelDetail("");
                     break;
 
@@ -58,7 +58,9 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                             return;
                         }
                     }
-                    string reportId = repFormID;
+                    string reportId = string.IsNullOrEmpty(repFormID)
+                        ? (string.IsNullOrEmpty(rp.DetailReportId) ? r.DetailReportFormId : rp.DetailReportId)
+                        : repFormID;
                     SysReportShowParameter p = new SysReportShowParameter();
                     p.FormId = reportId;
                     p.ParentPageId = this.View.PageId;
