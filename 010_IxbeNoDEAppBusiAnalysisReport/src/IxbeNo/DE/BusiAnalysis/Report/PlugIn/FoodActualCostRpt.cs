@@ -201,14 +201,14 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 
         public override void BuilderReportSqlAndTempTable(IRptParams filter, string tableName)
         {
-            KSQL_SEQ = string.Format(KSQL_SEQ, string.IsNullOrEmpty(filter.FilterParameter.SortString) ? "FFoodId" : filter.FilterParameter.SortString);
+            string seqSql = string.Format(KSQL_SEQ, string.IsNullOrEmpty(filter.FilterParameter.SortString) ? "FFoodId" : filter.FilterParameter.SortString);
             StringBuilder strSql = new StringBuilder();
             strSql.AppendLine("/*dialect*/");
             strSql.AppendLine(getRptData(filter));
 
             strSql.AppendLine(" SELECT ");
             strSql.AppendLine(GetRptFieldSql());
-            strSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2}  ", KSQL_SEQ, tableName, tmpRptTbl));
+            strSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2}  ", seqSql, tableName, tmpRptTbl));
 
             int PriceSource = Convert.ToInt32(filter.FilterParameter.CustomFilter["FPriceSource"]);//价格来源
             if (PriceSource != 3)
@@ -396,7 +396,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             strSql.AppendLine(" ) as food ");
             if (!string.IsNullOrEmpty(filter.FilterParameter.FilterString))
             {
-                strSql.AppendLine(string.Format(" WHERE {0} {1}", filter.FilterParameter.FilterString, GetWhere(filter)));
+                strSql.AppendLine(string.Format(" WHERE ({0}) {1}", filter.FilterParameter.FilterString, GetWhere(filter)));
             }
             else
             {
