@@ -95,14 +95,14 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 
         public override void BuilderReportSqlAndTempTable(IRptParams filter, string tableName)
         {
-            KSQL_SEQ = string.Format(KSQL_SEQ, string.IsNullOrEmpty(filter.FilterParameter.SortString) ? "FMATERIALID" : filter.FilterParameter.SortString);
+            string seqSql = string.Format(KSQL_SEQ, string.IsNullOrEmpty(filter.FilterParameter.SortString) ? "FMATERIALID" : filter.FilterParameter.SortString);
             StringBuilder strSql = new StringBuilder();
             strSql.AppendLine("/*dialect*/");
             strSql.AppendLine(getRptData(filter));
 
             strSql.AppendLine(" SELECT ");
             strSql.AppendLine(GetRptFieldSql());
-            strSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2}  ", KSQL_SEQ, tableName, tmpRptTbl));
+            strSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2}  ", seqSql, tableName, tmpRptTbl));
 
             DBUtils.Execute(base.Context, strSql.ToString());
             strSql.Clear();
@@ -116,6 +116,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         {
             IDBService dbService = ServiceHelper.GetService<IDBService>();
             tmpRptTbl = dbService.CreateTemporaryTableName(base.Context);
+            int lcid = base.Context.UserLocale.LCID;
 
             StringBuilder strSql = new StringBuilder();
 
@@ -194,13 +195,14 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                                                     JOIN T_BD_DEPARTMENT_L BM ON BM.FDEPTID = CGBT.FSTOCKDEPTID                                                    
                                                     JOIN T_BD_MATERIAL_L WL ON WL.FMATERIALID = CGMX.FMATERIALID
                                                     JOIN T_BD_MATERIAL WLID ON WL.FMATERIALID = WLID.FMATERIALID
-                                                    LEFT JOIN T_BD_UNIT_L FZDW ON FZDW.FUNITID = CGMX.FAUXUNITID
+                                                    LEFT JOIN T_BD_UNIT_L FZDW ON FZDW.FUNITID = CGMX.FAUXUNITID AND FZDW.FLocaleId = " + lcid + @"
                                                     JOIN T_BD_UNIT_L ZDW ON ZDW.FUNITID = CGMX.FUNITID
                                                     JOIN T_BD_MATERIALGROUP WLFZ ON WLFZ.FID = WLID.FMATERIALGROUP
                                                     JOIN T_BD_MATERIALGROUP_L WLFZL ON WLFZL.FID = WLID.FMATERIALGROUP
                                                     JOIN T_ORG_ORGANIZATIONS_L ZZ ON ZZ.FORGID = CGBT.FSTOCKORGID
                                                     JOIN T_ORG_ORGANIZATIONS Z on ZZ.FORGID = Z.FORGID
                                           WHERE     cgbt.FBILLTYPEID = '5fb172652c004717bb08bfa85972982b'
+                                                    AND stkl.FLocaleId = " + lcid + @" AND BM.FLocaleId = " + lcid + @" AND WL.FLocaleId = " + lcid + @" AND ZDW.FLocaleId = " + lcid + @" AND WLFZL.FLocaleId = " + lcid + @" AND ZZ.FLocaleId = " + lcid + @"
                                           UNION ALL
                                           SELECT    
                                                     z.FOrgId as FOrgId,
@@ -218,7 +220,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                                                     WLFZL.FNAME AS FMaterialGroupName ,
                                                     ISNULL(FZDW.FNAME, '') AS FAssistUnit ,
                                                     ZDW.FNAME AS FBaseUnit ,
-                                                    CONVERT(NUMERIC(18, 2), cgTmx.FAUXUNITQTY) AS FAssistQty ,
+                                                    0 - CONVERT(NUMERIC(18, 2), cgTmx.FAUXUNITQTY) AS FAssistQty ,
                                                     0 - CONVERT(NUMERIC(18, 2), CGTMX.FRMREALQTY) AS FBaseQty ,
                                 --Convert(numeric(18,2),CGTMXC.FAMOUNT_LC/CGTMX.FRMREALQTY) AS FPrice,
                                                     0 - CONVERT(NUMERIC(18, 2), CGTMXC.FAMOUNT_LC) AS FAmount
@@ -231,13 +233,14 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                                                     JOIN T_BD_DEPARTMENT_L BM ON BM.FDEPTID = CGTBT.FMRDEPTID                                                    
                                                     JOIN T_BD_MATERIAL_L WL ON WL.FMATERIALID = CGTMX.FMATERIALID
                                                     JOIN T_BD_MATERIAL WLID ON WL.FMATERIALID = WLID.FMATERIALID
-                                                    LEFT JOIN T_BD_UNIT_L FZDW ON FZDW.FUNITID = CGTMX.FAUXUNITID
+                                                    LEFT JOIN T_BD_UNIT_L FZDW ON FZDW.FUNITID = CGTMX.FAUXUNITID AND FZDW.FLocaleId = " + lcid + @"
                                                     JOIN T_BD_UNIT_L ZDW ON ZDW.FUNITID = CGTMX.FUNITID
                                                     JOIN T_BD_MATERIALGROUP WLFZ ON WLFZ.FID = WLID.FMATERIALGROUP
                                                     JOIN T_BD_MATERIALGROUP_L WLFZL ON WLFZL.FID = WLID.FMATERIALGROUP
                                                     JOIN T_ORG_ORGANIZATIONS_L ZZ ON ZZ.FORGID = CGTBT.FSTOCKORGID
                                                     JOIN T_ORG_ORGANIZATIONS Z on ZZ.FORGID = Z.FORGID
                                           WHERE     cgTbt.FBILLTYPEID = 'e3f4411a35224a0f94de42b352ddf92e'
+                                                    AND stkl.FLocaleId = " + lcid + @" AND BM.FLocaleId = " + lcid + @" AND WL.FLocaleId = " + lcid + @" AND ZDW.FLocaleId = " + lcid + @" AND WLFZL.FLocaleId = " + lcid + @" AND ZZ.FLocaleId = " + lcid + @"
                                         ) T
                                         GROUP BY forgid,
                                              FOrgNumber,
