@@ -349,9 +349,9 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 {
                     string insertsql = "/*dialect*/ SELECT *,{2} into {3} from (SELECT newid() {0},{1} FROM ( {4} where {5} {6} ) as T   ) tmp;";
                     // The chosen ranking column is appended after the base order as a DESC key,
-                    // e.g. "order by FOrgId,FSaleQty DESC"; when no ranking is picked the result
-                    // ends in a trailing comma.
-                    string ksqlOrderBy = string.Format("order by {0}{1}", rebuiltOrderBy, rebuiltOrderBy == "" ? str : string.Format(",{0}", str));
+                    // e.g. "order by FOrgId,FSaleQty DESC"; when no ranking is picked only the base
+                    // order is used.
+                    string ksqlOrderBy = string.Format("order by {0}{1}", rebuiltOrderBy, rebuiltOrderBy == "" ? str : (str == "" ? "" : string.Format(",{0}", str)));
                     // ROW_NUMBER gives FIDENTITYID, the row sequence the report grid pages and
                     // orders by, so it must follow the same ordering as the ranking.
                     KSQL_SEQ = string.Format("ROW_NUMBER() OVER({0}) FIDENTITYID", ksqlOrderBy);
@@ -370,7 +370,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                     // Same as the named branch, with {7} and {8} wrapping the grouped query in the
                     // name join.
                     string insertsql = "/*dialect*/ SELECT *,{2} into {3} from (SELECT newid() {0},{1} FROM ( {7} {4} where {5} {6} {8} ) as T   ) tmp;";
-                    string ksqlOrderBy = string.Format("order by {0}{1}", rebuiltOrderBy, rebuiltOrderBy == "" ? str : string.Format(",{0}", str));
+                    string ksqlOrderBy = string.Format("order by {0}{1}", rebuiltOrderBy, rebuiltOrderBy == "" ? str : (str == "" ? "" : string.Format(",{0}", str)));
                     KSQL_SEQ = string.Format("ROW_NUMBER() OVER({0}) FIDENTITYID", ksqlOrderBy);
                     // Argument order must match the placeholder numbers above; strHead and
                     // strTailer are the last two.
