@@ -257,6 +257,19 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         }
 
         /// <summary>
+        /// 将逗号分隔的内码列表规范为数值列表
+        /// </summary>
+        private static string ToIdList(string value)
+        {
+            List<string> ids = new List<string>();
+            foreach (string part in value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                ids.Add(long.Parse(part.Trim()).ToString());
+            }
+            return string.Join(",", ids);
+        }
+
+        /// <summary>
         /// 获取过滤条件
         /// </summary>
         private string GetWhere(IRptParams filter)
@@ -266,7 +279,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             DynamicObject customFilter = filter.FilterParameter.CustomFilter;
             if (GetDataByKey(customFilter, "StockOrgId").Length > 0)
             {
-                where.AppendLine(string.Format(" AND TS.FCDORGID IN ({0})", customFilter["StockOrgId"].ToString()));
+                where.AppendLine(string.Format(" AND TS.FCDORGID IN ({0})", ToIdList(customFilter["StockOrgId"].ToString())));
                 where.AppendLine(string.Format(" AND TS.FDATE >= '{0}' AND TS.FDATE < DATEADD(DD, 1, '{1}') ", Convert.ToDateTime(GetDataByKey(customFilter, "BeginDate")).ToShortDateString(), Convert.ToDateTime(GetDataByKey(customFilter, "EndDate")).ToShortDateString()));
             }
             else
