@@ -117,10 +117,10 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 return false;
 
             //获得列表对应的属性值
-            dicOrgName_Line = objResult.ToDictionary(x =>
+            dicOrgName_Line = objResult.Where(x => !string.IsNullOrEmpty(Common.CommonExpand.GetDynamicValue<String>(x, "FORGNAME", null))).GroupBy(x =>
             {
                 return Common.CommonExpand.GetDynamicValue<String>(x, "FORGNAME", null);
-            }, x => Common.CommonExpand.GetDynamicValue<String>(x, "OutStockLine", null));
+            }).ToDictionary(g => g.Key, g => Common.CommonExpand.GetDynamicValue<String>(g.First(), "OutStockLine", null));
             listOrgName = dicOrgName_Line.Keys.ToList();
 
             CreateShowTable();
