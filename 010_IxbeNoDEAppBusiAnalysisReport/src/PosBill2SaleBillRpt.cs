@@ -51,8 +51,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         {
             DynamicObject customFilter = filter.FilterParameter.CustomFilter;
             Kingdee.BOS.Core.Report.ReportTitles reportTitles = new Kingdee.BOS.Core.Report.ReportTitles();
-            reportTitles.AddTitle("FBeginDate", Convert.ToDateTime(GetDataByKey(customFilter, "FBeginDate")).ToShortDateString());  //开始日期
-            reportTitles.AddTitle("FEndDate", Convert.ToDateTime(GetDataByKey(customFilter, "FEndDate")).ToShortDateString());//截止日期
+            reportTitles.AddTitle("FBeginDate", GetDataByKey(customFilter, "FBeginDate").Length > 0 ? Convert.ToDateTime(GetDataByKey(customFilter, "FBeginDate")).ToShortDateString() : string.Empty);  //开始日期
+            reportTitles.AddTitle("FEndDate", GetDataByKey(customFilter, "FEndDate").Length > 0 ? Convert.ToDateTime(GetDataByKey(customFilter, "FEndDate")).ToShortDateString() : string.Empty);//截止日期
             return reportTitles;
         }
         #endregion
@@ -114,7 +114,11 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             IDBService iDBService = ServiceHelper.GetService<IDBService>();
             this.tmpRptTbl = iDBService.CreateTemporaryTableName(base.Context);
             DynamicObject objParams = filter.FilterParameter.CustomFilter;
-            string FOrgIds = ToSafeIdList(objParams["FOrgId"].ToString());
+            string FOrgIds = ToSafeIdList(GetDataByKey(objParams, "FOrgId"));
+            if (string.IsNullOrEmpty(FOrgIds))
+            {
+                FOrgIds = "NULL"; // 都为空时，返回空
+            }
             #region
             StringBuilder strSb = new StringBuilder();
             strSb.Append("SELECT m.posbillno, m.SHOPDAY, orgl.fname AS orgname, m.foodid1, m.foodno1, m.foodname1, m.ROOMNO, m.FDATAVALUE, m.psbbillno, m.deptname, m.foodid2, m.foodno2, m.foodname2, m.datasourcename ");
