@@ -302,7 +302,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             strSql.AppendLine("isnull(sum(bs.discamt),0) as  FDiscPrice,");
             strSql.AppendLine("isnull(sum(bs.servamt),0) as FServAmt,");
             strSql.AppendLine("isnull(sum( bs.roomamt),0) as FRoomAmt,");
-            strSql.AppendLine("isnull(sum( bs.billamt-(bs.orderamt-bs.discperamt-bs.discperamt-bs.disccouponamt+bs.servamt+bs.roomamt)),0) as  FCap,");
+            strSql.AppendLine("isnull(sum( bs.billamt-(bs.orderamt-bs.discamt-bs.discperamt-bs.disccouponamt+bs.servamt+bs.roomamt)),0) as  FCap,");
             strSql.AppendLine("sum(billamt) as  FBillAmt,");
             strSql.AppendLine("sum(pb.debit) as FActualAmt,");
             strSql.AppendLine("sum(pb.credit) as  FCredit,");
@@ -331,7 +331,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             strSql.AppendLine("left outer join POS_Floor f ON f.FID   = rs.FFloorInfo");
             strSql.AppendLine(string.Format("left outer join POS_Floor_L fl ON fl.FID = f.FID and fl.FLocaleID={0} ", base.Context.UserLocale.LCID.ToString()));
             strSql.AppendLine("left join pos_roomtype rt on rs.FUSEORGID  = rt.FUSEORGID  and rs.roomtype = rt.FNumber ");
-            strSql.AppendLine(string.Format("inner join POS_ROOMTYPE_L rtl on rtl.FID=rt.FID and rtl.FLocaleID={0} ", base.Context.UserLocale.LCID.ToString()));
+            strSql.AppendLine(string.Format("left join POS_ROOMTYPE_L rtl on rtl.FID=rt.FID and rtl.FLocaleID={0} ", base.Context.UserLocale.LCID.ToString()));
             strSql.AppendLine("left outer join (select FShopID,BillID,sum(Credit) as Credit ,sum(Debit) as Debit from V_Pos_sum_billbalance group by  FShopID,BillID) pb on b.fshopid=pb.fshopid and b.BillID=pb.BillID ");
             strSql.AppendLine("left outer join POS_BillInvoice bi on b.fshopid=bi.fshopid and b.billid=bi.billid ");
             strSql.AppendLine("left join V_Pos_sum_Cash cash on b.BillID=cash.BillID and b.FShopID=cash.FShopID");
@@ -377,19 +377,19 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             //单据基本条件
             if (GetDataByKey(formFilter, "FOrgId").Length > 0)
             {
-                returnSQL.AppendLine(string.Format(" AND b.FShopID IN ({0})", formFilter["FOrgId"].ToString()));
+                returnSQL.AppendLine(string.Format(" AND b.FShopID IN ({0})", string.Join(",", formFilter["FOrgId"].ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(x => Convert.ToInt64(x.Trim())))));
             }
             else
             {
                 returnSQL.AppendLine(" AND 1<>1");
             }
             //营业日
-            if (formFilter["FBeginDate"].ToString() != "0")
+            if (formFilter["FBeginDate"] != null && formFilter["FBeginDate"].ToString() != "0")
             {
                 returnSQL.AppendLine(string.Format(" AND b.SHOPDAY >= '{0}'", Convert.ToDateTime(GetDataByKey(formFilter, "FBeginDate"))));
             }
 
-            if (formFilter["FEndDate"].ToString() != "0")
+            if (formFilter["FEndDate"] != null && formFilter["FEndDate"].ToString() != "0")
             {
                 returnSQL.AppendLine(string.Format(" AND b.SHOPDAY <= '{0}'", Convert.ToDateTime(GetDataByKey(formFilter, "FEndDate"))));
             }
