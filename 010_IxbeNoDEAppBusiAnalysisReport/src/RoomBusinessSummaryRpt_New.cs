@@ -71,7 +71,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 StringBuilder sb = new StringBuilder();
                 sb.AppendLine("FShopID as FOrgId,FOrgName,FRoomNo,FRoomName,FRoomTypeNo,FRoomTypeName,FFloorNo,FFloorName, ");
                 sb.AppendLine("FRoomSeatCount,FBillCount,FPersonCount,FFoodNetSaleAmt,FFoodSaleAmt,FServAmt,FRoomAmt,FDiscountAmt,FBillAmt,FDebitAmt,FCreditAmt,");
-                sb.AppendLine("FInvAmt,FAverageAmt,FSingleAmt,case when isnull(FRoomSeatCount,0)=0 then 0 else	FPersonCount/FRoomSeatCount end as FAttendance ,2 FDecimal");
+                sb.AppendLine("FInvAmt,FAverageAmt,FSingleAmt,case when isnull(FRoomSeatCount,0)=0 then 0 else	convert(decimal(8,2),FPersonCount)/convert(decimal(8,2),FRoomSeatCount) end as FAttendance ,2 FDecimal");
                 return sb.ToString();
             }
         }
