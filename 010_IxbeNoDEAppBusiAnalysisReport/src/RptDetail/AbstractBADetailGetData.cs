@@ -318,6 +318,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.RptDetail
             if (lotkey.Length > 0)
             {
                 singlFilter = lotkey;
+                this.lotFilter = singlFilter;
+                filter = this.JoinFilterString(filter, singlFilter);
             }
             else
             {
