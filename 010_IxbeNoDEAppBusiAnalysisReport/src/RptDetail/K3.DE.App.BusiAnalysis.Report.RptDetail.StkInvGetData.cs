@@ -28,14 +28,14 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.RptDetail
             StringBuilder sbWhere = new StringBuilder();
             sbWhere.AppendLine(" AND ( ");
             List<string> filters = new List<string>();
-            // Every date is OR-ed against every organization, so with {1: Jan 31, 2: Feb 28} an
-            // organization-1 row dated Feb 28 also passes the date filter.
-            foreach (DateTime balDate in dctOrgDate.Values)//循环日期
+            // Each date is paired with its own organization, so with {1: Jan 31, 2: Feb 28} an
+            // organization-1 row dated Feb 28 does not pass the date filter.
+            foreach (KeyValuePair<long, DateTime> orgDate in dctOrgDate)//循环日期
             {
                 // DATEDIFF in days equal to zero matches any balance time within that calendar
                 // day.
-                filters.Add(string.Format(" (DATEDIFF(D,{0},{1})=0) ", "TSE.FBALDATE",
-                            GetKsqlDatetime(balDate, false)));
+                filters.Add(string.Format(" (TSE.FSTOCKORGID={0} AND DATEDIFF(D,{1},{2})=0) ", orgDate.Key, "TSE.FBALDATE",
+                            GetKsqlDatetime(orgDate.Value, false)));
             }
             // An empty dictionary yields " AND (  ) ", which is not valid SQL; at least one
             // organization date is required.
