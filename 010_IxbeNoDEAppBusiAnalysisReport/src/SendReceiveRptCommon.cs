@@ -367,6 +367,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 
             sbSql.AppendLine(" T1.FSTOCKID,TBS.FNUMBER AS FSTOCKNUMBER,TBSL.FNAME AS FSTOCKNAME,T1.FSTOCKLOCID, ");
             sbSql.AppendLine(" T1.FSTOCKSTATUSID,TBSS.FNUMBER AS FSTOCKSTATUSNUMBER,TBSSL.FNAME AS FSTOCKSTATUSNAME, ");
+            sbSql.AppendLine(" T1.FDEPTID,NULL AS FDEPTNUMBER,NULL AS FDEPTNAME,0 AS FDEPTSTATUSID,NULL AS FDEPTSTATUSNUMBER,NULL AS FDEPTSTATUSNAME, ");
 
             sbSql.AppendLine(" T1.FFORMID,T1.FBILLNAME,T1.FBILLID,T1.FBILLNO,T1.FBILLTYPE,TBTL.FNAME AS FBILLTYPENAME, ");
 
@@ -687,7 +688,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             StringBuilder sbSql = new StringBuilder();
 
             //出入库均价=期初金额/期初数量
-            if (ThSrcPrice == SendReceiveRptEnums.Enu_ThSrcPrice.KdAvgPrice)
+            if (ThSrcPrice == SendReceiveRptEnums.Enu_ThSrcPrice.KdAvgPrice || ShSrcPrice == SendReceiveRptEnums.Enu_ShSrcPrice.KdAvgPrice)
             {
                 sbSql.AppendLine(string.Format(" UPDATE {0} AS T0 SET( ", tmpRptTbl));
                 sbSql.AppendLine(" FINAMOUNT, ");
@@ -697,15 +698,24 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 sbSql.AppendLine(" ) ");
                 sbSql.AppendLine(" = ");
                 sbSql.AppendLine(" ( ");
-                // Average-price mode: both receipt and return amounts are qty times the opening
-                // price of the matching -100 row, matched by material, aux property and lot. This
+                // Average-price mode: receipt and return amounts each use qty times the opening
+                // price of the matching -100 row when their own price source is the average, and
+                // the bill's FIOAMOUNT otherwise; rows match by material, aux property and lot. This
                 // needs the -100 rows to exist and carry FBASEQCPRICE before it runs. If no -100
                 // row matches, the subquery returns no row and the four columns become NULL. If
                 // more than one matches, the statement fails.
-                sbSql.AppendLine(" SELECT CASE WHEN T0.FBASEINQTY<>0 THEN T0.FBASEINQTY*T1.FBASEQCPRICE ELSE 0 END AS FINAMOUNT, ");
-                sbSql.AppendLine(" T1.FBASEQCPRICE AS FBASEINPRICE, ");
-                sbSql.AppendLine(" CASE WHEN T0.FBASEOUTQTY<>0 THEN T0.FBASEOUTQTY*T1.FBASEQCPRICE ELSE 0 END AS FOUTAMOUNT, ");
-                sbSql.AppendLine(" T1.FBASEQCPRICE AS FBASEOUTPRICE ");
+                sbSql.AppendLine(ShSrcPrice == SendReceiveRptEnums.Enu_ShSrcPrice.KdAvgPrice
+                    ? " SELECT CASE WHEN T0.FBASEINQTY<>0 THEN T0.FBASEINQTY*T1.FBASEQCPRICE ELSE 0 END AS FINAMOUNT, "
+                    : " SELECT CASE WHEN T0.FBASEINQTY<>0 THEN T0.FIOAMOUNT ELSE 0 END AS FINAMOUNT, ");
+                sbSql.AppendLine(ShSrcPrice == SendReceiveRptEnums.Enu_ShSrcPrice.KdAvgPrice
+                    ? " T1.FBASEQCPRICE AS FBASEINPRICE, "
+                    : " CASE WHEN T0.FBASEINQTY=0 THEN 0 ELSE T0.FIOAMOUNT/T0.FBASEINQTY END AS FBASEINPRICE, ");
+                sbSql.AppendLine(ThSrcPrice == SendReceiveRptEnums.Enu_ThSrcPrice.KdAvgPrice
+                    ? " CASE WHEN T0.FBASEOUTQTY<>0 THEN T0.FBASEOUTQTY*T1.FBASEQCPRICE ELSE 0 END AS FOUTAMOUNT, "
+                    : " CASE WHEN T0.FBASEOUTQTY<>0 THEN T0.FIOAMOUNT ELSE 0 END AS FOUTAMOUNT, ");
+                sbSql.AppendLine(ThSrcPrice == SendReceiveRptEnums.Enu_ThSrcPrice.KdAvgPrice
+                    ? " T1.FBASEQCPRICE AS FBASEOUTPRICE "
+                    : " CASE WHEN T0.FBASEOUTQTY=0 THEN 0 ELSE T0.FIOAMOUNT/T0.FBASEOUTQTY END AS FBASEOUTPRICE ");
                 sbSql.AppendLine(" FROM ");
                 sbSql.AppendLine(" ( ");
                 sbSql.AppendLine(" SELECT FBASEQCPRICE,FMATERIALID,FAUXPROPID,FLOTNO ");
