@@ -152,6 +152,10 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 strSql2.AppendLine(" FINAMOUNT,FOUTQTY FBASEOUTQTY,FOUTPRICE FBASEOUTPRICE,FOUTAMOUNT,");
                 strSql2.AppendLine(" FQtyDecimal,FPriceDecimal,FAmountDecimal");
                 strSql2.AppendLine(string.Format(" , {0} INTO {1} FROM {2}", KSQL_SEQ, tableName, tmpRptGbTbl));
+                if (this.onlyShowSummary)
+                {
+                    strSql2.AppendLine(" WHERE FMATERIALNUMBER_H IN ('ZZZZZZZZZZZW','ZZZZZZZZZZZZ')");
+                }
                 //根据明细样式设置sql
                 switch (this.summaryBasis)
                 {
@@ -671,11 +675,11 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 
             // Copies the decimal settings from the source rows by matching material number. Rows
             // that match nothing get NULL, which also overwrites the 2 set on subtotal rows. If
-            // several source rows match, the subquery returns more than one row.
+            // several source rows match, the largest setting of each is taken.
             strSql.AppendLine(string.Format("UPDATE {0} as a set (FQtyDecimal,FPriceDecimal,FAmountDecimal)=", tmpRptGbTbl));//更新取最大小数
             // Blank material numbers or names are excluded so that total and subtotal labels never
             // match a source row.
-            strSql.AppendLine(string.Format("(SELECT b.FQtyDecimal,b.FPriceDecimal,b.FAmountDecimal FROM {0} b WHERE a.FMATERIALNUMBER=b.FMATERIALNUMBER AND b.FMATERIALNUMBER<>'' AND b.FMATERIALNAME<>'')", tmpRptTbl));
+            strSql.AppendLine(string.Format("(SELECT MAX(b.FQtyDecimal),MAX(b.FPriceDecimal),MAX(b.FAmountDecimal) FROM {0} b WHERE a.FMATERIALNUMBER=b.FMATERIALNUMBER AND b.FMATERIALNUMBER<>'' AND b.FMATERIALNAME<>'')", tmpRptTbl));
             lstSqlB.Add(new SqlObject(strSql.ToString(), new List<SqlParam>()));
             strSql.Clear();
 
