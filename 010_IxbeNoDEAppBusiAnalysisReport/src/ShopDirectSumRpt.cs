@@ -137,12 +137,12 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 stringBuilder.AppendLine(" AND 1<>1"); 
             }
 
-            if (customFilter["FBeginDate"].ToString() != "0")
+            if (customFilter["FBeginDate"] != null && customFilter["FBeginDate"].ToString() != "0")
             {
                 stringBuilder.AppendLine(string.Format(" AND ST.FDATE >= {0}", string.Format("'{0}'", Convert.ToDateTime(this.GetDataByKey(customFilter, "FBeginDate")))));
             }
 
-            if (customFilter["FEndDate"].ToString() != "0")
+            if (customFilter["FEndDate"] != null && customFilter["FEndDate"].ToString() != "0")
             {
                 stringBuilder.AppendLine(string.Format(" AND ST.FDATE <= {0}", string.Format("'{0}'", Convert.ToDateTime(this.GetDataByKey(customFilter, "FEndDate")))));
             }
