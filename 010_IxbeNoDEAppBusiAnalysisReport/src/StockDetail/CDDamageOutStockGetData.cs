@@ -150,7 +150,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             //辅助属性
             stbSql.AppendLine(" ISNULL(TSE.FAUXPROPID,0) AS FAUXPROPID, ");
             //批次
-            stbSql.AppendLine(" ISNULL(TSE.FLOT_TEXT,' ') AS FLOTNO, ");
+            stbSql.AppendLine(" ISNULL(TSE.FLOT_TEXT_TEXT,' ') AS FLOTNO, ");
             //生产任务单号
             stbSql.AppendLine(" ' ' AS FMOTONO, ");
             //仓库
@@ -184,7 +184,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
 
             // The write-off entry has no FMTONO, so that expression is removed from the shared
             // GROUP BY. The match depends on the exact text, including the comma and spacing.
-            stbSql.AppendLine(GetGroupbyQcSql().Replace("ISNULL(TSE.FMTONO, ' '),", ""));
+            stbSql.AppendLine(GetGroupbyQcSql().Replace("ISNULL(TSE.FMTONO, ' '),", "").Replace("TSE.FLOT_TEXT", "TSE.FLOT_TEXT_TEXT"));
 
             lstSql.Add(new SqlObject(stbSql.ToString(), new List<SqlParam>()));
         }
