@@ -28,7 +28,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
 
             // Entry table name that the base class works with. The queries read T_SP_MATCUSTDATA
             // under alias TSE.
-            this.FEntryTable = "DE_SP_MATCUST";
+            this.FEntryTable = "T_SP_MATCUSTDATA";
         }
 
         public override void GetFullSql(List<SqlObject> lstSql)
