@@ -42,12 +42,12 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             strSql.AppendLine("0 AS FSTOCKERID,0 AS FSTOCKERGROUPID,");
             strSql.AppendLine(" 0 AS FORDERBY, ");
             strSql.AppendLine(" 'O' AS FSTOCKIO, ");
-            strSql.AppendLine(" TMS.FREFCOST AS FIOPRICE, \t\t\t                    --单据上的出入库单价 ");
+            strSql.AppendLine(" CASE WHEN TS.ISUSERDEFINE = 1 THEN TDCMS.FREFCOST ELSE TMS.FREFCOST END AS FIOPRICE, \t\t\t                    --单据上的出入库单价 ");
             // ISUSERDEFINE = 1 takes the per-unit quantity from the custom cost card entry (TDCE);
-            // otherwise it comes from the standard material list (TSE). The unit price is always
-            // TMS.FREFCOST. For example, FREFCOST 2.5, QTY 3 and a card quantity of 0.2 give an
+            // otherwise it comes from the standard material list (TSE). The unit price is the
+            // FREFCOST of that same material. For example, FREFCOST 2.5, QTY 3 and a card quantity of 0.2 give an
             // amount of 2.5 * 3 * 0.2 = 1.5.
-            strSql.AppendLine(" CASE WHEN TS.ISUSERDEFINE = 1 THEN TMS.FREFCOST * TS.QTY * TDCE.FQTY ELSE TMS.FREFCOST * TS.QTY * TSE.FQTY END AS FIOAMOUNT,\t\t\t        --单据上的出入库金额 ");
+            strSql.AppendLine(" CASE WHEN TS.ISUSERDEFINE = 1 THEN TDCMS.FREFCOST * TS.QTY * TDCE.FQTY ELSE TMS.FREFCOST * TS.QTY * TSE.FQTY END AS FIOAMOUNT,\t\t\t        --单据上的出入库金额 ");
             // The material must follow the same branch as the quantity and amount above, or rows
             // would pair one card's material with another card's quantity.
             strSql.AppendLine(" CASE WHEN TS.ISUSERDEFINE = 1 THEN TDCE.FMATERIALID ELSE TSE.FMATERIALID END AS FMATERIALID, \t\t\t\t--物料ID ");
@@ -96,6 +96,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             // TDCE columns are then null and are only read when ISUSERDEFINE = 1.
             strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCard TDC ON TS.FOODID = TDC.FFOODNUMBER");
             strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCardEntry TDCE ON TDCE.FID = TDC.FID");
+            strSql.AppendLine(" LEFT JOIN t_BD_MaterialStock TDCMS ON TDCE.FMATERIALID = TDCMS.FMATERIALID");
             strSql.AppendLine(" WHERE ");
             // The shared date filter is written against TS.FDATE and is rewritten to ORDERTIME for
             // this table. It must directly follow WHERE, because every later condition is appended
@@ -209,8 +210,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             strSql.AppendLine("0 AS FSTOCKERID,0 AS FSTOCKERGROUPID,");
             strSql.AppendLine(" 0 AS FORDERBY, ");
             strSql.AppendLine(" 'O' AS FSTOCKIO, ");
-            strSql.AppendLine(" TMS.FREFCOST AS FIOPRICE, \t\t\t                    --单据上的出入库单价 ");
-            strSql.AppendLine(" CASE WHEN TS.ISUSERDEFINE = 1 THEN TMS.FREFCOST * TS.QTY * TDCE.FQTY ELSE TMS.FREFCOST * TS.QTY * TSE.FQTY END AS FIOAMOUNT,\t\t\t        --单据上的出入库金额 ");
+            strSql.AppendLine(" CASE WHEN TS.ISUSERDEFINE = 1 THEN TDCMS.FREFCOST ELSE TMS.FREFCOST END AS FIOPRICE, \t\t\t                    --单据上的出入库单价 ");
+            strSql.AppendLine(" CASE WHEN TS.ISUSERDEFINE = 1 THEN TDCMS.FREFCOST * TS.QTY * TDCE.FQTY ELSE TMS.FREFCOST * TS.QTY * TSE.FQTY END AS FIOAMOUNT,\t\t\t        --单据上的出入库金额 ");
             strSql.AppendLine(" CASE WHEN TS.ISUSERDEFINE = 1 THEN TDCE.FMATERIALID ELSE TSE.FMATERIALID END AS FMATERIALID, \t\t\t\t--物料ID ");
             strSql.AppendLine(" 1 AS FCURRID,\t\t                        --币别 ");
             strSql.AppendLine(" 0 AS FAUXPROPID,\t\t                        --辅助属性ID ");
@@ -250,6 +251,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             strSql.AppendLine(" INNER JOIN T_BD_STOCK TBS ON TDPT.FDEPTSTOCKID=TBS.FSTOCKID AND FSTOCKPROPERTY = '5'");
             strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCard TDC ON TS.FOODID = TDC.FFOODNUMBER");
             strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCardEntry TDCE ON TDCE.FID = TDC.FID");
+            strSql.AppendLine(" LEFT JOIN t_BD_MaterialStock TDCMS ON TDCE.FMATERIALID = TDCMS.FMATERIALID");
             strSql.AppendLine(" WHERE ");
             strSql.AppendLine(qzDateFilter.Replace("TS.FDATE", "TS.ORDERTIME"));
             if (mtrlFilter.Length > 0)
@@ -337,8 +339,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             strSql.AppendLine("0 AS FSTOCKERID,0 AS FSTOCKERGROUPID,");
             strSql.AppendLine(" 0 AS FORDERBY, ");
             strSql.AppendLine(" 'O' AS FSTOCKIO, ");
-            strSql.AppendLine(" TMS.FREFCOST AS FIOPRICE, \t\t\t                    --单据上的出入库单价 ");
-            strSql.AppendLine(" CASE WHEN TS.ISUSERDEFINE = 1 THEN TMS.FREFCOST * TS.QTY * TDCE.FQTY ELSE TMS.FREFCOST * TS.QTY * TSE.FQTY END AS FIOAMOUNT,\t\t\t        --单据上的出入库金额 ");
+            strSql.AppendLine(" CASE WHEN TS.ISUSERDEFINE = 1 THEN TDCMS.FREFCOST ELSE TMS.FREFCOST END AS FIOPRICE, \t\t\t                    --单据上的出入库单价 ");
+            strSql.AppendLine(" CASE WHEN TS.ISUSERDEFINE = 1 THEN TDCMS.FREFCOST * TS.QTY * TDCE.FQTY ELSE TMS.FREFCOST * TS.QTY * TSE.FQTY END AS FIOAMOUNT,\t\t\t        --单据上的出入库金额 ");
             strSql.AppendLine(" CASE WHEN TS.ISUSERDEFINE = 1 THEN TDCE.FMATERIALID ELSE TSE.FMATERIALID END AS FMATERIALID, \t\t\t\t--物料ID ");
             strSql.AppendLine(" 1 AS FCURRID,\t\t                        --币别 ");
             strSql.AppendLine(" 0 AS FAUXPROPID,\t\t                        --辅助属性ID ");
@@ -385,6 +387,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             // branch reads the dish card even for flavour rows.
             strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCard TDC ON TS.FOODID = TDC.FFOODNUMBER");
             strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCardEntry TDCE ON TDCE.FID = TDC.FID");
+            strSql.AppendLine(" LEFT JOIN t_BD_MaterialStock TDCMS ON TDCE.FMATERIALID = TDCMS.FMATERIALID");
             strSql.AppendLine(" WHERE ");
             strSql.AppendLine(qzDateFilter.Replace("TS.FDATE", "TS.ORDERTIME"));
             if (mtrlFilter.Length > 0)
@@ -471,8 +474,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             strSql.AppendLine("0 AS FSTOCKERID,0 AS FSTOCKERGROUPID,");
             strSql.AppendLine(" 0 AS FORDERBY, ");
             strSql.AppendLine(" 'O' AS FSTOCKIO, ");
-            strSql.AppendLine(" TMS.FREFCOST AS FIOPRICE, \t\t\t                    --单据上的出入库单价 ");
-            strSql.AppendLine(" CASE WHEN TS.ISUSERDEFINE = 1 THEN TMS.FREFCOST * TS.QTY * TDCE.FQTY ELSE TMS.FREFCOST * TS.QTY * TSE.FQTY END AS FIOAMOUNT,\t\t\t        --单据上的出入库金额 ");
+            strSql.AppendLine(" CASE WHEN TS.ISUSERDEFINE = 1 THEN TDCMS.FREFCOST ELSE TMS.FREFCOST END AS FIOPRICE, \t\t\t                    --单据上的出入库单价 ");
+            strSql.AppendLine(" CASE WHEN TS.ISUSERDEFINE = 1 THEN TDCMS.FREFCOST * TS.QTY * TDCE.FQTY ELSE TMS.FREFCOST * TS.QTY * TSE.FQTY END AS FIOAMOUNT,\t\t\t        --单据上的出入库金额 ");
             strSql.AppendLine(" CASE WHEN TS.ISUSERDEFINE = 1 THEN TDCE.FMATERIALID ELSE TSE.FMATERIALID END AS FMATERIALID, \t\t\t\t--物料ID ");
             strSql.AppendLine(" 1 AS FCURRID,\t\t                        --币别 ");
             strSql.AppendLine(" 0 AS FAUXPROPID,\t\t                        --辅助属性ID ");
@@ -513,6 +516,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             strSql.AppendLine(" INNER JOIN T_BD_STOCK TBS ON TDPT.FDEPTSTOCKID=TBS.FSTOCKID AND FSTOCKPROPERTY = '5'");
             strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCard TDC ON TS.FOODID = TDC.FFOODNUMBER");
             strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCardEntry TDCE ON TDCE.FID = TDC.FID");
+            strSql.AppendLine(" LEFT JOIN t_BD_MaterialStock TDCMS ON TDCE.FMATERIALID = TDCMS.FMATERIALID");
             strSql.AppendLine(" WHERE ");
             strSql.AppendLine(qzDateFilter.Replace("TS.FDATE", "TS.ORDERTIME"));
             if (mtrlFilter.Length > 0)
