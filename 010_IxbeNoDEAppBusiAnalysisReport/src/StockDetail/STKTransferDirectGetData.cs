@@ -191,8 +191,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             strSql.AppendLine(" CASE WHEN UPPER(TS.FTRANSFERDIRECT)='GENERAL' THEN 'O' ");
             strSql.AppendLine(" ELSE 'I' END AS FSTOCKIO, ");//进出库方向
             strSql.AppendLine(" ISNULL(TSE.FPRICE,0) AS FIOPRICE, ");//成本
-            // Unlike the receiving side, the amount is not negated for returns.
-            strSql.AppendLine(" ISNULL(TSE.FAMOUNT,0) AS FIOAMOUNT, ");//成本金额
+            // As with the in quantity below, the amount is negated for lines other than GENERAL.
+            strSql.AppendLine(" CASE WHEN UPPER(TS.FTRANSFERDIRECT)='GENERAL' THEN ISNULL(TSE.FAMOUNT,0) ELSE 0-ISNULL(TSE.FAMOUNT,0) END AS FIOAMOUNT, ");//成本金额
             strSql.AppendLine(" TSE.FSRCMATERIALID AS FMATERIALID, ");//物料内码
             strSql.AppendLine(" TS.FBASECURRID AS FCURRID, ");//币别
             strSql.AppendLine(" ISNULL(TSE.FAUXPROPID,0) AS FAUXPROPID, ");//辅助属性
