@@ -19,7 +19,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
         /// 组装拆卸单子项分录字段
         /// </summary>
         private string FSubOwnerId = "TSE.FOWNERID";        // 货主
-        private string FSubOwnerType = "TSE.FOWNTYPEID";    // 货主类型
+        private string FSubOwnerType = "TSE.FOWNERTYPEID";    // 货主类型
 
         public override void InitialFullField()
         {
