@@ -198,7 +198,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             stringBuilder.AppendLine(" ISNULL(TMFIL.FCAPTION,'') AS FSTOCKPROPERTY,												--仓库属性");
             stringBuilder.AppendLine(" T1.FSTOCKUNITID AS FUNITID,															--库存单位ID");
             stringBuilder.AppendLine(" TBU.FNAME AS FSTOCKUNITNAME,													--库存单位名称");
-            stringBuilder.AppendLine(" T1.FBaseQty * TBUC.FCONVERTDENOMINATOR / TBUC.FCONVERTNUMERATOR AS FQTY,								--库存数量");
+            stringBuilder.AppendLine(" ISNULL(T1.FBaseQty * TBUC.FCONVERTDENOMINATOR / TBUC.FCONVERTNUMERATOR, T1.FBaseQty) AS FQTY,								--库存数量");
             stringBuilder.AppendLine(" 0 AS FPRICE,																--单价");
             stringBuilder.AppendLine(" 0 AS FAMOUNT,																--金额");
             stringBuilder.AppendLine(" 2 AS FPriceDecimal, ");
@@ -222,7 +222,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             stringBuilder.AppendLine(" --单位");
             stringBuilder.AppendLine(" LEFT JOIN t_BD_Unit TU ON TU.FUNITID=T1.FSTOCKUNITID --单位表 获取精度 ");
             stringBuilder.AppendLine(string.Format(" LEFT JOIN t_BD_Unit_L TBU ON TBU.FUNITID=T1.FSTOCKUNITID  AND  TBU.FLOCALEID={0} ", Context.UserLocale.LCID.ToString()));
-            stringBuilder.AppendLine(" LEFT JOIN T_BD_UNITCONVERTRATE TBUC ON TBUC.FUNITID = TU.FUNITID  --基本计量单位换算成库存计量单位");
+            stringBuilder.AppendLine(" LEFT JOIN T_BD_UNITCONVERTRATE TBUC ON TBUC.FUNITID = TU.FUNITID AND TBUC.FDESTUNITID = TMB.FBASEUNITID AND (TBUC.FMATERIALID = TM.FMASTERID OR (TBUC.FMATERIALID = 0 AND NOT EXISTS (SELECT 1 FROM T_BD_UNITCONVERTRATE X WHERE X.FUNITID = TU.FUNITID AND X.FDESTUNITID = TMB.FBASEUNITID AND X.FMATERIALID = TM.FMASTERID)))  --基本计量单位换算成库存计量单位");
 
             stringBuilder.AppendLine(" LEFT JOIN T_META_FORMENUMITEM TMFI ON TMFI.FVALUE = TBS.FSTOCKPROPERTY  ");
             stringBuilder.AppendLine(string.Format(" LEFT JOIN T_META_FORMENUMITEM_L TMFIL ON TMFIL.FENUMID = TMFI.FENUMID AND TMFIL.FLOCALEID={0} ", Context.UserLocale.LCID.ToString()));
