@@ -351,8 +351,12 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 auxpropId = Convert.ToInt64(tmpMtrlAux["FAUXPROPID"]);
                 dyAux = dyAllMtrlAuxDtl;
                 // FirstOrDefault returns null when a FAUXPROPID has no detail row in
-                // T_BD_FLEXSITEMDETAILV; the next loop reads dyResult without checking for that.
+                // T_BD_FLEXSITEMDETAILV; such an id is skipped and gets no cache entry.
                 dyResult = dyAux.Where(p => Convert.ToInt64(p["FID"]) == auxpropId).FirstOrDefault();
+                if (dyResult == null)
+                {
+                    continue;
+                }
                 //所有匹配的辅助属性
                 List<string> lstTmpFlex = new List<string>();
                 foreach (var dy in dyResult.DynamicObjectType.Properties)
