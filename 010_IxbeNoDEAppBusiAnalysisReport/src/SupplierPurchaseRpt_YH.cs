@@ -53,7 +53,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         }
         public override void BuilderReportSqlAndTempTable(IRptParams filter, string tableName)
         {
-            if (base.Context.DatabaseType == DatabaseType.Oracle)
+            if (base.Context.DatabaseType == DatabaseType.Oracle || base.Context.DatabaseType == DatabaseType.MS_SQL_Server)
             {
                 FilterParameter filterParameter = filter.FilterParameter;
                 // Builds a SELECT … INTO statement; the four placeholders are the column list, the
@@ -77,7 +77,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 text = string.Format("/*dialect*/ {0}", TransUtil.Translate(text, (int)base.Context.DatabaseType));
                 DBUtils.Execute(base.Context, text);
             }
-            // The base builder still runs after the Oracle branch has already filled tableName.
+            // The base builder still runs after the branch above has already filled tableName.
             base.BuilderReportSqlAndTempTable(filter, tableName);
         }
         /// <summary>
@@ -93,8 +93,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             // so a supplier with 100 received and 30 returned shows 70.
             stringBuilder.Append("SELECT FSUPPLIERNUMBER,FSUPPLIERNAME,SUM(FAMOUNT) FAMOUNTSUM,2 FDecimal  From ( ");
             // FBillTypeList is a comma-separated list of bill type IDs, and each branch adds its
-            // SELECT only when its ID is in the list. If none match, the inner query is empty and
-            // the SQL is malformed.
+            // SELECT only when its ID is in the list. If none match, an empty SELECT is used as the
+            // inner query.
             if (customFilter["FBillTypeList"].ToString().Split(new char[]
             {
             ','
@@ -113,9 +113,9 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 stringBuilder.Append(" LEFT JOIN  T_STK_INSTOCKENTRY CGMX on CGBT.FID=CGMX.FID");
                 stringBuilder.Append(" LEFT JOIN T_STK_INSTOCKENTRY_F CGMXC ON CGMXC.FENTRYID=CGMX.FENTRYID");
                 stringBuilder.Append(" LEFT JOIN T_BD_MATERIAL WLID ON CGMX.FMATERIALID=WLID.FMATERIALID");
-                stringBuilder.Append(" LEFT JOIN T_BD_MATERIALGROUP_L WLFZ ON WLFZ.FID=WLID.FMATERIALGROUP");
+                stringBuilder.Append(" LEFT JOIN T_BD_MATERIALGROUP_L WLFZ ON WLFZ.FID=WLID.FMATERIALGROUP AND WLFZ.FLOCALEID=" + base.Context.UserLocale.LCID);
                 stringBuilder.Append(" LEFT JOIN t_BD_Supplier BS ON CGBT.FSUPPLIERID=BS.FSUPPLIERID");
-                stringBuilder.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGBT.FSUPPLIERID=BSL.FSUPPLIERID");
+                stringBuilder.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGBT.FSUPPLIERID=BSL.FSUPPLIERID AND BSL.FLOCALEID=" + base.Context.UserLocale.LCID);
                 // Only approved (FDOCUMENTSTATUS 'C') and not-cancelled (FCANCELSTATUS 'A')
                 // documents are counted.
                 stringBuilder.Append(" WHERE CGBT.FBILLTYPEID='5fb172652c004717bb08bfa85972982b' AND CGBT.FDOCUMENTSTATUS='C' AND CGBT.FCANCELSTATUS='A'");
@@ -135,9 +135,9 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 stringBuilder.Append(" LEFT JOIN  T_STK_INSTOCKENTRY CGMX on CGBT.FID=CGMX.FID");
                 stringBuilder.Append(" LEFT JOIN T_STK_INSTOCKENTRY_F CGMXC ON CGMXC.FENTRYID=CGMX.FENTRYID");
                 stringBuilder.Append(" LEFT JOIN T_BD_MATERIAL WLID ON CGMX.FMATERIALID=WLID.FMATERIALID");
-                stringBuilder.Append(" LEFT JOIN T_BD_MATERIALGROUP_L WLFZ ON WLFZ.FID=WLID.FMATERIALGROUP");
+                stringBuilder.Append(" LEFT JOIN T_BD_MATERIALGROUP_L WLFZ ON WLFZ.FID=WLID.FMATERIALGROUP AND WLFZ.FLOCALEID=" + base.Context.UserLocale.LCID);
                 stringBuilder.Append(" LEFT JOIN t_BD_Supplier BS ON CGBT.FSUPPLIERID=BS.FSUPPLIERID");
-                stringBuilder.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGBT.FSUPPLIERID=BSL.FSUPPLIERID");
+                stringBuilder.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGBT.FSUPPLIERID=BSL.FSUPPLIERID AND BSL.FLOCALEID=" + base.Context.UserLocale.LCID);
                 stringBuilder.Append(" WHERE CGBT.FBILLTYPEID='a1ff32276cd9469dad3bf2494366fa4f' AND CGBT.FDOCUMENTSTATUS='C' AND CGBT.FCANCELSTATUS='A'");
                 flag = true;
             }
@@ -157,9 +157,9 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 stringBuilder.Append(" LEFT JOIN t_PUR_MRBENTRY CGTMX on CGTBT.FID=CGTMX.FID");
                 stringBuilder.Append(" LEFT JOIN t_PUR_MRBENTRY_F CGTMXC ON CGTMXC.FENTRYID=CGTMX.FENTRYID");
                 stringBuilder.Append(" LEFT JOIN T_BD_MATERIAL WLID ON CGTMX.FMATERIALID=WLID.FMATERIALID");
-                stringBuilder.Append(" LEFT JOIN T_BD_MATERIALGROUP_L WLFZ ON WLFZ.FID=WLID.FMATERIALGROUP");
+                stringBuilder.Append(" LEFT JOIN T_BD_MATERIALGROUP_L WLFZ ON WLFZ.FID=WLID.FMATERIALGROUP AND WLFZ.FLOCALEID=" + base.Context.UserLocale.LCID);
                 stringBuilder.Append(" LEFT JOIN t_BD_Supplier BS ON CGTBT.FSUPPLIERID=BS.FSUPPLIERID");
-                stringBuilder.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGTBT.FSUPPLIERID=BSL.FSUPPLIERID");
+                stringBuilder.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGTBT.FSUPPLIERID=BSL.FSUPPLIERID AND BSL.FLOCALEID=" + base.Context.UserLocale.LCID);
                 stringBuilder.Append(" WHERE CGTBT.FBILLTYPEID='e3f4411a35224a0f94de42b352ddf92e' AND CGTBT.FDOCUMENTSTATUS='C' AND CGTBT.FCANCELSTATUS='A'");
                 flag = true;
             }
@@ -177,15 +177,18 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 stringBuilder.Append(" LEFT JOIN t_PUR_MRBENTRY CGTMX on CGTBT.FID=CGTMX.FID");
                 stringBuilder.Append(" LEFT JOIN t_PUR_MRBENTRY_F CGTMXC ON CGTMXC.FENTRYID=CGTMX.FENTRYID");
                 stringBuilder.Append(" LEFT JOIN T_BD_MATERIAL WLID ON CGTMX.FMATERIALID=WLID.FMATERIALID");
-                stringBuilder.Append(" LEFT JOIN T_BD_MATERIALGROUP_L WLFZ ON WLFZ.FID=WLID.FMATERIALGROUP");
+                stringBuilder.Append(" LEFT JOIN T_BD_MATERIALGROUP_L WLFZ ON WLFZ.FID=WLID.FMATERIALGROUP AND WLFZ.FLOCALEID=" + base.Context.UserLocale.LCID);
                 stringBuilder.Append(" LEFT JOIN t_BD_Supplier BS ON CGTBT.FSUPPLIERID=BS.FSUPPLIERID");
-                stringBuilder.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGTBT.FSUPPLIERID=BSL.FSUPPLIERID");
+                stringBuilder.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGTBT.FSUPPLIERID=BSL.FSUPPLIERID AND BSL.FLOCALEID=" + base.Context.UserLocale.LCID);
                 stringBuilder.Append(" WHERE CGTBT.FBILLTYPEID='583ed26e77664a9d8346e78aa917ce08' AND CGTBT.FDOCUMENTSTATUS='C' AND CGTBT.FCANCELSTATUS='A'");
                 flag = true;
             }
-            // Grouping is by supplier number and name, not ID, so the same supplier with two name
-            // rows in t_BD_Supplier_L appears twice. Its amounts are also repeated once for each
-            // name row.
+            if (!flag)
+            {
+                stringBuilder.Append(" SELECT CGBT.FSUPPLIERID,CGBT.FBILLNO FSUPPLIERNUMBER,CGBT.FBILLNO FSUPPLIERNAME,CGBT.FSUPPLIERID FMATERIALID,CGBT.FBILLNO FMATERIALGROUPNAME,0 FAMOUNT FROM t_STK_InStock CGBT WHERE 1=0");
+            }
+            // Grouping is by supplier number and name, not ID; names are taken only in the user's
+            // locale, so each supplier has one name row.
             stringBuilder.Append(" )A  GROUP BY FSUPPLIERNUMBER,FSUPPLIERNAME ");
             return string.Format(" ({0}) temp", stringBuilder.ToString());
         }
