@@ -223,8 +223,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sql.AppendLine(String.Format("  LEFT JOIN T_ORG_Organizations_L Org_L ON INS.FSALEORGID=Org_L.FORGID AND Org_L.FLOCALEID = {0} ", Context.UserLocale.LCID.ToString()));
             sql.AppendLine("  LEFT JOIN t_BD_Unit TU ON TU.FUNITID=TMS.FSTOREUNITID --单位表 获取精度 ");
             sql.AppendLine("  LEFT JOIN t_BD_Unit TUAX ON TUAX.FUNITID=TMS.FAuxUnitID --单位表 获取精度 ");
-            sql.AppendLine("  LEFT JOIN T_BD_UNITCONVERTRATE TBUC ON TBUC.FUNITID = TU.FUNITID  --基本计量单位换算成库存计量单位");
-            sql.AppendLine("  LEFT JOIN T_BD_UNITCONVERTRATE TBUCAX ON TBUCAX.FUNITID = TUAX.FUNITID  --基本计量单位换算成辅助计量单位");
+            sql.AppendLine("  LEFT JOIN T_BD_UNITCONVERTRATE TBUC ON TBUC.FUNITID = TU.FUNITID AND TBUC.FDESTUNITID = T22.FBASEUNITID AND (TBUC.FMATERIALID = T20.FMASTERID OR (TBUC.FMATERIALID = 0 AND NOT EXISTS (SELECT 1 FROM T_BD_UNITCONVERTRATE X WHERE X.FUNITID = TU.FUNITID AND X.FDESTUNITID = T22.FBASEUNITID AND X.FMATERIALID = T20.FMASTERID)))  --基本计量单位换算成库存计量单位");
+            sql.AppendLine("  LEFT JOIN T_BD_UNITCONVERTRATE TBUCAX ON TBUCAX.FUNITID = TUAX.FUNITID AND TBUCAX.FDESTUNITID = T22.FBASEUNITID AND (TBUCAX.FMATERIALID = T20.FMASTERID OR (TBUCAX.FMATERIALID = 0 AND NOT EXISTS (SELECT 1 FROM T_BD_UNITCONVERTRATE X WHERE X.FUNITID = TUAX.FUNITID AND X.FDESTUNITID = T22.FBASEUNITID AND X.FMATERIALID = T20.FMASTERID)))  --基本计量单位换算成辅助计量单位");
             sql.AppendLine("  LEFT JOIN T_BD_CURRENCY CU ON CU.FCURRENCYID=INSF.FSETTLECURRID   --获取单价,金额的精度");
             sql.AppendLine(String.Format("  LEFT JOIN t_BD_Unit_L T26 ON T22.FBASEUNITID=T26.FUNITID AND T26.FLOCALEID = {0} ", Context.UserLocale.LCID.ToString()));
             sql.AppendLine(String.Format("  LEFT JOIN t_BD_Unit_L T27 ON TMS.FSTOREUNITID=T27.FUNITID AND T27.FLOCALEID = {0} ", Context.UserLocale.LCID.ToString()));
@@ -261,8 +261,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sql.AppendLine(String.Format("  LEFT JOIN T_ORG_Organizations_L Org_L ON INS.FSALEORGID=Org_L.FORGID AND Org_L.FLOCALEID = {0} ", Context.UserLocale.LCID.ToString()));
             sql.AppendLine("  LEFT JOIN t_BD_Unit TU ON TU.FUNITID=TMS.FSTOREUNITID --单位表 获取精度 ");
             sql.AppendLine("  LEFT JOIN t_BD_Unit TUAX ON TUAX.FUNITID=TMS.FAuxUnitID --单位表 获取精度 ");
-            sql.AppendLine("  LEFT JOIN T_BD_UNITCONVERTRATE TBUC ON TBUC.FUNITID = TU.FUNITID  --基本计量单位换算成库存计量单位");
-            sql.AppendLine("  LEFT JOIN T_BD_UNITCONVERTRATE TBUCAX ON TBUCAX.FUNITID = TUAX.FUNITID  --基本计量单位换算成辅助计量单位");
+            sql.AppendLine("  LEFT JOIN T_BD_UNITCONVERTRATE TBUC ON TBUC.FUNITID = TU.FUNITID AND TBUC.FDESTUNITID = T22.FBASEUNITID AND (TBUC.FMATERIALID = T20.FMASTERID OR (TBUC.FMATERIALID = 0 AND NOT EXISTS (SELECT 1 FROM T_BD_UNITCONVERTRATE X WHERE X.FUNITID = TU.FUNITID AND X.FDESTUNITID = T22.FBASEUNITID AND X.FMATERIALID = T20.FMASTERID)))  --基本计量单位换算成库存计量单位");
+            sql.AppendLine("  LEFT JOIN T_BD_UNITCONVERTRATE TBUCAX ON TBUCAX.FUNITID = TUAX.FUNITID AND TBUCAX.FDESTUNITID = T22.FBASEUNITID AND (TBUCAX.FMATERIALID = T20.FMASTERID OR (TBUCAX.FMATERIALID = 0 AND NOT EXISTS (SELECT 1 FROM T_BD_UNITCONVERTRATE X WHERE X.FUNITID = TUAX.FUNITID AND X.FDESTUNITID = T22.FBASEUNITID AND X.FMATERIALID = T20.FMASTERID)))  --基本计量单位换算成辅助计量单位");
             sql.AppendLine("  LEFT JOIN T_BD_CURRENCY CU ON CU.FCURRENCYID=INSF.FSETTLECURRID   --获取单价,金额的精度");
             sql.AppendLine(String.Format("  LEFT JOIN t_BD_Unit_L T26 ON T22.FBASEUNITID=T26.FUNITID AND T26.FLOCALEID = {0} ", Context.UserLocale.LCID.ToString()));
             sql.AppendLine(String.Format("  LEFT JOIN t_BD_Unit_L T27 ON TMS.FSTOREUNITID=T27.FUNITID AND T27.FLOCALEID = {0} ", Context.UserLocale.LCID.ToString()));
@@ -783,14 +783,14 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 long baseunit1 = DBUtils.ExecuteScalar<long>(ctx, strSql1, 0);
                 //先用A库存转换成A标准转换成B标准,最后转B库存
                 string sql1 = string.Format(" select ROUND(FConvertDenominator/FConvertNumerator,10) from T_BD_UNITCONVERTRATE \r\n                where FCurrentUnitid =  {0} and FDestUnitId = {1}\r\n                AND (FMATERIALID = 0 OR FMATERIALID = {2}) \r\n                 UNION select ROUND(FConvertNumerator/FConvertDenominator,10) from T_BD_UNITCONVERTRATE                        \r\n                        where FCurrentUnitid =  {1} and FDestUnitId =  {0}             \r\n                 AND (FMATERIALID = 0 OR FMATERIALID = {2}) ", unit1, baseunit1, nMastId);
-                r = DBUtils.ExecuteScalar<decimal>(ctx, sql1, 0);
+                r = unit1 == baseunit1 ? 1 : DBUtils.ExecuteScalar<decimal>(ctx, sql1, 0);
                 //A库存转A标准
                 string sql2 = string.Format(" select ROUND(FConvertDenominator/FConvertNumerator,10) from T_BD_UNITCONVERTRATE \r\n                                 where FCurrentUnitid =  {0} and FDestUnitId = {1}\r\n                AND (FMATERIALID = 0 OR FMATERIALID = {2}) ", unit, unit1, nMastId);
-                ra = DBUtils.ExecuteScalar<decimal>(ctx, sql2, 0);
+                ra = unit == unit1 ? 1 : DBUtils.ExecuteScalar<decimal>(ctx, sql2, 0);
                 //B标转b库存
                 string sql3 = string.Format(" select ROUND(FConvertDenominator/FConvertNumerator,10) from T_BD_UNITCONVERTRATE \r\n                                 where FCurrentUnitid =  {0} and FDestUnitId = {1}\r\n                AND (FMATERIALID = 0 OR FMATERIALID = {2}) ", baseunit, baseunit1, nMastId);
-                rb = DBUtils.ExecuteScalar<decimal>(ctx, sql3, 0);
-                r = r * ra / rb;
+                rb = baseunit == baseunit1 ? 1 : DBUtils.ExecuteScalar<decimal>(ctx, sql3, 0);
+                r = rb == 0 ? 0 : r * ra / rb;
             }
             return r;
         }
