@@ -121,9 +121,9 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 // that locale is left out.
                 builder0.AppendLine(string.Format("AND FLOCALEID={0} ", this.Context.UserLocale.LCID.ToString()));
                 DataTable dt = DBUtils.ExecuteDataSet(this.Context, builder0.ToString()).Tables[0];
-                // Throws IndexOutOfRange when no organization row is returned; the first name
+                // Stays empty when no organization row is returned; the first name
                 // seeds the string and the rest are appended with ";" as in "OrgA;OrgB".
-                stkOrg = dt.Rows[0]["FNAME"].ToString();
+                stkOrg = dt.Rows.Count > 0 ? dt.Rows[0]["FNAME"].ToString() : string.Empty;
                 for (int i = 1; i < dt.Rows.Count; i++)
                 {
                     stkOrg = string.Format("{0};{1}", stkOrg, dt.Rows[i]["FNAME"].ToString());
