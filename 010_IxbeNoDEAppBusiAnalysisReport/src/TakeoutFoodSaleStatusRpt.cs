@@ -194,7 +194,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             header.AddChild("FEXECUTEDATE", new LocaleValue(ResManager.LoadKDString("执行日期", "016003000000309", SubSystemType.POS)), SqlStorageType.SqlVarchar, true);
 
             header.AddChild("FTakeoutFoodName", new LocaleValue(ResManager.LoadKDString("外卖食品名称", "016003000000067", SubSystemType.POS)), SqlStorageType.SqlVarchar, true);
-            header.AddChild("FTakeoutPrice", new LocaleValue(ResManager.LoadKDString("外卖食品单价", "016003000000309", SubSystemType.POS)), SqlStorageType.SqlDecimal, true);
+            header.AddChild("FTakeoutFoodPrice", new LocaleValue(ResManager.LoadKDString("外卖食品单价", "016003000000309", SubSystemType.POS)), SqlStorageType.SqlDecimal, true);
             header.AddChild("FChannelName", new LocaleValue(ResManager.LoadKDString("上架渠道", "016003000000309", SubSystemType.POS)), SqlStorageType.SqlVarchar, true);
             return header;
         }
@@ -230,11 +230,11 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 whereStr.Append("  AND 1<>1");
             }
             //时间段
-            if (customFilter["FBeginDate"].ToString() != "0")
+            if (customFilter["FBeginDate"] != null && customFilter["FBeginDate"].ToString() != "0")
             {
                 whereStr.Append(string.Format(" AND A.FEXECUTEDATE >= '{0}'", Convert.ToDateTime(GetDataByKey(customFilter, "FBeginDate"))));
             }
-            if (customFilter["FEndDate"].ToString() != "0")
+            if (customFilter["FEndDate"] != null && customFilter["FEndDate"].ToString() != "0")
             {
                 whereStr.Append(string.Format(" AND A.FEXECUTEDATE <= '{0}'", Convert.ToDateTime(GetDataByKey(customFilter, "FEndDate"))));
             }
