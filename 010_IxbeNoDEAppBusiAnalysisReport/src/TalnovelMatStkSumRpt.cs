@@ -580,7 +580,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             string insertStockQty = " ";
             if (this.stockQtyRule != Enu_StockQtyRule.BaseQty)
             {
-                insertStockQtyField = ",FSTOCKQCQTY,FSTOCKINQTY,FSTOCKOUTQTY ";
+                insertStockQtyField = ",FSTOCKQCQTY,FSTOCKINQTY,FSTOCKOUTQTY,FSTOCKYKQTY ";
                 StringBuilder sbSqlStockQty = new StringBuilder();
                 // Converts base quantity to stock-unit quantity through the material's conversion
                 // ratio: qty × FSTOREURNOM / FSTOREURNUM, rounded to the stock unit precision.
@@ -589,6 +589,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 sbSqlStockQty.AppendLine(",SUM(ROUND(CASE WHEN FSTOREURNUM=0 OR FSTOREURNOM=0 THEN FBASEQCQTY ELSE TO_DECIMAL(TO_DECIMAL(FBASEQCQTY*FSTOREURNOM, 23,10)/FSTOREURNUM, 23,10) END, FSTOCKUNITPRE)) AS FSTOCKQCQTY ");
                 sbSqlStockQty.AppendLine(",SUM(ROUND(CASE WHEN FSTOREURNUM=0 OR FSTOREURNOM=0 THEN FBASEINQTY ELSE TO_DECIMAL(TO_DECIMAL(FBASEINQTY*FSTOREURNOM, 23,10)/FSTOREURNUM, 23,10) END, FSTOCKUNITPRE)) AS FSTOCKINQTY ");
                 sbSqlStockQty.AppendLine(",SUM(ROUND(CASE WHEN FSTOREURNUM=0 OR FSTOREURNOM=0 THEN FBASEOUTQTY ELSE TO_DECIMAL(TO_DECIMAL(FBASEOUTQTY*FSTOREURNOM, 23,10)/FSTOREURNUM, 23,10) END, FSTOCKUNITPRE)) AS FSTOCKOUTQTY ");
+                sbSqlStockQty.AppendLine(",SUM(ROUND(CASE WHEN FSTOREURNUM=0 OR FSTOREURNOM=0 THEN FBASEYKQTY ELSE TO_DECIMAL(TO_DECIMAL(FBASEYKQTY*FSTOREURNOM, 23,10)/FSTOREURNUM, 23,10) END, FSTOCKUNITPRE)) AS FSTOCKYKQTY ");
                 insertStockQty = sbSqlStockQty.ToString();
             }
             StringBuilder sbSql = new StringBuilder();
@@ -713,11 +714,12 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             string insertStockQty = " ";
             if (this.stockQtyRule != Enu_StockQtyRule.BaseQty)
             {
-                insertStockQtyField = ",FSTOCKQCQTY,FSTOCKINQTY,FSTOCKOUTQTY ";
+                insertStockQtyField = ",FSTOCKQCQTY,FSTOCKINQTY,FSTOCKOUTQTY,FSTOCKYKQTY ";
                 StringBuilder sbSqlStockQty = new StringBuilder();
                 sbSqlStockQty.AppendLine(",SUM(ROUND(CASE WHEN ISNULL(TMS.FSTOREURNUM,0)=0 OR ISNULL(TMS.FSTOREURNOM,0)=0 THEN FBASEQCQTY ELSE TO_DECIMAL(TO_DECIMAL(FBASEQCQTY*TMS.FSTOREURNOM, 23,10)/TMS.FSTOREURNUM, 23,10) END, ISNULL(TUS.FPRECISION,0))) AS FSTOCKQCQTY ");
                 sbSqlStockQty.AppendLine(",SUM(ROUND(CASE WHEN ISNULL(TMS.FSTOREURNUM,0)=0 OR ISNULL(TMS.FSTOREURNOM,0)=0 THEN FBASEINQTY ELSE TO_DECIMAL(TO_DECIMAL(FBASEINQTY*TMS.FSTOREURNOM, 23,10)/TMS.FSTOREURNUM, 23,10) END, ISNULL(TUS.FPRECISION,0))) AS FSTOCKINQTY ");
                 sbSqlStockQty.AppendLine(",SUM(ROUND(CASE WHEN ISNULL(TMS.FSTOREURNUM,0)=0 OR ISNULL(TMS.FSTOREURNOM,0)=0 THEN FBASEOUTQTY ELSE TO_DECIMAL(TO_DECIMAL(FBASEOUTQTY*TMS.FSTOREURNOM, 23,10)/TMS.FSTOREURNUM, 23,10) END, ISNULL(TUS.FPRECISION,0))) AS FSTOCKOUTQTY ");
+                sbSqlStockQty.AppendLine(",SUM(ROUND(CASE WHEN ISNULL(TMS.FSTOREURNUM,0)=0 OR ISNULL(TMS.FSTOREURNOM,0)=0 THEN FBASEYKQTY ELSE TO_DECIMAL(TO_DECIMAL(FBASEYKQTY*TMS.FSTOREURNOM, 23,10)/TMS.FSTOREURNUM, 23,10) END, ISNULL(TUS.FPRECISION,0))) AS FSTOCKYKQTY ");
                 insertStockQty = sbSqlStockQty.ToString();
             }
             string selectGroupField = strGroupby.Replace("T0.", "");
@@ -1417,7 +1419,7 @@ SET IT.FSTOCKPOSNUMBER = IT2.FSTOCKPOSNUMBER ",
             {
                 //无发生额无月初不显示
                 //清空期初、发生额为0的记录
-                strSql.AppendLine(string.Format(" DELETE FROM {0} WHERE FBASEQCQTY = 0 AND FBASEINQTY=0 AND FBASEOUTQTY=0 ", this.tmpRptTbl));
+                strSql.AppendLine(string.Format(" DELETE FROM {0} WHERE FBASEQCQTY = 0 AND FBASEINQTY=0 AND FBASEOUTQTY=0 AND FBASEYKQTY=0 ", this.tmpRptTbl));
                 lstSql.Add(new SqlObject(strSql.ToString(), new List<SqlParam>()));
             }
 
