@@ -881,7 +881,7 @@ T1.FMTONO, TB.FID AS FBOMID, T1.FPROJECTNO,");
             }
             // KSQL_SEQ is a format string with the order-by as its placeholder, so the identity
             // follows this order.
-            KSQL_SEQ = string.Format(KSQL_SEQ, strOrderBy);
+            string seqSql = string.Format(KSQL_SEQ, strOrderBy);
             string happenFilter = "";
             if (this.isNoHappenNoShow) //不显示无发生额的单据
             {
@@ -897,7 +897,7 @@ T1.FMTONO, TB.FID AS FBOMID, T1.FPROJECTNO,");
                 IDBService dbService = Kingdee.BOS.App.ServiceHelper.GetService<IDBService>();
                 slectTable = dbService.CreateTemporaryTableName(Context);
             }
-            sbSql.AppendFormat("SELECT {0}.*,{1} INTO {2}  ", tmpRptTbl, KSQL_SEQ, string.IsNullOrWhiteSpace(slectTable) ? tableName : slectTable);
+            sbSql.AppendFormat("SELECT {0}.*,{1} INTO {2}  ", tmpRptTbl, seqSql, string.IsNullOrWhiteSpace(slectTable) ? tableName : slectTable);
             sbSql.AppendFormat(" FROM (SELECT  FGUID,{0},", this.GetListPageFieldSql());
             sbSql.AppendLine(this.GetRptFieldSql());
             sbSql.AppendLine(strWhere.ToString());
@@ -1089,13 +1089,7 @@ SELECT T1.FIDENTITYID FROM {0} T1 INNER JOIN (
                 pySecQty += Convert.ToDecimal(drArr[i]["FSECPKQTY"]);
                 pyAmount += Convert.ToDecimal(drArr[i]["FPKAMOUNT"]);
 
-                // With this option on and a base balance of zero, the amount is forced to 0 and
-                // the rest of this row's calculation is skipped.
-                if (this.isNoRemainAmout && qcBaseQty == 0)//当数量为0时 金额=0
-                {
-                    drArr[i]["FJCAMOUNT"] = 0;
-                }
-                else if (Convert.ToInt32(drArr[i][this.ReportProperty.IdentityFieldName]) >= startRow)
+                if (Convert.ToInt32(drArr[i][this.ReportProperty.IdentityFieldName]) >= startRow)
                 {
                     if (drArr[i]["FAUXPROPID"] != DBNull.Value && Convert.ToInt64(drArr[i]["FAUXPROPID"]) > 0)
                     {
@@ -1145,6 +1139,11 @@ SELECT T1.FIDENTITYID FROM {0} T1 INNER JOIN (
                             drArr[i]["FSECACJCPRICE"] = Convert.ToDecimal(drArr[i]["FSECACJCQTY"]) == 0 ? string.Format(strFormat, 0) : string.Format(strFormat, Convert.ToDecimal(drArr[i]["FACJCAMOUNT"]) / Convert.ToDecimal(drArr[i]["FSECACJCQTY"]));
                         }
                     }
+                }
+                // With this option on and a base balance of zero, the amount is forced to 0.
+                if (this.isNoRemainAmout && qcBaseQty == 0)//当数量为0时 金额=0
+                {
+                    drArr[i]["FJCAMOUNT"] = 0;
                 }
             }
             // The rows read only to carry the balance forward are dropped here.
