@@ -584,6 +584,7 @@ CREATE TABLE {0}
                 .Replace("FUNITID", SelectField.UnitNumber)//物料单位
                 .Replace("FRCVORGID", SelectField.RevOrgNumber)//收货组织
                 .Replace("FRCVORGNAME", SelectField.RevOrg)
+                .Replace("FMATERIALGROUPNAME", SelectField.MaterialGroupName_Where) //物料分组名称
                 .Replace("FMATERIALGROUP", SelectField.MaterialGroup_Where); //物料分组
             return lastMoreFilter;
         }
