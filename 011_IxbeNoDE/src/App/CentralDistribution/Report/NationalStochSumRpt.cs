@@ -234,7 +234,7 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
                                         ,FDemandQty=ROUND(FDemandQty * times, 3)
                                         ,FFDemandQty=ROUND(FfDemandQty, 3)
                                         FROM {tmpRptTbl} zb 
-                                        LEFT JOIN  (
+                                        INNER JOIN  (
                                         select 
                                         sst.FMATERIALNUMBER,cast(TBU.FConvertNumerator * TBU2.FConvertDenominator  as float) / (  TBU2.FConvertNumerator *  TBU.FConvertDenominator) times
                                         ,TU.FPRECISION
