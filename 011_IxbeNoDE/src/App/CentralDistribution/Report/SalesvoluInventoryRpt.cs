@@ -592,9 +592,7 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
                                         left join T_BD_UNITCONVERTRATE TUCS on TUS.FUNITID = TUCS.FUNITID --转换率
                                         where t1.FCANCELSTATUS='A' and  t1.FDOCUMENTSTATUS = 'C' and t1.FPAYSTATE<>'2' 
                                             AND t2.FMRPTERMINATESTATUS<>'B' {0} 
-                                        GROUP BY t2.FDISPATCHORGIDDETAIL,TUC.FCONVERTNUMERATOR,TUC.FCONVERTDENOMINATOR,M3.FMATERIALID 
-                                        ,TUC.FCONVERTDENOMINATOR,TUC.FCONVERTNUMERATOR
-                                        ,TUCS.FCONVERTDENOMINATOR,TUCS.FCONVERTNUMERATOR
+                                        GROUP BY t2.FDISPATCHORGIDDETAIL,M3.FMATERIALID 
                                         ,t2.FAPPLYBASEQTY,t2.FDELIVERYBASEQTY,t2.FENTRYID
                                         )tsum where FBASEQTY >=0
                                         GROUP BY FORGID,FMATERIALID  ", whereSb.ToString());
