@@ -75,17 +75,21 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
             DynamicObjectCollection objs = DBUtils.ExecuteDynamicObject(this.Context, sql);
 
 
-            // Org settings are read only from the first row's stock organisation, so a batch
-            // spanning organisations follows the first one.
+            // Each stock organisation's receipts are handled with that organisation's own
+            // settings.
             if (objs.Count() > 0)
             {
-                long stockOrgId = Convert.ToInt64(objs[0]["FSTOCKORGID"]);
+                foreach (long stockOrgId in objs.Select(o => Convert.ToInt64(o["FSTOCKORGID"])).Distinct().ToList())
+                {
+                DynamicObjectCollection objOrgs = DBUtils.ExecuteDynamicObject(this.Context, sql + " AND FSTOCKORGID = @StockOrgId ", null, null, System.Data.CommandType.Text, new SqlParam("@StockOrgId", KDDbType.Int64, stockOrgId));
+                List<long> orgBillIds = objOrgs.Select(o => Convert.ToInt64(o["FID"])).ToList();
+                DynamicObject[] orgBills = e.DataEntitys.Where(d => orgBillIds.Contains(Convert.ToInt64(d["Id"]))).ToArray();
                 string isCrtCustomerRcvFlag = commonService.GetSystemProfile(this.Context, stockOrgId, "JALMEREN_SCMS_OrderSystemParameter", "FIsAutoCreatePayable", false).ToString();
                 if (StringUtils.EqualsIgnoreCase(isCrtCustomerRcvFlag, "true"))
                 {
-                    // Only the first processed bill's entries are summed; other bills in the batch
-                    // don't affect whether a payable is pushed.
-                    DynamicObjectCollection materials = (DynamicObjectCollection)e.DataEntitys[0]["InStockEntry"];
+                    // The entries of every processed bill of the organisation are summed to decide
+                    // whether a payable is pushed.
+                    IEnumerable<DynamicObject> materials = orgBills.SelectMany(d => ((DynamicObjectCollection)d["InStockEntry"]).Cast<DynamicObject>());
                     decimal totalqty = new decimal();
                     foreach (var item in materials)
                     {
@@ -113,15 +117,14 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                             operationEnum = FormOperationEnum.Close;
                         }
 
-                        // The push covers every bill returned by the query, not just the first one
-                        // checked above.
-                        this.CreatePayableFromAllotReceipt(objs, operationEnum);
+                        // The push covers every bill of the organisation returned by the query.
+                        this.CreatePayableFromAllotReceipt(objOrgs, operationEnum);
                     }
                 }
 
                 // The exception notice is checked independently of the payable setting, so it can
                 // be created even when payables are off.
-                DynamicObjectCollection materials2 = (DynamicObjectCollection)e.DataEntitys[0]["InStockEntry"];
+                IEnumerable<DynamicObject> materials2 = orgBills.SelectMany(d => ((DynamicObjectCollection)d["InStockEntry"]).Cast<DynamicObject>());
                 decimal totalQty = new decimal();
                 decimal totalAbnormalQty = new decimal();
                 foreach (var item in materials2)
@@ -136,8 +139,9 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                     string isCrtNoticeFlag = commonService.GetSystemProfile(this.Context, stockOrgId, "JALMEREN_SCMS_OrderSystemParameter", "FIsAutoCreateDistUnusualNotice", false).ToString();
                     if (StringUtils.EqualsIgnoreCase(isCrtNoticeFlag, "true"))
                     {
-                        this.CreateDistUnusualNoticeFromAllotReceipt(objs);
+                        this.CreateDistUnusualNoticeFromAllotReceipt(objOrgs);
                     }
+                }
                 }
             }
         }
