@@ -63,6 +63,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                 return new List<string>()
             {
                 "FBaseUnitPrice",
+                "FMaterialID",
                 "FLot",
                 "FStockOrgId",
                 "FOwnerID",
@@ -220,7 +221,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
         private void UpdateInVentoryDEPrice(string tableName)
         {
             StringBuilder sb = new StringBuilder();
-            if (this.FormOperation.Operation == "Audit")
+            if (this.SQLFormat == InSQLFORMAT)
             {
                 sb.AppendLine("MERGE INTO t_stk_inventory t");
                 sb.AppendLine("USING");
