@@ -236,8 +236,8 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AdjustPriceList
 
                 lMaterialId = Convert.ToInt64(doPriceListMaterial["MaterialId_Id"]);
                 lMaterialId1 = Convert.ToInt64(doSalAdjustPriceMaterial["MaterialId_Id"]);
-                // The row's lot id is compared with the sheet row's quantity field.
-                dLot = (decimal)Convert.ToInt64(doPriceListMaterial["Lot_Id"]);
+                // The row's quantity is compared with the sheet row's quantity field.
+                dLot = (decimal)Convert.ToInt64(doPriceListMaterial["ToQty"]);
                 dLot1 = (decimal)Convert.ToInt64(doSalAdjustPriceMaterial["ToQty"]);
 
                 // Dates are compared as trimmed text, so two equal dates stored in different
