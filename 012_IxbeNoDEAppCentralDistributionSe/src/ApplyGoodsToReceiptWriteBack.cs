@@ -6,9 +6,8 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
     public class ApplyGoodsToReceiptWriteBack : AbstractBusinessFlowServicePlugIn
     {
 		/// <summary>
-		/// Set only when the write-back rule matches the fixed id, and never reset to false, so
-		/// once one run matches, later hooks on the same instance keep treating the rule as this
-		/// one.
+		/// Set at each write-back to whether the rule matches the fixed id, so later hooks on the
+		/// same instance follow the rule of the current run.
 		/// </summary>
 		private bool _thisIsMyRule;//本人添加的字段
 
@@ -28,6 +27,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
             base.BeforeWriteBack(e);
 
             // 此规则是否是本人制定的转换规则,可添加自定义的流程控制
+			_thisIsMyRule = false;
 			if(e.Rule.Id.Equals("9d6c923d-7ca7-40bf-9465-8853c9103df9"))
 			{
 				_thisIsMyRule = true;
