@@ -50,6 +50,17 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AskGoodsSum
             };
             e.Validators.Add(validator);
         }
+        public override void BeginOperationTransaction(BeginOperationTransactionArgs e)
+        {
+            base.BeginOperationTransaction(e);
+            // 设置发货超发控制
+            foreach (var dynamicObject in e.DataEntitys)
+            {
+                // Sets the flag on the entities before they are written, so it is stored with
+                // the bill.
+                SetDeliveryControl(dynamicObject);
+            }
+        }
         public override void EndOperationTransaction(EndOperationTransactionArgs e)
         {
             base.EndOperationTransaction(e);
@@ -63,14 +74,6 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AskGoodsSum
             // same bill twice raises the cap twice. Example: a cap of 100 with a limit of 10
             // becomes 110, then 121.
             SetDeliveryMaxQty(Context, fidList);
-
-            // 设置发货超发控制
-            foreach (var dynamicObject in e.DataEntitys)
-            {
-                // Sets the flag only on the in-memory entities; the SQL steps before and after
-                // work on the database rows instead.
-                SetDeliveryControl(dynamicObject);
-            }
 
             // Runs last, so the summary reads the entry quantities as they stand inside this
             // transaction.
