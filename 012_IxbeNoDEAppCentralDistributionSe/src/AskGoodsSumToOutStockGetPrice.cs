@@ -59,10 +59,10 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
             var settOrgField = e.TargetBusinessInfo.GetField("FSettleOrgID");
             var settleOrgField = e.TargetBusinessInfo.GetField("FSettleOrgID") as OrgField;
 
-            // The organisation objects are de-duplicated before their ids are taken, so the
-            // relation lookup gets each receiving organisation once per batch.
-            var orgIdList = dataEntities.Select(x => x[RecORgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Distinct().Select(s => Convert.ToInt64(s["Id"])).ToList();
-            var settleOrgIdList = dataEntities.Select(x => x[StockOrgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Distinct().Select(s => Convert.ToInt64(s["Id"])).ToList();
+            // The organisation ids are de-duplicated, so the relation lookup gets each receiving
+            // organisation once per batch.
+            var orgIdList = dataEntities.Select(x => x[RecORgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
+            var settleOrgIdList = dataEntities.Select(x => x[StockOrgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
             // Receiving settlement is derived from the receiving organisation and settlement from
             // the stock organisation. This must run before pricing, which reads the settlement
             // organisation.
@@ -78,8 +78,8 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 
                 if (sipID != -1)
                 {
-                    // Add throws on a duplicate key. The ids in settleOrgIdList come from distinct
-                    // objects, so this relies on equal ids arriving as the same object.
+                    // Add throws on a duplicate key. The ids in settleOrgIdList are themselves
+                    // distinct, so each key is added once.
                     dicOrgToSupplier.Add(settleId, sipID);
                 }
             }
