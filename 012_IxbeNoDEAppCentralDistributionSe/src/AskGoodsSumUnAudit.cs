@@ -23,12 +23,12 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
     public class AskGoodsSumUnAudit : AbstractOperationServicePlugIn
     {
         /// <summary>
-        /// Static, so this flag is shared by every instance and thread; EndOperationTransaction
+        /// Held per plug-in instance; EndOperationTransaction
         /// resets it at the start of each run and AfterExecuteOperationTransaction reads it
         /// afterwards.
         /// </summary>
-        public static bool isError = false;
-        public static string errorStr = "";
+        public bool isError = false;
+        public string errorStr = "";
 
         /// <summary>
         /// This runs after the transaction, so throwing here reports the failed deletions without
@@ -48,8 +48,8 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 
         public override void EndOperationTransaction(EndOperationTransactionArgs e)
         {
-            // Both statics are reset here because they outlive the call; otherwise an earlier
-            // run's failures would show up again.
+            // Both fields are reset here so that an earlier run's failures on this instance
+            // do not show up again.
             isError = false;
             errorStr = "";
             string sql = "";
@@ -61,9 +61,12 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
             DynamicObjectCollection objAskGoods = DBUtils.ExecuteDynamicObject(this.Context, sql0);
             if (objAskGoods.Count() > 0)
             {
-                // Only the first row's distribution org is read, so one org's parameters govern
-                // every selected summary, even if they belong to different orgs.
-                long checkOrgId = Convert.ToInt64(objAskGoods[0]["FDISTRIBUTIONORGID"]);
+                // Summaries are grouped by distribution org, so each org's parameters govern
+                // only its own summaries.
+                foreach (var orgGroup in objAskGoods.GroupBy(x => Convert.ToInt64(x["FDISTRIBUTIONORGID"])))
+                {
+                long checkOrgId = orgGroup.Key;
+                ids = string.Join(",", orgGroup.Select(x => x["FID"].ToString()));
                 #region 删除配送出库单暂存
                 string isAutoCreateOutStock = commonCtrl.GetSystemProfile(this.Context, checkOrgId, "DE_SCMS_SystemParameter", "FIsAutoCreateOutStock", false).ToString();
                 // The profile value is compared as text, case-insensitively, against "true"; any
@@ -178,6 +181,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                     }
                 }
                 #endregion
+                }
             }
         }
 
