@@ -125,6 +125,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                                 if (associateOrg != null)//确保取到数据，子FBomDosageEntry也可以取用
                                     break;
                             }
+                            if (associateOrg == null) associateOrg = new object[0];
                             string strField = targetBisinessInfo.GetField(targetOrgField.Key).DynamicProperty.Name;
                             if (targetEntity[0].DataEntity[strField] == null && associateOrg.Length != 0)
                             {
