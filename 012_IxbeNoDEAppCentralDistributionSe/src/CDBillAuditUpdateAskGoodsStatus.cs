@@ -66,9 +66,10 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                             askGoodsBillIds = GetAskGoodsBillIDFromOutStock(e.DataEntitys);
                             if (askGoodsBillIds == null || (askGoodsBillIds != null && askGoodsBillIds.Count == 0)) return;
                             // Unapproving an outbound delivery sets every linked request back to
-                            // "A". It does this without looking at any other outbound deliveries
-                            // that still point to the same request.
+                            // "A", then recalculates it from the approved outbound deliveries that
+                            // still point to the same request.
                             UpdateAskGoodsBillStatusFromOutStockUnAudit(askGoodsBillIds);
+                            UpdateAskGoodsBillStatusFromOutStock(askGoodsBillIds, GetAskGoodBill(askGoodsBillIds));
                         }
                         else if (objEntity1["FFormId"].ToString() == "DE_SCMS_ALLOTRECEIPT")
                         {
@@ -126,16 +127,19 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                         else if (srcType == "DE_SCMH_ApplyGoodsSum")
                         {
                              // For summary sources, the link's entry id is used to find the
-                             // request through the summary's link table. Only the first matching
-                             // row is used, so one summary entry yields at most one request id.
+                             // request through the summary's link table. Every matching row is
+                             // used, so one summary entry can yield several request ids.
                              long supid = Convert.ToInt64(link["SId"]);
                             string sql1 = string.Format("select FSBillId from T_SCMH_APPLYGOOLSSUMENTRY_LK where FSTABLENAME='T_SCMS_ApplyGoolsEntry' and FEntryID={0}", supid);
                             DynamicObjectCollection dTable1 = DBUtils.ExecuteDynamicObject(this.Context, sql1);
                             if (dTable1 != null && dTable1.Count>0)
                             {
-                                if (!askGoodsBillIds.Contains(Convert.ToInt64(dTable1[0]["FSBillId"])))
+                                foreach (DynamicObject row1 in dTable1)
                                 {
-                                    askGoodsBillIds.Add(Convert.ToInt64(dTable1[0]["FSBillId"]));
+                                    if (!askGoodsBillIds.Contains(Convert.ToInt64(row1["FSBillId"])))
+                                    {
+                                        askGoodsBillIds.Add(Convert.ToInt64(row1["FSBillId"]));
+                                    }
                                 }
                             }
                         }
@@ -232,8 +236,8 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
             foreach (long billid in askGoodsBillIds)
             { 
                  //获取出库单对应要货申请单的行ID
-                HashSet<long> outstockEntryIds = GetOutStockEntryID(billid);
-                // A request with no outbound lines is skipped. Its status stays as it was, and
+                HashSet<long> outstockEntryIds = GetApprovedOutStockEntryID(GetOutStockEntryID(billid));
+                // A request with no approved outbound lines is skipped. Its status stays as it was, and
                 // this also avoids an empty "in ()" list.
                 if (outstockEntryIds == null || (outstockEntryIds != null && outstockEntryIds.Count == 0)) continue;
             string sIDs = string.Join(",", outstockEntryIds.ToArray());
@@ -308,6 +312,19 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 
  
 
+        private HashSet<long> GetApprovedOutStockEntryID(HashSet<long> entryIds)
+        {
+            HashSet<long> approvedIds = new HashSet<long>();
+            if (entryIds == null || entryIds.Count == 0) return approvedIds;
+            string sql = string.Format(@"select a.FEntryID from T_SAL_OUTSTOCKENTRY a inner join T_SAL_OUTSTOCK b on a.FID=b.FID where a.FEntryID in ({0}) and b.FDOCUMENTSTATUS='C'", string.Join(",", entryIds.ToArray()));
+            DynamicObjectCollection dTable = DBUtils.ExecuteDynamicObject(this.Context, sql);
+            if (dTable != null)
+            {
+                foreach (DynamicObject item in dTable) approvedIds.Add(Convert.ToInt64(item["FEntryID"]));
+            }
+            return approvedIds;
+        }
+
         /// <summary>
         /// 获取门店收货单对应的要货申请单ID
         /// </summary>
@@ -357,14 +374,17 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                             if (calMorderEntys.Count > 0)
                             {
                                 string sIDs = string.Join(",", calMorderEntys.ToArray());
-                                // Only the first row is taken here too, so each receipt link adds
-                                // at most one request id through the summary path.
+                                // Every request the summary entry was built from is taken, so a
+                                // receipt link can add several request ids through the summary path.
                                 sql = string.Format(@"select FSBillId from T_SCMH_ApplyGoolsSumEntry_LK where FSTABLENAME='T_SCMS_ApplyGoolsEntry'
                                               and FEntryID in ({0})", sIDs);
                                 dTable = DBUtils.ExecuteDynamicObject(this.Context, sql);
                                 if (dTable != null && dTable.Count>0)
                                 {
-                                    if (!askGoodsBillIds.Contains(Convert.ToInt64(dTable[0]["FSBillId"]))) askGoodsBillIds.Add(Convert.ToInt64(dTable[0]["FSBillId"]));
+                                    foreach (DynamicObject row1 in dTable)
+                                    {
+                                        if (!askGoodsBillIds.Contains(Convert.ToInt64(row1["FSBillId"]))) askGoodsBillIds.Add(Convert.ToInt64(row1["FSBillId"]));
+                                    }
                                 }
                             }
                         }
