@@ -104,11 +104,13 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.CDOutStock
 			{
 				return;
 			}
-			// Mapping data is filtered by each head's stock organization.
-			var stockOrgIds = extendBillHeadDatas.Select(p => Convert.ToInt64(p["StockOrgId_Id"])).ToList();
-			var materielMappingDataEntry = GetMaterielMappingDataEntry(stockOrgIds);
+			// Mapping data is read per stock organization of the virtual materials' heads.
 			var actualMaterialList = new List<Material>();
-			SetMappingMaterialList(virtualMaterialList, actualMaterialList, materielMappingDataEntry);
+			foreach (var stockOrgId in virtualMaterialList.Select(p => p.StockOrgId).Distinct().ToList())
+			{
+				var materielMappingDataEntry = GetMaterielMappingDataEntry(new List<long> { stockOrgId });
+				SetMappingMaterialList(virtualMaterialList.Where(p => p.StockOrgId == stockOrgId).ToList(), actualMaterialList, materielMappingDataEntry);
+			}
 			// Stock is queried once per distinct actual material, then consumed in memory across
 			// all rows.
 			var InvStockResults = GetGetInvStock(actualMaterialList);
@@ -281,7 +283,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.CDOutStock
 									   where Convert.ToString(p["PARENTROWID"]) == rowId
 									   orderby Convert.ToInt32(p["Priority"]) ascending
 									   select p).ToList();
-				if (mappingMaterialObjs == null)
+				if (mappingMaterialObjs == null || mappingMaterialObjs.Count == 0)
 				{
 					throw new KDException("JALMEREN_MaterielMapping", string.Format("物料{0}未设置物料关系映射", MaterielMappingObj["Name"].ToString()));
 				}
