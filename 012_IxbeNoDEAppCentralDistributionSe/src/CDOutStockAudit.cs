@@ -52,9 +52,10 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
             DynamicObjectCollection objOutStock = DBUtils.ExecuteDynamicObject(this.Context, sql);
             if (objOutStock.Count() > 0)
             {
-                // Only the first row's stock org decides both settings, for every delivery in the
-                // batch.
-                long checkOrgId = Convert.ToInt64(objOutStock[0]["FSTOCKORGID"]);
+                // Each stock org's deliveries are handled with that org's own settings.
+                foreach (long checkOrgId in objOutStock.Select(o => Convert.ToInt64(o["FSTOCKORGID"])).Distinct().ToList())
+                {
+                DynamicObjectCollection objOrgOutStock = DBUtils.ExecuteDynamicObject(this.Context, sql + " AND FSTOCKORGID = @StockOrgId ", null, null, System.Data.CommandType.Text, new Kingdee.BOS.SqlParam("@StockOrgId", Kingdee.BOS.KDDbType.Int64, checkOrgId));
                 #region 自动生成门店收货单
                 string isAutoCreateAllotReceipt = commonCtrl.GetSystemProfile(this.Context, checkOrgId, "DE_SCMS_SystemParameter", "FIsAutoCreateAllotReceipt", false).ToString();
                 if (StringUtils.EqualsIgnoreCase(isAutoCreateAllotReceipt, "true"))
@@ -79,9 +80,10 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                         //已审核状态,已下推下游单据
                         reAccStatu = FormOperationEnum.ContainsServiceType;
                     }
-                    CreateAllotReceiptFromOutStock(objOutStock, reAccStatu);
+                    CreateAllotReceiptFromOutStock(objOrgOutStock, reAccStatu);
                 }
                 #endregion
+                }
             }
         }
 
