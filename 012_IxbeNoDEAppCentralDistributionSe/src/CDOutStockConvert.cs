@@ -181,8 +181,8 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                 }
                 else//不含税---本期价，折扣率，折扣额，净价对应调整
                 {
-                    // Totals are rebuilt from zero. Rows whose returned price is 0 are not added
-                    // back, so they drop out of BillAmount.
+                    // Totals are rebuilt from zero and recomputed from all rows after the loop,
+                    // so rows not priced in this pass still count in BillAmount.
                     colfin[0]["BillAmount"] = 0;
                     colfin[0]["BillAllAmount"] = 0;
                     if (colfin[0]["SettleCurrID"] != null)
@@ -205,11 +205,11 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                             colentry[Rowindex]["BefDisAmt"] = Math.Round(Convert.ToDecimal(colentry[Rowindex]["Price"]) * Convert.ToDecimal(colentry[Rowindex]["RealQty"]), amountDigits, MidpointRounding.AwayFromZero);
                             colentry[Rowindex]["BefDisAllAmt"] = Math.Round(Convert.ToDecimal(colentry[Rowindex]["Price"]) * Convert.ToDecimal(colentry[Rowindex]["RealQty"]), amountDigits, MidpointRounding.AwayFromZero);
                             // With Price 30, RealQty 4 and DiscountRate 10, BefDisAmt is 120 and
-                            // Amount is 108. Discount on the next lines is computed from Amount,
-                            // giving 10.8, not from BefDisAmt.
+                            // Amount is 108. Discount on the next lines is computed from BefDisAmt,
+                            // giving 12.
                             colentry[Rowindex]["Amount"] = Math.Round(Convert.ToDecimal(colentry[Rowindex]["Price"]) * Convert.ToDecimal(colentry[Rowindex]["RealQty"]) * (1 - Convert.ToDecimal(colentry[Rowindex]["DiscountRate"]) / 100), amountDigits, MidpointRounding.AwayFromZero);
                             colentry[Rowindex]["Amount_LC"] = Math.Round(Convert.ToDecimal(colentry[Rowindex]["Amount"]) * Convert.ToDecimal(colfin[0]["ExchangeRate"]), amountDigits, MidpointRounding.AwayFromZero);
-                            colentry[Rowindex]["Discount"] = Convert.ToDecimal(colentry[Rowindex]["Amount"]) * Convert.ToDecimal(colentry[Rowindex]["DiscountRate"]) / 100;
+                            colentry[Rowindex]["Discount"] = Convert.ToDecimal(colentry[Rowindex]["BefDisAmt"]) * Convert.ToDecimal(colentry[Rowindex]["DiscountRate"]) / 100;
                             colentry[Rowindex]["TaxNetPrice"] = Math.Round(Convert.ToDecimal(colentry[Rowindex]["Price"]) * (1 - Convert.ToDecimal(colentry[Rowindex]["DiscountRate"]) / 100), digits, MidpointRounding.AwayFromZero);
                             colentry[Rowindex]["AllAmount"] = Math.Round(Convert.ToDecimal(colentry[Rowindex]["Amount"]), amountDigits, MidpointRounding.AwayFromZero);
                             colentry[Rowindex]["AllAmount_LC"] = Math.Round(Convert.ToDecimal(colentry[Rowindex]["Amount_LC"]), amountDigits, MidpointRounding.AwayFromZero);
@@ -217,6 +217,8 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                             colfin[0]["BillAllAmount"] = Math.Round(Convert.ToDecimal(colfin[0]["BillAllAmount"]) + Convert.ToDecimal(colentry[Rowindex]["AllAmount"]), amountDigits, MidpointRounding.AwayFromZero);
                         }
                     }
+                    colfin[0]["BillAmount"] = Math.Round(colentry.Sum(r => Convert.ToDecimal(r["Amount"])), amountDigits, MidpointRounding.AwayFromZero);
+                    colfin[0]["BillAllAmount"] = Math.Round(colentry.Sum(r => Convert.ToDecimal(r["AllAmount"])), amountDigits, MidpointRounding.AwayFromZero);
                 }
             }
         }
