@@ -29,13 +29,12 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.CDPriceList
         private const string RowUnAudit = "RowUnAudit";
 
         /// <summary>
-        /// The constant names and the operation codes they hold are swapped. Whole-list "Effective"
-        /// goes with UnAudit and takes items off sale, and "UnEffective" goes with Audit and puts
-        /// them on sale.
+        /// Whole-list "UnEffective" goes with UnAudit and takes items off sale, and "Effective"
+        /// goes with Audit and puts them on sale, matching the row-level operations.
         /// </summary>
-        private const string Forbid = "Effective";
+        private const string Forbid = "UnEffective";
 
-        private const string UnForbid = "UnEffective";
+        private const string UnForbid = "Effective";
 
         private const string RowForbid = "SubUnEffective";
 
