@@ -325,6 +325,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                         entrys[rowIdx]["AllAmount_LC"] = allAmount * exchangeRate; //价税合计
                                                                                    //换算出未税单价
                         entrys[rowIdx][detailReferencePrice] = taxPrice / ((taxRate / 100) + 1);
+                        entrys[rowIdx]["BefDisAmt"] = allAmount / ((taxRate / 100) + 1); //折让前金额
                     }
                 }
                 else //不含税
