@@ -24,22 +24,24 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
             string fidString = GetIdString(e.DataEntitys);
             string sql = $"SELECT FID,FSTOCKORGID,FBILLNO,FMRMODE,FREPLENISHMODE FROM T_SCMS_DRB WHERE FID in ({fidString}) ";
             DynamicObjectCollection dyList = DBUtils.ExecuteDynamicObject(this.Context, sql);
-            // Only the first row's stock org and modes are read, so all bills audited together are
-            // treated as sharing the first bill's settings.
+            // Each stock org's bills are handled with that org's own settings.
             if (dyList.Count() > 0)
             {
-                long orgid = Convert.ToInt64(dyList[0]["FSTOCKORGID"]);
+                foreach (long orgid in dyList.Select(x => Convert.ToInt64(x["FSTOCKORGID"])).Distinct().ToList())
+                {
+                string orgSql = sql + "AND FSTOCKORGID = @StockOrgId ";
                 // Requests are pushed only when replenish mode is B and report mode is A; the
                 // sales-return push below does not depend on these modes.
-                if (dyList[0]["FREPLENISHMODE"].ToString() == "B" && dyList[0]["FMRMODE"].ToString() == "A") //补货方式：门店补货，提报方式：门店要货申请
+                if (dyList.Any(x => Convert.ToInt64(x["FSTOCKORGID"]) == orgid && x["FREPLENISHMODE"].ToString() == "B" && x["FMRMODE"].ToString() == "A")) //补货方式：门店补货，提报方式：门店要货申请
                 {
                     string FChkAutoBHSQ = service.GetSystemProfile(this.Context, orgid, "JALMEREN_SCMS_OrderSystemParameter", "FChkAutoBHSQ", false).ToString();
                     if (StringUtils.EqualsIgnoreCase(FChkAutoBHSQ, "true"))
-                        this.CreateAskGoodsFromMRB(dyList);
+                        this.CreateAskGoodsFromMRB(DBUtils.ExecuteDynamicObject(this.Context, orgSql + "AND FREPLENISHMODE='B' AND FMRMODE='A' ", null, null, System.Data.CommandType.Text, new Kingdee.BOS.SqlParam("@StockOrgId", Kingdee.BOS.KDDbType.Int64, orgid)));
                 }
                 string FIsAutoDRBTOCDR = service.GetSystemProfile(this.Context, orgid, "JALMEREN_SCMS_OrderSystemParameter", "FIsAutoDRBTOCDR", false).ToString();
                 if (StringUtils.EqualsIgnoreCase(FIsAutoDRBTOCDR, "true"))
-                    this.CreateCDRFromDRB(dyList);
+                    this.CreateCDRFromDRB(DBUtils.ExecuteDynamicObject(this.Context, orgSql, null, null, System.Data.CommandType.Text, new Kingdee.BOS.SqlParam("@StockOrgId", Kingdee.BOS.KDDbType.Int64, orgid)));
+                }
             }
         }
         private string GetIdString(DynamicObject[] objs)
