@@ -50,9 +50,10 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                  
                     #region 临时保存的门店要货申请单自动删除
                    
-                    // The parameter is read for the first row's stock org only and applied to the
-                    // whole batch.
-                    Int64 orgId = Convert.ToInt64(objs[0]["FSTOCKORGID"]);
+                    // The parameter is read for each row's stock org and applied to that row's return.
+                    foreach (var obj in objs)
+                    {
+                    Int64 orgId = Convert.ToInt64(obj["FSTOCKORGID"]);
                     string chkAutoBHSQ = service.GetSystemProfile(this.Context, orgId, "JALMEREN_SCMS_OrderSystemParameter", "FChkAutoBHSQ", false).ToString();
                     if (StringUtils.EqualsIgnoreCase(chkAutoBHSQ, "true"))
                     {
@@ -61,13 +62,14 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                         // status are passed to delete.
                         string sql2 = "SELECT FID FROM T_SCMS_ApplyGoolsEntry_R ";
                         sql2 += " WHERE FSRCBILLTYPEID = 'DE_SCMS_DRB' ";
-                        sql2 += string.Format(" AND FSRCBILLNO IN (SELECT FBILLNO FROM T_SCMS_DRB WHERE FID in ({0}) AND FREPLENISHMODE='B' AND FMRMODE = 'A')", idStr);
+                        sql2 += string.Format(" AND FSRCBILLNO IN (SELECT FBILLNO FROM T_SCMS_DRB WHERE FID in ({0}) AND FREPLENISHMODE='B' AND FMRMODE = 'A')", obj["FID"]);
  
                         // No try/catch wraps this, so an exception from the query or the delete
                         // propagates out of EndOperationTransaction.
                         var hisObjs = DBUtils.ExecuteDynamicObject(this.Context, sql2);
 
                         DeleteAskGoodsFromMRB(hisObjs);
+                    }
                     }
                     #endregion
                     
