@@ -25,11 +25,11 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
     public class EstimateGoodsUnAudit : AbstractOperationServicePlugIn
     {
         /// <summary>
-        /// These statics are shared by every instance and thread; EndOperationTransaction sets them
+        /// These fields belong to this plugin instance; EndOperationTransaction sets them
         /// and AfterExecuteOperationTransaction reads and resets them.
         /// </summary>
-        public static bool isError = false;
-        public static string errorStr = "";
+        public bool isError = false;
+        public string errorStr = "";
 
         /// <summary>
         /// 操作完事务的插件调用,在操作事务已提交，且已释放锁的过程中执行。
@@ -68,13 +68,21 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
             var objs = DBUtils.ExecuteDynamicObject(this.Context, str);
             if (objs.Count() > 0)
             {
-                // The setting is read for the first row's requisition org only and applied to
-                // every bill in the batch.
-                Int64 orgId = Convert.ToInt64(objs[0]["FREQUIREORGID"]);
+                // The setting is read for each bill's requisition org; only bills whose org has it
+                // set are cleaned up.
+                List<string> autoIds = new List<string>();
+                foreach (var obj in objs)
+                {
+                Int64 orgId = Convert.ToInt64(obj["FREQUIREORGID"]);
                 string chkAutoBHSQ = service.GetSystemProfile(this.Context, orgId, "DE_CD_SystemParameter", "FChkAutoYHSQ", false).ToString();
                 // Auto-deletion runs only when the system parameter reads "true", compared
                 // case-insensitively.
                 if (StringUtils.EqualsIgnoreCase(chkAutoBHSQ, "true"))
+                {
+                    autoIds.Add(obj["FID"].ToString());
+                }
+                }
+                if (autoIds.Count > 0)
                 {
                     #region 临时保存的门店要货申请单自动删除
                     try
@@ -84,7 +92,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                         // submitted or audited ones are never deleted here.
                         sql += " INNER JOIN T_SCMS_APPLYGOOLS B ON A.FID = B.FID AND B.FDOCUMENTSTATUS = 'Z' ";
                         sql += " WHERE FSRCBILLTYPEID = 'DE_CD_EstimateGoods' ";
-                        sql += string.Format(" AND FSRCBILLNO IN (SELECT FBILLNO FROM T_DE_EstimateGoods WHERE FID in ({0}) )", idStr);
+                        sql += string.Format(" AND FSRCBILLNO IN (SELECT FBILLNO FROM T_DE_EstimateGoods WHERE FID in ({0}) )", string.Join(",", autoIds));
 
                         var hisObjs = DBUtils.ExecuteDynamicObject(this.Context, sql);
 
