@@ -28,17 +28,20 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
    
     /// <summary>
     /// Stateless helper that pushes source bills into a target document by conversion rule, then
-    /// drafts, saves, submits and audits the results. Its result collections are static and shared
-    /// by every call.
+    /// drafts, saves, submits and audits the results. Its result collections are static, held per
+    /// thread and renewed on every call.
     /// </summary>
     public class POSCovertCommon
     {
         /// <summary>
-        /// Shared across all callers and cleared at the start of each AutoPush, so concurrent
-        /// pushes would see each other's results.
+        /// Held per thread and replaced with new instances at the start of each AutoPush, so each
+        /// call gets its own results.
         /// </summary>
+        [ThreadStatic]
         static OperateResultCollection operateResults = new OperateResultCollection();
+        [ThreadStatic]
         static List<ValidationErrorInfo> validationInfos = new List<ValidationErrorInfo>();
+        [ThreadStatic]
         static Dictionary<string, object> dicOpResult = new Dictionary<string, object>();
         /// <summary>
         /// Returns null when objs is empty or no matching rule is found. Otherwise it returns a
@@ -48,11 +51,11 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
         /// </summary>
         public static Dictionary<string, object> AutoPush(Context ctx, DynamicObjectCollection objs, string sourceBill, string targetBill, string pushMessage, string flowKey = "DEFAULT", FormOperationEnum OperationEnum = FormOperationEnum.Draft)
         {
-            // These three must be cleared before the early returns below, because they are static
+            // These three must be renewed before the early returns below, because they are static
             // and still hold the previous call's data.
-            operateResults.Clear();
-            validationInfos.Clear();
-            dicOpResult.Clear();
+            operateResults = new OperateResultCollection();
+            validationInfos = new List<ValidationErrorInfo>();
+            dicOpResult = new Dictionary<string, object>();
             string targetBillNo = "";
             if (objs.Count() < 1)
             {
@@ -171,7 +174,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                     {
                         if (saveResult != null && saveResult.OperateResult.Count > 0)
                         {
-                            submitResult = new SubmitService().Submit(ctx, targetFormModel.BusinessInfo, saveResultIds, FormOperationEnum.Submit.ToString(), option);
+                            submitResult = new SubmitService().Submit(ctx, targetFormModel.BusinessInfo, saveResultIds.Where(id => id != null).ToArray(), FormOperationEnum.Submit.ToString(), option);
                             foreach (var opResult in submitResult.OperateResult)
                             {
                                 operateResults.Add(opResult);
@@ -230,7 +233,10 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                     }
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                AddMsgResult("自动下推", ex.Message.Replace("\r\n", ""), false);
+            }
             dicOpResult.Add("OperateResult", operateResults);
             dicOpResult.Add("ValidationInfo", validationInfos);
             // A failed draft is raised as a KDException that joins every draft message, one per
