@@ -98,11 +98,15 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                     if (priceArgs.PriceListIds.Count > 0)
                     {
                         List<PriceResult> priceResultList = ServiceFactory.GetPriceService(this.Context).GetPurPriceArray(this.Context, priceArgs);
-	                    // Bill amount and all-amount totals are reset before the lines are summed
-	                    // in, but the tax totals and _LC totals are not reset and keep adding to
-	                    // whatever they already held.
+	                    // Bill amount, all-amount, tax and _LC totals are reset before the lines
+	                    // are summed in.
 	                    finance[0]["BillAmount"] = 0;
 	                    finance[0]["BillAllAmount"] = 0;
+	                    finance[0]["BillTaxAmount"] = 0;
+	                    finance[0]["BillAmount_LC"] = 0;
+	                    finance[0]["BillAllAmount_LC"] = 0;
+	                    finance[0]["BillTaxAmount_LC"] = 0;
+	                    HashSet<int> pricedRows = new HashSet<int>();
                         foreach (var prResult in priceResultList)
                         {
                             iRow = prResult.Row;
@@ -111,10 +115,11 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 		                        iRound = int.Parse(((DynamicObject)finance[0]["SettleCurrID"])["PriceDigits"].ToString());
 		                        rRound = int.Parse(((DynamicObject)finance[0]["SettleCurrID"])["AmountDigits"].ToString());
 	                        }
-                            // Lines priced at 0 keep their converted values and add nothing to the
-                            // totals.
+                            // Lines priced at 0 keep their converted values, which are added to the
+                            // totals after this loop.
                             if (prResult.Price != 0)
                             {
+                                pricedRows.Add(iRow);
 		                        Enter[iRow]["Price"] = Math.Round(prResult.Price,iRound, MidpointRounding.AwayFromZero);
 		                        Enter[iRow]["TaxPrice"] = Math.Round(prResult.TaxPrice,iRound, MidpointRounding.AwayFromZero);
 		                        Enter[iRow]["SysPrice"] = Math.Round(prResult.DefaultPrice,iRound, MidpointRounding.AwayFromZero);
@@ -154,6 +159,20 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 		                        finance[0]["BillAmount_LC"] = Math.Round(Convert.ToDecimal(finance[0]["BillAmount_LC"]) + Convert.ToDecimal(Enter[iRow]["Amount_LC"]),rRound, MidpointRounding.AwayFromZero);
 		                        finance[0]["BillAllAmount_LC"] = Math.Round(Convert.ToDecimal(finance[0]["BillAllAmount_LC"]) + Convert.ToDecimal(Enter[iRow]["AllAmount_LC"]),rRound, MidpointRounding.AwayFromZero);
 	                        }
+                        }
+                        // Unpriced lines keep their converted values, which still count in the totals.
+                        for (int i = 0; i < Enter.Count; i++)
+                        {
+                            if (pricedRows.Contains(i))
+                            {
+                                continue;
+                            }
+                            finance[0]["BillTaxAmount"] = Convert.ToDecimal(finance[0]["BillTaxAmount"]) + Convert.ToDecimal(Enter[i]["TaxAmount"]);
+                            finance[0]["BillAmount"] = Convert.ToDecimal(finance[0]["BillAmount"]) + Convert.ToDecimal(Enter[i]["Amount"]);
+                            finance[0]["BillAllAmount"] = Convert.ToDecimal(finance[0]["BillAllAmount"]) + Convert.ToDecimal(Enter[i]["AllAmount"]);
+                            finance[0]["BillTaxAmount_LC"] = Convert.ToDecimal(finance[0]["BillTaxAmount_LC"]) + Convert.ToDecimal(Enter[i]["TaxAmount_LC"]);
+                            finance[0]["BillAmount_LC"] = Convert.ToDecimal(finance[0]["BillAmount_LC"]) + Convert.ToDecimal(Enter[i]["Amount_LC"]);
+                            finance[0]["BillAllAmount_LC"] = Convert.ToDecimal(finance[0]["BillAllAmount_LC"]) + Convert.ToDecimal(Enter[i]["AllAmount_LC"]);
                         }
                     }
                 }
