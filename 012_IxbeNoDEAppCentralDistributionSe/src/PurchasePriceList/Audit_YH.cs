@@ -25,16 +25,17 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.PurchasePriceList
             base.EndOperationTransaction( e );
 
             long supplierId = 0;
-            // Only the first audited bill's supplier is used. Any other bills in the same batch
-            // are not processed.
-            DynamicObject currentObject = e.DataEntitys[0];
-            supplierId = Convert.ToInt64( currentObject["SupplierID_Id"] );
-            // A supplier id of 0 means none is set, so nothing is cleared.
-            if( supplierId > 0 )
+            // Every audited bill's supplier in the batch is processed.
+            foreach( DynamicObject currentObject in e.DataEntitys )
             {
-                // Resets the price-list link to 0 for that supplier's business data.
-                string strSql = string.Format( "UPDATE T_BD_SUPPLIERBUSINESS SET FPRICELISTID = 0 WHERE FSupplierid = {0};", supplierId );
-                DBUtils.Execute( this.Context, strSql );
+                supplierId = Convert.ToInt64( currentObject["SupplierID_Id"] );
+                // A supplier id of 0 means none is set, so nothing is cleared.
+                if( supplierId > 0 )
+                {
+                    // Resets the price-list link to 0 for that supplier's business data.
+                    string strSql = string.Format( "UPDATE T_BD_SUPPLIERBUSINESS SET FPRICELISTID = 0 WHERE FSupplierid = {0};", supplierId );
+                    DBUtils.Execute( this.Context, strSql );
+                }
             }
         }
     }
