@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Kingdee.BOS.Core.Metadata.FormElement;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core;
@@ -50,13 +51,17 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                     i++;
                 }
 
-                result.GetFatalErrorResults();
+                var fatalResults = result.GetFatalErrorResults();
+                if (fatalResults != null && fatalResults.Count() > 0)
+                {
+                    throw new KDBusinessException("", "Draft failed.");
+                }
                 result.GetWarningResults();
                 //只暂存，不修改状态
             }
             catch (Exception ex)
             {
-
+                throw;
             }
         }
     }
