@@ -24,8 +24,8 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.StockBillTemplateServi
         public override void OnPreparePropertys(PreparePropertysEventArgs e)
         {
             // A validator key is added only if no key already present matches it ignoring case, so
-            // a key is never added twice. The second loop repeats the same keys and adds nothing
-            // new.
+            // a key is never added twice. The second loop adds the keys of the owner/keeper
+            // validator.
             foreach (var field in StockBillDateValidator.NeedfieldKeys)
             {
                 if (StringUtils.IsEmpty(e.FieldKeys.FirstOrDefault(p => StringUtils.EqualsIgnoreCase(p, field))))
@@ -33,7 +33,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.StockBillTemplateServi
                     e.FieldKeys.Add(field);
                 }
             }
-            foreach (var field in StockBillDateValidator.NeedfieldKeys)
+            foreach (var field in StockBillOwnerKeeperValidator.NeedfieldKeys)
             {
                 if (StringUtils.IsEmpty(e.FieldKeys.FirstOrDefault(p => StringUtils.EqualsIgnoreCase(p, field))))
                 {
