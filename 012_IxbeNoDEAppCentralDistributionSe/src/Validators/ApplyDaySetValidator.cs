@@ -88,9 +88,9 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
                 INNER JOIN T ON TSC.FORGID = T.FORGID AND T.FAPPLYDATE = TSCE.FAPPLYDATE AND T.FSTORE = TSCE.FSTORE 
                 INNER JOIN T_ORG_ORGANIZATIONS_L TOrgL ON TOrgL.FORGID = T.FORGID AND TOrgL.FLOCALEID = {1}
                 LEFT JOIN T_ORG_ORGANIZATIONS_L TOrgL2 ON TOrgL2.FORGID = T.FSTORE AND TOrgL2.FLOCALEID = {1}
-                WHERE TSC.FDOCUMENTSTATUS = 'C' ", id, ctx.LogLocale.LCID);
-                // The query has no FEntryID exclusion, so an approved bill re-checked against
-                // itself matches its own rows.
+                WHERE TSC.FDOCUMENTSTATUS = 'C' AND TSC.FID <> {0} ", id, ctx.LogLocale.LCID);
+                // The bill itself is excluded from the approved side, so an approved bill
+                // re-checked does not match its own rows.
                 DynamicObjectCollection applyDayInfos = DBUtils.ExecuteDynamicObject(ctx, sql1);
                 //检查是否门店订货日门存在重复数据并生成sql
                 string sql2 = string.Format(@"/*dialect*/WITH T AS(
@@ -123,9 +123,8 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
                         store = dy["ApplyOrgName"].ToString();
                     }
                     string message = string.Format("组织【{0}】编码【{1}】行【{2}】门店【{3}】与编码【{4}】行【{5}】有效期重叠，请确认！", dy["OrgName"].ToString(), dy["FBILLNO"].ToString(), seq, store, dy["num"].ToString(), CommonExpand.GetDynamicValue<int>(dy, "SEQ", 0)); ;
-                    // Errors are attached to the first entity in the batch, whatever bill raised
-                    // them.
-                    validateContext.AddError(dataEntities[0].DataEntity, new ValidationErrorInfo("FStore",
+                    // Errors are attached to the entity of the bill that raised them.
+                    validateContext.AddError(entity.DataEntity, new ValidationErrorInfo("FStore",
                        Convert.ToString(entity.DataEntity[0]), entity.DataEntityIndex,
                        seq - 1, "Default", message,
                        "与本单据组织+门店+订货日期唯一性校验", ErrorLevel.Error));
@@ -140,7 +139,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
                         store = dy["ApplyOrgName"].ToString();
                     }
                     string message = string.Format("组织【{0}】编码【{1}】行【{2}】门店【{3}】与编码【{4}】门店订货日规则设置行【{5}】有效期重叠，请确认！", dy["OrgName"].ToString(), dy["FBILLNO"].ToString(), seq, store, dy["num"].ToString(), CommonExpand.GetDynamicValue<int>(dy, "SEQ", 0)); ;
-                    validateContext.AddError(dataEntities[0].DataEntity, new ValidationErrorInfo("FStore",
+                    validateContext.AddError(entity.DataEntity, new ValidationErrorInfo("FStore",
                        Convert.ToString(entity.DataEntity[0]), entity.DataEntityIndex,
                        seq - 1, "Default", message,
                        "与门店订货日规则设置组织+门店+订货日期唯一性校验", ErrorLevel.Error));
