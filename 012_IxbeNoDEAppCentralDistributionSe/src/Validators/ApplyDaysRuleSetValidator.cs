@@ -92,8 +92,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
             {
                 long topFID = Convert.ToInt64(exEntity["Id"]);
                 // Compares this bill's unexpired entries against every audited bill (status C) in
-                // the same organization. The CTE has no FEntryID, so the bill's own rows are not
-                // excluded here.
+                // the same organization. The bill itself is excluded from the audited side.
                 string sqluate = string.Format(@"/*dialect*/WITH T AS(
                     SELECT TSC.FBILLNO,TSC.FORGID,TSCE.FSEQ,TSCE.FEFFECTIVEDATE,TSCE.FEXPIRYDATE,TSCES.FSTORE
                     FROM T_SCMS_ApplyRule TSC
@@ -111,7 +110,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
                 AND TSCES.FSTORE = T.FSTORE
                 INNER JOIN T_ORG_ORGANIZATIONS_L TOrgL ON TOrgL.FORGID = T.FORGID AND TOrgL.FLOCALEID = {1}
                 LEFT JOIN T_ORG_ORGANIZATIONS_L TOrgL2 ON TOrgL2.FORGID = T.FSTORE AND TOrgL2.FLOCALEID = {1}
-                WHERE TSC.FDOCUMENTSTATUS = 'C' ", topFID, ctx.LogLocale.LCID);
+                WHERE TSC.FDOCUMENTSTATUS = 'C' AND TSC.FID <> {0} ", topFID, ctx.LogLocale.LCID);
                 DynamicObjectCollection dyObju = DBUtils.ExecuteDynamicObject(ctx, sqluate);
                 // No overlap with audited bills means this bill adds no errors.
                 if (dyObju.Count == 0) continue;
@@ -128,9 +127,9 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
                         applyOrgName,
                         item["num"].ToString(),
                         item.GetDynamicValue<int>("SEQ"));
-                    // The error is attached to the first entity in the batch, while the row index
+                    // The error is attached to the bill being checked, while the row index
                     // fseq-1 turns the 1-based entry sequence into a 0-based index.
-                    validateContext.AddError(dataEntities[0].DataEntity,
+                    validateContext.AddError(exEntity.DataEntity,
                         new ValidationErrorInfo(
                             "FStore",
                             Convert.ToString(exEntity.DataEntity[0]),
