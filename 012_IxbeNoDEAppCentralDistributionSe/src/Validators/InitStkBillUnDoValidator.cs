@@ -59,7 +59,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
             CommonService service = new CommonService();
             IEnumerable<BillOrgInfo> orgList = service.GetBillStockOrgInitClosed(this.Context, args);
             BillOrgInfo orgInfo;
-            if (orgList != null || orgList.Count() > 0)
+            if (orgList != null && orgList.Count() > 0)
             {
                 ValidationErrorInfo errInfo;
                 foreach (ExtendedDataEntity dataEntity in dataEntities)
@@ -87,7 +87,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
             // This second query reports organisations whose accounting initialisation is closed,
             // so it gets its own message resource.
             orgList = service.GetBillStockOrgHSClosed(ctx, args);
-            if (orgList != null || orgList.Count() > 0)
+            if (orgList != null && orgList.Count() > 0)
             {
                 ValidationErrorInfo errInfo;
                 foreach (ExtendedDataEntity dataEntity in dataEntities)
