@@ -170,7 +170,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
                                     if (date.CompareTo(onlifedate) > 0)
                                     {
                                         // The row number shown is the entry's FSEQ value.
-                                        ValidationErrorInfo error = new ValidationErrorInfo(field.Key, ennties[i]["Id"].ToString(), 0, Convert.ToInt32(ennties[i][FSEQ]), "RECEIVE001", string.Format(ResManager.LoadKDString("单据保存失败：第{0}分录到货超出在架寿命期。", "005133030001084"), ennties[i][FSEQ]), fbillno, level);
+                                        ValidationErrorInfo error = new ValidationErrorInfo(field.Key, ennties[i]["Id"].ToString(), dataEntities[m].DataEntityIndex, Convert.ToInt32(ennties[i][FSEQ]), "RECEIVE001", string.Format(ResManager.LoadKDString("单据保存失败：第{0}分录到货超出在架寿命期。", "005133030001084"), ennties[i][FSEQ]), fbillno, level);
                                         validateContext.AddError(ennties[i], error);
                                     }
                                 }
