@@ -82,7 +82,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
             {
                 FormId = "ORG_Organizations",
                 SelectItems = selectorItemInfos,
-                FilterClauseWihtKey = string.Format(@"FORGID IN ({0})", string.Join<long>(",", orgids))
+                FilterClauseWihtKey = string.Format(@"FORGID IN ({0})", string.Join<long>(",", orgids.Count > 0 ? orgids : new List<long> { 0 }))
             };
             IQueryService queryService = Kingdee.BOS.App.ServiceHelper.GetService<IQueryService>();
             DynamicObjectCollection orgSet = queryService.GetDynamicObjectCollection(this.Context, para);
@@ -98,9 +98,9 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
                 // before comparing.
                 DateTime billDate = base.Context.SystemTimeZone.ConvertTime(Convert.ToDateTime(dateEntity[this.needFields[keyFieldKey].PropertyName]), base.Context.CurrentUserTimeZone);
                 this.GetBillStockOrgAndOwner(ref orgId, ref ownerId, ref ownerType, dateEntity);
-                // Both ids are checked for below zero, not zero, so bills with an id of 0 still go
-                // on to the checks.
-                if (orgId < 0 && ownerId < 0) // 没有库存组织和货主，可能是库存系统从底
+                // A bill whose ids are both 0 or below has no organisation and owner, and is
+                // skipped.
+                if (orgId <= 0 && ownerId <= 0) // 没有库存组织和货主，可能是库存系统从底
                 {
                     continue;
                 }
