@@ -45,7 +45,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
                         dataEntities[i].RowIndex,
                         "BuildVoucher001",
                         ResManager.LoadKDString("单据已生成凭证,不允许反审核!", "016009000000923", SubSystemType.SCM),
-                    ((dataObject[billNoField.PropertyName]).ToString()), ErrorLevel.SuccessWithWarning);
+                    ((dataObject[billNoField.PropertyName]).ToString()), ErrorLevel.Error);
                     // The bill number is passed both as the title and as the last display argument
                     // of the error.
                     validateContext.AddError(dataObject, validError);
