@@ -24,14 +24,16 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
     public class CDConvertCommon
     {
         /// <summary>
-        /// Shared by every call: both AutoPush overloads clear it on entry and return it inside the
-        /// result dictionary, so a returned result is overwritten by the next call and concurrent
-        /// calls mix their entries.
+        /// Held per thread: both AutoPush overloads create a new one on entry and return it inside the
+        /// result dictionary, so a returned result is not touched by later calls.
         /// </summary>
+        [ThreadStatic]
         private static OperateResultCollection operateResults = new OperateResultCollection();
 
+        [ThreadStatic]
         private static List<ValidationErrorInfo> validationInfos = new List<ValidationErrorInfo>();
 
+        [ThreadStatic]
         private static Dictionary<string, object> dicOpResult = new Dictionary<string, object>();
 
 		/// <summary>
@@ -49,9 +51,9 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 		/// <exception cref="T:System.Exception"></exception>
 		public static Dictionary<string, object> AutoPush(Context ctx, DynamicObjectCollection objs, string sourceBill, string targetBill, string pushMessage, string flowKey = "DEFAULT", FormOperationEnum OperationEnum = FormOperationEnum.Save, string targetBillTypeId = "")
 		{
-			operateResults.Clear();
-			validationInfos.Clear();
-			dicOpResult.Clear();
+			operateResults = new OperateResultCollection();
+			validationInfos = new List<ValidationErrorInfo>();
+			dicOpResult = new Dictionary<string, object>();
 			string text = "";
 			// An empty selection returns null instead of an empty result dictionary.
 			if (objs.Count<DynamicObject>() < 1)
@@ -213,6 +215,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 			}
 			catch
 			{
+				throw;
 			}
 			dicOpResult.Add("OperateResult", operateResults);
 			dicOpResult.Add("ValidationInfo", validationInfos);
@@ -247,9 +250,9 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 		/// <exception cref="T:System.Exception"></exception>
 		public static Dictionary<string, object> AutoPush(Context ctx, Dictionary<int, DynamicObjectCollection> objsDic, Dictionary<int, string> sourceBillDic, Dictionary<int, string> targetBillDic, Dictionary<int, string> pushMessageDic, string flowKey = "DEFAULT", FormOperationEnum OperationEnum = FormOperationEnum.Save, Dictionary<int, string> targetBillTypeDic = null)
 		{
-			operateResults.Clear();
-			validationInfos.Clear();
-			dicOpResult.Clear();
+			operateResults = new OperateResultCollection();
+			validationInfos = new List<ValidationErrorInfo>();
+			dicOpResult = new Dictionary<string, object>();
 			if (objsDic.Count<KeyValuePair<int, DynamicObjectCollection>>() < 1)
 			{
 				return null;
@@ -400,6 +403,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 				}
 				catch
 				{
+					throw;
 				}
 				// A failed draft for one pair throws and abandons the later pairs; pairs already
 				// processed stay drafted or saved.
