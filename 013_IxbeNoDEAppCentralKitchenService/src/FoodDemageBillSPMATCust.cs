@@ -58,12 +58,13 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
             {
                 // The workshop's base data object is used as the warehouse id in the inventory
                 // lookup.
-                DynamicObject _WorkShopId = (item["WorkShopId"] as DynamicObject)["Fbase"] as DynamicObject;
+                DynamicObject _WorkShop = item["WorkShopId"] as DynamicObject;
+                DynamicObject _WorkShopId = _WorkShop == null ? null : _WorkShop["Fbase"] as DynamicObject;
                 if (_WorkShopId == null)
                 {
-                    // A bill without a workshop stops the loop, so every later bill in the same
-                    // push is left unpriced as well.
-                    break;
+                    // A bill without a workshop is skipped and left unpriced; later bills in the
+                    // same push are still priced.
+                    continue;
                 }
                 long _FBillCustomerId = Convert.ToInt64(_WorkShopId["Id"]);
                 long _FStockOrgId = Convert.ToInt64((item["StockOrgId"] as DynamicObject)["Id"]);
