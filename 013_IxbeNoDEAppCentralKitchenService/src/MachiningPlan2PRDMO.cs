@@ -416,10 +416,10 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                     if (FStandardQty != 0)
                     {
                         // The ratio is taken before the order-unit conversion below is applied. It
-                        // compares the base-unit upper limit with the order-unit standard
+                        // compares the base-unit upper limit with the base-unit standard
                         // quantity. A standard quantity of 0 leaves the ratio at 0 and avoids
                         // dividing by zero.
-                        stockInUlRatio = (qtyOverQty - FStandardQty) * 100 / FStandardQty;
+                        stockInUlRatio = (baseOverQty - newLCBaseUnitQty) * 100 / newLCBaseUnitQty;
                     }
                     if (qty != -1)//有设置过单位转换
                     {
