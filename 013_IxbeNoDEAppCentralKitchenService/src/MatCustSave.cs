@@ -56,6 +56,10 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
             e.FieldKeys.Add("FExtAuxUnitQty");
             //非库存
             e.FieldKeys.Add("FNonStock");
+            e.FieldKeys.Add("FStockId");
+            e.FieldKeys.Add("FStockLocId");
+            e.FieldKeys.Add("FDate");
+            e.FieldKeys.Add("FCreateDate");
         }
         /// <summary>
         /// 在此事件中增加校验器,平台提供标准的校验器实现类，二开可直接创建标准校验器实现类的对象进行属性赋值后添加进校验器集合， 对个性化校验，二开可以继承于AbstractValidator 基类来实现个性化的校验器
