@@ -395,11 +395,12 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                     }
 
                     // Otherwise the whole requestQty is moved and the stock line keeps the
-                    // difference, for example 10 - 5 = 5. The scan then goes on, so later matching
-                    // rows can take requestQty again.
+                    // difference, for example 10 - 5 = 5. The scan then stops, since requestQty
+                    // has been moved in full.
                     DoQtyAlter(o, matInfo.MaterialId, requestQty, businessInfo);
                     remaining -= requestQty;
                     replaceitem["FBASEQTY"] = CommonExpand.GetDynamicValue(replaceitem, "FBASEQTY", decimal.Zero) - requestQty;
+                    break;
                 }
                 // No row had this lot, expiry and auxiliary property, so a new row is inserted for
                 // requestQty.
