@@ -223,16 +223,19 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                             r["FeelId"] = feelDyObj;
 
                             // Without a warehouse tied to the org, the first entry of the mapped
-                            // material's MaterialStock is used. This needs matDyObj to be non-null
-                            // and to have at least one stock entry, or it throws.
+                            // material's MaterialStock is used. When matDyObj is null or has no
+                            // stock entry, the row keeps its mapped warehouse.
                             if (stockId == 0)
                             {
                                 DynamicObject mobj = matDyObj;
-                                DynamicObjectCollection mstockCol = mobj["MaterialStock"] as DynamicObjectCollection;
-                                var rstockId = mstockCol[0].GetDynamicValue<long>("StockId_Id");
-                                r["StockId_Id"] = rstockId;
-                                var rstockDyObj = CommonServiceHelper.GetDynamicObjectValue(this.Context, "FStockId", rstockId.ToString(), e.TargetBusinessInfo);
-                                r["StockId"] = rstockDyObj;
+                                DynamicObjectCollection mstockCol = mobj == null ? null : mobj["MaterialStock"] as DynamicObjectCollection;
+                                if (mstockCol != null && mstockCol.Count > 0)
+                                {
+                                    var rstockId = mstockCol[0].GetDynamicValue<long>("StockId_Id");
+                                    r["StockId_Id"] = rstockId;
+                                    var rstockDyObj = CommonServiceHelper.GetDynamicObjectValue(this.Context, "FStockId", rstockId.ToString(), e.TargetBusinessInfo);
+                                    r["StockId"] = rstockDyObj;
+                                }
                             }
                             else
                             {
