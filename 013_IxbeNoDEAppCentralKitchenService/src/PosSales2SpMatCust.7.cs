@@ -129,10 +129,10 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
 
             // The stored value is compared as a number: 1 selects on-stock quantities, and 2
             // selects application quantities, which also require forbidMatUnStock. The default is
-            // the OnStock enum name, and Convert.ToInt16 throws on it if the parameter is missing.
+            // 1, the on-stock option, if the parameter is missing.
             string matCustRadioGroup = CommonServiceHelper.GetSystemParamValue(Context,
                 group.Key, "JALMEREN_StockParameter", "FMatCustRadioGroup",
-                MatCustCostStockType.OnStock.ToString());
+                ((int)MatCustCostStockType.OnStock).ToString());
             // Stock-out only makes sense when at least one material still has a positive base
             // quantity after the substitution pass above has consumed quantities.
             bool canDoStockOut = stockOutMatList.Count > 0 && stockOutMatList.Any(p => p.BaseQty > 0);
