@@ -58,11 +58,10 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                 long foodId = CommonExpand.GetDynamicValue<long>(data, "FOODID", 0);
                 long parentMaterialId = CommonExpand.GetDynamicValue<long>(data, "PARENTMATERIALID", 0);//原物料id
                 long subFoodCombineId = CommonExpand.GetDynamicValue<long>(data, "FOODCOMBINEID", 0);//商品套餐内码
-                // LINQ OrderBy restarts the sort rather than adding a key, but the sort is stable.
-                // So SEQ descending is the real primary order, then Lot_Id, then lines of the same
-                // combo as the substitution. A caller's returned quantity is therefore taken from
-                // the highest SEQ lines first.
-                List<DynamicObject> dyObjList = objcol.Where(s => Convert.ToInt64(s["SumFoodId_ID"]) == foodId && Convert.ToInt64(s["MATERIALID_ID"]) == parentMaterialId && Convert.ToDecimal(s["BaseQty"]) > 0).OrderByDescending(p => CommonExpand.GetDynamicValue<long>(p, "CombineId_ID", 0) == subFoodCombineId).OrderBy(s => s["Lot_Id"]).OrderByDescending(q => q["SEQ"]).ToList();
+                // Lines of the same combo as the substitution come first, then Lot_Id, then SEQ
+                // descending. A caller's returned quantity is therefore taken from the matching
+                // combo's lines first.
+                List<DynamicObject> dyObjList = objcol.Where(s => Convert.ToInt64(s["SumFoodId_ID"]) == foodId && Convert.ToInt64(s["MATERIALID_ID"]) == parentMaterialId && Convert.ToDecimal(s["BaseQty"]) > 0).OrderByDescending(p => CommonExpand.GetDynamicValue<long>(p, "CombineId_ID", 0) == subFoodCombineId).ThenBy(s => s["Lot_Id"]).ThenByDescending(q => q["SEQ"]).ToList();
                 if (dyObjList.Count() == 0)
                 {
                     continue;
@@ -194,7 +193,8 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                 }
                 // The unapplied part of the return is written back onto the source row. Zero means
                 // the whole substitution was reversed onto the original lines.
-                data["SUBBASEQTY"] = subBaseQty;
+                data["baseQty"] = subBaseQty;
+                data["subBaseQty"] = subActualBaseQty;
             }
         }
         //需要替代库存
@@ -243,7 +243,7 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                 // As with any chain of plain OrderBy calls, SEQ descending decides the order.
                 // Lot_Id and CombineId_ID only break ties, with Lot_Id taking precedence. Lines
                 // are consumed from the highest SEQ down.
-                List<DynamicObject> dyObjList = objcol.Where(s => Convert.ToInt64(s["MATERIALID_ID"]) == needSubItem.MaterialId).OrderBy(p => p["CombineId_ID"]).OrderBy(s => s["Lot_Id"]).OrderByDescending(q => q["SEQ"]).ToList();
+                List<DynamicObject> dyObjList = objcol.Where(s => Convert.ToInt64(s["MATERIALID_ID"]) == needSubItem.MaterialId && Convert.ToDecimal(s["BaseQty"]) > 0).OrderBy(p => p["CombineId_ID"]).OrderBy(s => s["Lot_Id"]).OrderByDescending(q => q["SEQ"]).ToList();
                 if (dyObjList.Count() == 0)
                 {
                     continue;
