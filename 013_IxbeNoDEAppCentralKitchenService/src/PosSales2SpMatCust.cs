@@ -62,9 +62,9 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                 var posSaleBillData =
                     IxbeNo.DE.CentralKitchen.ServiceHelper.SPPickMtrlServiceHelper.GetSrcDate(this.Context, whereSql, billType);
 
-                // Source dates are reduced to month numbers only, so dates in the same month of
-                // different years count as one month and pass this check.
-                var month = posSaleBillData.Select(p => Convert.ToDateTime(p[0]).Month).Distinct().ToList();
+                // Source dates are reduced to year and month, so dates in the same month of
+                // different years count as different months.
+                var month = posSaleBillData.Select(p => Convert.ToDateTime(p[0])).Select(d => d.Year * 100 + d.Month).Distinct().ToList();
 
                 if (month.Count > 1) throw new KDException("", "营业日期存在跨月，不允许下推!");
             }
