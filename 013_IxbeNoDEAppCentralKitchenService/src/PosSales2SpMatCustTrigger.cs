@@ -28,7 +28,7 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
         /// <summary>
         /// Spreads returned substitute quantities back over the outbound material rows of the same
         /// food and parent material, adding one substitute entry per row consumed. Each item's
-        /// unallocated parent base quantity is written back to it.
+        /// unallocated parent and substitute base quantities are written back to it.
         /// </summary>
         private void DoReturnMaterialSubstation(long storageId,
             List<DynamicObject> returnSubDyObjList,
@@ -66,7 +66,7 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                 // matches the returned item's are preferred.
                 List<DynamicObject> stkOutMatList = objcol.Where(s => Convert.ToInt64(s["SumFoodId_ID"]) == subEntity.FoodId && Convert.ToInt64(s["MATERIALID_ID"]) == subEntity.ParentMaterialId
                                                                                        && Convert.ToDecimal(s["BaseQty"]) > 0)  //过滤生成的零数量的行
-                                                                        .OrderByDescending(p => p.GetDynamicValue<long>("CombineId_ID") == foodCombineId).OrderBy(s => s["Lot_Id"]).OrderByDescending(q => q["SEQ"]).ToList();
+                                                                        .OrderByDescending(p => p.GetDynamicValue<long>("CombineId_ID") == foodCombineId).ThenBy(s => s["Lot_Id"]).ThenByDescending(q => q["SEQ"]).ToList();
                 // When no outbound row matches, the item is left unchanged, including its
                 // SUBBASEQTY.
                 if (stkOutMatList.Count() != 0)
@@ -185,9 +185,10 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                         subBaseQty -= subEntity.SubActualBaseQty;
                     }
 
-                    // Holds the parent base quantity still unallocated, which is 0 when fully
-                    // spread.
-                    returnSubItem["SUBBASEQTY"] = baseQty;
+                    // Holds the parent and substitute base quantities still unallocated, which
+                    // are 0 when fully spread.
+                    returnSubItem["baseQty"] = baseQty;
+                    returnSubItem["subBaseQty"] = subBaseQty;
                 }
             }
         }
