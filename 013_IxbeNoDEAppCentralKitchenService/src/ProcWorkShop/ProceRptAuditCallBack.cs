@@ -37,12 +37,12 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn.ProcWorkShop
             if (eleArray.Length == 0) return;
             var sqlList = new List<string>();
             var sql = new StringBuilder();
+            // Maps task entry id to (detail id to quantity reported in this batch). It is
+            // shared by all documents of the batch.
+            var detailId2Qty = new Dictionary<long, Dictionary<long, decimal>>();
             foreach (DynamicObject eleDy in eleArray)
             {
                 var optRptEntry = eleDy[OPT_RPT_ENTRY] as DynamicObjectCollection;
-                // Maps task entry id to (detail id to quantity reported in this document). It is
-                // reset for each document.
-                var detailId2Qty = new Dictionary<long, Dictionary<long, decimal>>();
                 foreach (DynamicObject EleEntry in optRptEntry)
                 {
                     //更新明细行
@@ -61,9 +61,10 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn.ProcWorkShop
                     if (detailId2Qty.ContainsKey(entryId))
                     {
                         var detailId2QtyInfo=detailId2Qty[entryId];
-                        // Dictionary.Add throws if the same detail id appears twice under one task
-                        // entry in this document.
-                        detailId2QtyInfo.Add(detailId,finishQty);
+                        // Quantities for the same detail id under one task entry are summed.
+                        decimal prevQty;
+                        detailId2QtyInfo.TryGetValue(detailId, out prevQty);
+                        detailId2QtyInfo[detailId] = prevQty + finishQty;
                         detailId2Qty[entryId]=detailId2QtyInfo;
                     }
                     else
@@ -82,7 +83,7 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn.ProcWorkShop
                     var taskInfoEntryId = eleItem.Key;
                     //该工序下的各个物料已经完成的数量
                     var eleDetailId2Qty = eleItem.Value;
-                    // Reads the stored quantities before the batch runs, so this report's
+                    // Reads the stored quantities before the batch runs, so the batch's
                     // quantities are added in memory instead.
                     var taskOutput = GetTaskOutputByEntryId((long)taskInfoEntryId);
                     foreach (var eleRow in taskOutput)
@@ -91,7 +92,7 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn.ProcWorkShop
                         var tempPlanQty = (decimal)eleRow["FPLANQTY"];
                         var tempFinishQty = (decimal)eleRow["FFINISHQTY"];
                         decimal tempNowFinishQty;
-                        // Outputs not in this report count as 0 here.
+                        // Outputs not in this batch count as 0 here.
                         eleDetailId2Qty.TryGetValue(tempDetailId, out tempNowFinishQty);
                         // For example, plan 10, stored 6 and now 4 gives 10 > 10, which is false,
                         // so the output counts as finished.
