@@ -139,7 +139,7 @@ select pt.FMOID moId,pt.FMOENTRYID moEntryId,pt.FORDERNNUMBER orderNumber,pt.FOR
 from t_ck_procetaskoutput pto 
 left join t_ck_procetaskinfo pti on pti.fentryid=pto.fentryid 
 left join t_ck_procetask pt on pt.fid=pti.fid 
-left join t_eng_process_l pl on pl.fid=pti.procedurenumber 
+left join t_eng_process_l pl on pl.fid=pti.procedurenumber and pl.flocaleid={1} 
 left join t_bd_material m on m.fmaterialid=pto.fbomnumber
 left join t_bd_material_l ml on ml.fmaterialid=m.fmaterialid and ml.flocaleid={1} 
 left join t_bd_unit u on u.funitid=pto.fbomunit 
