@@ -72,6 +72,10 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn.ProcWorkShop
                 var mainList = GetMainOrder();
                 foreach (DynamicObject dy in mainList)
                 {
+                    if (!(obj["FEntity"] as DynamicObjectCollection).Any(en => Convert.ToInt64(en["MoEntryId"]) == Convert.ToInt64(dy["moEntryId"])))
+                    {
+                        continue;
+                    }
                     //赋值数据对象
                     obj["OutUser_Id"] = this.Context.UserId;//转出人
                     // Both the id and a light reference object with Id/Number/Name are set, so the
@@ -161,7 +165,7 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn.ProcWorkShop
 
             StringBuilder sbBuilder = new StringBuilder();
             sbBuilder.AppendLine(string.Format(@"
-select pe.FBOMID,pe.FPARENTROWID,meq.FSRCBOMENTRYID 
+select pe.FBOMID,pe.FPARENTROWID,meq.FSRCBOMENTRYID,pe.fentryid moEntryId 
 ,mo.FPrdOrgId prdOrgId,o.fnumber prdOrgNumber,ol.fname prdOrgName
 ,p.fid procId,p.fnumber procNumber,pl.FNAME procName 
 ,d.fdeptid workShopId,d.fnumber workShopNumber,dl.FName workShopName
