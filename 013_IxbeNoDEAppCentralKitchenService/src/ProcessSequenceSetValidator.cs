@@ -20,31 +20,34 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
     {
         public override void Validate(ExtendedDataEntity[] dataEntities, ValidateContext validateContext, Context ctx)
         {
-            // Only the first data entity is read. Its header BOM and name apply to every detail
-            // row checked below.
-            var materialEntity = dataEntities[0]["FMaterialEntity"] as DynamicObjectCollection;
-            var bomId = Convert.ToInt64(dataEntities[0]["FBOMId_Id"]);
-            var parentMNumber = dataEntities[0]["Name"].ToString();
-            foreach (DynamicObject eleDynamicObject in materialEntity)
+            // Each data entity is read in turn. Its header BOM and name apply to every detail
+            // row of that entity checked below.
+            foreach (var dataEntity in dataEntities)
             {
-                // Rows whose FMaterialType is 1 are skipped and never looked up in the BOM.
-                if (Convert.ToInt32(eleDynamicObject["FMaterialType"])!=1)
+                var materialEntity = dataEntity["FMaterialEntity"] as DynamicObjectCollection;
+                var bomId = Convert.ToInt64(dataEntity["FBOMId_Id"]);
+                var parentMNumber = dataEntity["Name"].ToString();
+                foreach (DynamicObject eleDynamicObject in materialEntity)
                 {
-                    var currMaterial = eleDynamicObject["FMaterialId"] as DynamicObject;
-                    var materialId = Convert.ToInt64(currMaterial["Id"]);
-                    var materialNumber = currMaterial["Name"].ToString();
-                    // Both ids are numeric values from Convert.ToInt64, so only numbers are
-                    // formatted into the SQL.
-                    var sql = string.Format(" select count(*) from T_ENG_BOMCHILD where FID={0} and FMaterialId={1} ",bomId,materialId);
-                    var isOkCount = DBUtils.ExecuteScalar<int>(ctx,sql,0);
-                    // A count of 0 means the material is not among the BOM's child rows. One error
-                    // is added per missing material, and saving continues through all rows.
-                    if (isOkCount==0)
+                    // Rows whose FMaterialType is 1 are skipped and never looked up in the BOM.
+                    if (Convert.ToInt32(eleDynamicObject["FMaterialType"])!=1)
                     {
-                        var error = new ValidationErrorInfo("", dataEntities[0]["Id"].ToString(), dataEntities[0].DataEntityIndex, 0, "ProcessSequenceSet", string.Format("物料明细中的【{0}】在父项物料【{1}】的物料清单中不存在，不允许保存！",materialNumber,parentMNumber), "物料是否存在物料清单中", Kingdee.BOS.Core.Validation.ErrorLevel.Error);
-                        validateContext.AddError(dataEntities[0], error);
+                        var currMaterial = eleDynamicObject["FMaterialId"] as DynamicObject;
+                        var materialId = Convert.ToInt64(currMaterial["Id"]);
+                        var materialNumber = currMaterial["Name"].ToString();
+                        // Both ids are numeric values from Convert.ToInt64, so only numbers are
+                        // formatted into the SQL.
+                        var sql = string.Format(" select count(*) from T_ENG_BOMCHILD where FID={0} and FMaterialId={1} ",bomId,materialId);
+                        var isOkCount = DBUtils.ExecuteScalar<int>(ctx,sql,0);
+                        // A count of 0 means the material is not among the BOM's child rows. One error
+                        // is added per missing material, and saving continues through all rows.
+                        if (isOkCount==0)
+                        {
+                            var error = new ValidationErrorInfo("", dataEntity["Id"].ToString(), dataEntity.DataEntityIndex, 0, "ProcessSequenceSet", string.Format("物料明细中的【{0}】在父项物料【{1}】的物料清单中不存在，不允许保存！",materialNumber,parentMNumber), "物料是否存在物料清单中", Kingdee.BOS.Core.Validation.ErrorLevel.Error);
+                            validateContext.AddError(dataEntity, error);
+                        }
+                       
                     }
-                   
                 }
             }
 
