@@ -84,8 +84,12 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
             DBUtils.Execute(this.Context, sql);
             Kingdee.BOS.Core.Metadata.FormMetadata meta = (FormMetadata)metaDataService.Load(this.Context, "STK_MISCELLANEOUS", true);
             IDeleteService service = Kingdee.BOS.Contracts.ServiceFactory.GetDeleteService(this.Context);
-            service.Delete(this.Context, meta.BusinessInfo, ids, null, "");
+            var deleteResult = service.Delete(this.Context, meta.BusinessInfo, ids, null, "");
             Kingdee.BOS.Contracts.ServiceFactory.CloseService(service);
+            if (deleteResult != null && !deleteResult.IsSuccess)
+            {
+                throw new Kingdee.BOS.KDException("", "删除由领料单生成的其他出库单失败");
+            }
         }
     }
 }
