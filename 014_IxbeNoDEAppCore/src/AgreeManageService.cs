@@ -29,7 +29,7 @@ namespace IxbeNo.DE.App.Core
 FROM (SELECT FID,FAgreeGuestId,FAgreeCreditAmount,FAgreeCredibilityAmount FROM T_CRM_AGREEMANAGEENTRY WHERE FRowAuditStatus='A' AND FRowForbidStatus<>'B' AND FID=@FID) A
 INNER JOIN (SELECT O.FID,O.FUseOrgID,OL.FIssueOrgID FROM T_Crm_AgreeManage O LEFT JOIN T_CRM_AGREEMANAGE_Issue OL ON O.FID=OL.FID  WHERE FDocumentStatus='C' AND FForbidStatus='A' AND (FUseOrgID=@FOrgId OR FIssueOrgID=@FOrgId)) B ON A.FID=B.FID
 INNER JOIN (SELECT A.FID FGuestID,FMasterID,FUSEORGID,FNumber FGuestNo,FName FGuestName,FCertNO FROM T_CRM_GUEST A LEFT JOIN T_CRM_GUEST_L AL ON A.FID=AL.FID AND AL.FLocaleID=2052 WHERE FDocumentStatus='C' AND FForbidStatus='A') C ON A.FAgreeGuestId=C.FGuestID  
-INNER JOIN  T_CRM_GUEST chk ON C.FMasterID = chk.FMasterID AND chk.FDocumentStatus='C' AND chk.FForbidStatus='A' --AND chk.FUSEORGID=@FOrgId
+WHERE EXISTS (SELECT 1 FROM T_CRM_GUEST chk WHERE C.FMasterID = chk.FMasterID AND chk.FDocumentStatus='C' AND chk.FForbidStatus='A') --AND chk.FUSEORGID=@FOrgId
 ", ctx.UserLocale.LCID);
             var parameter = new List<SqlParam>
             {
