@@ -103,15 +103,17 @@ namespace IxbeNo.DE.App.Core
         {
             long orgId = ctx.CurrentOrganizationInfo.ID;
             string strSql = string.Format(@"SELECT FISACCOUNTORG FROM T_ORG_ORGANIZATIONS WHERE FORGID = {0}", orgId);
-            IDataReader data = DBUtils.ExecuteReader(ctx, strSql);
-            while (data.Read())
+            using (IDataReader data = DBUtils.ExecuteReader(ctx, strSql))
             {
-                if (Convert.ToInt64(data[0]) == 1)
-                    return true;
-                else
-                    return false;
+                while (data.Read())
+                {
+                    if (Convert.ToInt64(data[0]) == 1)
+                        return true;
+                    else
+                        return false;
+                }
+                data.Close();
             }
-            data.Close();
             return false;
         }
 
@@ -792,7 +794,7 @@ OR (T_IR.FOUTACCTORGID = TIST.FMAINORGID AND T_IR.FRECEACCTORGID = TOST.FMAINORG
             //价格单
             DynamicObject priceListItem = GetPriceLst(ctx, Convert.ToInt64(transItem["FMASTERID"])
                                 , Convert.ToInt64(transItem["FCATEGORYID"])
-                                , transItem["FTRANSFERBIZTYPE"].ToString(), DateTime.Now, Convert.ToInt64(transItem["TR_ID"]));
+                                , transItem["FTRANSFERBIZTYPE"].ToString(), Convert.ToDateTime(transItem["FDATE"]), Convert.ToInt64(transItem["TR_ID"]));
 
             DynamicObject creatData = new DynamicObject(objType);
             DynamicObjectCollection detail = creatData["T_IOS_SETTLETRANLST_D"] as DynamicObjectCollection;
