@@ -109,9 +109,8 @@ namespace IxbeNo.DE.App.Core
                 // plus applyDays - 1. For example, applyDays 3 allows going back until acqTime - 1
                 // + 7 is earlier than today + 2.
                 var returnDataObject = JSONObject.Parse(dataStr);
-                // The key read here is "acqTime", while the request field is "acq_time"; the date
-                // is taken from this key only.
-                DateTime acqTime = returnDataObject.GetValue<DateTime>("acqTime", DateTime.MinValue);
+                // The date is read from the request field "acq_time".
+                DateTime acqTime = Convert.ToDateTime(returnDataObject.GetValue<object>("acq_time", null));
                 DateTime queryTime = acqTime.AddDays(-1);
                 DateTime queryEndTime = queryTime.AddDays(7);
                 DateTime applyEndTime = Convert.ToDateTime((TimeServiceHelper.GetSystemDateTime(ctx).AddDays(applyDays - 1)).ToShortDateString());
@@ -120,7 +119,7 @@ namespace IxbeNo.DE.App.Core
                     Logger.Error("BigDataModelService.BigDataEstimateAmountModel.GetAndCaculateReturnData", string.Format("未取到符合条件的大数据预估营业额！"), new Exception());
                     return null;
                 }
-                returnDataObject.Put("acqTime", queryTime);
+                returnDataObject.Put("acq_time", queryTime.ToShortDateString());
                 return GetAndCaculateReturnData(ctx, url, returnDataObject, applyDays, applyDate, openBigDataOrgs);
             }
 
