@@ -75,7 +75,7 @@ namespace IxbeNo.DE.App.Core
             doc = DBUtils.ExecuteDynamicObject(ctx, strSql1, null, null, System.Data.CommandType.Text);
             maxPKID = Convert.ToInt64(doc[0][0]);
 
-            strSql1 = "SELECT MaxEntryID  = MAX(FENTRYID)  FROM POS_BumpFoodDefEntry";
+            strSql1 = "SELECT MaxEntryID  = ISNULL(MAX(FENTRYID), 0)  FROM POS_BumpFoodDefEntry";
             doc = DBUtils.ExecuteDynamicObject(ctx, strSql1, null, null, System.Data.CommandType.Text);
             maxEntyID = Convert.ToInt64(doc[0][0]);
 
@@ -90,13 +90,13 @@ namespace IxbeNo.DE.App.Core
 
             //子表新增 POS_BumpFoodDef_L
             strSql.AppendLine("INSERT POS_BumpFoodDef_L (FPKID,FID,FNAME,FDESCRIPTION,FLocaleID,FSRCID)");
-            // Names take the dish name with locale 2052 and reuse maxid plus the same row number
-            // to point at the header just inserted; a dish with several POS_FOODDEF_L rows shifts
-            // the numbering.
+            // Names take the dish's 2052 name (another locale's when it has none) as locale 2052
+            // and reuse maxid plus the same row number to point at the header just inserted; each
+            // dish contributes one name row so the numbering stays aligned.
             strSql.AppendLine(string.Format("SELECT {0} + row_number() over (order by F1.FOODID) AS FPKID ,{1} + row_number() over (order by F1.FOODID) AS FID, FL1.FNAME,'' AS FDESCRIPTION,2052,BF.FID ", maxPKID, maxid));
             strSql.AppendLine("FROM POS_FOODDEF F1");
             strSql.AppendLine("INNER JOIN POS_FOODDEF F ON F.BUMPMODEL = F1.BUMPMODEL AND F.FUSEORGID = F1.FUSEORGID ");
-            strSql.AppendLine("INNER JOIN POS_FOODDEF_L FL1 ON FL1.FOODID = F1.FOODID ");
+            strSql.AppendLine("INNER JOIN (SELECT FOODID, ISNULL(MAX(CASE WHEN FLOCALEID = 2052 THEN FNAME END), MAX(FNAME)) AS FNAME FROM POS_FOODDEF_L GROUP BY FOODID) FL1 ON FL1.FOODID = F1.FOODID ");
             strSql.AppendLine("INNER JOIN POS_BumpFoodDef BF ON BF.MFOODID = F.FOODID ");
             strSql.AppendLine(string.Format("WHERE F.BUMPFLAG = 1 AND F.BUMPMODEL > 0 AND F1.FDOCUMENTSTATUS ='C' AND F1.FFORBIDSTATUS = 'A' AND F1.FOODID <> F.FOODID AND BF.FID =\t{0} ", Id));
 
