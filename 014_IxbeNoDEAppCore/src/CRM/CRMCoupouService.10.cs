@@ -71,9 +71,9 @@ namespace IxbeNo.DE.App.Core.CRM
 									  FIncludeFoodGroupId = string.Join(",", (from k in g
 																			  select k["FIncludeFoodGroupId"].ToString()).ToArray<string>()),
 									  FIncludeFoodGroupNo = string.Join(",", (from k in g
-																			  select k["FIncludeFoodGroupNo"].ToString()).ToArray<string>()),
+																			  select Convert.ToString(k["FIncludeFoodGroupNo"])).ToArray<string>()),
 									  FIncludeFoodGroupName = string.Join(",", (from k in g
-																				select k["FIncludeFoodGroupName"].ToString()).ToArray<string>())
+																				select Convert.ToString(k["FIncludeFoodGroupName"])).ToArray<string>())
 								  }).ToList();
 				
 				for (int i = 0; i < dt.Rows.Count; i++)
@@ -181,8 +181,8 @@ namespace IxbeNo.DE.App.Core.CRM
 				throw new Exception(string.Format("兑换数量{0}需要的积分不能大于当前可用积分{1}, ({0}*{2}>{1}).", qty, lastUsableTotalScore, consumeScore));
 			}
 
-			// Here batchRuleId is used as the package ID, and the guest filter uses the card ID.
-			DataTable dataTable4 = GetScoreExchangeSchameGroupInfo(ctx, batchRuleId, Convert.ToInt32(dynamicCard["FGuestCardId"]));
+			// Here batchRuleId is used as the package ID, and the guest filter uses the guest ID.
+			DataTable dataTable4 = GetScoreExchangeSchameGroupInfo(ctx, batchRuleId, Convert.ToInt32(dynamicCard["FGuestId"]));
 			// Every coupon in the package is checked before any write, so one exhausted coupon
 			// rejects the whole exchange.
 			for (int i = 0; i < dataTable4.Rows.Count; i++)
