@@ -109,7 +109,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 // The name is wrapped in % on both sides, so "tea" matches any bundle name
                 // containing "tea"; the value is bound as a parameter, never spliced into the
                 // text.
-                sqlCommand = sqlCommand + " and t.FName like @FName ";
+                sqlCommand = sqlCommand + " and TGCC_L.FName like @FName ";
                 queryPars.Add(new SqlParam("@FName", KDDbType.String, "%" + name + "%"));
             }
             if (filterOutdated > 0)
@@ -334,8 +334,8 @@ namespace IxbeNo.DE.App.Core.CRM
                 {
                     fid = g.Key.fid,
                     FIncludeFoodGroupId = string.Join(",", g.Select(k => k["FIncludeFoodGroupId"].ToString())),
-                    FIncludeFoodGroupNo = string.Join(",", g.Select(k => k["FIncludeFoodGroupNo"].ToString())),
-                    FIncludeFoodGroupName = string.Join(",", g.Select(k => k["FIncludeFoodGroupName"].ToString()))
+                    FIncludeFoodGroupNo = string.Join(",", g.Select(k => Convert.ToString(k["FIncludeFoodGroupNo"]))),
+                    FIncludeFoodGroupName = string.Join(",", g.Select(k => Convert.ToString(k["FIncludeFoodGroupName"])))
                 } );
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
