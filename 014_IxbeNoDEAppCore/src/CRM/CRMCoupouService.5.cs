@@ -134,7 +134,7 @@ namespace IxbeNo.DE.App.Core.CRM
 					FEXCEPTFOODGROUPNAME=(
 							STUFF((select distinct ','+ CONVERT(varchar, fk.FNAME) 
 							from T_CRM_CouponBatchExceptFG au
-							left join POS_FOODKIND_L fk on fk.FID=au.FEXCEPTFOODGROUPID
+							left join POS_FOODKIND_L fk on fk.FID=au.FEXCEPTFOODGROUPID and fk.FLOCALEID=2052
 						    left join T_CRM_Coupon tcc on tcc.FBATCHRULEID=au.FID
 										where tcc.FID=@FID for xml path('')), 1,1,'')
 					)
@@ -179,7 +179,7 @@ where A.FID=@FID ";
                 // and name at the same position belong to the same dish.
                 var wpIncs = (from p in objInc
                               group p by new { fid = Convert.ToInt32(p["fid"]) } into g
-                              select new { g.Key.fid, FIncludeFoodGroupId = string.Join(",", from k in g select k["FIncludeFoodGroupId"].ToString()), FIncludeFoodGroupNo = string.Join(",", from k in g select k["FIncludeFoodGroupNo"].ToString()), FIncludeFoodGroupName = string.Join(",", from k in g select k["FIncludeFoodGroupName"].ToString()) });
+                              select new { g.Key.fid, FIncludeFoodGroupId = string.Join(",", from k in g select Convert.ToString(k["FIncludeFoodGroupId"])), FIncludeFoodGroupNo = string.Join(",", from k in g select Convert.ToString(k["FIncludeFoodGroupNo"])), FIncludeFoodGroupName = string.Join(",", from k in g select Convert.ToString(k["FIncludeFoodGroupName"])) });
                                                                                
 
                 // DISTINCT removes repeated category rows before they are joined into lists.
