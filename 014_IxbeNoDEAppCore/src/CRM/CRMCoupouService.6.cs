@@ -407,7 +407,7 @@ from T_CRM_CouponBatchCreate where FID = @FBATCHRULEID
 
 declare @COUPONNUMBER int;
 if ISNULL((select max(cast(SUBSTRING(FNUMBER, LEN(@FPrefix)+1, @FValueLen) as int))+1 from T_CRM_Coupon where FBATCHRULEID=@FBATCHRULEID), 0) > 0
-	select @COUPONNUMBER =  cast(SUBSTRING(FNUMBER, LEN(@FPrefix)+1, @FValueLen) as int)
+	select @COUPONNUMBER =  max(cast(SUBSTRING(FNUMBER, LEN(@FPrefix)+1, @FValueLen) as int))
 	from T_CRM_Coupon where FBATCHRULEID=@FBATCHRULEID;
 else 
 	select @COUPONNUMBER = 0;
@@ -475,7 +475,7 @@ into #tempCoupons from
 		FID  FGuestID,
 		@MaxId + ROW_NUMBER() OVER(ORDER BY Fid ) AS  MaxId,
 		@MaxPKId + ROW_NUMBER() OVER(ORDER BY Fid ) as MaxPKId,
-		ISNULL(@FPrefix,'''')+ REPLACE(str(@COUPONNUMBER+ROW_NUMBER() OVER(ORDER BY Fid ), @FValueLen),space(1), 0) + ISNULL(@FAppendix,'''') as COUPONNUMBER,
+		ISNULL(@FPrefix,'')+ REPLACE(str(@COUPONNUMBER+ROW_NUMBER() OVER(ORDER BY Fid ), @FValueLen),space(1), 0) + ISNULL(@FAppendix,'') as COUPONNUMBER,
 		@FBATCHRULEID BATCHRULEID from T_CRM_GUEST tcga 
         where tcga.FID  in ({1})
 	)as tcg
