@@ -30,6 +30,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                 return new List<string>()
             {
                 "FBaseUnitPrice",
+                "FMaterialID",
                 "FLot",
                 "FStockOrgId",
                 "FOwnerID",
