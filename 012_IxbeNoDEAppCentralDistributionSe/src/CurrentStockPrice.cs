@@ -31,6 +31,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                 return new List<string>()
             {
                 "FBaseUnitPrice",
+                "FMaterialID",
                 "FLot",
                 "FStockOrgId",
                 "FOwnerID",
