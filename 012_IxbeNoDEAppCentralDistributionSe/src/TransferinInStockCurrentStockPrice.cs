@@ -39,6 +39,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                 return new List<string>()
             {
                                   "FDestLot",
+                "FMaterialID",
                 "FStockOrgId",
                 "FOwnerId",
                 "FDestStockID",
