@@ -23,7 +23,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
             {
                 return new List<string>()
                 {
-                    "FLot","FStockOrgId","FOwnerID","FStockID","FBaseUnitID","FLot","FStockDirect","FUnitID","FQty","FReferencePrice"
+                    "FMaterialID","FLot","FStockOrgId","FOwnerID","FStockID","FBaseUnitID","FLot","FStockDirect","FUnitID","FQty","FReferencePrice"
                 };
             }
         }
