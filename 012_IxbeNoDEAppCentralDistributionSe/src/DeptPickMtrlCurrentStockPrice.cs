@@ -18,7 +18,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
         {
             get
             {
-                return new List<string>() { "FDestLot", "FStockOrgId", "FOwnerId", "FDestStockId", "FBaseUnitID", "FUnitID", "FQty", "FConsignPrice" };
+                return new List<string>() { "FMaterialID", "FDestLot", "FStockOrgId", "FOwnerId", "FDestStockId", "FBaseUnitID", "FUnitID", "FQty", "FConsignPrice" };
             }
         }
         public override void EndOperationTransaction(EndOperationTransactionArgs e)
