@@ -10,8 +10,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
     public class CurrentStockOutPrice : AbstractCurrentStockPrice
     {
         /// <summary>
-        /// Only FBaseUnitPrice is added here; the other fields read by DoOperationTransaction are
-        /// not added by this plug-in.
+        /// Adds the fields read by DoOperationTransaction with the keys passed below.
         /// </summary>
         protected override List<string> AppendProperty
         {
@@ -19,7 +18,15 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
             {
                 return new List<string>()
             {
-                "FBaseUnitPrice"
+                "FBaseUnitPrice",
+                "FMaterialID",
+                "FLot",
+                "FStockOrgId",
+                "FOwnerID",
+                "FStockID",
+                "FBaseUnitID",
+                "FUnitID",
+                "FRealQty","FPrice"
             };
             }
         }
