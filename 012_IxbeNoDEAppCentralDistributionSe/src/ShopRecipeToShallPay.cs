@@ -39,9 +39,9 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 			var FSettleOrgIDInTarget = e.TargetBusinessInfo.GetField(FSettleOrgId);
 			var fPAYORGIDField = e.TargetBusinessInfo.GetField(FPAYORGID) as OrgField;
 			// Each header's settlement org is taken, nulls and empties are dropped, and the rest
-			// are reduced to their Id values. Distinct compares the org objects themselves, not
-			// their Ids.
-			var settleOrgIdS = extendedDataEntitys.Select(x => x[SettleOrgIdORM] as DynamicObject).Distinct().Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).ToList();
+			// are reduced to their Id values. Distinct compares the Ids, so each org is listed
+			// once.
+			var settleOrgIdS = extendedDataEntitys.Select(x => x[SettleOrgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
 
 			// The pay-org field is cast with "as OrgField", so if FPAYORGID is not an org field in
 			// the target, reading OrgBizRel here throws.
