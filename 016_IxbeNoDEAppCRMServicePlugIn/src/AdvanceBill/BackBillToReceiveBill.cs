@@ -147,9 +147,8 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.AdvanceBill
 
             OrgField consignOrgField = e.TargetBusinessInfo.GetField(this.ConsignORgIdKey) as OrgField;
             OrgField attorneyOrgField = e.TargetBusinessInfo.GetField(this.AttorneyOrgIdKey) as OrgField;
-            // Distinct compares the organization objects by reference, so the same id may still
-            // appear more than once in the list.
-            List<long> consignorgIds = targetBills.Select(x => x[ConsignORgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Distinct().Select(s => Convert.ToInt64(s["Id"])).ToList();
+            // Distinct compares the organization ids, so each id appears once in the list.
+            List<long> consignorgIds = targetBills.Select(x => x[ConsignORgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
             DEConvertServiceHelper.SetRelationOrgByOrg(this.Context, targetBills, consignorgIds, consignOrgField, attorneyOrgField, attorneyOrgField.OrgBizRel);
 
             //币别和汇率
