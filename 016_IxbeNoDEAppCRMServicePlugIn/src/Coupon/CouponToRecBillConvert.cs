@@ -99,7 +99,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.Coupon
 
             // Collects the distinct, non-empty settlement org ids, which are used to derive the
             // related payment orgs.
-            var targetOrgIds = bills.Select(x => x[ConsignORgIdORM] as DynamicObject).Distinct().Where(p => !p.IsNullOrEmpty()).Select(s => Convert.ToInt64(s["Id"])).ToList();
+            var targetOrgIds = bills.Select(x => x[ConsignORgIdORM] as DynamicObject).Where(p => !p.IsNullOrEmpty()).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
             DEConvertServiceHelper.SetRelationOrgByOrg(Context, bills, targetOrgIds, consignOrgField, attorneyOrgField, attorneyOrgField.OrgBizRel);
 
             //设置收支类型
