@@ -87,8 +87,8 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.CreditBill
 
             // Both id lists are taken before either call below. listsettleorgid therefore holds
             // the settlement orgs as they came from the mapping, before line 88 may change them.
-            var listconsignorgid = bills.Select(x => x[ConsignORgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Distinct().Select(s => Convert.ToInt64(s["Id"])).ToList();
-            var listsettleorgid = bills.Select(x => x[SettleOrgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Distinct().Select(s => Convert.ToInt64(s["Id"])).ToList();
+            var listconsignorgid = bills.Select(x => x[ConsignORgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
+            var listsettleorgid = bills.Select(x => x[SettleOrgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
             // Order matters: the first call fills the settlement org from the consign org, and the
             // second fills the pay org from the settlement org.
             DEConvertServiceHelper.SetRelationOrgByOrg(base.Context, bills, listconsignorgid, tranField, insideField, insideField.OrgBizRel);
