@@ -47,7 +47,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.StoredCard
             OrgField AttorneyOrgCol = e.TargetBusinessInfo.GetField(AttorneyOrgIdKey) as OrgField;
 
             //先设置货主关联组织
-            List<long> ConsignIDorgId = list.Select(x => x[this.ConsignORgIdORM] as DynamicObject).Distinct().Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).ToList();
+            List<long> ConsignIDorgId = list.Select(x => x[this.ConsignORgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
             // The payment organization is set from the settlement organization through its
             // business relation, so this must run before the currency step that keys on
             // SETTLEORGID.
