@@ -99,7 +99,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.StoredCard
             OrgField AttorneyOrgCol = e.TargetBusinessInfo.GetField("FPAYORGID") as OrgField;
 
             //设置被关联组织
-            List<long> ConsignIDorgId = list.Select(x => x[this.ConsignORgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Distinct().Select(s => Convert.ToInt64(s["Id"])).ToList();
+            List<long> ConsignIDorgId = list.Select(x => x[this.ConsignORgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
             DEConvertServiceHelper.SetRelationOrgByOrg(this.Context, list, ConsignIDorgId, (Field)ConsignOrgCol, (Field)AttorneyOrgCol, AttorneyOrgCol.OrgBizRel);
             //设置收款类型
 
