@@ -56,10 +56,10 @@ namespace IxbeNo.DE.App.Dining.ServicePlugIn
             //委托方、结算方关系字段设值
 
             //取源单字段组织值
-            List<long> SaleOrgList = targetBills.Select(post => post[ConsignORgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Distinct().Select(s => Convert.ToInt64(s["Id"])).ToList();
+            List<long> SaleOrgList = targetBills.Select(post => post[ConsignORgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
 
             //取源单字段组织值
-            List<long> SettleOrgList = targetBills.Select(post => post[SettleOrgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Distinct().Select(s => Convert.ToInt64(s["Id"])).ToList();
+            List<long> SettleOrgList = targetBills.Select(post => post[SettleOrgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
 
             //设置委托方关系
             DEConvertServiceHelper.SetRelationOrgByOrg(this.Context, targetBills, SaleOrgList, BillSaleOrgField, BillSetteOrgField, BillSetteOrgField.OrgBizRel);
