@@ -83,8 +83,8 @@ namespace IxbeNo.DE.App.Dining.ServicePlugIn
 
             // Only bills with a purchase organisation are taken, and each distinct organisation
             // gives one Id, so the helper gets no nulls.
-            List<long> consignOrgID = bills.Where(x => !ObjectUtils.IsNullOrEmpty(x[this.ConsignORgIdORM] as DynamicObject)).Select(x => x[this.ConsignORgIdORM] as DynamicObject).Distinct().Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).ToList();
-            List<long> settleOrgID = bills.Where(x => !ObjectUtils.IsNullOrEmpty(x[this.SettleOrgIdORM] as DynamicObject)).Select(x => x[this.SettleOrgIdORM] as DynamicObject).Distinct().Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).ToList();
+            List<long> consignOrgID = bills.Where(x => !ObjectUtils.IsNullOrEmpty(x[this.ConsignORgIdORM] as DynamicObject)).Select(x => x[this.ConsignORgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
+            List<long> settleOrgID = bills.Where(x => !ObjectUtils.IsNullOrEmpty(x[this.SettleOrgIdORM] as DynamicObject)).Select(x => x[this.SettleOrgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
 
             // Order matters: the settlement organisation is filled from the purchase organisation
             // first, because the next call derives the payment organisation from the settlement
