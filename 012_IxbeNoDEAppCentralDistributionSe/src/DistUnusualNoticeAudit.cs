@@ -45,13 +45,15 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
             DynamicObjectCollection list = DBUtils.ExecuteDynamicObject(this.Context, strSQL);
             if (list.Count() > 0)
             {
-                // The parameter is read for the first notice's receiving org only, and that
-                // setting decides for the whole batch.
-                long orgId = Convert.ToInt64(list[0]["FRECEORGID"]);
+                // The parameter is read for each receiving org, and decides for that org's
+                // notices.
+                foreach (long orgId in list.Select(x => Convert.ToInt64(x["FRECEORGID"])).Distinct().ToList())
+                {
                 string FIsAutoDUNTOCDR = service.GetSystemProfile(this.Context, orgId, "DE_SCMS_SystemParameter", "FIsAutoDUNTOCDR", false).ToString();
                 if (StringUtils.EqualsIgnoreCase(FIsAutoDUNTOCDR, "true"))
                 {
-                    this.CreateCDRFromDUN(list);
+                    this.CreateCDRFromDUN(DBUtils.ExecuteDynamicObject(this.Context, strSQL + " AND FRECEORGID = @OrgId ", null, null, System.Data.CommandType.Text, new SqlParam("@OrgId", KDDbType.Int64, orgId)));
+                }
                 }
             }
         }
