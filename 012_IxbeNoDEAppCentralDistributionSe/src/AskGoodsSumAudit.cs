@@ -58,9 +58,10 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
             var orgInfoData = DBUtils.ExecuteDynamicObject(this.Context, checkSql);
             if (orgInfoData.Count() > 0)
             {
-                // Settings are read from the first bill's distribution org only, and apply to
-                // every bill in this approval.
-                var orgId = Convert.ToInt64(orgInfoData[0]["FDISTRIBUTIONORGID"]);
+                // Settings are read from each distribution org, and apply to that org's bills.
+                foreach (long orgId in orgInfoData.Select(x => Convert.ToInt64(x["FDISTRIBUTIONORGID"])).Distinct().ToList())
+                {
+                var orgData = DBUtils.ExecuteDynamicObject(this.Context, checkSql + " AND FDISTRIBUTIONORGID = @OrgId ", null, null, System.Data.CommandType.Text, new SqlParam("@OrgId", KDDbType.Int64, orgId));
                 var autoCreateOutStock = GetSysParam(orgId, "FIsAutoCreateOutStock");
                 var autoCreatePurApply = GetSysParam(orgId, "FAutoCreatePurApply");
                 var autoCreatePurOrder = GetSysParam(orgId, "FAutoCreatePurOrder");
@@ -69,7 +70,8 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                 var autoCreateProdOrder = GetSysParam(orgId, "FAutoCreateProdOrder");
                 if (autoCreateOutStock || autoCreatePurApply || autoCreatePurOrder || autoCreatePurDirect || autoCreateProdPlan || autoCreateProdOrder)
                 {
-                    DoAutoPush(e, orgInfoData, autoCreateOutStock, autoCreatePurApply, autoCreatePurOrder, autoCreatePurDirect, autoCreateProdPlan, autoCreateProdOrder);
+                    DoAutoPush(e, orgData, autoCreateOutStock, autoCreatePurApply, autoCreatePurOrder, autoCreatePurDirect, autoCreateProdPlan, autoCreateProdOrder);
+                }
                 }
             }
             //审核后还原物料的当前操作
@@ -80,8 +82,8 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
         }
 
         /// <summary>
-        /// Scans entries once to set which kinds of downstream bill are needed, then pushes each
-        /// kind at most once for the whole set of bills. Value codes used: OutStockType "1" unified
+        /// Scans the entries of the bills in dycol once to set which kinds of downstream bill are
+        /// needed, then pushes each kind at most once for those bills. Value codes used: OutStockType "1" unified
         /// delivery, "2" direct, "0" falls back to the entry flags.
         /// </summary>
         private void DoAutoPush(EndOperationTransactionArgs e, DynamicObjectCollection dycol,
@@ -92,7 +94,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
             bool foundPurApplyUnificationCD = false;//找到统一配送的物料
             bool foundPurApplyDirect = false;//找到直流的物料
             bool foundOutStock = false;//找到配送出库的物料
-            foreach (var sumObj in e.DataEntitys)
+            foreach (var sumObj in e.DataEntitys.Where(d => dycol.Any(o => Convert.ToInt64(o["FID"]) == Convert.ToInt64(d["Id"]))))
             {
                 DynamicObjectCollection sumColl = sumObj["FEntity"] as DynamicObjectCollection;
                 foreach (var entryObj in sumColl)
