@@ -144,7 +144,7 @@ namespace CentralKitchen.Tests
             Assert.Contains("near '1 FSUPPLIERID FROM", e.Message);
         }
 
-        private static DynamicObject PushToPurchaseOrder(Action<BosHost.Host> change = null)
+        private static DynamicObject PushToPurchaseOrder(Action<BosHost.Host> change = null, IDictionary<string, string> moreMap = null)
         {
             var host = KitchenHost.New();
             KitchenHost.RunSql(host.Context, "pur_order_price.sql");
@@ -155,6 +155,7 @@ namespace CentralKitchen.Tests
                 { "FPOOrderFinance.IsIncludedTax", "FISINCLUDEDTAX" }, { "FPOOrderFinance.ExchangeRate", "FEXCHANGERATE" }, { "FPOOrderEntry.Seq", "FSEQ" },
                 { "FPOOrderEntry.MaterialId", "FMATERIALID" }, { "FPOOrderEntry.UnitId", "FUNITID" }, { "FPOOrderEntry.PriceUnitId", "FUNITID" }, { "FPOOrderEntry.Qty", "FESTIMATEQTY" },
             };
+            foreach (var more in moreMap ?? new Dictionary<string, string>()) map[more.Key] = more.Value;
             var result = host.Push("DE_CD_EstimateGoods", "PUR_PurchaseOrder", new[] { Asm + ".PurConvert, " + Asm }, new[] { new ListSelectedRow("2", null, 0, "DE_CD_EstimateGoods") }, map);
             return Assert.Single(result.TargetDataEntities).DataEntity;
         }
@@ -171,6 +172,23 @@ namespace CentralKitchen.Tests
             Assert.Equal(13m, Convert.ToDecimal(rows[0]["TaxAmount"]));
             Assert.Equal(226m, Convert.ToDecimal(finance["BillAllAmount"]));
             Assert.Equal(200m, Convert.ToDecimal(finance["BillAmount"]));
+        }
+
+        [Fact]
+        public void PurchaseOrderPushCountsTheUnpricedRowsAmountsAndStartsTheTaxTotalAfresh()
+        {
+            DynamicObject order = PushToPurchaseOrder(h =>
+            {
+                DBUtils.Execute(h.Context, "ALTER TABLE T_DE_EstimateGoods ADD FTAXTOTAL DECIMAL(23,10)");
+                DBUtils.Execute(h.Context, "UPDATE T_DE_EstimateGoods SET FTAXTOTAL = 5");
+                DBUtils.Execute(h.Context, "ALTER TABLE T_DE_EstimateGoodsEntry ADD FAMOUNT DECIMAL(23,10)");
+                DBUtils.Execute(h.Context, "UPDATE T_DE_EstimateGoodsEntry SET FAMOUNT = 8 WHERE FENTRYID = 23");
+            }, new Dictionary<string, string> { { "FPOOrderFinance.BillTaxAmount", "FTAXTOTAL" }, { "FPOOrderEntry.Amount", "FAMOUNT" }, { "FPOOrderEntry.AllAmount", "FAMOUNT" } });
+
+            var finance = ((DynamicObjectCollection)order["POOrderFinance"])[0];
+            Assert.Equal(208m, Convert.ToDecimal(finance["BillAmount"]));
+            Assert.Equal(234m, Convert.ToDecimal(finance["BillAllAmount"]));
+            Assert.Equal(26m, Convert.ToDecimal(finance["BillTaxAmount"]));
         }
 
         [Fact]
