@@ -103,6 +103,22 @@ namespace CentralKitchen.Tests
         }
 
         [Fact]
+        public void ProcessSequenceSaveChecksEveryBillOfTheBatch()
+        {
+            var host = KitchenHost.New();
+            DBUtils.Execute(host.Context, "CREATE TABLE IF NOT EXISTS T_ENG_BOMCHILD (FID BIGINT, FMATERIALID BIGINT, FENTRYID BIGINT, FUNITID BIGINT, "
+                + "FNUMERATOR DECIMAL(23,10), FDENOMINATOR DECIMAL(23,10), FSCRAPRATE DECIMAL(23,10), FFIXSCRAPQTY DECIMAL(23,10))");
+            DBUtils.Execute(host.Context, "DELETE FROM T_ENG_BOMCHILD WHERE FID = 9");
+            DBUtils.Execute(host.Context, "INSERT INTO T_ENG_BOMCHILD (FID, FMATERIALID) VALUES (9, 3001)");
+
+            IOperationResult result = host.RunOperation("JALMEREN_ProcessSequenceSet", "Save", new[] { Asm + ".ProcessSequenceSetSave, " + Asm },
+                new[] { ProcessSequence(2, 3001L), ProcessSequence(2, 3002L) });
+
+            Assert.False(result.IsSuccess);
+            Assert.Equal("1 物料明细中的【M3002】在父项物料【薯条】的物料清单中不存在，不允许保存！", Assert.Single(result.ValidationErrors.Select(e => e.DataEntityIndex + " " + e.Message)));
+        }
+
+        [Fact]
         public void MachiningPlanPushGivesTheOrderItsHighestBomItsCoProductAndTheCalendarsFinishDate()
         {
             var host = KitchenHost.New();
