@@ -118,6 +118,41 @@ namespace CentralKitchen.Tests
             Assert.Equal("1 物料明细中的【M3002】在父项物料【薯条】的物料清单中不存在，不允许保存！", Assert.Single(result.ValidationErrors.Select(e => e.DataEntityIndex + " " + e.Message)));
         }
 
+        private static DynamicObject OperationReport(params object[] entryDetailQty)
+        {
+            var rowType = new DynamicObjectType("OptRptEntry");
+            var head = new DynamicObject(new DynamicObjectType("SFC_OPTRPT"));
+            head.DynamicObjectType.RegisterCollectionProperty("OptRptEntry", rowType);
+            var rows = (DynamicObjectCollection)head["OptRptEntry"];
+            for (int i = 0; i < entryDetailQty.Length; i += 3)
+            {
+                var row = new DynamicObject(rowType);
+                row["ProceTaskInfoEntryID"] = entryDetailQty[i];
+                row["ProceTaskOpDetailID"] = entryDetailQty[i + 1];
+                row["FinishQty"] = entryDetailQty[i + 2];
+                rows.Add(row);
+            }
+            return head;
+        }
+
+        [Fact]
+        public void OperationReportAuditFinishesATaskThatTheBatchsReportsCompleteTogether()
+        {
+            var host = KitchenHost.New();
+            DBUtils.Execute(host.Context, "DROP TABLE IF EXISTS T_CK_PROCETASKINFO, T_CK_PROCETASKOUTPUT");
+            DBUtils.Execute(host.Context, "CREATE TABLE T_CK_PROCETASKINFO (FENTRYID BIGINT NOT NULL PRIMARY KEY, FTASKSTATUS CHAR(1))");
+            DBUtils.Execute(host.Context, "CREATE TABLE T_CK_PROCETASKOUTPUT (FDETAILID BIGINT NOT NULL PRIMARY KEY, FENTRYID BIGINT, FPLANQTY DECIMAL(23,10), FFINISHQTY DECIMAL(23,10))");
+            DBUtils.Execute(host.Context, "INSERT INTO T_CK_PROCETASKINFO VALUES (11, '1')");
+            DBUtils.Execute(host.Context, "INSERT INTO T_CK_PROCETASKOUTPUT VALUES (101, 11, 10, 0), (102, 11, 4, 0)");
+
+            // The first report gives 6 of output 101 and all of 102, the second the other 4 of 101 in two rows.
+            IOperationResult result = host.RunOperation("SFC_OPTRPT", "Audit", new[] { Asm + ".ProcWorkShop.ProceRptAuditCallBack, " + Asm },
+                new[] { OperationReport(11L, 101L, 6m, 11L, 102L, 4m), OperationReport(11L, 101L, 2m, 11L, 101L, 2m) });
+
+            Assert.True(result.IsSuccess);
+            Assert.Equal("2", DBUtils.ExecuteScalar<string>(host.Context, "SELECT FTASKSTATUS FROM T_CK_PROCETASKINFO WHERE FENTRYID = 11"));
+        }
+
         [Fact]
         public void MachiningPlanPushGivesTheOrderItsHighestBomItsCoProductAndTheCalendarsFinishDate()
         {
