@@ -93,8 +93,8 @@ namespace IxbeNo.DE.App.Core.CRM
                 {
                     g.Key.fid,
                     FIncludeFoodGroupId = string.Join(",", (from k in g select k["FIncludeFoodGroupId"].ToString())),
-                    FIncludeFoodGroupNo = string.Join(",", (from k in g select k["FIncludeFoodGroupNo"].ToString())),
-                    FIncludeFoodGroupName = string.Join(",", (from k in g select k["FIncludeFoodGroupName"].ToString())),
+                    FIncludeFoodGroupNo = string.Join(",", (from k in g select Convert.ToString(k["FIncludeFoodGroupNo"]))),
+                    FIncludeFoodGroupName = string.Join(",", (from k in g select Convert.ToString(k["FIncludeFoodGroupName"]))),
                 });
                 // Every row ends with filled include columns. Rules without include rows get empty
                 // strings, matching the '' defaults from the main query.
