@@ -167,7 +167,7 @@ left join (
                     {
                         g.Key.fid,
                         FIncludeFoodGroupId = string.Join(",", g.Select(k => k["FIncludeFoodGroupId"].ToString())),
-                        FIncludeFoodGroupNo = string.Join(",", g.Select(k => k["FIncludeFoodGroupNo"].ToString()))
+                        FIncludeFoodGroupNo = string.Join(",", g.Select(k => Convert.ToString(k["FIncludeFoodGroupNo"])))
                     });
                 //数据处理
                 for (int i = 0; i < dt.Rows.Count; i++)
@@ -349,7 +349,7 @@ left join (
                     {
                         g.Key.fid,
                         FIncludeFoodGroupId = string.Join(",", g.Select(k => k["FIncludeFoodGroupId"].ToString())),
-                        FIncludeFoodGroupNo = string.Join(",", g.Select(k => k["FIncludeFoodGroupNo"].ToString()))
+                        FIncludeFoodGroupNo = string.Join(",", g.Select(k => Convert.ToString(k["FIncludeFoodGroupNo"])))
                     });
                 //数据处理
                 for (int i = 0; i < dt.Rows.Count; i++)
