@@ -15,7 +15,7 @@ namespace ModuleServiceHelpers.Tests
 {
     /// <summary>
     /// 014's services through 108's helpers and 045's map, on tables made here (database
-    /// ixbeno_appcore_test): a material query, a stock query, 031's trial limit on opening a form and a workstation's registration.
+    /// ixbeno_appcore_test): a material query, a stock query, 031's trial limit on opening a form, a workstation's registration and the accounting organisation check.
     /// </summary>
     public class AppCoreTests
     {
@@ -84,6 +84,26 @@ namespace ModuleServiceHelpers.Tests
             var row = DBUtils.ExecuteDynamicObject(ctx, "SELECT * FROM POS_StationMacIP WHERE FID = " + added.ReturnValue).Single();
             Assert.Equal("1 M06 1 1 C A", string.Join(" ", new[] { "FUSEORGID", "FDEVICEID", "FAPPLICATIONTYPE", "FLICENSEGROUP", "FDOCUMENTSTATUS", "FFORBIDSTATUS" }.Select(c => row[c])));
             Assert.Equal("POS注册站点数已满,请在门店许可引入页面查看许可信息使用情况！", add("1").ReturnValue);
+        }
+
+        // Whether the current organisation is an accounting one is read and its connection given
+        // back: asking five times holds no more connections to the database than before.
+        [Fact]
+        public void AccountingOrganisationCheckGivesItsConnectionBack()
+        {
+            var ctx = Ctx();
+            ctx.CurrentOrganizationInfo.ID = 1;
+            DBUtils.Execute(ctx, @"DROP TABLE IF EXISTS T_ORG_ORGANIZATIONS;
+                CREATE TABLE T_ORG_ORGANIZATIONS (FORGID BIGINT NOT NULL PRIMARY KEY, FISACCOUNTORG VARCHAR(1));
+                INSERT INTO T_ORG_ORGANIZATIONS (FORGID, FISACCOUNTORG) VALUES (1, '1')");
+            const string connections = "SELECT COUNT(*) FROM information_schema.PROCESSLIST WHERE DB = 'ixbeno_appcore_test'";
+            long before = DBUtils.ExecuteScalar<long>(ctx, connections);
+
+            var service = IxbeNo.DE.Contracts.ServiceFactory.GetService<IxbeNo.DE.Contracts.IBalanceListService>(ctx);
+            for (int i = 0; i < 5; i++) Assert.True(service.CheckIsAcctOrg(ctx));
+            IxbeNo.DE.Contracts.ServiceFactory.CloseService(service);
+
+            Assert.True(DBUtils.ExecuteScalar<long>(ctx, connections) <= before + 1);
         }
 
         private static PreOpenFormEventArgs OpenArgs(Context ctx, out HostFormView parent)
