@@ -32,6 +32,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         private string tFilterOrderTable = string.Empty;
 
         private string tSummaryTable = string.Empty;
+        private string seqSql;
 
         List<SqlObject> lstSql2 = new List<SqlObject>();
         List<SqlObject> lstSql = new List<SqlObject>();
@@ -108,7 +109,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             }
 
 
-            KSQL_SEQ = String.Format(KSQL_SEQ, strSeq);
+            seqSql = string.Format(KSQL_SEQ, strSeq);
 
             if (custFilter["FOrgId"] == null || string.IsNullOrWhiteSpace(custFilter["FOrgId"].ToString()))
             {
@@ -319,11 +320,11 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             {
                 where.AppendLine(string.Format(" AND s.FNUMBER <= '{0}'", SqlText(((DynamicObject)fltr["FEndStationId"])["Number"].ToString())));
             }
-            if (fltr["FBeginDate"].ToString() != "0")
+            if (fltr["FBeginDate"] != null && fltr["FBeginDate"].ToString() != "0")
             {
                 where.AppendLine(string.Format(" AND b.SHOPDAY >= '{0}'", Convert.ToDateTime(GetDataByKey(fltr, "FBeginDate"))));
             }
-            if (fltr["FEndDate"].ToString() != "0")
+            if (fltr["FEndDate"] != null && fltr["FEndDate"].ToString() != "0")
             {
                 where.AppendLine(string.Format(" AND b.SHOPDAY <= '{0}'", Convert.ToDateTime(GetDataByKey(fltr, "FEndDate"))));
             }
@@ -400,7 +401,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sbSql.AppendLine(" SELECT ");
             sbSql.AppendLine(GetRptFieldSql());
 
-            sbSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", KSQL_SEQ, tableName, tmpRptTbl));
+            sbSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", seqSql, tableName, tmpRptTbl));
 
             DBUtils.Execute(Context, sbSql.ToString());
             sbSql.Clear();
