@@ -110,7 +110,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 strRecordSort = "  FSUMSORT,FCASHIERNUMBER,FBILLNUMBER,FFLOORNUMBER,FROOMNUMBER,FSTATIONNUMBER";
             }
             //设置order by排序优先级
-            this.KSQL_SEQ = string.Format(this.KSQL_SEQ, strRecordSort);
+            seqSql = string.Format(KSQL_SEQ, strRecordSort);
 
             if (custFilter["FOrgId"] == null || string.IsNullOrWhiteSpace(custFilter["FOrgId"].ToString()))
             {
@@ -293,11 +293,11 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             }
 
             //营业日期
-            if (dyObj["FBeginDate"].ToString() != "0")
+            if (dyObj["FBeginDate"] != null && dyObj["FBeginDate"].ToString() != "0")
             {
                 sbWhere.AppendLine(string.Format(" AND b.SHOPDAY >= '{0}'", Convert.ToDateTime(GetDataByKey(dyObj, "FBeginDate")))); //开始日期
             }
-            if (dyObj["FEndDate"].ToString() != "0")
+            if (dyObj["FEndDate"] != null && dyObj["FEndDate"].ToString() != "0")
             {
                 sbWhere.AppendLine(string.Format(" AND b.SHOPDAY <= '{0}'", Convert.ToDateTime(GetDataByKey(dyObj, "FEndDate"))));//结束日期
             }
@@ -376,7 +376,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 
             sbReport.AppendLine(" SELECT ");
             sbReport.AppendLine(GetRptFieldSql());
-            sbReport.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", this.KSQL_SEQ, tableName, this.tmpRptTbl)); //按字段排序
+            sbReport.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", seqSql, tableName, this.tmpRptTbl)); //按字段排序
             DBUtils.Execute(base.Context, sbReport.ToString());
 
             sbReport.Clear();
@@ -506,6 +506,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         private string tReturnTable = string.Empty;
         private string tFilterOrderTable = string.Empty;
         private string tSummaryTable = string.Empty;
+        private string seqSql;
         private List<SqlObject> lstSql2 = new List<SqlObject>();
         private List<SqlObject> lstSql = new List<SqlObject>();
         private StringBuilder tempSql = new StringBuilder();
