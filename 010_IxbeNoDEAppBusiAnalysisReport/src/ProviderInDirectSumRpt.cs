@@ -171,13 +171,13 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 whereSql.AppendLine(" AND 1<>1");
             }
 
-            if (customFilter["FBeginDate"].ToString() != "0")
+            if (customFilter["FBeginDate"] != null && customFilter["FBeginDate"].ToString() != "0")
             {
                 whereSql.AppendLine(string.Format(" AND ST.FDATE >= '{0}'",
                     Convert.ToDateTime(GetDataByKey(customFilter, "FBeginDate"))));
             }
 
-            if (customFilter["FEndDate"].ToString() != "0")
+            if (customFilter["FEndDate"] != null && customFilter["FEndDate"].ToString() != "0")
             {
                 whereSql.AppendLine(string.Format(" AND ST.FDATE <= '{0}'",
                      Convert.ToDateTime(GetDataByKey(customFilter, "FEndDate"))));
