@@ -519,11 +519,11 @@ namespace IxbeNo.DE.App.CRM.Report
             {
                 sb.AppendLine(string.Format(" AND FCreditOrgId IN ({0})", ToIdList(filterCustom["FCreditOrgId"].ToString())));
             }
-            if (filterCustom["FBeginDate"].ToString() != "0")
+            if (filterCustom["FBeginDate"] != null && filterCustom["FBeginDate"].ToString() != "0")
             {
                 sb.AppendLine(string.Format(" AND FDate >= '{0}' ", Convert.ToDateTime(GetDataByKey(filterCustom, "FBeginDate"))));
             }
-            if (filterCustom["FEndDate"].ToString() != "0")
+            if (filterCustom["FEndDate"] != null && filterCustom["FEndDate"].ToString() != "0")
             {
                 sb.AppendLine(string.Format(" AND FDate < '{0}' ", Convert.ToDateTime(GetDataByKey(filterCustom, "FEndDate")).AddDays(1)));
             }
