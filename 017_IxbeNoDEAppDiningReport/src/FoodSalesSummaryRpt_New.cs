@@ -272,12 +272,12 @@ namespace IxbeNo.DE.App.Dining.Report
             #region 营业日 非必录
             // "0" is the value taken to mean no date was chosen. Only the day is compared, and the
             // date is formatted with the server culture's default DateTime string.
-            if (dataFilter["FBeginDate"].ToString() != "0")
+            if (dataFilter["FBeginDate"] != null && dataFilter["FBeginDate"].ToString() != "0")
             {
                 where.Append(string.Format(" AND a.FSHOPDAY >= '{0}'", Convert.ToDateTime(GetDataByKey(dataFilter, "FBeginDate"))));
             }
 
-            if (dataFilter["FEndDate"].ToString() != "0")
+            if (dataFilter["FEndDate"] != null && dataFilter["FEndDate"].ToString() != "0")
             {
                 where.Append(string.Format(" AND a.FSHOPDAY <= '{0}'", Convert.ToDateTime(GetDataByKey(dataFilter, "FEndDate"))));
             }
