@@ -1060,11 +1060,11 @@ namespace IxbeNo.DE.App.Core
             {
                 sbWhere.AppendLine(" AND 1<>1");
             }
-            if (dyFilter["FBeginDate"].ToString() != "0")
+            if (dyFilter["FBeginDate"] != null && dyFilter["FBeginDate"].ToString() != "0")
             {
                 sbWhere.AppendLine($" AND b.SHOPDAY >= '{Convert.ToDateTime(GetDataByKey(dyFilter, "FBeginDate"))}'");
             }
-            if (dyFilter["FEndDate"].ToString() != "0")
+            if (dyFilter["FEndDate"] != null && dyFilter["FEndDate"].ToString() != "0")
             {
                 sbWhere.AppendLine($" AND b.SHOPDAY <= '{Convert.ToDateTime(GetDataByKey(dyFilter, "FEndDate"))}'");
             }
@@ -1116,11 +1116,11 @@ namespace IxbeNo.DE.App.Core
             {
                 sbWhere.AppendLine(" AND 1<>1");
             }
-            if (dyFilter["FBeginDate"].ToString() != "0")
+            if (dyFilter["FBeginDate"] != null && dyFilter["FBeginDate"].ToString() != "0")
             {
                 sbWhere.AppendLine($" AND C.FSHOPDAY >= '{Convert.ToDateTime(GetDataByKey(dyFilter, "FBeginDate"))}'");
             }
-            if (dyFilter["FEndDate"].ToString() != "0")
+            if (dyFilter["FEndDate"] != null && dyFilter["FEndDate"].ToString() != "0")
             {
                 sbWhere.AppendLine($" AND C.FSHOPDAY <= '{Convert.ToDateTime(GetDataByKey(dyFilter, "FEndDate"))}'");
             }
@@ -1160,11 +1160,11 @@ namespace IxbeNo.DE.App.Core
             {
                 sbWhere.AppendLine(" AND 1<>1");
             }
-            if (dyFilter["FBeginDate"].ToString() != "0")
+            if (dyFilter["FBeginDate"] != null && dyFilter["FBeginDate"].ToString() != "0")
             {
                 sbWhere.AppendLine($" AND C.FSHOPDAY >= '{Convert.ToDateTime(GetDataByKey(dyFilter, "FBeginDate"))}'");
             }
-            if (dyFilter["FEndDate"].ToString() != "0")
+            if (dyFilter["FEndDate"] != null && dyFilter["FEndDate"].ToString() != "0")
             {
                 sbWhere.AppendLine($" AND C.FSHOPDAY <= '{Convert.ToDateTime(GetDataByKey(dyFilter, "FEndDate"))}'");
             }
@@ -1208,11 +1208,11 @@ namespace IxbeNo.DE.App.Core
             {
                 sbWhere.AppendLine(" AND 1<>1");
             }
-            if (dyFilter["FBeginDate"].ToString() != "0")
+            if (dyFilter["FBeginDate"] != null && dyFilter["FBeginDate"].ToString() != "0")
             {
                 sbWhere.AppendLine($" AND C.FSHOPDAY >= '{Convert.ToDateTime(GetDataByKey(dyFilter, "FBeginDate"))}'");
             }
-            if (dyFilter["FEndDate"].ToString() != "0")
+            if (dyFilter["FEndDate"] != null && dyFilter["FEndDate"].ToString() != "0")
             {
                 sbWhere.AppendLine($" AND C.FSHOPDAY <= '{Convert.ToDateTime(GetDataByKey(dyFilter, "FEndDate"))}'");
             }
@@ -1252,11 +1252,11 @@ namespace IxbeNo.DE.App.Core
             {
                 sbWhere.AppendLine(" AND 1<>1");
             }
-            if (dyFilter["FBeginDate"].ToString() != "0")
+            if (dyFilter["FBeginDate"] != null && dyFilter["FBeginDate"].ToString() != "0")
             {
                 sbWhere.AppendLine($" AND b.SHOPDAY >= '{Convert.ToDateTime(GetDataByKey(dyFilter, "FBeginDate"))}'");
             }
-            if (dyFilter["FEndDate"].ToString() != "0")
+            if (dyFilter["FEndDate"] != null && dyFilter["FEndDate"].ToString() != "0")
             {
                 sbWhere.AppendLine($" AND b.SHOPDAY <= '{Convert.ToDateTime(GetDataByKey(dyFilter, "FEndDate"))}'");
             }
