@@ -874,13 +874,13 @@ namespace IxbeNo.DE.App.Core
                 sbWhere.AppendLine(@" AND 1<>1");//未选择门店，则查不出数据
             }
 
-            if (dyFilter["FBeginDate"].ToString() != "0")
+            if (dyFilter["FBeginDate"] != null && dyFilter["FBeginDate"].ToString() != "0")
             {
                 sbWhere.AppendLine(string.Format(@" AND b.SHOPDAY >= '{0}'",
                   Convert.ToDateTime(GetDataByKey(dyFilter, "FBeginDate"))));
             }
 
-            if (dyFilter["FEndDate"].ToString() != "0")
+            if (dyFilter["FEndDate"] != null && dyFilter["FEndDate"].ToString() != "0")
             {
                 sbWhere.AppendLine(string.Format(@" AND b.SHOPDAY <= '{0}'",
                   Convert.ToDateTime(GetDataByKey(dyFilter, "FEndDate"))));
@@ -932,13 +932,13 @@ namespace IxbeNo.DE.App.Core
                 sbWhere.AppendLine(@" AND 1<>1");//未选择门店，则查不出数据
             }
 
-            if (dyFilter["FBeginDate"].ToString() != "0")
+            if (dyFilter["FBeginDate"] != null && dyFilter["FBeginDate"].ToString() != "0")
             {
                 sbWhere.AppendLine(string.Format(@" AND C.FSHOPDAY >= '{0}'",
                   Convert.ToDateTime(GetDataByKey(dyFilter, "FBeginDate"))));
             }
 
-            if (dyFilter["FEndDate"].ToString() != "0")
+            if (dyFilter["FEndDate"] != null && dyFilter["FEndDate"].ToString() != "0")
             {
                 sbWhere.AppendLine(string.Format(@" AND C.FSHOPDAY <= '{0}'",
                   Convert.ToDateTime(GetDataByKey(dyFilter, "FEndDate"))));
@@ -977,13 +977,13 @@ namespace IxbeNo.DE.App.Core
                 sbWhere.AppendLine(@" AND 1<>1");//未选择门店，则查不出数据
             }
 
-            if (dyFilter["FBeginDate"].ToString() != "0")
+            if (dyFilter["FBeginDate"] != null && dyFilter["FBeginDate"].ToString() != "0")
             {
                 sbWhere.AppendLine(string.Format(@" AND C.FSHOPDAY >= '{0}'",
                   Convert.ToDateTime(GetDataByKey(dyFilter, "FBeginDate"))));
             }
 
-            if (dyFilter["FEndDate"].ToString() != "0")
+            if (dyFilter["FEndDate"] != null && dyFilter["FEndDate"].ToString() != "0")
             {
                 sbWhere.AppendLine(string.Format(@" AND C.FSHOPDAY <= '{0}'",
                   Convert.ToDateTime(GetDataByKey(dyFilter, "FEndDate"))));
@@ -1023,13 +1023,13 @@ namespace IxbeNo.DE.App.Core
                 sbWhere.AppendLine(@" AND 1<>1");//未选择门店，则查不出数据
             }
 
-            if (dyFilter["FBeginDate"].ToString() != "0")
+            if (dyFilter["FBeginDate"] != null && dyFilter["FBeginDate"].ToString() != "0")
             {
                 sbWhere.AppendLine(string.Format(@" AND C.FSHOPDAY >= '{0}'",
                   Convert.ToDateTime(GetDataByKey(dyFilter, "FBeginDate"))));
             }
 
-            if (dyFilter["FEndDate"].ToString() != "0")
+            if (dyFilter["FEndDate"] != null && dyFilter["FEndDate"].ToString() != "0")
             {
                 sbWhere.AppendLine(string.Format(@" AND C.FSHOPDAY <= '{0}'",
                   Convert.ToDateTime(GetDataByKey(dyFilter, "FEndDate"))));
@@ -1068,13 +1068,13 @@ namespace IxbeNo.DE.App.Core
                 sbWhere.AppendLine(@" AND 1<>1");//未选择门店，则查不出数据
             }
 
-            if (dyFilter["FBeginDate"].ToString() != "0")
+            if (dyFilter["FBeginDate"] != null && dyFilter["FBeginDate"].ToString() != "0")
             {
                 sbWhere.AppendLine(string.Format(@" AND b.SHOPDAY >= '{0}'",
                   Convert.ToDateTime(GetDataByKey(dyFilter, "FBeginDate"))));
             }
 
-            if (dyFilter["FEndDate"].ToString() != "0")
+            if (dyFilter["FEndDate"] != null && dyFilter["FEndDate"].ToString() != "0")
             {
                 sbWhere.AppendLine(string.Format(@" AND b.SHOPDAY <= '{0}'",
                   Convert.ToDateTime(GetDataByKey(dyFilter, "FEndDate"))));
