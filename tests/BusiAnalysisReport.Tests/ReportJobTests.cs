@@ -175,5 +175,23 @@ namespace BusiAnalysisReport.Tests
                 Assert.IsNotType<KDExceptionValidate>(e);
             }
         }
+
+        [Fact]
+        public void SaleOutReturnConvertsAStockUnitThatIsTheBaseUnitOneToOne()
+        {
+            var host = NewHost();
+            foreach (string sql in new[] {
+                "DROP TABLE IF EXISTS T_BD_MATERIAL", "CREATE TABLE T_BD_MATERIAL (FMATERIALID BIGINT PRIMARY KEY, FMASTERID BIGINT)",
+                "DROP TABLE IF EXISTS T_BD_UNIT", "CREATE TABLE T_BD_UNIT (FUNITID BIGINT PRIMARY KEY, FUNITGROUPID BIGINT, FISBASEUNIT INT)",
+                "DROP TABLE IF EXISTS T_BD_UNITCONVERTRATE", "CREATE TABLE T_BD_UNITCONVERTRATE (FID BIGINT PRIMARY KEY, FMATERIALID BIGINT,"
+                    + " FCURRENTUNITID BIGINT, FDESTUNITID BIGINT, FCONVERTNUMERATOR DECIMAL(23,10), FCONVERTDENOMINATOR DECIMAL(23,10))",
+                "INSERT INTO T_BD_MATERIAL VALUES (5001, 5001)", "INSERT INTO T_BD_UNIT VALUES (10, 1, 1)" })
+            {
+                DBUtils.Execute(host.Context, sql);
+            }
+            var rpt = (IxbeNo.DE.App.BusiAnalysis.Report.TALNOVEL_BA_SaleOutReturnRpt)BosHost.Host.Create("IxbeNo.DE.App.BusiAnalysis.Report.TALNOVEL_BA_SaleOutReturnRpt" + Asm);
+
+            Assert.Equal(1m, rpt.GetConvertTimes(host.Context, 10, 10, 5001));
+        }
     }
 }
