@@ -101,6 +101,18 @@ namespace BusiAnalysisReport.Tests
         }
 
         [Fact]
+        public void SetMealSummaryWithoutABeginDateStopsAtItsDataStatement()
+        {
+            var host = NewHost("pos.sql");
+            RptParams filter = host.ReportFilter("DE_BA_DiningRptFilter", new Dictionary<string, string>
+                { { "FOrgId", "100001" }, { "FEndDate", "2024-03-31" } });
+
+            var e = Assert.Throws<MySqlException>(() => host.BuildReport("IxbeNo.DE.App.BusiAnalysis.Report.DE_TALNOVEL_SetMealSaleSummary" + Asm, filter));
+
+            Assert.Contains("isnull", e.Message);
+        }
+
+        [Fact]
         public void HsBillReportExclusionStopsAtItsSqlServerDelete()
         {
             var host = NewHost("hs.sql");
