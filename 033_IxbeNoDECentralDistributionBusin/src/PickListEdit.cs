@@ -911,8 +911,8 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             strSql.AppendLine(" LEFT JOIN t_BD_Unit TU ON TU.FUNITID=TMS.FSTOREUNITID ");
             strSql.AppendLine(string.Format(" LEFT JOIN t_BD_Unit_L T27 ON TMS.FSTOREUNITID=T27.FUNITID AND T27.FLOCALEID = {0} ", LCID));
             strSql.AppendLine(" INNER JOIN T_BD_UNIT e ON e.FUNITGROUPID IN (SELECT FUNITGROUPID FROM T_BD_UNIT WHERE FUNITID = TMS.FSTOREUNITID) AND e.FISBASEUNIT = 1 ");
-            strSql.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU ON e.FUNITID = TBU.FDestUnitId AND sst.FBASEUNITID = TBU.FCurrentUnitid AND (TBU.FMATERIALID = 0 OR TBU.FMATERIALID = sst.FMASTERID) ");
-            strSql.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU2 ON e.FUNITID  = TBU2.FDestUnitId AND TMS.FSTOREUNITID = TBU2.FCurrentUnitid AND (TBU2.FMATERIALID = 0 OR TBU2.FMATERIALID = sst.FMASTERID) ");
+            strSql.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU ON e.FUNITID = TBU.FDestUnitId AND sst.FBASEUNITID = TBU.FCurrentUnitid AND (TBU.FMATERIALID = sst.FMASTERID OR (TBU.FMATERIALID = 0 AND NOT EXISTS (SELECT 1 FROM T_BD_UNITCONVERTRATE R1 WHERE R1.FDestUnitId = TBU.FDestUnitId AND R1.FCurrentUnitid = TBU.FCurrentUnitid AND R1.FMATERIALID = sst.FMASTERID))) ");
+            strSql.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU2 ON e.FUNITID  = TBU2.FDestUnitId AND TMS.FSTOREUNITID = TBU2.FCurrentUnitid AND (TBU2.FMATERIALID = sst.FMASTERID OR (TBU2.FMATERIALID = 0 AND NOT EXISTS (SELECT 1 FROM T_BD_UNITCONVERTRATE R2 WHERE R2.FDestUnitId = TBU2.FDestUnitId AND R2.FCurrentUnitid = TBU2.FCurrentUnitid AND R2.FMATERIALID = sst.FMASTERID))) ");
             strSql.AppendLine(" UNION SELECT sst.FStockId,sst.FstockNo,sst.FstockName,sst.FMaterialId,sst.FMASTERID,FMATERIALNO,FMATERIALNAME,FMATERIALMODEL, ");
             strSql.AppendLine(" FMATERIALGROUPID,FMATERIALGROUPNAME, TMS.FSTOREUNITID,T27.FNAME FSTOREUNITNAME,FInStockBaseQty, ");
             strSql.AppendLine(" cast(TBU.FConvertDenominator * TBU2.FConvertDenominator as float) / (TBU.FConvertNumerator * TBU2.FConvertNumerator) times, TU.FPRECISION ");
@@ -922,8 +922,8 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             strSql.AppendLine(" LEFT JOIN t_BD_Unit TU ON TU.FUNITID=TMS.FSTOREUNITID ");
             strSql.AppendLine(string.Format(" LEFT JOIN t_BD_Unit_L T27 ON TMS.FSTOREUNITID=T27.FUNITID AND T27.FLOCALEID = {0} ", LCID));
             strSql.AppendLine(" INNER JOIN T_BD_UNIT e ON e.FUNITGROUPID IN (SELECT FUNITGROUPID FROM T_BD_UNIT WHERE FUNITID = TMS.FSTOREUNITID) AND e.FISBASEUNIT = 1 ");
-            strSql.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU ON sst.FBASEUNITID = TBU.FDestUnitId AND e.FUNITID = TBU.FCurrentUnitid AND (TBU.FMATERIALID = 0 OR TBU.FMATERIALID = sst.FMASTERID) ");
-            strSql.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU2 ON e.FUNITID  = TBU2.FDestUnitId AND TMS.FSTOREUNITID = TBU2.FCurrentUnitid AND (TBU2.FMATERIALID = 0 OR TBU2.FMATERIALID = sst.FMASTERID) ) mt;");
+            strSql.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU ON sst.FBASEUNITID = TBU.FDestUnitId AND e.FUNITID = TBU.FCurrentUnitid AND (TBU.FMATERIALID = sst.FMASTERID OR (TBU.FMATERIALID = 0 AND NOT EXISTS (SELECT 1 FROM T_BD_UNITCONVERTRATE R1 WHERE R1.FDestUnitId = TBU.FDestUnitId AND R1.FCurrentUnitid = TBU.FCurrentUnitid AND R1.FMATERIALID = sst.FMASTERID))) ");
+            strSql.AppendLine(" INNER JOIN T_BD_UNITCONVERTRATE TBU2 ON e.FUNITID  = TBU2.FDestUnitId AND TMS.FSTOREUNITID = TBU2.FCurrentUnitid AND (TBU2.FMATERIALID = sst.FMASTERID OR (TBU2.FMATERIALID = 0 AND NOT EXISTS (SELECT 1 FROM T_BD_UNITCONVERTRATE R2 WHERE R2.FDestUnitId = TBU2.FDestUnitId AND R2.FCurrentUnitid = TBU2.FCurrentUnitid AND R2.FMATERIALID = sst.FMASTERID))) ) mt;");
             strSql.AppendLine(string.Format(" update {0} SET FSUMQTY = {1} ;",tmpShowTbl,sbSumQty.ToString().TrimEnd('+')));
             strSql.AppendLine($" TRUNCATE TABLE {tmpFullRptTbl} ;");
             SQLList.Add(new SqlObject(strSql.ToString(), new List<SqlParam>()));
