@@ -20,6 +20,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
     public class SupplySummaryRpt : DiningRptCommon
     {
         private DynamicObject custFilter;
+        private string seqSql;
 
         string tInStockTable = string.Empty;
         string tSumTable = string.Empty;
@@ -129,7 +130,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                     sColSql = "  FISSUM,FPURCHASEORGNAME,FSUPPLIERNAME,FSTOCKNAME";
                     break;
             }
-            KSQL_SEQ = string.Format(KSQL_SEQ, sColSql);
+            seqSql = string.Format(KSQL_SEQ, sColSql);
 
 
             #region [过滤]
@@ -588,7 +589,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             StringBuilder OrgIdRdSb = new StringBuilder();
             OrgIdRdSb.AppendLine(" SELECT ");
             OrgIdRdSb.AppendLine(GetRptFieldSql());
-            OrgIdRdSb.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", KSQL_SEQ, tableName, tmpRptTbl));
+            OrgIdRdSb.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", seqSql, tableName, tmpRptTbl));
             DBUtils.Execute(Context, OrgIdRdSb.ToString());
 
             OrgIdRdSb.Clear();
