@@ -1244,7 +1244,7 @@ T1.FMTONO, TB.FID AS FBOMID, T1.FPROJECTNO,");
 
             // KSQL_SEQ is used as a format string and receives the final ordering here. The
             // numbering it produces follows the same order as the ORDER BY below.
-            KSQL_SEQ = string.Format(KSQL_SEQ, strOrderBy);
+            string seqSql = string.Format(KSQL_SEQ, strOrderBy);
 
             string cond = "";
             //1、无发生额不显示
@@ -1284,7 +1284,7 @@ T1.FMTONO, TB.FID AS FBOMID, T1.FPROJECTNO,");
                 cond = " (FBASEINQTY <> 0 OR FBASEOUTQTY <> 0 OR FORDERBY NOT IN (-200,0)) AND ";
             }
 
-            sb.AppendFormat("SELECT {0}.*,{1} INTO {2}  ", tmpRptTbl, KSQL_SEQ, string.IsNullOrWhiteSpace(tsource) ? tableName : tsource);
+            sb.AppendFormat("SELECT {0}.*,{1} INTO {2}  ", tmpRptTbl, seqSql, string.IsNullOrWhiteSpace(tsource) ? tableName : tsource);
             sb.AppendFormat(" FROM (SELECT FGUID,{0},", base.GetListPageFieldSql());
             sb.AppendLine(GetRptFieldSql(true));
             sb.AppendLine(sbSel.ToString());
