@@ -280,6 +280,7 @@ namespace IxbeNo.DE.App.CRM.Report.CardJournal
                 // use, so no single guest is matched rather than all guests.
                 paramList.Add(new SqlParam("@GuestNo", KDDbType.String, FNUMBER));
                 StringBuilder sb = new StringBuilder();
+                string seqSql = KSQL_SEQ;
                 switch (this.summaryType)
                 {
                     case SummaryType.SUAMMAYBYBILLLIST://按账单列表显示
@@ -331,7 +332,7 @@ namespace IxbeNo.DE.App.CRM.Report.CardJournal
                         // journal rows.
                         sb.AppendLine(string.Format(sb1, reOrgId));
                         //格式化排序依据
-                        this.KSQL_SEQ = string.Format(this.KSQL_SEQ, " cj.FSHOPDAY asc");
+                        seqSql = string.Format(KSQL_SEQ, " cj.FSHOPDAY asc");
                         break;
                     case SummaryType.SUAMMAYBYFOODLIST://按食品列表显示
                         sb.AppendLine(@"select  f.FOODNAME, SUM(f.qty) as FSUMQTY,f.FOODID
@@ -367,7 +368,7 @@ namespace IxbeNo.DE.App.CRM.Report.CardJournal
                         sb.AppendLine(@"group by foodname, f.FOODID, FOODNO, d.FFOODGROUP, KL.FNAME, fgl.FNAME, d.FPRICE , DL.FNAME ,org.FNAME");
                         sb.AppendLine("order by  FKINDDEPTNAME,FOODTYPENAME, FOODNAME");
                         //格式化排序依据
-                        this.KSQL_SEQ = string.Format(this.KSQL_SEQ, "DL.FNAME asc");
+                        seqSql = string.Format(KSQL_SEQ, "DL.FNAME asc");
                         break;
                 }
 
@@ -376,7 +377,7 @@ namespace IxbeNo.DE.App.CRM.Report.CardJournal
                 // The built SQL still holds {0} for the sort/row-number expression and {1} for the
                 // temp table name. The bill query's inner IN ({0}) was already filled with org
                 // ids, so only the outer placeholders remain here.
-                sql = string.Format(sql, KSQL_SEQ, tableName);
+                sql = string.Format(sql, seqSql, tableName);
                 DBUtils.Execute(Context, sql, paramList);
 
             }
