@@ -129,7 +129,7 @@ namespace IxbeNo.DE.App.CRM.Report
             var rptType = GetDataByKey(customParameters, "FRGCOUNT");               //Card=按会员卡统计，Guest=按会员统计
             
             //拼接排名的相关SQL
-            KSQL_SEQ = string.Format(KSQL_SEQ, string.IsNullOrEmpty(rankType) ? "FPosBillAmt DESC" : rankType + " DESC ");
+            string seqSql = string.Format(KSQL_SEQ, string.IsNullOrEmpty(rankType) ? "FPosBillAmt DESC" : rankType + " DESC ");
 
 
             var strSql = new StringBuilder();
@@ -157,7 +157,7 @@ namespace IxbeNo.DE.App.CRM.Report
             // created, so both parts must go in the same batch and in this order; if the type is
             // neither "Guest" nor "Card", no temporary table is built and this statement refers to
             // an empty table name.
-            strSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", KSQL_SEQ, tableName, tmpRptTbl));
+            strSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", seqSql, tableName, tmpRptTbl));
             DBUtils.Execute(this.Context, strSql.ToString());
 
             strSql.Clear();
