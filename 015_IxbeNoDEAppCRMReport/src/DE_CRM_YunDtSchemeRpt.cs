@@ -146,18 +146,19 @@ namespace IxbeNo.DE.App.CRM.Report
         {
             StringBuilder strSql = new StringBuilder();
 
+            string seqSql;
             if (!ObjectUtils.IsNullOrEmptyOrWhiteSpace(filter.FilterParameter.SortString))
             {
-                KSQL_SEQ = string.Format(KSQL_SEQ, filter.FilterParameter.SortString);
+                seqSql = string.Format(KSQL_SEQ, filter.FilterParameter.SortString);
             }
             else
             {
-                KSQL_SEQ = string.Format(KSQL_SEQ, "FApplyOrgId ");
+                seqSql = string.Format(KSQL_SEQ, "FApplyOrgId ");
             }
 
             strSql.AppendLine(" SELECT ");
             strSql.AppendLine(this.GetRptFieldSql());
-            strSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", KSQL_SEQ, tableName, tmpRptTbl));
+            strSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", seqSql, tableName, tmpRptTbl));
 
             if (!ObjectUtils.IsNullOrEmptyOrWhiteSpace(filter.FilterParameter.FilterString))
             {
