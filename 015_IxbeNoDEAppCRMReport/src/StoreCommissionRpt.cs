@@ -549,19 +549,20 @@ where t.FOPTYPE='A' and t.FISCANCELED=0 and b.FLOCALEID='2052' and t.FWaiter!=0 
             StringBuilder strSql = new StringBuilder();
         
 
+            string seqSql;
             if (!ObjectUtils.IsNullOrEmptyOrWhiteSpace(filter.FilterParameter.SortString))
             {
                 // KSQL_SEQ is a format template from the base class. It is given the user's sort,
                 // or FOrgId by default, to number rows in the result table.
-                KSQL_SEQ = string.Format(KSQL_SEQ, filter.FilterParameter.SortString);
+                seqSql = string.Format(KSQL_SEQ, filter.FilterParameter.SortString);
             }
             else
             {
-                KSQL_SEQ = string.Format(KSQL_SEQ, "FOrgId ");
+                seqSql = string.Format(KSQL_SEQ, "FOrgId ");
             }
             strSql.AppendLine(" SELECT ");
             strSql.AppendLine(GetRptFieldSql());
-            strSql.AppendLine($@" , {KSQL_SEQ} INTO {tableName} FROM {tmpRptTbl} ");
+            strSql.AppendLine($@" , {seqSql} INTO {tableName} FROM {tmpRptTbl} ");
             if (!ObjectUtils.IsNullOrEmptyOrWhiteSpace(filter.FilterParameter.FilterString))
             {
                 // The framework filter string goes in as is, with empty literals turned into a
