@@ -512,20 +512,21 @@ namespace IxbeNo.DE.App.Dining.Report
             StringBuilder strSqlCreatTable = new StringBuilder();
             // 处理列表中的自定义排序字段 排序字段变更时 以这个字段排序
             string sortString = ObjectUtils.IsNullOrEmptyOrWhiteSpace(filter.FilterParameter.SortString) ? null : this.GetSortString(filter.FilterParameter.SortString);
+            string seqSql;
             if (!string.IsNullOrEmpty(sortString))
             {
-                // KSQL_SEQ holds a "{0}" placeholder for the ORDER BY list; formatting overwrites
-                // it, so it is filled in once per build.
-                KSQL_SEQ = string.Format(KSQL_SEQ, sortString);
+                // KSQL_SEQ holds a "{0}" placeholder for the ORDER BY list; it is formatted into a
+                // local copy, so the placeholder stays for the next build.
+                seqSql = string.Format(KSQL_SEQ, sortString);
             }
             else
             {
-                KSQL_SEQ = string.Format(KSQL_SEQ, " FORGID,FSHOPDAY,FISENDDAY,FMORECONT,FCASHSTATION ");
+                seqSql = string.Format(KSQL_SEQ, " FORGID,FSHOPDAY,FISENDDAY,FMORECONT,FCASHSTATION ");
             }
             strSqlCreatTable.AppendLine(" SELECT ");
             // SELECT INTO creates the report's target table from the temp table, adding the
             // sequence column from KSQL_SEQ; the temp table is dropped right after.
-            strSqlCreatTable.AppendLine(string.Format(" *,{0}  INTO {1} FROM {2}  ", KSQL_SEQ, tableName, tmpRptTbl));
+            strSqlCreatTable.AppendLine(string.Format(" *,{0}  INTO {1} FROM {2}  ", seqSql, tableName, tmpRptTbl));
             AppServiceContext.DBService.Execute(this.Context, strSqlCreatTable.ToString());
         }
 
