@@ -569,17 +569,18 @@ namespace IxbeNo.DE.App.Dining.Report
         private void SendDataToSysTbl(IRptParams filter, string tableName)
         {
             StringBuilder inSertSql = new StringBuilder();
+            string seqSql;
             if (!ObjectUtils.IsNullOrEmptyOrWhiteSpace(filter.FilterParameter.SortString))
             {
-                KSQL_SEQ = string.Format(KSQL_SEQ, filter.FilterParameter.SortString);
+                seqSql = string.Format(KSQL_SEQ, filter.FilterParameter.SortString);
             }
             else
             {
-                KSQL_SEQ = string.Format(KSQL_SEQ, "F_BHR_ORGNO,F_BHR_Time ");
+                seqSql = string.Format(KSQL_SEQ, "F_BHR_ORGNO,F_BHR_Time ");
             }
             inSertSql.AppendLine(" SELECT ");
             inSertSql.AppendLine(this.GetRptFieldSql());
-            inSertSql.AppendLine($@" , {KSQL_SEQ} INTO {tableName} FROM {this.tmpRptTbl} ");
+            inSertSql.AppendLine($@" , {seqSql} INTO {tableName} FROM {this.tmpRptTbl} ");
             if (!ObjectUtils.IsNullOrEmptyOrWhiteSpace(filter.FilterParameter.FilterString))
             {
                 inSertSql.AppendLine($" WHERE {filter.FilterParameter.FilterString.Replace("''", "' '")} ");
