@@ -565,19 +565,20 @@ namespace IxbeNo.DE.App.Dining.Report
         private void SendDataToSysTbl(IRptParams filter, string tableName)
         {
             StringBuilder strSql = new StringBuilder();
+            string seqSql;
             if (!string.IsNullOrWhiteSpace(filter.FilterParameter.SortString))
             {
-                KSQL_SEQ = string.Format(KSQL_SEQ, filter.FilterParameter.SortString);
+                seqSql = string.Format(KSQL_SEQ, filter.FilterParameter.SortString);
             }
             else
             {
-                KSQL_SEQ = string.Format(KSQL_SEQ, "F_BHR_ORGNO,F_BHR_Time ");
+                seqSql = string.Format(KSQL_SEQ, "F_BHR_ORGNO,F_BHR_Time ");
             }
 
             //begin创建临时表           
             strSql.AppendLine(" SELECT ");
             strSql.AppendLine(GetRptFieldSql());
-            strSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", KSQL_SEQ, tableName, tmpRptTbl));
+            strSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", seqSql, tableName, tmpRptTbl));
 
             if (!String.IsNullOrWhiteSpace(filter.FilterParameter.FilterString))
             {
