@@ -319,18 +319,19 @@ namespace IxbeNo.DE.App.Dining.Report
         {
             StringBuilder strSql = new StringBuilder();
 
+            string seqSql;
             if (!filter.FilterParameter.SortString.IsNullOrEmptyOrWhiteSpace())
             {
-                KSQL_SEQ = string.Format(KSQL_SEQ, filter.FilterParameter.SortString);
+                seqSql = string.Format(KSQL_SEQ, filter.FilterParameter.SortString);
             }
             else
             {
-                KSQL_SEQ = string.Format(KSQL_SEQ, "F_BHR_ORGNO,F_BHR_Time ");
+                seqSql = string.Format(KSQL_SEQ, "F_BHR_ORGNO,F_BHR_Time ");
             }
 
             strSql.AppendLine(" SELECT ");
             strSql.AppendLine(this.GetRptFieldSql());
-            strSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", KSQL_SEQ, tableName, this.tmpRptTbl));
+            strSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", seqSql, tableName, this.tmpRptTbl));
             //针对过滤条件做单独处理
             if (!filter.FilterParameter.FilterString.IsNullOrEmptyOrWhiteSpace())
             {
