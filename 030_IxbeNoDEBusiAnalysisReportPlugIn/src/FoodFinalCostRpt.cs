@@ -173,7 +173,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         {
             #region 部分参数赋值
             //多族谱的排序列调整
-            KSQL_SEQ = string.Format(KSQL_SEQ, string.IsNullOrEmpty(filter.FilterParameter.SortString) ? "FFoodId" : filter.FilterParameter.SortString);
+            string seqSql = string.Format(KSQL_SEQ, string.IsNullOrEmpty(filter.FilterParameter.SortString) ? "FFoodId" : filter.FilterParameter.SortString);
 
             #endregion
 
@@ -182,7 +182,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             sb.AppendLine(getRptData(filter));//原数据准备阶段
             sb.AppendLine(" SELECT ");
             sb.AppendLine(GetRptFieldSql());
-            sb.AppendLine(string.Format(" , {0} INTO {1} FROM {2};  ", this.KSQL_SEQ, tableName, this.tmpRptTbl));
+            sb.AppendLine(string.Format(" , {0} INTO {1} FROM {2};  ", seqSql, tableName, this.tmpRptTbl));
 
 
             int FPriceSource = Convert.ToInt32(filter.FilterParameter.CustomFilter["FPriceSource"]);
@@ -335,7 +335,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             /*****************/
             if (!string.IsNullOrEmpty(filter.FilterParameter.FilterString))
             {
-                sb.AppendLine(string.Format(" WHERE {0} {1}", filter.FilterParameter.FilterString, this.GetWhere(filter)));
+                sb.AppendLine(string.Format(" WHERE ({0}) {1}", filter.FilterParameter.FilterString, this.GetWhere(filter)));
             }
             else
             {
