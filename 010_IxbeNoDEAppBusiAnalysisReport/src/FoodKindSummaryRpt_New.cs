@@ -179,7 +179,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             return sqlArray;
         }
 
-        static string lastOrgFilterString = string.Empty;
+        string lastOrgFilterString = string.Empty;
 
         /// <summary>
         /// 交叉菜类型字段
