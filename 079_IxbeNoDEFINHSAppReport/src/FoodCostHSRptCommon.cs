@@ -101,8 +101,8 @@ namespace IxbeNo.DE.FIN.HS.App.Report
                 if (openParameter != null && openParameter.Any(o => o.Key.Equals("ACCTGORGID")))
                 {
                     // These defaults are overwritten by TryGetValue, which sets a missing key to
-                    // null, so ToString below throws when any of the title keys is absent even
-                    // though "ACCTGORGID" exists.
+                    // null, so ToString below throws when a year or period key is absent even
+                    // though "ACCTGORGID" exists; a missing org name or number gives an empty text.
                     object ACCTGSYSTEMID = "0", ACCTGORGID = "0", ACCTPOLICYID = "0", BeginYear = "0", EndYear = "0",
                         BeginPeriod = "0", EndPeriod = "0", ACCTGORGName = "", ACCTGORGNumber = "0";
 
@@ -115,7 +115,7 @@ namespace IxbeNo.DE.FIN.HS.App.Report
                     openParameter.TryGetValue("EndPeriod", out EndPeriod);
                     openParameter.TryGetValue("ACCTGORGName", out ACCTGORGName);
                     openParameter.TryGetValue("ACCTGORGNumber", out ACCTGORGNumber);
-                    result.AddTitle("FOrgName", string.Format("{0}({1})", ACCTGORGNumber.ToString(), ACCTGORGName.ToString()));
+                    result.AddTitle("FOrgName", string.Format("{0}({1})", Convert.ToString(ACCTGORGNumber), Convert.ToString(ACCTGORGName)));
                     result.AddTitle("FAccountYear", string.Format("{0}--{1}", BeginYear.ToString(), EndYear.ToString()));
                     result.AddTitle("FAccountPeriod", string.Format("{0}--{1}", BeginPeriod.ToString(), EndPeriod.ToString()));
 
