@@ -158,6 +158,26 @@ namespace BusiAnalysisReport.Tests
                 shown.GetChilds().Where(h => h.Childs.Count > 0).Select(h => (string)h.Caption));
         }
 
+        [Fact]
+        public void PosBillToSaleBillReportWithoutDatesStillTitlesItsDates()
+        {
+            var host = NewHost();
+            var filter = new RptParams();
+            var custom = new DynamicObject(new DynamicObjectType("Filter"));
+            custom["FOrgId"] = "100001";
+            custom["FBeginDate"] = "";
+            custom["FEndDate"] = "";
+            custom["FCBShowRefData"] = "false";
+            filter.FilterParameter.CustomFilter = custom;
+            ReportTitles titles = null;
+
+            Record.Exception(() => host.BuildReport("IxbeNo.DE.App.BusiAnalysis.Report.PosBill2SaleBillRpt" + Asm, filter, (h, t) => titles = t));
+
+            Assert.NotNull(titles);
+            Assert.Equal("", titles.Single(t => t.TitleKey == "FBeginDate").TitleValue);
+            Assert.Equal("", titles.Single(t => t.TitleKey == "FEndDate").TitleValue);
+        }
+
         [Theory]
         [InlineData("1", "FSuppliorNumber = 'S001'", "【供应商】仅在单据类型为采购订单时才可作为条件，请确认!")]
         [InlineData("3", "FRemarks = 'x'", "【备注】仅在单据类型为要货申请汇总单时才可作为条件，请确认!")]
