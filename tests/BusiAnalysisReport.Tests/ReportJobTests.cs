@@ -178,6 +178,26 @@ namespace BusiAnalysisReport.Tests
             Assert.Equal("", titles.Single(t => t.TitleKey == "FEndDate").TitleValue);
         }
 
+        [Fact]
+        public void FoodProfitReportOpenedWithoutTheOrgNameStillTitlesTheOrg()
+        {
+            var host = NewHost();
+            // Its Initialize makes its work table with a NEWID() default, where MariaDB stops; the titles need no table.
+            var rpt = (SysReportBaseService)BosHost.Host.Create("IxbeNo.DE.App.BusiAnalysis.Report.FoodProfitHSRpt" + Asm);
+            rpt.Context = host.Context;
+            var filter = new RptParams();
+            var custom = new DynamicObject(new DynamicObjectType("Filter"));
+            custom["ACCTGSYSTEMID_Id"] = 0L;
+            filter.FilterParameter.CustomFilter = custom;
+            filter.CustomParams["OpenParameter"] = new Dictionary<string, object>
+                { { "ACCTGSYSTEMID", 1 }, { "ACCTGORGID", 100001 }, { "ACCTPOLICYID", 1 }, { "BeginDate", 2024 }, { "EndDate", 2024 }, { "BeginPeriodID", 3 }, { "EndPeriodID", 3 } };
+
+            ReportTitles titles = rpt.GetReportTitles(filter);
+
+            Assert.Equal("()", titles.Single(t => t.TitleKey == "FOrgName").TitleValue);
+            Assert.Equal("2024--2024", titles.Single(t => t.TitleKey == "FAccountYear").TitleValue);
+        }
+
         [Theory]
         [InlineData("1", "FSuppliorNumber = 'S001'", "【供应商】仅在单据类型为采购订单时才可作为条件，请确认!")]
         [InlineData("3", "FRemarks = 'x'", "【备注】仅在单据类型为要货申请汇总单时才可作为条件，请确认!")]
