@@ -139,9 +139,12 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             if (parentFilter != null)
             {
                 Dictionary<string, object> parentRow = filter.GetParentReportCurrentRow();
-                filter.FilterParameter.CustomFilter["FOrgId"] = parentRow["FSHOPID"];
-                filter.FilterParameter.CustomFilter["FBeginDate"] = parentRow["FShopDay"];
-                filter.FilterParameter.CustomFilter["FEndDate"] = parentRow["FShopDay"];
+                if (parentRow != null && parentRow.ContainsKey("FSHOPID") && parentRow.ContainsKey("FShopDay"))
+                {
+                    filter.FilterParameter.CustomFilter["FOrgId"] = parentRow["FSHOPID"];
+                    filter.FilterParameter.CustomFilter["FBeginDate"] = parentRow["FShopDay"];
+                    filter.FilterParameter.CustomFilter["FEndDate"] = parentRow["FShopDay"];
+                }
             }
             //生成条件语句
             List<string> strParaNames = new List<string>();
