@@ -105,7 +105,7 @@ namespace IxbeNo.DE.Core.PlugIn
                 var foreignKeyObj = (e.Value as DynamicObject)[ice.ForeignKey] as DynamicObject;
                 // The event is cancelled when the chosen object's foreign key differs from the
                 // expected value.
-                if (foreignKeyObj["ID"].ToString() != ice.ForeignKeyValue)
+                if (foreignKeyObj == null || foreignKeyObj["ID"].ToString() != ice.ForeignKeyValue)
                 {
                     e.Cancel = true;
                 }
@@ -113,8 +113,9 @@ namespace IxbeNo.DE.Core.PlugIn
             if (!String.IsNullOrEmpty(ice.MutexValue))
             {
                 var mutexObj = (e.Value as DynamicObject);
-                // This is a substring match on the raw list, so id 1 also matches an entry of 12.
-                if (ice.MutexValue.IndexOf(mutexObj["ID"].ToString()) > -1)
+                // Whole ids of the comma-separated list are compared, so id 1 does not match an
+                // entry of 12.
+                if (ice.MutexValue.Split(',').Any(v => v.Trim(' ', '\'') == mutexObj["ID"].ToString()))
                 {
                     e.Cancel = true;
                 }
