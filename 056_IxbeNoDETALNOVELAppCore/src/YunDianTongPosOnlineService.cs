@@ -2314,7 +2314,7 @@ WHERE   HA.FID IN ({string.Join(",", selectIds)})";
             fd.BardCode, fd.FMaterialBarCode, fd.ISPRINT, fd.LOCABILL, fd.CanDisc, fd.ISDISCALL
             FROM(SELECT * FROM POS_FOODDEF WHERE FOODID IN ({string.Join(",", fooIds)})) fd 
             INNER JOIN POS_FOODDEF_L fdl ON fd.FOODID = fdl.FOODID and fdl.FLOCALEID = {ctx.UserLocale.LCID}
-            LEFT JOIN T_BD_UNIT_L ul ON fd.FUNIT = ul.FUNITID 
+            LEFT JOIN T_BD_UNIT_L ul ON fd.FUNIT = ul.FUNITID and ul.FLOCALEID = {ctx.UserLocale.LCID}
             ";
             return GetDBData(ctx, querySql);
         }
