@@ -266,7 +266,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
                             left join t_PUR_POOrderEntry_F tppef on tppe.fid=tppef.fid and tppe.fentryid=tppef.fentryid
                             left join T_BD_MATERIAL tbm on tppe.fMaterialID=tbm.fMaterialID
                             left join T_BD_MATERIAL_L tbml on tppe.fMaterialID=tbml.fMaterialID
-                            left join T_BD_UNIT_L tul on tppe.FUNITID=tul.FUNITID ");
+                            left join T_BD_UNIT_L tul on tppe.FUNITID=tul.FUNITID and tul.FLOCALEID = " + ctx.UserLocale.LCID);
             stringBuilder.AppendLine($@" 	where tppe.fid = {PkID}");
 
             List<t_scm_purchaseorderdetail> purchaseOrderDetails = new List<t_scm_purchaseorderdetail>();
