@@ -81,6 +81,38 @@ namespace BossReportDataClear.Tests
         }
 
         [Fact]
+        public void TaskThread_StoppedAndStartedAgain_RunsOnlyTheNewLoop()
+        {
+            // The thread of each pass of task 7. The first pass stops and starts the task again
+            // before its loop sees the cleared flag; every later pass comes from the new loop.
+            WorkThrd thrd = null;
+            var shown = new List<int>();
+            FrmHelper.LoadFun((no, state, time, ex) =>
+            {
+                if (no != "7") return;
+                lock (shown)
+                {
+                    shown.Add(Thread.CurrentThread.ManagedThreadId);
+                    if (shown.Count > 1) return;
+                }
+                thrd.Stop();
+                thrd.Start();
+            }, s => { }, s => { });
+            TaskInfo task = SampleTask.NewTask(7);
+            thrd = new WorkThrd(task, TaskModuleFactory.Instance(task));
+            thrd.Start();
+            try
+            {
+                Thread.Sleep(1500);
+                lock (shown) Assert.Single(shown.Skip(1).Distinct());
+            }
+            finally
+            {
+                thrd.Stop();
+            }
+        }
+
+        [Fact]
         public void TaskThread_DoesNotRunADisabledOrExpiredTask()
         {
             TaskInfo disabled = SampleTask.NewTask(4);
