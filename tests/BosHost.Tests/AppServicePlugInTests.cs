@@ -80,6 +80,23 @@ namespace BosHost.Tests
         }
 
         [Fact]
+        public void PushLeavesTheSupplyOrganisationEmptyWhereTheDefaultRelationNamesNoOrganisation()
+        {
+            Host host = Prepared("org_default.sql");
+            // Shop 706 lacks function 103; its default relation of type 104 names organisation 709, which has no row.
+            DBUtils.Execute(host.Context, "REPLACE INTO T_ORG_Organizations (FORGID, FNUMBER, FNAME, FORGFUNCTIONS) VALUES (706, 'S706', 'East shop', '101,102');" +
+                " REPLACE INTO T_ORG_BIZRELATION (FBIZRELATIONID, FBRTYPEID, FDOCUMENTSTATUS) VALUES (7003, '104', 'A');" +
+                " REPLACE INTO T_ORG_BIZRELATIONENTRY (FENTRYID, FBIZRELATIONID, FORGID, FRELATIONORGID, FISDEFAULT) VALUES (70031, 7003, 706, 709, '1');" +
+                " REPLACE INTO T_PRD_MO (FID, FBILLNO, FPRDORGID) VALUES (700003, 'MO7003', 706)");
+
+            var result = host.Push("PRD_MO", "PRD_PPBOM", new[] { "IxbeNo.DE.App.ServicePlugIn.ConvertOrgDefaultService, IxbeNo.DE.App" },
+                new[] { new Kingdee.BOS.Core.List.ListSelectedRow("700003", null, 0, "PRD_MO") },
+                new System.Collections.Generic.Dictionary<string, string> { { "PrdOrgId", "FPRDORGID" } });
+
+            Assert.Equal(0L, System.Convert.ToInt64(result.TargetDataEntities.Single().DataEntity["SupplyOrgId_Id"]));
+        }
+
+        [Fact]
         public void AutoCreateBillSavesEachConvertedBillUnderItsOwnKeyWithItsOrganisation()
         {
             Host host = Prepared("bom_default.sql");
