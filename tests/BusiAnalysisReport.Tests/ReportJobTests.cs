@@ -101,6 +101,18 @@ namespace BusiAnalysisReport.Tests
         }
 
         [Fact]
+        public void SetMealSummaryWithoutABeginDateStopsAtItsDataStatement()
+        {
+            var host = NewHost("pos.sql");
+            RptParams filter = host.ReportFilter("DE_BA_DiningRptFilter", new Dictionary<string, string>
+                { { "FOrgId", "100001" }, { "FEndDate", "2024-03-31" } });
+
+            var e = Assert.Throws<MySqlException>(() => host.BuildReport("IxbeNo.DE.App.BusiAnalysis.Report.DE_TALNOVEL_SetMealSaleSummary" + Asm, filter));
+
+            Assert.Contains("isnull", e.Message);
+        }
+
+        [Fact]
         public void HsBillReportExclusionStopsAtItsSqlServerDelete()
         {
             var host = NewHost("hs.sql");
@@ -146,6 +158,46 @@ namespace BusiAnalysisReport.Tests
                 shown.GetChilds().Where(h => h.Childs.Count > 0).Select(h => (string)h.Caption));
         }
 
+        [Fact]
+        public void PosBillToSaleBillReportWithoutDatesStillTitlesItsDates()
+        {
+            var host = NewHost();
+            var filter = new RptParams();
+            var custom = new DynamicObject(new DynamicObjectType("Filter"));
+            custom["FOrgId"] = "100001";
+            custom["FBeginDate"] = "";
+            custom["FEndDate"] = "";
+            custom["FCBShowRefData"] = "false";
+            filter.FilterParameter.CustomFilter = custom;
+            ReportTitles titles = null;
+
+            Record.Exception(() => host.BuildReport("IxbeNo.DE.App.BusiAnalysis.Report.PosBill2SaleBillRpt" + Asm, filter, (h, t) => titles = t));
+
+            Assert.NotNull(titles);
+            Assert.Equal("", titles.Single(t => t.TitleKey == "FBeginDate").TitleValue);
+            Assert.Equal("", titles.Single(t => t.TitleKey == "FEndDate").TitleValue);
+        }
+
+        [Fact]
+        public void FoodProfitReportOpenedWithoutTheOrgNameStillTitlesTheOrg()
+        {
+            var host = NewHost();
+            // Its Initialize makes its work table with a NEWID() default, where MariaDB stops; the titles need no table.
+            var rpt = (SysReportBaseService)BosHost.Host.Create("IxbeNo.DE.App.BusiAnalysis.Report.FoodProfitHSRpt" + Asm);
+            rpt.Context = host.Context;
+            var filter = new RptParams();
+            var custom = new DynamicObject(new DynamicObjectType("Filter"));
+            custom["ACCTGSYSTEMID_Id"] = 0L;
+            filter.FilterParameter.CustomFilter = custom;
+            filter.CustomParams["OpenParameter"] = new Dictionary<string, object>
+                { { "ACCTGSYSTEMID", 1 }, { "ACCTGORGID", 100001 }, { "ACCTPOLICYID", 1 }, { "BeginDate", 2024 }, { "EndDate", 2024 }, { "BeginPeriodID", 3 }, { "EndPeriodID", 3 } };
+
+            ReportTitles titles = rpt.GetReportTitles(filter);
+
+            Assert.Equal("()", titles.Single(t => t.TitleKey == "FOrgName").TitleValue);
+            Assert.Equal("2024--2024", titles.Single(t => t.TitleKey == "FAccountYear").TitleValue);
+        }
+
         [Theory]
         [InlineData("1", "FSuppliorNumber = 'S001'", "【供应商】仅在单据类型为采购订单时才可作为条件，请确认!")]
         [InlineData("3", "FRemarks = 'x'", "【备注】仅在单据类型为要货申请汇总单时才可作为条件，请确认!")]
@@ -174,6 +226,24 @@ namespace BusiAnalysisReport.Tests
             {
                 Assert.IsNotType<KDExceptionValidate>(e);
             }
+        }
+
+        [Fact]
+        public void SaleOutReturnConvertsAStockUnitThatIsTheBaseUnitOneToOne()
+        {
+            var host = NewHost();
+            foreach (string sql in new[] {
+                "DROP TABLE IF EXISTS T_BD_MATERIAL", "CREATE TABLE T_BD_MATERIAL (FMATERIALID BIGINT PRIMARY KEY, FMASTERID BIGINT)",
+                "DROP TABLE IF EXISTS T_BD_UNIT", "CREATE TABLE T_BD_UNIT (FUNITID BIGINT PRIMARY KEY, FUNITGROUPID BIGINT, FISBASEUNIT INT)",
+                "DROP TABLE IF EXISTS T_BD_UNITCONVERTRATE", "CREATE TABLE T_BD_UNITCONVERTRATE (FID BIGINT PRIMARY KEY, FMATERIALID BIGINT,"
+                    + " FCURRENTUNITID BIGINT, FDESTUNITID BIGINT, FCONVERTNUMERATOR DECIMAL(23,10), FCONVERTDENOMINATOR DECIMAL(23,10))",
+                "INSERT INTO T_BD_MATERIAL VALUES (5001, 5001)", "INSERT INTO T_BD_UNIT VALUES (10, 1, 1)" })
+            {
+                DBUtils.Execute(host.Context, sql);
+            }
+            var rpt = (IxbeNo.DE.App.BusiAnalysis.Report.TALNOVEL_BA_SaleOutReturnRpt)BosHost.Host.Create("IxbeNo.DE.App.BusiAnalysis.Report.TALNOVEL_BA_SaleOutReturnRpt" + Asm);
+
+            Assert.Equal(1m, rpt.GetConvertTimes(host.Context, 10, 10, 5001));
         }
     }
 }
