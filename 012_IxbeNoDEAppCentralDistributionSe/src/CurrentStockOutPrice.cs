@@ -10,24 +10,13 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
     public class CurrentStockOutPrice : AbstractCurrentStockPrice
     {
         /// <summary>
-        /// Adds the fields read by DoOperationTransaction with the keys passed below.
+        /// The base class's fields: DoOperationTransaction below reads them under the same keys.
         /// </summary>
         protected override List<string> AppendProperty
         {
             get
             {
-                return new List<string>()
-            {
-                "FBaseUnitPrice",
-                "FMaterialID",
-                "FLot",
-                "FStockOrgId",
-                "FOwnerID",
-                "FStockID",
-                "FBaseUnitID",
-                "FUnitID",
-                "FRealQty","FPrice"
-            };
+                return base.AppendProperty;
             }
         }
         /// <summary>
