@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace IxbeNo.DE.App.Core.CRM
 {
@@ -230,7 +231,7 @@ namespace IxbeNo.DE.App.Core.CRM
                     sbExc.AppendLine("券未使用过。");
                 }
 
-                if (-1 == row["FAllowUseOrgId"].ToString().IndexOf(orgId.ToString()))
+                if (!Regex.Split(row["FAllowUseOrgId"].ToString(), @"\D+").Contains(orgId.ToString()))
                 {
                     sbExc.AppendLine("当前组织不属于券的可使用组织。");
                 }
@@ -261,7 +262,7 @@ namespace IxbeNo.DE.App.Core.CRM
                     sbExc.AppendLine("券已使用。");
                 }
 
-                if (-1 == row["FAllowUseOrgId"].ToString().IndexOf(orgId.ToString()))
+                if (!Regex.Split(row["FAllowUseOrgId"].ToString(), @"\D+").Contains(orgId.ToString()))
                 {
                     sbExc.AppendLine("当前组织不属于券的可使用组织。");
                 }
@@ -461,7 +462,7 @@ namespace IxbeNo.DE.App.Core.CRM
 								tc.FUSERID FUserId,				--使用人
 								tsc.FNAME FUserName,			--使用人
 								tc.FCOUPONFOODID FCouponFoodId,	--抵换食品        
-								pfdl.FNAME FCouponName			--抵换食品               
+								pfdl.FNAME FCouponFoodName			--抵换食品               
 						FROM    V_CRM_CouponUse vc
 								INNER JOIN T_CRM_Coupon tc ON vc.FPOSUSEBILLID = tc.FPOSUSEBILLID
 														  AND vc.forgid = tc.FUSEORGID
