@@ -27,6 +27,11 @@ namespace IxbeNo.DE.App.Core.CRM
 
         private static DateTime lastUpdateDt = DateTime.Now;
         static object lockobj = new object();
+        // Next numbers after the last batch issued by this process, so that numbers handed out
+        // but not yet saved are not issued again.
+        private static long nextGuestNo = 0;
+        private static long nextGuestCardNo = 0;
+        private static string lastCardRuleKey = null;
         /// <summary>
         /// Refills only when the queue is empty, checking again inside the lock so that one thread
         /// applies a batch while the others wait. The result can still be an empty entity with zero
@@ -49,6 +54,7 @@ namespace IxbeNo.DE.App.Core.CRM
             if (!seqEntities.TryDequeue(out seqEntity))
             {
                 Logger.Info("CY_GetWxCardSeqHelper", "Try GetSeqEntity failed.");
+                seqEntity = new WechatCardSeqEntity();
             }
 
             return seqEntity;
@@ -70,8 +76,8 @@ namespace IxbeNo.DE.App.Core.CRM
                 int[] FGuestCard_LFIDs = DBServiceHelper.GetSequenceInt32(ctx, "T_CRM_GUESTCARD_L", applyCount);
 
                 // Numbers are computed from the current table maximum and are not reserved. They
-                // are only unique while this queue is the sole issuer and its entries are used
-                // before the next refill reads the maximum again.
+                // are only unique while this queue is the sole issuer; numbers already issued by
+                // this process are skipped even if they are not yet saved.
                 List<string> guestNoSequences = GetGuestNoSequences(ctx, applyCount);
                 List<string> guestCardNoSequences = GetGuestCardNoSequences(ctx, applyCount);
 
@@ -145,6 +151,13 @@ namespace IxbeNo.DE.App.Core.CRM
             long cardmaxno = Kingdee.BOS.App.Data.DBUtils.ExecuteScalar<long>(ctx, cardnomaxSql, 1L,
                 new SqlParam("@Prefix", KDDbType.String, prefix),
                 new SqlParam("@Appendix", KDDbType.String, appendix));
+            string ruleKey = prefix + "|" + appendix + "|" + valuelen;
+            if (ruleKey == lastCardRuleKey)
+            {
+                cardmaxno = Math.Max(cardmaxno, nextGuestCardNo);
+            }
+            lastCardRuleKey = ruleKey;
+            nextGuestCardNo = cardmaxno + count;
             for (int i = 0; i < count; i++)
             {
                 // PadLeft only widens. Numbers longer than valuelen keep every digit, so for
@@ -180,6 +193,8 @@ namespace IxbeNo.DE.App.Core.CRM
                 // Throws if the text after "WXC" is not numeric, which aborts the refill.
                 maxno = Convert.ToInt64(nomaxstr.Substring(3)) + 1;                   //最大+1
             }
+            maxno = Math.Max(maxno, nextGuestNo);
+            nextGuestNo = maxno + count;
 
             for (int i = 0; i < count; i++)
             {
