@@ -168,8 +168,8 @@ namespace IxbeNo.DE.App.Core.CRM
                 // The front end sends 1 for male and 2 for female. GetGenderId maps that value to
                 // the stored gender id.
                 string gendlerId = CardCommon.GetGenderId((GuestGender)filter.GetValue<int>("FGenderId"));//前端传参 1：男 2：女
-                // When no birthday is sent, DateTime.MinValue is passed as the parameter.
-                DateTime birthday = filter["FBirthDay"] != null ? filter.GetValue<DateTime>("FBirthDay") : DateTime.MinValue;
+                // When no birthday is sent, the birthday is stored as null.
+                object birthday = filter["FBirthDay"] != null ? (object)filter.GetValue<DateTime>("FBirthDay") : DBNull.Value;
                 string levelId = filter.GetValue<string>("FLevelId");
                 string userGroup = filter.GetValue<string>("FUserGroup");
                 string name = filter.GetValue<string>("FName");
@@ -711,10 +711,15 @@ namespace IxbeNo.DE.App.Core.CRM
                     throw new Exception($"手机号'{tele}'格式不正确。");
                 }
 
+                string queryAddressSQL = "/*dialect*/select 1 from T_CRM_GUESTADDRESS ga inner join T_ECC_CARRYADDRESS ec on ec.FID = ga.FBASEADDRESS where ga.FID=@FGUESTID and ec.FNUMBER in (@FNUMBER)";
+                if (DBUtils.ExecuteScalar<int>(ctx, queryAddressSQL, 0, new SqlParam("@FGUESTID", KDDbType.Int32, guestId), new SqlParam("@FNUMBER", KDDbType.String, addressNo)) <= 0)
+                {
+                    throw new Exception($"当前客户不存在地址编码'{addressNo}'。");
+                }
+
                 #region build sql
                 List<SqlObject> sqlbuilder = new List<SqlObject>();
-                // The row is found by address number alone. guestId is used only for the
-                // default-flag statements below.
+                // The row is found by address number, which the check above ties to this guest.
                 string strInsertAddress = $@"/*dialect*/
 							update  T_ECC_CARRYADDRESS set					  
 									    FCONTACT=@FCONTACT
