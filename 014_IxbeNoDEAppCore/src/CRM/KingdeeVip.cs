@@ -39,9 +39,8 @@ namespace IxbeNo.DE.App.Core.CRM
                 Kingdee.BOS.Log.Logger.Error("CY_GetPhoneEntry_Error", result, ex);
                 return "";
             }
-            // Only the first data entry is read; errcode 0 with a null or empty data list would
-            // throw here, outside the try block.
-            if (pe.errcode == 0 && pe.data[0].is_exist == "1")
+            // Only the first data entry is read; a missing response or an empty data list yields "".
+            if (pe != null && pe.errcode == 0 && pe.data != null && pe.data.Count > 0 && pe.data[0].is_exist == "1")
             {
                 return pe.data[0].uid;
             }
@@ -67,8 +66,8 @@ namespace IxbeNo.DE.App.Core.CRM
                 Kingdee.BOS.Log.Logger.Error("CY_GetUidEntry_Error", result, ex);
                 return "";
             }
-            // A null data object with errcode 0 throws here, outside the try block.
-            if (ue.errcode == 0)
+            // A missing response or data object yields "".
+            if (ue != null && ue.errcode == 0 && ue.data != null)
             {
                 return ue.data.access_token;
             }
@@ -90,9 +89,10 @@ namespace IxbeNo.DE.App.Core.CRM
                 Kingdee.BOS.Log.Logger.Error("CY_GetImployeeEntry_Error", result, ex);
                 return false;
             }
-            // True when any organization of the user has one of these fixed tid values; a null
-            // data list throws.
-            return ce.data.Exists(m => (m.tid == "5" || m.tid == "836290" || m.tid == "5323114"));
+            // True when any organization of the user has one of these fixed tid values; an error
+            // code or a null data list yields false.
+            return ce != null && ce.errcode == 0 && ce.data != null
+                && ce.data.Exists(m => (m.tid == "5" || m.tid == "836290" || m.tid == "5323114"));
         }
 
         /// <summary>
