@@ -126,9 +126,9 @@ namespace IxbeNo.DE.App.Core.CRM
 					WHERE O.FDOCUMENTSTATUS='C' AND O.FFORBIDSTATUS='A' AND O.FUSEORGID={0}  AND O.FID=SE.FID)
 				";
 
-            // The date is formatted using the current culture and then parsed by SQL with style
-            // 101, so the two formats must agree.
-            sql = string.Format(sql, orgId, date);
+            // The date is formatted as MM/dd/yyyy with the invariant culture and then parsed by SQL
+            // with style 101, so the two formats must agree.
+            sql = string.Format(sql, orgId, date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture));
 
             // When a card number is given, only promotions for that card's type are returned. With
             // no card number, all card types are returned.
