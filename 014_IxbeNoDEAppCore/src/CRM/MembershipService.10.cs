@@ -84,6 +84,7 @@ namespace IxbeNo.DE.App.Core.CRM
             List<SqlObject> updateSql = new List<SqlObject>();
             List<long> cardIds = new List<long>();
             long guestCardId = Convert.ToInt64(guestCardObj["FGuestCardId"]);
+            bool flowIdAdded = false;
             try
             {
                 // LockCard fills cardIds. The finally block releases exactly those ids, so it
@@ -103,6 +104,7 @@ namespace IxbeNo.DE.App.Core.CRM
                     // The flow id stays registered until the finally block removes it, so a repeat
                     // that arrives during this call is rejected.
                     CRMCommonService.AddPosFlowId(FPOSFlowId);
+                    flowIdAdded = true;
                 }
 
                 // Rules are matched on card type, amount, today and org. Only the first rule of
@@ -339,10 +341,13 @@ namespace IxbeNo.DE.App.Core.CRM
             finally
             {
                 // Runs on every exit, including the early "2" return and exceptions, so card locks
-                // and the in-process flow id never linger. The flow id is removed even on the "2"
-                // path, where this call did not add it.
+                // and the in-process flow id never linger. The flow id is removed only when this
+                // call added it, so the "2" path leaves the running request's registration alone.
                 UnlockCard(ctx, cardIds);
-                CRMCommonService.RemoveFlowId(FPOSFlowId);
+                if (flowIdAdded)
+                {
+                    CRMCommonService.RemoveFlowId(FPOSFlowId);
+                }
             }
             // Timing and the full request are logged only on the normal path, not on early returns
             // or exceptions.
