@@ -183,6 +183,18 @@ namespace IxbeNo.DE.App.Core.CRM
                 // The lock is taken before any write. lockNumbers collects what must be released
                 // in the finally block, even if the lock or a later step fails.
                 LockCard(ctx, crjObj["FCardNumber"].ToString(), Convert.ToInt64(crjObj["FGuestCardId"]), ref lockNumbers);
+                // The journal and card figures are read again under the card lock; the checks
+                // above only hold if nothing has changed since the first read.
+                DynamicObjectCollection lockedDyc = cardJournalService.GetChargeJournalInfoDetail(ctx, posFlowId, orgId);
+                if (lockedDyc.Count != dyc.Count
+                    || lockedDyc[0]["CardStatus"].ToString() != crjObj["CardStatus"].ToString()
+                    || Convert.ToDecimal(lockedDyc[0]["CardCurrentBalance"]) != Convert.ToDecimal(crjObj["CardCurrentBalance"])
+                    || Convert.ToDecimal(lockedDyc[0]["CardPrincipalBalance"]) != Convert.ToDecimal(crjObj["CardPrincipalBalance"])
+                    || Convert.ToDecimal(lockedDyc[0]["CardPresentBalance"]) != Convert.ToDecimal(crjObj["CardPresentBalance"])
+                    || Convert.ToDecimal(lockedDyc[0]["CardUsableTotalScore"]) != Convert.ToDecimal(crjObj["CardUsableTotalScore"]))
+                {
+                    throw new Exception("会员卡数据已变更，请重试。");
+                }
                
                 sqlArray.AddRange(cardJournalService.CardChargeWriteOff(ctx, dyc.ToList()));
                 // Marks the original journal row as cancelled, so a second reversal of the same
@@ -522,7 +534,7 @@ namespace IxbeNo.DE.App.Core.CRM
                         }
 
                         string aaaa = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                        decimal fAmount = Convert.ToDecimal(fCountingCardAmount) + Convert.ToDecimal(fCountingCardAmount);
+                        decimal fAmount = Convert.ToDecimal(fCountingCardAmount) + Convert.ToDecimal(fPresentConsumeAmount);
                         // String values go through ToQuotedJsonValue so quotes inside a card or
                         // flow number stay inside the JSON string. Numbers are inserted as they
                         // are.
@@ -650,7 +662,6 @@ namespace IxbeNo.DE.App.Core.CRM
                                 couponNumList.Add(cardNumber.ToString());
                             }
                         }
-                        trans.Complete();
                         res.Result = true;
                         res.ReturnValue = new
                         {
@@ -666,6 +677,7 @@ namespace IxbeNo.DE.App.Core.CRM
                         // 290 below.
                         if (ff <= 0)
                             throw new Exception(string.Format("更新流水{0} 交易金额{1}数据更新失败!", posFlowId, cj["FOPERATIONSALEAMOUNT"].ToString()));
+                        trans.Complete();
                     }
                     catch (CustomerException cex)
                     {
