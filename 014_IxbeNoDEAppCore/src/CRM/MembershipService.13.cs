@@ -64,6 +64,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 List<SqlObject> sqlObjs = new List<SqlObject>();
                 List<SqlObject> cashPointSObjs = new List<SqlObject>();
                 List<long> lockCardIds = new List<long>();
+                bool flowIdAdded = false;
                 try
                 {
                     //加入单号队列
@@ -71,6 +72,7 @@ namespace IxbeNo.DE.App.Core.CRM
                     {
                         throw new CustomerException((int)BussException.CRM_PARAM_POSFLOWID_PROCESSING, "");
                     }
+                    flowIdAdded = true;
 
                     #region 执行余额支付计算
                     //微信通知模型
@@ -224,12 +226,12 @@ namespace IxbeNo.DE.App.Core.CRM
                             FGuestName = guestCardObj["FGuestName"],
                             FCardTypeID = cardTypeId,
                             FCardTypeName = cardTypeName,
-                            HasRate = discEntity.HasRate,
-                            FDiscKind = discEntity.FDiscKind,
-                            FDiscRate = discEntity.FDiscRate,
+                            HasRate = discEntity?.HasRate ?? false,
+                            FDiscKind = discEntity?.FDiscKind ?? 0,
+                            FDiscRate = discEntity?.FDiscRate ?? 0,
                             FBFAmt = bfAmt,
                             FAFAmt = useStore,
-                            FDiscInfo = discEntity.FDiscInfo
+                            FDiscInfo = discEntity?.FDiscInfo
                         };
                         //微信通知
                         if (guestCardObj["FThirdPartyType"].ToString() == "1" && !string.IsNullOrEmpty(guestCardObj["FThirdPartyId"].ToString()))
@@ -249,12 +251,6 @@ namespace IxbeNo.DE.App.Core.CRM
                         //返回
                         res.Result = true;
                         res.ReturnValue = payResult;
-
-                        //消费赠送金额倒扣任务
-                        Task.Factory.StartNew(() =>
-                        {
-                            CardCommon.ConsumeOffFreeze(ctx, guestCardId);
-                        });
                     }
                     else if (balanceDirection == 2)
                     {
@@ -283,6 +279,15 @@ namespace IxbeNo.DE.App.Core.CRM
                         tx.Complete();
                     }
 
+                    //消费赠送金额倒扣任务
+                    if (balanceDirection == 1)
+                    {
+                        Task.Factory.StartNew(() =>
+                        {
+                            CardCommon.ConsumeOffFreeze(ctx, guestCardId);
+                        });
+                    }
+
                     try
                     {
                         Logger.Info("CRM_CardBlancePay1", wechatMsg.ntype + "--" + wechatMsg.incode + "--" + wechatMsg.itype + "--"
@@ -308,7 +313,10 @@ namespace IxbeNo.DE.App.Core.CRM
                 {
                     // 解除单号占用
                     UnlockCard(ctx, lockCardIds);
-                    CRMCommonService.ConsumeFlowId.Remove(posFlowId);
+                    if (flowIdAdded)
+                    {
+                        CRMCommonService.ConsumeFlowId.Remove(posFlowId);
+                    }
                 }
 
             });
