@@ -210,6 +210,8 @@ LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L tba on tba.FENTRYID=t.FANNUITYCARDTYPE AND 
                 throw new CustomerException(302, "");
             }
 
+            lock (MembershipService.invoiceObj)
+            {
             DynamicObjectCollection cardObjs = GetGuestCardObject(ctx, orgId, string.Format(" and t.FID={0} ", guestCardId));
             if (cardObjs.Count <= 0)
             {
@@ -279,6 +281,7 @@ LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L tba on tba.FENTRYID=t.FANNUITYCARDTYPE AND 
             finally
             {
                 UnlockCard(ctx, lockCards);//恢复原状态
+            }
             }
             return responseInfo;
         }
