@@ -152,6 +152,17 @@ namespace IxbeNo.DE.App.Core.CRM
             {
                 #region 加锁
                 LockCard(ctx, FGuestCardNo, Convert.ToInt64(guestCard["FGuestCardId"]), ref lockIds);
+                DynamicObjectCollection lockedCardInfo = DBUtils.ExecuteDynamicObject(ctx, sqlSVip, null, null, CommandType.Text,
+                     new SqlParam("@FGuestCardNo", KDDbType.String, FGuestCardNo));
+                if (lockedCardInfo.Count <= 0
+                    || Convert.ToDecimal(lockedCardInfo[0]["FPrincipalBalance"]) != FPrincipalBalance
+                    || Convert.ToDecimal(lockedCardInfo[0]["FPledgeAmount"]) != FPledgeAmount
+                    || Convert.ToDecimal(lockedCardInfo[0]["FPresentBalance"]) != Convert.ToDecimal(guestCard["FPresentBalance"])
+                    || Convert.ToDecimal(lockedCardInfo[0]["FUsableTotalScore"]) != Convert.ToDecimal(guestCard["FUsableTotalScore"])
+                    || lockedCardInfo[0]["FDocumentStatus"].ToString().ToUpper() == "E")
+                {
+                    throw new Exception("卡余额已变动，请重新操作。");
+                }
                 #endregion 加锁
                 var postData = new
                 {
@@ -223,7 +234,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 FDescription = user["FDESCRIPTION"],
                 FEmpId = user["FEMPID"],
                 FType = user["FTYPE"],
-                FPassWord = user["FPASSWORD"],
+                FPassWord = string.Empty,
                 FForbidStatus = user["FFORBIDSTATUS"],
                 FMemo = user["FMEMO"],
                 FPhone = user["FPHONE"],
