@@ -85,6 +85,7 @@ namespace IxbeNo.DE.App.Core.CRM
 				List<SqlObject> journalSqlObjects = new List<SqlObject>();
 				List<SqlObject> cardSqlObjects = new List<SqlObject>();
 				List<long> lockedCardIds = new List<long>();
+				bool flowIdAdded = false;
 				try
 				{
 					// Adding the flow id to this shared set rejects a second request with the same
@@ -95,6 +96,7 @@ namespace IxbeNo.DE.App.Core.CRM
 					{
 						throw new CustomerException(426);
 					}
+					flowIdAdded = true;
 					// Card ids are added to lockedCardIds as they are locked, so the finally block
 					// releases exactly the locks that were taken, even when a later step throws.
 					LockCard(ctx, guestCardNo, guestCardId, ref lockedCardIds);
@@ -236,13 +238,13 @@ namespace IxbeNo.DE.App.Core.CRM
 								journalEntries[i].FLastAccumulativeTotalScore = journalEntries[i - 1].FAccumulativeTotalScore;
 								journalEntries[i].FLastUsableTotalScore = journalEntries[i - 1].FUsableTotalScore;
 								journalEntries[i].FTotalScore = journalEntries[i].FLastTotalScore + journalEntries[i].FPointDecimal - journalEntries[i].FDeductionDecimal;
-								journalEntries[i].FAccumulativeTotalScore = journalEntries[i].FLastAccumulativeTotalScore + journalEntries[i].FPointDecimal - journalEntries[i].FDeductionDecimal;
+								journalEntries[i].FAccumulativeTotalScore = journalEntries[i].FLastAccumulativeTotalScore + journalEntries[i].FPointDecimal;
 								journalEntries[i].FUsableTotalScore = journalEntries[i].FLastUsableTotalScore + journalEntries[i].FPointDecimal - journalEntries[i].FDeductionDecimal;
 							}
 							else
 							{
 								journalEntries[i].FTotalScore = journalEntries[i].FLastTotalScore + journalEntries[i].FPointDecimal - journalEntries[i].FDeductionDecimal;
-								journalEntries[i].FAccumulativeTotalScore = journalEntries[i].FLastAccumulativeTotalScore + journalEntries[i].FPointDecimal - journalEntries[i].FDeductionDecimal;
+								journalEntries[i].FAccumulativeTotalScore = journalEntries[i].FLastAccumulativeTotalScore + journalEntries[i].FPointDecimal;
 								journalEntries[i].FUsableTotalScore = journalEntries[i].FLastUsableTotalScore + journalEntries[i].FPointDecimal - journalEntries[i].FDeductionDecimal;
 							}
 							journalSqlObjects.Add(cardJournalService.GetCardJournalSqlObject(journalEntries[i]));
@@ -384,7 +386,10 @@ namespace IxbeNo.DE.App.Core.CRM
 					// Runs on every path, including duplicate-flow and validation errors.
 					// Unlocking uses only the ids that were actually locked.
 					UnlockCard(ctx, lockedCardIds);
-					CRMCommonService.ConsumeFlowId.Remove(posFlowId);
+					if (flowIdAdded)
+					{
+						CRMCommonService.ConsumeFlowId.Remove(posFlowId);
+					}
 				}
 			}
 		}
