@@ -136,6 +136,14 @@ namespace IxbeNo.DE.App.Core.CRM
 
                 LockCard(ctx, guestCardNo, guestCardId, ref lockCards);
 
+                // 锁卡后重新读取卡账户余额
+                cardInfos = cardJournalService.GetCardInfo(ctx, guestCardNo, orgId, DateTime.Now);
+                cardInfo = cardInfos.Count > 0 ? cardInfos[0] : null;
+                if (cardInfo == null)
+                {
+                    throw new CustomerException(401);
+                }
+
                 decimal currentBalance = Convert.ToDecimal(cardInfo["FCurrentBalance"]);
                 decimal principalBalance = Convert.ToDecimal(cardInfo["FPrincipalBalance"]);
                 decimal presentBalance = Convert.ToDecimal(cardInfo["FPresentBalance"]);
