@@ -347,8 +347,8 @@ namespace IxbeNo.DE.App.Core.CRM
             {
                 List<SqlParam> param = new List<SqlParam>()
                 {
-                    new SqlParam("@BillId", KDDbType.NVarChar, dt.AsEnumerable().Select(r => Convert.ToString(r["BillId"])).ToArray().Distinct()),
-                    new SqlParam("@FShopId", KDDbType.NVarChar, dt.AsEnumerable().Select(r => Convert.ToString(r["FShopId"])).ToArray().Distinct())
+                    new SqlParam("@BillId", KDDbType.NVarChar, string.Join(",", dt.AsEnumerable().Select(r => Convert.ToString(r["BillId"])).Distinct())),
+                    new SqlParam("@FShopId", KDDbType.NVarChar, string.Join(",", dt.AsEnumerable().Select(r => Convert.ToString(r["FShopId"])).Distinct()))
                 };
                 string sql2 = @"select  
                 FShopID		
@@ -450,13 +450,14 @@ namespace IxbeNo.DE.App.Core.CRM
             AND (b.GUESTID = @GuestId OR b.GUESTDISCID = @GuestId or b.GUESTSCOREID = @GuestId)";
             var ds = DBUtils.ExecuteDataSet(ctx, sql1, new List<SqlParam> { new SqlParam("@GuestId", KDDbType.String, guestid) });
 
-            int BillNum = 0, AmtNum = 0;
+            int BillNum = 0;
+            decimal AmtNum = 0;
             double DBNum = 0, SRNum = 0;
             if (ds != null && ds.Tables.Count > 0)
             {
                 var dsw = ds.Tables[0];
                 BillNum = Convert.ToInt32(dsw.Rows[0]["BillNum"]);
-                AmtNum = Convert.ToInt32(dsw.Rows[0]["AmtNum"]);
+                AmtNum = Convert.ToDecimal(dsw.Rows[0]["AmtNum"]);
                 if (Convert.ToString(dsw.Rows[0]["BillNum"]) != "" && Convert.ToString(dsw.Rows[0]["BillNum"]) != "0")
                 {
                     DBNum = (Convert.ToDouble(dsw.Rows[0]["AmtNum"]) / Convert.ToDouble(dsw.Rows[0]["BillNum"]));
