@@ -182,6 +182,11 @@ namespace IxbeNo.DE.App.Core.CRM
                     {
                         return new ResponseInfo { Result = false, ReturnValue = $"未找到要解绑的实体卡。" };
                     }
+                    var newCardCount = DBUtils.ExecuteScalar<int>(ctx, @"/*dialect*/ select count(1) from T_CRM_GUESTCARD where FID =@FID ;", 0, new SqlParam("@FID", KDDbType.Int32, newGuestCardId));
+                    if (newCardCount <= 0)
+                    {
+                        return new ResponseInfo { Result = false, ReturnValue = $"未找到要绑定的实体卡。" };
+                    }
                     var sql22 = $@"/*dialect*/ select FTHIRDPARTYID from T_CRM_GUESTCARD where FID ={newGuestCardId} ;";
                     var objInfo22 = DBUtils.ExecuteScalar(ctx, sql22, string.Empty);
                     if (!string.IsNullOrEmpty(objInfo22.Trim()))
