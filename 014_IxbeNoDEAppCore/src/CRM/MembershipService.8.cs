@@ -209,11 +209,11 @@ FROM    T_CRM_CARDJOURNALACCOUNT t
                     posfood.FOrgName = journal.FORGNAME;
                     posfood.FPosBillId = journal.FPOSBILLID;
                     posfood.FConsumeAmount = journal.FCONSUMEAMOUNT;
-                    posfood.FoodId = Convert.ToInt32(posBillFood["FoodId"]);
+                    posfood.FoodId = posBillFood["FoodId"] is DBNull ? 0 : Convert.ToInt32(posBillFood["FoodId"]);
                     posfood.FoodNo = posBillFood["FoodNo"].ToString();
                     posfood.FoodName = posBillFood["FoodName"].ToString();
-                    posfood.FAmt = Convert.ToDecimal(posBillFood["FAmt"]);
-                    posfood.FQty = Convert.ToDecimal(posBillFood["FQty"]);
+                    posfood.FAmt = posBillFood["FAmt"] is DBNull ? 0m : Convert.ToDecimal(posBillFood["FAmt"]);
+                    posfood.FQty = posBillFood["FQty"] is DBNull ? 0m : Convert.ToDecimal(posBillFood["FQty"]);
                     journal.foodDetail.Add(posfood);
                 }
                 Journal.Add(journal);
@@ -346,10 +346,10 @@ FROM    T_CRM_CARDJOURNALACCOUNT t
                 }
                 objJson["FReceipts"] = receipts;
                 string strSql = @"/*dialect*/
-					select FOrgId, FPosBillId, FoodId, FoodName, FAmt, FQty from CRMPosBillFood where FOrgId={0} and FPosBillId={1} and FIsCancel='0';";
-                // The bill id must parse as an int here, or int.Parse throws. Both values are
-                // numbers, so formatting them into the SQL inserts no text.
-                DynamicObjectCollection posFood = DBUtils.ExecuteDynamicObject(ctx, string.Format(strSql, orgId, int.Parse(queryObj["FPosBillId"].ToString())));
+					select FOrgId, FPosBillId, FoodId, FoodName, FAmt, FQty from CRMPosBillFood where FOrgId={0} and FPosBillId=@PosBillId and FIsCancel='0';";
+                // The bill id is bound as a parameter. orgId is a number, so formatting it into
+                // the SQL inserts no text.
+                DynamicObjectCollection posFood = DBUtils.ExecuteDynamicObject(ctx, string.Format(strSql, orgId), null, null, CommandType.Text, new SqlParam("@PosBillId", KDDbType.String, queryObj["FPosBillId"].ToString()));
                 //菜品信息
                 objJson["FPosFoodDetail"] = posFood;
                 List<object> coupons = new List<object>();
