@@ -122,10 +122,11 @@ namespace IxbeNo.DE.App.Core.CRM
                     DynamicObject guestCard = objects.Where(r => Convert.ToInt32(r["FGuestCardId"]) > 0 && string.IsNullOrEmpty(r["FThirdPartyId"].ToString().Trim()) && r["FDocumentStatus"].ToString() == "C" && r["FForbidStatus"].ToString() == "A" && r["FRptLostStatus"].ToString() == "A").OrderByDescending(r => r["FUsableTotalScore"]).OrderByDescending(r => r["FCurrentBalance"]).FirstOrDefault();
                     if (guestCard != null)
                     {
-                        string sql = string.Format(@"/*dialect*/ update T_CRM_GUESTCARD set FTHIRDPARTYID=@FThirdPartyId , FTHIRDPARTYTYPE='1', FTHIRDPARTYNO=@FThirdPartyNo where FID={0}", guestCard["FGuestCardId"]);
+                        string sql = string.Format(@"/*dialect*/ update T_CRM_GUESTCARD set FTHIRDPARTYID=@FThirdPartyId , FTHIRDPARTYTYPE=@FThirdPartyType, FTHIRDPARTYNO=@FThirdPartyNo where FID={0}", guestCard["FGuestCardId"]);
                         List<SqlParam> bindParams = new List<SqlParam>
                         {
                             new SqlParam("@FThirdPartyId", KDDbType.String, thirdPartyId),
+                            new SqlParam("@FThirdPartyType", KDDbType.String, thirdPartyType),
                             new SqlParam("@FThirdPartyNo", KDDbType.String, thirdPartyNo)
                         };
                         int result = DBUtils.Execute(ctx, sql, bindParams);
