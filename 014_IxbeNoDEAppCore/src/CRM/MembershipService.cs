@@ -73,6 +73,9 @@ namespace IxbeNo.DE.App.Core.CRM
                 var objCardFrom = odsCardFrom[0];
                 CardCommon.VerifyCardStatus(objCardFrom);
                 LockCard(ctx, ((object)objCardFrom["FGuestCardNo"]).ToString(), guestCardId, ref lockKeys);
+                //加锁后重新读取卡余额
+                odsCardFrom = GetGuestCardObject(ctx, (int)orgId, " and " + cdFrom.GetWhereStr("t"));
+                objCardFrom = odsCardFrom[0];
                 //持卡账户
                 decimal cardPledgeAmount = Convert.ToDecimal(objCardFrom["FPledgeAmount"]);
                 decimal principalBalance = Convert.ToDecimal(objCardFrom["FPrincipalBalance"]);
@@ -102,7 +105,7 @@ namespace IxbeNo.DE.App.Core.CRM
                     throw new Exception("转换方向编码错误！");
                 }
                 //更新会员信息Sql
-                string updateGuestCardSql = string.Format(@"/*dialect*/ update T_CRM_GUESTCARD 
+                string updateGuestCardSql = string.Format(System.Globalization.CultureInfo.InvariantCulture, @"/*dialect*/ update T_CRM_GUESTCARD 
 						set FPLEDGEAMOUNT={0}, FCURRENTBALANCE={1}, FPRINCIPALBALANCE={2}
 						where FID={3}; ", toFPledgeAmount, toCurrentBalance, toPrincipalBalance, guestCardId);
                 lDyn.Add(updateGuestCardSql);
