@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace IxbeNo.DE.App.Core.CRM
 {
@@ -44,8 +45,8 @@ namespace IxbeNo.DE.App.Core.CRM
 
 		/// <summary>
 		/// Returns an empty string when there is no card id, so callers must skip empty SQL. The
-		/// text fields have their quotes doubled, while numeric values and the date are formatted
-		/// using the current culture.
+		/// text fields have their quotes doubled, while numeric values are formatted with the
+		/// invariant culture and the date as yyyy-MM-dd HH:mm:ss.
 		/// </summary>
 		public string GetRecordSql()
 		{
@@ -53,7 +54,7 @@ namespace IxbeNo.DE.App.Core.CRM
 			{
 				return "";
 			}
-			string sql = string.Format(@"/*dialect*/
+			string sql = string.Format(CultureInfo.InvariantCulture, @"/*dialect*/
 							INSERT INTO T_CRM_PLEDGEBALANCETRANS
 								   ( FOrgId 
 								   , FGuestCardId 
@@ -75,7 +76,7 @@ namespace IxbeNo.DE.App.Core.CRM
 								   ( {0}, {1}, '{2}',{3} ,{4}
 									,{5}, {6},	{7}, {8}
 									,{9}, {10},	{11},{12}
-									,{13},'{14}','{15}');",
+									,{13},'{14:yyyy-MM-dd HH:mm:ss}','{15}');",
 				FOrgId, FGuestCardId, (FGuestCardNo ?? string.Empty).Replace("'", "''"), FDirection, FAmount,
 				FLastCurrentBalance, FLastPrincipalBalance, FLastPresentBalance, FLastPledgeAmount,
 				FCurrentBalance, FPrincipalBalance, FPresentBalance, FPledgeAmount,
