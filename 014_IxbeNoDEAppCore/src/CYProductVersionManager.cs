@@ -46,13 +46,15 @@ namespace IxbeNo.DE.App.Core
                 if (AppDomain.CurrentDomain.SetupInformation != null)
                 {
 
-                    // Path.Combine throws when PrivateBinPath is null; the exception propagates to
-                    // the caller.
-                    mainVersionFilePath = Path.Combine(AppDomain.CurrentDomain.SetupInformation.PrivateBinPath, MAIN_VERSION_FILE_NAME);
-
-                    if (File.Exists(mainVersionFilePath))
+                    // PrivateBinPath is only probed when it is configured.
+                    if (AppDomain.CurrentDomain.SetupInformation.PrivateBinPath != null)
                     {
-                        return FileVersionInfo.GetVersionInfo(mainVersionFilePath).FileVersion;
+                        mainVersionFilePath = Path.Combine(AppDomain.CurrentDomain.SetupInformation.PrivateBinPath, MAIN_VERSION_FILE_NAME);
+
+                        if (File.Exists(mainVersionFilePath))
+                        {
+                            return FileVersionInfo.GetVersionInfo(mainVersionFilePath).FileVersion;
+                        }
                     }
 
 
