@@ -197,7 +197,7 @@ namespace IxbeNo.DE.App.Core
             sbSql.AppendLine($@" LEFT JOIN POS_StationMacIP_L sl ON sl.FID =s.FID and sl.FLocaleID = {LCID}  ");
             sbSql.AppendLine(@"INNER JOIN " + POS_BillBalance_Table + " bl ON bl.BillID = b.BillID AND b.FShopID = bl.FShopID");
             sbSql.AppendLine("INNER JOIN T_BD_SETTLETYPE bt ON bl.BlncType = bt.FNumber  ");
-            sbSql.AppendLine("INNER JOIN T_BD_SETTLETYPE_L btl ON btl.FID = bt.FID");
+            sbSql.AppendLine($"INNER JOIN T_BD_SETTLETYPE_L btl ON btl.FID = bt.FID AND btl.FLocaleID = {LCID}");
             sbSql.AppendLine("WHERE bs.BillState = 49 AND b.IsRevoked = 0 AND isnull(bt.NotTaking,0) = 0 AND bl.BlncType <>'BAMT' ");
             sbSql.AppendLine($@" {strWhere} {strAdvancedWhere}");
             sbSql.AppendLine("GROUP BY bt.FID ,btl.FNAME ,bl.Rate, bt.NotTaking,bt.BlncTypeIndex"); // ,bt.NotTaking 增加营业、非营业分组
@@ -226,7 +226,7 @@ namespace IxbeNo.DE.App.Core
             sbSql.AppendLine($@" LEFT JOIN POS_StationMacIP_L sl ON sl.FID =s.FID and sl.FLocaleID = {LCID}  ");
             sbSql.AppendLine(@"INNER JOIN " + POS_BillBalance_Table + " bl ON bl.BillID = b.BillID AND b.FShopID = bl.FShopID");
             sbSql.AppendLine("INNER JOIN T_BD_SETTLETYPE bt ON bl.BlncType = bt.FNumber ");
-            sbSql.AppendLine("INNER JOIN T_BD_SETTLETYPE_L btl ON btl.FID = bt.FID ");
+            sbSql.AppendLine($"INNER JOIN T_BD_SETTLETYPE_L btl ON btl.FID = bt.FID AND btl.FLocaleID = {LCID} ");
             sbSql.AppendLine("WHERE ");
             sbSql.AppendLine("bs.BillState = 49 AND b.IsRevoked = 0 AND isnull(bt.NotTaking,0) = 1  AND bl.BlncType <>'BAMT'");
             sbSql.AppendLine($@" {strWhere} {strAdvancedWhere}");
@@ -886,8 +886,6 @@ namespace IxbeNo.DE.App.Core
                   Convert.ToDateTime(GetDataByKey(dyFilter, "FEndDate"))));
             }
             
-            sbWhere.AppendLine(" AND b.ISENDDAY = 1 ");
-
             if (dyFilter["FReportTypeId"].ToString().ToUpper() == "1")
             {
                 sbWhere.AppendLine(" AND b.ISENDDAY = 1 ");
