@@ -100,7 +100,7 @@ namespace IxbeNo.DE.App.Core
                 // When the parameters column is null, or key is empty, the entry gets defvalue.
                 // Otherwise it gets the deserialized value for key, which may itself be null. Each
                 // entry has the shape {OrgId, Value}.
-                if (invInitPara == null)
+                if (invInitPara == null || invInitPara is DBNull)
                 {
                     objInitVal = defvalue;
                 }
@@ -197,21 +197,21 @@ namespace IxbeNo.DE.App.Core
         }
         public bool IsUseStock(Context ctx, long orgId)
         {
-            string sql = string.Format(@"Select Top 1 1 From {0} Union All
-                            Select Top 1 1 From {1}  Union All
-                            Select Top 1 1 From {2}  Union All
-                            Select Top 1 1 From {3}  Union All
-                            Select Top 1 1 From {4}  Union All
-                            Select Top 1 1 From {5}  Union All
-                            Select Top 1 1 From {6}  Union All
-                            Select Top 1 1 From {7}  Union All
-                            Select Top 1 1 From {8}  Union All
-                            Select Top 1 1 From {9}    
+            string sql = string.Format(@"Select Top 1 1 From {0} Where FStockOrgId={10} Union All
+                            Select Top 1 1 From {1} Where FStockOrgId={10} Union All
+                            Select Top 1 1 From {2} Where FStockOrgId={10} Union All
+                            Select Top 1 1 From {3} Where FStockOrgId={10} Union All
+                            Select Top 1 1 From {4} Where FStockOrgId={10} Union All
+                            Select Top 1 1 From {5} Where FStockOrgId={10} Union All
+                            Select Top 1 1 From {6} Where FStockOrgId={10} Union All
+                            Select Top 1 1 From {7} Where FStockOrgId={10} Union All
+                            Select Top 1 1 From {8} Where FStockOrgId={10} Union All
+                            Select Top 1 1 From {9} Where FStockOrgId={10}    
                         ",
             "T_STK_INSTOCK", "T_PUR_MRB", "T_PUR_RECEIVE",
             "T_STK_INVINIT", "T_STK_MISCELLANEOUS", "T_STK_MISDELIVERY",
             "T_STK_STKTRANSFERIN", "T_STK_STKTRANSFEROUT", "T_STK_STOCKCONVERT",
-            "T_STK_STATUSCONVERT");
+            "T_STK_STATUSCONVERT", orgId);
             using (IDataReader reader = DBUtils.ExecuteReader(ctx, sql))
             {
                 // Any row from any of the ten tables makes the result true.
@@ -555,19 +555,19 @@ namespace IxbeNo.DE.App.Core
             sbSql.AppendFormat(" WHERE T3.FSUBORGID IN ({0})", strOrgIds);
             lstSql.Add(sbSql.ToString());
             sbSql.Clear();
-            sbSql.AppendLine("UPDATE T0 SET (FYEAR) = ");
-            sbSql.AppendFormat("(SELECT TO_INT(T1.FVALUE) FROM {0} T0 INNER JOIN {1} T1 ON T0.FBOOKID = T1.FACCOUNTBOOKID ", tblTmpName, "T_BAS_SYSTEMPROFILE");
-            sbSql.AppendFormat("  WHERE T1.FCategory = 'GL' AND T1.FORGID = 0 AND T1.FKey = 'CurrentYear')");
+            sbSql.AppendFormat("UPDATE {0} SET (FYEAR) = ", tblTmpName);
+            sbSql.AppendFormat("(SELECT TO_INT(T1.FVALUE) FROM {1} T1 WHERE {0}.FBOOKID = T1.FACCOUNTBOOKID ", tblTmpName, "T_BAS_SYSTEMPROFILE");
+            sbSql.AppendFormat("  AND T1.FCategory = 'GL' AND T1.FORGID = 0 AND T1.FKey = 'CurrentYear')");
             lstSql.Add(sbSql.ToString());
             sbSql.Clear();
-            sbSql.AppendLine("UPDATE T0 SET (FPERIOD) = ");
-            sbSql.AppendFormat("(SELECT TO_INT(T1.FVALUE) FROM {0} T0 INNER JOIN {1} T1 ON T0.FBOOKID = T1.FACCOUNTBOOKID ", tblTmpName, "T_BAS_SYSTEMPROFILE");
-            sbSql.AppendFormat("  WHERE T1.FCategory = 'GL' AND T1.FORGID = 0 AND T1.FKey = 'CurrentPeriod')");
+            sbSql.AppendFormat("UPDATE {0} SET (FPERIOD) = ", tblTmpName);
+            sbSql.AppendFormat("(SELECT TO_INT(T1.FVALUE) FROM {1} T1 WHERE {0}.FBOOKID = T1.FACCOUNTBOOKID ", tblTmpName, "T_BAS_SYSTEMPROFILE");
+            sbSql.AppendFormat("  AND T1.FCategory = 'GL' AND T1.FORGID = 0 AND T1.FKey = 'CurrentPeriod')");
             lstSql.Add(sbSql.ToString());
             sbSql.Clear();
-            sbSql.AppendLine("UPDATE T0 SET (FSTARTDATE) = ");
-            sbSql.AppendFormat("( SELECT T1.FPERIODSTARTDATE FROM {0} T0 INNER JOIN ", tblTmpName);
-            sbSql.AppendFormat("  {0} T1 ON T0.FPERIODID = T1.FID AND T0.FYEAR = T1.FYEAR AND T0.FPERIOD = T1.FPERIOD)", "T_BD_ACCOUNTPERIOD");
+            sbSql.AppendFormat("UPDATE {0} SET (FSTARTDATE) = ", tblTmpName);
+            sbSql.AppendFormat("( SELECT T1.FPERIODSTARTDATE FROM {1} T1 WHERE {0}.FPERIODID = T1.FID AND ", tblTmpName, "T_BD_ACCOUNTPERIOD");
+            sbSql.AppendFormat("  {0}.FYEAR = T1.FYEAR AND {0}.FPERIOD = T1.FPERIOD)", tblTmpName);
             lstSql.Add(sbSql.ToString());
             // The order of the batch matters. The insert fills org, book and period ids. Year and
             // period are then read from the GL profile of each book. The start date can only be
@@ -941,7 +941,7 @@ namespace IxbeNo.DE.App.Core
 
                         }
                     }
-                    else if ((stkCloseDate != KDTimeZone.MaxSystemDateTime && ownerStkCloseDate == KDTimeZone.MaxSystemDateTime) || (stkCloseDate >= ownerStkCloseDate))
+                    else if ((stkCloseDate != KDTimeZone.MaxSystemDateTime && ownerStkCloseDate == KDTimeZone.MaxSystemDateTime) || (stkCloseDate != KDTimeZone.MaxSystemDateTime && stkCloseDate >= ownerStkCloseDate))
                     {//库存组织已关账，货主没有，或库存组织关账日期大于等于货主关账日期，比较业务日期是否小于库存组织关账日期
                         if (dtLocal <= stkCloseDate)
                         {
@@ -1360,7 +1360,8 @@ namespace IxbeNo.DE.App.Core
             string statusTypeList = BuildInListParams(statustype, "@StatusType", sqlParams);
             // The first branch returns the requested statusid only if its type is in the filter
             // list, with -1 in the second column. The second branch returns the first status whose
-            // type is in both lists, with -1 in the first column. Only the first row read is used.
+            // type is in both lists, with -1 in the first column. The requested row is preferred
+            // whatever order the rows are read in.
             string sql = string.Format(@"SELECT ISNULL(FSTOCKSTATUSID,-1) AS FDEFSTOCKSTATUS,-1 AS FSTOCKSTATUSID FROM T_BD_STOCKSTATUS WHERE FSTOCKSTATUSID={0} AND FTYPE IN ({1})
 UNION
 SELECT TOP 1 -1,isnull(FSTOCKSTATUSID,-1) FROM T_BD_STOCKSTATUS
@@ -1369,7 +1370,7 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
 
             using (IDataReader dr = DBUtils.ExecuteReader(ctx, sql, sqlParams))
             {
-                if (dr.Read())
+                while (dr.Read())
                 {
                     // A non -1 value in the first column means the requested status qualified and
                     // is preferred. Otherwise the fallback status from the second column is used.
@@ -1377,6 +1378,7 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
                     if (dr["FDefStockStatus"].ToString() != "-1")
                     {
                         iStockStatus = Convert.ToInt64(dr["FDefStockStatus"].ToString());
+                        break;
                     }
                     else
                     {
@@ -1445,7 +1447,7 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
             {
                 // Oracle needs an explicit to_date call. Other databases get the text quoted as it
                 // is.
-                strDate = string.Format("to_date('{0}','yyyy-mm-dd hh24-mi-ss')", dt.ToString());
+                strDate = string.Format("to_date('{0}','yyyy-mm-dd hh24-mi-ss')", dt.ToString("yyyy-MM-dd HH-mm-ss", CultureInfo.InvariantCulture));
             }
             else
             {
@@ -1913,6 +1915,8 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
             }
             //当前分录行数
             int rowCount = View.Model.GetEntryRowCount(fieldappearance.EntityKey);
+            // A filled starting row is pushed below the filled range by the inserts and is replaced.
+            bool startFilled = View.Model.GetValue(fieldKey, rowIndex) is DynamicObject;
 
             {
                 //将此次所有变化暂时收集起来，不立即执行，最后作为一个整体触发
@@ -1949,7 +1953,10 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
                 //激发此次变化引起的其他变化
                 View.RuleContainer.Resume(new BOSActionExecuteContext(View));
                 //删除分录额外增加的空行
-                View.Model.DeleteEntryRow(fieldappearance.EntityKey, rowIndex);
+                if (rowIndex < View.Model.GetEntryRowCount(fieldappearance.EntityKey) && (startFilled || !(View.Model.GetValue(fieldKey, rowIndex) is DynamicObject)))
+                {
+                    View.Model.DeleteEntryRow(fieldappearance.EntityKey, rowIndex);
+                }
                 //rowIndex回退一行
                 rowIndex = rowIndex - 1;
             }
