@@ -25,6 +25,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Transactions;
 
@@ -706,8 +707,6 @@ namespace IxbeNo.DE.App.Core
                     return res;
                 }
 
-                CRMCommonService.AddPosFlowId(posFlowId);
-
                 if (string.IsNullOrEmpty(couponNo))
                 {
                     receiptId = CardCommon.GetDefCRMReceiptId(ctx);
@@ -763,7 +762,7 @@ namespace IxbeNo.DE.App.Core
                 {
                     sb.AppendLine("券已使用。");
                 }
-                if (-1 == drCoupon["FAllowUseOrgId"].ToString().IndexOf(orgId.ToString()))
+                if (!Regex.Split(drCoupon["FAllowUseOrgId"].ToString(), @"\D+").Contains(orgId.ToString()))
                 {
                     sb.AppendLine("当前组织不属于券的可使用组织。");
                 }
@@ -796,6 +795,11 @@ namespace IxbeNo.DE.App.Core
             if (PledgeAmt < 0)
             {
                 amt += PledgeAmt;
+            }
+
+            if (sourceType == (int)EM_CardComeFrom.CRM || sourceType == (int)EM_CardComeFrom.WeChat)
+            {
+                CRMCommonService.AddPosFlowId(posFlowId);
             }
 
             try
@@ -1134,6 +1138,7 @@ namespace IxbeNo.DE.App.Core
             var opDate = DateTime.Now;
             List<long> lockCards = new List<long>();
             string posFlowId = string.Empty;
+            bool flowIdAdded = false;
             contactInfo.PostData.HandleToken(filter =>
             {
                 try
@@ -1155,6 +1160,7 @@ namespace IxbeNo.DE.App.Core
                     {
                         throw new CustomerException(426, "");
                     }
+                    flowIdAdded = true;
                     string posBillId = filter.GetValue<string>("FPOSBillId");
                     string posBillNo = filter.GetValue<string>("FPOSBillNo");
                     decimal posBillAmt = filter.GetValue<decimal>("FPOSBillAmt");
@@ -1329,6 +1335,9 @@ namespace IxbeNo.DE.App.Core
                                                 {
                                                     throw new Exception(string.Format("当前账户可用余额不足以进行消费扣减，当前可用余额：{0}，当前可用本金：{1}，扣减本金：{2}， 当前可用赠金:{3}，扣减赠金：{4}。", availBalance, availPrincipalBalance, principalAmt, availPresentBalance, presentAmt));
                                                 }
+                                                availPrincipalBalance -= principalAmt;
+                                                availPresentBalance -= presentAmt;
+                                                availBalance -= principalAmt + presentAmt;
                                                 currBalance = currBalance - principalAmt - presentAmt;
                                                 principalBalance -= principalAmt;
                                                 presentBalance -= presentAmt;
@@ -1386,7 +1395,7 @@ namespace IxbeNo.DE.App.Core
                                     FPresentBalance = presentBalance,
                                     FPrincipalBalance = principalBalance,
 
-                                    FTotalScore = preScore,
+                                    FTotalScore = preScore + availableScore - cardjournalEntry.FLastUsableTotalScore,
                                     FAccumulativeTotalScore = preAccScore,
                                     FUsableTotalScore = availableScore,
                                     FPresentConsumeAmount = cardjournalEntry.FLastPresentBalance - presentBalance,
@@ -1798,7 +1807,10 @@ namespace IxbeNo.DE.App.Core
                 finally
                 {
                     UnlockCard(ctx, lockCards);
-                    CRMCommonService.ConsumeFlowId.Remove(posFlowId);
+                    if (flowIdAdded)
+                    {
+                        CRMCommonService.ConsumeFlowId.Remove(posFlowId);
+                    }
                 }
             });
             Logger.Info("CY_ConsumeCard", string.Format("{0}s-{1}", (DateTime.Now - opDate).TotalSeconds.ToString("F"), KDObjectConverter.SerializeObject(contactInfo)));
