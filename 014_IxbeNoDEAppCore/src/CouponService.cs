@@ -581,7 +581,7 @@ else
                     if (DateTime.Compare(Convert.ToDateTime(obj[i]["FPublishDate"]), DateTime.Now.Date) <= 0)//发布日期小于今天
                     {
                         //如果是从发布日开始 -- 且指定了星期
-                        if (Convert.ToInt32(obj[i]["FRadioDynamicDateGroup"]) == 2)
+                        if (Convert.ToInt32(obj[i]["FRadioDynamicDateGroup"]) == 2 && Convert.ToInt32(obj[i]["FRadioValidTypeGroup"]) == 2)
                         {
                             //那么 如果今天不属于设定的星期，设置为过期
                             if (!Convert.ToString(obj[i]["FEffectWeek"]).Contains(Convert.ToString((int)DateTime.Now.DayOfWeek)))
