@@ -56,7 +56,7 @@ namespace IxbeNo.DE.App.Core
 	FMORECOUNT	
 )
 select 
-    ISNULL((SELECT max(FID) FROM T_CRM_CreditBill),100000)+1,
+    ISNULL((SELECT max(FID) FROM T_CRM_CreditBill WITH (UPDLOCK, HOLDLOCK)),100000)+1,
     @FBILLNO,
     @FBILLTYPEID,
     '0',
@@ -108,7 +108,7 @@ WHERE FIsWriteOff='0' AND FDOCUMENTSTATUS='C' AND FCLOSESTATUS='A'";
         /// </summary>
         private const string AUTOCLOSE = @"UPDATE T_CRM_CreditBill SET FCLOSESTATUS='B',FCLOSERID=@FCloserID,FCLOSEDATE=@FCloseDate
  WHERE FStoreOrgID = @FStoreOrgID AND FPosFlowID=@FPosFlowID AND (FCreditAmount=FRedeivedAmount
- OR (SELECT sum(I.FCreditAmount) FROM T_CRM_CreditBill as I WHERE I.FPosFlowID=FPOSFLOWID AND I.FGUESTID=FGUESTID)=0)";
+ OR (SELECT sum(I.FCreditAmount) FROM T_CRM_CreditBill as I WHERE I.FPosFlowID=T_CRM_CreditBill.FPOSFLOWID AND I.FGUESTID=T_CRM_CreditBill.FGUESTID)=0)";
 
         /// <summary>
         /// A payment raises both received totals and lowers the receivable by the same amount. A
