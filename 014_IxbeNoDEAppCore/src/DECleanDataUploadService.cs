@@ -417,9 +417,9 @@ namespace IxbeNo.DE.App.Core
                             else
                             {
                                 // A non-zero errcode is logged, and the rows are left unsent. The
-                                // loop does not count this as a failure, so the same batch is
-                                // retried every second.
+                                // pass then throws, so it counts as a failure like any other.
                                 Logger.Error("DECleanDataUploadService", $"表{cloudtable}上传大数据平台异常,平台返回信息:errcode:{response.errcode},description:{response.description},data:{response.data}");
+                                throw new Exception($"Table {cloudtable} upload returned errcode {response.errcode}");
                             }
                         }
                         else
@@ -433,8 +433,8 @@ namespace IxbeNo.DE.App.Core
                     {
                         break;
                     }
-                    // Reached after any pass that did not throw, including passes where the
-                    // platform rejected the batch.
+                    // Reached after any pass that did not throw. Passes where the platform
+                    // rejected the batch throw and do not get here.
                     failCount = 0;
                 }
                 catch (Exception ex)
