@@ -55,7 +55,7 @@ namespace IxbeNo.DE.App.Core
                         {
                             long FCUSTID = Convert.ToInt64(item["FCUSTID"]);
                             SetFieldById(ctx, billHead, viewService, contactUnit, FCUSTID);
-                            return;//改为找到使用组织 即可 对应多个组织
+                            break;//改为找到使用组织 即可 对应多个组织
                         }
                     }
 
@@ -195,7 +195,7 @@ namespace IxbeNo.DE.App.Core
                 }
                 else if (ConsignOrgIdField.Entity.ElementType == 38)
                 {
-                    DynamicObjectCollection entry = billHead[AttorneyOrgIdField.Entity.EntryName] as DynamicObjectCollection;
+                    DynamicObjectCollection entry = billHead[ConsignOrgIdField.Entity.EntryName] as DynamicObjectCollection;
                     curOrgId = Convert.ToInt64(entry[0][ConsignOrgIdField.PropertyName + "_id"]);
                 }
                 long newOrgId = curOrgId;
