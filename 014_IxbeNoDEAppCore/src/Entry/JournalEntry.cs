@@ -156,9 +156,9 @@ namespace IxbeNo.DE.App.Core.Entry
       if (left == null) return -1;
       if (right == null) return 1;
 
-      // Only the left entry's flag is checked: a non-card-balance left entry always reports
-      // "less", otherwise "greater". The result never depends on right, and two equal non-null
-      // entries never return 0.
+      // Entries with equal flags compare equal; otherwise a non-card-balance left entry reports
+      // "less" and a card-balance left entry reports "greater".
+      if (left.IsCardBalanceConsume == right.IsCardBalanceConsume) return 0;
       if (!left.IsCardBalanceConsume)
       {
         return -1;
