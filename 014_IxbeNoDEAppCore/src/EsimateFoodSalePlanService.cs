@@ -414,8 +414,8 @@ namespace IxbeNo.DE.App.Core
                     }
                     else
                     {
-                        response.Result = true;
-                        response.ReturnValue = "删除单据成功！";
+                        response.Result = false;
+                        response.ReturnValue = "酒席预订单删除失败！";
                     }
                 }
             }
@@ -434,7 +434,8 @@ namespace IxbeNo.DE.App.Core
                 }
                 else
                 {
-                    response.Result = true;
+                    response.Result = false;
+                    response.ReturnValue = "酒席预订单删除失败！";
                 }
             }
             return response;
