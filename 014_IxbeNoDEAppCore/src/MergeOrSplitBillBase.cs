@@ -75,7 +75,11 @@ namespace IxbeNo.DE.App.Core
                 {
                     // For a merge, the source bills are deleted once the merged bills have been
                     // saved.
-                    deleteService.Delete(ctx, bsInfo, selectRows.GetPrimaryKeyValues());
+                    var deleteResult = deleteService.Delete(ctx, bsInfo, selectRows.GetPrimaryKeyValues());
+                    if (!deleteResult.IsSuccess)
+                    {
+                        throw new ApplicationException(ResManager.LoadKDString("错误：", "016002000000779", SubSystemType.K3Cloud) + Environment.NewLine + string.Join(Environment.NewLine, deleteResult.GetFatalErrorResults().Select(p => p.Message)));
+                    }
                 }
                 else if (OpType == "S")
                 {
