@@ -54,11 +54,10 @@ namespace IxbeNo.DE.App.Core.Mobile
         /// <returns></returns>
         public static string HttpPost(string url, Dictionary<string, object> query = null, Dictionary<string, object> param = null)
         {
-            // Query values are joined as is, without URL encoding, so values containing &, = or
-            // spaces change the resulting query string.
+            // Query keys and values are URL-encoded before being joined into the query string.
             if (query != null && query.Count > 0)
             {
-                url += '?' + string.Join("&", query.Select(s => String.Format("{0}={1}", s.Key, s.Value)));
+                url += '?' + string.Join("&", query.Select(s => String.Format("{0}={1}", Uri.EscapeDataString(s.Key), Uri.EscapeDataString(Convert.ToString(s.Value)))));
             }
             //创建httpWebRequest 对象
             var httpRequest = (HttpWebRequest)WebRequest.Create(url);
@@ -103,11 +102,11 @@ namespace IxbeNo.DE.App.Core.Mobile
         /// <returns></returns>
         public static string HttpGet(string url, Dictionary<string, object> query = null)
         {
-            // The token request passes the secret in this query string, built without encoding
-            // like HttpPost.
+            // The token request passes the secret in this query string, URL-encoded like
+            // HttpPost.
             if (query != null && query.Count > 0)
             {
-                url += '?' + string.Join("&", query.Select(s => String.Format("{0}={1}", s.Key, s.Value)));
+                url += '?' + string.Join("&", query.Select(s => String.Format("{0}={1}", Uri.EscapeDataString(s.Key), Uri.EscapeDataString(Convert.ToString(s.Value)))));
             }
             //创建httpWebRequest 对象
             var httpRequest = (HttpWebRequest)WebRequest.Create(url);
