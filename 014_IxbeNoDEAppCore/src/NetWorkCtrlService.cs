@@ -72,9 +72,8 @@ namespace IxbeNo.DE.App.Core
         public bool InsertNetworkCtrl(Context ctx, List<string> billIds, string netCtrlId, long executiveOrgID, string cardNo)
         {
             bool toReturn = true;
-            // The bill ids are joined into a single quoted, comma-separated value for FINTERID.
-            // This forms one VALUES row, not one row per bill.
-            string sql = string.Format(@" INSERT INTO T_BAS_NETWORKCTRLRECORDS
+            // One INSERT statement is built per bill id, each with its own quoted FINTERID value.
+            List<string> sqls = billIds.Select(billId => string.Format(@" INSERT INTO T_BAS_NETWORKCTRLRECORDS
                                             (
                                                 FID, FNETCTRLID, FUSERID, FYEAR, FPERIOD, FSTATION, FTIME, FINTERID, 
                                                 FEXECUTIVEORG, FDETAILFUNCID, FIP, FOPERATIONDESC, FNETCTRLTYPE, FNUMBER, FTOKEN
@@ -84,14 +83,17 @@ namespace IxbeNo.DE.App.Core
                                                 NEWID(), '{0}', {1}, 0, 0, '{2}', NOW(), {3},
                                                 {4}, '锁卡', '{5}', '卡资料-{6}-业务操作锁卡', 6, '', '{7}'
                                             )"
-                                 , EscapeSql(netCtrlId), ctx.UserId, EscapeSql(ctx.ComputerName), "'" + string.Join("','", billIds.Select(id => EscapeSql(id))) + "'"
-                                 , executiveOrgID, EscapeSql(ctx.IpAddress), EscapeSql(cardNo), ctx.ContextId);
+                                 , EscapeSql(netCtrlId), ctx.UserId, EscapeSql(ctx.ComputerName), "'" + EscapeSql(billId) + "'"
+                                 , executiveOrgID, EscapeSql(ctx.IpAddress), EscapeSql(cardNo), ctx.ContextId)).ToList();
 
             // Any database failure is swallowed and reported only as false; the caller gets no
             // exception details.
             try
             {
-                DBUtils.Execute(ctx, sql);
+                foreach (string sql in sqls)
+                {
+                    DBUtils.Execute(ctx, sql);
+                }
             }
             catch
             {
