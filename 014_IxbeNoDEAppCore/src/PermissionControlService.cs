@@ -100,6 +100,7 @@ namespace IxbeNo.DE.App.Core
 
             // Copies only the rows the mid table does not have yet. Existing settings for the role
             // are kept, and a rerun adds only newly added foods.
+            sbSql.Clear();
             sbSql.AppendLine("insert into t_TALNOVEL_FoodPermissionInfoMid(FROLEID, FORGID, FFOODID, FCANORDER, FCANCANCEL, FCANFREE, FCANDISC, FCANDISCALL)");
             sbSql.AppendLine("select a.FROLEID, a.FORGID, a.FFOODID, a.FCANORDER, a.FCANCANCEL, a.FCANFREE, a.FCANDISC, a.FCANDISCALL");
             sbSql.AppendLine("from #t_TALNOVEL_FoodPermissionInfoMid a ");
@@ -116,6 +117,7 @@ namespace IxbeNo.DE.App.Core
             sbSql.AppendLine(string.Format("where r.FRoleID = {0}", lRoleID));
             lstSql.Add(new SqlObject(sbSql.ToString(), new List<SqlParam>()));
 
+            sbSql.Clear();
             sbSql.AppendLine("insert into t_TALNOVEL_POSPermissionInfoMid(FROLEID, FPERMISSIONID, FHASPERMISSION) ");
             sbSql.AppendLine("select a.FROLEID, a.FPERMISSIONID, a.FHASPERMISSION ");
             sbSql.AppendLine("from #t_TALNOVEL_POSPermissionInfoMid a ");
@@ -134,6 +136,7 @@ namespace IxbeNo.DE.App.Core
             lstSql.Add(new SqlObject(sbSql.ToString(), new List<SqlParam>()));
 
             // The anti-join on role, org and reason keeps existing mid rows untouched.
+            sbSql.Clear();
             sbSql.AppendLine("insert into t_TALNOVEL_ReasonPermissionInfoMid(FROLEID, FORGID, FREASONID, FHASPERMISSION) ");
             sbSql.AppendLine("select a.FROLEID, a.FORGID, a.FREASONID, a.FHASPERMISSION ");
             sbSql.AppendLine("from #t_TALNOVEL_ReasonPermissionInfoMid a ");
@@ -152,6 +155,7 @@ namespace IxbeNo.DE.App.Core
             sbSql.AppendLine(string.Format("and r.FRoleID = {0}", lRoleID));
             lstSql.Add(new SqlObject(sbSql.ToString(), new List<SqlParam>()));
 
+            sbSql.Clear();
             sbSql.AppendLine("insert into t_TALNOVEL_PayTypePermissionInfoMid(FROLEID, FORGID, FPayTypeID, FHASPERMISSION) ");
             sbSql.AppendLine("select a.FROLEID, a.FORGID, a.FPayTypeID, a.FHASPERMISSION ");
             sbSql.AppendLine("from #t_TALNOVEL_PayTypePermissionInfoMd a ");
@@ -169,6 +173,7 @@ namespace IxbeNo.DE.App.Core
             lstSql.Add(new SqlObject(sbSql.ToString(), new List<SqlParam>()));
 
             // Only permissions missing from the mid table are added for the role.
+            sbSql.Clear();
             sbSql.AppendLine("insert into t_TALNOVEL_MobilePOSPerInfoMid(FROLEID, FPERMISSIONID, FHASPERMISSION) ");
             sbSql.AppendLine("select a.FROLEID, a.FPERMISSIONID, a.FHASPERMISSION ");
             sbSql.AppendLine("from #t_TALNOVEL_MobilePOSPerInfoMid a ");
@@ -1015,7 +1020,7 @@ where p.FRoleID={1} ", ctx.UserLocale.LCID, roleID));
                 sbSql.AppendLine(" \t\t\t\tfrom POS_FoodKind h ");
                 sbSql.AppendLine(string.Format(" \t\t\t\twhere h.FUSEORGID = {0} and h.FDOCUMENTSTATUS ='C' and h.FFORBIDSTATUS='A' and h.FMASTERID = a.FMASTERID) ", lUseOrgId));
             }
-            if (selBaseDataId.Contains("DE_TALNOVEL_Food"))
+            if (selBaseDataId.Replace("DE_TALNOVEL_FoodPriceScheme", "").Contains("DE_TALNOVEL_Food"))
             {
                 //食品
                 sbSql.AppendLine(" --食品 ");
@@ -1179,7 +1184,7 @@ where p.FRoleID={1} ", ctx.UserLocale.LCID, roleID));
                 sbSql.AppendLine(" select h.FMASTERID,h.FCREATEORGID,h.FNUMBER,f.FMATERIALID,f.FNUMBER as FMaterialNumber ");
                 sbSql.AppendLine(" from T_TALNOVEL_FeelEntry e  ");
                 sbSql.AppendLine(" inner join POS_FEELS h on h.FID = e.FID ");
-                sbSql.AppendLine(" inner join T_BD_MATERIAL f on f.FMATERIALID = e.FMASTERID and f.FUSEORGID = h.FUSEORGID ");
+                sbSql.AppendLine(" inner join T_BD_MATERIAL f on f.FMATERIALID = e.FMATERIALID and f.FUSEORGID = h.FUSEORGID ");
                 sbSql.AppendLine(" where h.FCREATEORGID = h.FUSEORGID and h.FDOCUMENTSTATUS ='C' and h.FFORBIDSTATUS='A' ) a ");
                 sbSql.AppendLine(" left join ( ");
                 sbSql.AppendLine(" select h.FMASTERID,f.FNUMBER as FMaterialNumber ");
