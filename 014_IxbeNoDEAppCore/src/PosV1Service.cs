@@ -150,7 +150,7 @@ namespace IxbeNo.DE.App.Core
                                 // inside the query by fn_StrSplit.
                                 SqlParam[] paramList = new SqlParam[]
                                {
-                                    new SqlParam("@FID",KDDbType.Int64,allPosIdString.ToArray())
+                                    new SqlParam("@FID",KDDbType.udt_inttable,allPosIdString.Select(x => Convert.ToInt64(x)).ToArray())
                                };//传入账单内码
 
                                 string sqlBill = @"select b.fid,b.fshopid,a.shopday, a.billid posbillid from POS_Bill a with(NOLOCK)
@@ -1205,7 +1205,7 @@ namespace IxbeNo.DE.App.Core
                              UPDATE POS_StaticBillInfoTotal SET FShopID = @FShopID, FShopDay = @FShopDay, FBegTime = @FBegTime, FEndTime = @FEndTime, FBillQty = @FBillQty,
                              FCancBillQty = @FCancBillQty, FPersonQty = @FPersonQty, FOrderAmt = @FOrderAmt, FServAmt = @FServAmt, FDiscAmt = @FDiscAmt, 
                              FDiscPerAmt = @FDiscPerAmt, FDiscCouponAmt = @FDiscCouponAmt, FSchemeDeductedAmt = @FSchemeDeductedAmt,
-                             FBillAmt = @FBillAmt, FInvoicNum = @FInvoicNum, FInvoicAmt = @FInvoicAmt WHERE FID = @FID;
+                             FBillAmt = @FBillAmt, FInvoicNum = @FInvoicNum, FInvoicAmt = @FInvoicAmt WHERE FID = @FID and FShopID = @FShopID;
                              ELSE
                              INSERT INTO POS_StaticBillInfoTotal(FID, FShopID, FShopDay, FBegTime, FEndTime, FBillQty, FCancBillQty, FPersonQty, FOrderAmt, FServAmt, FDiscAmt, 
                              FDiscPerAmt, FDiscCouponAmt, FSchemeDeductedAmt, FBillAmt, FInvoicNum, FInvoicAmt, FIsUpdate)
@@ -1247,7 +1247,7 @@ namespace IxbeNo.DE.App.Core
                 string sql = $@"/*dialect*/ 
                              IF EXISTS (SELECT 1 FROM POS_StaticBillBalanceTotal WHERE FID = @FID and FShopID = @FShopID)
                              UPDATE POS_StaticBillBalanceTotal SET FShopID = @FShopID, FShopDay = @FShopDay, FBlncType = @FBlncType, FBlncTypeName = @FBlncTypeName, FPayQty = @FPayQty,
-                             FGPayAmt = @FGPayAmt, FChgAmt = @FChgAmt, FAmt = @FAmt WHERE FID = @FID;
+                             FGPayAmt = @FGPayAmt, FChgAmt = @FChgAmt, FAmt = @FAmt WHERE FID = @FID and FShopID = @FShopID;
                              ELSE
                              INSERT INTO POS_StaticBillBalanceTotal(FID, FShopID, FShopDay, FBlncType, FBlncTypeName, FPayQty, FGPayAmt, FChgAmt, FAmt, FIsUpdate)
                              VALUES(@FID, @FShopID, @FShopDay, @FBlncType, @FBlncTypeName, @FPayQty, @FGPayAmt, @FChgAmt, @FAmt, 1);";
@@ -1305,7 +1305,7 @@ namespace IxbeNo.DE.App.Core
                              UPDATE POS_StaticDeptKindQtyTotal SET FShopID = @FShopID, FShopDay = @FShopDay, FFlag = @FFlag, FNumberNo = @FNumberNo, FName = @FName,
                              FOrderQty = @FOrderQty, FOrderAmt = @FOrderAmt, FCancelQty = @FCancelQty, FCancelAmt = @FCancelAmt, FFreeQty = @FFreeQty, 
                              FFreeAmt = @FFreeAmt, FSchemeAmt = @FSchemeAmt, FFoodDiscAmt = @FFoodDiscAmt,
-                             FDiscAfterAmt = @FDiscAfterAmt, FServAmt = @FServAmt, FQty = @FQty, FTotalAmt = @FTotalAmt WHERE FID = @FID;
+                             FDiscAfterAmt = @FDiscAfterAmt, FServAmt = @FServAmt, FQty = @FQty, FTotalAmt = @FTotalAmt WHERE FID = @FID and FShopID = @FShopID;
                              ELSE
                              INSERT INTO POS_StaticDeptKindQtyTotal(FID, FShopID, FShopDay, FFlag, FNumberNo, FName, FOrderQty, FOrderAmt, FCancelQty, FCancelAmt, 
                              FFreeQty, FFreeAmt, FSchemeAmt, FFoodDiscAmt, FDiscAfterAmt, FServAmt, FQty, FTotalAmt, FIsUpdate)
@@ -1365,7 +1365,7 @@ namespace IxbeNo.DE.App.Core
                              UPDATE POS_StaticProduceQtyTotal SET FShopID = @FShopID, FShopDay = @FShopDay, FFoodID = @FFoodID, FFoodNo = @FFoodNo, FFoodName = @FFoodName,
                              FOrderQty = @FOrderQty, FOrderAmt = @FOrderAmt, FCancelQty = @FCancelQty, FCancelAmt = @FCancelAmt, FFreeQty = @FFreeQty, 
                              FFreeAmt = @FFreeAmt, FSchemeAmt = @FSchemeAmt, FFoodDiscAmt = @FFoodDiscAmt,
-                             FDiscAfterAmt = @FDiscAfterAmt, FServAmt = @FServAmt, FQty = @FQty, FTotalAmt = @FTotalAmt WHERE FID = @FID;
+                             FDiscAfterAmt = @FDiscAfterAmt, FServAmt = @FServAmt, FQty = @FQty, FTotalAmt = @FTotalAmt WHERE FID = @FID and FShopID = @FShopID;
                              ELSE
                              INSERT INTO POS_StaticProduceQtyTotal(FID, FShopID, FShopDay, FFoodID, FFoodNo, FFoodName, FOrderQty, FOrderAmt, FCancelQty, FCancelAmt, 
                              FFreeQty, FFreeAmt, FSchemeAmt, FFoodDiscAmt, FDiscAfterAmt, FServAmt, FQty, FTotalAmt, FIsUpdate)
@@ -1401,7 +1401,7 @@ namespace IxbeNo.DE.App.Core
                 string sql = $@"/*dialect*/ 
                              IF EXISTS (SELECT 1 FROM POS_StaticGuestDepositTotal WHERE FID = @FID and FShopID = @FShopID)
                              UPDATE POS_StaticGuestDepositTotal SET FShopID = @FShopID, FShopDay = @FShopDay, FBlncTypeName = @FBlncTypeName, FNum = @FNum,
-                             FPrePayAmt = @FPrePayAmt, FPresentAmt = @FPresentAmt WHERE FID = @FID;
+                             FPrePayAmt = @FPrePayAmt, FPresentAmt = @FPresentAmt WHERE FID = @FID and FShopID = @FShopID;
                              ELSE
                              INSERT INTO POS_StaticGuestDepositTotal(FID, FShopID, FShopDay, FBlncTypeName, FNum, FPrePayAmt, FPresentAmt, FIsUpdate)
                              VALUES(@FID, @FShopID, @FShopDay, @FBlncTypeName, @FNum, @FPrePayAmt, @FPresentAmt, 1);";
