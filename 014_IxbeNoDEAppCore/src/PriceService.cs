@@ -316,7 +316,7 @@ namespace IxbeNo.DE.App.Core
             dt = DBUtils.ExecuteDataSet(ctx, sb.ToString()).Tables[0];
             if (dt.Rows.Count > 0)
             {
-                price = Convert.ToDecimal(dt.Rows[0]["FCOSTBASEPRICE"]);
+                price = dt.Rows[0]["FCOSTBASEPRICE"] == DBNull.Value ? 0 : Convert.ToDecimal(dt.Rows[0]["FCOSTBASEPRICE"]);
                 priceResult.Price = price;
                 priceResult.TaxPrice = price * (1 + taxRate / 100);
                 priceResult.CoreFieldKey = "FPriceKey";
@@ -663,6 +663,7 @@ namespace IxbeNo.DE.App.Core
                 List<SelectorItemInfo> selItemKeys = new List<SelectorItemInfo>();
                 selItemKeys.Add(new SelectorItemInfo("FPriceObject"));
                 selItemKeys.Add(new SelectorItemInfo("FMaterialId"));
+                selItemKeys.Add(new SelectorItemInfo("FMaterialTypeId"));
                 selItemKeys.Add(new SelectorItemInfo("FAuxPropId"));
                 selItemKeys.Add(new SelectorItemInfo("FLot"));
                 selItemKeys.Add(new SelectorItemInfo("FAddtionType"));
