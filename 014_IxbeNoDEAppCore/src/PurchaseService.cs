@@ -231,7 +231,7 @@ namespace IxbeNo.DE.App.Core
                     LEFT JOIN T_BD_MATERIAL_L TML ON PLE.FMATERIALID = TML.FMATERIALID 
                     WHERE PL.FDEFPRICELISTID = 1 AND PL.FFORBIDSTATUS = 'A' 
                     --这个物料在这个价目表里没有子表体和门店页签的数据
-                    AND PLSE.FENTRYID IS NULL AND PLSSE.FENTRYID IS NOT NULL
+                    AND PLSE.FENTRYID IS NULL AND PLSSE.FENTRYID IS NULL
                     AND PL.FID <> {0} 
                     ) TMP ON TMP1.FMATERIALID = TMP.FMATERIALID 
                     LEFT JOIN T_ORG_ORGANIZATIONS TOO ON 1=1 
