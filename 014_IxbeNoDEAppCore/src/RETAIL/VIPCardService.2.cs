@@ -232,12 +232,12 @@ left join CMK_RT_TicketsPresentLog t8 on t8.FEntryID  = t.FID  where t.FID = @FI
                 // prefix has to come first in the final batch.
                 getByPhonesqlheald = @"/*dialect*/DECLARE @FGUESTID INT;select @FGUESTID=
 ( select  FVIPID as FGuestId from CMK_T_VIP_Member where FMOBILE = @FMobile);";
-                paras.Add(new SqlParam("@FMobile", KDDbType.String, CRMPhoneEncrypt.Encrypt(phone, false)));
-                selectBySql += string.Format(" T.FVIPID=@FGUESTID ");
+                paras.Add(new SqlParam("@FMobile", KDDbType.String, CRMPhoneEncrypt.Encrypt(phone, true)));
+                selectBySql += (selectBySql.Length > length ? " AND" : string.Empty) + string.Format(" T.FVIPID=@FGUESTID ");
             }
             if (!string.IsNullOrEmpty(thirdPartyType) && !string.IsNullOrEmpty(thirdPartyId))
             {
-                selectBySql += " t2.FOPENID =@FOpenId";
+                selectBySql += (selectBySql.Length > length ? " AND" : string.Empty) + " t2.FOPENID =@FOpenId";
                 paras.Add(new SqlParam("@FOpenId", KDDbType.String, thirdPartyId));
             }
 
@@ -422,7 +422,7 @@ LEFT JOIN CMK_LS_Branch_L  t5 ON t5.FID = t4.FID and t2.FLocaleID = 2052
                         }
                         else if (fCouponState == 2)
                         {
-                            sqls.AddRange(BuildCouponUsed(ctx, filter, fOpState, orgId, FID, userID, opDate, posBillId, posBillNo, posBillAmt));
+                            sqls.AddRange(BuildCouponUsed(ctx, filter, fOpState, orgId, userID, userID, opDate, posBillId, posBillNo, posBillAmt));
                             res.ReturnValue = ResManager.LoadKDString("卷使用成功", "016002000000852", SubSystemType.DE);
                         }
 
