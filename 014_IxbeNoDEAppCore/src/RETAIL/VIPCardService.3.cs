@@ -206,7 +206,7 @@ where t10.FNUMBER = @FNumber and t1.FTICKETCHANNEL = '04'";
                 List<SqlParam> parameters1 = new List<SqlParam>()
                 {
                     new SqlParam("@FUserID", DbType.Int64, entry.FOperaterId),  //无须存储使用人ID
-                    new SqlParam("@FUseOrgID", DbType.Int64, entry.FOperaterId),
+                    new SqlParam("@FUseOrgID", DbType.Int64, entry.FOrgID),
                     new SqlParam("@FUseStatus", DbType.String, upState),
                     new SqlParam("@FUseTime", DbType.DateTime, fOpTime),
                     new SqlParam("@FPOSUSEBILLID", DbType.String, entry.FPOSBillId),
