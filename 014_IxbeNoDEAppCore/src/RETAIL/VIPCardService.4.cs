@@ -207,16 +207,14 @@ namespace IxbeNo.DE.App.Core.RETAIL
 
                     DynamicObjectCollection cashAmount = GetCashAmount(ctx, orgId, Integralls, guestLevelID, cardTypeID, dateTime);
 
-                    // Both branches index element 0, so an empty conversion table throws
-                    // ArgumentOutOfRangeException here instead of returning a card without a
-                    // CashAmount.
+                    // An empty conversion result returns the card with a null CashAmount.
                     if (cashAmount.Count > 0)
                     {
                         jsonObject.Put("CashAmount", cashAmount[0]);
                     }
                     else
                     {
-                        jsonObject.Put("CashAmount", cashAmount[0]);
+                        jsonObject.Put("CashAmount", null);
                     }
 
                 }
