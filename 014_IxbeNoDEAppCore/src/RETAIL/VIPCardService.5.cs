@@ -68,6 +68,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
                 }
                 var guestCardNo = filter.GetValue<string>("FGuestCardNo");//卡号
                 WechatTemplateMessage wtm = new WechatTemplateMessage();
+                if (!CRMCommonService.ConsumeFlowId.Add(posFlowId)) throw new CustomerException(426); //重复提交
                 try
                 {
                     List<long> couponIds = new List<long>();
@@ -103,7 +104,6 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     string BranchNumber = "";
 
 
-                    if (!CRMCommonService.ConsumeFlowId.Add(posFlowId)) throw new CustomerException(426); //重复提交
 
                     JArray datas = new JArray();
                     int fdirectionId = filter.GetValue<int>("FDirectionId");//交易类型 1 储值 2 退储值
@@ -252,8 +252,10 @@ namespace IxbeNo.DE.App.Core.RETAIL
                                         string postDataStr = "Params=" + json.ToString();
                                         try
                                         {
-                                            HttpWebResponse response1 = CreateHttpResponse(CardAcctTransActionURL, postDataStr, post, false);
-                                            StreamReader readers = new StreamReader(response1.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
+                                            using (HttpWebResponse response1 = CreateHttpResponse(CardAcctTransActionURL, postDataStr, post, false))
+                                            using (StreamReader readers = new StreamReader(response1.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
+                                            {
+                                            }
                                         }
                                         catch (Exception ex)
                                         {
@@ -305,8 +307,10 @@ namespace IxbeNo.DE.App.Core.RETAIL
                                         string postDataStrs = "Params=" + jsons.ToString();
                                         try
                                         {
-                                            HttpWebResponse responses = CreateHttpResponse(CardAcctTransActionURL, postDataStrs, post, false);
-                                            StreamReader readerss = new StreamReader(responses.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
+                                            using (HttpWebResponse responses = CreateHttpResponse(CardAcctTransActionURL, postDataStrs, post, false))
+                                            using (StreamReader readerss = new StreamReader(responses.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
+                                            {
+                                            }
                                         }
                                         catch (Exception ex)
                                         {
@@ -359,8 +363,10 @@ namespace IxbeNo.DE.App.Core.RETAIL
                                         string postDataStrR = "Params=" + jsonR.ToString();
                                         try
                                         {
-                                            HttpWebResponse response = CreateHttpResponse(CardAcctTransActionURL, postDataStrR, post, false);
-                                            StreamReader readerR = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
+                                            using (HttpWebResponse response = CreateHttpResponse(CardAcctTransActionURL, postDataStrR, post, false))
+                                            using (StreamReader readerR = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
+                                            {
+                                            }
                                         }
                                         catch (Exception ex)
                                         {
@@ -398,8 +404,10 @@ namespace IxbeNo.DE.App.Core.RETAIL
                                         string postDataStrs = "Params=" + jsons.ToString();
                                         try
                                         {
-                                            HttpWebResponse responses = CreateHttpResponse(CardAcctTransActionURL, postDataStrs, post, false);
-                                            StreamReader readerss = new StreamReader(responses.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
+                                            using (HttpWebResponse responses = CreateHttpResponse(CardAcctTransActionURL, postDataStrs, post, false))
+                                            using (StreamReader readerss = new StreamReader(responses.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
+                                            {
+                                            }
                                         }
                                         catch (Exception ex)
                                         {
@@ -607,8 +615,10 @@ namespace IxbeNo.DE.App.Core.RETAIL
                                         string postDataStrs = "Params=" + jsons.ToString();
                                         try
                                         {
-                                            HttpWebResponse responses = CreateHttpResponse(CardAcctTransURLs, postDataStrs, post, false);
-                                            StreamReader readerss = new StreamReader(responses.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
+                                            using (HttpWebResponse responses = CreateHttpResponse(CardAcctTransURLs, postDataStrs, post, false))
+                                            using (StreamReader readerss = new StreamReader(responses.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
+                                            {
+                                            }
                                         }
                                         catch (Exception ex)
                                         {
@@ -675,8 +685,10 @@ namespace IxbeNo.DE.App.Core.RETAIL
                                         string postDataStrss = "Params=" + jsonss.ToString();
                                         try
                                         {
-                                            HttpWebResponse responsess = CreateHttpResponse(CardAcctTransURLs, postDataStrss, post, false);
-                                            StreamReader readerssS = new StreamReader(responsess.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
+                                            using (HttpWebResponse responsess = CreateHttpResponse(CardAcctTransURLs, postDataStrss, post, false))
+                                            using (StreamReader readerssS = new StreamReader(responsess.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
+                                            {
+                                            }
                                         }
                                         catch (Exception ex)
                                         {
@@ -744,8 +756,10 @@ namespace IxbeNo.DE.App.Core.RETAIL
 
                                         try
                                         {
-                                            HttpWebResponse response = CreateHttpResponse(CardAcctTransURLs, postDataStrR, post, false);
-                                            StreamReader readerR = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
+                                            using (HttpWebResponse response = CreateHttpResponse(CardAcctTransURLs, postDataStrR, post, false))
+                                            using (StreamReader readerR = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
+                                            {
+                                            }
                                         }
                                         catch (Exception ex)
                                         {
@@ -803,8 +817,10 @@ namespace IxbeNo.DE.App.Core.RETAIL
                                         string postDataStrs = "Params=" + jsons.ToString();
                                         try
                                         {
-                                            HttpWebResponse responses = CreateHttpResponse(CardAcctTransURLs, postDataStrs, post, false);
-                                            StreamReader readerss = new StreamReader(responses.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
+                                            using (HttpWebResponse responses = CreateHttpResponse(CardAcctTransURLs, postDataStrs, post, false))
+                                            using (StreamReader readerss = new StreamReader(responses.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
+                                            {
+                                            }
                                         }
                                         catch (Exception ex)
                                         {
