@@ -87,7 +87,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
                 // The server's system time, not a client value, drives the validity checks and the
                 // dates written to the action log.
                 DateTime systemDate = ts.GetSystemDateTime(ctx);
-                BranchNumber = "BranchNumber";
+                BranchNumber = Convert.ToString(jd["BranchNumber"]);
                 if (string.IsNullOrWhiteSpace(BranchNumber))
                 {
                     result["Message"] = "参数【BranchNumber：门店编码】未设置！";
@@ -99,19 +99,19 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     result["Message"] = "参数【BranchNumber：门店编码】在系统中不存在！";
                     return result.ToString();
                 }
-                FCardNumber = "CardNo";
+                FCardNumber = Convert.ToString(jd["CardNo"]);
                 if (string.IsNullOrWhiteSpace(FCardNumber))
                 {
                     result["Message"] = "参数【CardNo：卡号】未设置！";
                     return result.ToString();
                 }
-                sFBillNO = "BillNo";
+                sFBillNO = Convert.ToString(jd["BillNo"]);
                 if (string.IsNullOrWhiteSpace(sFBillNO))
                 {
                     result["Message"] = "参数【BillNo：交易单号】未设置！";
                     return result.ToString();
                 }
-                FOperType = "FOperType";
+                FOperType = Convert.ToString(jd["FOperType"]);
                 if (string.IsNullOrWhiteSpace(FOperType))
                 {
                     result["Message"] = "参数【FOperType：业务类型】未设置！";
@@ -124,7 +124,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     result["Message"] = "参数【FOperType：业务类型】设置错误！";
                     return result.ToString();
                 }
-                Note = "Note";
+                Note = Convert.ToString(jd["Note"]);
                 if (string.IsNullOrWhiteSpace(Note))
                 {
                     Note = "餐饮内部对接零售卡交易接口生成";
@@ -163,25 +163,25 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     result["Message"] = "参数【dataAccts：卡账户数据包】未设置！";
                     return result.ToString();
                 }
-                sFBillNO = "BillNo";
+                sFBillNO = Convert.ToString(jd["BillNo"]);
                 if (string.IsNullOrWhiteSpace(sFBillNO))
                 {
                     result["Message"] = "参数【BillNo：单据编号】未设置！";
                     return result.ToString();
                 }
-                Note = "Note";
+                Note = Convert.ToString(jd["Note"]);
                 if (string.IsNullOrWhiteSpace(Note))
                 {
                     Note = "餐饮调用礼券消费接口调用生成";
                 }
-                sTicketNo = "TicketNo";
+                sTicketNo = Convert.ToString(jd["TicketNo"]);
                 if (string.IsNullOrWhiteSpace(sTicketNo))
                 {
                     result["Message"] = "参数【TicketNo：礼券编号】未设置！";
                     return result.ToString();
                 }
                 decimal iSettleAmt = 0;
-                sSettleAmt = "SettleAmt";
+                sSettleAmt = Convert.ToString(jd["SettleAmt"]);
                 // A settlement amount of zero passes; only non-numeric or negative values are
                 // rejected.
                 if (!decimal.TryParse(sSettleAmt, out iSettleAmt) || iSettleAmt < 0)
@@ -225,13 +225,13 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     {
                         JObject j = (JObject)jt;
 
-                        AccountId = "";
+                        AccountId = Convert.ToString(j["AccountId"]);
                         if (string.IsNullOrWhiteSpace(AccountId))
                         {
                             result["Message"] = "参数【AccountId：卡账户】未设置！";
                             return result.ToString();
                         }
-                        FOption = "";
+                        FOption = Convert.ToString(j["FOption"]);
                         if (string.IsNullOrWhiteSpace(FOption))
                         {
                             result["Message"] = "参数【FOption：发生方向】未设置！";
@@ -244,7 +244,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
                             result["Message"] = "参数【FOption：发生方向】设置错误，只能为 1 或者 -1 ！";
                             return result.ToString();
                         }
-                        FOperValue = "";
+                        FOperValue = Convert.ToString(j["FOperValue"]);
                         if (string.IsNullOrWhiteSpace(FOperValue))
                         {
                             result["Message"] = "参数【FOperValue：发生额】未设置！";
@@ -262,7 +262,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
                         sSql = @"SELECT TOP 1 t1.FCardId, t1.FValidControl, t1.FDateStart, t1.FDateEnd, t2.FAcctValidCtrl, t2.FAcctDateStart, t2.FAcctDateEnd, t2.FValue, 
                                 CASE t1.FCARDSTATUS WHEN 'E' THEN '空卡' WHEN 'A' THEN '正常' WHEN 'G' THEN '挂失' WHEN 'X' THEN '销户' WHEN 'T' THEN '退卡' END AS FCardStatus, 
                                 t2.FAcctDateEnd, CASE FFreezeStatus WHEN 'B' THEN '冻结' ELSE '正常' END AS FFreezeStatus 
-                            FROM CMK_T_VIP_CARD t1 INNER JOIN CMK_T_VIP_CARDACCTS t2 ON t1.FCardId = t2.FCardId WHERE t1.FNumber = @CardNumber AND t2.FAccountId = @AccountId ";
+                            FROM CMK_T_VIP_CARD t1 INNER JOIN CMK_T_VIP_CARDACCTS t2 WITH (UPDLOCK, ROWLOCK) ON t1.FCardId = t2.FCardId WHERE t1.FNumber = @CardNumber AND t2.FAccountId = @AccountId ";
                         // The lookup needs both the card number and the account id to match. A
                         // card without that account is treated the same as an unknown card.
                         DynamicObjectCollection dc = DBUtils.ExecuteDynamicObject(ctx, sSql, null, null, CommandType.Text,
@@ -360,8 +360,8 @@ namespace IxbeNo.DE.App.Core.RETAIL
                             DynamicObject d1 = dc1.First();
                             AddValue = Convert.ToDecimal(d1["FValue"]);
                             // This overwrites the balance with the value computed from the earlier
-                            // read, rather than adding to it in SQL. Any concurrent change to the
-                            // same account between that read and this write is replaced.
+                            // read, rather than adding to it in SQL. That read holds an update lock
+                            // on the account row, so no concurrent change can come in between.
                             sSql = @"UPDATE CMK_T_VIP_CARDACCTS SET FValue = @BalValue WHERE FCardId = @FCardId AND FACCOUNTID = @CardAccID ";
                             sqlParam = new List<SqlParam>();
                             sqlParam.Add(new SqlParam("@FCardId", KDDbType.Int64, FCardId));
