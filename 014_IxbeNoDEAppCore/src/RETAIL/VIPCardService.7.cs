@@ -235,6 +235,7 @@ where ";
                 // cannot be settled twice at once.
                 if (!CRMCommonService.ConsumeFlowId.Add(posFlowId))
                 {
+                    posFlowId = null;
                     throw new CustomerException(426, "");
                 }
                 string posBillId = filter.GetValue<string>("FPOSBillId");
@@ -374,8 +375,8 @@ where ";
                     if (filter["FCoupons"].Count() > 0)
                     {
                         // Coupon statements are built for both directions before the transaction
-                        // opens, using the member id, which is still zero at this point.
-                        strSql.AddRange(VIPCardService.BuildCouponUsed(ctx, filter, direction, orgId, FID, FUserID, LnDate, posBillId, posBillNo, posBillAmt));
+                        // opens, with the requesting user as the operator.
+                        strSql.AddRange(VIPCardService.BuildCouponUsed(ctx, filter, direction, orgId, FUserID, FUserID, LnDate, posBillId, posBillNo, posBillAmt));
                     }
                 }
                 // Coupon ids are collected only for top-ups; consumption still records coupon use
@@ -414,8 +415,8 @@ where ";
             }
             finally
             {
-                // Runs on success and on every failure, including the 426 duplicate case, so the
-                // flow number is removed even when this call did not add it.
+                // Runs on success and on every failure; in the 426 duplicate case the flow number
+                // was cleared above, so the claim held by the other call is kept.
                 CRMCommonService.ConsumeFlowId.Remove(posFlowId);
             }
 
