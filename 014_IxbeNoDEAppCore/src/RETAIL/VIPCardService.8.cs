@@ -147,9 +147,8 @@ namespace IxbeNo.DE.App.Core.RETAIL
                         amt = item.FAmt;
                         break;
                 }
-                // This overwrites the switch result, so amt is always FAmt, even for type 55 where
-                // the switch picked FScore.
-                amt = item.FAmt;
+                // This keeps the switch result: FScore for type 55 and FAmt for every other type.
+                amt = type == 55 ? item.FScore : item.FAmt;
                 // Refund the stored-value money to the provider first. A "code" of "false" stops
                 // the whole reversal before the account service is told. The same order and check
                 // apply to every block below.
@@ -213,9 +212,11 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     string send_data2 = "Params=" + jsonData.ToString();
                     try
                     {
-                        HttpWebResponse responses = VIPCardService.CreateHttpResponse(VIPCardService.CardAcctTransURLs, send_data2, VIPCardService.post, false);
-                        var reader = new StreamReader(responses.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
-                        string ret = reader.ReadToEnd();
+                        using (HttpWebResponse responses = VIPCardService.CreateHttpResponse(VIPCardService.CardAcctTransURLs, send_data2, VIPCardService.post, false))
+                        using (var reader = new StreamReader(responses.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
+                        {
+                            string ret = reader.ReadToEnd();
+                        }
                     }
                     catch (Exception)
                     {
@@ -298,9 +299,11 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     string send_data2 = "Params=" + jsonData.ToString();
                     try
                     {
-                        HttpWebResponse responses = VIPCardService.CreateHttpResponse(VIPCardService.CardAcctTransURLs, send_data2, VIPCardService.post, false);
-                        var reader = new StreamReader(responses.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
-                        string ret = reader.ReadToEnd();
+                        using (HttpWebResponse responses = VIPCardService.CreateHttpResponse(VIPCardService.CardAcctTransURLs, send_data2, VIPCardService.post, false))
+                        using (var reader = new StreamReader(responses.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
+                        {
+                            string ret = reader.ReadToEnd();
+                        }
                     }
                     catch (Exception)
                     {
@@ -376,9 +379,11 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     string send_data2 = "Params=" + jsonData.ToString();
                     try
                     {
-                        HttpWebResponse responses = VIPCardService.CreateHttpResponse(VIPCardService.CardAcctTransURLs, send_data2, VIPCardService.post, false);
-                        var reader = new StreamReader(responses.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
-                        string ret = reader.ReadToEnd();
+                        using (HttpWebResponse responses = VIPCardService.CreateHttpResponse(VIPCardService.CardAcctTransURLs, send_data2, VIPCardService.post, false))
+                        using (var reader = new StreamReader(responses.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
+                        {
+                            string ret = reader.ReadToEnd();
+                        }
                     }
                     catch (Exception)
                     {
@@ -386,8 +391,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     }
                 }
                 // Points spent as payment (type 55) are given back with the suffix "00005". The
-                // amount sent is amt, which holds FAmt and not FScore, because of the overwrite
-                // above.
+                // amount sent is amt, which holds FScore for this type.
                 if (type == 55)
                 {
                     JObject data = new JObject();
@@ -444,9 +448,11 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     string send_data2 = "Params=" + jsonData.ToString();
                     try
                     {
-                        HttpWebResponse responses = VIPCardService.CreateHttpResponse(VIPCardService.CardAcctTransURLs, send_data2, VIPCardService.post, false);
-                        var reader = new StreamReader(responses.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
-                        string ret = reader.ReadToEnd();
+                        using (HttpWebResponse responses = VIPCardService.CreateHttpResponse(VIPCardService.CardAcctTransURLs, send_data2, VIPCardService.post, false))
+                        using (var reader = new StreamReader(responses.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
+                        {
+                            string ret = reader.ReadToEnd();
+                        }
                     }
                     catch (Exception)
                     {
