@@ -367,7 +367,7 @@ where  t.FMOBILE = @FMOBILE and t2.FOPENID = @FThirdPartyId");
             List<SqlParam> sqlParams = new List<SqlParam>()
             {
                 new SqlParam("@FThirdPartyId", DbType.String, thirdPartyId),
-                new SqlParam("@FMOBILE", DbType.String, phone),
+                new SqlParam("@FMOBILE", DbType.String, CRMPhoneEncrypt.Encrypt(phone, true)),
                 new SqlParam("@FThirdPartyNo", DbType.String, thirdPartyNo)
             };
             DynamicObjectCollection rows = DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, sqlParams.ToArray());
