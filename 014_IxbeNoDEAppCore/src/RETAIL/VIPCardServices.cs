@@ -170,7 +170,10 @@ namespace IxbeNo.DE.App.Core.RETAIL
                         case 111:  //微信支付宝
                             break;
                     }
-                    amt = Receipt.FAmt;
+                    if (FPayType != 55)
+                    {
+                        amt = Receipt.FAmt;
+                    }
 
                     //判断是否是会员卡支付
                     if (FPayType == 49)  //会员卡支付
@@ -199,10 +202,12 @@ namespace IxbeNo.DE.App.Core.RETAIL
                         try
                         {
                             //调用者向HttpResponse发送请求实例
-                            HttpWebResponse response = CreateHttpResponse(CardAcctTransActionURL, parameterjson, post, false);
+                            using (HttpWebResponse response = CreateHttpResponse(CardAcctTransActionURL, parameterjson, post, false))
                             //初始化流对响应的读取，
-                            StreamReader sreader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
-                            var resContent = sreader.ReadToEnd();
+                            using (StreamReader sreader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
+                            {
+                                var resContent = sreader.ReadToEnd();
+                            }
                         }
                         catch (Exception)
                         {
@@ -253,11 +258,13 @@ namespace IxbeNo.DE.App.Core.RETAIL
                         try
                         {
                             //调用者向HttpResponse发送请求实例
-                            HttpWebResponse response = CreateHttpResponse(CardAcctTransActionURL, parameterjson, post, false);
+                            using (HttpWebResponse response = CreateHttpResponse(CardAcctTransActionURL, parameterjson, post, false))
                             //初始化流对响应的读取，
-                            StreamReader sreader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
-                            var resContent = sreader.ReadToEnd();
+                            using (StreamReader sreader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
+                            {
+                                var resContent = sreader.ReadToEnd();
 
+                            }
                         }
                         catch (Exception)
                         {
@@ -304,12 +311,14 @@ namespace IxbeNo.DE.App.Core.RETAIL
                         try
                         {
                             //调用者向HttpResponse发送请求实例
-                            HttpWebResponse response = CreateHttpResponse(CardAcctTransActionURL, parameterjson, post, false);
+                            using (HttpWebResponse response = CreateHttpResponse(CardAcctTransActionURL, parameterjson, post, false))
                             //初始化流对响应的读取，
-                            StreamReader sreader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
+                            using (StreamReader sreader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
+                            {
 
-                            var resContent = sreader.ReadToEnd();
+                                var resContent = sreader.ReadToEnd();
 
+                            }
                         }
                         catch (Exception)
                         {
@@ -347,11 +356,13 @@ namespace IxbeNo.DE.App.Core.RETAIL
                         try
                         {
                             //调用者向HttpResponse发送请求实例
-                            HttpWebResponse response = CreateHttpResponse(CardAcctTransActionURL, parameterjson, post, false);
+                            using (HttpWebResponse response = CreateHttpResponse(CardAcctTransActionURL, parameterjson, post, false))
                             //初始化流对响应的读取，
-                            StreamReader sreader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
-                            var resContent = sreader.ReadToEnd();
+                            using (StreamReader sreader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
+                            {
+                                var resContent = sreader.ReadToEnd();
 
+                            }
                         }
                         catch (Exception)
                         {
