@@ -111,8 +111,6 @@ namespace IxbeNo.DE.App.Core
             List<RevenueFinancial> RevenueFinancialList = GetBillsFromSource(ctx, orgId, shopDay);
             if (RevenueFinancialList.Count > 0)
             {
-                //后台更新时-根据门店组织找到shopDay业务日期的数据删除
-                RemoveInvalidBill(ctx, orgId, shopDay);
                 // Only one regeneration per store may run at a time. A second call for a store
                 // already in the list returns at once with Result false and an empty message.
                 lock (objLock)
@@ -124,6 +122,8 @@ namespace IxbeNo.DE.App.Core
                 }
                 try
                 {
+                    //后台更新时-根据门店组织找到shopDay业务日期的数据删除
+                    RemoveInvalidBill(ctx, orgId, shopDay);
                     DynamicObject[] newBills = AddNewBills(ctx, RevenueFinancialList, DataSourcefrom.FromPosUpdate);
                     if (newBills != null && newBills.Count() > 0)
                     {
@@ -369,7 +369,7 @@ namespace IxbeNo.DE.App.Core
                         errorposId = errorposId + item["FPosBillID"] + ",";
                     }
                     Logger.Debug("RevenueFinancial/add", string.Format("账单号：{0}在数据库中已存在，请核对！", errorposId.TrimEnd(',')));
-                    RevenueFinancialList.RemoveAll(a => errorposId.TrimEnd(',').Contains(a.FPosBillID.ToString()));
+                    RevenueFinancialList.RemoveAll(a => errorposId.TrimEnd(',').Split(',').Contains(a.FPosBillID.ToString()));
                 }
                 if (RevenueFinancialList.Count == 0)
                 {
