@@ -46,13 +46,13 @@ namespace IxbeNo.DE.App.Core
         public bool IsExistCenter(Context ctx, long schemeCenterID, long useOrgID, string startDate, string endDate)
         {
             // Two probes are used: one for a scheme whose period covers the start date, one for a
-            // scheme whose period covers the end date. Only enabled ('A') and audited ('C')
+            // scheme whose period covers the end date or starts within the new period. Only enabled ('A') and audited ('C')
             // schemes of the same org count, and the scheme itself is excluded by FID.
             string strSql = @"SELECT TOP 1 1 FROM T_CRM_SchemeCenter where FUSEORGID = @useOrgID and FFORBIDSTATUS='A' and FDOCUMENTSTATUS='C' AND @startDate BETWEEN FEFFECTDATE AND FEXPIREDATE AND FID <> @schemeCenterID";
             // With UNION ALL both halves may return a row, but ExecuteScalar reads only the first
             // value, which is 1 either way.
             strSql += " UNION ALL";
-            strSql += @" SELECT TOP 1 1 FROM T_CRM_SchemeCenter where FUSEORGID = @useOrgID and FFORBIDSTATUS='A' and FDOCUMENTSTATUS='C' AND @endDate BETWEEN FEFFECTDATE AND FEXPIREDATE AND FID <> @schemeCenterID";
+            strSql += @" SELECT TOP 1 1 FROM T_CRM_SchemeCenter where FUSEORGID = @useOrgID and FFORBIDSTATUS='A' and FDOCUMENTSTATUS='C' AND (@endDate BETWEEN FEFFECTDATE AND FEXPIREDATE OR FEFFECTDATE BETWEEN @startDate AND @endDate) AND FID <> @schemeCenterID";
             List<SqlParam> pars = new List<SqlParam> {
                    new SqlParam("@schemeCenterID", DbType.String, schemeCenterID)
                   ,new SqlParam("@useOrgID", DbType.Int32, useOrgID)
