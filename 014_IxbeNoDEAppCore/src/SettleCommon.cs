@@ -41,6 +41,9 @@ namespace IxbeNo.DE.App.Core
             string strSql = "SELECT * FROM T_BAS_SYSTEMPROFILE WHERE FKEY = @code;";
             int num = 0;
             int num2 = 0;
+            // Touch the row first so it stays write-locked until the caller's transaction ends.
+            string lockSql = "UPDATE T_BAS_SYSTEMPROFILE SET FVALUE = FVALUE WHERE FKEY = @code;";
+            DBUtils.Execute(ctx, lockSql, new List<SqlParam> { new SqlParam("@code", DbType.String, code) });
             DynamicObjectCollection profiles = DBUtils.ExecuteDynamicObject(ctx, strSql, null, null, CommandType.Text, new SqlParam[] { new SqlParam("@code", DbType.String, code) });
             if (profiles.Count > 0)
             {
