@@ -250,16 +250,16 @@ namespace IxbeNo.DE.App.CRM.Report
             sbRptDataSql.AppendLine(" 0 AS FORDER, --排序");
             sbRptDataSql.AppendLine(" 0 AS FSUMSORT --0：明细行，100:小计 101：合计，");
             sbRptDataSql.AppendLine(" FROM T_CRM_AGREEMANAGE TCA");
-            sbRptDataSql.AppendLine(" LEFT JOIN T_CRM_AGREEMANAGE_L TCAL ON TCA.FID = TCAL.FID");
+            sbRptDataSql.AppendLine(" LEFT JOIN T_CRM_AGREEMANAGE_L TCAL ON TCA.FID = TCAL.FID AND TCAL.FLOCALEID = " + base.Context.UserLocale.LCID.ToString() + "");
             sbRptDataSql.AppendLine(@" --组织");
             sbRptDataSql.AppendLine(@" LEFT JOIN T_ORG_Organizations_L TORGL ON TCA.FUSEORGID = TORGL.FORGID AND TORGL.FLOCALEID = " + base.Context.UserLocale.LCID.ToString() + "");
             sbRptDataSql.AppendLine(@" --协议类型");
-            sbRptDataSql.AppendLine(@" LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L TBALA ON TBALA.FENTRYID = TCA.FAGREETYPEID");
+            sbRptDataSql.AppendLine(@" LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L TBALA ON TBALA.FENTRYID = TCA.FAGREETYPEID AND TBALA.FLOCALEID = " + base.Context.UserLocale.LCID.ToString() + "");
             sbRptDataSql.AppendLine(@" --客户(餐饮)");
             sbRptDataSql.AppendLine(@" LEFT JOIN T_CRM_GUEST TCG ON TCA.FGuestID = TCG.FID");
             sbRptDataSql.AppendLine(@" LEFT JOIN T_CRM_GUEST_L TCGL ON TCG.FID = TCGL.FID AND TCGL.FLOCALEID = " + base.Context.UserLocale.LCID.ToString() + "");
             sbRptDataSql.AppendLine(@" --客户级别");
-            sbRptDataSql.AppendLine(@" LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L TBALG ON TBALG.FENTRYID = TCG.FLEVELID");
+            sbRptDataSql.AppendLine(@" LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L TBALG ON TBALG.FENTRYID = TCG.FLEVELID AND TBALG.FLOCALEID = " + base.Context.UserLocale.LCID.ToString() + "");
             sbRptDataSql.AppendLine(@" --会员卡");
             sbRptDataSql.AppendLine(@" LEFT JOIN T_CRM_GuestCard TCC ON TCA.FCARDID = TCC.FID");
             sbRptDataSql.AppendLine(@" --挂账账单数");
@@ -311,16 +311,16 @@ namespace IxbeNo.DE.App.CRM.Report
             }
             //开始日期 结束日期
 
-            if (((objCustomFilter["FBeginDate"]) as object).ToString() != "0" && ((objCustomFilter["FEndDate"]) as object).ToString() != "0")
+            if (objCustomFilter["FBeginDate"] != null && objCustomFilter["FEndDate"] != null)
             {
-                mysql.AppendLine(string.Format(@" AND (TCA.FAGREEEFFECTIVEDATE BETWEEN '{0}' AND '{1}' OR TCA.FAGREEEXPIRYDATE BETWEEN '{0}' AND '{1}' )",
+                mysql.AppendLine(string.Format(@" AND (TCA.FAGREEEFFECTIVEDATE <= '{1}' AND TCA.FAGREEEXPIRYDATE >= '{0}' )",
                     (Convert.ToDateTime(GetDataByKey(objCustomFilter, "FBeginDate"))), (Convert.ToDateTime(GetDataByKey(objCustomFilter, "FEndDate")))));
             }
-            else if (((objCustomFilter["FBeginDate"]) as object).ToString() != "0" && ((objCustomFilter["FEndDate"]) as object).ToString() == "0")
+            else if (objCustomFilter["FBeginDate"] != null && objCustomFilter["FEndDate"] == null)
             {
                 mysql.AppendLine(string.Format(@" AND TCA.FAGREEEXPIRYDATE >= '{0}'", (Convert.ToDateTime(GetDataByKey(objCustomFilter, "FBeginDate")))));
             }
-            else if (((objCustomFilter["FBeginDate"]) as object).ToString() == "0" && ((objCustomFilter["FEndDate"]) as object).ToString() != "0")
+            else if (objCustomFilter["FBeginDate"] == null && objCustomFilter["FEndDate"] != null)
             {
                 mysql.AppendLine(string.Format(@" AND TCA.FAGREEEFFECTIVEDATE <= '{0}'", (Convert.ToDateTime(GetDataByKey(objCustomFilter, "FEndDate")))));
             }
