@@ -47,7 +47,7 @@ namespace IxbeNo.DE.App.CRM.Report
                                             or tc.FOPTYPE!='B')  group by tc.FGUESTCARDID                                            
                                             ) minRecord on minRecord.FGUESTCARDID = CF.FGUESTCARDID and minRecord.minFDate = CF.FDATE
 								inner join (
-										 select gc.FID ,gcl.FAPPNAME, gc.FCREATEORGID,gc.FDOCUMENTSTATUS,gc.FFORBIDSTATUS, gc.FRPTLOSTSTATUS,gc.FFREEZESTATUS, gc.FSTARTTIME, GC.FENDTIME,gc.FCARDTYPEID,gc.FCREATEDATE FCardCreateDate, gc.FACTIVEDATE,orgl.FNAME FCreatorOrgName
+										 select gc.FID ,gcl.FAPPNAME, gc.FCREATEORGID,gc.FDOCUMENTSTATUS,gc.FFORBIDSTATUS, gc.FRPTLOSTSTATUS,gc.FFREEZESTATUS, gc.FSTARTTIME, GC.FENDTIME,gc.FCARDTYPEID,gc.FCREATEDATE FCardCreateDate, gc.FCREATEDATE, gc.FACTIVEDATE,orgl.FNAME FCreatorOrgName
 										, gc.FNUMBER, gc.FNUMBER FCardNo, gcl.FNAME FCardSeriNO, g.FNUMBER FGuestNo, gl.FNAME FGuestName, bd1.FDATAVALUE FGuestCardTypeName, bd2.FDATAVALUE FGuestLevelName,FCurrentBalance
 										from T_CRM_GUESTCARD gc 
 										inner join T_CRM_GUESTCARD_L gcl on gcl.FID = gc.FID and gcl.FLOCALEID=2052
@@ -59,6 +59,7 @@ namespace IxbeNo.DE.App.CRM.Report
 										where not exists (select 1 from {0} where FGUESTCARDID = gc.FID)  
 										and gc.FACTIVEDATE < '{1}'
 								)gc on gc.FID = cf.FGUESTCARDID
+								inner join T_CRM_GUESTCARD_L gcl on gcl.FID = gc.FID and gcl.FLOCALEID=2052
 								where ((tbs.FSETTLECATEGORY=49 and CF.FOPTYPE='B') or CF.FOPTYPE!='B') and FDATE >= '{1}'
 								and {2}
 									;";
@@ -154,7 +155,7 @@ namespace IxbeNo.DE.App.CRM.Report
             List<string> alias = new List<string>() { "gc.FCreateOrgId", "gc.FNUMBER", "gc.FNUMBER",
                             "FGuestNo", "FGuestNo","GC.FCurrentBalance" ,"FREALFILLINGAMOUNT,FPRESENTAMOUNT,FPOINTDECIMAL,FRELCONSUMEAMOUNT,FPRESENTCONSUMEAMOUNT,FDEDUCTIONDECIMAL",
                             "gc.FDOCUMENTSTATUS", "gc.FFORBIDSTATUS", "gc.FRPTLOSTSTATUS", "gc.FFREEZESTATUS",
-                            "FNUMBER", "gcl.FNAME", "FDATAVALUE" , "FCREATEDATE"
+                            "gc.FNUMBER", "gcl.FNAME", "FGuestCardTypeName" , "gc.FCREATEDATE"
 
             };
             List<FieldType> fieldtypes = new List<FieldType>() { FieldType.Long, FieldType.BeginRange, FieldType.EndRange, FieldType.BeginRange, FieldType.EndRange, FieldType.Number, FieldType.Number, FieldType.String, FieldType.String,
