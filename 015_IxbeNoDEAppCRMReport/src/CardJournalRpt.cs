@@ -72,7 +72,7 @@ namespace IxbeNo.DE.App.CRM.Report
                 sb.Append(" Left join (Select FUserID FWaiterID,FName FWaiterName,FNumber FWaiterNo from T_SEC_USER) w on CF.FWaiter = w.FWaiterID");
                 // Inner join: a journal row whose bill type has no name in the user's locale drops
                 // out of the report entirely.
-                sb.Append(" INNER JOIN (SELECT A.FBILLTYPEID,AL.FNAME FBILLTYPENAME,A.FBILLFORMID,B.FNAME FBILLNAME FROM T_BAS_BILLTYPE A INNER JOIN T_BAS_BILLTYPE_L AL ON A.FBILLTYPEID=AL.FBILLTYPEID AND AL.FLOCALEID={0} INNER JOIN T_META_OBJECTTYPE_L B ON A.FBILLFORMID=B.FID AND AL.FLOCALEID={0}) CFBT ON CF.FBillTypeID=CFBT.FBILLTYPEID");
+                sb.Append(" INNER JOIN (SELECT A.FBILLTYPEID,AL.FNAME FBILLTYPENAME,A.FBILLFORMID,B.FNAME FBILLNAME FROM T_BAS_BILLTYPE A INNER JOIN T_BAS_BILLTYPE_L AL ON A.FBILLTYPEID=AL.FBILLTYPEID AND AL.FLOCALEID={0} INNER JOIN T_META_OBJECTTYPE_L B ON A.FBILLFORMID=B.FID AND B.FLOCALEID={0}) CFBT ON CF.FBillTypeID=CFBT.FBILLTYPEID");
                 sb.Append(" LEFT JOIN (SELECT A.FENUMID,FVALUE FOptType,FCAPTION FOptTypeName FROM T_META_FORMENUMITEM A INNER join T_META_FORMENUMITEM_L AL ON A.FENUMID=AL.FENUMID AND AL.FLocaleID={0} WHERE A.FENUMID IN (SELECT FENUMID FROM T_META_FORMENUMITEM WHERE FID ='f887c583-ef32-48ed-8204-922dd07f3091')) CFOPT ON CF.FOptype=CFOPT.FOptType");
                 // Inner joins on the handling and issuing organisations also drop rows lacking
                 // either organisation.
