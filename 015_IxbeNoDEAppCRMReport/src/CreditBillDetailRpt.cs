@@ -312,7 +312,7 @@ namespace IxbeNo.DE.App.CRM.Report
                     --挂账组织 
 	                LEFT JOIN T_ORG_Organizations_L TCORGL ON TCC.FSTOREORGID = TCORGL.FORGID AND TCORGL.FLOCALEID = {2}
                     --协议类型 
-                    LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L TBALA ON TBALA.FENTRYID = TCA.FAGREETYPEID 
+                    LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L TBALA ON TBALA.FENTRYID = TCA.FAGREETYPEID AND TBALA.FLOCALEID = {2} 
                     --客户(餐饮) 
                     LEFT JOIN T_CRM_GUEST TCG ON TCC.FGuestID = TCG.FID 
 	                LEFT JOIN T_CRM_GUEST_L TCGL ON TCG.FID = TCGL.FID AND TCGL.FLOCALEID = {2}
@@ -431,7 +431,7 @@ namespace IxbeNo.DE.App.CRM.Report
 	                --挂账组织 
 	                LEFT JOIN T_ORG_Organizations_L TCORGL ON TCC.FSTOREORGID = TCORGL.FORGID AND TCORGL.FLOCALEID = {2} 
 	                --协议类型 
-	                LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L TBALA ON TBALA.FENTRYID = TCA.FAGREETYPEID 
+	                LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L TBALA ON TBALA.FENTRYID = TCA.FAGREETYPEID AND TBALA.FLOCALEID = {2} 
 	                --客户(餐饮) 
 	                LEFT JOIN T_CRM_GUEST TCG ON TCC.FGuestID = TCG.FID 
 	                LEFT JOIN T_CRM_GUEST_L TCGL ON TCG.FID = TCGL.FID AND TCGL.FLOCALEID = {2} 
@@ -639,7 +639,7 @@ namespace IxbeNo.DE.App.CRM.Report
 
             #region ***读取数据库原始数据
             //读取数据库原始数据
-            string sql = string.Format(" SELECT * FROM {0} t0 ORDER BY t0.{1} ASC ", tablename, this.ReportProperty.IdentityFieldName);
+            string sql = string.Format(" SELECT * FROM {0} t0 ORDER BY t0.FCREDITID ASC, t0.FRECEIVEDID ASC, t0.{1} ASC ", tablename, this.ReportProperty.IdentityFieldName);
             DataTable originalData = DBUtils.ExecuteDataSet(this.Context, sql).Tables[0];
             DataTable newData = originalData.Clone();//新建一个空表用来存储，需要展示的数据结果。
             if (originalData == null || originalData.Rows.Count == 0)
@@ -691,7 +691,7 @@ namespace IxbeNo.DE.App.CRM.Report
             DataRow[] currentPageData = originalData.Select(string.Format(" {0}>={1} AND {0}<={2} ",
                 this.ReportProperty.IdentityFieldName,
                 filter.StartRow.ToString(),
-                filter.EndRow.ToString()));
+                filter.EndRow.ToString()), this.ReportProperty.IdentityFieldName + " ASC");
             foreach (DataRow tmpRow in currentPageData)
             {
                 newData.ImportRow(tmpRow);
