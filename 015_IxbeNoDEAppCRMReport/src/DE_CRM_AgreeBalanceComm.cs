@@ -86,7 +86,7 @@ namespace IxbeNo.DE.App.CRM.Report
             // Detail rows are always 0 here, while subtotal and total rows use 100 and 101.
             sql.AppendLine("      0 AS FSUMSORT --0：明细行，100:小计 101：合计，");
             sql.AppendLine(" FROM T_CRM_AGREEMANAGE TCA");
-            sql.AppendLine(" LEFT JOIN T_CRM_AGREEMANAGE_L TCAL ON TCA.FID = TCAL.FID");
+            sql.AppendLine(" LEFT JOIN T_CRM_AGREEMANAGE_L TCAL ON TCA.FID = TCAL.FID AND TCAL.FLOCALEID = {2}");
            
             sql.AppendLine(" --组织");
             // {2} is the locale id, so names come only in that locale; a missing translation
@@ -127,17 +127,17 @@ namespace IxbeNo.DE.App.CRM.Report
             sql.AppendLine(" 		    LEFT JOIN T_CRM_AGREEMENTCARRY TAC ");
             sql.AppendLine(" 		    ON CARRY.FAGREEMENTID=TAC.FAGREEMENTID AND CARRY.FCARRYDATE=TAC.FCARRYDATE");
             sql.AppendLine(" 		    LEFT JOIN T_CRM_CREDITBILL TCC");
-            // Charges count toward the opening balance only if dated after the day following the
+            // Charges count toward the opening balance only if dated on or after the day following the
             // last carry date and before the range start; they are added on top of that carried
             // balance.
-            sql.AppendLine(" 		    ON TCC.FAGREEMENTID=CARRY.FAGREEMENTID AND TCC.FDOCUMENTSTATUS = 'C' AND TCC.FDATE>CARRY.FCARRYDATE+1 AND TCC.FDATE<'{0}'");
+            sql.AppendLine(" 		    ON TCC.FAGREEMENTID=CARRY.FAGREEMENTID AND TCC.FDOCUMENTSTATUS = 'C' AND TCC.FDATE>=CARRY.FCARRYDATE+1 AND TCC.FDATE<'{0}' AND TAC.FBALANCE IS NOT NULL");
             // Charges that appear as the source bill of an approved change bill are left out here
             // and in every other charge sum.
             sql.AppendLine("          AND TCC.FBILLNO NOT IN (SELECT DISTINCT FSOURCEBILLNO FROM T_CRM_CreditBillChangeBill WHERE FDOCUMENTSTATUS='C')");
             sql.AppendLine(" 		    LEFT JOIN T_CRM_CREDITBILL TCCA");
             // The TCCA join takes every approved charge before the range start, with no carry
             // date, for agreements that have no carry record.
-            sql.AppendLine(" 		    ON TCA.FID=TCCA.FAGREEMENTID AND TCCA.FDOCUMENTSTATUS = 'C' AND TCCA.FDATE<'{0}'");
+            sql.AppendLine(" 		    ON TCA.FID=TCCA.FAGREEMENTID AND TCCA.FDOCUMENTSTATUS = 'C' AND TCCA.FDATE<'{0}' AND TAC.FBALANCE IS NULL");
             sql.AppendLine("          AND TCCA.FBILLNO NOT IN (SELECT DISTINCT FSOURCEBILLNO FROM T_CRM_CreditBillChangeBill WHERE FDOCUMENTSTATUS='C')");
             sql.AppendLine(" 		    GROUP BY TCA.FID");
             sql.AppendLine(" 		) CREDIT LEFT JOIN (");
@@ -155,11 +155,11 @@ namespace IxbeNo.DE.App.CRM.Report
             sql.AppendLine(" 		    LEFT JOIN (SELECT TCR.FAGREEID,TCR.FDOCUMENTSTATUS,TCRE.FRECEIVABLEDATE FDATE,TCRE.FRECEIVEDAMOUNT FSUMRECEIVEDAMT");
             sql.AppendLine(" 			  FROM T_CRM_RECEIVABLENOTEENTRY TCRE ");
             sql.AppendLine(" 			  INNER JOIN T_CRM_RECEIVABLENOTE TCR ON TCRE.FID=TCR.FID) TCR");
-            sql.AppendLine(" 		    ON TCR.FAGREEID=CARRY.FAGREEMENTID AND TCR.FDOCUMENTSTATUS='C' AND TCR.FDATE>CARRY.FCARRYDATE+1 AND TCR.FDATE<'{0}'");
+            sql.AppendLine(" 		    ON TCR.FAGREEID=CARRY.FAGREEMENTID AND TCR.FDOCUMENTSTATUS='C' AND TCR.FDATE>=CARRY.FCARRYDATE+1 AND TCR.FDATE<'{0}' AND TAC.FBALANCE IS NOT NULL");
             sql.AppendLine(" 		    LEFT JOIN (SELECT TCR.FAGREEID,TCR.FDOCUMENTSTATUS,TCRE.FRECEIVABLEDATE FDATE,TCRE.FRECEIVEDAMOUNT FSUMRECEIVEDAMT");
             sql.AppendLine(" 			  FROM T_CRM_RECEIVABLENOTEENTRY TCRE ");
             sql.AppendLine(" 			  INNER JOIN T_CRM_RECEIVABLENOTE TCR ON TCRE.FID=TCR.FID) TCRA");
-            sql.AppendLine(" 		    ON TCA.FID=TCRA.FAGREEID AND TCRA.FDOCUMENTSTATUS='C' AND TCRA.FDATE<'{0}'");
+            sql.AppendLine(" 		    ON TCA.FID=TCRA.FAGREEID AND TCRA.FDOCUMENTSTATUS='C' AND TCRA.FDATE<'{0}' AND TAC.FBALANCE IS NULL");
             sql.AppendLine(" 		    GROUP BY TCA.FID");
             sql.AppendLine(" 	    ) RECEIVED ON CREDIT.FID=RECEIVED.FID");
             sql.AppendLine(" ) FBEGIN ON TCA.FID=FBEGIN.FID");
