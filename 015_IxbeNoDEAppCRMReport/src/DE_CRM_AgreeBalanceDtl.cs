@@ -281,14 +281,14 @@ namespace IxbeNo.DE.App.CRM.Report
                         // The detail rows are matched by FAgreeID alone, not by organisation as
                         // well. Details belonging to another organisation's agreement with the
                         // same code would be joined into this running balance.
-                        dtDetail = DBUtils.ExecuteDataSet(this.Context, string.Format("SELECT * FROM {0} WHERE FAgreeID=@FAgreeID ORDER BY FDate", detailTempTable), agreeParams).Tables[0];
+                        dtDetail = DBUtils.ExecuteDataSet(this.Context, string.Format("SELECT * FROM {0} WHERE FAgreeID=@FAgreeID ORDER BY FDate,FBillNo", detailTempTable), agreeParams).Tables[0];
                         if (dtDetail.Rows.Count > 0)
                         {
                             // Rows arrive ordered by FDate, so each row's opening balance is the
                             // previous row's closing balance. Example: opening 100, a charge of
                             // 50, then a payment of 30 gives closing balances of 150 and then 120.
-                            // Rows that share a date are not ordered further, so their order among
-                            // themselves is not fixed.
+                            // Rows that share a date are ordered by bill number, the same order in
+                            // which the report displays them.
                             for (int i = 0; i < dtDetail.Rows.Count; i++)
                             {
                                 //第一行
