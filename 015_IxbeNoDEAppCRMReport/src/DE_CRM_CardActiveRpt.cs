@@ -224,11 +224,11 @@ namespace IxbeNo.DE.App.CRM.Report
                     case "2":
                         // State 2 needs at least one journal row of operation type A. The extra <>
                         // 'B' test never removes a row that already equals 'A'.
-                        builder.AppendLine(string.Format(" AND  exists(SELECT 1 FROM T_CRM_CARDJOURNALACCOUNT WHERE GC.FID=FGUESTCARDID AND FOPTYPE='A' AND FOPTYPE <>'B' {0} ) ", StopAciveDays));
+                        builder.AppendLine(string.Format(" AND  exists(SELECT 1 FROM T_CRM_CARDJOURNALACCOUNT WHERE GC.FID=FGUESTCARDID AND FOPTYPE='A' AND FOPTYPE <>'B' {0} ) AND not exists(SELECT 1 FROM T_CRM_CARDJOURNALACCOUNT WHERE GC.FID=FGUESTCARDID AND FOPTYPE='B' {0} ) ", StopAciveDays));
                         break;
                     case "3":
                         // State 3 mirrors state 2 for operation type B.
-                        builder.AppendLine(string.Format(" AND  exists(SELECT 1 FROM T_CRM_CARDJOURNALACCOUNT WHERE GC.FID=FGUESTCARDID AND FOPTYPE='B' AND FOPTYPE <>'A' {0} ) ", StopAciveDays));
+                        builder.AppendLine(string.Format(" AND  exists(SELECT 1 FROM T_CRM_CARDJOURNALACCOUNT WHERE GC.FID=FGUESTCARDID AND FOPTYPE='B' AND FOPTYPE <>'A' {0} ) AND not exists(SELECT 1 FROM T_CRM_CARDJOURNALACCOUNT WHERE GC.FID=FGUESTCARDID AND FOPTYPE='A' {0} ) ", StopAciveDays));
                         break;
                     default:
                         break;
