@@ -185,7 +185,7 @@ namespace IxbeNo.DE.App.CRM.Report
                 left join POS_ShopPeriod T ON c.DoneTime BETWEEN dateadd(d,Datediff(d,T.BeginTime,c.DoneTime),T.BeginTime) AND dateadd(y,Datediff(d,T.BeginTime,c.DoneTime),T.endtime) AND c.FShopID=T.FUseOrgId
                 LEFT JOIN POS_ShopPeriod_L TL ON TL.FID = T.FID AND TL.FLOCALEID = {0}
                 left join POS_StationMacIP s ON s.FNumber =c.CashStation and s.FUseOrgID = c.FShopID
-                LEFT OUTER JOIN (SELECT bb.FSHOPID,BillID,bt.FNumber as FSETTLETYPENUMBER,btl.FName as FSETTLETYPENAME,bb.OrgAmt, bb.Rate, bb.Debit, bb.Credit, bb.Debit - bb.Credit AS ActPay FROM POS_BillBalance bb LEFT JOIN T_BD_SETTLETYPE bt ON bb.BlncType = bt.FNumber LEFT JOIN T_BD_SETTLETYPE_L btl ON btl.FID = bt.FID WHERE bb.BlncType <>'BAMT' ) t1 ON c.BillID = t1.BillID AND c.FSHOPID = t1.FSHOPID 
+                LEFT OUTER JOIN (SELECT bb.FSHOPID,BillID,bt.FNumber as FSETTLETYPENUMBER,btl.FName as FSETTLETYPENAME,bb.OrgAmt, bb.Rate, bb.Debit, bb.Credit, bb.Debit - bb.Credit AS ActPay FROM POS_BillBalance bb LEFT JOIN T_BD_SETTLETYPE bt ON bb.BlncType = bt.FNumber LEFT JOIN T_BD_SETTLETYPE_L btl ON btl.FID = bt.FID AND btl.FLocaleID = {0} WHERE bb.BlncType <>'BAMT' ) t1 ON c.BillID = t1.BillID AND c.FSHOPID = t1.FSHOPID 
                 LEFT JOIN POS_BillFood bf ON bf.BillID = c.BillID and bf.FShopID = c.FShopID
                 LEFT JOIN POS_FoodKind fk ON bf.KindNo = fk.FNUMBER  AND bf.FShopID = fk.FUSEORGID
                 LEFT JOIN POS_FOODKIND_L fkl ON fkl.FID =fk.FID and fkl.FLocaleID = {0}
