@@ -96,7 +96,7 @@ namespace IxbeNo.DE.App.CRM.Report
                         ,Sum(CardFID)as FCardJournalAccountCount
                         ,Count(1) as FPOSBillCount from 
                         (
-                        SELECT distinct Convert(varchar(100), b.ShopDay, 23) as FDate,  --营业日期
+                        SELECT distinct b.FShopID, b.BillID, Convert(varchar(100), b.ShopDay, 23) as FDate,  --营业日期
                         CO.FNAME as FOrgID,  --组织
                          convert(decimal(18,2),isnull(t.FPosBillAmt,0)) as FPosBillAmt,--会员消费金额
                         convert(decimal(18,2), isnull(bs.BillAmt,0)) AS FBillAmt,--账单金额
@@ -106,13 +106,13 @@ namespace IxbeNo.DE.App.CRM.Report
                         from POS_BillState bs INNER JOIN POS_Bill b ON b.BillID = bs.BillID and b.FShopID = bs.FShopID and bs.billstateid=b.billstateid and bs.billstate=49
                         LEFT JOIN POS_BillFood bf ON b.BillID = bf.BillID and b.FShopID = bf.FShopID 
                         LEFT JOIN T_CRM_CARDJOURNALACCOUNT t on t.FORGID=bf.FSHOPID and t.FPOSBILLID=bf.BILLID
-                        LEFT JOIN T_org_organizations_L AS CO ON b.FShopID = CO.FORGID
+                        LEFT JOIN T_org_organizations_L AS CO ON b.FShopID = CO.FORGID and CO.FLOCALEID = {4}
                         where 1=1{2}
                         )b
                         group by FDate,FOrgID
                         ) bb
                         )bbb
-                        )a  {3} ", seq, tableName, BuildFilters(filter), getAdvancedWhere(filter));
+                        )a  {3} ", seq, tableName, BuildFilters(filter), getAdvancedWhere(filter), this.Context.UserLocale.LCID);
 
             DBUtils.ExecuteDynamicObject(this.Context, sql1);
 
@@ -188,8 +188,8 @@ namespace IxbeNo.DE.App.CRM.Report
             {
                 if (result == null)
                     result = new ReportTitles();
-                result.AddTitle("FBeginShopDay", Convert.ToDateTime(this.GetDataByKey(obj, "FBeginShopDay")).ToShortDateString());
-                result.AddTitle("FEndShopDay", Convert.ToDateTime(this.GetDataByKey(obj, "FEndShopDay")).ToShortDateString());
+                result.AddTitle("FBeginShopDay", this.GetDataByKey(obj, "FBeginShopDay").Length > 0 ? Convert.ToDateTime(this.GetDataByKey(obj, "FBeginShopDay")).ToShortDateString() : string.Empty);
+                result.AddTitle("FEndShopDay", this.GetDataByKey(obj, "FEndShopDay").Length > 0 ? Convert.ToDateTime(this.GetDataByKey(obj, "FEndShopDay")).ToShortDateString() : string.Empty);
             }
             return result;
         }
