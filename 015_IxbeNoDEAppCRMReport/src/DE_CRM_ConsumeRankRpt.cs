@@ -193,7 +193,7 @@ namespace IxbeNo.DE.App.CRM.Report
 			   
                 FGuestNo,G.FGuestName,G.FGuestForbidState FGuestForbidState
                ,GL.FGuestLevel,GL.FGuestLevelName
-               ,GC.FCardForbidState FCardForbidState
+               ,MIN(GC.FCardForbidState) FCardForbidState
                ,CFO.FDoneOrgId,CFO.FDoneOrgNo,CFO.FDoneOrgName 
                ,SUM(CF.FCONSUMEAMOUNT) FPosBillAmt 
                ,COUNT(distinct(CF.FPOSFLOWID)) FConsumeInteger
@@ -211,7 +211,6 @@ namespace IxbeNo.DE.App.CRM.Report
             strSql.Append(@"
                             GROUP BY  
                 FGuestNo,G.FGuestName,FGuestForbidState,GL.FGuestLevel,GL.FGuestLevelName
-               , FCardForbidState              
                ,CFO.FDoneOrgId,CFO.FDoneOrgNo,CFO.FDoneOrgName 
                         ) as a");
 
