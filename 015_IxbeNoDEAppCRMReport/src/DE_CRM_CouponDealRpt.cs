@@ -86,7 +86,7 @@ namespace IxbeNo.DE.App.CRM.Report
                                      ON C.FUSEORGID = CO.FORGID
                                        LEFT OUTER JOIN  (select distinct FPOSBILLID,FORGID,FCARDNUMBER from T_CRM_CARDJOURNALACCOUNT) TB 
                                        ON B.BILLID=TB.FPOSBILLID and B.FSHOPID = TB.FORGID
-                                     LEFT OUTER JOIN(SELECT  bb.FSHOPID, BillID, bt.FNumber as FSETTLETYPENUMBER,
+                                     LEFT OUTER JOIN(SELECT FSHOPID, BillID, SUM(ActPay) AS ActPay FROM (SELECT  bb.FSHOPID, BillID, bt.FNumber as FSETTLETYPENUMBER,
                                          btl.FName as FSETTLETYPENAME, bb.OrgAmt, bb.Rate, bb.Debit, bb.Credit, bb.Debit - bb.Credit AS ActPay
 
                                          FROM POS_BillBalance bb
@@ -95,7 +95,7 @@ namespace IxbeNo.DE.App.CRM.Report
 
                                          LEFT JOIN T_BD_SETTLETYPE_L btl ON btl.FID = bt.FID and btl.FlocaleID = 2052
 
-                                         WHERE bb.BlncType in (select FNUMBER from T_BD_SETTLETYPE where FSETTLECATEGORY = 49)) t1
+                                         WHERE bb.BlncType in (select FNUMBER from T_BD_SETTLETYPE where FSETTLECATEGORY = 49)) t0 GROUP BY FSHOPID, BillID) t1
                                         ON B.BillID = t1.BillID AND B.FSHOPID = t1.FSHOPID
                                      WHERE(C.FCOUPONTYPE in ('1', '2', '3', '4')) AND(C.FPOSUSEBILLID IS NOT NULL) {2} 
                                )C {3} 
@@ -264,8 +264,8 @@ namespace IxbeNo.DE.App.CRM.Report
                 {
                     reportTitles = new ReportTitles();
                 }
-                reportTitles.AddTitle("FBeginDate", Convert.ToDateTime(GetDataByKey(customFilter, "FBeginDate")).ToShortDateString());
-                reportTitles.AddTitle("FEndDate", Convert.ToDateTime(GetDataByKey(customFilter, "FEndDate")).ToShortDateString());
+                reportTitles.AddTitle("FBeginDate", GetDataByKey(customFilter, "FBeginDate").Length > 0 ? Convert.ToDateTime(GetDataByKey(customFilter, "FBeginDate")).ToShortDateString() : string.Empty);
+                reportTitles.AddTitle("FEndDate", GetDataByKey(customFilter, "FEndDate").Length > 0 ? Convert.ToDateTime(GetDataByKey(customFilter, "FEndDate")).ToShortDateString() : string.Empty);
                 reportTitles.AddTitle("FCouponKind", Convert.ToString(customFilter["FCouponKind"]));
                 reportTitles.AddTitle("FCouponType", Convert.ToString(customFilter["FCouponType"]));
                 reportTitles.AddTitle("FGuestNo", this.GetObjRange(customFilter, "FBeginGuestNo", "FEndGuestNo", "Number", "Name"));
