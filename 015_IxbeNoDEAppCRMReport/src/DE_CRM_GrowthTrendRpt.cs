@@ -91,7 +91,7 @@ namespace IxbeNo.DE.App.CRM.Report
 							                                    SELECT 
 							                                    t.fguestid as FGuestId			--客户id
 							                                    , t.FCardTypeId					--卡类别
-                                                                ,cj.FCARDNUMBER as FCARDNUMBER  --会员卡号
+                                                                ,t.FNUMBER as FCARDNUMBER  --会员卡号
 							                                    , ad2.FDATAVALUE as FCardTypeName --卡类别名称
 							                                    ,CONVERT(varchar(100), t.FACTIVEDATE, 23)  as FCreateDate				--创建时间
                                                                 ,case FCardSource  when 0 then 'Cloud' when 1 then 'Pos' when 2 then '微信' end as FCardSource
@@ -103,7 +103,6 @@ namespace IxbeNo.DE.App.CRM.Report
 							                                    --and FFREEZESTATUS<>'B' --冻结
 							                                     )T
 							                                    LEFT JOIN T_CRM_GUEST G ON G.FID=T.FGUESTID
-                                                                LEFT join T_CRM_CARDJOURNALACCOUNT cj on cj.FGUESTID=t.FID
 							                                    LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L ad on ad.FENTRYID=g.FLEVELID AND ad.FLOCALEID=2052
 							                                    LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L ad2 on ad2.FENTRYID=t.FCARDTYPEID AND ad2.FLOCALEID=2052
                                     ) a group by FCreateDate,FCardTypeName,FCardTypeId,FCardSource	
@@ -148,7 +147,7 @@ namespace IxbeNo.DE.App.CRM.Report
             DynamicObject obj = filter.FilterParameter.CustomFilter;
             if (this.GetDataByKey(obj, "FBeginDate").Length > 0)
             {
-                str += string.Format(" AND FCreateDate >= '{0}'", obj["FBeginDate"].ToString().Replace("'", "''"));
+                str += string.Format(" AND FCreateDate >= '{0}'", Convert.ToDateTime(obj["FBeginDate"]).ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
             }
 
             if (this.GetDataByKey(obj, "FEndDate").Length > 0)
@@ -202,8 +201,8 @@ namespace IxbeNo.DE.App.CRM.Report
             {
                 if (result == null)
                     result = new ReportTitles();
-                result.AddTitle("FBeginDate", Convert.ToDateTime(this.GetDataByKey(obj, "FBeginDate")).ToShortDateString());
-                result.AddTitle("FEndDate", Convert.ToDateTime(this.GetDataByKey(obj, "FEndDate")).ToShortDateString());
+                result.AddTitle("FBeginDate", this.GetDataByKey(obj, "FBeginDate").Length > 0 ? Convert.ToDateTime(this.GetDataByKey(obj, "FBeginDate")).ToShortDateString() : string.Empty);
+                result.AddTitle("FEndDate", this.GetDataByKey(obj, "FEndDate").Length > 0 ? Convert.ToDateTime(this.GetDataByKey(obj, "FEndDate")).ToShortDateString() : string.Empty);
             }
             return result;
         }
