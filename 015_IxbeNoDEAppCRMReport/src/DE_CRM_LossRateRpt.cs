@@ -311,8 +311,8 @@ namespace IxbeNo.DE.App.CRM.Report
                     reportTitles = new ReportTitles();
                 }
 
-                reportTitles.AddTitle("FBeginDate1", Convert.ToDateTime(GetDataByKey(customFilter, "FBeginDate")).ToShortDateString());
-                reportTitles.AddTitle("FEndDate1", Convert.ToDateTime(GetDataByKey(customFilter, "FEndDate")).ToShortDateString());
+                reportTitles.AddTitle("FBeginDate1", GetDataByKey(customFilter, "FBeginDate").Length > 0 ? Convert.ToDateTime(GetDataByKey(customFilter, "FBeginDate")).ToShortDateString() : string.Empty);
+                reportTitles.AddTitle("FEndDate1", GetDataByKey(customFilter, "FEndDate").Length > 0 ? Convert.ToDateTime(GetDataByKey(customFilter, "FEndDate")).ToShortDateString() : string.Empty);
 
                 if (customFilter["FCardType"] != null)
                 {
@@ -350,7 +350,7 @@ namespace IxbeNo.DE.App.CRM.Report
                 {
                     //平均值
                     case BOSEnums.Enu_SummaryType.AVG:
-                        stringBuilder.AppendFormat("convert(decimal(18,2),avg(convert(decimal,case {0} when '' then '0' else {0} end ))) AS {0}", current.Key);
+                        stringBuilder.AppendFormat("convert(decimal(18,2),avg(convert(decimal(18,2),case {0} when '' then '0' else {0} end ))) AS {0}", current.Key);
                         stringBuilder.Append(",");
                         break;
                     //不统计
