@@ -120,8 +120,8 @@ namespace IxbeNo.DE.App.CRM.Report
             strSql.Append(@"SELECT  CFO.FDoneOrgId,CFO.FDoneOrgNo,CFO.FDoneOrgName");
             strSql.Append(@",sum(CF.FLASTPRINCIPALBALANCE) FLASTPRINCIPALBALANCE,sum(CF.FLASTPRESENTBALANCE) FLASTPRESENTBALANCE");
             //修改充值金额改为取修改金额+充值金额
-            strSql.Append(@",case when sum(FMODUPRINCIPALAMT)>0 then sum(FMODUPRINCIPALAMT) else sum(CF.FREALFILLINGAMOUNT) end FREALFILLINGAMOUNT");
-            strSql.Append(@",case when sum(FMODUPRESENTAMT)>0 then sum(FMODUPRESENTAMT) else sum(CF.FPRESENTAMOUNT) end FPRESENTAMOUNT");
+            strSql.Append(@",case when sum(FMODUPRINCIPALAMT)>0 then sum(FMODUPRINCIPALAMT)+sum(CF.FREALFILLINGAMOUNT) else sum(CF.FREALFILLINGAMOUNT) end FREALFILLINGAMOUNT");
+            strSql.Append(@",case when sum(FMODUPRESENTAMT)>0 then sum(FMODUPRESENTAMT)+sum(CF.FPRESENTAMOUNT) else sum(CF.FPRESENTAMOUNT) end FPRESENTAMOUNT");
             strSql.Append(@",case when sum(FMODUPRINCIPALAMT)<0 then sum(FMODUPRINCIPALAMT) else sum(CF.FRELCONSUMEAMOUNT+CF.FACTUALREFUNDAMOUNT) end FRELCONSUMEAMOUNT");
             strSql.Append(@",case when sum(FMODUPRESENTAMT)<0 then sum(FMODUPRESENTAMT) else sum(CF.FPRESENTCONSUMEAMOUNT) end FPRESENTCONSUMEAMOUNT");
             strSql.Append(@",sum(CF.FPRINCIPALBALANCE) FPRINCIPALBALANCE,sum(CF.FPRESENTBALANCE) FPRESENTBALANCE");
