@@ -120,7 +120,7 @@ namespace IxbeNo.DE.App.CRM.Report
             var parentFilterParameter = filter.GetParentReportFilter();
 
             string stime = "";
-            string etime = "";
+            string etime = DateTime.MaxValue.ToShortDateString();
             if (this.GetDataByKey(filterParameter, "FApplyOrgId").Length > 0)
             {
                 orgFilterWhere = string.Format(" AND tcz.FAPPLYORGID = {0} ", Convert.ToInt64(filterParameter["FApplyOrgId"]));
@@ -162,7 +162,7 @@ namespace IxbeNo.DE.App.CRM.Report
 
             if (!ObjectUtils.IsNullOrEmptyOrWhiteSpace(filter.FilterParameter.FilterString))
             {
-                strSql.AppendLine(string.Format(" WHERE {0} ", filter.FilterParameter.FilterString.Replace("''", "' '")));
+                strSql.AppendLine(string.Format(" WHERE {0} ", filter.FilterParameter.FilterString));
             }
             DBUtils.Execute(this.Context, strSql.ToString());
         }
