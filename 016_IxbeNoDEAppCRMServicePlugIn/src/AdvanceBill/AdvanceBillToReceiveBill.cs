@@ -58,10 +58,9 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.AdvanceBill
             for (int c = 0; c < aryResultBill.Length; c++)
             {
                 DynamicObject dyBill = aryResultBill[c].DataEntity;
-                // This reads the source entry at the same index as the bill, so it needs at least
-                // c+1 source entries.
-                var collectionEntrySrcSoureceBill = (DynamicObject)((DynamicObjectCollection)dyBill["RECEIVEBILLSRCENTRY"])[c]["SRCSETTLETYPEID"];
-                var performDepartmentIdSrcSourceBill = Convert.ToInt32(collectionEntrySrcSoureceBill["Id"]);
+                // This reads the source entry at the same index as the bill, when there is one.
+                var collectionEntrySrcSoureceBill = ((DynamicObjectCollection)dyBill["RECEIVEBILLSRCENTRY"]).ElementAtOrDefault(c)?["SRCSETTLETYPEID"] as DynamicObject;
+                var performDepartmentIdSrcSourceBill = Convert.ToInt32(collectionEntrySrcSoureceBill?["Id"]);
                 fmp.DataObject = dyBill;
                 DynamicObjectCollection acctCommissionEntity = aryResultBill[c].DataEntity["RECEIVEBILLENTRY"] as DynamicObjectCollection;
                 // Existing receipt entries are removed so that the entries can be rebuilt with
@@ -150,7 +149,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.AdvanceBill
                     decimal Fee_Amount = Convert.ToDecimal(entity["RECTOTALAMOUNTFOR"]);
                     decimal FeeAmount = Fee_Amount * exchangeRate;
                     entity["RECTOTALAMOUNT"] = FeeAmount;
-                    entity["FREALRECAMOUNT"] = FeeAmount;
+                    entity["REALRECAMOUNT"] = FeeAmount;
                     entity["RECAMOUNT_E"] = FeeAmount;
                     entity["SETTLERECAMOUNT"] = FeeAmount;
                 }
