@@ -114,6 +114,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.ChangeCard
             base.OnPreparePropertys(e);
             e.FieldKeys.Add("FGuestCardId");
             e.FieldKeys.Add("FNewGuestCardId");
+            e.FieldKeys.Add("FNewSerialNo");
             e.FieldKeys.Add("FCardTypeId");
             e.FieldKeys.Add("FCostWay");
             e.FieldKeys.Add("FAmount");
