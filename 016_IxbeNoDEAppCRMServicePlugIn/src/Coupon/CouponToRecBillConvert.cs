@@ -155,7 +155,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.Coupon
                     // here.
                     decimal recTotalAmount = recTotalAmountFor * exchangerate;
                     entryObj["RECTOTALAMOUNT"] = recTotalAmount;
-                    entryObj["FREALRECAMOUNT"] = recTotalAmount;
+                    entryObj["REALRECAMOUNT"] = recTotalAmount;
                     entryObj["RECAMOUNT_E"] = recTotalAmount;
                     entryObj["SETTLERECAMOUNT"] = recTotalAmount;
                 }
