@@ -11,6 +11,7 @@ using System;
 using System.Linq;
 using System.Text;
 using System.ComponentModel;
+using System.Globalization;
 
 namespace IxbeNo.DE.App.CRM.ServicePlugIn
 {
@@ -84,7 +85,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                     sbSQL.AppendLine(" (");
                     // The recursive CTE yields one row per day from the effective date to the
                     // expiry date, both included. For example, 1 Mar to 3 Mar gives three rows.
-                    sbSQL.AppendLine(String.Format(" 	SELECT CONVERT(DATETIME, CONVERT(VARCHAR(10), '{0}', 121)) FDATE", obj["EffectDate"].ToString()));
+                    sbSQL.AppendLine(String.Format(" 	SELECT CONVERT(DATETIME, CONVERT(VARCHAR(10), '{0}', 121)) FDATE", Convert.ToDateTime(obj["EffectDate"]).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)));
                     sbSQL.AppendLine(" 	UNION All");
                     // The dates are put into the text using their .NET string form, so SQL Server
                     // must be able to parse that format.
@@ -176,7 +177,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                     // Each of these updates fills only columns that are still 0. The value comes
                     // from the second-ranked row for that date. There is only one level of
                     // fallback: a third-ranked rule is never used.
-                    sbSQL.AppendLine(" UPDATE T_CRM_SchemeCalendarEntry SET FFOODPRICESCHEME = B.FFOODPRICESCHEME");
+                    sbSQL.AppendLine(" UPDATE A SET FFOODPRICESCHEME = B.FFOODPRICESCHEME");
                     sbSQL.AppendLine(" FROM ");
                     sbSQL.AppendLine(" (");
                     sbSQL.AppendLine(" SELECT FDATE, FFOODPRICESCHEME");
@@ -184,8 +185,8 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                     sbSQL.AppendLine(" WHERE FFOODPRICESCHEME <> 0");
                     sbSQL.AppendLine(" AND fidentityid IN ( SELECT MAX(fidentityid) FROM #TmpSchemeCenter WHERE fidentityid NOT IN (SELECT fidentityid FROM #TmpSchemeCenterLeave) GROUP BY FDATE )");
                     sbSQL.AppendLine(" ) B, T_CRM_SchemeCalendarEntry A");
-                    sbSQL.AppendLine(" WHERE A.FDATE = B.FDATE AND A.FFOODPRICESCHEME = 0;");
-                    sbSQL.AppendLine(" UPDATE T_CRM_SchemeCalendarEntry SET FSTORESCHEME = B.FSTORESCHEME");
+                    sbSQL.AppendLine(String.Format(" WHERE A.FDATE = B.FDATE AND A.FFOODPRICESCHEME = 0 AND A.FID = {0};", tmpSchemeFID));
+                    sbSQL.AppendLine(" UPDATE A SET FSTORESCHEME = B.FSTORESCHEME");
                     sbSQL.AppendLine(" FROM ");
                     sbSQL.AppendLine(" (");
                     sbSQL.AppendLine(" SELECT FDATE, FSTORESCHEME");
@@ -193,8 +194,8 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                     sbSQL.AppendLine(" WHERE FSTORESCHEME <> 0");
                     sbSQL.AppendLine(" AND fidentityid IN ( SELECT MAX(fidentityid) FROM #TmpSchemeCenter WHERE fidentityid NOT IN (SELECT fidentityid FROM #TmpSchemeCenterLeave) GROUP BY FDATE )");
                     sbSQL.AppendLine(" ) B, T_CRM_SchemeCalendarEntry A");
-                    sbSQL.AppendLine(" WHERE A.FDATE = B.FDATE AND A.FSTORESCHEME = 0;");
-                    sbSQL.AppendLine(" UPDATE T_CRM_SchemeCalendarEntry SET FCONSUMESCHEME = B.FCONSUMESCHEME");
+                    sbSQL.AppendLine(String.Format(" WHERE A.FDATE = B.FDATE AND A.FSTORESCHEME = 0 AND A.FID = {0};", tmpSchemeFID));
+                    sbSQL.AppendLine(" UPDATE A SET FCONSUMESCHEME = B.FCONSUMESCHEME");
                     sbSQL.AppendLine(" FROM ");
                     sbSQL.AppendLine(" (");
                     sbSQL.AppendLine(" SELECT FDATE, FCONSUMESCHEME");
@@ -202,8 +203,8 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                     sbSQL.AppendLine(" WHERE FCONSUMESCHEME <> 0");
                     sbSQL.AppendLine(" AND fidentityid IN ( SELECT MAX(fidentityid) FROM #TmpSchemeCenter WHERE fidentityid NOT IN (SELECT fidentityid FROM #TmpSchemeCenterLeave) GROUP BY FDATE )");
                     sbSQL.AppendLine(" ) B, T_CRM_SchemeCalendarEntry A");
-                    sbSQL.AppendLine(" WHERE A.FDATE = B.FDATE AND A.FCONSUMESCHEME = 0;");
-                    sbSQL.AppendLine(" UPDATE T_CRM_SchemeCalendarEntry SET FDISCOUNTSCHEME = B.FDISCOUNTSCHEME");
+                    sbSQL.AppendLine(String.Format(" WHERE A.FDATE = B.FDATE AND A.FCONSUMESCHEME = 0 AND A.FID = {0};", tmpSchemeFID));
+                    sbSQL.AppendLine(" UPDATE A SET FDISCOUNTSCHEME = B.FDISCOUNTSCHEME");
                     sbSQL.AppendLine(" FROM ");
                     sbSQL.AppendLine(" (");
                     sbSQL.AppendLine(" SELECT FDATE, fidentityid, FDISCOUNTSCHEME");
@@ -211,8 +212,8 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                     sbSQL.AppendLine(" WHERE FDISCOUNTSCHEME <> 0");
                     sbSQL.AppendLine(" AND fidentityid IN ( SELECT MAX(fidentityid) FROM #TmpSchemeCenter WHERE fidentityid NOT IN (SELECT fidentityid FROM #TmpSchemeCenterLeave) GROUP BY FDATE )");
                     sbSQL.AppendLine(" ) B, T_CRM_SchemeCalendarEntry A");
-                    sbSQL.AppendLine(" WHERE A.FDATE = B.FDATE AND A.FDISCOUNTSCHEME = 0;");
-                    sbSQL.AppendLine(" UPDATE T_CRM_SchemeCalendarEntry SET FMARKETINGSCHEME = B.FMARKETINGSCHEME");
+                    sbSQL.AppendLine(String.Format(" WHERE A.FDATE = B.FDATE AND A.FDISCOUNTSCHEME = 0 AND A.FID = {0};", tmpSchemeFID));
+                    sbSQL.AppendLine(" UPDATE A SET FMARKETINGSCHEME = B.FMARKETINGSCHEME");
                     sbSQL.AppendLine(" FROM ");
                     sbSQL.AppendLine(" (");
                     sbSQL.AppendLine(" SELECT FDATE, fidentityid, FMARKETINGSCHEME");
@@ -220,8 +221,8 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                     sbSQL.AppendLine(" WHERE FMARKETINGSCHEME <> 0");
                     sbSQL.AppendLine(" AND fidentityid IN ( SELECT MAX(fidentityid) FROM #TmpSchemeCenter WHERE fidentityid NOT IN (SELECT fidentityid FROM #TmpSchemeCenterLeave) GROUP BY FDATE )");
                     sbSQL.AppendLine(" ) B, T_CRM_SchemeCalendarEntry A");
-                    sbSQL.AppendLine(" WHERE A.FDATE = B.FDATE AND A.FMARKETINGSCHEME = 0;");
-                    sbSQL.AppendLine(" UPDATE T_CRM_SchemeCalendarEntry SET FCONVERTINTEGRALSCHEME = B.FCONVERTINTEGRALSCHEME");
+                    sbSQL.AppendLine(String.Format(" WHERE A.FDATE = B.FDATE AND A.FMARKETINGSCHEME = 0 AND A.FID = {0};", tmpSchemeFID));
+                    sbSQL.AppendLine(" UPDATE A SET FCONVERTINTEGRALSCHEME = B.FCONVERTINTEGRALSCHEME");
                     sbSQL.AppendLine(" FROM ");
                     sbSQL.AppendLine(" (");
                     sbSQL.AppendLine(" SELECT FDATE, fidentityid, FCONVERTINTEGRALSCHEME");
@@ -229,8 +230,8 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                     sbSQL.AppendLine(" WHERE FCONVERTINTEGRALSCHEME <> 0");
                     sbSQL.AppendLine(" AND fidentityid IN ( SELECT MAX(fidentityid) FROM #TmpSchemeCenter WHERE fidentityid NOT IN (SELECT fidentityid FROM #TmpSchemeCenterLeave) GROUP BY FDATE )");
                     sbSQL.AppendLine(" ) B, T_CRM_SchemeCalendarEntry A");
-                    sbSQL.AppendLine(" WHERE A.FDATE = B.FDATE AND A.FCONVERTINTEGRALSCHEME = 0;");
-                    sbSQL.AppendLine(" UPDATE T_CRM_SchemeCalendarEntry SET FNORMALDISCPREFSCHEME = B.FNORMALDISCPREFSCHEME");
+                    sbSQL.AppendLine(String.Format(" WHERE A.FDATE = B.FDATE AND A.FCONVERTINTEGRALSCHEME = 0 AND A.FID = {0};", tmpSchemeFID));
+                    sbSQL.AppendLine(" UPDATE A SET FNORMALDISCPREFSCHEME = B.FNORMALDISCPREFSCHEME");
                     sbSQL.AppendLine(" FROM ");
                     sbSQL.AppendLine(" (");
                     sbSQL.AppendLine(" SELECT FDATE, FNORMALDISCPREFSCHEME");
@@ -238,8 +239,8 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                     sbSQL.AppendLine(" WHERE FNORMALDISCPREFSCHEME <> 0");
                     sbSQL.AppendLine(" AND fidentityid IN ( SELECT MAX(fidentityid) FROM #TmpSchemeCenter WHERE fidentityid NOT IN (SELECT fidentityid FROM #TmpSchemeCenterLeave) GROUP BY FDATE )");
                     sbSQL.AppendLine(" ) B, T_CRM_SchemeCalendarEntry A");
-                    sbSQL.AppendLine(" WHERE A.FDATE = B.FDATE AND A.FNORMALDISCPREFSCHEME = 0;");
-                    sbSQL.AppendLine(" UPDATE T_CRM_SchemeCalendarEntry SET FBUYTAKESENDSCHEME = B.FBUYTAKESENDSCHEME");
+                    sbSQL.AppendLine(String.Format(" WHERE A.FDATE = B.FDATE AND A.FNORMALDISCPREFSCHEME = 0 AND A.FID = {0};", tmpSchemeFID));
+                    sbSQL.AppendLine(" UPDATE A SET FBUYTAKESENDSCHEME = B.FBUYTAKESENDSCHEME");
                     sbSQL.AppendLine(" FROM ");
                     sbSQL.AppendLine(" (");
                     sbSQL.AppendLine(" SELECT FDATE, FBUYTAKESENDSCHEME");
@@ -247,8 +248,8 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                     sbSQL.AppendLine(" WHERE FBUYTAKESENDSCHEME <> 0");
                     sbSQL.AppendLine(" AND fidentityid IN ( SELECT MAX(fidentityid) FROM #TmpSchemeCenter WHERE fidentityid NOT IN (SELECT fidentityid FROM #TmpSchemeCenterLeave) GROUP BY FDATE )");
                     sbSQL.AppendLine(" ) B, T_CRM_SchemeCalendarEntry A");
-                    sbSQL.AppendLine(" WHERE A.FDATE = B.FDATE AND A.FBUYTAKESENDSCHEME = 0;");
-                    sbSQL.AppendLine(" UPDATE T_CRM_SchemeCalendarEntry SET FGIFTFOODSCHEME = B.FGIFTFOODSCHEME");
+                    sbSQL.AppendLine(String.Format(" WHERE A.FDATE = B.FDATE AND A.FBUYTAKESENDSCHEME = 0 AND A.FID = {0};", tmpSchemeFID));
+                    sbSQL.AppendLine(" UPDATE A SET FGIFTFOODSCHEME = B.FGIFTFOODSCHEME");
                     sbSQL.AppendLine(" FROM ");
                     sbSQL.AppendLine(" (");
                     sbSQL.AppendLine(" SELECT FDATE, FGIFTFOODSCHEME");
@@ -256,8 +257,8 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                     sbSQL.AppendLine(" WHERE FGIFTFOODSCHEME <> 0");
                     sbSQL.AppendLine(" AND fidentityid IN ( SELECT MAX(fidentityid) FROM #TmpSchemeCenter WHERE fidentityid NOT IN (SELECT fidentityid FROM #TmpSchemeCenterLeave) GROUP BY FDATE )");
                     sbSQL.AppendLine(" ) B, T_CRM_SchemeCalendarEntry A");
-                    sbSQL.AppendLine(" WHERE A.FDATE = B.FDATE AND A.FGIFTFOODSCHEME = 0;");
-                    sbSQL.AppendLine(" UPDATE T_CRM_SchemeCalendarEntry SET FGIFTCOUPONSCHEME = B.FGIFTCOUPONSCHEME");
+                    sbSQL.AppendLine(String.Format(" WHERE A.FDATE = B.FDATE AND A.FGIFTFOODSCHEME = 0 AND A.FID = {0};", tmpSchemeFID));
+                    sbSQL.AppendLine(" UPDATE A SET FGIFTCOUPONSCHEME = B.FGIFTCOUPONSCHEME");
                     sbSQL.AppendLine(" FROM ");
                     sbSQL.AppendLine(" (");
                     sbSQL.AppendLine(" SELECT FDATE, FGIFTCOUPONSCHEME");
@@ -265,7 +266,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                     sbSQL.AppendLine(" WHERE FGIFTCOUPONSCHEME <> 0");
                     sbSQL.AppendLine(" AND fidentityid IN ( SELECT MAX(fidentityid) FROM #TmpSchemeCenter WHERE fidentityid NOT IN (SELECT fidentityid FROM #TmpSchemeCenterLeave) GROUP BY FDATE )");
                     sbSQL.AppendLine(" ) B, T_CRM_SchemeCalendarEntry A");
-                    sbSQL.AppendLine(" WHERE A.FDATE = B.FDATE AND A.FGIFTCOUPONSCHEME = 0;");
+                    sbSQL.AppendLine(String.Format(" WHERE A.FDATE = B.FDATE AND A.FGIFTCOUPONSCHEME = 0 AND A.FID = {0};", tmpSchemeFID));
                     sbSQL.AppendLine(" DROP TABLE #TmpScheme;");
                     sbSQL.AppendLine(" DROP TABLE #TmpSchemeCenter;");
                     sbSQL.AppendLine(" DROP TABLE #TmpSchemeCenterLeave");
