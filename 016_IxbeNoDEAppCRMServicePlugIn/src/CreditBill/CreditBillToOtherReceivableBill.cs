@@ -40,15 +40,18 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.CreditBill
         /// <param name="e"></param>
         public override void OnGetSourceData(GetSourceDataEventArgs e)
         {
-            // The write-off check uses only the first source row's bill number. The push is
+            // The write-off check runs for each source row's bill number. The push is
             // refused if any credit bill sharing that bill's FPOSFLOWID has FISWRITEOFF='1'.
             base.OnGetSourceData(e);
             DynamicObjectCollection collection = e.SourceData;
-            string billNo = collection[0]["FBILLNO"].ToString();
-            string sql = "select count(1) from T_CRM_CreditBill where FISWRITEOFF='1' and FPOSFLOWID in( select FPOSFLOWID from T_CRM_CreditBill WHERE FBILLNO=@FBILLNO)";
-            if (DBUtils.ExecuteScalar<int>(base.Context, sql, 0, new SqlParam("@FBILLNO", KDDbType.String, billNo)) > 0)
+            foreach (DynamicObject row in collection)
             {
-                throw new KDException("", "挂账账单已经冲销,不能下推!");
+                string billNo = row["FBILLNO"].ToString();
+                string sql = "select count(1) from T_CRM_CreditBill where FISWRITEOFF='1' and FPOSFLOWID in( select FPOSFLOWID from T_CRM_CreditBill WHERE FBILLNO=@FBILLNO)";
+                if (DBUtils.ExecuteScalar<int>(base.Context, sql, 0, new SqlParam("@FBILLNO", KDDbType.String, billNo)) > 0)
+                {
+                    throw new KDException("", "挂账账单已经冲销,不能下推!");
+                }
             }
         }
         /// <summary>
@@ -85,13 +88,13 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.CreditBill
             Field contactUnitField = e.TargetBusinessInfo.GetField("FCONTACTUNIT");
 
 
-            // Both id lists are taken before either call below. listsettleorgid therefore holds
-            // the settlement orgs as they came from the mapping, before line 88 may change them.
+            // listsettleorgid is taken after the first call, so it holds the settlement orgs that
+            // call filled.
             var listconsignorgid = bills.Select(x => x[ConsignORgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
-            var listsettleorgid = bills.Select(x => x[SettleOrgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
             // Order matters: the first call fills the settlement org from the consign org, and the
             // second fills the pay org from the settlement org.
             DEConvertServiceHelper.SetRelationOrgByOrg(base.Context, bills, listconsignorgid, tranField, insideField, insideField.OrgBizRel);
+            var listsettleorgid = bills.Select(x => x[SettleOrgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
             DEConvertServiceHelper.SetRelationOrgByOrg(base.Context, bills, listsettleorgid, insideField, inOrgField, inOrgField.OrgBizRel);
 
 
