@@ -30,19 +30,20 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.CreditBillChangeBill
         {
             base.EndOperationTransaction(e);
 
-            // Only the first selected change bill is processed; the other entries of a batch
-            // approval are not read.
-            string SrcBillNo = e.DataEntitys[0]["FSRCBILLID"].ToString();
+            // Each selected change bill of a batch approval is processed in turn.
+            foreach (DynamicObject dataEntity in e.DataEntitys)
+            {
+            string SrcBillNo = dataEntity["FSRCBILLID"].ToString();
             string UserID = this.Context.UserId.ToString();
-            // Reserves one new credit bill number; when none comes back the method returns before
-            // any SQL runs, so nothing is copied, closed or moved.
+            // Reserves one new credit bill number; when none comes back this change bill is skipped
+            // before any SQL runs, so nothing is copied, closed or moved for it.
             List<BillNoInfo> billNoInfo = common.GetBillNo(this.Context, "DE_CRM_CreditBill", 1, null);
-            var NewGuestEntryObj = e.DataEntitys[0]["FNewGuestId"] as DynamicObject;
+            var NewGuestEntryObj = dataEntity["FNewGuestId"] as DynamicObject;
             // This variable and the one below are not used; the agreement IDs are read from the
             // _Id fields further down.
-            var NewAgreementIDEntryObj = e.DataEntitys[0]["FOldAgreementID"] as DynamicObject;
-            var NewCreditAmountEntryObj = e.DataEntitys[0]["FNewAgreementID"] as DynamicObject;
-            if (billNoInfo.Count < 1) return;
+            var NewAgreementIDEntryObj = dataEntity["FOldAgreementID"] as DynamicObject;
+            var NewCreditAmountEntryObj = dataEntity["FNewAgreementID"] as DynamicObject;
+            if (billNoInfo.Count < 1) continue;
             #region 1、复制原挂账账单并更新新的协议、新的客户、新的挂账金额
             // The batch must run in this order: the copy selects only open bills (FCLOSESTATUS =
             // 'A'), so it has to run before the UPDATE that closes the source bill (status 'B').
@@ -139,8 +140,8 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.CreditBillChangeBill
                 billNoInfo[0].BillNo, //新单据编号
                 UserID, //操作人
                 NewGuestEntryObj["FAGREEGUESTID"],  //新客户ID
-                e.DataEntitys[0]["FNewAgreementID_Id"], //新协议ID
-                Convert.ToDecimal(e.DataEntitys[0]["FNewCreditAmount"]) //新挂账金额
+                dataEntity["FNewAgreementID_Id"], //新协议ID
+                Convert.ToDecimal(dataEntity["FNewCreditAmount"]) //新挂账金额
                 );
             #endregion
 
@@ -181,15 +182,15 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.CreditBillChangeBill
             // new customer's entry ID, {2} the new customer ID, {3} the new agreement ID used in
             // the old-customer row's FID filter, {6} and {7} the old and new agreement IDs.
             var rSql2 = string.Format(sSql,
-                e.DataEntitys[0]["FOldGuestId_Id"], //原客户ID
-                e.DataEntitys[0]["FNewGuestId_Id"], //新客户ID
+                dataEntity["FOldGuestId_Id"], //原客户ID
+                dataEntity["FNewGuestId_Id"], //新客户ID
                 NewGuestEntryObj["FAGREEGUESTID"], //新客户ENTRYID   
-                e.DataEntitys[0]["FNewAgreementID_Id"],//新协议ID
+                dataEntity["FNewAgreementID_Id"],//新协议ID
 
-                Convert.ToDecimal(e.DataEntitys[0]["FOldCreditAmount"]) //原挂账金额
-                , Convert.ToDecimal(e.DataEntitys[0]["FNewCreditAmount"]) //新挂账金额
-                , e.DataEntitys[0]["FOldAgreementID_Id"]  //原协议ID
-                , e.DataEntitys[0]["FNewAgreementID_Id"]  //新协议ID
+                Convert.ToDecimal(dataEntity["FOldCreditAmount"]) //原挂账金额
+                , Convert.ToDecimal(dataEntity["FNewCreditAmount"]) //新挂账金额
+                , dataEntity["FOldAgreementID_Id"]  //原协议ID
+                , dataEntity["FNewAgreementID_Id"]  //新协议ID
         );
 
             // Bill and agreement numbers are passed as parameters, but IDs and amounts are
@@ -197,14 +198,15 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.CreditBillChangeBill
             List<SqlParam> paramList = new List<SqlParam>
             {
                 new SqlParam("@SrcBillNo", KDDbType.String, SrcBillNo), //原挂账账单编号
-                new SqlParam("@BillNo", KDDbType.String, Convert.ToString(e.DataEntitys[0]["BillNo"])), //挂账账单变更单编号
-                new SqlParam("@OldAgreementNo", KDDbType.String, Convert.ToString(((DynamicObject)e.DataEntitys[0]["FOldAgreementID"])["NUMBER"])), //原协议编码
-                new SqlParam("@NewAgreementNo", KDDbType.String, Convert.ToString(((DynamicObject)e.DataEntitys[0]["FNewAgreementID"])["NUMBER"])) //新协议编码
+                new SqlParam("@BillNo", KDDbType.String, Convert.ToString(dataEntity["BillNo"])), //挂账账单变更单编号
+                new SqlParam("@OldAgreementNo", KDDbType.String, Convert.ToString(((DynamicObject)dataEntity["FOldAgreementID"])["NUMBER"])), //原协议编码
+                new SqlParam("@NewAgreementNo", KDDbType.String, Convert.ToString(((DynamicObject)dataEntity["FNewAgreementID"])["NUMBER"])) //新协议编码
             };
 
             // Both batches go out in one call and share the same parameter list.
             DBUtils.Execute(this.Context, rSql + rSql2, paramList);
             #endregion
+            }
         }
 
         /// <summary>
