@@ -132,9 +132,9 @@ right join T_CRM_KhzkyhApplyOrgEntity a on a.FID= t.FID
                     string sql3 = @"select t.FNUMBER,t.FCBYUNDT,t.FDOCUMENTSTATUS,t.FFORBIDSTATUS, a.FAPPLYORGID,t.FSTARTDATE,t.FENDDATE from T_CRM_Normal_DiscPrefScheme t
 right join T_CRM_KhzkyhApplyOrgEntity a on a.FID= t.FID 
 where   t.FCBYUNDT='1' 
-and t.FDOCUMENTSTATUS='C' and t.FFORBIDSTATUS='A'";
+and t.FDOCUMENTSTATUS='C' and t.FFORBIDSTATUS='A' and t.FID<>@FID";
                     //云端审核有效单据
-                    var org3 = DBUtils.ExecuteDynamicObject(ctx, sql3);
+                    var org3 = DBUtils.ExecuteDynamicObject(ctx, sql3, null, null, System.Data.CommandType.Text, new SqlParam("@FID", KDDbType.Int64, id));
                     // One error is added per overlapping apply org, not one per conflicting
                     // scheme.
                     for (int j = 0; j < org2.Count; j++)
