@@ -41,7 +41,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.GuestCard
                 if (entryRows != null && entryRows.Count > 0) { entryRows.Clear(); }
                 var srcEntryRows = item.DataEntity[RECEIVEBILLSRCENTRY] as DynamicObjectCollection;
 
-                long FID = srcEntryRows.Sum(c => Convert.ToUInt32(c["SRCBILLID"]));
+                long FID = srcEntryRows.Select(c => Convert.ToInt64(c["SRCBILLID"])).FirstOrDefault();
                 // The push is refused when the card's FRECEIVEAMT is zero or below, or when no
                 // card row matches.
                 if (GetReceiveAmt(FID) <= 0)
