@@ -24,8 +24,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.PasswordServicePlugIns
         }
 
         /// <summary>
-        /// Writes one change-history record from the first entity only; any other saved entities
-        /// are not logged.
+        /// Writes one change-history record for each saved entity.
         /// </summary>
         public override void EndOperationTransaction(EndOperationTransactionArgs e)
         {
@@ -33,13 +32,18 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.PasswordServicePlugIns
             // The record's type comes from the FChangeHistoryEntry field's referenced form.
             var changeCardEntryFormObjectType = (this.BusinessInfo.GetField("FChangeHistoryEntry") as BaseDataField).RefFormDynamicObjectType;//变更履历
             // 增加会员卡变更记录
-            DynamicObject dyObject = new DynamicObject(changeCardEntryFormObjectType);
-            dyObject["OptType"] = e.DataEntitys[0]["OptType"];
-            dyObject["GuestCard_ID"] = e.DataEntitys[0]["ID"];
+            DynamicObject[] dyObjects = new DynamicObject[e.DataEntitys.Length];
+            for (int i = 0; i < e.DataEntitys.Length; i++)
+            {
+                DynamicObject dyObject = new DynamicObject(changeCardEntryFormObjectType);
+                dyObject["OptType"] = e.DataEntitys[i]["OptType"];
+                dyObject["GuestCard_ID"] = e.DataEntitys[i]["ID"];
 
-            dyObject["ModifierId_ID"] = e.DataEntitys[0]["ModifierId_ID"];
-            dyObject["FModifyDate"] = e.DataEntitys[0]["FModifyDate"];
-            ServiceFactory.GetService<ISaveService>(this.Context).Save(this.Context, new DynamicObject[] { dyObject });
+                dyObject["ModifierId_ID"] = e.DataEntitys[i]["ModifierId_ID"];
+                dyObject["FModifyDate"] = e.DataEntitys[i]["FModifyDate"];
+                dyObjects[i] = dyObject;
+            }
+            ServiceFactory.GetService<ISaveService>(this.Context).Save(this.Context, dyObjects);
         }
     }
 }
