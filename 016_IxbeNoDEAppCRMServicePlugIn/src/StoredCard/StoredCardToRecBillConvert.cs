@@ -151,7 +151,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.StoredCard
                     decimal entryAmt = Convert.ToDecimal(row["RECTOTALAMOUNTFOR"]);
                     decimal entryBaseAmt = entryAmt * exchangRate;
                     row["RECTOTALAMOUNT"] = entryBaseAmt;
-                    row["FREALRECAMOUNT"] = entryBaseAmt;
+                    row["REALRECAMOUNT"] = entryBaseAmt;
                     row["RECAMOUNT_E"] = entryBaseAmt;
                     row["SETTLERECAMOUNT"] = entryBaseAmt;
                 }
