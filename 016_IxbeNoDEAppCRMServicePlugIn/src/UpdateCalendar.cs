@@ -206,7 +206,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                                     // condition keeps non-zero values chosen by the winner.
                                     sbSQL.AppendLine(" AND fidentityid IN ( SELECT MAX(fidentityid) FROM #TmpSchemeCenter WHERE fidentityid NOT IN (SELECT fidentityid FROM #TmpSchemeCenterLeave) GROUP BY FDATE )");
                                     sbSQL.AppendLine(" ) B, T_CRM_SchemeCalendarEntry A");
-                                    sbSQL.AppendLine(" WHERE A.FDATE = B.FDATE AND A.FFOODPRICESCHEME = 0;");
+                                    sbSQL.AppendLine(string.Format(" WHERE A.FDATE = B.FDATE AND A.FID = {0} AND A.FFOODPRICESCHEME = 0;", CalendarID));
                                     //门店方案
                                     sbSQL.AppendLine(" UPDATE T_CRM_SchemeCalendarEntry SET FSTORESCHEME = B.FSTORESCHEME");
                                     sbSQL.AppendLine(" FROM ");
@@ -216,7 +216,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                                     sbSQL.AppendLine(" WHERE FSTORESCHEME <> 0");
                                     sbSQL.AppendLine(" AND fidentityid IN ( SELECT MAX(fidentityid) FROM #TmpSchemeCenter WHERE fidentityid NOT IN (SELECT fidentityid FROM #TmpSchemeCenterLeave) GROUP BY FDATE )");
                                     sbSQL.AppendLine(" ) B, T_CRM_SchemeCalendarEntry A");
-                                    sbSQL.AppendLine(" WHERE A.FDATE = B.FDATE AND A.FSTORESCHEME = 0;");
+                                    sbSQL.AppendLine(string.Format(" WHERE A.FDATE = B.FDATE AND A.FID = {0} AND A.FSTORESCHEME = 0;", CalendarID));
                                     //消费排斥方案
                                     sbSQL.AppendLine(" UPDATE T_CRM_SchemeCalendarEntry SET FCONSUMESCHEME = B.FCONSUMESCHEME");
                                     sbSQL.AppendLine(" FROM ");
@@ -226,7 +226,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                                     sbSQL.AppendLine(" WHERE FCONSUMESCHEME <> 0");
                                     sbSQL.AppendLine(" AND fidentityid IN ( SELECT MAX(fidentityid) FROM #TmpSchemeCenter WHERE fidentityid NOT IN (SELECT fidentityid FROM #TmpSchemeCenterLeave) GROUP BY FDATE )");
                                     sbSQL.AppendLine(" ) B, T_CRM_SchemeCalendarEntry A");
-                                    sbSQL.AppendLine(" WHERE A.FDATE = B.FDATE AND A.FCONSUMESCHEME = 0;");
+                                    sbSQL.AppendLine(string.Format(" WHERE A.FDATE = B.FDATE AND A.FID = {0} AND A.FCONSUMESCHEME = 0;", CalendarID));
                                     //折扣方案
                                     sbSQL.AppendLine(" UPDATE T_CRM_SchemeCalendarEntry SET FDISCOUNTSCHEME = B.FDISCOUNTSCHEME");
                                     sbSQL.AppendLine(" FROM ");
@@ -236,7 +236,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                                     sbSQL.AppendLine(" WHERE FDISCOUNTSCHEME <> 0");
                                     sbSQL.AppendLine(" AND fidentityid IN ( SELECT MAX(fidentityid) FROM #TmpSchemeCenter WHERE fidentityid NOT IN (SELECT fidentityid FROM #TmpSchemeCenterLeave) GROUP BY FDATE )");
                                     sbSQL.AppendLine(" ) B, T_CRM_SchemeCalendarEntry A");
-                                    sbSQL.AppendLine(" WHERE A.FDATE = B.FDATE AND A.FDISCOUNTSCHEME = 0;");
+                                    sbSQL.AppendLine(string.Format(" WHERE A.FDATE = B.FDATE AND A.FID = {0} AND A.FDISCOUNTSCHEME = 0;", CalendarID));
                                     //营销折扣方案
                                     sbSQL.AppendLine(" UPDATE T_CRM_SchemeCalendarEntry SET FMARKETINGSCHEME = B.FMARKETINGSCHEME");
                                     sbSQL.AppendLine(" FROM ");
@@ -246,7 +246,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                                     sbSQL.AppendLine(" WHERE FMARKETINGSCHEME <> 0");
                                     sbSQL.AppendLine(" AND fidentityid IN ( SELECT MAX(fidentityid) FROM #TmpSchemeCenter WHERE fidentityid NOT IN (SELECT fidentityid FROM #TmpSchemeCenterLeave) GROUP BY FDATE )");
                                     sbSQL.AppendLine(" ) B, T_CRM_SchemeCalendarEntry A");
-                                    sbSQL.AppendLine(" WHERE A.FDATE = B.FDATE AND A.FMARKETINGSCHEME = 0;");
+                                    sbSQL.AppendLine(string.Format(" WHERE A.FDATE = B.FDATE AND A.FID = {0} AND A.FMARKETINGSCHEME = 0;", CalendarID));
                                     //积分兑换方案
                                     sbSQL.AppendLine(" UPDATE T_CRM_SchemeCalendarEntry SET FCONVERTINTEGRALSCHEME = B.FCONVERTINTEGRALSCHEME");
                                     sbSQL.AppendLine(" FROM ");
@@ -256,7 +256,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                                     sbSQL.AppendLine(" WHERE FCONVERTINTEGRALSCHEME <> 0");
                                     sbSQL.AppendLine(" AND fidentityid IN ( SELECT MAX(fidentityid) FROM #TmpSchemeCenter WHERE fidentityid NOT IN (SELECT fidentityid FROM #TmpSchemeCenterLeave) GROUP BY FDATE )");
                                     sbSQL.AppendLine(" ) B, T_CRM_SchemeCalendarEntry A");
-                                    sbSQL.AppendLine(" WHERE A.FDATE = B.FDATE AND A.FCONVERTINTEGRALSCHEME = 0;");
+                                    sbSQL.AppendLine(string.Format(" WHERE A.FDATE = B.FDATE AND A.FID = {0} AND A.FCONVERTINTEGRALSCHEME = 0;", CalendarID));
                                     //正常折扣偏好会员折扣
                                     sbSQL.AppendLine(" UPDATE T_CRM_SchemeCalendarEntry SET FNORMALDISCPREFSCHEME = B.FNORMALDISCPREFSCHEME");
                                     sbSQL.AppendLine(" FROM ");
@@ -266,7 +266,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                                     sbSQL.AppendLine(" WHERE FNORMALDISCPREFSCHEME <> 0");
                                     sbSQL.AppendLine(" AND fidentityid IN ( SELECT MAX(fidentityid) FROM #TmpSchemeCenter WHERE fidentityid NOT IN (SELECT fidentityid FROM #TmpSchemeCenterLeave) GROUP BY FDATE )");
                                     sbSQL.AppendLine(" ) B, T_CRM_SchemeCalendarEntry A");
-                                    sbSQL.AppendLine(" WHERE A.FDATE = B.FDATE AND A.FNORMALDISCPREFSCHEME = 0;");
+                                    sbSQL.AppendLine(string.Format(" WHERE A.FDATE = B.FDATE AND A.FID = {0} AND A.FNORMALDISCPREFSCHEME = 0;", CalendarID));
                                     //买送方案
                                     sbSQL.AppendLine(" UPDATE T_CRM_SchemeCalendarEntry SET FBUYTAKESENDSCHEME = B.FBUYTAKESENDSCHEME");
                                     sbSQL.AppendLine(" FROM ");
@@ -276,7 +276,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                                     sbSQL.AppendLine(" WHERE FBUYTAKESENDSCHEME <> 0");
                                     sbSQL.AppendLine(" AND fidentityid IN ( SELECT MAX(fidentityid) FROM #TmpSchemeCenter WHERE fidentityid NOT IN (SELECT fidentityid FROM #TmpSchemeCenterLeave) GROUP BY FDATE )");
                                     sbSQL.AppendLine(" ) B, T_CRM_SchemeCalendarEntry A");
-                                    sbSQL.AppendLine(" WHERE A.FDATE = B.FDATE AND A.FBUYTAKESENDSCHEME = 0;");
+                                    sbSQL.AppendLine(string.Format(" WHERE A.FDATE = B.FDATE AND A.FID = {0} AND A.FBUYTAKESENDSCHEME = 0;", CalendarID));
                                     //赠菜方案
                                     sbSQL.AppendLine(" UPDATE T_CRM_SchemeCalendarEntry SET FGIFTFOODSCHEME = B.FGIFTFOODSCHEME");
                                     sbSQL.AppendLine(" FROM ");
@@ -286,7 +286,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                                     sbSQL.AppendLine(" WHERE FGIFTFOODSCHEME <> 0");
                                     sbSQL.AppendLine(" AND fidentityid IN ( SELECT MAX(fidentityid) FROM #TmpSchemeCenter WHERE fidentityid NOT IN (SELECT fidentityid FROM #TmpSchemeCenterLeave) GROUP BY FDATE )");
                                     sbSQL.AppendLine(" ) B, T_CRM_SchemeCalendarEntry A");
-                                    sbSQL.AppendLine(" WHERE A.FDATE = B.FDATE AND A.FGIFTFOODSCHEME = 0;");
+                                    sbSQL.AppendLine(string.Format(" WHERE A.FDATE = B.FDATE AND A.FID = {0} AND A.FGIFTFOODSCHEME = 0;", CalendarID));
                                     //赠券方案
                                     sbSQL.AppendLine(" UPDATE T_CRM_SchemeCalendarEntry SET FGIFTCOUPONSCHEME = B.FGIFTCOUPONSCHEME");
                                     sbSQL.AppendLine(" FROM ");
@@ -296,7 +296,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                                     sbSQL.AppendLine(" WHERE FGIFTCOUPONSCHEME <> 0");
                                     sbSQL.AppendLine(" AND fidentityid IN ( SELECT MAX(fidentityid) FROM #TmpSchemeCenter WHERE fidentityid NOT IN (SELECT fidentityid FROM #TmpSchemeCenterLeave) GROUP BY FDATE )");
                                     sbSQL.AppendLine(" ) B, T_CRM_SchemeCalendarEntry A");
-                                    sbSQL.AppendLine(" WHERE A.FDATE = B.FDATE AND A.FGIFTCOUPONSCHEME = 0;");
+                                    sbSQL.AppendLine(string.Format(" WHERE A.FDATE = B.FDATE AND A.FID = {0} AND A.FGIFTCOUPONSCHEME = 0;", CalendarID));
                                     // 释放临时表
                                     sbSQL.AppendLine(" DROP TABLE #TmpScheme;");
                                     sbSQL.AppendLine(" DROP TABLE #TmpSchemeCenter;");
