@@ -313,9 +313,9 @@ namespace IxbeNo.DE.App.Dining.Report.Biz
                         dict["FRemark"] = orderentity.FRemark; //备注
                         dict["mch_status"] = orderentity.mch_status; //状态
                         dict["FShopId"] = orderentity.FShopId; //组织ID
-                        // Throws when the slip's shop is not among approved, enabled
-                        // organisations, because FirstOrDefault then returns null.
-                        dict["FShopName"] = orgColl.FirstOrDefault(s => s["FORGID"].ToString() == orderentity.FShopId)["FNAME"]; //门店名称
+                        // A slip whose shop is not among approved, enabled organisations gets
+                        // an empty shop name.
+                        dict["FShopName"] = orgColl.FirstOrDefault(s => s["FORGID"].ToString() == orderentity.FShopId)?["FNAME"] ?? string.Empty; //门店名称
                         dict["FCreateTime"] = orderentity.FCreateTime; //创建日期
                         dict["Ordertype"] = orderentity.Ordertype;  //单据类型
                         dict["FBusDate"] = orderentity.FBusDate; //业务日期
@@ -328,6 +328,15 @@ namespace IxbeNo.DE.App.Dining.Report.Biz
                     break;
                 }
                 pageno = pageno + 1;
+            }
+            // Business-day subtotals are taken over the slips of all pages.
+            foreach (var dayGroup in list.GroupBy(d => new { Shop = Convert.ToString(d["FShopId"]), Day = Convert.ToDateTime(d["FBusDate"]).ToString("yyyy-MM-dd") }))
+            {
+                decimal daySubTotal = dayGroup.Sum(d => Convert.ToDecimal(d["FCashAmount"]));
+                foreach (var d in dayGroup)
+                {
+                    d["FSubTotal"] = daySubTotal;
+                }
             }
             return list;
         }
