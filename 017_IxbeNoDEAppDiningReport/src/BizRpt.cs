@@ -226,7 +226,8 @@ namespace IxbeNo.DE.App.Dining.Report
             {
                 // This filter limits the pay type columns to types used in the chosen shops and
                 // dates. It is spliced into the CrossBlncTypeInfo query.
-                PayWayTypefilterStr = String.Format(" and  Fshopid in ({0}) and  GIVEDATE >= '{1}'  and  GIVEDATE <= '{2}' ", ToIdList(filter.FilterParameter.CustomFilter["FOrgId"]), ToDateLiteral(filter.FilterParameter.CustomFilter["FBeginDate"]), ToDateLiteral(filter.FilterParameter.CustomFilter["FEndDate"]));
+                string shopIds = ToIdList(filter.FilterParameter.CustomFilter["FOrgId"]);
+                PayWayTypefilterStr = String.Format("{0} and  GIVEDATE >= '{1}'  and  GIVEDATE <= '{2}' ", string.IsNullOrEmpty(shopIds) ? string.Empty : string.Format(" and  Fshopid in ({0})", shopIds), ToDateLiteral(filter.FilterParameter.CustomFilter["FBeginDate"]), ToDateLiteral(filter.FilterParameter.CustomFilter["FEndDate"]));
             }
             else
             {
