@@ -161,15 +161,15 @@ namespace IxbeNo.DE.App.Dining.Report
         private void GetColumns()
         { 
             StringBuilder sqlBuilder = new StringBuilder();
-            // One column per distinct pair of settlement number and name, leaving out the non-POS
+            // One column per settlement number, named in the user's language, leaving out the non-POS
             // methods named in the list below.
-            sqlBuilder.AppendLine(" select a.FNUMBER as BLNCTYPE,b.FNAME as BLNCTYPENAME ");
+            sqlBuilder.AppendLine(" select a.FNUMBER as BLNCTYPE,ISNULL(b.FNAME,a.FNUMBER) as BLNCTYPENAME ");
             sqlBuilder.AppendLine(" from T_BD_SETTLETYPE a");
-            sqlBuilder.AppendLine(" inner join T_BD_SETTLETYPE_L b");
-            sqlBuilder.AppendLine(" on a.FID = b.FID");
-            sqlBuilder.AppendLine(" where b.FNAME not in ('现金支票','转账支票','银行转账','信汇','商业承兑汇票','银行承兑汇票','信用证','应收票据背书','内部利息结算','票据退票','集中结算')");
+            sqlBuilder.AppendLine(" left join T_BD_SETTLETYPE_L b");
+            sqlBuilder.AppendLine(" on a.FID = b.FID and b.FLOCALEID = @LocaleId");
+            sqlBuilder.AppendLine(" where a.FID not in (select FID from T_BD_SETTLETYPE_L where FNAME in ('现金支票','转账支票','银行转账','信汇','商业承兑汇票','银行承兑汇票','信用证','应收票据背书','内部利息结算','票据退票','集中结算'))");
             sqlBuilder.AppendLine(" group by a.FNUMBER,b.FNAME");
-            this.dynamicObjs = Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(base.Context, sqlBuilder.ToString());
+            this.dynamicObjs = Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(base.Context, sqlBuilder.ToString(), null, null, System.Data.CommandType.Text, new SqlParam("@LocaleId", KDDbType.Int32, base.Context.UserLocale.LCID));
         }
 
         private void GetData(string tmpRptTbl, string SqlWhere)
