@@ -171,9 +171,9 @@ namespace IxbeNo.DE.App.Dining.Report
         /// <param name="tableName"></param>
         public override void BuilderReportSqlAndTempTable(IRptParams filter, string tableName)
         {
-            // The temporary table is only filled here on the MySql_5_6_Plus database type. The
+            // The temporary table is only filled here on the MS_SQL_Server database type. The
             // base call below runs in every case.
-            if (this.Context.DatabaseType == DatabaseType.MySql_5_6_Plus)
+            if (this.Context.DatabaseType == DatabaseType.MS_SQL_Server)
             {
                 //取过滤条件
                 FilterParameter reportFilterParameter = filter.FilterParameter;
