@@ -226,7 +226,6 @@ from POS_BILL_SHOPDAY a
                 statusData.ReturnCount = dynamicObject.GetValue<int>("SumFReturnCount");
                 statusData.ReturnAmount = dynamicObject.GetValue<decimal>("SumFReturnAmount");
                 statusData.SalesSumQty = dynamicObject.GetValue<decimal>("SumFSalesSumQty");
-                statusData.ReturnAmount = 0;
                 statusData.BreakfastCount = dynamicObject.GetValue<int>("SumFBreakfastCount");
                 statusData.BreakfastAmount = dynamicObject.GetValue<decimal>("SumFBreakfastAmount");
                 statusData.LunchCount = dynamicObject.GetValue<int>("SumFLunchCount");
