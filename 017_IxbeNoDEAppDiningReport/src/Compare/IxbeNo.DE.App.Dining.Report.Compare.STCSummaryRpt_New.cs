@@ -294,11 +294,11 @@ select *,ROW_NUMBER() OVER(order by {0}) FIDENTITYID into {1}
                     ,A.FAvgAmt1
                     ,A.FAvgAmt2
                     ,(A.FAvgAmt1-A.FAvgAmt2) AS FAvgAmt3
-                    ,(A.FAvgAmt1-A.FAvgAmt2)*100.0/A.FAvgAmt2 AS FAvgAmt4
+                    ,(CASE WHEN A.FAvgAmt2 = 0 THEN 0 ELSE (A.FAvgAmt1-A.FAvgAmt2)*100.0/A.FAvgAmt2 END) AS FAvgAmt4
                     ,A.FSingleAmt1
                     ,A.FSingleAmt2
                     ,(A.FSingleAmt1 - A.FSingleAmt2) AS FSingleAmt3
-                    ,(A.FSingleAmt1 - A.FSingleAmt2)*100.0/A.FSingleAmt2 AS FSingleAmt4
+                    ,(CASE WHEN A.FSingleAmt2 = 0 THEN 0 ELSE (A.FSingleAmt1 - A.FSingleAmt2)*100.0/A.FSingleAmt2 END) AS FSingleAmt4
                     ,A.FAttendance1
                     ,A.FAttendance2
                     ,(A.FAttendance1 - A.FAttendance2) AS FAttendance3
@@ -314,35 +314,35 @@ select *,ROW_NUMBER() OVER(order by {0}) FIDENTITYID into {1}
 	                    ,PD1.BILLAMT AS FBILLAMT1
 	                    ,PD2.BILLAMT AS FBILLAMT2
 	                    ,(PD1.BILLAMT - PD2.BILLAMT) as FBILLAMT3
-	                    ,(PD1.BILLAMT - PD2.BILLAMT)*100.0/PD2.BILLAMT as FBILLAMT4
+	                    ,(CASE WHEN PD2.BILLAMT = 0 THEN 0 ELSE (PD1.BILLAMT - PD2.BILLAMT)*100.0/PD2.BILLAMT END) as FBILLAMT4
 	                    ,PD1.FRealAmt AS FRealAmt1
 	                    ,PD2.FRealAmt AS FRealAmt2
 	                    ,(PD1.FRealAmt - PD2.FRealAmt) as FRealAmt3
-	                    ,(PD1.FRealAmt - PD2.FRealAmt)*100.0/PD2.FRealAmt as FRealAmt4
+	                    ,(CASE WHEN PD2.FRealAmt = 0 THEN 0 ELSE (PD1.FRealAmt - PD2.FRealAmt)*100.0/PD2.FRealAmt END) as FRealAmt4
 	                    ,PD1.FDISCAMT AS FDISCAMT1
                         ,PD2.FDISCAMT AS FDISCAMT2
                         ,( PD1.FDISCAMT - PD2.FDISCAMT ) AS FDISCAMT3
-                        ,( PD1.FDISCAMT - PD2.FDISCAMT ) * 100.0 / PD2.FDISCAMT AS FDISCAMT4
+                        ,(CASE WHEN PD2.FDISCAMT = 0 THEN 0 ELSE ( PD1.FDISCAMT - PD2.FDISCAMT ) * 100.0 / PD2.FDISCAMT END) AS FDISCAMT4
                         ,PD1.FFOODAMT AS FFOODAMT1
                         ,PD2.FFOODAMT AS FFOODAMT2
                         ,( PD1.FFOODAMT - PD2.FFOODAMT ) AS FFOODAMT3
-                        ,( PD1.FFOODAMT - PD2.FFOODAMT ) * 100.0 / PD2.FFOODAMT AS FFOODAMT4
+                        ,(CASE WHEN PD2.FFOODAMT = 0 THEN 0 ELSE ( PD1.FFOODAMT - PD2.FFOODAMT ) * 100.0 / PD2.FFOODAMT END) AS FFOODAMT4
                         ,PD1.FDISCFOODAMT AS FDISCFOODAMT1
                         ,PD2.FDISCFOODAMT AS FDISCFOODAMT2
                         ,( PD1.FDISCFOODAMT - PD2.FDISCFOODAMT ) AS FDISCFOODAMT3
-                        ,( PD1.FDISCFOODAMT - PD2.FDISCFOODAMT ) * 100.0 / PD2.FDISCFOODAMT AS FDISCFOODAMT4
+                        ,(CASE WHEN PD2.FDISCFOODAMT = 0 THEN 0 ELSE ( PD1.FDISCFOODAMT - PD2.FDISCFOODAMT ) * 100.0 / PD2.FDISCFOODAMT END) AS FDISCFOODAMT4
 	                    ,PD1.PERSONNUM AS FPERSONNUM1
 	                    ,PD2.PERSONNUM AS FPERSONNUM2
 	                    ,(PD1.PERSONNUM - PD2.PERSONNUM) as FPERSONNUM3
-                        ,(PD1.PERSONNUM - PD2.PERSONNUM)*100.0/PD2.PERSONNUM as FPERSONNUM4
+                        ,(CASE WHEN PD2.PERSONNUM = 0 THEN 0 ELSE (PD1.PERSONNUM - PD2.PERSONNUM)*100.0/PD2.PERSONNUM END) as FPERSONNUM4
 	                    ,(CASE WHEN PD1.PERSONNUM = 0 THEN 0 ELSE PD1.FRealAmt*1.0/PD1.PERSONNUM END ) AS FAvgAmt1
 	                    ,(CASE WHEN PD2.PERSONNUM = 0 THEN 0 ELSE PD2.FRealAmt*1.0/PD2.PERSONNUM END ) AS FAvgAmt2
                         ,(CASE WHEN PD1.PERSONNUM = 0 THEN 0 ELSE PD1.BillAmt/PD1.PERSONNUM END) AS FSingleAmt1
                         ,(CASE WHEN PD2.PERSONNUM = 0 THEN 0 ELSE PD2.BillAmt/PD2.PERSONNUM END) AS FSingleAmt2
 	                    ,(CASE WHEN TD.TOTALPERSONNUM = 0 THEN 0 ELSE PD1.PERSONNUM*100.0/TD.TOTALPERSONNUM END ) AS FAttendance1
 	                    ,(CASE WHEN TD.TOTALPERSONNUM = 0 THEN 0 ELSE PD2.PERSONNUM*100.0/TD.TOTALPERSONNUM END ) AS FAttendance2
-	                    ,(CASE WHEN TD.TOTALTableCount = 0 THEN -1 ELSE PD1.TABLECOUNT*100.0/TD.TOTALTableCount - 1 END ) AS FRockOverRate1
-	                    ,(CASE WHEN TD.TOTALTableCount = 0 THEN -1 ELSE PD2.TABLECOUNT*100.0/TD.TOTALTableCount - 1 END ) AS FRockOverRate2
+	                    ,(CASE WHEN TD.TOTALTableCount = 0 THEN 0 ELSE PD1.TABLECOUNT*100.0/TD.TOTALTableCount END ) AS FRockOverRate1
+	                    ,(CASE WHEN TD.TOTALTableCount = 0 THEN 0 ELSE PD2.TABLECOUNT*100.0/TD.TOTALTableCount END ) AS FRockOverRate2
 	                    FROM {17} PD1
 	                    LEFT JOIN {18} PD2 ON PD1.FSHOPID = PD2.FSHOPID
 	                    LEFT JOIN(  
