@@ -265,8 +265,8 @@ namespace IxbeNo.DE.App.Dining.Report.Compare
 	                                (CASE WHEN PD2.PERSONNUM = 0 THEN 0 ELSE PD2.FRealAmt*1.0/PD2.PERSONNUM END ) AS FAvgAmt2,
 	                                (CASE WHEN TD.TOTALPERSONNUM = 0 THEN 0 ELSE PD1.PERSONNUM*100.0/TD.TOTALPERSONNUM END ) AS FAttendance1,
 	                                (CASE WHEN TD.TOTALPERSONNUM = 0 THEN 0 ELSE PD2.PERSONNUM*100.0/TD.TOTALPERSONNUM END ) AS FAttendance2,
-	                                (CASE WHEN TD.TOTALTableCount = 0 THEN -1 ELSE PD1.TABLECOUNT*100.0/TD.TOTALTableCount - 1 END ) AS FRockOverRate1,
-	                                (CASE WHEN TD.TOTALTableCount = 0 THEN -1 ELSE PD2.TABLECOUNT*100.0/TD.TOTALTableCount - 1 END ) AS FRockOverRate2
+	                                (CASE WHEN TD.TOTALTableCount = 0 THEN 0 ELSE PD1.TABLECOUNT*100.0/TD.TOTALTableCount END ) AS FRockOverRate1,
+	                                (CASE WHEN TD.TOTALTableCount = 0 THEN 0 ELSE PD2.TABLECOUNT*100.0/TD.TOTALTableCount END ) AS FRockOverRate2
 	                                FROM ( 
 	                                select PB.FSHOPID,TOOL.FNAME AS FORGANIZATIONNAME,
 	                                SUM(PBS.PERSONNUM) AS PERSONNUM, --消费人数
