@@ -118,7 +118,7 @@ namespace IxbeNo.DE.App.Dining.Report
             if (parentFilter != null && parentFilter.SchemeEntity.FormID == "JALMEREN_DE_DA_SalesSummaryRpt_New")
             {
                 Dictionary<string, object> currentRow = filter.GetParentReportCurrentRow();
-                string filterStr = string.Format("{0} And {1} and {2} and {3}" , parentFilter.QuickFilterString,
+                string filterStr = string.Format("{0}{1} and {2} and {3}" , string.IsNullOrWhiteSpace(parentFilter.QuickFilterString) ? "" : parentFilter.QuickFilterString + " And ",
                     this.GetSingleByKey(currentRow, "ForgID"),
                     this.GetSingleByKey(currentRow, "FSalesmanNo"),
                     this.GetSingleByKey(currentRow, "FSalesmanDeptNo")
