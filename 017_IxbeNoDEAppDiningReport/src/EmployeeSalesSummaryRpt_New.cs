@@ -133,7 +133,7 @@ namespace IxbeNo.DE.App.Dining.Report
                      "FBeginFoodDeptId,Number",
                      "FBeginFoodKindId,Number",
                      "FBeginFoodGroupId,Number",
-                     "FEndFoodId,Number"
+                     "FBeginFoodId,Number"
                 };
             List<string> targetFields = new List<string>() {
                      "FSHOPID",
