@@ -258,7 +258,7 @@ namespace IxbeNo.DE.App.Dining.Report.FoodCause
             reportHeader.AddChild("FPrice", new LocaleValue("平均单价", base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
             reportHeader.AddChild("FOrderQty1", new LocaleValue("下单数量", base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
             reportHeader.AddChild("FOrderAmt1", new LocaleValue("下单金额", base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            reportHeader.AddChild("FCauseQty", new LocaleValue("取消数量", base.Context.UserLocale.LCID), SqlStorageType.SqlInt, true);
+            reportHeader.AddChild("FCauseQty", new LocaleValue("取消数量", base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
             reportHeader.AddChild("FCauseAmt", new LocaleValue("取消金额", base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
             reportHeader.AddChild("FCauseAmtRate", new LocaleValue("取消金额/下单金额%", base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
             reportHeader.AddChild("FFreeQty", new LocaleValue("招待数量", base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
@@ -310,7 +310,7 @@ namespace IxbeNo.DE.App.Dining.Report.FoodCause
                         {
                             // Totals use the ratio of the summed values, not the sum of the row
                             // ratios. Example: rows 100/4 and 60/1 total 160/5 = 32, not 25 + 60.
-                            sumColumns.AppendFormat("SUM(FOrderAmt1)/SUM(FOrderQty1) AS {0}", field.Key);
+                            sumColumns.AppendFormat("case when SUM(FOrderQty1)=0 then 0 else SUM(FOrderAmt1)/SUM(FOrderQty1) end AS {0}", field.Key);
                             sumColumns.Append(",");
                         }
                         if (field.Key == "FCauseAmtRate")
