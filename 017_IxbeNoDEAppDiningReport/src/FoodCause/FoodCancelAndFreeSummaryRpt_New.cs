@@ -242,7 +242,7 @@ namespace IxbeNo.DE.App.Dining.Report.FoodCause
                         //均价 总金额/总数量
                         if (summaryField.Key== "FAvgPrice")
                         {
-                            item.AppendFormat("{0}", "SUM(FOrderAmt)/SUM(FOrderQty) AS " + summaryField.Key);
+                            item.AppendFormat("{0}", "case when SUM(FOrderQty)=0 then 0 else SUM(FOrderAmt)/SUM(FOrderQty) end AS " + summaryField.Key);
                             item.Append(",");
                         }
                         //取消率 取消总金额/下单总金额
