@@ -316,9 +316,9 @@ namespace IxbeNo.DE.App.Dining.Report.FoodCause
                         if (item.Key == "FAvgPrice")//“平均价”
                         {
                             // Weighted over the group: total ordered amount over total ordered
-                            // quantity, e.g. 900/12 = 75. Unlike the rate below, it has no zero
-                            // guard.
-                            sb.AppendFormat("SUM(FOrderAmt)/SUM(FOrderQty) AS {0}", item.Key);
+                            // quantity, e.g. 900/12 = 75. Like the rate below, it gives 0 when the
+                            // quantity is zero.
+                            sb.AppendFormat("case when SUM(FOrderQty)=0 then 0 else SUM(FOrderAmt)/SUM(FOrderQty) end AS {0}", item.Key);
                             sb.Append(",");
                         }
                         if (item.Key == "FFreeAmtRate")//“赠送比例”
