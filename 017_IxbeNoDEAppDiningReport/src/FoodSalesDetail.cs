@@ -405,7 +405,7 @@ namespace IxbeNo.DE.App.Dining.Report
             {
                 pkStr += ob["FFoodId"] + ",";
             }
-            pkStr = pkStr.Substring(0, pkStr.Length - 1);
+            pkStr = pkStr.Length > 0 ? pkStr.Substring(0, pkStr.Length - 1) : "NULL";
 
             filterString = string.Format("1 = 1 {0} And {1} and FoodID IN ( {2} ) and {3} and {4}", parentFilterParm.QuickFilterString, this.GetSingleByKey(currParentRow, "FOrgID"), pkStr, this.GetSingleByKey(currParentRow, "FBillID"), this.GetSingleByKey(currParentRow, "Fmainorderid"));
             filterString = filterString.Replace("b.FShopID", "FOrgID");
