@@ -391,7 +391,7 @@ namespace IxbeNo.DE.App.Dining.Report
                 // cut off to remove the trailing comma.
                 strId += data["FFoodId"] + ",";
             }
-            strId = strId.Substring(0, strId.Length - 1);
+            strId = strId.Length > 0 ? strId.Substring(0, strId.Length - 1) : "NULL";
 
 
             // The food condition uses the expanded IDs, while the organization, bill and main
