@@ -127,12 +127,10 @@ namespace IxbeNo.DE.App.Dining.Report
             // These five columns use fixed Chinese captions rather than resource strings.
             header.AddChild("FDiscAmt", new LocaleValue("折扣金额"), SqlStorageType.SqlDecimal, true);
             header.AddChild("FAfterDiscAmt", new LocaleValue("折后金额"), SqlStorageType.SqlDecimal, true);
-            // The counts are declared as integers, while the query sums quantities that may not be
-            // whole numbers.
-            header.AddChild("FInvalidQty", new LocaleValue("作废数"), SqlStorageType.SqlInt, true);
-            header.AddChild("FDiscardQty", new LocaleValue("丢弃数"), SqlStorageType.SqlInt, true);
-            header.AddChild("FGiveQty", new LocaleValue("赠送数"), SqlStorageType.SqlInt, true);
-            header.AddChild("FMealsQty", new LocaleValue("膳食数"), SqlStorageType.SqlInt, true);
+            header.AddChild("FInvalidQty", new LocaleValue("作废数"), SqlStorageType.SqlDecimal, true);
+            header.AddChild("FDiscardQty", new LocaleValue("丢弃数"), SqlStorageType.SqlDecimal, true);
+            header.AddChild("FGiveQty", new LocaleValue("赠送数"), SqlStorageType.SqlDecimal, true);
+            header.AddChild("FMealsQty", new LocaleValue("膳食数"), SqlStorageType.SqlDecimal, true);
 
             return header;
         }
@@ -203,11 +201,11 @@ namespace IxbeNo.DE.App.Dining.Report
 
             sb.AppendFormat("where a.FLocaleID={0}", this.Context.UserLocale.LCID.ToString());
             // Only the time-of-day part of TIMEORDER is compared, as a string in "HH:mm:ss" form
-            // (style 8). This works only while ToString("T") under the server culture yields the
-            // same zero-padded 24-hour form; otherwise the string comparison orders wrongly. A
+            // (style 8). The filter times are formatted in the same zero-padded 24-hour form with
+            // the invariant culture so that the string comparison orders correctly. A
             // start time later than the end time matches no rows, because a window across midnight
             // is not handled.
-            sb.AppendFormat(@" and  '{0}' <= CONVERT(varchar(100), a.TIMEORDER, 8) and CONVERT(varchar(100), TIMEORDER, 8)<='{1}'", Convert.ToDateTime(filter.FilterParameter.CustomFilter["FStartTime"]).ToString("T"), Convert.ToDateTime(filter.FilterParameter.CustomFilter["FEndTime"]).ToString("T"));
+            sb.AppendFormat(@" and  '{0}' <= CONVERT(varchar(100), a.TIMEORDER, 8) and CONVERT(varchar(100), TIMEORDER, 8)<='{1}'", Convert.ToDateTime(filter.FilterParameter.CustomFilter["FStartTime"]).ToString("HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture), Convert.ToDateTime(filter.FilterParameter.CustomFilter["FEndTime"]).ToString("HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
             // The same clause was already written into QuickFilterString by
             // BuilderReportSqlAndTempTable. Each fragment begins with " AND", so it must follow a
             // WHERE that already has a condition, which here is the FLocaleID test.
