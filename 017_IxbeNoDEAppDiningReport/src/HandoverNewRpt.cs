@@ -86,7 +86,7 @@ namespace IxbeNo.DE.App.Dining.Report
                 // Each payment-type column is named "F" plus its BLNCTYPE code, matching the
                 // temp-table column, the pivot alias and the summary field; all four must stay in
                 // step or the column shows no data.
-                header.AddChild("F" + item["BLNCTYPE"].ToString(), new LocaleValue(item["BLNCTYPENAME"].ToString()), SqlStorageType.SqlDecimal, true);
+                header.AddChild("F" + item["BLNCTYPE"].ToString(), new LocaleValue(Convert.ToString(item["BLNCTYPENAME"] ?? item["BLNCTYPE"])), SqlStorageType.SqlDecimal, true);
             }
 
             return header;
