@@ -296,7 +296,7 @@ namespace IxbeNo.DE.App.Dining.Report
                 sql.AppendFormat(@"/*dialect*/
                 insert into {0}
                 (
-                FOrgId,FOrgNumber,FOrgName,FBusDate,FWeek,FWeekNumber,FDayOfWeek,
+                FOrgId,FOrgNumber,FOrgName,FBusDate,FWeek,FWeekNumber,FDayOfWeek,FMiddle,FMonth,
                 FEverydayTurnover,FEverydayCount,FPeopleNumber,FBreakfastTurnover,FBreakfastCount,FDinnerTurnover,FDinnerCount,
                 FRealFillingAmount,FPresentAmount,FDeliveryTurnover,FDeliveryCount,FSpecialEvent,FWeather,FReimburse,
                 FMealsAmount,FDiscardAmount,FGiveAmount,FCounterManagerMorning,FCounterManagerNoon,FCounterManagerNight,
@@ -305,6 +305,7 @@ namespace IxbeNo.DE.App.Dining.Report
                 )
                 select
                 a.FShopID,b.FShopNumber,a.FName,a.FShopDay,datename(weekday, a.FShopDay),datepart(week,a.FShopDay),datepart(weekday, a.FShopDay),
+                case when day(a.FShopDay)<=15 then 1 else 2 end,year(a.FShopDay)*100+month(a.FShopDay),
                 a.FBillAmt,a.FBillNum,FPeopleCount,a.FBreakfastAmount,a.FBreakfastCount,a.FBillAmt-a.FBreakfastAmount,a.FBillNum-a.FBreakfastCount,
                 a.FRealFillingAmount,a.FPresentAmount,a.FTakeOutAmount,a.FTakeOutCount,b.FSpecialEvent,b.FWeather,FReimburse,
                 a.FMealsAmount,a.FDiscardAmount,a.FGiveAmount,b.FCounterManagerMorning,b.FCounterManagerNoon,b.FCounterManagerNight,
