@@ -291,7 +291,7 @@ namespace IxbeNo.DE.App.Dining.Report
 
                 FSBQL.Append("   ,BD.FSendToKitTime,BD.FSendToKitHour");
                 FSBQL.Append("   ,Convert(time,convert(varchar,FSendToKitTime,24)) FActionTimeTime");
-                FSBQL.Append("   ,BD.FOODID,FOODNO,FOODNAME,case when FQty>0 then FTotalAmt/FQty else 0 end FPrice,FQty,FTotalAmt,(FFreeQty+FSchemeDeductedAmt) as FSchemeDeductedAmt,FCancelQty,FCancelAmt,(FQty-FCancelQty) FSaleQty,(FTotalAmt-FCancelAmt) FSaleAmt,FFreeQty,FFreeAmt,(FQty-FCancelQty-FFreeQty) FAbsQty,(FTotalAmt-FCancelAmt-FFreeAmt-FSchemeDeductedAmt) FAbsAmt ");
+                FSBQL.Append("   ,BD.FOODID,FOODNO,FOODNAME,case when FQty>0 then FTotalAmt/FQty else 0 end FPrice,FQty,FTotalAmt,FSchemeDeductedAmt,FCancelQty,FCancelAmt,(FQty-FCancelQty) FSaleQty,(FTotalAmt-FCancelAmt) FSaleAmt,FFreeQty,FFreeAmt,(FQty-FCancelQty-FFreeQty) FAbsQty,(FTotalAmt-FCancelAmt-FFreeAmt-FSchemeDeductedAmt) FAbsAmt ");
                 FSBQL.Append("   ,(FTotalAmt-FCancelAmt-FFreeAmt-FSchemeDeductedAmt)-(isnull(FFoodDiscAmt,0)+isnull(FFeelDiscAmt,0)) FDiscedAmt");
                 FSBQL.Append("   ,isnull(FFoodDiscAmt,0)+isnull(FFeelDiscAmt,0) FDiscAmt");
 
@@ -309,7 +309,7 @@ namespace IxbeNo.DE.App.Dining.Report
                 FSBQL.AppendFormat(" LEFT JOIN {0} T ON  CONVERT(varchar,B.DONETIME,108) BETWEEN FTimeStart AND FTimeEnd AND B.FShopID=T.FUseOrgId ", KViewTable_A);
                 FSBQL.AppendFormat(" LEFT JOIN {0} BD ON B.BillID=BD.BillID AND B.FShopID=BD.FShopID ", Filter_OrderFood);
 
-                FSBQL.AppendFormat(" LEFT JOIN {0} fd ON fd.BillID=BD.BillID  and fd.OrderEmpID=bd.DRAWMONEYEMPID and fd.ORDERID=bd.ORDERID ", FShopOrderFood_View);
+                FSBQL.AppendFormat(" LEFT JOIN {0} fd ON fd.BillID=BD.BillID  and fd.FShopID=BD.FShopID and fd.ORDERID=bd.ORDERID ", FShopOrderFood_View);
 
                 FSBQL.AppendFormat(" LEFT JOIN {0} PBFF on BD.FSHOPID = PBFF.FSHOPID and BD.ORDERID = PBFF.ORDERID", KFilter_BillFee_A_Region);
                 FSBQL.AppendFormat(" LEFT JOIN {0} CC ON BD.FSHOPID=CC.FUSEORGID AND  BD.CAUSEID=CC.FCAUSENO ", FCauseView);
