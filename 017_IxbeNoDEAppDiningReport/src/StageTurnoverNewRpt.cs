@@ -325,7 +325,7 @@ namespace IxbeNo.DE.App.Dining.Report
                     var psersum = 0M;
                     do
                     {
-                        var periodEndDate = startDate.AddMinutes(interval);
+                        var periodEndDate = interval > 0 ? startDate.AddMinutes(interval) : maxtemp;
                         if (periodEndDate > maxtemp)
                             periodEndDate = maxtemp;
                         List<DynamicObject> orgBillData = new List<DynamicObject>();
@@ -532,7 +532,7 @@ namespace IxbeNo.DE.App.Dining.Report
 
             if (!ObjectUtils.IsNullOrEmptyOrWhiteSpace(filter.FilterParameter.FilterString))
             {
-                sqlBuilder.AppendLine($" WHERE {filter.FilterParameter.FilterString.Replace("''","' '")} ");
+                sqlBuilder.AppendLine($" WHERE {filter.FilterParameter.FilterString} ");
             }
             DBUtils.Execute(this.Context, sqlBuilder.ToString());
         }
