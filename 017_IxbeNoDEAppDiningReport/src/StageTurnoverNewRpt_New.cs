@@ -301,7 +301,7 @@ namespace IxbeNo.DE.App.Dining.Report
                                 LEFT JOIN T_ORG_ORGANIZATIONS_L OGL ON OG.FORGID=OGL.FORGID AND OGL.FLOCALEID={3}
                                 left outer join (select BA.BILLID,BA.FSHOPID, sum(ba.DEBIT - ba.CREDIT) as WDAoumut
                                        from {6} ba  
-                                        inner join POS_BILL b on b.BILLID=ba.BILLID and b.FSHOPID=ba.FSHOPID {0}
+                                        inner join {4} b on b.BILLID=ba.BILLID and b.FSHOPID=ba.FSHOPID {0}
                                         WHERE BA.BLNCTYPE <>'BAMT' AND BA.FSHOPID IN ({1}) {2}
                                         AND exists (select 1 
 		                                    from {7} bf
@@ -365,7 +365,7 @@ namespace IxbeNo.DE.App.Dining.Report
                     decimal sumPerson = 0;
                     do
                     {
-                        var periodEndTime = startDate.AddMinutes(integer);
+                        var periodEndTime = integer > 0 ? startDate.AddMinutes(integer) : endFilterDate;
                         periodEndTime = periodEndTime > endFilterDate ? endFilterDate : periodEndTime;
                         var periodList = new List<DynamicObject>();
                         if (endDate.Date > startDate.Date)
@@ -433,7 +433,7 @@ namespace IxbeNo.DE.App.Dining.Report
                         var tmepOrgNumber = tempOrg["Number"];
                         var tmepOrgName = tempOrg["Name"];
                         //流水总数
-                        var sumDayDuration = allList.Count;
+                        var sumDayDuration = allList.Where(o => o.GetDynamicObjectItemValue<string>("F_BHR_OrgId", null) == orgId).Select(o => o.GetDynamicObjectItemValue<long>("BILLID", 0)).Distinct().Count();
                         foreach (var stagePeriod in periodList)
                         {
                             period3Time += stagePeriod.GetDynamicObjectItemValue<decimal>("F_BHR_ATurnover", 0);
@@ -583,7 +583,7 @@ namespace IxbeNo.DE.App.Dining.Report
             inSertSql.AppendLine($@" , {seqSql} INTO {tableName} FROM {this.tmpRptTbl} ");
             if (!ObjectUtils.IsNullOrEmptyOrWhiteSpace(filter.FilterParameter.FilterString))
             {
-                inSertSql.AppendLine($" WHERE {filter.FilterParameter.FilterString.Replace("''", "' '")} ");
+                inSertSql.AppendLine($" WHERE {filter.FilterParameter.FilterString} ");
             }
             DBUtils.Execute(Context, inSertSql.ToString());
         }
