@@ -337,6 +337,8 @@ namespace IxbeNo.DE.App.Dining.Report
                         DateTime tmpStartDate = tmpDate_new;
                         //门店总营业额
                         decimal sumAtumover = tmpObj.Sum(item => System.Convert.ToDecimal(item["F_BHR_ATurnover"]));
+                        //门店总交易次数
+                        decimal sumBillCount = tmpObj.Select(item => item.GetDynamicObjectItemValue("BILLID", (long)0)).Distinct().Count();
                         //累计交易次数
                         decimal sumTradingTime = 0.00M;
                         //累计营业额
@@ -346,7 +348,7 @@ namespace IxbeNo.DE.App.Dining.Report
                         do
                         {
                             //根据参数 分时间段进行统计
-                            DateTime tmpEndDate = tmpStartDate.AddMinutes(intervalInMinutes);
+                            DateTime tmpEndDate = intervalInMinutes > 0 ? tmpStartDate.AddMinutes(intervalInMinutes) : stop;
 
                             if (tmpEndDate > stop)
                             {
@@ -396,7 +398,7 @@ namespace IxbeNo.DE.App.Dining.Report
 
                             var wdTc = 0.00M;
                             var wdBa = 0.00M;
-                            decimal tcnums = rows.Count;
+                            decimal tcnums = sumBillCount;
                             //去重
                             List<Tuple<long, long>> haveAddList = new List<Tuple<long, long>>();
                             List<Tuple<long, long>> haveAddwmList = new List<Tuple<long, long>>();
@@ -457,13 +459,13 @@ namespace IxbeNo.DE.App.Dining.Report
 
                             //平均单价  
                             decimal pcAmount = 0.00M;
-                            if (rows.Count == 0 || atumover == 0.00M)
+                            if (tradingTime == 0 || atumover == 0.00M)
                             {
                                 pcAmount = 0.00M;
                             }
                             else
                             {
-                                pcAmount = atumover / rows.Count;
+                                pcAmount = atumover / tradingTime;
                             }
 
                             //存储 防止线程操作脏数据
@@ -582,7 +584,7 @@ namespace IxbeNo.DE.App.Dining.Report
 
             if (!String.IsNullOrWhiteSpace(filter.FilterParameter.FilterString))
             {
-                strSql.AppendLine(string.Format(" WHERE {0} ", filter.FilterParameter.FilterString.Replace("''", "' '")));
+                strSql.AppendLine(string.Format(" WHERE {0} ", filter.FilterParameter.FilterString));
             }
             DBUtils.Execute(this.Context, strSql.ToString());
         }
