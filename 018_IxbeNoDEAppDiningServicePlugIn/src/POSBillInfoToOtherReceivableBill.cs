@@ -58,25 +58,25 @@ namespace IxbeNo.DE.App.Dining.ServicePlugIn
             //取源单字段组织值
             List<long> SaleOrgList = targetBills.Select(post => post[ConsignORgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
 
-            //取源单字段组织值
-            List<long> SettleOrgList = targetBills.Select(post => post[SettleOrgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
-
             //设置委托方关系
             DEConvertServiceHelper.SetRelationOrgByOrg(this.Context, targetBills, SaleOrgList, BillSaleOrgField, BillSetteOrgField, BillSetteOrgField.OrgBizRel);
+
+            //取源单字段组织值
+            List<long> SettleOrgList = targetBills.Select(post => post[SettleOrgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
 
             //设置结算方关系
             DEConvertServiceHelper.SetRelationOrgByOrg(this.Context, targetBills, SettleOrgList, BillSetteOrgField, BillAttOrgField, BillAttOrgField.OrgBizRel);
 
 
             //取值并去重,设置客户
-            Dictionary<long, long> CustomerDic = targetBills.Where(x => Convert.ToInt32(((DynamicObject)x["SETTLETYPEID"])["SETTLECATEGORY"]) == 49)
+            Dictionary<long, long> CustomerDic = targetBills.Where(x => !ObjectUtils.IsNullOrEmpty(x["SETTLETYPEID"]) && Convert.ToInt32(((DynamicObject)x["SETTLETYPEID"])["SETTLECATEGORY"]) == 49)
                 .Select(y => Convert.ToInt64(y[ConsignORgIdORM + "_Id"])).Distinct().ToDictionary(p => p, p => p);
 
             // Only bills whose settle type has category 49 get a customer; when none match, the
             // service call is skipped.
             if (CustomerDic.Count > 0)
             {
-                DEConvertServiceHelper.SetCustmorByRecOrgId(this.Context, targetBills.Where(x => Convert.ToInt32(((DynamicObject)x["SETTLETYPEID"])["SETTLECATEGORY"]) == 49),
+                DEConvertServiceHelper.SetCustmorByRecOrgId(this.Context, targetBills.Where(x => !ObjectUtils.IsNullOrEmpty(x["SETTLETYPEID"]) && Convert.ToInt32(((DynamicObject)x["SETTLETYPEID"])["SETTLECATEGORY"]) == 49),
                     CustomerDic, SettleOrgIdORM, SettleOrgIdORM, CONTACTUNIT);
             }
 
