@@ -26,15 +26,14 @@ namespace IxbeNo.DE.App.Dining.ServicePlugIn
         public override void EndOperationTransaction(EndOperationTransactionArgs e)
         {
             base.EndOperationTransaction(e);
-            // Only the first saved entity is processed; any others in the same operation are
-            // ignored.
+            // Every saved entity in the same operation is processed in turn.
             if (e.DataEntitys != null && e.DataEntitys.Length > 0)
+            foreach (DynamicObject obj in e.DataEntitys)
             {
-                DynamicObject obj = e.DataEntitys[0];
                 DynamicObjectCollection changeCol = GetPosFoodGroupChangeFoodCol(obj["Number"].ToString());
                 // An empty result means no food was swapped in this menu, so nothing is written.
                 if (changeCol.Count <= 0)
-                    return;
+                    continue;
                 string sql = string.Empty;
                 List<SqlObject> sqlList = new List<SqlObject>();
                 List<long> pkIds = new List<long>();
