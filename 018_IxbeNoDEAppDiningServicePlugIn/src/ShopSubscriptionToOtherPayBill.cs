@@ -84,17 +84,17 @@ namespace IxbeNo.DE.App.Dining.ServicePlugIn
             // Only bills with a purchase organisation are taken, and each distinct organisation
             // gives one Id, so the helper gets no nulls.
             List<long> consignOrgID = bills.Where(x => !ObjectUtils.IsNullOrEmpty(x[this.ConsignORgIdORM] as DynamicObject)).Select(x => x[this.ConsignORgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
-            List<long> settleOrgID = bills.Where(x => !ObjectUtils.IsNullOrEmpty(x[this.SettleOrgIdORM] as DynamicObject)).Select(x => x[this.SettleOrgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
 
             // Order matters: the settlement organisation is filled from the purchase organisation
             // first, because the next call derives the payment organisation from the settlement
             // organisation.
             DEConvertServiceHelper.SetRelationOrgByOrg(this.Context, bills, consignOrgID, consignOrgField, settleOrgField, settleOrgField.OrgBizRel);
+            List<long> settleOrgID = bills.Where(x => !ObjectUtils.IsNullOrEmpty(x[this.SettleOrgIdORM] as DynamicObject)).Select(x => x[this.SettleOrgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
             DEConvertServiceHelper.SetRelationOrgByOrg(this.Context, bills, settleOrgID, settleOrgField, payOrgField, payOrgField.OrgBizRel);
             // Only bills whose settlement type has category 49 get a default customer. Each
             // purchase organisation Id maps to itself, and Distinct runs before ToDictionary, so
-            // duplicate Ids cannot throw. A bill with no settlement type throws here.
-            Dictionary<long, long> settleDic = bills.Where(x => Convert.ToInt32(((DynamicObject)x["SETTLETYPEID"])["SETTLECATEGORY"]) == 49)
+            // duplicate Ids cannot throw. A bill with no settlement type is skipped here.
+            Dictionary<long, long> settleDic = bills.Where(x => x["SETTLETYPEID"] != null && Convert.ToInt32(((DynamicObject)x["SETTLETYPEID"])["SETTLECATEGORY"]) == 49)
                                                  .Select(y => Convert.ToInt64(y[this.ConsignORgIdORM + "_Id"]))
                                                  .Distinct()
                                                  .ToDictionary(p => p, p => p);
@@ -105,7 +105,7 @@ namespace IxbeNo.DE.App.Dining.ServicePlugIn
             {
                 /* 设置默认客户 */
                 DEConvertServiceHelper.SetCustmorByRecOrgId(this.Context,
-                   bills.Where(x => Convert.ToInt32(((DynamicObject)x["SETTLETYPEID"])["SETTLECATEGORY"]) == 49),
+                   bills.Where(x => x["SETTLETYPEID"] != null && Convert.ToInt32(((DynamicObject)x["SETTLETYPEID"])["SETTLECATEGORY"]) == 49),
                    settleDic, this.SettleOrgIdORM, this.SettleOrgIdORM, contactUnitField);
             }
 
