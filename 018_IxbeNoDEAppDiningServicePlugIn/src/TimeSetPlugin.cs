@@ -28,11 +28,14 @@ namespace IxbeNo.DE.App.Dining.ServicePlugIn
             base.BeginOperationTransaction(e);
 
             string strMessage = string.Empty;
-            // Only the first data entity is checked, and any message aborts the transaction by
+            // Each data entity is checked, and any message aborts the transaction by
             // throwing.
-            if (CheckDateTime(e.DataEntitys[0],out strMessage))
+            foreach (DynamicObject dataEntity in e.DataEntitys)
             {
-                throw new Exception(strMessage);
+                if (CheckDateTime(dataEntity, out strMessage))
+                {
+                    throw new Exception(strMessage);
+                }
             }
         }
 
