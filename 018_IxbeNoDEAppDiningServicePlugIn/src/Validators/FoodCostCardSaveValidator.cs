@@ -97,8 +97,8 @@ namespace IxbeNo.DE.App.Dining.ServicePlugIn.Validators
                     // 未选择参与计算的物料，不能保存
                     message = "未选择参与计算的物料，不能保存，请检查！";
                     validateContext.AddError(item.DataEntity, new ValidationErrorInfo("", item.DataEntity["Id"].ToString(), item.DataEntityIndex, item.RowIndex, "FoodMaterialList", message, "保存时检验", ErrorLevel.Error));
-                    // break ends the loop over bills, so later bills in the batch are not checked.
-                    break;
+                    // continue moves on to the next bill, so later bills in the batch are still checked.
+                    continue;
                 }
                 // 参与计算的物料的份量之和不等于标准份量
                 var sumWeight = materialListEntry.Where(p => Convert.ToBoolean(p["OrderGoods"]) && Convert.ToBoolean(p["FCanCalc"])).Sum(p => SPPickMtrlServiceHelper.GetConvertTimes(ctx, Convert.ToInt64(item["FWeightUnit_Id"]), Convert.ToInt64(p["UnitID_Id"]), Convert.ToInt64(p["MaterialID_Id"])) * Convert.ToDecimal(p["NetQty"]));
