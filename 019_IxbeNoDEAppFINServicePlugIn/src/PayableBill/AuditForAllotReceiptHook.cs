@@ -152,7 +152,7 @@ namespace IxbeNo.DE.App.FIN.ServicePlugIn.PayableBill
             // in-stock type PS and an entry sourced from a store goods receipt or DRB bill, or
             // when it is an expense (FY) payable; in both cases entries sourced from another
             // payable are left out.
-            sql.AppendFormat(" WHERE ((T2.FAccountSystem=0 AND T2.FBusinessType='{0}' ", "CG");
+            sql.AppendFormat(" WHERE ((T2.FAccountSystem=@FAccountSystem AND T2.FBusinessType='{0}' ", "CG");
             sql.Append(" AND T2.FINSTOCKBUSTYPE in ('PS') ");
             sql.Append(" and T4.FSOURCETYPE in ('DE_SCMS_ALLOTRECEIPT','DE_SCMS_DRB')");
             sql.Append(" or T2.FBusinessType='FY' )");
@@ -161,6 +161,7 @@ namespace IxbeNo.DE.App.FIN.ServicePlugIn.PayableBill
 
             List<SqlParam> paras = new List<SqlParam>();
             paras.Add(new SqlParam("@FID", KDDbType.udt_inttable, ids.ToArray()));
+            paras.Add(new SqlParam("@FAccountSystem", KDDbType.Int64, mainAcctSystemId));
             DBUtils.Execute(this.Context, sql.ToString(), paras);
         }
 
