@@ -71,14 +71,15 @@ namespace IxbeNo.DE.App.GM.ServicePlugIn
             {
                 return;
             }
-            // Only the first qualifying plan is expanded, even when several rows were saved
-            // together.
-            DeleteMaterial(list[0]);
-            // Old lines are deleted before the insert so a re-save replaces the expansion instead
-            // of adding duplicates.
-            if (!CreateMaterials(list[0]))
+            // Every qualifying plan is expanded when several rows were saved together.
+            foreach (int id in list)
             {
-                throw new Exception("食品展开物料信息失败！");
+                // Old lines are deleted before the insert so a re-save replaces the expansion instead
+                // of adding duplicates.
+                if (!CreateMaterials(id))
+                {
+                    throw new Exception("食品展开物料信息失败！");
+                }
             }
             base.AfterExecuteOperationTransaction(e);
         }
@@ -134,6 +135,8 @@ namespace IxbeNo.DE.App.GM.ServicePlugIn
 					INNER JOIN T_PUR_PRICELISTENTRY ple ON pl.FID = ple.FID
 					INNER JOIN T_BD_MATERIAL bbl ON ple.FMATERIALID=bbl.FMATERIALID
 					INNER JOIN (SELECT b.FMATERIALID,MAX(a.FEffectiveDate) FEffectiveDate from t_PUR_PriceList a inner join T_PUR_PRICELISTENTRY b on a.FID=b.FID
+		                    AND a.FEffectiveDate <= '{1}' AND a.FDOCUMENTSTATUS = 'C' AND a.FFORBIDSTATUS = 'A'
+		                    AND (a.FCREATEORGID = (select p.FOrgId from T_GM_CateringMealPlan p where p.FID = {0}) or Exists(select 1 from T_PUR_PRICELIST_ISSUE d2 where d2.FID=a.FID and d2.FISSUEORGID = (select p2.FOrgId from T_GM_CateringMealPlan p2 where p2.FID = {0})))
 		                    where a.FEXPIRYDATE >= '{1}' 
 		                    group by b.FMATERIALID		
 	                    ) prr on prr.FEFFECTIVEDATE = pl.FEffectiveDate and prr.FMATERIALID=ple.FMATERIALID
@@ -150,6 +153,7 @@ namespace IxbeNo.DE.App.GM.ServicePlugIn
             {
                 throw new Exception("餐次信息中所有食品成本都为零，不允许保存！");
             }
+            DeleteMaterial(fid);
             DataTable dt = CreateMaterialTable("T_GM_CateringMealPlanMaterial");
             Kingdee.BOS.Contracts.IDBService dbService = Kingdee.BOS.Contracts.ServiceFactory.GetService<Kingdee.BOS.Contracts.IDBService>(this.Context);
             // One sequence value is reserved per result row, so seq[m] always exists for each row
