@@ -150,7 +150,7 @@ namespace IxbeNo.DE.App.Mobile.Core
         {
             if (value != null)
             {
-                _dynamicFormView.UpdateValue(key, row, value);
+                _dynamicFormView.SetItemValueByNumber(key, value.ToString(), row);
                 ((IDynamicFormView)_dynamicFormView).InvokeFieldUpdateService(key, row);
             }
             return this;

@@ -17,5 +17,7 @@ namespace Kingdee.BOS.Core.DynamicForm
         void UpdateValue(string key, int row, object value);
         /// <summary>Sets a base data field by its id.</summary>
         void SetItemValueByID(string key, object id, int row);
+        /// <summary>Sets a base data field by its number.</summary>
+        void SetItemValueByNumber(string key, string number, int row);
     }
 }

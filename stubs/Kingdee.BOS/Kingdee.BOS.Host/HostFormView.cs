@@ -317,6 +317,11 @@ namespace Kingdee.BOS.Host
             Model.SetItemValueByID(key, id, row);
         }
 
+        public void SetItemValueByNumber(string key, string number, int row)
+        {
+            Model.SetItemValueByNumber(key, number, row);
+        }
+
         public void CommitNetworkCtrl()
         {
         }
