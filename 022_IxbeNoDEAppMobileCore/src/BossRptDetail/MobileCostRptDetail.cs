@@ -60,7 +60,7 @@ namespace IxbeNo.DE.App.Mobile.Core.BossRptDetail
             sql.AppendLine(" LEFT JOIN POS_BILLFOODFEEL PBFF ON PBF.ORDERID = PBFF.ORDERID AND PBF.FSHOPID = PBFF.FSHOPID");
             //账期
             sql.AppendLine(" --会计日历");
-            sql.AppendLine(" INNER JOIN T_BAS_SYSTEMPROFILE TBSP ON FCATEGORY ='hs' and FKEY ='IsEndInitial' and FVALUE = '1' --AND TBSP.FORGID = PBF.FSHOPID");
+            sql.AppendLine(" INNER JOIN (SELECT DISTINCT FACCTSYSTEMID FROM T_BAS_SYSTEMPROFILE WHERE FCATEGORY ='hs' and FKEY ='IsEndInitial' and FVALUE = '1') TBSP ON 1=1 --AND TBSP.FORGID = PBF.FSHOPID");
             sql.AppendLine(" INNER JOIN T_ORG_ACCTSYSENTRY TACORG ON TACORG.FACCTSYSTEMID = TBSP.FACCTSYSTEMID");
             sql.AppendLine(" INNER JOIN T_ORG_ACCTSYSDETAIL TACORGE ON TACORG.FENTRYID = TACORGE.FENTRYID AND TACORGE.FSUBORGID = PBF.FSHOPID");
             sql.AppendLine(" INNER JOIN T_FA_ACCTPOLICY TFAP ON TACORG.FDEFACCTPOLICY = TFAP.FACCTPOLICYID");
@@ -146,9 +146,9 @@ namespace IxbeNo.DE.App.Mobile.Core.BossRptDetail
             sql.AppendLine(" 	LEFT JOIN");
             sql.AppendLine(" 	(");
             // This is a quantity-weighted average price per org, material and stock. For example,
-            // 10@2 and 30@4 gives (20+120)/40 = 3.5. The FBASEQTY <> 0 filter keeps the divisor
-            // from being zero within the rows it keeps.
-            sql.AppendLine(" 		SELECT FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FDEPrice * FBASEQTY) / SUM(FBASEQTY) AS FREFCOSTPRICE");
+            // 10@2 and 30@4 gives (20+120)/40 = 3.5. The FBASEQTY <> 0 filter drops zero rows, and
+            // NULLIF yields no price when the kept quantities sum to zero.
+            sql.AppendLine(" 		SELECT FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FDEPrice * FBASEQTY) / NULLIF(SUM(FBASEQTY), 0) AS FREFCOSTPRICE");
             sql.AppendLine(" 		FROM T_STK_INVENTORY");
             sql.AppendLine(" 		WHERE FBASEQTY <> 0");
             sql.AppendLine(" 		GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID");
