@@ -51,9 +51,9 @@ namespace IxbeNo.DE.App.Mobile.Core.BossRptDetail
             // Shifts the shop period's begin and end times onto the day of DONETIME so the time
             // window can be compared within that day.
             sql.AppendLine(" LEFT JOIN POS_SHOPPERIOD PSP ON PBS.DONETIME BETWEEN DATEADD(D, DATEDIFF(D, PSP.BEGINTIME, PBS.DONETIME), PSP.BEGINTIME) AND DATEADD(D, DATEDIFF(D, PSP.BEGINTIME, PBS.DONETIME), PSP.ENDTIME) AND PBS.FSHOPID = PSP.FUSEORGID ");
-            // There is no locale filter on this join, unlike the cost query, so an org with
-            // several name rows is grouped once per name.
-            sql.AppendLine(" LEFT JOIN T_ORG_ORGANIZATIONS_L TORGL ON PB.FSHOPID = TORGL.FORGID");
+            // The name join is limited to the user's locale so each org contributes one name row.
+            sql.AppendLine(" LEFT JOIN T_ORG_ORGANIZATIONS_L TORGL ON PB.FSHOPID = TORGL.FORGID AND TORGL.FLOCALEID = @FLocaleId");
+            paramList.Add(new SqlParam("@FLocaleId", KDDbType.Int32, ctx.UserLocale.LCID));
             sql.AppendLine(" WHERE PBS.BILLSTATE = 49 AND PB.CASHEMPID IS NOT NULL ");
             sql.AppendLine(string.Format(" {0}",BuildFilter(filter, paramList)));
             sql.AppendLine(" GROUP BY PB.FSHOPID, TORGL.FNAME, PB.SHOPDAY ");
