@@ -313,12 +313,11 @@ namespace IxbeNo.DE.App.Mobile.Core
                             //用户输入的表单Id无效时直接返回，避免反复查询数据库
                             if (lookUp == null || string.IsNullOrWhiteSpace(lookUp.NumberFieldName))
                             {
-                                // The return leaves the method, so aux details later in this
-                                // material and all later materials keep their previous F7Filter.
+                                // The continue moves on to the next aux detail.
                                 // The filter " 1 <> 1 " matches no row, so this property offers no
                                 // values.
                                 auxDetail.F7Filter = " 1 <> 1 ";
-                                return;
+                                continue;
                             }
                             // For base data the lookup form's number field is compared with
                             // FAUXPTYNUMBER. For fixed values the entry id is compared with
@@ -330,9 +329,9 @@ namespace IxbeNo.DE.App.Mobile.Core
                             //属性值来源是不设置时，直接返回空，避免反复读取数据
                             auxDetail.F7Filter = " 1 <> 1 ";
                             // NoSet and any unmapped value type give a filter that matches
-                            // nothing. The return also stops all further filter building, as it
-                            // does in the Basedata branch.
-                            return;
+                            // nothing. The continue moves on to the next aux detail, as in the
+                            // Basedata branch.
+                            continue;
                     }
                     // AuxKey is written into a quoted SQL literal, so single quotes are doubled; a
                     // null key becomes an empty literal.
