@@ -29,7 +29,7 @@ namespace IxbeNo.DE.App.Mobile.Core
 			GetBill(ctx, filter);
 			// Turnover and cost are summed per organisation first, then joined on the organisation
 			// id; for example turnover 1200.00 and cost 800.50 give a profit of 399.50.
-			stringBuilder.AppendLine(" SELECT TOP 10 TT.FORGID, TT.FORGNAME, SUM(TT.FTURNOVER - TC.FCOST) AS FPROFIT");
+			stringBuilder.AppendLine(" SELECT TOP 10 ISNULL(TT.FORGID, TC.FORGID) AS FORGID, ISNULL(TT.FORGNAME, TC.FORGNAME) AS FORGNAME, SUM(ISNULL(TT.FTURNOVER, 0) - ISNULL(TC.FCOST, 0)) AS FPROFIT");
 			stringBuilder.AppendLine(" FROM");
 			stringBuilder.AppendLine(" (");
 			stringBuilder.AppendLine(" SELECT FORGID, FORGNAME, ROUND(SUM(FAMT), 2) AS FTURNOVER");
@@ -37,16 +37,16 @@ namespace IxbeNo.DE.App.Mobile.Core
 			stringBuilder.AppendLine(" WHERE FTURNOVERORCOST = 'T'");
 			stringBuilder.AppendLine(" GROUP BY FORGID, FORGNAME");
 			stringBuilder.AppendLine(" ) TT");
-			// The left join keeps organisations that have turnover but no cost; their profit is
-			// null, and organisations with cost only do not appear.
-			stringBuilder.AppendLine(" LEFT JOIN");
+			// The full join keeps organisations that have only turnover or only cost; the
+			// missing side counts as zero.
+			stringBuilder.AppendLine(" FULL OUTER JOIN");
 			stringBuilder.AppendLine(" (");
 			stringBuilder.AppendLine(" SELECT FORGID, FORGNAME, ROUND(SUM(FAMT), 2) AS FCOST");
 			stringBuilder.AppendFormat(" FROM {0}", sTempTableName);
 			stringBuilder.AppendLine(" WHERE FTURNOVERORCOST = 'C'");
 			stringBuilder.AppendLine(" GROUP BY FORGID, FORGNAME");
 			stringBuilder.AppendLine(" ) TC ON TT.FORGID = TC.FORGID");
-			stringBuilder.AppendLine(" GROUP BY TT.FORGID, TT.FORGNAME");
+			stringBuilder.AppendLine(" GROUP BY ISNULL(TT.FORGID, TC.FORGID), ISNULL(TT.FORGNAME, TC.FORGNAME)");
 			// filter must contain FOrder, or the indexer throws.
 			if (filter["FOrder"].ToString() == "LAST")
 			{
