@@ -27,6 +27,11 @@ namespace IxbeNo.DE.App.Mobile.Core.TempPicture
     /// </summary>
     public class TempPictureUploadService
     {
+        private static readonly HashSet<string> AllowedPictureExts = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".webp", ".heic"
+        };
+
         /// <summary>
         /// 保存临时文件，返回临时文件Id
         /// </summary>
@@ -42,6 +47,12 @@ namespace IxbeNo.DE.App.Mobile.Core.TempPicture
                 string uploadPath = TempPictureUploadCommon.GetUploadPath();
 
                 string upFileExt = Path.GetExtension(fileName).Trim().ToLower();
+                if (!AllowedPictureExts.Contains(upFileExt))
+                {
+                    result.Success = false;
+                    result.Message = "不支持的文件类型";
+                    return result;
+                }
                 string fileId = string.Format("t_{0}", Guid.NewGuid().ToString()); //重命名文件
                 string fullName = string.Format("{0}{1}", fileId, upFileExt); //替换文件名
                 string fullPath = Path.Combine(uploadPath, fullName); //全路径名称
