@@ -44,7 +44,7 @@ namespace IxbeNo.DE.App.Mobile.Report
                                         LEFT JOIN {2} T ON T.FID=TE.FID 
                                         LEFT JOIN {3} TL ON TL.FID=T.FID AND TL.FLocaleID={4}
                                         LEFT JOIN T_BD_MATERIAL M ON M.FMATERIALID=TE.FMATERIALID 
-                                        LEFT JOIN T_BD_MATERIAL_L ML ON ML.FMATERIALID=M.FMATERIALID 
+                                        LEFT JOIN T_BD_MATERIAL_L ML ON ML.FMATERIALID=M.FMATERIALID AND ML.FLocaleID={4}
                                         LEFT JOIN (SELECT AGDE.FSCHEMEENTRYID,AM.FMASTERID,SUM(AGE.FBASEUNITQTY) FSaleQty 
 											FROM T_SCMS_ApplyGoolsDiscEntry AGDE 
 											LEFT JOIN T_SCMS_ApplyGoolsEntry AGE ON AGE.FENTRYID=AGDE.FENTRYID 
@@ -80,7 +80,7 @@ namespace IxbeNo.DE.App.Mobile.Report
         {
             // Set meal rows are per set meal entry, not per material. Empty material columns keep
             // the row shape the same as the other UNION ALL branches. The sold quantity is
-            // FSETMENUREQQTY, taken as distinct values per scheme entry rather than a SUM over
+            // FSETMENUREQQTY, taken once per order and scheme entry and then summed over orders, rather than a SUM over
             // order lines. It is counted only for order lines on orders with status 'C', cancel
             // 'A' and pay state not '2'. The remaining quantity is floored at 0, the same as in
             // the other branches.
@@ -93,8 +93,9 @@ namespace IxbeNo.DE.App.Mobile.Report
                                         LEFT JOIN {4} TL ON TL.FID=T.FID AND TL.FLocaleID={5}
                                         --LEFT JOIN T_BD_MATERIAL M ON M.FMATERIALID=TD.FMATERIALID 
                                         --LEFT JOIN T_BD_MATERIAL_L ML ON ML.FMATERIALID=M.FMATERIALID 
-                                        LEFT JOIN (SELECT DISTINCT FSCHEMEENTRYID,FSETMENUREQQTY FSaleQty FROM T_SCMS_ApplyGoolsDiscEntry
-                                                    WHERE FSCHEMETYPE={6} AND FENTRYID IN (SELECT FENTRYID FROM T_SCMS_ApplyGoolsEntry WHERE FID IN (SELECT FID FROM T_SCMS_ApplyGools WHERE FDOCUMENTSTATUS='C' AND FCANCELSTATUS='A' AND FPAYSTATE!='2'))
+                                        LEFT JOIN (SELECT B.FSCHEMEENTRYID,SUM(B.FSaleQty) FSaleQty FROM (SELECT DISTINCT AGDE.FSCHEMEENTRYID,AGE.FID,AGDE.FSETMENUREQQTY FSaleQty FROM T_SCMS_ApplyGoolsDiscEntry AGDE
+                                                    INNER JOIN T_SCMS_ApplyGoolsEntry AGE ON AGE.FENTRYID=AGDE.FENTRYID INNER JOIN T_SCMS_ApplyGools AG ON AG.FID=AGE.FID
+                                                    WHERE AGDE.FSCHEMETYPE={6} AND AG.FDOCUMENTSTATUS='C' AND AG.FCANCELSTATUS='A' AND AG.FPAYSTATE!='2') B GROUP BY B.FSCHEMEENTRYID
                                                 ) A ON A.FSCHEMEENTRYID=TE.FENTRYID 
                                      WHERE T.FDOCUMENTSTATUS='C' AND T.FFORBIDSTATUS='A' ",
                     /*方案类型*/ schemeTypeName, /*套餐内物料表*/ tableDetail, /*方案单据体表*/ tableEntry, /*方案单据表头*/ tableHead, /*方案单据表头_L*/ tableHeadL, /*区域语言*/ lcid, /*方案类型*/ schemeType));
