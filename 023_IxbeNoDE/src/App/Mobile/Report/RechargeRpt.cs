@@ -65,15 +65,14 @@ namespace IxbeNo.DE.App.Mobile.Report
             var dept = GetDeptNameList(dyFilter);
 
             var accCapt = BaseFunc.GetAccountTypeName(this.Context, dyFilter);
-            // Convert.ToDateTime of an empty string throws, so building the titles needs both
-            // dates to be set.
-            var dtStart = Convert.ToDateTime(GetDataByKey(dyFilter, "FBeginDate")).Date;
-            var dtEnd = Convert.ToDateTime(GetDataByKey(dyFilter, "FEndDate")).Date;
+            // An unset date is shown as an empty part of the range.
+            var dtStart = GetDataByKey(dyFilter, "FBeginDate") != string.Empty ? Convert.ToDateTime(GetDataByKey(dyFilter, "FBeginDate")).Date.ToShortDateString() : string.Empty;
+            var dtEnd = GetDataByKey(dyFilter, "FEndDate") != string.Empty ? Convert.ToDateTime(GetDataByKey(dyFilter, "FEndDate")).Date.ToShortDateString() : string.Empty;
 
             result.AddTitle("FOrgNames", org);
             result.AddTitle("FDeptNames", dept);
             result.AddTitle("FOrderAccoTypeName", accCapt);
-            result.AddTitle("FDateRange", string.Format("{0} ~ {1}", dtStart.ToShortDateString(), dtEnd.ToShortDateString()));
+            result.AddTitle("FDateRange", string.Format("{0} ~ {1}", dtStart, dtEnd));
 
 
             return result;
@@ -190,10 +189,10 @@ namespace IxbeNo.DE.App.Mobile.Report
             // join.
             sb.AppendLine(string.Format("inner join T_BD_CURRENCY_L cl on r.FCurrencyId = cl.FCURRENCYID and cl.FLOCALEID = {0}", lcid));
             sb.AppendLine("inner join T_SEC_USER u on r.FOperatorId = u.FUSERID");
-            // The enum captions are joined without a language condition, so one enum value can
-            // match several caption rows and repeat a recharge row.
+            // The enum captions are joined in the user's language, so one enum value matches at
+            // most one caption row.
             sb.AppendLine("left join (SELECT A.FENUMID,A.FVALUE,B.FCAPTION FROM T_META_FORMENUMITEM A ");
-            sb.AppendLine(" INNER JOIN T_META_FORMENUMITEM_L B ON A.FENUMID=B.FENUMID ");
+            sb.AppendLine(string.Format(" INNER JOIN T_META_FORMENUMITEM_L B ON A.FENUMID=B.FENUMID AND B.FLOCALEID = {0} ", lcid));
             sb.AppendLine(" WHERE A.FID='64167397-a0c7-4ce5-b5a5-794038b5f1f6') ct on r.FChargeAccType=ct.FVALUE ");
 
 
