@@ -53,15 +53,15 @@ namespace IxbeNo.DE.App.Mobile.Report
             string sDeptNames = GetDeptNameList(filterObj);
             string sAccTyp = IxbeNo.DE.App.Mobile.Report.Common.BaseFunc.GetAccountTypeName(this.Context, filterObj);
             // With no begin or end date in the filter, GetDataByKey returns an empty string and
-            // Convert.ToDateTime throws, so both dates are required for the titles even though
-            // GetWhere treats them as optional.
-            DateTime dBeginDate = System.Convert.ToDateTime(this.GetDataByKey(filterObj, "FBeginDate")).Date;
-            DateTime dEndDate = System.Convert.ToDateTime(this.GetDataByKey(filterObj, "FEndDate")).Date;
+            // that side of the range is left blank in the title, as GetWhere treats both dates
+            // as optional.
+            string sBeginDate = this.GetDataByKey(filterObj, "FBeginDate") == string.Empty ? string.Empty : System.Convert.ToDateTime(this.GetDataByKey(filterObj, "FBeginDate")).Date.ToShortDateString();
+            string sEndDate = this.GetDataByKey(filterObj, "FEndDate") == string.Empty ? string.Empty : System.Convert.ToDateTime(this.GetDataByKey(filterObj, "FEndDate")).Date.ToShortDateString();
             ReportTitles reportTitles = new ReportTitles();
             reportTitles.AddTitle("FOrgNames", sOrgNames);
             reportTitles.AddTitle("FDeptNames", sDeptNames);
             reportTitles.AddTitle("FOrderAccoTypeName", sAccTyp);
-            reportTitles.AddTitle("FDateRange", string.Format("{0} ~ {1}", dBeginDate.ToShortDateString(), dEndDate.ToShortDateString()));
+            reportTitles.AddTitle("FDateRange", string.Format("{0} ~ {1}", sBeginDate, sEndDate));
             return reportTitles;
         }
 
@@ -122,10 +122,10 @@ namespace IxbeNo.DE.App.Mobile.Report
             sSql.AppendLine(string.Format("inner join T_BD_CURRENCY_L cl on w.FCurrencyId = cl.FCURRENCYID and cl.FLOCALEID = {0}", sLCID));
             sSql.AppendLine("inner join T_SEC_USER u on w.FOperatorId = u.FUSERID");
             sSql.AppendLine("left join (SELECT A.FENUMID,A.FVALUE,B.FCAPTION FROM T_META_FORMENUMITEM A ");
-            sSql.AppendLine(" INNER JOIN T_META_FORMENUMITEM_L B ON A.FENUMID=B.FENUMID ");
+            sSql.AppendLine(string.Format(" INNER JOIN T_META_FORMENUMITEM_L B ON A.FENUMID=B.FENUMID AND B.FLOCALEID = {0} ", sLCID));
             // Left join so a withdrawal whose account type has no enum caption still appears, with
-            // an empty type. The caption table is not filtered by locale, so an item captioned in
-            // several locales can yield one row per caption.
+            // an empty type. The caption table is filtered by the user's locale, so each item
+            // yields at most one caption row.
             sSql.AppendLine(" WHERE A.FID='64167397-a0c7-4ce5-b5a5-794038b5f1f6') ct on w.FDRAWCASHACCTYPE=ct.FVALUE ");//门店订货账户类型
             sSql.AppendLine(GetWhere(filter));
             // ROW_NUMBER supplies FIdentityId, numbering rows newest first by withdrawal time;
