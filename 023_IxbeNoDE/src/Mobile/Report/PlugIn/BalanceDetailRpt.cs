@@ -34,12 +34,12 @@ namespace IxbeNo.DE.Mobile.Report.PlugIn
             string deptNameList = this.GetDeptNameList(customFilter);
 
             string accountTypeName = BaseFunc.GetAccountTypeName(this.Context, customFilter);
-            DateTime dateTime = Convert.ToDateTime(this.GetDataByKey(customFilter, "FBeginDate")).Date;
-            DateTime dateTime2 = Convert.ToDateTime(this.GetDataByKey(customFilter, "FEndDate")).Date;
+            string beginDate = this.GetDataByKey(customFilter, "FBeginDate") == string.Empty ? string.Empty : Convert.ToDateTime(this.GetDataByKey(customFilter, "FBeginDate")).Date.ToShortDateString();
+            string endDate = this.GetDataByKey(customFilter, "FEndDate") == string.Empty ? string.Empty : Convert.ToDateTime(this.GetDataByKey(customFilter, "FEndDate")).Date.ToShortDateString();
             reportTitles.AddTitle("FOrgNames", orgNameList);
             reportTitles.AddTitle("FDeptNames", deptNameList);
             reportTitles.AddTitle("FOrderAccoTypeName", accountTypeName);
-            reportTitles.AddTitle("FDateRange", string.Format("{0} ~ {1}", dateTime.ToShortDateString(), dateTime2.ToShortDateString()));
+            reportTitles.AddTitle("FDateRange", string.Format("{0} ~ {1}", beginDate, endDate));
             return reportTitles;
         }
 
