@@ -152,14 +152,28 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.AskGoods
                 }
                 catch (Exception ex)
                 {
-                    // Throwing here stops the loop. Records not yet processed are not sent, and
-                    // the final save is never reached.
-                    throw new KDException("CY_Mobile", "提交申请退款异常！", ex.InnerException, true);
+                    // A failed call is reported for this record and the loop goes on, so the
+                    // remaining records are sent and the final save is still reached.
+                    this.OperationResult.OperateResult.Add(new OperateResult()
+                    {
+                        PKValue = Convert.ToString(online["SourceBillId"]),
+                        SuccessStatus = false,
+                        Message = string.Format("提交申请退款异常,请手工进行重新退款操作:{0}", ex.Message),
+                        MessageType = MessageType.Error
+                    });
+                    continue;
                 }
 
                 if (obj == null)
                 {
-                    throw new KDException("CY_Mobile", "提交申请退款异常，返回结果为null！", true);
+                    this.OperationResult.OperateResult.Add(new OperateResult()
+                    {
+                        PKValue = Convert.ToString(online["SourceBillId"]),
+                        SuccessStatus = false,
+                        Message = "提交申请退款异常，返回结果为null！请手工进行重新退款操作",
+                        MessageType = MessageType.Error
+                    });
+                    continue;
                 }
 
 
