@@ -59,10 +59,12 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.AskGoods
             if (e.DataEntitys.Count() == 0) {
                 return;
             }
-            if (!Convert.ToBoolean(e.DataEntitys[0]["IsPayment"])) {
-                return;
+            foreach (var dataEntity in e.DataEntitys) {
+                if (!Convert.ToBoolean(dataEntity["IsPayment"])) {
+                    continue;
+                }
+                DoRefund(dataEntity);
             }
-            DoRefund(e.DataEntitys[0]);
         }
 
         private void DoRefund(DynamicObject dataEntity) {
