@@ -269,9 +269,9 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.BalanceDetail
                 }
                 else
                 {
-                    // Any other account type ends the loop, so documents after it in the array get
-                    // no UPDATE.
-                    break;
+                    // Any other account type is skipped and gets no UPDATE; documents after it
+                    // are still processed.
+                    continue;
                 }
                 var amt = Convert.ToDecimal(entity["FRECHARGEAMOUNT"]);
                 calBackSqls.Add($@"UPDATE T_StoreOrderAccount 
