@@ -141,7 +141,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.BalanceDetail
         /// <param name="e"></param>
         private void CreateFlowRecords(BeginOperationTransactionArgs e){
             // If no document in the batch is audited, no flow record object is created. Otherwise
-            // UnAudit receives the whole e.DataEntitys batch, not only this filtered array.
+            // UnAudit receives only this filtered array.
             var flowRecords = e.DataEntitys.Where(p => p["DocumentStatus"].ToString().Equals(OperationAudit, StringComparison.OrdinalIgnoreCase)).ToArray();
             if (flowRecords == null||flowRecords.Length==0)
             {
@@ -156,7 +156,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.BalanceDetail
                 // balance entries.
                 throw new KDException("ArgumentNull", "创建流水记录对象失败！flowRecords is null");
             }
-            flowRecord.UnAudit(Context, e.DataEntitys, formId, operationId);
+            flowRecord.UnAudit(Context, flowRecords, formId, operationId);
         }
     }
 }
