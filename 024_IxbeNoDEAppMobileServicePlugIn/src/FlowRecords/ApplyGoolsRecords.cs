@@ -156,7 +156,11 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords
             service.Save(ctx, balances);
             // 保存单据。
             ISaveService saveService = ServiceFactory.GetSaveService(ctx);
-            // The bills are saved without their pay state being changed here.
+            // The bills are saved with their pay state set back to unpaid.
+            foreach (var o in billDatas)
+            {
+                o["PayState"] = UnPaidStatus;
+            }
             saveService.Save(ctx, billDatas);
         }
 
