@@ -127,8 +127,8 @@ WHERE ENT.FBEGINDATE<='{dt}' AND ENT.FENDDATE>='{dt}' AND ENT.FDOCUMENTSTATUS='C
             {
                 if (!Convert.ToBoolean(dataEntity["FIsDeduct"]))
                 {
-                    // A line matching several rule rows that each have FRULEID 1 is added once per
-                    // row, so its fee would be taken once per match.
+                    // A line matching several rule rows that each have FRULEID 1 is added once, at
+                    // the first such row.
                     foreach (var item in sourceEntry)
                     {
                         if (Convert.ToInt32(dataEntity["FORGID_ID"]) == Convert.ToInt32(item["FORGID"]) && Convert.ToInt32(dataEntity["FDEPTID_ID"]) == Convert.ToInt32(item["FDEPTID"]))
@@ -137,6 +137,7 @@ WHERE ENT.FBEGINDATE<='{dt}' AND ENT.FENDDATE>='{dt}' AND ENT.FDOCUMENTSTATUS='C
                             if (Convert.ToInt32(item["FRULEID"]) == 1)
                             {
                                 dataCol.Add(dataEntity);
+                                break;
                             }
                         }
                     }
