@@ -176,7 +176,8 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
            string sql = $@"/*dialect*/
             SELECT FID,FSEQ,FPayMode,FSettleTypeId,FReceiptAccountId,FReceiptOrgId,FPaymentAmount - FRefundJoinAmount Amount
             FROM T_SCMS_ApplyGoolsPayment 
-            WHERE FPaymentAmount > FRefundJoinAmount AND FID IN ({string.Join(",", srcIdList)}); ";
+            WHERE FPaymentAmount > FRefundJoinAmount AND FID IN ({string.Join(",", srcIdList)})
+            ORDER BY FID,FSEQ; ";
 
             return DBUtils.ExecuteDynamicObject(ctx, sql);
         }
