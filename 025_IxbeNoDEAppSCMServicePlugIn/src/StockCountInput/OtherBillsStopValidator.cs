@@ -23,25 +23,28 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountInput
         /// </summary>
         public override void Validate(ExtendedDataEntity[] dataEntities, ValidateContext validateContext, Context ctx)
         {
-            DateTime backDate = Convert.ToDateTime(dataEntities[0]["BackUpDate"]);
-            // As in the warn validator, only the first entity supplies the org and book date.
-            var matchedBills = GetCheckBill(Convert.ToInt64(dataEntities[0]["StockOrgId_id"]), backDate, "3");
-            if (matchedBills != null && matchedBills.Count > 0)
+            foreach (ExtendedDataEntity dataEntity in dataEntities)
             {
-                foreach (var item in matchedBills)
+                DateTime backDate = Convert.ToDateTime(dataEntity["BackUpDate"]);
+                // Each entity supplies its own org and book date.
+                var matchedBills = GetCheckBill(Convert.ToInt64(dataEntity["StockOrgId_id"]), backDate, "3");
+                if (matchedBills != null && matchedBills.Count > 0)
                 {
-                    if (!ExistBill(ctx, item.Value))
+                    foreach (var item in matchedBills)
                     {
-                        // One error is added for each missing bill, and every error is attached to
-                        // the first entity.
-                        ValidationErrorInfo error = new ValidationErrorInfo("",
-                                       ((object)dataEntities[0]["Id"]).ToString(),
-                                       dataEntities[0].DataEntityIndex,
-                                       0,
-                                       "STKACCOUNT005", string.Format("账存日期为【{0}】的{1}不存在，不允许保存！",backDate.ToShortDateString(),item.Key),
-                                       "单据是否生成",
-                                       ErrorLevel.Error);
-                        validateContext.AddError(dataEntities[0], error);
+                        if (!ExistBill(ctx, item.Value))
+                        {
+                            // One error is added for each missing bill, and every error is attached to
+                            // the entity being checked.
+                            ValidationErrorInfo error = new ValidationErrorInfo("",
+                                           ((object)dataEntity["Id"]).ToString(),
+                                           dataEntity.DataEntityIndex,
+                                           0,
+                                           "STKACCOUNT005", string.Format("账存日期为【{0}】的{1}不存在，不允许保存！",backDate.ToShortDateString(),item.Key),
+                                           "单据是否生成",
+                                           ErrorLevel.Error);
+                            validateContext.AddError(dataEntity, error);
+                        }
                     }
                 }
             }
