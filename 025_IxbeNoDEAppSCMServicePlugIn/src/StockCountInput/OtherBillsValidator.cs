@@ -38,7 +38,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountInput
                 , string.Format(" select count(*) from T_STK_STKTRANSFERIN where FDocumentStatus='C' and FObjectTypeID='STK_TRANSFERIN' and FStockOrgId={0} and FDate='{1}' ", orgId, date.ToShortDateString()));
             //分步式调出单
             this.GetStockParameter(ref dicCheck, checkType, orgId, "FchkTransFerout", "FcbTransFerout", "分步式调出单"
-                , string.Format(" select count(*) from T_SCMS_ALLOTRECEIPT where FDocumentStatus='C' and FObjectTypeID='STK_TRANSFEROUT' and FStockOrgId={0} and FDate='{1}' ", orgId, date.ToShortDateString()));
+                , string.Format(" select count(*) from T_STK_STKTRANSFEROUT where FDocumentStatus='C' and FObjectTypeID='STK_TRANSFEROUT' and FStockOrgId={0} and FDate='{1}' ", orgId, date.ToShortDateString()));
             //报损出库单
             this.GetStockParameter(ref dicCheck, checkType, orgId, "FchkDamageOutStock", "FcbDamageOutStock", "报损出库单"
                 , string.Format(" select count(*) from T_SCMH_DamageOutStock where FDocumentStatus='C' and FStockOrgId={0} and FDate='{1}' ", orgId, date.ToShortDateString()));
