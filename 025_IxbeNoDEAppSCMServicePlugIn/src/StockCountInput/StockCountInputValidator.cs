@@ -26,18 +26,21 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountInput
     {
         public override void Validate(ExtendedDataEntity[] dataEntities, ValidateContext validateContext, Context ctx)
         {
-            long SchemeId = Convert.ToInt64(dataEntities[0]["Id"]);
-            string sql = string.Format(@"SELECT count(*) 
+            foreach (ExtendedDataEntity dataEntity in dataEntities)
+            {
+                long SchemeId = Convert.ToInt64(dataEntity["Id"]);
+                string sql = string.Format(@"SELECT count(*) 
             FROM T_STK_STKCOUNTINPUT T1 LEFT JOIN T_BAS_SYSTEMPROFILE T2 
             ON T1.FSTOCKORGID = T2.FORGID AND T2.FCATEGORY = 'STK' AND T2.FACCOUNTBOOKID = 0 
             AND T2.FKEY = 'IsInvEndInitial' AND T2.FVALUE = '1'
             WHERE T1.FID = {0} AND ISNULL(T2.FORGID,0) = 0 ", SchemeId);
-            int ret = DBUtils.ExecuteScalar<int>(this.Context, sql, 0);
+                int ret = DBUtils.ExecuteScalar<int>(this.Context, sql, 0);
 
-            if (ret > 0)
-            {
-                ValidationErrorInfo error = new ValidationErrorInfo("", SchemeId.ToString(), dataEntities[0].DataEntityIndex, 0, "STKACCOUNT001", "库存组织没有结束初始化，不允许保存！", "库存组织初始化", ErrorLevel.Error);
-                validateContext.AddError(dataEntities[0], error);
+                if (ret > 0)
+                {
+                    ValidationErrorInfo error = new ValidationErrorInfo("", SchemeId.ToString(), dataEntity.DataEntityIndex, 0, "STKACCOUNT001", "库存组织没有结束初始化，不允许保存！", "库存组织初始化", ErrorLevel.Error);
+                    validateContext.AddError(dataEntity, error);
+                }
             }
         }
     }
@@ -49,13 +52,13 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountInput
     {
         public override void Validate(ExtendedDataEntity[] dataEntities, ValidateContext validateContext, Context ctx)
         {
-            long SchemeId = Convert.ToInt64(dataEntities[0]["SchemeId"]);
+            string SchemeIds = string.Join(",", dataEntities.Select(p => Convert.ToInt64(p["SchemeId"])).Distinct());
             var viewService = Kingdee.BOS.Contracts.ServiceFactory.GetViewService(ctx);
             var filter = new OQLFilter();
             filter.Add(new OQLFilterHeadEntityItem()
             {
                 EntityKey = "FBillHead",
-                FilterString = string.Format(" FID = {0} ", SchemeId)
+                FilterString = string.Format(" FID IN ({0}) ", SchemeIds)
             });
             var schemes = viewService.Load(ctx, "JALMEREN_StockCountSchemeTemplet", null, filter);
             if (schemes.Length > 0) 
@@ -76,17 +79,26 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountInput
                 FormMetadata meta = frmService.Load(ctx, "STK_StkCountSchemeFilterFileds", true) as FormMetadata; 
                 BusinessInfo info = meta.BusinessInfo;
 
-                strFilter = this.GetSchemeFilter(ctx, schemes[0], true, orgDateList);
-                strSql = this.GetBillSelectString(ctx, Convert.ToInt64(dataEntities[0]["Id"]), info, strFilter, tmpTable);
-
-                DynamicObjectCollection dycNotAuditBill = DBUtils.ExecuteDynamicObject(ctx, strSql);
-                if (dycNotAuditBill != null && dycNotAuditBill.Count>0 )
+                foreach (ExtendedDataEntity dataEntity in dataEntities)
                 {
-                    foreach (var item in dycNotAuditBill)
+                    long SchemeId = Convert.ToInt64(dataEntity["SchemeId"]);
+                    DynamicObject scheme = schemes.FirstOrDefault(s => Convert.ToInt64(s["Id"]) == SchemeId);
+                    if (scheme == null)
                     {
-                        var error = new ValidationErrorInfo("", dataEntities[0]["Id"].ToString(), dataEntities[0].DataEntityIndex, 0, "STKACCOUNT002"
-                                , string.Format("{0}中单据{1}未审核，不允许保存！", item["FBILLNAME"].ToString(), item["FBILLNO"].ToString()), "单据是否审核", ErrorLevel.Error);
-                        validateContext.AddError(dataEntities[0], error);
+                        continue;
+                    }
+                    strFilter = this.GetSchemeFilter(ctx, scheme, true, orgDateList);
+                    strSql = this.GetBillSelectString(ctx, Convert.ToInt64(dataEntity["Id"]), info, strFilter, tmpTable);
+
+                    DynamicObjectCollection dycNotAuditBill = DBUtils.ExecuteDynamicObject(ctx, strSql);
+                    if (dycNotAuditBill != null && dycNotAuditBill.Count>0 )
+                    {
+                        foreach (var item in dycNotAuditBill)
+                        {
+                            var error = new ValidationErrorInfo("", dataEntity["Id"].ToString(), dataEntity.DataEntityIndex, 0, "STKACCOUNT002"
+                                    , string.Format("{0}中单据{1}未审核，不允许保存！", item["FBILLNAME"].ToString(), item["FBILLNO"].ToString()), "单据是否审核", ErrorLevel.Error);
+                            validateContext.AddError(dataEntity, error);
+                        }
                     }
                 }
                 CommonService.DropTmpTable(ctx, tmpTable);
@@ -251,7 +263,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountInput
         }
         private string GetDateFormat(Context ctx, DateTime dt)
         {
-            string strDt = ctx.DatabaseType == DatabaseType.Oracle ? string.Format("to_date('{0}','yyyy-mm-dd hh24-mi-ss')", dt.ToString()) : string.Format("'{0}'", dt.ToString());
+            string strDt = ctx.DatabaseType == DatabaseType.Oracle ? string.Format("to_date('{0}','yyyy-mm-dd hh24-mi-ss')", dt.ToString("yyyy-MM-dd HH-mm-ss", System.Globalization.CultureInfo.InvariantCulture)) : string.Format("'{0}'", dt.ToString());
             return strDt;
         }
         private string GetBillSelectString(Context ctx, long id, BusinessInfo info, string filter, string tmpTableName)
@@ -283,16 +295,19 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountInput
     {
         public override void Validate(ExtendedDataEntity[] dataEntities, ValidateContext validateContext, Context ctx)
         {
-            long OrgId = Convert.ToInt64(dataEntities[0]["StockOrgId_id"]);
-            IxbeNo.DE.Contracts.ICommonService service = IxbeNo.DE.Contracts.ServiceFactory.GetLocalService<IxbeNo.DE.Contracts.ICommonService>();
-            string IsPushData = service.GetSystemProfile(this.Context,OrgId , "JALMEREN_StockParameter", "IsPushSPMATCUST", false).ToString();
-            if (StringUtils.EqualsIgnoreCase(IsPushData, "true"))
+            foreach (ExtendedDataEntity dataEntity in dataEntities)
             {
-                OrgDate orgdate = Save.GetDate(ctx, OrgId, Convert.ToDateTime(dataEntities[0]["BackUpDate"]));
-                if (ExistPOSSalesBill(ctx, OrgId, orgdate))
+                long OrgId = Convert.ToInt64(dataEntity["StockOrgId_id"]);
+                IxbeNo.DE.Contracts.ICommonService service = IxbeNo.DE.Contracts.ServiceFactory.GetLocalService<IxbeNo.DE.Contracts.ICommonService>();
+                string IsPushData = service.GetSystemProfile(this.Context,OrgId , "JALMEREN_StockParameter", "IsPushSPMATCUST", false).ToString();
+                if (StringUtils.EqualsIgnoreCase(IsPushData, "true"))
                 {
-                    ValidationErrorInfo error = new ValidationErrorInfo("", dataEntities[0]["Id"].ToString(), dataEntities[0].DataEntityIndex, dataEntities[0].RowIndex, "STKACCOUNT003", "在账存期间食品销售清单存在未下推食品材料耗用单的单据，不允许保存！", "单据是否下推", ErrorLevel.Error);
-                    validateContext.AddError(dataEntities[0], error);
+                    OrgDate orgdate = Save.GetDate(ctx, OrgId, Convert.ToDateTime(dataEntity["BackUpDate"]));
+                    if (ExistPOSSalesBill(ctx, OrgId, orgdate))
+                    {
+                        ValidationErrorInfo error = new ValidationErrorInfo("", dataEntity["Id"].ToString(), dataEntity.DataEntityIndex, dataEntity.RowIndex, "STKACCOUNT003", "在账存期间食品销售清单存在未下推食品材料耗用单的单据，不允许保存！", "单据是否下推", ErrorLevel.Error);
+                        validateContext.AddError(dataEntity, error);
+                    }
                 }
             }
         }
@@ -320,16 +335,19 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountInput
     {
         public override void Validate(ExtendedDataEntity[] dataEntities, ValidateContext validateContext, Context ctx)
         {
-            long OrgId = Convert.ToInt64(dataEntities[0]["StockOrgId_id"]);
-            IxbeNo.DE.Contracts.ICommonService service = IxbeNo.DE.Contracts.ServiceFactory.GetLocalService<IxbeNo.DE.Contracts.ICommonService>();
-            string IsPushData = service.GetSystemProfile(this.Context, OrgId, "JALMEREN_StockParameter", "FIsFoodDamagePush", false).ToString();
-            if (StringUtils.EqualsIgnoreCase(IsPushData, "true"))
+            foreach (ExtendedDataEntity dataEntity in dataEntities)
             {
-                OrgDate orgdate = Save.GetDate(ctx, OrgId, Convert.ToDateTime(dataEntities[0]["BackUpDate"]));
-                if (ExistFoodDamageBill(ctx, OrgId, orgdate))
+                long OrgId = Convert.ToInt64(dataEntity["StockOrgId_id"]);
+                IxbeNo.DE.Contracts.ICommonService service = IxbeNo.DE.Contracts.ServiceFactory.GetLocalService<IxbeNo.DE.Contracts.ICommonService>();
+                string IsPushData = service.GetSystemProfile(this.Context, OrgId, "JALMEREN_StockParameter", "FIsFoodDamagePush", false).ToString();
+                if (StringUtils.EqualsIgnoreCase(IsPushData, "true"))
                 {
-                    ValidationErrorInfo error = new ValidationErrorInfo("", dataEntities[0]["Id"].ToString(), dataEntities[0].DataEntityIndex, dataEntities[0].RowIndex, "STKACCOUNT004", "在账存期间食品报损单存在未下推食品材料耗用单的单据，不允许保存！", "单据是否下推", ErrorLevel.Error);
-                    validateContext.AddError(dataEntities[0], error);
+                    OrgDate orgdate = Save.GetDate(ctx, OrgId, Convert.ToDateTime(dataEntity["BackUpDate"]));
+                    if (ExistFoodDamageBill(ctx, OrgId, orgdate))
+                    {
+                        ValidationErrorInfo error = new ValidationErrorInfo("", dataEntity["Id"].ToString(), dataEntity.DataEntityIndex, dataEntity.RowIndex, "STKACCOUNT004", "在账存期间食品报损单存在未下推食品材料耗用单的单据，不允许保存！", "单据是否下推", ErrorLevel.Error);
+                        validateContext.AddError(dataEntity, error);
+                    }
                 }
             }
         }
