@@ -25,37 +25,39 @@ namespace IxbeNo.DE.BD.App.Common.ServicePlugIn.Material
         //重载计算单位换算率的操作
         public override void AfterExecuteOperationTransaction(AfterExecuteOperationTransaction e)
         {
-            // Only e.DataEntitys[0] is read below, so when several materials are saved together,
-            // only the first one gets rates written.
+            // Each saved material is handled in turn, so when several materials are saved together,
+            // every one of them gets its own rates written.
             base.AfterExecuteOperationTransaction(e);
             if (e.DataEntitys == null || !e.DataEntitys.Any())
             {
                 return;
             }
+            foreach (DynamicObject dataEntity in e.DataEntitys)
+            {
             // An empty list means every extra unit shares the base unit's group. Then no
             // cross-group rate is needed and nothing is written.
-            List<UnitClass> listClass = GetCurrentBaseUintID(e.DataEntitys);//获取多个基本单位ID
+            List<UnitClass> listClass = GetCurrentBaseUintID(new DynamicObject[] { dataEntity });//获取多个基本单位ID
             if (listClass.Count == 0)
             {
-                return;
+                continue;
             }
             IDBService service = ServiceFactory.GetService<IDBService>(this.Context);
             //单位换算率内码
             List<long> listUnitConvert = service.GetSequenceInt64(this.Context, "T_BD_UNITCONVERTRATE", listClass.Count).ToList();
-            long materialID = Convert.ToInt64(e.DataEntitys[0]["Id"]);//物料内码
-            long msterialMasterID=Convert.ToInt64(e.DataEntitys[0]["msterID"]);
-            string materialNum = e.DataEntitys[0]["Number"].ToString();//物料编码
+            long materialID = Convert.ToInt64(dataEntity["Id"]);//物料内码
+            long msterialMasterID=Convert.ToInt64(dataEntity["msterID"]);
+            string materialNum = dataEntity["Number"].ToString();//物料编码
             CommonService commonService = new CommonService();
 
             // Bill numbers are requested in the same count as listClass, so the loop below can
             // index all three lists with the same i.
             List<BillNoInfo> listBills = commonService.GetBillNo(this.Context, "BD_MATERIALUNITCONVERT", listClass.Count, null);//获取列表
-            var materialBaseData = e.DataEntitys[0]["MaterialBase"] as DynamicObjectCollection;
+            var materialBaseData = dataEntity["MaterialBase"] as DynamicObjectCollection;
             // This holds the base unit id itself, not a group id. It becomes FDESTUNITID for every
             // row.
             long currentUnitGroupId = Convert.ToInt64(materialBaseData[0]["BaseUnitId_Id"]);//基本单位ID
-            long createOrgId = Convert.ToInt64(e.DataEntitys[0]["CreateOrgId_Id"]);
-            long useOrgId = Convert.ToInt64(e.DataEntitys[0]["UseOrgId_Id"]);
+            long createOrgId = Convert.ToInt64(dataEntity["CreateOrgId_Id"]);
+            long useOrgId = Convert.ToInt64(dataEntity["UseOrgId_Id"]);
             long userId = this.Context.UserId;
 
             // Groups the session temp table's create, fill, merge and drop.
@@ -114,6 +116,7 @@ namespace IxbeNo.DE.BD.App.Common.ServicePlugIn.Material
                 // Dropped explicitly so that the next save in the same session can create the
                 // table again.
                 DBUtils.DropSessionTemplateTable(this.Context, tableName);
+            }
             }
         }
         /// <summary>
