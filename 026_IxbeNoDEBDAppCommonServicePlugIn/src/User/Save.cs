@@ -28,17 +28,19 @@ namespace IxbeNo.DE.BD.App.Common.ServicePlugIn.User
     {
         public override void Validate(ExtendedDataEntity[] dataEntities, ValidateContext validateContext, Context ctx)
         {
-            // Only dataEntities[0] is examined. Other users in the same batch save unchecked, and
-            // an empty array throws.
-            if (System.Convert.ToBoolean(dataEntities[0]["FMemberUser"]) == true)//会员用户只能对一个组织授权
+            // Every user in the batch is examined.
+            foreach (ExtendedDataEntity dataEntity in dataEntities)
             {
-                DynamicObjectCollection userOrg = dataEntities[0]["Userorg"] as DynamicObjectCollection;
+            if (System.Convert.ToBoolean(dataEntity["FMemberUser"]) == true)//会员用户只能对一个组织授权
+            {
+                DynamicObjectCollection userOrg = dataEntity["Userorg"] as DynamicObjectCollection;
                 // Zero or one organisation rows pass; two or more block the save with an error.
                 if (userOrg.Count > 1)
                 {
-                    ValidationErrorInfo error = new ValidationErrorInfo("", dataEntities[0]["Id"].ToString(), dataEntities[0].DataEntityIndex, 0, "UserSave", "当前用户为会员用户，组织角色中只能维护一个组织！", "", ErrorLevel.Error);
-                    validateContext.AddError(dataEntities[0].DataEntity, error);
+                    ValidationErrorInfo error = new ValidationErrorInfo("", dataEntity["Id"].ToString(), dataEntity.DataEntityIndex, 0, "UserSave", "当前用户为会员用户，组织角色中只能维护一个组织！", "", ErrorLevel.Error);
+                    validateContext.AddError(dataEntity.DataEntity, error);
                 }
+            }
             }
 
         }
