@@ -66,9 +66,9 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     return;
                 }
                 // selOrgId takes the new applying organization as text, and SetDctSelOrgId then
-                // refreshes the selected-organization dictionary from it. A null NewValue would
-                // throw here.
-                selOrgId = e.NewValue.ToString();
+                // refreshes the selected-organization dictionary from it. A null NewValue becomes
+                // an empty string.
+                selOrgId = Convert.ToString(e.NewValue);
                 base.SetDctSelOrgId();
             }
         }
@@ -154,11 +154,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 {
                     if (key == "FBEGINMATERIALID" || key == "FENDMATERIALID" || key == "FBEGINSTOCKID" || key == "FENDSTOCKID")
                     {
-                        // Unlike the F7 path, this does not cancel. A typed number still resolves,
-                        // just without the organization filter.
+                        // As on the F7 path, the typed number is cancelled, so it does not resolve
+                        // without the organization filter.
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择库存组织！", "016054000000430", SubSystemType.BASE, new object[0]), MessageBoxType.Advise);
+                            e.Cancel = true;
                             return;
                         }
                         filter = GetOrgFilter();
@@ -231,7 +232,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 }
             }
             //分级汇总
-            if ((Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary"))) && (this.View.Model.GetValue("FSummaryBasis").ToString().Length == 0))
+            if ((Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary"))) && (Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0))
             {
                 errInfo.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", SubSystemType.BASE, new object[0]));
                 bOK = false;
