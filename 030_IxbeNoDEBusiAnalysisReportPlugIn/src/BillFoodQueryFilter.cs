@@ -99,6 +99,11 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                         e.Cancel = true;
                         return;
                     }
+                    filter = GetOrgFilter();
+                    if (!string.IsNullOrWhiteSpace(filter))
+                    {
+                        e.ListFilterParameter.Filter += (string.IsNullOrEmpty(e.ListFilterParameter.Filter) ? "" : " AND ") + filter;
+                    }
                     break;
                 case "FBEGINBILLNUMBER":
                     this.SetBillNo("FBEGINBILLNUMBER", "PUR_PurchaseOrder");
@@ -131,8 +136,9 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016054000000403", SubSystemType.INVENTORY));
-                            // Returns without cancelling, so the typed value is still processed
-                            // unfiltered.
+                            // Cancels the typed value, so it is not set without the
+                            // organization filter.
+                            e.Cancel = true;
                             return;
                         }
                         filter = GetOrgFilter();
