@@ -73,6 +73,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         /// <param name="e"></param>
         public override void BeforeF7Select(BeforeF7SelectEventArgs e)
         {
+            base.BeforeF7Select(e);
             string filterStr = string.Empty;
             switch (e.FieldKey.ToUpperInvariant())
             {
@@ -100,6 +101,18 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     {
                         this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016054000000403", SubSystemType.HS), MessageBoxType.Notice);
                         e.Cancel = true;
+                    }
+                    else
+                    {
+                        filterStr = GetOrgFilter();
+                        if (!string.IsNullOrWhiteSpace(filterStr))
+                        {
+                            if (!String.IsNullOrEmpty(e.ListFilterParameter.Filter))
+                            {
+                                e.ListFilterParameter.Filter += " AND ";
+                            }
+                            e.ListFilterParameter.Filter += filterStr;
+                        }
                     }
                     break;
                 #endregion
@@ -143,10 +156,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FENDCANCELNUMBER":
                     case "FBEGINROOMNNUMBER":
                     case "FENDROOMNNUMBER":
-                        // Shows the notice and returns without adding a filter to e.Filter.
+                        // Shows the notice, cancels the typed value and returns without adding a
+                        // filter to e.Filter.
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016054000000403", SubSystemType.HS), MessageBoxType.Notice);
+                            e.Cancel = true;
                             return;
                         }
                         filterStr = GetOrgFilter();
