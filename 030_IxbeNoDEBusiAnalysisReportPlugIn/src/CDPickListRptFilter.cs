@@ -316,7 +316,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         /// <summary>
         /// Builds the store filter: the user's organizations, narrowed to the routes' organizations
         /// when routes are chosen. OutStockLine is assumed non-null. If the intersection is empty,
-        /// the filter becomes FORGID IN () and the SQL is invalid.
+        /// the filter becomes 1 = 0 and no store is offered.
         /// </summary>
         private void GetValidOrgList(ref string Filter)
         {
@@ -339,7 +339,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 OrgIdMul = OrgIdMul.Intersect(outOrgId).ToList();
             }
 
-            Filter = $" FORGID IN ({string.Join(",", OrgIdMul)})";
+            Filter = OrgIdMul.Count > 0 ? $" FORGID IN ({string.Join(",", OrgIdMul)})" : " 1 = 0 ";
         }
     }
 
