@@ -167,8 +167,9 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", ""), MessageBoxType.Notice);
-                            // Without an organisation, a number-typed entry gets a notice, and
-                            // e.Filter is left as it is.
+                            // Without an organisation, a number-typed entry gets a notice and is
+                            // cancelled, and e.Filter is left as it is.
+                            e.Cancel = true;
                             return;
                         }
                         // This is the same organisation restriction the F7 lookup enforces, now
@@ -249,9 +250,9 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 bRet = false;
             }
 
-            // FSummaryBasis is read with ToString() with no null check. This runs only when
-            // FGradeSummary is true.
-            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && this.View.Model.GetValue("FSummaryBasis").ToString().Length == 0)
+            // FSummaryBasis is read with Convert.ToString(), so a null value counts as empty. This
+            // runs only when FGradeSummary is true.
+            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0)
             {
                 sb.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433"));
                 bRet = false;
