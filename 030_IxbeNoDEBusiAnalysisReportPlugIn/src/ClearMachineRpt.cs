@@ -218,6 +218,8 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         private void BindSettleSummaryData()
         {
             objSettle = ClearMachineServiceHelper.GetSettleSummaryData(this.Context, dctFilter);
+            this.aCateFPrincipalAmt = 0;
+            this.aCateFPresentAmt = 0;
             this.View.Model.BeginIniti();
             this.View.Model.DeleteEntryData(this.sEntrySettleSummary);
             if (objSettle.Count > 0)
@@ -232,9 +234,9 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     this.View.Model.SetValue("FTotalAmt", objSettle[i]["FTotalAmt"], nRow);
                     this.View.Model.SetValue("FCredit", objSettle[i]["FCredit"] == null ? "" : objSettle[i]["FCredit"], nRow);
                     this.View.Model.SetValue("FBusinessAmt", objSettle[i]["FBusinessAmt"], nRow);
-                    // These fields are overwritten on every row, so only the last settle row's
-                    // principal and present amounts reach the subtotal grid. With no rows they
-                    // keep the value from the previous query.
+                    // These fields are overwritten on every row, so the last settle row (the total,
+                    // which the service orders last) gives the principal and present amounts for
+                    // the subtotal grid. With no rows they stay 0.
                     this.aCateFPrincipalAmt = Convert.ToDecimal(objSettle[i]["FPrincipalAmt"]);
                     this.aCateFPresentAmt = Convert.ToDecimal(objSettle[i]["FPresentAmt"]);
                 }
