@@ -281,6 +281,8 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 
             #region 转换为界面显示
 
+            this.aCateFPrincipalAmt = 0;
+            this.aCateFPresentAmt = 0;
             if (this.objSettle.Count > 0)
             {
                 for (int i = 0; i < this.objSettle.Count; i++)
