@@ -254,6 +254,7 @@ namespace IxbeNo.DE.App.CRM.Report.CardJournal
             if (business)
             {
                 var myParam = filter.FilterParameter.CustomFilter;
+                FNUMBER = string.Empty;
                 var guestObj = myParam["FGuestId"] as DynamicObject;
                 if (guestObj != null)
                 {
@@ -271,13 +272,13 @@ namespace IxbeNo.DE.App.CRM.Report.CardJournal
                 // e.g. " 100, 200," becomes "100,200". An empty value gives an empty list and
                 // therefore invalid IN ().
                 string reOrgId = ToIdList(myParam["FOrgID"].ToString());
-                string reBeginDate = myParam["FBeginDate"].ToString();
-                string reEndDate = myParam["FEndDate"].ToString();
+                string reBeginDate = Convert.ToString(myParam["FBeginDate"]);
+                string reEndDate = Convert.ToString(myParam["FEndDate"]);
                 List<SqlParam> paramList = new List<SqlParam>();
                 paramList.Add(new SqlParam("@BeginDate", KDDbType.String, reBeginDate));
                 paramList.Add(new SqlParam("@EndDate", KDDbType.String, reEndDate));
-                // With no member chosen, GuestNo stays at whatever was set last, empty on first
-                // use, so no single guest is matched rather than all guests.
+                // With no member chosen, GuestNo is empty, so no single guest is matched rather
+                // than all guests.
                 paramList.Add(new SqlParam("@GuestNo", KDDbType.String, FNUMBER));
                 StringBuilder sb = new StringBuilder();
                 string seqSql = KSQL_SEQ;
@@ -407,7 +408,7 @@ namespace IxbeNo.DE.App.CRM.Report.CardJournal
             {
                 FormId = "ORG_Organizations",
                 SelectItems = SelectorItemInfo.CreateItems("FNAME,FNUMBER"),
-                FilterClauseWihtKey = string.Format(" FORGID = {0} and FLOCALEID = {1}", ToIdList(id), Context.UserLocale.LCID.ToString())
+                FilterClauseWihtKey = string.Format(" FORGID in ({0}) and FLOCALEID = {1}", ToIdList(id), Context.UserLocale.LCID.ToString())
             };
 
 
