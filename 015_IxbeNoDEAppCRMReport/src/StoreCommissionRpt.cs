@@ -565,9 +565,8 @@ where t.FOPTYPE='A' and t.FISCANCELED=0 and b.FLOCALEID='2052' and t.FWaiter!=0 
             strSql.AppendLine($@" , {seqSql} INTO {tableName} FROM {tmpRptTbl} ");
             if (!ObjectUtils.IsNullOrEmptyOrWhiteSpace(filter.FilterParameter.FilterString))
             {
-                // The framework filter string goes in as is, with empty literals turned into a
-                // single space.
-                strSql.AppendLine($" WHERE {filter.FilterParameter.FilterString.Replace("''", "' '")} ");
+                // The framework filter string goes in as is.
+                strSql.AppendLine($" WHERE {filter.FilterParameter.FilterString} ");
             }
 
             Kingdee.BOS.App.Data.DBUtils.Execute(this.Context, strSql.ToString());
