@@ -156,11 +156,10 @@ namespace IxbeNo.DE.App.CRM.Report
 			// an empty ReportTitles and none of the other filters are read.
 			if (string.IsNullOrWhiteSpace(this.GetDataByKey(obj, "FOrgId")) != true)
 			{
-				// GetDataByKey returns an empty string when the date is missing, and
-				// Convert.ToDateTime throws on an empty string, so both dates must be set whenever
-				// FOrgId is.
-				rptTitles.AddTitle("FBeginDate", Convert.ToDateTime(GetDataByKey(obj, "FBeginDate")).ToShortDateString());
-				rptTitles.AddTitle("FEndDate", Convert.ToDateTime(GetDataByKey(obj, "FEndDate")).ToShortDateString());
+				// GetDataByKey returns an empty string when the date is missing; that date's title
+				// is then left empty.
+				rptTitles.AddTitle("FBeginDate", GetDataByKey(obj, "FBeginDate").Length > 0 ? Convert.ToDateTime(GetDataByKey(obj, "FBeginDate")).ToShortDateString() : string.Empty);
+				rptTitles.AddTitle("FEndDate", GetDataByKey(obj, "FEndDate").Length > 0 ? Convert.ToDateTime(GetDataByKey(obj, "FEndDate")).ToShortDateString() : string.Empty);
 			
 				// Both ends are cast to DynamicObject directly; a null end is passed through and
 				// GetTitleScrope treats it as an open bound.
