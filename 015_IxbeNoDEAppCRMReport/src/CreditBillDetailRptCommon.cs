@@ -74,9 +74,9 @@ namespace IxbeNo.DE.App.CRM.Report
             DynamicObject filterDy = filter.FilterParameter.CustomFilter;
             ReportTitles title = new ReportTitles();
             //起始日期
-            title.AddTitle("FBeginDate", Convert.ToDateTime(GetDataByKey(filterDy, "FBeginDate")).ToShortDateString());
+            title.AddTitle("FBeginDate", GetDataByKey(filterDy, "FBeginDate").Length > 0 ? Convert.ToDateTime(GetDataByKey(filterDy, "FBeginDate")).ToShortDateString() : string.Empty);
             //截至日期
-            title.AddTitle("FEndDate", Convert.ToDateTime(GetDataByKey(filterDy, "FEndDate")).ToShortDateString());
+            title.AddTitle("FEndDate", GetDataByKey(filterDy, "FEndDate").Length > 0 ? Convert.ToDateTime(GetDataByKey(filterDy, "FEndDate")).ToShortDateString() : string.Empty);
 
             //客户范围
             title.AddTitle("FGuestRange", GetTitleScrope((DynamicObject)filterDy["FBeginGuestNo"], (DynamicObject)filterDy["FEndGuestNo"]));
