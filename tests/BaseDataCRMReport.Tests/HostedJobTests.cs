@@ -20,6 +20,7 @@ namespace BaseDataCRMReport.Tests
         private const string Bd = ", IxbeNo.BD.DE.Business.PlugIn";
         private const string CardActiveFilter = "IxbeNo.DE.CRM.Report.PlugIn.DE_CRM_CardActiveFilter, IxbeNo.DE.CRM.Report.PlugIn";
         private const string CardActiveRpt = "IxbeNo.DE.App.CRM.Report.DE_CRM_CardActiveRpt, IxbeNo.DE.App.CRM.Report";
+        private const string CouponDealRpt = "IxbeNo.DE.App.CRM.Report.DE_CRM_CouponDealRpt, IxbeNo.DE.App.CRM.Report";
 
         internal static Host NewHost(string setup)
         {
@@ -93,6 +94,21 @@ namespace BaseDataCRMReport.Tests
             Assert.Throws<MySqlException>(() => host.BuildReport(CardActiveRpt, filter, (h, t) => titles = t));
 
             Assert.Empty(titles);
+        }
+
+        [Fact]
+        public void CouponDealReportWithoutDatesTitlesThemEmptyThenStopsAtItsSqlServerSelectInto()
+        {
+            var host = NewHost("filter_organisations.sql");
+            RptParams filter = host.ReportFilter(null, new Dictionary<string, string> { { "FCouponKind", "1" }, { "FCouponType", "2" } });
+            ReportTitles titles = null;
+
+            Assert.Throws<MySqlException>(() => host.BuildReport(CouponDealRpt, filter, (h, t) => titles = t));
+
+            var shown = titles.ToDictionary(t => t.TitleKey, t => t.TitleValue);
+            Assert.Equal(string.Empty, shown["FBeginDate"]);
+            Assert.Equal(string.Empty, shown["FEndDate"]);
+            Assert.Equal("1", shown["FCouponKind"]);
         }
 
         [Fact]
