@@ -326,7 +326,7 @@ namespace IxbeNo.DE.App.Dining.Report
             }
             else
             {
-                seqSql = string.Format(KSQL_SEQ, "F_BHR_ORGNO,F_BHR_Time ");
+                seqSql = string.Format(KSQL_SEQ, "F_BHR_ORGNO,Hour ");
             }
 
             strSql.AppendLine(" SELECT ");
@@ -335,7 +335,7 @@ namespace IxbeNo.DE.App.Dining.Report
             //针对过滤条件做单独处理
             if (!filter.FilterParameter.FilterString.IsNullOrEmptyOrWhiteSpace())
             {
-                strSql.AppendLine(string.Format(" WHERE {0} ", filter.FilterParameter.FilterString.Replace("''", "' '")));
+                strSql.AppendLine(string.Format(" WHERE {0} ", filter.FilterParameter.FilterString));
             }
             DBUtils.Execute(this.Context, strSql.ToString());
         }
