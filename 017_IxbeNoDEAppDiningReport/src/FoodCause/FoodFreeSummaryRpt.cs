@@ -306,7 +306,7 @@ namespace IxbeNo.DE.App.Dining.Report.FoodCause
                             // weighted average, instead of summing or averaging the row prices.
                             // For example, rows 100/10 and 50/10 give 7.5, not the mean of 10 and
                             // 5.
-                            stringBuilder.AppendFormat("SUM(FOrderAmt1)/SUM(FOrderQty1) AS {0}", item.Key);
+                            stringBuilder.AppendFormat("case when SUM(FOrderQty1)=0 then 0 else SUM(FOrderAmt1)/SUM(FOrderQty1) end AS {0}", item.Key);
                             stringBuilder.Append(",");
                         }
                         if (item.Key == "FCauseAmtRate")
