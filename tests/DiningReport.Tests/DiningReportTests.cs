@@ -126,6 +126,19 @@ namespace DiningReport.Tests
         }
 
         [Fact]
+        public void BusinessStatusShowsTheReturnAmountOfTheChosenDays()
+        {
+            var host = NewHost();
+            DBUtils.Execute(host.Context, "UPDATE POS_BILL_SHOPDAY SET FReturnCount = 1, FReturnAmount = 30 WHERE FShopID = 101");
+
+            var titles = BuildThenTitles(host, Filter("FOrgId", new DateTime(2024, 3, 1), "FStartDate", new DateTime(2024, 3, 2), Shop(101, "S101", "Riverside")));
+
+            // Two of shop 101's three days are in the range.
+            Assert.Equal("2", titles["FReturnCount"]);
+            Assert.Equal(60m, decimal.Parse(titles["FReturnAmount"]));
+        }
+
+        [Fact]
         public void ReportFilterTakesTheChosenShopsBaseDataNumbersTheWholeEndDayAndQuotedText()
         {
             // The lists POSLogRpt hands GetFilterString: filter keys, report columns, kinds.
