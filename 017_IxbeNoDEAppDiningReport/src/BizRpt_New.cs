@@ -200,7 +200,8 @@ namespace IxbeNo.DE.App.Dining.Report
                 // With no parent report, the settlement-column lookup is limited to the filter's
                 // shops and date range. When drilled from a parent, it uses that row's shop and a
                 // single shop day.
-                this.PayWayTypefilterStr = string.Format(" and  Fshopid in ({0}) and  GIVEDATE >= '{1}'  and  GIVEDATE <= '{2}' ", ToIdList(filter.FilterParameter.CustomFilter["FOrgId"]),
+                string shopIds = ToIdList(filter.FilterParameter.CustomFilter["FOrgId"]);
+                this.PayWayTypefilterStr = string.Format("{0} and  GIVEDATE >= '{1}'  and  GIVEDATE <= '{2}' ", string.IsNullOrEmpty(shopIds) ? string.Empty : string.Format(" and  Fshopid in ({0})", shopIds),
                                                                                                                      ToSqlDateTime(filter.FilterParameter.CustomFilter["FBeginDate"]),
                                                                                                                      ToSqlDateTime(filter.FilterParameter.CustomFilter["FEndDate"]));
             }
