@@ -150,8 +150,8 @@
                         .Replace("FFoodKindName", "FKindName")
                         .Replace("FFoodDeptName", "FDeptName");
 
-                    string numFilter = string.Format("{0} And {1} and {2}",
-                        quickFilterString,
+                    string numFilter = string.Format("{0}{1} and {2}",
+                        string.IsNullOrWhiteSpace(quickFilterString) ? "" : quickFilterString + " And ",
                         this.GetSingleByKey(row, "ForgID"),
                         this.GetSingleByKey(row, "FFoodNo"));
 
