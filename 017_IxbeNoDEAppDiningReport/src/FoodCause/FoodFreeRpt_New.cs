@@ -132,8 +132,8 @@ namespace IxbeNo.DE.App.Dining.Report.FoodCause
                 //父报表的数据行
                 var currentRowData = filter.GetParentReportCurrentRow();
                 string sFilter = pFilter.QuickFilterString.Replace("FSHOPID", "FORGID");
-                sFilter = string.Format("{0} And {1} and {2}",
-                     sFilter,
+                sFilter = string.Format("{0}{1} and {2}",
+                     string.IsNullOrWhiteSpace(sFilter) ? "" : sFilter + " And ",
                     this.GetSingleByKey(currentRowData, "ForgID"),
                     this.GetSingleByKey(currentRowData, "FFoodNo"));
                 filter.CustomParams.Clear();
