@@ -139,9 +139,8 @@ namespace IxbeNo.DE.App.Dining.Report
                     sb.Append("   ,BD.FFreeCommissionAmt,BD.FNoFreeCommissionAmt");
                     sb.Append("   ,BD.FSendToKitTime,BD.FSendToKitHour");
                     sb.Append("   ,Convert(time,convert(varchar,FSendToKitTime,24)) FActionTimeTime");
-                    // FPrice is 0 when FQty is not positive, which avoids division by zero. In
-                    // this branch FSchemeDeductedAmt also adds FFreeQty to the scheme deduction.
-                    sb.Append("   ,BD.FOODID,FOODNO,FOODNAME,case when FQty>0 then FTotalAmt/FQty else 0 end FPrice,FQty,FTotalAmt,(FFreeQty+FSchemeDeductedAmt) as FSchemeDeductedAmt,FCancelQty,FCancelAmt,(FQty-FCancelQty) FSaleQty,(FTotalAmt-FCancelAmt) FSaleAmt,FFreeQty,FFreeAmt,(FQty-FCancelQty-FFreeQty) FAbsQty,(FTotalAmt-FCancelAmt-FFreeAmt-FSchemeDeductedAmt) FAbsAmt ");
+                    // FPrice is 0 when FQty is not positive, which avoids division by zero.
+                    sb.Append("   ,BD.FOODID,FOODNO,FOODNAME,case when FQty>0 then FTotalAmt/FQty else 0 end FPrice,FQty,FTotalAmt,FSchemeDeductedAmt,FCancelQty,FCancelAmt,(FQty-FCancelQty) FSaleQty,(FTotalAmt-FCancelAmt) FSaleAmt,FFreeQty,FFreeAmt,(FQty-FCancelQty-FFreeQty) FAbsQty,(FTotalAmt-FCancelAmt-FFreeAmt-FSchemeDeductedAmt) FAbsAmt ");
                     // The discounted amount subtracts dish and feel discounts from FAbsAmt,
                     // treating a missing discount as 0. For example, 100 - (5 + 3) = 92.
                     sb.Append("   ,(FTotalAmt-FCancelAmt-FFreeAmt-FSchemeDeductedAmt)-(isnull(FFoodDiscAmt,0)+isnull(FFeelDiscAmt,0)) FDiscedAmt");
@@ -171,9 +170,9 @@ namespace IxbeNo.DE.App.Dining.Report
                     // FDiscedAmt. Only lines with qty > 0 are kept.
                     sb.Append(" LEFT JOIN (SELECT  CONVERT(DATETIME,  CONVERT(varchar(100), A.ORDERTIME, 120) ) FSendToKitTime, datepart(hour,a.ORDERTIME) FSendToKitHour,A.BillID,A.DRAWMONEYEMPID,A.ORDERID,a.MAINORDERID, B.CAUSEID,C.CAUSEID AS FreeId ,ISNULL(A.FFreeCommissionAmt,0) FFreeCommissionAmt,ISNULL(A.FNoFreeCommissionAmt,0) FNoFreeCommissionAmt,A.FOODID,A.FOODNO,A.FOODNAME,A.KINDNO,A.FSHOPID,A.FSchemeEntryName,sum(A.FSchemeDeductedAmt) FSchemeDeductedAmt,sum(ISNULL(B.CancelQTY,0)) FCancelQty,0-sum(ISNULL(b.TOTALAMT,0)) FCancelAmt,sum(ISNULL(C.FREEQTY,0)) FFreeQty,0-sum(ISNULL(C.TOTALAMT,0)) FFreeAmt FROM POS_BILLFOOD A LEFT JOIN (select FShopID,FreeCancID,min(CAUSEID) CAUSEID,sum(CancelQTY) CancelQTY,sum(TOTALAMT) TOTALAMT from POS_BILLFOOD where CancelQty>0 group by FShopID,FreeCancID) B ON A.OrderId = b.FreeCancID AND  A.FShopID=B.FShopID LEFT JOIN (select FShopID,FreeCancID,min(CAUSEID) CAUSEID,sum(FREEQTY) FREEQTY,sum(TOTALAMT) TOTALAMT from POS_BILLFOOD where FreeQty>0 group by FShopID,FreeCancID) C ON A.OrderId = C.FreeCancID  AND A.FShopID =C.FShopID  WHERE A.qty>0 GROUP BY A.BillID,A.DRAWMONEYEMPID,A.FOODID,A.ORDERID,a.MAINORDERID,A.FFreeCommissionAmt,A.FNoFreeCommissionAmt,A.FOODNO,A.FOODNAME,A.KINDNO,A.FSHOPID,A.FSchemeEntryName, A.ORDERTIME,B.CAUSEID,C.CAUSEID) BD ON B.BillID=BD.BillID AND B.FShopID=BD.FShopID ");
                     // Quantity, total and dish discount are summed per bill, employee, dish, order
-                    // line and shop. This join must use the same employee column as the BD
-                    // subquery.
-                    sb.Append("	LEFT JOIN (SELECT BillID,OrderEmpID,FOODID,ORDERID,FShopID,sum(QTY) FQty,sum(TOTALAMT) FTotalAmt,sum(FFoodDiscAmt) FFoodDiscAmt from POS_BILLFOOD  WHERE qty>0 group by BillID,OrderEmpID,FOODID,ORDERID,FShopID,qty,TOTALAMT) fd ON fd.BillID=BD.BillID  and fd.OrderEmpID=bd.DRAWMONEYEMPID and fd.ORDERID=bd.ORDERID and fd.FShopID = bd.FShopID ");
+                    // line and shop, and joined by bill, order line and shop: the cashier of BD
+                    // need not be the ordering employee.
+                    sb.Append("	LEFT JOIN (SELECT BillID,OrderEmpID,FOODID,ORDERID,FShopID,sum(QTY) FQty,sum(TOTALAMT) FTotalAmt,sum(FFoodDiscAmt) FFoodDiscAmt from POS_BILLFOOD  WHERE qty>0 group by BillID,OrderEmpID,FOODID,ORDERID,FShopID,qty,TOTALAMT) fd ON fd.BillID=BD.BillID  and fd.ORDERID=bd.ORDERID and fd.FShopID = bd.FShopID ");
                     sb.Append(" LEFT JOIN (select sum(FFeelDiscAmt) FFeelDiscAmt,orderid,fshopid from pos_billfoodfeel group by orderid,fshopid) PBFF on BD.FSHOPID = PBFF.FSHOPID and BD.ORDERID = PBFF.ORDERID");
                     sb.Append(" LEFT JOIN (SELECT bff.ORDERID,bff.FSHOPID,rs.FNAME as FOODUNITNAME FROM POS_BILLFOODFEEL bff ");
                     sb.Append(" INNER JOIN (SELECT a.FUSEORGID,a.FID,a.FUSEUNITFOOD,b.FNAME FROM POS_FEELS a ");
