@@ -1447,7 +1447,7 @@ namespace IxbeNo.DE.SCM.App.Core
         {
             if (value != null)
             {
-                dynamicFormView.UpdateValue(key, row, value);
+                dynamicFormView.SetItemValueByNumber(key, value.ToString(), row);
                 ((IDynamicFormView)dynamicFormView).InvokeFieldUpdateService(key, row);
             }
         }
