@@ -27,7 +27,7 @@ namespace IxbeNo.DE.App.Mobile.Core
             sTempTableName = dbService.CreateTemporaryTableName(ctx);
             CommonService.CreateDataTable(ctx, sTempTableName);
             GetBill(ctx, filter);
-            strSql.AppendLine(" SELECT TT.FTURNOVER, TC.FCOST, TT.FTURNOVER - TC.FCOST AS FPROFIT");
+            strSql.AppendLine(" SELECT TT.FTURNOVER, TC.FCOST, ISNULL(TT.FTURNOVER, 0) - ISNULL(TC.FCOST, 0) AS FPROFIT");
             strSql.AppendLine(" FROM");
             strSql.AppendLine(" (");
             strSql.AppendLine(" SELECT ROUND(SUM(FAMT), 2) AS FTURNOVER");
@@ -38,7 +38,7 @@ namespace IxbeNo.DE.App.Mobile.Core
             strSql.AppendLine(" --GROUP BY FORGID, FORGNAME");
             strSql.AppendLine(" ) TT");
             // TC ON 1=1 pairs the single turnover row with the single cost row; if no cost rows
-            // exist, FCOST and so FPROFIT are null.
+            // exist, FCOST is null and the profit counts it as zero.
             strSql.AppendLine(" LEFT JOIN");
             strSql.AppendLine(" (");
             strSql.AppendLine(" SELECT ROUND(SUM(FAMT), 2) AS FCOST");
