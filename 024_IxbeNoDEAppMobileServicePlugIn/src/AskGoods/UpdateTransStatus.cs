@@ -35,20 +35,22 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.AskGoods
         {
             base.BeginOperationTransaction(e);
 
-            // Only the first entity is processed; any other bills in the same operation are not
-            // checked.
+            // Every bill of the operation is processed.
             if (e.DataEntitys.Count() == 0)
             {
                 return;
             }
 
-            //是否有发起支付，没有就返回。
-            if (!Convert.ToBoolean(e.DataEntitys[0]["IsPayment"]))
+            foreach (var dataEntity in e.DataEntitys)
             {
-                return;
-            }
+                //是否有发起支付，没有就跳过。
+                if (!Convert.ToBoolean(dataEntity["IsPayment"]))
+                {
+                    continue;
+                }
 
-            DoUpdateTransStatus(e.DataEntitys[0]);
+                DoUpdateTransStatus(dataEntity);
+            }
         }
 
         /// <summary>
