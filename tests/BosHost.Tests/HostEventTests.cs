@@ -108,6 +108,18 @@ namespace BosHost.Tests
         }
 
         [Fact]
+        public void RechargeReportTitlesLeaveTheDatesTheFilterLeftEmptyBlank()
+        {
+            var host = CoreTests.NewHost();
+            CoreTests.RunSql(host.Context, "filter_base_data.sql");
+            RptParams filter = host.ReportFilter("DE_MobileRptFilter", new Dictionary<string, string> { { "FOrgMul", "1" } });
+            ReportTitles titles = null;
+
+            Assert.ThrowsAny<Exception>(() => host.BuildReport("IxbeNo.DE.App.Mobile.Report.RechargeRpt, IxbeNo.DE.App.Mobile.Report", filter, (h, t) => titles = t));
+            Assert.Equal(" ~ ", titles.Single(t => t.TitleKey == "FDateRange").TitleValue);
+        }
+
+        [Fact]
         public void BusinessSumDrillsDownFromADataRowOnly()
         {
             var host = CoreTests.NewHost();
