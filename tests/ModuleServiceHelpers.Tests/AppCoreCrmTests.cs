@@ -78,5 +78,19 @@ namespace ModuleServiceHelpers.Tests
             Assert.Equal(401, ((JSONObject)noCard.ReturnValue)["ErrorCode"]);
             Assert.Equal(30m, DBUtils.ExecuteScalar(ctx, "SELECT FACCUMULATIVETOTALSCORE FROM T_CRM_GUESTCARD WHERE FID = 100001", 0m));
         }
+
+        [Fact]
+        public void ExchangingAnOnlineCardToACardThatDoesNotExistFailsAndKeepsTheOldBinding()
+        {
+            Context ctx = Setup();
+            DBUtils.Execute(ctx, @"ALTER TABLE T_CRM_GUESTCARD ADD COLUMN IF NOT EXISTS FCREATEORGID bigint DEFAULT 0, ADD COLUMN IF NOT EXISTS FCARDTYPEID varchar(36) DEFAULT '',
+                  ADD COLUMN IF NOT EXISTS FTHIRDPARTYTYPE varchar(20) DEFAULT '0', ADD COLUMN IF NOT EXISTS FTHIRDPARTYNO varchar(100) DEFAULT '';
+                REPLACE INTO T_CRM_GUESTCARD (FID, FNUMBER, FTHIRDPARTYTYPE, FTHIRDPARTYID) VALUES (100002, '8800002', '1', 'wx-open-1')");
+
+            var res = Membership(ctx, "exbindofflinecard", "{\"FThirdPartyId\":\"wx-open-1\",\"FThirdPartyType\":\"1\",\"FOldGuestCardId\":100002,\"FNewGuestCardId\":999,\"FOperatorType\":3}");
+
+            Assert.False(res.Result);
+            Assert.Equal("wx-open-1", DBUtils.ExecuteScalar(ctx, "SELECT FTHIRDPARTYID FROM T_CRM_GUESTCARD WHERE FID = 100002", ""));
+        }
     }
 }
