@@ -207,7 +207,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
                             '' as RestauProductNo,
                             tpp.FSUPPLIERID SupplierMchID,
                             tpp.Fbillno FBillNo,
-                            orgl.fname ProviderName,
+                            TSL.fname ProviderName,
                             tpp.fdate OrderDate,
                             (select min(FDELIVERYDATE) from t_PUR_POOrderEntry_d where fid=tpp.FID group by FID) DeliveryDate,
                             vbl.fname RestauContact,
@@ -260,12 +260,12 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
         public List<t_scm_purchaseorderdetail> GetPurchaseOrderBillDetail(Context ctx, int PkID)
         {
             StringBuilder stringBuilder = new StringBuilder();
-            stringBuilder.AppendLine(@"             select tppe.fentryid ERPOrderDetailID, tppe.fid PurOrderID,tppe.fMaterialID MaterialID,tbml.fname MaterialName,tbml.FSPECIFICATION FMode,tul.fname UnitName,tppef.FTAXPRICE Price,
+            stringBuilder.AppendLine($@"             select tppe.fentryid ERPOrderDetailID, tppe.fid PurOrderID,tppe.fMaterialID MaterialID,tbml.fname MaterialName,tbml.FSPECIFICATION FMode,tul.fname UnitName,tppef.FTAXPRICE Price,
                             tppe.FQty Qty,tppef.FALLAMOUNT Amt
                             from t_PUR_POOrderEntry tppe
                             left join t_PUR_POOrderEntry_F tppef on tppe.fid=tppef.fid and tppe.fentryid=tppef.fentryid
                             left join T_BD_MATERIAL tbm on tppe.fMaterialID=tbm.fMaterialID
-                            left join T_BD_MATERIAL_L tbml on tppe.fMaterialID=tbml.fMaterialID
+                            left join T_BD_MATERIAL_L tbml on tppe.fMaterialID=tbml.fMaterialID and tbml.FLOCALEID = {ctx.UserLocale.LCID}
                             left join T_BD_UNIT_L tul on tppe.FUNITID=tul.FUNITID and tul.FLOCALEID = " + ctx.UserLocale.LCID);
             stringBuilder.AppendLine($@" 	where tppe.fid = {PkID}");
 
