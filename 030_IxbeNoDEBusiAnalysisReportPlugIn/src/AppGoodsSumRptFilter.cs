@@ -117,11 +117,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 					// covers only materials.
 					if (text2 == "FBEGINMATERIALID" || text2 == "FENDMATERIALID" || text2 == "FBEGINDEPTID" || text2 == "FENDDEPTID")
 					{
-						// With no organization chosen, a notice is shown and no organization
-						// condition is added.
+						// With no organization chosen, a notice is shown and the typed number is
+						// cancelled.
 						if (this.selOrgId.Length == 0)
 						{
 							this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016054000000403", SubSystemType.INV, new object[0]), MessageBoxType.Notice);
+							e.Cancel = true;
 							return;
 						}
 						text = base.GetOrgFilter();
