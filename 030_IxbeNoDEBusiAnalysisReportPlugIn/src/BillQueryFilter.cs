@@ -128,11 +128,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FENDCASHIERNUMBER":
                     case "FBEGINROOMNNUMBER":
                     case "FENDROOMNNUMBER":
-                        // When typing a number directly, the message is shown but the lookup is
-                        // not cancelled, and no organisation filter is added.
+                        // When typing a number directly with no organisation, the message is shown and
+                        // the lookup is cancelled, as the picker is.
                         if (this.selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016054000000403", Kingdee.BOS.Resource.SubSystemType.DE));
+                            e.Cancel = true;
                             return;
                         }
                         orgFilter = GetOrgFilter();
