@@ -136,12 +136,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FENDCASHIERNUMBER":
                     case "FBEGINROOMNNUMBER":
                     case "FENDROOMNNUMBER":
-                        // Typing a number with no organization shows the message and returns
-                        // before any organization filter is added. Unlike the picker, this path
-                        // does not cancel.
+                        // Typing a number with no organization shows the message and cancels the
+                        // lookup before any organization filter is added, as the picker does.
                         if (selOrgId.Length == 0)
                         {
                             View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016054000000403", SubSystemType.BOS));
+                            e.Cancel = true;
                             return;
                         }
                         // For these keys the lookup by number is limited to the selected
