@@ -117,8 +117,9 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     if (this.selOrgId.Length == 0)
                     {
                         this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016054000000403", SubSystemType.BASE, new object[0]), 0);
-                        // With no organisation chosen, the message is shown and the filter is left
-                        // as it was.
+                        // With no organisation chosen, the message is shown and the typed number is
+                        // cancelled.
+                        e.Cancel = true;
                         return;
                     }
                     finalFilter = GetOrgFilter();
@@ -134,6 +135,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     if (this.selOrgId.Length == 0)
                     {
                         this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016054000000403", SubSystemType.BASE, new object[0]), 0);
+                        e.Cancel = true;
                         return;
                     }
                     finalFilter = GetOrgFilter();
