@@ -130,7 +130,8 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016054000000403", SubSystemType.HS), MessageBoxType.Notice);
-                            // Shows the notice and returns without changing e.Filter.
+                            // Shows the notice, cancels the typed value and returns without changing e.Filter.
+                            e.Cancel = true;
                             return;
                         }
                         filterStr = GetOrgFilter();
