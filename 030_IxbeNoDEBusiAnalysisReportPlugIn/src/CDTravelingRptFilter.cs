@@ -114,11 +114,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 					// without an organization condition.
 					if (text2 == "FBEGINMATERIALID" || text2 == "FENDMATERIALID")
 					{
-						// With no organization chosen, a notice is shown and no condition is
-						// added.
+						// With no organization chosen, a notice is shown and the typed number is
+						// cancelled.
 						if (this.selOrgId.Length == 0)
 						{
 							this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "004024030000910", SubSystemType.BD, new object[0]), MessageBoxType.Notice);
+							e.Cancel = true;
 							return;
 						}
 						text = base.GetOrgFilter();
