@@ -164,11 +164,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FENDFOODKINGID":
                     case "FBEGINFOODGROUPID":
                     case "FENDFOODGROUPID":
-                        // Unlike the F7 path, this path does not cancel: it only shows the message
-                        // and leaves the typed number unfiltered.
+                        // As on the F7 path, with no organisation the message is shown and the typed
+                        // number is cancelled.
                         if (selOrgId.Length == 0)
                         {
                             base.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "", SubSystemType.BOS), MessageBoxType.Advise);
+                            e.Cancel = true;
                             return;
                         }
                         authFilterString = base.GetOrgFilter();
@@ -241,10 +242,9 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 
             //检查：分级汇总开启，则要求选择汇总维度
             if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) == true
-                && this.View.Model.GetValue("FSummaryBasis").ToString().Length == 0)
+                && Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0)
             {
-                // Grade summary needs a summary basis. GetValue("FSummaryBasis") must not be null,
-                // or ToString throws.
+                // Grade summary needs a summary basis. A null FSummaryBasis counts as empty.
                 builder.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", SubSystemType.MF));
                 flag = false;
             }
