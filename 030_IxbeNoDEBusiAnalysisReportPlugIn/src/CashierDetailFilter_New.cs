@@ -140,12 +140,13 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FENDFOODKINGID":
                     case "FBEGINFOODGROUPID":
                     case "FENDFOODGROUPID":
-                        // Typing a number into one of these fields without an organisation only
-                        // shows the message. The number lookup itself is not cancelled here, so it
-                        // runs without the organisation filter.
+                        // Typing a number into one of these fields without an organisation shows the
+                        // message and cancels the number lookup, so it never runs without the
+                        // organisation filter.
                         if (this.selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！"), MessageBoxType.Error);
+                            e.Cancel = true;
                             return;
                         }
                         orgFilter = this.GetOrgFilter();
@@ -217,7 +218,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             }
             // Grouped totals need a basis to group by, so ticking grade summary with an empty
             // summary basis fails validation.
-            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && this.View.Model.GetValue("FSummaryBasis").ToString().Length == 0)
+            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0)
             {
                 strErrMsg.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", SubSystemType.DE));
                 ret = false;
