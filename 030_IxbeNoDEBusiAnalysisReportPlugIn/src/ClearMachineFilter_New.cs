@@ -150,7 +150,8 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "", SubSystemType.REPORTCENTER), MessageBoxType.Notice);
-                            // Shows the notice and returns without touching e.Filter.
+                            // Shows the notice, cancels the typed value and returns without touching e.Filter.
+                            e.Cancel = true;
                             return;
                         }
                         filterStr = GetOrgFilter();
@@ -227,8 +228,8 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 isOk = false;
             }
             // A summary basis is required only when graded summary is ticked. FSummaryBasis is
-            // read with ToString, so it must not be null at this point.
-            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && this.View.Model.GetValue("FSummaryBasis").ToString().Length == 0)
+            // read with Convert.ToString, so a null value counts as empty.
+            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0)
             {
                 strBuilder.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", SubSystemType.HS));
                 isOk = false;
