@@ -135,10 +135,11 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FENDFLOORID"://截止楼层 
                     case "FBEGINSTATIONID"://起始档口
                     case "FENDSTATIONID"://截止档口
-                        // With no organisation, a notice is shown and e.Filter is left unchanged.
+                        // With no organisation, a notice is shown and the typed value is cancelled.
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", ""), MessageBoxType.Notice);
+                            e.Cancel = true;
                             return;
                         }
                         // Values typed by number get the same organisation restriction as F7
@@ -217,7 +218,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             }
 
             // FSummaryBasis must be non-empty whenever graded summary is ticked.
-            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && this.View.Model.GetValue("FSummaryBasis").ToString().Length == 0)
+            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0)
             {
                 sb.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433"));
                 bRet = false;
