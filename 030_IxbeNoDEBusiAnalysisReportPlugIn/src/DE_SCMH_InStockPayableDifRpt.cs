@@ -28,11 +28,11 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 // The receiving and the settlement organization both overwrite the same selOrgId.
                 // Whichever one changed last decides the lookup scope.
                 case "FRECORGID":
-                    this.selOrgId = e.NewValue.ToString();
+                    this.selOrgId = Convert.ToString(e.NewValue);
                     this.SetDctSelOrgId();
                     break;
                 case "FSETTLEORGID":
-                    this.selOrgId = e.NewValue.ToString();
+                    this.selOrgId = Convert.ToString(e.NewValue);
                     this.SetDctSelOrgId();
                     break;
                 default:
@@ -120,6 +120,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                             if (selOrgId.Length == 0)
                             {
                                 this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016054000000403", SubSystemType.HS, new object[0]));
+                                e.Cancel = true;
                                 return;
                             }
                             // Values typed by number, unlike the F7 lookup, are limited to the
