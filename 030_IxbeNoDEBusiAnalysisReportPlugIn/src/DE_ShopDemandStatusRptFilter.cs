@@ -39,7 +39,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FSHOPORGID":
                     // The shop organisation drives the organisation lookup filter; changing
                     // FCDOrgId does not update selOrgId.
-                    selOrgId = e.NewValue.ToString();
+                    selOrgId = Convert.ToString(e.NewValue);
                     SetDctSelOrgId();
                     break;
             }
@@ -134,6 +134,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016054000000403", SubSystemType.MFG), MessageBoxType.Notice);
+                            e.Cancel = true;
                             return;
                         }
                         orgIdFilter = GetOrgFilter();
