@@ -53,7 +53,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     // selOrgId holds the stock organisation as a string, and material picks below
                     // refuse to run while it is empty. The method returns straight after, so later
                     // cases never see this field.
-                    this.selOrgId = e.NewValue.ToString();                    
+                    this.selOrgId = Convert.ToString(e.NewValue);                    
                     base.SetDctSelOrgId();
                     return;
                 default:
