@@ -48,7 +48,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FSTOCKORGID":
                     // The selected organisation is stored as a string, and material picks are
                     // refused while it is empty.
-                    this.selOrgId = e.NewValue.ToString();                    
+                    this.selOrgId = Convert.ToString(e.NewValue);                    
                     base.SetDctSelOrgId();
                     return;
                 default:
@@ -150,8 +150,9 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                         if (this.selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "004024030000910", SubSystemType.SCM), MessageBoxType.Notice);
-                            // No cancel is set here, so the lookup by number continues without an
-                            // organisation condition.
+                            // Cancelled, so the lookup by number does not run without an organisation
+                            // condition.
+                            e.Cancel = true;
                             return;
                         }
                         strFilter = base.GetOrgFilter();
