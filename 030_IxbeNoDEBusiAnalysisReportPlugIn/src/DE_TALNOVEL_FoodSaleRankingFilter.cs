@@ -169,11 +169,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FENDTIME":
                     case "FBEGINBILLTYPENUMBER":
                     case "FENDBILLTYPENUMBER":
-                        // Here the entry is not cancelled: the message is shown and no org filter
-                        // is added.
+                        // Here the entry is cancelled: the message is shown and no org filter is
+                        // added.
                         if (selOrgId.Length == 0)
                         {
                             View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "", SubSystemType.SolMgr), MessageBoxType.Advise);
+                            e.Cancel = true;
                             return;
                         }
                         strOrgFilter = GetOrgFilter();
@@ -236,7 +237,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             }
             // 校验
             // 1/ [分级汇总]勾选了，是否选择 [汇总依据]
-            if (Convert.ToBoolean(View.Model.GetValue("FGradeSummary")) && View.Model.GetValue("FSummaryBasis").ToString().Length == 0)
+            if (Convert.ToBoolean(View.Model.GetValue("FGradeSummary")) && Convert.ToString(View.Model.GetValue("FSummaryBasis")).Length == 0)
             {
                 strMsg.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", SubSystemType.BOS));
                 IsSure = false;
