@@ -142,11 +142,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FENDTIME":
                     case "FBEGINBILLTYPENUMBER":
                     case "FENDBILLTYPENUMBER":
-                        // For number entry an empty selection only shows a message and returns;
-                        // nothing is cancelled.
+                        // For number entry an empty selection shows a message and cancels the
+                        // entry.
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "", SubSystemType.BusiAnalysis), MessageBoxType.Notice);
+                            e.Cancel = true;
                             return;
                         }
                         else
@@ -208,7 +209,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             }
 
             // Grade summary needs a summary basis. This report has no date range check.
-            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && this.View.Model.GetValue("FSummaryBasis").ToString().Length == 0)
+            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0)
             {
                 errorMsg.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", SubSystemType.DINING));
                 flag = false;
