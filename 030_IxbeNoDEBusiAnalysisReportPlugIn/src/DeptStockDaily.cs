@@ -175,7 +175,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FSTOCKORGID":
                     // The new value is taken as the comma-separated organization id text held in
                     // selOrgId.
-                    selOrgId = e.NewValue.ToString();
+                    selOrgId = Convert.ToString(e.NewValue);
                     SetDctSelOrgId();
                     break;
             }
@@ -260,11 +260,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FENDMATERIALID":
                     case "FBEGINSTOCKID":
                     case "FENDSTOCKID":
-                        // Here the entry is not cancelled. The method only warns and returns
-                        // without adding the organization condition.
+                        // Here the entry is cancelled. The method warns and returns without adding
+                        // the organization condition.
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择库存组织！", "016054000000430", SubSystemType.SCM), MessageBoxType.Advise);
+                            e.Cancel = true;
                             return;
                         }
                         orgFilter = GetOrgFilter();
@@ -333,7 +334,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             #endregion
 
             //分级汇总
-            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && this.View.Model.GetValue("FSummaryBasis").ToString().Length == 0)
+            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0)
             {
                 // Grade summary requires a summary basis.
                 strMsg.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", SubSystemType.SCM));
