@@ -175,7 +175,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             switch (e.Field.Key.ToUpperInvariant())
             {
                 case "FSTOCKORGID":
-                    selOrgId = e.NewValue.ToString();
+                    selOrgId = Convert.ToString(e.NewValue);
                     SetDctSelOrgId();
                     break;
             }
@@ -256,11 +256,11 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FENDMATERIALID":
                     case "FBEGINSTOCKID":
                     case "FENDSTOCKID":
-                        // Only warns and returns without the organization condition. The entry
-                        // itself is not cancelled.
+                        // Warns, cancels the entry and returns without the organization condition.
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择库存组织！", "016054000000430", SubSystemType.SCM), MessageBoxType.Advise);
+                            e.Cancel = true;
                             return;
                         }
                         orgFilter = GetOrgFilter();
@@ -327,7 +327,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             #endregion
 
             //分级汇总
-            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && this.View.Model.GetValue("FSummaryBasis").ToString().Length == 0)
+            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0)
             {
                 // Grade summary requires a summary basis.
                 strMsg.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", SubSystemType.SCM));
