@@ -48,7 +48,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     // selOrgId keeps the raw value of the organisation field, which can be a
                     // comma-separated list of IDs; SetDctSelOrgId then rebuilds the
                     // selected-organisation dictionary from it.
-                    selOrgId = e.NewValue.ToString();
+                    selOrgId = Convert.ToString(e.NewValue);
                     SetDctSelOrgId();
                     break;
             }
@@ -154,11 +154,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 switch (e.BaseDataFieldKey.ToUpperInvariant())
                 {
                     case "FBEGINMATERIALID":
-                        // Unlike the F7 picker, typing a number is not cancelled here; the user is
-                        // warned and the number is looked up without the organisation condition.
+                        // As with the F7 picker, typing a number is cancelled here; the user is
+                        // warned and the number is not looked up without the organisation condition.
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择库存组织！", "016054000000430", SubSystemType.MFG), MessageBoxType.Notice);
+                            e.Cancel = true;
                             return;
                         }
                         orgIdFilter = GetOrgFilter();
@@ -167,6 +168,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择库存组织！", "016054000000430", SubSystemType.MFG), MessageBoxType.Notice);
+                            e.Cancel = true;
                             return;
                         }
                         orgIdFilter = GetOrgFilter();
@@ -176,6 +178,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择库存组织！", "016054000000430", SubSystemType.MFG), MessageBoxType.Notice);
+                            e.Cancel = true;
                             return;
                         }
                         orgIdFilter = GetOrgFilter();
@@ -184,6 +187,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择库存组织！", "016054000000430", SubSystemType.MFG), MessageBoxType.Notice);
+                            e.Cancel = true;
                             return;
                         }
                         orgIdFilter = GetOrgFilter();
@@ -247,11 +251,11 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 }
             }
 
-            // Graded summary needs a summary basis; GetValue returning null for FSummaryBasis
-            // would throw here.
+            // Graded summary needs a summary basis; a null FSummaryBasis counts as
+            // empty.
             if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")))
             {
-                if (this.View.Model.GetValue("FSummaryBasis").ToString().Length == 0)
+                if (Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0)
                 {
                     strMsg.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", SubSystemType.MFG));
                     result = false;
