@@ -559,8 +559,8 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 }
             }
 
-            // Grading by level needs a summary basis; a null FSummaryBasis throws here.
-            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && this.View.Model.GetValue("FSummaryBasis").ToString().Length == 0)
+            // Grading by level needs a summary basis; a null FSummaryBasis counts as empty.
+            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0)
             {
                 strMsg.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", Kingdee.BOS.Resource.SubSystemType.SCM));
                 isSuccess = false;
