@@ -49,7 +49,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     // The new organization value becomes selOrgId, which the lookup checks below
                     // require to be non-empty; SetDctSelOrgId then rebuilds the
                     // selected-organization map from it.
-                    selOrgId = e.NewValue.ToString();
+                    selOrgId = Convert.ToString(e.NewValue);
                     base.SetDctSelOrgId();
                     break;
             }
@@ -139,11 +139,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FENDMATERIALID":
                     case "FBEGINSTOCKID":
                     case "FENDSTOCKID":
-                        // Unlike BeforeF7Select this path does not set Cancel; it only shows the
-                        // notice and adds no organization filter.
+                        // As in BeforeF7Select this path sets Cancel; it shows the notice and adds
+                        // no organization filter.
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择库存组织！", "016054000000430", SubSystemType.FIN), MessageBoxType.Notice);
+                            e.Cancel = true;
                             return;
                         }
                         orgFilter = base.GetOrgFilter();
@@ -212,10 +213,10 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 }
             }
 
-            // Grade summary needs a summary basis; FSummaryBasis is expected to be non-null
-            // whenever this is checked.
+            // Grade summary needs a summary basis; a null FSummaryBasis counts as
+            // empty.
             if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary"))
-               && this.View.Model.GetValue("FSummaryBasis").ToString().Length == 0
+               && Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0
                )
             {
                 sbMsg.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", SubSystemType.FIN));
