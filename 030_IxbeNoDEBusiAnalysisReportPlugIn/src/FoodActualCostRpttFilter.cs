@@ -159,11 +159,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FENDMATERIALID":
                     case "FBEGINNUMBER":
                     case "FENDNUMBER":
-                        // Typed-in codes also need an organization. Here the message is shown but
-                        // the entry is not cancelled, and no organization filter is added.
+                        // Typed-in codes also need an organization. Here the message is shown and
+                        // the entry is cancelled, and no organization filter is added.
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", ""));
+                            e.Cancel = true;
                             return;
                         }
                         else
@@ -228,9 +229,9 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     }
                 }
             }
-            // If grade summary is ticked, a summary basis must also be chosen. FSummaryBasis is
-            // expected to be non-null here.
-            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && this.View.Model.GetValue("FSummaryBasis").ToString().Length == 0)
+            // If grade summary is ticked, a summary basis must also be chosen. A null
+            // FSummaryBasis counts as empty.
+            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0)
             {
                 sb.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", SubSystemType.FIN));
                 result = false;
