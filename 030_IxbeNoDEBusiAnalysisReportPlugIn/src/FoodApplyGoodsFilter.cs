@@ -82,7 +82,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FSTOCKORGID": //主营业务组织
                     // Only a single org id is taken here, unlike the multi-select in the cost
                     // filter.
-                    this.selOrgId = e.NewValue.ToString();
+                    this.selOrgId = Convert.ToString(e.NewValue);
                     this.SetDctSelOrgId();
                     break;
 
