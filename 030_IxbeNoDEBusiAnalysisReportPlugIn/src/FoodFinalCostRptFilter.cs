@@ -185,11 +185,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FENDNUMBER":  //料件结束
                         #region 赠送汇总报表按多选组织过滤
                         // Same rule as the F7 path for values typed by number: with no
-                        // organization chosen the method returns before any organization filter is
-                        // added.
+                        // organization chosen the entry is cancelled before any organization filter
+                        // is added.
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "", SubSystemType.KDH), MessageBoxType.Notice);
+                            e.Cancel = true;
                             return;
                         }
                         else
@@ -272,7 +273,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             #endregion
 
             //设置了【分级汇总】，则必须选择【汇总依据】
-            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && this.View.Model.GetValue("FSummaryBasis").ToString().Length == 0)
+            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0)
             {
                 strBuilder.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", SubSystemType.KDH));
                 valid = false;
