@@ -128,11 +128,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FENDFOODKINGID":
                     case "FBEGINFOODGROUPID":
                     case "FENDFOODGROUPID":
-                        // With no organization the method returns after the message; the entry is
-                        // not cancelled.
+                        // With no organization the method cancels the entry and returns after the
+                        // message.
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "", SubSystemType.BusiAnalysis), MessageBoxType.Notice);
+                            e.Cancel = true;
                             return;
                         }
                         else
@@ -195,7 +196,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             }
 
             // Grade summary requires a summary basis.
-            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && this.View.Model.GetValue("FSummaryBasis").ToString().Length == 0)
+            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0)
             {
                 errorMsg.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", SubSystemType.DINING));
                 flag = false;
