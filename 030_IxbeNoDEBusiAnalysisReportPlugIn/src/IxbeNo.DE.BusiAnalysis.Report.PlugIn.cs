@@ -46,7 +46,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FORGID":
                     // selOrgId holds the chosen organization IDs as one comma-separated string;
                     // OkValidate splits it to check each store.
-                    selOrgId = e.NewValue.ToString();
+                    selOrgId = Convert.ToString(e.NewValue);
                     // Pushes the new selection into the base class so its organization-dependent
                     // lookups follow the change.
                     base.SetDctSelOrgId();
