@@ -28,7 +28,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             {
                 case "FORGID":
                     // selOrgId is stored after base.DataChanged has run.
-                    selOrgId = e.NewValue.ToString();
+                    selOrgId = Convert.ToString(e.NewValue);
                     SetDctSelOrgId();
                     break;
                 default:
@@ -123,11 +123,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FENDMATERIALGROUPNUMBER":
                     case "FBEGINMATERIALNUMBER":
                     case "FENDMATERIALNUMBER":
-                        // Values typed by number are not cancelled. The message is shown and no
+                        // Values typed by number are cancelled. The message is shown and no
                         // organization filter is added.
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "004024030000910", SubSystemType.SCM, new object[0]));
+                            e.Cancel = true;
                             return;
                         }
 
