@@ -54,8 +54,8 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             {
                 case "FPURCHASEORGID":
                     // selOrgId is set before the base handler runs, so base logic sees the new
-                    // organisation. A null NewValue would throw here.
-                    selOrgId = e.NewValue.ToString();
+                    // organisation. A null NewValue becomes an empty string.
+                    selOrgId = Convert.ToString(e.NewValue);
                     break;
             }
             base.DataChanged(e);
@@ -116,11 +116,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "ENDCATEGORYID":
                     case "BEGINMATERIALID":
                     case "ENDMATERIALID":
-                        // Unlike the lookup path, nothing is cancelled here. The message shows and
-                        // the typed number resolves without the organisation filter.
+                        // As on the lookup path, the entry is cancelled here. The message shows and
+                        // the typed number is not resolved without the organisation filter.
                         if (selOrgId.Length == 0)
                         {
                             View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016054000000403", SubSystemType.BD));
+                            e.Cancel = true;
                             return;
                         }
                         Filter = this.GetOrgFilter();
