@@ -48,7 +48,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FSTOCKORGID":
                     // The new value is kept as text. The F7 checks below treat an empty string as
                     // no organisation chosen.
-                    selOrgId = e.NewValue.ToString();
+                    selOrgId = Convert.ToString(e.NewValue);
                     // This must follow the assignment above, because the base dictionary of
                     // selected organisations is rebuilt from selOrgId.
                     base.SetDctSelOrgId();
