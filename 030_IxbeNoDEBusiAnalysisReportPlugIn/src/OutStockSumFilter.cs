@@ -47,7 +47,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FSTOCKORGID":
                     // The new value is kept as text. The material checks below treat an empty
                     // string as no organisation chosen.
-                    selOrgId = e.NewValue.ToString();
+                    selOrgId = Convert.ToString(e.NewValue);
                     // This must follow the assignment above, because the base dictionary of
                     // selected organisations is rebuilt from selOrgId.
                     base.SetDctSelOrgId();
@@ -164,6 +164,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                         if (this.selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "004024030000910", SubSystemType.STK));
+                            e.Cancel = true;
                             return;
                         }
                         else
