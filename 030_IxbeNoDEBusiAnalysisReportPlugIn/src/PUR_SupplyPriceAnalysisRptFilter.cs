@@ -46,7 +46,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FPURCHASEORGID":
                     // Here the organization comes from FPURCHASEORGID, and selOrgId is the id list
                     // that the lookups below are limited to.
-                    selOrgId = e.NewValue.ToString();
+                    selOrgId = Convert.ToString(e.NewValue);
                     base.SetDctSelOrgId();
                     break;
             }
@@ -136,11 +136,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FENDMATERIALID":
                     case "FBEGINSUPPLIERID":
                     case "FENDSUPPLIERID":
-                        // This path does not cancel; it only shows the notice and skips the
-                        // organization filter.
+                        // This path cancels too; it shows the notice and skips the organization
+                        // filter.
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择采购组织！", "016054000000490", SubSystemType.FIN), MessageBoxType.Notice);
+                            e.Cancel = true;
                             return;
                         }
                         orgFilter = base.GetOrgFilter();
