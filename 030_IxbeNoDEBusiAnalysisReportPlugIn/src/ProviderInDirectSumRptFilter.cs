@@ -34,7 +34,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             switch (e.Field.Key.ToUpperInvariant())
             {
                 case "FPURCHASEORGID":
-                    base.selOrgId = e.NewValue.ToString();
+                    base.selOrgId = Convert.ToString(e.NewValue);
                     // Keeps the selected-organisation dictionary in step with the new selOrgId.
                     this.SetDctSelOrgId();
                     break;
