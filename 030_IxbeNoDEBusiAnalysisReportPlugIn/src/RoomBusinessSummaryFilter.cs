@@ -117,11 +117,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FENDROOMTYPEID":
                     case "FBEGINROOMID":
                     case "FENDROOMID":
-                        // Typed numbers only show a message with no organisation; they are not
-                        // cancelled. Otherwise the organisation filter is ANDed on.
+                        // Typed numbers with no organisation show a message and are cancelled.
+                        // Otherwise the organisation filter is ANDed on.
                         if (selOrgId.Length == 0)
                         {
                             View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "", SubSystemType.DC));
+                            e.Cancel = true;
                             return;
                         }
                         includeAuthOrg = this.GetOrgFilter();
@@ -191,7 +192,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 
             //是否分级汇总
             if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) == true &&
-                this.View.Model.GetValue("FSummaryBasis").ToString().Length == 0)
+                Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0)
             {
                 sbErrMsg.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", SubSystemType.BD));
                 flag = false;
