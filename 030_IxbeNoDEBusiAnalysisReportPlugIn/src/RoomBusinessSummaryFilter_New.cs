@@ -127,10 +127,11 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FBEGINROOMID":
                     case "FENDROOMID":
                         // Typing a number into a range field needs a selected organization too;
-                        // here the method only returns with a message and nothing is cancelled.
+                        // without one the method shows a message and cancels the entry.
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "", SubSystemType.BusiAnalysis), MessageBoxType.Notice);
+                            e.Cancel = true;
                             return;
                         }
                         else
@@ -195,7 +196,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             }
 
             // Grade summary requires a summary basis.
-            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && this.View.Model.GetValue("FSummaryBasis").ToString().Length == 0)
+            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0)
             {
                 errorMsg.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", SubSystemType.DINING));
                 flag = false;
