@@ -46,7 +46,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FSTOCKORGID":
                     // The stock organization becomes selOrgId, and SetDctSelOrgId rebuilds the
                     // selected-organization map to match.
-                    selOrgId = e.NewValue.ToString();
+                    selOrgId = Convert.ToString(e.NewValue);
                     base.SetDctSelOrgId();
                     break;
             }
@@ -136,11 +136,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FENDMATERIALID":
                     case "FBEGINSTOCKID":
                     case "FENDSTOCKID":
-                        // This path does not cancel; it only shows the notice and skips the
-                        // organization filter.
+                        // This path cancels too; it shows the notice and skips the organization
+                        // filter.
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择库存组织！", "016054000000430", SubSystemType.FIN), MessageBoxType.Notice);
+                            e.Cancel = true;
                             return;
                         }
                         orgFilter = base.GetOrgFilter();
@@ -207,10 +208,10 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 }
             }
 
-            // Grade summary needs a summary basis; FSummaryBasis is expected to be non-null
-            // whenever this is checked.
+            // Grade summary needs a summary basis; a null FSummaryBasis counts as
+            // empty.
             if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary"))
-               && this.View.Model.GetValue("FSummaryBasis").ToString().Length == 0
+               && Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0
                )
             {
                 sbMsg.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", SubSystemType.FIN));
