@@ -48,7 +48,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     // Keeps the selected organisation id and then syncs the selected-organisation
                     // dictionary through SetDctSelOrgId. Lookups below depend on both being
                     // current.
-                    this.selOrgId = e.NewValue.ToString();
+                    this.selOrgId = Convert.ToString(e.NewValue);
                     this.SetDctSelOrgId();
                     break;
             }
@@ -136,11 +136,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FENDMATERIALID":
                     case "FBEGINSTOCKID":
                     case "FENDSTOCKID":
-                        // With no organisation chosen, a message is shown and e.Filter is left as
-                        // it was.
+                        // With no organisation chosen, a message is shown and the typed number is
+                        // cancelled.
                         if (this.selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择库存组织！", "016054000000430", ResourceSubSystem, new object[0]));
+                            e.Cancel = true;
                             return;
                         }
                         filter = base.GetOrgFilter();
@@ -215,7 +216,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             }
             //验证基础属性信息
             //分级汇总时汇总依据必须录入
-            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && this.View.Model.GetValue("FSummaryBasis").ToString().Length == 0)
+            if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0)
             {
                 sb.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", ResourceSubSystem, new object[0]));
                 erVali = false;
