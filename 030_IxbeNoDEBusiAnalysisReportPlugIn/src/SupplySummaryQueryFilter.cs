@@ -40,8 +40,8 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             {
                 case "PURCHASEORGID":
                     // Stores the new organization before base.DataChanged runs, so base logic
-                    // already sees it. A cleared value (null) would throw here.
-                    this.selOrgId = e.NewValue.ToString();
+                    // already sees it. A cleared value (null) becomes an empty string.
+                    this.selOrgId = Convert.ToString(e.NewValue);
                     break;
                 default:
                     break;
@@ -102,11 +102,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "BEGINSTOCK":
                     case "ENDSTOCK":
                         {
-                            // Values typed by number are not cancelled here. The message is shown
-                            // and the item is left without the organization filter.
+                            // Values typed by number are cancelled here too. The message is shown and
+                            // the item is not set without the organization filter.
                             if (selOrgId.Length == 0)
                             {
                                 this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016054000000403", SubSystemType.HS, new object[0]));
+                                e.Cancel = true;
                                 return;
                             }
                             strWhere = this.GetOrgFilter();
