@@ -44,7 +44,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             switch (e.Field.Key.ToUpperInvariant())
             {
                 case "FORGID":
-                    selOrgId = e.NewValue.ToString();
+                    selOrgId = Convert.ToString(e.NewValue);
                     base.SetDctSelOrgId();
                     break;
                 case "FOUTSTOCKLINE":
@@ -243,11 +243,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FENDMATERIALID":              //截止物料
                     case "FBEGINCATEGORYID":            //起始物料分类
                     case "FENDCATEGORYID":
-                        // Here the message is shown and the method returns without adding an
-                        // organization filter; the entry is not cancelled.
+                        // Here the message is shown and the entry is cancelled before any
+                        // organization filter is added.
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择要货组织！", "016054000000487", SubSystemType.BI));
+                            e.Cancel = true;
                             return;
                         }
                         strFiler = GetOrgFilter();
