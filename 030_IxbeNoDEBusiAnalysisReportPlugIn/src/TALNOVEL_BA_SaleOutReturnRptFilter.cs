@@ -35,7 +35,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             switch (e.Field.Key.ToUpperInvariant())
             {
                 case "FSALEORGID":
-                    selOrgId = e.NewValue.ToString();
+                    selOrgId = Convert.ToString(e.NewValue);
                     SetDctSelOrgId();
                     break;
             }
@@ -145,6 +145,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择销售组织！", "016054000000487", SubSystemType.MFG), MessageBoxType.Notice);
+                            e.Cancel = true;
                             return;
                         }
                         orgIdFilter = GetOrgFilter();
