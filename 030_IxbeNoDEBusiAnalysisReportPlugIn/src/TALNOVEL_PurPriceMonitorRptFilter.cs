@@ -40,7 +40,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 			{
 				// selOrgId must be set before SetDctSelOrgId so the base class rebuilds its
 				// selected-organization data from the new value.
-				this.selOrgId = e.NewValue.ToString();
+				this.selOrgId = Convert.ToString(e.NewValue);
 				base.SetDctSelOrgId();
 			}
 		}
@@ -134,11 +134,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 				string upperInvariant = e.BaseDataFieldKey.ToUpperInvariant();
 				if (upperInvariant != null && (upperInvariant == "FBEGINMATERIALID" || upperInvariant == "FENDMATERIALID"))
 				{
-					// Typed-number entry gets the same organization check. This event is not
-					// cancelled here; it returns with the filter left unchanged.
+					// Typed-number entry gets the same organization check. This event is
+					// cancelled here and returns with the filter left unchanged.
 					if (this.selOrgId.Length == 0)
 					{
 						this.View.ShowMessage(ResManager.LoadKDString("请先选择采购组织！", "016054000000490", SubSystemType.HR, new object[0]), MessageBoxType.Notice);
+						e.Cancel = true;
 						return;
 					}
 					otherFilter = base.GetOrgFilter();
