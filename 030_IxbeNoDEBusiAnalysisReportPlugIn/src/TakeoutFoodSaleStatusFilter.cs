@@ -116,11 +116,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FENDFOODDEPTID":
                     case "FBEGINFOODKINDID":
                     case "FENDFOODKINGID":
-                        // Typed-in range values also need an organisation; if none is chosen, only
-                        // a message is shown.
+                        // Typed-in range values also need an organisation; if none is chosen, a
+                        // message is shown and the entry is cancelled.
                         if (selOrgId.Length == 0)
                         {
                             View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "", SubSystemType.SolMgr), MessageBoxType.Advise);
+                            e.Cancel = true;
                             return;
                         }
                         strOrgFilter = GetOrgFilter();
