@@ -143,6 +143,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                         if (this.selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "", (SubSystemType)11, new object[0]), MessageBoxType.Notice);
+                            e.Cancel = true;
                             return;
                         }
                         otherFilter = base.GetOrgFilter();
@@ -208,7 +209,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 
             // Graded summary requires a summary basis. Otherwise the OK click is cancelled.
             if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary"))
-                && this.View.Model.GetValue("FSummaryBasis").ToString().Length == 0)
+                && Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0)
             {
                 sb.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", SubSystemType.HR, new object[0]));
                 result = false;
