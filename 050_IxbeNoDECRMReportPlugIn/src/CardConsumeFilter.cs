@@ -64,7 +64,8 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016029000000620", SubSystemType.REPORT));
                             // With no organization chosen, the message is shown and the typed
-                            // value's filter is left as it was.
+                            // value is cancelled.
+                            e.Cancel = true;
                             return;
                         }
                         break;
