@@ -59,8 +59,9 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
                         if (string.IsNullOrEmpty(result))
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016029000000620", SubSystemType.REPORT));
-                            // The message is shown and the filter is left unchanged, without
-                            // cancelling.
+                            // The message is shown and the typed value is cancelled, the filter left
+                            // unchanged.
+                            e.Cancel = true;
                             return;
                         }
                         break;
