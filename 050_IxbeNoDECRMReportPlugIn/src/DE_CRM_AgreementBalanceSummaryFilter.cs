@@ -59,8 +59,9 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
                         if (string.IsNullOrEmpty(result))
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016029000000620", SubSystemType.REPORT));
-                            // With no organization chosen, the value's filter stays unchanged
-                            // after the prompt.
+                            // With no organization chosen, the typed value is cancelled after the
+                            // prompt.
+                            e.Cancel = true;
                             return;
                         }
                         break;
