@@ -67,6 +67,7 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
                         if (string.IsNullOrEmpty(result))
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016029000000620", SubSystemType.REPORT));
+                            e.Cancel = true;
                             return;
                         }
                         break;
