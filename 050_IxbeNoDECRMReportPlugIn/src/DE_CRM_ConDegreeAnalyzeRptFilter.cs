@@ -87,8 +87,9 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
                         if (string.IsNullOrEmpty(orgFilter))
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016029000000620", SubSystemType.COMMON));
-                            // Unlike the lookup, there is no cancel flag here. Returning only
-                            // skips adding the filter.
+                            // As in the lookup, the entry is cancelled here. Returning also skips
+                            // adding the filter.
+                            e.Cancel = true;
                             return;
                         }
                         break;
