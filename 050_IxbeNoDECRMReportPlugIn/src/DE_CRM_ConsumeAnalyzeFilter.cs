@@ -96,11 +96,12 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
                     case "FBeginFoodNumber":
                     case "FEndFoodNumber":
                         strFilter = this.GetOrgFilter(true, "FDoneOrgId", "FUSEORGID");
-                        // Unlike the F7 path, typing a number is not cancelled here; only the
-                        // message is shown and the filter is left as is.
+                        // As on the F7 path, typing a number is cancelled here; the message is
+                        // shown and the filter is left as is.
                         if (string.IsNullOrEmpty(strFilter))
                         {
                             View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016029000000620", SubSystemType.REPORT));
+                            e.Cancel = true;
                             return;
                         }
                         break;
