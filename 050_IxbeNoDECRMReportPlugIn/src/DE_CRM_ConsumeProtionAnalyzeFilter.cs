@@ -84,8 +84,9 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
                         if (string.IsNullOrEmpty(orgFilter))
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016029000000620", SubSystemType.COMMON));
-                            // No cancel is available here. Returning skips appending the filter
-                            // after the prompt.
+                            // The entry is cancelled. Returning skips appending the filter after the
+                            // prompt.
+                            e.Cancel = true;
                             return;
                         }
                         break;
