@@ -99,10 +99,11 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
                     case "FBeginGuestNo":
                     case "FEndGuestNo":
                         strFilter = this.GetOrgFilter(true, "FCreatorOrgId", "FUSEORGID");
-                        // Typing a number is not cancelled here; the user only sees the message.
+                        // Typing a number is cancelled here after the message.
                         if (string.IsNullOrEmpty(strFilter))
                         {
                             View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016029000000620", SubSystemType.REPORT));
+                            e.Cancel = true;
                             return;
                         }
                         break;
