@@ -79,10 +79,11 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
                     case "FBeginDate":
                     case "FEndDate":
                         strFilter = this.GetOrgFilter(true, "FDoneOrgId", "FUSEORGID");
-                        // Typing a value is not cancelled here; only the message appears.
+                        // Typing a value is cancelled here after the message.
                         if (string.IsNullOrEmpty(strFilter))
                         {
                             View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016029000000620", SubSystemType.REPORT));
+                            e.Cancel = true;
                             return;
                         }
                         break;
