@@ -58,7 +58,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 case "FORGID":
                     // Keeps selOrgId in step with the field, because Regenerate reads this string
                     // and not the model.
-                    selOrgId = e.NewValue.ToString();
+                    selOrgId = Convert.ToString(e.NewValue);
                     break;
             }
   
