@@ -232,7 +232,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 case "FORGID":
                     // The new organisation id is kept as text. An empty value leaves the grids as
                     // they are.
-                    selOrgId = e.NewValue.ToString();
+                    selOrgId = Convert.ToString(e.NewValue);
                     if (selOrgId.Length > 0)
                     {
                         BindDataToObjectEntry();
