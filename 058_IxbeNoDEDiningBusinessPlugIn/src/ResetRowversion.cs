@@ -73,7 +73,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 case "FORGID":
                     // The organization combo stores its id as text, and the value is kept as a
                     // string for the service calls.
-                    selOrgId = e.NewValue.ToString();
+                    selOrgId = Convert.ToString(e.NewValue);
                     break;
                 default:
                     break;
