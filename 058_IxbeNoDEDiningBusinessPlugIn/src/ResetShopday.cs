@@ -71,7 +71,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             switch (e.Field.Key.ToUpper())
             {
                 case "FORGID":
-                    selOrgId = e.NewValue.ToString();
+                    selOrgId = Convert.ToString(e.NewValue);
                     break;
                 case "FERRORSHOPDAY":
                     errorshopday = e.NewValue.ToString();
