@@ -282,8 +282,9 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                             if (string.IsNullOrEmpty(filterStr))
                             {
                                 View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016036000000708", SubSystemType.HR));
-                                // Unlike the lookup handlers, this path only shows the prompt and
-                                // returns. It does not cancel, and no filter is appended.
+                                // As in the lookup handlers, this path shows the prompt, cancels and
+                                // returns. No filter is appended.
+                                e.Cancel = true;
                                 return;
                             }
                             break;
