@@ -283,8 +283,9 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                         if (string.IsNullOrEmpty(strFilter))
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016036000000708", SubSystemType.FIN), MessageBoxType.Notice);
-                            // Typing a number cannot be cancelled here, so the user is only warned
-                            // and no organisation condition is added.
+                            // Typing a number is cancelled, so no value is set without an organisation
+                            // condition.
+                            e.Cancel = true;
                             return;
                         }
                         break;
