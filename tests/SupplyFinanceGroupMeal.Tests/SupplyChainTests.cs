@@ -1,9 +1,12 @@
 using System;
 using System.Linq;
 using Kingdee.BOS;
+using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Report;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Orm.Metadata.DataEntity;
 using MySql.Data.MySqlClient;
 using Xunit;
 
@@ -43,6 +46,29 @@ namespace SupplyFinanceGroupMeal.Tests
             // The dates go to SQL as text in the context's culture.
             Assert.Equal("食品报损单中单据FD001未审核，不允许审核此盘点方案！", Assert.Single(result.ValidationErrors).Message);
             Assert.Equal(0, result.ValidationErrors[0].DataEntityIndex);
+        }
+
+        [Fact]
+        public void EachCountInputOfABatchIsCheckedForItsTransferOutBill()
+        {
+            var host = TestHost.New();
+            DBUtils.Execute(host.Context, "DROP TABLE IF EXISTS T_STK_STKTRANSFEROUT");
+            DBUtils.Execute(host.Context, "CREATE TABLE T_STK_STKTRANSFEROUT (FID BIGINT NOT NULL PRIMARY KEY, FOBJECTTYPEID VARCHAR(36), FSTOCKORGID BIGINT, FDATE DATETIME, FDOCUMENTSTATUS CHAR(1))");
+            DBUtils.Execute(host.Context, "INSERT INTO T_STK_STKTRANSFEROUT VALUES (1, 'STK_TRANSFEROUT', 1, '2024-05-30', 'C')");
+            Func<long, int, DynamicObject> input = (id, day) =>
+            {
+                var o = new DynamicObject(new DynamicObjectType("STK_StockCountInput"));
+                o["Id"] = id;
+                o["StockOrgId_id"] = 1L;
+                o["BackUpDate"] = new DateTime(2024, 5, day);
+                return o;
+            };
+
+            // App.config makes a missing transfer-out bill stop the save (FchkTransFerout, FcbTransFerout 3).
+            IOperationResult result = host.RunOperation("STK_StockCountInput", "Save", new string[0], new[] { input(1, 30), input(2, 31) },
+                new[] { Scm + ".StockCountInput.OtherBillsStopValidator, " + Scm });
+
+            Assert.Equal(1, Assert.Single(result.ValidationErrors).DataEntityIndex);
         }
 
         [Fact]
