@@ -121,5 +121,24 @@ namespace BaseDataCRMReport.Tests
             Assert.True(result.IsSuccess);
             Assert.Equal("编码为M001的物料，第二单位与基本单位不存在固定换算关系！", Assert.Single(result.ValidationErrors).Message);
         }
+
+        [Fact]
+        public void UserSaveRefusesAMemberUserWithTwoOrganisationsAfterAnOrdinaryUser()
+        {
+            var host = new Host(Host.ContextFromSettings());
+            Func<long, bool, DynamicObject> user = (id, member) =>
+            {
+                var u = Row("SEC_User", "Id", id, "FMemberUser", member);
+                u.DynamicObjectType.RegisterCollectionProperty("Userorg", new DynamicObjectType("Userorg"));
+                ((DynamicObjectCollection)u["Userorg"]).Add(Row("Userorg", "OrgId_Id", 1L));
+                ((DynamicObjectCollection)u["Userorg"]).Add(Row("Userorg", "OrgId_Id", 2L));
+                return u;
+            };
+
+            IOperationResult result = host.RunOperation("SEC_User", "Save", new[] { Bd + ".User.Save, " + Bd }, new[] { user(1, false), user(2, true) });
+
+            Assert.Equal("当前用户为会员用户，组织角色中只能维护一个组织！", Assert.Single(result.ValidationErrors).Message);
+            Assert.Equal(1, result.ValidationErrors[0].DataEntityIndex);
+        }
     }
 }
