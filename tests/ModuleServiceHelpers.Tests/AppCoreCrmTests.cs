@@ -62,6 +62,25 @@ namespace ModuleServiceHelpers.Tests
         }
 
         [Fact]
+        public void AConsumeRetriedWhileItsFlowIdIsInProgressIsRefusedAndLeavesThatClaim()
+        {
+            Context ctx = Setup();
+            IxbeNo.DE.App.Core.CRMCommonService.ConsumeFlowId.Add("F426-INPROGRESS");
+            try
+            {
+                var retry = Membership(ctx, "consume", "{\"FOrgId\":1,\"FPOSFlowId\":\"F426-INPROGRESS\",\"FGuestCardNo\":\"V8800001\"}");
+
+                Assert.False(retry.Result);
+                Assert.Equal(426, ((JSONObject)retry.ReturnValue)["ErrorCode"]);
+                Assert.Contains("F426-INPROGRESS", IxbeNo.DE.App.Core.CRMCommonService.ConsumeFlowId);
+            }
+            finally
+            {
+                IxbeNo.DE.App.Core.CRMCommonService.ConsumeFlowId.Remove("F426-INPROGRESS");
+            }
+        }
+
+        [Fact]
         public void PointsAreAddedAndDeductedButNeverBelowZero()
         {
             Context ctx = Setup();
