@@ -74,26 +74,25 @@ namespace IxbeNo.DE.Common
                 .Select(x => x[ConsignORgIdORM] as DynamicObject)
                 .Where(p => !p.IsNullOrEmpty()).Distinct()
                 .Select(s => Convert.ToInt64(s["Id"])).ToList();
-            var settleOrgIds = TargetFBillHead
-               .Select(x => x[SettleOrgIdORM] as DynamicObject)
-               .Where(p => !p.IsNullOrEmpty()).Distinct()
-               .Select(s => Convert.ToInt64(s["Id"])).ToList();
             // The settlement org is filled from the sales (receiving) org through the settlement
             // field's org business relation.
             DEConvertServiceHelper.SetRelationOrgByOrg(ctx, TargetFBillHead, consignOrgIds,
             ReceiveOrgIdBdField, PayOrgIdBDField, PayOrgIdBDField.OrgBizRel);
-            // settleOrgIds was read before the call above, so this call works from the settlement
-            // orgs as they were on conversion. It does not see any values the first call wrote.
-            // The pay org is derived from those settlement orgs.
+            // settleOrgIds is read after the call above, so it holds the settlement orgs that call
+            // wrote. The pay org is derived from those settlement orgs.
+            var settleOrgIds = TargetFBillHead
+               .Select(x => x[SettleOrgIdORM] as DynamicObject)
+               .Where(p => !p.IsNullOrEmpty())
+               .Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
             DEConvertServiceHelper.SetRelationOrgByOrg(ctx, TargetFBillHead, settleOrgIds,
             PayOrgIdBDField, PayOrgIdBDField1, PayOrgIdBDField1.OrgBizRel);
             // Only heads whose settle type has SETTLECATEGORY 49 are kept. The sales org ids are
             // read straight from the "_Id" column and de-duplicated. Key and value are the same
             // id. When no head qualifies, the customer step is skipped.
-            Dictionary<long, long> customerDictionary = TargetFBillHead.Where(x => Convert.ToInt32(((DynamicObject)x["SETTLETYPEID"])["SETTLECATEGORY"]) == 49).AsEnumerable().Select(y => Convert.ToInt64(y[ConsignORgIdORM + "_Id"])).Distinct().ToDictionary(p => p, p => p);
+            Dictionary<long, long> customerDictionary = TargetFBillHead.Where(x => !x["SETTLETYPEID"].IsNullOrEmpty() && Convert.ToInt32(((DynamicObject)x["SETTLETYPEID"])["SETTLECATEGORY"]) == 49).AsEnumerable().Select(y => Convert.ToInt64(y[ConsignORgIdORM + "_Id"])).Distinct().ToDictionary(p => p, p => p);
             if (customerDictionary.Count > 0)
             {
-                DEConvertServiceHelper.SetCustmorByRecOrgId(ctx, TargetFBillHead.Where(x => Convert.ToInt32(((DynamicObject)x["SETTLETYPEID"])["SETTLECATEGORY"]) == 49), customerDictionary, SettleOrgIdORM, SettleOrgIdORM, contactUnit);
+                DEConvertServiceHelper.SetCustmorByRecOrgId(ctx, TargetFBillHead.Where(x => !x["SETTLETYPEID"].IsNullOrEmpty() && Convert.ToInt32(((DynamicObject)x["SETTLETYPEID"])["SETTLECATEGORY"]) == 49), customerDictionary, SettleOrgIdORM, SettleOrgIdORM, contactUnit);
             }
             // The settle type ids are collected de-duplicated and passed as the lookup keys for
             // filling the cost object.
