@@ -52,13 +52,12 @@ namespace IxbeNo.DE.App.Dining.ServicePlugIn
             var orgIds = bills.Select(x => (x[saleorgIdORM]) as DynamicObject)
             .Where(p => !p.IsNullOrEmpty()).Distinct()
             .Select(s => Convert.ToInt64(s["Id"])).ToList();
-
-            var settleOrgIds = bills.Select(x => x[settleOrgIdORM] as DynamicObject)
-            .Where(p => !p.IsNullOrEmpty()).Distinct()
-            .Select(s => Convert.ToInt64(s["Id"])).ToList();
             // Order matters: the settlement org is derived from the sale org first, and the second
             // call then derives the payment org from settlement orgs.
             DEConvertServiceHelper.SetRelationOrgByOrg(this.Context, bills, orgIds, fSaleOrgRelationField, fSettleOrgRelationField, fSettleOrgRelationField.OrgBizRel);
+            var settleOrgIds = bills.Select(x => x[settleOrgIdORM] as DynamicObject)
+            .Where(p => !p.IsNullOrEmpty())
+            .Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
             DEConvertServiceHelper.SetRelationOrgByOrg(this.Context, bills, settleOrgIds, fSettleOrgRelationField, fPayOrgRelationField, fPayOrgRelationField.OrgBizRel);
             var settleTypeIds = bills.Where(p => p["SETTLETYPEID"] != null)
                              .Select(s => Convert.ToInt64(((DynamicObject)(s["SETTLETYPEID"]))["Id"])).Distinct().ToList();
