@@ -62,15 +62,14 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.AdvanceBill
             // organisation through the business relation set on the paying-organisation field.
             DEConvertServiceHelper.SetRelationOrgByOrg(Context, aryBill, receiveOrgIds, ConsignOrgField, AttorneyOrgField, AttorneyOrgField.OrgBizRel);
             // Only bills whose settlement type has category 49 get a customer from their receiving
-            // organisation. Every bill needs a settlement type, because a missing one fails the
-            // cast. Distinct runs before ToDictionary so that repeated organisation ids do not
-            // raise a duplicate-key error.
-            var settleWayRecOrgId = aryBill.Where(x => Convert.ToInt32(((DynamicObject)x["SETTLETYPEID"])["SETTLECATEGORY"]) == 49)
+            // organisation; a bill without a settlement type is skipped. Distinct runs before
+            // ToDictionary so that repeated organisation ids do not raise a duplicate-key error.
+            var settleWayRecOrgId = aryBill.Where(x => !ObjectUtils.IsNullOrEmpty(x["SETTLETYPEID"]) && Convert.ToInt32(((DynamicObject)x["SETTLETYPEID"])["SETTLECATEGORY"]) == 49)
                 .Select(y => Convert.ToInt64(y[ConsignORgIdORM + "_Id"])).Distinct()
                .ToDictionary(p => p, p => p);
             if (settleWayRecOrgId.Count > 0)// 结算方式：挂账单位
             {
-                DEConvertServiceHelper.SetCustmorByRecOrgId(Context, aryBill.Where(x => Convert.ToInt32(((DynamicObject)x["SETTLETYPEID"])["SETTLECATEGORY"]) == 49), settleWayRecOrgId, ConsignORgIdORM, ConsignORgIdORM, FContactUnitField);
+                DEConvertServiceHelper.SetCustmorByRecOrgId(Context, aryBill.Where(x => !ObjectUtils.IsNullOrEmpty(x["SETTLETYPEID"]) && Convert.ToInt32(((DynamicObject)x["SETTLETYPEID"])["SETTLECATEGORY"]) == 49), settleWayRecOrgId, ConsignORgIdORM, ConsignORgIdORM, FContactUnitField);
             }
             // The cost item is looked up by the settlement type ids, not by any existing cost
             // field on the bill.
