@@ -187,7 +187,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.AdvanceBill
                     decimal recvAmountTfor = Convert.ToDecimal(bEntry["RECTOTALAMOUNTFOR"]);
                     decimal recvAmountT = recvAmountTfor * exRate;
                     bEntry["RECTOTALAMOUNT"] = recvAmountT;
-                    bEntry["FREALRECAMOUNT"] = recvAmountT;
+                    bEntry["REALRECAMOUNT"] = recvAmountT;
                     bEntry["RECAMOUNT_E"] = recvAmountT;
                     bEntry["SETTLERECAMOUNT"] = recvAmountT;
                 }
