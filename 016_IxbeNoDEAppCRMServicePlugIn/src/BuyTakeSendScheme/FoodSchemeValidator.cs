@@ -73,8 +73,8 @@ right join T_CRM_SpmsApplyOrgEntity a on a.FID= t.FID
                     String ssql = @"select t.FNUMBER,t.FCBYUNDT,t.FDOCUMENTSTATUS,t.FFORBIDSTATUS, a.FAPPLYORGID,t.FSTARTDATE,t.FENDDATE from T_CRM_BuySendScheme t
 right join T_CRM_SpmsApplyOrgEntity a on a.FID= t.FID 
 where   t.FCBYUNDT='1' 
-and t.FDOCUMENTSTATUS='C' and t.FFORBIDSTATUS='A'";
-                    DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(base.Context, ssql);
+and t.FDOCUMENTSTATUS='C' and t.FFORBIDSTATUS='A' and t.FID<>@FID";
+                    DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(base.Context, ssql, null, null, System.Data.CommandType.Text, new SqlParam("@FID", KDDbType.Int64, Fid));
                     #endregion
 
                     #region 当前适用组织的时间范围不可以交叉
