@@ -91,8 +91,8 @@ right join T_CRM_ZdsspApplyOrgEntity a on a.FID= t.FID
                     string sqlAboutOrgIds = @"select t.FNUMBER,t.FCBYUNDT,t.FDOCUMENTSTATUS,t.FFORBIDSTATUS, a.FAPPLYORGID,t.FSTARTDATE,t.FENDDATE from T_CRM_GiftFoodScheme t
 right join T_CRM_ZdsspApplyOrgEntity a on a.FID= t.FID 
 where   t.FCBYUNDT='1' 
-and t.FDOCUMENTSTATUS='C' and t.FFORBIDSTATUS='A'";
-                    DynamicObjectCollection dync2 = DBUtils.ExecuteDynamicObject(this.Context, sqlAboutOrgIds);
+and t.FDOCUMENTSTATUS='C' and t.FFORBIDSTATUS='A' and t.FID<>@FID";
+                    DynamicObjectCollection dync2 = DBUtils.ExecuteDynamicObject(this.Context, sqlAboutOrgIds, null, null, System.Data.CommandType.Text, new SqlParam("@FID", KDDbType.Int64, id));
 
                     // Each applicable organisation row of this scheme is checked on its own.
                     for (int i = 0; i < dync.Count; i++)
