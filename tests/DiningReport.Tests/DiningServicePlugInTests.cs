@@ -91,6 +91,20 @@ namespace DiningReport.Tests
         }
 
         [Fact]
+        public void FoodCostCardSaveStillChecksTheWeightOfACardAfterOneWithoutCountedRowsInTheSameBatch()
+        {
+            var host = NewHost("food_cost_card_save.sql");
+            DBUtils.Execute(host.Context, "INSERT INTO POS_FoodMaterialDef (FID, FNUMBER, FFOODID, FUSEORGID, FCREATEORGID, FFOODWEIGHT, FWEIGHTUNIT, FISDEFAULT, FDOCUMENTSTATUS, FFORBIDSTATUS) VALUES (300004, 'FC004', 5001, 1, 1, 150, 11, 0, 'A', 'A')");
+            DBUtils.Execute(host.Context, "INSERT INTO t_TALNOVEL_MaterialList (FENTRYID, FID, FMATERIALID, FUNITID, FQTY, FNETQTY, FORDERGOODS, FCANCALC, FRATIO, FREPLACEGROUP) VALUES (340001, 300004, 30001, 10, 0.12, 0.1, 1, 0, 0, 1)");
+
+            IOperationResult result = host.RunOperation(Card, "Save", new string[0], new[] { host.LoadDataEntity(Card, 300004L), host.LoadDataEntity(Card, 300003L) },
+                new[] { Sp + ".Validators.FoodCostCardSaveValidator, " + Sp });
+
+            Assert.Equal(new[] { "未选择参与计算的物料，不能保存，请检查！", "参与计算的物料的净料数量之和(150)不等于标准份量(200)，不能保存，请检查！" },
+                result.ValidationErrors.Select(v => v.Message).ToArray());
+        }
+
+        [Fact]
         public void RevenueFinancePushRefusesAShopWhoseReceivablesOrganisationHasNoStartDate()
         {
             var host = NewHost("revenue_financial.sql");
