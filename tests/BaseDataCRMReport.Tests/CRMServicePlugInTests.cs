@@ -103,6 +103,19 @@ namespace BaseDataCRMReport.Tests
         }
 
         [Fact]
+        public void SchemeCheckDoesNotFindAnAuditedSchemeOverlappingItself()
+        {
+            var host = HostedJobTests.NewHost("buy_send_scheme.sql");
+            var scheme = Row("CRM_BuySendScheme", "Id", 1L, "Number", "MS001", "FCbYunDT", true,
+                "FStartDate", new DateTime(2099, 3, 1), "FEndDate", new DateTime(2099, 3, 10));
+
+            IOperationResult result = host.RunOperation("CRM_BuySendScheme", "Save", new[] { Crm + ".BuyTakeSendScheme.Checkout, " + Crm }, new[] { scheme });
+
+            Assert.Empty(result.ValidationErrors);
+            Assert.True(result.IsSuccess);
+        }
+
+        [Fact]
         public void MaterialSubmitWarnsOfADiningUnitWithoutAFixedConversionToTheBaseUnit()
         {
             var host = HostedJobTests.NewHost("unit_convert.sql");
