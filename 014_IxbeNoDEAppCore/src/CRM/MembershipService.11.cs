@@ -94,11 +94,6 @@ namespace IxbeNo.DE.App.Core.CRM
             {
                 throw new CustomerException(426);
             }
-            // The flow id is kept in an in-process set for the whole call, so a second request
-            // with the same id gets 426 while the first is still running. The finally block
-            // removes it again. The database check above only sees top-ups that have already been
-            // committed.
-            CRMCommonService.AddPosFlowId(posFlowId);
             if (receiptId <= 0)
             {
                 receiptId = CardCommon.GetDefCRMReceiptId(ctx);
@@ -116,6 +111,11 @@ namespace IxbeNo.DE.App.Core.CRM
             List<SqlObject> otherSqlObjects = new List<SqlObject>();
             long guestCardId = Convert.ToInt64(card["FGuestCardId"]);
 
+            // The flow id is kept in an in-process set for the whole call, so a second request
+            // with the same id gets 426 while the first is still running. The finally block
+            // removes it again. The database check above only sees top-ups that have already been
+            // committed.
+            CRMCommonService.AddPosFlowId(posFlowId);
             try
             {
                 // The card is locked before the balances are read from the card row into the
