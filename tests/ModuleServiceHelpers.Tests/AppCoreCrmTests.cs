@@ -1,8 +1,10 @@
 using System.IO;
+using System.Linq;
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.JSON;
 using Kingdee.BOS.Orm.DataEntity;
+using IxbeNo.DE.App.Core.Entry;
 using IxbeNo.DE.Contracts;
 using IxbeNo.DE.ServiceHelper.CRM;
 using Xunit;
@@ -110,6 +112,16 @@ namespace ModuleServiceHelpers.Tests
 
             Assert.False(res.Result);
             Assert.Equal("wx-open-1", DBUtils.ExecuteScalar(ctx, "SELECT FTHIRDPARTYID FROM T_CRM_GUESTCARD WHERE FID = 100002", ""));
+        }
+
+        [Fact]
+        public void TwentyConsumeJournalLinesSortWithTheCardBalanceLinesLast()
+        {
+            var lines = Enumerable.Range(0, 20).Select(i => new JournalEntry { IsCardBalanceConsume = i % 2 == 0 }).ToList();
+
+            lines.Sort(JournalEntry.Compare);
+
+            Assert.Equal(Enumerable.Range(0, 20).Select(i => i >= 10), lines.Select(l => l.IsCardBalanceConsume));
         }
     }
 }
