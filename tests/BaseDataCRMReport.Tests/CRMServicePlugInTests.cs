@@ -103,6 +103,19 @@ namespace BaseDataCRMReport.Tests
         }
 
         [Fact]
+        public void SchemeCheckDoesNotFindAnAuditedSchemeOverlappingItself()
+        {
+            var host = HostedJobTests.NewHost("buy_send_scheme.sql");
+            var scheme = Row("CRM_BuySendScheme", "Id", 1L, "Number", "MS001", "FCbYunDT", true,
+                "FStartDate", new DateTime(2099, 3, 1), "FEndDate", new DateTime(2099, 3, 10));
+
+            IOperationResult result = host.RunOperation("CRM_BuySendScheme", "Save", new[] { Crm + ".BuyTakeSendScheme.Checkout, " + Crm }, new[] { scheme });
+
+            Assert.Empty(result.ValidationErrors);
+            Assert.True(result.IsSuccess);
+        }
+
+        [Fact]
         public void MaterialSubmitWarnsOfADiningUnitWithoutAFixedConversionToTheBaseUnit()
         {
             var host = HostedJobTests.NewHost("unit_convert.sql");
@@ -120,6 +133,25 @@ namespace BaseDataCRMReport.Tests
 
             Assert.True(result.IsSuccess);
             Assert.Equal("编码为M001的物料，第二单位与基本单位不存在固定换算关系！", Assert.Single(result.ValidationErrors).Message);
+        }
+
+        [Fact]
+        public void UserSaveRefusesAMemberUserWithTwoOrganisationsAfterAnOrdinaryUser()
+        {
+            var host = new Host(Host.ContextFromSettings());
+            Func<long, bool, DynamicObject> user = (id, member) =>
+            {
+                var u = Row("SEC_User", "Id", id, "FMemberUser", member);
+                u.DynamicObjectType.RegisterCollectionProperty("Userorg", new DynamicObjectType("Userorg"));
+                ((DynamicObjectCollection)u["Userorg"]).Add(Row("Userorg", "OrgId_Id", 1L));
+                ((DynamicObjectCollection)u["Userorg"]).Add(Row("Userorg", "OrgId_Id", 2L));
+                return u;
+            };
+
+            IOperationResult result = host.RunOperation("SEC_User", "Save", new[] { Bd + ".User.Save, " + Bd }, new[] { user(1, false), user(2, true) });
+
+            Assert.Equal("当前用户为会员用户，组织角色中只能维护一个组织！", Assert.Single(result.ValidationErrors).Message);
+            Assert.Equal(1, result.ValidationErrors[0].DataEntityIndex);
         }
     }
 }

@@ -1,8 +1,10 @@
 using System.IO;
+using System.Linq;
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.JSON;
 using Kingdee.BOS.Orm.DataEntity;
+using IxbeNo.DE.App.Core.Entry;
 using IxbeNo.DE.Contracts;
 using IxbeNo.DE.ServiceHelper.CRM;
 using Xunit;
@@ -62,6 +64,25 @@ namespace ModuleServiceHelpers.Tests
         }
 
         [Fact]
+        public void AConsumeRetriedWhileItsFlowIdIsInProgressIsRefusedAndLeavesThatClaim()
+        {
+            Context ctx = Setup();
+            IxbeNo.DE.App.Core.CRMCommonService.ConsumeFlowId.Add("F426-INPROGRESS");
+            try
+            {
+                var retry = Membership(ctx, "consume", "{\"FOrgId\":1,\"FPOSFlowId\":\"F426-INPROGRESS\",\"FGuestCardNo\":\"V8800001\"}");
+
+                Assert.False(retry.Result);
+                Assert.Equal(426, ((JSONObject)retry.ReturnValue)["ErrorCode"]);
+                Assert.Contains("F426-INPROGRESS", IxbeNo.DE.App.Core.CRMCommonService.ConsumeFlowId);
+            }
+            finally
+            {
+                IxbeNo.DE.App.Core.CRMCommonService.ConsumeFlowId.Remove("F426-INPROGRESS");
+            }
+        }
+
+        [Fact]
         public void PointsAreAddedAndDeductedButNeverBelowZero()
         {
             Context ctx = Setup();
@@ -77,6 +98,30 @@ namespace ModuleServiceHelpers.Tests
             Assert.Equal(430, ((JSONObject)tooMany.ReturnValue)["ErrorCode"]);
             Assert.Equal(401, ((JSONObject)noCard.ReturnValue)["ErrorCode"]);
             Assert.Equal(30m, DBUtils.ExecuteScalar(ctx, "SELECT FACCUMULATIVETOTALSCORE FROM T_CRM_GUESTCARD WHERE FID = 100001", 0m));
+        }
+
+        [Fact]
+        public void ExchangingAnOnlineCardToACardThatDoesNotExistFailsAndKeepsTheOldBinding()
+        {
+            Context ctx = Setup();
+            DBUtils.Execute(ctx, @"ALTER TABLE T_CRM_GUESTCARD ADD COLUMN IF NOT EXISTS FCREATEORGID bigint DEFAULT 0, ADD COLUMN IF NOT EXISTS FCARDTYPEID varchar(36) DEFAULT '',
+                  ADD COLUMN IF NOT EXISTS FTHIRDPARTYTYPE varchar(20) DEFAULT '0', ADD COLUMN IF NOT EXISTS FTHIRDPARTYNO varchar(100) DEFAULT '';
+                REPLACE INTO T_CRM_GUESTCARD (FID, FNUMBER, FTHIRDPARTYTYPE, FTHIRDPARTYID) VALUES (100002, '8800002', '1', 'wx-open-1')");
+
+            var res = Membership(ctx, "exbindofflinecard", "{\"FThirdPartyId\":\"wx-open-1\",\"FThirdPartyType\":\"1\",\"FOldGuestCardId\":100002,\"FNewGuestCardId\":999,\"FOperatorType\":3}");
+
+            Assert.False(res.Result);
+            Assert.Equal("wx-open-1", DBUtils.ExecuteScalar(ctx, "SELECT FTHIRDPARTYID FROM T_CRM_GUESTCARD WHERE FID = 100002", ""));
+        }
+
+        [Fact]
+        public void TwentyConsumeJournalLinesSortWithTheCardBalanceLinesLast()
+        {
+            var lines = Enumerable.Range(0, 20).Select(i => new JournalEntry { IsCardBalanceConsume = i % 2 == 0 }).ToList();
+
+            lines.Sort(JournalEntry.Compare);
+
+            Assert.Equal(Enumerable.Range(0, 20).Select(i => i >= 10), lines.Select(l => l.IsCardBalanceConsume));
         }
     }
 }
