@@ -132,7 +132,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 			string upperInvariant = fieldKey.ToUpperInvariant();
 			if (upperInvariant != null)
 			{
-				if (upperInvariant == "FPSDEPARTFROM" || upperInvariant == "FPSDEPARTTO" || upperInvariant == "FMATERIALIDFROM" || upperInvariant == "FMATERIALIDTO")
+				if ((upperInvariant == "FPSDEPARTFROM" || upperInvariant == "FPSDEPARTTO" || upperInvariant == "FMATERIALIDFROM" || upperInvariant == "FMATERIALIDTO") && !string.IsNullOrWhiteSpace(selSaleOrgStr))
 				{
 					filter = " FUseOrgId  in (" + selSaleOrgStr + ")";
 				}
