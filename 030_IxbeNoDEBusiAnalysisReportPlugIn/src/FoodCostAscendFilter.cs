@@ -47,7 +47,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     // A multi-select org field can deliver a string array, which is joined with
                     // commas; any other value is used as its text. selOrgId must be set before
                     // SetDctSelOrgId runs.
-                    this.selOrgId = e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[])e.NewValue) : e.NewValue.ToString();
+                    this.selOrgId = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[])e.NewValue) : e.NewValue.ToString());
                     this.SetDctSelOrgId();
 
                     // FOrgId mirrors the ids of the selected FOrgIdMul rows as a comma list, so
@@ -122,8 +122,8 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FFOODTO":
                 case "FMATERIALFROM":
                 case "FMATERIALTO":
-                case "FBeginNumber":
-                case "FEndNumber":
+                case "FBEGINNUMBER":
+                case "FENDNUMBER":
                     ((ListShowParameter)e.DynamicFormShowParameter).IsIsolationOrg = false;
                     // Without a chosen org these lookups are blocked with a notice and no filter
                     // is added.
@@ -175,13 +175,14 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     case "FFOODTO":
                     case "FMATERIALFROM":
                     case "FMATERIALTO":
-                    case "FBeginNumber":
-                    case "FEndNumber":
-                        // Unlike the F7 path, typing a number without an org only shows the notice
-                        // and does not cancel. No org filter is added in that case.
+                    case "FBEGINNUMBER":
+                    case "FENDNUMBER":
+                        // As on the F7 path, typing a number without an org shows the notice and
+                        // cancels. No org filter is added in that case.
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "004024030000910", SubSystemType.BASE), MessageBoxType.Notice);
+                            e.Cancel = true;
                             break;
                         }
 
