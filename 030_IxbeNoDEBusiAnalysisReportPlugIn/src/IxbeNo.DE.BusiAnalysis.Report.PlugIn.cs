@@ -137,10 +137,8 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 
             //2.检查不能存在起始日期的 前一天数据没有进行结账的
 
-            var start = this.View.Model.GetValue("FBeginDate").ToString().Trim();
-            // The second check reads the begin date again without the blank fallback, so it
-            // depends on FBeginDate holding a value.
-            DateTime dt = Convert.ToDateTime(start);
+            // The second check uses the begin date resolved above, including the blank fallback.
+            DateTime dt = beginDate;
             // The carry-forward row must exist for the day before the begin date; a begin date on
             // the first of a month therefore checks the last day of the previous month.
             var before = dt.AddDays(-1).ToShortDateString();
