@@ -129,14 +129,16 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         {
             string sqlFilter = string.Empty;
             // The id list comes from GetSafeOrgIds, so only parsed numbers reach the SQL text.
-            sqlFilter = string.Format(" FUSEORGID IN({0}) ", this.GetSafeOrgIds());
+            string orgIds = this.GetSafeOrgIds();
+            sqlFilter = string.IsNullOrEmpty(orgIds) ? " FUSEORGID = -1 " : string.Format(" FUSEORGID IN({0}) ", orgIds);
             return sqlFilter;
         }
 
         protected string GetPurchaseOrgFilter()
         {
             string sqlFilter = string.Empty;
-            sqlFilter = string.Format(" FBizOrgId IN({0}) ", this.GetSafeOrgIds());
+            string orgIds = this.GetSafeOrgIds();
+            sqlFilter = string.IsNullOrEmpty(orgIds) ? " FBizOrgId = -1 " : string.Format(" FBizOrgId IN({0}) ", orgIds);
             return sqlFilter;
         }
 
@@ -145,7 +147,8 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             ListShowParameter param = new ListShowParameter();
             ListRegularFilterParameter pFilter = new ListRegularFilterParameter();
             // The lookup lists only purchase orders of the chosen purchasing organizations.
-            pFilter.Filter = string.Format(" FPURCHASEORGID IN ({0})", this.GetSafeOrgIds());
+            string orgIds = this.GetSafeOrgIds();
+            pFilter.Filter = string.IsNullOrEmpty(orgIds) ? " FPURCHASEORGID = -1 " : string.Format(" FPURCHASEORGID IN ({0})", orgIds);
 
             param.Height = 600;
             param.Width = 800;
