@@ -37,7 +37,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FORGIDMUL":
                     // The value may be a string array or a single value; it is joined to a
                     // comma-separated id string.
-                    selOrgId = e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[]) e.NewValue) : e.NewValue.ToString();
+                    selOrgId = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[]) e.NewValue) : e.NewValue.ToString());
                     // Must run after selOrgId is set, since the selected-org dictionary is built
                     // from it.
                     SetDctSelOrgId();
