@@ -155,7 +155,7 @@ namespace IxbeNo.DE.Business
                 var dyObj = e.Value as DynamicObject;
                 // A value that is not a DynamicObject is read as a raw id, so a plain number and a
                 // loaded object are compared the same way.
-                int Id = null == dyObj ? Convert.ToInt32(e.Value.ToString()) : Convert.ToInt32(dyObj["Id"].ToString());
+                int Id = null == dyObj ? (null == e.Value ? 0 : Convert.ToInt32(e.Value.ToString())) : Convert.ToInt32(dyObj["Id"].ToString());
                 // Zero or negative ids mean nothing was chosen, so the result stays false.
                 if (Id > 0)
                 {
@@ -179,11 +179,11 @@ namespace IxbeNo.DE.Business
             if (null != entryEntityDatas && entryEntityDatas.Length > 0)
             {
                 var dyobj = e.Value as DynamicObject;
-                // A value that is not a DynamicObject is reported as existing, which makes callers
-                // treat it like a duplicate.
+                // A non-null value that is not a DynamicObject is reported as existing, which makes
+                // callers treat it like a duplicate; an empty value is not.
                 if (dyobj == null)
                 {
-                    result = true;
+                    result = e.Value != null;
                     return result;
                 }
                 int masterId = Convert.ToInt32(dyobj["msterID"]);
