@@ -148,7 +148,7 @@ namespace IxbeNo.DE.Business
             // The key is inserted into the pattern unescaped, so any regex metacharacters in it
             // act as pattern syntax. The match includes the "key=" prefix and stops at the first
             // character outside the class, e.g. "a=1;b=2" with key "b" gives "b=2".
-            Regex regex = new Regex(String.Format(@"{0}=[0-9a-zA-Z~!@#$%^&*()-+.\\]*", key));
+            Regex regex = new Regex(String.Format(@"(?<![0-9a-zA-Z_]){0}=[0-9a-zA-Z~!@#$%^&*()-+.\\]*", key));
             if (!regex.IsMatch(src))
                 return String.Empty;
 
@@ -182,7 +182,8 @@ namespace IxbeNo.DE.Business
         public static string GetServerHost(string url)
         {
             Regex regex = new Regex(@"(http|https)://(?<Server>([^/]+?(:\d+)?))/", RegexOptions.Compiled);
-            return regex.Match(url).Result("${Server}");
+            Match match = regex.Match(url);
+            return match.Success ? match.Result("${Server}") : String.Empty;
         }
 
         /// <summary>
