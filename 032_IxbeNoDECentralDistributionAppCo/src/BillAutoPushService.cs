@@ -326,8 +326,12 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                     }
                 }
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                string ErrorMsg = "【" + f.BusinessInfo.GetElement("_bill").ToString() + "】【" + OptionName + "】操作失败：" + ex.Message;
+                var ErrorVal = new ValidationErrorInfo("FBillNo", listSelectedRow[0].PrimaryKeyValue, 0, 0, listSelectedRow[0].FormID, ErrorMsg, "自动下推", ErrorLevel.FatalError);
+                validateErrors.Add(ErrorVal);
+            }
             returnInfo.Add("OperateResult", result);
             returnInfo.Add("ValidationInfo", validateErrors);
             // A failed draft is raised as an exception carrying every draft message, one per line,
