@@ -126,9 +126,9 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
 
         public void SaveUserDepMap(Context ctx, DynamicObjectCollection dyObjects, List<string> lstDelFid)
         {
-            // An empty collection returns early, so deletions in lstDelFid are also skipped in
-            // that case.
-            if (dyObjects == null || dyObjects.Count == 0)
+            // Only a null collection returns early; an empty one still runs the deletions in
+            // lstDelFid.
+            if (dyObjects == null)
             {
                 return;
             }
