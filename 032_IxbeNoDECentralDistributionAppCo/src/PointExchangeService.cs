@@ -81,8 +81,8 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                             {
                                 exchangeAmount += totalAmt;
                                 exchangePoint += (int)useAmt;
-                                unExchangeAmount += 0;
-                                unExchangePoint += curPnt - (int)useAmt;
+                                unExchangeAmount = 0;
+                                unExchangePoint = curPnt - (int)useAmt;
                             }
                             else
                             {
@@ -92,8 +92,8 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                                 decimal useadAmt = curPnt / curA;
                                 exchangeAmount += useadAmt;
                                 exchangePoint += curPnt;
-                                unExchangeAmount += (totalAmt - useadAmt);
-                                unExchangePoint += 0;
+                                unExchangeAmount = (totalAmt - useadAmt);
+                                unExchangePoint = 0;
                             }
                             // The leftovers become the input for the next matching rule.
                             curPnt = unExchangePoint;
@@ -164,11 +164,11 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                         if (_usePoint <= curPnt)
                         {
                             exchangePoint += Convert.ToInt32(_usePoint);
-                            unExchangePoint += curPnt - Convert.ToInt32(_usePoint);
+                            unExchangePoint = curPnt - Convert.ToInt32(_usePoint);
                             // The remainder below a whole block stays unexchanged. For example, 35
                             // − 30 = 5.
                             exchangeAmount += Math.Floor(totalAmt / exchangeAmt) * exchangeAmt;
-                            unExchangeAmount += (totalAmt - exchangeAmount);
+                            unExchangeAmount = (totalAmt - Math.Floor(totalAmt / exchangeAmt) * exchangeAmt);
                         }
                         else
                         {
@@ -177,9 +177,9 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                             // for 20. A zero FUSEPOINT throws here.
                             decimal _useExpAmount = Convert.ToInt32(curPnt / userPnt) * exchangeAmt;
                             exchangePoint += curPnt / userPnt * userPnt;
-                            unExchangePoint += curPnt - exchangePoint;
+                            unExchangePoint = curPnt - curPnt / userPnt * userPnt;
                             exchangeAmount += _useExpAmount;
-                            unExchangeAmount += (totalAmt - _useExpAmount);
+                            unExchangeAmount = (totalAmt - _useExpAmount);
                         }
                         // The leftovers become the input for the next matching rule, as in
                         // PointExchange.
