@@ -40,8 +40,8 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                 ShopOrderDrawCashAllow objAllow = new ShopOrderDrawCashAllow();
                 objAllow.FOrgId = arg.FOrgId;
                 objAllow.FDeptId = arg.FDeptId;
-                // Same "org-dept" key format as the two lookup tables; they must stay in step or
-                // every entry reports a missing account.
+                // Same "org-dept" key format as the balance table, and the setup table adds the
+                // account type; they must stay in step or every entry reports a missing account.
                 string sKey = string.Format("{0}-{1}", arg.FOrgId, arg.FDeptId);
 
                 // Balance is checked before setup, so an entry lacking both reports only the
@@ -56,7 +56,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                 decimal decYeAmount = (decimal)oAccountBalanceData[1];
 
 
-                ArrayList oAccountSetupData = (ArrayList)oAccountSetup[sKey];
+                ArrayList oAccountSetupData = (ArrayList)oAccountSetup[sKey + "-" + arg.FAccountType];
                 if (oAccountSetupData == null)
                 {
                     lstAllow.Add(SetObjectProperty(objAllow, false, FailCode.NotFoundAccountSetup, FailReason.NotFoundAccountSetup));
@@ -214,11 +214,11 @@ WHERE FWITHDRAWCASHORGID={0} AND FWITHDRAWCASHDEPTID={1} AND FDATE BETWEEN '{2}'
                 {
                     sbSqlBody.AppendLine(" UNION ");
                 }
-                // The account type filter sits in each WHERE clause, yet the result key holds only
-                // org and dept; entries with the same org and dept but different types share the
-                // first setup found.
+                // The account type filter sits in each WHERE clause, and the result key holds org,
+                // dept and account type, so entries with the same org and dept but different types
+                // each get their own setup.
                 sbSqlBody.AppendLine(string.Format(@"
-SELECT SOSE.FID,SOSE.FAPPLYORGID FORG,SOSE.FAPPLYDEPID FDEPT
+SELECT SOSE.FID,SOSE.FAPPLYORGID FORG,SOSE.FAPPLYDEPID FDEPT,SOS.FACCOUNTTYPE FACCTYPE
 ,SOS.FALLOWTOWITHDRAW
 ,SOS.FREFLECTTHECEILING,SOS.FREFLECTTHEMINIMUM
 ,SOS.FCYCLE,SOS.FCYCLETYPE,SOS.FFREQUENCY 
@@ -230,7 +230,7 @@ WHERE {0} AND SOS.FDOCUMENTSTATUS='C'
             // Sorted by FID descending so that, when an org and department match several setups,
             // the first one kept is the highest FID.
             string sbSql = string.Format(@"
-SELECT FID,FORG,FDEPT,FALLOWTOWITHDRAW,FREFLECTTHECEILING,FREFLECTTHEMINIMUM,FCYCLE,FCYCLETYPE,FFREQUENCY 
+SELECT FID,FORG,FDEPT,FACCTYPE,FALLOWTOWITHDRAW,FREFLECTTHECEILING,FREFLECTTHEMINIMUM,FCYCLE,FCYCLETYPE,FFREQUENCY 
 FROM ({0}) TB 
 ORDER BY FID DESC", sbSqlBody.ToString());
 
@@ -247,7 +247,7 @@ ORDER BY FID DESC", sbSqlBody.ToString());
                 oValue.Add(p["FCYCLETYPE"].ToString().Trim() == "" ? "0" : p["FCYCLETYPE"].ToString());
                 oValue.Add(p["FFREQUENCY"]);
 
-                string sKey = string.Format("{0}-{1}", p["FORG"], p["FDEPT"]);
+                string sKey = string.Format("{0}-{1}-{2}", p["FORG"], p["FDEPT"], p["FACCTYPE"].ToString().Trim());
                 if (!oReturn.ContainsKey(sKey))
                 {
                     oReturn.Add(sKey, oValue);
