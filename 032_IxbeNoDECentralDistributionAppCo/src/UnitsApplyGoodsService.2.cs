@@ -35,7 +35,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
         /// </summary>
         public bool GetMaterialGroupBy(Context ctx, List<FoodInfo> foodData, List<long> orgIdList, List<string> materialFilter, string GUIDStr, DateTime EstimateTime, decimal safeParam)
         {
-            string orgId = orgIdList.Count > 0 ? "(" + string.Join<long>(",", orgIdList) + ")" : "";
+            string orgId = "(" + string.Join<long>(",", orgIdList.Count > 0 ? orgIdList : foodData.Select(f => (long)f.FOrgID).Distinct().ToList()) + ")";
             bool result = false;
             string materialFilterStr = string.Empty;
             if (materialFilter != null && materialFilter.Count > 0)//物料过滤
@@ -353,7 +353,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                         }
                         sqlEntry += string.Format(@"Update T_DE_EstimateGoodsEntry set FNetDemandQty = {0},FNetDemandBaseQty = {1},FESTIMATEQTY = {2},FInvStockQty = {3} ,
                FINWAYQTY = {4},FNEEDQTY = {0},FNEEDBASEQTY = {1},FEXTAUXQTY = {5},FNETDEMANDEXTAUXQTY = {5},FMinStockQty = {6},FSafeStockQty = {7} where FEntryID = {8}; ",
-             FNetDemandBaseQty, FNetDemandQty, FESTIMATEQTY, FInvStockBaseQty, InWayQty, FEXTAUXQTY, FMinStockQty, FSafeStockQty2, TsEntryData[j]["FEntryID"].ToString());
+             FNetDemandQty, FNetDemandBaseQty, FESTIMATEQTY, FInvStockBaseQty, InWayQty, FEXTAUXQTY, FMinStockQty, FSafeStockQty2, TsEntryData[j]["FEntryID"].ToString());
                     }
 
                     DBUtils.Execute(ctx, sqlEntry);
