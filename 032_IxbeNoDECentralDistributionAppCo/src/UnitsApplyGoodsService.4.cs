@@ -126,11 +126,11 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
 
         public DynamicObjectCollection GetORGANIZATIONS(Context ctx)
         {
-            // The join to the _L table can give one row per language. DISTINCT only removes rows
-            // whose forgid and name are both the same.
-            string strSQL = "SELECT DISTINCT TOO.forgid,fname FROM T_ORG_ORGANIZATIONS TOO INNER JOIN T_ORG_ORGANIZATIONS_L TOOL ON TOO.forgid = TOOL.forgid " +
+            // The join to the _L table keeps the user's language only, so each organization
+            // gives one row.
+            string strSQL = "SELECT DISTINCT TOO.forgid,fname FROM T_ORG_ORGANIZATIONS TOO INNER JOIN T_ORG_ORGANIZATIONS_L TOOL ON TOO.forgid = TOOL.forgid AND TOOL.FLOCALEID = @LOCALEID " +
                 "WHERE FDOCUMENTSTATUS = 'C' AND FFORBIDSTATUS = 'A' ;";
-            var strObj = DBUtils.ExecuteDynamicObject(ctx, strSQL);
+            var strObj = DBUtils.ExecuteDynamicObject(ctx, strSQL, null, null, CommandType.Text, new SqlParam("@LOCALEID", KDDbType.Int32, ctx.UserLocale.LCID));
             return strObj;
         }
 
@@ -164,12 +164,13 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
             stb.AppendLine(" AND TDEE.festimatedate between @APPLYDATE and @ARRIVALDATE");
             stb.AppendLine(" GROUP BY TDE.FOrgId ) T");
             stb.AppendLine(" INNER JOIN T_ORG_ORGANIZATIONS TOO ON T.FORGID = TOO.FORGID AND TOO.FFORBIDSTATUS = 'A'  ");
-            stb.AppendLine(" INNER JOIN T_ORG_ORGANIZATIONS_L TOOL ON TOOL.FORGID = TOO.FORGID ");
+            stb.AppendLine(" INNER JOIN T_ORG_ORGANIZATIONS_L TOOL ON TOOL.FORGID = TOO.FORGID AND TOOL.FLOCALEID = @LOCALEID ");
             stb.AppendLine(" GROUP BY T.FORGID,TOOL.FNAME");
             List<SqlParam> sqlParams = new List<SqlParam>()
             {
                 new SqlParam("@APPLYDATE", KDDbType.DateTime, ApplyGoodsTime),
-                new SqlParam("@ARRIVALDATE", KDDbType.DateTime, NextArrivalGoodsDate)
+                new SqlParam("@ARRIVALDATE", KDDbType.DateTime, NextArrivalGoodsDate),
+                new SqlParam("@LOCALEID", KDDbType.Int32, ctx.UserLocale.LCID)
             };
             var result = DBUtils.ExecuteDynamicObject(ctx, stb.ToString(), null, null, CommandType.Text, sqlParams.ToArray());
 
