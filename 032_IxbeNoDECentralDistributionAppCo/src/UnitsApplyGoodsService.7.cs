@@ -243,9 +243,9 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                         {
                             if (dTaxPrice != 0)
                             {
-                                // The addition rate is a percentage of the unit price and is not
-                                // multiplied by the price quantity, unlike the addition price.
-                                addtionallamount = dAddtionPrice * dPriceQty + dAddtionRate * dTaxPrice / 100;
+                                // The addition rate is a percentage of the unit price and, like
+                                // the addition price, is multiplied by the price quantity.
+                                addtionallamount = dAddtionPrice * dPriceQty + dAddtionRate * dTaxPrice * dPriceQty / 100;
                                 dyEntryRows[row]["AddtionAmount"] = addtionallamount;
                                 dyEntryRows[row]["Discount"] = -addtionallamount;
                                 // Divides by the pre-discount total, so a zero price quantity
@@ -267,7 +267,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                         }
                         else if (dprice1 != 0)
                         {
-                            addtionallamount = dAddtionPrice * dPriceQty + dAddtionRate * dprice1 / 100;
+                            addtionallamount = dAddtionPrice * dPriceQty + dAddtionRate * dprice1 * dPriceQty / 100;
                             dyEntryRows[row]["AddtionAmount"] = addtionallamount;
                             dyEntryRows[row]["Discount"] = -addtionallamount;
                             dyEntryRows[row]["DiscountRate"] = -addtionallamount * 100 / (dprice1 * dPriceQty);
