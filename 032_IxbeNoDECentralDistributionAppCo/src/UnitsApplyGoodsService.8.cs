@@ -71,7 +71,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                     }
                     else
                     {
-                        // FKSurplusQty is the summed days-to-expiry of the group; stock at or
+                        // FKSurplusQty is the days-to-expiry of the group; stock at or
                         // under the configured days counts as zero, and rows without an expiry
                         // date always count in full.
                         strSql.AppendLine($@" case  
@@ -84,7 +84,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                     strSql.AppendLine($@"FMASTERID,FBASEUNITID,FSTOREUNITID from(
                                         select 
                                        TI.FSTOCKORGID,TI.FMATERIALID,TUS.FNUMBER as KCNUMBER,sum(TI.FBASEQTY) as FBASEQTY,MS.FEXPPERIOD
-                                        ,TSUB.FINVENTRYID,sum(TSUB.FBASELOCKQTY) FBASELOCKQTY,sum(TSUB.FSECLOCKQTY) as FSECLOCKQTY, sum(datediff(d,GETDATE(),TI.FEXPIRYDATE)) as FKSurplusQty
+                                        ,TSUB.FINVENTRYID,sum(TSUB.FBASELOCKQTY) FBASELOCKQTY,sum(TSUB.FSECLOCKQTY) as FSECLOCKQTY, max(datediff(d,GETDATE(),TI.FEXPIRYDATE)) as FKSurplusQty
                                         ,TI.FEXPIRYDATE,M.FMASTERID,TI.FBASEUNITID,MS.FSTOREUNITID
                                         from T_STK_INVENTORY TI 
                                         INNER JOIN T_BD_MATERIAL M ON ( M.FMASTERID = TI.FMATERIALID AND (M.FUSEORGID = TI.FSTOCKORGID 
@@ -222,10 +222,10 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
             if (arg.StartRow >= 0 && arg.Limit >= 0)
             {
                 var size = arg.Limit > 0 ? arg.Limit : 2000;//默认2000
-                // Row numbers start at 1, so StartRow 0 with Limit 10 gives rows 1 to 11; BETWEEN
+                // Row numbers start at 1, so StartRow 0 with Limit 10 gives rows 1 to 10; BETWEEN
                 // is inclusive at both ends.
                 var start = arg.StartRow + 1;
-                var end = start + size;
+                var end = start + size - 1;
                 strSql = $@"
                                     select * from (
                                     select row_number()over(order by FDistrDate desc) rownumber,*
