@@ -114,7 +114,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                 INNER JOIN POS_FoodDEF PFD ON PFD.FOODID = t1.FFOODID AND PFD.FDOCUMENTSTATUS = 'C' AND PFD.FFORBIDSTATUS = 'A' AND PFD.FISNEEDESTIMATE='0'
                 WHERE t0.FUSEORGID in {0} AND t0.FDOCUMENTSTATUS = 'C' AND t0.FFORBIDSTATUS = 'A' 
                 AND (NOT EXISTS(SELECT 1 FROM T_SCMS_CustWYUsageSubEntry t3 
-                WHERE t3.FEntryID = t1.FEntryID AND (t3.FSTORE IS NOT NULL OR t3.FSTORE <> 0))
+                WHERE t3.FEntryID = t1.FEntryID AND (t3.FSTORE IS NOT NULL AND t3.FSTORE <> 0))
                 OR t2.FSTORE = t0.FUSEORGID)) ST where num = 1),
             --自定义万元销量预估占用万元用量金额
             TCWA AS(
