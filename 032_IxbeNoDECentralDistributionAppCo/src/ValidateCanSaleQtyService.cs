@@ -76,10 +76,13 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
             UpdateSaleQty(dic, returnSales, true);
 
             //6. 单据的逐条校验
-            ValidateOp(dataEntity, validateContext, dic);
+            bool passed = ValidateOp(dataEntity, validateContext, dic);
 
             //7. 审核或者操作成功时：可售数量=可售数量-基本数量
-            UpdateSaleQty(dic, returnSales, false);
+            if (passed)
+            {
+                UpdateSaleQty(dic, returnSales, false);
+            }
             return true;
         }
 
@@ -147,8 +150,9 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
         ///                        第二个参数：物料编码
         ///                        第三个参数：物料名称
         ///                        第四个参数：基本单位累加数量</param>
-        private void ValidateOp(ExtendedDataEntity dataEntity, ValidateContext validateContext, Dictionary<long, Dictionary<long, Tuple<string, string, string, decimal>>> dic)
+        private bool ValidateOp(ExtendedDataEntity dataEntity, ValidateContext validateContext, Dictionary<long, Dictionary<long, Tuple<string, string, string, decimal>>> dic)
         {
+            bool passed = true;
             foreach (var item in dic)
             {
                 Dictionary<long, Tuple<string, string, string, decimal>> details = item.Value;
@@ -172,6 +176,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                         {
                             //给出校验提示
                             AddValidateInfo(dataEntity, validateContext, seq, materialNumber, materialName);
+                            passed = false;
                         }
                     }
                     // A material with no available-quantity entry, either because the call
@@ -181,9 +186,11 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                     {
                         //给出校验提示
                         AddValidateInfo(dataEntity, validateContext, seq, materialNumber, materialName);
+                        passed = false;
                     }
                 }
             }
+            return passed;
         }
 
         private List<SalesvoluInventoryEntity> GetSaleVoluEntity(Dictionary<long, Dictionary<long, Tuple<string,string,string,decimal>>> dic)
