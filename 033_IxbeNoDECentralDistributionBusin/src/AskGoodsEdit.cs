@@ -747,12 +747,12 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
 
             if (rowIndex == -1)
             {
+                Dictionary<long, PriceArgs> argsByList = new Dictionary<long, PriceArgs>();
                 foreach (DynamicObject currRow in rows)
                 {
                     row = Convert.ToInt32(currRow["Seq"]) - 1;
-                    // In the all-rows pass, the first row whose dispatch organization has no
-                    // cached price list gets its price fields zeroed, and then the method returns.
-                    // Later rows are not priced, and the batch price lookup below is never made.
+                    // In the all-rows pass, each row whose dispatch organization has no cached
+                    // price list gets its price fields zeroed and is left out of the price request.
                     if (!this.PriceIdList.ContainsKey(Convert.ToInt64(currRow["FDispatchOrgIdDetail_Id"])))
                     {
                         SetFieldValue("FEvaluatePrice", row, 0);
@@ -765,7 +765,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                         this.View.InvokeFieldUpdateService("FTaxRate", row);
                         this.View.InvokeFieldUpdateService("FLowLimitePrice", row);
                         this.View.InvokeFieldUpdateService("FDiscountRate", row);
-                        return;
+                        continue;
                     }
                     priceArgs.PriceListId = this.PriceIdList[(Convert.ToInt64(currRow["FDispatchOrgIdDetail_Id"]))];
                     DynamicObject material = (DynamicObject)((DynamicFormModel)this.View.Model).GetValue("FMaterialId", row);
@@ -789,14 +789,21 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                         pdArg.Qty = Convert.ToDecimal(currRow["FBaseUnitQty"]);
                         //价格包详细 行号
                         pdArg.Row = row;
-                        priceArgs.PriceDetailArg.Add(pdArg);
+                        if (!argsByList.ContainsKey(priceArgs.PriceListId))
+                        {
+                            argsByList.Add(priceArgs.PriceListId, new PriceArgs() { BillDate = priceArgs.BillDate, PriceListId = priceArgs.PriceListId });
+                        }
+                        argsByList[priceArgs.PriceListId].PriceDetailArg.Add(pdArg);
                     }
                 }
 
-                // One request prices every collected row against a single PriceListId: the list of
-                // the last row added. Rows from other dispatch organizations are priced against
-                // that same list.
-                List<PriceResult> priceResult = PriceServiceHelper.GetDispatchPriceArray(((IDynamicFormView)this.View).Context, priceArgs, true);
+                // Collected rows are grouped by price list, and each group is priced against its
+                // own list.
+                List<PriceResult> priceResult = new List<PriceResult>();
+                foreach (PriceArgs listArgs in argsByList.Values)
+                {
+                    priceResult.AddRange(PriceServiceHelper.GetDispatchPriceArray(((IDynamicFormView)this.View).Context, listArgs, true));
+                }
 
                 foreach (PriceResult result in priceResult)
                 {
@@ -1375,9 +1382,6 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
         /// <param name="entityData"></param>
         private void AddToThisEntity(List<DynamicObject> resultList, DynamicObjectType objType, DynamicObjectCollection entityData)
         {
-            // New rows are appended after the rows that already had a material. Blank rows were
-            // removed by HandleResult before this count was taken.
-            int preCount = entityData.Count;
             for (int i = 0; i < resultList.Count; i++)
             {
                 // Rows left blank by an earlier iteration are removed before the next row index is
@@ -1385,7 +1389,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 ClearNullRows(entityData, objType);
 
                 //开始行索引
-                int startRow = i + preCount;
+                int startRow = entityData.Count;
                 long materialId = Convert.ToInt64(resultList[i]["FMaterialId"]);
                 long auxPropId = Convert.ToInt64(resultList[i]["FAuxPropId"]);
                 long unitID = Convert.ToInt64(resultList[i]["FUnitID"]);
