@@ -15,7 +15,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             var entitys1 = this.View.Model.DataObject["FEntity"] as DynamicObjectCollection;
             for (int i = entitys1.Count - 1; i >= 0; i--)
             {
-                if(this.View.Model.GetValue("FReqQty",i).ToString()== "0")
+                if(System.Convert.ToDecimal(this.View.Model.GetValue("FReqQty",i)) == 0m)
                 {
                     this.View.Model.DeleteEntryRow("FEntity", i);
                 }
