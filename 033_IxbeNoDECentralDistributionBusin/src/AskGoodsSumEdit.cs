@@ -102,6 +102,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             switch (e.Field.Key.ToUpper())
             {
                 case "FCURRENCYID":
+                case "FSETTLECURRID":
                     SetExchangeRate();
                     break;
                 case "FDISTRIBUTIONORGID":
