@@ -83,6 +83,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
 					//修改之前已经生成了单号后续再审核会存在重复单号的情况暂时跳过校验逻辑
 					if (haveSelected)
                     {
+						haveSelected = false;
 						// Set by DoSelectPushWay just before it clicks approve again; skipping
 						// here keeps the method dialogs from reopening in a loop once the user has
 						// already chosen.
@@ -239,7 +240,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
 					result = true;
 				}
             }
-            else if(needAutoPushPurOrgId.Count > 0 && uniDirEqualFidDyCol.Count > 0)
+            if (!result && needAutoPushPurOrgId.Count > 0 && uniDirEqualFidDyCol.Count > 0)
             {
 				List<string> fidStrList = uniDirEqualFidDyCol.Where(p => needAutoPushPurOrgId.Contains(p.GetDynamicValue<long>("FDistributionOrgId", 0))).Select(s => Convert.ToString(s["fid"])).ToList();
 				if (fidStrList.Count > 0)
