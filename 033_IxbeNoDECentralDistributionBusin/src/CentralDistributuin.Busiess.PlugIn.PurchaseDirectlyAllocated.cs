@@ -213,9 +213,9 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                             {
                                 // ToString throws if FBusinessType is null.
                                 string businessType = this.View.Model.GetValue("FBusinessType").ToString();
-                                var bb = IxbeNo.Core.SCM.Common.GetSupplyClassifyFilter(businessType);
                                 //此处要特殊处理，直流业务供应商只取当前组织的外购供应商数据
-                                bb = string.Equals(bb, "ZB") ? "CG" : bb;
+                                businessType = string.Equals(businessType, "ZB") ? "CG" : businessType;
+                                var bb = IxbeNo.Core.SCM.Common.GetSupplyClassifyFilter(businessType);
                                 filter = bb;
                                 if (string.IsNullOrEmpty(e.Filter))
                                 {
