@@ -64,7 +64,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             int unit = 0;
             // Units 1, 2 and 3 map to 1, 30 and 365 days. Any other value leaves unit at 0, which
             // makes the result 0.
-            switch (this.Model.GetValue("FSHELFLIFEUNIT", e.Row).ToString())
+            switch (Convert.ToString(this.Model.GetValue("FSHELFLIFEUNIT", e.Row)))
             {
                 case "1":
                     unit = 1;
