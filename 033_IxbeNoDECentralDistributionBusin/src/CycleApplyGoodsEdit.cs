@@ -235,6 +235,11 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                             return;
                         }
                         FirstStep(date1, date2, date3);
+                        if (this.View.Model.GetEntryRowCount("FEstimateEntity") <= 0)
+                        {
+                            e.Cancel = true;
+                            return;
+                        }
                     }
                     break;
                 case TWOWIZAID:
@@ -377,7 +382,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
         {
             //订货日期应大于当前日期
             string str = e.Key.ToUpper();
-            if (str != null && str == "FAPPLYGOODSDATE")
+            if (str != null && str == "FAPPLYGOODSDATE" && e.Value != null)
             {
                 DateTime applydate = DateTime.Parse(e.Value.ToString());
                 if (applydate < System.DateTime.Now.Date)
@@ -569,6 +574,8 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             #region 判断预估序时簿是否为空
             if (dyEstimateAmount.Count() <= 0)
             {
+                this.View.Model.DeleteEntryData("FEstimateEntity");
+                this.View.UpdateView("FEstimateEntity");
                 this.View.ShowMessage("所选择组织对应时间内无可展开成本卡物料的销售数据！", MessageBoxType.Notice);
                 return;
             }
