@@ -119,15 +119,15 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     decimal price = decimal.Parse((this.View.Model.GetValue("FPrice", e.Row)).ToString());
                     decimal discountRate = decimal.Parse((this.View.Model.GetValue("FEntryDiscountRate", e.Row)).ToString());
                     decimal taxRate = decimal.Parse((this.View.Model.GetValue("FEntryTaxRate", e.Row)).ToString());
-                    // Rates are percentages and the discount is added, not subtracted. For
-                    // example, price 10, discount 5 and tax 13 give 10 × 1.05 × 1.13 = 11.865.
-                    this.View.Model.SetValue("FTaxNetPrice", price * (1 + discountRate / 100) * (1 + taxRate / 100), e.Row);
+                    // Rates are percentages and the discount is subtracted. For
+                    // example, price 10, discount 5 and tax 13 give 10 × 0.95 × 1.13 = 10.735.
+                    this.View.Model.SetValue("FTaxNetPrice", price * (1 - discountRate / 100) * (1 + taxRate / 100), e.Row);
 
                     decimal qty= decimal.Parse((this.View.Model.GetValue("FQty", e.Row)).ToString());
                     // The entry amount excludes tax and the all amount includes it. With the same
-                    // numbers and qty 2, they come to 21 and 23.73.
-                    this.View.Model.SetValue("FEntryAmount", price * (1 + discountRate / 100) * qty, e.Row);
-                    this.View.Model.SetValue("FAllAmount", price * (1 + discountRate / 100) * qty * (1 + taxRate / 100), e.Row);
+                    // numbers and qty 2, they come to 19 and 21.47.
+                    this.View.Model.SetValue("FEntryAmount", price * (1 - discountRate / 100) * qty, e.Row);
+                    this.View.Model.SetValue("FAllAmount", price * (1 - discountRate / 100) * qty * (1 + taxRate / 100), e.Row);
                     this.View.UpdateView("FEntryAmount");
                     this.View.UpdateView("FAllAmount");
 
@@ -292,8 +292,10 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             }
             // The two logistics call buttons are mutually exclusive: self-purchase orders get only
             // the replacement button.
-            this.View.GetMainBarItem("tbCallList").Visible = !this.isSelfOrder;
-            this.View.GetMainBarItem("tbSPCallList").Visible = this.isSelfOrder;
+            DynamicObject billType = this.Model.GetValue("FBillTypeID") as DynamicObject;
+            bool showSPCall = this.isSelfOrder || (this.View.OpenParameter.CreateFrom.ToString().Trim() == "Push" && billType != null && billType["Id"].ToString() == "604ad16362b7e1");
+            this.View.GetMainBarItem("tbCallList").Visible = !showSPCall;
+            this.View.GetMainBarItem("tbSPCallList").Visible = showSPCall;
         }
         /// <summary>
         /// 设置第三方商城相关列是否可见；之所以通过代码控制隐藏/显示，是不希望用户感知中台的概念。
