@@ -48,10 +48,10 @@ public class DeptPickMtrlEdit : AbstractCYBillPlugIn
             ((BillOpenParameter)e.OpenParameter).CreateFrom == CreateFrom.Default
             && e.OpenParameter.ParentPageId != null)
         {
-            // A parent page id on the view means the form was opened from inside another page.
+            // A parent page id on the open parameter means the form was opened from inside another page.
             // Without one, it was opened from an outside list, and only the form's own case key is
             // checked.
-            if (!string.IsNullOrWhiteSpace(this.View == null ? "" : this.View.OpenParameter.ParentPageId))
+            if (!string.IsNullOrWhiteSpace(e.OpenParameter.ParentPageId))
             {
                 if ((e.OpenParameter.GetCustomParameter("CASEKey") == null ? "" : e.OpenParameter.GetCustomParameter("CASEKey").ToString()) == "BMLTLD" ||
                    (this.GetParentFormView(e.Context, e.OpenParameter.ParentPageId).OpenParameter.GetCustomParameter("CASEKey") == null ? "" : this.GetParentFormView(e.Context, e.OpenParameter.ParentPageId).OpenParameter.GetCustomParameter("CASEKey").ToString()) == "BMLTLDLB"
