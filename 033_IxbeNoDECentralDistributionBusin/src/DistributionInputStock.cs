@@ -368,7 +368,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     // 获取价目表基于收货组织和日期过滤
                     DynamicObject customer = this.Model.GetValue("FRecOrgId") as DynamicObject;
                     // The price list filters need the receiving organisation, so the lookup is
-                    // cancelled without one. The stock organisation is read without a null check.
+                    // cancelled without one. It is cancelled likewise without a stock organisation.
                     if (null == customer)
                     {
                         this.View.ShowErrMessage(ResManager.LoadKDString("请先选择收货组织！",
@@ -378,6 +378,12 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     }
                     long iCustmor_id = Convert.ToInt64(customer["Id"]);
                     DateTime date = Convert.ToDateTime(this.Model.GetValue("FDATE"));
+                    if (null == (this.Model.GetValue("FStockOrgId") as DynamicObject))
+                    {
+                        this.View.ShowErrMessage("配送组织不可为空！", "", MessageBoxType.Advise);
+                        e.Cancel = true;
+                        break;
+                    }
 
                     List<long> listPriceListIds = new List<long>();
                     if (e.FieldKey.ToUpper() == "FCDPRICELISTID")
@@ -426,6 +432,12 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     }
                     long iCustmor_id = Convert.ToInt64(customer["Id"]);
                     DateTime datetime = Convert.ToDateTime(this.Model.GetValue("FDATE"));
+                    if (null == (this.Model.GetValue("FStockOrgId") as DynamicObject))
+                    {
+                        this.View.ShowErrMessage("配送组织不可为空！", "", MessageBoxType.Advise);
+                        e.Cancel = true;
+                        break;
+                    }
                     List<long> listPriceListIds = new List<long>();
                     if (e.BaseDataFieldKey.ToUpper() == "FCDPRICELISTID")
                     {
@@ -671,10 +683,9 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     && Convert.ToDecimal(this.View.Model.GetValue("FBASEUNITQTY", e.Row)) > 0)
                 {
                     DynamicObjectCollection entrys = this.Model.DataObject["SAL_RETURNSTOCKENTRY"] as DynamicObjectCollection;
-                    // On import, as soon as any entry row has a Price above zero, no row is
-                    // recalculated, so imported prices are kept rather than overwritten by fetched
-                    // cost prices.
-                    if (entrys.Any(p => Convert.ToDecimal(p["Price"]) > 0))
+                    // On import, a changed row whose Price is above zero is not recalculated, so
+                    // imported prices are kept rather than overwritten by fetched cost prices.
+                    if (Convert.ToDecimal(entrys[e.Row]["Price"]) > 0)
                     {
                         return;
                     }
