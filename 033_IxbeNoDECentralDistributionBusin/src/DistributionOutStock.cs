@@ -655,6 +655,12 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     }
                     long recId = Convert.ToInt64(recOrg["Id"]);
                     DateTime dtBillDate = Convert.ToDateTime(this.Model.GetValue("FDATE"));
+                    if (this.Model.GetValue("FStockOrgId") == null)
+                    {
+                        this.View.ShowErrMessage("配送组织不可为空！");
+                        e.Cancel = true;
+                        return;
+                    }
                     List<long> fidList = new List<long>();
                     if (e.FieldKey.ToUpper() == "FCDPRICELISTID")
                     {
@@ -702,6 +708,12 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     }
                     long recId = Convert.ToInt64(recOrg["Id"]);
                     DateTime dtBillDate = Convert.ToDateTime(this.Model.GetValue("FDATE"));
+                    if (this.Model.GetValue("FStockOrgId") == null)
+                    {
+                        this.View.ShowErrMessage("配送组织不可为空！");
+                        e.Cancel = true;
+                        return;
+                    }
                     List<long> fidList = new List<long>();
                     if (e.BaseDataFieldKey.ToUpper() == "FCDPRICELISTID")
                     {
@@ -879,9 +891,9 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 if (listKey.Contains(e.Field.Key.ToUpper()) && CDPriceSrc != "C" && Convert.ToDecimal(this.Model.GetValue("FBASEUNITQTY", e.Row)) > 0)
                 {
                     DynamicObjectCollection entryDyCol = this.Model.DataObject["SAL_OUTSTOCKENTRY"] as DynamicObjectCollection;
-                    // During import, one row that already has a positive price skips repricing for
-                    // the changed row. This keeps prices that came in with the imported data.
-                    if (entryDyCol.Any(p => Convert.ToDecimal(p["Price"]) > 0))
+                    // During import, a changed row that already has a positive price is not
+                    // repriced. This keeps prices that came in with the imported data.
+                    if (Convert.ToDecimal(entryDyCol[e.Row]["Price"]) > 0)
                     {
                         return;
                     }
