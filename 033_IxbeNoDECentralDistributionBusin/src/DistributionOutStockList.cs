@@ -41,7 +41,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             // When the parent form was opened with PSTHD, this view's CASEKey is rewritten to
             // PSCKDLB so the distribution filter applies. The rewrite must happen before strKey is
             // read.
-            if (!ObjectUtils.IsNullOrEmpty(this.View.ParentFormView.OpenParameter.GetCustomParameter("CASEKey")))
+            if (this.View.ParentFormView != null && !ObjectUtils.IsNullOrEmpty(this.View.ParentFormView.OpenParameter.GetCustomParameter("CASEKey")))
             {// 是从单据转换过来查看的配送出库单页面，此时需要按配送出库过滤
                 if (((Object)this.View.ParentFormView.OpenParameter.GetCustomParameter("CASEKey")).ToString() == "PSTHD")
                     this.View.OpenParameter.SetCustomParameter("CASEKey", "PSCKDLB");
