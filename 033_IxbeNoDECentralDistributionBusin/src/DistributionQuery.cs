@@ -172,7 +172,8 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             DynamicObjectCollection returnObj = DBServiceHelper.ExecuteDynamicObject(Context, Sql);
             foreach (var dynamicObject in returnObj)
             {
-                FTITLE.Add(Convert.ToInt32(dynamicObject["FID"]), Convert.ToString(dynamicObject["FBILLNO"]));
+                if (!FTITLE.ContainsKey(Convert.ToInt32(dynamicObject["FID"])))
+                    FTITLE.Add(Convert.ToInt32(dynamicObject["FID"]), Convert.ToString(dynamicObject["FBILLNO"]));
             }
             return FTITLE;
         }
