@@ -156,9 +156,6 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 default:
                     break;
             }
-            // The price and default setters above change other fields. Resetting the flag here
-            // keeps those changes from marking the bill as edited.
-            this.Model.DataChanged = false;
         }
 
         /// <summary>
@@ -1015,10 +1012,9 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 if (fieldList.Contains(e.Field.Key.ToUpper()) && CDPriceSrc != "C" && Convert.ToDecimal(this.View.Model.GetValue("FBASEUNITQTY", e.Row)) > 0)
                 {
                     DynamicObjectCollection moveEntity = this.Model.DataObject["SCMS_DRBETY"] as DynamicObjectCollection;
-                    // If any line of the bill already carries a unit price above zero, no line is
-                    // re-priced during import. The check covers the whole entry, not just the
-                    // changed row, so imported prices are kept once any of them is present.
-                    if (moveEntity.Any(p => Convert.ToDecimal(p["FUPrice"]) > 0))
+                    // A changed line that already carries a unit price above zero is not
+                    // re-priced during import, so imported prices are kept.
+                    if (Convert.ToDecimal(moveEntity[e.Row]["FUPrice"]) > 0)
                     {
                         return;
                     }
