@@ -210,6 +210,8 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 //以本地临时表为准同步数据到物料配送范围表（T_TALNOVEL_DistributionScope）
                 var strsql1 = string.Format(@"/*dialect*/ MERGE INTO T_TALNOVEL_DistributionScope T
                     USING {0} s ON t.FProvinceID=s.FProvinceID and t.FCityID=s.FCityID and t.FAreaID=s.FAreaID
+                    WHEN MATCHED THEN
+                    UPDATE SET T.FOrgId=s.FORGID
                     WHEN NOT MATCHED THEN
                     INSERT VALUES(s.FORGID,s.FProvinceID,s.FCityID,s.FAreaID)
                     WHEN NOT MATCHED BY SOURCE THEN
