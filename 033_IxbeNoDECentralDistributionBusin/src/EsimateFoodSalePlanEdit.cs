@@ -189,6 +189,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             // inserted and indexes shift. This requires the starting row to have an organization.
             long iOrgid = Convert.ToInt64((this.View.Model.GetValue("FEntityOrganization", rowIndex) as DynamicObject)["id"]);
             DynamicObject department = this.View.Model.GetValue("FEntityDepartment", rowIndex) as DynamicObject;
+            bool startFilled = department != null || this.View.Model.GetValue("FFOODID", rowIndex) is DynamicObject;
 
             // Dependency rules are suspended so that each SetValue in the loop does not fire them
             // one by one. Resume runs them once for the whole batch.
@@ -214,10 +215,14 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             }
             this.View.RuleContainer.Resume(new BOSActionExecuteContext(this.View));
 
-            // After the loop, rowIndex is one past the last filled row. The row there is deleted
-            // before walking back. Example: starting at row 2 with 3 picks fills rows 2, 3 and 4,
-            // and row 5 is deleted.
-            this.View.Model.DeleteEntryRow(fieldApp.EntityKey, rowIndex);
+            // After the loop, rowIndex is one past the last filled row. When the starting row held
+            // a department or a dish, the inserts pushed it there, and it is deleted before walking
+            // back. Example: starting at row 2 with 3 picks fills rows 2, 3 and 4, and row 5 is
+            // deleted.
+            if (startFilled)
+            {
+                this.View.Model.DeleteEntryRow(fieldApp.EntityKey, rowIndex);
+            }
             rowIndex = rowIndex - 1;
             long departmentId = 0;
             // Walks backwards over exactly the rows just filled (4, 3, 2 in the example), giving
@@ -398,7 +403,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     FFoodEntry.FFoodId = Convert.ToInt32(item["FFOODID_id"]);
                     FFoodEntry.FEstimateSaleQTY = item["FEstimateSaleQTY"] == null ? 0 : Convert.ToDecimal(item["FEstimateSaleQTY"]);
                     FFoodEntry.FEstimateSaleAMT = item["FEstimateSaleAMT"] == null ? 0 : Convert.ToDecimal(item["FEstimateSaleAMT"]);
-                    FFoodEntry.FFoodCostPrice = Convert.ToDecimal(dyCostPrice.Where(a => Convert.ToInt32(a["FFOODID"]) == Convert.ToInt32(item["FFOODID_id"])).FirstOrDefault()["FFOODCOST"]);
+                    FFoodEntry.FFoodCostPrice = Convert.ToDecimal(dyCostPrice.Where(a => Convert.ToInt32(a["FFOODID"]) == Convert.ToInt32(item["FFOODID_id"])).Select(a => a["FFOODCOST"]).FirstOrDefault());
                     // Row cost is the default unit cost times the estimated quantity; a missing
                     // quantity counts as 0.
                     FFoodEntry.FFoodCost = FFoodEntry.FFoodCostPrice * FFoodEntry.FEstimateSaleQTY;
