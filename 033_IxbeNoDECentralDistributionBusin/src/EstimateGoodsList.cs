@@ -18,6 +18,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
     /// </summary>
     public class EstimateGoodsList : AbstractListPlugIn
     {
+        private string _pushWayBarItemKey = "tbAudit";
         public override void BarItemClick(BarItemClickEventArgs e)
         {
             switch (e.BarItemKey)
@@ -43,6 +44,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                  WHERE TDE.fid IN ({string.Join(",", billIds.Select(id => Convert.ToInt64(id)))}) AND TDMD.FISDELIVERY = TDMD.FISOWNPURCHASE and TDE.FAutoPushWay = 0");
                         // When the choice dialog opens, the current audit is cancelled. The audit
                         // is started again from the dialog callback.
+                        _pushWayBarItemKey = e.BarItemKey;
                         e.Cancel = SelectPushWay(haveTwoWayDyCol);
                     }
                     break;
@@ -145,7 +147,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                    BusinessDataServiceHelper.Save(Context, datas);
                    // Re-runs the audit through the toolbar, which passes through BarItemClick
                    // again.
-                   this.ListView.GetMenu("ToolBar").ItemClick("tbAudit");
+                   this.ListView.GetMenu("ToolBar").ItemClick(_pushWayBarItemKey);
                }
            });
             isCancel = true;
