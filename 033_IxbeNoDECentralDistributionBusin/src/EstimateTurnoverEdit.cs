@@ -47,7 +47,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     DateTime newDate = Convert.ToDateTime(e.NewValue);
                     // A date change within the same month keeps the existing rows and the amounts
                     // already entered. Any change of month rebuilds every row.
-                    if (oldDate.Month != newDate.Month)
+                    if (oldDate.Year != newDate.Year || oldDate.Month != newDate.Month)
                     {
                         SetMaterialByNumber(newDate);
                     }
@@ -83,9 +83,10 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
         {
             // Assumes an organization is set. A null FOrgId would throw here.
             long orgId = Convert.ToInt64((View.Model.GetValue("FOrgId") as Kingdee.BOS.Orm.DataEntity.DynamicObject)["id"]);
-            var selDate = View.Model.GetValue("FDate", 0).ToString();
-            string sql = " SELECT COUNT(1) FROM T_DE_EstimateTurnover WHERE FDATASOURCE = 2 AND fbillstatus = 'C' AND fcancelstatus = 'A' AND FOrgId = @FOrgId AND FDate = @FDate  ";
-            int count = DBUtils.ExecuteScalar<int>(Context, sql, 0, new SqlParam("@FOrgId", KDDbType.Int64, orgId), new SqlParam("@FDate", KDDbType.String, selDate));
+            var selDate = Convert.ToDateTime(View.Model.GetValue("FDate", 0));
+            var monthStart = new DateTime(selDate.Year, selDate.Month, 1);
+            string sql = " SELECT COUNT(1) FROM T_DE_EstimateTurnover WHERE FDATASOURCE = 2 AND fbillstatus = 'C' AND fcancelstatus = 'A' AND FOrgId = @FOrgId AND FDate >= @FStart AND FDate < @FEnd  ";
+            int count = DBUtils.ExecuteScalar<int>(Context, sql, 0, new SqlParam("@FOrgId", KDDbType.Int64, orgId), new SqlParam("@FStart", KDDbType.DateTime, monthStart), new SqlParam("@FEnd", KDDbType.DateTime, monthStart.AddMonths(1)));
             if (count > 0)
             {
                 return true;
