@@ -143,7 +143,12 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             }
             catch (Exception ex)
             {
-                return;
+                KillSpecialExcel(m_objExcel);
+                throw;
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
             }
             Thread.CurrentThread.CurrentCulture = culture;
             Thread.CurrentThread.CurrentCulture = culture;
@@ -234,7 +239,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             //先匹配行 然后在就是插入路径 需要寻找文件名所在列
             for (int i = index; i <= indexAfter; i++)
             {
-                var invoiceNumber = worksheet.Cells[row, 1].Value;//获取单元格的值
+                var invoiceNumber = worksheet.Cells[i, 1].Value;//获取单元格的值
                 string fileNumber = invoiceNumber.ToString();
                 //当所有文件都插入之后再匹配，减少时间
                 if (indexFile == filePathList.ToList().Count())
@@ -244,7 +249,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 {
                     // Each embedded file takes the next column, starting at C: the first goes to
                     // C, the second to D, and so on.
-                    range = worksheet.Cells[row, 3 + intRows];
+                    range = worksheet.Cells[i, 3 + intRows];
                     range.Select();
                     // The file is embedded rather than linked and shown as an icon labelled with
                     // its file name. It is placed and sized to fill the target cell.
@@ -266,15 +271,16 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     indexFile++;
                     intRows++;
                     indexCol++;
+                    i--; // stay on this row for the bill's next file
                 }
                 else
                 {
-                    indexFile++;
+                    intRows = 0; // move on to the next row
                 }
             }
             workBook.Save();
             // The attachment folder is cleared after the save. Entries whose path contains
-            // 门店退货下载附件_ are left in place.
+            // 门店退货下载附件 are left in place.
             DeleteDir(attachDir); //删除文件
 
 
@@ -319,7 +325,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     {
                         // Entries with this marker in their path are kept, so the exported
                         // workbook survives the cleanup.
-                        if (!d.Contains("门店退货下载附件_"))
+                        if (!d.Contains("门店退货下载附件"))
                         {
                             if (File.Exists(d))
                             {
