@@ -133,8 +133,8 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                         entryData.Where(
                             p =>
                                 ((Object) p["MappingType"]).ToString() == GENERAL_MATERIAL &&
-                                ((Object) p["PARENTROWID"]).ToString() ==
-                                ((Object) this.Model.GetValue("FPARENTROWID", e.Row)).ToString()).ToArray(),
+                                Convert.ToString(p["PARENTROWID"]) ==
+                                Convert.ToString(this.Model.GetValue("FPARENTROWID", e.Row))).ToArray(),
                         "MaterialId",
                         "FMATERIALID",
                         e);
@@ -274,7 +274,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 entryData.Where(
                     p =>
                         p["MaterialId"] != null && ((Object) p["MappingType"]).ToString() == GENERAL_MATERIAL &&
-                        ((Object) p["PARENTROWID"]).ToString() == rowId).ToArray().Select(
+                        Convert.ToString(p["PARENTROWID"]) == rowId).ToArray().Select(
                             p => ((Object) p["MaterialId_Id"]).ToString()).ToArray();
             // With no children yet the result stays empty; an empty NOT IN () would not be valid
             // SQL.
