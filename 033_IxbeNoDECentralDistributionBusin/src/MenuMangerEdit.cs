@@ -48,10 +48,11 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 case "FTOPCLASSENTITY":
                     Entity entityTopClass = this.View.Model.BillBusinessInfo.GetEntity("FTopClassEntity");
 
-                    // Selecting a top class reloads all three lower grids, but SubSystemID and
-                    // SubFuncID keep their old values; a lower level falls back to its first row
-                    // only while its ID is still empty.
+                    // Selecting a top class clears SubSystemID and SubFuncID and reloads all three
+                    // lower grids; a lower level falls back to its first row while its ID is empty.
                     TopClassID = (this.View.Model.GetEntityDataObject(entityTopClass, e.Row)["FTopClassID"]).ToString();
+                    SubSystemID = "";
+                    SubFuncID = "";
                     BindSubSystemEntity();
                     BindSubFuncEntity();
                     BindEntity();
@@ -62,6 +63,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 case "FSUBSYSTEMENTITY":
                     Entity entitysubSystem = this.View.Model.BillBusinessInfo.GetEntity("FSubSystemEntity");
                     SubSystemID = this.View.Model.GetEntityDataObject(entitysubSystem, e.Row)["FSubSystemID"].ToString();
+                    SubFuncID = "";
                     BindSubFuncEntity();
                     BindEntity();
                     break;
@@ -120,8 +122,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 this.View.Model.SetValue("FIsVisibleSubSystem", true, row);
             }
 
-            // The first subsystem is taken as the default only while SubSystemID is empty, so an
-            // earlier selection is kept even when it belongs to another top class.
+            // The first subsystem is taken as the default only while SubSystemID is empty.
             if (subSystemCol.Count() > 0 && SubSystemID == "")
             {
                 SubSystemID = subSystemCol[0]["FID"].ToString();
