@@ -614,11 +614,11 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn.OutStockControl
             {
                 orgIdList.ForEach(p => orgList.Remove(p));
             }
-            // An empty list returns an empty filter, which adds no restriction to the store lookup
-            // at all, rather than blocking every store.
+            // An empty list returns a filter that matches nothing, which blocks every store in the
+            // store lookup.
             if(orgList.Count <= 0)
             {
-                return string.Empty;
+                return " 1 = 0";
             }
             string filters = $" FOrgId IN ({string.Join(",", orgList)})";
             return filters;
