@@ -733,8 +733,8 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             new bi<string, string, string>(p["FRECORGNAME"].ToString(), p["FORGID"].ToString(), p["OutStockLine"].ToString())).Distinct();
 
             //获取所有门店 所有编码 所有名称 对应单据
-            dicOrgName_OrgId = gb.ToDictionary(x => x.a, y => Convert.ToInt64(y.b));
-            dicOrgName_Line = gb.ToDictionary(x => x.a, y => y.c);
+            dicOrgName_OrgId = gb.GroupBy(x => x.a).ToDictionary(g => g.Key, g => Convert.ToInt64(g.First().b));
+            dicOrgName_Line = gb.GroupBy(x => x.a).ToDictionary(g => g.Key, g => g.First().c);
             listOrgName = dicOrgName_OrgId.Keys.ToList();
             if (dicOrgName_OrgId.Keys.Count() == 0)
             {
@@ -1048,6 +1048,8 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     DateTypeName = "审核时间";
                     break;
                 default:
+                    DATE = "INS.FSUMDATE";
+                    DateTypeName = "业务日期";
                     break;
             }
             this.PickOrgId = this.GetDataByKey(customFilter, "PickOrgId_Id").ToString();
@@ -1154,18 +1156,28 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
 
             //仓库相关条件
             var sqlSplitStock = filterStr.Split(new string[] { "OR", "AND" }, StringSplitOptions.RemoveEmptyEntries).ToList<string>();
+            StringBuilder sbAdvStock = new StringBuilder();
             foreach (var item in sqlSplitStock)
             {
                 if (item.Contains("FStockNo") || item.Contains("FStockName"))
                 {
-                    string right = filterStr.Split(new string[] { item }, StringSplitOptions.RemoveEmptyEntries)[0];
-                    if (right.LastIndexOf("AND") > right.LastIndexOf("OR"))
+                    string right = filterStr.Split(new string[] { item }, StringSplitOptions.None)[0];
+                    string cond = item.Replace("FStockNo", "TBS.FNUMBER").Replace("FStockName", "TBS_L.FNAME");
+                    if (sbAdvStock.Length == 0)
                     {
-                        sbWhereStock.Append("AND " + item.Replace("FStockNo", "TBS.FNUMBER").Replace("FStockName", "TBS_L.FNAME"));
+                        sbAdvStock.Append(cond);
+                    }
+                    else if (right.LastIndexOf("AND") > right.LastIndexOf("OR"))
+                    {
+                        sbAdvStock.Append(" AND " + cond);
                     }
                     else
-                        sbWhereStock.Append("OR " + item.Replace("FStockNo", "TBS.FNUMBER").Replace("FStockName", "TBS_L.FNAME"));
+                        sbAdvStock.Append(" OR " + cond);
                 }
+            }
+            if (sbAdvStock.Length > 0)
+            {
+                sbWhereStock.Append(" AND (" + sbAdvStock.ToString() + ")");
             }
             var sqlSplit = filterStr.Split(new string[] { "OR", "AND", "(", ")" }, StringSplitOptions.RemoveEmptyEntries).ToList<string>();
             foreach (var item in sqlSplit)
@@ -1481,7 +1493,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 long baseUnitId = GetIdByKey(dyEntityObj, "BaseUnitId_Id");
                 if (baseUnitId != unitId)
                 {
-                    UnitConvert baseConvert = getUnitConvert(Context, masterId, baseUnitId, unitId);
+                    UnitConvert baseConvert = getUnitConvert(Context, masterId, unitId, baseUnitId);
                     dyEntityObj["PickBaseQty"] = baseConvert.ConvertQty(newPickQty, "");
                 }
 
@@ -1495,7 +1507,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 {
                     break;
                 }
-                UnitConvert auxConvert = getUnitConvert(Context, masterId, auxUnitId, unitId);
+                UnitConvert auxConvert = getUnitConvert(Context, masterId, unitId, auxUnitId);
                 dyEntityObj["PickAuxQty"] = auxConvert.ConvertQty(newPickQty, "");
                 break;
             }
@@ -1575,7 +1587,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             {
                 string orgName = listOrgName[i];
                 long orgId = dicOrgName_OrgId[orgName];
-                strSql.AppendFormat("UPDATE T_JALMEREN_PickListDetail SET FORGID = {0},FORGNAME = '{1}' WHERE FORGNAME = '{2}';", orgId, orgName.Replace("'", "''"), "FOrgQty" + i);
+                strSql.AppendFormat("UPDATE T_JALMEREN_PickListDetail SET FORGID = {0},FORGNAME = '{1}' WHERE FID = @FID AND FORGNAME = '{2}';", orgId, orgName.Replace("'", "''"), "FOrgQty" + i);
 
             }
             //获取服务器时间 以免不同时区错误
