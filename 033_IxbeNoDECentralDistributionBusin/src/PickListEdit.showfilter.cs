@@ -45,8 +45,8 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             {
                 return;
             }
-            dicOrgName_OrgId = dyColl.ToDictionary(x => x.GetDynamicValue<string>("FORGNAME"), y => y.GetDynamicValue<long>("FORGID"));
-            dicOrgName_Line = dyColl.ToDictionary(x => x.GetDynamicValue<string>("FORGNAME"), y => y.GetDynamicValue<string>("OutStockLine"));
+            dicOrgName_OrgId = dyColl.GroupBy(x => x.GetDynamicValue<string>("FORGNAME")).ToDictionary(g => g.Key, g => g.First().GetDynamicValue<long>("FORGID"));
+            dicOrgName_Line = dyColl.GroupBy(x => x.GetDynamicValue<string>("FORGNAME")).ToDictionary(g => g.Key, g => g.First().GetDynamicValue<string>("OutStockLine"));
             listOrgName = dicOrgName_OrgId.Keys.ToList();
             if (dicOrgName_OrgId.Keys.Count ==0)
             {
