@@ -40,7 +40,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 int purchaseOrgId = Convert.ToInt32((this.View.Model.GetValue("FPurchaseOrgId", rowIndex) as DynamicObject)["Id"]);
                 // Arrival date is read from the header rather than the row and passed on as its
                 // string form.
-                string date = (this.View.Model.GetValue("FArrivalDate")).ToString();
+                string date = Convert.ToString(this.View.Model.GetValue("FArrivalDate"));
                 var dtDefPriceList = DEPurchaseServiceHelper.GetDefaultSupplier(this.View.Context, materialID, purchaseOrgId, date);
                 if (dtDefPriceList.Count > 0)
                 {
