@@ -304,6 +304,8 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     break;
             }
             #endregion
+            bIsSetMatValueByNumber = true;
+            bIsSetMatGroupValueByNumber = true;
         }
 
         /// <summary>
@@ -537,10 +539,10 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 # region 物料 - 从售价表中取
                 case "FFROMMATERIALID":
                     {
-                        DynamicObjectCollection docPriceListEntryCol = docPriceListHead["SCMS_PRICELISTENTRY"] as DynamicObjectCollection;
+                        DynamicObjectCollection docPriceListEntryCol = (docPriceListHead == null) ? null : docPriceListHead["SCMS_PRICELISTENTRY"] as DynamicObjectCollection;
                         // An empty price-list entry leaves the filter empty, so the method returns
                         // false and the F7 is cancelled.
-                        if (docPriceListEntryCol.Count > 0)
+                        if (docPriceListEntryCol != null && docPriceListEntryCol.Count > 0)
                         {
                             string sNumbers = "";
                             
@@ -584,8 +586,8 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 #region 物料类型
                 case "FFROMMATTYPEID":
                     {
-                        DynamicObjectCollection docPriceListEntryCol = docPriceListHead["SCMS_PRICELISTENTRY"] as DynamicObjectCollection;
-                        if (docPriceListEntryCol.Count > 0)
+                        DynamicObjectCollection docPriceListEntryCol = (docPriceListHead == null) ? null : docPriceListHead["SCMS_PRICELISTENTRY"] as DynamicObjectCollection;
+                        if (docPriceListEntryCol != null && docPriceListEntryCol.Count > 0)
                         {
                             string sNumbers = "";
 
@@ -838,8 +840,9 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
         {
             //物料
             object oMat = this.Model.GetValue("FFROMMATERIALID", iEntryRow);
-            // Without a material on the plan row there is nothing to recalculate.
-            if (oMat == null)
+            // Without a material, material group or material type on the plan row there is nothing to recalculate.
+            if (oMat == null && this.Model.GetValue("FFromMatGroupId", iEntryRow) == null
+                && this.Model.GetValue("FFromMatTypeId", iEntryRow) == null)
             {
                 return;
             }
