@@ -175,9 +175,14 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     else
                     {
                         IEnumerable<ConvertRuleElement> convertRules = ConvertServiceHelper.GetConvertRules(this.View.Context, "DE_SCMS_ReturnGoods", "DE_SCMS_ReturnGoods");
-                        // Unlike the merge, there is no check here that the split rule exists, so
-                        // element2 may be null when it reaches the service.
+                        // As with the merge, a missing split rule leads to the prompt to enable
+                        // the conversion flow.
                         ConvertRuleElement element2 = convertRules.FirstOrDefault<ConvertRuleElement>(t => t.Key == "ReturnGoodsSplitConvertRule");
+                        if (element2 == null)
+                        {
+                            this.View.ShowMessage(ResManager.LoadKDString("请先启用单据转换流程！", "016061000000935", SubSystemType.SCM, new object[0]), MessageBoxType.Notice);
+                            return;
+                        }
                         EntryEntity entityNode = ListView.BillBusinessInfo.GetEntryEntity("FEntity");
                         // The split passes the selected rows with their entry keys, plus the entry
                         // table and "FEntryID". This lets the service move only those lines to the
