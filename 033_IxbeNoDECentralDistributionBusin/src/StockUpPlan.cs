@@ -860,7 +860,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             long matMasterId = 0;
             long lstockUnitId = 0;
 
-            Dictionary<long, decimal> scrapQtyDic = new Dictionary<long, decimal>();
+            Dictionary<DynamicObject, decimal> scrapQtyDic = new Dictionary<DynamicObject, decimal>();
 
             if (bOpenBom)
             {
@@ -899,17 +899,9 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                             scrapRate = Convert.ToDecimal(rowItem["ScrapRate"]);
                             // Scrap is the percentage of the converted quantity plus the fixed
                             // scrap, converted the same way. For example, 200 at a rate of 5 plus
-                            // a fixed 3 gives 10 + 3 = 13. The values are summed per material id
-                            // across all source rows, whatever the auxiliary property.
+                            // a fixed 3 gives 10 + 3 = 13. The values are summed per result line
+                            // across all source rows.
                             scrapQty = decUnitConvertRate * scrapRate / 100 + UnitConvertQty(this.Context, lMaterialId, lBaseUnitId, fixScrapQty, lstockUnitId);
-                            if (!scrapQtyDic.ContainsKey(lMaterialId))
-                            {
-                                scrapQtyDic.Add(lMaterialId, scrapQty);
-                            }
-                            else
-                            {
-                                scrapQtyDic[lMaterialId] += scrapQty;
-                            }
                         }
 
                         DynamicObject objDynObject = null;
@@ -938,6 +930,18 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                             if (Convert.ToDateTime(objDynObject["NeedDate"]) > Convert.ToDateTime(rowItem["NeedDate"]))
                             {
                                 objDynObject["NeedDate"] = Convert.ToDateTime(rowItem["NeedDate"]);
+                            }
+                        }
+                        if (isSpoilage)
+                        {
+                            DynamicObject scrapKey = objDynObject ?? rowItem;
+                            if (!scrapQtyDic.ContainsKey(scrapKey))
+                            {
+                                scrapQtyDic.Add(scrapKey, scrapQty);
+                            }
+                            else
+                            {
+                                scrapQtyDic[scrapKey] += scrapQty;
                             }
                         }
 
@@ -1071,8 +1075,8 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 DynamicObject entryRow = retData[lrow];
                 DynamicObject matObj = entryRow["MATERIALID"] as DynamicObject;
                 safeStock = 0;
-                // This variable holds the material id here, not the master id; the safety stock,
-                // scrap and take-down lookups are all keyed by that id.
+                // This variable holds the material id here, not the master id; the safety stock
+                // and take-down lookups are keyed by that id, and scrap by the line.
                 matMasterId = Convert.ToInt64(entryRow["MATERIALID_Id"]);
 
                 // Lines whose material class is outside the chosen summary options are dropped
@@ -1094,9 +1098,9 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 // and stock is shown but not subtracted.
                 reqQty = isIncludeSafety ? (grossQty - handInventory + safeStock) : grossQty;
                
-                if (scrapQtyDic.ContainsKey(matMasterId))
+                if (scrapQtyDic.ContainsKey(entryRow))
                 {
-                    reqQty += scrapQtyDic[matMasterId];
+                    reqQty += scrapQtyDic[entryRow];
                 }
 
                 // With FIsZeroQty on, lines whose need, after scrap, is zero or less get no result
@@ -1139,9 +1143,9 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     }
                 }
 
-                if (scrapQtyDic.ContainsKey(matMasterId))
+                if (scrapQtyDic.ContainsKey(entryRow))
                 {
-                    View.Model.SetValue("FScrapQty", scrapQtyDic[matMasterId], resultRow);
+                    View.Model.SetValue("FScrapQty", scrapQtyDic[entryRow], resultRow);
                 }
                 resultRow++;
             }
