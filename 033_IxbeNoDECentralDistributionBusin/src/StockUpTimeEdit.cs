@@ -208,7 +208,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             #region 插入临时表
 
             List<SqlObject> ls = new List<SqlObject>();
-            string tempTable = "Temp_StockUpTime";//表名
+            string tempTable = Kingdee.BOS.App.ServiceHelper.GetService<IDBService>().CreateTemporaryTableName(ctx);//表名
 
             //创建临时表
             String strSql = $@"IF EXISTS (SELECT 1 FROM KSQL_USERTABLES WHERE KSQL_TABNAME = '{tempTable}')
@@ -248,7 +248,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 DBUtils.Execute(ctx, strSql);
 
                 // Runs only when the merge succeeded. On failure the staging table is left in
-                // place until the next save drops it.
+                // place.
                 strSql = $@"IF EXISTS (SELECT 1 FROM KSQL_USERTABLES WHERE KSQL_TABNAME = '{tempTable}') DROP TABLE {tempTable}";
                 DBUtils.Execute(ctx, strSql);
 
