@@ -100,11 +100,12 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                         GROUP BY FBILLNO
                         order by coun desc");
             DynamicObjectCollection dynamicObjectCollection = DBServiceHelper.ExecuteDynamicObject(this.Context, sql, null, null, CommandType.Text, new SqlParam[0]);
-            // One extra header is added for each bill that has attachments, not for each
-            // attachment. Numbering starts at 10, so the keys are FENCLOSURE10, FENCLOSURE11 and
+            // One extra header is added for each attachment of the bill with the most
+            // attachments. Numbering starts at 1, so the keys are FENCLOSURE1, FENCLOSURE2 and
             // so on. The ForeColor property carries the key.
-            int j = 10;
-            foreach (DynamicObject dynamicObject in dynamicObjectCollection)
+            int maxCount = (dynamicObjectCollection != null && dynamicObjectCollection.Count > 0) ? Convert.ToInt32(dynamicObjectCollection[0]["coun"]) : 0;
+            int j = 1;
+            while (j <= maxCount)
             {
                 var num = new ExcelField();
                 num.FieldName = "附件" + j.ToString();
