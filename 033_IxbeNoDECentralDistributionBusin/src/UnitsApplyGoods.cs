@@ -605,7 +605,10 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     break;
 
                 case "FESTIMATEAMT":
-                    SetDayEstimateAmountInfo(Convert.ToDecimal(e.NewValue) / Convert.ToDecimal(e.OldValue));
+                    if (Convert.ToDecimal(e.OldValue) != 0)
+                    {
+                        SetDayEstimateAmountInfo(Convert.ToDecimal(e.NewValue) / Convert.ToDecimal(e.OldValue));
+                    }
                     break;
 
                 case "FSAFEPARAM":
@@ -640,7 +643,10 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     break;
 
                 case "FDAYESTIMATEAMOUNT":
-                    ChangeDayAmount(Convert.ToDecimal(e.NewValue) / Convert.ToDecimal(e.OldValue), e.Row);
+                    if (Convert.ToDecimal(e.OldValue) != 0)
+                    {
+                        ChangeDayAmount(Convert.ToDecimal(e.NewValue) / Convert.ToDecimal(e.OldValue), e.Row);
+                    }
                     this.FinalSetValue("FEstimateAMT", Convert.ToDecimal(this.Model.GetValue("FEstimateAMT")) + Convert.ToDecimal(e.NewValue) - Convert.ToDecimal(e.OldValue));
                     break;
 
@@ -696,6 +702,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             {
                 //改变单据日期时需要判定单据日期是否小于当前日期，如果小于则提示报错：预估日期需大于或等于当前日期
                 case "FAPPLYGOODSDATE":
+                    if (e.Value == null) break;
                     DateTime ApplyGoodsDate = DateTime.Parse(e.Value.ToString());
                     DateTime CurrentDate = DateTime.Now.Date;
                     if (ApplyGoodsDate < CurrentDate)
@@ -988,10 +995,11 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     decimal curDayAMT = Math.Round(item.Value / applyDays, 2);
                     for (int i = 0; i < applyDays; i++)
                     {
+                        int newRow = this.View.Model.GetEntryRowCount("FDayAmtEntity");
                         this.View.Model.CreateNewEntryRow("FDayAmtEntity");
-                        this.View.Model.SetValue("FDayOrgId", item.Key, i);
-                        this.View.Model.SetValue("FDate", applyDate.AddDays(i), i);
-                        this.View.Model.SetValue("FReferAmount", curDayAMT, i);
+                        this.View.Model.SetValue("FDayOrgId", item.Key, newRow);
+                        this.View.Model.SetValue("FDate", applyDate.AddDays(i), newRow);
+                        this.View.Model.SetValue("FReferAmount", curDayAMT, newRow);
                     }
                 }
             }
@@ -1923,7 +1931,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             {
                 return ret;
             }
-            EstimateSalesItem estimateSalesResponse = bigDataEstimateSalesResponse.First(p => p.Date == date);
+            EstimateSalesItem estimateSalesResponse = bigDataEstimateSalesResponse.FirstOrDefault(p => p.Date == date);
             if (!ObjectUtils.IsNullOrEmpty(estimateSalesResponse))
             {
                 decimal referAmount = dayAmtDyCol.First(p => p.GetDynamicValue<DateTime>("Date", new DateTime()) == date).GetDynamicValue<decimal>("ReferAmount", 0);
@@ -2196,9 +2204,15 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             this.View.UpdateView("FRadioGroup");
             this.View.UpdateView("FRadio");
             this.View.UpdateView("FRadio1");
-            this.View.Model.SetValue("FStartDate", beginDate); //datetime 不能为空值
+            if (beginDate != DateTime.MinValue)
+            {
+                this.View.Model.SetValue("FStartDate", beginDate); //datetime 不能为空值
+            }
             this.View.UpdateView("FStartDate");
-            this.View.Model.SetValue("FEndDate", endDate);
+            if (endDate != DateTime.MinValue)
+            {
+                this.View.Model.SetValue("FEndDate", endDate);
+            }
             this.View.UpdateView("FEndDate");
             this.View.Model.SetValue("FSelectWeek", strWeek);
             this.View.UpdateView("FSelectWeek");
@@ -2468,7 +2482,12 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             //并计算出新的总预估营业额
             decimal totalChange = date_AlterAmtDic.Sum(p => p.Value);
             //修改抬头的食品总营业额
-            this.Model.SetValue("FHistoryAvgAMT", (history_AMT + maybe_change_Amt));
+            decimal estimateDays = Convert.ToDecimal(this.View.Model.GetValue("FCoefficient"));
+            if (estimateDays > 0)
+            {
+                maybe_change_Amt = maybe_change_Amt / estimateDays;
+            }
+            this.Model.SetValue("FHistoryAvgAMT", Math.Round(history_AMT + maybe_change_Amt, 2));
             this.FinalSetValue("FEstimateAMT", Convert.ToDecimal(this.View.Model.GetValue("FEstimateAMT")) + totalChange);
         }
 
