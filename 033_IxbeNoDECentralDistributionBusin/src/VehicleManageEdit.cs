@@ -188,6 +188,12 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     }
                 }
 
+                // 未选择配送路线时无需校验日期重叠
+                if (string.IsNullOrEmpty(distributeId))
+                {
+                    return;
+                }
+
                 List<SqlParam> sqlParams = new List<SqlParam>
                 {
                     new SqlParam("@DistributeOrgId", KDDbType.Int32, orgId),
