@@ -163,9 +163,9 @@ namespace IxbeNo.DE.CentralDistribution.Report.PlugIn
             // 2.
             string sql = "select MAX(len(FFULLPARENTID) - len(replace(FFULLPARENTID,'.',''))) as FSE from T_BD_MATERIALGROUP";
             int fgroupCjMax = DBUtils.ExecuteScalar<int>(this.Context, sql, 0);
-            // A maximum of 0 (all groups top-level or no groups) returns early, leaving the level
-            // combo empty and unset.
-            if (fgroupCjMax==0)
+            // A maximum of 0 (all groups top-level or no groups) still offers level 1; only a
+            // negative value returns early, leaving the level combo empty and unset.
+            if (fgroupCjMax<0)
             {
                 return;
             }
