@@ -469,16 +469,34 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
                 if (billStatus == "C")
                 {
                     var auditService = new AuditService();
-                    auditService.UnAudit(ctx, info, new object[]{id}, operateOption);
+                    var unAuditResult = auditService.UnAudit(ctx, info, new object[]{id}, operateOption);
+                    if (!AddRollbackResult(operateResults, unAuditResult, formId, id)) return;
                 }
                 var deleteService = new DeleteService();
-                deleteService.Delete(ctx, info, new object[]{id},operateOption, "");
+                var deleteResult = deleteService.Delete(ctx, info, new object[]{id},operateOption, "");
+                AddRollbackResult(operateResults, deleteResult, formId, id);
             }
             catch (Exception ex)
             {
                 AddMessage(operateResults, "删除单据", ex.Message, false);
             }
 
+        }
+
+        private bool AddRollbackResult(OperateResultCollection operateResults, IOperationResult opResult, string formId, object id)
+        {
+            if (opResult == null || opResult.IsSuccess) return true;
+            int count = operateResults.Count;
+            AddOperateResult(operateResults, opResult);
+            foreach (var vError in opResult.ValidationErrors)
+            {
+                AddMessage(operateResults, "删除单据", vError.Message, false);
+            }
+            if (operateResults.Count == count)
+            {
+                AddMessage(operateResults, "删除单据", string.Format("单据【{0}】【{1}】删除失败", formId, id), false);
+            }
+            return false;
         }
 
         private void UpdateCreateStatus(Context ctx,string id, string status)
