@@ -326,10 +326,9 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
                     // Other rows must also match the component material. They take the pick row's
                     // unit, share, actual quantity and entry id. A route component with no
                     // matching pick row adds no line.
-                    pickMtrlRow = pickMtrlCol.Where(p => Convert.ToInt64(p["FParentMaterialID"]) == parentMaterialId && Convert.ToInt64(p["FBOMID"]) == bomId && Convert.ToInt64(p["FMATERIALID"]) == materialId2)
-                        .FirstOrDefault();
-                    if (pickMtrlRow != null)
+                    foreach (DynamicObject matchedRow in pickMtrlCol.Where(p => Convert.ToInt64(p["FParentMaterialID"]) == parentMaterialId && Convert.ToInt64(p["FBOMID"]) == bomId && Convert.ToInt64(p["FMATERIALID"]) == materialId2).ToList())
                     {
+                        pickMtrlRow = matchedRow;
                         ProductProcessEntity Col = new ProductProcessEntity();
                         Col.FMaterialID = materialId2;
                         Col.FMaterialType = Convert.ToInt32(item["FMaterialType"]);
