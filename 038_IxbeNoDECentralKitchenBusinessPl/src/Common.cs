@@ -258,8 +258,8 @@ where  a.FDOCUMENTSTATUS='C' and a.FFORBIDSTATUS='A' and a.FEFFECTIVEDATE<='{0}'
                     JSONObject dictDef = IxbeNo.FIN.ServiceHelper.CommonServiceHelper.GetDefCurrencyAndExchangeTypeByBizOrgID(billPlugin.Context, orgId, 0);
                     if (dictDef != null)
                     {
-                        billPlugin.View.Model.SetValue(ExchangeTypeID, Convert.ToInt64(dictDef["FCyForID"]), row);
-                        billPlugin.View.Model.SetValue(currencyId, Convert.ToInt64(dictDef["FRateType"]), row);
+                        billPlugin.View.Model.SetValue(currencyId, Convert.ToInt64(dictDef["FCyForID"]), row);
+                        billPlugin.View.Model.SetValue(ExchangeTypeID, Convert.ToInt64(dictDef["FRateType"]), row);
                     }
                     else
                     {
