@@ -31,6 +31,13 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
         {
             DynamicObjectCollection FProcessResourceDetailColl = this.Model.GetEntityDataObject(this.Model.BillBusinessInfo.GetEntity("FProcessResourceDetail"));
 
+            if (FProcessResourceDetailColl.Any(item => (item["ResourceID"] as DynamicObject) == null))
+            {
+                this.View.ShowErrMessage($"资源为必录项!");
+
+                return false;
+            }
+
             // Lines are grouped by resource id and name. A resource may appear on several lines
             // only if every one of those lines uses apply mode 2. A resource on a single line
             // passes whatever its mode is.
@@ -124,6 +131,13 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
         private bool CheckVessel()
         {
             DynamicObjectCollection FProcessResourceVesselColl = this.Model.GetEntityDataObject(this.Model.BillBusinessInfo.GetEntity("FProcessResourceVessel"));
+
+            if (FProcessResourceVesselColl.Any(item => (item["VesselId"] as DynamicObject) == null))
+            {
+                this.View.ShowErrMessage($"容器为必录项!");
+
+                return false;
+            }
 
             // This applies the same rule to containers: a container repeated across lines must use
             // apply mode 2 on all of them.
