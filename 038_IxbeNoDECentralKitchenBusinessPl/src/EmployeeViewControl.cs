@@ -54,7 +54,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
 
         /// <summary>
         /// True when another active employee has the same mobile number. The record's own saved row
-        /// is counted unless it is new.
+        /// is left out of the search.
         /// </summary>
         private bool isSamePhoneNubmer()
         {
@@ -65,10 +65,11 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                 return false;
             }
             text = this.Model.GetValue("FMobile").ToString();
-            string sqlText = "select FID  from T_HR_EMPINFO where FMOBILE = @FMobile and FFORBIDSTATUS ='A';";
-            DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(base.Context, sqlText, null, null, CommandType.Text, new SqlParam[] { new SqlParam("@FMobile", KDDbType.String, text) });
-            // "Z" marks a record never saved, so even one match is a duplicate; a saved active
-            // record already finds itself once, so only a second match counts.
+            string sqlText = "select FID  from T_HR_EMPINFO where FMOBILE = @FMobile and FFORBIDSTATUS ='A' and FID <> @FID;";
+            long currentId = Convert.ToInt64(this.Model.GetPKValue());
+            DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(base.Context, sqlText, null, null, CommandType.Text, new SqlParam[] { new SqlParam("@FMobile", KDDbType.String, text), new SqlParam("@FID", KDDbType.Int64, currentId) });
+            // "Z" marks a record never saved, so even one match is a duplicate; a saved record's
+            // own row is excluded from the search, so any match is a duplicate too.
             if (text2 == "Z")
             {
                 if (dynamicObjectCollection.Count > 0)
@@ -76,7 +77,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                     return true;
                 }
             }
-            else if (dynamicObjectCollection.Count > 1)
+            else if (dynamicObjectCollection.Count > 0)
             {
                 return true;
             }
