@@ -84,9 +84,9 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                 if (e.OldValue != e.NewValue)
                 {
                     this.Model.DeleteEntryData("FHandOverTableDetail");
-                    // First throws if nothing loads, so the null check below never sees an empty
-                    // result.
-                    var hOverTabelDef = BusinessDataServiceHelper.Load(this.Context, new object[] { e.NewValue }, (MetaDataServiceHelper.Load(this.Context, "JALMEREN_HandOverTableDef", true) as FormMetadata).BusinessInfo.GetDynamicObjectType()).First();
+                    // Nothing loads when the field is cleared, so the null check below skips
+                    // filling rows.
+                    var hOverTabelDef = BusinessDataServiceHelper.Load(this.Context, new object[] { e.NewValue }, (MetaDataServiceHelper.Load(this.Context, "JALMEREN_HandOverTableDef", true) as FormMetadata).BusinessInfo.GetDynamicObjectType()).FirstOrDefault();
                     if (hOverTabelDef != null)
                     {
                         this.Model.SetValue("FDeptId", hOverTabelDef["DEPTID"]);
@@ -110,9 +110,9 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                         {
                             if (item["ItemGroupId"] == null)
                             {
-                                return "";
+                                return long.MinValue;
                             }
-                            return (item["ItemGroupId"] as DynamicObject)["Id"];
+                            return Convert.ToInt64((item["ItemGroupId"] as DynamicObject)["Id"]);
                         }))
                         {
                             this.Model.CreateNewEntryRow("FHandOverTableDetail");
@@ -142,7 +142,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
             {
                 // Text and number values are typed directly in the grid and copied to the accepted
                 // value; other types set both fields from the dialog result.
-                int itemValueType = Convert.ToInt32(this.Model.GetValue("FItemValueType"));
+                int itemValueType = Convert.ToInt32(this.Model.GetValue("FItemValueType", e.Row));
                 //格子控件输入数值、输入文本值
                 if (itemValueType == 1 || itemValueType == 5)
                 {
