@@ -100,8 +100,8 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                 int proType = Convert.ToInt32(this.Model.GetValue("FProType", row));
                 // The change is cancelled, so the previous default stays, when it does not fit the
                 // row's line type.
-                string defaultValueType = e.Value.ToString();
-                if (!checkDefaultValueType(proType, defaultValueType))
+                string defaultValueType = Convert.ToString(e.Value);
+                if (e.Value != null && !checkDefaultValueType(proType, defaultValueType))
                 {
                     e.Cancel = true;
                     this.View.ShowErrMessage(
@@ -114,11 +114,16 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
         public override void BeforeDoOperation(BeforeDoOperationEventArgs e)
         {
             base.BeforeDoOperation(e);
-            // This only shows a message and does not cancel the operation. It also fills in any
-            // missing line codes.
+            // This shows a message when codes repeat and cancels a save or submit. It also fills in
+            // any missing line codes.
             bool isReapt = this.isReapt();
             if (isReapt)
             {
+                string operation = e.Operation.FormOperation.Operation;
+                if (operation == "Save" || operation == "Submit")
+                {
+                    e.Cancel = true;
+                }
                 this.View.ShowMessage("巡检项目明细中存在编码相同行，请重新填写！");
             }
         }
@@ -214,9 +219,14 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                 int currentRow = this.Model.GetEntryCurrentRowIndex("FEntity1");
                 var proNo = this.Model.GetValue("FProNo", currentRow);
                 this.View.ShowMessage($"第{currentRow + 1}行，编码重复请重新填写");
-                // Once a duplicate is found, the add button is disabled. Nothing in this class
-                // enables it again.
-                this.View.GetBarItem("", ADDBT).Enabled = false;
+                // Once a duplicate is found, the add button is disabled until the codes are
+                // unique again.
+                this.View.GetBarItem("FEntity1", ADDBT).Enabled = false;
+                this.View.UpdateView("F_JALMEREN_Tab");
+            }
+            else
+            {
+                this.View.GetBarItem("FEntity1", ADDBT).Enabled = true;
                 this.View.UpdateView("F_JALMEREN_Tab");
             }
         }
