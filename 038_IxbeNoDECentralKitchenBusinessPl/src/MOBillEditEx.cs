@@ -98,9 +98,18 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                     foreach (var item in rows)
                     {
                         DynamicObject material = item["MaterialId"] as DynamicObject;
+                        if (material == null)
+                        {
+                            continue;
+                        }
                         String materialId = material["Id"].ToString();
                         String materialName = material["Name"].ToString();
                         DynamicObject billOfMaterialInfo = item["BOMId"] as DynamicObject;
+                        if (billOfMaterialInfo == null)
+                        {
+                            sb.AppendLine($"名称为【{materialName}】的物料未选择物料清单，不能生成生产过程单！");
+                            continue;
+                        }
                         String billOfMaterialInfoId = billOfMaterialInfo["Id"].ToString();
                         String billOfMaterialInfoNumber = billOfMaterialInfo["Number"].ToString();
                         // Each line needs a process sequence setting for its exact material and
@@ -131,9 +140,9 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
 
                     // 生成 生产过程单
                     long orgId = Convert.ToInt64((base.View.Model.GetValue("FPrdOrgId") as DynamicObject)["Id"]);
-                    // All order lines are passed in one call, and a single true or false reports
-                    // the outcome for the whole order.
-                    if (MOBillServiceHelper.GenerateProductProcess(this.Context, orgId, mOBillNo, rows.ToList()))
+                    // All order lines with a material are passed in one call, and a single true or
+                    // false reports the outcome for the whole order.
+                    if (MOBillServiceHelper.GenerateProductProcess(this.Context, orgId, mOBillNo, rows.Where(p => p["MaterialId"] != null).ToList()))
                     {
                         this.View.ShowMessage("生成生产过程单成功！");
                     }
