@@ -212,7 +212,7 @@ where m.FENTRYID=@FENTRYID
             #region 查询生产订单的数据
             // Only the header primary keys are sent, so GetData returns every entry of each
             // selected order, not just the highlighted entries.
-            long[] pkArray = this.ListView.SelectedRowsInfo.Select(p => Convert.ToInt64(p.PrimaryKeyValue)).ToArray();
+            long[] pkArray = this.ListView.SelectedRowsInfo.Select(p => Convert.ToInt64(p.PrimaryKeyValue)).Distinct().ToArray();
             DynamicObjectCollection dataEntities = GetData(this.Context, pkArray);
             // Entry rows are grouped per order, so the pick-list check and generation run once for
             // each order. For example, 3 entries of one order give 1 group.
@@ -227,6 +227,7 @@ where m.FENTRYID=@FENTRYID
             #endregion
             #region 数据验证 
             StringBuilder msg = new StringBuilder();
+            HashSet<string> failedBillNos = new HashSet<string>();
             #region 生产订单是否存在，工艺顺序设置
             foreach (DynamicObject item in dataEntities)
             {
@@ -242,6 +243,7 @@ where m.FENTRYID=@FENTRYID
                 if (!MOBillServiceHelper.IsExistProcessSequenceSet(Context, MaterialId, BOMId))//如果不存在物料生产顺序
                 {
                     msg.AppendLine(string.Format("生产订单【{0}】中的名称为【{1}】版本为【{2}】的物料生产顺序设置不存在，不能生成生产过程单！", item["FBillNo"], MaterialName, BOMNumber));
+                    failedBillNos.Add(item["FBillNo"].ToString());
                 }
             }
             #endregion
@@ -251,13 +253,14 @@ where m.FENTRYID=@FENTRYID
                 if (!MOBillServiceHelper.IsExistPICKMTRL(Context, item.FBillNo.ToString()))
                 {
                     msg.AppendLine(string.Format("生产订单【{0}】未下推生成加工领料单或已生成生产过程单，不能生成生产过程单！", item.FBillNo));
+                    failedBillNos.Add(item.FBillNo.ToString());
                 }
             }
             #endregion
             #endregion
 
-            // Validation failures are shown as a warning, but generation below still runs for
-            // every order.
+            // Validation failures are shown as a warning, and generation below skips the orders
+            // that failed.
             if (msg.Length > 0)
             {
                 View.ShowWarnningMessage(msg.ToString());
@@ -265,6 +268,10 @@ where m.FENTRYID=@FENTRYID
             #region 根据生产订单生成生产过程单
             foreach (var opts in opt)
             {
+                if (failedBillNos.Contains(opts.FBillNo.ToString()))
+                {
+                    continue;
+                }
                 // Each order gets only its own entry rows, matched on FID.
                 var item = dataEntities.ToList().Where(p => Convert.ToInt64(p["FID"]) == Convert.ToInt64(opts.FID)).ToList();
                 if (MOBillServiceHelper.GenerateProductProcess(Context, Convert.ToInt64(opts.FOrgID), opts.FBillNo.ToString(), item))
