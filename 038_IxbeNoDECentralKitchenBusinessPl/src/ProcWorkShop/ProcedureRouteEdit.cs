@@ -110,6 +110,10 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn.ProcWorkShop
                     base.View.Model.SetValue("FSubProductBom", bomDefaultValueByMaterial["FID"], row);
                     base.View.Model.SetValue("FProcedureNumber", bomDefaultValueByMaterial["FWorkproduce"], row);
                 }
+                else
+                {
+                    base.View.Model.SetValue("FSubProductBom", null, row);
+                }
                 DynamicObject useOrg = null;
                 if (this.Model.GetValue("FUseOrgId") != null)
                 {
@@ -124,6 +128,8 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn.ProcWorkShop
                 EntryEntity entryEntity = base.View.BusinessInfo.GetEntryEntity("F_Throw_SubEntity");
                 EntryEntity outputEntity = base.View.BusinessInfo.GetEntryEntity("F_Output_SubEntity");
                 DynamicObjectCollection bomChild = this.GetBomChild(materialId);
+                (entryEntity.DynamicProperty.GetValue(entityDataObject) as DynamicObjectCollection).Clear();
+                (outputEntity.DynamicProperty.GetValue(entityDataObject) as DynamicObjectCollection).Clear();
                 // Process type "0" builds output from BOM children. Any other value builds it from
                 // co-products and by-products.
                 string processType = this.Model.GetValue("FProcessType").ToString();
@@ -423,11 +429,15 @@ WHERE EB.FMATERIALID={1} AND EB.FDOCUMENTSTATUS='C' AND EB.FFORBIDSTATUS='A' ORD
 
         /// <summary>
         /// GetBom returns at most one row, so this sets FProductBom to the newest approved BOM or
-        /// leaves it untouched.
+        /// clears it when there is none.
         /// </summary>
         public void UpdProductBom(long processProduct)
         {
             DynamicObjectCollection bom = this.GetBom(processProduct);
+            if (bom.Count == 0)
+            {
+                this.Model.SetValue("FProductBom", null);
+            }
             foreach (DynamicObject bomRow in bom)
             {
                 this.Model.SetValue("FProductBom", bomRow["FID"]);
@@ -570,6 +580,11 @@ WHERE EB.FMATERIALID={1} AND EB.FDOCUMENTSTATUS='C' AND EB.FFORBIDSTATUS='A' ORD
                     {
                         foreach (TreeOutput output in tree.child)
                         {
+                            if ((output.child != null) && output.bomType.Equals("1"))
+                            {
+                                this.CreateOutput(output, subEntityThrow, dyInfo, subEntryRows, subSeq, ref row);
+                                continue;
+                            }
                             base.View.Model.CreateNewEntryRow(dyInfo, subEntityThrow, row);
                             subEntryRows[row]["BomNumber_Id"] = output.materialId;
                             subEntryRows[row]["BomNumber"] = this.GetMaterialByNode(output);
