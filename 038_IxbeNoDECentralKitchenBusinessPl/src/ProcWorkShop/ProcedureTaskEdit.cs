@@ -40,6 +40,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn.ProcWorkShop
         private Boolean isLoading = false;
         private TreeTaskThrow treeThrow;
         private TreeTaskOutput treeOutput;
+        private HashSet<long> outputPath = new HashSet<long>();
         private Boolean EXIST_ROUTE
         {
             get
@@ -151,11 +152,15 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn.ProcWorkShop
                 case "fprodbom":
                     DynamicObject bom = this.Model.GetValue("FProdBom") as DynamicObject;
                     // Only a BOM with use "2" and decompose flag "1" switches outputs to the
-                    // co-product query. Nothing here sets processType back to 0.
+                    // co-product query. Any other BOM sets processType back to 0.
                     Boolean flag = bom != null && bom["BOMUSE"].ToString().Equals("2") && bom["IsDecompose"].ToString().Equals("1");
                     if (flag)
                     {
                         processType = 1;
+                    }
+                    else
+                    {
+                        processType = 0;
                     }
                     break;
                 case "fplanbegindatetime":
@@ -225,7 +230,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn.ProcWorkShop
         {
             StringBuilder sql = new StringBuilder();
             // Picks the most recently approved route that is audited and not forbidden. When none
-            // exists, the current route is left unchanged.
+            // exists, the current route is cleared.
             sql.AppendLine(string.Format(@"
 SELECT TOP 1 PR.FID
 FROM T_CK_ProceRoute PR 
@@ -235,6 +240,7 @@ ORDER BY FAPPROVEDATE DESC", metarialId));
             DynamicObjectCollection data = DBUtils.ExecuteDynamicObject(this.Context, sql.ToString());
             if (data == null || data.Count <= 0)
             {
+                this.Model.SetValue("FProceRoute", null);
                 return;
             }
             DynamicObject p = data[0];
@@ -260,8 +266,12 @@ ORDER BY FAPPROVEDATE DESC", metarialId));
         public void UpdSourceAndOutput(long materialId, int row)
         {
             // The latest approved BOM of the main product supplies the sub-BOM and the procedure.
-            // When there is no BOM, both keep their previous values.
+            // When there is no BOM, the sub-BOM is cleared and the procedure keeps its value.
             DynamicObjectCollection res = GetBom(materialId);
+            if (res == null || res.Count == 0)
+            {
+                this.Model.SetValue("FSubProductBom", null, row);
+            }
             foreach (DynamicObject p in res)
             {
                 this.Model.SetValue("FSubProductBom", p["FID"], row);
@@ -358,6 +368,10 @@ ORDER BY FAPPROVEDATE DESC", metarialId));
             {
                 return;
             }
+            if (!outputPath.Add(materialId))
+            {
+                return;
+            }
             foreach (DynamicObject p in res)
             {
                 string type = string.Empty;
@@ -386,8 +400,10 @@ ORDER BY FAPPROVEDATE DESC", metarialId));
                 if ((Convert.ToInt64(p["MATERIALID"])) != materialId && p["MATERIALID"] != null)
                 {
                     UpdOutput(Convert.ToInt64(p["MATERIALID"]), rowIndex);
+                    rowIndex = this.View.Model.GetEntryRowCount(ENTITY_OUTPUT);
                 }
             }
+            outputPath.Remove(materialId);
         }
         /// <summary>
         /// 获取子BOM清单
@@ -519,10 +535,10 @@ order by B.FAPPROVEDATE DESC", this.Context.UserLocale.LCID, materialId));
         public void UpdQty()
         {
             // procQty starts as the header planned quantity, but is reassigned below whenever a
-            // row's main product was already produced as an input earlier in this pass. It keeps
-            // that value for the rest of the loop, including the resource rules and all later
-            // rows.
-            decimal procQty = (decimal)this.Model.GetValue("FProcQty");
+            // row's main product was already produced as an input earlier in this pass. It is
+            // set again for each row, and that row's resource rules use the same value.
+            decimal planQty = (decimal)this.Model.GetValue("FProcQty");
+            decimal procQty = planQty;
             Entity entity = this.View.Model.BillBusinessInfo.GetEntity(ENTITY_INFO);
             DynamicObjectCollection dyn = this.View.Model.GetEntityDataObject(entity);
             SubEntryEntity throwEntity = this.View.BusinessInfo.GetEntryEntity(ENTITY_THROW) as SubEntryEntity;
@@ -532,6 +548,7 @@ order by B.FAPPROVEDATE DESC", this.Context.UserLocale.LCID, materialId));
             Dictionary<long, decimal> dict = new Dictionary<long, decimal>();
             foreach (var q in dyn)
             {
+                procQty = dict.ContainsKey(Convert.ToInt64((long)q["MainProduct_Id"])) ? dict[Convert.ToInt64((long)q["MainProduct_Id"])] : planQty;
                 DynamicObjectCollection throws = throwEntity.DynamicProperty.GetValue(q) as DynamicObjectCollection;
                 foreach (var t in throws)
                 {
@@ -742,6 +759,10 @@ order by B.FAPPROVEDATE DESC", this.Context.UserLocale.LCID, materialId));
                 return;
             }
             DynamicObjectCollection col = GetBomByMaterial(Convert.ToInt64(product["Id"]));
+            if (col == null || col.Count == 0)
+            {
+                this.Model.SetValue("FProdBom", null);
+            }
             foreach (DynamicObject c in col)
             {
                 this.Model.SetValue("FProdBom", c["FID"]);
