@@ -172,12 +172,6 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn.ProcessDataManagement
                 }
                 //比例
                 decimal dCountRate = (decimal)entityCook["COUNTRATE"];
-                // A rate of exactly 100 leaves that row's quantity untouched rather than setting
-                // it to the full child quantity.
-                if (dCountRate == 100)
-                {
-                    continue;
-                }
                 //计算比例数量
                 decimal dQtyCoBy = 0;
 
@@ -205,10 +199,9 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn.ProcessDataManagement
                     }
                 }
                 this.Model.SetValue("FQTYCOBY", dQtyCoBy, row - 1);
+                // The update service fires for each co-product row that was written.
+                this.View.InvokeFieldUpdateService("FQTYCOBY", row - 1);
             }
-            // The update service fires only for e.Row, which is a child-grid index, though values
-            // were written to co-product rows.
-            this.View.InvokeFieldUpdateService("FQTYCOBY", e.Row);
         }
 
         /// <summary>
@@ -232,13 +225,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn.ProcessDataManagement
             {
                 return;
             }
-            // A rate of 100 returns before the update service runs, so the quantity keeps its
-            // previous value.
             decimal dRate = (decimal)this.View.Model.GetValue("FCOUNTRATE", e.Row);
-            if (dRate == 100)
-            {
-                return;
-            }
             decimal dCount = 0;
             //产品明细
             Entity entityTreeEntity = this.View.Model.BillBusinessInfo.GetEntity("FTreeEntity");
