@@ -45,10 +45,10 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                 // A zero input quantity leaves the actual yield rate and its text unchanged
                 // instead of dividing by zero.
                 if (inqty != 0) {
-                    // Example: output 90 over input 100 stores 0.9; the text line divides by 100
-                    // again before formatting.
+                    // Example: output 90 over input 100 stores 0.9; the text line formats that
+                    // ratio directly.
                     this.View.Model.SetValue("FActualYieldRate", Convert.ToDecimal(e.NewValue) / inqty , e.Row);
-                    this.View.Model.SetValue("FActualYieldRateText", (Convert.ToDecimal(e.NewValue) / inqty / 100).ToString("P"), e.Row);
+                    this.View.Model.SetValue("FActualYieldRateText", (Convert.ToDecimal(e.NewValue) / inqty).ToString("P"), e.Row);
                 }
                 // Throws if the row has no material, because the lookup value is cast and indexed
                 // directly.
@@ -115,7 +115,8 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                         else if (Convert.ToInt32(row["FDetailProcessSeq"]) == matSeq + 1)
                         {
                             //BOM投入数量 = 订单产出数量 * 投入产出比
-                            this.View.Model.SetValue("FBOMInQty", qty * Convert.ToDecimal(row["FDetailQtyRate"]), i);
+                            var sumQty = group.Where(p => ((DynamicObject)p.matId)["Id"].ToString() == matId && Convert.ToInt32(p.matSeq) == matSeq).Select(p => p.SumQty).FirstOrDefault();
+                            this.View.Model.SetValue("FBOMInQty", sumQty * Convert.ToDecimal(row["FDetailQtyRate"]), i);
                         }
                     }
                     i++;
