@@ -112,7 +112,9 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                         // quantity shrank, which frees stock, so no check is needed.
                         iQty = System.Convert.ToDecimal(e.Value) - System.Convert.ToDecimal(View.Model.GetValue("FSubActualQty", e.Row));
                         if (iQty < 0) return; //数量变大
-                        StorageId = System.Convert.ToInt64((View.Model.GetValue("FSubStockId", e.Row) as DynamicObject)["Id"]);
+                        DynamicObject subStockObj = View.Model.GetValue("FSubStockId", e.Row) as DynamicObject;
+                        if (subStockObj == null) return;
+                        StorageId = System.Convert.ToInt64(subStockObj["Id"]);
                     }
                     else
                     {
@@ -295,9 +297,9 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                     else
                     {
                         // The substitute's warehouse is also used to find the parent's rows. With
-                        // no warehouse set, this lookup has no row to read.
+                        // no warehouse set, nothing was drawn, so nothing is given back.
                         storageObj = View.Model.GetValue("FSubStockId", e.Row) as DynamicObject;
-
+                        if (storageObj == null) return;
                         StorageId = System.Convert.ToInt64(storageObj["Id"]);
                         // Restoring a replaced parent's demand only touches rows whose demand was
                         // cut (AppQty above Qty). Sorting on "lot_id == 0" ascending puts lotted
@@ -327,6 +329,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                     else
                     {
                         storageObj = View.Model.GetValue("FSubStockId", e.Row) as DynamicObject;
+                        if (storageObj == null) return;
                         StorageId = System.Convert.ToInt64(storageObj["Id"]);
 
                         if (MainActualBaseQty < 0)
@@ -547,7 +550,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                 {
                     if (type == 4 && BaseQTY > 0)
                     {
-                        View.Model.SetValue("FReplaceBaseQty", replacebaseqty - baseqty, rowIndex);
+                        View.Model.SetValue("FReplaceBaseQty", replacebaseqty + baseqty, rowIndex);
                         //已回写的数量不用更改
                         View.Model.SetValue("FQty", 0, rowIndex);
                         BaseQTY -= baseqty;
@@ -884,10 +887,9 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                             }
                             else
                             {
-                                // Here the whole remaining baseQTY is added to FReplaceBaseQty
-                                // even when the row is emptied. Only the part the row held is
-                                // subtracted from what is left.
-                                this.View.Model.SetValue("FReplaceBaseQty", ReplaceQty + baseQTY, iSEQ);
+                                // Here the row is emptied, so only the part the row held is
+                                // added to FReplaceBaseQty and subtracted from what is left.
+                                this.View.Model.SetValue("FReplaceBaseQty", ReplaceQty + tPoolUnitConvert.ConvertQty(QTY, ""), iSEQ);
                                 this.View.Model.SetValue("FQty", 0, iSEQ);
                                 baseQTY -= tPoolUnitConvert.ConvertQty(QTY, "");
                             }
@@ -927,7 +929,8 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
             // An empty old warehouse (0) has no quantity to give back.
             if (oldStock != 0)
             {
-                InsertIntoFEntity(RowIndex, MaterialId, oldbaseqty, 1);
+                var tmp0 = from s in entryCollection where System.Convert.ToInt64(s["MaterialId_id"]) == MaterialId && System.Convert.ToInt64(s["StockId_id"]) == oldStock select s;
+                DeleteMaterialIntoFEntity(tmp0, MaterialId, oldbaseqty);
             }
             //取得新的仓库里的需要扣减的值
             var tmp1 = from s in entryCollection where System.Convert.ToInt64(s["MaterialId_id"]) == MaterialId && System.Convert.ToInt64(s["StockId_id"]) == newStock select s;
