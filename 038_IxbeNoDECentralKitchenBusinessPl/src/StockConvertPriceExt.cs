@@ -124,7 +124,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
             }
 
             // lotNo and lotID are declared outside the loop. A text lot that matches no lot master
-            // keeps the previous row's values.
+            // is treated as having no lot.
             object objLot;
             String lotNo = "0";
             String lotID = "0";
@@ -149,6 +149,11 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                         {
                             lotNo = objLot.ToString();
                             lotID = dycLot[0]["FMASTERID"].ToString();
+                        }
+                        else
+                        {
+                            lotNo = "0";
+                            lotID = "0";
                         }
                     }
                     else if (objLot is DynamicObject && objLot != null)
