@@ -144,6 +144,8 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
             plugIn.View.GetMainBarItem("tbSplitSubmit").Enabled = false;
             plugIn.View.GetMainBarItem("tbSubmit").Enabled = false;
             plugIn.View.GetMainBarItem("tbCancelAssign").Enabled = false;
+            try
+            {
             List<string> objFieldList = new List<string>() { materialKey, ownerKey, stockKey };
             // The organisation ID is parsed from its text form and must be a whole number.
             long headStockOrgId = long.Parse(headStockOrg["ID"].ToString());
@@ -191,7 +193,8 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                     // A lot typed as plain text is looked up by number, material master and
                     // organisation. If no lot matches, the lot and its master stay "0", the same
                     // as an empty lot.
-                    if (detailLotno is string && !string.IsNullOrWhiteSpace(detailLotno.ToString()))
+                    if (detailLotno is string && !string.IsNullOrWhiteSpace(detailLotno.ToString())
+                        && (plugIn.Model.GetValue(materialKey, rowIdx) as DynamicObject) != null)
                     {
                         //如果是K/3批次对象，取到用户输入的lotno和对应的Morterid
                         DynamicObjectCollection retLot = CommonServiceHelper.GetLotID(plugIn.Context, detailLotno.ToString(), 
@@ -414,12 +417,16 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                 }
             }
 
+            }
+            finally
+            {
             plugIn.View.GetMainBarItem("tbSplitSave").Enabled = true;
             plugIn.View.GetMainBarItem("tbSave").Enabled = true;
             plugIn.View.GetMainBarItem("tbSaveTemp").Enabled = true;
             plugIn.View.GetMainBarItem("tbSplitSubmit").Enabled = true;
             plugIn.View.GetMainBarItem("tbSubmit").Enabled = true;
             plugIn.View.GetMainBarItem("tbCancelAssign").Enabled = true;
+            }
         }
 
 
