@@ -121,7 +121,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                     }
                     // A choice list never takes the computed default, so the first option stays
                     // the default; with an empty option string no field is created at all.
-                    itemDefaultValue = "";
+                    itemDefaultValue = null;
                     break;
             }
 
@@ -164,16 +164,15 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                 // the raw value in a FormResult.
                 if (this.View.GetControl("FInput").ControlAppearance is TimeFieldAppearance)
                 {
-                    // Throws if FInput is empty, since GetValue returns null and ToString is then
-                    // called on it.
-                    DateTime timeValue = Convert.ToDateTime(this.Model.GetValue("FInput").ToString());
-                    string fTime = timeValue.ToString("HH:mm:ss");
+                    // An empty FInput returns an empty string.
+                    object timeInput = this.Model.GetValue("FInput");
+                    string fTime = timeInput == null ? "" : Convert.ToDateTime(timeInput.ToString()).ToString("HH:mm:ss");
                     this.View.ReturnToParentWindow(fTime);
                 }
                 else if (this.View.GetControl("FInput").ControlAppearance is DateFieldAppearance)
                 {
-                    DateTime dateValue = Convert.ToDateTime(this.Model.GetValue("FInput").ToString());
-                    string fDate = dateValue.ToString("yyyy-MM-dd");
+                    object dateInput = this.Model.GetValue("FInput");
+                    string fDate = dateInput == null ? "" : Convert.ToDateTime(dateInput.ToString()).ToString("yyyy-MM-dd");
                     this.View.ReturnToParentWindow(fDate);
                 }
                 else
