@@ -377,8 +377,11 @@ namespace IxbeNo.DE.Common
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                var msg = "【" + meta.BusinessInfo.GetElement("_bill") + "】【" + operateName + "】操作失败：" + ex.Message;
+                var validationErrorInfo = new ValidationErrorInfo("FNUMBER", selectedRows[0].PrimaryKeyValue, 0, 0, selectedRows[0].FormID, msg, "自动下推", ErrorLevel.Error);
+                ValidationErrorInfos.Add(validationErrorInfo);
             }
             // The results are stored before any rethrow, so anything gathered up to an exception
             // inside the try is still returned.
