@@ -92,10 +92,10 @@ where  a.FDOCUMENTSTATUS='C' and a.FFORBIDSTATUS='A' and a.FEFFECTIVEDATE<='{0}'
             long SupMasterId = (long)arg.SupMasterId;
             long SppLocId = (long)arg.ProviderId;
             long CurrencyId = (long)arg.CurrencyId;
-            string PriceType = (string)arg.PriceType;
+            string PriceType = arg.PriceType == null ? null : ((string)arg.PriceType).Replace("'", "''");
             // Single quotes are doubled because this value is placed inside a quoted SQL literal.
             // Other parts are numbers, or a date from ToKSQlFormat, except PriceType, which is
-            // inserted as given.
+            // also placed inside a quoted SQL literal.
             string IsIncludedTax = arg.IsIncludedTax == null ? null : arg.IsIncludedTax.Replace("'", "''");
             DateTime BillDate = arg.BillDate;
 
@@ -103,7 +103,7 @@ where  a.FDOCUMENTSTATUS='C' and a.FFORBIDSTATUS='A' and a.FEFFECTIVEDATE<='{0}'
             // The supplier condition matches every supplier sharing the master ID of the given
             // supplier ID, so price lists of all use-org copies of one supplier qualify. The
             // effective date is inclusive and the expiry date exclusive.
-            filter = string.Format(" FPriceType = {0} and FSupplierID in (select a.fsupplierid from t_bd_supplier a\r\n                                join (select fmasterid from t_bd_supplier b where b.fsupplierid={1}) c on a.fmasterid=c.fmasterid) \r\n                                        and FCurrencyID = {2} \r\n                                        and FEFFECTIVEDATE <= {3}\r\n                                        and FEXPIRYDATE > {3} \r\n                                        and FIsIncludedTax='{4}'",
+            filter = string.Format(" FPriceType = '{0}' and FSupplierID in (select a.fsupplierid from t_bd_supplier a\r\n                                join (select fmasterid from t_bd_supplier b where b.fsupplierid={1}) c on a.fmasterid=c.fmasterid) \r\n                                        and FCurrencyID = {2} \r\n                                        and FEFFECTIVEDATE <= {3}\r\n                                        and FEXPIRYDATE > {3} \r\n                                        and FIsIncludedTax='{4}'",
                 PriceType, SupMasterId.ToString(), CurrencyId.ToString(), DateTimeFormatUtils.ToKSQlFormat(BillDate), IsIncludedTax);
             // Zero means no supplier location, so the location condition is added only when one is
             // given.
