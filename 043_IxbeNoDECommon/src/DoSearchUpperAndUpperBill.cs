@@ -22,10 +22,11 @@ namespace IxbeNo.DE.Common
     public class DoSearchUpperAndUpperBill
     {
         /// <summary>
-        /// Static, shared by every caller and overwritten on each DoSearchSrcPO call; concurrent
-        /// calls with different contexts can use the wrong one.
+        /// Static per thread and set on each DoSearchSrcPO call; each thread uses the context
+        /// passed to its own call.
         /// </summary>
         [Description("跨级查找上上级单据信息")]
+        [ThreadStatic]
         private static Context ccc = new Context();
 
         /// <summary>
