@@ -45,7 +45,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			public SAL_RETURNSTOCK.ENG_BOM PlanBOMId
 			{
 			    // Returns null when no BOM record is loaded, even if PlanBOMId_Id holds a key.
-			    get{ return ( SAL_RETURNSTOCK.ENG_BOM)PlanBOMIdProperty.GetValue(this.DataEntity);}
+			    get{ return ( SAL_RETURNSTOCK.ENG_BOM)(DynamicObject)PlanBOMIdProperty.GetValue(this.DataEntity);}
 			}
 			
 			public Int64 PlanBOMId_Id
