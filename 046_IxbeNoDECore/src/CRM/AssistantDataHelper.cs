@@ -106,21 +106,24 @@ namespace IxbeNo.DE.Core.CRM
         /// <returns>返回动态表单辅助资料数据。</returns>
         public static List<AssistDataEntity> GetAssistDataEntity(Context ctx, AssistDateType type)
         {
-            // The dictionary is static and shared by all contexts and threads, with no lock around
-            // reads or writes.
-            if (!dataCaches.ContainsKey(type) || dataCaches[type].Item2 <= DateTime.Now)
+            // The dictionary is static and shared by all contexts and threads; reads and writes
+            // are made under a lock on it.
+            lock (dataCaches)
             {
-                Init(ctx, type);
+                if (!dataCaches.ContainsKey(type) || dataCaches[type].Item2 <= DateTime.Now)
+                {
+                    Init(ctx, type);
+                }
+                // After a failed or empty load the key may still be absent, or a stale entry may
+                // remain and is returned.
+                if (!dataCaches.ContainsKey(type))
+                {
+                    return new List<AssistDataEntity>();
+                }
+                // Returns the cached list itself; callers that change it change the cache for
+                // everyone.
+                return dataCaches[type].Item1;
             }
-            // After a failed or empty load the key may still be absent, or a stale entry may
-            // remain and is returned.
-            if (!dataCaches.ContainsKey(type))
-            {
-                return new List<AssistDataEntity>();
-            }
-            // Returns the cached list itself; callers that change it change the cache for
-            // everyone.
-            return dataCaches[type].Item1;
         }
 
         /// <summary>
