@@ -90,15 +90,15 @@ namespace IxbeNo.DE.Core.CRM
                 {
                     InitOrgList(ctx);
                 }
-            }
 
-            // Unknown ids still give an empty string rather than throwing.
-            if (!orgList.ContainsKey(orgId))
-            {
-                return string.Empty;
-            }
+                // Unknown ids still give an empty string rather than throwing.
+                if (!orgList.ContainsKey(orgId))
+                {
+                    return string.Empty;
+                }
 
-            return orgList[orgId];
+                return orgList[orgId];
+            }
         }
 
         /// <summary>
@@ -110,9 +110,12 @@ namespace IxbeNo.DE.Core.CRM
         {            
             // This returns the shared cache dictionary itself, so changes made by the caller alter
             // the cache for everyone.
-            if(orgList.Count <= 0)
+            lock (lockobj)
             {
-                InitOrgList(ctx);
+                if(orgList.Count <= 0)
+                {
+                    InitOrgList(ctx);
+                }
             }
             return orgList;
         }
