@@ -72,9 +72,9 @@ namespace IxbeNo.DE.Core
                 CryptoStream cStream = new CryptoStream(mStream,
                     tdsp.CreateDecryptor(key, iv),
                     CryptoStreamMode.Read);
-                byte[] tmp = new byte[data.Length];
-                cStream.Read(tmp, 0, tmp.Length);
-                return tmp;
+                MemoryStream tmp = new MemoryStream();
+                cStream.CopyTo(tmp);
+                return tmp.ToArray();
             }
             catch (CryptographicException e)
             {
