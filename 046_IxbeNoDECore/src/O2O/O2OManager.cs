@@ -64,16 +64,23 @@ namespace IxbeNo.DE.Core.O2O
 
             // In "thirdparty" mode the configured key is used as the token itself and no token
             // request is made here.
-            if (ClientId == "thirdparty")
+            tokenKey = Server + "|" + ClientId + "|" + Key;
+            lock (tokenLock)
             {
-                token = Key;
-            }
+                if (ClientId == "thirdparty")
+                {
+                    token = Key;
+                    tokenOwner = tokenKey;
+                }
 
-            // The token is static, so once fetched it is shared by every later instance in the
-            // process and not requested again.
-            if (string.IsNullOrEmpty(token))
-            {
-                token = GetToken();
+                // The token is static, so once fetched it is shared by every later instance with
+                // the same URL, ClientID and key, and requested again when those differ.
+                if (string.IsNullOrEmpty(token) || tokenOwner != tokenKey)
+                {
+                    token = GetToken();
+                    tokenOwner = tokenKey;
+                }
+                accessToken = token;
             }
         }
 
@@ -106,6 +113,14 @@ namespace IxbeNo.DE.Core.O2O
         /// invalid_token retry write it.
         /// </summary>
         private static string token = string.Empty;
+
+        private static string tokenOwner = string.Empty;
+
+        private static readonly object tokenLock = new object();
+
+        private string tokenKey;
+
+        private string accessToken;
 
         #region 同步菜品档案
         /// <summary>
@@ -253,7 +268,7 @@ namespace IxbeNo.DE.Core.O2O
             CheckUrl();
             // In "thirdparty" mode the configured server URL itself is the target, with no path or
             // token added.
-            string url = ClientId == "thirdparty" ? Server : string.Format(this.Server + "api/vip/sendTemplateMessage.action?access_token={0}", token);
+            string url = ClientId == "thirdparty" ? Server : string.Format(this.Server + "api/vip/sendTemplateMessage.action?access_token={0}", accessToken);
 
             string strResult = string.Empty;
             WechatContract wechatResult = new WechatContract();
@@ -268,8 +283,13 @@ namespace IxbeNo.DE.Core.O2O
                 // "thirdparty" mode, and a second failure is returned as is.
                 if (wechatResult != null && wechatResult.error == "invalid_token")
                 {
-                    token = GetToken();
-                    url = string.Format(this.Server + "api/vip/sendTemplateMessage.action?access_token={0}", token);
+                    accessToken = GetToken();
+                    lock (tokenLock)
+                    {
+                        token = accessToken;
+                        tokenOwner = tokenKey;
+                    }
+                    url = string.Format(this.Server + "api/vip/sendTemplateMessage.action?access_token={0}", accessToken);
                     strResult = HttpHelper.PostGetString(url, msg, "application/json", TIME_OUT);
                     wechatResult = JsonConvert.DeserializeObject<WechatContract>(strResult);
                 }
