@@ -56,7 +56,7 @@ namespace IxbeNo.DE.Core.PlugIn
                     var valList = new List<string>();
                     foreach (var objCol in (multVals as DynamicObjectCollection))
                     {
-                        valList.Add(objCol["FOrgIdMul_Id"].ToString());
+                        valList.Add(objCol[bizFieldName + "_Id"].ToString());
                     }
                     filterPlugIn.View.Model.SetValue(bizFieldName, valList.ToArray());
                 }
