@@ -211,7 +211,12 @@ namespace IxbeNo.DE.Core.PlugIn
         /// <returns></returns>
         public static DynamicObject GetSingleSelItem(this AbstractDynamicFormPlugIn plugIn, IListView mainView)
         {
-            var mergeObjs = BusinessDataServiceHelper.Load(mainView.Context, new object[] { plugIn.GetSelectedIds(mainView)[0] }, mainView.BillBusinessInfo.GetDynamicObjectType());
+            var selIds = plugIn.GetSelectedIds(mainView);
+            if (selIds == null)
+            {
+                return null;
+            }
+            var mergeObjs = BusinessDataServiceHelper.Load(mainView.Context, new object[] { selIds[0] }, mainView.BillBusinessInfo.GetDynamicObjectType());
             return mergeObjs[0];
         }
 
