@@ -66,12 +66,13 @@ namespace IxbeNo.DE.Core.PlugIn
                 if (callback != null)
                     callback(result);
                 // ReturnData is cast to MDIFormReturnData; any other return type yields null and
-                // the PageId read throws.
-                if (result.ReturnData != null && dictOrigFilterString.Count > 0)
+                // is skipped.
+                MDIFormReturnData mdiReturnData = result.ReturnData as MDIFormReturnData;
+                if (mdiReturnData != null && dictOrigFilterString.Count > 0)
                 {
                     // Forget the cached original filter once the embedded list returns, so a
                     // reopened page reads its filter afresh.
-                    dictOrigFilterString.Remove((result.ReturnData as MDIFormReturnData).PageId);
+                    dictOrigFilterString.Remove(mdiReturnData.PageId);
                 }
             });
         }
