@@ -168,43 +168,43 @@ namespace IxbeNo.DE.Core.Report
                     ret.Add(GetSummaryString(rpt, tableName, 1,
                         String.Format("{0},{1}", orders[2], String.Format(SummaryOrderString[2], prefix)),
                         String.Format(@"{0}+'(小计):',{1}", orders[2], String.Format("{0}0Order,{0}1Order,{0}2Order", prefix)),
-                        String.Format(@"{0},{1}", orders[2], String.Format(SummaryOrderString[2], prefix)),0));
+                        String.Format(@"{0},{1}", orders[2], String.Format(SummaryOrderString[2], prefix)),idx));
                     ret.Add(GetSummaryString(rpt, tableName, 2,
                         String.Format("{0},{1}", orders[1], String.Format(SummaryOrderString[2], prefix)),
                         String.Format("{0}+'(小计):',{1}", orders[1], String.Format("{0}0Order,{0}1Order,max({0}2Order)", prefix)),
-                        String.Format("{0},{1}", orders[1], String.Format(SummaryOrderString[1], prefix)),0));
+                        String.Format("{0},{1}", orders[1], String.Format(SummaryOrderString[1], prefix)),idx));
                     ret.Add(GetSummaryString(rpt, tableName, 3,
                         String.Format("{0},{1}", orders[0], String.Format(SummaryOrderString[2], prefix)),
                         String.Format("{0}+'(合计):',{1}", orders[0], String.Format("{0}0Order,max({0}1Order),max({0}2Order)", prefix)),
-                        String.Format("{0},{1}", orders[0], String.Format(SummaryOrderString[0], prefix)),0));
+                        String.Format("{0},{1}", orders[0], String.Format(SummaryOrderString[0], prefix)),idx));
                     ret.Add(GetSummaryString(rpt, tableName, 4,
                         String.Format("{0},{1}", orders[0], String.Format(SummaryOrderString[2], prefix)),
                         String.Format("'总计:',{1}", orders[0], String.Format("max({0}0Order),max({0}1Order),max({0}2Order)", prefix)),
-                        "", 0));
+                        "", idx));
                     break;
                 case 2:
                     ret.Add(GetSummaryString(rpt, tableName, 1,
                         String.Format("{0},{1}", orders[1], String.Format(SummaryOrderString[1], prefix)),
                         String.Format(@"{0}+'(小计):',{1}", orders[1], String.Format("{0}0Order,{0}1Order", prefix)),
-                        String.Format(@"{0},{1}", orders[1], String.Format(SummaryOrderString[1], prefix)),0));
+                        String.Format(@"{0},{1}", orders[1], String.Format(SummaryOrderString[1], prefix)),idx));
                     ret.Add(GetSummaryString(rpt, tableName, 2,
                         String.Format("{0},{1}", orders[0], String.Format(SummaryOrderString[1], prefix)),
                         String.Format("{0}+'(合计):',{1}", orders[0], String.Format("{0}0Order,max({0}1Order)", prefix)),
-                        String.Format("{0},{1}", orders[0], String.Format(SummaryOrderString[0], prefix)),0));
+                        String.Format("{0},{1}", orders[0], String.Format(SummaryOrderString[0], prefix)),idx));
                     ret.Add(GetSummaryString(rpt, tableName, 3,
                         String.Format("{0},{1}", orders[0], String.Format(SummaryOrderString[1], prefix)),
                         String.Format("'总计:',{1}", orders[0], String.Format("max({0}0Order),max({0}1Order)", prefix)),
-                        "",0));
+                        "",idx));
                     break;
                 case 1:
                     ret.Add(GetSummaryString(rpt, tableName, 1,
                         String.Format("{0},{1}", orders[0], String.Format(SummaryOrderString[0], prefix)),
                         String.Format(@"{0}+'(合计):',{1}", orders[0], String.Format("{0}0Order", prefix)),
-                        String.Format(@"{0},{1}", orders[0], String.Format(SummaryOrderString[0], prefix)),0));
+                        String.Format(@"{0},{1}", orders[0], String.Format(SummaryOrderString[0], prefix)),idx));
                     ret.Add(GetSummaryString(rpt, tableName, 2,
                         String.Format("{0},{1}", orders[0], String.Format(SummaryOrderString[0], prefix)),
                         String.Format("'总计:',{1}", orders[0], String.Format("max({0}0Order)", prefix)),
-                        "",0));
+                        "",idx));
                     break;
                 default:
                     break;
