@@ -106,16 +106,9 @@ namespace IxbeNo.DE.Core.Wechat
                 {
                     try
                     {
+                        // GetContent has already fetched a new token and sent the payload once
+                        // more on a body code of "500", so this is the reply of the last send.
                         result = JsonConvert.DeserializeObject<WechatContract>(content);
-                        // A body code of "500" makes this method fetch a new token and send the
-                        // same payload again. The result returned stays the one parsed from the
-                        // first response.
-                        if (result.code == "500")
-                        {
-                            apToken = GetToken();
-                            var retryResource = string.Format("api/vip/sendTemplateMessage.action?access_token={0}", apToken.token);
-                            GetContent(Server, retryResource, Method.POST, param);
-                        }
                     }
                     catch (Exception ex)
                     {
@@ -602,7 +595,7 @@ namespace IxbeNo.DE.Core.Wechat
                         // catch below with the service's description.
                         if (jObj.Value<string>("error") == "ok")
                         {
-                            List<JObject> lstData = jObj.Value<List<JObject>>("data_info");
+                            List<JObject> lstData = jObj["data_info"].ToObject<List<JObject>>();
                             foreach (var item in lstData)
                             {
                                 // When an app id repeats, the first name is kept.
@@ -646,6 +639,10 @@ namespace IxbeNo.DE.Core.Wechat
                 try
                 {
                     content = GetContent(Server, resource, Method.POST);
+                    if (string.IsNullOrEmpty(content))
+                    {
+                        throw new Exception("empty response");
+                    }
                     
                     Logger.Info("CY_GetCompanyInfo", content);
                 } 
