@@ -187,7 +187,7 @@ as
 (
 	select @FStart,@FPrefix+Right(REPLICATE('0',@FValueLen)+cast(@FStart as nvarchar),@FValueLen)+@FAppendix
 	union All
-	select dFId+1,@FPrefix+Right(REPLICATE('0',@FValueLen)+cast(dFId as nvarchar),@FValueLen)+@FAppendix  from cte where dFId<@FEnd
+	select dFId+1,@FPrefix+Right(REPLICATE('0',@FValueLen)+cast(dFId+1 as nvarchar),@FValueLen)+@FAppendix  from cte where dFId<@FEnd
 )
 select 1 from t_crm_GuestCard a left join T_CRM_GUEST_L al on a.FID=al.FID and al.FLOCALEID={0}
 where fNumber in (select fNumber from cte) or fname in (select fNumber from cte) option(maxrecursion 2000)", ctx.UserLocale.LCID);
