@@ -123,6 +123,8 @@ namespace IxbeNo.DE.CRM.App.Core
         /// </summary>
         public static void ClearCouponIdQen(Context ctx)
         {
+            lock (objCouponLFID)
+            {
             if (CouponIdQuenceDic.ContainsKey(ctx.DBId))
             {
                 CouponIdQuenceDic[ctx.DBId] = new ConcurrentQueue<int[]>();
@@ -130,6 +132,7 @@ namespace IxbeNo.DE.CRM.App.Core
             else
             {
                 CouponIdQuenceDic.Add(ctx.DBId, new ConcurrentQueue<int[]>());
+            }
             }
         }
 
@@ -142,9 +145,12 @@ namespace IxbeNo.DE.CRM.App.Core
         /// </summary>
         public static int[] GetCouponID(Context ctx)
         {
-            if (!CouponIdQuenceDic.ContainsKey(ctx.DBId))
+            lock (objCouponLFID)
             {
-                CouponIdQuenceDic.Add(ctx.DBId, new ConcurrentQueue<int[]>());
+                if (!CouponIdQuenceDic.ContainsKey(ctx.DBId))
+                {
+                    CouponIdQuenceDic.Add(ctx.DBId, new ConcurrentQueue<int[]>());
+                }
             }
             if (CouponIdQuenceDic[ctx.DBId].IsEmpty)
             {
@@ -169,8 +175,11 @@ namespace IxbeNo.DE.CRM.App.Core
                 }
             }
             int[] result = new int[2];
-            // If another thread empties the queue first, TryDequeue fails and sets result to null.
-            CouponIdQuenceDic[ctx.DBId].TryDequeue(out result);
+            // If another thread empties the queue first, the queue is refilled and the dequeue retried.
+            if (!CouponIdQuenceDic[ctx.DBId].TryDequeue(out result))
+            {
+                result = GetCouponID(ctx);
+            }
             return result;
         }
     }
