@@ -593,7 +593,7 @@ namespace IxbeNo.DE.CRM.App.Core
                 throw new Exception(string.Format("当前券已过最迟领取日期：{0}-{1}。", batchRuleId, couponName));
             }
             //查询此客户这个规则生成的券的数量、此客户领取的券的数量、此客户转赠的券的数量、会员通过券规则生成的券的总数量
-            string strSql = string.Format(@"/*dialect*/select count(1) as S3, SUM(CASE WHEN FGuestID = {0} THEN 1 ELSE 0 END) AS S1, SUM(CASE WHEN ForwardFromGuestId = {0} THEN 1 ELSE 0 END) AS S2 from T_CRM_Coupon where FBATCHRULEID={1}", guestId, batchRuleId);
+            string strSql = string.Format(@"/*dialect*/select count(1) as S3, ISNULL(SUM(CASE WHEN FGuestID = {0} THEN 1 ELSE 0 END), 0) AS S1, ISNULL(SUM(CASE WHEN ForwardFromGuestId = {0} THEN 1 ELSE 0 END), 0) AS S2 from T_CRM_Coupon where FBATCHRULEID={1}", guestId, batchRuleId);
             // S1 counts this rule's coupons held by the member, S2 counts those the member
             // forwarded, and S3 counts all coupons of the rule.
             var counts = DBUtils.ExecuteDynamicObject(ctx, strSql, null, null, CommandType.Text);
@@ -1161,7 +1161,7 @@ update T_CRM_CouponBatchCreate set FDISTRIBUTEDQTY = ISNULL(FDISTRIBUTEDQTY,0) +
             }
 
             //查询此客户这个规则生成的券的数量、此客户领取的券的数量、此客户转赠的券的数量、会员通过券规则生成的券的总数量
-            strSql = string.Format(@"/*dialect*/select count(1) as S3, SUM(CASE WHEN FGuestID = {0} THEN 1 ELSE 0 END) AS S1, SUM(CASE WHEN ForwardFromGuestId = {0} THEN 1 ELSE 0 END) AS S2 from T_CRM_Coupon where FBATCHRULEID={1}", guestId, batchRuleId);
+            strSql = string.Format(@"/*dialect*/select count(1) as S3, ISNULL(SUM(CASE WHEN FGuestID = {0} THEN 1 ELSE 0 END), 0) AS S1, ISNULL(SUM(CASE WHEN ForwardFromGuestId = {0} THEN 1 ELSE 0 END), 0) AS S2 from T_CRM_Coupon where FBATCHRULEID={1}", guestId, batchRuleId);
             var counts = DBUtils.ExecuteDynamicObject(ctx, strSql, null, null, CommandType.Text);
             if (counts.Count > 0)
             {
