@@ -37,7 +37,7 @@ namespace IxbeNo.DE.CRM.App.Core
             strSql.AppendLine("/*dialect*/ SELECT TGME.*, TCMSL.FCONTENT AS FMSGTEMPLATE");
             strSql.AppendLine(" FROM V_CRM_GUEST TGME");
             strSql.AppendLine(" LEFT JOIN T_CRM_CustCareModelSet TCCMS ON TGME.FUSEORGID = TCCMS.FUSEORGID ");
-            strSql.AppendLine(" LEFT JOIN T_CRM_CustCareModelSetEntry TCCMSE ON TGME.FMEMORIALID = TCCMSE.FFMEMORIALTYPE");
+            strSql.AppendLine(" LEFT JOIN T_CRM_CustCareModelSetEntry TCCMSE ON TCCMS.FID = TCCMSE.FID AND TGME.FMEMORIALID = TCCMSE.FFMEMORIALTYPE");
             strSql.AppendLine(" LEFT JOIN T_CRM_MessageScheme TCMS ON TCMS.FID = TCCMSE.FUSESMSMODEL");
             strSql.AppendLine(string.Format(" LEFT JOIN T_CRM_MessageScheme_L TCMSL ON TCMS.FID = TCMSL.FID AND TCMSL.FLocaleID = {0}", ctx.UserLocale.LCID.ToString()));
             // Matches on month and day only, so the year of the memorial date is ignored.
