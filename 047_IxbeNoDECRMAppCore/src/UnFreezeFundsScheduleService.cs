@@ -66,7 +66,8 @@ namespace IxbeNo.DE.CRM.App.Core
             var description = res.ReturnValue == null ? "" : res.ReturnValue.ToString();
             // Single quotes are stripped and the text is cut to 2000 characters. For example, a
             // 2500-character message with no quotes keeps its first 2000.
-            description = (description.Length >= 2000) ? description.Replace("'", "").Substring(0, 2000) : description.Replace("'", "");
+            description = description.Replace("'", "");
+            description = (description.Length >= 2000) ? description.Substring(0, 2000) : description;
 
             var logSql = @" insert into T_CRM_UnFreezeFundsLog(FID, FEXECUTETIME, FSTATUS, FDESCRIPTION) values (@fid, @fexecutetime,@fstatus, @fdescription); "; 
 
