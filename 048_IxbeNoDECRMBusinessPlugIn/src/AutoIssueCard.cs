@@ -33,19 +33,22 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
         {
             List<IssueParameter> issueParameters = null;
             #region 会员卡自动分发
-            // Only the first entity's creating organization is used, so every entity in one
-            // operation is issued to that organization's targets.
-            var CreateOrgId = Convert.ToInt32(e.DataEntitys[0]["CreateOrgId_Id"]);
-            Logger.Info("CY_IssueCurrentOrgId", $"{CreateOrgId}+{this.Context.CurrentOrganizationInfo.ID}");
-
-            // An empty list means nothing is issued, which covers a creator organization of zero
-            // or less, no configuration row, and an empty target string.
-            var dispatchedOrgIds = GetDispatchedOrgIds(Context, CreateOrgId);
-
-            if (dispatchedOrgIds.Count > 0)
+            // Entities are grouped by creating organization, so each entity is issued to its own
+            // organization's targets.
+            foreach (var orgGroup in e.DataEntitys.GroupBy(d => Convert.ToInt32(d["CreateOrgId_Id"])))
             {
-                issueParameters = CreateIssueParameters(e.DataEntitys, dispatchedOrgIds);
-                ExecuteIssue(issueParameters);
+                var CreateOrgId = orgGroup.Key;
+                Logger.Info("CY_IssueCurrentOrgId", $"{CreateOrgId}+{this.Context.CurrentOrganizationInfo.ID}");
+
+                // An empty list means nothing is issued, which covers a creator organization of zero
+                // or less, no configuration row, and an empty target string.
+                var dispatchedOrgIds = GetDispatchedOrgIds(Context, CreateOrgId);
+
+                if (dispatchedOrgIds.Count > 0)
+                {
+                    issueParameters = CreateIssueParameters(orgGroup.ToArray(), dispatchedOrgIds);
+                    ExecuteIssue(issueParameters);
+                }
             }
             #endregion
         }
