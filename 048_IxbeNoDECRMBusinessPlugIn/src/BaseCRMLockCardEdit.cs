@@ -152,10 +152,16 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
 
                 isChenaged = true;
             }
-            // Releases the previous document's cards; DealLocateNetworkCtrl does nothing for
-            // fields whose lock state is already false.
+            // Releases the previous document's cards, except a card the new document still holds
+            // in the same field; DealLocateNetworkCtrl does nothing for fields whose lock state is
+            // already false.
             foreach (var item in oldBillIds)
             {
+                DynamicObject currentCard = this.View.Model.GetValue(item.Key) as DynamicObject;
+                if (currentCard != null && item.Value.Contains(currentCard["Id"].ToString()))
+                {
+                    continue;
+                }
                 DealLocateNetworkCtrl(item.Value, item.Key);
             }
 
