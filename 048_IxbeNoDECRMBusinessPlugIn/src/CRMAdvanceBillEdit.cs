@@ -85,10 +85,17 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
         {
             base.BeforeSave(e);
             
-            // Throws when no operator is set, because the null lookup is indexed.
+            // The save is cancelled with a message when no operator is set.
+            DynamicObject operatorObj = this.View.Model.GetValue("FOperatorId", 0) as DynamicObject;
+            if (operatorObj == null)
+            {
+                this.View.ShowErrMessage("请先选择操作员！");
+                e.Cancel = true;
+                return;
+            }
             long checkPasswordUser =
                 long.Parse(
-                    (this.View.Model.GetValue("FOperatorId", 0) as DynamicObject)["Id"]
+                    operatorObj["Id"]
                         .ToString());
             bool isPasswordWrong = !this.CheckPassword(checkPasswordUser, Convert.ToString(this.View.Model.GetValue("FPassWord")), "密码输入错误，请重新输入！");
             if (isPasswordWrong)
