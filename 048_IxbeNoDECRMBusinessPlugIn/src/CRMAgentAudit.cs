@@ -32,8 +32,10 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
         public override void EndOperationTransaction(EndOperationTransactionArgs e)
         {
             base.EndOperationTransaction(e);
-            // Handles only the first entity, so a batch audit flags and texts only one agent.
-            int fID = Convert.ToInt32(e.DataEntitys[0]["GuestId_Id"]);
+            // Handles every audited entity, so each agent in a batch is flagged and texted.
+            foreach (var entity in e.DataEntitys)
+            {
+            int fID = Convert.ToInt32(entity["GuestId_Id"]);
             if (fID > 0)
             {
                 // Runs after the audit transaction ends, so a failure here does not undo the
@@ -66,6 +68,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                         SendSms(msg, phoneInfos);
                     }
                 }
+            }
             }
         }
 
