@@ -54,9 +54,9 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
         {
             base.BeforeSave(e);
             //录入人id
-            long inputpersonId = long.Parse(this.GetPropertyValue(this.View.Model.GetValue("FUserId"), "Id").ToString());
+            long inputpersonId = Convert.ToInt64((this.View.Model.GetValue("FUserId") as DynamicObject)?["Id"]);
             //录入人DB：操作员密码
-            string operatorPassWord = this.View.Model.GetValue("FPassWord", 0).ToString();
+            string operatorPassWord = this.View.Model.GetValue("FPassWord", 0) == null ? "" : this.View.Model.GetValue("FPassWord", 0).ToString();
             //会员卡id
             long memberCardId = long.Parse(this.GetPropertyValue(this.View.Model.GetValue("FGuestCardId"), "Id").ToString());
             //会员卡密码
@@ -100,8 +100,12 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             switch (e.Field.Key.ToUpper())
             {
                 case "FGUESTCARDID":
-                    // Runs on every card change, before the new-bill check, so the card password
+                    // Runs on every change that picks a card, before the new-bill check, so the card password
                     // requirement follows the card in edit mode too.
+                    if (this.View.Model.GetValue("FGuestCardId") == null)
+                    {
+                        break;
+                    }
                     VerifyPassword();
                     if (this.View.OpenParameter.Status == OperationStatus.ADDNEW)
                     {
@@ -141,6 +145,10 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                 // in BeforeSave.
                 this.View.GetFieldEditor<FieldEditor>("FCardPwd", 0).SetCustomPropertyValue(KeyConst.MUSTINPUT, false);
                 needVerifyPassword = false;
+            }
+            else
+            {
+                needVerifyPassword = true;
             }
         }
 
