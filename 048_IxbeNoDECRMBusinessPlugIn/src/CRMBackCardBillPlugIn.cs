@@ -42,8 +42,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                 case "TBSPLITSAVE":
 
                 //验证操作人密码
-                long OperuserId = long.Parse((((View.Model.GetValue("FUserId", 0) as DynamicObject))["Id"]).ToString());
-                string OperUserPwd = (View.Model.GetValue("FPassword", 0)).ToString();
+                long OperuserId = Convert.ToInt64((View.Model.GetValue("FUserId", 0) as DynamicObject)?["Id"]);
+                string OperUserPwd = Convert.ToString(View.Model.GetValue("FPassword", 0));
 
                 //判断操作人密码是否正确
                 if (!this.CheckPassword(OperuserId, OperUserPwd, ResManager.LoadKDString("操作人密码输入有误，请重新输入！", "016028000000542", SubSystemType.CRM)))
@@ -52,8 +52,9 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                 }
 
                 //根据会员卡ID获取会员卡信息
-                long cardId = long.Parse((View.Model.GetValue("FCardNo", 0) as DynamicObject)["Id"].ToString());
-                string CardPwd = (View.Model.GetValue("FCardPassword", 0)).ToString();
+                DynamicObject card = View.Model.GetValue("FCardNo", 0) as DynamicObject;
+                long cardId = card == null ? 0 : long.Parse(card["Id"].ToString());
+                string CardPwd = Convert.ToString(View.Model.GetValue("FCardPassword", 0));
 
                 //判断会员卡密码是否正确
                 if (!this.CheckPasswordCard(cardId, CardPwd, ResManager.LoadKDString("会员卡密码输入有误，请重新输入！", "016028000000543", SubSystemType.CRM)))
