@@ -40,7 +40,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             {
                 string oldStr = string.Empty;
                 string replaceStr = ReplaceFDateFilterStr(this.ListModel.FilterParameter.QuickFilterString, out oldStr);
-                this.ListModel.FilterParameter.QuickFilterString = replaceStr;
+                this.ListModel.FilterParameter.QuickFilterString = oldStr;
             }
 
             // Limits the list to bill types whose form is the one this list was opened for.
