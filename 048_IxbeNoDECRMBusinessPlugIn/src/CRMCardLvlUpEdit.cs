@@ -68,13 +68,13 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             //优先级、目标卡类别是否存在重复
             if (!CheckRepeat("FLEVEL") || !CheckRepeat("FCARDTYPEID"))
             {
-                e.Cancel = false;
+                e.Cancel = true;
                 return;
             }
 
             //检查是否存在为空的必填项
             if (!CheckNull()) {
-                e.Cancel = false;
+                e.Cancel = true;
                 return;
             }
 
