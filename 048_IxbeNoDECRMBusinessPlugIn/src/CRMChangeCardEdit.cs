@@ -25,8 +25,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                 case "TBSAVE":
                 case "TBSPLITSAVE":
                     // 检查密码是否正确
-                    long userId = long.Parse((this.Model.GetValue("FUserId", 0) as DynamicObject)["Id"].ToString());
-                    string passWord = this.Model.GetValue("FPassWord", 0).ToString();
+                    long userId = Convert.ToInt64((this.Model.GetValue("FUserId", 0) as DynamicObject)?["Id"]);
+                    string passWord = Convert.ToString(this.Model.GetValue("FPassWord", 0));
                     // A wrong password sets Cancel, but the checks below still run and can show
                     // more messages.
                     if (!this.CheckPassword(userId, passWord, "密码输入错误，请重新输入！"))
@@ -37,7 +37,14 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                     // 验证新会员卡号和卡身编号是否已被占用
                     string fNewSerialNO = this.Model.GetValue("FNewSerialNO", 0).ToString();
 
-                    int vipId = Convert.ToInt32(((DynamicObject)this.Model.GetValue("FGuestCardId"))["Id"]);
+                    DynamicObject guestCard = this.Model.GetValue("FGuestCardId") as DynamicObject;
+                    if (guestCard == null)
+                    {
+                        this.View.ShowErrMessage("请先选择会员卡！");
+                        e.Cancel = true;
+                        break;
+                    }
+                    int vipId = Convert.ToInt32(guestCard["Id"]);
                     string fNewGuestCardId = this.Model.GetValue("FNewGuestCardId", 0).ToString();
                     string fCostWay = this.Model.GetValue("FCostWay", 0).ToString();
                     decimal fAmount = Convert.ToDecimal(this.Model.GetValue("FAmount", 0));
