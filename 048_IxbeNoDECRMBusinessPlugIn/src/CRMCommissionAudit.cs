@@ -18,10 +18,11 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
         public override void EndOperationTransaction(EndOperationTransactionArgs e)
         {
             base.EndOperationTransaction(e);
-            // Only the first entity is read, so a batch audit updates the balance for the first
-            // withdrawal alone.
-            int withdrawMan = Convert.ToInt32(e.DataEntitys[0]["WithdrawMan_Id"]);
-            decimal withdrawAmt = Convert.ToDecimal(e.DataEntitys[0]["WithdrawAmt"]);
+            // Every entity is read, so a batch audit updates the balance for each withdrawal.
+            foreach (var entity in e.DataEntitys)
+            {
+            int withdrawMan = Convert.ToInt32(entity["WithdrawMan_Id"]);
+            decimal withdrawAmt = Convert.ToDecimal(entity["WithdrawAmt"]);
             // Zero or negative amounts and a missing agent skip the update, so balances never move
             // by a non-positive amount.
             if (withdrawMan > 0 && withdrawAmt > 0)
@@ -31,6 +32,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                 // transaction.
                 string sql = string.Format(@"/*dialect*/update T_CRM_Agent set FCOMMISSIONGET=FCOMMISSIONGET+{0},FCOMMISSIONNOTGET=FCOMMISSIONNOTGET-{0} where FGUESTID={1}", withdrawAmt, withdrawMan);
                 DBUtils.Execute(Context, sql);
+            }
             }
         }
     }
