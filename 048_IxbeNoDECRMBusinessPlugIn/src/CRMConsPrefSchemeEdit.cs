@@ -101,12 +101,12 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                     e.Cancel = true;
                 }
                 // Only later rows are compared, so each pair is checked once; the first type 1 row
-                // that shares level, card kind and settle type with row i cancels the save and
-                // stops.
+                // that shares level, card kind and settle type with a type 1 row i cancels the save
+                // and stops.
                 for (int ik = i + 1; ik < headOne.Count; ik++)
                 {
                     DynamicObject objStore = headOne[ik];
-                    if (objStore["FCUSTLEVEL_ID"].ToString() == custLevel
+                    if (prefKind == 1 && objStore["FCUSTLEVEL_ID"].ToString() == custLevel
                    && objStore["FCARDKIND_ID"].ToString() == cardTypeId && Convert.ToInt32(objStore["FPREFKIND"]) == 1 && Convert.ToInt64(objStore["FSETTLETYPE_Id"]) == dbtype)
                     {
                         // Row numbers are shown 1-based: indexes 0 and 2 appear as rows 1 and 3.
