@@ -115,10 +115,17 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             {
                 case "TBSAVE":
                 case "TBSPLITSAVE":
-                    // This expects the operator and password to be filled on row 0. If either is
-                    // empty, the parse or ToString throws.
-                    long OperuserId = long.Parse((((View.Model.GetValue("FUserId", 0) as DynamicObject))["Id"]).ToString());
-                    string OperUserPwd = (View.Model.GetValue("FPassWord", 0)).ToString();
+                    // This expects the operator to be filled on row 0. If it is empty, the save is
+                    // cancelled with a message; an empty password is checked as blank.
+                    DynamicObject operUser = View.Model.GetValue("FUserId", 0) as DynamicObject;
+                    if (operUser == null)
+                    {
+                        View.ShowMessage("请输入操作人！");
+                        e.Cancel = true;
+                        break;
+                    }
+                    long OperuserId = long.Parse((operUser["Id"]).ToString());
+                    string OperUserPwd = Convert.ToString(View.Model.GetValue("FPassWord", 0));
 
                     //判断操作人密码是否正确
                     if (!this.CheckPassword(OperuserId, OperUserPwd, "密码输入错误，请重新输入！"))
