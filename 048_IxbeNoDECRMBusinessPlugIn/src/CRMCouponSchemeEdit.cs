@@ -169,12 +169,12 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
 
                                 // Several rows that share one amount range are allowed only if
                                 // IsNullMutex accepts their time and room type values. Its result
-                                // overwrites e.Cancel, so a later group can reset a cancel set by
-                                // an earlier one.
+                                // is combined with e.Cancel, so a cancel set by an earlier group
+                                // stays in force.
                                 if (group2Array[i].Count() > 1)
                                 {
                                     var id = string.Format("{0}-{1}", lowerHideMoney, upperHideMoney);
-                                    e.Cancel = this.IsNullMutex(group2Array[i], new List<string>{//餐厅时段
+                                    e.Cancel |= this.IsNullMutex(group2Array[i], new List<string>{//餐厅时段
                         "FTimeName",//餐厅类型
                         "FRoomTypeName"
                         }, id);
@@ -251,7 +251,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                                 // time and room type values; the type's display name is what the
                                 // message shows.
                                 string id = string.Format("{0}", this.GetPropertyValue(obj["FMultiCouponType"], "Name"));
-                                e.Cancel = this.IsNullMutex(g, new List<string>{
+                                e.Cancel |= this.IsNullMutex(g, new List<string>{
                         "FMultipleTimeName",
                         "FMultipleRoomTypeName"
                         }, id);
@@ -274,9 +274,15 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                         int dzLength = dzs.Count;
                         for (int i = 0; i < dzLength; i++)
                         {
-                            // FCouponRule is read through as a DynamicObject, so a row saved with
-                            // no rule selected throws here instead of showing a message.
+                            // FCouponRule is read through as a DynamicObject; a row saved with
+                            // no rule selected shows a message and cancels the save.
                             var ruleId = this.View.Model.GetValue("FCouponRule", i) as DynamicObject;
+                            if (ruleId == null)
+                            {
+                                this.View.ShowErrMessage("电子券(区间)信息不完整!", "", MessageBoxType.Advise);
+                                e.Cancel = true;
+                                return;
+                            }
                             // Collects the rule ids that stay on this scheme; AfterSave marks them
                             // as referenced and frees the old ids that are not in this set.
                             couponRuleIds.Add(Convert.ToInt32(ruleId["Id"]));
