@@ -142,6 +142,10 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                     // The token is stripped to its field key, FName in the example. That key is
                     // looked up among the fields of the first entity of the CRM_Guest form.
                     Field fild = MetadataMain.BusinessInfo.Entrys[0].Fields.Find(obj => obj.Key == m.Value.Replace("{FBillHead.", "").Replace("}", ""));
+                    if (fild == null)
+                    {
+                        continue;
+                    }
                     // The customer's value for that field replaces every occurrence of the token
                     // in the text.
                     msgText = msgText.Replace(m.Value, guest[fild.PropertyName].ToString());
