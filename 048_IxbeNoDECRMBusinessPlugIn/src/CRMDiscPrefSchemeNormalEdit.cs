@@ -52,12 +52,12 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
         {
             string _strDiscMode = this.Model.GetValue("FDiscMode").ToString();
             DynamicObjectCollection discPrefSchemeEntItems = this.GetEntryItems("FEntity");//折扣明细行
-            // Each later assignment to e.Cancel overwrites the earlier one, so a failed
-            // empty-entry check can be reset to false by a later check that passes.
+            // The empty-entry results are combined into e.Cancel, so a failed
+            // empty-entry check is not reset to false by a later check that passes.
             e.Cancel = this.CheckSubEntryNull(discPrefSchemeEntItems, "CRM_BillDiscPrefSchemeDetail", ResManager.LoadKDString("整单折扣下，折扣明细必须输入", "016108000000556",
                 SubSystemType.CRM, new object[0]));//判空
             DynamicObjectCollection foodDiscPrefSchemeEntItems = this.GetEntryItems("FFoodEntity");//食品折扣分录
-            e.Cancel = this.CheckSubEntryNull(foodDiscPrefSchemeEntItems, "CRM_FoodDiscPrefSchemeDetail", ResManager.LoadKDString("食品折扣下，折扣明细必须输入", "016108000000557",
+            e.Cancel |= this.CheckSubEntryNull(foodDiscPrefSchemeEntItems, "CRM_FoodDiscPrefSchemeDetail", ResManager.LoadKDString("食品折扣下，折扣明细必须输入", "016108000000557",
                 SubSystemType.CRM, new object[0]));//判空
             // Discount mode "1" needs exactly one row across both entries combined. For example,
             // one whole-bill row plus one food row gives 2 and is rejected.
@@ -103,7 +103,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                 if (groups[i].Count() > 1)
                 {
                     string Conditions = string.Format("{0}-{1}", val1, val2);
-                    e.Cancel = this.IsNullMutex(groups[i], new List<string>() { "FBillTimeName", "FBillRoomTypeName" }, Conditions);
+                    e.Cancel |= this.IsNullMutex(groups[i], new List<string>() { "FBillTimeName", "FBillRoomTypeName" }, Conditions);
                 }
             }
             //2、查询所有食品子分录数据
@@ -118,7 +118,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                     DynamicObject row1 = group.First();
                     string foodKindFoodNo = string.Format("{0}{1}", this.GetPropertyValue(row1["FFoodKindNo"], "Name"),
                         this.GetPropertyValue(row1["FFoodNo"], "Name"));
-                    e.Cancel = this.IsNullMutex(group, new List<string>() { "FFoodTimeName", "FFoodRoomTypeName" }, foodKindFoodNo);
+                    e.Cancel |= this.IsNullMutex(group, new List<string>() { "FFoodTimeName", "FFoodRoomTypeName" }, foodKindFoodNo);
                 }
             }
             #endregion
