@@ -54,8 +54,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             // Set when any row has discount kind 4; only then is the random-discount range table
             // checked.
             bool hasRandomDiscTab = false; // 是否存在  折扣类别=‘随机折扣’
-            // These two are not reset per row, so a row with an empty card kind or customer level
-            // reuses the previous row's id when its key is built.
+            // These two are reset for each row, so a row with an empty card kind or customer level
+            // uses an empty id when its key is built.
             string cardKindIdStr = string.Empty;
             string cardLevelIdStr = string.Empty;
             // 客户级别_卡类别  规则集合
@@ -66,6 +66,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             // level 5 with card kind 2 gives the key "5_2".
             for (int i = 0; i < rows.Count; i++)
             {
+                cardKindIdStr = string.Empty;
+                cardLevelIdStr = string.Empty;
                 DynamicObject cks = View.Model.GetValue("FCARDKIND", i) as DynamicObject;
                 if (cks != null)
                 {
