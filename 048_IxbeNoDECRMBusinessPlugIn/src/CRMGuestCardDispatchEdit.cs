@@ -21,15 +21,14 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
     public class CRMGuestCardDispatchEdit : AbstractDynamicFormPlugIn
     {
         /// <summary>
-        /// These static fields are shared by every open instance of this form in the process.
-        /// OnInitialize clears and refills them, so a form opened later replaces the lists an
-        /// earlier one is still using.
+        /// These fields belong to this form instance only.
+        /// OnInitialize clears and refills them for this form.
         /// </summary>
-        private static List<TreeNode> allOrgTreeNodes = new List<TreeNode>();
+        private List<TreeNode> allOrgTreeNodes = new List<TreeNode>();
         private List<TreeNode> orgTreeNodes = new List<TreeNode>();
         private List<TreeNode> dispTreeNodes = new List<TreeNode>();
-        private static TreeNode orgRoot = null;
-        private static TreeNode dispRoot = null;
+        private TreeNode orgRoot = null;
+        private TreeNode dispRoot = null;
         private string orgTreeSelectedNodeId = string.Empty;
         private string dispatchTreeSelectedNodeId = string.Empty;
         private int currentOrgId = 0;
