@@ -179,9 +179,15 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             showViewDetail.FormId = dict[key];
             showViewDetail.ParentPageId = View.PageId;
             showViewDetail.OpenStyle.ShowType = ShowType.Floating;
-            // The related list is limited to the selected card ids. With no selection, the IN
-            // clause is empty.
-            showViewDetail.ListFilterParameter.Filter = $"FGuestCardId in ({string.Join(",",this.GetSelectedIds(this.View as IListView))})";
+            // The related list is limited to the selected card ids. With no selection, nothing
+            // is opened.
+            object[] selectedIds = this.GetSelectedIds(this.View as IListView);
+            if (selectedIds == null)
+            {
+                View.ShowErrMessage("没有选择任何数据，请先选择数据！");
+                return;
+            }
+            showViewDetail.ListFilterParameter.Filter = $"FGuestCardId in ({string.Join(",", selectedIds)})";
             View.ShowForm(showViewDetail);
         }
         /// <summary>
