@@ -45,7 +45,11 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             {
                 // A null column becomes an empty string, so the field is never set to null.
                 View.Model.SetValue("FAppId", row["FAppId"] != null ? row["FAppId"].ToString() : string.Empty);
-                View.Model.SetValue("FAppSecret", row["FAppSecret"] != null ? row["FAppSecret"].ToString() : string.Empty);
+                //只有管理员才能查看秘钥
+                if (this.Context.UserName.ToLower() == "administrator")
+                {
+                    View.Model.SetValue("FAppSecret", row["FAppSecret"] != null ? row["FAppSecret"].ToString() : string.Empty);
+                }
             }
         }
 
