@@ -84,8 +84,13 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                     billIds.Add(((DynamicObject)this.Model.GetValue("FGuestCardId"))["Id"].ToString());
 
                     // With showMsg true, a card found locked by another user is cleared from the
-                    // field and this form takes no lock.
-                    if (!CheckCardIsLocked(billIds, true))
+                    // field and this form takes no lock. A lock this form already holds on the
+                    // same card is kept for the new document.
+                    if (_IsLockCard && oldCardID.ToString() == billIds[0])
+                    {
+                        oldCardID = 0;
+                    }
+                    else if (!CheckCardIsLocked(billIds, true))
                     {
                         LockCard(billIds);
                     }
