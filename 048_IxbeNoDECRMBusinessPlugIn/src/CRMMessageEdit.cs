@@ -379,7 +379,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                 case "TBLAST":
                     break;
                 default:
-                    // Buttons not listed above are blocked until both the body view and the
+                    // Buttons not listed above are blocked until the body view and any opened
                     // condition view exist and neither has unsaved changes.
                     if (!this.CheckViewIsLoaded() || this.CheckFormDataIsChanged())
                     {
@@ -432,7 +432,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                 rtnMsg = false;
             }
             IDynamicFormView conditionFormView = this.View.GetView(this.ConditionFormPageId);
-            if (conditionFormView == null)
+            if (conditionFormView == null && !string.IsNullOrEmpty(this.ConditionFormPageId))
             {
                 rtnCondition = false;
             }
@@ -575,10 +575,14 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                 //启用后禁止修改
                 if (isRun == "1")
                 {
-                    // This branch reads both child views without a null check, so both are assumed
+                    // This branch reads the body view without a null check, so it is assumed
                     // to be open.
-                    this.View.GetView(this.ConditionFormPageId).StyleManager.SetFormEnabled("", false);
-                    this.View.SendAynDynamicFormAction(this.View.GetView(this.ConditionFormPageId));
+                    IDynamicFormView cv = this.View.GetView(this.ConditionFormPageId);
+                    if (cv != null)
+                    {
+                        cv.StyleManager.SetFormEnabled("", false);
+                        this.View.SendAynDynamicFormAction(cv);
+                    }
 
                     this.View.GetView(this.MsgFormPageId).StyleManager.SetFormEnabled("", false);
                     this.View.SendAynDynamicFormAction(this.View.GetView(this.MsgFormPageId));
