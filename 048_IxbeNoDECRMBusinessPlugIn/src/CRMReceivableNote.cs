@@ -89,8 +89,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                         lstGuests.AddRange((obj["CRM_AGREEMANAGEENTRY"]as DynamicObjectCollection).Where(w=> Convert.ToInt32(w["FItemStatus"])==1).Select(h=> Convert.ToInt32(h["FAgreeGuestId_Id"])) );
                     }
                     // Distinct removes guests repeated between head and entries; if no agreement
-                    // loads, the list is empty and the IN clause is empty.
-                    e.ListFilterParameter.Filter = string.Format(" FID IN ({0})", string.Join(",", lstGuests.Distinct())); 
+                    // loads, the list is empty and no guest is offered.
+                    e.ListFilterParameter.Filter = lstGuests.Count == 0 ? " 1=0 " : string.Format(" FID IN ({0})", string.Join(",", lstGuests.Distinct())); 
                     break;
             }
         }
