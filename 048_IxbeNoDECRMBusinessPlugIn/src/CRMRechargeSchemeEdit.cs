@@ -188,16 +188,19 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
 		public override void AfterSave(AfterSaveEventArgs e)
 		{
 			//保存成功后更新优惠券规则的引用关系
-			if (e.OperationResult.IsSuccess && couponRuleIds.Count > 0)
+			if (e.OperationResult.IsSuccess)
             {
 				// AfterSave reads FNAME with ToString, so an empty name throws after the save has
 				// already succeeded.
 				var bizId = this.Model.DataObject["id"].ToString();
-				var activityName = this.View.Model.GetValue("FNAME").ToString();
-				var ruleIds = string.Join(",", couponRuleIds.ToArray());
+				if (couponRuleIds.Count > 0)
+				{
+					var activityName = this.View.Model.GetValue("FNAME").ToString();
+					var ruleIds = string.Join(",", couponRuleIds.ToArray());
 
-				var couponService = new CRMCoupouService();
-				couponService.MarkRuleReferenced(this.Context, COUPONRULEREFTYPE.RECHARGE, ruleIds, bizId, activityName);
+					var couponService = new CRMCoupouService();
+					couponService.MarkRuleReferenced(this.Context, COUPONRULEREFTYPE.RECHARGE, ruleIds, bizId, activityName);
+				}
 
 				//如果是赠送优惠券，则需要检查是否有券快照被引用，如有，需要将引用解除
 				string sql = @"/*dialect*/
