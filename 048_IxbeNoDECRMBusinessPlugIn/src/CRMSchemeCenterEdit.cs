@@ -81,7 +81,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             switch (e.Field.Key.ToUpper())
             {
                 case "FEFFECTDATE":
-                    // Moving the effect date always resets expiry to the 31st of December of that
+                    if (this.Model.GetValue("FEffectDate") == null) break;
+                    // Moving the effect date to a new date resets expiry to the 31st of December of that
                     // year and overwrites any manual expiry date.
                     this.View.Model.SetValue("FExpireDate", ((DateTime)this.Model.GetValue("FEffectDate")).Year + "-12-31");
                     this.View.UpdateView("FExpireDate");
@@ -300,9 +301,9 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             {
                 if (int.TryParse(newVal.ToString(), out iMonth))
                 {
-                    // Converting the other field to string throws if it is null, because only an
-                    // empty string is checked for.
-                    if (this.View.Model.GetValue(FIELDKEY_DAYID, row).ToString().Trim() != "")
+                    // A null day is read as an empty string, so only a filled day is
+                    // converted.
+                    if (Convert.ToString(this.View.Model.GetValue(FIELDKEY_DAYID, row)).Trim() != "")
                         iDay = Convert.ToInt32(this.View.Model.GetValue(FIELDKEY_DAYID, row));//查看此行中的月对应的日
                 }
             }
@@ -310,7 +311,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             {
                 if (int.TryParse(newVal.ToString(), out iDay))
                 {
-                    if (this.View.Model.GetValue(FIELDKEY_MONTHID, row).ToString().Trim() != "")
+                    if (Convert.ToString(this.View.Model.GetValue(FIELDKEY_MONTHID, row)).Trim() != "")
                         iMonth = Convert.ToInt32(this.View.Model.GetValue(FIELDKEY_MONTHID, row).ToString().Trim());//找此行的月份                    
                 }
             }
