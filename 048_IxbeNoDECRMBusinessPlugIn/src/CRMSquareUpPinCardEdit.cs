@@ -82,7 +82,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                         // The operator and card fields must already be filled in, because their Id
                         // values are parsed without a null check.
                         var userId = long.Parse(((Model.GetValue("FUserId") as Kingdee.BOS.Orm.DataEntity.DynamicObject))["Id"].ToString());
-                        var password = Model.GetValue("FPassWord").ToString();
+                        var password = Model.GetValue("FPassWord") == null ? "" : Model.GetValue("FPassWord").ToString();
                         var guestCardId = long.Parse(((Model.GetValue("FGuestCardId") as Kingdee.BOS.Orm.DataEntity.DynamicObject))["Id"].ToString());
                         // A missing card password is checked as an empty string rather than being
                         // skipped.
