@@ -37,7 +37,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             {
                 case "AUDIT":
                     {
-                        if (this.ListView.SelectedRowsInfo.Count() > 1)
+                        if (this.ListView.SelectedRowsInfo.Count() != 1)
                         {
                             e.Cancel = true;
                             this.ListView.ShowMessage(ResManager.LoadKDString("不可以同时对多张卡做销卡操作，请逐条执行！", "016028000000591", SubSystemType.CRM));
