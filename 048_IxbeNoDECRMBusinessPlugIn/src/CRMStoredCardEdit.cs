@@ -196,14 +196,14 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
         }
 
         /// <summary>
-        /// True when the form is hosted by the batch or push conversion result form. This reads
-        /// ParentFormView without a null check, so it is only evaluated where a parent exists.
+        /// True when the form is hosted by the batch or push conversion result form. A form
+        /// without a parent view is treated as not hosted.
         /// </summary>
         private bool CardMultiPush
         {
             get
             {
-                return this.View.ParentFormView.UserParameterKey == "BOS_ConvertResultForm";//批量下推或下推界面
+                return this.View.ParentFormView != null && this.View.ParentFormView.UserParameterKey == "BOS_ConvertResultForm";//批量下推或下推界面
             }
         }
 
@@ -238,6 +238,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                 if (FREALFILLINGAMOUNT < 0)
                 {
                     this.View.ShowErrMessage("实充金额为负数，不允许保存!");
+                    e.Cancel = true;
                 }
             }
             // The stored amount must equal the real amount plus the bonus, for example 100 + 20 =
@@ -292,6 +293,10 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             }
             // Only the first saved row is used for the card, the bill id and the notification
             // amounts.
+            if (e.OperationResult.Rows.Count() == 0)
+            {
+                return;
+            }
             DynamicObject dyncObj = e.OperationResult.Rows.ElementAt(0).DataEntity;
             //获取会员卡中的第三方id
             string sql1 = $"/*dialect*/ select FTHIRDPARTYID from T_CRM_GUESTCARD where FID = {((object)dyncObj["GuestCardId_Id"]).ToString()} and FTHIRDPARTYTYPE='1' ;";
