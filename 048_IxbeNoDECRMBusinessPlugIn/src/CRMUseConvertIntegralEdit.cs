@@ -86,10 +86,11 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
         public override void AfterBindData(EventArgs e)
         {
             base.AfterBindData(e);
-            // Both entry grids start read-only, and only a change of direction in SetEntityEnable
-            // opens one of them.
-            this.View.GetControl("FEntity").Enabled = false;
-            this.View.GetControl("FConvertCouponEntity").Enabled = false;
+            // Only the entry grid that matches the current direction is editable, and a change of
+            // direction in SetEntityEnable switches them.
+            ScoreConvertType type = (ScoreConvertType)Convert.ToInt16(this.View.Model.GetValue("FDirectionId"));
+            this.View.GetControl("FEntity").Enabled = type == ScoreConvertType.ScoreToGift;
+            this.View.GetControl("FConvertCouponEntity").Enabled = type == ScoreConvertType.ScoreToCoupon;
         }
 
         /// <summary>
@@ -151,7 +152,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                     SetDefLocalCurrencyAndExchangeType();
                     break;
                 case "FMATERIALID":
-                    if (this.View.Model.GetValue("FGuestId") != null && this.View.Model.GetValue("FGuestCardId") != null)
+                    if (this.View.Model.GetValue("FGuestId") != null && this.View.Model.GetValue("FGuestCardId") != null
+                        && this.View.Model.GetValue("FMaterialID", e.Row) != null)
                     {
                         int productId = Convert.ToInt32(((DynamicObject)this.View.Model.GetValue("FMaterialID", e.Row))["Id"]);
                         string guestLevelId = ((DynamicObject)this.View.Model.GetValue("FGuestId"))["LevelID_Id"].ToString();
@@ -205,9 +207,15 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                 for (int i = 0; i < objs.Count; i++)
                 {
                     DynamicObject dObj = objs[i];
+                    DynamicObject coupon = dObj["CouponId"] as DynamicObject;
+                    if (coupon == null || guest == null)
+                    {
+                        e.Cancel = true;
+                        this.View.ShowErrMessage($"第{i + 1}行优惠券或会员卡不能为空.");
+                        continue;
+                    }
                     int couponId = Convert.ToInt32(dObj["CouponId_Id"]);
                     int guestHasCount = CouponServiceHelper.GetGuestHasCouponCount(this.Context, couponId, Convert.ToInt32(guest["GuestID_Id"]));//已领取数
-                    DynamicObject coupon = dObj["CouponId"] as DynamicObject;
                     // The quantity goes through Convert.ToInt16, so a value above 32767 throws an
                     // exception instead of being validated.
                     int qty = Convert.ToInt16(dObj["CouponQty"]);
@@ -337,6 +345,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
         {
             // The coupon id is embedded as an Int64 in the SQL text. Only the first FCONSUMESCORE
             // found is used, and 0 is used when there is no row.
+            if (this.View.Model.GetValue("FCouponId", row) == null)
+                return;
             string sql = $"/*dialect*/select FCONSUMESCORE from T_CRM_SetConvertCouponEntry where FCOUPONID = {Convert.ToInt64(((DynamicObject)this.View.Model.GetValue("FCouponId", row))["Id"])}; ";
             int consumeScore = DBUtils.ExecuteScalar<int>(this.Context, sql, 0);
             this.View.Model.SetValue("FConsumeScore", consumeScore, row);
