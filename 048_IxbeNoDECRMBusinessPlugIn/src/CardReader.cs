@@ -55,8 +55,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                     base.View.GetControl("FCUSTOMCONTROL").InvokeControlMethod("DoCustomMethod", new object[] { "ReadCardID", parameter });
                     return;
                 }
-                // Unlike the operation path, ToString here throws when FNumber is empty.
-                parameter[0] = base.View.Model.GetValue("FNumber").ToString();
+                // Unlike the operation path, an empty FNumber is sent here as an empty string.
+                parameter[0] = Convert.ToString(base.View.Model.GetValue("FNumber"));
                 base.View.GetControl("FCUSTOMCONTROL").InvokeControlMethod("DoCustomMethod", new object[] { "WriteCard", parameter });
             }
         }
