@@ -78,15 +78,14 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
         {
             Int32 ldest = inet_addr(deIP); //目的地的ip 
 
-            // The static fields are shared by every request, so two calls running at once can
-            // overwrite each other's result.
-            macinfo = new Int64();
+            // Locals are used so that calls running at once keep their own result.
+            long macinfo = new Int64();
             Int32 len = 6;
             SendARP(ldest, 0, ref macinfo, ref len);
 
             // SendARP fills the low six bytes in wire order, so the hex digits are read in byte
             // pairs from the right. For example, 0x0000665544332211 becomes 11-22-33-44-55-66.
-            mac = macinfo.ToString("x12");
+            string mac = macinfo.ToString("x12");
             StringBuilder sb = new StringBuilder();
             string str1;
             int i = 0;
