@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
+using System.Globalization;
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Authentication;
@@ -219,9 +220,9 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                 strSql.AppendLine(" WHERE FDOCUMENTSTATUS<>'C'");
                 strSql.AppendLine(" AND FORGID={2}");
                 strSql.AppendLine(" AND FDATE >= '{0}' AND FDATE <'{1}'");
-                // The dates are formatted with the current culture's DateTime.ToString into the
+                // The dates are formatted as ISO 8601 text with the invariant culture into the
                 // SQL text.
-                DataTable dt = DBServiceHelper.ExecuteDataSet(this.Context, string.Format(strSql.ToString(), StartDate, EndDate.AddDays(1), Convert.ToInt64(orgItem["OrgID"]))).Tables[0];
+                DataTable dt = DBServiceHelper.ExecuteDataSet(this.Context, string.Format(strSql.ToString(), StartDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), EndDate.AddDays(1).ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), Convert.ToInt64(orgItem["OrgID"]))).Tables[0];
                 //如果有未审核单据，则不处理该组织
                 if(dt.Rows.Count>0)
                 {
@@ -250,7 +251,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                 strSql.AppendLine("     GROUP BY FORGID) C");
                 strSql.AppendLine(" ON A.FORGID=C.FORGID");
                 strSql.AppendLine(" WHERE A.FORGID={2}");
-                i = DBServiceHelper.Execute(this.Context, string.Format(strSql.ToString(), StartDate, EndDate.AddDays(1), Convert.ToInt64(orgItem["OrgID"]), Context.UserId, Convert.ToDecimal(orgItem["FBALANCE"])));
+                i = DBServiceHelper.Execute(this.Context, string.Format(strSql.ToString(), StartDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), EndDate.AddDays(1).ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), Convert.ToInt64(orgItem["OrgID"]), Context.UserId, Convert.ToDecimal(orgItem["FBALANCE"])));
                 //更新当前组织余额
                 if (i > 0)
                 {
