@@ -42,9 +42,9 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                     // text for the message. It throws if FCampaignType is empty while FCampaign is
                     // not.
                     var mapping = string.Format("{0} {1}", (obj["FCampaignType"] as DynamicObject)["FDataValue"], this.GetEnmString("FCampaign", obj["FCampaign"].ToString()));
-                    // e.Cancel is overwritten for each duplicate group, so only the last group's
-                    // result is kept. The row loop below can only set it to true afterwards.
-                    e.Cancel = this.IsNullMutex(objs, new List<string> { "FTimeName", "FRoomTypeName" }, mapping);
+                    // Any failing duplicate group cancels the save. The row loop below can only
+                    // set it to true afterwards.
+                    if (this.IsNullMutex(objs, new List<string> { "FTimeName", "FRoomTypeName" }, mapping)) e.Cancel = true;
                 }
             }
 
