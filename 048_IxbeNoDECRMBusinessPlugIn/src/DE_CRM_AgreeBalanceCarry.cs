@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Data;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using Kingdee.BOS.Core;
@@ -356,7 +357,10 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             List<CarryOperateResult> retList = DoAgreeBalanceCarry(agreeNos, doList);
 
             this.MergeOperateResult(retList);
-            this.RefreshCarrySuccessFlag();
+            if (retList != null)
+            {
+                this.RefreshCarrySuccessFlag();
+            }
 
             this.ShowErrTypeInfo();
         }
@@ -464,7 +468,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                     sbSql.AppendLine(" AND FCARRYDATE='{1}'");
 
                     ret1 = DBServiceHelper.Execute(Context
-                        , string.Format(sbSql.ToString(), Convert.ToInt64(item["AgreeId"]), Convert.ToDateTime(item["LastCarryDate"])));
+                        , string.Format(sbSql.ToString(), Convert.ToInt64(item["AgreeId"]), Convert.ToDateTime(item["LastCarryDate"]).ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture)));
 
                     if (ret1 > 0)
                     {
@@ -510,8 +514,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                     sbSql.AppendLine(" AND FDATE >= '{0}' AND FDATE <'{1}'");
 
                     DataTable dt = DBServiceHelper.ExecuteDataSet(Context, string.Format(sbSql.ToString()
-                        , item["LastCarryDate"] == null ? this.minDate : Convert.ToDateTime(item["LastCarryDate"]).AddDays(1)
-                        , carryDate.AddDays(1)
+                        , (item["LastCarryDate"] == null ? this.minDate : Convert.ToDateTime(item["LastCarryDate"]).AddDays(1)).ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture)
+                        , carryDate.AddDays(1).ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture)
                         , Convert.ToInt64(item["AgreeId"]))).Tables[0];
 
                     // Any unaudited credit bill in the window blocks this agreement's carry. Its
@@ -531,8 +535,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                     sbSql.AppendLine(" AND TCRE.FRECEIVABLEDATE >= '{0}' AND TCRE.FRECEIVABLEDATE < '{1}'");
 
                     dt = DBServiceHelper.ExecuteDataSet(Context, string.Format(sbSql.ToString()
-                        , item["LastCarryDate"] == null ? this.minDate : Convert.ToDateTime(item["LastCarryDate"]).AddDays(1)
-                        , carryDate.AddDays(1)
+                        , (item["LastCarryDate"] == null ? this.minDate : Convert.ToDateTime(item["LastCarryDate"]).AddDays(1)).ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture)
+                        , carryDate.AddDays(1).ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture)
                         , Convert.ToInt64(item["AgreeId"]))).Tables[0];
 
                     // An unaudited receipt note in the same window also blocks the carry, in the
@@ -574,9 +578,9 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                     // the carry date stored, {3} agreement id, {4} the current user, {5} the row's
                     // previous balance. They must match the placeholder numbers in the INSERT.
                     ret1 = DBServiceHelper.Execute(Context, string.Format(sbSql.ToString(),
-                        item["LastCarryDate"] == null ? this.minDate : Convert.ToDateTime(item["LastCarryDate"]).AddDays(1),
-                        carryDate.AddDays(1),
-                        carryDate,
+                        (item["LastCarryDate"] == null ? this.minDate : Convert.ToDateTime(item["LastCarryDate"]).AddDays(1)).ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture),
+                        carryDate.AddDays(1).ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture),
+                        carryDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture),
                         Convert.ToInt64(item["AgreeId"]), Context.UserId, Convert.ToDecimal(item["Balance"])));
 
                     if (ret1 > 0)
