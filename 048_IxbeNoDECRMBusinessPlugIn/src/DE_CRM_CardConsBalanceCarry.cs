@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using Kingdee.BOS;
@@ -354,7 +355,10 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
 
             // 合并结果
             MergeOperateResult(ret);
-            this.RefreshCarrySuccessFlag();
+            if (ret != null)
+            {
+                this.RefreshCarrySuccessFlag();
+            }
             //显示错误信息
             ShowErrTypeInfo();
         }
@@ -451,7 +455,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                     sb.AppendLine(" WHERE FORGID={0}");
                     sb.AppendLine(" AND FCARRYDATE='{1}'");
 
-                    nInsertCout = DBServiceHelper.Execute(this.Context, string.Format(sb.ToString(), Convert.ToInt64(doc["OrgID"]), Convert.ToDateTime(doc["LastCarryDate"])));
+                    nInsertCout = DBServiceHelper.Execute(this.Context, string.Format(sb.ToString(), Convert.ToInt64(doc["OrgID"]), Convert.ToDateTime(doc["LastCarryDate"]).ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture)));
                     // After the delete, the next latest snapshot becomes the row's current state.
                     // If none is left, the row keeps its old values here, and
                     // RefreshCarrySuccessFlag resets it from a fresh query.
@@ -488,7 +492,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                         // The upper bound is carryDate plus one day with a strict less-than, so
                         // entries timed at any point on carryDate are included.
                         sb.AppendLine(" AND FDATE >= '{0}' AND FDATE <'{1}'");
-                        dt = DBServiceHelper.ExecuteDataSet(this.Context, string.Format(sb.ToString(), this.minDate, carryDate.AddDays(1), doc["OrgID"].ToString())).Tables[0];
+                        dt = DBServiceHelper.ExecuteDataSet(this.Context, string.Format(sb.ToString(), this.minDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), carryDate.AddDays(1).ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), doc["OrgID"].ToString())).Tables[0];
                         if (dt.Rows.Count > 0)
                         {
                             ret.Add(FixOperateResult(doc, ErrType.UnAuditBill, dt));
@@ -533,8 +537,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                         // An insert count of 0 means the organisation had no journal row to select
                         // from. It is reported as ExcuteErr.
                         nInsertCout = DBServiceHelper.Execute(this.Context, string.Format(sb.ToString(),
-                            doc["LastCarryDate"] == null ? this.minDate : Convert.ToDateTime(doc["LastCarryDate"]).AddDays(1),
-                            carryDate.AddDays(1), carryDate, doc["OrgID"].ToString(), this.Context.UserId, Convert.ToDecimal(doc["Balance"]), Convert.ToDecimal(doc["PresentBalance"])));
+                            (doc["LastCarryDate"] == null ? this.minDate : Convert.ToDateTime(doc["LastCarryDate"]).AddDays(1)).ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture),
+                            carryDate.AddDays(1).ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), carryDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), doc["OrgID"].ToString(), this.Context.UserId, Convert.ToDecimal(doc["Balance"]), Convert.ToDecimal(doc["PresentBalance"])));
                         // 执行成功后刷新余额
                         if (nInsertCout > 0)
                         {
@@ -567,7 +571,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                         // The window starts the day after the last close. For example, a last
                         // close on day D and a new close on day E cover D+1 through E, with no gap
                         // and no overlap with the previous window.
-                        dt = DBServiceHelper.ExecuteDataSet(this.Context, string.Format(sb.ToString(), Convert.ToDateTime(doc["LastCarryDate"]).AddDays(1), carryDate.AddDays(1), doc["OrgID"].ToString())).Tables[0];
+                        dt = DBServiceHelper.ExecuteDataSet(this.Context, string.Format(sb.ToString(), Convert.ToDateTime(doc["LastCarryDate"]).AddDays(1).ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), carryDate.AddDays(1).ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), doc["OrgID"].ToString())).Tables[0];
                         if (dt.Rows.Count > 0)
                         {
                             ret.Add(FixOperateResult(doc, ErrType.UnAuditBill, dt));
@@ -593,8 +597,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                         sb.AppendLine(" ON A.FORGID=C.FORGID");
                         sb.AppendLine(" WHERE A.FORGID={3}");
                         nInsertCout = DBServiceHelper.Execute(this.Context, string.Format(sb.ToString(),
-                            doc["LastCarryDate"] == null ? this.minDate : Convert.ToDateTime(doc["LastCarryDate"]).AddDays(1),
-                            carryDate.AddDays(1), carryDate, doc["OrgID"].ToString(), this.Context.UserId, Convert.ToDecimal(doc["Balance"]), Convert.ToDecimal(doc["PresentBalance"])));
+                            (doc["LastCarryDate"] == null ? this.minDate : Convert.ToDateTime(doc["LastCarryDate"]).AddDays(1)).ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture),
+                            carryDate.AddDays(1).ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), carryDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), doc["OrgID"].ToString(), this.Context.UserId, Convert.ToDecimal(doc["Balance"]), Convert.ToDecimal(doc["PresentBalance"])));
                         // 执行成功后刷新余额
                         if (nInsertCout > 0)
                         {
