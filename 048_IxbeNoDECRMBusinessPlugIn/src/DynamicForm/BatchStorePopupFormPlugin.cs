@@ -120,8 +120,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn.DynamicForm
                         View.ShowErrMessage("储值金额必须大于0！");
                         return;
                     }
-                    // Throws if the password field is null.
-                    returnInfo.Password = View.Model.GetValue("FPassword").ToString();
+                    // An empty password field yields an empty string.
+                    returnInfo.Password = Convert.ToString(View.Model.GetValue("FPassword"));
                     //密码核验
                     if (this.CheckPassword(Context.UserId, returnInfo.Password, "密码输入错误，请重新输入！") == false)
                     {
