@@ -376,12 +376,12 @@ namespace Kingdee.BOS.Business.PlugIn.Organizations
                         try
                         {
                             var qInfo = meta.BusinessInfo.GetQueryInfo();
-                            // Filter field records use this list's own filter form, falling back
-                            // to BOS_CommonFilter, rather than the scanned form's filter. Each
+                            // Filter field records use the scanned form's own filter form, falling
+                            // back to BOS_CommonFilter. Each
                             // select field yields two records: one for the quick filter panel of
-                            // the scanned form and one for the filter grid of the shared filter
+                            // the scanned form and one for the filter grid of its filter
                             // form.
-                            var defaultFilter = this.View.BusinessInfo.GetForm().FilterObject;
+                            var defaultFilter = meta.BusinessInfo.GetForm().FilterObject;
                             if (string.IsNullOrWhiteSpace(defaultFilter))
                                 defaultFilter = "BOS_CommonFilter";
                             foreach (var field in qInfo.SelectFields)
