@@ -46,14 +46,14 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
             //卡号、姓名、会员号、菜谱号
             switch (e.FieldKey.ToUpperInvariant())
             {
-                case "FBeginCardNo":
-                case "FEndCardNo":
-                case "FBeginName":
-                case "FEndName":
-                case "FBeginGuestNo":
-                case "FEndGuestNo":
-                case "FBeginFoodNumber":
-                case "FEndFoodNumber":
+                case "FBEGINCARDNO":
+                case "FENDCARDNO":
+                case "FBEGINNAME":
+                case "FENDNAME":
+                case "FBEGINGUESTNO":
+                case "FENDGUESTNO":
+                case "FBEGINFOODNUMBER":
+                case "FENDFOODNUMBER":
                     // The lookup is narrowed to records whose FUSEORGID matches the organization
                     // in FDoneOrgId.
                     strFilter = this.GetOrgFilter(true, "FDoneOrgId", "FUSEORGID");
@@ -87,14 +87,14 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
                 //卡号、姓名、会员号、菜谱号
                 switch (e.BaseDataFieldKey.ToUpperInvariant())
                 {
-                    case "FBeginCardNo":
-                    case "FEndCardNo":
-                    case "FBeginName":
-                    case "FEndName":
-                    case "FBeginGuestNo":
-                    case "FEndGuestNo":
-                    case "FBeginFoodNumber":
-                    case "FEndFoodNumber":
+                    case "FBEGINCARDNO":
+                    case "FENDCARDNO":
+                    case "FBEGINNAME":
+                    case "FENDNAME":
+                    case "FBEGINGUESTNO":
+                    case "FENDGUESTNO":
+                    case "FBEGINFOODNUMBER":
+                    case "FENDFOODNUMBER":
                         strFilter = this.GetOrgFilter(true, "FDoneOrgId", "FUSEORGID");
                         // As on the F7 path, typing a number is cancelled here; the message is
                         // shown and the filter is left as is.
