@@ -45,8 +45,8 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
             var upperFieldKey = e.FieldKey.ToUpperInvariant();
             switch (upperFieldKey)
             {
-                case "FBeginDate":
-                case "FEndDate":
+                case "FBEGINDATE":
+                case "FENDDATE":
                     // This builds a filter on FUSEORGID from the chosen done organisation.
                     orgFilter = this.GetOrgFilter(true, "FDoneOrgId", "FUSEORGID");
                     if (string.IsNullOrEmpty(orgFilter))
@@ -78,8 +78,8 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
                 var upperFieldKey = e.BaseDataFieldKey.ToUpperInvariant();
                 switch (upperFieldKey)
                 {
-                    case "FBeginDate":
-                    case "FEndDate":
+                    case "FBEGINDATE":
+                    case "FENDDATE":
                         orgFilter = this.GetOrgFilter(true, "FDoneOrgId", "FUSEORGID");
                         if (string.IsNullOrEmpty(orgFilter))
                         {
