@@ -46,12 +46,12 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
             //卡号、姓名、会员号
             switch (e.FieldKey.ToUpperInvariant())
             {
-                case "FBeginCardNo":
-                case "FEndCardNo":
-                case "FBeginName":
-                case "FEndName":
-                case "FBeginGuestNo":
-                case "FEndGuestNo":
+                case "FBEGINCARDNO":
+                case "FENDCARDNO":
+                case "FBEGINNAME":
+                case "FENDNAME":
+                case "FBEGINGUESTNO":
+                case "FENDGUESTNO":
                     // The lookup is restricted by the creator organization (FCreatorOrgId), not
                     // the executing one.
                     strFilter = this.GetOrgFilter(true, "FCreatorOrgId", "FUSEORGID");
@@ -92,12 +92,12 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
                 //卡号、姓名、会员号
                 switch (e.BaseDataFieldKey.ToUpperInvariant())
                 {
-                    case "FBeginCardNo":
-                    case "FEndCardNo":
-                    case "FBeginName":
-                    case "FEndName":
-                    case "FBeginGuestNo":
-                    case "FEndGuestNo":
+                    case "FBEGINCARDNO":
+                    case "FENDCARDNO":
+                    case "FBEGINNAME":
+                    case "FENDNAME":
+                    case "FBEGINGUESTNO":
+                    case "FENDGUESTNO":
                         strFilter = this.GetOrgFilter(true, "FCreatorOrgId", "FUSEORGID");
                         // Typing a number is cancelled here after the message.
                         if (string.IsNullOrEmpty(strFilter))
