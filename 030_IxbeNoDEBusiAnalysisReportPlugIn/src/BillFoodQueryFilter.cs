@@ -57,7 +57,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FORGIDMUL":
                     // The multi-select may send a string array or a single value; both become a
                     // comma-separated ID list for selOrgId.
-                    selOrgId = (e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[])e.NewValue) : e.NewValue.ToString());
+                    selOrgId = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[])e.NewValue) : e.NewValue.ToString());
                     DynamicObjectCollection dyCol = this.View.Model.GetValue("FOrgIdMul") as DynamicObjectCollection;
                     // Keeps FOrgId in step with FOrgIdMul as the same comma-separated IDs.
                     this.View.Model.SetValue("FOrgId", string.Join(",", dyCol.Select(x => x["FOrgIdMul_Id"]).ToArray()));
