@@ -55,7 +55,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             {
                 #region 切换组织
                 case "FORGIDMUL":
-                    selOrgId = e.NewValue.GetType().Name == "String[]" ? string.Join(",", ((string[])e.NewValue)) : e.NewValue.ToString();
+                    selOrgId = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ? string.Join(",", ((string[])e.NewValue)) : e.NewValue.ToString());
                     orgData = (DynamicObjectCollection)this.View.Model.GetValue("FOrgIdMul");
                     // Mirrors the multi-select ids into FOrgId as a comma list.
                     this.View.Model.SetValue("FOrgId", string.Join(",", orgData.Select(x => x["FOrgIdMul_Id"])));
