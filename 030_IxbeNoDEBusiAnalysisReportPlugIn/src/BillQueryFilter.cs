@@ -57,7 +57,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     // A multi-select organisation field gives a string[]. It is joined with
                     // commas, e.g. {"1","2"} becomes "1,2". Any other value is converted with
                     // ToString.
-                    this.selOrgId = e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[])e.NewValue) : e.NewValue.ToString();
+                    this.selOrgId = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[])e.NewValue) : e.NewValue.ToString());
                     // FOrgId is refreshed from the selected FOrgIdMul_Id values, so the hidden
                     // single-org field always carries the same comma-separated list.
                     d = (DynamicObjectCollection)View.Model.GetValue("FOrgIdMul"); this.View.Model.SetValue("FOrgId", string.Join(",", d.Select(x => x["FOrgIdMul_Id"])));
