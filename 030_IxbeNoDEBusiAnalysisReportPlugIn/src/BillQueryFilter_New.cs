@@ -65,7 +65,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     // array is joined with commas, so "100001" and "100002" become
                     // "100001,100002". selOrgId is what the floor, room and cashier pickers check
                     // later.
-                    this.selOrgId = e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[])e.NewValue) : e.NewValue.ToString();
+                    this.selOrgId = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[])e.NewValue) : e.NewValue.ToString());
                     DynamicObjectCollection dataCol = (DynamicObjectCollection)this.View.Model.GetValue("FOrgIdMul");
                     // FOrgId mirrors the ids in the multi-select collection as a comma list, taken
                     // from the model after the change.
