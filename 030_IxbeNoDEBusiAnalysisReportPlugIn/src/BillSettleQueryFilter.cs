@@ -43,7 +43,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     // a comma list such as "1,2". Any other value is taken as its text. Other
                     // checks use selOrgId as their "organisation chosen" test, so an empty result
                     // blocks them.
-                    this.selOrgId = (e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[])e.NewValue) : e.NewValue.ToString());
+                    this.selOrgId = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[])e.NewValue) : e.NewValue.ToString());
                     DynamicObjectCollection entityItem = (DynamicObjectCollection)this.View.Model.GetValue("FOrgIdMul");
                     // FOrgId keeps the selected organisation ids as a comma list built from the
                     // FOrgIdMul_Id of each selected entry.
