@@ -46,7 +46,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FORGIDMUL":
                     // An array value and a single value both become a comma list, for example
                     // {"7","9"} becomes "7,9".
-                    selOrgId = e.NewValue.GetType().Name == "String[]" ? string.Join(",", ((string[])e.NewValue)) : e.NewValue.ToString();
+                    selOrgId = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ? string.Join(",", ((string[])e.NewValue)) : e.NewValue.ToString());
                     orgData = (DynamicObjectCollection)this.View.Model.GetValue("FOrgIdMul");
                     // Keeps FOrgId in step with the multi-select ids.
                     this.View.Model.SetValue("FOrgId", string.Join(",", orgData.Select(x => x["FOrgIdMul_Id"])));
