@@ -52,7 +52,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FORGIDMUL":
                     // The multi-select can deliver a string array or a single value; both are
                     // turned into one comma-separated id list.
-                    selOrgId = e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[]) e.NewValue) : e.NewValue.ToString();
+                    selOrgId = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[]) e.NewValue) : e.NewValue.ToString());
                     base.SetDctSelOrgId();
                     DynamicObjectCollection str = this.View.Model.GetValue("FOrgIdMul") as DynamicObjectCollection;
                     // Copies the selected ids into FOrgId as a comma list. OkValidate reads FOrgId
