@@ -47,8 +47,8 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     // The multi-select editor may report its new value as a string array or as a
                     // single value. Either way selOrgId becomes one comma-joined string, for
                     // example "101,102".
-                    selOrgId = e.NewValue.GetType().Name == "String[]" ?
-                        string.Join(",", (string[])e.NewValue) : e.NewValue.ToString();
+                    selOrgId = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ?
+                        string.Join(",", (string[])e.NewValue) : e.NewValue.ToString());
                     SetDctSelOrgId();
                     // FOrgId is rewritten from the ids in the bound collection, so it always
                     // mirrors the multi-org field after a change.
