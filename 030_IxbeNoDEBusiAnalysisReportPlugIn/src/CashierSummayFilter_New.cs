@@ -41,7 +41,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FORGIDMUL":
                     // An array value and a single value both become a comma list, for example
                     // {"3","4"} becomes "3,4".
-                    selOrgId = e.NewValue.GetType().Name == "String[]" ? string.Join(",", ((string[])e.NewValue)) : e.NewValue.ToString();
+                    selOrgId = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ? string.Join(",", ((string[])e.NewValue)) : e.NewValue.ToString());
                     // Runs after selOrgId is assigned, so it works from the new selection.
                     SetDctSelOrgId();
                     orgData = (DynamicObjectCollection)this.View.Model.GetValue("FOrgIdMul");
