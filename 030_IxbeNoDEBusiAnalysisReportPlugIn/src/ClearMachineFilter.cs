@@ -42,7 +42,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FORGIDMUL":
                     // The multi-select can hand over a string array or a single value. Either way
                     // it is flattened to a comma-joined id string, so ["1","2"] becomes "1,2".
-                    selOrgId = e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[])e.NewValue) : e.NewValue.ToString();
+                    selOrgId = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[])e.NewValue) : e.NewValue.ToString());
                     // selOrgId must be set before this call, which rebuilds dctSelOrg from that
                     // string.
                     SetDctSelOrgId();
