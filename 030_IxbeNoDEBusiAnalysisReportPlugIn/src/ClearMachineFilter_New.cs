@@ -41,7 +41,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     // The multi-select value arrives either as a string array or as a single
                     // value, and both end up as a comma list. For example, {"101","102"} becomes
                     // "101,102".
-                    selOrgId = e.NewValue.GetType().Name == "String[]" ? string.Join(",", ((string[])e.NewValue)) : e.NewValue.ToString();
+                    selOrgId = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ? string.Join(",", ((string[])e.NewValue)) : e.NewValue.ToString());
                     // This stays after the assignment above, so the new selOrgId is already in
                     // place when it runs.
                     SetDctSelOrgId();
