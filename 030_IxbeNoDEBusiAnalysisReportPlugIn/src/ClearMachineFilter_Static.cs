@@ -41,7 +41,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FORGIDMUL":
                     // A string array or a single value is flattened to a comma-joined id string,
                     // so ["1","2"] becomes "1,2".
-                    selOrgId = e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[])e.NewValue) : e.NewValue.ToString();
+                    selOrgId = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[])e.NewValue) : e.NewValue.ToString());
                     // selOrgId must be set before dctSelOrg is rebuilt from it.
                     SetDctSelOrgId();
                     DynamicObjectCollection FOrgIdMul = (DynamicObjectCollection)this.View.Model.GetValue("FOrgIdMul");
