@@ -156,8 +156,8 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                         if (this.selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "004024030000910", SubSystemType.SCM), MessageBoxType.Notice);
-                            // Here the message is shown but e.Cancel is not set, so the lookup by
-                            // number goes on without an organisation condition.
+                            // The message is shown and the lookup by number is cancelled.
+                            e.Cancel = true;
                             return;
                         }
                         strFilter = base.GetOrgFilter();
