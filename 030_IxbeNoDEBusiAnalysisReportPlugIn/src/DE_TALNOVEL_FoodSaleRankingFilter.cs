@@ -43,7 +43,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     // The multi-select org field can hand back a string array or a single value;
                     // both end up as one comma-joined id string, e.g. {"101","102"} becomes
                     // "101,102".
-                    selOrgId = e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[])e.NewValue) : e.NewValue.ToString()  ;
+                    selOrgId = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[])e.NewValue) : e.NewValue.ToString())  ;
                     // Must follow the selOrgId assignment, since the selected-org dictionary is
                     // rebuilt from that string.
                     SetDctSelOrgId();
