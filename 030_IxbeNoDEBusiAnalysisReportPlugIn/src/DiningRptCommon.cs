@@ -377,7 +377,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FORGIDMUL":
                     // The multi-select can raise either a string array or a single value; both are
                     // reduced to a comma-separated id list.
-                    this.selOrgId = e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[])e.NewValue) : e.NewValue.ToString();
+                    this.selOrgId = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[])e.NewValue) : e.NewValue.ToString());
                     this.SetDctSelOrgId();
 
                     // FOrgId mirrors the ids now held in the multi-select, so validation can
@@ -477,8 +477,9 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                         if (this.selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", ""), Kingdee.BOS.Core.DynamicForm.MessageBoxType.Notice);
-                            // Returns without setting e.Cancel, so the typed value still resolves
-                            // with no organisation filter.
+                            // The typed value is cancelled, so it never resolves without an
+                            // organisation filter.
+                            e.Cancel = true;
                             return;
                         }
                         else
