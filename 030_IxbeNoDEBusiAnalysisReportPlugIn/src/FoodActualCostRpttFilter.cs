@@ -45,8 +45,8 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     // NewValue arrives either as a string array or as a single value. Both forms
                     // are flattened into a comma-separated id list, for example {"1","2"} becomes
                     // "1,2".
-                    selOrgId = e.NewValue.GetType().Name == "String[]" ?
-                        string.Join(",", ((IEnumerable<string>)e.NewValue).Select(x => x.ToString()).ToArray()) : e.NewValue.ToString();
+                    selOrgId = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ?
+                        string.Join(",", ((IEnumerable<string>)e.NewValue).Select(x => x.ToString()).ToArray()) : e.NewValue.ToString());
                     SetDctSelOrgId();
                     DynamicObjectCollection orgIdMulColl = (DynamicObjectCollection)this.View.Model.GetValue("FOrgIdMul");
                     // FOrgId mirrors the ids of the selected rows as a comma-separated string.
