@@ -210,6 +210,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                         if (selOrgId.Length == 0)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "004024030000910", SubSystemType.BASE), MessageBoxType.Notice);
+                            e.Cancel = true;
                             break;
                         }
                         string mstId = ((object)this.View.Model.GetValue("FStockOrgId")).ToString();
