@@ -42,7 +42,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     // FOrgIdMul may report its new value as a string array or as a single value;
                     // both become one comma-separated string, e.g. ["101","102"] gives "101,102",
                     // so selOrgId has one format for every later check.
-                    selOrgId = e.NewValue.GetType().Name == "String[]" ? string.Join(",",(string[])e.NewValue):e.NewValue.ToString();
+                    selOrgId = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ? string.Join(",",(string[])e.NewValue):e.NewValue.ToString());
                     // Runs right after selOrgId changes so the selected-organization dictionary
                     // matches the new selection before any lookup uses it.
                     SetDctSelOrgId();
