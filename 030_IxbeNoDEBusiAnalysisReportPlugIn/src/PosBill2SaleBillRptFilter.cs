@@ -32,8 +32,8 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FORGIDMUL":
                     // A multi-select field delivers a string array, which is joined into a comma
                     // list such as "1,2"; any other value is stored via ToString. A null NewValue
-                    // would throw here.
-                    this.selOrgId = ((Object)e.NewValue).GetType().Name=="String[]"? string.Join(",",(string[])e.NewValue)        // 如果是 字符串数组（多选值是这样的）
+                    // (the field cleared) gives an empty selection.
+                    this.selOrgId = e.NewValue == null ? string.Empty : ((Object)e.NewValue).GetType().Name=="String[]"? string.Join(",",(string[])e.NewValue)        // 如果是 字符串数组（多选值是这样的）
                                                                                     : ((Object)e.NewValue).ToString();            // 如果不是，则 直接ToString()
                     var objs = this.View.Model.GetValue("FOrgIdMul") as DynamicObjectCollection ;
                     // FOrgId mirrors the ids of every selected row in FOrgIdMul as a comma list,
