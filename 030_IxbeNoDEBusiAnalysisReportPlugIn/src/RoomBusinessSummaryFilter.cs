@@ -38,7 +38,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 // commas, e.g. {"1","2"} becomes "1,2".
                 case "FORGIDMUL":
                     // 这一行是这么来的 (0,1,2),这一行是组合起来的
-                    selOrgId = e.NewValue.GetType().Name == "String[]" ? string.Join(",", (e.NewValue as string[])) : e.NewValue.ToString();
+                    selOrgId = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ? string.Join(",", (e.NewValue as string[])) : e.NewValue.ToString());
                     this.SetDctSelOrgId();
                     var orgIds = this.View.Model.GetValue("FOrgIdMul") as DynamicObjectCollection;
                     // Copies the multi-select ids into FOrgId as a comma list. OkValidate rebuilds
