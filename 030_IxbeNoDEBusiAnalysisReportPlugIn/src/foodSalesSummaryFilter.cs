@@ -44,8 +44,8 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FORGIDMUL":
                     // A multi-select sends a string array, which is joined into "1,2". A single
                     // value is used as it is.
-                    this.selOrgId = e.NewValue.GetType().Name == "String[]" ?
-                        string.Join(",", (string[])e.NewValue) : e.NewValue.ToString();
+                    this.selOrgId = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ?
+                        string.Join(",", (string[])e.NewValue) : e.NewValue.ToString());
                     this.SetDctSelOrgId();
                     // FOrgId mirrors the selection as a comma-separated id list. OkValidate uses
                     // it to rebuild the selection when selOrgId is empty.
