@@ -73,6 +73,20 @@ namespace BusiAnalysisReport.Tests
             Assert.Equal(false, view.Model.GetValue("Fchkschememy"));
         }
 
+        [Fact]
+        public void ClearingTheOrganisationsEmptiesTheSelection()
+        {
+            var host = ReportJobTests.NewHost("filter_base_data.sql");
+            HostFormView view = OpenDiningFilter(host, "TakeoutFoodSaleStatusFilter");
+            host.ChangeField(view, "FOrgIdMul", "1,2");
+
+            host.ChangeField(view, "FOrgIdMul", null);
+            host.SelectF7(view, "FBeginFoodDeptId");
+
+            Assert.Equal("", view.Model.GetValue("FOrgId"));
+            Assert.Equal(new[] { "message: 请先选择组织！", "F7 cancelled: FBeginFoodDeptId" }, view.Records.Skip(view.Records.Count - 2));
+        }
+
         [Theory]
         [InlineData("FBTNLASTMONTH")]
         [InlineData("FBTNCURRENTMONTH")]
