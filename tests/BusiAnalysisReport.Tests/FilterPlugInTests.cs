@@ -87,6 +87,20 @@ namespace BusiAnalysisReport.Tests
             Assert.Equal(new[] { "message: 请先选择组织！", "F7 cancelled: FBeginFoodDeptId" }, view.Records.Skip(view.Records.Count - 2));
         }
 
+        [Fact]
+        public void FoodCostTraceLooksUpNumbersOnlyWithinTheChosenOrganisation()
+        {
+            var host = ReportJobTests.NewHost("filter_base_data.sql");
+            HostFormView view = OpenDiningFilter(host, "FoodCostAscendFilter");
+
+            host.SelectF7(view, "FBeginNumber");
+            host.ChangeField(view, "FOrgIdMul", "1");
+            host.SelectF7(view, "FEndNumber");
+
+            Assert.Equal(new[] { "message: 请先选择组织！", "F7 cancelled: FBeginNumber" }, view.Records.Take(2));
+            Assert.Equal("F7 list: FEndNumber filter:  FUSEORGID IN(1) ", view.Records.Last());
+        }
+
         [Theory]
         [InlineData("FBTNLASTMONTH")]
         [InlineData("FBTNCURRENTMONTH")]
