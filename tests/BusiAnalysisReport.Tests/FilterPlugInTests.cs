@@ -101,6 +101,18 @@ namespace BusiAnalysisReport.Tests
             Assert.Equal("F7 list: FEndNumber filter:  FUSEORGID IN(1) ", view.Records.Last());
         }
 
+        [Fact]
+        public void DepositFilterTakesABlankBeginDateAsNow()
+        {
+            var host = ReportJobTests.NewHost();
+            HostFormView view = OpenDiningFilter(host, "DepositConfirmFilter");
+            host.ChangeField(view, "FEndDate", "2024-03-31");
+
+            host.ClickButton(view, "FBTNOK");
+
+            Assert.Equal(new[] { "message: 截止日期必须大于等于起始日期。" + Environment.NewLine }, view.Records);
+        }
+
         [Theory]
         [InlineData("FBTNLASTMONTH")]
         [InlineData("FBTNCURRENTMONTH")]
