@@ -40,10 +40,10 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             {
                 case "TBSAVE":
                 case "TBSPLITSAVE":
-                    // Reads the operator from the first row; a missing user makes the cast return
-                    // null and throws here.
-                    long userID = long.Parse((this.View.Model.GetValue("FUserId", 0) as DynamicObject)["Id"].ToString());
-                    string pw = this.View.Model.GetValue("FPassWord", 0).ToString();
+                    // Reads the operator from the first row; a missing user or password fails the
+                    // password check below.
+                    long userID = Convert.ToInt64((this.View.Model.GetValue("FUserId", 0) as DynamicObject)?["Id"]);
+                    string pw = Convert.ToString(this.View.Model.GetValue("FPassWord", 0));
 
                     // On a wrong password the save is cancelled; base.BarItemClick has already run
                     // before this check.
