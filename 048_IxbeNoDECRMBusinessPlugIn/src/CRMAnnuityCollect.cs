@@ -156,7 +156,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
         {
             // Save is blocked unless the password entered matches the selected user; a missing
             // password is checked as an empty string.
-            long userId = long.Parse((View.Model.GetValue("FUserId", 0) as DynamicObject)["Id"].ToString());
+            long userId = Convert.ToInt64((View.Model.GetValue("FUserId", 0) as DynamicObject)?["Id"]);
             bool isError = !this.CheckPassword(userId, View.Model.GetValue("FPassWord")?.ToString() ?? string.Empty, "密码输入错误，请重新输入！");
             if (isError)
             {
