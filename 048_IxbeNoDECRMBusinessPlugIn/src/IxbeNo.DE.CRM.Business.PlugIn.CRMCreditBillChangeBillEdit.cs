@@ -32,7 +32,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             base.BeforeSave(e);
 
             //获取客户ID，取对应的客户密码进行验证
-            long operatorId = long.Parse(((base.View.Model as IDynamicFormModel).GetValue("FUserId", 0) as DynamicObject)["Id"].ToString());
+            long operatorId = Convert.ToInt64(((base.View.Model as IDynamicFormModel).GetValue("FUserId", 0) as DynamicObject)?["Id"]);
             object passwordData = (base.View.Model as IDynamicFormModel).GetValue("FPassWord");
             bool isPasswordWrong = !this.CheckPassword(
                 operatorId,
