@@ -43,9 +43,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
         public override void BeforeSave(BeforeSaveEventArgs e)
         {
             base.BeforeSave(e);
-            // The user field must hold an entity; if it is empty the cast or indexer throws before
-            // the password is checked.
-            long userID = long.Parse(((DynamicObject)this.View.Model.GetValue("FUserId", 0))["Id"].ToString());
+            // An empty user field reads as user 0, which fails the password check.
+            long userID = Convert.ToInt64((this.View.Model.GetValue("FUserId", 0) as DynamicObject)?["Id"]);
             object passWord = this.View.Model.GetValue("FPassWord");
             // A null password is checked as an empty string rather than skipped.
             bool isError = !this.CheckPassword(userID, passWord != null ? passWord.ToString() : string.Empty, "密码输入错误，请重新输入！");
