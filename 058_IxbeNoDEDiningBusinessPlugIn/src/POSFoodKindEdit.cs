@@ -45,9 +45,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 if (rows.Count() > 1)
                 {
                     string strMsgExt = string.Format(ResManager.LoadKDString("印机：{0} {1}", "016035000000015", SubSystemType.POS), printer["Number"], printer["Name"]);
-                    // This assignment replaces e.Cancel, so a false result clears a cancel set
-                    // earlier by the department check or an earlier printer group.
-                    e.Cancel = this.IsNullMutex(group, new List<string>() { "FFloorInfo" }, strMsgExt);
+                    // A failing group cancels the save; a passing one keeps a cancel set earlier.
+                    if (this.IsNullMutex(group, new List<string>() { "FFloorInfo" }, strMsgExt)) e.Cancel = true;
                 }
                 // The organisation check runs only when the rows have not already cancelled the
                 // save.
