@@ -394,7 +394,7 @@ from POS_FOODDEF d inner join POS_FOODDEF_L l on d.FOODID = l.FOODID where (d.FF
                         throw new Exception("印机明细存在空行！");
                     }
                     var rowNo = string.Format(ResManager.LoadKDString("印机：{0} {1}", "016103000000752", SubSystemType.MFG), obj["Number"], obj["Name"]);
-                    e.Cancel = this.IsNullMutex(group, new List<string>() { "FFloorNo" }, rowNo);
+                    if (this.IsNullMutex(group, new List<string>() { "FFloorNo" }, rowNo)) e.Cancel = true;
                 }
             }
 
