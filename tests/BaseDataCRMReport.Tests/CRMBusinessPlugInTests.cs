@@ -24,6 +24,7 @@ namespace BaseDataCRMReport.Tests
         private const string MessageSetEdit = "IxbeNo.DE.CRM.Business.PlugIn.CRMMessageSetEdit" + Crm;
         private const string ChangeField = "IxbeNo.DE.CRM.Business.PlugIn.DynamicForm.ChangeFieldContent" + Crm;
         private const string ExportList = "Kingdee.BOS.Business.PlugIn.Organizations.ExportCustomList" + Crm;
+        private const string CommissionAudit = "IxbeNo.DE.CRM.Business.PlugIn.CRMCommissionAudit" + Crm;
 
         [Fact]
         public void FieldEditorShowsTheCardsValueWithTheFieldItsControlledByBelowIt()
@@ -142,6 +143,25 @@ namespace BaseDataCRMReport.Tests
             host.ClickBarItem(view, "tbreject");
 
             Assert.Contains("notification: 当前会员卡已有卡务操作记录，不允许执行反审核操作。", view.Records);
+        }
+
+        [Fact]
+        public void CommissionAuditOfSeveralWithdrawalsMovesEveryAgentsBalance()
+        {
+            var host = HostedJobTests.NewHost("commission.sql");
+            Func<long, decimal, DynamicObject> withdrawal = (agent, amount) =>
+            {
+                var o = new DynamicObject(new Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType("DE_CRM_Commission"));
+                o["WithdrawMan_Id"] = agent;
+                o["WithdrawAmt"] = amount;
+                return o;
+            };
+
+            host.RunOperation("DE_CRM_Commission", "Audit", new[] { CommissionAudit }, new[] { withdrawal(5001, 100m), withdrawal(5002, 40m) });
+
+            var agents = DBUtils.ExecuteDynamicObject(host.Context, "SELECT FCOMMISSIONGET, FCOMMISSIONNOTGET FROM T_CRM_Agent ORDER BY FGUESTID");
+            Assert.Equal(new[] { 150m, 90m }, agents.Select(a => Convert.ToDecimal(a["FCOMMISSIONGET"])).ToArray());
+            Assert.Equal(new[] { 200m, 260m }, agents.Select(a => Convert.ToDecimal(a["FCOMMISSIONNOTGET"])).ToArray());
         }
 
         [Fact]
