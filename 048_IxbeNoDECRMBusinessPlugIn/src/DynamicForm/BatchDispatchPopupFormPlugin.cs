@@ -65,8 +65,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn.DynamicForm
             {
                 case "fcreateorgid":
                     // The opening org picker is limited to the orgs passed in on open. An empty
-                    // list produces "in ()".
-                    e.ListFilterParameter.Filter = string.Format(" FOrgId in ({0})", string.Join<long>(",", createOrgFilter));
+                    // list offers no org.
+                    e.ListFilterParameter.Filter = createOrgFilter.Count == 0 ? "1 = 0" : string.Format(" FOrgId in ({0})", string.Join<long>(",", createOrgFilter));
                     break;
                 case "fdestorgid":
                     //目标组织不可以选当前组织
