@@ -33,7 +33,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             switch (e.Operation.FormOperation.OperationId)
             {
                 case FormOperation.Operation_Push:
-                    if (((object[])this.GetSelectedIds(this.View as IListView)).Length > 1)
+                    if (((object[])this.GetSelectedIds(this.View as IListView))?.Length > 1)
                     {
                         this.View.ShowMessage(ResManager.LoadKDString("请选择一张卡进行业务处理", "016108000000571", SubSystemType.CRM), MessageBoxType.Notice);
                         e.Cancel = true;
