@@ -48,7 +48,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             {
                 // Enabling works on one scheme at a time. Selecting several cancels the operation
                 // before the base class handles it.
-                if (this.GetSelectedIds(this.View as IListView).Length > 1)
+                if (this.GetSelectedIds(this.View as IListView)?.Length > 1)
                 {
                     this.View.ShowMessage(ResManager.LoadKDString("请选择唯一条目进行业务处理", "016108000001073", SubSystemType.CRM));
                     e.Cancel = true;
