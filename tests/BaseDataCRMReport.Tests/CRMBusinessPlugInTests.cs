@@ -19,6 +19,7 @@ namespace BaseDataCRMReport.Tests
     {
         private const string Crm = ", IxbeNo.DE.CRM.Business.PlugIn";
         private const string CardEdit = "IxbeNo.DE.CRM.Business.PlugIn.CRMGuestCardEdit" + Crm;
+        private const string CardList = "IxbeNo.DE.CRM.Business.PlugIn.CRMGuestCardList" + Crm;
         private const string LevelList = "IxbeNo.DE.CRM.Business.PlugIn.CRMCardLvlUpList" + Crm;
         private const string MessageEdit = "IxbeNo.DE.CRM.Business.PlugIn.CRMMessageEdit" + Crm;
         private const string MessageSetEdit = "IxbeNo.DE.CRM.Business.PlugIn.CRMMessageSetEdit" + Crm;
@@ -132,6 +133,18 @@ namespace BaseDataCRMReport.Tests
                 if (scheme.Item2 == null) Assert.DoesNotContain(view.Records, r => r.StartsWith("error:"));
                 else Assert.Contains(scheme.Item2, view.Records);
             }
+        }
+
+        [Fact]
+        public void CardListInquiryWithNoCardSelectedAsksForOneAndOpensNothing()
+        {
+            var host = HostedJobTests.NewHost("guest_card.sql");
+            HostFormView view = host.OpenForm("CRM_GuestCard", new[] { CardList });
+
+            host.ClickBarItem(view, "tbStoreInquire");
+
+            Assert.Contains("error: 没有选择任何数据，请先选择数据！", view.Records);
+            Assert.Empty(view.ShownForms);
         }
 
         [Fact]
