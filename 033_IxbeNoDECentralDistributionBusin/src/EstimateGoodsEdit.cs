@@ -145,7 +145,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                                     //保存单据
                                     this.View.InvokeFormOperation("Save");
                                     //调用自己本身的工具栏按钮触发审核逻辑
-                                    this.View.GetMenu("ToolBar").ItemClick("tbApprove");
+                                    this.View.GetMenu("ToolBar").ItemClick(e.BarItemKey);
                                 }
                             });
 
