@@ -39,22 +39,21 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                         string[] billIds = selectList.GetPrimaryKeyValues();
                         var formObj = Kingdee.BOS.ServiceHelper.MetaDataServiceHelper.GetFormMetaData(Context, "DE_StoreEstimateTurnover");
                         var datas = Kingdee.BOS.ServiceHelper.BusinessDataServiceHelper.Load(this.Context, billIds, formObj.BusinessInfo.GetDynamicObjectType());
-                        string selDate = "";
+                        DateTime selDate;
                         var orgInfos = new List<string>();
                         // Every selected bill is checked against existing rows with the same
-                        // organization and date, and each clash adds its bill number to the list.
+                        // organization and month, and each clash adds its bill number to the list.
                         // selDate is reassigned on each pass, so it only ever holds the current
                         // bill's date.
                         foreach (var data in datas)
                         {
-                            selDate = data["Date"].ToString();
+                            selDate = Convert.ToDateTime(data["Date"]);
+                            var monthStart = new DateTime(selDate.Year, selDate.Month, 1);
                             long orgId = Convert.ToInt64(data["OrgId_Id"]);
                             // Counts approved (status 'C'), not-cancelled (status 'A') estimates
-                            // with data source 2 for the organization and date. The date is passed
-                            // as the string form of the loaded value, so a match depends on how
-                            // that text compares with the FDate column.
-                            string sql = " SELECT COUNT(1) FROM T_DE_EstimateTurnover WHERE FDATASOURCE = 2 AND fbillstatus = 'C' AND fcancelstatus = 'A' AND FOrgId = @FOrgId AND FDate = @FDate ";
-                            int count = DBUtils.ExecuteScalar<int>(this.Context, sql, 0, new SqlParam("@FOrgId", KDDbType.Int64, orgId), new SqlParam("@FDate", KDDbType.String, selDate));
+                            // with data source 2 for the organization dated in the bill's month.
+                            string sql = " SELECT COUNT(1) FROM T_DE_EstimateTurnover WHERE FDATASOURCE = 2 AND fbillstatus = 'C' AND fcancelstatus = 'A' AND FOrgId = @FOrgId AND FDate >= @FStart AND FDate < @FEnd ";
+                            int count = DBUtils.ExecuteScalar<int>(this.Context, sql, 0, new SqlParam("@FOrgId", KDDbType.Int64, orgId), new SqlParam("@FStart", KDDbType.DateTime, monthStart), new SqlParam("@FEnd", KDDbType.DateTime, monthStart.AddMonths(1)));
                             if (count > 0)
                             {
                                 orgInfos.Add(data["FBillNo"].ToString());
