@@ -185,9 +185,9 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn.OutStockControl
         private string GetOrgFilter(int subRowIndex)
         {
             List<long> allowOrg = CommonServiceHelper.GetPermissionOrg(Context, View);
-            // With no permitted organisations the filter is empty, so the AND append adds no
-            // restriction.
-            if (allowOrg.Count <= 0) return string.Empty;
+            // With no permitted organisations the filter matches nothing, so no store can be
+            // chosen.
+            if (allowOrg.Count <= 0) return " 1 = 0";
             return string.Format(" FOrgId IN ({0})", string.Join(",", allowOrg));
         }
         #endregion
