@@ -377,8 +377,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn.Forecast
             }
             if (orgList.Count <= 0)
             {
-                // An empty result adds no condition to the filter.
-                return "";
+                // An empty result gives a filter that matches nothing.
+                return " 1 = 0";
             }
             // Example: permitted organizations {1,2,3} with 2 used on another row gives " FOrgId
             // IN (1,3)".
