@@ -79,8 +79,8 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             {
                 productId = Convert.ToInt32(((DynamicObject)(View.Model.GetValue("FMaterialId", rowIndex)))["msterid"]);
                 al_appid = Convert.ToInt32(((DynamicObject)(View.Model.GetValue("FApplicationOrgId", rowIndex)))["Id"]);
-                // The arrival date is sent in its ToString form. A null date here would throw.
-                string arrivalDate = View.Model.GetValue("FArrivalDate", rowIndex).ToString();
+                // The arrival date is sent in its string form; an empty date is sent as an empty string.
+                string arrivalDate = Convert.ToString(View.Model.GetValue("FArrivalDate", rowIndex));
                 DynamicObjectCollection objs = DEPurchaseServiceHelper.GetDefaultSupplier(this.View.Context, productId, al_appid, arrivalDate);
                 // When several records come back, each one overwrites the last, so the last record
                 // wins. With none, both fields are cleared to 0.
