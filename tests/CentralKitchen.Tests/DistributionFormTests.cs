@@ -71,8 +71,8 @@ namespace CentralKitchen.Tests
 
             host.ClickEntryRow(view, "FSubSystemEntity", 1);
             Assert.Equal("Receipts", view.Model.GetValue("FSubFuncName", 0));
-            // The objects stay those of the function chosen first until a function row is clicked.
-            Assert.Equal("Purchase order", view.Model.GetValue("FObjectName", 0));
+            // The objects follow to the new sub-system's first function.
+            Assert.Equal("Receipt", view.Model.GetValue("FObjectName", 0));
 
             host.ClickEntryRow(view, "FSubFuncEntity", 1);
             Assert.Equal(2, view.Model.GetEntryRowCount("FEntity"));
