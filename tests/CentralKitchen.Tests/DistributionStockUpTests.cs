@@ -61,7 +61,7 @@ namespace CentralKitchen.Tests
         }
 
         [Fact]
-        public void StoreReturnsAttachmentsArePackedByBillNumberAndTheExportGetsAColumnABillWithAttachments()
+        public void StoreReturnsAttachmentsArePackedByBillNumberAndTheExportGetsAColumnPerAttachment()
         {
             var host = KitchenHost.New();
             KitchenHost.RunSql(host.Context, "store_return.sql");
@@ -84,7 +84,7 @@ namespace CentralKitchen.Tests
             // The download offered leads to the archive.
             string url = view.Records.Single(r => r.StartsWith("show form: BOS_FileDownload params: url=")).Substring("show form: BOS_FileDownload params: url=".Length);
             Assert.True(File.Exists(AppDomain.CurrentDomain.BaseDirectory + url), url);
-            Assert.Contains(view.Records, r => r.StartsWith("export columns:") && r.Contains(", 附件10 (FENCLOSURE10)"));
+            Assert.Contains(view.Records, r => r.StartsWith("export columns:") && r.EndsWith(", 附件1 (FENCLOSURE1), 附件2 (FENCLOSURE2)"));
         }
     }
 }
