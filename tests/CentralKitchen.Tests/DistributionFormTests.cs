@@ -78,6 +78,19 @@ namespace CentralKitchen.Tests
             Assert.Equal(2, view.Model.GetEntryRowCount("FEntity"));
             Assert.Equal("Transfer out", view.Model.GetValue("FObjectName", 1));
         }
+
+        [Fact]
+        public void MaterialMappingLookupOnAGeneralRowAddedByHandOffersTheOrderableMaterials()
+        {
+            var host = KitchenHost.New();
+            // A general row added by hand has no parent row id.
+            var rows = new[] { new KeyValuePair<string, string>("FTreeEntity", "MappingType=2") };
+            HostFormView view = host.OpenForm("DE_SCMS_MaterielMapping", new[] { Asm + ".MaterielMappingEdit, " + Asm }, entryRows: rows);
+
+            Assert.True(host.SelectF7(view, "FMaterialId", 0));
+
+            Assert.Contains(view.Records, r => r.StartsWith("F7 list: BD_MATERIAL filter:  FCANORDERONLY<>'1' AND FCANORDER='1' "));
+        }
     
 
         [Fact]
