@@ -35,13 +35,13 @@ namespace IxbeNo.DE.Dining.Business.PlugIn.Forecast
             {
                 case 1:
                     // A bill is shown when it was created by its using organization, when the NOT
-                    // EXISTS test finds no sub-entry, or when a sub-entry names the using
-                    // organization.
+                    // EXISTS test finds no sub-entry with a store (0 is all stores), or when a
+                    // sub-entry names the using organization.
                     e.AppendQueryFilter(
                     string.Format(@" (t0.fuseOrgid = t0.FCREATEORGID  
                       OR NOT EXISTS(SELECT 1 FROM T_SCMS_CustWYUsageEntry t1
                       LEFT JOIN T_SCMS_CustWYUsageSubEntry t2 ON t2.FEntryID = t1.FEntryID 
-                      WHERE t1.FID = t0.FID AND (t2.FSTORE IS NOT NULL OR t2.FSTORE <> 0))
+                      WHERE t1.FID = t0.FID AND (t2.FSTORE IS NOT NULL AND t2.FSTORE <> 0))
                       OR EXISTS (SELECT 1 FROM T_SCMS_CustWYUsageEntry t1
                       LEFT JOIN T_SCMS_CustWYUsageSubEntry t2 ON t2.FEntryID = t1.FEntryID 
                       WHERE t1.FID = t0.FID AND t2.FSTORE = t0.FUSEORGID))"
@@ -52,7 +52,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn.Forecast
                     e.AppendQueryFilter(
                     string.Format(@" (t0.fuseOrgid = t0.FCREATEORGID 
                     OR NOT EXISTS(SELECT 1 FROM T_SCMS_CustWYUsageSubEntry t2 
-                      WHERE t2.FEntryID = t1.FEntryID AND (t2.FSTORE IS NOT NULL OR t2.FSTORE <> 0))
+                      WHERE t2.FEntryID = t1.FEntryID AND (t2.FSTORE IS NOT NULL AND t2.FSTORE <> 0))
                       OR EXISTS (SELECT 1 FROM T_SCMS_CustWYUsageSubEntry t2 
                       WHERE t2.FEntryID = t1.FEntryID AND t2.FSTORE = t0.FUSEORGID))"
                     ));
@@ -64,7 +64,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn.Forecast
                     e.AppendQueryFilter(
                     string.Format(@" (t0.fuseOrgid = t0.FCREATEORGID 
                     OR NOT EXISTS(SELECT 1 FROM T_SCMS_CustWYUsageSubEntry t3 
-                      WHERE t3.FEntryID = t1.FEntryID AND (t3.FSTORE IS NOT NULL OR t3.FSTORE <> 0))
+                      WHERE t3.FEntryID = t1.FEntryID AND (t3.FSTORE IS NOT NULL AND t3.FSTORE <> 0))
                       OR t2.FSTORE = t0.FUSEORGID)"
                     ));
                     break;
