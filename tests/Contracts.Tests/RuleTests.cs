@@ -54,6 +54,14 @@ namespace Contracts.Tests
             Assert.False(BillUtils.HasExistingItem(rows, "MaterialId", new BeforeUpdateValueEventArgs("FMaterialId", 0, 1)));
         }
 
+        // A cleared field (no value at all) is no duplicate, so the row may be emptied.
+        [Fact]
+        public void AClearedValueIsNoDuplicate()
+        {
+            var rows = new[] { Row("MaterialId", 5), Row("MaterialId", 9) };
+            Assert.False(BillUtils.HasExistingItem(rows, "MaterialId", new BeforeUpdateValueEventArgs("FMaterialId", null, 1)));
+        }
+
         // Validation errors become failed result lines; only warnings are shown as warnings.
         [Fact]
         public void FormatValidationErrorsBecomeFailedResultLines()
