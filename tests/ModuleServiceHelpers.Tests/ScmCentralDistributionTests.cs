@@ -4,11 +4,13 @@ using System.Linq;
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Orm.DataEntity;
+using IxbeNo.DE.Common.BusinessEntity.CD;
 using IxbeNo.DE.SCM.App.Core.OnlinePay;
 using IxbeNo.DE.SCM.Common.BusinessEntity;
 using MySql.Data.MySqlClient;
 using Xunit;
 using DepInitHelper = IxbeNo.DE.CentralDistribution.ServiceHelper.DepInitServiceHelper;
+using DrawCashHelper = IxbeNo.DE.CentralDistribution.ServiceHelper.ShopOrderDrawCashServiceHelper;
 using OnlinePayHelper = IxbeNo.DE.SCM.ServiceHelper.OnlinePayServiceHelper;
 
 namespace ModuleServiceHelpers.Tests
@@ -73,6 +75,21 @@ namespace ModuleServiceHelpers.Tests
 
             Assert.False(DepInitHelper.IsDepInit(ctx));
             Assert.Empty(DepInitHelper.GetDepInitData(ctx, new List<long> { 1 }));
+        }
+
+        // A store with a withdrawal setup per account type has each request checked by the setup of its own type.
+        [Fact]
+        public void EachAccountTypeIsCheckedByItsOwnWithdrawalSetup()
+        {
+            Context ctx = Ctx("draw_cash.sql");
+
+            var allow = DrawCashHelper.IsAllowDrawCash(ctx, new List<ShopOrderDrawCashEntity>
+            {
+                new ShopOrderDrawCashEntity { FOrgId = 1, FDeptId = 11, FAccountType = 0, FDrawAmount = 100 },
+                new ShopOrderDrawCashEntity { FOrgId = 1, FDeptId = 11, FAccountType = 3, FDrawAmount = 100 }
+            });
+
+            Assert.Equal(new[] { FailCode.Success, FailCode.NoAllow }, allow.Select(a => a.FFailCode));
         }
 
         private static QueryOrderParameter Query(PayType payType, int settleTypeId)
