@@ -576,7 +576,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 {
                     //只有在为手工录入成本时，才会调用价格服务获得值
                     var entity = this.Model.DataObject["InStockEntry"] as DynamicObjectCollection;
-                    bool bHasPrice = entity.Any(p => Convert.ToDecimal(p["Price"]) > 0);//分录中是否有价格
+                    bool bHasPrice = Convert.ToDecimal(entity[e.Row]["Price"]) > 0;//分录中是否有价格
                     if (bHasPrice)
                         return;
                     Clearprice(e.Row);
