@@ -40,14 +40,14 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 //如果是直接输入外购直拨单列表-根据标识重新设置title
                 //WGZBDLB
                 if ((this.View.OpenParameter.GetCustomParameter("CASEKey") == null ? "" : this.View.OpenParameter.GetCustomParameter("CASEKey").ToString()) == "WGZBDLB"
-                || (this.View.ParentFormView.OpenParameter.GetCustomParameter("CASEKey") == null ? "" : this.View.ParentFormView.OpenParameter.GetCustomParameter("CASEKey").ToString()) == "WGZBD")
+                || (this.View.ParentFormView != null && (this.View.ParentFormView.OpenParameter.GetCustomParameter("CASEKey") == null ? "" : this.View.ParentFormView.OpenParameter.GetCustomParameter("CASEKey").ToString()) == "WGZBD"))
                 {
                     ((IDynamicFormView)ListView).SetFormTitle(new LocaleValue(ResManager.LoadKDString("门店采购入库单列表", "016061000001039", SubSystemType.SCM)));
                     ((IDynamicFormView)ListView).SetInnerTitle(new LocaleValue(ResManager.LoadKDString("门店采购入库单列表", "016061000001039", SubSystemType.SCM)));
                 }
                 //CGRKD
                 else if ((this.View.OpenParameter.GetCustomParameter("CASEKey") == null ? "" : this.View.OpenParameter.GetCustomParameter("CASEKey").ToString()) == "CGRKDLB"
-                || (this.View.ParentFormView.OpenParameter.GetCustomParameter("CASEKey") == null ? "" : this.View.ParentFormView.OpenParameter.GetCustomParameter("CASEKey").ToString()) == "CGRKD")
+                || (this.View.ParentFormView != null && (this.View.ParentFormView.OpenParameter.GetCustomParameter("CASEKey") == null ? "" : this.View.ParentFormView.OpenParameter.GetCustomParameter("CASEKey").ToString()) == "CGRKD"))
                 {
                     ((IDynamicFormView)ListView).SetFormTitle(new LocaleValue(ResManager.LoadKDString("采购入库单列表", "016061000001040", SubSystemType.SCM)));
                     ((IDynamicFormView)ListView).SetInnerTitle(new LocaleValue(ResManager.LoadKDString("采购入库单列表", "016061000001040", SubSystemType.SCM)));
