@@ -68,6 +68,18 @@ namespace CentralKitchen.Tests
         }
 
         [Fact]
+        public void DistributionQueryFillsTheGridForAnAnnouncementTitledInTwoLanguages()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "distribution_query.sql");
+            Kingdee.BOS.App.Data.DBUtils.Execute(host.Context, "INSERT INTO T_SCMS_Announcement_L VALUES (2, 1, 'Menu de printemps')");
+            var parameters = new Dictionary<string, object> { { "FTYPE", "JALMEREN_Announcement" }, { "FID", "1" } };
+            HostFormView view = host.OpenForm("JALMEREN_SCMS_DistributionQuery", new[] { Asm + ".DistributionQuery, " + Asm }, customParameters: parameters);
+
+            Assert.Equal(2, view.Model.GetEntryRowCount("FEntity"));
+        }
+
+        [Fact]
         public void RouteRowMovesUpAndARowWithoutItsEndDateStopsTheSave()
         {
             var host = KitchenHost.New();
