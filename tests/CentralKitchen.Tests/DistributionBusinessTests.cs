@@ -80,6 +80,18 @@ namespace CentralKitchen.Tests
         }
 
         [Fact]
+        public void StoreReturnRowChangedByTheUserLeavesTheBillMarkedChanged()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "distribution_return.sql");
+            HostFormView view = host.OpenForm("DE_SCMS_DRB", new[] { Asm + ".DistributionReturnBillEdit, " + Asm }, OperationStatus.EDIT, 1L);
+
+            host.ChangeField(view, "FRMREALQTY", 3m, 0);
+
+            Assert.True(view.Model.DataChanged);
+        }
+
+        [Fact]
         public void RouteRowMovesUpAndARowWithoutItsEndDateStopsTheSave()
         {
             var host = KitchenHost.New();
