@@ -390,7 +390,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
             {
                 // Single quotes are removed because the values are written straight into the SQL
                 // text. Long messages are cut to 2000 characters.
-                string FMessage = (logList[i].FMessage.Length >= 2000) ?
+                string FMessage = (logList[i].FMessage.Replace("'", "").Length >= 2000) ?
                                     logList[i].FMessage.Replace("'", "").Substring(0, 2000) :
                                     logList[i].FMessage.Replace("'", "");
                 string sql = string.Format(
