@@ -67,6 +67,19 @@ namespace BaseDataCRMReport.Tests
         }
 
         [Fact]
+        public void ConsumeAnalysisFilterScopesTheCardLookupToTheDoneOrganisation()
+        {
+            var host = NewHost("filter_organisations.sql");
+            HostFormView view = host.OpenForm("DE_CRM_ConsumeAnalyzeFilter", new[] { "IxbeNo.DE.CRM.Report.PlugIn.DE_CRM_ConsumeAnalyzeFilter, IxbeNo.DE.CRM.Report.PlugIn" });
+
+            Assert.False(host.SelectFilterGridF7(view, "FBeginCardNo"));
+            Assert.Contains("message: 请先选择组织！", view.Records);
+            host.ChangeField(view, "FDoneOrgId", "2");
+            Assert.True(host.SelectFilterGridF7(view, "FBeginCardNo"));
+            Assert.Equal("filter grid F7 list: FBeginCardNo filter:  FUSEORGID IN(2) ", view.Records.Last());
+        }
+
+        [Fact]
         public void CardActivityReportTitlesItsFilterThenStopsAtItsSqlServerSelectInto()
         {
             var host = NewHost("filter_organisations.sql");
