@@ -402,8 +402,9 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
 
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                validationErrors.Add(new ValidationErrorInfo("FBillNo", array[0].PrimaryKeyValue, 0, 0, array[0].FormID, pushMessage + "失败：" + ex.Message, "自动下推", ErrorLevel.Error));
             }
             dictionary.Add("OperateResult", (object)operateResult);
             dictionary.Add("ValidationInfo", (object)validationErrors);
