@@ -65,9 +65,8 @@ namespace IxbeNo.DE.Core.PlugIn
                     callback(result);
                 // Unlike the bill version this removes even when the cache is empty; Remove on a
                 // missing key just returns false.
-                if (result.ReturnData != null)
+                if (result.ReturnData is MDIFormReturnData)
                 {
-                    // Non-MDIFormReturnData return data casts to null and throws here.
                     dictOrigFilterString.Remove((result.ReturnData as MDIFormReturnData).PageId);
                 }
             });
