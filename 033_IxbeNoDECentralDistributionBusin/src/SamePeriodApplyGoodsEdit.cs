@@ -372,7 +372,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     callback(result);
 
                 //关闭的界面，删去ListSql
-                if (result.ReturnData != null)
+                if (result.ReturnData is MDIFormReturnData)
                 {
                     string pageId = (result.ReturnData as MDIFormReturnData).PageId;
                     // Once a page is closed, its saved filter is dropped so the dictionary does
