@@ -68,7 +68,7 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                     showParameter.CustomParams.Add("IsCustomeMDIApp", "1");
                     this.View.ShowForm(showParameter, (result) =>
                     {
-                        if (result.ReturnData != null)
+                        if (result.ReturnData is MDIFormReturnData)
                         {
                             // On close, the stored original filter of that page is removed so the
                             // dictionary does not keep entries for closed pages.
