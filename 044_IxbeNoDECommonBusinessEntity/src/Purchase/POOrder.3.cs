@@ -68,7 +68,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Purchase
                 {
                     // This returns null when no department object is attached to the entity. The
                     // id may still be set even when the object is missing.
-                    return (POOrder.BD_Department)FDEPTIDProperty.GetValue(this.DataEntity);
+                    return (POOrder.BD_Department)(DynamicObject)FDEPTIDProperty.GetValue(this.DataEntity);
                 }
             }
 
@@ -146,7 +146,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Purchase
                 {
                     // This returns null when the group object is absent. FOPERATORGROUPID_Id is
                     // still read as a plain Int64.
-                    return (POOrder.BD_OperatorGroup)FOPERATORGROUPIDProperty.GetValue(this.DataEntity);
+                    return (POOrder.BD_OperatorGroup)(DynamicObject)FOPERATORGROUPIDProperty.GetValue(this.DataEntity);
                 }
             }
 
