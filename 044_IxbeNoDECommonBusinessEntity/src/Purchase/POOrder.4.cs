@@ -104,7 +104,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Purchase
 			{
 				// An order header with no tax type returns null here through the implicit
 				// conversion.
-				get { return  ((BD_TAXTYPE)(TaxTypeProperty.GetValue(DataEntity))); }
+				get { return  ((BD_TAXTYPE)(DynamicObject)(TaxTypeProperty.GetValue(DataEntity))); }
 			}
 		
 			/// <summary>
@@ -294,7 +294,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Purchase
 			/// </summary>
 			public BOS_ASSISTANTDATA_SELECT TaxBenchMark
 			{
-				get { return  ((BOS_ASSISTANTDATA_SELECT)(TaxBenchMarkProperty.GetValue(DataEntity))); }
+				get { return  ((BOS_ASSISTANTDATA_SELECT)(DynamicObject)(TaxBenchMarkProperty.GetValue(DataEntity))); }
 			}
 		
 			/// <summary>
@@ -324,7 +324,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Purchase
 			{
 				// The tax rate object passes through the implicit conversion, so an entry with no
 				// rate returns null here.
-				get { return  ((BD_TaxRate)(TaxRateIDProperty.GetValue(DataEntity))); }
+				get { return  ((BD_TaxRate)(DynamicObject)(TaxRateIDProperty.GetValue(DataEntity))); }
 			}
 		
 			/// <summary>
