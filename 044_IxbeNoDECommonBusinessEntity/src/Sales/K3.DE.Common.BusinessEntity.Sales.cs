@@ -99,7 +99,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				get
 				{
-					return (BOS_ASSISTANTDATA_SELECT)CustTypeIdProperty.GetValue(DataEntity);
+					return (BOS_ASSISTANTDATA_SELECT)(DynamicObject)CustTypeIdProperty.GetValue(DataEntity);
 				}
 			}
 			
@@ -119,7 +119,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				get
 				{
-					return (BD_SAL_DiscountList)DISCOUNTLISTIDProperty.GetValue(DataEntity);
+					return (BD_SAL_DiscountList)(DynamicObject)DISCOUNTLISTIDProperty.GetValue(DataEntity);
 				}
 			}
 			
@@ -153,7 +153,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				get
 				{
-					return (BD_SAL_PriceList)PRICELISTIDProperty.GetValue(DataEntity);
+					return (BD_SAL_PriceList)(DynamicObject)PRICELISTIDProperty.GetValue(DataEntity);
 				}
 			}
 			
@@ -173,7 +173,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				get
 				{
-					return (BD_RecCondition)RECCONDITIONIDProperty.GetValue(DataEntity);
+					return (BD_RecCondition)(DynamicObject)RECCONDITIONIDProperty.GetValue(DataEntity);
 				}
 			}
 			
@@ -193,7 +193,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				get
 				{
-					return (BD_Department)SALDEPTIDProperty.GetValue(DataEntity);
+					return (BD_Department)(DynamicObject)SALDEPTIDProperty.GetValue(DataEntity);
 				}
 			}
 			
@@ -213,7 +213,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				get
 				{
-					return (BD_OperatorGroup)SALGROUPIDProperty.GetValue(DataEntity);
+					return (BD_OperatorGroup)(DynamicObject)SALGROUPIDProperty.GetValue(DataEntity);
 				}
 			}
 			
@@ -233,7 +233,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				get
 				{
-					return (BD_Saler)SELLERProperty.GetValue(DataEntity);
+					return (BD_Saler)(DynamicObject)SELLERProperty.GetValue(DataEntity);
 				}
 			}
 			
@@ -253,7 +253,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				get
 				{
-					return (BD_SETTLETYPE)SETTLETYPEIDProperty.GetValue(DataEntity);
+					return (BD_SETTLETYPE)(DynamicObject)SETTLETYPEIDProperty.GetValue(DataEntity);
 				}
 			}
 			
@@ -273,7 +273,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				get
 				{
-					return (BOS_ASSISTANTDATA_SELECT)TaxTypeProperty.GetValue(DataEntity);
+					return (BOS_ASSISTANTDATA_SELECT)(DynamicObject)TaxTypeProperty.GetValue(DataEntity);
 				}
 			}
 			
@@ -293,7 +293,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				get
 				{
-					return (BD_Currency)TRADINGCURRIDProperty.GetValue(DataEntity);
+					return (BD_Currency)(DynamicObject)TRADINGCURRIDProperty.GetValue(DataEntity);
 				}
 			}
 			
@@ -374,7 +374,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				get
 				{
-					return (ASSISTANTDATAENTRY)F10001Property.GetValue(DataEntity);
+					return (ASSISTANTDATAENTRY)(DynamicObject)F10001Property.GetValue(DataEntity);
 				}
 				set
 				{
@@ -407,7 +407,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				get
 				{
-					return (ASSISTANTDATAENTRY)F10002Property.GetValue(DataEntity);
+					return (ASSISTANTDATAENTRY)(DynamicObject)F10002Property.GetValue(DataEntity);
 				}
 				set
 				{
