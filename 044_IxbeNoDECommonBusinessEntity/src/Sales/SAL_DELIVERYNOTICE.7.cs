@@ -42,7 +42,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             public static readonly DynamicProperty InvPtyIdProperty;
             public BD_InvPty InvPtyId
             {
-                get { return (BD_InvPty)InvPtyIdProperty.GetValue(this.DataEntity); } 
+                get { return (BD_InvPty)(DynamicObject)InvPtyIdProperty.GetValue(this.DataEntity); } 
             }
             public static readonly DynamicProperty InvPtyId_IdProperty;
             /// <summary>
@@ -110,7 +110,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             /// </summary>
             public BD_UNIT SalePriceUnitId
             {
-                get { return (BD_UNIT)SalePriceUnitIdProperty.GetValue(this.DataEntity); } 
+                get { return (BD_UNIT)(DynamicObject)SalePriceUnitIdProperty.GetValue(this.DataEntity); } 
             }
             public static readonly DynamicProperty SalePriceUnitId_IdProperty;
             public long SalePriceUnitId_Id
@@ -120,7 +120,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             public static readonly DynamicProperty SaleUnitIdProperty;
             public BD_UNIT SaleUnitId
             {
-                get { return (BD_UNIT)SaleUnitIdProperty.GetValue(this.DataEntity); } 
+                get { return (BD_UNIT)(DynamicObject)SaleUnitIdProperty.GetValue(this.DataEntity); } 
             }
             public static readonly DynamicProperty SaleUnitId_IdProperty;
             public long SaleUnitId_Id
@@ -155,7 +155,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             public static readonly DynamicProperty AuxUnitIDProperty;
             public BD_UNIT AuxUnitID
             {
-                get { return (BD_UNIT)AuxUnitIDProperty.GetValue(this.DataEntity); } 
+                get { return (BD_UNIT)(DynamicObject)AuxUnitIDProperty.GetValue(this.DataEntity); } 
             }
             public static readonly DynamicProperty AuxUnitID_IdProperty;
             public long AuxUnitID_Id
@@ -194,7 +194,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             public static readonly DynamicProperty StockIdProperty;
             public BD_STOCK StockId
             {
-                get { return (BD_STOCK)StockIdProperty.GetValue(this.DataEntity); } 
+                get { return (BD_STOCK)(DynamicObject)StockIdProperty.GetValue(this.DataEntity); } 
             }
             public static readonly DynamicProperty StockId_IdProperty;
             public long StockId_Id
@@ -204,7 +204,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             public static readonly DynamicProperty StockPlaceIdProperty;
             public BD_FLEXVALUESDETAIL StockPlaceId
             {
-                get { return (BD_FLEXVALUESDETAIL)StockPlaceIdProperty.GetValue(this.DataEntity); } 
+                get { return (BD_FLEXVALUESDETAIL)(DynamicObject)StockPlaceIdProperty.GetValue(this.DataEntity); } 
             }
             public static readonly DynamicProperty StockPlaceId_IdProperty;
             public long StockPlaceId_Id
@@ -283,7 +283,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             /// </summary>
             public BD_MATERIAL MaterialId
             {
-                get { return (BD_MATERIAL)MaterialIdProperty.GetValue(this.DataEntity); } 
+                get { return (BD_MATERIAL)(DynamicObject)MaterialIdProperty.GetValue(this.DataEntity); } 
             }
             public static readonly DynamicProperty MaterialId_IdProperty;
             public long MaterialId_Id
