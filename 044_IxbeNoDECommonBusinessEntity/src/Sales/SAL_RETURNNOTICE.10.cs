@@ -37,7 +37,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 {
                     // Returns null when the property holds null; a value of any other type makes
                     // the cast throw.
-                    return (BD_Department)DEPTIDProperty.GetValue(this.DataEntity);
+                    return (BD_Department)(DynamicObject)DEPTIDProperty.GetValue(this.DataEntity);
                 }
             }
             
