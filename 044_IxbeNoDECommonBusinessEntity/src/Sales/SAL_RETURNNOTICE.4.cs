@@ -16,7 +16,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             { 
             	// A cast on a complex property gives null when no related object is loaded, so
             	// check for null before using the result.
-            	get { return (ENG_BOM)PlanBOMIdProperty.GetValue(DataEntity); } 
+            	get { return (ENG_BOM)(DynamicObject)PlanBOMIdProperty.GetValue(DataEntity); } 
             }
 
             public Int64 PlanBOMId_Id
@@ -215,7 +215,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             { 
             	// This cast goes through the implicit operator, so an absent group object comes
             	// back as null rather than throwing.
-            	get { return (BD_OperatorGroup)OPERATORGROUPIDProperty.GetValue(DataEntity); } 
+            	get { return (BD_OperatorGroup)(DynamicObject)OPERATORGROUPIDProperty.GetValue(DataEntity); } 
             }
 
             public static readonly DynamicProperty OPERATORGROUPID_IdProperty = BD_SALESMANENTRYType.RegisterSimpleProperty("OPERATORGROUPID_Id", typeof(Int64), null, false, new SimplePropertyAttribute() { Alias = "FOPERATORGROUPID" });
@@ -295,7 +295,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             public static readonly DynamicProperty TaxBenchMarkProperty = BD_TAXMIXENTRYType.RegisterComplexProperty("TaxBenchMark", BOS_ASSISTANTDATA_SELECTType, false, new DbIgnoreAttribute());
             public BOS_ASSISTANTDATA_SELECT TaxBenchMark
             { 
-            	get { return (BOS_ASSISTANTDATA_SELECT)TaxBenchMarkProperty.GetValue(DataEntity); } 
+            	get { return (BOS_ASSISTANTDATA_SELECT)(DynamicObject)TaxBenchMarkProperty.GetValue(DataEntity); } 
             }
 
             /// <summary>
@@ -326,7 +326,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             public static readonly DynamicProperty TaxRateIDProperty = BD_TAXMIXENTRYType.RegisterComplexProperty("TaxRateID", BD_TaxRateType, false, new DbIgnoreAttribute());
             public BD_TaxRate TaxRateID
             { 
-            	get { return (BD_TaxRate)TaxRateIDProperty.GetValue(DataEntity); } 
+            	get { return (BD_TaxRate)(DynamicObject)TaxRateIDProperty.GetValue(DataEntity); } 
             }
 
             public static readonly DynamicProperty TaxRateID_IdProperty = BD_TAXMIXENTRYType.RegisterSimpleProperty("TaxRateID_Id", typeof(Int64), null, false, new SimplePropertyAttribute() { Alias = "FTAXRATEID" });
