@@ -159,7 +159,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				get
 				{
-					return (BD_MATERIAL)MaterialIdProperty.GetValue(this.DataEntity);
+					return (BD_MATERIAL)(DynamicObject)MaterialIdProperty.GetValue(this.DataEntity);
 				}
 			}
 
@@ -446,7 +446,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				get
 				{
-					return (UNIT)AseUnitIdProperty.GetValue(this.DataEntity);
+					return (UNIT)(DynamicObject)AseUnitIdProperty.GetValue(this.DataEntity);
 				}
 			}
 
@@ -469,7 +469,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				get
 				{
-					return (BD_FLEXSITEMDETAILV)AuxpropIdProperty.GetValue(this.DataEntity);
+					return (BD_FLEXSITEMDETAILV)(DynamicObject)AuxpropIdProperty.GetValue(this.DataEntity);
 				}
 				set
 				{
@@ -562,7 +562,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				get
 				{
-					return (ENG_BOM)BOMIdProperty.GetValue(this.DataEntity);
+					return (ENG_BOM)(DynamicObject)BOMIdProperty.GetValue(this.DataEntity);
 				}
 			}
 
