@@ -110,7 +110,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             // This is read-only and ignored by the database mapping (DbIgnore). Only
             // ChageCondition_Id is persisted to FChageCondition, so change the reference through
             // that Id property, not through this object.
-            get { return (Condition)ChageConditionProperty.GetValue(this.DataEntity); }
+            get { return (Condition)(DynamicObject)ChageConditionProperty.GetValue(this.DataEntity); }
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             // This is read-only and excluded from persistence. The stored value is
             // DiscountListId_Id in column FDiscountListId, which is the property to set when the
             // discount list changes.
-            get { return (SAL_DISCOUNTLIST)DiscountListIdProperty.GetValue(this.DataEntity); }
+            get { return (SAL_DISCOUNTLIST)(DynamicObject)DiscountListIdProperty.GetValue(this.DataEntity); }
         }
 
         /// <summary>
@@ -182,7 +182,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
         {
             // This is read-only and not persisted. The rate type is saved only as
             // ExchangeTypeId_Id in FExchangeTypeId.
-            get { return (BD_RATETYPE)ExchangeTypeIdProperty.GetValue(this.DataEntity); }
+            get { return (BD_RATETYPE)(DynamicObject)ExchangeTypeIdProperty.GetValue(this.DataEntity); }
         }
 
         /// <summary>
@@ -223,7 +223,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
         {
             // This is read-only and not persisted. The currency is stored only as LocalCurrId_Id
             // in FLocalCurrId.
-            get { return (BD_CURRENCY)LocalCurrIdProperty.GetValue(this.DataEntity); }
+            get { return (BD_CURRENCY)(DynamicObject)LocalCurrIdProperty.GetValue(this.DataEntity); }
         }
 
         /// <summary>
@@ -249,7 +249,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
         {
             // This is read-only and not persisted. The price list is stored only as PriceListId_Id
             // in FPriceListId.
-            get { return (SAL_PRICELIST)PriceListIdProperty.GetValue(this.DataEntity); }
+            get { return (SAL_PRICELIST)(DynamicObject)PriceListIdProperty.GetValue(this.DataEntity); }
         }
 
         /// <summary>
@@ -275,7 +275,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
         {
             // This is read-only and not persisted. The organisation is stored only as
             // ReceiptOrgId_Id in FReceiptOrgId.
-            get { return (Organization)ReceiptOrgIdProperty.GetValue(this.DataEntity); }
+            get { return (Organization)(DynamicObject)ReceiptOrgIdProperty.GetValue(this.DataEntity); }
         }
 
         /// <summary>
@@ -301,7 +301,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
         {
             // This is read-only and not persisted. The settlement currency is stored only as
             // SettleCurrId_Id in FSettleCurrId.
-            get { return (BD_CURRENCY)SettleCurrIdProperty.GetValue(this.DataEntity); }
+            get { return (BD_CURRENCY)(DynamicObject)SettleCurrIdProperty.GetValue(this.DataEntity); }
         }
 
         /// <summary>
@@ -327,7 +327,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
         {
             // This is read-only and not persisted. The settlement organisation is stored only as
             // SettleOrgId_Id in FSettleOrgId.
-            get { return (Organization)SettleOrgIdProperty.GetValue(this.DataEntity); }
+            get { return (Organization)(DynamicObject)SettleOrgIdProperty.GetValue(this.DataEntity); }
         }
 
         /// <summary>
@@ -353,7 +353,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
         {
             // This is read-only and not persisted. The settlement type is stored only as
             // SettleTypeId_Id in FSettleTypeId.
-            get { return (BD_SETTLETYPE)SettleTypeIdProperty.GetValue(this.DataEntity); }
+            get { return (BD_SETTLETYPE)(DynamicObject)SettleTypeIdProperty.GetValue(this.DataEntity); }
         }
 
         /// <summary>
@@ -509,7 +509,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
         {
             // This is read-only and not persisted. The tax rate reference is stored only as
             // TaxRateId_Id in FTAXRATEID.
-            get { return (BillHead)TaxRateIdProperty.GetValue(this.DataEntity); }
+            get { return (BillHead)(DynamicObject)TaxRateIdProperty.GetValue(this.DataEntity); }
         }
 
         /// <summary>
