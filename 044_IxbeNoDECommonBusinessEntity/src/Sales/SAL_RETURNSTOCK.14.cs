@@ -90,7 +90,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				{
 				// Yields null when the reference is not loaded, because the implicit conversion
 				// returns null for a null DynamicObject.
-				return (BD_OperatorGroup)(OPERATORGROUPIDProperty.GetValue(DataEntity));
+				return (BD_OperatorGroup)(DynamicObject)(OPERATORGROUPIDProperty.GetValue(DataEntity));
 				}
 			}
 			public long OPERATORGROUPID_Id
@@ -165,7 +165,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				get
 				{
-				return (BD_StockStatus)(DefStockStatusIdProperty.GetValue(DataEntity));
+				return (BD_StockStatus)(DynamicObject)(DefStockStatusIdProperty.GetValue(DataEntity));
 				}
 			}
 			///<Summary>
@@ -315,7 +315,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				get
 				{
-				return (BOS_ASSISTANTDATA_SELECT)(TaxBenchMarkProperty.GetValue(DataEntity));
+				return (BOS_ASSISTANTDATA_SELECT)(DynamicObject)(TaxBenchMarkProperty.GetValue(DataEntity));
 				}
 			}
 			public string TaxBenchMark_Id
@@ -338,7 +338,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				get
 				{
-				return (BD_TaxRate)(TaxRateIDProperty.GetValue(DataEntity));
+				return (BD_TaxRate)(DynamicObject)(TaxRateIDProperty.GetValue(DataEntity));
 				}
 			}
 			public long TaxRateID_Id
@@ -448,7 +448,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				get
 				{
-				return (BD_OperatorGroup)(OPERATORGROUPIDProperty.GetValue(DataEntity));
+				return (BD_OperatorGroup)(DynamicObject)(OPERATORGROUPIDProperty.GetValue(DataEntity));
 				}
 			}
 			public long OPERATORGROUPID_Id
