@@ -293,7 +293,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
       {
            get
            {
-                 return (SAL_RETURNSTOCK.BD_FLEXSITEMDETAILV)AuxpropIdProperty.GetValue(this.DataEntity);
+                 return (SAL_RETURNSTOCK.BD_FLEXSITEMDETAILV)(DynamicObject)AuxpropIdProperty.GetValue(this.DataEntity);
            }
             set
             {
@@ -329,7 +329,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
            // through SetValue under the "FAuxUnitId" key.
            get
            {
-                 return (SAL_RETURNSTOCK.UNIT)AuxUnitIdProperty.GetValue(this.DataEntity);
+                 return (SAL_RETURNSTOCK.UNIT)(DynamicObject)AuxUnitIdProperty.GetValue(this.DataEntity);
            }
       }
       /// <summary>
@@ -391,7 +391,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
       {
            get
            {
-                 return (SAL_RETURNSTOCK.UNIT)BaseunitIdProperty.GetValue(this.DataEntity);
+                 return (SAL_RETURNSTOCK.UNIT)(DynamicObject)BaseunitIdProperty.GetValue(this.DataEntity);
            }
       }
       /// <summary>
@@ -459,7 +459,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
       {
            get
            {
-                 return (SAL_RETURNSTOCK.ENG_BOM)BOMIdProperty.GetValue(this.DataEntity);
+                 return (SAL_RETURNSTOCK.ENG_BOM)(DynamicObject)BOMIdProperty.GetValue(this.DataEntity);
            }
       }
       /// <summary>
@@ -660,7 +660,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
            // is a separate string that is stored on its own.
            get
            {
-                 return (SAL_RETURNSTOCK.Item)KeeperIdProperty.GetValue(this.DataEntity);
+                 return (SAL_RETURNSTOCK.Item)(DynamicObject)KeeperIdProperty.GetValue(this.DataEntity);
            }
       }
       /// <summary>
@@ -711,7 +711,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
       {
            get
            {
-                 return (SAL_RETURNSTOCK.BD_LOTMASTER)LotProperty.GetValue(this.DataEntity);
+                 return (SAL_RETURNSTOCK.BD_LOTMASTER)(DynamicObject)LotProperty.GetValue(this.DataEntity);
            }
       }
       
@@ -749,7 +749,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
       {
            get
            {
-                 return (SAL_RETURNSTOCK.SAL_CUSTMATERIAL)MapIdProperty.GetValue(this.DataEntity);
+                 return (SAL_RETURNSTOCK.SAL_CUSTMATERIAL)(DynamicObject)MapIdProperty.GetValue(this.DataEntity);
            }
       }
       /// <summary>
@@ -775,7 +775,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
       {
            get
            {
-                 return (SAL_RETURNSTOCK.MATERIAL)MaterialIdProperty.GetValue(this.DataEntity);
+                 return (SAL_RETURNSTOCK.MATERIAL)(DynamicObject)MaterialIdProperty.GetValue(this.DataEntity);
            }
       }
       /// <summary>
@@ -846,7 +846,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
            // kept as a separate string.
            get
            {
-                 return (SAL_RETURNSTOCK.Item)OwnerIdProperty.GetValue(this.DataEntity);
+                 return (SAL_RETURNSTOCK.Item)(DynamicObject)OwnerIdProperty.GetValue(this.DataEntity);
            }
       }
       /// <summary>
@@ -915,7 +915,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
       {
            get
            {
-                 return (SAL_RETURNSTOCK.UNIT)PriceUnitIdProperty.GetValue(this.DataEntity);
+                 return (SAL_RETURNSTOCK.UNIT)(DynamicObject)PriceUnitIdProperty.GetValue(this.DataEntity);
            }
       }
       /// <summary>
@@ -985,7 +985,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
       {
            get
            {
-                 return (SAL_RETURNSTOCK.ASSISTANTDATAENTRY)ReturnTypeProperty.GetValue(this.DataEntity);
+                 return (SAL_RETURNSTOCK.ASSISTANTDATAENTRY)(DynamicObject)ReturnTypeProperty.GetValue(this.DataEntity);
            }
       }
       /// <summary>
@@ -1088,7 +1088,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
       {
            get
            {
-                 return (SAL_RETURNSTOCK.BD_Stock)StockIdProperty.GetValue(this.DataEntity);
+                 return (SAL_RETURNSTOCK.BD_Stock)(DynamicObject)StockIdProperty.GetValue(this.DataEntity);
            }
       }
       /// <summary>
@@ -1114,7 +1114,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
       {
            get
            {
-                 return (SAL_RETURNSTOCK.BD_FLEXVALUESDETAIL)StocklocIdProperty.GetValue(this.DataEntity);
+                 return (SAL_RETURNSTOCK.BD_FLEXVALUESDETAIL)(DynamicObject)StocklocIdProperty.GetValue(this.DataEntity);
            }
             set
             {
@@ -1146,7 +1146,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
       {
            get
            {
-                 return (SAL_RETURNSTOCK.BD_StockStatus)StockstatusIdProperty.GetValue(this.DataEntity);
+                 return (SAL_RETURNSTOCK.BD_StockStatus)(DynamicObject)StockstatusIdProperty.GetValue(this.DataEntity);
            }
       }
       /// <summary>
