@@ -59,7 +59,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 // Returns whatever object the entity holds for FTaxCombination; a null there
                 // yields null, not an exception, since this is a reference cast.
-                get { return (BD_TAXMIX)TaxCombinationProperty.GetValue(this.DataEntity); }
+                get { return (BD_TAXMIX)(DynamicObject)TaxCombinationProperty.GetValue(this.DataEntity); }
             }
 
 
@@ -101,7 +101,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             [Description(" FUnitID: 计价单位 ")]
             public UNIT UnitId
             {
-                get { return (UNIT)UnitIdProperty.GetValue(this.DataEntity); }
+                get { return (UNIT)(DynamicObject)UnitIdProperty.GetValue(this.DataEntity); }
             }
 
 
