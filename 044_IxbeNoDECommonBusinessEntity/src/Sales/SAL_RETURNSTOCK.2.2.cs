@@ -52,7 +52,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			
 			public SAL_RETURNSTOCK.FLEXVALUESENTRY F10001
 			{
-			    get{ return ( SAL_RETURNSTOCK.FLEXVALUESENTRY)F10001Property.GetValue(this.DataEntity);}
+			    get{ return ( SAL_RETURNSTOCK.FLEXVALUESENTRY)(DynamicObject)F10001Property.GetValue(this.DataEntity);}
 			    // The setter stores the underlying DynamicObject, not the wrapper, and null clears
 			    // the reference; the getter casts the stored value back to the wrapper type.
 			    set{ F10001Property.SetValue(this.DataEntity, value==null?null:((Kingdee.BOS.Orm.DataEntity.DynamicObjectView)value).DataEntity);}
