@@ -104,7 +104,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			///</Summary>
 			public BD_FLEXSITEMDETAILV AuxPropId
 			{
-				get { return (BD_FLEXSITEMDETAILV)AuxPropIdProperty.GetValue(DataEntity);}
+				get { return (BD_FLEXSITEMDETAILV)(DynamicObject)AuxPropIdProperty.GetValue(DataEntity);}
 				// This setter stores the referenced view's own record, or null to clear the field.
 				// It calls the property directly and skips the keyed SetValue helper that the
 				// plain-value setters use.
@@ -235,7 +235,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				// The reference is read-only on this view, so the base unit changes only through
 				// BaseUnitId_Id.
-				get { return (UNIT)BaseUnitIdProperty.GetValue(DataEntity);}
+				get { return (UNIT)(DynamicObject)BaseUnitIdProperty.GetValue(DataEntity);}
 			}
 			
 #if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
@@ -290,7 +290,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			public ENG_BOM BomId
 			{
 				// The BOM reference is read-only, so change it through BomId_Id.
-				get { return (ENG_BOM)BomIdProperty.GetValue(DataEntity);}
+				get { return (ENG_BOM)(DynamicObject)BomIdProperty.GetValue(DataEntity);}
 			}
 			
 #if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
@@ -495,7 +495,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			public User FreezerId
 			{
 				// The freezer is read-only here, so assign it through FreezerId_Id.
-				get { return (User)FreezerIdProperty.GetValue(DataEntity);}
+				get { return (User)(DynamicObject)FreezerIdProperty.GetValue(DataEntity);}
 			}
 			
 #if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
@@ -602,7 +602,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			public BD_LOTMASTER Lot
 			{
 				// The lot reference is read-only, so assign it through Lot_Id or the lot text.
-				get { return (BD_LOTMASTER)LotProperty.GetValue(DataEntity);}
+				get { return (BD_LOTMASTER)(DynamicObject)LotProperty.GetValue(DataEntity);}
 			}
 			
 #if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
@@ -635,7 +635,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			public SAL_CUSTMATERIAL MapId
 			{
 				// The mapping is read-only here, so assign it through MapId_Id.
-				get { return (SAL_CUSTMATERIAL)MapIdProperty.GetValue(DataEntity);}
+				get { return (SAL_CUSTMATERIAL)(DynamicObject)MapIdProperty.GetValue(DataEntity);}
 			}
 			
 #if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
@@ -655,7 +655,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			public MATERIAL MaterialId
 			{
 				// The material reference is read-only, so assign it through MaterialId_Id.
-				get { return (MATERIAL)MaterialIdProperty.GetValue(DataEntity);}
+				get { return (MATERIAL)(DynamicObject)MaterialIdProperty.GetValue(DataEntity);}
 			}
 			
 #if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
@@ -746,7 +746,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			{
 				// The owner is read-only and typed only as Item, so assign it through OwnerId_Id.
 				// Read it together with OwnerTypeId.
-				get { return (Item)OwnerIdProperty.GetValue(DataEntity);}
+				get { return (Item)(DynamicObject)OwnerIdProperty.GetValue(DataEntity);}
 			}
 			
 #if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
