@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Host;
@@ -42,6 +43,23 @@ namespace CentralKitchen.Tests
             Assert.Contains("inner title: 加工设备", kitchen.Records);
             Assert.DoesNotContain(other.Records, r => r.StartsWith("title:"));
             Assert.Equal(false, other.Controls["FProjName"].CustomProperties["visible"]);
+        }
+
+        [Fact]
+        public void SavedEmployeeTakingAnotherActiveEmployeesMobileIsRefused()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "employee_mobile.sql");
+            FormMetadataStore.Register(FormMetadataStore.Parse("{\"Id\":\"BD_Empinfo\",\"Name\":\"员工\",\"Entities\":[{\"Key\":\"FBillHead\",\"TableName\":\"T_HR_EMPINFO\",\"PkFieldName\":\"FID\",\"Fields\":["
+                + "{\"Key\":\"FMobile\",\"FieldName\":\"FMOBILE\",\"PropertyName\":\"Mobile\"},{\"Key\":\"FDocumentStatus\",\"FieldName\":\"FDOCUMENTSTATUS\",\"PropertyName\":\"DocumentStatus\"}]}]}"));
+            HostFormView view = host.OpenForm("BD_Empinfo", new[] { Asm + ".EmployeeViewControl, " + Asm }, OperationStatus.EDIT, 1L);
+
+            // Its own number finds only itself; another active employee's number is a duplicate.
+            Assert.True(view.InvokeFormOperation("Save"));
+            host.ChangeField(view, "FMobile", "13800000002");
+
+            Assert.False(view.InvokeFormOperation("Save"));
+            Assert.Contains("error: 存在相同手机号，请重新填写", view.Records);
         }
     }
 }
