@@ -61,5 +61,22 @@ namespace CentralKitchen.Tests
             Assert.False(view.InvokeFormOperation("Save"));
             Assert.Contains("error: 存在相同手机号，请重新填写", view.Records);
         }
+
+        [Fact]
+        public void InspectionDefinitionWithRepeatedCodesIsNotSaved()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "inspection_define.sql");
+            FormMetadataStore.Register(FormMetadataStore.Parse("{\"Id\":\"JALMEREN_InspectionItems\",\"Name\":\"巡检定义\",\"Entities\":["
+                + "{\"Key\":\"FBillHead\",\"TableName\":\"T_CK_InspectionTableDefine\",\"PkFieldName\":\"FID\",\"Fields\":[]},"
+                + "{\"Key\":\"FEntity1\",\"Entry\":true,\"TableName\":\"T_CK_InspectionDefineDTL\",\"PkFieldName\":\"FENTRYID\",\"PropertyName\":\"FEntity1\",\"Fields\":["
+                + "{\"Key\":\"FProNo\",\"FieldName\":\"FPRONO\",\"PropertyName\":\"ProNo\"},{\"Key\":\"FProType\",\"FieldName\":\"FPROTYPE\",\"PropertyName\":\"ProType\",\"Type\":\"int\"}]}]}"));
+            var rows = new[] { new KeyValuePair<string, string>("FEntity1", "ProNo=001;ProType=0"), new KeyValuePair<string, string>("FEntity1", "ProNo=001;ProType=0") };
+            HostFormView view = host.OpenForm("JALMEREN_InspectionItems", new[] { Asm + ".InspectionItemsViewControl, " + Asm }, entryRows: rows);
+
+            Assert.False(view.InvokeFormOperation("Save"));
+            Assert.Contains("message: 巡检项目明细中存在编码相同行，请重新填写！", view.Records);
+            Assert.Equal(0, Kingdee.BOS.App.Data.DBUtils.ExecuteScalar<int>(host.Context, "SELECT COUNT(*) FROM T_CK_InspectionDefineDTL", 0));
+        }
     }
 }
