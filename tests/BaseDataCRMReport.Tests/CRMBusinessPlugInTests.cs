@@ -19,11 +19,13 @@ namespace BaseDataCRMReport.Tests
     {
         private const string Crm = ", IxbeNo.DE.CRM.Business.PlugIn";
         private const string CardEdit = "IxbeNo.DE.CRM.Business.PlugIn.CRMGuestCardEdit" + Crm;
+        private const string CardList = "IxbeNo.DE.CRM.Business.PlugIn.CRMGuestCardList" + Crm;
         private const string LevelList = "IxbeNo.DE.CRM.Business.PlugIn.CRMCardLvlUpList" + Crm;
         private const string MessageEdit = "IxbeNo.DE.CRM.Business.PlugIn.CRMMessageEdit" + Crm;
         private const string MessageSetEdit = "IxbeNo.DE.CRM.Business.PlugIn.CRMMessageSetEdit" + Crm;
         private const string ChangeField = "IxbeNo.DE.CRM.Business.PlugIn.DynamicForm.ChangeFieldContent" + Crm;
         private const string ExportList = "Kingdee.BOS.Business.PlugIn.Organizations.ExportCustomList" + Crm;
+        private const string CommissionAudit = "IxbeNo.DE.CRM.Business.PlugIn.CRMCommissionAudit" + Crm;
 
         [Fact]
         public void FieldEditorShowsTheCardsValueWithTheFieldItsControlledByBelowIt()
@@ -134,6 +136,18 @@ namespace BaseDataCRMReport.Tests
         }
 
         [Fact]
+        public void CardListInquiryWithNoCardSelectedAsksForOneAndOpensNothing()
+        {
+            var host = HostedJobTests.NewHost("guest_card.sql");
+            HostFormView view = host.OpenForm("CRM_GuestCard", new[] { CardList });
+
+            host.ClickBarItem(view, "tbStoreInquire");
+
+            Assert.Contains("error: 没有选择任何数据，请先选择数据！", view.Records);
+            Assert.Empty(view.ShownForms);
+        }
+
+        [Fact]
         public void CardWithJournalLinesRefusesUnauditFromItsBill()
         {
             var host = HostedJobTests.NewHost("guest_card.sql");
@@ -142,6 +156,25 @@ namespace BaseDataCRMReport.Tests
             host.ClickBarItem(view, "tbreject");
 
             Assert.Contains("notification: 当前会员卡已有卡务操作记录，不允许执行反审核操作。", view.Records);
+        }
+
+        [Fact]
+        public void CommissionAuditOfSeveralWithdrawalsMovesEveryAgentsBalance()
+        {
+            var host = HostedJobTests.NewHost("commission.sql");
+            Func<long, decimal, DynamicObject> withdrawal = (agent, amount) =>
+            {
+                var o = new DynamicObject(new Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType("DE_CRM_Commission"));
+                o["WithdrawMan_Id"] = agent;
+                o["WithdrawAmt"] = amount;
+                return o;
+            };
+
+            host.RunOperation("DE_CRM_Commission", "Audit", new[] { CommissionAudit }, new[] { withdrawal(5001, 100m), withdrawal(5002, 40m) });
+
+            var agents = DBUtils.ExecuteDynamicObject(host.Context, "SELECT FCOMMISSIONGET, FCOMMISSIONNOTGET FROM T_CRM_Agent ORDER BY FGUESTID");
+            Assert.Equal(new[] { 150m, 90m }, agents.Select(a => Convert.ToDecimal(a["FCOMMISSIONGET"])).ToArray());
+            Assert.Equal(new[] { 200m, 260m }, agents.Select(a => Convert.ToDecimal(a["FCOMMISSIONNOTGET"])).ToArray());
         }
 
         [Fact]

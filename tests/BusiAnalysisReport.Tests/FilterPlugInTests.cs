@@ -73,6 +73,46 @@ namespace BusiAnalysisReport.Tests
             Assert.Equal(false, view.Model.GetValue("Fchkschememy"));
         }
 
+        [Fact]
+        public void ClearingTheOrganisationsEmptiesTheSelection()
+        {
+            var host = ReportJobTests.NewHost("filter_base_data.sql");
+            HostFormView view = OpenDiningFilter(host, "TakeoutFoodSaleStatusFilter");
+            host.ChangeField(view, "FOrgIdMul", "1,2");
+
+            host.ChangeField(view, "FOrgIdMul", null);
+            host.SelectF7(view, "FBeginFoodDeptId");
+
+            Assert.Equal("", view.Model.GetValue("FOrgId"));
+            Assert.Equal(new[] { "message: 请先选择组织！", "F7 cancelled: FBeginFoodDeptId" }, view.Records.Skip(view.Records.Count - 2));
+        }
+
+        [Fact]
+        public void FoodCostTraceLooksUpNumbersOnlyWithinTheChosenOrganisation()
+        {
+            var host = ReportJobTests.NewHost("filter_base_data.sql");
+            HostFormView view = OpenDiningFilter(host, "FoodCostAscendFilter");
+
+            host.SelectF7(view, "FBeginNumber");
+            host.ChangeField(view, "FOrgIdMul", "1");
+            host.SelectF7(view, "FEndNumber");
+
+            Assert.Equal(new[] { "message: 请先选择组织！", "F7 cancelled: FBeginNumber" }, view.Records.Take(2));
+            Assert.Equal("F7 list: FEndNumber filter:  FUSEORGID IN(1) ", view.Records.Last());
+        }
+
+        [Fact]
+        public void DepositFilterTakesABlankBeginDateAsNow()
+        {
+            var host = ReportJobTests.NewHost();
+            HostFormView view = OpenDiningFilter(host, "DepositConfirmFilter");
+            host.ChangeField(view, "FEndDate", "2024-03-31");
+
+            host.ClickButton(view, "FBTNOK");
+
+            Assert.Equal(new[] { "message: 截止日期必须大于等于起始日期。" + Environment.NewLine }, view.Records);
+        }
+
         [Theory]
         [InlineData("FBTNLASTMONTH")]
         [InlineData("FBTNCURRENTMONTH")]

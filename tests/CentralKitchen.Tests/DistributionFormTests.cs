@@ -71,12 +71,25 @@ namespace CentralKitchen.Tests
 
             host.ClickEntryRow(view, "FSubSystemEntity", 1);
             Assert.Equal("Receipts", view.Model.GetValue("FSubFuncName", 0));
-            // The objects stay those of the function chosen first until a function row is clicked.
-            Assert.Equal("Purchase order", view.Model.GetValue("FObjectName", 0));
+            // The objects follow to the new sub-system's first function.
+            Assert.Equal("Receipt", view.Model.GetValue("FObjectName", 0));
 
             host.ClickEntryRow(view, "FSubFuncEntity", 1);
             Assert.Equal(2, view.Model.GetEntryRowCount("FEntity"));
             Assert.Equal("Transfer out", view.Model.GetValue("FObjectName", 1));
+        }
+
+        [Fact]
+        public void MaterialMappingLookupOnAGeneralRowAddedByHandOffersTheOrderableMaterials()
+        {
+            var host = KitchenHost.New();
+            // A general row added by hand has no parent row id.
+            var rows = new[] { new KeyValuePair<string, string>("FTreeEntity", "MappingType=2") };
+            HostFormView view = host.OpenForm("DE_SCMS_MaterielMapping", new[] { Asm + ".MaterielMappingEdit, " + Asm }, entryRows: rows);
+
+            Assert.True(host.SelectF7(view, "FMaterialId", 0));
+
+            Assert.Contains(view.Records, r => r.StartsWith("F7 list: BD_MATERIAL filter:  FCANORDERONLY<>'1' AND FCANORDER='1' "));
         }
     
 
