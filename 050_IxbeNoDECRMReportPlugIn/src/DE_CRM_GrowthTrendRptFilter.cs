@@ -67,8 +67,8 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
 
             switch (e.FieldKey.ToUpperInvariant())
             {
-                case "FBeginDate":
-                case "FEndDate":
+                case "FBEGINDATE":
+                case "FENDDATE":
                     // The date lookups are restricted by the organization in FID.
                     strFilter = this.GetOrgFilter(true, "FID", "FUSEORGID");
                     // Without an organization the lookup is cancelled rather than opened
@@ -100,8 +100,8 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
 
                 switch (e.BaseDataFieldKey.ToUpperInvariant())
                 {
-                    case "FBeginDate":
-                    case "FEndDate":
+                    case "FBEGINDATE":
+                    case "FENDDATE":
                         // This path reads the organization from FDoneOrgId, while the F7 path
                         // reads FID.
                         strFilter = this.GetOrgFilter(true, "FDoneOrgId", "FUSEORGID");
