@@ -39,10 +39,12 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
             if (key == "FBTNOK")
             {
                 // Both bounds are cut to a ten-character piece starting at index 5; a shorter
-                // result throws ArgumentOutOfRangeException.
-                sBD = this.GetOrgFilter(false, "FBeginDate", "").Substring(5,10);
-                eBD = this.GetOrgFilter(true, "FEndDate", "").Substring(5, 10);
-                if (ckDate(sBD, eBD))
+                // result leaves the bound empty and the span check is skipped.
+                string sRaw = this.GetOrgFilter(false, "FBeginDate", "");
+                string eRaw = this.GetOrgFilter(true, "FEndDate", "");
+                sBD = sRaw != null && sRaw.Length >= 15 ? sRaw.Substring(5, 10) : string.Empty;
+                eBD = eRaw != null && eRaw.Length >= 15 ? eRaw.Substring(5, 10) : string.Empty;
+                if (sBD.Length > 0 && eBD.Length > 0 && ckDate(sBD, eBD))
                 {
                     this.View.ShowErrMessage("开始时间与结束时间，时间间隔不能超过一年！");
                     // Cancelling keeps the dialog open so the user can correct the dates.
