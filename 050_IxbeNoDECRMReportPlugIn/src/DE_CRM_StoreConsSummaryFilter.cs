@@ -42,8 +42,8 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
 
             switch (e.FieldKey.ToUpperInvariant())
             {
-                case "FBeginDate":
-                case "FEndDate":
+                case "FBEGINDATE":
+                case "FENDDATE":
                     // Date lookups are limited to records of the organization in FDoneOrgId.
                     strFilter = this.GetOrgFilter(true, "FDoneOrgId", "FUSEORGID");
                     // No organization selected: the lookup is cancelled instead of opening
@@ -76,8 +76,8 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
 
                 switch (e.BaseDataFieldKey.ToUpperInvariant())
                 {
-                    case "FBeginDate":
-                    case "FEndDate":
+                    case "FBEGINDATE":
+                    case "FENDDATE":
                         strFilter = this.GetOrgFilter(true, "FDoneOrgId", "FUSEORGID");
                         // Typing a value is cancelled here after the message.
                         if (string.IsNullOrEmpty(strFilter))
