@@ -130,7 +130,7 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
                 case "F_JALMEREN_BUTTONF":
                     // The first of the current month plus one month is the first of next month.
                     beginDate = DateTime.Now.AddDays(1 - DateTime.Now.Day).Date.AddMonths(1).ToString("yyyy-MM-dd");
-                    endDate = DateTime.Now.AddDays(1 - DateTime.Now.Day).Date.AddMonths(1).AddSeconds(-1).AddMonths(1).ToString("yyyy-MM-dd");
+                    endDate = DateTime.Now.AddDays(1 - DateTime.Now.Day).Date.AddMonths(2).AddSeconds(-1).ToString("yyyy-MM-dd");
                     this.View.Model.SetValue("FBeginDate", beginDate);
                     this.View.Model.SetValue("FEndDate", endDate);
                     break;
