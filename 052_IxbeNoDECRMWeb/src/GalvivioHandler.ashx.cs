@@ -111,12 +111,15 @@ namespace IxbeNo.DE.CRM.Web
 
         public static Context GetContext(string userToken)
         {
-            if (!string.IsNullOrEmpty(userToken) && loginContext.ContainsKey(userToken))
+            lock (lockobj)
             {
-                return loginContext[userToken];
-            }
+                if (!string.IsNullOrEmpty(userToken) && loginContext.ContainsKey(userToken))
+                {
+                    return loginContext[userToken];
+                }
 
-            return null;
+                return null;
+            }
         }
 
         #endregion
@@ -489,9 +492,9 @@ namespace IxbeNo.DE.CRM.Web
 
             LoginInfo loginInfo = new LoginInfo
             {
-                Username = "api_user",
-                Password = "<password>",
-                AcctID = "<account-id>",
+                Username = string.Empty,
+                Password = string.Empty,
+                AcctID = string.Empty,
       
                 AuthenticateType = AuthenticationType.PwdAuthentication,
                 Lcid = 2052,
