@@ -146,6 +146,9 @@ namespace IxbeNo.DE.CRM.Web.API
                 if (asyncOper == null)
                 {
                     context.Response.Write(BuildJsonResult(false, "请求方法解析错误！"));
+                    var errOper = new BaseAsyncOperation(cb, context, extraData);
+                    errOper.StartAsyncWork();
+                    return errOper;
                 }                              
                 else
                 {
@@ -164,7 +167,10 @@ namespace IxbeNo.DE.CRM.Web.API
             {
                 result = ex.Message;
                 Logger.Error("CY_CYAPIBaseAsyncHander", "BeginProcessRequest", ex);        
-                return new BaseAsyncOperation(cb, context, extraData);
+                context.Response.Write(BuildJsonResult(false, result));
+                var exOper = new BaseAsyncOperation(cb, context, extraData);
+                exOper.StartAsyncWork();
+                return exOper;
             }
 
         }
@@ -368,7 +374,11 @@ namespace IxbeNo.DE.CRM.Web.API
                     return result;
                 }
 
-                LogAuthoInfo(res.Context, contact.AppId, address, KDObjectConverter.SerializeObject(contact), DateTime.Now, res.Context.UserToken);
+                var logContact = new JSONObject();
+                logContact.Put("AppId", contact.AppId);
+                logContact.Put("AccountID", loginInfo.AcctID);
+                logContact.Put("UserName", loginInfo.Username);
+                LogAuthoInfo(res.Context, contact.AppId, address, KDObjectConverter.SerializeObject(logContact), DateTime.Now, res.Context.UserToken);
 
                 AddOrUpdateSession(res.Context.UserToken, res.Context);
               
