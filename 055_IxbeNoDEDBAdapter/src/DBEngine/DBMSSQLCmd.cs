@@ -125,7 +125,14 @@ namespace IxbeNo.DE.DBAdapter.DBEngine
                     // Null when BeginTransaction itself threw, so there is nothing to roll back.
                     if (sqlTran != null)
                     {
-                        sqlTran.Rollback();
+                        try
+                        {
+                            sqlTran.Rollback();
+                        }
+                        catch (Exception rbEx)
+                        {
+                            LogHelper.WriteErrorLog(string.Format("{0}_Error", this.GetType().Name), "IDUCmd Rollback," + rbEx.ToString());
+                        }
                         sqlTran.Dispose();
                     }
                     FrmHelper.ErrorLogShow("数据库操作.{0}", ex.Message);
