@@ -101,11 +101,19 @@ namespace IxbeNo.DE.DBAdapter
                     // The transaction is rolled back and disposed before reconnecting. CloseConn
                     // then releases the connection it was bound to, and the retry starts a new
                     // transaction on the new connection.
-                    dbTran.Rollback();
-                    dbTran.Dispose();
+                    try
+                    {
+                        dbTran.Rollback();
+                        dbTran.Dispose();
+                    }
+                    catch (Exception)
+                    {
+                        // The connection is replaced below.
+                    }
                 }
 
                 // 重连数据库
+                dsResult = new DataSet();
                 this.CloseConn();
                 // If the reconnect fails, the method returns Error without a second attempt.
                 // OpenConn has already logged the cause.
@@ -184,11 +192,19 @@ namespace IxbeNo.DE.DBAdapter
 
                 if (dbTran != null)
                 {
-                    dbTran.Rollback();
-                    dbTran.Dispose();
+                    try
+                    {
+                        dbTran.Rollback();
+                        dbTran.Dispose();
+                    }
+                    catch (Exception)
+                    {
+                        // The connection is replaced below.
+                    }
                 }
 
                 // 重连数据库
+                dsResult = new DataSet();
                 this.CloseConn();
                 if (!this.OpenConn())
                 {
@@ -370,10 +386,17 @@ namespace IxbeNo.DE.DBAdapter
                 LogHelper.WriteErrorLog(this.GetType().Name, string.Format("{0},{1},{2}", "ExecCmd_1_1", sqlCom, err));
                 if (dbTran != null)
                 {
-                    // The first attempt's rollback has no try/catch of its own. If it throws, the
-                    // exception leaves the method before any reconnect or retry.
-                    dbTran.Rollback();
-                    dbTran.Dispose();
+                    // If the first attempt's rollback throws, the exception is ignored and the
+                    // reconnect and retry still run.
+                    try
+                    {
+                        dbTran.Rollback();
+                        dbTran.Dispose();
+                    }
+                    catch (Exception)
+                    {
+                        // The connection is replaced below.
+                    }
                 }
 
                 // 重连数据库
@@ -444,8 +467,15 @@ namespace IxbeNo.DE.DBAdapter
                 LogHelper.WriteErrorLog(this.GetType().Name, string.Format("{0},{1},{2}", "ExecCmd_2_1", dbCmd.CommandText, err));
                 if (dbTran != null)
                 {
-                    dbTran.Rollback();
-                    dbTran.Dispose();
+                    try
+                    {
+                        dbTran.Rollback();
+                        dbTran.Dispose();
+                    }
+                    catch (Exception)
+                    {
+                        // The connection is replaced below.
+                    }
                 }
 
                 // 重连数据库
@@ -506,10 +536,15 @@ namespace IxbeNo.DE.DBAdapter
             {
                 LogHelper.WriteErrorLog(this.GetType().Name, string.Format("{0},{1},{2}", "ExecCmd_NoTran_1_1", sqlCom, err));
 
+                if (this.m_DbConnection != null && this.m_DbConnection.State == ConnectionState.Open)
+                {
+                    return ReturnCode.Error;
+                }
+
                 // 重连数据库
                 this.CloseConn();
-                // Without a transaction, the retry runs the same text again on a new connection.
-                // Whatever the first attempt applied before it failed stays in place.
+                // Without a transaction, whatever the first attempt applied before it failed stays
+                // in place, so the text runs again only when the connection was lost.
                 if (!this.OpenConn())
                 {
                     return ReturnCode.Error;
@@ -550,6 +585,11 @@ namespace IxbeNo.DE.DBAdapter
             catch (Exception err)
             {
                 LogHelper.WriteErrorLog(this.GetType().Name, string.Format("{0},{1},{2}", "ExecCmd_NoTran_2_1", dbCmd.CommandText, err));
+
+                if (this.m_DbConnection != null && this.m_DbConnection.State == ConnectionState.Open)
+                {
+                    return ReturnCode.Error;
+                }
 
                 // 重连数据库
                 this.CloseConn();
@@ -611,8 +651,15 @@ namespace IxbeNo.DE.DBAdapter
                 LogHelper.WriteErrorLog(this.GetType().Name, string.Format("{0},{1},{2}", "InsertAndGetID_1_1", sqlCom, err));
                 if (dbTran != null)
                 {
-                    dbTran.Rollback();
-                    dbTran.Dispose();
+                    try
+                    {
+                        dbTran.Rollback();
+                        dbTran.Dispose();
+                    }
+                    catch (Exception)
+                    {
+                        // The connection is replaced below.
+                    }
                 }
                 // 重连数据库
                 this.CloseConn();
@@ -686,8 +733,15 @@ namespace IxbeNo.DE.DBAdapter
                 LogHelper.WriteErrorLog(this.GetType().Name, string.Format("{0},{1},{2}", "InsertAndGetID_2_1", dbCmd.CommandText, err));
                 if (dbTran != null)
                 {
-                    dbTran.Rollback();
-                    dbTran.Dispose();
+                    try
+                    {
+                        dbTran.Rollback();
+                        dbTran.Dispose();
+                    }
+                    catch (Exception)
+                    {
+                        // The connection is replaced below.
+                    }
                 }
                 // 重连数据库
                 this.CloseConn();
@@ -743,9 +797,18 @@ namespace IxbeNo.DE.DBAdapter
                 m_DbCommand.Connection = m_DbConnection;
                 m_DbCommand.CommandText = sqlCom;
                 // No transaction is opened, so the insert takes effect as soon as ExecuteScalar
-                // completes. A failure while converting the result does not undo it, and the retry
-                // runs the insert again.
-                InsertID = Convert.ToInt32(m_DbCommand.ExecuteScalar());
+                // completes. A failure while converting the result does not undo it, so that case
+                // returns Error without running the insert again.
+                object scalar = m_DbCommand.ExecuteScalar();
+                try
+                {
+                    InsertID = Convert.ToInt32(scalar);
+                }
+                catch (Exception errConv)
+                {
+                    LogHelper.WriteErrorLog(this.GetType().Name, string.Format("{0},{1},{2}", "InsertAndGetID_NoTran_1_1", sqlCom, errConv));
+                    return ReturnCode.Error;
+                }
 
                 return InsertID > 0 ? ReturnCode.OK : ReturnCode.Empty;
             }
@@ -788,9 +851,18 @@ namespace IxbeNo.DE.DBAdapter
                     OpenConn();
                 }
                 dbCmd.Connection = m_DbConnection;
-                // Here, too, the insert stands even if converting the result throws. The retry
-                // runs the caller's command a second time on the new connection.
-                InsertID = Convert.ToInt32(dbCmd.ExecuteScalar());
+                // Here, too, the insert stands even if converting the result throws. That case
+                // returns Error without running the caller's command a second time.
+                object scalar = dbCmd.ExecuteScalar();
+                try
+                {
+                    InsertID = Convert.ToInt32(scalar);
+                }
+                catch (Exception errConv)
+                {
+                    LogHelper.WriteErrorLog(this.GetType().Name, string.Format("{0},{1},{2}", "InsertAndGetID_NoTran_2_1", dbCmd.CommandText, errConv));
+                    return ReturnCode.Error;
+                }
 
                 return InsertID > 0 ? ReturnCode.OK : ReturnCode.Empty;
             }
