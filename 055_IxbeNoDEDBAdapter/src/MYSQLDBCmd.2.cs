@@ -86,14 +86,21 @@ namespace IxbeNo.DE.DBAdapter
                 // and the overloads taking a DbCommand use "_2_x". Keep these tags unique so log
                 // lines can be traced to one path.
                 LogHelper.WriteErrorLog(GetType().Name, String.Format("{0},{1},{2}", "SelectCmd_1_1", sqlCom, ex));
-                if (myTran != null)
+                try
                 {
-                    // Rollback here is not guarded. If the connection is already broken, this
-                    // throw escapes the method before the reconnect below runs.
-                    myTran.Rollback();
-                    myTran.Dispose();
+                    if (myTran != null)
+                    {
+                        // If the connection is already broken, Rollback throws; that throw is
+                        // ignored so the reconnect below still runs.
+                        myTran.Rollback();
+                        myTran.Dispose();
+                    }
+                }
+                catch (Exception)
+                {
                 }
                 //有异常重连一次，再返回异常
+                dsResult = new DataSet();
                 CloseConn();
 
                 // The retry happens only once. If reconnecting fails, Error is returned at once
@@ -172,12 +179,19 @@ namespace IxbeNo.DE.DBAdapter
                 // dbCmd.CommandText is read here. A null dbCmd would throw again from inside this
                 // catch block, before any reconnect is tried.
                 LogHelper.WriteErrorLog(GetType().Name, String.Format("{0},{1},{2}", "SelectCmd_2_1", dbCmd.CommandText, ex));
-                if (myTran != null)
+                try
                 {
-                    myTran.Rollback();
-                    myTran.Dispose();
+                    if (myTran != null)
+                    {
+                        myTran.Rollback();
+                        myTran.Dispose();
+                    }
+                }
+                catch (Exception)
+                {
                 }
                 //有异常重连一次，再返回异常
+                dsResult = new DataSet();
                 CloseConn();
 
                 if (!OpenConn())
@@ -353,10 +367,16 @@ namespace IxbeNo.DE.DBAdapter
             catch (Exception ex)
             {
                 LogHelper.WriteErrorLog(GetType().Name, String.Format("{0},{1},{2}", "ExecCmd_1_1", sqlCom, ex));
-                if (myTran != null)
+                try
                 {
-                    myTran.Rollback();
-                    myTran.Dispose();
+                    if (myTran != null)
+                    {
+                        myTran.Rollback();
+                        myTran.Dispose();
+                    }
+                }
+                catch (Exception)
+                {
                 }
                 //有异常重连一次，再返回异常
                 CloseConn();
@@ -425,10 +445,16 @@ namespace IxbeNo.DE.DBAdapter
             catch (Exception ex)
             {
                 LogHelper.WriteErrorLog(GetType().Name, String.Format("{0},{1},{2}", "ExecCmd_2_1", dbCmd.CommandText, ex));
-                if (myTran != null)
+                try
                 {
-                    myTran.Rollback();
-                    myTran.Dispose();
+                    if (myTran != null)
+                    {
+                        myTran.Rollback();
+                        myTran.Dispose();
+                    }
+                }
+                catch (Exception)
+                {
                 }
                 //有异常重连一次，再返回异常
                 CloseConn();
@@ -484,8 +510,8 @@ namespace IxbeNo.DE.DBAdapter
                 }
 
                 // Without a transaction each statement autocommits. A failure partway through a
-                // batch of several statements can leave the earlier ones applied before the retry
-                // runs them again.
+                // batch of several statements can leave the earlier ones applied, so the retry
+                // runs only when the connection was lost.
                 this.m_DbCommand.Connection = this.m_DbConnection;
                 this.m_DbCommand.CommandText = sqlCom;
                 rows = this.m_DbCommand.ExecuteNonQuery();
@@ -494,6 +520,10 @@ namespace IxbeNo.DE.DBAdapter
             catch (Exception ex)
             {
                 LogHelper.WriteErrorLog(GetType().Name, String.Format("{0},{1},{2}", "ExecCmd_NoTran_1_1", sqlCom, ex));
+                if (this.m_DbConnection != null && this.m_DbConnection.State == ConnectionState.Open)
+                {
+                    return ReturnCode.Error;
+                }
                 //有异常重连一次，再返回异常
                 CloseConn();
 
@@ -540,6 +570,10 @@ namespace IxbeNo.DE.DBAdapter
             catch (Exception ex)
             {
                 LogHelper.WriteErrorLog(GetType().Name, String.Format("{0},{1},{2}", "ExecCmd_NoTran_2_1", dbCmd.CommandText, ex));
+                if (this.m_DbConnection != null && this.m_DbConnection.State == ConnectionState.Open)
+                {
+                    return ReturnCode.Error;
+                }
                 //有异常重连一次，再返回异常
                 CloseConn();
 
@@ -596,10 +630,16 @@ namespace IxbeNo.DE.DBAdapter
             catch (Exception ex)
             {
                 LogHelper.WriteErrorLog(GetType().Name, String.Format("{0},{1},{2}", "InsertAndGetID_1_1", sqlCom, ex));
-                if (myTran != null)
+                try
                 {
-                    myTran.Rollback();
-                    myTran.Dispose();
+                    if (myTran != null)
+                    {
+                        myTran.Rollback();
+                        myTran.Dispose();
+                    }
+                }
+                catch (Exception)
+                {
                 }
                 //有异常重连一次，再返回异常
                 CloseConn();
@@ -672,10 +712,16 @@ namespace IxbeNo.DE.DBAdapter
             catch (Exception ex)
             {
                 LogHelper.WriteErrorLog(GetType().Name, String.Format("{0},{1},{2}", "InsertAndGetID_2_1", dbCmd.CommandText, ex));
-                if (myTran != null)
+                try
                 {
-                    myTran.Rollback();
-                    myTran.Dispose();
+                    if (myTran != null)
+                    {
+                        myTran.Rollback();
+                        myTran.Dispose();
+                    }
+                }
+                catch (Exception)
+                {
                 }
                 //有异常重连一次，再返回异常
                 CloseConn();
@@ -733,8 +779,17 @@ namespace IxbeNo.DE.DBAdapter
                 this.m_DbCommand.Connection = this.m_DbConnection;
                 this.m_DbCommand.CommandText = sqlCom;
                 // Without a transaction, the INSERT is committed as soon as it runs. A failure
-                // while converting the id still triggers the retry, which inserts another row.
-                InsertID = Convert.ToInt32(this.m_DbCommand.ExecuteScalar());
+                // while converting the id returns Error without inserting another row.
+                object scalar = this.m_DbCommand.ExecuteScalar();
+                try
+                {
+                    InsertID = Convert.ToInt32(scalar);
+                }
+                catch (Exception err)
+                {
+                    LogHelper.WriteErrorLog(GetType().Name, String.Format("{0},{1},{2}", "InsertAndGetID_NoTran_1_1", sqlCom, err));
+                    return ReturnCode.Error;
+                }
                 return InsertID > 0 ? ReturnCode.OK : ReturnCode.Empty;
             }
             catch (Exception ex)
@@ -783,7 +838,16 @@ namespace IxbeNo.DE.DBAdapter
                 dbCmd.Connection = this.m_DbConnection;
                 // Only Connection is set here. A Transaction left on dbCmd by an earlier
                 // transactional call stays attached.
-                InsertID = Convert.ToInt32(dbCmd.ExecuteScalar());
+                object scalar = dbCmd.ExecuteScalar();
+                try
+                {
+                    InsertID = Convert.ToInt32(scalar);
+                }
+                catch (Exception err)
+                {
+                    LogHelper.WriteErrorLog(GetType().Name, String.Format("{0},{1},{2}", "InsertAndGetID_NoTran_2_1", dbCmd.CommandText, err));
+                    return ReturnCode.Error;
+                }
                 return InsertID > 0 ? ReturnCode.OK : ReturnCode.Empty;
             }
             catch (Exception ex)
