@@ -827,19 +827,19 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                 //更新转换率、毛用量、损耗用量、基础毛用量、基础损耗用量
                 var sub_Rate = bomChItem.GetDynamicValue<decimal>("RATE", 0);
                 // Unit quantities and conversion rate are compared against the edited entry; when
-                // rate, gross quantity and priority all match, the row is skipped and no unit
-                // conversion is requested.
+                // rate, gross quantity, net quantity and priority all match, the row is skipped and
+                // no unit conversion is requested.
                 var sub_Qty = bomChItem.GetDynamicValue<decimal>("Qty", 0);
+                var sub_NetQty = bomChItem.GetDynamicValue<decimal>("NetQty", 0);
                 var mianReplacePriority = bomChItem.GetDynamicValue<decimal>("ReplacePriority", 0);
 
                 var item_Rate = curEntryModel.GetDynamicValue<decimal>("Rate", 0);
                 var item_Numerator = curEntryModel.GetDynamicValue<decimal>("Numerator", 0);
                 var replacePriority = curEntryModel.GetDynamicValue<decimal>("ReplacePriority", 0);
-
-                if (item_Rate == sub_Rate && item_Numerator == sub_Qty && replacePriority == mianReplacePriority)
-                    continue;
-
                 var item_netQty = curEntryModel.GetDynamicValue<decimal>("NetQty", 0);
+
+                if (item_Rate == sub_Rate && item_Numerator == sub_Qty && item_netQty == sub_NetQty && replacePriority == mianReplacePriority)
+                    continue;
 
                 // Loss is gross minus net, floored at zero, so a net quantity above the gross
                 // never yields a negative loss. Example: gross 12, net 10 gives loss 2; gross 9,
