@@ -507,7 +507,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                         dynamicObject["MATERIALID_id"] = newProductId;
                         dynamicObject["UNITID_id"] = oldUnitId;
                         dynamicObject["QTY"] = FQTY;
-                        dynamicObject["RATE"] = Convert.ToInt64(dtTalnovelMaterialList["RATE"]);
+                        dynamicObject["RATE"] = Convert.ToDecimal(dtTalnovelMaterialList["RATE"]);
                         dynamicObject["NETQTY"] = NetQty;
                         dynamicObject["LOSSQTY"] = NUMBER;
                         dynamicObject["BASEUNITID_id"] = MaterialBaseUnit;
