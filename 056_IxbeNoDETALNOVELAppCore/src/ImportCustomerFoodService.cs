@@ -56,12 +56,13 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                 strSql.AppendLine(" ) ");
                 strSql.AppendLine(" = ");
                 strSql.AppendLine(" ( ");
-                // The subquery depends on TCCB only through a non-null check, so it yields 1
-                // whenever any card exists; it is not tied to the till line being updated.
-                strSql.AppendLine(" SELECT 1 FROM T_DEFIN_CustomCostCard AS TCCB");
-                strSql.AppendLine(" WHERE TPBF.ISUSERDEFINE = 1 AND TPBF.ISIMPORTCUSTCOSTCARD = 0 ");
-                strSql.AppendLine(" AND TCCB.FORDERID IS NOT NULL ");
+                // The subquery is tied to the till line by order and shop, and the outer filter
+                // limits the update to custom dishes not yet flagged that have a card.
+                strSql.AppendLine(" SELECT DISTINCT 1 FROM T_DEFIN_CustomCostCard AS TCCB");
+                strSql.AppendLine(" WHERE TCCB.FORDERID = TPBF.ORDERID AND TCCB.FSALEORGID = TPBF.FSHOPID ");
                 strSql.AppendLine(" ) ");
+                strSql.AppendLine(" WHERE TPBF.ISUSERDEFINE = 1 AND TPBF.ISIMPORTCUSTCOSTCARD = 0 ");
+                strSql.AppendLine(" AND EXISTS (SELECT 1 FROM T_DEFIN_CustomCostCard AS TCCB2 WHERE TCCB2.FORDERID = TPBF.ORDERID AND TCCB2.FSALEORGID = TPBF.FSHOPID) ");
                 #endregion
 
                 DBUtils.Execute(ctx, strSql.ToString());
@@ -104,6 +105,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                     strSql.AppendLine($" WHERE C.FID = {FID} AND ISNULL(M.FRELATEDQTY,0) = 0");
                     strSql.AppendLine("   ) > 0");
                     strSql.AppendLine("BEGIN");
+                    strSql.AppendLine(" SET XACT_ABORT ON");
                     strSql.AppendLine(" BEGIN TRANSACTION");
                     strSql.AppendLine(" ----通过FOrgID和FOrderID关联，先删除以FID为筛选条件的数据");
                     strSql.AppendLine(" DELETE  M");
@@ -143,7 +145,8 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
 
                     strSql.AppendLine("TRUNCATE TABLE POS_MIDDLETABLESALESMATERIAL");
                     strSql.AppendLine("COMMIT TRANSACTION");
-                    // This is tested after COMMIT, so it never undoes the work done above.
+                    // This is tested after COMMIT and undoes nothing; SET XACT_ABORT ON above rolls
+                    // the whole transaction back when a statement fails.
                     strSql.AppendLine("IF @@ERROR > 0 ROLLBACK TRANSACTION ");
                     strSql.AppendLine("END");
                     DBUtils.Execute(ctx, strSql.ToString());
