@@ -93,9 +93,9 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
             {
                 foreach (DynamicObject dy in dyCollection)
                 {
-                    // Add throws on a duplicate key, so a bill that has more than one voucher row
-                    // in t_bas_Voucher would fail here.
-                    billDics.Add(Convert.ToInt64(dy["FSourceBillID"]), dy["FSOURCEBILLNO"].ToString());
+                    // A bill that has more than one voucher row in t_bas_Voucher is stored once
+                    // under its id.
+                    billDics[Convert.ToInt64(dy["FSourceBillID"])] = dy["FSOURCEBILLNO"].ToString();
                 }
             }
 
