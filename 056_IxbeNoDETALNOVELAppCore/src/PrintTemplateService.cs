@@ -73,7 +73,11 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                         ptobj["TemplateType"] = form["templateType"];
                         ptobj["Description"] = HttpUtility.UrlDecode(form["description"].Replace("=\r\n", ""), Encoding.UTF8);
                         ptobj["ForbidStatus"] = "A";
-                        BusinessDataServiceHelper.Save(ctx, metadata.BusinessInfo, ptobj, null, "");
+                        var saveResult = BusinessDataServiceHelper.Save(ctx, metadata.BusinessInfo, ptobj, null, "");
+                        if (saveResult == null || !saveResult.IsSuccess)
+                        {
+                            throw new Exception(saveResult == null ? string.Empty : string.Join("；", saveResult.ValidationErrors.Select(e => e.Message)));
+                        }
                     }
                     if (files.Count > 0)
                     {
