@@ -210,7 +210,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                 }
 
                 var hobbyDynCol = guestObj["CRM_HOBBYENTRY"] as DynamicObjectCollection;
-                var descriptions = dynamicObject["FDescription"].ToString().Split(',');
+                var descriptions = Convert.ToString(dynamicObject["FDescription"]).Split(',');
                 foreach (var description in descriptions)
                 {
                     if (!hobbyDynCol.Any(x =>
@@ -254,6 +254,10 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
             BusinessDataServiceHelper.UnAudit(ctx, guestMeta.BusinessInfo, guestObjs, OperateOption.Create());
             var res = SaveSubmitAudit(ctx, list, guestMeta.BusinessInfo);
             Logger.Info("UpdateCRMGuest.SaveSubmitAudit", res.ReturnValue.ToString());
+            if (!res.Result)
+            {
+                throw new Exception(res.ReturnValue.ToString());
+            }
         }
         private void CreateCRMGuest(Context ctx, long fid, DynamicObject dynamicObject,string encryptPhone)
         {
@@ -281,7 +285,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
             guestTypeDynCol.Add(guestTypeObj);
 
             var hobbyDynCol = obj["CRM_HOBBYENTRY"] as DynamicObjectCollection;
-            var descriptions = dynamicObject["FDescription"].ToString();
+            var descriptions = Convert.ToString(dynamicObject["FDescription"]);
             foreach (var description in descriptions.Split(','))
             {
                 foreach (DataRow row in assistantData.Rows)
@@ -311,6 +315,10 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
 
             var res = SaveSubmitAudit(ctx, list, businessInfo);
             Logger.Info("CreateCRMGuest.SaveSubmitAudit", res.ReturnValue.ToString());
+            if (!res.Result)
+            {
+                throw new Exception(res.ReturnValue.ToString());
+            }
         }
         private string GetCRMGuestLevel(Context ctx, int orgId)
         {
@@ -358,6 +366,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                 {
                     return responseInfo;
                 }
+                responseInfo.Result = true;
             }
             catch (Exception e)
             {
