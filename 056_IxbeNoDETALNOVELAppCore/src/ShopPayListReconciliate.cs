@@ -151,6 +151,11 @@ AND y.FSETTLECATEGORY IN ('20','110')  AND b.FORGID={0}", firstOrDefault.FSHOPID
                 }
             }
 
+            if (bill1 == null || bill2 == null)
+            {
+                info.ReturnValue = loadmsg;
+                return info;
+            }
             bill1.forgid = firstOrDefault.FSHOPID;
             bill2.forgid = firstOrDefault.FSHOPID;
             List<int> lisAccountType = new List<int>
