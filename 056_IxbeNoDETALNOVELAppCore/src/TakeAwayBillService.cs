@@ -1466,6 +1466,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
             DataColumn FOrderTime = new DataColumn("FOrderTime", typeof(DateTime));
             // Left DBNull when the source refund time is blank.
             DataColumn FRefundTime = new DataColumn("FRefundTime", typeof(DateTime));
+            DataColumn FBusinessType = new DataColumn("FBusinessType", typeof(string));
 
             DataColumn FFinishTime = new DataColumn("FFinishTime", typeof(DateTime));
             DataColumn FOrderStatus = new DataColumn("FOrderStatus", typeof(string));
@@ -1493,6 +1494,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
             dt.Columns.Add(FOrderNo);           
             dt.Columns.Add(FOrderTime);
             dt.Columns.Add(FRefundTime);
+            dt.Columns.Add(FBusinessType);
 
             dt.Columns.Add(FFinishTime);            
             dt.Columns.Add(FOrderStatus);
@@ -1539,6 +1541,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
 
             DataColumn FOrderNo = new DataColumn("FOrderNo", typeof(string));
             DataColumn FTotalAmount = new DataColumn("FTotalAmount", typeof(decimal));
+            DataColumn FSettlementAmount = new DataColumn("FSettlementAmount", typeof(decimal));
             DataColumn FFoodPrice = new DataColumn("FFoodPrice", typeof(decimal));
             DataColumn FLunchboxAmount = new DataColumn("FLunchboxAmount", typeof(decimal));
             DataColumn FActiveAmount = new DataColumn("FActiveAmount", typeof(decimal));
@@ -1580,6 +1583,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
             dt.Columns.Add(FOrderSeq);
             dt.Columns.Add(FOrderNo);
             dt.Columns.Add(FTotalAmount);
+            dt.Columns.Add(FSettlementAmount);
             dt.Columns.Add(FFoodPrice);
             dt.Columns.Add(FLunchboxAmount);
             dt.Columns.Add(FActiveAmount);
