@@ -617,7 +617,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                     {
                         ShopIdRelationEntity shop = new ShopIdRelationEntity();
                         shop.FOrgId = Convert.ToInt64(item["FOrgId"].ToString());
-                        shop.FOrgName = item["FOrgName"].ToString();
+                        shop.FOrgName = Convert.ToString(item["FOrgName"]);
                         shop.FStoreId = item["FStoreId"].ToString();
                         shop.FAPISource = Convert.ToInt32(item["FInterfaceSource"]);
                         shop.FStoreKey = item["FStoreKey"].ToString();
