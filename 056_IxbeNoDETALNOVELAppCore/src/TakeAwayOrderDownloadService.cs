@@ -43,6 +43,33 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                 resultList.AddRange(elemeInfoList);
             }
 
+            #region 生成销售清单、门店外卖入账
+            // Income entries and food sales lists are built once per business date for all stores
+            // and both platforms, after both platforms' orders are downloaded. Their outcomes are
+            // logged with org id 0.
+            List<DateTime> recordDateList = new List<DateTime>();
+            foreach (int accSettleType in new int[] { 80005, 80006 })
+            {
+                TakeAwayAccountInfo accInfo = GetTakeAwayAccountInfo(ctx, accSettleType);
+                if (accInfo != null && accInfo.FThirdPlat == "2")
+                {
+                    recordDateList.AddRange(GetDate(ctx, schedule, accInfo.FAccIntervalDays));
+                }
+            }
+            foreach (DateTime date in recordDateList.GroupBy(d => d.Date).Select(g => g.First()))
+            {
+                // 门店外卖入账
+                ResponseInfo response = TakeoutOrderToTakeoutRecorded(ctx, date);
+                // ReturnValue is cast to string. The helpers below replace it with a message on
+                // success, and on failure it is assumed to already be a string.
+                resultList.Add(NewTakeAwayResponseInfo(ctx, 0, date, (string)response.ReturnValue, response.Result));
+
+                // 外卖生成订单
+                response = TakeoutOrderToFoodSaleBill(ctx, date);
+                resultList.Add(NewTakeAwayResponseInfo(ctx, 0, date, (string)response.ReturnValue, response.Result));
+            }
+            #endregion
+
             // Logs are written only once both platforms have returned. An exception rethrown from
             // either download means nothing from this run is logged.
             if (resultList != null && resultList.Count > 0)
@@ -214,24 +241,6 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                 }
                 #endregion
             }
-
-            #region 生成销售清单、门店外卖入账
-            // Income entries and food sales lists are built once per business date for all stores,
-            // not per shop. They run even when every shop above was skipped or failed. Their
-            // outcomes are logged with org id 0.
-            if (accInfo.FThirdPlat == "2")
-            {
-                // 门店外卖入账
-                response = TakeoutOrderToTakeoutRecorded(ctx, date);
-                // ReturnValue is cast to string. The helpers above replace it with a message on
-                // success, and on failure it is assumed to already be a string.
-                resultList.Add(NewTakeAwayResponseInfo(ctx, 0, date, (string)response.ReturnValue, response.Result));
-
-                // 外卖生成订单
-                response = TakeoutOrderToFoodSaleBill(ctx, date);
-                resultList.Add(NewTakeAwayResponseInfo(ctx, 0, date, (string)response.ReturnValue, response.Result));
-            }
-            #endregion
 
             return resultList;
         }
