@@ -301,9 +301,9 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                 materialUploadItem.galvivioMaterialName = item["galvivioMaterialName"].ToString();
                 materialUploadItem.galvivioMaterialNo = item["galvivioMaterialNo"].ToString();
                 materialUploadItem.galvivioMaterialUnit = item["galvivioMaterialUnit"].ToString();
-                // Convert.ToInt32 rounds a fractional ratio to the nearest even integer: 2.5
-                // becomes "2" and 3.5 becomes "4".
-                materialUploadItem.ratio = Convert.ToInt32(item["ratio"]).ToString();
+                // The ratio is sent as a decimal string without trailing zeros: 2.5 stays "2.5"
+                // and 2 stays "2".
+                materialUploadItem.ratio = Convert.ToDecimal(item["ratio"]).ToString("G29", System.Globalization.CultureInfo.InvariantCulture);
                 materialUploadItem.productId = item["productId"].ToString();
                 listZhwdApiMaterialUploadItem.Add(materialUploadItem);
             }
