@@ -246,7 +246,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                     int dataCount = list.datacount;
                     // Pages are fetched until the summed datacount reaches dataSumCount; e.g. 250
                     // rows at 100 per page takes pages 2 and 3 (100+100+50). A page that reports
-                    // datacount 0 while still short of the total would loop without end.
+                    // datacount 0 while still short of the total ends the paging.
                     while (dataCount < dataSumCount)
                     {
                         pageno++;
@@ -255,6 +255,10 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                         var list2 = Get.GetJson<PayWaterEntity>(url);
                         if (list2.code == "1")
                         {
+                            if (list2.datacount <= 0)
+                            {
+                                break;
+                            }
                             dataCount = dataCount + list2.datacount;
                             list.payDataList.AddRange(list2.payDataList);
                         }
