@@ -3546,8 +3546,8 @@ WHERE a.FID IN ({string.Join(",", selectIds)}) ";
 
             EncoderParameters ep = new EncoderParameters();
             long[] qy = new long[1];
-            // Quality runs from 1 to 100. Each retry below lowers it by 10 and sets no lower
-            // bound, so a run of retries can pass zero or negative values to the encoder.
+            // Quality runs from 1 to 100. Each retry below lowers it by 10, and retries stop
+            // before the value would reach zero.
             qy[0] = flag;//设置压缩的比例1-100
             EncoderParameter eParam = new EncoderParameter(Encoder.Quality, qy);
             ep.Param[0] = eParam;
@@ -3576,7 +3576,7 @@ WHERE a.FID IN ({string.Join(",", selectIds)}) ";
                     // original sFile at 10 lower quality. Passing sfsc as false stops the
                     // small-file copy shortcut on the retry, and ob.Save replaces the dFile
                     // written by this pass.
-                    if (fi.Length > 1024 * size)
+                    if (fi.Length > 1024 * size && flag > 10)
                     {
                         flag = flag - 10;
                         CompressImage(sFile, dFile, flag, size, false);
