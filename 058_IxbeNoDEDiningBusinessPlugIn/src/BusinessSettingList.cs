@@ -104,6 +104,11 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             string strPKIDs = "";
             var selectedRows = ListView.SelectedRowsInfo;
             var aryPKID = selectedRows.GetPrimaryKeyValues();
+            if (aryPKID == null || aryPKID.Length == 0)
+            {
+                View.ShowWarnningMessage("请选择需覆盖的营业设置！", "");
+                return;
+            }
             // Indexing element 0 assumes at least one row is selected.
             strPKIDs = aryPKID[0];
             for (var i = 1; i < aryPKID.Length; i++)
