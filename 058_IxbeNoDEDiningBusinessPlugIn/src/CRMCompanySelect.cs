@@ -69,16 +69,16 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     for (int i = 0; i < rows1; i++)
                     {
                         // Only ticked rows are returned; a null FCompanyID or FGroupID converts to
-                        // 0, while a null text field throws on ToString.
+                        // 0, and a null text field converts to an empty string.
                         if (Convert.ToBoolean(rows[i]["FCheckSelect"]))
                         {
                             CompanyInfo companyInfo = new CompanyInfo {
-                                FAppSecret = rows[i]["FAppSecret"].ToString(),
-                                FAppID = rows[i]["FAppID"].ToString(),
+                                FAppSecret = Convert.ToString(rows[i]["FAppSecret"]),
+                                FAppID = Convert.ToString(rows[i]["FAppID"]),
                                 FCompanyID = Convert.ToInt32(rows[i]["FCompanyID"]),
                                 FGroupID = Convert.ToInt32(rows[i]["FGroupID"]),
-                                FName = rows[i]["FName"].ToString(),
-                                FNumber = rows[i]["FNumber"].ToString()
+                                FName = Convert.ToString(rows[i]["FName"]),
+                                FNumber = Convert.ToString(rows[i]["FNumber"])
                             };
 
                             _selectedList.Add(companyInfo);
