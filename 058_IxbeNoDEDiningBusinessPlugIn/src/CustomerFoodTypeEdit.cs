@@ -50,9 +50,10 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     e.Cancel = cm.SetNoUniqe(this.View, e, null, "FEntity", "FOODID");
                     if (e.Cancel)
                         return;
-                    // Assumes e.Value is a DynamicObject. A cleared value gives null and the index
-                    // access throws.
-                    this.SetDefaultSubEntry(Convert.ToInt64((e.Value as DynamicObject)["Id"]));
+                    // A cleared value gives null, and then the flavour rows are left as they are.
+                    var food = e.Value as DynamicObject;
+                    if (food == null) break;
+                    this.SetDefaultSubEntry(Convert.ToInt64(food["Id"]));
                     break;
                 case "FFEELID":
                     e.Cancel = cm.SetNoUniqe(this.View, e, null, "FFeelSubEntity", "FID");
@@ -86,7 +87,9 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     var fFeelSubEntityItemss = AbstractBillPlugInExt.GetEntryItems(this, "FFeelSubEntity");
                     // Rows are grouped by the flavour's FeelKindEntry_Id. Only one row per group
                     // keeps the group default, so rows in other groups are untouched.
-                    var fFeel_Id = Convert.ToInt64(((fFeelSubEntityItemss[e.Row]["FFeelID"]) as DynamicObject)["FeelKindEntry_Id"]);
+                    var rowFeel = fFeelSubEntityItemss[e.Row]["FFeelID"] as DynamicObject;
+                    if (rowFeel == null) break;
+                    var fFeel_Id = Convert.ToInt64(rowFeel["FeelKindEntry_Id"]);
                     for (var ii = 0; ii < fFeelSubEntityItemss.Count; ii++)
                     {
                         if (fFeelSubEntityItemss[ii]["FFeelID"] != null)
