@@ -38,8 +38,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
 
             if (e.DataEntitys != null)
             {
-                // Only the first entity is examined, so a batch operation logs just that one.
-                var dataEntity = e.DataEntitys[0];
+                // Every entity in the operation is examined and logged.
+                foreach (var dataEntity in e.DataEntitys)
                 try
                 {
                     var entityName = dataEntity.GetDataEntityType().ToString();
@@ -189,7 +189,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             //删除
             if (delEntryIdList.Count > 0)
             {
-                foreach (var entry in delEntryIdList)
+                foreach (var entry in delEntryIdList.Distinct())
                 {
                     strSql.Clear();
                     // Each entry is probed separately. An existing log row only has its modify
