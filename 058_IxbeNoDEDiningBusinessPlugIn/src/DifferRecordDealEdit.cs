@@ -147,8 +147,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     }
                     else
                     {
-                        // Runs to Count inclusive, one past the last zero-based index.
-                        for (int i = rowIndex + 1; i <= detailEntryDatas.Count; i++)
+                        // Runs to the last zero-based index, Count - 1.
+                        for (int i = rowIndex + 1; i < detailEntryDatas.Count; i++)
                         {
                             this.Model.SetValue("FSureAmt", surePriceValue, i);
                         }
