@@ -53,7 +53,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 case "FOriginalBillType":
                     // Changing the source bill type rebuilds the choosable filter fields from the
                     // matching form's fields.
-                    FillFilterFieldData(GetFilterFiledsKey(e.NewValue.ToString()));
+                    FillFilterFieldData(GetFilterFiledsKey(Convert.ToString(e.NewValue)));
                     break;
             }
         }
@@ -94,9 +94,9 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         private void FillFilterFieldData(string filterFiledsKey, bool newBill = true)
         {
             // With an empty key from an unknown type the metadata lookup may return nothing, and
-            // meta.BusinessInfo would then throw.
+            // then no filter fields are offered.
             FormMetadata meta = MetaDataServiceHelper.GetFormMetaData(this.Context, filterFiledsKey);
-            List<Field> filterItems = meta.BusinessInfo.GetFieldList();
+            List<Field> filterItems = meta != null ? meta.BusinessInfo.GetFieldList() : new List<Field>();
 
             // 填充过滤条件
             List<EnumItem> itemList = new List<EnumItem>();
