@@ -209,10 +209,14 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         {
             // Looks up the enabled network-control object for the cost-card form and the given
             // operation number. FirstOrDefault gives null when no such object is configured, and
-            // the loop below then reads NetCtrlName from it.
+            // then no lock is requested and an empty result list is returned.
             var filter = string.Format(" FMetaObjectID = '{0}' and FNumber = '{1}'  and ftype={2}  and FStart = '1'  ", "DE_TALNOVEL_FoodMaterialList", OperationNumber, 6);
             var netWorkCtrlObject = NetworkCtrlServiceHelper.GetNetCtrlList(this.Context, filter)
                 .FirstOrDefault();
+            if (netWorkCtrlObject == null)
+            {
+                return new List<NetworkCtrlResult>();
+            }
             // 打开网控对象
             var rtList = new List<NetWorkRunTimeParam>();
             foreach (var bomId in bomIds)
