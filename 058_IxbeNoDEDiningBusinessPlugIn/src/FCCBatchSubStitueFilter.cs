@@ -48,6 +48,10 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     // Cost cards are limited by FID and foods by FOODID, each to the ID list
                     // supplied by the parent form.
                     string customFilter = StringUtils.EqualsIgnoreCase(e.FieldKey, "FBomId") ? string.Format("FID IN({0})", string.Join(",", formInputParam.Item2)) : string.Format("FOODID IN({0})", string.Join(",", formInputParam.Item3));              
+                    if (ListUtils.IsEmpty(StringUtils.EqualsIgnoreCase(e.FieldKey, "FBomId") ? formInputParam.Item2 : formInputParam.Item3))
+                    {
+                        customFilter = "1=0 ";
+                    }
                     // The {1} slot appends any filter the list already had, so existing conditions
                     // are kept and combined with AND rather than replaced.
                     filter = customFilter + "AND FUSEORGID ={0} AND FCREATEORGID=FUSEORGID AND FFORBIDSTATUS='A' {1}";
