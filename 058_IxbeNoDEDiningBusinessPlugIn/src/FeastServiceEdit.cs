@@ -38,8 +38,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         private void setTel(string supplierId)
         {
             long supplierPk;
-            // A value that does not parse leaves 0, which selects no supplier, so the phone stays
-            // unchanged.
+            // A value that does not parse leaves 0, which selects no supplier, so the phone is
+            // cleared.
             long.TryParse(supplierId, out supplierPk);
             var sql = $@"/*dialect*/ 
             select BDSC.FISDEFAULT,BDSC.FTEL,BDSC.FMOBILE from t_BD_Supplier BDS
@@ -54,6 +54,10 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 var tel = Convert.ToString(item["FMOBILE"]);
                 this.View.Model.SetValue("FSupplierTel", tel); 
             
+            }
+            else
+            {
+                this.View.Model.SetValue("FSupplierTel", "");
             }
         }
 
