@@ -137,9 +137,9 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         {
             #region 删除节点
 
-            object currGroupId = ((Kingdee.BOS.Core.List.ITreeListModel)this.View.Model).CurrSelectIds;
+            object currGroupId = ((Kingdee.BOS.Core.List.ITreeListModel)this.View.Model).CurrGroupParentId;
 
-            // CurrSelectIds is taken as the Id of the group to delete.
+            // CurrGroupParentId is taken as the Id of the group to delete.
             if (currGroupId == null)
             {
                 View.ShowMessage(ResManager.LoadKDString("请选择有效的分组节点!", "002426030027346", SubSystemType.K3CLOUD, new object[0]), MessageBoxType.Notice);
