@@ -251,10 +251,15 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     {
                         return;
                     }
-                    // Only reached when some substitute row has a material; First then assumes one
-                    // substitute already carries the flag and throws if none does. Seq is 1-based,
+                    // Only reached when some substitute row has a material; the flagged substitute,
+                    // if any, is cleared, and nothing is done when none carries the flag. Seq is 1-based,
                     // so seq 3 clears row index 2.
-                    int num = dynamicObjectCollection2.First((DynamicObject p) => p.GetDynamicValue("SubOrderGoods", false)).GetDynamicValue("seq", 0) - 1;
+                    DynamicObject flaggedSub = dynamicObjectCollection2.FirstOrDefault((DynamicObject p) => p.GetDynamicValue("SubOrderGoods", false));
+                    if (flaggedSub == null)
+                    {
+                        return;
+                    }
+                    int num = flaggedSub.GetDynamicValue("seq", 0) - 1;
                     this.Model.SetValue("FSubOrderGoods", false, num);
                     return;
                 }
@@ -274,11 +279,15 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                         EntryEntity entryEntity2 = base.View.BusinessInfo.GetEntryEntity("FSubEntity");
                         DynamicObjectCollection entityDataObject = this.Model.GetEntityDataObject(entryEntity2);
                         // Picks the other substitute that still holds the flag, skipping the row
-                        // just ticked. First throws if no other substitute is flagged and the main
-                        // ingredient is not either.
-                        int dynamicValue = entityDataObject.Where((DynamicObject p) => p.GetDynamicValue("SubOrderGoods", false) && p.GetDynamicValue("seq", 0) - 1 != e.Row).First<DynamicObject>().GetDynamicValue("seq", 0) - 1;
-                        entityDataObject[dynamicValue]["SubOrderGoods"] = false;
-                        base.View.UpdateView("FSubEntity", dynamicValue);
+                        // just ticked; nothing is cleared when no other substitute is flagged and
+                        // the main ingredient is not either.
+                        DynamicObject flaggedSub = entityDataObject.Where((DynamicObject p) => p.GetDynamicValue("SubOrderGoods", false) && p.GetDynamicValue("seq", 0) - 1 != e.Row).FirstOrDefault<DynamicObject>();
+                        if (flaggedSub != null)
+                        {
+                            int dynamicValue = flaggedSub.GetDynamicValue("seq", 0) - 1;
+                            entityDataObject[dynamicValue]["SubOrderGoods"] = false;
+                            base.View.UpdateView("FSubEntity", dynamicValue);
+                        }
                     }
                 }
                 else
