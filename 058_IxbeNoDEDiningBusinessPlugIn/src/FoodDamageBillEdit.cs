@@ -121,9 +121,9 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     int i = 0;
                     foreach (DynamicObject dy in FoodMaterialList)
                     {
-                        // Takes the first food row with this food id. When the same food appears
-                        // on several rows, every material row for it is scaled by that first row's
-                        // quantity only.
+                        // Takes every food row with this food id. When the same food appears
+                        // on several rows, every material row for it is scaled by the total of
+                        // those rows' quantities.
                         var eachEntrys = dyOjbs.Where(q => dy["FFOODID"].ToString() == CommonExpand.GetDynamicObjectItemValue<string>(q, "FFOODID_id", null)).ToList();
                         this.Model.CreateNewEntryRow("FMaterialDetailEntity");
                         this.Model.SetValue("FDetailFoodNumber", dy["FFOODID"], i);
@@ -132,9 +132,9 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                         // The material's per-food quantity is scaled by the cost-weighted food
                         // quantity, not the raw food quantity, so costed flavours change how much
                         // material is counted.
-                        this.Model.SetValue("FDetailQty", Convert.ToDecimal(dy["FQTY"]) * GetFoodQty(eachEntrys[0]), i);
+                        this.Model.SetValue("FDetailQty", Convert.ToDecimal(dy["FQTY"]) * eachEntrys.Sum(q => GetFoodQty(q)), i);
                         this.Model.SetValue("FBaseDetailUnit", dy["FBASEUNITID"], i);
-                        this.Model.SetValue("FBASEQTY", Convert.ToDecimal(dy["FUNITWOOLQTY"]) * GetFoodQty(eachEntrys[0]), i);
+                        this.Model.SetValue("FBASEQTY", Convert.ToDecimal(dy["FUNITWOOLQTY"]) * eachEntrys.Sum(q => GetFoodQty(q)), i);
                         i++;
                     }
                     var matfields = string.Empty;
@@ -253,6 +253,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 case "FLOCALCURRID":
                 case "FEXCHANGETYPEID":
                 case "FSETTLECURRID":
+                    this.SetExchangeRate();
+                    break;
                 case "FDATE":
                     // Currency and date changes affect the exchange rate; the date and the other
                     // keys below also change which meal plan rows apply.
@@ -565,10 +567,10 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 return;
             }
             // Only audited, non-cancelled meal plans for the same organisation, department and
-            // date are read; the date is matched as a short date string.
+            // date are read.
             var sql = $@" SELECT tr.FFOODID FROM T_GM_CateringMealPlan t
                                INNER JOIN {tablename} tr ON tr.FID=t.fid
-                               WHERE FORGID={Convert.ToInt32(FOrgId["Id"])} AND FCATERINGDATE='{Convert.ToDateTime(this.Model.GetValue("FDate")).ToShortDateString()}' AND FDEPTID={Convert.ToInt32(FDeptid["Id"])} AND FDOCUMENTSTATUS='C' AND FCANCELSTATUS='A'";
+                               WHERE FORGID={Convert.ToInt32(FOrgId["Id"])} AND FCATERINGDATE='{Convert.ToDateTime(this.Model.GetValue("FDate")).ToString("yyyy-MM-dd")}' AND FDEPTID={Convert.ToInt32(FDeptid["Id"])} AND FDOCUMENTSTATUS='C' AND FCANCELSTATUS='A'";
             DynamicObjectCollection dyOjbs = DBUtils.ExecuteDynamicObject(this.Context, sql);
             //最后插入分录
             this.Model.DeleteEntryData("FEntity");
