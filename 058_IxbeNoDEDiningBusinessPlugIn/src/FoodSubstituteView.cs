@@ -292,6 +292,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             var currRow = Model.GetValue("FMaterialID", e.Row) as DynamicObject;
             var currId = CommonExpand.GetDynamicValue<long>(currRow, "Id", 0);
 
+            if (this.BomChItems == null || !this.BomChItems.Any()) return;
             var bomId = CommonExpand.GetDynamicValue<long>((this.BomChItems.First().Parent as DynamicObject), "Id", 0);
             // 主物料明细集合
             var mainEntry = this.View.BusinessInfo.GetEntryEntity("FEntityMainItems");
@@ -468,7 +469,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                         // Substitute quantities are scaled by how much this row's main net base
                         // quantity differs from the scheme's. For example, 300 here against 200 in
                         // the scheme gives 1.5, so a substitute of 40 becomes 60.
-                        var multi = findmainNetBaseQty / mainNetBaseQty;
+                        var multi = mainNetBaseQty == 0 ? 1M : findmainNetBaseQty / mainNetBaseQty;
                         // Existing substitutes are replaced, not merged, so the row ends up
                         // holding exactly the scheme's substitutes.
                         childItems.Clear();// 清空旧分录行
@@ -662,7 +663,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                         var subMatName = matVal["Name"].ToString();
                         zeroSubMaterialList.Add(subMatName);
                     });
-                    mainChilds.Add(mainMatName, zeroSubMaterialList);
+                    if (mainChilds.ContainsKey(mainMatName)) mainChilds[mainMatName].AddRange(zeroSubMaterialList);
+                    else mainChilds.Add(mainMatName, zeroSubMaterialList);
                 }
             }
             // 主物料不存在子物料
