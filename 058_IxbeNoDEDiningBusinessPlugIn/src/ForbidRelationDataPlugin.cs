@@ -296,9 +296,9 @@ INNER JOIN {0}_L L ON A.{4} = L.{4} AND L.FLOCALEID = {1} WHERE A.FFORBIDSTATUS 
         /// </summary>
         private void EnableFoodKind(string deptId)
         {
-            // The parameter holds the category's Id, yet it is compared with FDEPTID. Only
+            // The parameter holds the category's Id; its department is found through DEPTID. Only
             // departments currently at 'B' are set back to 'A'.
-            string sql = string.Format(@"UPDATE T_BD_DEPARTMENT SET FFORBIDSTATUS = 'A' WHERE FFORBIDSTATUS = 'B' AND FDEPTID = {0}", deptId);
+            string sql = string.Format(@"/*dialect*/ UPDATE T_BD_DEPARTMENT SET FFORBIDSTATUS = 'A' WHERE FFORBIDSTATUS = 'B' AND EXISTS (SELECT 1 FROM POS_FOODKIND FK WHERE T_BD_DEPARTMENT.FDEPTID = FK.DEPTID AND FK.FID = {0})", deptId);
             DBUtils.Execute(Context, sql);
             this.OperationResult.OperateResult.Add(new OperateResult
             {
