@@ -116,10 +116,10 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                                     INNER JOIN POS_BillBalance bb
                                     	ON b.FSHOPID = bb.FSHOPID AND b.BILLID = bb.BILLID
                                     INNER JOIN T_BD_SETTLETYPE tbs on tbs.FNUMBER=bb.BLNCTYPE
-                                         INNER JOIN T_BD_SETTLETYPE_L tbsl on tbsl.fid=tbs.fid
+                                         LEFT JOIN T_BD_SETTLETYPE_L tbsl on tbsl.fid=tbs.fid and tbsl.FLOCALEID = {Context.UserLocale.LCID}
                                          INNER JOIN T_ORG_ORGANIZATIONS too on too.FORGID =b.FSHOPID
                                          INNER Join T_ORG_ORGANIZATIONS_L tool on too.FORGID =tool.FORGID
-                                    WHERE b.SHOPDAY = '{busDate}' AND b.ISREVOKED = 0 AND bs.BILLSTATE = 49
+                                    WHERE b.SHOPDAY = '{shopDate}' AND b.ISREVOKED = 0 AND bs.BILLSTATE = 49
                                      ";
 
             DBUtils.Execute(Context, sql);
@@ -530,7 +530,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     // one order is not offered to the next.
                     foreach (var cashOrder in currentShopPayOrders)
                     {
-                        while (dr.Read())
+                        while (cashOrder.FCashAmount < 0 && dr.Read())
                         {
                             //如果已经不足以要等于0
                             if (cashOrder.FCashAmount >= 0) break;
@@ -678,7 +678,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         {
 
             // Fetches the whole day's pay-service list for this data type across all shops.
-            var ds = GetCompanyPaySerialData(busDate, 1);
+            var ds = GetCompanyPaySerialData(busDate, 3);
 
             string billCode = GetBillCode(busDate);
 
