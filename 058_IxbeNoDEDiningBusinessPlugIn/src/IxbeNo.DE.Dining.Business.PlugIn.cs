@@ -220,6 +220,10 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                  "DE_TALNOVEL_FoodMaterialList", OperationNumber, 6);
 
             NetworkCtrlObject networCtrl = NetworkCtrlServiceHelper.GetNetCtrlList(this.Context, strFilter).FirstOrDefault();
+            if (networCtrl == null)
+            {
+                return new List<NetworkCtrlResult>();
+            }
             List<NetWorkRunTimeParam> netWorkRunTimeParams = new List<NetWorkRunTimeParam>();
             foreach (long bomId in bomIds)
             {
@@ -228,8 +232,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 // The lock key is the card id as text; StopNetworkCtrl and ShowNetworkCtrl turn it
                 // back into a number.
                 netWorkRunTimeParam.InterID = bomId.ToString();
-                // Throws when no matching network control entry exists, because FirstOrDefault
-                // then returns null.
+                // When no matching network control entry exists, the method has already
+                // returned an empty result above.
                 netWorkRunTimeParam.OperationName = networCtrl.NetCtrlName;
                 netWorkRunTimeParams.Add(netWorkRunTimeParam);
             }
