@@ -112,6 +112,13 @@ WHERE b.FID = @FID";
 
             // Clearing the entry first makes the new rows start at index 0. This keeps currentRow
             // aligned with the row that CreateNewEntryRow just appended.
+            foreach (DynamicObject curRow in (DynamicObjectCollection)View.Model.DataObject["OrganizationList"])
+            {
+                DynamicObject srcRow = this._sourceDynamicObjectList.FirstOrDefault(x => Convert.ToInt64(x["OrgId"]) == Convert.ToInt64(curRow["OrgId"]));
+                if (srcRow != null)
+                    srcRow["Select"] = curRow["Select"];
+            }
+
             View.Model.DeleteEntryData("FOrganizationList");
             var dyDataObject = View.Model.DataObject["OrganizationList"] as DynamicObjectCollection;
             // 开始重新填充源数据
@@ -130,7 +137,7 @@ WHERE b.FID = @FID";
                 dyDataObject[currentRow]["OrgName"] = dyObj["OrgName"];
                 dyDataObject[currentRow]["OrgId"] = dyObj["OrgId"];
                 // The stored Select state is copied back, so ticks made before switching schemes
-                // reappear. This reflects the state captured at bind time.
+                // reappear. Ticks on the shown rows are saved to the stored rows before clearing.
                 dyDataObject[currentRow]["Select"] = dyObj["Select"];
 
                 currentRow++;
@@ -140,14 +147,22 @@ WHERE b.FID = @FID";
         }
 
         /// <summary>
-        /// Only the select column triggers validation. The organization is recorded first because
-        /// the validators read and prune orgIds.
+        /// Only ticking the select column triggers validation; unticking drops the organization
+        /// from orgIds. The organization is recorded first because the validators read and prune
+        /// orgIds.
         /// </summary>
         public override void BeforeUpdateValue(BeforeUpdateValueEventArgs e)
         {
             base.BeforeUpdateValue(e);
             if (e.Key != "FSELECT")
                 return;
+
+            if (!Convert.ToBoolean(e.Value))
+            {
+                var orgRows = (DynamicObjectCollection)View.Model.DataObject["OrganizationList"];
+                this.orgIds.Remove(Convert.ToInt64(orgRows[e.Row]["OrgId"]));
+                return;
+            }
 
             this.GetOrgID(e.Row);
 
@@ -368,15 +383,13 @@ WHERE ORG.FORGID IN ({allocateOrgsStr})";
 
             foreach (var foodKindKeys in foodKindIds.Keys)
             {
-                // The LEFT JOIN gives NULL status columns when the category has no copy in the
-                // organization. Because NULL <> 'C' is not true, the CASE falls to ELSE 1 and
-                // ISNULL never applies, so this query reports a missing copy as usable rather than
-                // -1.
+                // The LEFT JOIN gives NULL columns when the category has no copy in the
+                // organization, and that case is reported as -1.
                 string sqlStr = $@"SELECT ORG.FORGID, ORGL.FNAME ORGNAME,
-ISNULL(CASE WHEN ( ( D.FDOCUMENTSTATUS <> 'C' ) OR D.FFORBIDSTATUS = 'B' ) THEN 0 ELSE 1 END, -1) RESULT
+CASE WHEN D.FMASTERID IS NULL THEN -1 WHEN ( ( D.FDOCUMENTSTATUS <> 'C' ) OR D.FFORBIDSTATUS = 'B' ) THEN 0 ELSE 1 END RESULT
 FROM T_ORG_ORGANIZATIONS ORG 
 INNER JOIN T_ORG_ORGANIZATIONS_L ORGL ON ORG.FORGID = ORGL.FORGID AND ORGL.FLOCALEID = {this.Context.UserLocale.LCID}
-LEFT JOIN POS_FoodDEF D ON D.FUSEORGID = ORG.FORGID AND D.FMASTERID = {foodKindKeys}
+LEFT JOIN POS_FOODKIND D ON D.FUSEORGID = ORG.FORGID AND D.FMASTERID = {foodKindKeys}
 WHERE ORG.FORGID IN ({allocateOrgsStr})";
                 var result = DBUtils.ExecuteDynamicObject(this.Context, sqlStr);
 
