@@ -48,13 +48,13 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             if (beforeSaveCheck != afterSaveCheck)
             {
                 List<int> orgIds = GetAllcateOrgIds();
-                UpdateFoodDefaultUnit(orgId, orgIds, id, afterSaveCheck);
                 // Only turning the flag on needs other default units of the same food cleared;
                 // turning it off just resets defFoodUnitId to 0.
                 if (afterSaveCheck)
                 {
                     HandleElseFoodDefaultUnit(orgId, orgIds, id, foodNumber);
                 }
+                UpdateFoodDefaultUnit(orgId, orgIds, id, afterSaveCheck);
             }
         }
         public override void AfterBindData(EventArgs e)
@@ -62,7 +62,9 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             base.AfterBindData(e);
             // When opened from a food form two levels up, the food is fixed to that food and
             // locked so the unit cannot be moved to another food.
-            if (this.View.ParentFormView.ParentFormView != null && Convert.ToInt32(this.View.ParentFormView.ParentFormView.Model.DataObject["Id"]) != 0)
+            var foodFormView = this.View.ParentFormView?.ParentFormView;
+            if (foodFormView != null && foodFormView.BillBusinessInfo.GetForm().Id == "DE_TALNOVEL_Food"
+                && Convert.ToInt32(this.View.ParentFormView.ParentFormView.Model.DataObject["Id"]) != 0)
             {
                 this.View.Model.SetValue("FUseUnitFood", this.View.ParentFormView.ParentFormView.Model.DataObject["Id"]);
                 this.View.GetControl("FUseUnitFood").Enabled = false;
