@@ -308,7 +308,7 @@ WHERE def.FNUMBER=@FNumber and f.ISDEFAULT = 1 AND f.fid<>{id} AND f.FMASTERID =
                 return;
             sql = $@"/*dialect*/ UPDATE def set def.defFoodUnitId= 0 FROM pos_fooddef def
 INNER JOIN pos_feels f ON def.FOODID = f.fuseunitfood
-WHERE f.FMASTERID = {id} and f.fuseorgid in ({string.Join(",", orgIds)})";
+WHERE f.FMASTERID = {id} and f.fuseorgid in ({string.Join(",", orgIds)}) and def.defFoodUnitId = f.fid";
             DBUtils.Execute(this.Context, sql);
         }
         /// <summary>
