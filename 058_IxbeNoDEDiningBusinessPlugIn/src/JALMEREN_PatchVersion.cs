@@ -113,7 +113,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         private void BindDataV2(ref int index, string entryKey)
         {
             List<PatchAppInfo> appName = GetAppName();
-            string sql = $"\r\nSELECT spv.shopID, spv.shopName ,spv.Patch_no ,spv.implement_time ,sppv.patch_appid, sppv.patchVersion, sppv.upgradeTime from sys_shopPatchVer spv \r\nleft join\r\n(select shopId , Max(p_id)  shopP_id from  sys_PatchProgramVersion   group by shopId , hostMac, hostIP ,patch_appId) spp\r\non  spv.shopid = spp.shopid\r\nleft join \r\nsys_PatchProgramVersion sppv on spp.shopId = sppv.shopId and spp.shopP_id = sppv.p_id \r\nwhere sppv.shopp_Id is null";
+            string sql = $"\r\nSELECT spv.shopID, spv.shopName ,spv.Patch_no ,spv.implement_time ,sppv.patch_appid, sppv.patchVersion, sppv.upgradeTime from sys_shopPatchVer spv \r\nleft join\r\n(select shopId , Max(p_id)  shopP_id from  sys_PatchProgramVersion   group by shopId , hostMac, hostIP ,patch_appId) spp\r\non  spv.shopid = spp.shopid\r\nleft join \r\nsys_PatchProgramVersion sppv on spp.shopId = sppv.shopId and spp.shopP_id = sppv.p_id \r\nwhere sppv.shopp_Id is null and sppv.p_id is not null";
             DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(base.Context, sql);
             foreach (DynamicObject item in dynamicObjectCollection)
             {
