@@ -103,9 +103,9 @@ WHERE ISNULL(BF.FFoodDeptID, 0) = 0 AND BF.FID = @FID";
 
             //设定账单编号序号只能是数字，并且位数不足5位，则前面用0补齐5位
             int intStreamNo = 0;
-            // GetValue must not return null here, or ToString throws before the number can be
-            // checked.
-            if (!int.TryParse(View.Model.GetValue("FStreamNO").ToString(), out intStreamNo))
+            // An empty field converts to an empty string, which fails to parse and shows the
+            // warning.
+            if (!int.TryParse(Convert.ToString(View.Model.GetValue("FStreamNO")), out intStreamNo))
             {
                 this.View.ShowWarnningMessage("账单编号只允许输入数字！");
                 // Cancelling stops the save, so no sequence IDs are drawn and no hidden rows are
@@ -346,6 +346,7 @@ WHERE C.FOODID = @FoodID", Context.UserLocale.LCID);
                     // grid backwards.
                     this.View.Model.CreateNewEntryRow(bamtEntity, addRow + index, _bamtPayType[index]);
                 }
+                _bamtPayType.Clear();
             }
         }
 
