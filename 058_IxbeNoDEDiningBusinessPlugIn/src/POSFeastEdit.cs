@@ -16,13 +16,13 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
     public class POSFeastEdit : Kingdee.BOS.Core.Bill.PlugIn.AbstractBillPlugIn
     {
         // 绑定关系
-        private static Dictionary<string, NestedEntryEventArgs> dict;
+        private Dictionary<string, NestedEntryEventArgs> dict;
 
         /// <summary>
-        /// The static constructor runs once per type, so the two binding entries in dict are shared
-        /// by every open feast form in the process.
+        /// The constructor runs once per plug-in instance, so the two binding entries in dict belong
+        /// to this feast form only.
         /// </summary>
-        static POSFeastEdit()
+        public POSFeastEdit()
         {
             if (dict == null)
             {
@@ -178,7 +178,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             base.AfterEntryBarItemClick(e);
             // Copying or deleting a row changes the sum without raising DataChanged on price or
             // quantity, so the total is recalculated here.
-            if (e.ParentKey == "FENTITY")
+            if (string.Equals(e.ParentKey, "FENTITY", StringComparison.OrdinalIgnoreCase))
             {
                 if (e.BarItemKey == "tbCopyline" || e.BarItemKey == "tbDeleteline")
                 {
