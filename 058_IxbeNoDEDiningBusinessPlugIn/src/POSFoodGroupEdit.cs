@@ -156,7 +156,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             }
             // Rows hidden by HideTheForbidenFood were removed from the model. They are appended
             // back here before the save, so that saving does not drop them from the record.
-            if (hideDynamicObjectList.Count > 0)
+            if (!e.Cancel && hideDynamicObjectList.Count > 0)
             {
                 int rowCount = this.View.Model.GetEntryRowCount("FEntity");
                 Entity entity = this.View.BusinessInfo.GetEntity("FEntity");
@@ -165,6 +165,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     // The rows are appended after the current last row. For example, with 3
                     // visible rows and 2 hidden ones, they go in at indexes 3 and 4.
                     this.View.Model.CreateNewEntryRow(entity, rowCount + i, hideDynamicObjectList[i]);
+                    var hidSql = "SELECT FFORBIDSTATUS FROM POS_FOODDEF WHERE FOODID = " + Convert.ToInt64(hideDynamicObjectList[i]["Food_Id"]);
+                    this.View.Model.SetValue("FHidField", DBUtils.ExecuteScalar<string>(this.Context, hidSql, "B"), rowCount + i);
                 }
             }
         }
@@ -176,6 +178,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             // only active foods.
             if (hideDynamicObjectList.Count > 0)
             {
+                hideDynamicObjectList.Clear();
                 HideTheForbidenFood();
             }
         }
@@ -312,6 +315,10 @@ WHERE   FFORMID = 'DE_TALNOVEL_POSFoodGroup'
                 var orgs = DBUtils.ExecuteDynamicObject(this.Context, sql);
                 foreach (var row in dataObjectCollection)
                 {
+                    if (row["Food"] == null)
+                    {
+                        continue;
+                    }
                     sql = string.Format(@"SELECT  FUSEORGID
 FROM    POS_FOODDEF P
 WHERE   P.FDOCUMENTSTATUS = 'C'
