@@ -30,7 +30,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             // Throws if the maximum is empty or not numeric; a value of 0 rejects every non-empty
             // word.
             int max = int.Parse(this.View.Model.GetValue("FWordSizeMax").ToString());
-            string name = this.View.Model.GetValue("FGlosWord").ToString();
+            string name = (this.View.Model.GetValue("FGlosWord") ?? string.Empty).ToString();
             // Length counts UTF-16 characters, so a CJK character counts as one.
             if (name.Length > max)
             {
