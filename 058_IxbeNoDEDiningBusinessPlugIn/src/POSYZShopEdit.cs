@@ -106,7 +106,15 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     // and never sent to the service.
                     if (!string.IsNullOrEmpty(shopId) && !string.IsNullOrEmpty(appId) && !string.IsNullOrEmpty(appKey) && !string.IsNullOrEmpty(addr))
                     {
-                        var isok = shopCk(appId, appKey, shopId, addr);
+                        bool isok;
+                        try
+                        {
+                            isok = shopCk(appId, appKey, shopId, addr);
+                        }
+                        catch (WebException)
+                        {
+                            isok = false;
+                        }
                         if (!isok)
                         {
                             sb.AppendLine(string.Format("第{0}行数据验证不通过", num));
