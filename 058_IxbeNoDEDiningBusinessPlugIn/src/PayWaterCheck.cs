@@ -468,7 +468,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                                                       WHERE p.zfsj >= '{3}' 
 AND NOT EXISTS (SELECT 1 FROM T_TALNOVEL_POSCYTZDJSFS ajs where ajs.FSOURCEBILLNO = p.FBILLNO AND ajs.FSETTLEMENTENCODING = p.FPaymentMethod)
 and p.djlxbz in (@PayMethod)
-and p.zfsj < '{4}' and p.FORGID in ({5}) ORDER BY p.FORGID,p.FPaymentMethod,p.zfsj ASC,p.zfje,p.zflsh;", strWechatZfsj, strWechatZffs, strWechatZflsh, dtfrom.ToShortDateString(), dtto.AddDays(1).ToShortDateString(), orgIds.TrimEnd(','), strAlipayZfsj, strAlipayZffs, strAlipayZflsh, strMtZfsj, strMtZffs, strMtZflsh, strEleZfsj, strEleZffs, strEleZflsh);
+and p.zfsj < '{4}' and p.FORGID in ({5}) ORDER BY p.FORGID,p.FPaymentMethod,p.zfsj ASC,p.zfje,p.zflsh;", strWechatZfsj, strWechatZffs, strWechatZflsh, dtfrom.ToString("yyyy-MM-dd"), dtto.AddDays(1).ToString("yyyy-MM-dd"), orgIds.TrimEnd(','), strAlipayZfsj, strAlipayZffs, strAlipayZflsh, strMtZfsj, strMtZffs, strMtZflsh, strEleZfsj, strEleZffs, strEleZflsh);
 
                 //执行sql获取结果集
                 ysDycol = DBUtils.ExecuteDynamicObject(this.Context, strsqlJyls, null, null, System.Data.CommandType.Text, new SqlParam("@PayMethod", KDDbType.String, strmethod));
@@ -599,7 +599,7 @@ and p.zfsj < '{4}' and p.FORGID in ({5}) ORDER BY p.FORGID,p.FPaymentMethod,p.zf
                             continue;
                         if (isZffs && item1["FPayMethodCodeTo_id"].ToString() != item["FPayMethodCode_id"].ToString())//支付方式
                             continue;
-                        if (isZflsh && item1["FPaySerialNoTo"].ToString() != item["FPaySerialNo"].ToString())//支付流水号
+                        if (isZflsh && item1["FPaySerialNoTo"].ToString() != Convert.ToString(item["FPaySerialNo"]))//支付流水号
                             continue;
                         if (isZfje && item1["FPayAmountTo"].ToString() != item["FPayAmount"].ToString())//支付金额
                             continue;
