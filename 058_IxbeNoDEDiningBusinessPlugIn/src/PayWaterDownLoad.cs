@@ -106,14 +106,21 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                             this._progressValue = 0;
                             //进度条计时开始
                             this._progressBar.Start(2);
-                            // Runs on a background worker. Progress is forced to 100 only after
-                            // GetData returns, which lets BeforeClosed allow closing again even
-                            // when a download fails partway.
+                            // Runs on a background worker. Progress is forced to 100 and the running
+                            // flag is cleared once GetData ends, which lets BeforeClosed allow closing
+                            // again even when a download fails partway.
                             act = () =>
                             {
 
-                                GetData(accountObjs);
-                                this._progressValue = 100;
+                                try
+                                {
+                                    GetData(accountObjs);
+                                }
+                                finally
+                                {
+                                    this._progressValue = 100;
+                                    this.isReconciliate = false;
+                                }
                             };
                             // Runs after the queued task finishes. The controls are re-enabled and
                             // hidden whether or not the task threw, and an exception is shown only
@@ -160,7 +167,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         public override void BeforeClosed(BeforeClosedEventArgs e)
         {
             // Closing is blocked only while a run is active and unfinished. If GetData throws
-            // before it resets isReconciliate, the value forced to 100 still allows closing.
+            // before it resets isReconciliate, the worker task still clears it.
             if (isReconciliate && this._progressValue != 100)
             {
                 this.View.ShowMessage("正在下载数据，不能关闭当前页面！", MessageBoxType.Notice);
@@ -266,8 +273,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 View.ShowErrMessage("下载结果为空，请确认收款账户是否设置正确！", "", MessageBoxType.Notice);
             }
             this.View.ShowOperateResult(opResultS, "BOS_BatchTips");
-            // The flag is cleared only on normal completion. After an exception it stays true, and
-            // closing is then governed by the progress value alone.
+            // The flag is cleared here on normal completion. After an exception the worker task
+            // clears it instead.
             isReconciliate = false;
         }
     }
