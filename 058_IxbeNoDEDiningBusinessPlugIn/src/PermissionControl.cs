@@ -645,6 +645,10 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         /// </summary>
         private void SaveFoodPermission()
         {
+            if (oldFoodRole.Count == 0 || oldFoodRole[0] != lRoleID)
+            {
+                return;
+            }
             Entity entity = base.View.Model.BillBusinessInfo.GetEntity("FEntityFood");
             DynamicObjectCollection entityDataObject = base.View.Model.GetEntityDataObject(entity);
             PermissionControlServiceHelper.SaveFoodPermission(base.Context, lRoleID, entityDataObject, oldFoodStatusList);
@@ -655,6 +659,10 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         /// </summary>
         private void SavePOSPermission()
         {
+            if (oldPOSRole.Count == 0 || oldPOSRole[0] != lRoleID)
+            {
+                return;
+            }
             Entity entity = base.View.Model.BillBusinessInfo.GetEntity("FEntityPOS");
             DynamicObjectCollection entityDataObject = base.View.Model.GetEntityDataObject(entity);
             PermissionControlServiceHelper.SavePOSPermission(base.Context, lRoleID, entityDataObject, oldPOSStatusList);
@@ -665,6 +673,10 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         /// </summary>
         private void SaveCancelReasonPermission()
         {
+            if (oldReasonRole.Count == 0 || oldReasonRole[0] != lRoleID)
+            {
+                return;
+            }
             Entity entity = base.View.Model.BillBusinessInfo.GetEntity("FEntityCancelReason");
             DynamicObjectCollection entityDataObject = base.View.Model.GetEntityDataObject(entity);
             PermissionControlServiceHelper.SaveCancelReasonPermission(base.Context, lRoleID, entityDataObject, oldReasonStatusList);
@@ -675,6 +687,10 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         /// </summary>
         private void SavePayTypePermission()
         {
+            if (oldPayTypeRole.Count == 0 || oldPayTypeRole[0] != lRoleID)
+            {
+                return;
+            }
             Entity entity = base.View.Model.BillBusinessInfo.GetEntity("FEntityPayType");
             DynamicObjectCollection entityDataObject = base.View.Model.GetEntityDataObject(entity);
             PermissionControlServiceHelper.SavePayTypePermission(base.Context, lRoleID, entityDataObject, oldPayTypeStatusList);
@@ -685,6 +701,10 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         /// </summary>
         private void SaveMobilePOSPermission()
         {
+            if (oldMPOSRole.Count == 0 || oldMPOSRole[0] != lRoleID)
+            {
+                return;
+            }
             Entity entity = base.View.Model.BillBusinessInfo.GetEntity("FEntityMPOS");
             DynamicObjectCollection entityDataObject = base.View.Model.GetEntityDataObject(entity);
             PermissionControlServiceHelper.SaveMobilePOSPermission(base.Context, lRoleID, entityDataObject, oldMPOSStatusList);
@@ -730,7 +750,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 // It is cleared right after, so the next switch checks again.
                 if (!isSave)
                 {
-                    if (CheckIsChangedFood() || CheckIsChangedPOS() || CheckIsChangedReason() || CheckIsChangedPayType())
+                    if (CheckIsChangedFood() || CheckIsChangedPOS() || CheckIsChangedReason() || CheckIsChangedPayType() || CheckIsChangedMobilePOS())
                     {
                         // The selector is cancelled here and reopened by ShowF7 once the user
                         // answers the prompt.
@@ -930,16 +950,15 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
 
             if (!isSave && GetFieldData("FRoleID").Length > 0)
             {
-                // On close, only the dish and till tabs are checked for unsaved changes.
-                if (CheckIsChangedFood() || CheckIsChangedPOS())
+                // On close, all tabs are checked for unsaved changes.
+                if (CheckIsChangedFood() || CheckIsChangedPOS() || CheckIsChangedReason() || CheckIsChangedPayType() || CheckIsChangedMobilePOS())
                 {
                     this.ShowChangedMessageForQuit();
                     e.Cancel = true;
                 }
             }
-            // isSave is set even when the close was cancelled for the prompt. Until something
-            // changes again, later checks treat the form as saved.
-            isSave = true;
+            // isSave is set only when the close was not cancelled for the prompt.
+            if (!e.Cancel) isSave = true;
             base.BeforeClosed(e);
         }
 
