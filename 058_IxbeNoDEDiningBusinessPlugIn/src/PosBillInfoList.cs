@@ -37,9 +37,9 @@ namespace IxbeNo.DE.Dining.Business.PlugIn {
                         }
 
                         string[] primaryKey = rows.GetPrimaryKeyValues();
-                        // The selected primary keys are passed as one comma-split parameter and
+                        // The selected primary keys are passed as one int-table parameter and
                         // joined through fn_StrSplit in the SQL.
-                        SqlParam[] param = new SqlParam[] { new SqlParam("@FID", KDDbType.String, primaryKey) };
+                        SqlParam[] param = new SqlParam[] { new SqlParam("@FID", KDDbType.udt_inttable, Array.ConvertAll(primaryKey, long.Parse)) };
                         string sql = @"select b.fid,b.fshopid,a.shopday,a.billid posbillid from POS_Bill a with(NOLOCK) 
                                                 inner join POS_Billinfo b with(NOLOCK) on a.billid=b.billid and a.fshopid=b.fshopid 
                                                 INNER JOIN TABLE(fn_StrSplit(@FID,',',1)) T ON T.FId = b.fid
@@ -135,7 +135,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn {
         private void UpdateToFixPosBillFood() {
             // Rows with both ORDERID and FSHOPID at 0 are treated as not yet fixed. Each one
             // receives a new order ID and takes its shop from its bill.
-            string sql = @"SELECT FID FROM POS_BILLFOOD WHERE ORDERID = 0 AND FSHOPID = 0";
+            string sql = @"SELECT FENTRYID FROM POS_BILLFOOD WHERE ORDERID = 0 AND FSHOPID = 0";
             var dys = DBUtils.ExecuteDynamicObject(this.Context, sql);
             if (dys.Count > 0) {
                 // One sequence value is fetched per row, and they are consumed in the order the
@@ -145,7 +145,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn {
                 foreach (var dy in dys) {
                     sql = string.Format(@"UPDATE BF SET BF.ORDERID = {0}, BF.FSHOPID = BI.FSHOPID FROM POS_BILLFOOD BF
 INNER JOIN POS_BILLINFO BI ON BF.FID = BI.FID
-WHERE BF.FID = {1}", orderIds[index], dy["FID"]);
+WHERE BF.FENTRYID = {1}", orderIds[index], dy["FENTRYID"]);
                     DBUtils.Execute(this.Context, sql);
                     index++;
                 }
@@ -289,9 +289,9 @@ WHERE BF.FID = {1}", orderIds[index], dy["FID"]);
                     if (abnormalFoodRowIndex == -1) {
                         abnormalFoodRowIndex = rowIndex;//异常数据行号
                     }
-                    // On the last row the loop continues before the main-food check, so a bad
-                    // set-meal line on the final row is only recorded if an earlier row in the run
-                    // already set isAbnormal.
+                    // On the last row the loop continues before the main-food check when an earlier
+                    // row in the run already set isAbnormal; otherwise the final row is recorded
+                    // after the main-food check.
                     if (rowIndex == dt.Rows.Count - 1 && isAbnormal) {//异常数据在最后一行
                         if (abnormalDt.Rows.Count > 0) {
                             abnormalFoodDic.Add(abnormalFoodRowIndex, abnormalDt);
@@ -328,6 +328,9 @@ WHERE BF.FID = {1}", orderIds[index], dy["FID"]);
                             }
                         }
                     }
+                }
+                if (rowIndex == dt.Rows.Count - 1 && isAbnormal && abnormalDt.Rows.Count > 0) {//异常数据在最后一行
+                    abnormalFoodDic.Add(abnormalFoodRowIndex, abnormalDt);
                 }
                 rowIndex++;
 
@@ -450,9 +453,8 @@ WHERE BF.FID = {1}", orderIds[index], dy["FID"]);
                     abnormalFoodRowIndex = 0;
                 }
 
-                // firstBillheadID is never reassigned after row 0, so only rows of the first bill
-                // take this branch. Rows of any later bill each start a new group at their own
-                // index.
+                // Rows of the current bill take this branch. The first row of a later bill starts
+                // a new group at its own index and becomes the current bill.
                 if (dr["FBillHead(JALMEREN_POSBILLINFO)"].ToString() == firstBillheadID) {
                     if (abnormalDt.Rows.Count == 0) {
                         abnormalDt = new DataTable();
@@ -475,6 +477,9 @@ WHERE BF.FID = {1}", orderIds[index], dy["FID"]);
                     //初始化数据行，验证下一条账单数据
                     abnormalFoodRowIndex = rowIndex;
                     isAbnormal = false;
+                    firstBillheadID = dr["FBillHead(JALMEREN_POSBILLINFO)"].ToString();
+                    abnormalDt = dt.Clone();
+                    abnormalDt.ImportRow(dr);
                 }
 
                 //一条单子行验证前面是否都存在主菜
@@ -492,6 +497,9 @@ WHERE BF.FID = {1}", orderIds[index], dy["FID"]);
                             }
                         }
                     }
+                }
+                if (rowIndex == dt.Rows.Count - 1 && isAbnormal && abnormalDt.Rows.Count > 0) {//异常数据在最后一行
+                    abnormalFoodDic.Add(abnormalFoodRowIndex, abnormalDt);
                 }
                 rowIndex++;
             }
@@ -662,7 +670,7 @@ WHERE BF.FID = {1}", orderIds[index], dy["FID"]);
             tempDt.ImportRow(dr);
             // This filter string is built from the cell value. A food number containing a quote
             // would break the expression.
-            var rows = abDt.Select(" FMainFoodID = '" + dr["FFoodID"].ToString() + "'");
+            var rows = abDt.Select(" FMainFoodID = '" + dr["FFoodID"].ToString() + "'").Where(r => r != dr).ToArray();
 
             // A food that is defined as a set meal for its shop but has no child rows in this bill
             // is rejected, so set meals are never imported without their items.
