@@ -50,7 +50,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     var sql = string.Format(
                         @"/*dialect*/ select c.shopday,c.fshopid from pos_billinfo c
 inner join
-(select distinct a.shopday,a.fshopid from pos_billinfo a where  a.fid in ({0}))b on convert(VARCHAR(100),c.shopday,23)=convert(VARCHAR(100),b.shopday,23) and c.fshopid = b.fshopid",
+(select distinct convert(VARCHAR(100),a.shopday,23) as shopday,a.fshopid from pos_billinfo a where  a.fid in ({0}))b on convert(VARCHAR(100),c.shopday,23)=b.shopday and c.fshopid = b.fshopid",
                         string.Join(",", lstString.Select(pk => Convert.ToInt64(pk)).ToList()));
                     DynamicObjectCollection dyCol = DBUtils.ExecuteDynamicObject(this.Context, sql);
 
