@@ -131,8 +131,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                                 return;
                             }
 
-                            // A non-zero PredictId means a document was already saved and approved
-                            // in this session, so going forward again would create a duplicate. It
+                            // A non-zero PredictId means a document was already saved in this
+                            // session, so going forward again would create a duplicate. It
                             // is reset to zero only when stepping back from the third page deletes
                             // that document.
                             if (this.PredictId != 0)
@@ -537,14 +537,15 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 // Save and audit run in order, and audit runs only after a successful save.
                 // Messages from both go to the same builder, so any failure shows everything
                 // collected so far.
+                this.PredictId = Convert.ToInt64(billObj["Id"]);
                 billObj["FBillStatus"] = "B";
                 List<DynamicObject> testList = new List<DynamicObject> { predictBillView.Model.DataObject };
                 isSuccess = service.AuditOperation(this.Context, testList, "JALMEREN_MaterialPredict", "物料备货预测单", ref sb);
             }
             if (isSuccess)
             {
-                // The id is read from the bill object only after audit succeeds; a document that
-                // saved but failed audit leaves PredictId at zero.
+                // The id is recorded as soon as the save succeeds, so a document that saved but
+                // failed audit can still be deleted by stepping back.
                 this.PredictId = Convert.ToInt64(billObj["Id"]);
             }
             else
