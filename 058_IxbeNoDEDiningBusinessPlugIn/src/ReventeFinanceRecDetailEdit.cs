@@ -64,7 +64,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
 			// Only approved ('C') bills of this store and trading day are read; a null amount is
 			// read as 0.
 			PosDetailDy = DBUtils.ExecuteDynamicObject(this.Context, querysql, null, null, CommandType.Text,
-				new SqlParam("@ShopDay", KDDbType.String, FShopDay.ToShortDateString()),
+				new SqlParam("@ShopDay", KDDbType.Date, FShopDay.Date),
 				new SqlParam("@OrgId", KDDbType.Int32, FOrgid));
 		}
 
@@ -76,7 +76,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                                         and FDate = @ShopDay 
                                         and forgid = @OrgId ";
 			ReventeFinancDetailDy = DBUtils.ExecuteDynamicObject(this.Context, querysql, null, null, CommandType.Text,
-				new SqlParam("@ShopDay", KDDbType.String, FShopDay.ToShortDateString()),
+				new SqlParam("@ShopDay", KDDbType.Date, FShopDay.Date),
 				new SqlParam("@OrgId", KDDbType.Int32, FOrgid));
 		}
 
@@ -151,7 +151,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
 				if (!fentrids.Contains(item["fentryID"].ToString()))
 				{
 					var detialdy = new DynamicObject(entity.DynamicObjectType);
-					detialdy["PosBillNo"] = item["FPOSSTREAMNO"].ToString();
+					detialdy["PosBillNo"] = item["FPOSSTREAMNO"] == null ? "" : item["FPOSSTREAMNO"].ToString();
 					detialdy["PosBillAmt"] = 0;
 					detialdy["RtPosBillAmt"] = Convert.ToDecimal(item["FBILLAMT"]);
 					// A posting line with no POS bill keeps its full amount as a positive
