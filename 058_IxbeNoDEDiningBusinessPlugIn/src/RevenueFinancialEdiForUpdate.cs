@@ -33,9 +33,15 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
 			if (StringUtils.EqualsIgnoreCase(e.Key, "FtbSure"))
 			{
 				// Result is "orgId|yyyy-MM-dd|orgNumber"; the caller splits on '|', so the order
-				// must stay the same. An empty organization field throws here.
-				string orgId = (this.View.Model.GetValue("FOrgId") as DynamicObject)["Id"].ToString();
-				string orgNumber = (this.View.Model.GetValue("FOrgId") as DynamicObject)["Number"].ToString();
+				// must stay the same. An empty organization field shows a message and returns nothing.
+				DynamicObject org = this.View.Model.GetValue("FOrgId") as DynamicObject;
+				if (org == null)
+				{
+					this.View.ShowMessage("请选择组织");
+					return;
+				}
+				string orgId = org["Id"].ToString();
+				string orgNumber = org["Number"].ToString();
 				string shopday = Convert.ToDateTime(this.View.Model.GetValue("FShopDate")).ToString("yyyy-MM-dd");
 
 				this.View.ReturnToParentWindow(new FormResult((object)string.Format("{0}|{1}|{2}", orgId, shopday,orgNumber)));
