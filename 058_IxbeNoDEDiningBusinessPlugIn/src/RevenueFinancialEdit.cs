@@ -207,8 +207,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                                DeptId = "";
                             }
                             //加载营收中心
-                            DynamicObject[] model = BusinessDataServiceHelper.Load(this.Context, new object[] { Convert.ToInt32(DeptId) }, (MetaDataServiceHelper.Load(this.Context, "BD_Department", true) as FormMetadata).BusinessInfo.GetDynamicObjectType()); ;
-                            this.View.Model.SetValue("FDeptId", model[0], e.Row);
+                            DynamicObject[] model = string.IsNullOrEmpty(DeptId) ? null : BusinessDataServiceHelper.Load(this.Context, new object[] { Convert.ToInt32(DeptId) }, (MetaDataServiceHelper.Load(this.Context, "BD_Department", true) as FormMetadata).BusinessInfo.GetDynamicObjectType()); ;
+                            this.View.Model.SetValue("FDeptId", model != null && model.Length > 0 ? model[0] : null, e.Row);
                             this.View.UpdateView("FDeptId", e.Row);
                         }
                         break;
