@@ -24,8 +24,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
 
         #region 内部成员
         /// <summary>
-        /// Set only by the modal date-range dialog callback; stays true from one successful pick
-        /// until a later dialog returns no data.
+        /// Set only by the modal date-range dialog callback; true only when the latest dialog
+        /// returned a valid date range.
         /// </summary>
         protected bool isrun;
         /// <summary>
@@ -228,7 +228,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                         if (result.ReturnData != null)
                         {
                             // ReturnData must be "start|end" with exactly two parseable dates,
-                            // e.g. "2024-01-01|2024-01-31"; anything else leaves isrun unchanged.
+                            // e.g. "2024-01-01|2024-01-31"; anything else sets isrun to false.
+                            isrun = false;
                             string[] str = result.ReturnData.ToString().Split('|');
                             if (str.Length == 2
                                 && DateTime.TryParse(str[0], out startDate)
