@@ -35,8 +35,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         protected DateTime endDate = DateTime.MaxValue;
 
         /// <summary>
-        /// Remembers whether the last exec-form result gave a valid date range. It is kept across
-        /// callbacks and reset only when the form returns null.
+        /// Remembers whether the last exec-form result gave a valid date range. It is reset on
+        /// every exec-form callback.
         /// </summary>
         protected bool isrun = false;  // 记录本次
         public ScheduledReportDataClear()
@@ -232,14 +232,14 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 {
                     if (result.ReturnData != null)
                     {
+                        isrun = false;
                         // The exec form returns "start|end". Anything other than exactly two parts
                         // is ignored, for example "2024-01-01|2024-01-31" gives two parts.
                         string[] parms = result.ReturnData.ToString().Split('|');
                         if (parms.Length == 2)
                         {
-                            // Both dates must parse, or isrun stays as it was. A parse failure
-                            // leaves the earlier value, so a previous successful run can still
-                            // count as true here.
+                            // Both dates must parse, or isrun stays false. A parse failure
+                            // does not reuse an earlier successful run.
                             if (DateTime.TryParse(parms[0], out startDate) && DateTime.TryParse(parms[1], out endDate))
                             {
                                 isrun = true;
