@@ -82,13 +82,12 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         private DynamicObjectCollection GetShopDayBusDetails()
         {
             // Every settle type is listed; a type without a receive-day row shows 0 days and FID
-            // 0. The name table is joined without a locale filter, so one settle type can appear
-            // once per language.
+            // 0. The name is taken in the user's language, so each settle type appears once.
             string sql = string.Format(@"/*dialect*/select tbs.FID as BlncId,tbs.FNumber as BlncType,tbsl.Fname as BlncName,isnull(r.DayCount,0) as DayCount ,isnull(r.FID,0) as FID
             from T_BD_SETTLETYPE tbs 
-            INNER JOIN T_BD_SETTLETYPE_L tbsl on tbsl.fid=tbs.fid
+            LEFT JOIN T_BD_SETTLETYPE_L tbsl on tbsl.fid=tbs.fid and tbsl.FLOCALEID={0}
             left join POS_BILL_IncomeChk_ReceiveDay r on r.BlncType=tbs.FNumber
-            ");
+            ", this.Context.UserLocale.LCID);
             DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(this.Context, sql);
             return dynamicObjectCollection;
         }
