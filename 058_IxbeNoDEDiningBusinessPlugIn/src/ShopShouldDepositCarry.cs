@@ -365,14 +365,14 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             sbSql.AppendLine(" create table #TablePos (FOrgID int,FBusinessAmount decimal(23,10))");
             sbSql.AppendLine(" create table #TableStore (FOrgID int,FStoreAmount decimal(23,10))");
             sbSql.AppendLine(" create table #TableDeposit (FOrgID int,FDepositAmount decimal(23,10))");
-            // #TableBegin holds one opening row per shop: the row on that shop's latest FDate. If
-            // an initial row and a carried row share that date, MIN picks FIsInitialize 0, so the
-            // carried balance wins.
+            // #TableBegin holds one opening row per shop: the row on that shop's latest FDate,
+            // leaving out a carried row on the carry date itself. If an initial row and a carried
+            // row share that date, MIN picks FIsInitialize 0, so the carried balance wins.
             sbSql.AppendLine(" insert into #TableBegin select a.FOrgID,a.FEndAmount,a.FIsInitialize  from T_DepositInventory a  ");
             // FIsInitialize is a bit column, so it is cast to int before MIN can be applied.
-            sbSql.AppendLine(" inner join (select FOrgID,FDate,MIN(cast(FIsInitialize as int)) FIsInitialize from T_DepositInventory group by FOrgID,FDate) c ");
+            sbSql.AppendLine($" inner join (select FOrgID,FDate,MIN(cast(FIsInitialize as int)) FIsInitialize from T_DepositInventory where not (FDate='{strCarryDate}' and FIsInitialize=0) group by FOrgID,FDate) c ");
             sbSql.AppendLine(" on a.FOrgID=c.FOrgID and a.FDate=c.FDate and a.FIsInitialize=c.FIsInitialize ");
-            sbSql.AppendLine(" inner join (select FOrgID,max(FDate) FDate from T_DepositInventory group by FOrgID) b ");
+            sbSql.AppendLine($" inner join (select FOrgID,max(FDate) FDate from T_DepositInventory where not (FDate='{strCarryDate}' and FIsInitialize=0) group by FOrgID) b ");
             sbSql.AppendLine($" on a.FOrgID=b.FOrgID and a.FDate=b.FDate where {GetInFilter(" a.FORGID", orgIdList)} ");
             sbSql.AppendLine(" insert into #TablePos ");
             sbSql.AppendLine(" select bill.FSHOPID as FOrgID,sum(bal.Debit-bal.Credit) as FBusinessAmount ");
@@ -382,20 +382,19 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             // Only settle types whose category is '1' count toward cash. Each bill adds Debit
             // minus Credit for those balance lines.
             sbSql.AppendLine(" inner join T_BD_SETTLETYPE setype on setype.FNUMBER = bal.BlncType and setype.FSETTLECATEGORY = '1' ");
-            sbSql.AppendLine(" inner join (select FOrgID,max(FDate) FDate from T_DepositInventory group by FOrgID) b on bill.FSHOPID=b.FOrgID ");
-            // The range runs from the shop's latest stored date up to the carry date, and BETWEEN
-            // includes both ends. Sales on the opening date are therefore counted again when the
-            // next carry starts from it.
-            sbSql.AppendLine($" where bs.BILLSTATE = 49 and bill.ISREVOKED = 0 and bill.SHOPDAY between b.FDate and '{strCarryDate}' ");
+            sbSql.AppendLine($" inner join (select FOrgID,max(FDate) FDate from T_DepositInventory where not (FDate='{strCarryDate}' and FIsInitialize=0) group by FOrgID) b on bill.FSHOPID=b.FOrgID ");
+            // The range runs from after the shop's opening date up to and including the carry
+            // date, so sales on the opening date are not counted again.
+            sbSql.AppendLine($" where bs.BILLSTATE = 49 and bill.ISREVOKED = 0 and bill.SHOPDAY > b.FDate and bill.SHOPDAY <= '{strCarryDate}' ");
             sbSql.AppendLine($" and {GetInFilter(" bill.FSHOPID", orgIdList)}");
             sbSql.AppendLine(" group by bill.FSHOPID ");
             sbSql.AppendLine(" insert into #TableStore ");
             sbSql.AppendLine(" select a.FORGID,sum(a.FREALFILLINGAMOUNT) as FStoreAmount ");
             sbSql.AppendLine(" from T_CRM_CARDJOURNALACCOUNT a ");
-            sbSql.AppendLine(" inner join (select FOrgID,max(FDate) FDate from T_DepositInventory group by FOrgID) b on a.FOrgID=b.FOrgID ");
+            sbSql.AppendLine($" inner join (select FOrgID,max(FDate) FDate from T_DepositInventory where not (FDate='{strCarryDate}' and FIsInitialize=0) group by FOrgID) b on a.FOrgID=b.FOrgID ");
             // FRECEIPTTIME is cut to its yyyy-MM-dd text so it compares by day against FDate and
             // the carry date.
-            sbSql.AppendLine($" where a.FBILLTYPEID = 'f3d3e2e688c441abb293c80a83666f76' and convert(char(10),a.FRECEIPTTIME,120) between b.FDate and '{strCarryDate}' ");
+            sbSql.AppendLine($" where a.FBILLTYPEID = 'f3d3e2e688c441abb293c80a83666f76' and convert(char(10),a.FRECEIPTTIME,120) > b.FDate and convert(char(10),a.FRECEIPTTIME,120) <= '{strCarryDate}' ");
             sbSql.AppendLine($" and {GetInFilter(" a.FORGID", orgIdList)}");
             sbSql.AppendLine(" group by a.FORGID ");
             sbSql.AppendLine(" insert into #TableDeposit ");
@@ -405,8 +404,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             // Only receive bills from an organisation paying the customer numbered '098' count as
             // bank deposits. These amounts are subtracted from the balance.
             sbSql.AppendLine(" inner join t_bd_customer b on  a.FPAYUNITTYPE = 'ORG_Organizations' and a.FCONTACTUNIT = b.FCUSTID and b.FNumber = '098' ");
-            sbSql.AppendLine(" inner join (select FOrgID,max(FDate) FDate from T_DepositInventory group by FOrgID) d on a.FPAYUNIT=d.FOrgID ");
-            sbSql.AppendLine($" where  a.FCANCELSTATUS = 'A' and a.FDATE between d.FDate and '{strCarryDate}' ");
+            sbSql.AppendLine($" inner join (select FOrgID,max(FDate) FDate from T_DepositInventory where not (FDate='{strCarryDate}' and FIsInitialize=0) group by FOrgID) d on a.FPAYUNIT=d.FOrgID ");
+            sbSql.AppendLine($" where  a.FCANCELSTATUS = 'A' and a.FDATE > d.FDate and a.FDATE <= '{strCarryDate}' ");
             sbSql.AppendLine($" and {GetInFilter(" a.FPAYUNIT", orgIdList)}");
             sbSql.AppendLine(" group by a.FPAYUNIT ");
             // Any carried row already on the carry date is removed first, so running the carry
