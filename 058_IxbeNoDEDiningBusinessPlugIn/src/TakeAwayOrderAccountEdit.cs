@@ -153,9 +153,9 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                                 j++;
                             }
                             long fid = Convert.ToInt64(View.Model.GetPKValue());
-                            // Renumbers FSEQ in the database after the partial cancel so the
-                            // stored lines run 1..n without gaps.
-                            sortEntryRow(Context, fid);
+                            // Renumbers FSEQ of this document's own entry table after the
+                            // partial cancel so the stored lines run 1..n without gaps.
+                            sortEntryRow(Context, fid, formId == "JALMEREN_TakeAwayOrderAccountDiff" ? "T_TALNOVEL_TakeAwayOrderAccDifEntry" : "T_TALNOVEL_TakeAwayOrderAccRecEntry");
                             Model.DataChanged = false;
                             int index = View.GetControl<EntryGrid>(EntryEntity.Key).GetSelectedRows().FirstOrDefault();
                             // The focus moves only when the grid still has a selected row past the
@@ -184,12 +184,12 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         /// </summary>
         /// <param name="ctx"></param>
         /// <param name="fid"></param>
-        public void sortEntryRow(Context ctx, long fid)
+        public void sortEntryRow(Context ctx, long fid, string entryTable)
         {
-            // Renumbers FSEQ in the difference entry table with row_number in the old order; e.g.
+            // Renumbers FSEQ in the given entry table with row_number in the old order; e.g.
             // seqs 1, 3, 4 become 1, 2, 3. The dialect marker sends the SQL to the database as
             // written.
-            string sql = string.Format("/*dialect*/ With T As (SELECT row_number() over(order by  fseq) AS rowNumber,fseq FROM T_TALNOVEL_TakeAwayOrderAccDifEntry WHERE FID = {0} ) Update T Set FSEQ=rowNumber;", fid);
+            string sql = string.Format("/*dialect*/ With T As (SELECT row_number() over(order by  fseq) AS rowNumber,fseq FROM {1} WHERE FID = {0} ) Update T Set FSEQ=rowNumber;", fid, entryTable);
             DBUtils.Execute(ctx, sql);
         }
     }
