@@ -441,6 +441,11 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                         {
                             posIdList.Add(Convert.ToInt64(pos["FPOSID2"]));
                         }
+                        // Rows of the group between its min and max FID are flagged too.
+                        AddMiddleIds(orderIdList, "select FID from T_TALNOVEL_MTTakeAwayOrder where FOrgId=@OrgId and FTAKEOUTCHANNEL=@Channel and FORDERNO=@OrderNo and FDOCUMENTSTATUS='C' and FID>@MinId and FID<@MaxId union all select FID from T_TALNOVEL_ELMTakeAwayOrder where FOrgId=@OrgId and FTAKEOUTCHANNEL=@Channel and FORDERNO=@OrderNo and FDOCUMENTSTATUS='C' and FID>@MinId and FID<@MaxId",
+                            order["FOrgIdOrder_Id"], order["FTakeoutchannel_Id"], order["FOrderNo"], order["FOrderID"], order["FOrderID2"]);
+                        AddMiddleIds(posIdList, "select FID from POS_BILLInfo where FSHOPID=@OrgId and FBILLSOURCEID=@Channel and OutOrderID=@OrderNo and FDOCUMENTSTATUS='C' and FID>@MinId and FID<@MaxId",
+                            pos["FOrgIdPOS_Id"], pos["FBillSourceID_Id"], pos["FOutOrderId"], pos["FPOSID"], pos["FPOSID2"]);
                         TakeAwayOrderAccountRecordEntity detail = new TakeAwayOrderAccountRecordEntity();
                         detail.FOrgID = Convert.ToInt64(order["FOrgIDOrder_Id"]);
                         detail.FOutOrderID = order["FOrderNo"].ToString();
@@ -560,6 +565,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     {
                         orderIdList1.Add(Convert.ToInt64(order["FOrderID2"]));
                     }
+                    AddMiddleIds(orderIdList1, "select FID from T_TALNOVEL_MTTakeAwayOrder where FOrgId=@OrgId and FTAKEOUTCHANNEL=@Channel and FORDERNO=@OrderNo and FDOCUMENTSTATUS='C' and FID>@MinId and FID<@MaxId union all select FID from T_TALNOVEL_ELMTakeAwayOrder where FOrgId=@OrgId and FTAKEOUTCHANNEL=@Channel and FORDERNO=@OrderNo and FDOCUMENTSTATUS='C' and FID>@MinId and FID<@MaxId",
+                        order["FOrgIdOrder_Id"], order["FTakeoutchannel_Id"], order["FOrderNo"], order["FOrderID"], order["FOrderID2"]);
 
                     TakeAwayOrderAccountDiffEntity detail = new TakeAwayOrderAccountDiffEntity();
                     detail.FOrgID = Convert.ToInt64(order["FOrgIDOrder_Id"]);
@@ -594,6 +601,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     {
                         posIdList1.Add(Convert.ToInt64(pos["FPOSID2"]));
                     }
+                    AddMiddleIds(posIdList1, "select FID from POS_BILLInfo where FSHOPID=@OrgId and FBILLSOURCEID=@Channel and OutOrderID=@OrderNo and FDOCUMENTSTATUS='C' and FID>@MinId and FID<@MaxId",
+                        pos["FOrgIdPOS_Id"], pos["FBillSourceID_Id"], pos["FOutOrderId"], pos["FPOSID"], pos["FPOSID2"]);
 
                     TakeAwayOrderAccountDiffEntity detail = new TakeAwayOrderAccountDiffEntity();
                     detail.FOrgID = Convert.ToInt64(pos["FOrgIDPOS_Id"]);
@@ -640,6 +649,27 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             {
                 this.View.ShowErrMessage("没有差异数据，不能生成对账差异单！", "", MessageBoxType.Advise);
                 return;
+            }
+        }
+
+        /// <summary>
+        /// 添加分组内中间行的FID
+        /// </summary>
+        private void AddMiddleIds(List<long> idList, string sql, object orgId, object channel, object orderNo, object minId, object maxId)
+        {
+            DynamicObjectCollection idColl = DBUtils.ExecuteDynamicObject(this.Context, sql, null, null, System.Data.CommandType.Text,
+                new SqlParam("@OrgId", KDDbType.Int64, Convert.ToInt64(orgId)),
+                new SqlParam("@Channel", KDDbType.String, Convert.ToString(channel)),
+                new SqlParam("@OrderNo", KDDbType.String, Convert.ToString(orderNo)),
+                new SqlParam("@MinId", KDDbType.Int64, Convert.ToInt64(minId)),
+                new SqlParam("@MaxId", KDDbType.Int64, Convert.ToInt64(maxId)));
+            foreach (DynamicObject item in idColl)
+            {
+                long id = Convert.ToInt64(item["FID"]);
+                if (!idList.Contains(id))
+                {
+                    idList.Add(id);
+                }
             }
         }
 
