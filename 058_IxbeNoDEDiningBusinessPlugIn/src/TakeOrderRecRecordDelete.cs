@@ -48,9 +48,9 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                      update  POS_BILLInfo   set  FTAKEORDERRECSTATUS = '1'   where FSHOPID = {0} AND SHOPDAY = @ShopDate and FBILLSOURCEID=@ChannelId;", 
                      Convert.ToInt32(dyo["OrgId_id"]));
                 List<SqlParam> paras = new List<SqlParam>();
-                // The shop date is passed as a string in the server's short date format and
+                // The shop date is passed as a date value and
                 // compared against the date columns.
-                paras.Add(new SqlParam("@ShopDate", KDDbType.String, Convert.ToDateTime(dyo["FShopDate"]).ToShortDateString()));
+                paras.Add(new SqlParam("@ShopDate", KDDbType.Date, Convert.ToDateTime(dyo["FShopDate"]).Date));
                 paras.Add(new SqlParam("@ChannelId", KDDbType.String, dyo["FTakeoutchannel_id"].ToString()));
                 SqlObject so = new SqlObject(sql, paras);
                 actions.Add(so);
