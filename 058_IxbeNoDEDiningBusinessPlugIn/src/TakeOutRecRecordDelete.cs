@@ -47,9 +47,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                      update  POS_BILLInfo   set  FTAKEOUTRECSTATUS = '1'   where FSHOPID = {0} AND SHOPDAY = @ShopDate and FBILLSOURCEID=@ChannelId;", 
                      Convert.ToInt32(dyo["OrgId_id"]));
                 List<SqlParam> paras = new List<SqlParam>();
-                // The date is sent as a short date string, so matching depends on how the database
-                // converts it.
-                paras.Add(new SqlParam("@ShopDate", KDDbType.String, Convert.ToDateTime(dyo["FShopDate"]).ToShortDateString()));
+                // The date is sent as a date value, so matching does not depend on regional formats.
+                paras.Add(new SqlParam("@ShopDate", KDDbType.DateTime, Convert.ToDateTime(dyo["FShopDate"]).Date));
                 paras.Add(new SqlParam("@ChannelId", KDDbType.String, dyo["FTakeoutchannel_id"].ToString()));
                 SqlObject so = new SqlObject(sql, paras);
                 actions.Add(so);
