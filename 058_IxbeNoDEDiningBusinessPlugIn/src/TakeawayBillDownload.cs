@@ -279,7 +279,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             // 3 * 100 / 8 = 37 by integer division. With no stores it reports 100 so the bar does
             // not stall at zero. Stores that were skipped or failed are not counted, so the bar
             // can stay below 100 until the task callback sets it.
-            _progressValue = totalShopCount > 0 ? curShopNum * 100 / totalShopCount : 100;
+            if (_progressValue < 100)
+                _progressValue = totalShopCount > 0 ? curShopNum * 100 / totalShopCount : 100;
 
             View.GetControl<Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel.Control>("FLabel")
                 .Text = "正在下载，请稍后，当前进度：" + _progressValue + "%";
