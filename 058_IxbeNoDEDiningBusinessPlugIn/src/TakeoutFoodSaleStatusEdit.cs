@@ -7,6 +7,7 @@ using Kingdee.BOS.Core.Bill.PlugIn;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
 using Kingdee.BOS.Core.List.PlugIn;
+using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Kingdee.BOS.Util;
@@ -41,8 +42,11 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             base.OnLoad(e);
             // New requests are filled with the current user as applicant and the user's phone
             // number.
-            this.View.Model.SetValue("FApplyID", Context.UserId);
-            this.View.Model.SetValue("FPhone", Context.UserPhone);
+            if (this.View.OpenParameter.Status == OperationStatus.ADDNEW)
+            {
+                this.View.Model.SetValue("FApplyID", Context.UserId);
+                this.View.Model.SetValue("FPhone", Context.UserPhone);
+            }
         }
 
         public override void BeforeF7Select(BeforeF7SelectEventArgs e)
@@ -175,10 +179,12 @@ INNER JOIN T_DE_TakeoutFoodSaleStatus s ON o.fid = s.fid
 WHERE s.fdocumentstatus = 'C'
 AND S.FCANCELSTATUS = 'A'
 AND S.FCHANNELID = @ChannelId
+AND O.FEXECUTEORGID = @OrgId
 AND F.FFOODID = @FoodId
 ORDER BY S.FID DESC";
                             string lastApplyType = DBUtils.ExecuteScalar<string>(Context, sql, "",
                                 new SqlParam("@ChannelId", KDDbType.String, channelId),
+                                new SqlParam("@OrgId", KDDbType.Int64, Convert.ToInt64(entitity["FExecuteOrgID_Id"])),
                                 new SqlParam("@FoodId", KDDbType.Int64, Convert.ToInt64(foodId)));
                             // "A" shows as listing; any other value shows as delisting.
                             string lastApplyTypeTip = applyType == "A" ? "上架" : "下架";
