@@ -79,10 +79,12 @@ INNER JOIN T_DE_TakeoutFoodSaleStatus s ON o.fid = s.fid
 WHERE s.fdocumentstatus = 'C'
 AND S.FFORBIDSTATUS = 'A'
 AND S.FCHANNELID = @ChannelId
+AND O.FEXECUTEORGID = @OrgId
 AND F.FFOODID = @FoodId
 ORDER BY S.FID DESC";
                                 string lastApplyType = DBUtils.ExecuteScalar<string>(Context, sql, "",
                                     new SqlParam("@ChannelId", KDDbType.String, Convert.ToString(obj["FChannelID_Id"])),
+                                    new SqlParam("@OrgId", KDDbType.Int64, Convert.ToInt64(entitity["FExecuteOrgID_Id"])),
                                     new SqlParam("@FoodId", KDDbType.Int64, Convert.ToInt64(foodId)));
                                 string applyType = obj["FApplyType"].ToString();
                                 string lastApplyTypeTip = applyType == "A" ? "上架" : "下架";
