@@ -77,7 +77,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     var res = BusinessDataServiceHelper.Save(
                         ((IDynamicFormView)this.MainView).Context,
                         this.MainView.BillBusinessInfo,
-                        wss.Select(tagObj => tagObj.Item1).ToArray());
+                        wss.Select(wsItem => wsItem.Item1).ToArray());
                     var result = res.OperateResult;
                     // The save result goes back to the parent before the form closes.
                     this.View.ReturnToParentWindow(result);
