@@ -38,6 +38,13 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
             {
                 case "FBTNOK":
                     // The casts expect all four dates to be filled.
+                    if (this.View.Model.GetValue("FThisBeginDate") == null || this.View.Model.GetValue("FThisEndDate") == null
+                        || this.View.Model.GetValue("FLastBeginDate") == null || this.View.Model.GetValue("FLastEndDate") == null)
+                    {
+                        this.View.ShowErrMessage("营业日期不能为空\n", "", MessageBoxType.Error);
+                        e.Cancel = true;
+                        return;
+                    }
                     DateTime FThisBeginDate = (DateTime)this.View.Model.GetValue("FThisBeginDate");
                     DateTime FThisEndDate = (DateTime)this.View.Model.GetValue("FThisEndDate");
                     DateTime FLastBeginDate = (DateTime)this.View.Model.GetValue("FLastBeginDate");
