@@ -70,8 +70,7 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
 
             /// <summary>
             /// Loaded once and cached for the life of the plug-in; the query runs only while the
-            /// list is empty. The LCID passed to Format is unused by this SQL because the query has
-            /// no placeholder.
+            /// list is empty. The LCID passed to Format selects the names in the user's locale.
             /// </summary>
             protected List<EnumItem> BillTypeList
             {
@@ -82,7 +81,7 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                     {
                         string strSql = string.Format(@"select a.FID as BILLTYPE,b.FNAME from T_TALNOVEL_POSBillType a
 									INNER JOIN T_TALNOVEL_POSBillType_L b
-									on a.FID = b.FID where a.FDOCUMENTSTATUS = 'C' AND a.FFORBIDSTATUS = 'A' order by a.FNUMBER ", this.Context.UserLocale.LCID);
+									on a.FID = b.FID AND b.FLOCALEID={0} where a.FDOCUMENTSTATUS = 'C' AND a.FFORBIDSTATUS = 'A' order by a.FNUMBER ", this.Context.UserLocale.LCID);
                         DataTable dt = DBServiceHelper.ExecuteDataSet(this.Context, strSql).Tables[0];
                         int i = 0;
                         //初值 
@@ -189,7 +188,9 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                         {
                             View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016036000000708", SubSystemType.HR));
                             e.Cancel = true;
+                            return;
                         }
+                        e.ListFilterParameter.Filter = AbstractCommonFilterPlugInExt.AppendFilter(e.ListFilterParameter.Filter, filterStr);
                         // Returns in every range-field case, so the FORGID IN clause below is
                         // reached only for FORGIDMUL.
                         return;
