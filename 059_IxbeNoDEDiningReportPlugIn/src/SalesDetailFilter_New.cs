@@ -218,7 +218,9 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
             {
                 this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016036000000708", SubSystemType.FIN), MessageBoxType.Notice);
                 e.Cancel = true;
+                return;
             }
+            e.ListFilterParameter.Filter = AbstractCommonFilterPlugInExt.AppendFilter(e.ListFilterParameter.Filter, strFilter);
         }
 
         public override void BeforeFilterGridF7Select(BeforeFilterGridF7SelectEventArgs e)
@@ -411,7 +413,7 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                 case "FSTOCKTO":
                 case "FMATERIALFROM":
                 case "FMATERIALTO":
-                    filter = " FUseOrgId  in (" + stockOrg + ")";
+                    filter = string.IsNullOrEmpty(stockOrg) ? " FUseOrgId = -1 " : " FUseOrgId  in (" + stockOrg + ")";
                     break;
             }
             // Returns true only when a condition was built for one of the listed field keys.
