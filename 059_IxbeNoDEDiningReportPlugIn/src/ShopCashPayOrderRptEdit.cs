@@ -59,6 +59,7 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
             base.OnFormatRowConditions(args);
             //创建动态平台格式化条件对象
             FormatCondition con = new FormatCondition();
+            con.ApplayRow = true;
             // Both values are compared as decimals, so 10.0 and 10.00 count as equal. An empty or
             // non-numeric value makes Convert throw.
             if (Convert.ToDecimal(args.DataRow["FSubTotal"].ToString()) == Convert.ToDecimal(args.DataRow["FPosAmount"].ToString()))
