@@ -80,7 +80,7 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                 
                 case "FSJYLBILLTYPE":
                     //根据选择的报表类型，过滤出对应的单据类型
-                    var sjylRangeFormId = this.Model.GetValue("FSjylBillRange").ToString();
+                    var sjylRangeFormId = Convert.ToString(this.Model.GetValue("FSjylBillRange"));
                     // The document-type list depends on the chosen document range. Without a range
                     // the picker is cancelled rather than shown unfiltered.
                     if (string.IsNullOrEmpty(sjylRangeFormId))
