@@ -71,6 +71,7 @@ namespace IxbeNo.DE.Exchange.Area.DataDownLoad
                 LogHelper.WriteInfoLog("Download",dts.Count+":"+ request.Data.Count);
                 response.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 response.Message = "请求任务和服务器任务匹配失败";
+                RequestConnectFactory.ConPool.PushRequestConnect(requestConId);
                 return GetJsonResult(response, sb);
             }
             
