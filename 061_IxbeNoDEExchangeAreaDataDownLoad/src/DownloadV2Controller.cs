@@ -82,6 +82,7 @@ namespace IxbeNo.DE.Exchange.Area.DataDownLoad
                         .ForEach(p => str += string.Format("序号:{0},表名:{1},操作:{2}|", p.task_seq, p.task_Table, p.task_Action));
                     response.Message += str;
                 }
+                RequestConnectFactory.ConPool.PushRequestConnect(requestConId);
                 return GetJsonResult(response, sb);
             }
             
