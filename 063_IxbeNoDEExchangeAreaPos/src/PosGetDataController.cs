@@ -15,6 +15,7 @@ namespace IxbeNo.DE.Exchange.Area.Pos
         public JsonResult GetPosMaxId(string cloudDBId, int shopId)
         {
             JsonResult jsonResult = new JsonResult();
+            jsonResult.JsonRequestBehavior = JsonRequestBehavior.AllowGet;
             // The result is serialized as JSON. Its shape, a list or a failure message, depends on
             // the return code.
             jsonResult.Data = POS_Bill_Oper.GetPosMaxId(cloudDBId, shopId);
