@@ -318,7 +318,9 @@ namespace IxbeNo.DE.Exchange.Data.UpDeal_Process
                     }
                 }
                 DataRow[] drs = dicTableNamePkTable[tableName].Select();
-                IEnumerable<string> els = drs.Select(row => tmpFunc(row, dicTableNamePkTable[tableName].PrimaryKey));
+                IEnumerable<string> els = drs.Length > 0
+                    ? drs.Select(row => tmpFunc(row, dicTableNamePkTable[tableName].PrimaryKey))
+                    : new string[] { " select " + string.Join(",", dicTableNamePkTable[tableName].PrimaryKey.Select(pk => string.Format(" '' {0} ", pk.ColumnName))) + " where 1 = 0 " };
                 string withstr = string.Format("with {0}\r\nas\r\n(\r\n    {1}\r\n)", table, string.Join(" union All ", els.ToArray()));
                 queryCloudBillStr.AppendFormat(
                     "\r\n              --{0}\r\n                {1} \r\n                select A.* from {2} A  with(nolock) {3} ;", 
