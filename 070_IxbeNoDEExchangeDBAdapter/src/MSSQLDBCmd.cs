@@ -98,9 +98,11 @@ namespace IxbeNo.DE.Exchange.DBAdapter
             {
                 Utils.LogHelper.WriteErrorLog(this.GetType().Name, string.Format("{0},{1},{2}", "SelectCmd_1_1", sqlCom, ex));
                 // The rollback must run before CloseConn while the connection is still usable.
-                // This first rollback is not guarded, so if it throws, the exception leaves the
-                // method.
-                if (trans != null) { trans.Rollback(); trans.Dispose(); }
+                // If this first rollback throws, the error is ignored and the reconnect still
+                // runs.
+                try { if (trans != null) { trans.Rollback(); trans.Dispose(); } }
+                catch (Exception) { }
+                dsResult = new DataSet();
                 CloseConn();
                 if (!OpenConn()) return ReturnCode.Error;
                 try
@@ -152,8 +154,10 @@ namespace IxbeNo.DE.Exchange.DBAdapter
             catch (Exception ex)
             {
                 Utils.LogHelper.WriteErrorLog(this.GetType().Name, string.Format("{0},{1},{2}", "SelectCmd_2_1", dbCmd.CommandText, ex));
+                dsResult = new DataSet();
 
-                if (trans != null) { trans.Rollback(); trans.Dispose(); }
+                try { if (trans != null) { trans.Rollback(); trans.Dispose(); } }
+                catch (Exception) { }
                 CloseConn();
                 if (!OpenConn()) return ReturnCode.Error;
                 try
@@ -302,7 +306,8 @@ namespace IxbeNo.DE.Exchange.DBAdapter
 
                 // If the first attempt fails after it has run, the rollback undoes its changes so
                 // that the retry does not apply them twice.
-                if (trans != null) { trans.Rollback(); trans.Dispose(); }
+                try { if (trans != null) { trans.Rollback(); trans.Dispose(); } }
+                catch (Exception) { }
 
                 CloseConn();
                 if (!OpenConn()) return ReturnCode.Error;
@@ -350,7 +355,8 @@ namespace IxbeNo.DE.Exchange.DBAdapter
             {
                 Utils.LogHelper.WriteErrorLog(this.GetType().Name, string.Format("{0},{1},{2}", "ExecCmd_2_1", dbCmd.CommandText, ex));
 
-                if (trans != null) { trans.Rollback(); trans.Dispose(); }
+                try { if (trans != null) { trans.Rollback(); trans.Dispose(); } }
+                catch (Exception) { }
 
                 CloseConn();
                 if (!OpenConn()) return ReturnCode.Error;
@@ -378,7 +384,7 @@ namespace IxbeNo.DE.Exchange.DBAdapter
         }
         /// <summary>
         /// Without a transaction, a first attempt that fails partway may leave its changes
-        /// committed, and the retry then runs the statement again.
+        /// committed, so the statement runs again only when the connection was lost.
         /// </summary>
         public override int ExecCmd_NoTran(string sqlCom)
         {
@@ -396,6 +402,9 @@ namespace IxbeNo.DE.Exchange.DBAdapter
             {
                 Utils.LogHelper.WriteErrorLog(this.GetType().Name, string.Format("{0},{1},{2}", "ExecCmd_NoTran_1_1", sqlCom, ex));
                 
+                // While the connection is still open the server answered, so the statement may
+                // already be applied and is not run again.
+                if (m_DbConnection != null && m_DbConnection.State == ConnectionState.Open) return ReturnCode.Error;
                 CloseConn();
                 if (!OpenConn()) return ReturnCode.Error;
                 try
@@ -428,6 +437,7 @@ namespace IxbeNo.DE.Exchange.DBAdapter
             {
                 Utils.LogHelper.WriteErrorLog(this.GetType().Name, string.Format("{0},{1},{2}", "ExecCmd_NoTran_2_1", dbCmd.CommandText, ex));
 
+                if (m_DbConnection != null && m_DbConnection.State == ConnectionState.Open) return ReturnCode.Error;
                 CloseConn();
                 if (!OpenConn()) return ReturnCode.Error;
                 try
@@ -477,7 +487,8 @@ namespace IxbeNo.DE.Exchange.DBAdapter
             {
                 Utils.LogHelper.WriteErrorLog(this.GetType().Name, string.Format("{0},{1},{2}", "InsertAndGetID_1_1", sqlCom, ex));
 
-                if (trans != null) { trans.Rollback(); trans.Dispose(); }
+                try { if (trans != null) { trans.Rollback(); trans.Dispose(); } }
+                catch (Exception) { }
                 
                 CloseConn();
                 if (!OpenConn()) return ReturnCode.Error;
@@ -530,7 +541,8 @@ namespace IxbeNo.DE.Exchange.DBAdapter
             {
                 Utils.LogHelper.WriteErrorLog(this.GetType().Name, string.Format("{0},{1},{2}", "InsertAndGetID_2_1", dbCmd.CommandText, ex));
 
-                if (trans != null) { trans.Rollback(); trans.Dispose(); }
+                try { if (trans != null) { trans.Rollback(); trans.Dispose(); } }
+                catch (Exception) { }
 
                 CloseConn();
                 if (!OpenConn()) return ReturnCode.Error;
@@ -558,7 +570,7 @@ namespace IxbeNo.DE.Exchange.DBAdapter
         }
         /// <summary>
         /// Without a transaction, a first attempt that inserted a row and then failed is not
-        /// undone, so the retry can insert a second row.
+        /// undone, so the insert runs again only when the connection was lost.
         /// </summary>
         public override int InsertAndGetID_NoTran(string sqlCom, out int InsertID)
         {
@@ -577,6 +589,9 @@ namespace IxbeNo.DE.Exchange.DBAdapter
             {
                 Utils.LogHelper.WriteErrorLog(this.GetType().Name, string.Format("{0},{1},{2}", "InsertAndGetID_NoTran_1_1", sqlCom, ex));
 
+                // While the connection is still open the server answered, so the statement may
+                // already be applied and is not run again.
+                if (m_DbConnection != null && m_DbConnection.State == ConnectionState.Open) return ReturnCode.Error;
                 CloseConn();
                 if (!OpenConn()) return ReturnCode.Error;
                 try
@@ -611,6 +626,7 @@ namespace IxbeNo.DE.Exchange.DBAdapter
             {
                 Utils.LogHelper.WriteErrorLog(this.GetType().Name, string.Format("{0},{1},{2}", "InsertAndGetID_NoTran_2_1", dbCmd.CommandText, ex));
 
+                if (m_DbConnection != null && m_DbConnection.State == ConnectionState.Open) return ReturnCode.Error;
                 CloseConn();
                 if (!OpenConn()) return ReturnCode.Error;
                 try
