@@ -62,7 +62,7 @@ namespace IxbeNo.DE.Exchange.DBAdapter
             catch (Exception ex)
             {
                 // The exception is logged and swallowed, so callers only see the false result.
-                LogHelper.WriteErrorLog(this.GetType().Name, String.Format("{0},{1},{2}", "OpenConn", this.ConnectString, ex));
+                LogHelper.WriteErrorLog(this.GetType().Name, String.Format("{0},{1}", "OpenConn", ex));
                 return false;
             }
         }
@@ -104,11 +104,18 @@ namespace IxbeNo.DE.Exchange.DBAdapter
                     String.Format("{0},{1},{2}", "SelectCmd_1_1", sqlCom, ex));
                 // Rolling back before the connection is replaced means nothing from the first
                 // attempt is committed.
-                if (dbTran != null)
+                try
                 {
-                    dbTran.Rollback();
-                    dbTran.Dispose();
+                    if (dbTran != null)
+                    {
+                        dbTran.Rollback();
+                        dbTran.Dispose();
+                    }
                 }
+                catch (Exception)
+                {
+                }
+                dsResult = new DataSet();
                 //若出错，先断开连接，再重新连接
                 this.CloseConn();
                 // If the reconnect fails the method returns at once and makes no second attempt.
@@ -181,11 +188,18 @@ namespace IxbeNo.DE.Exchange.DBAdapter
             {
                 LogHelper.WriteErrorLog(this.GetType().Name,
                     String.Format("{0},{1},{2}", "SelectCmd_2_1", dbCmd.CommandText, ex));
-                if (dbTran != null)
+                try
                 {
-                    dbTran.Rollback();
-                    dbTran.Dispose();
+                    if (dbTran != null)
+                    {
+                        dbTran.Rollback();
+                        dbTran.Dispose();
+                    }
                 }
+                catch (Exception)
+                {
+                }
+                dsResult = new DataSet();
                 //若出错，先断开连接，再重新连接
                 this.CloseConn();
                 if (!this.OpenConn()) { return ReturnCode.Error; }
@@ -363,10 +377,16 @@ namespace IxbeNo.DE.Exchange.DBAdapter
                 LogHelper.WriteErrorLog(this.GetType().Name, String.Format("{0},{1},{2}", "ExecCmd_1_1", sqlCom, ex));
                 // Rolling back first means the retry runs against the state before the first
                 // attempt, not on top of its changes.
-                if (dbTran != null)
+                try
                 {
-                    dbTran.Rollback();
-                    dbTran.Dispose();
+                    if (dbTran != null)
+                    {
+                        dbTran.Rollback();
+                        dbTran.Dispose();
+                    }
+                }
+                catch (Exception)
+                {
                 }
                 //若出错，先断开连接，再重新连接
                 this.CloseConn();
@@ -435,10 +455,16 @@ namespace IxbeNo.DE.Exchange.DBAdapter
             {
                 LogHelper.WriteErrorLog(this.GetType().Name,
                     String.Format("{0},{1},{2}", "ExecCmd_2_1", dbCmd.CommandText, ex));
-                if (dbTran != null)
+                try
                 {
-                    dbTran.Rollback();
-                    dbTran.Dispose();
+                    if (dbTran != null)
+                    {
+                        dbTran.Rollback();
+                        dbTran.Dispose();
+                    }
+                }
+                catch (Exception)
+                {
                 }
                 //若出错，先断开连接，再重新连接
                 this.CloseConn();
@@ -479,7 +505,7 @@ namespace IxbeNo.DE.Exchange.DBAdapter
 
         /// <summary>
         /// No transaction, so whatever the first attempt changed before failing stays in the
-        /// database, and the retry runs the same statement again on top of it.
+        /// database; the statement runs again only when the connection was lost.
         /// </summary>
         public override int ExecCmd_NoTran(string sqlCom)
         {
@@ -502,6 +528,9 @@ namespace IxbeNo.DE.Exchange.DBAdapter
             {
                 LogHelper.WriteErrorLog(this.GetType().Name,
                     String.Format("{0},{1},{2}", "ExecCmd_NoTran_1_1", sqlCom, ex));
+                // While the connection is still open the server answered, so the statement may
+                // already be applied and is not run again.
+                if (this.m_DbConnection != null && this.m_DbConnection.State == ConnectionState.Open) { return ReturnCode.Error; }
                 //若出错，先断开连接，再重新连接
                 this.CloseConn();
                 if (!this.OpenConn()) { return ReturnCode.Error; }
@@ -547,6 +576,7 @@ namespace IxbeNo.DE.Exchange.DBAdapter
             {
                 LogHelper.WriteErrorLog(this.GetType().Name,
                     String.Format("{0},{1},{2}", "ExecCmd_NoTran_2_1", dbCmd.CommandText, ex));
+                if (this.m_DbConnection != null && this.m_DbConnection.State == ConnectionState.Open) { return ReturnCode.Error; }
                 //若出错，先断开连接，再重新连接
                 this.CloseConn();
                 if (!this.OpenConn()) { return ReturnCode.Error; }
@@ -602,10 +632,16 @@ namespace IxbeNo.DE.Exchange.DBAdapter
             {
                 LogHelper.WriteErrorLog(this.GetType().Name,
                     String.Format("{0},{1},{2}", "InsertAndGetID_1_1", sqlCom, ex));
-                if (dbTran != null)
+                try
                 {
-                    dbTran.Rollback();
-                    dbTran.Dispose();
+                    if (dbTran != null)
+                    {
+                        dbTran.Rollback();
+                        dbTran.Dispose();
+                    }
+                }
+                catch (Exception)
+                {
                 }
                 //若出错，先断开连接，再重新连接
                 this.CloseConn();
@@ -672,10 +708,16 @@ namespace IxbeNo.DE.Exchange.DBAdapter
             {
                 LogHelper.WriteErrorLog(this.GetType().Name,
                     String.Format("{0},{1},{2}", "InsertAndGetID_2_1", dbCmd.CommandText, ex));
-                if (dbTran != null)
+                try
                 {
-                    dbTran.Rollback();
-                    dbTran.Dispose();
+                    if (dbTran != null)
+                    {
+                        dbTran.Rollback();
+                        dbTran.Dispose();
+                    }
+                }
+                catch (Exception)
+                {
                 }
                 //若出错，先断开连接，再重新连接
                 this.CloseConn();
@@ -715,8 +757,9 @@ namespace IxbeNo.DE.Exchange.DBAdapter
 
         /// <summary>
         /// No transaction, so if the insert succeeds but reading or converting the id throws, the
-        /// row stays and the retry inserts it again. On Error InsertID is always 0, because it is
-        /// assigned only by a successful conversion right before returning.
+        /// row stays and the insert runs again only when the connection was lost. On Error InsertID
+        /// is always 0, because it is assigned only by a successful conversion right before
+        /// returning.
         /// </summary>
         public override int InsertAndGetID_NoTran(string sqlCom, out int InsertID)
         {
@@ -739,6 +782,9 @@ namespace IxbeNo.DE.Exchange.DBAdapter
             {
                 LogHelper.WriteErrorLog(this.GetType().Name,
                     String.Format("{0},{1},{2}", "InsertAndGetID_NoTran_1_1", sqlCom, ex));
+                // While the connection is still open the server answered, so the statement may
+                // already be applied and is not run again.
+                if (this.m_DbConnection != null && this.m_DbConnection.State == ConnectionState.Open) { return ReturnCode.Error; }
                 //若出错，先断开连接，再重新连接
                 this.CloseConn();
                 if (!this.OpenConn()) { return ReturnCode.Error; }
@@ -784,6 +830,7 @@ namespace IxbeNo.DE.Exchange.DBAdapter
             {
                 LogHelper.WriteErrorLog(this.GetType().Name,
                     String.Format("{0},{1},{2}", "InsertAndGetID_NoTran_2_1", dbCmd.CommandText, ex));
+                if (this.m_DbConnection != null && this.m_DbConnection.State == ConnectionState.Open) { return ReturnCode.Error; }
                 //若出错，先断开连接，再重新连接
                 this.CloseConn();
                 if (!this.OpenConn()) { return ReturnCode.Error; }
