@@ -33,16 +33,13 @@ namespace IxbeNo.DE.Exchange.ExchangeStatePool
                         }
                     }
                 }
-                // The second ContainsKey check under the lock stops two threads from both creating
+                // The ContainsKey check under the lock stops two threads from both creating
                 // a pool for the same id, so callers keep seeing one instance per key.
-                if (!m_DicExchangeStatePool.ContainsKey(dbId))
+                lock (obj_lock)
                 {
-                    lock (obj_lock)
+                    if (!m_DicExchangeStatePool.ContainsKey(dbId))
                     {
-                        if (!m_DicExchangeStatePool.ContainsKey(dbId))
-                        {
-                            m_DicExchangeStatePool[dbId] = new StaticExchangeStatePool();
-                        }
+                        m_DicExchangeStatePool[dbId] = new StaticExchangeStatePool();
                     }
                 }
             }
@@ -52,7 +49,10 @@ namespace IxbeNo.DE.Exchange.ExchangeStatePool
             }
             // Any exception is only written to the console; if the pool was never created, this
             // lookup throws instead of returning null.
-            return m_DicExchangeStatePool[dbId];
+            lock (obj_lock)
+            {
+                return m_DicExchangeStatePool[dbId];
+            }
         }
     }
 }
