@@ -28,11 +28,11 @@ namespace IxbeNo.DE.Exchange.ExchangeStatePool
         /// <param name="dicSeqRowVersion"></param>
         public void SetExchangeState (string userKey, int taskNo, Dictionary<int, long> dicSeqRowVersion)
         {
-            // Creating the per-user map is not locked, so two first calls for the same user can
-            // each assign a new map and one of them may be replaced.
+            // The per-user map is created with GetOrAdd, so two first calls for the same user
+            // end up sharing a single map.
             if (!this.dicExchageState_userKey_taskNo_State.ContainsKey(userKey))
             {
-              this.dicExchageState_userKey_taskNo_State[userKey] = new ConcurrentDictionary<int, ExchangeState>();
+              this.dicExchageState_userKey_taskNo_State.GetOrAdd(userKey, k => new ConcurrentDictionary<int, ExchangeState>());
             }
             if (!this.dicExchageState_userKey_taskNo_State[userKey].ContainsKey(taskNo))
             {
@@ -154,33 +154,30 @@ namespace IxbeNo.DE.Exchange.ExchangeStatePool
             {
                 get
                 {
-                    if (dicExchangeTableState.ContainsKey(taskSeq))
+                    lock (this.lock_obj)
                     {
-                        return dicExchangeTableState[taskSeq].RowVersion;
+                        if (dicExchangeTableState.ContainsKey(taskSeq))
+                        {
+                            return dicExchangeTableState[taskSeq].RowVersion;
+                        }
                     }
                     // An unseen sequence reads as row version 0.
                     return 0;
                 }
                 set
                 {
-                    if (!this.dicExchangeTableState.ContainsKey(taskSeq))
-                    {
-                        lock (this.lock_obj)
-                        {
-                            if (!this.dicExchangeTableState.ContainsKey(taskSeq))
-                            {
-                                this.dicExchangeTableState[taskSeq] = new ExchangeTableState
-                                {
-                                    taskNo = taskNo,
-                                    taskSeq = taskSeq
-                                };
-                            }
-                        }
-                    }
-                    // The assignment takes the lock again after creation, so a write never lands
-                    // on an entry another thread is still adding.
+                    // The entry is looked up, added and written under one lock, so a write never
+                    // lands on an entry another thread is still adding.
                     lock (this.lock_obj)
                     {
+                        if (!this.dicExchangeTableState.ContainsKey(taskSeq))
+                        {
+                            this.dicExchangeTableState[taskSeq] = new ExchangeTableState
+                            {
+                                taskNo = taskNo,
+                                taskSeq = taskSeq
+                            };
+                        }
                         this.dicExchangeTableState[taskSeq].RowVersion = value;
                     }
                 }
@@ -205,16 +202,19 @@ namespace IxbeNo.DE.Exchange.ExchangeStatePool
                 DataTable dt = new DataTable();
                 dt.Columns.Add("TaskSeq", typeof(Int32));
                 dt.Columns.Add("RowVersion", typeof(Int64));
-                // This reads the plain Dictionary without lock_obj, so it can overlap a concurrent
-                // Set on the same task.
-                foreach (var pair in dicExchangeTableState)
+                // This reads the plain Dictionary under lock_obj, so it does not overlap a
+                // concurrent write on the same task.
+                lock (this.lock_obj)
                 {
-                    var dr = dt.NewRow();
-                    dr["TaskSeq"] = pair.Key;
-                    dr["RowVersion"] = pair.Value.RowVersion;
-                    dt.Rows.Add(dr);
+                    foreach (var pair in dicExchangeTableState)
+                    {
+                        var dr = dt.NewRow();
+                        dr["TaskSeq"] = pair.Key;
+                        dr["RowVersion"] = pair.Value.RowVersion;
+                        dt.Rows.Add(dr);
+                    }
+                    lastOperTime = this.m_LastOperTime;
                 }
-                lastOperTime = this.m_LastOperTime;
                 return dt;
             }
 
