@@ -134,9 +134,9 @@ namespace IxbeNo.DE.Exchange.Thrd
         {
 
             // Every worker counts itself on entry and uncounts itself on exit, so GurdProcess sees
-            // how many loops are running. The decrement is outside the loop so it runs on every
-            // normal exit; an exception escaping QueueReciveThrd is caught inside the loop, so the
-            // count stays balanced.
+            // how many loops are running. The decrement after the loop runs when the thread stops,
+            // and an extra worker uncounts itself where it leaves; an exception escaping
+            // QueueReciveThrd is caught inside the loop, so the count stays balanced.
             Interlocked.Increment(ref this.m_CurrentWorkThrdNum);
 
             while (this.IsStart)
@@ -147,11 +147,11 @@ namespace IxbeNo.DE.Exchange.Thrd
 
                     // Extra workers leave after each drained batch while more than one is counted,
                     // so the pool shrinks back towards a single long-lived worker once the backlog
-                    // clears. Two extra workers can both see a count above one and both leave.
+                    // clears. A leaving worker uncounts itself inside the lock, so one always stays.
                     lock (this)
                     {
                         //当前工作线程数大于1时线程退出
-                        if (this.m_CurrentWorkThrdNum > 1) { break; }
+                        if (this.m_CurrentWorkThrdNum > 1) { Interlocked.Decrement(ref this.m_CurrentWorkThrdNum); return; }
                     }
                 }
                 catch (Exception) { }
