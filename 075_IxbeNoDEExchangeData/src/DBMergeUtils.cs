@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Linq;
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
@@ -84,9 +85,13 @@ namespace IxbeNo.DE.ExchangeData
                 string WhereKeys = "";
                 for (int i = 0; i < Keys.Length; i++)
                 {
-                    if (Keys[i].DataType.Name.StartsWith("Int") || Keys[i].DataType.Name.StartsWith("Byte") || Keys[i].DataType.Name.StartsWith("Bit"))
+                    if (Keys[i].DataType == typeof(DateTime))
                     {
-                        WhereKeys += "convert(nvarchar," + Keys[i].ColumnName + ")+'@'+";
+                        WhereKeys += "convert(nvarchar(23)," + Keys[i].ColumnName + ",121)+'@'+";
+                    }
+                    else if (Keys[i].DataType != typeof(string))
+                    {
+                        WhereKeys += "convert(nvarchar(max)," + Keys[i].ColumnName + ")+'@'+";
                     }
                     else
                     {
@@ -99,7 +104,13 @@ namespace IxbeNo.DE.ExchangeData
                 {
                     List<object> KeyColl = new List<object>();
                     foreach (var key in pKeys)
-                    { KeyColl.Add(string.Format("{0}@", dr[key.ColumnName])); }
+                    {
+                        object v = dr[key.ColumnName];
+                        if (v is DateTime) v = ((DateTime)v).ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
+                        else if (v is bool) v = (bool)v ? "1" : "0";
+                        else if (v is Guid) v = v.ToString().ToUpperInvariant();
+                        KeyColl.Add(string.Format(CultureInfo.InvariantCulture, "{0}@", v));
+                    }
                     return string.Join("", KeyColl);
                 };
                 #endregion
