@@ -192,7 +192,7 @@ namespace IxbeNo.DE.ExchangeData
                 {
                     var time = file.CreationTime;
                     //主要循环终结条件
-                    if (time.CompareTo(DateTime.Today.AddDays(days)) >= 0)
+                    if (time.CompareTo(DateTime.Today.AddDays(-days)) >= 0)
                     {
                         return;
                     }
