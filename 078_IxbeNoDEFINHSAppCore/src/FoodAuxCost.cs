@@ -182,10 +182,10 @@ namespace IxbeNo.DE.FIN.HS.App.Core
             // stock. For example, 300 over 3 departments gives 100 each.
             strSb.AppendLine("        a.FAUXAMOUNT / t.deptQty AS FAUXAMOUNT");
             strSb.AppendFormat(" FROM    {0} a", tmpAuxMaterial);
-            // This department join has no status filter, so every department on the stock gets a
-            // row, while deptQty counts only approved, enabled ones. For example, 2 approved
-            // departments plus 1 forbidden one gives 3 rows of 300/2.
-            strSb.AppendLine("        INNER JOIN T_BD_DEPARTMENT m ON m.FDEPTSTOCKID = a.FSTOCKID");
+            // This department join uses the same status filter as deptQty, so only approved,
+            // enabled departments on the stock get a row. For example, 2 approved departments
+            // plus 1 forbidden one gives 2 rows of 300/2.
+            strSb.AppendLine("        INNER JOIN T_BD_DEPARTMENT m ON m.FDEPTSTOCKID = a.FSTOCKID AND m.FDOCUMENTSTATUS='C' AND m.FFORBIDSTATUS='A'");
             strSb.AppendLine("        INNER JOIN ( SELECT FUSEORGID ,");
             strSb.AppendLine("                            FDEPTSTOCKID ,");
             strSb.AppendLine("                            COUNT(*) AS deptQty");
