@@ -210,11 +210,10 @@ namespace IxbeNo.DE.FIN.HS.App.Core
             sb.AppendLine("                FMATERIALID ,");
             sb.AppendLine("                FBASEUNITID ,");
             sb.AppendLine("                FPrice");
-            // The partition is by material only, not by shop. So each material gets one price,
-            // from the document with the newest FCREATEDATE, and FSHOPID is the stock org of that
-            // one document. Example: if shop 1 last issued a material on an earlier day and shop 2
-            // on a later day, the single row carries shop 2 and its price.
-            sb.AppendLine("        FROM    ( SELECT    ROW_NUMBER() OVER ( PARTITION BY fmaterialId ORDER BY FCREATEDATE DESC ) AS rowid ,");
+            // The partition is by shop and material. So each shop and material pair gets one
+            // price, from that shop's document with the newest FCREATEDATE. Example: if shop 1
+            // and shop 2 both issued a material, each shop gets its own latest price.
+            sb.AppendLine("        FROM    ( SELECT    ROW_NUMBER() OVER ( PARTITION BY fstockorgid, fmaterialId ORDER BY FCREATEDATE DESC ) AS rowid ,");
             sb.AppendLine("                            FMATERIALID ,");
             sb.AppendLine("                            FBASEUNITID ,");
             sb.AppendLine("                            fstockorgid ,");
@@ -247,7 +246,7 @@ namespace IxbeNo.DE.FIN.HS.App.Core
             sb.AppendLine("                                                     WHERE  d.FMATERIALID = t1.FMATERIALID");
             sb.AppendLine("                                                            AND d.FSHOPID = t0.FSTOCKORGID )");
             // UNION ALL keeps duplicates across document types. That is harmless because only the
-            // newest row per material survives the ROW_NUMBER filter.
+            // newest row per shop and material survives the ROW_NUMBER filter.
             sb.AppendLine("                              UNION ALL");
             sb.AppendLine("                              SELECT    t1.FMATERIALID ,");
             sb.AppendLine("                                        t1.FBASEUNITID ,");
@@ -351,8 +350,8 @@ namespace IxbeNo.DE.FIN.HS.App.Core
             sb.AppendLine("                                                            AND d.FSHOPID = t0.FSTOCKORGID )");
             sb.AppendLine("                            ) T1");
             sb.AppendLine("                ) T2");
-            // rowid = 1 keeps one row per material, the one created most recently across all six
-            // document types.
+            // rowid = 1 keeps one row per shop and material, the one created most recently across
+            // all six document types.
             sb.AppendLine("        WHERE   rowid = 1");
             // A parameter list is not needed because every value is formatted into the text. The
             // dates use the server's short-date format.
