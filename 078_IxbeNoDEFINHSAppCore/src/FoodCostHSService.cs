@@ -80,7 +80,7 @@ namespace IxbeNo.DE.FIN.HS.App.Core
                                             FMATERIALID  INT,
                                             FLOT INT,
                                             FSEQ INT,
-                                            FQTY INT,
+                                            FQTY DECIMAL(23, 10),
                                             FCOSTPRICE DECIMAL(23, 10),
                                             FCOSTAMOUNT DECIMAL(23, 10),
                                             FROWNUMBER INT
@@ -126,8 +126,8 @@ namespace IxbeNo.DE.FIN.HS.App.Core
                                         --更新是1的FROWNUMBER的总成本= 配送总成本-配送退货总成本
                                         UPDATE A SET A.FCOSTAMOUNT = A.FCOSTAMOUNT - ISNULL(C.FCOSTAMOUNT,0)
                                         FROM #TMPRESULT1 A
-                                        INNER JOIN T_SAL_RETURNSTOCKENTRY_LK B ON A.FSOURCEENTRYID = B.FSID
-                                        INNER JOIN T_SAL_RETURNSTOCKENTRY_F C ON B.FENTRYID = C.FENTRYID
+                                        INNER JOIN (SELECT B.FSID, SUM(ISNULL(F.FCOSTAMOUNT,0)) AS FCOSTAMOUNT FROM T_SAL_RETURNSTOCKENTRY_LK B
+                                        INNER JOIN T_SAL_RETURNSTOCKENTRY_F F ON B.FENTRYID = F.FENTRYID GROUP BY B.FSID) C ON A.FSOURCEENTRYID = C.FSID
                                         WHERE A.FROWNUMBER = 1
 
                                         --更新不是1的FROWNUMBER
@@ -502,6 +502,7 @@ namespace IxbeNo.DE.FIN.HS.App.Core
                 defaultAcctPolicyId = jsonPara.GetLong("defaultAcctPolicyId");
                 isHistory = jsonPara.GetBool("isHistory");
 
+                sb.Clear();
                 sb.AppendLine(" DELETE FROM T_DEHS_BillFoodCostCard");
                 sb.AppendFormat(" WHERE FORGID IN (SELECT FSUBORGID FROM T_ORG_ACCTSYSDETAIL WHERE FENTRYID IN (SELECT FENTRYID FROM T_ORG_ACCTSYSENTRY WHERE FMAINORGID = {0})) ", finOrgId);
                 sb.AppendFormat(" AND FACCOUNTYEAR = {0} AND FACCOUNTPERIOD = {1}", curYear, curPeriod);
@@ -565,7 +566,7 @@ namespace IxbeNo.DE.FIN.HS.App.Core
                 sb.AppendLine(" 	INNER JOIN t_BD_MaterialBase TMB ON TSE.FMATERIALID = TMB.FMATERIALID");
                 // Recipe and flavour cards apply only to ordinary dishes (FISUSERDEFINE = 0).
                 // Custom cards apply only to user-defined ones.
-                sb.AppendFormat(" 	WHERE TS.FISUSERDEFINE = 0 AND TS.HSGUID = '{0}'", hsGUID);
+                sb.AppendFormat(" 	WHERE TS.FISUSERDEFINE = 0 AND TS.HSGUID = '{0}' AND TS.FORGID IN (SELECT FSUBORGID FROM T_ORG_ACCTSYSDETAIL WHERE FENTRYID IN (SELECT FENTRYID FROM T_ORG_ACCTSYSENTRY WHERE FMAINORGID = {1})) AND TS.FACCOUNTYEAR = {2} AND TS.FACCOUNTPERIOD = {3}", hsGUID, finOrgId, curYear, curPeriod);
                 sb.AppendLine(" 	UNION ALL	--口味");
                 sb.AppendLine(" 	SELECT TS.FORGID, TS.FACCOUNTYEAR, TS.FACCOUNTPERIOD, TS.FBEGINDATE, TS.FENDDATE, ");
                 sb.AppendLine(" 	TS.FDEPTID, TS.FFOODID, TS.FFOODNAME, TS.FISUSERDEFINE, TS.FFEELID, ");
@@ -589,7 +590,7 @@ namespace IxbeNo.DE.FIN.HS.App.Core
                 }
                 sb.AppendLine(" 	--物料基本表");
                 sb.AppendLine(" 	INNER JOIN t_BD_MaterialBase TMB ON TSE.FMATERIALID = TMB.FMATERIALID");
-                sb.AppendFormat(" 	WHERE TS.FISUSERDEFINE = 0 AND TS.HSGUID = '{0}'", hsGUID);
+                sb.AppendFormat(" 	WHERE TS.FISUSERDEFINE = 0 AND TS.HSGUID = '{0}' AND TS.FORGID IN (SELECT FSUBORGID FROM T_ORG_ACCTSYSDETAIL WHERE FENTRYID IN (SELECT FENTRYID FROM T_ORG_ACCTSYSENTRY WHERE FMAINORGID = {1})) AND TS.FACCOUNTYEAR = {2} AND TS.FACCOUNTPERIOD = {3}", hsGUID, finOrgId, curYear, curPeriod);
                 sb.AppendLine(" 	UNION ALL	--自定义菜");
                 sb.AppendLine(" 	SELECT TS.FORGID, TS.FACCOUNTYEAR, TS.FACCOUNTPERIOD, TS.FBEGINDATE, TS.FENDDATE, ");
                 sb.AppendLine(" 	TS.FDEPTID, TS.FFOODID, TS.FFOODNAME, TS.FISUSERDEFINE, TS.FFEELID, ");
@@ -608,7 +609,7 @@ namespace IxbeNo.DE.FIN.HS.App.Core
                 sb.AppendLine(" 	LEFT JOIN T_DEFIN_CustomCostCardEntry TDCE ON TDCE.FID = TDC.FID");
                 sb.AppendLine(" 	--物料基本表");
                 sb.AppendLine(" 	INNER JOIN t_BD_MaterialBase TMB ON TDCE.FMATERIALID = TMB.FMATERIALID");
-                sb.AppendFormat(" 	WHERE TS.FISUSERDEFINE = 1 AND TS.HSGUID = '{0}'", hsGUID);
+                sb.AppendFormat(" 	WHERE TS.FISUSERDEFINE = 1 AND TS.HSGUID = '{0}' AND TS.FORGID IN (SELECT FSUBORGID FROM T_ORG_ACCTSYSDETAIL WHERE FENTRYID IN (SELECT FENTRYID FROM T_ORG_ACCTSYSENTRY WHERE FMAINORGID = {1})) AND TS.FACCOUNTYEAR = {2} AND TS.FACCOUNTPERIOD = {3}", hsGUID, finOrgId, curYear, curPeriod);
                 sb.AppendLine(" ) A");
                 sb.AppendLine(" GROUP BY FORGID, FACCOUNTYEAR, FACCOUNTPERIOD, FBEGINDATE, FENDDATE, ");
                 sb.AppendLine(" FDEPTID, FFOODID, FFOODNAME, FISUSERDEFINE, FFEELID, FProdQty, FMATERIALID,");
@@ -658,6 +659,7 @@ namespace IxbeNo.DE.FIN.HS.App.Core
                 isDefaultAcctPolicy = jsonPara.GetBool("isDefaultAcctPolicy");
                 defaultAcctPolicyId = jsonPara.GetLong("defaultAcctPolicyId");
 
+                sb.Clear();
                 sb.AppendLine(string.Format(" INSERT INTO {0}", tmpBillFoodDeptIOName));
                 sb.AppendLine(" (");
                 sb.AppendLine(" FORGID, FACCOUNTYEAR, FACCOUNTPERIOD, FBEGINDATE, FENDDATE, FDEPTID,");
@@ -680,7 +682,7 @@ namespace IxbeNo.DE.FIN.HS.App.Core
                 sb.AppendLine(" 	FQTY * FSTANDARDUSEQTY AS FTOTALUSEQTY,");
                 sb.AppendLine(" 	0 AS FPRICE, 0 AS FTOTALCOSTAMOUNT");
                 sb.AppendLine(" 	FROM T_DEHS_BillFoodCostCard");
-                sb.AppendFormat("   WHERE HSGUID = '{0}'", hsGUID);
+                sb.AppendFormat("   WHERE HSGUID = '{0}' AND FORGID IN (SELECT FSUBORGID FROM T_ORG_ACCTSYSDETAIL WHERE FENTRYID IN (SELECT FENTRYID FROM T_ORG_ACCTSYSENTRY WHERE FMAINORGID = {1})) AND FACCOUNTYEAR = {2} AND FACCOUNTPERIOD = {3}", hsGUID, finOrgId, curYear, curPeriod);
                 sb.AppendLine(" 	UNION ALL");
                 sb.AppendLine(" 	--盘盈入库单");
                 sb.AppendFormat(" 	SELECT TS.FSTOCKORGID, '{0}' AS FACCYEAR, '{1}' AS FPERIOD, ", curYear, curPeriod);
@@ -754,7 +756,7 @@ namespace IxbeNo.DE.FIN.HS.App.Core
                 sb.AppendLine(" SELECT (SELECT CASE WHEN ISNULL(MAX(FID),0) = 0 THEN 100000 ELSE MAX(FID) END AS FID FROM T_DEHS_BillFoodDeptIO) + ROW_NUMBER() OVER(ORDER BY TAC.FORGID, TAC.FACCOUNTYEAR, TAC.FACCOUNTPERIOD, TAC.FDEPTID, TAC.FMATERIALID ASC) AS FID,");
                 sb.AppendLine(" TAC.FORGID, TAC.FACCOUNTYEAR, TAC.FACCOUNTPERIOD, TAC.FBEGINDATE, TAC.FENDDATE, ");
                 sb.AppendLine(" TAC.FDEPTID, TAC.FMATERIALID, TAC.FBASEUNITID, ");
-                sb.AppendLine(" TAC.FTOTALUSEQTY AS FACTOTALUSEQTY, TST.FTOTALUSEQTY AS FSTOTALUSEQTY,");
+                sb.AppendLine(" TST.FTOTALUSEQTY AS FSTOTALUSEQTY, TAC.FTOTALUSEQTY AS FACTOTALUSEQTY,");
                 // Actual ÷ standard usage gives the rate. Example: actual 12 over standard 10
                 // gives 1.2.
                 sb.AppendLine(" TAC.FTOTALUSEQTY / TST.FTOTALUSEQTY AS FACSTRATE,");
