@@ -370,7 +370,7 @@ namespace IxbeNo.DE.FIN.HS.App.Core.Hook
                 list.Add(des);
             }
             //单据分摊费用长尾处理，因为单据行的金额总和累计有些会进位，所以导致会分摊的费用合不了原来单据的总金额，所以把差额调整到金额最大的行
-            if (inv.HookAmount != totalCurrHookAmount || inv.HookAPAllAmount != totalCurrAllHookAmount)
+            if (list.Count > 0 && (inv.HookAmount != totalCurrHookAmount || inv.HookAPAllAmount != totalCurrAllHookAmount))
             {
                 decimal maxAmount = list.Max(k => Math.Abs(k.SrcHookAmount));
                 // Find returns the first line whose absolute amount equals the largest, so on a
