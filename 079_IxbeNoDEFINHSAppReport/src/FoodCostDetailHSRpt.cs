@@ -259,7 +259,7 @@ namespace IxbeNo.DE.FIN.HS.App.Report
             sb.AppendLine("        PFKL.FNAME AS FFOODKINDNAME ,");
             sb.AppendLine("        TBF.FFOODID ,");
             sb.AppendLine("        PFD.FNUMBER as FFOODNUMBER,");
-            sb.AppendLine(ResManager.LoadKDString("  CASE WHEN TBF.FISUSERDEFINE = 1 THEN '自定义食品--' || pfdl.FNAME ELSE pfdl.FNAME END AS FFOODNAME,", "016003000000299", SubSystemType.HS));
+            sb.AppendLine("  CASE WHEN TBF.FISUSERDEFINE = 1 THEN '自定义食品--' || pfdl.FNAME ELSE pfdl.FNAME END AS FFOODNAME,");
             sb.AppendLine("        TBF.FMATERIALID ,");
             sb.AppendLine("        ML.FNUMBER AS FMATERIALNUMBER ,");
             sb.AppendLine("        MLL.FNAME AS FMATERIALNAME ,");
@@ -325,10 +325,10 @@ namespace IxbeNo.DE.FIN.HS.App.Report
             sb.AppendLine("                    FL.FMATERIALID ,");
             sb.AppendLine("                    FL.FBASEUNITID ,");
             sb.AppendLine("                    SUM(FL.FSTANDARDQTY) FSTANDARDQTY ,");
-            sb.AppendLine("                    SUM(FL.FSTANDARDCOSTPRICE) FSTANDARDCOSTPRICE ,");
+            sb.AppendLine("                    MAX(FL.FSTANDARDCOSTPRICE) FSTANDARDCOSTPRICE ,");
             sb.AppendLine("                    SUM(FL.FSTANDARDCOSTAMOUNT) FSTANDARDCOSTAMOUNT ,");
             sb.AppendLine("                    SUM(FL.FACTUALQTY) FACTUALQTY ,");
-            sb.AppendLine("                    SUM(FL.FACTUALCOSTPRICE) FACTUALCOSTPRICE ,");
+            sb.AppendLine("                    MAX(FL.FACTUALCOSTPRICE) FACTUALCOSTPRICE ,");
             sb.AppendLine("                    SUM(FL.FACTUALCOSTAMOUNT) FACTUALCOSTAMOUNT ,");
             sb.AppendLine("                    3 AS FCOSTTYPE --口味物料成本");
             sb.AppendLine("          FROM      T_DEHS_FOODCOST FC");
@@ -445,11 +445,17 @@ namespace IxbeNo.DE.FIN.HS.App.Report
                 }
                 if (customFilter["BeginPeriod"].ToString() != "0")
                 {
-                    where.AppendLine(string.Format(" AND ACG.FPERIOD >= '{0}'", Convert.ToInt64(customFilter["BeginPeriod"].ToString().Trim())));
+                    if (customFilter["BeginYear"].ToString() != "0")
+                        where.AppendLine(string.Format(" AND (ACG.FYEAR > '{0}' OR ACG.FPERIOD >= '{1}')", Convert.ToInt64(customFilter["BeginYear"].ToString().Trim()), Convert.ToInt64(customFilter["BeginPeriod"].ToString().Trim())));
+                    else
+                        where.AppendLine(string.Format(" AND ACG.FPERIOD >= '{0}'", Convert.ToInt64(customFilter["BeginPeriod"].ToString().Trim())));
                 }
                 if (customFilter["EndPeriod"].ToString() != "0")
                 {
-                    where.AppendLine(string.Format(" AND ACG.FPERIOD <= '{0}'", Convert.ToInt64(customFilter["EndPeriod"].ToString().Trim())));
+                    if (customFilter["EndYear"].ToString() != "0")
+                        where.AppendLine(string.Format(" AND (ACG.FYEAR < '{0}' OR ACG.FPERIOD <= '{1}')", Convert.ToInt64(customFilter["EndYear"].ToString().Trim()), Convert.ToInt64(customFilter["EndPeriod"].ToString().Trim())));
+                    else
+                        where.AppendLine(string.Format(" AND ACG.FPERIOD <= '{0}'", Convert.ToInt64(customFilter["EndPeriod"].ToString().Trim())));
                 }
                 if (customFilter["BeginDept_Id"].ToString() != "0")
                 {
@@ -512,7 +518,7 @@ namespace IxbeNo.DE.FIN.HS.App.Report
             filterString = filterString.Replace("FFOODKINDNO", "PFK.FNUMBER");
             filterString = filterString.Replace("FFOODKINDNAME", "PFKL.FNAME");
             filterString = filterString.Replace("FFOODNO", "PFD.FNUMBER");
-            filterString = filterString.Replace("FFOODNAME", "TBF.FFOODNAME");
+            filterString = filterString.Replace("FFOODNAME", "PFDL.FNAME");
             if (filterString != "")
             {
                 filterString = " AND " + filterString;
