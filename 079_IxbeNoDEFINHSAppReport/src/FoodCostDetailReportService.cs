@@ -574,10 +574,10 @@ namespace IxbeNo.DE.FIN.HS.App.Report
             strSql.AppendLine("                    FL.FMATERIALID ,");
             strSql.AppendLine("                    FL.FBASEUNITID ,");
             strSql.AppendLine("                    SUM(FL.FSTANDARDQTY) FSTANDARDQTY ,");
-            strSql.AppendLine("                    SUM(FL.FSTANDARDCOSTPRICE) FSTANDARDCOSTPRICE ,");
+            strSql.AppendLine("                    MAX(FL.FSTANDARDCOSTPRICE) FSTANDARDCOSTPRICE ,");
             strSql.AppendLine("                    SUM(FL.FSTANDARDCOSTAMOUNT) FSTANDARDCOSTAMOUNT ,");
             strSql.AppendLine("                    SUM(FL.FACTUALQTY) FACTUALQTY ,");
-            strSql.AppendLine("                    SUM(FL.FACTUALCOSTPRICE) FACTUALCOSTPRICE ,");
+            strSql.AppendLine("                    MAX(FL.FACTUALCOSTPRICE) FACTUALCOSTPRICE ,");
             strSql.AppendLine("                    SUM(FL.FACTUALCOSTAMOUNT) FACTUALCOSTAMOUNT ,");
             strSql.AppendLine("                    3 AS FCOSTTYPE --口味物料成本");
             strSql.AppendLine("          FROM      T_DEHS_FOODCOST FC");
@@ -771,12 +771,26 @@ namespace IxbeNo.DE.FIN.HS.App.Report
                 //开始期间
                 if (((DynamicObject)paramsobj)["BeginPeriod"].ToString() != "0")
                 {
-                    strSql.AppendLine(string.Format(@" AND ACG.FPERIOD >= '{0}'", paramsobj["BeginPeriod"].ToString()));
+                    if (paramsobj["BeginYear"].ToString() != "0")
+                    {
+                        strSql.AppendLine(string.Format(@" AND (ACG.FYEAR > '{1}' OR ACG.FPERIOD >= '{0}')", paramsobj["BeginPeriod"].ToString(), paramsobj["BeginYear"].ToString()));
+                    }
+                    else
+                    {
+                        strSql.AppendLine(string.Format(@" AND ACG.FPERIOD >= '{0}'", paramsobj["BeginPeriod"].ToString()));
+                    }
                 }
                 //结束期间
                 if (paramsobj["EndPeriod"].ToString() != "0")
                 {
-                    strSql.AppendLine(string.Format(@" AND ACG.FPERIOD <= '{0}'", paramsobj["EndPeriod"].ToString()));
+                    if (paramsobj["EndYear"].ToString() != "0")
+                    {
+                        strSql.AppendLine(string.Format(@" AND (ACG.FYEAR < '{1}' OR ACG.FPERIOD <= '{0}')", paramsobj["EndPeriod"].ToString(), paramsobj["EndYear"].ToString()));
+                    }
+                    else
+                    {
+                        strSql.AppendLine(string.Format(@" AND ACG.FPERIOD <= '{0}'", paramsobj["EndPeriod"].ToString()));
+                    }
                 }
 
                 //开始部门  
@@ -843,7 +857,7 @@ namespace IxbeNo.DE.FIN.HS.App.Report
             conditonStr = conditonStr.Replace("FFOODKINDNO", "PFK.FNUMBER");
             conditonStr = conditonStr.Replace("FFOODKINDNAME", "PFKL.FNAME");
             conditonStr = conditonStr.Replace("FFOODNO", "PFD.FNUMBER");
-            conditonStr = conditonStr.Replace("FFOODNAME", "TBF.FFOODNAME");
+            conditonStr = conditonStr.Replace("FFOODNAME", "PFDL.FNAME");
 
             if (conditonStr != "")
             {
