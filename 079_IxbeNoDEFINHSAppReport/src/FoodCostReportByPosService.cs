@@ -51,7 +51,7 @@ namespace IxbeNo.DE.FIN.HS.App.Report
             DataRow rptCursor = null;
             // The current dimension row comes either from the cached list or from a fresh query,
             // and in both cases it is picked by filter.CurrentPosition. If the fresh query returns
-            // no rows, rptCursor stays null and GetBillTypeWhere throws.
+            // no rows, rptCursor stays null and the report is left empty.
             if (base.CacheDataList == null)
             {
                 var dt = GetList(filter);
@@ -71,9 +71,9 @@ namespace IxbeNo.DE.FIN.HS.App.Report
                 // Must run before line 71 and SetRptBosTable: GetBillTypeWhere, reached through
                 // this call, is what sets isShowComboDetail from the COMBODETAIL filter option.
                 // Moving this step later would make both combo decisions read a stale flag.
-                GetFoodSummaryByPosBillType(filter, rptCursor, billTypeTempTable);
+                if (rptCursor != null) { GetFoodSummaryByPosBillType(filter, rptCursor, billTypeTempTable); }
 
-                CreateReportData(filter, rptCursor, billTypeTempTable, foodCostTempTableName);
+                if (rptCursor != null) { CreateReportData(filter, rptCursor, billTypeTempTable, foodCostTempTableName); }
                 UpdateReportData(foodCostTempTableName);
                 // Combo rollup happens only when combo detail is hidden. With detail shown, each
                 // combo header row keeps its own sales and costs, and the detail rows stay visible
@@ -360,6 +360,8 @@ namespace IxbeNo.DE.FIN.HS.App.Report
             sql.AppendFormat("MERGE INTO {0} t", tableName);
             sql.AppendLine("  USING");
             sql.AppendLine("    ( SELECT    FORGID ,");
+            sql.AppendLine("                FDEPTID ,");
+            sql.AppendLine("                FPOSBILLTYPEID ,");
             sql.AppendLine("                FCOMBOID ,");
             sql.AppendLine("                SUM(FINCOMEAMT) AS FINCOMEAMT ,");
             sql.AppendLine("                SUM(FSTANDARDCOSTAMOUNT) AS FSTANDARDCOSTAMOUNT ,");
@@ -367,16 +369,20 @@ namespace IxbeNo.DE.FIN.HS.App.Report
             sql.AppendLine("                SUM(FPROFITAMOUNT) AS FPROFITAMOUNT ");
             sql.AppendFormat("      FROM      {0}", tableName);
             // Every row that belongs to a combo is summed, the header row itself included, because
-            // its FCOMBOID is greater than zero. The sum is grouped by organization and combo
-            // only, across all departments, bill types and accounting records in the table.
+            // its FCOMBOID is greater than zero. The sum is grouped by organization, department,
+            // bill type and combo, across all accounting records in the table.
             sql.AppendLine("      WHERE     FCOMBOID > 0");
             sql.AppendLine("      GROUP BY  FORGID ,");
+            sql.AppendLine("                FDEPTID ,");
+            sql.AppendLine("                FPOSBILLTYPEID ,");
             sql.AppendLine("                FCOMBOID");
             sql.AppendLine("    ) AS src");
-            // The header is found by matching its food id to the combo id. The match ignores
-            // department and bill type, so every header row of that combo in the organization
-            // receives the same organization-wide totals.
+            // The header is found by matching its food id to the combo id. The match also uses
+            // department and bill type, so each header row receives the totals of its own
+            // department and bill type.
             sql.AppendLine(" ON src.FORGID = t.FORGID");
+            sql.AppendLine("    AND src.FDEPTID = t.FDEPTID");
+            sql.AppendLine("    AND src.FPOSBILLTYPEID = t.FPOSBILLTYPEID");
             sql.AppendLine("    AND src.FCOMBOID = t.FFOODID");
             // Only the combo header row is overwritten. Detail rows keep their own figures, and
             // SetRptBosTable later hides them when detail is off.
@@ -398,10 +404,10 @@ namespace IxbeNo.DE.FIN.HS.App.Report
             sql.AppendLine("                               THEN FACTUALCOSTAMOUNT / FCOSTQTY");
             sql.AppendLine("                               ELSE 0");
             sql.AppendLine("                          END ,");
-            // In this statement the profit rate is a plain ratio, not multiplied by 100. For
-            // example, a profit of 30 on an actual cost of 60 gives 0.5.
+            // In this statement the profit rate is a percentage, multiplied by 100. For
+            // example, a profit of 30 on an actual cost of 60 gives 50.
             sql.AppendLine("        FPROFITRATE = CASE WHEN FACTUALCOSTAMOUNT > 0");
-            sql.AppendLine("                          THEN FPROFITAMOUNT / FACTUALCOSTAMOUNT");
+            sql.AppendLine("                          THEN FPROFITAMOUNT / FACTUALCOSTAMOUNT*100");
             sql.AppendLine("                          ELSE 0");
             sql.AppendLine("                     END ,");
             sql.AppendLine("        FASRATE = CASE WHEN FSTANDARDCOSTAMOUNT > 0");
