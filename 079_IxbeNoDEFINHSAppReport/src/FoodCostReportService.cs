@@ -543,7 +543,7 @@ namespace IxbeNo.DE.FIN.HS.App.Report
             strSql.AppendLine("        PFKL.FNAME AS FFOODKINDNAME ,");
             strSql.AppendLine("        TBF.FFOODID ,");
             strSql.AppendLine("        PFD.FNUMBER AS FFOODNUMBER ,");
-            strSql.AppendLine(ResManager.LoadKDString("  CASE WHEN TBF.FISUSERDEFINE = 1 THEN '自定义食品--' || pfdl.FNAME ELSE pfdl.FNAME END AS FFOODNAME,", "016003000000299", SubSystemType.REPORT));
+            strSql.AppendLine("  CASE WHEN TBF.FISUSERDEFINE = 1 THEN '自定义食品--' || pfdl.FNAME ELSE pfdl.FNAME END AS FFOODNAME,");
             strSql.AppendLine("        TBF.FCOSTQTY ,");
             strSql.AppendLine("        TBF.FINCOMEAMT ,");
             strSql.AppendLine("        TBF.FSTANDARDCOSTPRICE ,");
@@ -593,6 +593,8 @@ namespace IxbeNo.DE.FIN.HS.App.Report
             strSql.AppendFormat("MERGE INTO {0} t", tableName);
             strSql.AppendLine("  USING");
             strSql.AppendLine("    ( SELECT    FORGID ,");
+            strSql.AppendLine("                FACCTGID ,");
+            strSql.AppendLine("                FSHOPDAY ,");
             strSql.AppendLine("                FCOMBOID ,");
             strSql.AppendLine("                SUM(FINCOMEAMT) AS FINCOMEAMT ,");
             strSql.AppendLine("                SUM(FSTANDARDCOSTAMOUNT) AS FSTANDARDCOSTAMOUNT ,");
@@ -601,9 +603,13 @@ namespace IxbeNo.DE.FIN.HS.App.Report
             strSql.AppendFormat("      FROM      {0}", tableName);
             strSql.AppendLine("      WHERE     FCOMBOID > 0");
             strSql.AppendLine("      GROUP BY  FORGID ,");
+            strSql.AppendLine("                FACCTGID ,");
+            strSql.AppendLine("                FSHOPDAY ,");
             strSql.AppendLine("                FCOMBOID");
             strSql.AppendLine("    ) AS src");
             strSql.AppendLine(" ON src.FORGID = t.FORGID");
+            strSql.AppendLine("    AND src.FACCTGID = t.FACCTGID");
+            strSql.AppendLine("    AND (src.FSHOPDAY = t.FSHOPDAY OR (src.FSHOPDAY IS NULL AND t.FSHOPDAY IS NULL))");
             strSql.AppendLine("    AND src.FCOMBOID = t.FFOODID");
             strSql.AppendLine(" WHEN MATCHED AND t.FCOMBOID = t.FFOODID THEN");
             strSql.AppendLine("    UPDATE SET t.FINCOMEAMT = src.FINCOMEAMT ,");
@@ -620,7 +626,7 @@ namespace IxbeNo.DE.FIN.HS.App.Report
             strSql.AppendLine("                               ELSE 0");
             strSql.AppendLine("                          END ,");
             strSql.AppendLine("        FPROFITRATE = CASE WHEN FACTUALCOSTAMOUNT > 0");
-            strSql.AppendLine("                          THEN FPROFITAMOUNT / FACTUALCOSTAMOUNT");
+            strSql.AppendLine("                          THEN FPROFITAMOUNT / FACTUALCOSTAMOUNT * 100");
             strSql.AppendLine("                          ELSE 0");
             strSql.AppendLine("                     END ,");
             strSql.AppendLine("        FASRATE = CASE WHEN FSTANDARDCOSTAMOUNT > 0");
@@ -672,11 +678,17 @@ namespace IxbeNo.DE.FIN.HS.App.Report
                 //会计期间
                 if (customFilter["BeginPeriod"].ToString() != "0")
                 {
-                    sb.AppendLine(string.Format(" AND ACG.FPERIOD >= '{0}'", customFilter["BeginPeriod"].ToString()));
+                    if (customFilter["BeginYear"].ToString() != "0")
+                        sb.AppendLine(string.Format(" AND (ACG.FYEAR > '{0}' OR ACG.FPERIOD >= '{1}')", customFilter["BeginYear"].ToString(), customFilter["BeginPeriod"].ToString()));
+                    else
+                        sb.AppendLine(string.Format(" AND ACG.FPERIOD >= '{0}'", customFilter["BeginPeriod"].ToString()));
                 }
                 if (customFilter["EndPeriod"].ToString() != "0")
                 {
-                    sb.AppendLine(string.Format(" AND ACG.FPERIOD <= '{0}'", customFilter["EndPeriod"].ToString()));
+                    if (customFilter["EndYear"].ToString() != "0")
+                        sb.AppendLine(string.Format(" AND (ACG.FYEAR < '{0}' OR ACG.FPERIOD <= '{1}')", customFilter["EndYear"].ToString(), customFilter["EndPeriod"].ToString()));
+                    else
+                        sb.AppendLine(string.Format(" AND ACG.FPERIOD <= '{0}'", customFilter["EndPeriod"].ToString()));
                 }
                 //部门
                 if (customFilter["BeginDept_Id"].ToString() != "0")
