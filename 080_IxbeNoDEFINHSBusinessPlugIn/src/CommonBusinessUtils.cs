@@ -232,7 +232,7 @@ namespace IxbeNo.DE.FIN.HS.Business.PlugIn
                 if (divideBasic == (int)DivideBasisEnum.Storage || divideBasic == (int)DivideBasisEnum.OrgStorage)
                 {
                     sb.AppendLine(" FDOCUMENTSTATUS = 'C' AND  FFORBIDSTATUS = 'A' ");
-                    sb.AppendFormat(" and exists ( select 1 from {0} a where a.FSTOCKID=FSTOCKID and a.FACCTGRANGEID={1} )", "T_HS_ACCTGRANGEENTRY", acctRangeID);
+                    sb.AppendFormat(" and FSTOCKID in ( select a.FSTOCKID from {0} a where a.FACCTGRANGEID={1} )", "T_HS_ACCTGRANGEENTRY", acctRangeID);
                 }
                 else
                 {
@@ -691,6 +691,10 @@ namespace IxbeNo.DE.FIN.HS.Business.PlugIn
             // Matches rows on the "<key>_Id" column. More than one row with the same id makes
             // SingleOrDefault throw.
             DynamicObject row = selectBaseData.Where(p => Convert.ToInt64(p[key + "_Id"].ToString()) == Id).SingleOrDefault();
+            if (row == null)
+            {
+                return "";
+            }
             return (row[key] as DynamicObject)[field].ToString();
         }
 
