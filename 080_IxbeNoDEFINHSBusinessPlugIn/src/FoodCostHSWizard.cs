@@ -600,12 +600,15 @@ namespace IxbeNo.DE.FIN.HS.Business.PlugIn
             // depend on these values.
             acctSystemID = GetAcctgSysId();
             bool isMainAcct = CommonServiceHelper.IsMainAcctSystem(this.Context, acctSystemID);
-            // defaultAcctSystemID is only ever set to 1 and is never reset. Once a main accounting
-            // system has been picked, the flag stays at 1 even if the user later picks another
-            // system.
+            // defaultAcctSystemID is 1 when the chosen system is a main accounting system and 0
+            // otherwise.
             if (isMainAcct)
             {
                 defaultAcctSystemID = 1;
+            }
+            else
+            {
+                defaultAcctSystemID = 0;
             }
             if (acctSystemID == 0)
             {
@@ -644,8 +647,8 @@ namespace IxbeNo.DE.FIN.HS.Business.PlugIn
             //会计年
             int year = 0; //会计年
             // TryParse leaves 0 when parsing fails, and the check below then rejects it. GetValue
-            // returning null would throw before the parse runs.
-            int.TryParse(this.View.Model.GetValue("FYEAR").ToString(), out year);
+            // returning null gives an empty string, which also fails the parse.
+            int.TryParse(Convert.ToString(this.View.Model.GetValue("FYEAR")), out year);
             if (year <= 0)
             {
                 this.View.ShowMessage(ResManager.LoadKDString("请输入正确的会计年度格式！", "016046000000736", SubSystemType.SCM));
