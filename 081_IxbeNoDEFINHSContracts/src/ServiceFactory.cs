@@ -25,7 +25,7 @@ namespace IxbeNo.DE.FIN.HS.Contracts
         public static T GetLocalService<T>()
         {
             if (_mapServer == null) RegisterService();
-            ServicesContainer services = new ServicesContainer();
+            ServicesContainer services = _mapServer;
             return services.GetService<T>(typeof(T).AssemblyQualifiedName, "");
         }
         /// <summary>
@@ -36,7 +36,7 @@ namespace IxbeNo.DE.FIN.HS.Contracts
         private static T GetService<T>(Context ctx, String url)
         {
             if (ctx == null) throw new Exception("{ctx == null}");
-            if (notRegistered) RegisterService();
+            if (_mapServer == null) RegisterService();
             // The lookup key is the contract's assembly-qualified name, the same key
             // RegisterService adds; a contract with no entry there cannot resolve.
             T instance = _mapServer.GetService<T>(typeof(T).AssemblyQualifiedName, url);
@@ -65,17 +65,18 @@ namespace IxbeNo.DE.FIN.HS.Contracts
         public static void RegisterService()
         {
             // Each call builds a new container and replaces any map built earlier.
-            _mapServer = new ServicesContainer();
+            ServicesContainer map = new ServicesContainer();
             if (notRegistered)
             {
                 // Each value names the implementation as "type name,assembly name", which is
                 // loaded on the server side.
-                _mapServer.Add(typeof(IFoodCostHSService).AssemblyQualifiedName, "IxbeNo.DE.FIN.HS.App.Core.FoodCostHSService,IxbeNo.DE.FIN.HS.App.Core");
-                _mapServer.Add(typeof(IBatchEstimateExpandService).AssemblyQualifiedName, "IxbeNo.DE.FIN.HS.App.Core.BatchEstimateExpandService,IxbeNo.DE.FIN.HS.App.Core");
-                _mapServer.Add(typeof(IFoodAcctgCheckService).AssemblyQualifiedName, "IxbeNo.DE.FIN.HS.App.Core.FoodAcctgCheckService,IxbeNo.DE.FIN.HS.App.Core");
-                _mapServer.Add(typeof(IFoodAcctgService).AssemblyQualifiedName, "IxbeNo.DE.FIN.HS.App.Core.FoodCost,IxbeNo.DE.FIN.HS.App.Core");
-                _mapServer.Add(typeof(ICYHookService).AssemblyQualifiedName, "IxbeNo.DE.FIN.HS.App.Core.CYHookService,IxbeNo.DE.FIN.HS.App.Core");
+                map.Add(typeof(IFoodCostHSService).AssemblyQualifiedName, "IxbeNo.DE.FIN.HS.App.Core.FoodCostHSService,IxbeNo.DE.FIN.HS.App.Core");
+                map.Add(typeof(IBatchEstimateExpandService).AssemblyQualifiedName, "IxbeNo.DE.FIN.HS.App.Core.BatchEstimateExpandService,IxbeNo.DE.FIN.HS.App.Core");
+                map.Add(typeof(IFoodAcctgCheckService).AssemblyQualifiedName, "IxbeNo.DE.FIN.HS.App.Core.FoodAcctgCheckService,IxbeNo.DE.FIN.HS.App.Core");
+                map.Add(typeof(IFoodAcctgService).AssemblyQualifiedName, "IxbeNo.DE.FIN.HS.App.Core.FoodCost,IxbeNo.DE.FIN.HS.App.Core");
+                map.Add(typeof(ICYHookService).AssemblyQualifiedName, "IxbeNo.DE.FIN.HS.App.Core.CYHookService,IxbeNo.DE.FIN.HS.App.Core");
             }
+            _mapServer = map;
         }
 
         private static bool notRegistered = true;
