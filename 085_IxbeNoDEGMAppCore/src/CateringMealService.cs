@@ -34,11 +34,11 @@ namespace IxbeNo.DE.GM.App.Core
                 from t_PUR_PriceList a inner join T_PUR_PRICELISTENTRY b on a.FID=b.FID 
                 inner join T_BD_MATERIAL ml on b.FMATERIALID=ml.FMATERIALID
                 where a.FDOCUMENTSTATUS = 'C' and a.FFORBIDSTATUS = 'A' 
-                and (a.FCREATEORGID = {0} or Exists(select 1 from T_PUR_PRICELIST_ISSUE d where d.FID=a.FID and d.FISSUEORGID = {0})) and a.FEXPIRYDATE >= '{1}' 
+                and (a.FCREATEORGID = {0} or Exists(select 1 from T_PUR_PRICELIST_ISSUE d where d.FID=a.FID and d.FISSUEORGID = {0})) and a.FEXPIRYDATE >= '{1}' and a.FEffectiveDate < @EffectiveEnd 
                 and Exists(select 1 from T_BD_MATERIAL c where ml.FMASTERID=c.FMASTERID and c.FMATERIALID = {2})
                 order by a.FEffectiveDate desc", orgId, dNow.ToShortDateString(), materialId);
 
-            DynamicObjectCollection resultCollection = DBUtils.ExecuteDynamicObject(ctx, sql);
+            DynamicObjectCollection resultCollection = DBUtils.ExecuteDynamicObject(ctx, sql, null, null, System.Data.CommandType.Text, new SqlParam("@EffectiveEnd", KDDbType.DateTime, dNow.Date.AddDays(1)));
             if(null != resultCollection && resultCollection.Count > 0)
             {
                 // The list price is returned unchanged when its unit matches the requested one.
