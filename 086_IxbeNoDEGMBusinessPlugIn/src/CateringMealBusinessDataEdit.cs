@@ -148,6 +148,7 @@ namespace IxbeNo.DE.GM.Business.PlugIn
                 case "FDATE":
                     {
                         SetFMealWeek();
+                        SetExchangeRate();
                         // Changing the date rebuilds both entries from scratch, since the
                         // food-loss amounts and planned costs depend on the business date.
                         SetDefaultValueForFEntity();
@@ -221,7 +222,7 @@ namespace IxbeNo.DE.GM.Business.PlugIn
                 return;
             }
             DynamicObject FOrgIdObj = this.View.Model.GetValue("FOrgId") as DynamicObject;
-            if (this.View.Model.GetValue("FDate") == null)
+            if (FOrgIdObj == null || this.View.Model.GetValue("FDate") == null)
             {
                 this.Model.SetValue("FDamageAmt", 0, e.Row);
                 return;
@@ -247,7 +248,7 @@ namespace IxbeNo.DE.GM.Business.PlugIn
             }
             // SUM returns one row even when nothing matches, so the value may be DBNull here; the
             // Count check above only guards against an empty result.
-            this.Model.SetValue("FDamageAmt", Convert.ToInt32(objDamageAmts[0]["FAMOUNTSUM"]), e.Row);
+            this.Model.SetValue("FDamageAmt", objDamageAmts[0]["FAMOUNTSUM"] is DBNull ? 0 : Convert.ToInt32(objDamageAmts[0]["FAMOUNTSUM"]), e.Row);
 
 
         }
@@ -331,10 +332,10 @@ WHERE a.fid='5dae568da3928a' ORDER BY a.FNUMBER,b.FNUMBER");
 
             //食堂网点
             DynamicObject FOrgIdObj = this.View.Model.GetValue("FOrgId") as DynamicObject;
-            // Both queries read FOrgId's "Id" without a null check, so this method needs the
-            // canteen to be filled in before it runs.
-            DynamicObjectCollection objDepts = GetDeptFromIndicators(FOrgIdObj);//获取指标中的部门和对应的餐次
-            DynamicObjectCollection objDamageAmts = GetDamageAmt(FOrgIdObj);//获取餐费损益
+            // Both queries are skipped while the canteen is empty, and the rows are then built
+            // as for an organisation without department rows.
+            DynamicObjectCollection objDepts = FOrgIdObj == null ? null : GetDeptFromIndicators(FOrgIdObj);//获取指标中的部门和对应的餐次
+            DynamicObjectCollection objDamageAmts = FOrgIdObj == null ? null : GetDamageAmt(FOrgIdObj);//获取餐费损益
 
             //先删除原来的分录
             this.Model.DeleteEntryData("FEntity");
@@ -344,7 +345,7 @@ WHERE a.fid='5dae568da3928a' ORDER BY a.FNUMBER,b.FNUMBER");
             Entity Entities = this.View.BillBusinessInfo.GetEntity("FEntity");
             // When the organisation has no department rows in the indicators, one row is made per
             // preset meal period with no department or loss amount.
-            if (objDepts.Count() == 0)
+            if (objDepts == null || objDepts.Count() == 0)
             {
                 for (int i = 0; i < dycols.Count(); i++)
                 {
@@ -511,10 +512,9 @@ WHERE a.fid='5da7c7f4d69151' ORDER BY a.FNUMBER,b.FNUMBER");
                         break;
                 }
                 //fAmount
-                var tmpObject = objCosts.Where(p => p["FIDICATORPROJECT"].ToString() == dycols[i]["FENTRYID"].ToString()).FirstOrDefault();
+                var tmpObject = objCosts == null ? null : objCosts.Where(p => p["FIDICATORPROJECT"].ToString() == dycols[i]["FENTRYID"].ToString()).FirstOrDefault();
     
-                // objCosts is null when no canteen is selected, so the Where above needs FOrgId to
-                // be set.
+                // objCosts is null when no canteen is selected, and the row then gets 0.
                 newRow["FCostAmt"] =tmpObject == null ?0 : Convert.ToDecimal(tmpObject["famount"]);
 
                 objFEntitys.Add(newRow);
