@@ -27,8 +27,7 @@ namespace IxbeNo.DE.GM.Business.PlugIn
             {
                 return;
             }
-            // Only the first remaining bill is totalled below; any other bills in the same save
-            // keep their stored class totals.
+            // Every remaining bill in the same save is totalled below.
             var ids = bills.Select(p => Convert.ToInt32(p.DataEntity["Id"])).ToList();
             if (ids.Count == 0)
             {
@@ -36,9 +35,12 @@ namespace IxbeNo.DE.GM.Business.PlugIn
             }
 
             //设置指标信息明细中，对应指标分类合计
-            if (!SetFBusinessAmtSum(ids[0]))
+            foreach (var id in ids)
             {
-                throw new Exception("指标信息统计指标分类合计失败！");
+                if (!SetFBusinessAmtSum(id))
+                {
+                    throw new Exception("指标信息统计指标分类合计失败！");
+                }
             }
 
             base.AfterExecuteOperationTransaction(e);
