@@ -126,6 +126,16 @@ namespace IxbeNo.DE.GM.Business.PlugIn
                 // Existing bills show breakfast's margin label at once, since breakfast is the
                 // first tab.
                 SetTotalProfitRate("FBreakFast");
+                //食堂营业
+                object referDate = View.Model.GetValue("FReferDate");
+                if (referDate == null && View.Model.GetValue("FCateringDate") != null)
+                {
+                    referDate = Convert.ToDateTime(View.Model.GetValue("FCateringDate")).AddDays(-7);
+                }
+                if (referDate != null)
+                {
+                    businessData = GetBusinessData(Context, orgId, Convert.ToDateTime(referDate));
+                }
             }
             TabControl tabControl = View.GetControl<TabControl>("FTabMeal");
             // Tab change events are off by default; this enables them so the margin and summary
@@ -242,12 +252,14 @@ namespace IxbeNo.DE.GM.Business.PlugIn
             {
                 e.Cancel = true;
                 View.ShowWarnningMessage("请先选择报餐日期！");
+                return;
             }
             else if ((View.Model.DataObject["FEntity"] as DynamicObjectCollection).Count == 0 ||
                 (View.Model.DataObject["FIncomeEntity"] as DynamicObjectCollection).Count == 0)
             {
                 e.Cancel = true;
                 View.ShowWarnningMessage("没有维护费用指标或收入指标！");
+                return;
             }
             else if (
                StringUtils.EqualsIgnoreCase(View.Model.GetValue("FDocumentStatus").ToString(), "B") ||
@@ -1150,8 +1162,8 @@ namespace IxbeNo.DE.GM.Business.PlugIn
                 if (row_foodData == null)
                 {
                     this.Model.CreateNewEntryRow(entityKey);
-                    // Row indexes use i + count even when earlier items were skipped as
-                    // duplicates, so they rely on CreateNewEntryRow appending at that position.
+                    // Row indexes use i + count, with count lowered for each skipped duplicate,
+                    // so they rely on CreateNewEntryRow appending at that position.
                     this.Model.SetValue("Seq", i + count + 1, i + count);
                     this.Model.SetValue(entityType + "DeptID", listData[i]["FDeptID"], i + count);
                     this.Model.SetValue(entityType + "FoodKindID", listData[i]["FFoodKindID"], i + count);
@@ -1170,6 +1182,10 @@ namespace IxbeNo.DE.GM.Business.PlugIn
                         //计算同口味的人数
                         this.Model.SetValue(entityType + "MealNumber", collection.Where(p => Convert.ToBoolean(p[entityType + "EdibleAccumulation"])).Sum(p => Convert.ToInt32(p[entityType + "PeopleNumber"])), i + count);
                     }
+                }
+                else
+                {
+                    count--;
                 }
             }
             this.View.UpdateView(entityKey);
@@ -1230,13 +1246,6 @@ namespace IxbeNo.DE.GM.Business.PlugIn
             {
                 if (result == MessageBoxResult.Yes)
                 {
-                    // Data is cleared only when a previous date existed; a first date entry keeps
-                    // the freshly loaded indexes.
-                    if (oldValue != null)
-                    {
-                        //清空相关数据
-                        ClearData();
-                    }
                     string msg = string.Empty;
                     DynamicObject mealCalendar = null;
                     DateTime cateringDate = Convert.ToDateTime(newValue);
@@ -1253,6 +1262,13 @@ namespace IxbeNo.DE.GM.Business.PlugIn
                         {
                             View.ShowMessage(msg, MessageBoxType.Advise);
                         }
+                    }
+                    // Data is cleared only when a previous date existed; a first date entry keeps
+                    // the freshly loaded indexes.
+                    if (oldValue != null)
+                    {
+                        //清空相关数据
+                        ClearData();
                     }
                     SetValue("FCateringWeek", GetWeekOfYear(cateringDate));
                     if (mealCalendar != null)
@@ -1829,10 +1845,6 @@ namespace IxbeNo.DE.GM.Business.PlugIn
                 return;
             }
             List<DynamicObject> mealEntity = (View.Model.DataObject[entityKey] as DynamicObjectCollection).ToList();
-            if (mealEntity.Count == 0)
-            {
-                return;
-            }
             for (int i = 0; i < incomeEntity.Count; i++)
             {
                 if (StringUtils.EqualsIgnoreCase(incomeEntity[i]["FIncomeIndexItem_Id"].ToString(), mealTimes))
