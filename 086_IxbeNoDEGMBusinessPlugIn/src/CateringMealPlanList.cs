@@ -342,10 +342,10 @@ namespace IxbeNo.DE.GM.Business.PlugIn
                     {
                         FDate = Convert.ToDateTime(p["FDate"]),
                         FMealTimes = p["FMealTimes"].ToString(),
-                        FDeptName=p["FDeptName"].ToString(),
-                        FFoodKindName= p["FFoodKindName"].ToString(),
-                        FFoodNo= p["FFoodNo"].ToString(),
-                        FFoodName= p["FFoodName"].ToString(),
+                        FDeptName=Convert.ToString(p["FDeptName"]),
+                        FFoodKindName= Convert.ToString(p["FFoodKindName"]),
+                        FFoodNo= Convert.ToString(p["FFoodNo"]),
+                        FFoodName= Convert.ToString(p["FFoodName"]),
                         FPrice= Convert.ToDecimal(p["FSALEPRICE"]),
                     }).ToList();
 
