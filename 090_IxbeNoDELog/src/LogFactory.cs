@@ -11,8 +11,10 @@ namespace IxbeNo.DE.Log
         private static Dictionary<string, Logger> dic_Name_Logger = new Dictionary<string, Logger>();
         public static Logger GetLogger(string sender)
         {
-            // The check outside the lock avoids locking once a logger exists; the second check
-            // inside stops two callers from both creating one.
+            // All reads and writes of the dictionary happen under the lock; the inner check
+            // stops two callers from both creating one.
+            lock (_objLock)
+            {
             if (!dic_Name_Logger.ContainsKey(sender))
             {
                 lock (_objLock)
@@ -25,6 +27,7 @@ namespace IxbeNo.DE.Log
 
             }
             return dic_Name_Logger[sender];
+            }
         }
     }
 }
