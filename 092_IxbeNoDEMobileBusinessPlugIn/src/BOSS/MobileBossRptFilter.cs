@@ -37,13 +37,13 @@ namespace IxbeNo.DE.Mobile.Business.PlugIn.BOSS
             {
                 case "FBTNTODAY":
                     // Ranges are half-open: the end is the day after the start, so "today" runs
-                    // from now to the same time tomorrow.
-                    this.View.Model.SetValue("FBeginDate", DateTime.Now);
-                    this.View.Model.SetValue("FEndDate", DateTime.Now.AddDays(1));
+                    // from midnight today to midnight tomorrow.
+                    this.View.Model.SetValue("FBeginDate", DateTime.Today);
+                    this.View.Model.SetValue("FEndDate", DateTime.Today.AddDays(1));
                     break;
                 case "FBTNYESTERDAY":
-                    this.View.Model.SetValue("FBeginDate", DateTime.Now.AddDays(-1));
-                    this.View.Model.SetValue("FEndDate", DateTime.Now);
+                    this.View.Model.SetValue("FBeginDate", DateTime.Today.AddDays(-1));
+                    this.View.Model.SetValue("FEndDate", DateTime.Today);
                     break;
                 case "FBTNLASTMONTH":
                     // Month and year presets are built as "yyyy-M-1" strings, e.g. for a current
