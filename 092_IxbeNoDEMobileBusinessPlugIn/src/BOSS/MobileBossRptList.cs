@@ -49,9 +49,9 @@ namespace IxbeNo.DE.Mobile.Business.PlugIn.BOSS
             {
                 // 设置默认筛选条件
                 this.filter.Add("FOrgID", "");
-                this.filter.Add("FBDate", DateTime.Now.ToString());
+                this.filter.Add("FBDate", DateTime.Today.ToString());
                 // The end date is one day after the start, so the default range covers one day.
-                this.filter.Add("FEDate", DateTime.Now.AddDays(1).ToString());
+                this.filter.Add("FEDate", DateTime.Today.AddDays(1).ToString());
             }
             else   //筛选器弹出的赋值
                 this.filter = View.OpenParameter.GetCustomParameter("FILTER") as Dictionary<string, string>;
