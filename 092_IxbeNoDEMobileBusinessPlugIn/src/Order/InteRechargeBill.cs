@@ -42,10 +42,10 @@ namespace IxbeNo.DE.Mobile.Business.PlugIn.Order
             int row = 0;
             foreach (DynamicObject doItem in lstEntity)
             {
-                // Only zero is rejected here, so a negative points value still passes although the
+                // Zero and negative points values are rejected, as the
                 // message asks for more than zero.
                 int FIntegral = Convert.ToInt32(doItem["FIntegral"]);
-                if (FIntegral == 0)
+                if (FIntegral <= 0)
                     sbError.AppendLine($"明细第 {row + 1} 行，[积分]不能为空，且必须大于零，请重新输入。");
                 row++;
             }
