@@ -65,7 +65,7 @@ namespace IxbeNo.DE.Mobile.Business.PlugIn.Order
             //验证：兑换金额、消耗积分 不能为空
             DynamicObjectCollection entryData = this.View.Model.GetEntityDataObject(entry);
 
-            if (entryData == null)
+            if (entryData == null || entryData.Count <= 0)
             {
                 sbError.AppendLine(string.Format("规则不允许为空，请重新输入。"));
             }
