@@ -34,9 +34,10 @@ namespace IxbeNo.DE.Mobile.Business.PlugIn.Order
                             DynamicObjectCollection userOrgs = UserDeptMapServiceHelper.GetUserOrgs(this.Context, Convert.ToInt64(userId["Id"]));
                             List<long> userOrgList = userOrgs.Select(item => { return Convert.ToInt64(item["FOrgId"]); }).ToList();
 
-                            // An empty organization list produces "FOrgId in ()". The text is
-                            // appended directly to any existing filter.
-                            e.ListFilterParameter.Filter += string.Format("FOrgId in ({0})", String.Join<long>(",", userOrgList));
+                            // An empty organization list matches no organization. The text is
+                            // joined to any existing filter with AND.
+                            string orgFilter = string.Format("FOrgId in ({0})", userOrgList.Count > 0 ? String.Join<long>(",", userOrgList) : "0");
+                            e.ListFilterParameter.Filter = string.IsNullOrWhiteSpace(e.ListFilterParameter.Filter) ? orgFilter : e.ListFilterParameter.Filter + " AND " + orgFilter;
                         }
                         break;
                     }
