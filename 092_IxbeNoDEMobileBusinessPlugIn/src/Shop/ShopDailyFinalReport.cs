@@ -50,9 +50,9 @@ namespace IxbeNo.DE.Mobile.Business.PlugIn.Shop
         {
             string name = e.Key;
             int[] rowIndexs = View.GetControl<MobileListViewControl>(name).GetSelectedRows();
-            // e.Row is taken as one-based, while GetSelectedRows is zero-based, hence the minus
-            // one before comparing.
-            int row = e.Row - 1;
+            // e.Row and GetSelectedRows are both zero-based, so they are compared
+            // directly.
+            int row = e.Row;
             // Toggling the "全部" row mirrors its new checked state onto every row.
             if (row == 0)
             {
