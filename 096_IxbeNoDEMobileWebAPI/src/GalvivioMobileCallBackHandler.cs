@@ -228,7 +228,7 @@ using Kingdee.BOS;namespace IxbeNo.DE.Mobile.Web.API
         private void HandlerSuccesRespone(HttpContext context, string kdKey, string merOrderId, int code, string msg)
         {
             var data = new Dictionary<string, object>();
-            data.Add("merOrderId ", merOrderId);
+            data.Add("merOrderId", merOrderId);
             data.Add("kdNoticefyStatus", "01");
             // A new nonce for each reply; format "N" gives 32 hex digits with no hyphens.
             string nonce = Guid.NewGuid().ToString("N");
