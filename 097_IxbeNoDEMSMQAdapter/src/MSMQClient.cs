@@ -54,7 +54,7 @@ namespace IxbeNo.DE.MSMQAdapter
             System.Messaging.MessageQueue msmqCreated = null;
             if ((msmqCreated = System.Messaging.MessageQueue.Create(".\\private$\\" + (MSMQName ?? "MSMQName"), transactional)) != null)
             {
-                msmqCreated.SetPermissions("Everyone", System.Messaging.MessageQueueAccessRights.FullControl);
+                msmqCreated.SetPermissions("Everyone", System.Messaging.MessageQueueAccessRights.GenericWrite);
                 return true;
             }
             return false;
