@@ -28,10 +28,15 @@ namespace IxbeNo.DE.MultiTenancy.DBAdapter
             try
             {
                 //如果连接池已经存在，则直接从集合中返回
-                if (dcDbIdPool.ContainsKey(dbId))
+                bool exists;
+                lock (((System.Collections.ICollection)dcDbIdPool).SyncRoot)
+                {
+                    exists = dcDbIdPool.ContainsKey(dbId);
+                }
+                if (exists)
                 {
                     // Checked again under the lock because the cleanup loop may have removed the
-                    // pool since the unlocked check.
+                    // pool since the first check.
                     lock (((System.Collections.ICollection)dcDbIdPool).SyncRoot)
                     {
                         //加锁状态下检查，如果存在则返回
@@ -68,6 +73,8 @@ namespace IxbeNo.DE.MultiTenancy.DBAdapter
         {
             // 1000 * 60 * 5 = 300000 ms, which is five minutes between passes.
             await Task.Delay(1000 * 60 * 5).ConfigureAwait(false);
+            try
+            {
             lock (((System.Collections.ICollection)dcDbIdPool).SyncRoot)
             {
                 HashSet<string> dbIds = new HashSet<string>();
@@ -94,6 +101,11 @@ namespace IxbeNo.DE.MultiTenancy.DBAdapter
                 {
                     oCmdPool.CloseExpireConnect();
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.WriteErrorLog("DBCmdPoolFactory", string.Format("{0},{1}", "【清理过期连接失败】", ex));
             }
 
             //递归处理，一直执行直到进程结束
