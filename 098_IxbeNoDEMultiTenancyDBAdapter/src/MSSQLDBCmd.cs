@@ -95,11 +95,19 @@ namespace IxbeNo.DE.MultiTenancy.DBAdapter
                 // to roll back.
                 if (trans != null)
                 {
-                    trans.Rollback();
-                    trans.Dispose();
+                    try
+                    {
+                        trans.Rollback();
+                        trans.Dispose();
+                    }
+                    catch (Exception)
+                    {
+                        // The connection is closed and reopened below.
+                    }
                 }
 
                 //重连后再执行
+                dsResult = new System.Data.DataSet();
                 this.CloseConn();
                 // There is exactly one retry, on a fresh connection. If the reopen fails, the call
                 // returns -1 without running the query again.
@@ -172,11 +180,19 @@ namespace IxbeNo.DE.MultiTenancy.DBAdapter
 
                 if (trans != null)
                 {
-                    trans.Rollback();
-                    trans.Dispose();
+                    try
+                    {
+                        trans.Rollback();
+                        trans.Dispose();
+                    }
+                    catch (Exception)
+                    {
+                        // The connection is closed and reopened below.
+                    }
                 }
 
                 //重连后再执行
+                dsResult = new System.Data.DataSet();
                 this.CloseConn();
                 if (!this.OpenConn())
                 {
@@ -342,8 +358,15 @@ namespace IxbeNo.DE.MultiTenancy.DBAdapter
 
                 if (trans != null)
                 {
-                    trans.Rollback();
-                    trans.Dispose();
+                    try
+                    {
+                        trans.Rollback();
+                        trans.Dispose();
+                    }
+                    catch (Exception)
+                    {
+                        // The connection is closed and reopened below.
+                    }
                 }
 
                 // When a transaction was open it was rolled back above, so the retry starts from
@@ -415,8 +438,15 @@ namespace IxbeNo.DE.MultiTenancy.DBAdapter
 
                 if (trans != null)
                 {
-                    trans.Rollback();
-                    trans.Dispose();
+                    try
+                    {
+                        trans.Rollback();
+                        trans.Dispose();
+                    }
+                    catch (Exception)
+                    {
+                        // The connection is closed and reopened below.
+                    }
                 }
 
                 this.CloseConn();
@@ -477,6 +507,13 @@ namespace IxbeNo.DE.MultiTenancy.DBAdapter
             {
                 LogHelper.WriteErrorLog(this.GetType().Name, $"ExecCmd_NoTran_1_1,{sqlCom}," + ex);
 
+                // While the connection is still open the server answered, so the statement may
+                // already be applied and is not run again.
+                if (this.m_DbConnection != null && this.m_DbConnection.State == System.Data.ConnectionState.Open)
+                {
+                    return -1;
+                }
+
                 // Nothing from the first attempt is undone before the statement runs again here.
                 this.CloseConn();
                 if (!this.OpenConn())
@@ -519,6 +556,11 @@ namespace IxbeNo.DE.MultiTenancy.DBAdapter
             catch (Exception ex)
             {
                 LogHelper.WriteErrorLog(this.GetType().Name, $"ExecCmd_NoTran_2_1,{dbCmd.CommandText}," + ex);
+
+                if (this.m_DbConnection != null && this.m_DbConnection.State == System.Data.ConnectionState.Open)
+                {
+                    return -1;
+                }
 
                 this.CloseConn();
                 if (!this.OpenConn())
@@ -576,8 +618,15 @@ namespace IxbeNo.DE.MultiTenancy.DBAdapter
 
                 if (trans != null)
                 {
-                    trans.Rollback();
-                    trans.Dispose();
+                    try
+                    {
+                        trans.Rollback();
+                        trans.Dispose();
+                    }
+                    catch (Exception)
+                    {
+                        // The connection is closed and reopened below.
+                    }
                 }
 
                 //重连后
@@ -651,8 +700,15 @@ namespace IxbeNo.DE.MultiTenancy.DBAdapter
 
                 if (trans != null)
                 {
-                    trans.Rollback();
-                    trans.Dispose();
+                    try
+                    {
+                        trans.Rollback();
+                        trans.Dispose();
+                    }
+                    catch (Exception)
+                    {
+                        // The connection is closed and reopened below.
+                    }
                 }
 
                 //重连后
@@ -715,6 +771,13 @@ namespace IxbeNo.DE.MultiTenancy.DBAdapter
             {
                 LogHelper.WriteErrorLog(this.GetType().Name, $"InsertAndGetID_NoTran_1_1,{sqlCom}," + ex);
 
+                // While the connection is still open the server answered, so the insert may
+                // already be applied and is not run again.
+                if (this.m_DbConnection != null && this.m_DbConnection.State == System.Data.ConnectionState.Open)
+                {
+                    return -1;
+                }
+
                 // As in ExecCmd_NoTran, no transaction undoes the first attempt before the insert
                 // runs again.
                 this.CloseConn();
@@ -759,6 +822,11 @@ namespace IxbeNo.DE.MultiTenancy.DBAdapter
             catch (Exception ex)
             {
                 LogHelper.WriteErrorLog(this.GetType().Name, $"InsertAndGetID_NoTran_2_1,{dbCmd.CommandText}," + ex);
+
+                if (this.m_DbConnection != null && this.m_DbConnection.State == System.Data.ConnectionState.Open)
+                {
+                    return -1;
+                }
 
                 this.CloseConn();
                 if (!this.OpenConn())
