@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Transactions;
 using Kingdee.BOS.Orm.DataEntity;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Data;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.App;
@@ -67,6 +68,16 @@ namespace IxbeNo.DE.POS.Web
             returnValue.Add("FGuestCardID", cardId);
             returnValue.Add("FDiscInfo", discCollection);
             return returnValue;
+        }
+
+        // 校验过滤条件，只允许条件表达式
+        private static string CheckFilterString(string filterString) {
+            if (!string.IsNullOrEmpty(filterString) && Regex.IsMatch(filterString,
+                @";|--|/\*|\*/|\b(insert|update|delete|drop|alter|create|truncate|exec|execute|merge|grant|revoke|shutdown|waitfor|union|declare)\b",
+                RegexOptions.IgnoreCase)) {
+                throw new Exception("过滤条件包含不允许的内容！");
+            }
+            return filterString;
         }
         public ResponseInfo Process(Context ctx, ContactInfo contactInfo) {
             var res = new ResponseInfo { Result = true };
@@ -277,7 +288,7 @@ namespace IxbeNo.DE.POS.Web
                                             isnull(QTY,0) QTY,isnull(AMT,0) AMT,isnull(pf.FOODID,0) FOODID,isnull(SELECTQTY,0) SELECTQTY,isnull(MUTEXGROUP,0) MUTEXGROUP,isnull(ISSELECT,'0') ISSELECT 
                                             FROM POS_FoodCombine pf
                                          INNER JOIN {0} T ON PF.FOODID = T.FOODID
-                                        LEFT JOIN (SELECT a.FOODID,isnull(a.FNUMBER,'') FNUMBER,isnull(a.FPRICE,0) FPRICE,isnull(al.FNAME,'') FNAME FROM POS_FOODDEF a LEFT JOIN POS_FOODDEF_l al ON a.FOODID=al.FOODID ) b ON pf.FOGNO=b.FOODID", tableName);
+                                        LEFT JOIN (SELECT a.FOODID,isnull(a.FNUMBER,'') FNUMBER,isnull(a.FPRICE,0) FPRICE,isnull(al.FNAME,'') FNAME FROM POS_FOODDEF a LEFT JOIN POS_FOODDEF_l al ON a.FOODID=al.FOODID and al.FLOCALEID = " + ctx.UserLocale.LCID.ToString() + @" ) b ON pf.FOGNO=b.FOODID", tableName);
                 guerydo = DBUtils.ExecuteDynamicObject(ctx, strSql);
             }
             if (guerydo == null)
@@ -316,7 +327,7 @@ namespace IxbeNo.DE.POS.Web
                                     isnull(a.ISDISALE,'0') ISDISALE, isnull(a.FUnit,0) FUnit,
                                     ISNULL(FK.FNUMBER,'') KIND_FNUMBER ,isnull(un.FNAME,'') FUNITNAME, A.FMATERIALBARCODE
                                 FROM POS_FOODDEF a 
-                                LEFT JOIN POS_FOODDEF_l al ON a.FOODID=al.FOODID 
+                                LEFT JOIN POS_FOODDEF_l al ON a.FOODID=al.FOODID and al.FLOCALEID = " + ctx.UserLocale.LCID.ToString() + @"
                                 LEFT JOIN POS_FOODKIND FK ON a.KINDNO=FK.FID 
                                 LEFT JOIN T_BD_UNIT_L un ON a.FUnit=un.FUNITID and un.FLOCALEID = " + ctx.UserLocale.LCID.ToString() + "");
             if (foodid != 0)
@@ -324,14 +335,14 @@ namespace IxbeNo.DE.POS.Web
                 strSql = strSql + " where al.FLOCALEID = " + ctx.UserLocale.LCID.ToString() + " and a.FOODID= " + foodid + "";
                 if (FilterString != "")
                 {
-                    strSql = strSql + " and " + FilterString + "";
+                    strSql = strSql + " and " + CheckFilterString(FilterString) + "";
                 }
             }
             else
             {
                 if (FilterString != "")
                 {
-                    strSql = strSql + " where " + FilterString + "";
+                    strSql = strSql + " where " + CheckFilterString(FilterString) + "";
                 }
             }
 
@@ -385,7 +396,7 @@ namespace IxbeNo.DE.POS.Web
         {
             var strSql = string.Format(@"SELECT FENTRYID,isnull(FOGNO,0) FOGNO,isnull(b.FNUMBER,'') FNUMBER,isnull(FNAME,'') FNAME,isnull(b.FPRICE,0) FPRICE,
 	                                    isnull(QTY,0) QTY,isnull(AMT,0) AMT,isnull(pf.FOODID,0) FOODID,isnull(SELECTQTY,0) SELECTQTY,isnull(MUTEXGROUP,0) MUTEXGROUP,isnull(ISSELECT,'0') ISSELECT FROM POS_FoodCombine pf
-                                        LEFT JOIN (SELECT a.FOODID,isnull(a.FNUMBER,'') FNUMBER,isnull(a.FPRICE,0) FPRICE,isnull(al.FNAME,'') FNAME FROM POS_FOODDEF a LEFT JOIN POS_FOODDEF_l al ON a.FOODID=al.FOODID ) b ON pf.FOGNO=b.FOODID
+                                        LEFT JOIN (SELECT a.FOODID,isnull(a.FNUMBER,'') FNUMBER,isnull(a.FPRICE,0) FPRICE,isnull(al.FNAME,'') FNAME FROM POS_FOODDEF a LEFT JOIN POS_FOODDEF_l al ON a.FOODID=al.FOODID and al.FLOCALEID = " + ctx.UserLocale.LCID.ToString() + @" ) b ON pf.FOGNO=b.FOODID
                                        ");
             if (foodid != 0)
             {
@@ -440,7 +451,7 @@ namespace IxbeNo.DE.POS.Web
             }
             if (FilterString != "")
             {
-                strSql = strSql + " and " + FilterString + "";
+                strSql = strSql + " and " + CheckFilterString(FilterString) + "";
             }
 
             var results = new List<object>();
@@ -497,7 +508,7 @@ namespace IxbeNo.DE.POS.Web
             }
             if (FilterString != "")
             {
-                strSql = strSql + " and " + FilterString + "";
+                strSql = strSql + " and " + CheckFilterString(FilterString) + "";
             }
 
             var results = new List<object>();
