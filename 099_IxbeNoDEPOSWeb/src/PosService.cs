@@ -15,6 +15,7 @@ using Kingdee.BOS.Orm;
 using Newtonsoft.Json.Linq;
 using Kingdee.BOS.App.Data;
 using System.Data;
+using System.Globalization;
 
 namespace IxbeNo.DE.POS.Web
 {
@@ -195,9 +196,9 @@ namespace IxbeNo.DE.POS.Web
             StringBuilder sbInsertSql = new StringBuilder();
             sbInsertSql.AppendLine("INSERT INTO POS_TrunEndDataCount");
             sbInsertSql.AppendLine("  (FShopID,FShopDay,FStationNo,FMorecont,FIsEndDay,FBillAmt,FServerAmt,FDiscAmt,FKindAmt,FPayAmt,FOperateDate) ");
-            // The numbers are formatted into SQL with string.Format, so their text form depends on
-            // the current culture's number format.
-            sbInsertSql.AppendLine(string.Format(" SELECT @FShopID, @FShopDay, @FStationNo, {0}, @FIsEndDay, {1}, {2}, {3}, {4}, {5}, @FOperateDate "
+            // The numbers are formatted into SQL with string.Format in the invariant culture, so a
+            // decimal point is always a dot.
+            sbInsertSql.AppendLine(string.Format(CultureInfo.InvariantCulture, " SELECT @FShopID, @FShopDay, @FStationNo, {0}, @FIsEndDay, {1}, {2}, {3}, {4}, {5}, @FOperateDate "
                                                 , morecont, billAmt, serverAmt, discAmt, kindAmt, payAmt));
             List<SqlParam> pars = new List<SqlParam>();
             pars.Add(new SqlParam("@FShopID", DbType.String, shopID));
@@ -319,7 +320,7 @@ namespace IxbeNo.DE.POS.Web
                 sbSql.AppendLine(" TeaNum,TeaPrice,RoomTotalAmt,RoomAmt,AleastAmt,FoodPlusAmt,FShopID,EMPID,BILLSTATE,MORECONT,DISCTYPE2,FSWITCHFLAG,STREAMID) ");
                 // STREAMID is given the same value as BILLSTATEID. ActionTime and DoneTime both
                 // take the business day string.
-                sbSql.AppendLine(string.Format(" VALUES ({0}, {1}, {2}, @shopDay, @shopDay, {3}, {4}, 0, 0, {5}, {6}, 0,0,0,0, {7},0, {8}, 0,49,1,0,1,{9}) ; ", billId, billStateId, personNum, saleAmt, discAmt, servAmt, billAmt, invoiceAmt, shopId, billStateId));
+                sbSql.AppendLine(string.Format(CultureInfo.InvariantCulture, " VALUES ({0}, {1}, {2}, @shopDay, @shopDay, {3}, {4}, 0, 0, {5}, {6}, 0,0,0,0, {7},0, {8}, 0,49,1,0,1,{9}) ; ", billId, billStateId, personNum, saleAmt, discAmt, servAmt, billAmt, invoiceAmt, shopId, billStateId));
 
                 orderId = GetOrderId(ctx, shopId);
 
@@ -385,10 +386,10 @@ namespace IxbeNo.DE.POS.Web
                     // POS_FOODDEF for this shop. If no definition matches, the statement inserts
                     // nothing and raises no error.
                     sbSql.AppendLine(" INSERT INTO POS_billFood (BillID, FoodID, FoodNo, FoodName, KINDNO, Qty, Prise, Amt,CancelQty, FreeQty, TotalAmt, Feel, IsMain, MainType, MainOrderID, FShopID, ORDERID, ORDEREMPID,FINCOMEAMT)");
-                    sbSql.AppendLine(string.Format(" SELECT {0}, a.FOODID,a.FNUMBER,al.FNAME,fk.FNUMBER,{1}, {2}, {3},{4}, {5}, {6}, '{7}', {8}, {9}, {10}, {11}, {12}, 0, {13} "
+                    sbSql.AppendLine(string.Format(CultureInfo.InvariantCulture, " SELECT {0}, a.FOODID,a.FNUMBER,al.FNAME,fk.FNUMBER,{1}, {2}, {3},{4}, {5}, {6}, '{7}', {8}, {9}, {10}, {11}, {12}, 0, {13} "
                         , billId, Qty, Price, Amount, CancelQty, FreeQty, Amount, feelsname, IsMain, MainType, MainOrderID, shopId, orderId, Amount));
                     sbSql.AppendLine(" FROM POS_FOODDEF a ");
-                    sbSql.AppendLine(" LEFT JOIN POS_FOODDEF_l al ON a.FOODID=al.FOODID ");
+                    sbSql.AppendLine(string.Format(" LEFT JOIN POS_FOODDEF_l al ON a.FOODID=al.FOODID AND al.FLOCALEID = {0} ", ctx.UserLocale.LCID));
                     sbSql.AppendLine(" LEFT JOIN POS_FOODKIND fk ON a.KINDNO=fk.FID AND a.FUSEORGID=fk.FUSEORGID ");
                     sbSql.AppendLine(string.Format(" WHERE a.FNUMBER = @FoodNo{0} AND a.FUSEORGID = {1} and a.FOODID > 0 ; ", orderId, shopId));
 
@@ -412,12 +413,14 @@ namespace IxbeNo.DE.POS.Web
                         packagefoods["FeelIDs"].HandleToken(pkfeelids =>
                         {
                             FeelID = pkfeelids.GetValue<int>("FeelID");
+                            pkfeelsname = pkfeelsname + FeelID + " ";
 
                         });
 
                         packagefoods["RequireIDs"].HandleToken(pkrequireids =>
                         {
                             RequireID = pkrequireids.GetValue<int>("RequireID");
+                            pkfeelsname = pkfeelsname + RequireID + " ";
 
                         });
                         // For a package (type 3), child rows are written with IsMain 0 and
@@ -432,10 +435,10 @@ namespace IxbeNo.DE.POS.Web
                         orderId++;
                         sqlParams.Add(new SqlParam("@FoodNo" + orderId, DbType.String, FoodNo));
                         sbSql.AppendLine(" INSERT INTO POS_billFood (BillID, FoodID, FoodNo, FoodName, KINDNO, Qty, Prise, Amt,CancelQty, FreeQty, TotalAmt, Feel, IsMain, MainType, MainOrderID, FShopID, ORDERID, ORDEREMPID,FINCOMEAMT)");
-                        sbSql.AppendLine(string.Format(" SELECT {0}, a.FOODID,a.FNUMBER,al.FNAME,fk.FNUMBER, {1}, {2}, {3},{4}, {5}, {6}, '{7}', {8}, {9}, {10}, {11}, {12}, 0, {13} "
+                        sbSql.AppendLine(string.Format(CultureInfo.InvariantCulture, " SELECT {0}, a.FOODID,a.FNUMBER,al.FNAME,fk.FNUMBER, {1}, {2}, {3},{4}, {5}, {6}, '{7}', {8}, {9}, {10}, {11}, {12}, 0, {13} "
                             , billId, Qty, Price, Amount, CancelQty, FreeQty, Amount, pkfeelsname, IsMain, MainType, MainOrderID, shopId, orderId, Amount));
                         sbSql.AppendLine(" FROM POS_FOODDEF a ");
-                        sbSql.AppendLine(" LEFT JOIN POS_FOODDEF_l al ON a.FOODID=al.FOODID ");
+                        sbSql.AppendLine(string.Format(" LEFT JOIN POS_FOODDEF_l al ON a.FOODID=al.FOODID AND al.FLOCALEID = {0} ", ctx.UserLocale.LCID));
                         sbSql.AppendLine(" LEFT JOIN POS_FOODKIND fk ON a.KINDNO=fk.FID AND a.FUSEORGID=fk.FUSEORGID ");
                         sbSql.AppendLine(string.Format(" WHERE a.FNUMBER = @FoodNo{0} AND a.FUSEORGID = {1} and a.FOODID > 0 ; ", orderId, shopId));
                     });
@@ -457,14 +460,14 @@ namespace IxbeNo.DE.POS.Web
                     // Debit equal to Amt. Example: with blncId 20, the first payment uses 20 and
                     // 21 and the next payment uses 22 and 23.
                     sbSql.AppendLine("INSERT INTO POS_BillBalance (BillID, BlncType, EmpID, OrgAmt,Credit,Debit,FShopID,BLNCID,RATE,FSWITCHFLAG)");
-                    sbSql.AppendLine(string.Format(" VALUES ({0}, 'BAMT', 0, 0, {1}, 0, {2}, {3}, 1, 0 ) ; ", billId, Amt, shopId, blncId));
+                    sbSql.AppendLine(string.Format(CultureInfo.InvariantCulture, " VALUES ({0}, 'BAMT', 0, 0, {1}, 0, {2}, {3}, 1, 0 ) ; ", billId, Amt, shopId, blncId));
                     blncId++;
 
                     // The parameter is named after the id of the second row, which is already
                     // incremented, so each payment's @BlncType name is unique within the batch.
                     sqlParams.Add(new SqlParam("@BlncType" + blncId, DbType.String, BlncType));
                     sbSql.AppendLine("INSERT INTO POS_BillBalance (BillID, BlncType, EmpID, OrgAmt,Credit,Debit,FShopID,BLNCID,RATE,FSWITCHFLAG)");
-                    sbSql.AppendLine(string.Format(" VALUES ({0}, @BlncType{4},  0, {1}, 0, {2}, {3}, {4}, 1, 0 ) ; ", billId, Amt, Amt, shopId, blncId));
+                    sbSql.AppendLine(string.Format(CultureInfo.InvariantCulture, " VALUES ({0}, @BlncType{4},  0, {1}, 0, {2}, {3}, {4}, 1, 0 ) ; ", billId, Amt, Amt, shopId, blncId));
                     blncId++;
                 });
 
