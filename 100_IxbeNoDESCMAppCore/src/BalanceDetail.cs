@@ -72,19 +72,19 @@ namespace IxbeNo.DE.SCM.App.Core
             {
                 sb.AppendLine($" and b.FDeptId = {arg.FDeptId}");
             }
-            if (arg.StartDate != "")
+            if (!string.IsNullOrEmpty(arg.StartDate))
             {
                 DateTime dt = Convert.ToDateTime(arg.StartDate);
                 var startDate = dt.Date;
                 sb.Append($" and b.FDate >= '{startDate.ToShortDateString()}'");
             }
-            if (arg.EndDate != "")
+            if (!string.IsNullOrEmpty(arg.EndDate))
             {
                 var endDate = Convert.ToDateTime(arg.EndDate).Date;
                 endDate = endDate.AddDays(1);
                 sb.Append($" and b.FDate < '{endDate.ToShortDateString()}'");
             }
-            if (arg.FAccountTypes.Count > 0)
+            if (arg.FAccountTypes != null && arg.FAccountTypes.Count > 0)
             {
                 sb.AppendLine($" and FAccountType in ({string.Join(",", arg.FAccountTypes)})");
             }
