@@ -32,6 +32,10 @@ namespace IxbeNo.DE.SCM.App.Core
             this.ctx = ctx;
             TaskArg parameters = KDObjectConverter.DeserializeObject<TaskArg>(parameter);
             var date = this.getToday();
+            if (string.IsNullOrWhiteSpace(parameters.Date))
+            {
+                parameters.Date = date.ToString("yyyy-MM-dd");
+            }
             // This throws if Date cannot be parsed as a date, so a malformed date fails before any
             // query runs.
             Convert.ToDateTime(parameters.Date);
