@@ -116,9 +116,9 @@ namespace IxbeNo.DE.SCM.App.Core.Common
                 return sourceUnitQty;
             }
             UnitConvert unitInfo = UnitConvert(ctx, masterId, sourceUnitId, sourceUnitQty, destUnitId);
-            // The returned value is -1 only when the denominator is negative. A zero denominator
-            // passes this check and goes on to ConvertQty.
-            if (unitInfo.ConvertDenominator < 0)
+            // The returned value is -1 when the denominator is zero or negative. Only a positive
+            // denominator goes on to ConvertQty.
+            if (unitInfo.ConvertDenominator <= 0)
             {
                 return -1;
             }
@@ -162,9 +162,8 @@ namespace IxbeNo.DE.SCM.App.Core.Common
                 return sourceUnitQty;
             }
             UnitConvert unitInfo = UnitConvertByMaterialId(ctx, materialId, sourceUnitId, sourceUnitQty, destUnitId);
-            // As in UnitConvertQty, only a negative denominator gives -1, and a zero denominator
-            // is not caught here.
-            if (unitInfo.ConvertDenominator < 0)
+            // As in UnitConvertQty, a zero or negative denominator gives -1.
+            if (unitInfo.ConvertDenominator <= 0)
             {
                 return -1;
             }
