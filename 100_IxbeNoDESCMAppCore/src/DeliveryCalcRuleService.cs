@@ -71,8 +71,8 @@ namespace IxbeNo.DE.SCM.App.Core
 
             StringBuilder stbSql = new StringBuilder();
 
-            // Picks the calculation type of the first rule in effect today; it decides whether the
-            // shop-level join below is inner or left.
+            // Picks the calculation type of the first rule in effect today; both branches below
+            // apply the shop-level match per rule according to each rule's own type.
             stbSql.AppendLine(string.Format(
 @"/*dialect*/DECLARE @TYPE int;
 SELECT @TYPE = (SELECT TOP 1 FCALCTYPE FROM (SELECT DCR.FCALCTYPE
@@ -100,8 +100,8 @@ BEGIN
     FROM T_SCMS_DeliveryCalcRuleD DCRD
     LEFT JOIN T_SCMS_DELIVERYCALCRULE DCR on DCRD.FID =DCR.FID
     LEFT JOIN T_SCMS_DeliveryCalcRuleRge DCRR on DCRR.FID=DCR.FID
-    INNER JOIN T_DEORG_Organizations_Sub DOS on DOS.FOrgID=DCRR.FORG and DOS.FSHOPLEVEL=DCRD.FSHOPLEVEL 
-    WHERE DCRR.FORG IN ({1}) {2} AND DCR.FDOCUMENTSTATUS='C' AND DCR.FFORBIDSTATUS='A' 
+    LEFT JOIN T_DEORG_Organizations_Sub DOS on DOS.FOrgID=DCRR.FORG and DOS.FSHOPLEVEL=DCRD.FSHOPLEVEL 
+    WHERE DCRR.FORG IN ({1}) {2} AND DCR.FDOCUMENTSTATUS='C' AND DCR.FFORBIDSTATUS='A' AND (DCR.FCALCTYPE<>1 OR DOS.FOrgID IS NOT NULL) 
     ) TMP WHERE FBEGINDATE<='{3}' AND FENDDATE>='{3}'
     ORDER BY FID ASC
 END
@@ -119,7 +119,7 @@ BEGIN
     LEFT JOIN T_SCMS_DELIVERYCALCRULE DCR on DCRD.FID =DCR.FID
     LEFT JOIN T_SCMS_DeliveryCalcRuleRge DCRR on DCRR.FID=DCR.FID
     LEFT JOIN T_DEORG_Organizations_Sub DOS on DOS.FOrgID=DCRR.FORG and DOS.FSHOPLEVEL=DCRD.FSHOPLEVEL 
-    WHERE DCRR.FORG IN ({1}) {2} AND DCR.FDOCUMENTSTATUS='C' AND DCR.FFORBIDSTATUS='A' 
+    WHERE DCRR.FORG IN ({1}) {2} AND DCR.FDOCUMENTSTATUS='C' AND DCR.FFORBIDSTATUS='A' AND (DCR.FCALCTYPE<>1 OR DOS.FOrgID IS NOT NULL) 
     ) TMP WHERE FBEGINDATE<='{3}' AND FENDDATE>='{3}'
     ORDER BY FID ASC
 END
