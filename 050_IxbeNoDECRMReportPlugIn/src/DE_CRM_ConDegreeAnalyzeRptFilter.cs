@@ -46,8 +46,8 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
             var upperFieldKey = e.FieldKey.ToUpperInvariant();
             switch (upperFieldKey)
             {
-                case "FBeginDate":
-                case "FEndDate":
+                case "FBEGINDATE":
+                case "FENDDATE":
                     // This builds a filter on FUSEORGID from the done organisation chosen in the
                     // dialog.
                     orgFilter = this.GetOrgFilter(true, "FDoneOrgId", "FUSEORGID");
@@ -81,8 +81,8 @@ namespace IxbeNo.DE.CRM.Report.PlugIn
                 var upperFieldKey = e.BaseDataFieldKey.ToUpperInvariant();
                 switch (upperFieldKey)
                 {
-                    case "FBeginDate":
-                    case "FEndDate":
+                    case "FBEGINDATE":
+                    case "FENDDATE":
                         orgFilter = this.GetOrgFilter(true, "FDoneOrgId", "FUSEORGID");
                         if (string.IsNullOrEmpty(orgFilter))
                         {
