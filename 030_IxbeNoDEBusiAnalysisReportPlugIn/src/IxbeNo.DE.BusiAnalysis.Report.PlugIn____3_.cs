@@ -33,6 +33,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             if (args.DataRow["FROWID"] == null || args.DataRow["FROWID"] == DBNull.Value)
             {
                 FormatCondition format = new FormatCondition();
+                format.ApplayRow = true;
                 // A light cyan background sets summary rows apart from detail rows.
                 format.BackColor = "#BBFFFF";
                 args.FormatConditions.Add(format);
