@@ -27,6 +27,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             // A condition is added for every row, even when neither status matches and no colour
             // is set.
             FormatCondition fc = new FormatCondition();
+            fc.ApplayRow = true;
             
             //排班状态==0，标蓝
             if (Convert.ToInt16(args.DataRow["FScheduleStatus"]) == 0)
