@@ -80,6 +80,17 @@ namespace BaseDataCRMReport.Tests
         }
 
         [Fact]
+        public void LossRateFilterLetsOkThroughWithTheDatesLeftEmpty()
+        {
+            var host = NewHost("filter_organisations.sql");
+            HostFormView view = host.OpenForm("DE_CRM_LossRateRptFilter", new[] { "IxbeNo.DE.CRM.Report.PlugIn.DE_CRM_LossRateRptFilter, IxbeNo.DE.CRM.Report.PlugIn" });
+
+            host.ClickButton(view, "FBTNOK");
+
+            Assert.DoesNotContain(view.Records, r => r.StartsWith("error: "));
+        }
+
+        [Fact]
         public void CardActivityReportTitlesItsFilterThenStopsAtItsSqlServerSelectInto()
         {
             var host = NewHost("filter_organisations.sql");
