@@ -71,6 +71,17 @@ namespace DiningReport.Tests
         }
 
         [Fact]
+        public void SendReceiveSummaryFilterRefusesOkWithAnEmptyBusinessDate()
+        {
+            var host = DiningReportTests.NewHost();
+            HostFormView view = host.OpenForm("DE_STCSummaryRptFilter", new[] { "IxbeNo.DE.Dining.Report.PlugIn.STCSummaryRptFilter, IxbeNo.DE.Dining.Report.PlugIn" });
+
+            host.ClickButton(view, "FBTNOK");
+
+            Assert.Contains("error: 营业日期不能为空\n", view.Records);
+        }
+
+        [Fact]
         public void IncomeCheckReportAddOpensTheCreateFormAndShowsBusinessDatesWithoutTheTime()
         {
             var host = DiningReportTests.NewHost();
