@@ -24,14 +24,9 @@ namespace IxbeNo.DE.Exchange.DBAdapter
                 if (!IxbeNo.DE.Exchange.Command.GlobalParam.DBConnetionType) dbId = "dbDirectConnection";
 
                 // 如果存在则直接返回，否则新获取
-                if (dcDbIdPool.ContainsKey(dbId))
+                lock (((System.Collections.ICollection)dcDbIdPool).SyncRoot)
                 {
-                    // The unlocked ContainsKey is only a fast path; the lookup is repeated under
-                    // the lock so that a concurrent removal cannot make the indexer throw.
-                    lock (((System.Collections.ICollection)dcDbIdPool).SyncRoot)
-                    {
-                        if (dcDbIdPool.ContainsKey(dbId)) return dcDbIdPool[dbId];
-                    }
+                    if (dcDbIdPool.ContainsKey(dbId)) return dcDbIdPool[dbId];
                 }
                 //创建新的数据库连接池
                 DBCmdPool dbcmdpool = new DBCmdPool(dbId);
