@@ -94,5 +94,16 @@ namespace Exchange.Tests
             Assert.ThrowsAny<Exception>(() => Merge(json));
             Assert.Null(fx.Scalar("SELECT BILLID FROM POS_BILL WHERE BILLID = 9301"));
         }
+
+        [Fact]
+        public void AMergeBatchThatFailsPartWayIsNotRunASecondTime()
+        {
+            fx.Exec("CREATE TABLE IF NOT EXISTS T_MERGE_NOTE (NOTE VARCHAR(20) NULL)");
+            // Run as the bill merge runs its SQL: a SqlCommand without a transaction. The second
+            // statement fails on the bill's key after the first was applied.
+            var cmd = new System.Data.SqlClient.SqlCommand("INSERT INTO T_MERGE_NOTE (NOTE) VALUES ('bill 9401'); INSERT INTO POS_BILL (BILLID, FSHOPID) VALUES (9401, 901), (9401, 901);");
+            Assert.Equal(ReturnCode.Error, IxbeNo.DE.Exchange.DBAdapter.DBCmdPoolFactory.GetDBCmdPool("shopA").ExecCmd_NoTran(cmd));
+            Assert.Equal(1L, Convert.ToInt64(fx.Scalar("SELECT COUNT(*) FROM T_MERGE_NOTE WHERE NOTE = 'bill 9401'")));
+        }
     }
 }
