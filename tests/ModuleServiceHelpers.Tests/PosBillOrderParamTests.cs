@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Orm.DataEntity;
@@ -64,6 +67,36 @@ namespace ModuleServiceHelpers.Tests
             Assert.Equal("B01", DBUtils.ExecuteScalar<string>(ctx, "SELECT ROOMNO FROM POS_Bill WHERE BILLID = 2603017", ""));
             Assert.Equal(60m, DBUtils.ExecuteScalar<decimal>(ctx, "SELECT BILLAMT FROM POS_BillState WHERE BILLSTATEID = 2603017", 0m));
             Assert.Equal(2, DBUtils.ExecuteScalar<int>(ctx, "SELECT COUNT(1) FROM POS_BillState", 0));
+        }
+
+        [Fact]
+        public void ABusinessBillWithTwoVoucherRowsIsListedOnceAmongTheBillsWithVouchers()
+        {
+            var ctx = new Context { DBId = "ixbeno_posbill_test", UserId = 100001 };
+            DBUtils.Execute(new Context(), "CREATE DATABASE IF NOT EXISTS " + ctx.DBId);
+            DBUtils.Execute(ctx, @"CREATE TABLE IF NOT EXISTS T_TALNOVEL_POSBusiness (FID BIGINT PRIMARY KEY, FORGID BIGINT, FBUSINESSDATE DATETIME);
+                CREATE TABLE IF NOT EXISTS t_bas_Voucher (FVOUCHERID BIGINT PRIMARY KEY, FBILLNO VARCHAR(80), FSourceBillKey VARCHAR(100),
+                  FSourceBillID BIGINT, FSOURCEBILLNO VARCHAR(80), FGlVoucherID BIGINT);
+                DELETE FROM T_TALNOVEL_POSBusiness; DELETE FROM t_bas_Voucher;
+                INSERT INTO T_TALNOVEL_POSBusiness VALUES (100001, 1, '2026-03-01'), (100002, 1, '2026-03-01');
+                INSERT INTO t_bas_Voucher VALUES (200001, 'BV0001', 'DE_POSBill', 100001, 'POSB0001', 0), (200002, 'BV0002', 'DE_POSBill', 100001, 'POSB0001', 0)");
+
+            // The service writes the dates into its SQL in the current culture: the host's zh-CN.
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = CultureInfo.GetCultureInfo("zh-CN");
+            Dictionary<long, string> bills;
+            try
+            {
+                bills = POSBusinessBillServiceHelper.HasVchBills(ctx, 1, new DateTime(2026, 3, 1), new DateTime(2026, 3, 1));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            var bill = Assert.Single(bills);
+            Assert.Equal(100001L, bill.Key);
+            Assert.Equal("POSB0001", bill.Value);
         }
 
         private static Context OrderParamCtx()
