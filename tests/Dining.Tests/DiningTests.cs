@@ -182,5 +182,30 @@ namespace Dining.Tests
             Assert.Equal("message: 没有数据可进行成本卡替代关系批量设置！", view.Records.Last());
             Assert.Equal(1, CardRows(host).Count);
         }
+
+        [Fact]
+        public void CardBatchEditOfTheNetQuantityAloneWritesItAndTheLoss()
+        {
+            var host = TestHost.New("fcc_substitute.sql");
+            // The edited row as the batch edit hands it over: rate, gross and priority as on the card,
+            // net 0.6 jin instead of 0.8.
+            var type = new Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType("FEntity");
+            foreach (string k in new[] { "ID", "EntryID", "OrderGoods", "Rate", "Numerator", "ReplacePriority", "NetQty", "FFoodAmount" })
+                type.RegisterSimpleProperty(k, typeof(object), null);
+            var rows = new DynamicObjectCollection(type);
+            var row = new DynamicObject(type);
+            row["ID"] = 100011L; row["EntryID"] = 700011L; row["OrderGoods"] = true; row["Rate"] = 80m;
+            row["Numerator"] = 1m; row["ReplacePriority"] = 0; row["NetQty"] = 0.6m; row["FFoodAmount"] = 30m;
+            rows.Add(row);
+
+            new IxbeNo.DE.TALNOVEL.App.Core.FCCSubStitueService().UpdateListData(host.Context, rows, Guid.NewGuid().ToString(), null);
+
+            DynamicObject saved = Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(host.Context,
+                "SELECT FNETQTY, FLOSSQTY, FUNITNETQTY, FBASELOSSQTY FROM t_TALNOVEL_MaterialList WHERE FENTRYID = 700011").Single();
+            Assert.Equal(0.6m, Convert.ToDecimal(saved["FNETQTY"]));
+            Assert.Equal(0.4m, Convert.ToDecimal(saved["FLOSSQTY"]));
+            Assert.Equal(0.3m, Convert.ToDecimal(saved["FUNITNETQTY"]));
+            Assert.Equal(0.2m, Convert.ToDecimal(saved["FBASELOSSQTY"]));
+        }
     }
 }
