@@ -11,14 +11,14 @@ using IxbeNo.DE.Core.PlugIn;
 namespace IxbeNo.DE.Dining.Business.PlugIn
 {
     /// <summary>
-    /// Nested-entry settings keyed by the upper-case field key, built once and shared by every
-    /// instance of this form.
+    /// Nested-entry settings keyed by the upper-case field key, built for each instance of this
+    /// form.
     /// </summary>
     [Description("餐饮POS房台维护表单插件")]
     public class POSRoomEdit : AbstractBillPlugIn
     {
-        private static Dictionary<string, NestedEntryEventArgs> dict;
-        static POSRoomEdit()
+        private Dictionary<string, NestedEntryEventArgs> dict;
+        public POSRoomEdit()
         {
             if (dict == null)
             {
