@@ -19,8 +19,9 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
     public class JALMERENAllocateOrgForFoodkind : AbstractDynamicFormPlugIn
     {
         /// <summary>
-        /// Runs only when the FSELECT checkbox of an organization row changes; if department checks
-        /// produce messages, the change is cancelled and a warning is shown.
+        /// Runs only when the FSELECT checkbox of an organization row is ticked; unticking drops the
+        /// organization. If department checks produce messages, the tick is cancelled and a warning
+        /// is shown.
         /// </summary>
         public override void BeforeUpdateValue(BeforeUpdateValueEventArgs e)
         {
@@ -28,6 +29,11 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             base.BeforeUpdateValue(e);
             if (e.Key != "FSELECT")
                 return;
+            if (!Convert.ToBoolean(e.Value))
+            {
+                orgIds.Remove(Convert.ToInt64(((DynamicObjectCollection)this.View.Model.DataObject["OrganizationList"])[e.Row]["OrgId"]));
+                return;
+            }
             GetOrgID(e.Row);
             ValidateBeforeAllocate(e.Row);
             if (msg.Length > 0)
