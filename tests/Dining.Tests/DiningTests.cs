@@ -133,6 +133,20 @@ namespace Dining.Tests
             Assert.Equal(0, view.Model.GetEntryRowCount("FSubEntity"));
         }
 
+        [Fact]
+        public void TwoFeastsOpenAtOnceEachKeepTheirOwnDish()
+        {
+            var host = TestHost.New();
+            HostFormView first = host.OpenForm("POS_Feast", new[] { TestHost.PlugIn("POSFeastEdit") });
+            host.SelectF7(first, "FFOOD", host.NewEntryRow(first, "FENTITY"), "1001");
+            HostFormView second = host.OpenForm("POS_Feast", new[] { TestHost.PlugIn("POSFeastEdit") });
+            host.SelectF7(second, "FFOOD", host.NewEntryRow(second, "FENTITY"), "1003");
+
+            // The first feast's replacements are looked up for its own dish, not the other feast's.
+            host.SelectF7(first, "FCHANGEFOOD", host.NewEntryRow(first, "FSubEntity"));
+            Assert.Equal("F7 list: POS_Food filter: FDOCUMENTSTATUS='C' and FoodID not in (1001)", first.Records.Last());
+        }
+
         private static HostFormView OpenSubstituteBatch(BosHost.Host host)
         {
             string option = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", "fcc_substitute_option.json"));
