@@ -221,5 +221,36 @@ namespace Dining.Tests
             Assert.Equal(0.3m, Convert.ToDecimal(saved["FUNITNETQTY"]));
             Assert.Equal(0.2m, Convert.ToDecimal(saved["FBASELOSSQTY"]));
         }
+
+        [Fact]
+        public void ImportPutsASetMealsMainFoodBeforeItsItemOnceAndLeavesTheNextBill()
+        {
+            var host = TestHost.New("pos_bill_import.sql");
+            var dt = new System.Data.DataTable();
+            foreach (string c in new[] { "FSHOPID", "FBillID", "FEntityBalance", "FBlncID", "FBlncShopID", "FEntityFood", "FFoodID", "FMainFoodID", "FOrderID", "FFoodShopID" })
+                dt.Columns.Add(c);
+            // A bill whose set meal TC01 (its main food naming itself) comes after its item CH01, then the
+            // next bill: a settlement line and a food.
+            dt.Rows.Add("S001", "0", null, null, null, "1", "CH01", "TC01", "0", null);
+            dt.Rows.Add(null, null, null, null, null, "2", "TC01", "TC01", "0", null);
+            dt.Rows.Add("S001", "0", "1", "0", null, "", null, null, null, null);
+            dt.Rows.Add(null, null, null, null, null, "1", "F05", null, "0", null);
+            var ds = new System.Data.DataSet();
+            ds.Tables.Add(dt);
+
+            // The list opens with SQL Server statements; the import step is raised on the plug-in alone.
+            var meta = FormMetadataStore.Find("JALMEREN_POSBILLINFO");
+            var view = new HostFormView(host.Context, meta, new DynamicFormOpenParameter("JALMEREN_POSBILLINFO", null) { Context = host.Context }, new Kingdee.BOS.Core.List.ListModel(host.Context, meta.BusinessInfo));
+            var plugIn = (Kingdee.BOS.Core.List.PlugIn.AbstractListPlugIn)BosHost.Host.Create(TestHost.PlugIn("PosBillInfoList"));
+            view.AddPlugIn(plugIn);
+            plugIn.BeforeImportData(new Kingdee.BOS.Core.DynamicForm.PlugIn.Args.BeforeImportDataArgs(ds));
+
+            Assert.Equal(new[] { "TC01", "CH01", "", "F05" }, dt.Rows.Cast<System.Data.DataRow>().Select(r => r["FFoodID"].ToString()));
+            Assert.Equal("1", dt.Rows[2]["FEntityBalance"]);
+            Assert.NotEqual("0", dt.Rows[2]["FBlncID"]);
+            var orderIds = new[] { 0, 1, 3 }.Select(i => dt.Rows[i]["FOrderID"].ToString()).ToList();
+            Assert.DoesNotContain("0", orderIds);
+            Assert.Equal(3, orderIds.Distinct().Count());
+        }
     }
 }
