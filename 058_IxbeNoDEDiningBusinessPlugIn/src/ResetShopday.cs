@@ -74,13 +74,13 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     selOrgId = Convert.ToString(e.NewValue);
                     break;
                 case "FERRORSHOPDAY":
-                    errorshopday = e.NewValue.ToString();
+                    errorshopday = Convert.ToString(e.NewValue);
                     break;
                 case "FERRORSHOPDAYTO":
-                    errorshopdayto = e.NewValue.ToString();
+                    errorshopdayto = Convert.ToString(e.NewValue);
                     break;
                 case "FRESETSHOPDAY":
-                    resetshopday = e.NewValue.ToString();
+                    resetshopday = Convert.ToString(e.NewValue);
                     break;
                 default:
                     break;
@@ -208,7 +208,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             StringBuilder sbsql = new StringBuilder();
             // The end date is widened to the last second of that day so bills finished at any time
             // on it fall inside BETWEEN.
-            errorshopdateto = DateTime.Parse(errorshopdateto).ToLongDateString() + " 23:59:59";
+            errorshopdateto = DateTime.Parse(errorshopdateto).ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture) + " 23:59:59";
 
 
             sbsql.Append("select b.billid," +
