@@ -41,11 +41,11 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             foreach (var obj in e.DataEntitys)
             {
                 //销售渠道维度改动，关联的是和平台
-                strSql = $@"/*dialect*/ update T_TALNOVEL_WeChatOriginalList set fcheckstatus='1'  where FORGID={Convert.ToInt32(obj["OrgId_id"])} and FDATE='{Convert.ToDateTime(obj["FShopDate"]).ToShortDateString()}' and FPAYMENTMETHOD={Convert.ToInt32(obj["FSettleType_id"])};
-                     update T_TALNOVEL_AlipayOriginalList set fcheckstatus='1'  where FORGID={Convert.ToInt32(obj["OrgId_id"])} and FDATE='{Convert.ToDateTime(obj["FShopDate"]).ToShortDateString()}' and FPAYMENTMETHOD={Convert.ToInt32(obj["FSettleType_id"])};
+                strSql = $@"/*dialect*/ update T_TALNOVEL_WeChatOriginalList set fcheckstatus='1'  where FORGID={Convert.ToInt32(obj["OrgId_id"])} and FDATE='{Convert.ToDateTime(obj["FShopDate"]).ToString("yyyy-MM-dd")}' and FPAYMENTMETHOD={Convert.ToInt32(obj["FSettleType_id"])};
+                     update T_TALNOVEL_AlipayOriginalList set fcheckstatus='1'  where FORGID={Convert.ToInt32(obj["OrgId_id"])} and FDATE='{Convert.ToDateTime(obj["FShopDate"]).ToString("yyyy-MM-dd")}' and FPAYMENTMETHOD={Convert.ToInt32(obj["FSettleType_id"])};
                      update POS_BILLInfo   set  FTHIRDRECSTATUS = '1'  from POS_BILLInfo a 
                      inner join POS_BILLBALANCE  b  ON a.BILLID=b.BILLID AND a.FSHOPID = b.FSHOPID    
-                    where a.FSHOPID = {Convert.ToInt32(obj["OrgId_id"])} AND a.SHOPDAY = '{Convert.ToDateTime(obj["FShopDate"]).ToShortDateString()}' and b.FBLNCTYPEID={Convert.ToInt32(obj["FSettleType_id"])};";
+                    where a.FSHOPID = {Convert.ToInt32(obj["OrgId_id"])} AND a.SHOPDAY = '{Convert.ToDateTime(obj["FShopDate"]).ToString("yyyy-MM-dd")}' and b.FBLNCTYPEID={Convert.ToInt32(obj["FSettleType_id"])};";
 
                 SqlObject sqlObj = new SqlObject(strSql, new List<SqlParam>());
                 sqlList.Add(sqlObj);
