@@ -69,7 +69,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                         }
 
                         //是否有凭证
-                        string strSql = string.Format("select fid from T_TALNOVEL_JALMEREN_RevenueFinancial  where  FOrgId={0} AND FDate='{1}'", orgId, date.ToShortDateString());
+                        string strSql = string.Format("select fid from T_TALNOVEL_JALMEREN_RevenueFinancial  where  FOrgId={0} AND FDate='{1}'", orgId, date.ToString("yyyy-MM-dd"));
                         var query = DBUtils.ExecuteDynamicObject(this.Context, strSql);
                         // Only the first matching bill is checked for a voucher.
                         if (query != null && query.Count > 0)
@@ -113,7 +113,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         {
             // Day-end counts as done when at least one POS bill of that shop and day has ISENDDAY
             // set to 1; with no such row the default -1 makes this false.
-            string strSql = string.Format(" SELECT TOP 1 ISENDDAY FROM POS_BILL WHERE ISENDDAY='1' AND  FSHOPID={0} AND SHOPDAY='{1}'", orgId, date.ToShortDateString());
+            string strSql = string.Format(" SELECT TOP 1 ISENDDAY FROM POS_BILL WHERE ISENDDAY='1' AND  FSHOPID={0} AND SHOPDAY='{1}'", orgId, date.ToString("yyyy-MM-dd"));
             int result = DBUtils.ExecuteScalar<int>(this.Context, strSql, -1);
             return result == 1;
         }
