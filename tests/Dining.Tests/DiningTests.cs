@@ -147,6 +147,41 @@ namespace Dining.Tests
             Assert.Equal("F7 list: POS_Food filter: FDOCUMENTSTATUS='C' and FoodID not in (1001)", first.Records.Last());
         }
 
+        private static string Column(BosHost.Host host, string sql)
+        {
+            return string.Join(",", Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(host.Context, sql).Select(r => Convert.ToString(r[0])));
+        }
+
+        [Fact]
+        public void DeletingAnOrderReconciliationRecordResetsItsDaysOrdersAndPosBills()
+        {
+            var host = TestHost.New("pos_bill_info.sql", "take_order_rec.sql");
+            var type = new Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType("JALMEREN_TakeOrderRecRecord");
+            type.RegisterSimpleProperty("OrgId_Id", typeof(long));
+            type.RegisterSimpleProperty("FShopDate", typeof(DateTime));
+            type.RegisterSimpleProperty("FTakeoutchannel_Id", typeof(string));
+            var record = new DynamicObject(type);
+            record["OrgId_Id"] = 1L;
+            record["FShopDate"] = new DateTime(2024, 5, 31);
+            record["FTakeoutchannel_Id"] = "CY06";
+            // The server runs under a day-first regional format.
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+            try
+            {
+                Assert.True(host.RunOperation("JALMEREN_TakeOrderRecRecord", "Delete", new[] { TestHost.PlugIn("TakeOrderRecRecordDelete") }, new[] { record }).IsSuccess);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            // The record's day and channel go back to unchecked; the next day and the other channel stay reconciled.
+            Assert.Equal("1,2,2", Column(host, "SELECT FCHECKSTATUS FROM T_TALNOVEL_MTTakeAwayOrder ORDER BY FID"));
+            Assert.Equal("1,2", Column(host, "SELECT FCHECKSTATUS FROM T_TALNOVEL_ELMTakeAwayOrder ORDER BY FID"));
+            Assert.Equal("1,2,2", Column(host, "SELECT FTAKEORDERRECSTATUS FROM POS_BILLINFO ORDER BY FID"));
+        }
+
         private static HostFormView OpenSubstituteBatch(BosHost.Host host)
         {
             string option = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", "fcc_substitute_option.json"));
