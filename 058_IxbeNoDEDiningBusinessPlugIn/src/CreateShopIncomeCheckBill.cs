@@ -153,8 +153,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         {
             string sqlStr = $@" select a.FNUMBER as BLNCTYPE,b.FNAME as FIncomeTypeName,a.FSettleCategory as FSettleCategory
                                           from T_BD_SETTLETYPE a
-                                          inner join T_BD_SETTLETYPE_L b
-                                          on a.FID = b.FID
+                                          left join T_BD_SETTLETYPE_L b
+                                          on a.FID = b.FID and b.FLOCALEID = {this.Context.UserLocale.LCID}
                                           where a.FSettleCategory in (1,110,111,113)";
             return DBUtils.ExecuteDynamicObject(Context, sqlStr);
         }
