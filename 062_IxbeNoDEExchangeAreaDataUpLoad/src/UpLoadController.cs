@@ -88,6 +88,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
             if (!DataValidate_Oper.DataValidate(requestMessage.UserKey, requestMessage.Data==null?0:requestMessage.Data.Count,
                                                 ref response.ReturnCode, ref response.Message))
             {  
+                RequestConnectFactory.ConPool.PushRequestConnect(requestConId);
                 return GetJsonResult(response, text);
             }
 
@@ -131,8 +132,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
             finally
             {
                 // The connection ID goes back to the pool on every path after validation passes,
-                // including the busy and error paths. Early returns before this point do not
-                // return it.
+                // including the busy and error paths.
                 RequestConnectFactory.ConPool.PushRequestConnect(requestConId);
             }
 
