@@ -89,6 +89,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
             // they stand.
             if (!DataValidate_Oper.DataValidate(requestMessage.UserKey, requestMessage.Data == null ? 0 : requestMessage.Data.Count, ref responseMessage.ReturnCode, ref responseMessage.Message))
             {//当前数据交换不可用
+                RequestConnectFactory.ConPool.PushRequestConnect(requestConId);
                 return GetJsonResult(responseMessage, sbLog);
             }
 
@@ -205,6 +206,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
             // allowed volume.
             if (!DataValidate_Oper.DataValidate(requestMessage.UserKey, requestMessage.Data == null ? 0 : requestMessage.Data.Count, ref responseMessage.ReturnCode, ref responseMessage.Message))
             {//当前数据交换不可用
+                RequestConnectFactory.ConPool.PushRequestConnect(requestConId);
                 return GetJsonResult(responseMessage, sbLog);
             }
 
