@@ -23,17 +23,14 @@ namespace IxbeNo.DE.Exchange.Business
         {
             if (!GlobalParam.DBConnetionType) { dbId = "dbDirectConnection"; }
 
-            if (!m_Dic_DBId_TaskId_ExchangeDataDTSs.ContainsKey(dbId))
+            lock (((ICollection)m_Dic_DBId_TaskId_ExchangeDataDTSs).SyncRoot)
             {
-                lock (((ICollection)m_Dic_DBId_TaskId_ExchangeDataDTSs).SyncRoot)
+                if (!m_Dic_DBId_TaskId_ExchangeDataDTSs.ContainsKey(dbId))
                 {
-                    if (!m_Dic_DBId_TaskId_ExchangeDataDTSs.ContainsKey(dbId))
-                    {
-                        m_Dic_DBId_TaskId_ExchangeDataDTSs[dbId] = Get_TaskId_ExchangeDataDTSs(dbId);
-                    }
+                    m_Dic_DBId_TaskId_ExchangeDataDTSs[dbId] = Get_TaskId_ExchangeDataDTSs(dbId);
                 }
+                return m_Dic_DBId_TaskId_ExchangeDataDTSs[dbId];
             }
-            return m_Dic_DBId_TaskId_ExchangeDataDTSs[dbId];
         }
         /// <summary>
         /// 初始换集合按任务ID分组存储
