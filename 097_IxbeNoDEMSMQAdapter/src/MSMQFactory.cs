@@ -46,30 +46,29 @@ namespace IxbeNo.DE.MSMQAdapter
         public static MSMQClient Instance(string mqName)
         {
             if (string.IsNullOrEmpty(mqName)) throw new Exception("MQName 不能为空");            
-            if (!dic_Client.ContainsKey(mqName))
+            lock (lock_obj)
             {
-                lock (lock_obj)
+                if (!dic_Client.ContainsKey(mqName))
                 {
-                    if (!dic_Client.ContainsKey(mqName))
-                    {
-                        dic_Client[mqName] = new MSMQClient(isLocalComputer, tcpAddress, mqName);
-                    }
+                    dic_Client[mqName] = new MSMQClient(isLocalComputer, tcpAddress, mqName);
                 }
+                return dic_Client[mqName];
             }
-            return dic_Client[mqName];
         }
 
 
         public static int MessageCount(string mqName)
         {
             if (string.IsNullOrEmpty(mqName)) throw new Exception("MQName 不能为空");  
-            if (!dic_Client.ContainsKey(mqName))
+            MSMQClient client;
+            lock (lock_obj) { dic_Client.TryGetValue(mqName, out client); }
+            if (client == null)
             {
                 return 0;               
             }
             else
             {
-                return dic_Client[mqName].MessageCount;
+                return client.MessageCount;
             }
         }
 
