@@ -111,6 +111,18 @@ VALUES ({2}, 1, 'goods', 'FID', 'add', 'SELECT FID, FName, FRowVersion FROM {0} 
             Assert.Equal(503, Convert.ToInt32(web.Scalar("SELECT FSHOPID FROM POS_BILL WHERE BILLID = 5001")));
         }
 
+        [Theory]
+        [InlineData("DataDownLoad/Download/DownloadInfo")]
+        [InlineData("DataDownLoad/DownloadV2/DownloadInfo")]
+        public void DownloadInfo_RefusedForUnmatchedTasksGivesItsConnectionBack(string path)
+        {
+            string conId = web.RequestConId("603", "Junior");
+            var r = web.PostJson(path + "?requestConId=" + conId, ExchangeWebFixture.Body("603", "Junior", new[] { new { task_seq = 1, tableRowVersion = 0L } }, new { task_Id = 71 }));
+            Assert.Equal(ParameterError, (int)r["ReturnCode"]);
+            // Back in the pool, the connection is the next one handed out.
+            Assert.Equal(conId, web.RequestConId("603", "Junior"));
+        }
+
         [Fact]
         public void Uploads_WithoutDataAreRefusedBeforeTheQueue()
         {
