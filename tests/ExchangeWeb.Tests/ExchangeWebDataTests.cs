@@ -131,6 +131,18 @@ VALUES ({2}, 1, 'goods', 'FID', 'add', 'SELECT FID, FName, FRowVersion FROM {0} 
             Assert.Equal("RequestConId、UserKey或数据为空", (string)r["Message"]);
         }
 
+        [Theory]
+        [InlineData("DataUpLoad/UpLoad/UpLoadInfo")]
+        [InlineData("DataUpLoad/UpLoadV2/UpBillData")]
+        [InlineData("DataUpLoad/UpLoadV2/UpLoadInfo")]
+        public void Uploads_RefusedByTheDataCheckGiveTheirConnectionBack(string path)
+        {
+            string conId = web.RequestConId("505", "Junior");
+            var r = web.PostJson(path + "?requestConId=" + conId, ExchangeWebFixture.Body("505", "Junior", null, new { task_Id = 1 }));
+            Assert.Equal(ParameterError, (int)r["ReturnCode"]);
+            Assert.Equal(conId, web.RequestConId("505", "Junior"));
+        }
+
         [Fact]
         public void GetExchangeRetrans_GivesTheShopsResetWindowOnceAndMarksItTaken()
         {
