@@ -24,18 +24,18 @@ namespace IxbeNo.DE.App.Core.CRM
         /// Per-database queue of pre-fetched journal IDs, keyed by ctx.DBId so several data centers
         /// never share numbers.
         /// </summary>
-        private static Dictionary<string, ConcurrentQueue<long>> DictionaryDbIdFId = new Dictionary<string, ConcurrentQueue<long>>();
+        private static ConcurrentDictionary<string, ConcurrentQueue<long>> DictionaryDbIdFId = new ConcurrentDictionary<string, ConcurrentQueue<long>>();
 
         /// <summary>
         /// Per-database queue of pre-fetched bill numbers for consume journals.
         /// </summary>
-        private static Dictionary<string, ConcurrentQueue<string>> DictionaryConsumeDbIdFBillNo = new Dictionary<string, ConcurrentQueue<string>>();
+        private static ConcurrentDictionary<string, ConcurrentQueue<string>> DictionaryConsumeDbIdFBillNo = new ConcurrentDictionary<string, ConcurrentQueue<string>>();
 
         /// <summary>
         /// Per-database queue of pre-fetched bill numbers for stored-value journals; kept apart
         /// from the consume queue because each form has its own numbering.
         /// </summary>
-        private static Dictionary<string, ConcurrentQueue<string>> DictionaryStoreDbIdFFBillNo = new Dictionary<string, ConcurrentQueue<string>>();
+        private static ConcurrentDictionary<string, ConcurrentQueue<string>> DictionaryStoreDbIdFFBillNo = new ConcurrentDictionary<string, ConcurrentQueue<string>>();
         /// <summary>
         /// 线程锁对象
         /// </summary>
@@ -76,13 +76,13 @@ namespace IxbeNo.DE.App.Core.CRM
             if (!DictionaryDbIdFId.ContainsKey(ctx.DBId))
             {
                 // The check is repeated inside the lock so two threads that both missed the key
-                // cannot both add it, which would make Dictionary.Add throw.
+                // cannot both add it.
                 lock (lockobj)
                 {
                     if (!DictionaryDbIdFId.ContainsKey(ctx.DBId))
                     {
                         ConcurrentQueue<long> newFIdQueue = new ConcurrentQueue<long>();
-                        DictionaryDbIdFId.Add(ctx.DBId, newFIdQueue);
+                        DictionaryDbIdFId.TryAdd(ctx.DBId, newFIdQueue);
                     }
                 }
             }
@@ -111,7 +111,7 @@ namespace IxbeNo.DE.App.Core.CRM
                             if (!DictionaryConsumeDbIdFBillNo.ContainsKey(ctx.DBId))
                             {
                                 ConcurrentQueue<string> newFBillNoQueue = new ConcurrentQueue<string>();
-                                DictionaryConsumeDbIdFBillNo.Add(ctx.DBId, newFBillNoQueue);
+                                DictionaryConsumeDbIdFBillNo.TryAdd(ctx.DBId, newFBillNoQueue);
                             }
                         }
                     }
@@ -134,7 +134,7 @@ namespace IxbeNo.DE.App.Core.CRM
                             if (!DictionaryStoreDbIdFFBillNo.ContainsKey(ctx.DBId))
                             {
                                 ConcurrentQueue<string> newFBillNoQueue = new ConcurrentQueue<string>();
-                                DictionaryStoreDbIdFFBillNo.Add(ctx.DBId, newFBillNoQueue);
+                                DictionaryStoreDbIdFFBillNo.TryAdd(ctx.DBId, newFBillNoQueue);
                             }
                         }
                     }
