@@ -18,10 +18,9 @@ namespace IxbeNo.DE.CRM.App.Core
     public class CommonService : ICommonService
     {
         /// <summary>
-        /// Holds one queue of pre-allocated coupon ID pairs per database ID. The dictionary itself
-        /// is not thread-safe; only queue refills are locked.
+        /// Holds one queue of pre-allocated coupon ID pairs per database ID; queue refills are locked.
         /// </summary>
-        public static Dictionary<string, ConcurrentQueue<int[]>> CouponIdQuenceDic = new Dictionary<string, ConcurrentQueue<int[]>>();
+        public static ConcurrentDictionary<string, ConcurrentQueue<int[]>> CouponIdQuenceDic = new ConcurrentDictionary<string, ConcurrentQueue<int[]>>();
 
         /// <summary>
         /// Returns true when another card, meaning one with a different FID, already uses this card
@@ -131,7 +130,7 @@ namespace IxbeNo.DE.CRM.App.Core
             }
             else
             {
-                CouponIdQuenceDic.Add(ctx.DBId, new ConcurrentQueue<int[]>());
+                CouponIdQuenceDic.TryAdd(ctx.DBId, new ConcurrentQueue<int[]>());
             }
             }
         }
@@ -149,7 +148,7 @@ namespace IxbeNo.DE.CRM.App.Core
             {
                 if (!CouponIdQuenceDic.ContainsKey(ctx.DBId))
                 {
-                    CouponIdQuenceDic.Add(ctx.DBId, new ConcurrentQueue<int[]>());
+                    CouponIdQuenceDic.TryAdd(ctx.DBId, new ConcurrentQueue<int[]>());
                 }
             }
             if (CouponIdQuenceDic[ctx.DBId].IsEmpty)
