@@ -345,7 +345,7 @@ namespace IxbeNo.DE.FIN.HS.App.Report
             sbSql.AppendLine("        PFKL.FNAME AS FFOODKINDNAME ,");
             sbSql.AppendLine("        TBF.FFOODID ,");
             sbSql.AppendLine("        PFD.FNUMBER AS FFOODNUMBER ,");
-            sbSql.AppendLine(ResManager.LoadKDString("  CASE WHEN TBF.FISUSERDEFINE = 1 THEN '自定义食品--' || pfdl.FNAME ELSE pfdl.FNAME END AS FFOODNAME,", "016003000000299", SubSystemType.BOS));
+            sbSql.AppendLine("  CASE WHEN TBF.FISUSERDEFINE = 1 THEN '自定义食品--' || pfdl.FNAME ELSE pfdl.FNAME END AS FFOODNAME,");
             sbSql.AppendLine("        TBF.FCOSTQTY ,");
             sbSql.AppendLine("        TBF.FINCOMEAMT ,");
             sbSql.AppendLine("        TBF.FSTANDARDCOSTPRICE ,");
@@ -443,11 +443,17 @@ namespace IxbeNo.DE.FIN.HS.App.Report
                 }
                 if (dyFilter["BeginPeriod"].ToString() != "0")
                 {
-                    str.AppendLine(string.Format(" AND ACG.FPERIOD >= '{0}'", Convert.ToInt32(dyFilter["BeginPeriod"])));
+                    if (dyFilter["BeginYear"].ToString() != "0")
+                        str.AppendLine(string.Format(" AND (ACG.FYEAR > '{0}' OR ACG.FPERIOD >= '{1}')", Convert.ToInt32(dyFilter["BeginYear"]), Convert.ToInt32(dyFilter["BeginPeriod"])));
+                    else
+                        str.AppendLine(string.Format(" AND ACG.FPERIOD >= '{0}'", Convert.ToInt32(dyFilter["BeginPeriod"])));
                 }
                 if (dyFilter["EndPeriod"].ToString() != "0")
                 {
-                    str.AppendLine(string.Format(" AND ACG.FPERIOD <= '{0}'", Convert.ToInt32(dyFilter["EndPeriod"])));
+                    if (dyFilter["EndYear"].ToString() != "0")
+                        str.AppendLine(string.Format(" AND (ACG.FYEAR < '{0}' OR ACG.FPERIOD <= '{1}')", Convert.ToInt32(dyFilter["EndYear"]), Convert.ToInt32(dyFilter["EndPeriod"])));
+                    else
+                        str.AppendLine(string.Format(" AND ACG.FPERIOD <= '{0}'", Convert.ToInt32(dyFilter["EndPeriod"])));
                 }
                 // 部门编码范围
                 if (dyFilter["BeginDept_Id"].ToString() != "0")
