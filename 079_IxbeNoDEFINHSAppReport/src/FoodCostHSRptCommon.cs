@@ -101,8 +101,8 @@ namespace IxbeNo.DE.FIN.HS.App.Report
                 if (openParameter != null && openParameter.Any(o => o.Key.Equals("ACCTGORGID")))
                 {
                     // These defaults are overwritten by TryGetValue, which sets a missing key to
-                    // null, so ToString below throws when a year or period key is absent even
-                    // though "ACCTGORGID" exists; a missing org name or number gives an empty text.
+                    // null, so a title key that is absent shows as empty text even though
+                    // "ACCTGORGID" exists.
                     object ACCTGSYSTEMID = "0", ACCTGORGID = "0", ACCTPOLICYID = "0", BeginYear = "0", EndYear = "0",
                         BeginPeriod = "0", EndPeriod = "0", ACCTGORGName = "", ACCTGORGNumber = "0";
 
@@ -116,8 +116,8 @@ namespace IxbeNo.DE.FIN.HS.App.Report
                     openParameter.TryGetValue("ACCTGORGName", out ACCTGORGName);
                     openParameter.TryGetValue("ACCTGORGNumber", out ACCTGORGNumber);
                     result.AddTitle("FOrgName", string.Format("{0}({1})", Convert.ToString(ACCTGORGNumber), Convert.ToString(ACCTGORGName)));
-                    result.AddTitle("FAccountYear", string.Format("{0}--{1}", BeginYear.ToString(), EndYear.ToString()));
-                    result.AddTitle("FAccountPeriod", string.Format("{0}--{1}", BeginPeriod.ToString(), EndPeriod.ToString()));
+                    result.AddTitle("FAccountYear", string.Format("{0}--{1}", Convert.ToString(BeginYear), Convert.ToString(EndYear)));
+                    result.AddTitle("FAccountPeriod", string.Format("{0}--{1}", Convert.ToString(BeginPeriod), Convert.ToString(EndPeriod)));
 
                     //多选基础资料和数值范围后，报表标题不显示范围内容，而是显示 全部。其他标题名称不变
                     result.AddTitle("FDept", ResManager.LoadKDString("全部", "016053000000042", SubSystemType.SCM));
