@@ -160,8 +160,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                     if (openParams.Any(o => o.Key.Equals("ACCTGORGID")))
                     {
                         // TryGetValue sets the out value to null when the key is absent, so these
-                        // "0" defaults do not survive a missing key and the ToString calls below
-                        // would throw.
+                        // "0" defaults do not survive a missing key and that title shows empty text.
                         object systemId = "0";
                         openParams.TryGetValue("ACCTGSYSTEMID", out systemId);
                         object orgId = "0";
@@ -183,8 +182,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                         rptTitle.AddTitle("FOrgName", string.Format("{0}({1})", Convert.ToString(number), Convert.ToString(name)));
                         // Begin and end dates are written as passed, unformatted, unlike the
                         // custom-filter branch, which uses yyyy-MM-dd.
-                        rptTitle.AddTitle("FAccountYear", string.Format("{0}--{1}", beginDate.ToString(), endDate.ToString()));
-                        rptTitle.AddTitle("FAccountPeriod", string.Format("{0}--{1}", begin.ToString(), end.ToString()));
+                        rptTitle.AddTitle("FAccountYear", string.Format("{0}--{1}", Convert.ToString(beginDate), Convert.ToString(endDate)));
+                        rptTitle.AddTitle("FAccountPeriod", string.Format("{0}--{1}", Convert.ToString(begin), Convert.ToString(end)));
                         // Department, category and food are always shown as "all" in this branch
                         // because the open parameters carry no ranges for them.
                         rptTitle.AddTitle("FDept", ResManager.LoadKDString("全部", "016053000000042", SubSystemType.STK));
