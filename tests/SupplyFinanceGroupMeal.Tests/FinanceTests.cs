@@ -1,10 +1,12 @@
 using System;
 using System.Linq;
 using Kingdee.BOS;
+using Kingdee.BOS.Contracts.Report;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.Report;
 using Kingdee.BOS.Host;
 using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Orm.Metadata.DataEntity;
 using MySql.Data.MySqlClient;
 using Xunit;
 
@@ -104,6 +106,25 @@ namespace SupplyFinanceGroupMeal.Tests
             Assert.Contains("--组织机构", ex.Message);
             Assert.Equal("Legal accounting", titles.Single(t => t.TitleKey == "FACCTGSYSTEMNAME").TitleValue);
             Assert.Equal("2024年第5期-2024年第5期", titles.Single(t => t.TitleKey == "FHeadPeriod").TitleValue);
+        }
+
+        [Fact]
+        public void FoodCostHSReportOpenedWithoutItsPeriodKeysStillTitlesTheOrg()
+        {
+            var host = TestHost.New();
+            var rpt = (SysReportBaseService)BosHost.Host.Create("IxbeNo.DE.FIN.HS.App.Report.FoodCostHSRpt, IxbeNo.DE.FIN.HS.App.Report");
+            rpt.Context = host.Context;
+            var filter = new RptParams();
+            var custom = new DynamicObject(new DynamicObjectType("Filter"));
+            custom["ACCTGSYSTEMID_Id"] = 0L;
+            filter.FilterParameter.CustomFilter = custom;
+            filter.CustomParams["OpenParameter"] = new System.Collections.Generic.Dictionary<string, object>
+                { { "ACCTGSYSTEMID", 1 }, { "ACCTGORGID", 100 }, { "ACCTPOLICYID", 1 }, { "ACCTGORGNumber", "100" }, { "ACCTGORGName", "Head office" } };
+
+            ReportTitles titles = rpt.GetReportTitles(filter);
+
+            Assert.Equal("100(Head office)", titles.Single(t => t.TitleKey == "FOrgName").TitleValue);
+            Assert.Equal("--", titles.Single(t => t.TitleKey == "FAccountYear").TitleValue);
         }
 
         internal static System.Collections.Generic.KeyValuePair<string, string> Pair(string key, string value)
