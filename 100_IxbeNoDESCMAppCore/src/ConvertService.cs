@@ -49,7 +49,7 @@ namespace IxbeNo.DE.SCM.App.Core
                 DestUnitId = arg.DestUnitId
             });
          
-            if (convert.ConvertDenominator < 0)
+            if (convert.ConvertDenominator <= 0)
             {
                 return -1;
             }
