@@ -95,6 +95,19 @@ namespace Mobile.Tests
         }
 
         [Fact]
+        public void BossReportFilterTodayPresetCoversTheWholeDay()
+        {
+            var host = NewHost();
+            HostFormView view = host.OpenForm("DE_TALNOVEL_BossRPTFilter", new[] { BossRptFilter }, OperationStatus.ADDNEW,
+                customParameters: new Dictionary<string, object> { { "FORMKEY", "DE_MOBILE_BossRPT" } });
+            host.ClickButton(view, "FBTNTODAY");
+
+            var filter = (Dictionary<string, string>)view.ShownForms.Single().CustomComplexParams["FILTER"];
+            Assert.Equal(DateTime.Today.ToString(), filter["FBDate"]);
+            Assert.Equal(DateTime.Today.AddDays(1).ToString(), filter["FEDate"]);
+        }
+
+        [Fact]
         public void OnlinePayGroupsTheFiveThirdPartyPayTypesByTheirNumbers()
         {
             foreach (PayType online in new[] { PayType.WXH5, PayType.AliH5, PayType.WXPublic, PayType.WXMiniProgram, PayType.AliPagePay })
