@@ -89,6 +89,20 @@ namespace SupplyFinanceGroupMeal.Tests
         }
 
         [Fact]
+        public void MealPlanFoodPickerStaysClosedWithoutACateringDate()
+        {
+            var host = TestHost.New("meal_plan.sql");
+            // The trial grants no meal plans, so the form opens only while there are none.
+            Kingdee.BOS.App.Data.DBUtils.Execute(host.Context, "DELETE FROM T_GM_CateringMealPlan");
+            HostFormView view = host.OpenForm("JALMEREN_CateringMealPlan", new[] { Biz + ".CateringMealPlanEdit, " + Biz });
+
+            host.ClickEntryButtonCell(view, "FBreakFastFoodNo", 0);
+
+            Assert.Equal("warning: 请先选择报餐日期！", view.Records.Last());
+            Assert.Empty(view.ShownForms);
+        }
+
+        [Fact]
         public void MealPlanListAsksForASelectionAndGeneratesNothingForUnauditedPlans()
         {
             var host = TestHost.New("meal_plan.sql");
