@@ -133,6 +133,55 @@ namespace Dining.Tests
             Assert.Equal(0, view.Model.GetEntryRowCount("FSubEntity"));
         }
 
+        [Fact]
+        public void TwoFeastsOpenAtOnceEachKeepTheirOwnDish()
+        {
+            var host = TestHost.New();
+            HostFormView first = host.OpenForm("POS_Feast", new[] { TestHost.PlugIn("POSFeastEdit") });
+            host.SelectF7(first, "FFOOD", host.NewEntryRow(first, "FENTITY"), "1001");
+            HostFormView second = host.OpenForm("POS_Feast", new[] { TestHost.PlugIn("POSFeastEdit") });
+            host.SelectF7(second, "FFOOD", host.NewEntryRow(second, "FENTITY"), "1003");
+
+            // The first feast's replacements are looked up for its own dish, not the other feast's.
+            host.SelectF7(first, "FCHANGEFOOD", host.NewEntryRow(first, "FSubEntity"));
+            Assert.Equal("F7 list: POS_Food filter: FDOCUMENTSTATUS='C' and FoodID not in (1001)", first.Records.Last());
+        }
+
+        private static string Column(BosHost.Host host, string sql)
+        {
+            return string.Join(",", Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(host.Context, sql).Select(r => Convert.ToString(r[0])));
+        }
+
+        [Fact]
+        public void DeletingAnOrderReconciliationRecordResetsItsDaysOrdersAndPosBills()
+        {
+            var host = TestHost.New("pos_bill_info.sql", "take_order_rec.sql");
+            var type = new Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType("JALMEREN_TakeOrderRecRecord");
+            type.RegisterSimpleProperty("OrgId_Id", typeof(long));
+            type.RegisterSimpleProperty("FShopDate", typeof(DateTime));
+            type.RegisterSimpleProperty("FTakeoutchannel_Id", typeof(string));
+            var record = new DynamicObject(type);
+            record["OrgId_Id"] = 1L;
+            record["FShopDate"] = new DateTime(2024, 5, 31);
+            record["FTakeoutchannel_Id"] = "CY06";
+            // The server runs under a day-first regional format.
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+            try
+            {
+                Assert.True(host.RunOperation("JALMEREN_TakeOrderRecRecord", "Delete", new[] { TestHost.PlugIn("TakeOrderRecRecordDelete") }, new[] { record }).IsSuccess);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            // The record's day and channel go back to unchecked; the next day and the other channel stay reconciled.
+            Assert.Equal("1,2,2", Column(host, "SELECT FCHECKSTATUS FROM T_TALNOVEL_MTTakeAwayOrder ORDER BY FID"));
+            Assert.Equal("1,2", Column(host, "SELECT FCHECKSTATUS FROM T_TALNOVEL_ELMTakeAwayOrder ORDER BY FID"));
+            Assert.Equal("1,2,2", Column(host, "SELECT FTAKEORDERRECSTATUS FROM POS_BILLINFO ORDER BY FID"));
+        }
+
         private static HostFormView OpenSubstituteBatch(BosHost.Host host)
         {
             string option = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", "fcc_substitute_option.json"));
@@ -181,6 +230,62 @@ namespace Dining.Tests
             host.ClickButton(view, "FBTNOK");
             Assert.Equal("message: 没有数据可进行成本卡替代关系批量设置！", view.Records.Last());
             Assert.Equal(1, CardRows(host).Count);
+        }
+
+        [Fact]
+        public void CardBatchEditOfTheNetQuantityAloneWritesItAndTheLoss()
+        {
+            var host = TestHost.New("fcc_substitute.sql");
+            // The edited row as the batch edit hands it over: rate, gross and priority as on the card,
+            // net 0.6 jin instead of 0.8.
+            var type = new Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType("FEntity");
+            foreach (string k in new[] { "ID", "EntryID", "OrderGoods", "Rate", "Numerator", "ReplacePriority", "NetQty", "FFoodAmount" })
+                type.RegisterSimpleProperty(k, typeof(object), null);
+            var rows = new DynamicObjectCollection(type);
+            var row = new DynamicObject(type);
+            row["ID"] = 100011L; row["EntryID"] = 700011L; row["OrderGoods"] = true; row["Rate"] = 80m;
+            row["Numerator"] = 1m; row["ReplacePriority"] = 0; row["NetQty"] = 0.6m; row["FFoodAmount"] = 30m;
+            rows.Add(row);
+
+            new IxbeNo.DE.TALNOVEL.App.Core.FCCSubStitueService().UpdateListData(host.Context, rows, Guid.NewGuid().ToString(), null);
+
+            DynamicObject saved = Kingdee.BOS.App.Data.DBUtils.ExecuteDynamicObject(host.Context,
+                "SELECT FNETQTY, FLOSSQTY, FUNITNETQTY, FBASELOSSQTY FROM t_TALNOVEL_MaterialList WHERE FENTRYID = 700011").Single();
+            Assert.Equal(0.6m, Convert.ToDecimal(saved["FNETQTY"]));
+            Assert.Equal(0.4m, Convert.ToDecimal(saved["FLOSSQTY"]));
+            Assert.Equal(0.3m, Convert.ToDecimal(saved["FUNITNETQTY"]));
+            Assert.Equal(0.2m, Convert.ToDecimal(saved["FBASELOSSQTY"]));
+        }
+
+        [Fact]
+        public void ImportPutsASetMealsMainFoodBeforeItsItemOnceAndLeavesTheNextBill()
+        {
+            var host = TestHost.New("pos_bill_import.sql");
+            var dt = new System.Data.DataTable();
+            foreach (string c in new[] { "FSHOPID", "FBillID", "FEntityBalance", "FBlncID", "FBlncShopID", "FEntityFood", "FFoodID", "FMainFoodID", "FOrderID", "FFoodShopID" })
+                dt.Columns.Add(c);
+            // A bill whose set meal TC01 (its main food naming itself) comes after its item CH01, then the
+            // next bill: a settlement line and a food.
+            dt.Rows.Add("S001", "0", null, null, null, "1", "CH01", "TC01", "0", null);
+            dt.Rows.Add(null, null, null, null, null, "2", "TC01", "TC01", "0", null);
+            dt.Rows.Add("S001", "0", "1", "0", null, "", null, null, null, null);
+            dt.Rows.Add(null, null, null, null, null, "1", "F05", null, "0", null);
+            var ds = new System.Data.DataSet();
+            ds.Tables.Add(dt);
+
+            // The list opens with SQL Server statements; the import step is raised on the plug-in alone.
+            var meta = FormMetadataStore.Find("JALMEREN_POSBILLINFO");
+            var view = new HostFormView(host.Context, meta, new DynamicFormOpenParameter("JALMEREN_POSBILLINFO", null) { Context = host.Context }, new Kingdee.BOS.Core.List.ListModel(host.Context, meta.BusinessInfo));
+            var plugIn = (Kingdee.BOS.Core.List.PlugIn.AbstractListPlugIn)BosHost.Host.Create(TestHost.PlugIn("PosBillInfoList"));
+            view.AddPlugIn(plugIn);
+            plugIn.BeforeImportData(new Kingdee.BOS.Core.DynamicForm.PlugIn.Args.BeforeImportDataArgs(ds));
+
+            Assert.Equal(new[] { "TC01", "CH01", "", "F05" }, dt.Rows.Cast<System.Data.DataRow>().Select(r => r["FFoodID"].ToString()));
+            Assert.Equal("1", dt.Rows[2]["FEntityBalance"]);
+            Assert.NotEqual("0", dt.Rows[2]["FBlncID"]);
+            var orderIds = new[] { 0, 1, 3 }.Select(i => dt.Rows[i]["FOrderID"].ToString()).ToList();
+            Assert.DoesNotContain("0", orderIds);
+            Assert.Equal(3, orderIds.Distinct().Count());
         }
     }
 }
