@@ -64,7 +64,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             // locked so the unit cannot be moved to another food.
             var foodFormView = this.View.ParentFormView?.ParentFormView;
             if (foodFormView != null && foodFormView.BillBusinessInfo.GetForm().Id == "DE_TALNOVEL_Food"
-                && Convert.ToInt32(this.View.ParentFormView.ParentFormView.Model.DataObject["Id"]) != 0)
+                && Convert.ToInt32(foodFormView.Model.DataObject["Id"]) != 0)
             {
                 this.View.Model.SetValue("FUseUnitFood", this.View.ParentFormView.ParentFormView.Model.DataObject["Id"]);
                 this.View.GetControl("FUseUnitFood").Enabled = false;
