@@ -110,7 +110,7 @@ WHERE M.FUseOrgId = {1} and M.FDocumentStatus = 'C' and M.FForbidStatus = 'A' {2
 AND M.FMATERIALID NOT IN (
 	SELECT TE.FMaterialId FROM T_SCMS_BuyFreeSchemeEntry TE
 	LEFT JOIN T_SCMS_BuyFreeScheme T ON T.FID=TE.FID
-	LEFT JOIN T_SCMS_PurLimitSchemRange TR ON T.FID=TR.FID
+	LEFT JOIN T_SCMS_BuyFreeSchemeRange TR ON T.FID=TR.FID
 	WHERE TR.FApplyOrgId = {0} and TR.FApplyDepId = {1} and T.FDocumentStatus = 'C' and T.FForbidStatus = 'A' and T.FEffectiveDate <= @Date and T.FExpirationDate > @Date AND TE.FAllowIndepSale='0'
 	UNION 
 	SELECT TD.FMaterialId FROM T_SCMS_SetMealSchemeDetail TD
