@@ -174,6 +174,10 @@ namespace IxbeNo.DE.SCM.App.Core {
             //支付成功保存源单付款记录
             if (result.IsSuccess && result.TransStatus == PaySuccess) {
                 SaveApplyGoolsPayment(onlinePayBill);
+                // 审核源单
+                JSONObject auditRes = AuditBill("DE_SCMS_ApplyGools", Convert.ToInt64(onlinePayBill["SourceBillId"]));
+                if (auditRes.GetInt("code") != 0)
+                    Logger.Error(LogSystem, $"查询订单接口-支付成功，但门店要货申请单{onlinePayBill["SourceBillNo"]}审核失败：{auditRes["msg"]}");
             }
             return OnlinePayWrapResult.WrapQueryOrderResult(result);
         }
@@ -842,7 +846,7 @@ namespace IxbeNo.DE.SCM.App.Core {
         /// <param name="formId">业务单据标识</param>
         /// <returns></returns>
         private void SetCallBackParam(string formId, string kdAppId, string kdKey, out string noticefyUrl, out string attach) {
-            string ctxKey = ctx.UserToken;
+            string ctxKey = Guid.NewGuid().ToString("N");
             // 生成获取参数key
             CacheUtil.SetCache(BaseWeChatService.AreaCacheKey, BaseWeChatService.RegionCacheKey, ctxKey, ctx, TimeSpan.FromSeconds(CacheExpire));
             CacheUtil.SetCache(BaseWeChatService.AreaCacheKey, BaseWeChatService.RegionCacheKey, kdAppId, kdKey, TimeSpan.FromSeconds(CacheExpire));
