@@ -63,20 +63,20 @@ namespace IxbeNo.DE.SCM.App.Core
                 response = BaseFunc.GetCommonResponse(ResponseCode.InvalidParam, null, ResponseMessage.InvalidParam, string.Format("FOrgId不允许为空或者零"));
                 return response;
             }
-            // The inner query takes the highest FID per org and department as the current rule;
-            // its date range is checked only afterwards, so if that newest rule is outside today's
-            // dates the pair gets no rule, even when an older one is in force. Org and department
+            // The inner query takes the highest FID per org and department among the rules in force
+            // today as the current rule. Org and department
             // are filtered independently, so pairs that were never requested may come back and are
             // ignored by the matching below.
             string sql = string.Format(@"
  SELECT PED.FID,PER.FENTITYORGID FORG,PER.FENTITYDEPTID FDEPT,PED.FUSEPOINT,PED.FEXCHANGEAMOUNT
  FROM T_SCMS_POIEXCRULED PED 
  LEFT JOIN T_SCMS_POIEXCRULE PR ON PR.FID=PED.FID
- INNER JOIN (SELECT MAX(FID) FID,FENTITYORGID,FENTITYDEPTID 
-				FROM T_SCMS_POIEXCRULEREG 
-				WHERE FENTITYORGID in ({0}) AND FENTITYDEPTID in ({1}) 
-				GROUP BY FENTITYORGID,FENTITYDEPTID) PER ON PER.FID=PED.FID
+ INNER JOIN (SELECT MAX(RG.FID) FID,RG.FENTITYORGID,RG.FENTITYDEPTID 
+				FROM T_SCMS_POIEXCRULEREG RG INNER JOIN T_SCMS_POIEXCRULE RH ON RH.FID=RG.FID 
+				WHERE RG.FENTITYORGID in ({0}) AND RG.FENTITYDEPTID in ({1}) AND RH.FBEGINDATE<='{2}' AND RH.FENDDATE>='{2}' 
+				GROUP BY RG.FENTITYORGID,RG.FENTITYDEPTID) PER ON PER.FID=PED.FID
  WHERE PR.FBEGINDATE<='{2}' AND PR.FENDDATE>='{2}'
+ ORDER BY PED.FUSEPOINT DESC
 ", orgWhereStr, deptWhereStr, nowDate);
             DynamicObjectCollection dycObj = DBUtils.ExecuteDynamicObject(ctx, sql);
             if (dycObj.Count == 0)
@@ -98,8 +98,8 @@ namespace IxbeNo.DE.SCM.App.Core
                     continue;
                 }
                 bool emptyFlag = true;
-                // Every row for the pair is added, so a rule with several detail rows gives
-                // several entries for one request and shifts the positions of later ones.
+                // Only the first row for the pair (the highest FUSEPOINT, which point exchange applies
+                // first) is added, so each request gets at most one entry and later positions stay aligned.
                 foreach (DynamicObject dycItem in dycObj)
                 {
                     if (Convert.ToInt32(dycItem["FORG"]).Equals(item.FOrgId) && Convert.ToInt32(dycItem["FDEPT"]).Equals(item.FDeptId))
@@ -108,6 +108,7 @@ namespace IxbeNo.DE.SCM.App.Core
                         decimal exchangeAmt = Convert.ToDecimal(dycItem["FEXCHANGEAMOUNT"]);
                         jsonArray.Add(GetResponse(item, usePoint, exchangeAmt));
                         emptyFlag = false;
+                        break;
                     }
                 }
                 if (emptyFlag)
