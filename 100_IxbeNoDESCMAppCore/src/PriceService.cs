@@ -55,7 +55,7 @@ namespace IxbeNo.DE.SCM.App.Core
             List<DeliveryPriceResult> dpResults = new List<DeliveryPriceResult>();
             foreach (MaterialInfo materialInfo in arg.Materials)
             {
-                dpResults.Add(new DeliveryPriceResult());
+                dpResults.Add(new DeliveryPriceResult { index = dpResults.Count });
             }
 
             // This entry point always uses the distribution price list (true). The stock-inventory
@@ -65,8 +65,8 @@ namespace IxbeNo.DE.SCM.App.Core
             foreach (DeliveryPriceResult dpResult in dpResults)
             {
                 JSONObject priceInfoObj = new JSONObject();
-                // The index set from the price result maps the output back to the request. A slot
-                // with no price result keeps index 0, so it reports the first material's MasterId.
+                // The index maps the output back to the request. A slot with no price result keeps
+                // its own position, so it reports its own material's MasterId.
                 priceInfoObj.Put("FMasterId", arg.Materials[dpResult.index].MasterId);
                 priceInfoObj.Put("FPriceUnitId", dpResult.PriceUnitId);
                 // The unit name is loaded once per result row. A unit id of 0 finds nothing and
