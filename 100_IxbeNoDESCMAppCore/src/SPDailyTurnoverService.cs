@@ -95,19 +95,12 @@ namespace IxbeNo.DE.SCM.App.Core
             this.ctx = ctx;
             Logger.Info("JALMEREN_DailyTurnoverService", "销售预测计算助手计划启用"+TimeServiceHelper.GetSystemDateTime(ctx).ToString());
             GetScheduleInfo(schedule);
-            // The finally block makes forecast generation run even if rebuilding the actuals
-            // throws; it then reads whatever is left in T_DE_FoodFactWyDosage, and the original
-            // exception still propagates afterwards, so SetBigDataEstimateAmt is skipped.
-            try
-            {
-                SPYesterdayTurnoverGenerate();
-                Logger.Info("JALMEREN_DailyTurnoverService", "销售预测计算助手计算实际销售用量完成" + TimeServiceHelper.GetSystemDateTime(ctx).ToString());
-            }
-            finally
-            {
-                SPTurnoverGenerate();
-                Logger.Info("JALMEREN_DailyTurnoverService", "销售预测计算助手生成预估营业额和万元用量完成" + TimeServiceHelper.GetSystemDateTime(ctx).ToString());
-            }
+            // Forecast generation runs only after the actuals were rebuilt; if rebuilding throws,
+            // the exception propagates and the existing forecasts are left as they are.
+            SPYesterdayTurnoverGenerate();
+            Logger.Info("JALMEREN_DailyTurnoverService", "销售预测计算助手计算实际销售用量完成" + TimeServiceHelper.GetSystemDateTime(ctx).ToString());
+            SPTurnoverGenerate();
+            Logger.Info("JALMEREN_DailyTurnoverService", "销售预测计算助手生成预估营业额和万元用量完成" + TimeServiceHelper.GetSystemDateTime(ctx).ToString());
             //调用大数据获取预估营业额
             SetBigDataEstimateAmt();
             Logger.Info("JALMEREN_DailyTurnoverService", "获取大数据预测营业数据完成，计划执行完成" + TimeServiceHelper.GetSystemDateTime(ctx).ToString());
@@ -286,7 +279,7 @@ namespace IxbeNo.DE.SCM.App.Core
             // Matches on store org and on the exact entry date; only entries with a model value
             // are overwritten and flagged with FFoundBigData = 1.
             string sql = string.Format(@"/*dialect*/WITH ST AS({0})
-            UPDATE T_DE_EstimateTurnoverEntry
+            UPDATE TDEE
             SET FESTIMATEAMOUNT = ST.amount,FFoundBigData = 1 
             FROM T_DE_EstimateTurnover TDE,T_DE_EstimateTurnoverEntry TDEE,ST
             WHERE TDE.Fid IN ({1}) AND TDE.FORGID = ST.store AND TDE.FID = TDEE.FID 
@@ -444,10 +437,10 @@ namespace IxbeNo.DE.SCM.App.Core
             // FIDCount*i. Example: 3 stores, 5 days gives 15 IDs, with day 2 at
             // FidMin+6..FidMin+8.
             long FidMin = new SequenceReader(ctx).GetSequence<long>("T_DE_FoodWyDosage", FIDCount * CreateDays).ToArray()[0];
-            string checkEntrySql = string.Format(@"/*dialect*/ {0} SELECT COUNT(DISTINCT T.FFOODID) FROM T 
-                INNER JOIN POS_FoodDEF PFD ON PFD.FOODID = T.FFOODID AND PFD.FDOCUMENTSTATUS='C' AND PFD.FFORBIDSTATUS='A' ;", sqlFEntityRefer);
+            string checkEntrySql = string.Format(@"/*dialect*/ {0} SELECT COUNT(1) FROM (SELECT DISTINCT T.FORGID,T.FFOODID FROM T 
+                INNER JOIN POS_FoodDEF PFD ON PFD.FOODID = T.FFOODID AND PFD.FDOCUMENTSTATUS='C' AND PFD.FFORBIDSTATUS='A') ST ;", sqlFEntityRefer);
             int FIDEntryCount = DBUtils.ExecuteScalar<int>(ctx, checkEntrySql, 0);
-            // Entry IDs are reserved as FIDEntryCount (distinct enabled foods across all stores) x
+            // Entry IDs are reserved as FIDEntryCount (distinct enabled store/food pairs) x
             // days; day i entries are offset by FIDEntryCount*i.
             long FEntryIdMin = new SequenceReader(ctx).GetSequence<long>("T_DE_FoodWyDosageEntry", FIDEntryCount * CreateDays).ToArray()[0];
             StringBuilder strSql = new StringBuilder();
@@ -551,10 +544,10 @@ namespace IxbeNo.DE.SCM.App.Core
             // history. IDs come from one contiguous block ordered by date, then store.
             if (FIDCount == 0) return;
             long FidMin = new SequenceReader(ctx).GetSequence<long>("T_DE_FoodWyDosage", FIDCount).ToArray()[0];
-            // Counts distinct (weekday, food) pairs, which must equal the entry rows produced,
+            // Counts distinct (weekday, store, food) rows, which must equal the entry rows produced,
             // since FENTRYID is assigned from this reserved block.
             string checkEntrySql = string.Format(@"/*dialect*/ {0}
-               SELECT COUNT(1) FROM (SELECT DISTINCT DATEPART(weekday, FCALCULATEDATE) FWeek,FFOODID FROM T 
+               SELECT COUNT(1) FROM (SELECT DISTINCT DATEPART(weekday, FCALCULATEDATE) FWeek,T.FORGID,FFOODID FROM T 
                 INNER JOIN POS_FoodDEF PFD ON PFD.FOODID = T.FFOODID AND PFD.FDOCUMENTSTATUS='C' AND PFD.FFORBIDSTATUS='A')ST 
 	        WHERE FWeek IN ({1});", sqlFEntityRefer, sbWeek.ToString().Substring(1));
             int FIDEntryCount = DBUtils.ExecuteScalar<int>(ctx, checkEntrySql, 0);
