@@ -115,19 +115,20 @@ namespace IxbeNo.DE.SCM.App.Core
                 {
                     BillIds.Add(item.Id.ToString());
                 }
+                DynamicObject[] groupLogs = logObjects.Where(p => BillIds.Contains(Convert.ToString(p["SourceBillId"]))).ToArray();
 
                 #region 分组进行下推生成单据，并保存日志，便于源单操作
                 string targetMessage = string.Empty;
                 DynamicObject[] pushResultData = CreateSPMatCustBillData(BillIds, items.Key.billTypeId, ref targetMessage);
 
                 // A null or empty result means the push failed or produced nothing. The message
-                // then goes onto every log passed in, not only the logs of this group, and in this
-                // branch the logs are neither saved nor messaged.
+                // then goes onto the logs of this group, which are saved and messaged.
                 if (pushResultData == null || pushResultData.Length == 0)
                 {
                     //下推异常
-                    SavePushResultToLog(logObjects, ref targetMessage);
-
+                    SavePushResultToLog(groupLogs, ref targetMessage);
+                    BusinessDataServiceHelper.Save(ctx, groupLogs);
+                    HandleMessage(this.ctx, groupLogs);
                 }
                 else
                 {//下推执行结果处理
@@ -174,9 +175,9 @@ namespace IxbeNo.DE.SCM.App.Core
                     }
 
                     //保存日志
-                    BusinessDataServiceHelper.Save(ctx, logObjects);
+                    BusinessDataServiceHelper.Save(ctx, groupLogs);
                     //业务处理
-                    HandleMessage(this.ctx, logObjects);
+                    HandleMessage(this.ctx, groupLogs);
                 }
 
                 #endregion
