@@ -104,8 +104,8 @@ namespace IxbeNo.DE.SCM.App.Core
             // are sent together with the same @DATE value.
             DBUtils.Execute(ctx, sql + sql1, parameter);
 
-            // Runs after the rows are set to 'B', yet its query still filters on FEXECUTESTATUS =
-            // 'A', so it can only find materials whose rows were not just marked executed.
+            // Runs after the rows are set to 'B', so its query filters on FEXECUTESTATUS =
+            // 'B' to find the materials whose rows were just marked executed.
             ClearMatCache(sysDate);
         }
 
@@ -132,7 +132,7 @@ namespace IxbeNo.DE.SCM.App.Core
 	            INNER JOIN T_BD_MATERIAL TBMB ON TBMB.FMATERIALID = TSME.FMATERIALID
 	            INNER JOIN T_BD_MATERIAL TBM ON TBMB.FMASTERID = TBM.FMASTERID AND TBM.FUSEORGID = TSMS.FSTORE
 	            WHERE FEXECUTEDATE = @DATE 
-	            AND TSM.FDOCUMENTSTATUS = 'C' AND TSM.FCANCELSTATUS = 'A' AND TSME.FROWCANCELSTATUS = 'A' AND TSME.FEXECUTESTATUS = 'A')
+	            AND TSM.FDOCUMENTSTATUS = 'C' AND TSM.FCANCELSTATUS = 'A' AND TSME.FROWCANCELSTATUS = 'A' AND TSME.FEXECUTESTATUS = 'B')
             SELECT DISTINCT TOBA.FDESTID MatId
 	            FROM BT
 	            INNER JOIN T_ORG_BASEDATAALLOCATEENTRY TOBA ON TOBA.FSOURCEORGID = BT.FSTORE AND FSOURCEID = BT.FMATERIALID 
