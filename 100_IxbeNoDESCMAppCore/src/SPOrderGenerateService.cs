@@ -248,13 +248,13 @@ namespace IxbeNo.DE.SCM.App.Core
         private void InsertValidApplyDayInfo(DateTime sysdate, DateTime limitDate)
         {
             // For fixed-date rules the effective date is the delivery date itself, and every rule
-            // overlapping the window adds a row.
+            // whose date falls between today and the window limit adds a row.
             var strSql = $@"/*dialect*/INSERT INTO T_CD_OrderScheduling(FDISTRIBUTEORGID,FORGID,FDATE)
             SELECT FORGID,FSTORE,FEFFECTIVEDATE
             FROM T_SCMS_ApplyRule TSAR
             INNER JOIN T_SCMS_ApplyRuleEntry TSARE ON TSARE.FID = TSAR.FID AND FEXPIRYDATE >= @SysDate AND FEFFECTIVEDATE <= @LimitDate
             INNER JOIN T_SCMS_ApplyRuleSubEntry TSARSE ON TSARSE.FEntryID = TSARE.FEntryID
-            WHERE TSAR.FDOCUMENTSTATUS = 'C' AND FRULETYPE = 4;";
+            WHERE TSAR.FDOCUMENTSTATUS = 'C' AND FRULETYPE = 4 AND FEFFECTIVEDATE >= @SysDate;";
             var parameter = new List<SqlParam>()
             {
                 new SqlParam("@SysDate", KDDbType.DateTime, sysdate),
