@@ -972,7 +972,11 @@ namespace IxbeNo.DE.SCM.App.Core
             List<DynamicObject> dyBills = new List<DynamicObject>();
             while (drs.Count() > 0)
             {
-                dyBills.Add(PushStockCountInput(ctx, drs, dyhead, billType, stdGainbillType, vmiGainbillType, stdLossbillType, vmiLossbillType));
+                DynamicObject dyBill = PushStockCountInput(ctx, drs, dyhead, billType, stdGainbillType, vmiGainbillType, stdLossbillType, vmiLossbillType);
+                if (dyBill != null)
+                {
+                    dyBills.Add(dyBill);
+                }
                 drs = drs.Where(p => p["FISDEAL"].ToString() == "0").ToArray();
             }
             return dyBills;
@@ -1174,7 +1178,7 @@ namespace IxbeNo.DE.SCM.App.Core
                         dyEntry["ExtSecLOSSQty"] = FSecQty > new decimal(0) ? FSecQty : new decimal(0);
                         dyEntry["LossQty"] = QTY > new decimal(0) ? QTY : new decimal(0);
 
-                        dyEntry["CountError"] = (FBaseQty != new decimal(0) ? 100 : 0);
+                        dyEntry["CountError"] = (FBaseQty > new decimal(0) ? -100 : (FBaseQty < new decimal(0) ? 100 : 0));
                     }
                     else if (dyhead["FCheckQtyDefault"].ToString() == "1")
                     {
