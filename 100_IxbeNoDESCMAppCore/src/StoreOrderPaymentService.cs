@@ -90,8 +90,8 @@ namespace IxbeNo.DE.SCM.App.Core
                 inner join T_SCMS_OrderPayment b on a.FID=b.FID 
                 inner join T_SCMS_OrderPaymentScope c on a.FID=c.FID 
                 inner join T_BD_SETTLETYPE d on a.FPaymentID=d.FID
-                left join T_BD_SETTLETYPE_L e on a.FPaymentID=e.FID 
-                where b.FDocumentStatus = 'C' and b.FForbidStatus = 'A' and c.FApplyOrgID = {0}", orgId);
+                left join T_BD_SETTLETYPE_L e on a.FPaymentID=e.FID and e.FLocaleID = {1} 
+                where b.FDocumentStatus = 'C' and b.FForbidStatus = 'A' and c.FApplyOrgID = {0}", orgId, ctx.UserLocale.LCID);
             DynamicObjectCollection models = DBUtils.ExecuteDynamicObject(ctx, sql);
             if (models != null && models.Count > 0)
             {
@@ -106,7 +106,7 @@ namespace IxbeNo.DE.SCM.App.Core
                 inner join (select top 1 a.FID from T_SCMS_OrderPayment a left join T_SCMS_OrderPaymentScope b on a.FID=b.FID 
                 where a.FDOCUMENTSTATUS='C' and a.FFORBIDSTATUS='A' and b.FID is null order by a.FAPPROVEDATE desc) b on a.FID=b.FID 
                 inner join T_BD_SETTLETYPE d on a.FPaymentID=d.FID
-                left join T_BD_SETTLETYPE_L e on a.FPaymentID=e.FID ";
+                left join T_BD_SETTLETYPE_L e on a.FPaymentID=e.FID and e.FLocaleID = " + ctx.UserLocale.LCID;
                 models = DBUtils.ExecuteDynamicObject(ctx, sql);
                 if (models != null && models.Count > 0)
                 {
