@@ -217,6 +217,7 @@ namespace IxbeNo.DE.SCM.App.Core
         /// </summary>
         public JSONObject GetBaseAccessToken(Context ctx)
         {
+            this.ctx = ctx;
             string cacheKey = MD5Compute.GetMD5String(GetCorpid() + GetSuiteid() + Salt + "access_token").ToLower();
             var cache = CacheUtil.GetCache(AreaCacheKey, RegionCacheKey, cacheKey);
             JSONObject reslut;
