@@ -129,9 +129,8 @@ namespace IxbeNo.DE.SCM.App.Report.StockDetail
             sb.AppendLine(" 'I' AS FSTOCKIO, ");
             sb.AppendLine(" TSE.FMATERIALID AS FMATERIALID, ");
             sb.AppendLine(" ISNULL(TSE.FAUXPROPID,0) AS FAUXPROPID, ");
-            // This reads FLOT_TEXT while the filter below uses FLOT_TEXT_TEXT, so the two lot
-            // columns are not the same expression here.
-            sb.AppendLine(" ISNULL(TSE.FLOT_TEXT,' ') AS FLOTNO, ");
+            // This reads FLOT_TEXT_TEXT, the same lot column the filter and GROUP BY below use.
+            sb.AppendLine(" ISNULL(TSE.FLOT_TEXT_TEXT,' ') AS FLOTNO, ");
             sb.AppendLine(" ISNULL(TSE.FMTONO, ' ') AS FMTONO, ");
             sb.AppendLine(" TSE.FSTOCKID AS FSTOCKID, ");
             sb.AppendLine(" ISNULL(TSE.FSTOCKLOCID,0) AS FSTOCKLOCID, ");
@@ -151,7 +150,7 @@ namespace IxbeNo.DE.SCM.App.Report.StockDetail
             sb.AppendLine(" WHERE ");
             sb.AppendLine(this.qcDateFilter);
             sb.AppendLine(string.Format(" AND ({0}) ", this.comFilter.Replace("TSE.FLOT_TEXT", "TSE.FLOT_TEXT_TEXT")));
-            sb.AppendLine(this.GetGroupbyQcSql());
+            sb.AppendLine(this.GetGroupbyQcSql().Replace("TSE.FLOT_TEXT", "TSE.FLOT_TEXT_TEXT"));
 
             lstSql.Add(new SqlObject(sb.ToString(), new List<SqlParam>()));
         }
