@@ -30,6 +30,7 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
 {
     public class POSSalesBillEdit : AbstractCYBillPlugIn
     {
+        private bool ignoreNonFoodCard = false;
         public override void BeforeSave(BeforeSaveEventArgs e)
         {
             base.BeforeSave(e);
@@ -40,10 +41,11 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
             if (foodIdLst.Count == 0) return;
             //获取单据体食品未设置成本卡的信息
             var nonFoodCardItem = GetNonFoodCardItem(foodIdLst);
-            // The prompt is asynchronous; BeforeSave returns before the user answers, so setting
-            // e.Cancel in the callback may come too late to stop this save.
-            if (nonFoodCardItem.Count > 0)
+            // The prompt is asynchronous; this save is cancelled and, if the user chooses to
+            // ignore, the save is run again without the prompt.
+            if (nonFoodCardItem.Count > 0 && !ignoreNonFoodCard)
             {
+                e.Cancel = true;
                 StringBuilder sb = new StringBuilder();
                 foreach (var item in nonFoodCardItem)
                 {
@@ -56,6 +58,15 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
                     {
                         e.Cancel = true;
                         return;
+                    }
+                    ignoreNonFoodCard = true;
+                    try
+                    {
+                        this.View.InvokeFormOperation("Save");
+                    }
+                    finally
+                    {
+                        ignoreNonFoodCard = false;
                     }
                 }), "", MessageBoxType.Notice);
             }
@@ -195,15 +206,15 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
                         long stockOrgId = Convert.ToInt64(stockObjs[0]);
                         //查找组织下的默认仓库
                         int defaultStockId = StockServiceHelper.GetStockID(this.Context, stockOrgId, orgId);
-                        // When a default warehouse is found, push goes ahead at once and the
-                        // closing date check below is skipped.
-                        if (defaultStockId > 0) return;
+                        // When a default warehouse is found, the warehouse check is done and only
+                        // the closing date check below remains.
+                        if (defaultStockId > 0) goto CheckCloseDate;
                         long cuurid = Convert.ToInt64(((DynamicObject)this.View.Model.DataObject)["Id"]);
                         var ids = new List<long>() { cuurid };
                         var dos = StockServiceHelper.GetNonDefaultStockMat(this.Context, stockOrgId, ids);
-                        // No materials missing a default warehouse also returns early and skips
-                        // the closing date check.
-                        if (dos == null || dos.Count == 0) return;
+                        // No materials missing a default warehouse also goes straight to the
+                        // closing date check.
+                        if (dos == null || dos.Count == 0) goto CheckCloseDate;
                         //获取仓储组织名称
                         stockOrgName = CommonExpand.GetDynamicValue<string>(dos.First(), "OrgName", null);
                         result.AppendLine(string.Format("组织【{0}】已设置委托扣库，但未设置受托组织【{1}】下对应组织为自己的仓库!", orgObj["Name"].ToString(), stockOrgName));
@@ -216,6 +227,7 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
                         }
                     }
                     //3.营业日期是否超过该组织的关账日期
+                    CheckCloseDate:
                     long id = Convert.ToInt64(this.View.Model.DataObject["Id"]);
                     if (id != 0)
                     {
