@@ -227,6 +227,7 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
                     {
                         this.isShowForm = false;
                         this.View.InvokeFormOperation(formOperation);
+                        this.isShowForm = true;
                     }
                 });
             }
@@ -236,6 +237,7 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
                 // under the same flag rule.
                 this.isShowForm = false;
                 this.View.InvokeFormOperation(formOperation);
+                this.isShowForm = true;
             }
         }
 
