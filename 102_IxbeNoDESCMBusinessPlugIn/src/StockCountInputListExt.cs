@@ -103,8 +103,8 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
 
         /// <summary>
         /// Submitting is cancelled once so the sheets can be checked, then resubmitted with this
-        /// flag off so the check does not run again. The flag is never set back to true, so later
-        /// submits from this view skip the check.
+        /// flag off so the check does not run again. The flag is set back to true after the
+        /// resubmit, so later submits from this view are checked again.
         /// </summary>
         private bool isShowForm = true;
 
@@ -156,6 +156,7 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
                             {
                                 isShowForm = false;
                                 this.View.InvokeFormOperation(FormOperationEnum.Submit);
+                                isShowForm = true;
                             }
                         });
                     }
@@ -163,6 +164,7 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
                     {
                         isShowForm = false;
                         this.View.InvokeFormOperation(FormOperationEnum.Submit);
+                        isShowForm = true;
                     }
                 }
             }
