@@ -181,7 +181,7 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
                     DynamicObjectCollection dycOln = this.Model.DataObject["STK_STKCOUNTSCHEMESEPB"] as DynamicObjectCollection;
                     // A rule option may appear only once among the separation rows. The value is
                     // compared as a string with the SepBillItemId of every row.
-                    DynamicObject audyc1 = dycOln.Where(d => (d["SepBillItemId"]).ToString() == e.Value.ToString()).FirstOrDefault();
+                    DynamicObject audyc1 = string.IsNullOrEmpty(val) ? null : dycOln.Where(d => Convert.ToString(d["SepBillItemId"]) == val).FirstOrDefault();
                     if (audyc1 != null)
                     {
                         this.View.ShowErrMessage("不允许添加重复的规则选项！");
@@ -203,13 +203,15 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
             if (e.Field.Key.ToUpperInvariant() == "FSEPBILLITEMID")
             {
                 // Copies the source field, table and table relation of the chosen rule onto the
-                // row. If the value matches no cached item, the row is left as it is.
-                DynamicObject audyc1 = dycSepBillItem.Where(d => (d["Value"]).ToString() == e.NewValue.ToString()).FirstOrDefault();
-                if (audyc1 != null)
+                // row, or clears them when the rule is cleared. If the value matches no cached
+                // item, the row is left as it is.
+                string newVal = Convert.ToString(e.NewValue);
+                DynamicObject audyc1 = newVal.Length == 0 ? null : dycSepBillItem.Where(d => Convert.ToString(d["Value"]) == newVal).FirstOrDefault();
+                if (audyc1 != null || newVal.Length == 0)
                 {
-                    this.Model.SetValue("FSrcFieldName", audyc1["FSRCFIELDNAME"], e.Row);
-                    this.Model.SetValue("FTableName", audyc1["FTableName"], e.Row);
-                    this.Model.SetValue("FTableRelation", audyc1["FTABLERELATION"], e.Row);
+                    this.Model.SetValue("FSrcFieldName", audyc1?["FSRCFIELDNAME"], e.Row);
+                    this.Model.SetValue("FTableName", audyc1?["FTableName"], e.Row);
+                    this.Model.SetValue("FTableRelation", audyc1?["FTABLERELATION"], e.Row);
 
                 }
             }
