@@ -45,7 +45,7 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
                     StringBuilder sb = new StringBuilder();
                     //暂存单据
                     string sqlALlOut = $@"SELECT FSTOCKORGID,TOOL.FNAME,FBILLNO FROM T_STK_STKTRANSFERIN TSSI 
-                    INNER JOIN T_ORG_ORGANIZATIONS_L TOOL ON TSSI.FSTOCKOUTORGID = TOOL.FORGID AND TOOL.FLOCALEID = '{Context.UserLocale.LCID.ToString()}' 
+                    INNER JOIN T_ORG_ORGANIZATIONS_L TOOL ON TSSI.FSTOCKORGID = TOOL.FORGID AND TOOL.FLOCALEID = '{Context.UserLocale.LCID.ToString()}' 
                     WHERE FSTOCKOUTORGID = {stockOrgId}  AND FDate <= '{date}' AND FDOCUMENTSTATUS <> 'C' ORDER BY FSTOCKOUTORGID,FBILLNO;";
                     string sqlAllIn = $@"SELECT FSTOCKOUTORGID,TOOL.FNAME,FBILLNO FROM T_STK_STKTRANSFERIN TSSI 
                     INNER JOIN T_ORG_ORGANIZATIONS_L TOOL ON TSSI.FSTOCKORGID = TOOL.FORGID AND TOOL.FLOCALEID = '{Context.UserLocale.LCID.ToString()}' 
