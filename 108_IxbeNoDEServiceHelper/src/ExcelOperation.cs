@@ -237,7 +237,7 @@ namespace IxbeNo.DE.ServiceHelper
             // of length 2 and 0 give 3 header rows. An empty column list makes Max throw.
             int maxDepth = profixCounts.Max() + 1;
             // Inserts every header row at once, so MergeHeader can write into rows rowIndex
-            // through maxDepth-1.
+            // through rowIndex+maxDepth-1.
             activeSheet.Rows.Add(rowIndex, maxDepth);
 
             //判断是否有合并行 
@@ -285,12 +285,12 @@ namespace IxbeNo.DE.ServiceHelper
                 string priorCaption = string.Empty;
 
                 //循环填充行标题，垂直方向合并
-                for (int i = rowIndex; i < maxDepth; i++)
+                for (int i = rowIndex; i < rowIndex + maxDepth; i++)
                 {
                     // Rows past a column's prefix list repeat its caption, so shorter columns are
                     // merged downward. For example, with prefixes [A] in a 3-row header, the rows
                     // read A, Cap, Cap, and the two Cap cells merge.
-                    string caption = i >= columnNames[j].Profix.Count ? columnNames[j].Caption : columnNames[j].Profix[i];
+                    string caption = i - rowIndex >= columnNames[j].Profix.Count ? columnNames[j].Caption : columnNames[j].Profix[i - rowIndex];
                     sheetView.SetValue(i, j, caption);
 
                     //判断当前单元格与上一单元格是否相同
@@ -306,8 +306,8 @@ namespace IxbeNo.DE.ServiceHelper
                             sheetView.Cells[startRow, startCol].Border = cellBorder;
                         }
 
-                        // The loop goes from rowIndex up to maxDepth, and Profix is indexed by the
-                        // absolute row i. This matches the header layout only when rowIndex is 0.
+                        // The loop covers maxDepth rows starting at rowIndex, and Profix is indexed
+                        // by the row offset i - rowIndex.
                         startRow = i;
                         startCol = j;
                         priorCaption = caption;
@@ -338,7 +338,7 @@ namespace IxbeNo.DE.ServiceHelper
             startCol = 0; startRow = rowIndex;
             count = 1;
 
-            for (int i = rowIndex; i < maxDepth; i++)
+            for (int i = rowIndex; i < rowIndex + maxDepth; i++)
             {
                 string priorCaption = string.Empty;
                 //循环填充行标题，水平方向合并
