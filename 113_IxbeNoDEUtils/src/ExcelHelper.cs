@@ -145,6 +145,9 @@ namespace IxbeNo.DE.Utils
 
                         XSSFRow row = (XSSFRow)rows.Current;
 
+                        //跳过表头行
+                        if (row.RowNum == 0) continue;
+
 
 
                         //创建新行
@@ -194,6 +197,8 @@ namespace IxbeNo.DE.Utils
             {
 
                 LogHelper.WriteErrorEx("excelHelper", ex);
+
+                throw;
 
 
 
