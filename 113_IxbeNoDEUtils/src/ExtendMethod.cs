@@ -90,7 +90,7 @@ namespace IxbeNo.DE.Utils
 
         {
 
-            return (long)(time - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
+            return (long)((time.Kind == DateTimeKind.Local ? time.ToUniversalTime() : time) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
 
 
 
@@ -100,7 +100,7 @@ namespace IxbeNo.DE.Utils
 
         {
 
-            return (long)(time - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
+            return (long)((time.Kind == DateTimeKind.Local ? time.ToUniversalTime() : time) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
 
 
 
