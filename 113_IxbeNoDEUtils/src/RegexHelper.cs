@@ -25,7 +25,7 @@ namespace IxbeNo.DE.Utils
 
         /// </summary>
 
-        static string strPhoneRegex = @"^1[3|4|5|7|8][0-9]\d{8}$";
+        static string strPhoneRegex = @"^1[3-9][0-9]\d{8}$";
 
 
 
