@@ -235,7 +235,7 @@ namespace IxbeNo.DE.Utils
 
 			string url2 = "https://api.example/msgsrv/sms?client_id=" + appid + "&client_secret=" + appsecret;
 
-			string param2 = "country_code=86&phone=" + phoneNumber + "&smscode=" + smscode + "&client_id=" + appid + "&content=" + param;
+			string param2 = "country_code=86&phone=" + phoneNumber + "&smscode=" + smscode + "&client_id=" + appid + "&content=" + Uri.EscapeDataString(param);
 
 			HttpWebRequest request2 = WebRequest.Create(url2) as HttpWebRequest;
 
@@ -321,7 +321,7 @@ namespace IxbeNo.DE.Utils
 
             string url = "https://api.example/passport/account/phone?client_id=" + appid + "&client_secret=" + appsecret;
 
-            string param = "phone=" + phone + "&vcode=" + vcode + "&password=" + password;
+            string param = "phone=" + Uri.EscapeDataString(phone) + "&vcode=" + Uri.EscapeDataString(vcode) + "&password=" + Uri.EscapeDataString(password);
 
 
 
@@ -357,7 +357,7 @@ namespace IxbeNo.DE.Utils
 
             JsonInfo jsonInfo = QueryCloudPassInfo(phone);
             
-            if (obj != null && (obj["errcode"].ToString().Equals("0") || jsonInfo.errorCode == 1502))
+            if (obj != null && (obj["errcode"] == null || obj["errcode"].ToString().Equals("0") || jsonInfo.errorCode == 1502))
 
             {
 
