@@ -26,9 +26,9 @@ namespace IxbeNo.DE.Utils
 
         {
 
-            System.DateTime start = new System.DateTime(1970, 1, 1, 0, 0, 0, dateTime.Kind);
+            System.DateTime start = new System.DateTime(1970, 1, 1, 0, 0, 0, dateTime.Kind == DateTimeKind.Local ? DateTimeKind.Utc : dateTime.Kind);
 
-            return Convert.ToInt64((dateTime - start).TotalSeconds);
+            return Convert.ToInt64(((dateTime.Kind == DateTimeKind.Local ? dateTime.ToUniversalTime() : dateTime) - start).TotalSeconds);
 
         }
 
@@ -50,9 +50,11 @@ namespace IxbeNo.DE.Utils
 
         {
 
-            var dateTime = new System.DateTime(1970, 1, 1, 0, 0, 0, target.Kind);
+            var dateTime = new System.DateTime(1970, 1, 1, 0, 0, 0, target.Kind == DateTimeKind.Local ? DateTimeKind.Utc : target.Kind);
 
-            return dateTime.AddSeconds(timestamp);
+            var result = dateTime.AddSeconds(timestamp);
+
+            return target.Kind == DateTimeKind.Local ? result.ToLocalTime() : result;
 
         }
 
