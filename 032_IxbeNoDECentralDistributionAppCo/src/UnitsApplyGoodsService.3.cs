@@ -331,7 +331,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
             }
 
             string updateEstAmtSql = $@"/*dialect*/WITH ST AS({sbSql.ToString().Substring(9)})
-                UPDATE T_DE_EstimateTurnoverEntry
+                UPDATE TDEE
                 SET FESTIMATEAMOUNT = ST.amount,FFoundBigData = 1 
                 FROM T_DE_EstimateTurnover TDE,T_DE_EstimateTurnoverEntry TDEE,ST
                 WHERE TDE.FDATASOURCE = 1 AND TDE.FBILLSTATUS = 'C' AND TDE.FCANCELSTATUS = 'A' AND TDE.FORGID = {orgId} AND TDE.FID = TDEE.FID 
