@@ -11,6 +11,9 @@ using MySql.Data.MySqlClient;
 using Xunit;
 using DepInitHelper = IxbeNo.DE.CentralDistribution.ServiceHelper.DepInitServiceHelper;
 using DrawCashHelper = IxbeNo.DE.CentralDistribution.ServiceHelper.ShopOrderDrawCashServiceHelper;
+using FoodSalesBill = IxbeNo.DE.Common.BusinessEntity.FoodSalesBill;
+using MatCustHelper = IxbeNo.DE.SCM.ServiceHelper.SPMatCustServiceHelper;
+using MatCustLogHelper = IxbeNo.DE.SCM.ServiceHelper.SPMatCustLogServiceHelper;
 using OnlinePayHelper = IxbeNo.DE.SCM.ServiceHelper.OnlinePayServiceHelper;
 
 namespace ModuleServiceHelpers.Tests
@@ -139,6 +142,25 @@ namespace ModuleServiceHelpers.Tests
         public void PayTypesWithoutAPaymentClassAreRefused(PayType payType)
         {
             Assert.Equal("支付插件创建失败,PayType类型错误！", Assert.Throws<KDException>(() => OnlinePayFactory.CreateOnlinePay(Ctx(), payType, 0)).Message);
+        }
+
+        // Food lists of two days are pushed in two groups; with no default conversion rule each push fails.
+        [Fact]
+        public void AFailedPushIsSavedOnTheLogsOfItsGroupAndMessaged()
+        {
+            Context ctx = Ctx("matcust_log.sql");
+            var bills = new List<FoodSalesBill>
+            {
+                new FoodSalesBill { Id = 900001, BillNO = "XSQD9001", BillTypeId = "T1", OrgId = 1, ShopDay = new DateTime(2026, 3, 1), BillMark = "A" },
+                new FoodSalesBill { Id = 900002, BillNO = "XSQD9002", BillTypeId = "T1", OrgId = 1, ShopDay = new DateTime(2026, 3, 2), BillMark = "A" }
+            };
+
+            MatCustHelper.AutoCreateBill(ctx, bills, MatCustLogHelper.SaveSourceBillStatus(ctx, bills));
+
+            Assert.Equal(new[] { "不存在默认转换规则!", "不存在默认转换规则!" },
+                DBUtils.ExecuteDynamicObject(ctx, "SELECT FMESSAGE FROM T_SP_MATCUSTLOG ORDER BY FSOURCEBILLID").Select(r => Convert.ToString(r["FMESSAGE"])));
+            Assert.Equal(new[] { "食品销售清单【XSQD9001】下推失败，不存在默认转换规则!", "食品销售清单【XSQD9002】下推失败，不存在默认转换规则!" },
+                Kingdee.BOS.Host.PlatformMessageService.Sent.Select(m => m.Content).Where(c => c.Contains("XSQD900")));
         }
     }
 }
