@@ -673,8 +673,8 @@ namespace IxbeNo.DE.SCM.App.Core
             {
                 if (strOrgWhere.Length > 0)
                 {
-                    // UNION removes identical rows across the per-scheme queries, so two order
-                    // lines with the same values count once.
+                    // UNION removes identical rows across the per-scheme queries, so an order
+                    // line returned by several of them counts once.
                     strOrgWhere.AppendLine(" UNION ");
                 }
                 // Set meals select FSETMENUREQQTY and give 0 base unit and quantity, so they add
@@ -683,7 +683,7 @@ namespace IxbeNo.DE.SCM.App.Core
                 {
                     // DISTINCT collapses identical set-meal rows, so duplicate request lines on
                     // the same order count once.
-                    strOrgWhere.AppendLine(string.Format(@"SELECT distinct T.FID,T.FAPPLICATIONORGID,T.FAPPLICATIONDEPTID,0 FBASEUNITID,0 FBASEUNITQTY,TDE.FSCHEMEID,TDE.FSCHEMETYPE,TDE.FSCHEMEENTRYID,TDE.FSETMENUUNITID,TDE.FSETMENUREQQTY  
+                    strOrgWhere.AppendLine(string.Format(@"SELECT distinct T.FID,0 FENTRYID,T.FAPPLICATIONORGID,T.FAPPLICATIONDEPTID,0 FBASEUNITID,0 FBASEUNITQTY,TDE.FSCHEMEID,TDE.FSCHEMETYPE,TDE.FSCHEMEENTRYID,TDE.FSETMENUUNITID,TDE.FSETMENUREQQTY  
                                                     FROM {0} T 
                                                     LEFT JOIN {1} TE ON TE.FID=T.FID 
                                                     LEFT JOIN {2} TDE ON TDE.FENTRYID=TE.FENTRYID
@@ -694,7 +694,7 @@ namespace IxbeNo.DE.SCM.App.Core
                 {
                     // Only approved, not cancelled orders with a pay state other than '2' count,
                     // and gift lines (FISPRESENT other than '0') are left out.
-                    strOrgWhere.AppendLine(string.Format(@"SELECT T.FID,T.FAPPLICATIONORGID,T.FAPPLICATIONDEPTID,TE.FBASEUNITID,TE.FBASEUNITQTY,TDE.FSCHEMEID,TDE.FSCHEMETYPE,TDE.FSCHEMEENTRYID,TDE.FSETMENUUNITID,TDE.FSETMENUREQQTY  
+                    strOrgWhere.AppendLine(string.Format(@"SELECT T.FID,TE.FENTRYID,T.FAPPLICATIONORGID,T.FAPPLICATIONDEPTID,TE.FBASEUNITID,TE.FBASEUNITQTY,TDE.FSCHEMEID,TDE.FSCHEMETYPE,TDE.FSCHEMEENTRYID,TDE.FSETMENUUNITID,TDE.FSETMENUREQQTY  
                                                     FROM {0} T 
                                                     LEFT JOIN {1} TE ON TE.FID=T.FID 
                                                     LEFT JOIN {2} TDE ON TDE.FENTRYID=TE.FENTRYID
