@@ -49,5 +49,16 @@ namespace ModuleServiceHelpers.Tests
             var stop = Assert.Throws<MySqlException>(() => DeliveryPrice(ctx, "2024-03-15"));
             Assert.Contains("fn_StrSplit", stop.Message);
         }
+
+        [Fact]
+        public void AMaterialWithoutAPriceReportsItsOwnMasterId()
+        {
+            var ctx = Ctx();
+
+            // Out of price list 501's dates neither material gets a price row.
+            string prices = new PriceService().GetDeliveryPrice("{\"OrgId\":1,\"DeliveryOrgId\":2,\"Date\":\"2025-03-15\",\"Materials\":[{\"MaterialId\":3001,\"MasterId\":3001,\"LotNumber\":\"\"},{\"MaterialId\":3002,\"MasterId\":3002,\"LotNumber\":\"\"}]}", ctx).ToString();
+
+            Assert.Contains("\"FMasterId\":3002", prices);
+        }
     }
 }
