@@ -135,6 +135,26 @@ namespace ModuleServiceHelpers.Tests
             Assert.Equal("结算方式【JSFS_NOPLUGIN】插件配置错误！", Assert.Throws<KDException>(() => OnlinePayFactory.CreateOnlinePay(ctx, PayType.OtherOnlinePay, 100003)).Message);
         }
 
+        // A store's payment method whose settlement type is named in two languages comes back once, in the user's.
+        [Fact]
+        public void APaymentMethodNamedInTwoLanguagesComesBackOnceInTheUsersLanguage()
+        {
+            Context ctx = Ctx("online_pay.sql");
+            DBUtils.Execute(ctx, @"CREATE TABLE IF NOT EXISTS T_BD_SETTLETYPE_L (FID INT, FLOCALEID INT, FNAME VARCHAR(80));
+                CREATE TABLE IF NOT EXISTS T_SCMS_OrderPayment (FID INT, FDOCUMENTSTATUS CHAR(1), FFORBIDSTATUS CHAR(1), FAPPROVEDATE DATETIME);
+                CREATE TABLE IF NOT EXISTS T_SCMS_OrderPaymentEntry (FID INT, FPAYMENTID INT);
+                CREATE TABLE IF NOT EXISTS T_SCMS_OrderPaymentScope (FID INT, FAPPLYORGID INT);
+                DELETE FROM T_BD_SETTLETYPE_L; DELETE FROM T_SCMS_OrderPayment; DELETE FROM T_SCMS_OrderPaymentEntry; DELETE FROM T_SCMS_OrderPaymentScope;
+                INSERT INTO T_BD_SETTLETYPE_L VALUES (100001, 2052, '微信支付'), (100001, 1033, 'WeChat Pay');
+                INSERT INTO T_SCMS_OrderPayment VALUES (1, 'C', 'A', '2024-01-01');
+                INSERT INTO T_SCMS_OrderPaymentEntry VALUES (1, 100001);
+                INSERT INTO T_SCMS_OrderPaymentScope VALUES (1, 1)");
+
+            var rows = IxbeNo.DE.SCM.Contracts.ServiceFactory.GetService<IxbeNo.DE.SCM.Contracts.IStoreOrderPaymentService>(ctx).GetStoreOrderPayment(ctx, 1);
+
+            Assert.Equal("微信支付", Assert.Single(rows)["FName"]);
+        }
+
         [Theory]
         [InlineData(PayType.AliPagePay)]
         [InlineData(PayType.OtherPay)]
