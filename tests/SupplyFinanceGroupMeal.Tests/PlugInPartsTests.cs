@@ -7,7 +7,7 @@ using Xunit;
 
 namespace SupplyFinanceGroupMeal.Tests
 {
-    /// <summary>080's food cost accounting error form and wizard, 102's refund application, count scheme template list,
+    /// <summary>080's food cost accounting error form and wizard, 102's refund application, POS sales bill push, count scheme template list,
     /// stock count check message form and material consumption plan list.</summary>
     public class PlugInPartsTests
     {
@@ -72,6 +72,20 @@ namespace SupplyFinanceGroupMeal.Tests
 
             Assert.Contains("error: 明细信息不可为空!", view.Records);
             Assert.DoesNotContain(view.Records, r => r.StartsWith("saved:"));
+        }
+
+        [Fact]
+        public void PosSalesBillOnAClosedStockDateIsNotPushedThoughItsStockOrganisationHasAWarehouseForIt()
+        {
+            var host = TestHost.New("pos_sales_push.sql");
+            HostFormView view = host.OpenForm("DE_POSSalesBill", new[] { Scm + ".POSSalesBillEdit, " + Scm }, OperationStatus.EDIT, 800001);
+            var org = new Kingdee.BOS.Orm.DataEntity.DynamicObject(new Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType("ORG_Organizations"));
+            org["Id"] = 801L;
+            org["Name"] = "Shop 801";
+            view.Model.DataObject["OrgId"] = org;
+
+            Assert.False(view.InvokeFormOperation("Push"));
+            Assert.Contains("error: 当前单据营业日期超过当前组织的库存关账日期，不可下推！", view.Records);
         }
 
         [Fact]
