@@ -126,6 +126,18 @@ namespace SupplyFinanceGroupMeal.Tests
         }
 
         [Fact]
+        public void CountSchemeTempletClearsASeparationRowsSourceFieldWithItsRule()
+        {
+            var host = TestHost.New("count_templet.sql");
+            HostFormView view = host.OpenForm("JALMEREN_StockCountSchemeTemplet", new[] { Scm + ".StockCountSchemeTempletEdit, " + Scm });
+            host.NewEntryRow(view, "FSepEntity");
+            host.ChangeField(view, "FSepBillItemId", "1", 0);
+
+            Assert.True(host.ChangeField(view, "FSepBillItemId", null, 0));
+            Assert.Null(view.Model.GetValue("FSrcFieldName", 0));
+        }
+
+        [Fact]
         public void CountSchemeTempletTurnsTheFilterGridsRowsIntoItsFilterString()
         {
             var host = TestHost.New("count_templet.sql");
