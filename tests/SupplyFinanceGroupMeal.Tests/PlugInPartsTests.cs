@@ -89,6 +89,20 @@ namespace SupplyFinanceGroupMeal.Tests
         }
 
         [Fact]
+        public void StockCountInputChecksEverySaveOfTheOpenForm()
+        {
+            var host = TestHost.New("count_input.sql");
+            HostFormView view = host.OpenForm("STK_StockCountInput", new[] { Scm + ".StockCountInputEditExt, " + Scm }, OperationStatus.EDIT, 800001L);
+
+            view.InvokeFormOperation("Save");
+            view.InvokeFormOperation("Save");
+
+            // Each save is held for the data check, then saved again past it.
+            Assert.Equal(2, view.Records.Count(r => r.StartsWith("save cancelled:")));
+            Assert.Equal(2, view.Records.Count(r => r.StartsWith("saved:")));
+        }
+
+        [Fact]
         public void CountSchemeTemplateListSortsByCreationDateNewestFirst()
         {
             var host = TestHost.New();
