@@ -348,9 +348,8 @@ namespace IxbeNo.DE.SCM.App.Core
         /// <returns></returns>
         private string GetTimeStamp()
         {
-            // Seconds since 1970 measured from local time, so the value is shifted by the server's
-            // UTC offset. For example, with UTC+8 it runs 28800 ahead of true Unix time.
-            return Convert.ToInt64((DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
+            // Seconds since 1970 measured from UTC, the Unix time.
+            return Convert.ToInt64((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
         }
 
         /// <summary>
