@@ -57,5 +57,36 @@ namespace Contracts.Tests
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void GroupedHeadersBelowATitleRowKeepTheirLevels()
+        {
+            var fields = new List<ExcelField>
+            {
+                new ExcelField { Caption = "Lunch", FieldName = "FLUNCH", Width = 80, Profix = new List<string> { "Meals" } },
+                new ExcelField { Caption = "Total", FieldName = "FTOTAL", Width = 120 },
+            };
+            string path = Path.Combine(Path.GetTempPath(), "contracts-export-" + Guid.NewGuid().ToString("N") + ".xlsx");
+
+            var export = new ExcelOperation();
+            export.BeginExport();
+            export.AddSheet("Plan");
+            export.FillMergeHeaders(fields, 1);
+            export.EndExport(path, ExcelSaveFileType.BK4);
+
+            try
+            {
+                IWorkbook book;
+                using (var stream = File.OpenRead(path)) book = new XSSFWorkbook(stream);
+                ISheet sheet = book.GetSheet("Plan");
+                Assert.Equal("Meals", sheet.GetRow(1).GetCell(0).StringCellValue);
+                Assert.Equal("Lunch", sheet.GetRow(2).GetCell(0).StringCellValue);
+                Assert.Equal("B2:B3", sheet.GetMergedRegion(0).FormatAsString());
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }
