@@ -217,6 +217,7 @@ namespace IxbeNo.DE.SCM.App.Core
         /// </summary>
         public JSONObject GetBaseAccessToken(Context ctx)
         {
+            this.ctx = ctx;
             string cacheKey = MD5Compute.GetMD5String(GetCorpid() + GetSuiteid() + Salt + "access_token").ToLower();
             var cache = CacheUtil.GetCache(AreaCacheKey, RegionCacheKey, cacheKey);
             JSONObject reslut;
@@ -347,9 +348,8 @@ namespace IxbeNo.DE.SCM.App.Core
         /// <returns></returns>
         private string GetTimeStamp()
         {
-            // Seconds since 1970 measured from local time, so the value is shifted by the server's
-            // UTC offset. For example, with UTC+8 it runs 28800 ahead of true Unix time.
-            return Convert.ToInt64((DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
+            // Seconds since 1970 measured from UTC, the Unix time.
+            return Convert.ToInt64((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
         }
 
         /// <summary>

@@ -11,6 +11,9 @@ using MySql.Data.MySqlClient;
 using Xunit;
 using DepInitHelper = IxbeNo.DE.CentralDistribution.ServiceHelper.DepInitServiceHelper;
 using DrawCashHelper = IxbeNo.DE.CentralDistribution.ServiceHelper.ShopOrderDrawCashServiceHelper;
+using FoodSalesBill = IxbeNo.DE.Common.BusinessEntity.FoodSalesBill;
+using MatCustHelper = IxbeNo.DE.SCM.ServiceHelper.SPMatCustServiceHelper;
+using MatCustLogHelper = IxbeNo.DE.SCM.ServiceHelper.SPMatCustLogServiceHelper;
 using OnlinePayHelper = IxbeNo.DE.SCM.ServiceHelper.OnlinePayServiceHelper;
 
 namespace ModuleServiceHelpers.Tests
@@ -132,6 +135,26 @@ namespace ModuleServiceHelpers.Tests
             Assert.Equal("结算方式【JSFS_NOPLUGIN】插件配置错误！", Assert.Throws<KDException>(() => OnlinePayFactory.CreateOnlinePay(ctx, PayType.OtherOnlinePay, 100003)).Message);
         }
 
+        // A store's payment method whose settlement type is named in two languages comes back once, in the user's.
+        [Fact]
+        public void APaymentMethodNamedInTwoLanguagesComesBackOnceInTheUsersLanguage()
+        {
+            Context ctx = Ctx("online_pay.sql");
+            DBUtils.Execute(ctx, @"CREATE TABLE IF NOT EXISTS T_BD_SETTLETYPE_L (FID INT, FLOCALEID INT, FNAME VARCHAR(80));
+                CREATE TABLE IF NOT EXISTS T_SCMS_OrderPayment (FID INT, FDOCUMENTSTATUS CHAR(1), FFORBIDSTATUS CHAR(1), FAPPROVEDATE DATETIME);
+                CREATE TABLE IF NOT EXISTS T_SCMS_OrderPaymentEntry (FID INT, FPAYMENTID INT);
+                CREATE TABLE IF NOT EXISTS T_SCMS_OrderPaymentScope (FID INT, FAPPLYORGID INT);
+                DELETE FROM T_BD_SETTLETYPE_L; DELETE FROM T_SCMS_OrderPayment; DELETE FROM T_SCMS_OrderPaymentEntry; DELETE FROM T_SCMS_OrderPaymentScope;
+                INSERT INTO T_BD_SETTLETYPE_L VALUES (100001, 2052, '微信支付'), (100001, 1033, 'WeChat Pay');
+                INSERT INTO T_SCMS_OrderPayment VALUES (1, 'C', 'A', '2024-01-01');
+                INSERT INTO T_SCMS_OrderPaymentEntry VALUES (1, 100001);
+                INSERT INTO T_SCMS_OrderPaymentScope VALUES (1, 1)");
+
+            var rows = IxbeNo.DE.SCM.Contracts.ServiceFactory.GetService<IxbeNo.DE.SCM.Contracts.IStoreOrderPaymentService>(ctx).GetStoreOrderPayment(ctx, 1);
+
+            Assert.Equal("微信支付", Assert.Single(rows)["FName"]);
+        }
+
         [Theory]
         [InlineData(PayType.AliPagePay)]
         [InlineData(PayType.OtherPay)]
@@ -139,6 +162,25 @@ namespace ModuleServiceHelpers.Tests
         public void PayTypesWithoutAPaymentClassAreRefused(PayType payType)
         {
             Assert.Equal("支付插件创建失败,PayType类型错误！", Assert.Throws<KDException>(() => OnlinePayFactory.CreateOnlinePay(Ctx(), payType, 0)).Message);
+        }
+
+        // Food lists of two days are pushed in two groups; with no default conversion rule each push fails.
+        [Fact]
+        public void AFailedPushIsSavedOnTheLogsOfItsGroupAndMessaged()
+        {
+            Context ctx = Ctx("matcust_log.sql");
+            var bills = new List<FoodSalesBill>
+            {
+                new FoodSalesBill { Id = 900001, BillNO = "XSQD9001", BillTypeId = "T1", OrgId = 1, ShopDay = new DateTime(2026, 3, 1), BillMark = "A" },
+                new FoodSalesBill { Id = 900002, BillNO = "XSQD9002", BillTypeId = "T1", OrgId = 1, ShopDay = new DateTime(2026, 3, 2), BillMark = "A" }
+            };
+
+            MatCustHelper.AutoCreateBill(ctx, bills, MatCustLogHelper.SaveSourceBillStatus(ctx, bills));
+
+            Assert.Equal(new[] { "不存在默认转换规则!", "不存在默认转换规则!" },
+                DBUtils.ExecuteDynamicObject(ctx, "SELECT FMESSAGE FROM T_SP_MATCUSTLOG ORDER BY FSOURCEBILLID").Select(r => Convert.ToString(r["FMESSAGE"])));
+            Assert.Equal(new[] { "食品销售清单【XSQD9001】下推失败，不存在默认转换规则!", "食品销售清单【XSQD9002】下推失败，不存在默认转换规则!" },
+                Kingdee.BOS.Host.PlatformMessageService.Sent.Select(m => m.Content).Where(c => c.Contains("XSQD900")));
         }
     }
 }

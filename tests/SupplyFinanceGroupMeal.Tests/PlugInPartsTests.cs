@@ -7,7 +7,7 @@ using Xunit;
 
 namespace SupplyFinanceGroupMeal.Tests
 {
-    /// <summary>080's food cost accounting error form and wizard, 102's refund application, count scheme template list,
+    /// <summary>080's food cost accounting error form and wizard, 102's refund application, POS sales bill push, count scheme template list,
     /// stock count check message form and material consumption plan list.</summary>
     public class PlugInPartsTests
     {
@@ -75,6 +75,34 @@ namespace SupplyFinanceGroupMeal.Tests
         }
 
         [Fact]
+        public void PosSalesBillOnAClosedStockDateIsNotPushedThoughItsStockOrganisationHasAWarehouseForIt()
+        {
+            var host = TestHost.New("pos_sales_push.sql");
+            HostFormView view = host.OpenForm("DE_POSSalesBill", new[] { Scm + ".POSSalesBillEdit, " + Scm }, OperationStatus.EDIT, 800001);
+            var org = new Kingdee.BOS.Orm.DataEntity.DynamicObject(new Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType("ORG_Organizations"));
+            org["Id"] = 801L;
+            org["Name"] = "Shop 801";
+            view.Model.DataObject["OrgId"] = org;
+
+            Assert.False(view.InvokeFormOperation("Push"));
+            Assert.Contains("error: 当前单据营业日期超过当前组织的库存关账日期，不可下推！", view.Records);
+        }
+
+        [Fact]
+        public void StockCountInputChecksEverySaveOfTheOpenForm()
+        {
+            var host = TestHost.New("count_input.sql");
+            HostFormView view = host.OpenForm("STK_StockCountInput", new[] { Scm + ".StockCountInputEditExt, " + Scm }, OperationStatus.EDIT, 800001L);
+
+            view.InvokeFormOperation("Save");
+            view.InvokeFormOperation("Save");
+
+            // Each save is held for the data check, then saved again past it.
+            Assert.Equal(2, view.Records.Count(r => r.StartsWith("save cancelled:")));
+            Assert.Equal(2, view.Records.Count(r => r.StartsWith("saved:")));
+        }
+
+        [Fact]
         public void CountSchemeTemplateListSortsByCreationDateNewestFirst()
         {
             var host = TestHost.New();
@@ -109,6 +137,18 @@ namespace SupplyFinanceGroupMeal.Tests
 
             Assert.False(host.ChangeField(view, "FSepBillItemId", "1", 1));
             Assert.Contains("error: 不允许添加重复的规则选项！", view.Records);
+        }
+
+        [Fact]
+        public void CountSchemeTempletClearsASeparationRowsSourceFieldWithItsRule()
+        {
+            var host = TestHost.New("count_templet.sql");
+            HostFormView view = host.OpenForm("JALMEREN_StockCountSchemeTemplet", new[] { Scm + ".StockCountSchemeTempletEdit, " + Scm });
+            host.NewEntryRow(view, "FSepEntity");
+            host.ChangeField(view, "FSepBillItemId", "1", 0);
+
+            Assert.True(host.ChangeField(view, "FSepBillItemId", null, 0));
+            Assert.Null(view.Model.GetValue("FSrcFieldName", 0));
         }
 
         [Fact]
