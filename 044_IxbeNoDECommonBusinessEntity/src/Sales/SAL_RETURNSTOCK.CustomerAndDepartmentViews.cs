@@ -506,7 +506,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 		
 		public partial class BD_FLEXSITEMDETAILV : IdView
 		{
-#if LEFT_OUT_DUPLICATE // registered, with their initializers, in SAL_RETURNSTOCK.13.cs
+#if LEFT_OUT_DUPLICATE // registered, with their initializers, in SAL_RETURNSTOCK.FlexItemDetailProperties.cs
 			/// <summary>
 			/// F_101 DynamicProperty
 			/// </summary>
