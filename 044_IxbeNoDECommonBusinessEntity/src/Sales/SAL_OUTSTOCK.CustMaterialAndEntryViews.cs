@@ -70,7 +70,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 {
                     // Unboxes through object, so a null or non-long stored value throws
                     // InvalidCastException or NullReferenceException rather than reading as 0.
-                    return (long) ((object) ORMBD_ACCOUN.IdProperty.GetValue(this.DataEntity));
+                    return (long) ORMBD_ACCOUN.IdProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -127,7 +127,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (long) ((object) SAL_CUSTMATERIAL.IdProperty.GetValue(this.DataEntity));
+                    return (long) SAL_CUSTMATERIAL.IdProperty.GetValue(this.DataEntity);
                 }
             }
 
@@ -145,7 +145,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (long) ((object) SAL_CUSTMATERIAL.MaterialId_IdProperty.GetValue(this.DataEntity));
+                    return (long) SAL_CUSTMATERIAL.MaterialId_IdProperty.GetValue(this.DataEntity);
                 }
             }
         }
@@ -187,14 +187,14 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (string) ((object) SAL_DISCOUNTLIST.DiscountObjectProperty.GetValue(this.DataEntity));
+                    return (string) SAL_DISCOUNTLIST.DiscountObjectProperty.GetValue(this.DataEntity);
                 }
             }
             public long Id
             {
                 get
                 {
-                    return (long) ((object) SAL_DISCOUNTLIST.IdProperty.GetValue(this.DataEntity));
+                    return (long) SAL_DISCOUNTLIST.IdProperty.GetValue(this.DataEntity);
                 }
             }
         }
@@ -1002,7 +1002,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 {
                     // Unboxing a decimal throws if the stored value is null, so this getter needs
                     // the value to be filled in.
-                    return (decimal) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.AllAmountProperty.GetValue(this.DataEntity));
+                    return (decimal) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.AllAmountProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1016,7 +1016,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (decimal) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.AllAmount_LCProperty.GetValue(this.DataEntity));
+                    return (decimal) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.AllAmount_LCProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1028,7 +1028,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (decimal) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.AmountProperty.GetValue(this.DataEntity));
+                    return (decimal) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.AmountProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1040,7 +1040,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (decimal) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.Amount_LCProperty.GetValue(this.DataEntity));
+                    return (decimal) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.Amount_LCProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1062,7 +1062,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (long) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.ArrivalConfirmor_IdProperty.GetValue(this.DataEntity));
+                    return (long) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.ArrivalConfirmor_IdProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1076,7 +1076,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 {
                     // Casting through object to Nullable<DateTime> lets a null stored value come
                     // back as null.
-                    return (Nullable<DateTime>) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.ArrivalDateProperty.GetValue(this.DataEntity));
+                    return (Nullable<DateTime>) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.ArrivalDateProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1088,7 +1088,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (string) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.ArrivalStatusProperty.GetValue(this.DataEntity));
+                    return (string) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.ArrivalStatusProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1115,7 +1115,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (long) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.AuxPropId_IdProperty.GetValue(this.DataEntity));
+                    return (long) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.AuxPropId_IdProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1137,7 +1137,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (long) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.AuxUnitID_IdProperty.GetValue(this.DataEntity));
+                    return (long) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.AuxUnitID_IdProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1149,7 +1149,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (decimal) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.AuxUnitQtyProperty.GetValue(this.DataEntity));
+                    return (decimal) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.AuxUnitQtyProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1161,7 +1161,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (decimal) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BaseInvoicedQtyProperty.GetValue(this.DataEntity));
+                    return (decimal) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BaseInvoicedQtyProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1173,7 +1173,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (decimal) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BaseMustQtyProperty.GetValue(this.DataEntity));
+                    return (decimal) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BaseMustQtyProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1185,7 +1185,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (decimal) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BaseReturnQtyProperty.GetValue(this.DataEntity));
+                    return (decimal) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BaseReturnQtyProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1197,7 +1197,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (decimal) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BaseSumInvoicedQtyProperty.GetValue(this.DataEntity));
+                    return (decimal) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BaseSumInvoicedQtyProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1209,7 +1209,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (decimal) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BaseSumRetNoticeQtyProperty.GetValue(this.DataEntity));
+                    return (decimal) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BaseSumRetNoticeQtyProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1221,7 +1221,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (decimal) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BaseSumRetstockQtyProperty.GetValue(this.DataEntity));
+                    return (decimal) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BaseSumRetstockQtyProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1241,7 +1241,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (long) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BaseUnitID_IdProperty.GetValue(this.DataEntity));
+                    return (long) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BaseUnitID_IdProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1253,7 +1253,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (decimal) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BaseUnitQtyProperty.GetValue(this.DataEntity));
+                    return (decimal) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BaseUnitQtyProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1265,7 +1265,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (decimal) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BefDisAllAmtProperty.GetValue(this.DataEntity));
+                    return (decimal) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BefDisAllAmtProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1277,7 +1277,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (decimal) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BefDisAmtProperty.GetValue(this.DataEntity));
+                    return (decimal) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BefDisAmtProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1297,7 +1297,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (long) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BomID_IdProperty.GetValue(this.DataEntity));
+                    return (long) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.BomID_IdProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1309,7 +1309,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (decimal) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.CostAmountProperty.GetValue(this.DataEntity));
+                    return (decimal) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.CostAmountProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1323,7 +1323,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (decimal) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.CostAmount_LCProperty.GetValue(this.DataEntity));
+                    return (decimal) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.CostAmount_LCProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1335,7 +1335,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (decimal) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.CostPriceProperty.GetValue(this.DataEntity));
+                    return (decimal) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.CostPriceProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1356,7 +1356,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (long) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.CustMatID_IdProperty.GetValue(this.DataEntity));
+                    return (long) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.CustMatID_IdProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1368,7 +1368,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (decimal) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.DiscountProperty.GetValue(this.DataEntity));
+                    return (decimal) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.DiscountProperty.GetValue(this.DataEntity);
                 }
                 set
                 {
@@ -1393,7 +1393,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                 get
                 {
-                    return (decimal) ((object) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.DiscountRateProperty.GetValue(this.DataEntity));
+                    return (decimal) SAL_OUTSTOCK.SAL_OUTSTOCKENTRY.DiscountRateProperty.GetValue(this.DataEntity);
                 }
                 set
                 {

@@ -15,73 +15,73 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             /// <summary>
             /// BuyerWithholding
             /// </summary>
-            public static readonly DynamicProperty BuyerWithholdingProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType.RegisterSimpleProperty("BuyerWithholding", typeof(bool), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty BuyerWithholdingProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType.RegisterSimpleProperty("BuyerWithholding", typeof(bool), null, false, new SimplePropertyAttribute {
                         Alias = "FBUYERWITHHOLDING",
                         DbType = System.Data.DbType.StringFixedLength
-                    })));
+                    });
             
             /// <summary>
             /// CostAmount
             /// </summary>
-            public static readonly DynamicProperty CostAmountProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType.RegisterSimpleProperty("CostAmount", typeof(decimal), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty CostAmountProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType.RegisterSimpleProperty("CostAmount", typeof(decimal), null, false, new SimplePropertyAttribute {
                         Alias = "FCOSTAMOUNT"
-                    })));
+                    });
             
             /// <summary>
             /// CostPercent
             /// </summary>
-            public static readonly DynamicProperty CostPercentProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType.RegisterSimpleProperty("CostPercent", typeof(decimal), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty CostPercentProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType.RegisterSimpleProperty("CostPercent", typeof(decimal), null, false, new SimplePropertyAttribute {
                         Alias = "FCOSTPERCENT"
-                    })));
+                    });
             
             /// <summary>
             /// SellerWithholding
             /// </summary>
-            public static readonly DynamicProperty SellerWithholdingProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType.RegisterSimpleProperty("SellerWithholding", typeof(bool), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty SellerWithholdingProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType.RegisterSimpleProperty("SellerWithholding", typeof(bool), null, false, new SimplePropertyAttribute {
                         Alias = "FSELLERWITHHOLDING",
                         DbType = System.Data.DbType.StringFixedLength
-                    })));
+                    });
             
             /// <summary>
             /// Seq
             /// </summary>
-            public static readonly DynamicProperty SeqProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType.RegisterSimpleProperty("Seq", typeof(int), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty SeqProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType.RegisterSimpleProperty("Seq", typeof(int), null, false, new SimplePropertyAttribute {
                         Alias = "FSeq"
-                    })));
+                    });
             
             /// <summary>
             /// TaxAmount
             /// </summary>
-            public static readonly DynamicProperty TaxAmountProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType.RegisterSimpleProperty("TaxAmount", typeof(decimal), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty TaxAmountProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType.RegisterSimpleProperty("TaxAmount", typeof(decimal), null, false, new SimplePropertyAttribute {
                         Alias = "FTAXAMOUNT"
-                    })));
+                    });
             
             /// <summary>
             /// TaxRate
             /// </summary>
-            public static readonly DynamicProperty TaxRateProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType.RegisterSimpleProperty("TaxRate", typeof(decimal), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty TaxRateProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType.RegisterSimpleProperty("TaxRate", typeof(decimal), null, false, new SimplePropertyAttribute {
                         Alias = "FTAXRATE"
-                    })));
+                    });
             
             /// <summary>
             /// TaxRateId
             /// </summary>
-            public static readonly DynamicProperty TaxRateIdProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType.RegisterComplexProperty("TaxRateId", SAL_OUTSTOCK.BillHeadType, false, new DbIgnoreAttribute())));
+            public static readonly DynamicProperty TaxRateIdProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType.RegisterComplexProperty("TaxRateId", SAL_OUTSTOCK.BillHeadType, false, new DbIgnoreAttribute());
             
             /// <summary>
             /// TaxRateId_Id
             /// </summary>
-            public static readonly DynamicProperty TaxRateId_IdProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType.RegisterSimpleProperty("TaxRateId_Id", typeof(long), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty TaxRateId_IdProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType.RegisterSimpleProperty("TaxRateId_Id", typeof(long), null, false, new SimplePropertyAttribute {
                         Alias = "FTAXRATEID"
-                    })));
+                    });
             
             /// <summary>
             /// VAT
             /// </summary>
-            public static readonly DynamicProperty VATProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType.RegisterSimpleProperty("VAT", typeof(bool), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty VATProperty = SAL_OUTSTOCK.SAL_OUTSTOCKENTRYTAXType.RegisterSimpleProperty("VAT", typeof(bool), null, false, new SimplePropertyAttribute {
                         Alias = "FVAT",
                         DbType = System.Data.DbType.StringFixedLength
-                    })));
+                    });
             
             /// <summary>
             /// 用DynamicObject的IDataEntityType生成类
@@ -288,181 +288,181 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             /// <summary>
             /// BilCostlAmount
             /// </summary>
-            public static readonly DynamicProperty BilCostlAmountProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("BilCostlAmount", typeof(decimal), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty BilCostlAmountProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("BilCostlAmount", typeof(decimal), null, false, new SimplePropertyAttribute {
                         Alias = "FBillCostAmount"
-                    })));
+                    });
             
             /// <summary>
             /// BillAllAmount
             /// </summary>
-            public static readonly DynamicProperty BillAllAmountProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("BillAllAmount", typeof(decimal), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty BillAllAmountProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("BillAllAmount", typeof(decimal), null, false, new SimplePropertyAttribute {
                         Alias = "FBillAllAmount"
-                    })));
+                    });
             
             /// <summary>
             /// BillAllAmount_LC
             /// </summary>
-            public static readonly DynamicProperty BillAllAmount_LCProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("BillAllAmount_LC", typeof(decimal), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty BillAllAmount_LCProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("BillAllAmount_LC", typeof(decimal), null, false, new SimplePropertyAttribute {
                         Alias = "FBillAllAmount_LC"
-                    })));
+                    });
             
             /// <summary>
             /// BillAmount
             /// </summary>
-            public static readonly DynamicProperty BillAmountProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("BillAmount", typeof(decimal), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty BillAmountProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("BillAmount", typeof(decimal), null, false, new SimplePropertyAttribute {
                         Alias = "FBillAmount"
-                    })));
+                    });
             
             /// <summary>
             /// BillAmount_LC
             /// </summary>
-            public static readonly DynamicProperty BillAmount_LCProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("BillAmount_LC", typeof(decimal), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty BillAmount_LCProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("BillAmount_LC", typeof(decimal), null, false, new SimplePropertyAttribute {
                         Alias = "FBillAmount_LC"
-                    })));
+                    });
             
             /// <summary>
             /// BillCostAmount_LC
             /// </summary>
-            public static readonly DynamicProperty BillCostAmount_LCProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("BillCostAmount_LC", typeof(decimal), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty BillCostAmount_LCProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("BillCostAmount_LC", typeof(decimal), null, false, new SimplePropertyAttribute {
                         Alias = "FBillCostAmount_LC"
-                    })));
+                    });
             
             /// <summary>
             /// BillTaxAmount
             /// </summary>
-            public static readonly DynamicProperty BillTaxAmountProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("BillTaxAmount", typeof(decimal), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty BillTaxAmountProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("BillTaxAmount", typeof(decimal), null, false, new SimplePropertyAttribute {
                         Alias = "FBillTaxAmount"
-                    })));
+                    });
             
             /// <summary>
             /// BillTaxAmount_LC
             /// </summary>
-            public static readonly DynamicProperty BillTaxAmount_LCProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("BillTaxAmount_LC", typeof(decimal), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty BillTaxAmount_LCProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("BillTaxAmount_LC", typeof(decimal), null, false, new SimplePropertyAttribute {
                         Alias = "FBillTaxAmount_LC"
-                    })));
+                    });
             
             /// <summary>
             /// DiscountListId
             /// </summary>
-            public static readonly DynamicProperty DiscountListIdProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterComplexProperty("DiscountListId", SAL_OUTSTOCK.SAL_DISCOUNTLISTType, false, new DbIgnoreAttribute())));
+            public static readonly DynamicProperty DiscountListIdProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterComplexProperty("DiscountListId", SAL_OUTSTOCK.SAL_DISCOUNTLISTType, false, new DbIgnoreAttribute());
             
             /// <summary>
             /// DiscountListId_Id
             /// </summary>
-            public static readonly DynamicProperty DiscountListId_IdProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("DiscountListId_Id", typeof(long), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty DiscountListId_IdProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("DiscountListId_Id", typeof(long), null, false, new SimplePropertyAttribute {
                         Alias = "FDiscountListId"
-                    })));
+                    });
             
             /// <summary>
             /// ExchangeRate
             /// </summary>
-            public static readonly DynamicProperty ExchangeRateProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("ExchangeRate", typeof(decimal), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty ExchangeRateProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("ExchangeRate", typeof(decimal), null, false, new SimplePropertyAttribute {
                         Alias = "FExchangeRate"
-                    })));
+                    });
             
             /// <summary>
             /// ExchangeTypeID
             /// </summary>
-            public static readonly DynamicProperty ExchangeTypeIDProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterComplexProperty("ExchangeTypeID", SAL_OUTSTOCK.BD_RATETYPEType, false, new DbIgnoreAttribute())));
+            public static readonly DynamicProperty ExchangeTypeIDProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterComplexProperty("ExchangeTypeID", SAL_OUTSTOCK.BD_RATETYPEType, false, new DbIgnoreAttribute());
             
             /// <summary>
             /// ExchangeTypeID_Id
             /// </summary>
-            public static readonly DynamicProperty ExchangeTypeID_IdProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("ExchangeTypeID_Id", typeof(long), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty ExchangeTypeID_IdProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("ExchangeTypeID_Id", typeof(long), null, false, new SimplePropertyAttribute {
                         Alias = "FExchangeTypeID"
-                    })));
+                    });
             
             /// <summary>
             /// IsIncludedTax
             /// </summary>
-            public static readonly DynamicProperty IsIncludedTaxProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("IsIncludedTax", typeof(bool), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty IsIncludedTaxProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("IsIncludedTax", typeof(bool), null, false, new SimplePropertyAttribute {
                         Alias = "FIsIncludedTax",
                         DbType = System.Data.DbType.StringFixedLength
-                    })));
+                    });
             
             /// <summary>
             /// LocalCurrID
             /// </summary>
-            public static readonly DynamicProperty LocalCurrIDProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterComplexProperty("LocalCurrID", SAL_OUTSTOCK.BD_CURRENCYType, false, new DbIgnoreAttribute())));
+            public static readonly DynamicProperty LocalCurrIDProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterComplexProperty("LocalCurrID", SAL_OUTSTOCK.BD_CURRENCYType, false, new DbIgnoreAttribute());
             
             /// <summary>
             /// LocalCurrID_Id
             /// </summary>
-            public static readonly DynamicProperty LocalCurrID_IdProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("LocalCurrID_Id", typeof(long), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty LocalCurrID_IdProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("LocalCurrID_Id", typeof(long), null, false, new SimplePropertyAttribute {
                         Alias = "FLocalCurrID"
-                    })));
+                    });
             
             /// <summary>
             /// PriceListId
             /// </summary>
-            public static readonly DynamicProperty PriceListIdProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterComplexProperty("PriceListId", SAL_OUTSTOCK.SAL_PRICELISTType, false, new DbIgnoreAttribute())));
+            public static readonly DynamicProperty PriceListIdProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterComplexProperty("PriceListId", SAL_OUTSTOCK.SAL_PRICELISTType, false, new DbIgnoreAttribute());
             
             /// <summary>
             /// PriceListId_Id
             /// </summary>
-            public static readonly DynamicProperty PriceListId_IdProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("PriceListId_Id", typeof(long), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty PriceListId_IdProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("PriceListId_Id", typeof(long), null, false, new SimplePropertyAttribute {
                         Alias = "FPriceListId"
-                    })));
+                    });
             
             /// <summary>
             /// ReceiptConditionID
             /// </summary>
-            public static readonly DynamicProperty ReceiptConditionIDProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterComplexProperty("ReceiptConditionID", SAL_OUTSTOCK.ConditionType, false, new DbIgnoreAttribute())));
+            public static readonly DynamicProperty ReceiptConditionIDProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterComplexProperty("ReceiptConditionID", SAL_OUTSTOCK.ConditionType, false, new DbIgnoreAttribute());
             
             /// <summary>
             /// ReceiptConditionID_Id
             /// </summary>
-            public static readonly DynamicProperty ReceiptConditionID_IdProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("ReceiptConditionID_Id", typeof(long), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty ReceiptConditionID_IdProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("ReceiptConditionID_Id", typeof(long), null, false, new SimplePropertyAttribute {
                         Alias = "FReceiptConditionID"
-                    })));
+                    });
             
             /// <summary>
             /// ReceiptOrgID
             /// </summary>
-            public static readonly DynamicProperty ReceiptOrgIDProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterComplexProperty("ReceiptOrgID", SAL_OUTSTOCK.OrganizationType, false, new DbIgnoreAttribute())));
+            public static readonly DynamicProperty ReceiptOrgIDProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterComplexProperty("ReceiptOrgID", SAL_OUTSTOCK.OrganizationType, false, new DbIgnoreAttribute());
             
             /// <summary>
             /// ReceiptOrgID_Id
             /// </summary>
-            public static readonly DynamicProperty ReceiptOrgID_IdProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("ReceiptOrgID_Id", typeof(long), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty ReceiptOrgID_IdProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("ReceiptOrgID_Id", typeof(long), null, false, new SimplePropertyAttribute {
                         Alias = "FReceiptOrgID"
-                    })));
+                    });
             
             /// <summary>
             /// SettleCurrID
             /// </summary>
-            public static readonly DynamicProperty SettleCurrIDProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterComplexProperty("SettleCurrID", SAL_OUTSTOCK.BD_CURRENCYType, false, new DbIgnoreAttribute())));
+            public static readonly DynamicProperty SettleCurrIDProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterComplexProperty("SettleCurrID", SAL_OUTSTOCK.BD_CURRENCYType, false, new DbIgnoreAttribute());
             
             /// <summary>
             /// SettleCurrID_Id
             /// </summary>
-            public static readonly DynamicProperty SettleCurrID_IdProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("SettleCurrID_Id", typeof(long), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty SettleCurrID_IdProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("SettleCurrID_Id", typeof(long), null, false, new SimplePropertyAttribute {
                         Alias = "FSettleCurrID"
-                    })));
+                    });
             
             /// <summary>
             /// SettleOrgID
             /// </summary>
-            public static readonly DynamicProperty SettleOrgIDProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterComplexProperty("SettleOrgID", SAL_OUTSTOCK.OrganizationType, false, new DbIgnoreAttribute())));
+            public static readonly DynamicProperty SettleOrgIDProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterComplexProperty("SettleOrgID", SAL_OUTSTOCK.OrganizationType, false, new DbIgnoreAttribute());
             
             /// <summary>
             /// SettleOrgID_Id
             /// </summary>
-            public static readonly DynamicProperty SettleOrgID_IdProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("SettleOrgID_Id", typeof(long), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty SettleOrgID_IdProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("SettleOrgID_Id", typeof(long), null, false, new SimplePropertyAttribute {
                         Alias = "FSettleOrgID"
-                    })));
+                    });
             
             /// <summary>
             /// SettleTypeID
             /// </summary>
-            public static readonly DynamicProperty SettleTypeIDProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterComplexProperty("SettleTypeID", SAL_OUTSTOCK.BD_SETTLETYPEType, false, new DbIgnoreAttribute())));
+            public static readonly DynamicProperty SettleTypeIDProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterComplexProperty("SettleTypeID", SAL_OUTSTOCK.BD_SETTLETYPEType, false, new DbIgnoreAttribute());
             
             /// <summary>
             /// SettleTypeID_Id
             /// </summary>
-            public static readonly DynamicProperty SettleTypeID_IdProperty = ((DynamicProperty)(SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("SettleTypeID_Id", typeof(long), null, false, new SimplePropertyAttribute {
+            public static readonly DynamicProperty SettleTypeID_IdProperty = SAL_OUTSTOCK.SAL_OUTSTOCKFINType.RegisterSimpleProperty("SettleTypeID_Id", typeof(long), null, false, new SimplePropertyAttribute {
                         Alias = "FSettleTypeID"
-                    })));
+                    });
             
             /// <summary>
             /// 用DynamicObject的IDataEntityType生成类
