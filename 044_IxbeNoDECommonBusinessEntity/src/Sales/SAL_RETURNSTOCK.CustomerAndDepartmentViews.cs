@@ -636,7 +636,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 					// The cast to object forces a reference comparison, so any equality operator
 					// on the view type is bypassed. A null value clears the reference. Otherwise
 					// the underlying record is stored, not the wrapper itself.
-					F10001Property.SetValue(DataEntity, ((object)value == null)?null:(DynamicObject)value.DataEntity);
+					F10001Property.SetValue(DataEntity, ((object)value == null)?null:value.DataEntity);
 				}
 			}
 
@@ -674,7 +674,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				}
 				set
 				{
-					F10002Property.SetValue(DataEntity, ((object)value == null)?null:(DynamicObject)value.DataEntity);
+					F10002Property.SetValue(DataEntity, ((object)value == null)?null:value.DataEntity);
 				}
 			}
 
@@ -707,7 +707,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				}
 				set
 				{
-					F10004Property.SetValue(DataEntity, ((object)value == null)?null:(DynamicObject)value.DataEntity);
+					F10004Property.SetValue(DataEntity, ((object)value == null)?null:value.DataEntity);
 				}
 			}
 
@@ -742,7 +742,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				}
 				set
 				{
-					F10005Property.SetValue(DataEntity, ((object)value == null)?null:(DynamicObject)value.DataEntity);
+					F10005Property.SetValue(DataEntity, ((object)value == null)?null:value.DataEntity);
 				}
 			}
 
@@ -796,7 +796,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				}
 				set
 				{
-					F10007Property.SetValue(DataEntity, ((object)value == null)?null:(DynamicObject)value.DataEntity);
+					F10007Property.SetValue(DataEntity, ((object)value == null)?null:value.DataEntity);
 				}
 			}
 
@@ -829,7 +829,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				}
 				set
 				{
-					F10009Property.SetValue(DataEntity, ((object)value == null)?null:(DynamicObject)value.DataEntity);
+					F10009Property.SetValue(DataEntity, ((object)value == null)?null:value.DataEntity);
 				}
 			}
 
@@ -862,7 +862,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				}
 				set
 				{
-					F10011Property.SetValue(DataEntity, ((object)value == null)?null:(DynamicObject)value.DataEntity);
+					F10011Property.SetValue(DataEntity, ((object)value == null)?null:value.DataEntity);
 				}
 			}
 		}

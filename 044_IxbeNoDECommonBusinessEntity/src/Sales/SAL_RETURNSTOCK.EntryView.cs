@@ -300,7 +300,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                   // Stores the referenced row itself, and null clears the reference. The numeric
                   // AuxpropId_Id is a separate property, so writing it by hand is a separate step
                   // from this assignment.
-                  AuxpropIdProperty.SetValue(this.DataEntity,((value==null)?((DynamicObject)null):value.DataEntity));
+                  AuxpropIdProperty.SetValue(this.DataEntity,((value==null)?null:value.DataEntity));
             }
       }
       /// <summary>
@@ -1120,7 +1120,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             {
                   // Like AuxpropId, this reference accepts a view and stores its underlying row. A
                   // null view stores a null row.
-                  StocklocIdProperty.SetValue(this.DataEntity,((value==null)?((DynamicObject)null):value.DataEntity));
+                  StocklocIdProperty.SetValue(this.DataEntity,((value==null)?null:value.DataEntity));
             }
       }
       /// <summary>
