@@ -11,7 +11,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
     // 销售订单
     public partial class SaleOrder : IdView
     {
-#if LEFT_OUT_DUPLICATE // declared again, with their initializers, in SaleOrder.2.cs
+#if LEFT_OUT_DUPLICATE // declared again, with their initializers, in SaleOrder.TypesAndHeadPropertyFields.cs
         /// <summary>
         /// Being static readonly, these type descriptors can only be assigned in a static
         /// initializer or static constructor of this type. Instance code reads them but never
@@ -269,7 +269,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
         /// </summary>
         private DynamicObjectViewCollection<SaleOrderClause> _SaleOrderClauseList;
 
-#if LEFT_OUT_DUPLICATE // declared again, with their initializers, in SaleOrder.2.cs
+#if LEFT_OUT_DUPLICATE // declared again, with their initializers, in SaleOrder.TypesAndHeadPropertyFields.cs
         // 销售订货明细
         public static readonly DynamicProperty SaleOrderEntryListProperty;
 #endif
@@ -280,7 +280,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
         /// </summary>
         private DynamicObjectViewCollection<SaleOrderEntry> _SaleOrderEntryList;
 
-#if LEFT_OUT_DUPLICATE // declared again, with their initializers, in SaleOrder.2.cs
+#if LEFT_OUT_DUPLICATE // declared again, with their initializers, in SaleOrder.TypesAndHeadPropertyFields.cs
         // 财务信息
         public static readonly DynamicProperty SaleOrderFinanceListProperty;
 #endif
@@ -291,7 +291,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
         /// </summary>
         private DynamicObjectViewCollection<SaleOrderFinance> _SaleOrderFinanceList;
 
-#if LEFT_OUT_DUPLICATE // declared again, with their initializers, in SaleOrder.2.cs
+#if LEFT_OUT_DUPLICATE // declared again, with their initializers, in SaleOrder.TypesAndHeadPropertyFields.cs
         // 销售组织
         public static readonly DynamicProperty SaleOrgIdProperty;
 

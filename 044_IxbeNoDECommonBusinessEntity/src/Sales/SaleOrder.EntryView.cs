@@ -47,7 +47,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			/// Property handles are resolved once, when the type is first used, and are shared by
 			/// every view. All entries must therefore come from the same metadata.
 			/// </summary>
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty AllAmountProperty = R.FindProperty("FAllAmount");
 #endif
 			///<Summary>
@@ -63,7 +63,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				// match the one used to resolve the property.
 				set { SetValue(AllAmountProperty, "FAllAmount", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty AllAmount_LCProperty = R.FindProperty("FAllAmount_LC");
 #endif
 			///<Summary>
@@ -74,7 +74,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)AllAmount_LCProperty.GetValue(DataEntity);}
 				set { SetValue(AllAmount_LCProperty, "FAllAmount_LC", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty AmountProperty = R.FindProperty("FAmount");
 #endif
 			///<Summary>
@@ -85,7 +85,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)AmountProperty.GetValue(DataEntity);}
 				set { SetValue(AmountProperty, "FAmount", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty Amount_LCProperty = R.FindProperty("FAmount_LC");
 #endif
 			///<Summary>
@@ -96,7 +96,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)Amount_LCProperty.GetValue(DataEntity);}
 				set { SetValue(Amount_LCProperty, "FAmount_LC", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty AuxPropIdProperty = R.FindProperty("FAuxPropId");
 #endif
 			///<Summary>
@@ -116,7 +116,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			/// the reference. Setting the id and setting the object are two ways to change one
 			/// field.
 			/// </summary>
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty AuxPropId_IdProperty = R.FindSimpleProperty("FAuxPropId");
 #endif
 			public long AuxPropId_Id
@@ -124,7 +124,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (long)AuxPropId_IdProperty.GetValue(DataEntity);}
 				set { SetValue(AuxPropId_IdProperty, "FAuxPropId", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty BaseDeliJoinQtyProperty = R.FindProperty("FBaseDeliJoinQty");
 #endif
 			///<Summary>
@@ -137,7 +137,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				// change any other quantity.
 				set { SetValue(BaseDeliJoinQtyProperty, "FBaseDeliJoinQty", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty BaseDeliQtyProperty = R.FindProperty("FBaseDeliQty");
 #endif
 			///<Summary>
@@ -148,7 +148,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)BaseDeliQtyProperty.GetValue(DataEntity);}
 				set { SetValue(BaseDeliQtyProperty, "FBaseDeliQty", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty BaseInvoiceJoinQtyProperty = R.FindProperty("FBaseInvoiceJoinQty");
 #endif
 			///<Summary>
@@ -159,7 +159,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)BaseInvoiceJoinQtyProperty.GetValue(DataEntity);}
 				set { SetValue(BaseInvoiceJoinQtyProperty, "FBaseInvoiceJoinQty", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty BasePurJoinQtyProperty = R.FindProperty("FBasePurJoinQty");
 #endif
 			///<Summary>
@@ -170,7 +170,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)BasePurJoinQtyProperty.GetValue(DataEntity);}
 				set { SetValue(BasePurJoinQtyProperty, "FBasePurJoinQty", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty BasePurOrderQtyProperty = R.FindProperty("FBasePurOrderQty");
 #endif
 			///<Summary>
@@ -181,7 +181,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)BasePurOrderQtyProperty.GetValue(DataEntity);}
 				set { SetValue(BasePurOrderQtyProperty, "FBasePurOrderQty", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty BasePurReqQtyProperty = R.FindProperty("FBasePurReqQty");
 #endif
 			///<Summary>
@@ -192,7 +192,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)BasePurReqQtyProperty.GetValue(DataEntity);}
 				set { SetValue(BasePurReqQtyProperty, "FBasePurReqQty", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty BaseReturnQtyProperty = R.FindProperty("FBaseReturnQty");
 #endif
 			///<Summary>
@@ -203,7 +203,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)BaseReturnQtyProperty.GetValue(DataEntity);}
 				set { SetValue(BaseReturnQtyProperty, "FBaseReturnQty", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty BaseRNoticeQtyProperty = R.FindProperty("FBaseRNoticeQty");
 #endif
 			///<Summary>
@@ -214,7 +214,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)BaseRNoticeQtyProperty.GetValue(DataEntity);}
 				set { SetValue(BaseRNoticeQtyProperty, "FBaseRNoticeQty", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty BaseStockOutQtyProperty = R.FindProperty("FBaseStockOutQty");
 #endif
 			///<Summary>
@@ -225,7 +225,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)BaseStockOutQtyProperty.GetValue(DataEntity);}
 				set { SetValue(BaseStockOutQtyProperty, "FBaseStockOutQty", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty BaseUnitIdProperty = R.FindProperty("FBaseUnitId");
 #endif
 			///<Summary>
@@ -238,7 +238,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (UNIT)(DynamicObject)BaseUnitIdProperty.GetValue(DataEntity);}
 			}
 			
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty BaseUnitId_IdProperty = R.FindSimpleProperty("FBaseUnitId");
 #endif
 			public long BaseUnitId_Id
@@ -246,7 +246,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (long)BaseUnitId_IdProperty.GetValue(DataEntity);}
 				set { SetValue(BaseUnitId_IdProperty, "FBaseUnitId", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty BaseUnitQtyProperty = R.FindProperty("FBaseUnitQty");
 #endif
 			///<Summary>
@@ -259,7 +259,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				// does not rescale this value.
 				set { SetValue(BaseUnitQtyProperty, "FBaseUnitQty", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty BefDisAllAmtProperty = R.FindProperty("FBefDisAllAmt");
 #endif
 			///<Summary>
@@ -270,7 +270,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)BefDisAllAmtProperty.GetValue(DataEntity);}
 				set { SetValue(BefDisAllAmtProperty, "FBefDisAllAmt", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty BefDisAmtProperty = R.FindProperty("FBefDisAmt");
 #endif
 			///<Summary>
@@ -281,7 +281,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)BefDisAmtProperty.GetValue(DataEntity);}
 				set { SetValue(BefDisAmtProperty, "FBefDisAmt", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty BomIdProperty = R.FindProperty("FBomId");
 #endif
 			///<Summary>
@@ -293,7 +293,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (ENG_BOM)(DynamicObject)BomIdProperty.GetValue(DataEntity);}
 			}
 			
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty BomId_IdProperty = R.FindSimpleProperty("FBomId");
 #endif
 			public long BomId_Id
@@ -301,7 +301,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (long)BomId_IdProperty.GetValue(DataEntity);}
 				set { SetValue(BomId_IdProperty, "FBomId", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty ChangeFlagProperty = R.FindProperty("FChangeFlag");
 #endif
 			///<Summary>
@@ -312,7 +312,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (string)ChangeFlagProperty.GetValue(DataEntity);}
 				set { SetValue(ChangeFlagProperty, "FChangeFlag", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty DeliJoinQtyProperty = R.FindProperty("FDeliJoinQty");
 #endif
 			///<Summary>
@@ -323,7 +323,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)DeliJoinQtyProperty.GetValue(DataEntity);}
 				set { SetValue(DeliJoinQtyProperty, "FDeliJoinQty", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty DeliQtyProperty = R.FindProperty("FDeliQty");
 #endif
 			///<Summary>
@@ -334,7 +334,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)DeliQtyProperty.GetValue(DataEntity);}
 				set { SetValue(DeliQtyProperty, "FDeliQty", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty DeliveryControlProperty = R.FindProperty("FDeliveryControl");
 #endif
 			///<Summary>
@@ -345,7 +345,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (bool)DeliveryControlProperty.GetValue(DataEntity);}
 				set { SetValue(DeliveryControlProperty, "FDeliveryControl", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty DeliveryDateProperty = R.FindProperty("FDeliveryDate");
 #endif
 			///<Summary>
@@ -358,7 +358,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (DateTime?)DeliveryDateProperty.GetValue(DataEntity);}
 				set { SetValue(DeliveryDateProperty, "FDeliveryDate", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty DeliveryMaxQtyProperty = R.FindProperty("FDeliveryMaxQty");
 #endif
 			///<Summary>
@@ -371,7 +371,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				// here.
 				set { SetValue(DeliveryMaxQtyProperty, "FDeliveryMaxQty", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty DeliveryMinQtyProperty = R.FindProperty("FDeliveryMinQty");
 #endif
 			///<Summary>
@@ -382,7 +382,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)DeliveryMinQtyProperty.GetValue(DataEntity);}
 				set { SetValue(DeliveryMinQtyProperty, "FDeliveryMinQty", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty DiscountProperty = R.FindProperty("FDiscount");
 #endif
 			///<Summary>
@@ -395,7 +395,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				// A setter changes only its own field.
 				set { SetValue(DiscountProperty, "FDiscount", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty Discount_DetailListProperty = R.FindProperty("FDiscount_DetailList");
 #endif
 			
@@ -415,7 +415,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 					return _Discount_DetailList;
 				}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty DiscountRateProperty = R.FindProperty("FDiscountRate");
 #endif
 			///<Summary>
@@ -427,7 +427,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)DiscountRateProperty.GetValue(DataEntity);}
 				set { SetValue(DiscountRateProperty, "FDiscountRate", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty ExpiryDateProperty = R.FindProperty("FExpiryDate");
 #endif
 			///<Summary>
@@ -438,7 +438,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (DateTime?)ExpiryDateProperty.GetValue(DataEntity);}
 				set { SetValue(ExpiryDateProperty, "FExpiryDate", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty ExpPeriodProperty = R.FindProperty("FExpPeriod");
 #endif
 			///<Summary>
@@ -451,7 +451,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (long)ExpPeriodProperty.GetValue(DataEntity);}
 				set { SetValue(ExpPeriodProperty, "FExpPeriod", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty ExpUnitProperty = R.FindProperty("FExpUnit");
 #endif
 			///<Summary>
@@ -462,7 +462,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (string)ExpUnitProperty.GetValue(DataEntity);}
 				set { SetValue(ExpUnitProperty, "FExpUnit", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty FLOCKFLAGProperty = R.FindProperty("FLOCKFLAG");
 #endif
 			///<Summary>
@@ -475,7 +475,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (bool)FLOCKFLAGProperty.GetValue(DataEntity);}
 				set { SetValue(FLOCKFLAGProperty, "FLOCKFLAG", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty FreezeDateProperty = R.FindProperty("FFreezeDate");
 #endif
 			///<Summary>
@@ -486,7 +486,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (DateTime?)FreezeDateProperty.GetValue(DataEntity);}
 				set { SetValue(FreezeDateProperty, "FFreezeDate", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty FreezerIdProperty = R.FindProperty("FFreezerId");
 #endif
 			///<Summary>
@@ -498,7 +498,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (User)(DynamicObject)FreezerIdProperty.GetValue(DataEntity);}
 			}
 			
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty FreezerId_IdProperty = R.FindSimpleProperty("FFreezerId");
 #endif
 			public long FreezerId_Id
@@ -506,7 +506,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (long)FreezerId_IdProperty.GetValue(DataEntity);}
 				set { SetValue(FreezerId_IdProperty, "FFreezerId", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty FSaleOrderEntry_LinkListProperty = R.FindProperty("FSaleOrderEntry_LinkList");
 #endif
 			
@@ -525,7 +525,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 					return _FSaleOrderEntry_LinkList;
 				}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty InvoiceAmountProperty = R.FindProperty("FInvoiceAmount");
 #endif
 			///<Summary>
@@ -536,7 +536,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)InvoiceAmountProperty.GetValue(DataEntity);}
 				set { SetValue(InvoiceAmountProperty, "FInvoiceAmount", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty InvoiceJoinQtyProperty = R.FindProperty("FInvoiceJoinQty");
 #endif
 			///<Summary>
@@ -547,7 +547,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)InvoiceJoinQtyProperty.GetValue(DataEntity);}
 				set { SetValue(InvoiceJoinQtyProperty, "FInvoiceJoinQty", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty InvoiceQtyProperty = R.FindProperty("FInvoiceQty");
 #endif
 			///<Summary>
@@ -558,7 +558,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)InvoiceQtyProperty.GetValue(DataEntity);}
 				set { SetValue(InvoiceQtyProperty, "FInvoiceQty", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty IsFreeProperty = R.FindProperty("FIsFree");
 #endif
 			///<Summary>
@@ -570,7 +570,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				// The gift flag is stored on its own. Amounts are not zeroed when it is set.
 				set { SetValue(IsFreeProperty, "FIsFree", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty LimitDownPriceProperty = R.FindProperty("FLimitDownPrice");
 #endif
 			///<Summary>
@@ -582,7 +582,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				// The minimum price is stored but not compared with any amount here.
 				set { SetValue(LimitDownPriceProperty, "FLimitDownPrice", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty LOCKQTYProperty = R.FindProperty("FLOCKQTY");
 #endif
 			///<Summary>
@@ -593,7 +593,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (decimal)LOCKQTYProperty.GetValue(DataEntity);}
 				set { SetValue(LOCKQTYProperty, "FLOCKQTY", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty LotProperty = R.FindProperty("FLot");
 #endif
 			///<Summary>
@@ -605,7 +605,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (BD_LOTMASTER)(DynamicObject)LotProperty.GetValue(DataEntity);}
 			}
 			
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty Lot_IdProperty = R.FindSimpleProperty("FLot");
 #endif
 			public long Lot_Id
@@ -613,7 +613,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (long)Lot_IdProperty.GetValue(DataEntity);}
 				set { SetValue(Lot_IdProperty, "FLot", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty Lot_TextProperty = R.FindProperty("FLot_Text");
 #endif
 			///<Summary>
@@ -626,7 +626,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				// helper the other setters use.
 				set { Lot_TextProperty.SetValue(DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty MapIdProperty = R.FindProperty("FMapId");
 #endif
 			///<Summary>
@@ -638,7 +638,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (SAL_CUSTMATERIAL)(DynamicObject)MapIdProperty.GetValue(DataEntity);}
 			}
 			
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty MapId_IdProperty = R.FindSimpleProperty("FMapId");
 #endif
 			public long MapId_Id
@@ -646,7 +646,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (long)MapId_IdProperty.GetValue(DataEntity);}
 				set { SetValue(MapId_IdProperty, "FMapId", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty MaterialIdProperty = R.FindProperty("FMaterialId");
 #endif
 			///<Summary>
@@ -658,7 +658,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (MATERIAL)(DynamicObject)MaterialIdProperty.GetValue(DataEntity);}
 			}
 			
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty MaterialId_IdProperty = R.FindSimpleProperty("FMaterialId");
 #endif
 			public long MaterialId_Id
@@ -668,7 +668,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (long)MaterialId_IdProperty.GetValue(DataEntity);}
 				set { SetValue(MaterialId_IdProperty, "FMaterialId", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty MrpCloseStatusProperty = R.FindProperty("FMrpCloseStatus");
 #endif
 			///<Summary>
@@ -681,7 +681,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				// goes straight into the record.
 				set { SetValue(MrpCloseStatusProperty, "FMrpCloseStatus", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty MrpFreezeStatusProperty = R.FindProperty("FMrpFreezeStatus");
 #endif
 			///<Summary>
@@ -692,7 +692,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (string)MrpFreezeStatusProperty.GetValue(DataEntity);}
 				set { SetValue(MrpFreezeStatusProperty, "FMrpFreezeStatus", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty MrpTerminateStatusProperty = R.FindProperty("FMrpTerminateStatus");
 #endif
 			///<Summary>
@@ -707,7 +707,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			/// The property is named Note, but the field key is "FEntryNote", and the setter must
 			/// pass that same key.
 			/// </summary>
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty NoteProperty = R.FindProperty("FEntryNote");
 #endif
 			///<Summary>
@@ -718,7 +718,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (string)NoteProperty.GetValue(DataEntity);}
 				set { SetValue(NoteProperty, "FEntryNote", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty OrderEntryPlanListProperty = R.FindProperty("FOrderEntryPlan");
 #endif
 			
@@ -736,7 +736,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 					return _OrderEntryPlanList;
 				}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty OwnerIdProperty = R.FindProperty("FOwnerId");
 #endif
 			///<Summary>
@@ -749,7 +749,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (Item)(DynamicObject)OwnerIdProperty.GetValue(DataEntity);}
 			}
 			
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty OwnerId_IdProperty = R.FindSimpleProperty("FOwnerId");
 #endif
 			public long OwnerId_Id
@@ -757,7 +757,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 				get { return (long)OwnerId_IdProperty.GetValue(DataEntity);}
 				set { SetValue(OwnerId_IdProperty, "FOwnerId", DataEntity, value);}
 			}
-#if LEFT_OUT_DUPLICATE // registered in SaleOrder.10.cs
+#if LEFT_OUT_DUPLICATE // registered in SaleOrder.EntryRegistrations.cs
 			public static readonly DynamicProperty OwnerTypeIdProperty = R.FindProperty("FOwnerTypeId");
 #endif
 			///<Summary>
