@@ -23,11 +23,11 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             /// The registered name "FEntity_Link" differs from the C# name FEntity_LinkList. Code
             /// that looks up the property by name must use "FEntity_Link".
             /// </summary>
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty FEntity_LinkListProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("FEntity_Link", Fill_FEntity_LinkListProperty);
 #endif
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             private global::Kingdee.BOS.Orm.DataEntity.DynamicObjectViewCollection<SAL_RETURNNOTICE.FEntity_Link> _FEntity_LinkList;
 #endif
             public global::Kingdee.BOS.Orm.DataEntity.DynamicObjectViewCollection<SAL_RETURNNOTICE.FEntity_Link> FEntity_LinkList
@@ -48,7 +48,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region FUnitID
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty FUnitIDProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("FUnitID", Fill_FUnitIDProperty);
 #endif
 
@@ -67,7 +67,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 }
             }
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty FUnitID_IdProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("FUnitID_Id", Fill_FUnitID_IdProperty);
 #endif
 
@@ -92,7 +92,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region IsFree
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty IsFreeProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("IsFree", Fill_IsFreeProperty);
 #endif
 
@@ -116,7 +116,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region JoinRetQty
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty JoinRetQtyProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("JoinRetQty", Fill_JoinRetQtyProperty);
 #endif
 
@@ -138,7 +138,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region LimitDownPrice
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty LimitDownPriceProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("LimitDownPrice", Fill_LimitDownPriceProperty);
 #endif
 
@@ -161,7 +161,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region Lot
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty LotProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("Lot", Fill_LotProperty);
 #endif
 
@@ -176,7 +176,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 }
             }
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty Lot_IdProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("Lot_Id", Fill_Lot_IdProperty);
 #endif
 
@@ -197,7 +197,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region Lot_Text
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty Lot_TextProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("Lot_Text", Fill_Lot_TextProperty);
 #endif
 
@@ -225,7 +225,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region MapId
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty MapIdProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("MapId", Fill_MapIdProperty);
 #endif
 
@@ -240,7 +240,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 }
             }
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty MapId_IdProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("MapId_Id", Fill_MapId_IdProperty);
 #endif
 
@@ -260,7 +260,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region MaterialId
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty MaterialIdProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("MaterialId", Fill_MaterialIdProperty);
 #endif
 
@@ -276,7 +276,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 }
             }
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty MaterialId_IdProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("MaterialId_Id", Fill_MaterialId_IdProperty);
 #endif
 
@@ -296,7 +296,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region OrderNo
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty OrderNoProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("OrderNo", Fill_OrderNoProperty);
 #endif
 
@@ -323,7 +323,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             /// Price and TaxPrice are stored as independent fields. Setting one here does not
             /// recompute the other.
             /// </summary>
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty PriceProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("Price", Fill_PriceProperty);
 #endif
 
@@ -346,7 +346,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region PriceCoefficient
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty PriceCoefficientProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("PriceCoefficient", Fill_PriceCoefficientProperty);
 #endif
 
@@ -370,7 +370,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region PriceUnitId
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty PriceUnitIdProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("PriceUnitId", Fill_PriceUnitIdProperty);
 #endif
 
@@ -386,7 +386,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 }
             }
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty PriceUnitId_IdProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("PriceUnitId_Id", Fill_PriceUnitId_IdProperty);
 #endif
 
@@ -406,7 +406,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region PriceUnitQty
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty PriceUnitQtyProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("PriceUnitQty", Fill_PriceUnitQtyProperty);
 #endif
 
@@ -431,7 +431,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region ProduceDate
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty ProduceDateProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("ProduceDate", Fill_ProduceDateProperty);
 #endif
 
@@ -458,7 +458,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region Qty
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty QtyProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("Qty", Fill_QtyProperty);
 #endif
 
@@ -484,7 +484,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             /// The property is named ReturnQty, but its setter writes the field key "FSumertQty".
             /// Searches by field key must use that name.
             /// </summary>
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty ReturnQtyProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("ReturnQty", Fill_ReturnQtyProperty);
 #endif
 
@@ -509,7 +509,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region RmType
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty RmTypeProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("RmType", Fill_RmTypeProperty);
 #endif
 
@@ -524,7 +524,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 }
             }
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty RmType_IdProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("RmType_Id", Fill_RmType_IdProperty);
 #endif
 
@@ -553,11 +553,11 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             /// Registered as "FTaxDetailSubEntity", not under the C# property name. The getter
             /// below passes the same string to the model wrapper, so both must change together.
             /// </summary>
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty SAL_RETURNNOTICEENTRYTAXListProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("FTaxDetailSubEntity", Fill_SAL_RETURNNOTICEENTRYTAXListProperty);
 #endif
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             private global::Kingdee.BOS.Orm.DataEntity.DynamicObjectViewCollection<SAL_RETURNNOTICE.SAL_RETURNNOTICEENTRYTAX> _SAL_RETURNNOTICEENTRYTAXList;
 #endif
             public global::Kingdee.BOS.Orm.DataEntity.DynamicObjectViewCollection<SAL_RETURNNOTICE.SAL_RETURNNOTICEENTRYTAX> SAL_RETURNNOTICEENTRYTAXList
@@ -577,7 +577,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region Seq
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty SeqProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("Seq", Fill_SeqProperty);
 #endif
 
@@ -604,7 +604,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region SrcBillNo
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty SrcBillNoProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("SrcBillNo", Fill_SrcBillNoProperty);
 #endif
 
@@ -627,7 +627,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region SrcType
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty SrcTypeProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("SrcType", Fill_SrcTypeProperty);
 #endif
 
@@ -650,7 +650,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region SysPrice
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty SysPriceProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("SysPrice", Fill_SysPriceProperty);
 #endif
 
@@ -677,7 +677,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             /// The property name is TaxAmount, but the field key written in the setter is
             /// "FEntryTaxAmount".
             /// </summary>
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty TaxAmountProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("TaxAmount", Fill_TaxAmountProperty);
 #endif
 
@@ -701,7 +701,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             /// Holds the tax amount in the _LC variant, stored apart from TaxAmount. Neither setter
             /// updates the other.
             /// </summary>
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty TaxAmount_LCProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("TaxAmount_LC", Fill_TaxAmount_LCProperty);
 #endif
 
@@ -721,7 +721,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region TaxCombination
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty TaxCombinationProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("TaxCombination", Fill_TaxCombinationProperty);
 #endif
 
@@ -736,7 +736,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 }
             }
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty TaxCombination_IdProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("TaxCombination_Id", Fill_TaxCombination_IdProperty);
 #endif
 
@@ -760,7 +760,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
             /// TaxNetPrice and TaxPrice are distinct stored fields. Neither setter changes the
             /// other, so callers that adjust one must set the other themselves.
             /// </summary>
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty TaxNetPriceProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("TaxNetPrice", Fill_TaxNetPriceProperty);
 #endif
 
@@ -783,7 +783,7 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             #region TaxPrice
 
-#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.6.cs, registered in SAL_RETURNNOTICE.7.cs
+#if LEFT_OUT_DUPLICATE // declared in SAL_RETURNNOTICE.OrgPriceListsAndEntryFields.cs, registered in SAL_RETURNNOTICE.EntryRegistrations.cs
             public static readonly global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty TaxPriceProperty = ViewService.CreateDynamicProperty<global::Kingdee.BOS.Orm.Metadata.DataEntity.DynamicProperty>("TaxPrice", Fill_TaxPriceProperty);
 #endif
 
