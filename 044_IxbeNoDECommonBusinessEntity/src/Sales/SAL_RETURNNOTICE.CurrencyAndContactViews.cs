@@ -32,26 +32,26 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 DynamicObjectType assistantdataentryType = SAL_RETURNNOTICE.ASSISTANTDATAENTRYType;
                 string propertyName = "FDataValue";
                 Type propertyType = typeof(LocaleValue);
-                bool hasDefaultValue = false;
+                bool isReadonly = false;
                 // FDataValue carries DbIgnoreAttribute, so it has no column of its own even though
                 // it has an alias; only FNumber and Id are bound to stored columns in this entry.
                 object[] attributes = new object[] { new SimplePropertyAttribute { Alias = "FDATAVALUE" }, new DbIgnoreAttribute() };
-                FDataValueProperty = assistantdataentryType.RegisterSimpleProperty(propertyName, propertyType, null, hasDefaultValue, attributes);
-                DynamicObjectType type2 = SAL_RETURNNOTICE.ASSISTANTDATAENTRYType;
-                string str2 = "FNumber";
-                Type type3 = typeof(string);
-                bool flag2 = false;
-                SimplePropertyAttribute[] attributeArray2 = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FNUMBER" } };
-                FNumberProperty = type2.RegisterSimpleProperty(str2, type3, null, flag2, attributeArray2);
-                DynamicObjectType type4 = SAL_RETURNNOTICE.ASSISTANTDATAENTRYType;
-                string str3 = "Id";
-                Type type5 = typeof(string);
-                bool flag3 = false;
+                FDataValueProperty = assistantdataentryType.RegisterSimpleProperty(propertyName, propertyType, null, isReadonly, attributes);
+                DynamicObjectType fNumberOwnerType = SAL_RETURNNOTICE.ASSISTANTDATAENTRYType;
+                string fNumberPropertyName = "FNumber";
+                Type fNumberPropertyType = typeof(string);
+                bool fNumberIsReadonly = false;
+                SimplePropertyAttribute[] fNumberAttributes = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FNUMBER" } };
+                FNumberProperty = fNumberOwnerType.RegisterSimpleProperty(fNumberPropertyName, fNumberPropertyType, null, fNumberIsReadonly, fNumberAttributes);
+                DynamicObjectType idOwnerType = SAL_RETURNNOTICE.ASSISTANTDATAENTRYType;
+                string idPropertyName = "Id";
+                Type idPropertyType = typeof(string);
+                bool idIsReadonly = false;
                 // Passing true to SimplePropertyAttribute marks this as the primary key property,
                 // mapped to FEntryID. The key is a string here, unlike the long keys used by the
                 // currency views.
-                SimplePropertyAttribute[] attributeArray3 = new SimplePropertyAttribute[] { new SimplePropertyAttribute(true) { Alias = "FEntryID" } };
-                IdProperty = type4.RegisterSimpleProperty(str3, type5, null, flag3, attributeArray3);
+                SimplePropertyAttribute[] idAttributes = new SimplePropertyAttribute[] { new SimplePropertyAttribute(true) { Alias = "FEntryID" } };
+                IdProperty = idOwnerType.RegisterSimpleProperty(idPropertyName, idPropertyType, null, idIsReadonly, idAttributes);
             }
 
             /// <summary>
@@ -106,15 +106,15 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 
             static BD_Currency()
             {
-                DynamicObjectType bd_CurrencyType = SAL_RETURNNOTICE.BD_CurrencyType;
-                string propertyName = "Id";
-                Type propertyType = typeof(long);
-                bool hasDefaultValue = false;
+                DynamicObjectType idOwnerType = SAL_RETURNNOTICE.BD_CurrencyType;
+                string idPropertyName = "Id";
+                Type idPropertyType = typeof(long);
+                bool idIsReadonly = false;
                 // BD_Currency registers only the key, so a currency reached through SETTLECURRID
                 // exposes Id plus whatever NameNumberMasterIdView adds, and not the digit or
                 // symbol fields of BD_CURRENCY.
-                SimplePropertyAttribute[] attributes = new SimplePropertyAttribute[] { new SimplePropertyAttribute(true) { Alias = "FCURRENCYID" } };
-                IdProperty = bd_CurrencyType.RegisterSimpleProperty(propertyName, propertyType, null, hasDefaultValue, attributes);
+                SimplePropertyAttribute[] idAttributes = new SimplePropertyAttribute[] { new SimplePropertyAttribute(true) { Alias = "FCURRENCYID" } };
+                IdProperty = idOwnerType.RegisterSimpleProperty(idPropertyName, idPropertyType, null, idIsReadonly, idAttributes);
             }
 
             public BD_Currency(DynamicObject obj) : base(obj)
@@ -153,29 +153,29 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 DynamicObjectType bd_CURRENCYType = SAL_RETURNNOTICE.BD_CURRENCYType;
                 string propertyName = "AmountDigits";
                 Type propertyType = typeof(long);
-                bool hasDefaultValue = false;
+                bool isReadonly = false;
                 SimplePropertyAttribute[] attributes = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FAMOUNTDIGITS" } };
-                AmountDigitsProperty = bd_CURRENCYType.RegisterSimpleProperty(propertyName, propertyType, null, hasDefaultValue, attributes);
-                DynamicObjectType type2 = SAL_RETURNNOTICE.BD_CURRENCYType;
-                string str2 = "Id";
-                Type type3 = typeof(long);
-                bool flag2 = false;
-                SimplePropertyAttribute[] attributeArray2 = new SimplePropertyAttribute[] { new SimplePropertyAttribute(true) { Alias = "FCURRENCYID" } };
-                IdProperty = type2.RegisterSimpleProperty(str2, type3, null, flag2, attributeArray2);
-                DynamicObjectType type4 = SAL_RETURNNOTICE.BD_CURRENCYType;
-                string str3 = "PriceDigits";
-                Type type5 = typeof(long);
-                bool flag3 = false;
-                SimplePropertyAttribute[] attributeArray3 = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FPRICEDIGITS" } };
-                PriceDigitsProperty = type4.RegisterSimpleProperty(str3, type5, null, flag3, attributeArray3);
-                DynamicObjectType type6 = SAL_RETURNNOTICE.BD_CURRENCYType;
+                AmountDigitsProperty = bd_CURRENCYType.RegisterSimpleProperty(propertyName, propertyType, null, isReadonly, attributes);
+                DynamicObjectType idOwnerType = SAL_RETURNNOTICE.BD_CURRENCYType;
+                string idPropertyName = "Id";
+                Type idPropertyType = typeof(long);
+                bool idIsReadonly = false;
+                SimplePropertyAttribute[] idAttributes = new SimplePropertyAttribute[] { new SimplePropertyAttribute(true) { Alias = "FCURRENCYID" } };
+                IdProperty = idOwnerType.RegisterSimpleProperty(idPropertyName, idPropertyType, null, idIsReadonly, idAttributes);
+                DynamicObjectType priceDigitsOwnerType = SAL_RETURNNOTICE.BD_CURRENCYType;
+                string priceDigitsPropertyName = "PriceDigits";
+                Type priceDigitsPropertyType = typeof(long);
+                bool priceDigitsIsReadonly = false;
+                SimplePropertyAttribute[] priceDigitsAttributes = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FPRICEDIGITS" } };
+                PriceDigitsProperty = priceDigitsOwnerType.RegisterSimpleProperty(priceDigitsPropertyName, priceDigitsPropertyType, null, priceDigitsIsReadonly, priceDigitsAttributes);
+                DynamicObjectType sysmbolOwnerType = SAL_RETURNNOTICE.BD_CURRENCYType;
                 // The property name is spelled "Sysmbol" and must stay that way, because it must
                 // match the property name and the FSYSMBOL column alias exactly.
-                string str4 = "Sysmbol";
-                Type type7 = typeof(string);
-                bool flag4 = false;
-                SimplePropertyAttribute[] attributeArray4 = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FSYSMBOL" } };
-                SysmbolProperty = type6.RegisterSimpleProperty(str4, type7, null, flag4, attributeArray4);
+                string sysmbolPropertyName = "Sysmbol";
+                Type sysmbolPropertyType = typeof(string);
+                bool sysmbolIsReadonly = false;
+                SimplePropertyAttribute[] sysmbolAttributes = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FSYSMBOL" } };
+                SysmbolProperty = sysmbolOwnerType.RegisterSimpleProperty(sysmbolPropertyName, sysmbolPropertyType, null, sysmbolIsReadonly, sysmbolAttributes);
             }
 
             public BD_CURRENCY(DynamicObject obj) : base(obj)
@@ -237,23 +237,23 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 DynamicObjectType bd_CUSTCONTACTType = SAL_RETURNNOTICE.BD_CUSTCONTACTType;
                 string propertyName = "IsDefaultConsignee";
                 Type propertyType = typeof(bool);
-                bool hasDefaultValue = false;
+                bool isReadonly = false;
                 // Each flag is a bool in memory but is declared as a fixed-length string in the
                 // database, so the ORM converts between the two on read and write.
                 SimplePropertyAttribute[] attributes = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FISDEFAULTCONSIGNEE", DbType = DbType.StringFixedLength } };
-                IsDefaultConsigneeProperty = bd_CUSTCONTACTType.RegisterSimpleProperty(propertyName, propertyType, null, hasDefaultValue, attributes);
-                DynamicObjectType type2 = SAL_RETURNNOTICE.BD_CUSTCONTACTType;
-                string str2 = "IsDefaultPayer";
-                Type type3 = typeof(bool);
-                bool flag2 = false;
-                SimplePropertyAttribute[] attributeArray2 = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FISDEFAULTPAYER", DbType = DbType.StringFixedLength } };
-                IsDefaultPayerProperty = type2.RegisterSimpleProperty(str2, type3, null, flag2, attributeArray2);
-                DynamicObjectType type4 = SAL_RETURNNOTICE.BD_CUSTCONTACTType;
-                string str3 = "IsDefaultSettle";
-                Type type5 = typeof(bool);
-                bool flag3 = false;
-                SimplePropertyAttribute[] attributeArray3 = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FISDEFAULTSETTLE", DbType = DbType.StringFixedLength } };
-                IsDefaultSettleProperty = type4.RegisterSimpleProperty(str3, type5, null, flag3, attributeArray3);
+                IsDefaultConsigneeProperty = bd_CUSTCONTACTType.RegisterSimpleProperty(propertyName, propertyType, null, isReadonly, attributes);
+                DynamicObjectType isDefaultPayerOwnerType = SAL_RETURNNOTICE.BD_CUSTCONTACTType;
+                string isDefaultPayerPropertyName = "IsDefaultPayer";
+                Type isDefaultPayerPropertyType = typeof(bool);
+                bool isDefaultPayerIsReadonly = false;
+                SimplePropertyAttribute[] isDefaultPayerAttributes = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FISDEFAULTPAYER", DbType = DbType.StringFixedLength } };
+                IsDefaultPayerProperty = isDefaultPayerOwnerType.RegisterSimpleProperty(isDefaultPayerPropertyName, isDefaultPayerPropertyType, null, isDefaultPayerIsReadonly, isDefaultPayerAttributes);
+                DynamicObjectType isDefaultSettleOwnerType = SAL_RETURNNOTICE.BD_CUSTCONTACTType;
+                string isDefaultSettlePropertyName = "IsDefaultSettle";
+                Type isDefaultSettlePropertyType = typeof(bool);
+                bool isDefaultSettleIsReadonly = false;
+                SimplePropertyAttribute[] isDefaultSettleAttributes = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FISDEFAULTSETTLE", DbType = DbType.StringFixedLength } };
+                IsDefaultSettleProperty = isDefaultSettleOwnerType.RegisterSimpleProperty(isDefaultSettlePropertyName, isDefaultSettlePropertyType, null, isDefaultSettleIsReadonly, isDefaultSettleAttributes);
             }
 
             public BD_CUSTCONTACT(DynamicObject obj) : base(obj)
@@ -317,102 +317,102 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
                 DynamicObjectType bd_CUSTCONTACTIONType = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
                 string propertyName = "ADDRESS";
                 Type propertyType = typeof(string);
-                bool hasDefaultValue = false;
+                bool isReadonly = false;
                 SimplePropertyAttribute[] attributes = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FADDRESS" } };
-                ADDRESSProperty = bd_CUSTCONTACTIONType.RegisterSimpleProperty(propertyName, propertyType, null, hasDefaultValue, attributes);
-                DynamicObjectType type2 = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
-                string str2 = "Contact";
-                Type type3 = typeof(string);
-                bool flag2 = false;
-                SimplePropertyAttribute[] attributeArray2 = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FCONTACT" } };
-                ContactProperty = type2.RegisterSimpleProperty(str2, type3, null, flag2, attributeArray2);
-                DynamicObjectType type4 = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
-                string str3 = "Name";
-                Type type5 = typeof(string);
-                bool flag3 = false;
-                SimplePropertyAttribute[] attributeArray3 = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FNAME" } };
-                NameProperty = type4.RegisterSimpleProperty(str3, type5, null, flag3, attributeArray3);
-                DynamicObjectType type6 = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
-                string str4 = "Number";
-                Type type7 = typeof(string);
-                bool flag4 = false;
-                SimplePropertyAttribute[] attributeArray4 = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FNUMBER" } };
-                NumberProperty = type6.RegisterSimpleProperty(str4, type7, null, flag4, attributeArray4);
-                DynamicObjectType type8 = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
-                string name = "RECCONDITIONID";
+                ADDRESSProperty = bd_CUSTCONTACTIONType.RegisterSimpleProperty(propertyName, propertyType, null, isReadonly, attributes);
+                DynamicObjectType contactOwnerType = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
+                string contactPropertyName = "Contact";
+                Type contactPropertyType = typeof(string);
+                bool contactIsReadonly = false;
+                SimplePropertyAttribute[] contactAttributes = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FCONTACT" } };
+                ContactProperty = contactOwnerType.RegisterSimpleProperty(contactPropertyName, contactPropertyType, null, contactIsReadonly, contactAttributes);
+                DynamicObjectType nameOwnerType = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
+                string namePropertyName = "Name";
+                Type namePropertyType = typeof(string);
+                bool nameIsReadonly = false;
+                SimplePropertyAttribute[] nameAttributes = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FNAME" } };
+                NameProperty = nameOwnerType.RegisterSimpleProperty(namePropertyName, namePropertyType, null, nameIsReadonly, nameAttributes);
+                DynamicObjectType numberOwnerType = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
+                string numberPropertyName = "Number";
+                Type numberPropertyType = typeof(string);
+                bool numberIsReadonly = false;
+                SimplePropertyAttribute[] numberAttributes = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FNUMBER" } };
+                NumberProperty = numberOwnerType.RegisterSimpleProperty(numberPropertyName, numberPropertyType, null, numberIsReadonly, numberAttributes);
+                DynamicObjectType recConditionIdOwnerType = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
+                string recConditionIdPropertyName = "RECCONDITIONID";
                 // The lookup's type is the shared BD_RecConditionType held on SAL_RETURNNOTICE, so
                 // every view that refers to receipt conditions shares one type definition.
-                DynamicObjectType createInstance = SAL_RETURNNOTICE.BD_RecConditionType;
-                // The flag is passed the same way as hasDefaultValue in the simple registrations,
-                // so the lookup object starts without a default value.
-                bool flag15 = false;
+                DynamicObjectType recConditionIdComplexType = SAL_RETURNNOTICE.BD_RecConditionType;
+                // The flag is passed the same way as isReadonly in the simple registrations,
+                // so the lookup object is not read-only.
+                bool recConditionIdIsReadonly = false;
                 // The lookup object is registered with DbIgnoreAttribute, so it is never read from
                 // or written to its own column; only RECCONDITIONID_Id below carries the stored
                 // key in FRECCONDITIONID.
-                RECCONDITIONIDProperty = type8.RegisterComplexProperty(name, createInstance, flag15, new DbIgnoreAttribute());
-                DynamicObjectType type10 = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
-                string str5 = "RECCONDITIONID_Id";
-                Type type11 = typeof(long);
-                bool flag5 = false;
-                SimplePropertyAttribute[] attributeArray5 = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FRECCONDITIONID" } };
+                RECCONDITIONIDProperty = recConditionIdOwnerType.RegisterComplexProperty(recConditionIdPropertyName, recConditionIdComplexType, recConditionIdIsReadonly, new DbIgnoreAttribute());
+                DynamicObjectType recConditionIdKeyOwnerType = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
+                string recConditionIdKeyPropertyName = "RECCONDITIONID_Id";
+                Type recConditionIdKeyPropertyType = typeof(long);
+                bool recConditionIdKeyIsReadonly = false;
+                SimplePropertyAttribute[] recConditionIdKeyAttributes = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FRECCONDITIONID" } };
                 // This is the stored foreign key behind RECCONDITIONID. Keep the two in step:
                 // changing the alias here changes which column fills the key while the lookup
                 // object keeps its name.
-                RECCONDITIONID_IdProperty = type10.RegisterSimpleProperty(str5, type11, null, flag5, attributeArray5);
-                DynamicObjectType type12 = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
-                string str6 = "SALDEPTID";
-                DynamicObjectType type13 = SAL_RETURNNOTICE.BD_DepartmentType;
-                bool flag6 = false;
-                SALDEPTIDProperty = type12.RegisterComplexProperty(str6, type13, flag6, new DbIgnoreAttribute());
-                DynamicObjectType type14 = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
-                string str7 = "SALDEPTID_Id";
-                Type type15 = typeof(long);
-                bool flag7 = false;
-                SimplePropertyAttribute[] attributeArray6 = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FSALDEPTID" } };
-                SALDEPTID_IdProperty = type14.RegisterSimpleProperty(str7, type15, null, flag7, attributeArray6);
-                DynamicObjectType type16 = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
-                string str8 = "SALGROUPID";
-                DynamicObjectType type17 = SAL_RETURNNOTICE.BD_OperatorGroupType;
-                bool flag8 = false;
-                SALGROUPIDProperty = type16.RegisterComplexProperty(str8, type17, flag8, new DbIgnoreAttribute());
-                DynamicObjectType type18 = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
-                string str9 = "SALGROUPID_Id";
-                Type type19 = typeof(long);
-                bool flag9 = false;
-                SimplePropertyAttribute[] attributeArray7 = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FSALGROUPID" } };
-                SALGROUPID_IdProperty = type18.RegisterSimpleProperty(str9, type19, null, flag9, attributeArray7);
-                DynamicObjectType type20 = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
-                string str10 = "SELLER";
-                DynamicObjectType type21 = SAL_RETURNNOTICE.BD_SalerType;
-                bool flag10 = false;
-                SELLERProperty = type20.RegisterComplexProperty(str10, type21, flag10, new DbIgnoreAttribute());
-                DynamicObjectType type22 = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
-                string str11 = "SELLER_Id";
-                Type type23 = typeof(long);
-                bool flag11 = false;
-                SimplePropertyAttribute[] attributeArray8 = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FSELLER" } };
-                SELLER_IdProperty = type22.RegisterSimpleProperty(str11, type23, null, flag11, attributeArray8);
-                DynamicObjectType type24 = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
-                string str12 = "SETTLECURRID";
+                RECCONDITIONID_IdProperty = recConditionIdKeyOwnerType.RegisterSimpleProperty(recConditionIdKeyPropertyName, recConditionIdKeyPropertyType, null, recConditionIdKeyIsReadonly, recConditionIdKeyAttributes);
+                DynamicObjectType salDeptIdOwnerType = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
+                string salDeptIdPropertyName = "SALDEPTID";
+                DynamicObjectType salDeptIdComplexType = SAL_RETURNNOTICE.BD_DepartmentType;
+                bool salDeptIdIsReadonly = false;
+                SALDEPTIDProperty = salDeptIdOwnerType.RegisterComplexProperty(salDeptIdPropertyName, salDeptIdComplexType, salDeptIdIsReadonly, new DbIgnoreAttribute());
+                DynamicObjectType salDeptIdKeyOwnerType = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
+                string salDeptIdKeyPropertyName = "SALDEPTID_Id";
+                Type salDeptIdKeyPropertyType = typeof(long);
+                bool salDeptIdKeyIsReadonly = false;
+                SimplePropertyAttribute[] salDeptIdKeyAttributes = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FSALDEPTID" } };
+                SALDEPTID_IdProperty = salDeptIdKeyOwnerType.RegisterSimpleProperty(salDeptIdKeyPropertyName, salDeptIdKeyPropertyType, null, salDeptIdKeyIsReadonly, salDeptIdKeyAttributes);
+                DynamicObjectType salGroupIdOwnerType = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
+                string salGroupIdPropertyName = "SALGROUPID";
+                DynamicObjectType salGroupIdComplexType = SAL_RETURNNOTICE.BD_OperatorGroupType;
+                bool salGroupIdIsReadonly = false;
+                SALGROUPIDProperty = salGroupIdOwnerType.RegisterComplexProperty(salGroupIdPropertyName, salGroupIdComplexType, salGroupIdIsReadonly, new DbIgnoreAttribute());
+                DynamicObjectType salGroupIdKeyOwnerType = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
+                string salGroupIdKeyPropertyName = "SALGROUPID_Id";
+                Type salGroupIdKeyPropertyType = typeof(long);
+                bool salGroupIdKeyIsReadonly = false;
+                SimplePropertyAttribute[] salGroupIdKeyAttributes = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FSALGROUPID" } };
+                SALGROUPID_IdProperty = salGroupIdKeyOwnerType.RegisterSimpleProperty(salGroupIdKeyPropertyName, salGroupIdKeyPropertyType, null, salGroupIdKeyIsReadonly, salGroupIdKeyAttributes);
+                DynamicObjectType sellerOwnerType = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
+                string sellerPropertyName = "SELLER";
+                DynamicObjectType sellerComplexType = SAL_RETURNNOTICE.BD_SalerType;
+                bool sellerIsReadonly = false;
+                SELLERProperty = sellerOwnerType.RegisterComplexProperty(sellerPropertyName, sellerComplexType, sellerIsReadonly, new DbIgnoreAttribute());
+                DynamicObjectType sellerKeyOwnerType = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
+                string sellerKeyPropertyName = "SELLER_Id";
+                Type sellerKeyPropertyType = typeof(long);
+                bool sellerKeyIsReadonly = false;
+                SimplePropertyAttribute[] sellerKeyAttributes = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FSELLER" } };
+                SELLER_IdProperty = sellerKeyOwnerType.RegisterSimpleProperty(sellerKeyPropertyName, sellerKeyPropertyType, null, sellerKeyIsReadonly, sellerKeyAttributes);
+                DynamicObjectType settleCurrIdOwnerType = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
+                string settleCurrIdPropertyName = "SETTLECURRID";
                 // Settlement currency uses the slim BD_CurrencyType, so SETTLECURRID gives back a
                 // BD_Currency and not a BD_CURRENCY.
-                DynamicObjectType type25 = SAL_RETURNNOTICE.BD_CurrencyType;
-                bool flag12 = false;
-                SETTLECURRIDProperty = type24.RegisterComplexProperty(str12, type25, flag12, new DbIgnoreAttribute());
-                DynamicObjectType type26 = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
-                string str13 = "SETTLECURRID_Id";
-                Type type27 = typeof(long);
-                bool flag13 = false;
-                SimplePropertyAttribute[] attributeArray9 = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FSETTLECURRID" } };
-                SETTLECURRID_IdProperty = type26.RegisterSimpleProperty(str13, type27, null, flag13, attributeArray9);
-                DynamicObjectType type28 = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
-                string str14 = "TRANSLEADTIME";
-                Type type29 = typeof(long);
-                bool flag14 = false;
-                SimplePropertyAttribute[] attributeArray10 = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FTRANSLEADTIME" } };
+                DynamicObjectType settleCurrIdComplexType = SAL_RETURNNOTICE.BD_CurrencyType;
+                bool settleCurrIdIsReadonly = false;
+                SETTLECURRIDProperty = settleCurrIdOwnerType.RegisterComplexProperty(settleCurrIdPropertyName, settleCurrIdComplexType, settleCurrIdIsReadonly, new DbIgnoreAttribute());
+                DynamicObjectType settleCurrIdKeyOwnerType = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
+                string settleCurrIdKeyPropertyName = "SETTLECURRID_Id";
+                Type settleCurrIdKeyPropertyType = typeof(long);
+                bool settleCurrIdKeyIsReadonly = false;
+                SimplePropertyAttribute[] settleCurrIdKeyAttributes = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FSETTLECURRID" } };
+                SETTLECURRID_IdProperty = settleCurrIdKeyOwnerType.RegisterSimpleProperty(settleCurrIdKeyPropertyName, settleCurrIdKeyPropertyType, null, settleCurrIdKeyIsReadonly, settleCurrIdKeyAttributes);
+                DynamicObjectType transLeadTimeOwnerType = SAL_RETURNNOTICE.BD_CUSTCONTACTIONType;
+                string transLeadTimePropertyName = "TRANSLEADTIME";
+                Type transLeadTimePropertyType = typeof(long);
+                bool transLeadTimeIsReadonly = false;
+                SimplePropertyAttribute[] transLeadTimeAttributes = new SimplePropertyAttribute[] { new SimplePropertyAttribute { Alias = "FTRANSLEADTIME" } };
                 // The transport lead time is kept as a whole number (long), not as a duration
                 // type.
-                TRANSLEADTIMEProperty = type28.RegisterSimpleProperty(str14, type29, null, flag14, attributeArray10);
+                TRANSLEADTIMEProperty = transLeadTimeOwnerType.RegisterSimpleProperty(transLeadTimePropertyName, transLeadTimePropertyType, null, transLeadTimeIsReadonly, transLeadTimeAttributes);
             }
 
             public BD_CUSTCONTACTION(DynamicObject obj) : base(obj)
