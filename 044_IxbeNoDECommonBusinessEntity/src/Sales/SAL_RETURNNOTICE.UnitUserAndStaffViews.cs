@@ -90,10 +90,10 @@ return obj != null ? new UNIT(obj): null;
 public long Id {
 // The value is unboxed straight to long. If the stored value is null or has another numeric type,
 // this throws instead of returning a default.
-get { return (long)((object)IdProperty.GetValue(this.DataEntity));}
+get { return (long)IdProperty.GetValue(this.DataEntity);}
 }
 public long Precision {
-get { return (long)((object)PrecisionProperty.GetValue(this.DataEntity));}
+get { return (long)PrecisionProperty.GetValue(this.DataEntity);}
 }
 public Kingdee.BOS.Orm.DataEntity.DynamicObjectViewCollection<SAL_RETURNNOTICE.UNITCONVERTRATE> UNITCONVERTRATEList {
 get {
@@ -124,7 +124,7 @@ return obj != null ? new UNITCONVERTRATE(obj): null;
 }
 public string ConvertType {
 // The cast returns null when no value is stored. Callers comparing ConvertType should handle null.
-get { return (string)((object)ConvertTypeProperty.GetValue(this.DataEntity));}
+get { return (string)ConvertTypeProperty.GetValue(this.DataEntity);}
 }
 static UNITCONVERTRATE () {
 // This type exposes only the conversion type. Any other conversion-rate column needs its own
@@ -143,7 +143,7 @@ public static implicit operator User (Kingdee.BOS.Orm.DataEntity.DynamicObject o
 return obj != null ? new User(obj): null;
 }
 public string Name {
-get { return (string)((object)NameProperty.GetValue(this.DataEntity));}
+get { return (string)NameProperty.GetValue(this.DataEntity);}
 }
 static User () {
 // Only the name column is mapped, so this view cannot read any other user field.
@@ -161,7 +161,7 @@ public static implicit operator V_BD_OPERATORGROUP (Kingdee.BOS.Orm.DataEntity.D
 return obj != null ? new V_BD_OPERATORGROUP(obj): null;
 }
 public long Id {
-get { return (long)((object)IdProperty.GetValue(this.DataEntity));}
+get { return (long)IdProperty.GetValue(this.DataEntity);}
 }
 static V_BD_OPERATORGROUP () {
 // The key maps to FEntryId and not to an FID column, so Id here is the entry key of the operator
@@ -198,10 +198,10 @@ get { return (SAL_RETURNNOTICE.BD_Department)((Kingdee.BOS.Orm.DataEntity.Dynami
 public long DeptId_Id {
 // The key is read as long directly. A department that is not set still needs a stored numeric
 // value, or the unboxing fails.
-get { return (long)((object)DeptId_IdProperty.GetValue(this.DataEntity));}
+get { return (long)DeptId_IdProperty.GetValue(this.DataEntity);}
 }
 public long Id {
-get { return (long)((object)IdProperty.GetValue(this.DataEntity));}
+get { return (long)IdProperty.GetValue(this.DataEntity);}
 }
 static V_BD_SALESMAN () {
 // The collection is registered under "BD_SALESMANENTRY", which must match the entry type
