@@ -29,200 +29,200 @@ namespace IxbeNo.DE.Common.BusinessEntity.Sales
 			// The notice header type inherits the shape of IdViewType, so it gets the Id property
 			// from the base view. Alias names the table that header columns are read from and
 			// written to.
-			SAL_DELIVERYNOTICEType = new DynamicObjectType("SAL_DELIVERYNOTICE", IdViewType, null, 0, new object[]{ 
+			SAL_DELIVERYNOTICEType = new DynamicObjectType("SAL_DELIVERYNOTICE", IdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_SAL_DELIVERYNOTICE"}
 			});
 			// No base type is given here, unlike most types below. This type has no inherited Id,
 			// Name or Number members. Only what is registered on it exists.
-			ASSISTANTDATAENTRYType = new DynamicObjectType("ASSISTANTDATAENTRY", null, null, 0, new object[]{ 
+			ASSISTANTDATAENTRYType = new DynamicObjectType("ASSISTANTDATAENTRY", null, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BAS_ASSISTANTDATAENTRY"}
 			});
 			// Two types may map to the same table under different names, as BD_Currency and
 			// BD_CURRENCY do here. Properties pick a type by object reference, not by table.
 			// Renaming or merging one changes which properties share metadata.
-			BD_CurrencyType = new DynamicObjectType("BD_Currency", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			BD_CurrencyType = new DynamicObjectType("BD_Currency", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_CURRENCY"}
 			});
-			BD_CURRENCYType = new DynamicObjectType("BD_CURRENCY", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			BD_CURRENCYType = new DynamicObjectType("BD_CURRENCY", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_CURRENCY"}
 			});
-			BD_CUSTCONTACTType = new DynamicObjectType("BD_CUSTCONTACT", IdView.IdViewType, null, 0, new object[]{ 
+			BD_CUSTCONTACTType = new DynamicObjectType("BD_CUSTCONTACT", IdView.IdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_CUSTLOCATION"}
 			});
-			BD_CUSTCONTACTIONType = new DynamicObjectType("BD_CUSTCONTACTION", IdView.IdViewType, null, 0, new object[]{ 
+			BD_CUSTCONTACTIONType = new DynamicObjectType("BD_CUSTCONTACTION", IdView.IdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_CUSTLOCATION"}
 			});
-			BD_CUSTLOCATIONType = new DynamicObjectType("BD_CUSTLOCATION", IdView.IdViewType, null, 0, new object[]{ 
+			BD_CUSTLOCATIONType = new DynamicObjectType("BD_CUSTLOCATION", IdView.IdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_CUSTCONTACT"}
 			});
-			BD_CUSTOMERType = new DynamicObjectType("BD_CUSTOMER", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			BD_CUSTOMERType = new DynamicObjectType("BD_CUSTOMER", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_CUSTOMER"}
 			});
-			BD_DepartmentType = new DynamicObjectType("BD_Department", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			BD_DepartmentType = new DynamicObjectType("BD_Department", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_DEPARTMENT"}
 			});
-			BD_FLEXSITEMDETAILVType = new DynamicObjectType("BD_FLEXSITEMDETAILV", IdView.IdViewType, null, 0, new object[]{ 
+			BD_FLEXSITEMDETAILVType = new DynamicObjectType("BD_FLEXSITEMDETAILV", IdView.IdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_FLEXSITEMDETAILV"}
 			});
-			BD_FLEXVALUESDETAILType = new DynamicObjectType("BD_FLEXVALUESDETAIL", IdView.IdViewType, null, 0, new object[]{ 
+			BD_FLEXVALUESDETAILType = new DynamicObjectType("BD_FLEXVALUESDETAIL", IdView.IdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BAS_FLEXVALUESDETAIL"}
 			});
-			BD_InvPtyType = new DynamicObjectType("BD_InvPty", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			BD_InvPtyType = new DynamicObjectType("BD_InvPty", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_INVPROPERTY"}
 			});
-			BD_LOTMASTERType = new DynamicObjectType("BD_LOTMASTER", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			BD_LOTMASTERType = new DynamicObjectType("BD_LOTMASTER", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_LOTMASTER"}
 			});
-			BD_MATERIALType = new DynamicObjectType("BD_MATERIAL", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			BD_MATERIALType = new DynamicObjectType("BD_MATERIAL", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_MATERIAL"}
 			});
-			BD_MATERIALCATEGORYType = new DynamicObjectType("BD_MATERIALCATEGORY", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			BD_MATERIALCATEGORYType = new DynamicObjectType("BD_MATERIALCATEGORY", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_MATERIALCATEGORY"}
 			});
-			BD_MaterialPlanEntryType = new DynamicObjectType("BD_MaterialPlanEntry", IdView.IdViewType, null, 0, new object[]{ 
+			BD_MaterialPlanEntryType = new DynamicObjectType("BD_MaterialPlanEntry", IdView.IdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="t_BD_MaterialPlanEntry"}
 			});
-			BD_OperatorGroupType = new DynamicObjectType("BD_OperatorGroup", NameNumberView.NameNumberViewType, null, 0, new object[]{ 
+			BD_OperatorGroupType = new DynamicObjectType("BD_OperatorGroup", NameNumberView.NameNumberViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="V_BD_OPERATORGROUP"}
 			});
-			BD_RATETYPEType = new DynamicObjectType("BD_RATETYPE", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			BD_RATETYPEType = new DynamicObjectType("BD_RATETYPE", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_RATETYPE"}
 			});
-			BD_RecConditionType = new DynamicObjectType("BD_RecCondition", NameNumberView.NameNumberViewType, null, 0, new object[]{ 
+			BD_RecConditionType = new DynamicObjectType("BD_RecCondition", NameNumberView.NameNumberViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_RecCondition"}
 			});
-			BD_SAL_DiscountListType = new DynamicObjectType("BD_SAL_DiscountList", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			BD_SAL_DiscountListType = new DynamicObjectType("BD_SAL_DiscountList", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_SAL_DISCOUNTLIST"}
 			});
-			BD_SAL_PriceListType = new DynamicObjectType("BD_SAL_PriceList", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			BD_SAL_PriceListType = new DynamicObjectType("BD_SAL_PriceList", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_SAL_PRICELIST"}
 			});
-			BD_SalerType = new DynamicObjectType("BD_Saler", NameNumberView.NameNumberViewType, null, 0, new object[]{ 
+			BD_SalerType = new DynamicObjectType("BD_Saler", NameNumberView.NameNumberViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="V_BD_SALESMAN"}
 			});
-			BD_SALESMANENTRYType = new DynamicObjectType("BD_SALESMANENTRY", IdView.IdViewType, null, 0, new object[]{ 
+			BD_SALESMANENTRYType = new DynamicObjectType("BD_SALESMANENTRY", IdView.IdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="V_BD_SALESMANENTRY"}
 			});
-			BD_SETTLETYPEType = new DynamicObjectType("BD_SETTLETYPE", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			BD_SETTLETYPEType = new DynamicObjectType("BD_SETTLETYPE", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_SETTLETYPE"}
 			});
-			BD_StockType = new DynamicObjectType("BD_Stock", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			BD_StockType = new DynamicObjectType("BD_Stock", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="t_BD_Stock"}
 			});
-			BD_STOCKType = new DynamicObjectType("BD_STOCK", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			BD_STOCKType = new DynamicObjectType("BD_STOCK", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="t_BD_Stock"}
 			});
-			BD_StockStatusType = new DynamicObjectType("BD_StockStatus", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			BD_StockStatusType = new DynamicObjectType("BD_StockStatus", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="t_BD_StockStatus"}
 			});
-			BD_TAXMIXType = new DynamicObjectType("BD_TAXMIX", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			BD_TAXMIXType = new DynamicObjectType("BD_TAXMIX", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_TAXMIX"}
 			});
-			BD_TAXMIXENTRYType = new DynamicObjectType("BD_TAXMIXENTRY", IdView.IdViewType, null, 0, new object[]{ 
+			BD_TAXMIXENTRYType = new DynamicObjectType("BD_TAXMIXENTRY", IdView.IdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_TAXMIXENTRY"}
 			});
-			BD_TaxRateType = new DynamicObjectType("BD_TaxRate", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			BD_TaxRateType = new DynamicObjectType("BD_TaxRate", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_TAXRATE"}
 			});
-			BD_TAXTYPEType = new DynamicObjectType("BD_TAXTYPE", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			BD_TAXTYPEType = new DynamicObjectType("BD_TAXTYPE", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_TAXTYPE"}
 			});
-			BD_UNITType = new DynamicObjectType("BD_UNIT", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			BD_UNITType = new DynamicObjectType("BD_UNIT", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_UNIT"}
 			});
-			BillHeadType = new DynamicObjectType("BillHead", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			BillHeadType = new DynamicObjectType("BillHead", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_TAXRATE"}
 			});
-			BOS_ASSISTANTDATA_SELECTType = new DynamicObjectType("BOS_ASSISTANTDATA_SELECT", NameNumberView.NameNumberViewType, null, 0, new object[]{ 
+			BOS_ASSISTANTDATA_SELECTType = new DynamicObjectType("BOS_ASSISTANTDATA_SELECT", NameNumberView.NameNumberViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BAS_ASSISTANTDATAENTRY"}
 			});
-			ConditionType = new DynamicObjectType("Condition", NameNumberView.NameNumberViewType, null, 0, new object[]{ 
+			ConditionType = new DynamicObjectType("Condition", NameNumberView.NameNumberViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_RecCondition"}
 			});
-			DepartmentType = new DynamicObjectType("Department", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			DepartmentType = new DynamicObjectType("Department", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_DEPARTMENT"}
 			});
-			ENG_BOMType = new DynamicObjectType("ENG_BOM", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			ENG_BOMType = new DynamicObjectType("ENG_BOM", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_ENG_BOM"}
 			});
 			// This entity also has no base type, so it carries no inherited key property. Keep
 			// this in mind before you assume every row type here has an Id.
-			FDiscount_DetailType = new DynamicObjectType("FDiscount_Detail", null, null, 0, new object[]{ 
+			FDiscount_DetailType = new DynamicObjectType("FDiscount_Detail", null, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_SAL_DELNOTICEDISCDETAIL"}
 			});
 			// The link rows for entries have their own table. They are typed here so that an entry
 			// type can point to them later.
-			FEntity_LinkType = new DynamicObjectType("FEntity_Link", IdView.IdViewType, null, 0, new object[]{ 
+			FEntity_LinkType = new DynamicObjectType("FEntity_Link", IdView.IdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_SAL_DELIVERYNOTICEENTRY_LK"}
 			});
-			FLEXVALUESENTRYType = new DynamicObjectType("FLEXVALUESENTRY", NameNumberView.NameNumberViewType, null, 0, new object[]{ 
+			FLEXVALUESENTRYType = new DynamicObjectType("FLEXVALUESENTRY", NameNumberView.NameNumberViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BAS_FLEXVALUESENTRY"}
 			});
-			ItemType = new DynamicObjectType("Item", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			ItemType = new DynamicObjectType("Item", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="v_itemclass_owner"}
 			});
-			MATERIALType = new DynamicObjectType("MATERIAL", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			MATERIALType = new DynamicObjectType("MATERIAL", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_MATERIAL"}
 			});
-			MaterialBaseType = new DynamicObjectType("MaterialBase", IdView.IdViewType, null, 0, new object[]{ 
+			MaterialBaseType = new DynamicObjectType("MaterialBase", IdView.IdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="t_BD_MaterialBase"}
 			});
-			MaterialInvPtyType = new DynamicObjectType("MaterialInvPty", IdView.IdViewType, null, 0, new object[]{ 
+			MaterialInvPtyType = new DynamicObjectType("MaterialInvPty", IdView.IdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="t_BD_MaterialInvPty"}
 			});
-			MaterialSaleType = new DynamicObjectType("MaterialSale", IdView.IdViewType, null, 0, new object[]{ 
+			MaterialSaleType = new DynamicObjectType("MaterialSale", IdView.IdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="t_BD_MaterialSale"}
 			});
-			MaterialStockType = new DynamicObjectType("MaterialStock", IdView.IdViewType, null, 0, new object[]{ 
+			MaterialStockType = new DynamicObjectType("MaterialStock", IdView.IdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="t_BD_MaterialStock"}
 			});
-			OrganizationType = new DynamicObjectType("Organization", NameNumberView.NameNumberViewType, null, 0, new object[]{ 
+			OrganizationType = new DynamicObjectType("Organization", NameNumberView.NameNumberViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_ORG_Organizations"}
 			});
-			SAL_CUSTMATERIALType = new DynamicObjectType("SAL_CUSTMATERIAL", NameNumberView.NameNumberViewType, null, 0, new object[]{ 
+			SAL_CUSTMATERIALType = new DynamicObjectType("SAL_CUSTMATERIAL", NameNumberView.NameNumberViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_SAL_CUSTMATERIAL"}
 			});
 			// The entry, entry tax and finance types must exist before the collection properties
 			// below are registered against them. That is why all types are created first and all
 			// properties after.
-			SAL_DELIVERYNOTICEENTRYType = new DynamicObjectType("SAL_DELIVERYNOTICEENTRY", IdView.IdViewType, null, 0, new object[]{ 
+			SAL_DELIVERYNOTICEENTRYType = new DynamicObjectType("SAL_DELIVERYNOTICEENTRY", IdView.IdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_SAL_DELIVERYNOTICEENTRY"}
 			});
-			SAL_DELIVERYNOTICEENTRYTAXType = new DynamicObjectType("SAL_DELIVERYNOTICEENTRYTAX", IdView.IdViewType, null, 0, new object[]{ 
+			SAL_DELIVERYNOTICEENTRYTAXType = new DynamicObjectType("SAL_DELIVERYNOTICEENTRYTAX", IdView.IdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_SAL_DELIVERYNOTICEENTRYTAX"}
 			});
-			SAL_DELIVERYNOTICEFINType = new DynamicObjectType("SAL_DELIVERYNOTICEFIN", IdView.IdViewType, null, 0, new object[]{ 
+			SAL_DELIVERYNOTICEFINType = new DynamicObjectType("SAL_DELIVERYNOTICEFIN", IdView.IdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_SAL_DELIVERYNOTICEFIN"}
 			});
-			SAL_DISCOUNTLISTType = new DynamicObjectType("SAL_DISCOUNTLIST", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			SAL_DISCOUNTLISTType = new DynamicObjectType("SAL_DISCOUNTLIST", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_SAL_DISCOUNTLIST"}
 			});
-			SAL_PRICELISTType = new DynamicObjectType("SAL_PRICELIST", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			SAL_PRICELISTType = new DynamicObjectType("SAL_PRICELIST", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_SAL_PRICELIST"}
 			});
-			SupplierType = new DynamicObjectType("Supplier", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			SupplierType = new DynamicObjectType("Supplier", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="t_BD_Supplier"}
 			});
-			UNITType = new DynamicObjectType("UNIT", NameNumberMasterIdView.NameNumberMasterIdViewType, null, 0, new object[]{ 
+			UNITType = new DynamicObjectType("UNIT", NameNumberMasterIdView.NameNumberMasterIdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_UNIT"}
 			});
 			// Unit conversion rates are id-only rows. Unit types derive from
 			// NameNumberMasterIdView, which also gives them a master id.
-			UNITCONVERTRATEType = new DynamicObjectType("UNITCONVERTRATE", IdView.IdViewType, null, 0, new object[]{ 
+			UNITCONVERTRATEType = new DynamicObjectType("UNITCONVERTRATE", IdView.IdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_BD_UNITCONVERTRATE"}
 			});
 			// Creator, modifier, approver, canceller and closer all share this one User type over
 			// T_SEC_user. Its IdView base gives only the Id, so no name or number is inherited.
-			UserType = new DynamicObjectType("User", IdView.IdViewType, null, 0, new object[]{ 
+			UserType = new DynamicObjectType("User", IdView.IdViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="T_SEC_user"}
 			});
-			V_BD_OPERATORGROUPType = new DynamicObjectType("V_BD_OPERATORGROUP", NameNumberView.NameNumberViewType, null, 0, new object[]{ 
+			V_BD_OPERATORGROUPType = new DynamicObjectType("V_BD_OPERATORGROUP", NameNumberView.NameNumberViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="V_BD_OPERATORGROUP"}
 			});
-			V_BD_SALESMANType = new DynamicObjectType("V_BD_SALESMAN", NameNumberView.NameNumberViewType, null, 0, new object[]{ 
+			V_BD_SALESMANType = new DynamicObjectType("V_BD_SALESMAN", NameNumberView.NameNumberViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="V_BD_SALESMAN"}
 			});
-			V_BD_WAREHOUSEWORKERSType = new DynamicObjectType("V_BD_WAREHOUSEWORKERS", NameNumberView.NameNumberViewType, null, 0, new object[]{ 
+			V_BD_WAREHOUSEWORKERSType = new DynamicObjectType("V_BD_WAREHOUSEWORKERS", NameNumberView.NameNumberViewType, null, DataEntityTypeFlag.None, new object[]{ 
 			new DataEntityTypeAttribute{Alias="V_BD_WAREHOUSEWORKERS"}
 			});
 			// Dates are nullable so that an empty column loads as null rather than
