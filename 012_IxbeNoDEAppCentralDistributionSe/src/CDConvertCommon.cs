@@ -54,7 +54,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 			operateResults = new OperateResultCollection();
 			validationInfos = new List<ValidationErrorInfo>();
 			dicOpResult = new Dictionary<string, object>();
-			string text = "";
+			string billNos = "";
 			// An empty selection returns null instead of an empty result dictionary.
 			if (objs.Count<DynamicObject>() < 1)
 			{
@@ -74,7 +74,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 			{
 				throw new Exception("未找到默认单据转换规则，请检查单据转换设置！");
 			}
-			ListSelectedRow[] array = new ListSelectedRow[objs.Count<DynamicObject>()];
+			ListSelectedRow[] selectedRows = new ListSelectedRow[objs.Count<DynamicObject>()];
 			for (int i = 0; i < objs.Count<DynamicObject>(); i++)
 			{
 				DynamicObject dynamicObject = objs[i];
@@ -82,134 +82,134 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 				// throws here.
 				ListSelectedRow listSelectedRow = new ListSelectedRow(dynamicObject["FID"].ToString(), "", 0, sourceBill);
 				listSelectedRow.BillNo = dynamicObject["FBILLNO"].ToString();
-				array[i] = listSelectedRow;
+				selectedRows[i] = listSelectedRow;
 			}
-			IConvertService service2 = Kingdee.BOS.App.ServiceHelper.GetService<IConvertService>();
+			IConvertService convertService = Kingdee.BOS.App.ServiceHelper.GetService<IConvertService>();
 			OperateOption operateOption = OperateOption.Create();
 			// Permission checking is requested for this push; the batch overload pushes with no
 			// option.
 			operateOption.SetVariableValue("ValidatePermission", true);
-			PushArgs pushArgs = new PushArgs(convertRuleElement, array);
+			PushArgs pushArgs = new PushArgs(convertRuleElement, selectedRows);
 			if (!string.IsNullOrEmpty(targetBillTypeId))
 			{
 				pushArgs.TargetBillTypeId = targetBillTypeId;
 			}
-			ConvertOperationResult convertOperationResult = service2.Push(ctx, pushArgs, operateOption, true);
-			DynamicObject[] array2 = (from p in convertOperationResult.TargetDataEntities
+			ConvertOperationResult convertOperationResult = convertService.Push(ctx, pushArgs, operateOption, true);
+			DynamicObject[] targetDataObjects = (from p in convertOperationResult.TargetDataEntities
 			select p.DataEntity).ToArray<DynamicObject>();
 
-			ServiceFactory.CloseService(service2);
+			ServiceFactory.CloseService(convertService);
 			// The metadata service was already passed to CloseService above and is still used here
 			// to load the target form.
 			Kingdee.BOS.Core.Metadata.FormMetadata formMetadata = (Kingdee.BOS.Core.Metadata.FormMetadata)service.Load(ctx, targetBill, true);
-			List<BillNoInfo> billNo = CDConvertCommon.GetBillNo(ctx, formMetadata.BusinessInfo, array2);
-			for (int j = 0; j < array2.Length; j++)
+			List<BillNoInfo> billNo = CDConvertCommon.GetBillNo(ctx, formMetadata.BusinessInfo, targetDataObjects);
+			for (int j = 0; j < targetDataObjects.Length; j++)
 			{
 				// Assumes GetBillNo returns one entry per entity in the same order; fewer entries
 				// would throw here.
-				array2[j]["BillNo"] = billNo[j].BillNo;
-				text = text + billNo[j].BillNo + ",";
+				targetDataObjects[j]["BillNo"] = billNo[j].BillNo;
+				billNos = billNos + billNo[j].BillNo + ",";
 			}
-			OperateOption operateOption2 = OperateOption.Create();
-			OperateOptionUtils.SetIgnoreWarning(operateOption2, false);
-			ISetStatusService service3 = Kingdee.BOS.App.ServiceHelper.GetService<ISetStatusService>();
-			List<KeyValuePair<object, object>> list = new List<KeyValuePair<object, object>>();
-			List<object> list2 = new List<object>();
+			OperateOption saveOption = OperateOption.Create();
+			OperateOptionUtils.SetIgnoreWarning(saveOption, false);
+			ISetStatusService setStatusService = Kingdee.BOS.App.ServiceHelper.GetService<ISetStatusService>();
+			List<KeyValuePair<object, object>> pkValuePairs = new List<KeyValuePair<object, object>>();
+			List<object> statusValues = new List<object>();
 			ISaveService saveService = new SaveService();
-			IOperationResult operationResult = null;
-			IOperationResult operationResult2 = null;
-			IOperationResult operationResult3 = null;
-			IOperationResult operationResult4 = null;
+			IOperationResult draftResult = null;
+			IOperationResult saveResult = null;
+			IOperationResult submitResult = null;
+			IOperationResult statusResult = null;
 			try
 			{
 				// The documents are first stored as drafts under the Save operation number; draft
 				// primary keys feed the submit and status steps.
-				operationResult = new DraftService().Draft(ctx, formMetadata.BusinessInfo, array2, operateOption2, FormOperationEnum.Save.ToString());
-				object[] array3 = new object[operationResult.OperateResult.Count];
-				int num = 0;
+				draftResult = new DraftService().Draft(ctx, formMetadata.BusinessInfo, targetDataObjects, saveOption, FormOperationEnum.Save.ToString());
+				object[] draftPkValues = new object[draftResult.OperateResult.Count];
+				int pkIndex = 0;
 				// This success message is added as soon as the draft call returns, before its
 				// outcome is checked, with the placeholder key "Appdenix" instead of a real
 				// document key.
-				AddMsgResult(ResManager.LoadKDString("自动下推成功", "016059000000900", SubSystemType.BOS, new object[0]), pushMessage + ResManager.LoadKDString("成功！单据编号：", "016059000000901", SubSystemType.BOS, new object[0]) + text, true, "Appdenix");
-				using (IEnumerator<OperateResult> enumerator = operationResult.OperateResult.GetEnumerator())
+				AddMsgResult(ResManager.LoadKDString("自动下推成功", "016059000000900", SubSystemType.BOS, new object[0]), pushMessage + ResManager.LoadKDString("成功！单据编号：", "016059000000901", SubSystemType.BOS, new object[0]) + billNos, true, "Appdenix");
+				using (IEnumerator<OperateResult> enumerator = draftResult.OperateResult.GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
 						OperateResult item = enumerator.Current;
 						operateResults.Add(item);
-						array3[num] = item.PKValue;
-						list.Add(new KeyValuePair<object, object>(item.PKValue, ""));
-						num++;
+						draftPkValues[pkIndex] = item.PKValue;
+						pkValuePairs.Add(new KeyValuePair<object, object>(item.PKValue, ""));
+						pkIndex++;
 					}
 				}
 				// Save runs only for BatchSave, BatchSubmit or SetBillStatus, and only when the
 				// draft succeeded; with Save or any other value the documents stay as drafts.
-				if (operationResult.OperateResult.Count != 0 && (OperationEnum == FormOperationEnum.BatchSave || OperationEnum == FormOperationEnum.BatchSubmit || OperationEnum == FormOperationEnum.SetBillStatus))
+				if (draftResult.OperateResult.Count != 0 && (OperationEnum == FormOperationEnum.BatchSave || OperationEnum == FormOperationEnum.BatchSubmit || OperationEnum == FormOperationEnum.SetBillStatus))
 				{
-					if (operationResult != null && operationResult.IsSuccess)
+					if (draftResult != null && draftResult.IsSuccess)
 					{
-						operationResult2 = new SaveService().Save(ctx, formMetadata.BusinessInfo, array2, operateOption2, FormOperationEnum.BatchSave.ToString());
+						saveResult = new SaveService().Save(ctx, formMetadata.BusinessInfo, targetDataObjects, saveOption, FormOperationEnum.BatchSave.ToString());
 						// Save results are reported only when BatchSave is the final stage; for
 						// BatchSubmit and SetBillStatus only the last stage's results and
 						// validation errors reach the caller.
 						if (OperationEnum == FormOperationEnum.BatchSave)
 						{
-							using (IEnumerator<OperateResult> enumerator = operationResult2.OperateResult.GetEnumerator())
+							using (IEnumerator<OperateResult> enumerator = saveResult.OperateResult.GetEnumerator())
 							{
 								while (enumerator.MoveNext())
 								{
-									OperateResult item2 = enumerator.Current;
-									operateResults.Add(item2);
+									OperateResult saveOperateResult = enumerator.Current;
+									operateResults.Add(saveOperateResult);
 								}
 							}
-							foreach (ValidationErrorInfo item3 in operationResult2.ValidationErrors)
+							foreach (ValidationErrorInfo saveError in saveResult.ValidationErrors)
 							{
-								validationInfos.Add(item3);
+								validationInfos.Add(saveError);
 							}
 						}
 					}
 				}
 				// Each later stage requires the stage before it to have produced results, so a
 				// save with no results also stops submit and approval.
-				if ((OperationEnum == FormOperationEnum.BatchSubmit || OperationEnum == FormOperationEnum.SetBillStatus) && operationResult2 != null && operationResult2.OperateResult.Count > 0)
+				if ((OperationEnum == FormOperationEnum.BatchSubmit || OperationEnum == FormOperationEnum.SetBillStatus) && saveResult != null && saveResult.OperateResult.Count > 0)
 				{
 					// Submit is keyed by the primary keys the draft returned, not by the entities,
 					// and runs only when the save returned at least one result.
-					operationResult3 = new SubmitService().Submit(ctx, formMetadata.BusinessInfo, array3, FormOperationEnum.BatchSubmit.ToString(), operateOption2);
+					submitResult = new SubmitService().Submit(ctx, formMetadata.BusinessInfo, draftPkValues, FormOperationEnum.BatchSubmit.ToString(), saveOption);
 					if (OperationEnum == FormOperationEnum.BatchSubmit)
 					{
-						using (IEnumerator<OperateResult> enumerator = operationResult3.OperateResult.GetEnumerator())
+						using (IEnumerator<OperateResult> enumerator = submitResult.OperateResult.GetEnumerator())
 						{
 							while (enumerator.MoveNext())
 							{
-								OperateResult item4 = enumerator.Current;
-								operateResults.Add(item4);
+								OperateResult submitOperateResult = enumerator.Current;
+								operateResults.Add(submitOperateResult);
 							}
 						}
-						foreach (ValidationErrorInfo item5 in operationResult3.ValidationErrors)
+						foreach (ValidationErrorInfo submitError in submitResult.ValidationErrors)
 						{
-							validationInfos.Add(item5);
+							validationInfos.Add(submitError);
 						}
 					}
 				}
-				if (OperationEnum == FormOperationEnum.SetBillStatus && operationResult3 != null && operationResult3.OperateResult.Count > 0)
+				if (OperationEnum == FormOperationEnum.SetBillStatus && submitResult != null && submitResult.OperateResult.Count > 0)
 				{
 					// The two values passed with SetBillStatus here are "1" and an empty string;
-					// every key in list is paired with an empty value.
-					list2.Add("1");
-					list2.Add("");
-					operationResult4 = service3.SetBillStatus(ctx, formMetadata.BusinessInfo, list, list2, FormOperationEnum.SetBillStatus.ToString(), null);
-					using (IEnumerator<OperateResult> enumerator = operationResult4.OperateResult.GetEnumerator())
+					// every key in pkValuePairs is paired with an empty value.
+					statusValues.Add("1");
+					statusValues.Add("");
+					statusResult = setStatusService.SetBillStatus(ctx, formMetadata.BusinessInfo, pkValuePairs, statusValues, FormOperationEnum.SetBillStatus.ToString(), null);
+					using (IEnumerator<OperateResult> enumerator = statusResult.OperateResult.GetEnumerator())
 					{
 						while (enumerator.MoveNext())
 						{
-							OperateResult item6 = enumerator.Current;
-							operateResults.Add(item6);
+							OperateResult statusOperateResult = enumerator.Current;
+							operateResults.Add(statusOperateResult);
 						}
 					}
-					foreach (ValidationErrorInfo item7 in operationResult4.ValidationErrors)
+					foreach (ValidationErrorInfo statusError in statusResult.ValidationErrors)
 					{
-						validationInfos.Add(item7);
+						validationInfos.Add(statusError);
 					}
 				}
 			}
@@ -222,12 +222,12 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 			// A failed draft is rethrown after the catch with the joined draft messages, so
 			// callers get a KDException rather than a partial result; failures in save, submit or
 			// status change are not rethrown and only show up in the collected results.
-			if (operationResult != null && !operationResult.IsSuccess)
+			if (draftResult != null && !draftResult.IsSuccess)
 			{
 				StringBuilder stringBuilder = new StringBuilder();
-				for (int k = 0; k < operationResult.OperateResult.Count; k++)
+				for (int k = 0; k < draftResult.OperateResult.Count; k++)
 				{
-					stringBuilder.AppendLine(operationResult.OperateResult[k].Message);
+					stringBuilder.AppendLine(draftResult.OperateResult[k].Message);
 				}
 				throw new KDException("", stringBuilder.ToString());
 			}
@@ -257,19 +257,19 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 			{
 				return null;
 			}
-			int num = 0;
-			while (num < objsDic.Count<KeyValuePair<int, DynamicObjectCollection>>())
+			int pairIndex = 0;
+			while (pairIndex < objsDic.Count<KeyValuePair<int, DynamicObjectCollection>>())
 			{
-				DynamicObjectCollection objs = objsDic[num];
-				string text = sourceBillDic[num];
-				string text2 = targetBillDic[num];
-				string text3 = "";
-				if (targetBillTypeDic != null && targetBillTypeDic.ContainsKey(num))
+				DynamicObjectCollection objs = objsDic[pairIndex];
+				string sourceBill = sourceBillDic[pairIndex];
+				string targetBill = targetBillDic[pairIndex];
+				string targetBillTypeId = "";
+				if (targetBillTypeDic != null && targetBillTypeDic.ContainsKey(pairIndex))
 				{
-					text3 = targetBillTypeDic[num];
+					targetBillTypeId = targetBillTypeDic[pairIndex];
 				}
-				string text4 = pushMessageDic[num];
-				string text5 = "";
+				string pushMessage = pushMessageDic[pairIndex];
+				string billNos = "";
 				// An empty collection for any key returns null for the whole call, discarding
 				// results already collected for earlier keys.
 				if (objs.Count<DynamicObject>() < 1)
@@ -277,7 +277,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 					return null;
 				}
 				IMetaDataService service = Kingdee.BOS.App.ServiceHelper.GetService<IMetaDataService>();
-				List<ConvertRuleElement> convertRules = service.GetConvertRules(ctx, text, text2);
+				List<ConvertRuleElement> convertRules = service.GetConvertRules(ctx, sourceBill, targetBill);
 				ConvertRuleElement convertRuleElement = convertRules.FirstOrDefault((ConvertRuleElement t) => t.IsDefault);
 				if (flowKey != "DEFAULT")
 				{
@@ -288,116 +288,116 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 				{
 					throw new Exception("未找到默认单据转换规则，请检查单据转换设置！");
 				}
-				ListSelectedRow[] array = new ListSelectedRow[objs.Count<DynamicObject>()];
+				ListSelectedRow[] selectedRows = new ListSelectedRow[objs.Count<DynamicObject>()];
 				for (int i = 0; i < objs.Count<DynamicObject>(); i++)
 				{
 					DynamicObject dynamicObject = objs[i];
-					ListSelectedRow listSelectedRow = new ListSelectedRow(dynamicObject["FID"].ToString(), "", 0, text);
+					ListSelectedRow listSelectedRow = new ListSelectedRow(dynamicObject["FID"].ToString(), "", 0, sourceBill);
 					listSelectedRow.BillNo = dynamicObject["FBILLNO"].ToString();
-					array[i] = listSelectedRow;
+					selectedRows[i] = listSelectedRow;
 				}
-				IConvertService service2 = Kingdee.BOS.App.ServiceHelper.GetService<IConvertService>();
-				PushArgs pushArgs = new PushArgs(convertRuleElement, array);
-				if (!string.IsNullOrEmpty(text3))
+				IConvertService convertService = Kingdee.BOS.App.ServiceHelper.GetService<IConvertService>();
+				PushArgs pushArgs = new PushArgs(convertRuleElement, selectedRows);
+				if (!string.IsNullOrEmpty(targetBillTypeId))
 				{
-					pushArgs.TargetBillTypeId = text3;
+					pushArgs.TargetBillTypeId = targetBillTypeId;
 				}
 				// No operate option is passed here, unlike the single-pair overload.
-				ConvertOperationResult convertOperationResult = service2.Push(ctx, pushArgs, null, true);
+				ConvertOperationResult convertOperationResult = convertService.Push(ctx, pushArgs, null, true);
 				DynamicObject[] targetDyDos = (from p in convertOperationResult.TargetDataEntities
 				select p.DataEntity).ToArray<DynamicObject>();
-				ServiceFactory.CloseService(service2);
-				Kingdee.BOS.Core.Metadata.FormMetadata formMetadata = (Kingdee.BOS.Core.Metadata.FormMetadata)service.Load(ctx, text2, true);
+				ServiceFactory.CloseService(convertService);
+				Kingdee.BOS.Core.Metadata.FormMetadata formMetadata = (Kingdee.BOS.Core.Metadata.FormMetadata)service.Load(ctx, targetBill, true);
 				List<BillNoInfo> billNo = CDConvertCommon.GetBillNo(ctx, formMetadata.BusinessInfo, targetDyDos);
 				for (int j = 0; j < targetDyDos.Length; j++)
 				{
 					targetDyDos[j]["BillNo"] = billNo[j].BillNo;
-					text5 = text5 + billNo[j].BillNo + ",";
+					billNos = billNos + billNo[j].BillNo + ",";
 				}
 				OperateOption operateOption = OperateOption.Create();
 				OperateOptionUtils.SetIgnoreWarning(operateOption, false);
-				ISetStatusService service3 = Kingdee.BOS.App.ServiceHelper.GetService<ISetStatusService>();
-				List<KeyValuePair<object, object>> list = new List<KeyValuePair<object, object>>();
-				List<object> list2 = new List<object>();
+				ISetStatusService setStatusService = Kingdee.BOS.App.ServiceHelper.GetService<ISetStatusService>();
+				List<KeyValuePair<object, object>> pkValuePairs = new List<KeyValuePair<object, object>>();
+				List<object> statusValues = new List<object>();
 				ISaveService saveService = new SaveService();
-				IOperationResult operationResult = null;
-				IOperationResult operationResult2 = null;
-				IOperationResult operationResult3 = null;
-				IOperationResult operationResult4 = null;
+				IOperationResult draftResult = null;
+				IOperationResult saveResult = null;
+				IOperationResult submitResult = null;
+				IOperationResult statusResult = null;
 				try
 				{
-					operationResult = new DraftService().Draft(ctx, formMetadata.BusinessInfo, targetDyDos, operateOption, FormOperationEnum.Save.ToString());
-					object[] array2 = new object[operationResult.OperateResult.Count];
-					int num2 = 0;
-					AddMsgResult(ResManager.LoadKDString("自动下推成功", "016059000000900", SubSystemType.BOS, new object[0]), text4 + ResManager.LoadKDString("成功！单据编号：", "016059000000901", SubSystemType.BOS, new object[0]) + text5, true, "Appdenix");
-					using (IEnumerator<OperateResult> enumerator = operationResult.OperateResult.GetEnumerator())
+					draftResult = new DraftService().Draft(ctx, formMetadata.BusinessInfo, targetDyDos, operateOption, FormOperationEnum.Save.ToString());
+					object[] draftPkValues = new object[draftResult.OperateResult.Count];
+					int pkIndex = 0;
+					AddMsgResult(ResManager.LoadKDString("自动下推成功", "016059000000900", SubSystemType.BOS, new object[0]), pushMessage + ResManager.LoadKDString("成功！单据编号：", "016059000000901", SubSystemType.BOS, new object[0]) + billNos, true, "Appdenix");
+					using (IEnumerator<OperateResult> enumerator = draftResult.OperateResult.GetEnumerator())
 					{
 						while (enumerator.MoveNext())
 						{
 							OperateResult item = enumerator.Current;
 							operateResults.Add(item);
-							array2[num2] = item.PKValue;
-							list.Add(new KeyValuePair<object, object>(item.PKValue, ""));
-							num2++;
+							draftPkValues[pkIndex] = item.PKValue;
+							pkValuePairs.Add(new KeyValuePair<object, object>(item.PKValue, ""));
+							pkIndex++;
 						}
 					}
-					if (operationResult.OperateResult.Count != 0 && (OperationEnum == FormOperationEnum.BatchSave || OperationEnum == FormOperationEnum.BatchSubmit || OperationEnum == FormOperationEnum.SetBillStatus))
+					if (draftResult.OperateResult.Count != 0 && (OperationEnum == FormOperationEnum.BatchSave || OperationEnum == FormOperationEnum.BatchSubmit || OperationEnum == FormOperationEnum.SetBillStatus))
 					{
-						if (operationResult != null && operationResult.IsSuccess)
+						if (draftResult != null && draftResult.IsSuccess)
 						{
-							operationResult2 = new SaveService().Save(ctx, formMetadata.BusinessInfo, targetDyDos, operateOption, FormOperationEnum.BatchSave.ToString());
+							saveResult = new SaveService().Save(ctx, formMetadata.BusinessInfo, targetDyDos, operateOption, FormOperationEnum.BatchSave.ToString());
 							if (OperationEnum == FormOperationEnum.BatchSave)
 							{
-								using (IEnumerator<OperateResult> enumerator = operationResult2.OperateResult.GetEnumerator())
+								using (IEnumerator<OperateResult> enumerator = saveResult.OperateResult.GetEnumerator())
 								{
 									while (enumerator.MoveNext())
 									{
-										OperateResult item2 = enumerator.Current;
-										operateResults.Add(item2);
+										OperateResult saveOperateResult = enumerator.Current;
+										operateResults.Add(saveOperateResult);
 									}
 								}
-								foreach (ValidationErrorInfo item3 in operationResult2.ValidationErrors)
+								foreach (ValidationErrorInfo saveError in saveResult.ValidationErrors)
 								{
-									validationInfos.Add(item3);
+									validationInfos.Add(saveError);
 								}
 							}
 						}
 					}
-					if ((OperationEnum == FormOperationEnum.BatchSubmit || OperationEnum == FormOperationEnum.SetBillStatus) && operationResult2 != null && operationResult2.OperateResult.Count > 0)
+					if ((OperationEnum == FormOperationEnum.BatchSubmit || OperationEnum == FormOperationEnum.SetBillStatus) && saveResult != null && saveResult.OperateResult.Count > 0)
 					{
-						operationResult3 = new SubmitService().Submit(ctx, formMetadata.BusinessInfo, array2, FormOperationEnum.BatchSubmit.ToString(), operateOption);
+						submitResult = new SubmitService().Submit(ctx, formMetadata.BusinessInfo, draftPkValues, FormOperationEnum.BatchSubmit.ToString(), operateOption);
 						if (OperationEnum == FormOperationEnum.BatchSubmit)
 						{
-							using (IEnumerator<OperateResult> enumerator = operationResult3.OperateResult.GetEnumerator())
+							using (IEnumerator<OperateResult> enumerator = submitResult.OperateResult.GetEnumerator())
 							{
 								while (enumerator.MoveNext())
 								{
-									OperateResult item4 = enumerator.Current;
-									operateResults.Add(item4);
+									OperateResult submitOperateResult = enumerator.Current;
+									operateResults.Add(submitOperateResult);
 								}
 							}
-							foreach (ValidationErrorInfo item5 in operationResult3.ValidationErrors)
+							foreach (ValidationErrorInfo submitError in submitResult.ValidationErrors)
 							{
-								validationInfos.Add(item5);
+								validationInfos.Add(submitError);
 							}
 						}
 					}
-					if (OperationEnum == FormOperationEnum.SetBillStatus && operationResult3 != null && operationResult3.OperateResult.Count > 0)
+					if (OperationEnum == FormOperationEnum.SetBillStatus && submitResult != null && submitResult.OperateResult.Count > 0)
 					{
-						list2.Add("1");
-						list2.Add("");
-						operationResult4 = service3.SetBillStatus(ctx, formMetadata.BusinessInfo, list, list2, FormOperationEnum.SetBillStatus.ToString(), null);
-						using (IEnumerator<OperateResult> enumerator = operationResult4.OperateResult.GetEnumerator())
+						statusValues.Add("1");
+						statusValues.Add("");
+						statusResult = setStatusService.SetBillStatus(ctx, formMetadata.BusinessInfo, pkValuePairs, statusValues, FormOperationEnum.SetBillStatus.ToString(), null);
+						using (IEnumerator<OperateResult> enumerator = statusResult.OperateResult.GetEnumerator())
 						{
 							while (enumerator.MoveNext())
 							{
-								OperateResult item6 = enumerator.Current;
-								operateResults.Add(item6);
+								OperateResult statusOperateResult = enumerator.Current;
+								operateResults.Add(statusOperateResult);
 							}
 						}
-						foreach (ValidationErrorInfo item7 in operationResult4.ValidationErrors)
+						foreach (ValidationErrorInfo statusError in statusResult.ValidationErrors)
 						{
-							validationInfos.Add(item7);
+							validationInfos.Add(statusError);
 						}
 					}
 				}
@@ -407,17 +407,17 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 				}
 				// A failed draft for one pair throws and abandons the later pairs; pairs already
 				// processed stay drafted or saved.
-				if (operationResult != null && !operationResult.IsSuccess)
+				if (draftResult != null && !draftResult.IsSuccess)
 				{
 					StringBuilder stringBuilder = new StringBuilder();
-					for (int k = 0; k < operationResult.OperateResult.Count; k++)
+					for (int k = 0; k < draftResult.OperateResult.Count; k++)
 					{
-						stringBuilder.AppendLine(operationResult.OperateResult[k].Message);
+						stringBuilder.AppendLine(draftResult.OperateResult[k].Message);
 					}
 					throw new KDException("", stringBuilder.ToString());
 				}
 				ServiceFactory.CloseService(saveService);
-				num++;
+				pairIndex++;
 			}
 			// The results are added only after every pair has been processed, so they cover all
 			// pairs together.
