@@ -445,8 +445,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 				}
 			};
 			BusinessDataService businessDataService = new BusinessDataService();
-			List<BillNoInfo> billNo = businessDataService.GetBillNo(ctx, businessInfo, DataObject, customParams, "");
-			return billNo;
+			return businessDataService.GetBillNo(ctx, businessInfo, DataObject, customParams, "");
 		}
 
 		/// <summary>
