@@ -91,64 +91,64 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 		/// </summary>
 		private void SetRelationOrg(ExtendedDataEntity billHeadData, Context ctx, BusinessInfo businessInfo)
 		{
-			long num = Convert.ToInt64(billHeadData["FDistributionOrgId_Id"]);
+			long distributionOrgId = Convert.ToInt64(billHeadData["FDistributionOrgId_Id"]);
 			DynamicObjectCollection dynamicObjectCollection = billHeadData["FEntity"] as DynamicObjectCollection;
-			long num2 = CommonExpand.GetDynamicValue<long>(dynamicObjectCollection.First<DynamicObject>(), "FPurchaseOrgId_Id", 0L);
-			DynamicObject dynamicObject = null;
-			DynamicObject dynamicObject2 = null;
-			bool flag = false;
-			bool flag2 = false;
-			if (num2 == 0L)
+			long purchaseOrgId = CommonExpand.GetDynamicValue<long>(dynamicObjectCollection.First<DynamicObject>(), "FPurchaseOrgId_Id", 0L);
+			DynamicObject purchaseOrg = null;
+			DynamicObject processOrg = null;
+			bool setPurchaseOrg = false;
+			bool setProcessOrg = false;
+			if (purchaseOrgId == 0L)
 			{
-				flag = true;
+				setPurchaseOrg = true;
 				// Relationship type 104 resolves the purchase organisation from the distribution
 				// organisation; when there is none, the distribution organisation itself is used.
-				object[] orgByBizRelationship = OrganizationServiceHelper.GetOrgByBizRelationship(ctx, num, 104L, true, false);
-				num2 = ((orgByBizRelationship != null && orgByBizRelationship.Length > 0) ? Convert.ToInt64(orgByBizRelationship[0]) : num);
-				dynamicObject = CommonServiceHelper.GetDynamicObjectValue(ctx, "FPurchaseOrgId", num2.ToString(), businessInfo);
+				object[] purchaseOrgIds = OrganizationServiceHelper.GetOrgByBizRelationship(ctx, distributionOrgId, 104L, true, false);
+				purchaseOrgId = ((purchaseOrgIds != null && purchaseOrgIds.Length > 0) ? Convert.ToInt64(purchaseOrgIds[0]) : distributionOrgId);
+				purchaseOrg = CommonServiceHelper.GetDynamicObjectValue(ctx, "FPurchaseOrgId", purchaseOrgId.ToString(), businessInfo);
 			}
-			long num3 = CommonExpand.GetDynamicValue<long>(dynamicObjectCollection.First<DynamicObject>(), "FProcessOrgId_Id", 0L);
-			if (num3 == 0L)
+			long processOrgId = CommonExpand.GetDynamicValue<long>(dynamicObjectCollection.First<DynamicObject>(), "FProcessOrgId_Id", 0L);
+			if (processOrgId == 0L)
 			{
-				flag2 = true;
+				setProcessOrg = true;
 				// The same fallback with relationship type 109 gives the process organisation.
-				object[] orgByBizRelationship2 = OrganizationServiceHelper.GetOrgByBizRelationship(ctx, num, 109L, true, false);
-				num3 = ((orgByBizRelationship2 != null && orgByBizRelationship2.Length > 0) ? Convert.ToInt64(orgByBizRelationship2[0]) : num);
-				dynamicObject2 = CommonServiceHelper.GetDynamicObjectValue(ctx, "FProcessOrgId", num3.ToString(), businessInfo);
+				object[] processOrgIds = OrganizationServiceHelper.GetOrgByBizRelationship(ctx, distributionOrgId, 109L, true, false);
+				processOrgId = ((processOrgIds != null && processOrgIds.Length > 0) ? Convert.ToInt64(processOrgIds[0]) : distributionOrgId);
+				processOrg = CommonServiceHelper.GetDynamicObjectValue(ctx, "FProcessOrgId", processOrgId.ToString(), businessInfo);
 			}
-			DynamicObject dynamicObjectValue = CommonServiceHelper.GetDynamicObjectValue(ctx, "FPlanOrgId", num.ToString(), businessInfo);
+			DynamicObject planOrg = CommonServiceHelper.GetDynamicObjectValue(ctx, "FPlanOrgId", distributionOrgId.ToString(), businessInfo);
 			// Distinct material master ids are used to look up each material's workshop in the
 			// process organisation.
-			List<long> list = dynamicObjectCollection.Select((DynamicObject p) => CommonExpand.GetDynamicValue<long>(CommonExpand.GetDynamicValue<DynamicObject>(p, "materialId", null), "msterId", 0L)).Distinct<long>().ToList<long>();
-			DynamicObjectCollection fdeptIdByMaterialMasterId = this.GetFDeptIdByMaterialMasterId(ctx, num3, list);
-			Dictionary<long, long> dictionary = new Dictionary<long, long>();
+			List<long> masterIds = dynamicObjectCollection.Select((DynamicObject p) => CommonExpand.GetDynamicValue<long>(CommonExpand.GetDynamicValue<DynamicObject>(p, "materialId", null), "msterId", 0L)).Distinct<long>().ToList<long>();
+			DynamicObjectCollection fdeptIdByMaterialMasterId = this.GetFDeptIdByMaterialMasterId(ctx, processOrgId, masterIds);
+			Dictionary<long, long> workshopByMasterId = new Dictionary<long, long>();
 			if (fdeptIdByMaterialMasterId.Count > 0)
 			{
 				// ToDictionary throws if one master id returns two workshop rows.
-				dictionary = fdeptIdByMaterialMasterId.ToDictionary((DynamicObject p) => CommonExpand.GetDynamicValue<long>(p, "FMASTERID", 0L), (DynamicObject p) => CommonExpand.GetDynamicValue<long>(p, "FWORKSHOPID", 0L));
+				workshopByMasterId = fdeptIdByMaterialMasterId.ToDictionary((DynamicObject p) => CommonExpand.GetDynamicValue<long>(p, "FMASTERID", 0L), (DynamicObject p) => CommonExpand.GetDynamicValue<long>(p, "FWORKSHOPID", 0L));
 			}
-			foreach (DynamicObject dynamicObject3 in dynamicObjectCollection)
+			foreach (DynamicObject entryRow in dynamicObjectCollection)
 			{
-				if (flag)
+				if (setPurchaseOrg)
 				{
-					dynamicObject3["FPurchaseOrgId_Id"] = num2;
-					dynamicObject3["FPurchaseOrgId"] = dynamicObject;
+					entryRow["FPurchaseOrgId_Id"] = purchaseOrgId;
+					entryRow["FPurchaseOrgId"] = purchaseOrg;
 				}
-				if (flag2)
+				if (setProcessOrg)
 				{
-					dynamicObject3["FProcessOrgId_Id"] = num3;
-					dynamicObject3["FProcessOrgId"] = dynamicObject2;
+					entryRow["FProcessOrgId_Id"] = processOrgId;
+					entryRow["FProcessOrgId"] = processOrg;
 				}
-				dynamicObject3["FPlanOrgId_Id"] = num;
-				dynamicObject3["FPlanOrgId"] = dynamicObjectValue;
-				long dynamicValue = CommonExpand.GetDynamicValue<long>(CommonExpand.GetDynamicValue<DynamicObject>(dynamicObject3, "materialId", null), "msterId", 0L);
-				long num4 = dictionary.ContainsKey(dynamicValue) ? dictionary[dynamicValue] : 0L;
+				entryRow["FPlanOrgId_Id"] = distributionOrgId;
+				entryRow["FPlanOrgId"] = planOrg;
+				long masterId = CommonExpand.GetDynamicValue<long>(CommonExpand.GetDynamicValue<DynamicObject>(entryRow, "materialId", null), "msterId", 0L);
+				long workshopId = workshopByMasterId.ContainsKey(masterId) ? workshopByMasterId[masterId] : 0L;
 				// A processing plant is set only when a workshop was found; otherwise the row
 				// keeps its earlier value.
-				if (num4 != 0L)
+				if (workshopId != 0L)
 				{
-					dynamicObject3["FProcessingPlant_Id"] = num4;
-					dynamicObject3["FProcessingPlant"] = CommonServiceHelper.GetDynamicObjectValue(ctx, "FProcessingPlant", num4.ToString(), businessInfo);
+					entryRow["FProcessingPlant_Id"] = workshopId;
+					entryRow["FProcessingPlant"] = CommonServiceHelper.GetDynamicObjectValue(ctx, "FProcessingPlant", workshopId.ToString(), businessInfo);
 				}
 			}
 		}
@@ -159,12 +159,12 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 		/// </summary>
 		private void GetSummaryList(ExtendedDataEntity billHeadData, Context ctx, BusinessInfo businessInfo)
 		{
-			string text = billHeadData["FSGROUPBY"].ToString();
+			string groupBy = billHeadData["FSGROUPBY"].ToString();
 			global::System.Data.DataTable dataTable = new global::System.Data.DataTable();
-			DynamicObject dynamicObject = (DynamicObject)billHeadData["FDistributionOrgId"];
-			int num = Convert.ToInt32(dynamicObject["ID"]);
+			DynamicObject distributionOrg = (DynamicObject)billHeadData["FDistributionOrgId"];
+			int distributionOrgId = Convert.ToInt32(distributionOrg["ID"]);
 			DynamicObjectCollection dynamicObjectCollection = billHeadData["FEntity"] as DynamicObjectCollection;
-			dataTable = DistributionSumServiceHelper.GetSummaryList(ctx, num, text, dynamicObjectCollection);
+			dataTable = DistributionSumServiceHelper.GetSummaryList(ctx, distributionOrgId, groupBy, dynamicObjectCollection);
 			this.SetSumEntry(billHeadData, dataTable, ctx, businessInfo);
 		}
 
@@ -176,54 +176,54 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 			DynamicObjectCollection dynamicObjectCollection = billHeadData["FEntity1"] as DynamicObjectCollection;
 			for (int i = 0; i < dtSummary.Rows.Count; i++)
 			{
-				DynamicObject dynamicObject = new DynamicObject(dynamicObjectCollection.DynamicCollectionItemPropertyType);
-				long num = Convert.ToInt64(dtSummary.Rows[i]["FMaterialId_id"]);
-				DynamicObject dynamicObjectValue = CommonServiceHelper.GetDynamicObjectValue(base.Context, "FMaterialId", num.ToString(), businessInfo);
+				DynamicObject sumRow = new DynamicObject(dynamicObjectCollection.DynamicCollectionItemPropertyType);
+				long materialId = Convert.ToInt64(dtSummary.Rows[i]["FMaterialId_id"]);
+				DynamicObject material = CommonServiceHelper.GetDynamicObjectValue(base.Context, "FMaterialId", materialId.ToString(), businessInfo);
 				// Base and stock units come from the first MaterialBase and MaterialStock rows; a
 				// material without them throws here.
-				long num2 = Convert.ToInt64((dynamicObjectValue["MaterialBase"] as DynamicObjectCollection)[0]["BaseUnitId_id"]);
-				long num3 = Convert.ToInt64((dynamicObjectValue["MaterialStock"] as DynamicObjectCollection)[0]["StoreUnitId_id"]);
-				long num4 = Convert.ToInt64(dtSummary.Rows[i]["FAUXUnitId_id"]);
-				DynamicObject dynamicObjectValue2 = CommonServiceHelper.GetDynamicObjectValue(base.Context, "FSumBaseUnitID", num2.ToString(), businessInfo);
-				DynamicObject dynamicObjectValue3 = CommonServiceHelper.GetDynamicObjectValue(base.Context, "FSumUnitID", num3.ToString(), businessInfo);
-				DynamicObject dynamicObjectValue4 = CommonServiceHelper.GetDynamicObjectValue(base.Context, "FSumAuxUnitID", num4.ToString(), businessInfo);
-				dynamicObject["SEQ"] = i + 1;
-				dynamicObject["FSumMaterialId_Id"] = num;
-				dynamicObject["FSumMaterialId"] = dynamicObjectValue;
-				dynamicObject["FSumBaseUnitID_id"] = num2;
-				dynamicObject["FSumBaseUnitID"] = dynamicObjectValue2;
-				dynamicObject["FSumUnitID_id"] = num3;
-				dynamicObject["FSumUnitID"] = dynamicObjectValue3;
-				dynamicObject["SumAuxUnitID_id"] = num4;
-				dynamicObject["SumAuxUnitID"] = dynamicObjectValue4;
-				dynamicObject["FSumArrivalDate"] = Convert.ToDateTime(dtSummary.Rows[i]["FArrivalDate"].ToString());
-				decimal num5 = Convert.ToDecimal(dtSummary.Rows[i]["FApplyBaseQty"]);
-				decimal num6 = Convert.ToDecimal(dtSummary.Rows[i]["FBaseUnitQty"]);
-				decimal num7 = Convert.ToDecimal(dtSummary.Rows[i]["FLeaveStockQty"]);
-				decimal num8 = Convert.ToDecimal(dtSummary.Rows[i]["FShortQty"]);
-				dynamicObject["SumReqBaseQty"] = num5;
-				dynamicObject["SumApproveBaseQty"] = num6;
-				dynamicObject["FLeaveStockBaseQty"] = num7;
-				dynamicObject["FShortBaseQty"] = num8;
+				long baseUnitId = Convert.ToInt64((material["MaterialBase"] as DynamicObjectCollection)[0]["BaseUnitId_id"]);
+				long stockUnitId = Convert.ToInt64((material["MaterialStock"] as DynamicObjectCollection)[0]["StoreUnitId_id"]);
+				long auxUnitId = Convert.ToInt64(dtSummary.Rows[i]["FAUXUnitId_id"]);
+				DynamicObject baseUnit = CommonServiceHelper.GetDynamicObjectValue(base.Context, "FSumBaseUnitID", baseUnitId.ToString(), businessInfo);
+				DynamicObject stockUnit = CommonServiceHelper.GetDynamicObjectValue(base.Context, "FSumUnitID", stockUnitId.ToString(), businessInfo);
+				DynamicObject auxUnit = CommonServiceHelper.GetDynamicObjectValue(base.Context, "FSumAuxUnitID", auxUnitId.ToString(), businessInfo);
+				sumRow["SEQ"] = i + 1;
+				sumRow["FSumMaterialId_Id"] = materialId;
+				sumRow["FSumMaterialId"] = material;
+				sumRow["FSumBaseUnitID_id"] = baseUnitId;
+				sumRow["FSumBaseUnitID"] = baseUnit;
+				sumRow["FSumUnitID_id"] = stockUnitId;
+				sumRow["FSumUnitID"] = stockUnit;
+				sumRow["SumAuxUnitID_id"] = auxUnitId;
+				sumRow["SumAuxUnitID"] = auxUnit;
+				sumRow["FSumArrivalDate"] = Convert.ToDateTime(dtSummary.Rows[i]["FArrivalDate"].ToString());
+				decimal applyBaseQty = Convert.ToDecimal(dtSummary.Rows[i]["FApplyBaseQty"]);
+				decimal approveBaseQty = Convert.ToDecimal(dtSummary.Rows[i]["FBaseUnitQty"]);
+				decimal leaveStockBaseQty = Convert.ToDecimal(dtSummary.Rows[i]["FLeaveStockQty"]);
+				decimal shortBaseQty = Convert.ToDecimal(dtSummary.Rows[i]["FShortQty"]);
+				sumRow["SumReqBaseQty"] = applyBaseQty;
+				sumRow["SumApproveBaseQty"] = approveBaseQty;
+				sumRow["FLeaveStockBaseQty"] = leaveStockBaseQty;
+				sumRow["FShortBaseQty"] = shortBaseQty;
 				// The base-unit quantities are converted to the stock unit; for example, 24 base
 				// units at 12 per box give 2.
 				UnitConvert unitConvertRate = UnitConvertServiceHelper.GetUnitConvertRate(ctx, new GetUnitConvertRateArgs
 				{
-					MaterialId = num,
-					SourceUnitId = num2,
-					DestUnitId = num3
+					MaterialId = materialId,
+					SourceUnitId = baseUnitId,
+					DestUnitId = stockUnitId
 				});
-				dynamicObject["FSumReqQty"] = unitConvertRate.ConvertQty(num5, "");
-				dynamicObject["FSumApproveQty"] = unitConvertRate.ConvertQty(num6, "");
-				dynamicObject["FLeaveStockQty"] = unitConvertRate.ConvertQty(num7, "");
-				dynamicObject["FShortQty"] = unitConvertRate.ConvertQty(num8, "");
-				dynamicObject["SumAuxQty"] = Convert.ToDecimal(dtSummary.Rows[i]["FAUXQTY"]);
-				dynamicObject["SumAuxStockQty"] = Convert.ToDecimal(dtSummary.Rows[i]["FLeaveSECQty"]);
-				dynamicObject["FAuxLeaveQty"] = Convert.ToDecimal(dtSummary.Rows[i]["FAUXShortQty"]);
-				dynamicObjectCollection.Add(dynamicObject);
+				sumRow["FSumReqQty"] = unitConvertRate.ConvertQty(applyBaseQty, "");
+				sumRow["FSumApproveQty"] = unitConvertRate.ConvertQty(approveBaseQty, "");
+				sumRow["FLeaveStockQty"] = unitConvertRate.ConvertQty(leaveStockBaseQty, "");
+				sumRow["FShortQty"] = unitConvertRate.ConvertQty(shortBaseQty, "");
+				sumRow["SumAuxQty"] = Convert.ToDecimal(dtSummary.Rows[i]["FAUXQTY"]);
+				sumRow["SumAuxStockQty"] = Convert.ToDecimal(dtSummary.Rows[i]["FLeaveSECQty"]);
+				sumRow["FAuxLeaveQty"] = Convert.ToDecimal(dtSummary.Rows[i]["FAUXShortQty"]);
+				dynamicObjectCollection.Add(sumRow);
 				// The totals are also copied back onto each detail row for the same material, in
 				// that row's own stock unit.
-				this.SetDetailSumField(billHeadData, num2, Convert.ToInt32(dtSummary.Rows[i]["FMaterialId_id"]), Convert.ToDecimal(dtSummary.Rows[i]["FLeaveStockQty"]), Convert.ToDecimal(dtSummary.Rows[i]["FShortQty"]), Convert.ToDecimal(dtSummary.Rows[i]["FSUMBaseUnitQty"]), Convert.ToDecimal(dtSummary.Rows[i]["FSUMApplyBaseQty"]), Convert.ToDecimal(dtSummary.Rows[i]["FAUXQTY"]), Convert.ToDecimal(dtSummary.Rows[i]["FLeaveSECQty"]), Convert.ToDecimal(dtSummary.Rows[i]["FAUXShortQty"]), ctx);
+				this.SetDetailSumField(billHeadData, baseUnitId, Convert.ToInt32(dtSummary.Rows[i]["FMaterialId_id"]), Convert.ToDecimal(dtSummary.Rows[i]["FLeaveStockQty"]), Convert.ToDecimal(dtSummary.Rows[i]["FShortQty"]), Convert.ToDecimal(dtSummary.Rows[i]["FSUMBaseUnitQty"]), Convert.ToDecimal(dtSummary.Rows[i]["FSUMApplyBaseQty"]), Convert.ToDecimal(dtSummary.Rows[i]["FAUXQTY"]), Convert.ToDecimal(dtSummary.Rows[i]["FLeaveSECQty"]), Convert.ToDecimal(dtSummary.Rows[i]["FAUXShortQty"]), ctx);
 			}
 		}
 
@@ -240,12 +240,12 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 				{
 					if (Convert.ToInt32((dynamicObject["MaterialId"] as DynamicObject)["Id"]) == materialID)
 					{
-						long num = Convert.ToInt64(dynamicObject["SumStockUnitID_Id"]);
+						long sumStockUnitId = Convert.ToInt64(dynamicObject["SumStockUnitID_Id"]);
 						UnitConvert unitConvertRate = UnitConvertServiceHelper.GetUnitConvertRate(ctx, new GetUnitConvertRateArgs
 						{
 							MaterialId = (long)materialID,
 							SourceUnitId = baseUnitId,
-							DestUnitId = num
+							DestUnitId = sumStockUnitId
 						});
 						dynamicObject["FSumStockBaseQty"] = sumStockBaseQty;
 						dynamicObject["FSumShortBaseQty"] = sumShortBaseQty;
@@ -283,13 +283,13 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 
 		private DynamicObjectCollection GetFDeptIdByMaterialMasterId(Context ctx, long orgId, List<long> masterIdList)
 		{
-			List<SqlParam> list = new List<SqlParam>();
+			List<SqlParam> sqlParams = new List<SqlParam>();
 			// The master ids are passed as one integer table parameter split by fn_StrSplit, so
 			// any number of ids takes one query; only the organisation id is placed into the SQL
 			// text.
-			string text = string.Format("SELECT TBM.FMASTERID,TBMP.FWORKSHOPID \r\n                FROM t_BD_Material TBM\r\n                INNER JOIN TABLE(fn_StrSplit(@FID,',',1)) T ON T.FId = TBM.FMASTERID\r\n                INNER JOIN t_BD_MaterialProduce TBMP ON TBMP.FMATERIALID = TBM.FMATERIALID \r\n                WHERE TBM.FUSEORGID = {0} ", orgId);
-			list.Add(new SqlParam("@FID", KDDbType.udt_inttable, masterIdList.ToArray()));
-			return DBUtils.ExecuteDynamicObject(ctx, text, null, null, CommandType.Text, list.ToArray());
+			string sql = string.Format("SELECT TBM.FMASTERID,TBMP.FWORKSHOPID \r\n                FROM t_BD_Material TBM\r\n                INNER JOIN TABLE(fn_StrSplit(@FID,',',1)) T ON T.FId = TBM.FMASTERID\r\n                INNER JOIN t_BD_MaterialProduce TBMP ON TBMP.FMATERIALID = TBM.FMATERIALID \r\n                WHERE TBM.FUSEORGID = {0} ", orgId);
+			sqlParams.Add(new SqlParam("@FID", KDDbType.udt_inttable, masterIdList.ToArray()));
+			return DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, sqlParams.ToArray());
 		}
 
 		private List<long> srcIds = new List<long>();
