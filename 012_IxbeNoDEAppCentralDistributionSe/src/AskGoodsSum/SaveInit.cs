@@ -87,10 +87,10 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AskGoodsSum
         /// <returns></returns>
         private void SetSummaryList(Context ctx, List<long> fidList)
         {
-            var list = GetSumList(ctx, fidList);
+            var sumRows = GetSumList(ctx, fidList);
             // With no source lines, the old summary entries stay as they are, because the delete
             // is never reached.
-            if (list.Count() == 0)
+            if (sumRows.Count() == 0)
             {
                 return;
             }
@@ -98,48 +98,48 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AskGoodsSum
             int index = 0;
             var dbServiceProvider = ServiceFactory.GetService<IDBService>(ctx);
             // One entry id is reserved per summary row, so the index runs in step with the list.
-            List<long> fentryIdList = dbServiceProvider.GetSequenceInt64(ctx, "T_SCMH_ApplyGoolsSummaryEntry", list.Count()).ToList();
-            foreach (DynamicObject dynamicObject1 in list)
+            List<long> fentryIdList = dbServiceProvider.GetSequenceInt64(ctx, "T_SCMH_ApplyGoolsSummaryEntry", sumRows.Count()).ToList();
+            foreach (DynamicObject sumRow in sumRows)
             {
                 var row = meterialSumTable.NewRow();
                 row["FENTRYID"] = fentryIdList[index];
-                row["FSEQ"] = dynamicObject1["SEQ"];
-                row["FID"] = dynamicObject1["FID"];
-                row["FSUMMATERIALID"] = dynamicObject1["FMaterialId"];
-                row["FSUMBASEUNITID"] = dynamicObject1["FBaseUnitId"];
-                row["FSUMREQBASEQTY"] = dynamicObject1["FApplyBaseQty"];
-                row["FSUMAPPROVEBASEQTY"] = dynamicObject1["FBaseUnitQty"];
-                row["FLEAVESTOCKBASEQTY"] = dynamicObject1["FLeaveStockBaseQty"];
-                row["FSHORTBASEQTY"] = dynamicObject1["FShortBaseQty"];
-                row["FSUMAUXUNITID"] = dynamicObject1["FAUXUnitId"];
-                row["FSUMAUXQTY"] = dynamicObject1["FAUXQTY"];
-                row["FSUMAUXSTOCKQTY"] = dynamicObject1["FLeaveSECQty"];
-                row["FAUXLEAVEQTY"] = dynamicObject1["FAUXShortQty"];
-                row["FSUMARRIVALDATE"] = dynamicObject1["FArrivalDate"];
-                row["FSUMUNITID"] = dynamicObject1["FSTOREUNITID"];
+                row["FSEQ"] = sumRow["SEQ"];
+                row["FID"] = sumRow["FID"];
+                row["FSUMMATERIALID"] = sumRow["FMaterialId"];
+                row["FSUMBASEUNITID"] = sumRow["FBaseUnitId"];
+                row["FSUMREQBASEQTY"] = sumRow["FApplyBaseQty"];
+                row["FSUMAPPROVEBASEQTY"] = sumRow["FBaseUnitQty"];
+                row["FLEAVESTOCKBASEQTY"] = sumRow["FLeaveStockBaseQty"];
+                row["FSHORTBASEQTY"] = sumRow["FShortBaseQty"];
+                row["FSUMAUXUNITID"] = sumRow["FAUXUnitId"];
+                row["FSUMAUXQTY"] = sumRow["FAUXQTY"];
+                row["FSUMAUXSTOCKQTY"] = sumRow["FLeaveSECQty"];
+                row["FAUXLEAVEQTY"] = sumRow["FAUXShortQty"];
+                row["FSUMARRIVALDATE"] = sumRow["FArrivalDate"];
+                row["FSUMUNITID"] = sumRow["FSTOREUNITID"];
 
                 // 计算库存单位的数量
-                if (dynamicObject1["FSTOREUNITID"].ToString().Equals(dynamicObject1["FBaseUnitId"].ToString()))
+                if (sumRow["FSTOREUNITID"].ToString().Equals(sumRow["FBaseUnitId"].ToString()))
                 {
-                    row["FSUMREQQTY"] = dynamicObject1["FApplyBaseQty"];
-                    row["FSUMAPPROVEQTY"] = dynamicObject1["FBaseUnitQty"];
-                    row["FLEAVESTOCKQTY"] = dynamicObject1["FLeaveStockBaseQty"];
-                    row["FSHORTQTY"] = dynamicObject1["FShortBaseQty"];
+                    row["FSUMREQQTY"] = sumRow["FApplyBaseQty"];
+                    row["FSUMAPPROVEQTY"] = sumRow["FBaseUnitQty"];
+                    row["FLEAVESTOCKQTY"] = sumRow["FLeaveStockBaseQty"];
+                    row["FSHORTQTY"] = sumRow["FShortBaseQty"];
                 }
                 else
                 {
                     GetUnitConvertRateArgs arg = new GetUnitConvertRateArgs();
-                    arg.MasterId = dynamicObject1.GetDynamicValue("FMASTERID", 0L);
-                    arg.SourceUnitId = dynamicObject1.GetDynamicValue("FBaseUnitId", 0L);
-                    arg.DestUnitId = dynamicObject1.GetDynamicValue("FSTOREUNITID", 0L);
+                    arg.MasterId = sumRow.GetDynamicValue("FMASTERID", 0L);
+                    arg.SourceUnitId = sumRow.GetDynamicValue("FBaseUnitId", 0L);
+                    arg.DestUnitId = sumRow.GetDynamicValue("FSTOREUNITID", 0L);
                     // Rate is looked up per material master, from the base unit to the store unit.
                     UnitConvert ratDataService = UnitConvertServiceHelper.GetUnitConvertRate(Context, arg);
                     // Shortages stay zero or negative after conversion, as the query never returns
                     // a positive shortage.
-                    row["FSUMREQQTY"] = ratDataService.ConvertQty(dynamicObject1.GetDynamicValue("FApplyBaseQty", 0M), "");
-                    row["FSUMAPPROVEQTY"] = ratDataService.ConvertQty(dynamicObject1.GetDynamicValue("FBaseUnitQty", 0M), "");
-                    row["FLEAVESTOCKQTY"] = ratDataService.ConvertQty(dynamicObject1.GetDynamicValue("FLeaveStockBaseQty", 0M), "");
-                    row["FSHORTQTY"] = ratDataService.ConvertQty(dynamicObject1.GetDynamicValue("FShortBaseQty", 0M), "");
+                    row["FSUMREQQTY"] = ratDataService.ConvertQty(sumRow.GetDynamicValue("FApplyBaseQty", 0M), "");
+                    row["FSUMAPPROVEQTY"] = ratDataService.ConvertQty(sumRow.GetDynamicValue("FBaseUnitQty", 0M), "");
+                    row["FLEAVESTOCKQTY"] = ratDataService.ConvertQty(sumRow.GetDynamicValue("FLeaveStockBaseQty", 0M), "");
+                    row["FSHORTQTY"] = ratDataService.ConvertQty(sumRow.GetDynamicValue("FShortBaseQty", 0M), "");
                 }
 
                 meterialSumTable.Rows.Add(row);
@@ -318,49 +318,49 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AskGoodsSum
         /// <returns></returns>
         private DataTable CreateMaterialSumTable(Context ctx, string tableName)
         {
-            DataTable dataTable1 = new DataTable(tableName);
-            DataColumn col1 = new DataColumn("FSEQ", typeof(int));
-            DataColumn col2 = new DataColumn("FENTRYID", typeof(long));
-            DataColumn col3 = new DataColumn("FID", typeof(long));
-            DataColumn col4 = new DataColumn("FSUMMATERIALID", typeof(long));
-            DataColumn col5 = new DataColumn("FSUMBASEUNITID", typeof(long));
-            DataColumn col6 = new DataColumn("FSUMREQBASEQTY", typeof(decimal));
-            DataColumn col7 = new DataColumn("FSUMAPPROVEBASEQTY", typeof(decimal));
-            DataColumn col8 = new DataColumn("FLEAVESTOCKBASEQTY", typeof(decimal));
-            DataColumn col9 = new DataColumn("FSHORTBASEQTY", typeof(decimal));
+            DataTable sumTable = new DataTable(tableName);
+            DataColumn seqColumn = new DataColumn("FSEQ", typeof(int));
+            DataColumn entryIdColumn = new DataColumn("FENTRYID", typeof(long));
+            DataColumn idColumn = new DataColumn("FID", typeof(long));
+            DataColumn materialIdColumn = new DataColumn("FSUMMATERIALID", typeof(long));
+            DataColumn baseUnitIdColumn = new DataColumn("FSUMBASEUNITID", typeof(long));
+            DataColumn reqBaseQtyColumn = new DataColumn("FSUMREQBASEQTY", typeof(decimal));
+            DataColumn approveBaseQtyColumn = new DataColumn("FSUMAPPROVEBASEQTY", typeof(decimal));
+            DataColumn leaveStockBaseQtyColumn = new DataColumn("FLEAVESTOCKBASEQTY", typeof(decimal));
+            DataColumn shortBaseQtyColumn = new DataColumn("FSHORTBASEQTY", typeof(decimal));
 
-            DataColumn col10 = new DataColumn("FSUMUNITID", typeof(long));
-            DataColumn col11 = new DataColumn("FSUMREQQTY", typeof(decimal));
-            DataColumn col12 = new DataColumn("FSUMAPPROVEQTY", typeof(decimal));
-            DataColumn col13 = new DataColumn("FLEAVESTOCKQTY", typeof(decimal));
-            DataColumn col14 = new DataColumn("FSHORTQTY", typeof(decimal));
+            DataColumn unitIdColumn = new DataColumn("FSUMUNITID", typeof(long));
+            DataColumn reqQtyColumn = new DataColumn("FSUMREQQTY", typeof(decimal));
+            DataColumn approveQtyColumn = new DataColumn("FSUMAPPROVEQTY", typeof(decimal));
+            DataColumn leaveStockQtyColumn = new DataColumn("FLEAVESTOCKQTY", typeof(decimal));
+            DataColumn shortQtyColumn = new DataColumn("FSHORTQTY", typeof(decimal));
 
-            DataColumn col15 = new DataColumn("FSUMAUXUNITID", typeof(long));
-            DataColumn col16 = new DataColumn("FSUMAUXQTY", typeof(decimal));
-            DataColumn col17 = new DataColumn("FSUMAUXSTOCKQTY", typeof(decimal));
-            DataColumn col18 = new DataColumn("FAUXLEAVEQTY", typeof(decimal));
+            DataColumn auxUnitIdColumn = new DataColumn("FSUMAUXUNITID", typeof(long));
+            DataColumn auxQtyColumn = new DataColumn("FSUMAUXQTY", typeof(decimal));
+            DataColumn auxStockQtyColumn = new DataColumn("FSUMAUXSTOCKQTY", typeof(decimal));
+            DataColumn auxLeaveQtyColumn = new DataColumn("FAUXLEAVEQTY", typeof(decimal));
 
-            DataColumn col19 = new DataColumn("FSUMARRIVALDATE", typeof(DateTime));
-            dataTable1.Columns.Add(col1);
-            dataTable1.Columns.Add(col2);
-            dataTable1.Columns.Add(col3);
-            dataTable1.Columns.Add(col4);
-            dataTable1.Columns.Add(col5);
-            dataTable1.Columns.Add(col6);
-            dataTable1.Columns.Add(col7);
-            dataTable1.Columns.Add(col8);
-            dataTable1.Columns.Add(col9);
-            dataTable1.Columns.Add(col10);
-            dataTable1.Columns.Add(col11);
-            dataTable1.Columns.Add(col12);
-            dataTable1.Columns.Add(col13);
-            dataTable1.Columns.Add(col14);
-            dataTable1.Columns.Add(col15);
-            dataTable1.Columns.Add(col16);
-            dataTable1.Columns.Add(col17);
-            dataTable1.Columns.Add(col18);
-            dataTable1.Columns.Add(col19);
-            return dataTable1;
+            DataColumn arrivalDateColumn = new DataColumn("FSUMARRIVALDATE", typeof(DateTime));
+            sumTable.Columns.Add(seqColumn);
+            sumTable.Columns.Add(entryIdColumn);
+            sumTable.Columns.Add(idColumn);
+            sumTable.Columns.Add(materialIdColumn);
+            sumTable.Columns.Add(baseUnitIdColumn);
+            sumTable.Columns.Add(reqBaseQtyColumn);
+            sumTable.Columns.Add(approveBaseQtyColumn);
+            sumTable.Columns.Add(leaveStockBaseQtyColumn);
+            sumTable.Columns.Add(shortBaseQtyColumn);
+            sumTable.Columns.Add(unitIdColumn);
+            sumTable.Columns.Add(reqQtyColumn);
+            sumTable.Columns.Add(approveQtyColumn);
+            sumTable.Columns.Add(leaveStockQtyColumn);
+            sumTable.Columns.Add(shortQtyColumn);
+            sumTable.Columns.Add(auxUnitIdColumn);
+            sumTable.Columns.Add(auxQtyColumn);
+            sumTable.Columns.Add(auxStockQtyColumn);
+            sumTable.Columns.Add(auxLeaveQtyColumn);
+            sumTable.Columns.Add(arrivalDateColumn);
+            return sumTable;
         }
     }
 }
