@@ -294,21 +294,21 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
         private DataTable CteateInventoryDEPriceTable(string tableName)
         {
             var table = new DataTable(tableName);
-            DataColumn dc1 = new DataColumn("FMATERIALID", typeof(int));
-            DataColumn dc2 = new DataColumn("FSTOCKORGID", typeof(int));
-            DataColumn dc3 = new DataColumn("FOWNERID", typeof(int));
-            DataColumn dc4 = new DataColumn("FSTOCKID", typeof(int));
-            DataColumn dc5 = new DataColumn("FLOT", typeof(int));
-            DataColumn dc6 = new DataColumn("FBASEUNITQTY", typeof(decimal));
-            DataColumn dc7 = new DataColumn("FAMOUNT",typeof(decimal));
+            DataColumn materialIdColumn = new DataColumn("FMATERIALID", typeof(int));
+            DataColumn stockOrgIdColumn = new DataColumn("FSTOCKORGID", typeof(int));
+            DataColumn ownerIdColumn = new DataColumn("FOWNERID", typeof(int));
+            DataColumn stockIdColumn = new DataColumn("FSTOCKID", typeof(int));
+            DataColumn lotColumn = new DataColumn("FLOT", typeof(int));
+            DataColumn baseUnitQtyColumn = new DataColumn("FBASEUNITQTY", typeof(decimal));
+            DataColumn amountColumn = new DataColumn("FAMOUNT",typeof(decimal));
             
-            table.Columns.Add(dc1);
-            table.Columns.Add(dc2);
-            table.Columns.Add(dc3);
-            table.Columns.Add(dc4);
-            table.Columns.Add(dc5);
-            table.Columns.Add(dc6);
-            table.Columns.Add(dc7);
+            table.Columns.Add(materialIdColumn);
+            table.Columns.Add(stockOrgIdColumn);
+            table.Columns.Add(ownerIdColumn);
+            table.Columns.Add(stockIdColumn);
+            table.Columns.Add(lotColumn);
+            table.Columns.Add(baseUnitQtyColumn);
+            table.Columns.Add(amountColumn);
             return table;
         }
 
