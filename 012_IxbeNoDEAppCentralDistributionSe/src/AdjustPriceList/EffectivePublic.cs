@@ -171,14 +171,14 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AdjustPriceList
             // The collected material ids ride along with the save option under "PATMaterialIds"
             // for the save operation to use.
             oper.SetVariableValue("PATMaterialIds", PATMaterialIds);
-            IOperationResult result2 = saveService.Save(this.ctx, oBusinessInfo, doPriceListArray,oper,"");
-            if (!result2.IsSuccess)
+            IOperationResult saveResult = saveService.Save(this.ctx, oBusinessInfo, doPriceListArray,oper,"");
+            if (!saveResult.IsSuccess)
             {
                 result = false;
                 StringBuilder sb = new StringBuilder();
                 // Each validation message is both logged and gathered into the exception text, one
                 // per line.
-                foreach (var info in result2.ValidationErrors)
+                foreach (var info in saveResult.ValidationErrors)
                 {
                     sb.Append(info.Message);
                     sb.Append("\r\n");
@@ -210,19 +210,19 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AdjustPriceList
         {
             //更新有效期【旧的记录更新失效日期】
             long lMaterialId = 0;        //价目表物料ID
-            long lMaterialId1 = 0;       //调价单中的物料ID
+            long lAdjustMaterialId = 0;       //调价单中的物料ID
             long lUnitId = 0;            //价目表单位ID
-            long lUnitId1 = 0;           //调价单中的单位ID
-            decimal dLot = 0;            //价目表批号
-            decimal dLot1 = 0;           //调价单中的批号
+            long lAdjustUnitId = 0;           //调价单中的单位ID
+            decimal dToQty = 0;            //价目表批号
+            decimal dAdjustToQty = 0;           //调价单中的批号
             string sEffectiveDate = "";  //价目表物料生效时间
-            string sEffectiveDate1 = ""; //调价单中的物料生效时间
+            string sAdjustEffectiveDate = ""; //调价单中的物料生效时间
             string sUnEffectiveDate = "";//价目表物料失效时间
-            string sUnEffectiveDate1 = ""; //调价单中的物料失效时间
+            string sAdjustUnEffectiveDate = ""; //调价单中的物料失效时间
             long lMatAuxPty = 0;         //价目表辅助属性
-            long lMatAuxPty1 = 0;        //调价单中的辅助属性
+            long lAdjustMatAuxPty = 0;        //调价单中的辅助属性
             string sLot = string.Empty;
-            string sLot1 = string.Empty;
+            string sAdjustLot = string.Empty;
             // Every price list row matching all keys below is overwritten, so duplicate rows with
             // the same keys all take the new values.
             for (int row = 0; row < docPriceListMaterials.Count; row++)
@@ -231,38 +231,38 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AdjustPriceList
                 #region==========根据物料、辅助属性、单位、数量、生效日期、失效日期 这几个字段判断价目表明细中有没有相对应的记录=====================
                 #region ==========单位、数量转换==================
                 lUnitId = Convert.ToInt64(doPriceListMaterial["PriceUnitId_Id"]);
-                lUnitId1 = Convert.ToInt64(doSalAdjustPriceMaterial["MatUnitId_Id"]);
+                lAdjustUnitId = Convert.ToInt64(doSalAdjustPriceMaterial["MatUnitId_Id"]);
                 #endregion==========单位、数量转换==================
 
                 lMaterialId = Convert.ToInt64(doPriceListMaterial["MaterialId_Id"]);
-                lMaterialId1 = Convert.ToInt64(doSalAdjustPriceMaterial["MaterialId_Id"]);
+                lAdjustMaterialId = Convert.ToInt64(doSalAdjustPriceMaterial["MaterialId_Id"]);
                 // The row's quantity is compared with the sheet row's quantity field.
-                dLot = (decimal)Convert.ToInt64(doPriceListMaterial["ToQty"]);
-                dLot1 = (decimal)Convert.ToInt64(doSalAdjustPriceMaterial["ToQty"]);
+                dToQty = (decimal)Convert.ToInt64(doPriceListMaterial["ToQty"]);
+                dAdjustToQty = (decimal)Convert.ToInt64(doSalAdjustPriceMaterial["ToQty"]);
 
                 // Dates are compared as trimmed text, so two equal dates stored in different
                 // formats do not match.
                 sEffectiveDate = Convert.ToString(doPriceListMaterial["EffectiveDate"]).Trim();
-                sEffectiveDate1 = Convert.ToString(doSalAdjustPriceMaterial["BeforeEffDate"]).Trim();
+                sAdjustEffectiveDate = Convert.ToString(doSalAdjustPriceMaterial["BeforeEffDate"]).Trim();
                 sUnEffectiveDate = Convert.ToString(doPriceListMaterial["ExpiryDate"]).Trim();
-                sUnEffectiveDate1 = Convert.ToString(doSalAdjustPriceMaterial["BeforeUnEffDate"]).Trim();
+                sAdjustUnEffectiveDate = Convert.ToString(doSalAdjustPriceMaterial["BeforeUnEffDate"]).Trim();
 
                 lMatAuxPty = Convert.ToInt64(doPriceListMaterial["AuxPropId_Id"]);
-                lMatAuxPty1 = Convert.ToInt64(doSalAdjustPriceMaterial["AuxPropId_Id"]);
+                lAdjustMatAuxPty = Convert.ToInt64(doSalAdjustPriceMaterial["AuxPropId_Id"]);
 
                 sLot = Convert.ToString(doPriceListMaterial["Lot_Text"]).Trim();
-                sLot1 = Convert.ToString(doSalAdjustPriceMaterial["Lot_Text"]).Trim();
+                sAdjustLot = Convert.ToString(doSalAdjustPriceMaterial["Lot_Text"]).Trim();
 
 
                 // The sheet's before-dates must equal the row's current dates exactly; a row whose
                 // dates already changed is left untouched.
-                if (lMaterialId == lMaterialId1
-                    && lUnitId == lUnitId1
-                    && dLot == dLot1
-                    && lMatAuxPty == lMatAuxPty1
-                    && sLot == sLot1
-                    && sEffectiveDate == sEffectiveDate1
-                    && sUnEffectiveDate == sUnEffectiveDate1)
+                if (lMaterialId == lAdjustMaterialId
+                    && lUnitId == lAdjustUnitId
+                    && dToQty == dAdjustToQty
+                    && lMatAuxPty == lAdjustMatAuxPty
+                    && sLot == sAdjustLot
+                    && sEffectiveDate == sAdjustEffectiveDate
+                    && sUnEffectiveDate == sAdjustUnEffectiveDate)
                 {
                     doPriceListMaterial["Price"] = doSalAdjustPriceMaterial["AfterPrice"];
                     doPriceListMaterial["DownPrice"] = doSalAdjustPriceMaterial["AfterDownPrice"];
@@ -383,33 +383,33 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AdjustPriceList
         /// <param name="cxt"></param>
         private static void InsertPriceEntry(MetaAdjustEntryData salAdjustPriceMaterial, DynamicObjectCollection docPriceListMaterials, DynamicObjectType doType, Context cxt)
         {
-            DynamicObject doPriceListMaterial1 = new DynamicObject(doType);
+            DynamicObject doNewPriceListMaterial = new DynamicObject(doType);
             // New rows are numbered after the current last row, e.g. 5 existing rows give sequence
             // 6.
-            doPriceListMaterial1["Seq"] = docPriceListMaterials.Count + 1; //行号
-            doPriceListMaterial1["PriceUnitId_Id"] = salAdjustPriceMaterial.UnitId;//单位
-            doPriceListMaterial1["PriceUnitId"] = salAdjustPriceMaterial.UnitIdObj;//单位
-            doPriceListMaterial1["PriceBase"] = 0;//基价
-            doPriceListMaterial1["ToQty"] = salAdjustPriceMaterial.ToQty;//数量
-            doPriceListMaterial1["Price"] = salAdjustPriceMaterial.AfterPrice;//影响物料价格
-            doPriceListMaterial1["FTaxPrice"] = salAdjustPriceMaterial.AfterTaxPrice;
-            doPriceListMaterial1["FTaxRate"] = salAdjustPriceMaterial.AfterTaxRate;
-            doPriceListMaterial1["DownPrice"] = salAdjustPriceMaterial.DownPrice;//销售价
-            doPriceListMaterial1["EffectiveDate"] = salAdjustPriceMaterial.EffectiveDate;//生效日期
-            doPriceListMaterial1["ExpiryDate"] = salAdjustPriceMaterial.ExpiryDate;//截至日期
+            doNewPriceListMaterial["Seq"] = docPriceListMaterials.Count + 1; //行号
+            doNewPriceListMaterial["PriceUnitId_Id"] = salAdjustPriceMaterial.UnitId;//单位
+            doNewPriceListMaterial["PriceUnitId"] = salAdjustPriceMaterial.UnitIdObj;//单位
+            doNewPriceListMaterial["PriceBase"] = 0;//基价
+            doNewPriceListMaterial["ToQty"] = salAdjustPriceMaterial.ToQty;//数量
+            doNewPriceListMaterial["Price"] = salAdjustPriceMaterial.AfterPrice;//影响物料价格
+            doNewPriceListMaterial["FTaxPrice"] = salAdjustPriceMaterial.AfterTaxPrice;
+            doNewPriceListMaterial["FTaxRate"] = salAdjustPriceMaterial.AfterTaxRate;
+            doNewPriceListMaterial["DownPrice"] = salAdjustPriceMaterial.DownPrice;//销售价
+            doNewPriceListMaterial["EffectiveDate"] = salAdjustPriceMaterial.EffectiveDate;//生效日期
+            doNewPriceListMaterial["ExpiryDate"] = salAdjustPriceMaterial.ExpiryDate;//截至日期
             // New rows start enabled and with row audit status 'A'.
-            doPriceListMaterial1["ForbidStatus"] = "A";//禁用状态
-            doPriceListMaterial1["ForbiderId_Id"] = 0;//禁用人
-            doPriceListMaterial1["ForbiderId"] = null;//禁用人
-            doPriceListMaterial1["ForbidDate"] = null;//禁用日期
-            doPriceListMaterial1["AuxPropId_Id"] = salAdjustPriceMaterial.AuxPropId;//辅助属性ID
-            doPriceListMaterial1["AuxPropId"] = salAdjustPriceMaterial.AuxPropIdObj;//辅助属性ID
-            doPriceListMaterial1["MaterialId_Id"] = salAdjustPriceMaterial.MaterialId;//物料名称ID
-            doPriceListMaterial1["MaterialId"] = salAdjustPriceMaterial.MaterialIdObj;//物料名称ID
-            doPriceListMaterial1["RowAuditStatus"] = "A";//审批状态
-            doPriceListMaterial1["Lot_Text"] = salAdjustPriceMaterial.LotText;//批号文本
-            doPriceListMaterial1["Lot_Id"] = salAdjustPriceMaterial.LotId;//批号Id
-            doPriceListMaterial1["Lot"] = salAdjustPriceMaterial.Lot;//批号
+            doNewPriceListMaterial["ForbidStatus"] = "A";//禁用状态
+            doNewPriceListMaterial["ForbiderId_Id"] = 0;//禁用人
+            doNewPriceListMaterial["ForbiderId"] = null;//禁用人
+            doNewPriceListMaterial["ForbidDate"] = null;//禁用日期
+            doNewPriceListMaterial["AuxPropId_Id"] = salAdjustPriceMaterial.AuxPropId;//辅助属性ID
+            doNewPriceListMaterial["AuxPropId"] = salAdjustPriceMaterial.AuxPropIdObj;//辅助属性ID
+            doNewPriceListMaterial["MaterialId_Id"] = salAdjustPriceMaterial.MaterialId;//物料名称ID
+            doNewPriceListMaterial["MaterialId"] = salAdjustPriceMaterial.MaterialIdObj;//物料名称ID
+            doNewPriceListMaterial["RowAuditStatus"] = "A";//审批状态
+            doNewPriceListMaterial["Lot_Text"] = salAdjustPriceMaterial.LotText;//批号文本
+            doNewPriceListMaterial["Lot_Id"] = salAdjustPriceMaterial.LotId;//批号Id
+            doNewPriceListMaterial["Lot"] = salAdjustPriceMaterial.Lot;//批号
 
 
             // The material's first base record supplies category and base unit; a material without
@@ -417,12 +417,12 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AdjustPriceList
             DynamicObject dObjectMaterial
                 = (salAdjustPriceMaterial.MaterialIdObj["MaterialBase"] as DynamicObjectCollection)[0];
 
-            doPriceListMaterial1["MaterialTypeId_Id"] = dObjectMaterial["CategoryID_Id"];//物料类型
-            doPriceListMaterial1["MaterialTypeId"] = dObjectMaterial["CategoryID"];//物料类型
+            doNewPriceListMaterial["MaterialTypeId_Id"] = dObjectMaterial["CategoryID_Id"];//物料类型
+            doNewPriceListMaterial["MaterialTypeId"] = dObjectMaterial["CategoryID"];//物料类型
 
-            doPriceListMaterial1["BaseUnitId_Id"] = dObjectMaterial["BaseUnitId_Id"];//基本单位
-            doPriceListMaterial1["BaseUnitId"] = dObjectMaterial["BaseUnitId"];//基本单位
-            doPriceListMaterial1["BasePriceBase"] = 0;//基本单位基价
+            doNewPriceListMaterial["BaseUnitId_Id"] = dObjectMaterial["BaseUnitId_Id"];//基本单位
+            doNewPriceListMaterial["BaseUnitId"] = dObjectMaterial["BaseUnitId"];//基本单位
+            doNewPriceListMaterial["BasePriceBase"] = 0;//基本单位基价
 
             //转换成基本计量单位数量
             UnitConvert oUnitConvert = IxbeNo.BD.ServiceHelper.UnitConvertServiceHelper.GetUnitConvertRate(cxt,
@@ -435,8 +435,8 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AdjustPriceList
             // The base quantity is the row quantity converted from the price unit to the
             // material's base unit, so each inserted row needs a conversion rate between those
             // units.
-            doPriceListMaterial1["BaseToQty"] = oUnitConvert.ConvertQty(salAdjustPriceMaterial.ToQty, "");
-            docPriceListMaterials.Add(doPriceListMaterial1);
+            doNewPriceListMaterial["BaseToQty"] = oUnitConvert.ConvertQty(salAdjustPriceMaterial.ToQty, "");
+            docPriceListMaterials.Add(doNewPriceListMaterial);
         }
 
         /// <summary>
@@ -451,17 +451,17 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AdjustPriceList
         {
             //更新有效期
             long lMaterialId = 0;        //价目表物料ID
-            long lMaterialId1 = 0;       //调价单中的物料ID
+            long lAdjustMaterialId = 0;       //调价单中的物料ID
             long lUnitId = 0;            //价目表单位ID
-            long lUnitId1 = 0;           //调价单中的单位ID
-            decimal dLot = 0;            //价目表数量
-            decimal dLot1 = 0;           //调价单中的数量
+            long lAdjustUnitId = 0;           //调价单中的单位ID
+            decimal dToQty = 0;            //价目表数量
+            decimal dAdjustToQty = 0;           //调价单中的数量
             string sEffectiveDate = "";  //价目表物料生效时间
-            string sEffectiveDate1 = ""; //调价单中的物料生效时间
+            string sAdjustEffectiveDate = ""; //调价单中的物料生效时间
             string sUnEffectiveDate = "";//价目表物料失效时间
-            string sUnEffectiveDate1 = ""; //调价单中的物料失效时间
+            string sAdjustUnEffectiveDate = ""; //调价单中的物料失效时间
             long lMatAuxPty = 0;         //价目表辅助属性
-            long lMatAuxPty1 = 0;        //调价单中的辅助属性
+            long lAdjustMatAuxPty = 0;        //调价单中的辅助属性
 
             // Compares the same keys as the update path, but reads quantity from both sides and
             // checks the auxiliary property only for price-affecting materials.
@@ -471,38 +471,38 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AdjustPriceList
                 #region==========根据物料、辅助属性、单位、数量、生效日期、失效日期 这几个字段判断价目表明细中有没有相对应的记录=====================
                 #region ==========单位、数量转换==================
                 lMaterialId = Convert.ToInt64(doPriceListMaterial["MaterialId_Id"]);
-                lMaterialId1 = Convert.ToInt64(doSalAdjustPriceMaterial["MaterialId_Id"]);
+                lAdjustMaterialId = Convert.ToInt64(doSalAdjustPriceMaterial["MaterialId_Id"]);
                 lUnitId = Convert.ToInt64(doPriceListMaterial["PriceUnitId_Id"]);
-                lUnitId1 = Convert.ToInt64(doSalAdjustPriceMaterial["MatUnitId_Id"]);
-                dLot = Convert.ToInt64(doPriceListMaterial["ToQty"]);
-                dLot1 = Convert.ToInt64(doSalAdjustPriceMaterial["ToQty"]);
+                lAdjustUnitId = Convert.ToInt64(doSalAdjustPriceMaterial["MatUnitId_Id"]);
+                dToQty = Convert.ToInt64(doPriceListMaterial["ToQty"]);
+                dAdjustToQty = Convert.ToInt64(doSalAdjustPriceMaterial["ToQty"]);
                 sEffectiveDate = Convert.ToString(doPriceListMaterial["EffectiveDate"]);
-                sEffectiveDate1 = Convert.ToString(doSalAdjustPriceMaterial["BeforeEffDate"]);
+                sAdjustEffectiveDate = Convert.ToString(doSalAdjustPriceMaterial["BeforeEffDate"]);
                 sUnEffectiveDate = Convert.ToString(doPriceListMaterial["ExpiryDate"]);
-                sUnEffectiveDate1 = Convert.ToString(doSalAdjustPriceMaterial["BeforeUnEffDate"]);
+                sAdjustUnEffectiveDate = Convert.ToString(doSalAdjustPriceMaterial["BeforeUnEffDate"]);
                 lMatAuxPty = Convert.ToInt64(doPriceListMaterial["AuxPropId_Id"]);
-                lMatAuxPty1 = Convert.ToInt64(doSalAdjustPriceMaterial["AuxPropId_Id"]);
+                lAdjustMatAuxPty = Convert.ToInt64(doSalAdjustPriceMaterial["AuxPropId_Id"]);
                 #endregion==========单位、数量转换==================
 
                 if (isAffectPrice)//判断物料/物料组是否影响物料价格
                 {
-                    if (lMaterialId == lMaterialId1
-                           && lUnitId == lUnitId1
-                           && dLot == dLot1
-                           && sEffectiveDate == sEffectiveDate1
-                           && sUnEffectiveDate == sUnEffectiveDate1
-                           && lMatAuxPty == lMatAuxPty1)
+                    if (lMaterialId == lAdjustMaterialId
+                           && lUnitId == lAdjustUnitId
+                           && dToQty == dAdjustToQty
+                           && sEffectiveDate == sAdjustEffectiveDate
+                           && sUnEffectiveDate == sAdjustUnEffectiveDate
+                           && lMatAuxPty == lAdjustMatAuxPty)
                     {
                         doPriceListMaterial["ExpiryDate"] = doSalAdjustPriceMaterial["AfterUnEffDate"];
                     }
                 }
                 else
                 {
-                    if (lMaterialId == lMaterialId1
-                          && lUnitId == lUnitId1
-                          && dLot == dLot1
-                          && sEffectiveDate == sEffectiveDate1
-                          && sUnEffectiveDate == sUnEffectiveDate1)
+                    if (lMaterialId == lAdjustMaterialId
+                          && lUnitId == lAdjustUnitId
+                          && dToQty == dAdjustToQty
+                          && sEffectiveDate == sAdjustEffectiveDate
+                          && sUnEffectiveDate == sAdjustUnEffectiveDate)
                     {
                         doPriceListMaterial["ExpiryDate"] = doSalAdjustPriceMaterial["AfterUnEffDate"];
                     }
