@@ -87,10 +87,10 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AskGoods
                     //申请信息没有重复的配送组织则进行添加操作
                     if (!flag)
                     {
-                        ApplyTimeValidatorOrgClass orgname1 = new ApplyTimeValidatorOrgClass();
-                        orgname1.orgid = OrgId;
-                        orgname1.orgname = OrgName;
-                        Orglist.Add(orgname1);
+                        ApplyTimeValidatorOrgClass newOrg = new ApplyTimeValidatorOrgClass();
+                        newOrg.orgid = OrgId;
+                        newOrg.orgname = OrgName;
+                        Orglist.Add(newOrg);
                     }
                 }
 
@@ -125,11 +125,11 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AskGoods
                     DateTime valida_endtime = System.Convert.ToDateTime(endtime);
 
                     //对时间进行切割，只获取时间里面的时分秒进行对比，确保既定的年月日不会越界
-                    string time1 = valida_begintime.ToLongTimeString();
-                    string time2 = valida_endtime.ToLongTimeString();
+                    string beginTimeOfDay = valida_begintime.ToLongTimeString();
+                    string endTimeOfDay = valida_endtime.ToLongTimeString();
 
-                    valida_begintime = System.Convert.ToDateTime(time1);
-                    valida_endtime = System.Convert.ToDateTime(time2);
+                    valida_begintime = System.Convert.ToDateTime(beginTimeOfDay);
+                    valida_endtime = System.Convert.ToDateTime(endTimeOfDay);
 
 
                     // Both bounds are inclusive. A window whose end comes before its start, such
@@ -146,7 +146,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AskGoods
          extendedDataEntity.DataEntityIndex,
          0,
          "001",
-         string.Format("超过配送组织({2})提交订单时间范围{0}-{1}，不可提交！",time1,time2,orgname.orgname),
+         string.Format("超过配送组织({2})提交订单时间范围{0}-{1}，不可提交！",beginTimeOfDay,endTimeOfDay,orgname.orgname),
          "保存时检验", ErrorLevel.FatalError
 
          )

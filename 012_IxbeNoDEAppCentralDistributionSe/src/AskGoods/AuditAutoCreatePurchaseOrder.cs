@@ -51,7 +51,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AskGoods
 
             // Gives access to the organisation's system settings, which decide whether and how
             // orders are created.
-            ICommonService client1 = ServiceFactory.GetLocalService<ICommonService>(); 
+            ICommonService commonService = ServiceFactory.GetLocalService<ICommonService>(); 
 
             // 取得多个申请单ID, 用逗号隔开
             string billIds = string.Join(",", e.DataEntitys.Select(p => { return Convert.ToInt64(p["Id"]).ToString(); }).ToArray()); 
@@ -70,14 +70,14 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AskGoods
                 // every bill in this batch.
                 var orgid = Convert.ToInt64(Generate_Order_No_Ent[0]["FApplicationOrgId"]);
                 // 判断申请单指定的组织是否开启自动生成门店自采订单参数
-                var isAuto = client1.GetSystemProfile(this.Context, orgid, "JALMEREN_SCMS_OrderSystemParameter", "FIsAutoCreatePurchaseOrder", false);
+                var isAuto = commonService.GetSystemProfile(this.Context, orgid, "JALMEREN_SCMS_OrderSystemParameter", "FIsAutoCreatePurchaseOrder", false);
 
                 // The setting is compared as text, case-insensitively, so both "True" and "true"
                 // enable the push.
                 if (StringUtils.EqualsIgnoreCase(isAuto.ToString(), "true"))
                 {
                     // The stored value comes back as text; only "0", "1" and "2" are mapped below.
-                    var status = client1.GetSystemProfile(this.Context, orgid, "JALMEREN_SCMS_OrderSystemParameter", "FPurchaseOrderStatus",FormOperationEnum.Draft).ToString();
+                    var status = commonService.GetSystemProfile(this.Context, orgid, "JALMEREN_SCMS_OrderSystemParameter", "FPurchaseOrderStatus",FormOperationEnum.Draft).ToString();
                     // Any other stored value leaves the created order as a draft.
                     FormOperationEnum formOperationEnum = FormOperationEnum.Draft;
 
