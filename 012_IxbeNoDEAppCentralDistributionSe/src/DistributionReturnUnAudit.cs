@@ -60,13 +60,13 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                          
                         // There is no document-status filter here, so linked requisitions in any
                         // status are passed to delete.
-                        string sql2 = "SELECT FID FROM T_SCMS_ApplyGoolsEntry_R ";
-                        sql2 += " WHERE FSRCBILLTYPEID = 'DE_SCMS_DRB' ";
-                        sql2 += string.Format(" AND FSRCBILLNO IN (SELECT FBILLNO FROM T_SCMS_DRB WHERE FID in ({0}) AND FREPLENISHMODE='B' AND FMRMODE = 'A')", obj["FID"]);
+                        string sql = "SELECT FID FROM T_SCMS_ApplyGoolsEntry_R ";
+                        sql += " WHERE FSRCBILLTYPEID = 'DE_SCMS_DRB' ";
+                        sql += string.Format(" AND FSRCBILLNO IN (SELECT FBILLNO FROM T_SCMS_DRB WHERE FID in ({0}) AND FREPLENISHMODE='B' AND FMRMODE = 'A')", obj["FID"]);
  
                         // No try/catch wraps this, so an exception from the query or the delete
                         // propagates out of EndOperationTransaction.
-                        var hisObjs = DBUtils.ExecuteDynamicObject(this.Context, sql2);
+                        var hisObjs = DBUtils.ExecuteDynamicObject(this.Context, sql);
 
                         DeleteAskGoodsFromMRB(hisObjs);
                     }

@@ -92,35 +92,35 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.CDOutStock
             // The route and vehicle must be valid on the user's current date. The date is inserted
             // as a string, so the database has to parse this short date format.
             var currdate = TimeServiceHelper.GetUserDateTime(base.Context).ToShortDateString();
-            string sql = string.Format(
+            string routeSql = string.Format(
               @"SELECT a.fid FROM t_SCMS_DistributeRouteEntity a
                       LEFT JOIN t_SCMS_DistributeRoute b ON a.FID=b.FID
                       WHERE b.FFORBIDSTATUS='A' AND b.FDOCUMENTSTATUS='C' AND b.FDistributeOrgId={0} AND a.FSHOPID={1} AND ('{2}' BETWEEN a.FVALIDDATE AND a.FINVALIDDATE)",
               cd, rec, currdate);
-            DynamicObjectCollection cols = DBUtils.ExecuteDynamicObject(base.Context, sql);
+            DynamicObjectCollection routes = DBUtils.ExecuteDynamicObject(base.Context, routeSql);
             // When no active, audited route matches this distribution center and shop, the route
             // and vehicle fields are left unset.
-            if (cols.Count() == 0)
+            if (routes.Count() == 0)
             { return; }
             // If several routes match, only the first row returned is used, and the query sets no
             // order.
-            var fid = Convert.ToInt32(cols[0]["fid"]);
-            string sql2 = string.Format(
+            var fid = Convert.ToInt32(routes[0]["fid"]);
+            string vehicleSql = string.Format(
                @"SELECT a.FDistributerouteid,FPlateNumber,FDriver,FDriverPhoneNumber,FHamal,FHamalPhoneNumber,FVehicleScale FROM  t_SCMS_VehicleManageEntity a
                       LEFT JOIN t_SCMS_VehicleManage b ON a.FID=b.FID
                    WHERE b.FFORBIDSTATUS='A' AND b.FDOCUMENTSTATUS='C' AND b.FDistributeOrgId={0} AND a.FDISTRIBUTEROUTEID={1} AND ('{2}' BETWEEN b.FVALIDDATE AND b.FINVALIDDATE)",
               cd, fid, currdate);
-            DynamicObjectCollection cols2 = DBUtils.ExecuteDynamicObject(base.Context, sql2);
-            if (cols2.Count() == 0)
+            DynamicObjectCollection vehicles = DBUtils.ExecuteDynamicObject(base.Context, vehicleSql);
+            if (vehicles.Count() == 0)
             { return; }
             //赋值
-            bill["DistributeRouteId_id"] = Convert.ToInt32(cols2[0]["FDistributerouteid"]);
-            bill["PlateNumber"] = cols2[0]["FPlateNumber"];
-            bill["Driver"] = cols2[0]["FDriver"];
-            bill["DriverPhoneNumber"] = cols2[0]["FDriverPhoneNumber"];
-            bill["Hamal"] = cols2[0]["FHamal"];
-            bill["HamalPhoneNumber"] = cols2[0]["FHamalPhoneNumber"];
-            bill["VehicleScale"] = cols2[0]["FVehicleScale"];
+            bill["DistributeRouteId_id"] = Convert.ToInt32(vehicles[0]["FDistributerouteid"]);
+            bill["PlateNumber"] = vehicles[0]["FPlateNumber"];
+            bill["Driver"] = vehicles[0]["FDriver"];
+            bill["DriverPhoneNumber"] = vehicles[0]["FDriverPhoneNumber"];
+            bill["Hamal"] = vehicles[0]["FHamal"];
+            bill["HamalPhoneNumber"] = vehicles[0]["FHamalPhoneNumber"];
+            bill["VehicleScale"] = vehicles[0]["FVehicleScale"];
         }
 
         /// <summary>

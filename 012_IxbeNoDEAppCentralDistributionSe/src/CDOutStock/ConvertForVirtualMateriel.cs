@@ -388,7 +388,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.CDOutStock
 			// Takes stock in mapping order until the need is met, e.g. need 10 with remaining 4
 			// then 8 gives 4 and 6, leaving 0 and 2; uncovered quantity gets no row.
 			Dictionary<long, decimal> actualMaterialList = new Dictionary<long, decimal>();
-			var needsBaseUnitQty2 = needsBaseUnitQty;
+			var remainingNeedQty = needsBaseUnitQty;
 			foreach (var mappingMaterial in this.mappingMaterialList)
 			{
 				// Depleted mapped materials are skipped.
@@ -396,18 +396,18 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.CDOutStock
 				{
 					continue;
 				}
-				if (needsBaseUnitQty2 <= mappingMaterial.RemainderStockBaseUnitQty)
+				if (remainingNeedQty <= mappingMaterial.RemainderStockBaseUnitQty)
 				{
 					// The key is the material id, so two mapped entries with the same id would
 					// make Add throw.
-					actualMaterialList.Add(mappingMaterial.MaterialId, needsBaseUnitQty2);
-					mappingMaterial.RemainderStockBaseUnitQty = mappingMaterial.RemainderStockBaseUnitQty - needsBaseUnitQty2;
+					actualMaterialList.Add(mappingMaterial.MaterialId, remainingNeedQty);
+					mappingMaterial.RemainderStockBaseUnitQty = mappingMaterial.RemainderStockBaseUnitQty - remainingNeedQty;
 					break;
 				}
 				else
 				{
 					actualMaterialList.Add(mappingMaterial.MaterialId, mappingMaterial.RemainderStockBaseUnitQty);
-					needsBaseUnitQty2 = needsBaseUnitQty2 - mappingMaterial.RemainderStockBaseUnitQty;
+					remainingNeedQty = remainingNeedQty - mappingMaterial.RemainderStockBaseUnitQty;
 					mappingMaterial.RemainderStockBaseUnitQty = 0;
 				}
 			}
