@@ -32,15 +32,15 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
             {
                 if (e.DataEntitys != null && e.DataEntitys.Count() > 0)
                 {
-                    DynamicObject objEntity1 = e.DataEntitys[0];
+                    DynamicObject firstEntity = e.DataEntitys[0];
                     HashSet<long> askGoodsBillIds = null;
 
                     // The first entity alone decides the branch for the whole batch. Status "C"
                     // takes the approval path and any other status takes the unapproval path, so
                     // every entity in the batch is assumed to share that status and form id.
-                    if (objEntity1["DocumentStatus"].ToString() == "C")
+                    if (firstEntity["DocumentStatus"].ToString() == "C")
                     {
-                        if (objEntity1["FFormId"].ToString().ToUpper() == "SAL_OUTSTOCK")
+                        if (firstEntity["FFormId"].ToString().ToUpper() == "SAL_OUTSTOCK")
                         {
                             askGoodsBillIds = GetAskGoodsBillIDFromOutStock(e.DataEntitys);
                             if (askGoodsBillIds == null || (askGoodsBillIds != null && askGoodsBillIds.Count == 0)) return;
@@ -50,7 +50,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                             Dictionary<long, DynamicObjectCollection> dicAskGoodsEntry = GetAskGoodBill(askGoodsBillIds);
                             UpdateAskGoodsBillStatusFromOutStock(askGoodsBillIds, dicAskGoodsEntry);
                         }
-                        else if (objEntity1["FFormId"].ToString().ToUpper() == "DE_SCMS_ALLOTRECEIPT")
+                        else if (firstEntity["FFormId"].ToString().ToUpper() == "DE_SCMS_ALLOTRECEIPT")
                         {
                             askGoodsBillIds = GetAskGoodsBillIDFromAllotReceipt(e.DataEntitys);
                             if (askGoodsBillIds == null || (askGoodsBillIds != null && askGoodsBillIds.Count == 0)) return;
@@ -61,7 +61,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                     else
                     {
                        
-                        if (objEntity1["FFormId"].ToString() == "SAL_OUTSTOCK")
+                        if (firstEntity["FFormId"].ToString() == "SAL_OUTSTOCK")
                         {
                             askGoodsBillIds = GetAskGoodsBillIDFromOutStock(e.DataEntitys);
                             if (askGoodsBillIds == null || (askGoodsBillIds != null && askGoodsBillIds.Count == 0)) return;
@@ -71,7 +71,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                             UpdateAskGoodsBillStatusFromOutStockUnAudit(askGoodsBillIds);
                             UpdateAskGoodsBillStatusFromOutStock(askGoodsBillIds, GetAskGoodBill(askGoodsBillIds));
                         }
-                        else if (objEntity1["FFormId"].ToString() == "DE_SCMS_ALLOTRECEIPT")
+                        else if (firstEntity["FFormId"].ToString() == "DE_SCMS_ALLOTRECEIPT")
                         {
                             askGoodsBillIds = GetAskGoodsBillIDFromAllotReceipt(e.DataEntitys);
                             if (askGoodsBillIds == null || (askGoodsBillIds != null && askGoodsBillIds.Count == 0)) return;
@@ -130,15 +130,15 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                              // request through the summary's link table. Every matching row is
                              // used, so one summary entry can yield several request ids.
                              long supid = Convert.ToInt64(link["SId"]);
-                            string sql1 = string.Format("select FSBillId from T_SCMH_APPLYGOOLSSUMENTRY_LK where FSTABLENAME='T_SCMS_ApplyGoolsEntry' and FEntryID={0}", supid);
-                            DynamicObjectCollection dTable1 = DBUtils.ExecuteDynamicObject(this.Context, sql1);
-                            if (dTable1 != null && dTable1.Count>0)
+                            string summaryLinkSql = string.Format("select FSBillId from T_SCMH_APPLYGOOLSSUMENTRY_LK where FSTABLENAME='T_SCMS_ApplyGoolsEntry' and FEntryID={0}", supid);
+                            DynamicObjectCollection summaryLinkRows = DBUtils.ExecuteDynamicObject(this.Context, summaryLinkSql);
+                            if (summaryLinkRows != null && summaryLinkRows.Count>0)
                             {
-                                foreach (DynamicObject row1 in dTable1)
+                                foreach (DynamicObject summaryLinkRow in summaryLinkRows)
                                 {
-                                    if (!askGoodsBillIds.Contains(Convert.ToInt64(row1["FSBillId"])))
+                                    if (!askGoodsBillIds.Contains(Convert.ToInt64(summaryLinkRow["FSBillId"])))
                                     {
-                                        askGoodsBillIds.Add(Convert.ToInt64(row1["FSBillId"]));
+                                        askGoodsBillIds.Add(Convert.ToInt64(summaryLinkRow["FSBillId"]));
                                     }
                                 }
                             }
@@ -381,9 +381,9 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                                 dTable = DBUtils.ExecuteDynamicObject(this.Context, sql);
                                 if (dTable != null && dTable.Count>0)
                                 {
-                                    foreach (DynamicObject row1 in dTable)
+                                    foreach (DynamicObject summaryLinkRow in dTable)
                                     {
-                                        if (!askGoodsBillIds.Contains(Convert.ToInt64(row1["FSBillId"]))) askGoodsBillIds.Add(Convert.ToInt64(row1["FSBillId"]));
+                                        if (!askGoodsBillIds.Contains(Convert.ToInt64(summaryLinkRow["FSBillId"]))) askGoodsBillIds.Add(Convert.ToInt64(summaryLinkRow["FSBillId"]));
                                     }
                                 }
                             }
