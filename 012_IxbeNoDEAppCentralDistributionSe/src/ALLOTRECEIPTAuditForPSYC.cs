@@ -21,30 +21,30 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 		public override void EndOperationTransaction(EndOperationTransactionArgs e)
 		{
 			ICommonService localService = ServiceFactory.GetLocalService<ICommonService>();
-			long id = base.Context.CurrentOrganizationInfo.ID;
+			long orgId = base.Context.CurrentOrganizationInfo.ID;
 			// The profile value is compared as text, so only a stored value reading "true" in any
 			// letter case turns the automatic push on.
-			string text = localService.GetSystemProfile(base.Context, id, "DE_SCMS_SystemParameter", "FIsAutoDRBTOCDRorPSCKD", false).ToString();
-			if (StringUtils.EqualsIgnoreCase(text, "true"))
+			string autoPushFlag = localService.GetSystemProfile(base.Context, orgId, "DE_SCMS_SystemParameter", "FIsAutoDRBTOCDRorPSCKD", false).ToString();
+			if (StringUtils.EqualsIgnoreCase(autoPushFlag, "true"))
 			{
-				string text2 = string.Empty;
+				string outStockIds = string.Empty;
 				foreach (DynamicObject dynamicObject in e.DataEntitys)
 				{
 					// Each notice's outbound delivery ids are traced through the store receipt and
 					// joined with commas, for example "101,205" for two notices.
-					text2 = text2 + DoSearchUpperAndUpperBill.DoSearchSrcPO(long.Parse(dynamicObject["Id"].ToString()), base.Context, "配送异常通知单", "DE_SCMS_DistUnusualNotice", "FEntity", "门店收货单", "DE_SCMS_ALLOTRECEIPT", "FEntity", "配送出库单", "SAL_OUTSTOCK", "FEntity") + ",";
+					outStockIds = outStockIds + DoSearchUpperAndUpperBill.DoSearchSrcPO(long.Parse(dynamicObject["Id"].ToString()), base.Context, "配送异常通知单", "DE_SCMS_DistUnusualNotice", "FEntity", "门店收货单", "DE_SCMS_ALLOTRECEIPT", "FEntity", "配送出库单", "SAL_OUTSTOCK", "FEntity") + ",";
 				}
-				text2 = text2.TrimEnd(new char[] { ',' });
+				outStockIds = outStockIds.TrimEnd(new char[] { ',' });
 				// If any trace reports "false", nothing is pushed for the whole batch, not just
 				// for the failing notice.
-				if (text2.Contains("false"))
+				if (outStockIds.Contains("false"))
 				{
 					return;
 				}
 				// The joined ids are placed straight into the IN list, so each traced value must
 				// be a numeric id or the query fails.
-				string text3 = string.Format("SELECT FID, FSTOCKORGID, FBILLNO FROM T_SAL_OUTSTOCK WHERE FID in ({0}) ", text2);
-				DynamicObjectCollection dycoll = DBUtils.ExecuteDynamicObject(base.Context, text3, null, null, CommandType.Text, new SqlParam[0]);
+				string sql = string.Format("SELECT FID, FSTOCKORGID, FBILLNO FROM T_SAL_OUTSTOCK WHERE FID in ({0}) ", outStockIds);
+				DynamicObjectCollection dycoll = DBUtils.ExecuteDynamicObject(base.Context, sql, null, null, CommandType.Text, new SqlParam[0]);
 				// The push result messages are added to this operation's result so the user sees
 				// them after the audit.
 				base.AddMsgResult(CDConvertCommon.AutoPush(base.Context, dycoll, "SAL_OUTSTOCK", "SAL_RETURNSTOCK", "下推【配送退货单】", "cc921b69-5793-4e79-8603-bb98146d8292", FormOperationEnum.View, "4dab5950aad4424fbe8777d415d4e632"));

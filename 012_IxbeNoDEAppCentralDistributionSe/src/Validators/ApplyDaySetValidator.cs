@@ -77,7 +77,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
             {
                 long id = Convert.ToInt64(entity["Id"]);
                 //检查是否重复的数据并生成sql
-                string sql1 = string.Format(@"/*dialect*/WITH T AS(
+                string applyDaySql = string.Format(@"/*dialect*/WITH T AS(
                     SELECT TSC.FBILLNO,TSC.FORGID,TSCE.FSEQ,TSCE.FAPPLYDATE,TSCE.FSTORE
                     FROM T_SCMS_ApplyDaySet TSC
                     INNER JOIN T_SCMS_ApplyDaySetEntry TSCE ON TSCE.FID = TSC.FID
@@ -91,9 +91,9 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
                 WHERE TSC.FDOCUMENTSTATUS = 'C' AND TSC.FID <> {0} ", id, ctx.LogLocale.LCID);
                 // The bill itself is excluded from the approved side, so an approved bill
                 // re-checked does not match its own rows.
-                DynamicObjectCollection applyDayInfos = DBUtils.ExecuteDynamicObject(ctx, sql1);
+                DynamicObjectCollection applyDayInfos = DBUtils.ExecuteDynamicObject(ctx, applyDaySql);
                 //检查是否门店订货日门存在重复数据并生成sql
-                string sql2 = string.Format(@"/*dialect*/WITH T AS(
+                string applyRuleSql = string.Format(@"/*dialect*/WITH T AS(
                     SELECT TSC.FBILLNO,TSC.FORGID,TSCE.FSEQ,TSCE.FAPPLYDATE,TSCE.FSTORE
                     FROM T_SCMS_ApplyDaySet TSC
                     INNER JOIN T_SCMS_ApplyDaySetEntry TSCE ON TSCE.FID = TSC.FID
@@ -106,7 +106,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
                 INNER JOIN T_ORG_ORGANIZATIONS_L TOrgL ON TOrgL.FORGID = T.FORGID AND TOrgL.FLOCALEID = {1}
                 LEFT JOIN T_ORG_ORGANIZATIONS_L TOrgL2 ON TOrgL2.FORGID = T.FSTORE AND TOrgL2.FLOCALEID = {1}
                 WHERE TSC.FDOCUMENTSTATUS = 'C' ", id, ctx.LogLocale.LCID);
-                DynamicObjectCollection applyRuleInfos = DBUtils.ExecuteDynamicObject(ctx, sql2);
+                DynamicObjectCollection applyRuleInfos = DBUtils.ExecuteDynamicObject(ctx, applyRuleSql);
                 // Bills with no clash in either query add no errors.
                 if (applyDayInfos.Count == 0 && applyRuleInfos.Count == 0)
                     continue;
