@@ -124,10 +124,10 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 
                 // The exception notice is checked independently of the payable setting, so it can
                 // be created even when payables are off.
-                IEnumerable<DynamicObject> materials2 = orgBills.SelectMany(d => ((DynamicObjectCollection)d["InStockEntry"]).Cast<DynamicObject>());
+                IEnumerable<DynamicObject> entries = orgBills.SelectMany(d => ((DynamicObjectCollection)d["InStockEntry"]).Cast<DynamicObject>());
                 decimal totalQty = new decimal();
                 decimal totalAbnormalQty = new decimal();
-                foreach (var item in materials2)
+                foreach (var item in entries)
                 {
                     totalQty += Convert.ToDecimal(item["AbnormalQty"]);
                     totalAbnormalQty += Convert.ToDecimal(item["FAbnormalQtyM"]);

@@ -483,11 +483,11 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
             var addtionresult = IxbeNo.DE.ServiceHelper.PriceServiceHelper.GetAddtionListArray(cxt, addtionarg);
             foreach (var item in addtionresult)
             {
-                var row1 = item.Row;
+                var rowIndex = item.Row;
                 // Only rows returned by the service are updated, and each result's Row must match
                 // an index in the entry collection.
-                salOutStockEntity[row1]["AddtionRate"] = item.AddtionRate;
-                salOutStockEntity[row1]["AddtionPrice"] = item.AddtionPrice;
+                salOutStockEntity[rowIndex]["AddtionRate"] = item.AddtionRate;
+                salOutStockEntity[rowIndex]["AddtionPrice"] = item.AddtionPrice;
             }
         }
     }

@@ -57,8 +57,8 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
             // Ids are joined into a comma list straight into IN (...). If e.DataEntitys is empty
             // this gives "IN ()", which is invalid SQL.
             string ids = GetIdString(e.DataEntitys);
-            string sql0 = string.Format(@"SELECT FID,FDISTRIBUTIONORGID,FBILLNO FROM T_SCMH_ApplyGoolsSum WHERE FID in ({0}) ", ids);
-            DynamicObjectCollection objAskGoods = DBUtils.ExecuteDynamicObject(this.Context, sql0);
+            string askGoodsSumSql = string.Format(@"SELECT FID,FDISTRIBUTIONORGID,FBILLNO FROM T_SCMH_ApplyGoolsSum WHERE FID in ({0}) ", ids);
+            DynamicObjectCollection objAskGoods = DBUtils.ExecuteDynamicObject(this.Context, askGoodsSumSql);
             if (objAskGoods.Count() > 0)
             {
                 // Summaries are grouped by distribution org, so each org's parameters govern

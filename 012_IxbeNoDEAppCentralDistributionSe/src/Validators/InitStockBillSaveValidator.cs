@@ -51,7 +51,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
                     BillOrgInfo orgInfo = stockOrgList.SingleOrDefault(
                         p => p.OrgId == Convert.ToInt64(exe.DataEntity[orgIdPropName]));
                     if (orgInfo == null) { continue; }
-                    var validateInfo1 = new ValidationErrorInfo(
+                    var validateInfo = new ValidationErrorInfo(
                                 "",
                                 exe.DataEntity["Id"].ToString(),
                                 exe.DataEntityIndex,
@@ -60,7 +60,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
                                 string.Format(ResManager.LoadKDString("库存组织{0}{1}结束初始化，{2}不允许保存，保存不成功。", "016009000000904", SubSystemType.CDS), orgInfo.OrgNumber, orgInfo.OrgCurCultureName, this.BillName[ctx.UserLocale.LCID]),
                                 "",
                                 ErrorLevel.Error);
-                    validateContext.AddError(exe.DataEntity, validateInfo1);
+                    validateContext.AddError(exe.DataEntity, validateInfo);
                 }
             }
             //2、库存组织库存核算初始化结束
@@ -72,7 +72,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
                     BillOrgInfo orgInfo = stockOrgList.SingleOrDefault(
                         p => p.OrgId == Convert.ToInt64(exe.DataEntity[orgIdPropName]));
                     if (orgInfo == null) { continue; }
-                    var validateInfo1 = new ValidationErrorInfo(
+                    var validateInfo = new ValidationErrorInfo(
                                 "",
                                 exe.DataEntity["Id"].ToString(),
                                 exe.DataEntityIndex,
@@ -81,7 +81,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Validators
                                 string.Format(ResManager.LoadKDString("库存组织{0}{1}结束核算初始化，{2}不允许保存，保存不成功。", "016009000000905", SubSystemType.CDS), orgInfo.OrgNumber, orgInfo.OrgCurCultureName, this.BillName[ctx.UserLocale.LCID]),
                                 "",
                                 ErrorLevel.Error);
-                    validateContext.AddError(exe.DataEntity, validateInfo1);
+                    validateContext.AddError(exe.DataEntity, validateInfo);
                 }
             }
         }

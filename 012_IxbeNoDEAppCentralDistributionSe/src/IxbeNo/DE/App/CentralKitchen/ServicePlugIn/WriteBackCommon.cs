@@ -40,7 +40,7 @@ where  ((ISNULL(FINSTOCK_ID,0)<>0 AND ISNULL(FINSTOCK_ISINVALID,0)=0 AND ISNULL(
                 // First total: rows whose in-stock or receive link is set and not invalidated.
                 // isnull keeps the sum at 0 when nothing matches. The result is read as decimal, so
                 // fractional quantities survive.
-                decimal num = DBUtils.ExecuteScalar<decimal>(ctx, sql, 0m);
+                decimal joinedQty = DBUtils.ExecuteScalar<decimal>(ctx, sql, 0m);
                 //累计赠品及退料不补货数量
                 sql = string.Format(@"select isnull(sum(famount),0) as FAmount
 from   T_ST_PUR
@@ -48,10 +48,10 @@ where  ((ISNULL(FFREEGOODS_ID,0)<>0 AND ISNULL(FFREEGOODS_ISINVALID,0)=0)
 		or (ISNULL(FReturnNoReplenish_ID,0)<>0 AND ISNULL(FReturnNoReplenish_ISINVALID,0)=0)) and FPURCHARSED_ID={0}", finterid.ToString());
                 // Second total: free goods and return-without-replenish rows, which reduce the
                 // ordered quantity.
-                decimal num2 = DBUtils.ExecuteScalar<decimal>(ctx, sql, 0m);
+                decimal freeAndNoReplenishQty = DBUtils.ExecuteScalar<decimal>(ctx, sql, 0m);
                 // Example: 100 received, 10 free goods and 5 returned without replenish give
                 // BaseJoinQty 100 - 15 = 85.
-                entityRow.DataEntity["BaseJoinQty"] = num - num2;
+                entityRow.DataEntity["BaseJoinQty"] = joinedQty - freeAndNoReplenishQty;
             }
         }
 
@@ -75,8 +75,8 @@ where  ((ISNULL(FReturnNoReplenish_ID,0)<>0 and ISNULL(FReturnNoReplenish_ISINVA
 		or (ISNULL(FReturnAndReplenish_ID,0)<>0 and ISNULL(FReturnAndReplenish_ISINVALID,0)=0 and FReturnAndReplenish_ISAUDIT=1)) and FPURCHARSED_ID={0}", finterid.ToString());
                 // Only audited return rows, of either kind, are counted here, unlike the
                 // ordered-quantity totals above.
-                decimal num = DBUtils.ExecuteScalar<decimal>(ctx, sql, 0m);
-                entityRow.DataEntity["BASEMRBQTY"] = num;
+                decimal returnQty = DBUtils.ExecuteScalar<decimal>(ctx, sql, 0m);
+                entityRow.DataEntity["BASEMRBQTY"] = returnQty;
             }
         }
 
