@@ -251,8 +251,8 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
 
                 // Material-type relations are the parent side for this material. Without any, the
                 // need is left uncovered.
-                List<ReplaceRelation> repalceObjList = replaceRelationList.Where(p => p.MaterialType == FCCMaterialType.Material && p.MasterId == needSubItem.MasterId).ToList();
-                if (repalceObjList.Count() == 0)
+                List<ReplaceRelation> materialRelations = replaceRelationList.Where(p => p.MaterialType == FCCMaterialType.Material && p.MasterId == needSubItem.MasterId).ToList();
+                if (materialRelations.Count() == 0)
                 {
                     continue;
                 }
@@ -293,15 +293,15 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                     }
                     long foodId = Convert.ToInt64(data["SumFoodId_ID"]);
 
-                    List<ReplaceRelation> repalceParentObj2 = repalceObjList.Where(p => p.FoodId == foodId).ToList();
-                    if (repalceParentObj2.Count() == 0)
+                    List<ReplaceRelation> foodRelations = materialRelations.Where(p => p.FoodId == foodId).ToList();
+                    if (foodRelations.Count() == 0)
                     {
                         continue;
                     }
                     // Only the first relation found for this food is used. Its Id and Replacegroup
                     // select the substitute rows.
-                    var replaceDyObj = repalceParentObj2.First();
-                    subEntity.FoodId = replaceDyObj.FoodId;
+                    var foodRelation = foodRelations.First();
+                    subEntity.FoodId = foodRelation.FoodId;
 
                     DynamicObject dyFood = CommonServiceHelper.GetDynamicObjectValue(this.Context, "FFoodId", subEntity.FoodId.ToString(), businessInfo);
                     UpdateDictionary(dynamicParam, "FoodId", dyFood);
@@ -322,12 +322,12 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                     decimal parentMatQty = Convert.ToDecimal(data["BaseQty"]);
 
                     //获取子层替代物料优先级
-                    List<ReplaceRelation> repalceObjList1 = replaceRelationList.Where(p => p.MaterialType == FCCMaterialType.ReplaceMaterial && p.Id == replaceDyObj.Id && p.Replacegroup == replaceDyObj.Replacegroup).OrderBy(s => s.ReplacePriority).ToList();
-                    if (repalceObjList1.Count() == 0)
+                    List<ReplaceRelation> substituteRelations = replaceRelationList.Where(p => p.MaterialType == FCCMaterialType.ReplaceMaterial && p.Id == foodRelation.Id && p.Replacegroup == foodRelation.Replacegroup).OrderBy(s => s.ReplacePriority).ToList();
+                    if (substituteRelations.Count() == 0)
                     {
                         continue;
                     }
-                    foreach (ReplaceRelation item in repalceObjList1)
+                    foreach (ReplaceRelation item in substituteRelations)
                     {
                         // Stop once the need is covered or this original line has no quantity
                         // left.
@@ -378,7 +378,7 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                         // This is the substitute base quantity per unit of parent base quantity
                         // for this relation. For example, a parent of 2 with a substitute of 3
                         // gives 1.5.
-                        ratio = item.BaseQty / replaceDyObj.BaseQty;
+                        ratio = item.BaseQty / foodRelation.BaseQty;
 
                         // The row is limited by the remaining need and by what is left on this
                         // original line. The available stock then limits it further. For example,

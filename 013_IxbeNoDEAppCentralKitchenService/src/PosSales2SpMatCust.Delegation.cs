@@ -135,8 +135,8 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
             int priceDigits = 6;
             int amountDigits = 2;
 
-            var queryDic = new Dictionary<long, List<string>>();
-            var queryDic2 = new Dictionary<long, List<long>>();
+            var lotTermsByStock = new Dictionary<long, List<string>>();
+            var lotlessMaterialsByStock = new Dictionary<long, List<long>>();
 
             DynamicObjectCollection entityData = (DynamicObjectCollection)billHeadData["Entity"];
 
@@ -150,30 +150,30 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                 baseQty = itemEntry.GetDynamicValue<decimal>("BaseQty");
                 if (baseQty != 0)
                 {
-                    if (!queryDic.ContainsKey(stkId))
+                    if (!lotTermsByStock.ContainsKey(stkId))
                     {
-                        queryDic.Add(stkId, new List<string>());
+                        lotTermsByStock.Add(stkId, new List<string>());
                         // Both dictionaries always get the warehouse key together, so the
-                        // queryDic2 lookup below cannot miss.
-                        queryDic2.Add(stkId, new List<long>());
+                        // lotlessMaterialsByStock lookup below cannot miss.
+                        lotlessMaterialsByStock.Add(stkId, new List<long>());
                     }
                     // A lot-less material already in the list falls through to the else-if, which
                     // fails because its lot is 0, so it is simply skipped.
-                    if (!queryDic2[stkId].Contains(matId) && matLot == 0)
+                    if (!lotlessMaterialsByStock[stkId].Contains(matId) && matLot == 0)
                     {
-                        queryDic2[stkId].Add(matId);
+                        lotlessMaterialsByStock[stkId].Add(matId);
                     }
                     else if (matLot != 0)
                     {
                         string str = String.Format("(FMATERIALID={0} and FLot = {1})", matId, matLot);
-                        if (!queryDic[stkId].Contains(str))
+                        if (!lotTermsByStock[stkId].Contains(str))
                         {
-                            queryDic[stkId].Add(str);
+                            lotTermsByStock[stkId].Add(str);
                         }
                     }
                 }
             }
-            if (queryDic.Count == 0)
+            if (lotTermsByStock.Count == 0)
             {
                 return;
             }
@@ -182,7 +182,7 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
             // least one side is always non-empty, because a key is only added for a row that feeds
             // one of the two lists.
             List<StringBuilder> mergeSql = new List<StringBuilder>();
-            foreach (var item in queryDic)
+            foreach (var item in lotTermsByStock)
             {
                 StringBuilder iwhere = new StringBuilder();
                 iwhere.AppendFormat("(FSTOCKID = {0} AND (", item.Key);
@@ -191,13 +191,13 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                     iwhere.Append(string.Join(" OR ", item.Value));
                 }
 
-                if (queryDic2[item.Key].Count > 0)
+                if (lotlessMaterialsByStock[item.Key].Count > 0)
                 {
                     if (item.Value.Count > 0)
                     {
                         iwhere.Append(" OR ");
                     }
-                    iwhere.AppendFormat("FMATERIALID in ({0})", string.Join<long>(",", (IEnumerable<long>)queryDic2[item.Key]));
+                    iwhere.AppendFormat("FMATERIALID in ({0})", string.Join<long>(",", (IEnumerable<long>)lotlessMaterialsByStock[item.Key]));
                 }
                 iwhere.Append("))");
                 mergeSql.Add(iwhere);
@@ -225,10 +225,10 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
             DynamicObject currencyObj = billHeadData["CurrId"] as DynamicObject;
             foreach (var itemEntry in entityData)
             {
-                // Rows with zero quantity are skipped, which also prevents the division by qty2
+                // Rows with zero quantity are skipped, which also prevents the division by entryQty
                 // below.
-                Decimal qty2 = itemEntry.GetDynamicValue<decimal>("Qty");
-                if (qty2 == 0)
+                Decimal entryQty = itemEntry.GetDynamicValue<decimal>("Qty");
+                if (entryQty == 0)
                     continue;
 
                 stkId = itemEntry.GetDynamicValue<long>("StockId_ID");
@@ -253,7 +253,7 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                         // The price is the base-unit price converted to the order unit. For
                         // example, price 2 with base quantity 12 and quantity 1 gives 24, rounded
                         // to the currency's price digits.
-                        itemEntry["ReferencePrice"] = FieldFormatterUtil.MathRound(dePrice * baseQty / qty2, BOSEnums.Enu_RoundType.RoundType_CN, priceDigits);
+                        itemEntry["ReferencePrice"] = FieldFormatterUtil.MathRound(dePrice * baseQty / entryQty, BOSEnums.Enu_RoundType.RoundType_CN, priceDigits);
                         // The amount uses base quantity times base price, rounded half away from
                         // zero to the currency's amount digits.
                         itemEntry["ReferenceAmount"] = Math.Round(dePrice * baseQty, amountDigits, MidpointRounding.AwayFromZero);

@@ -21,14 +21,14 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
         {
             //临时优化
             // 按照组合Id ，适用食品Id , 子件物料Id , 仓库Id 分组 临时解决
-            var group = subObjcol.GroupBy(p => new { ComId = CommonExpand.GetDynamicValue(p, "FoodCombineId_id", 0L), Food = CommonExpand.GetDynamicValue(p, "FoodId_id", 0L), Mat = CommonExpand.GetDynamicValue(p, "SubMaterialId_id", 0L), Stk = CommonExpand.GetDynamicValue(p, "SubStockId_Id", 0L) })
+            var subGroups = subObjcol.GroupBy(p => new { ComId = CommonExpand.GetDynamicValue(p, "FoodCombineId_id", 0L), Food = CommonExpand.GetDynamicValue(p, "FoodId_id", 0L), Mat = CommonExpand.GetDynamicValue(p, "SubMaterialId_id", 0L), Stk = CommonExpand.GetDynamicValue(p, "SubStockId_Id", 0L) })
                 .Select(g => new {
                     Key = g.Key,
                     TotalBaseQty = g.Sum(p => Convert.ToDecimal(p["SubActualBaseQty"]))
                 })
                 .ToArray();
             // 按照组合Id ，适用食品Id , 父件物料Id , 仓库Id 分组 临时解决
-            var parentMat = subObjcol.GroupBy(p => new { ComId = CommonExpand.GetDynamicValue(p, "FoodCombineId_id", 0L), Food = CommonExpand.GetDynamicValue(p, "FoodId_id", 0L), Mat = CommonExpand.GetDynamicValue(p, "PARENTMATERIALID_id", 0L), Stk = CommonExpand.GetDynamicValue(p, "SubStockId_Id", 0L) })
+            var parentGroups = subObjcol.GroupBy(p => new { ComId = CommonExpand.GetDynamicValue(p, "FoodCombineId_id", 0L), Food = CommonExpand.GetDynamicValue(p, "FoodId_id", 0L), Mat = CommonExpand.GetDynamicValue(p, "PARENTMATERIALID_id", 0L), Stk = CommonExpand.GetDynamicValue(p, "SubStockId_Id", 0L) })
                 .Select(g => new {
                     Key = g.Key,
                     TotalBaseQty = g.Sum(p => Convert.ToDecimal(p["ParentBaseQty"]))
@@ -38,7 +38,7 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
             // have loaded parameters for every stock organisation it passes in.
             var orgSysParam = orgSysParamList.Where(p => p.OrgId == stockOrgId).First();
             //先循环第一遍累加可替代量
-            foreach (var parentGroup in parentMat)
+            foreach (var parentGroup in parentGroups)
             {
                 var remainingQty = parentGroup.TotalBaseQty;
                 var entries = new List<DynamicObject>();
@@ -157,10 +157,10 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
             }
             // Runs after the parent pass, so CaculateEntry sees rows whose quantities the parent
             // groups have already reduced.
-            foreach (var group1 in group)
+            foreach (var subGroup in subGroups)
             {
-                MatInfo matInfo = new MatInfo(group1.Key.Stk, group1.Key.Food, group1.Key.ComId, group1.Key.Mat);
-                matInfo.BaseQty = group1.TotalBaseQty;
+                MatInfo matInfo = new MatInfo(subGroup.Key.Stk, subGroup.Key.Food, subGroup.Key.ComId, subGroup.Key.Mat);
+                matInfo.BaseQty = subGroup.TotalBaseQty;
                 CaculateEntry(objcol, stockOrgId, matInfo, replaceMaterialStockList, businessInfo);
             }
         }
@@ -179,13 +179,13 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                 return;
             }
             // 按照组合Id ，适用食品Id , 子件物料Id , 仓库Id 分组 临时解决
-            var group = subObjcol.GroupBy(p => new { ComId = CommonExpand.GetDynamicValue(p, "FoodCombineId_id", 0L), Food = CommonExpand.GetDynamicValue(p, "FoodId_id", 0L), Mat = CommonExpand.GetDynamicValue(p, "SubMaterialId_id", 0L), Stk = CommonExpand.GetDynamicValue(p, "SubStockId_Id", 0L) })
+            var subGroups = subObjcol.GroupBy(p => new { ComId = CommonExpand.GetDynamicValue(p, "FoodCombineId_id", 0L), Food = CommonExpand.GetDynamicValue(p, "FoodId_id", 0L), Mat = CommonExpand.GetDynamicValue(p, "SubMaterialId_id", 0L), Stk = CommonExpand.GetDynamicValue(p, "SubStockId_Id", 0L) })
                 .Select(g => new {
                     Key = g.Key,
                     TotalBaseQty = g.Sum(p => Convert.ToDecimal(p["SubActualBaseQty"]))
                 })
                 .ToArray();
-            var parentMat = subObjcol.GroupBy(p => new { ComId = CommonExpand.GetDynamicValue(p, "FoodCombineId_id", 0L), Food = CommonExpand.GetDynamicValue(p, "FoodId_id", 0L), Mat = CommonExpand.GetDynamicValue(p, "PARENTMATERIALID_id", 0L), Stk = CommonExpand.GetDynamicValue(p, "SubStockId_Id", 0L) })
+            var parentGroups = subObjcol.GroupBy(p => new { ComId = CommonExpand.GetDynamicValue(p, "FoodCombineId_id", 0L), Food = CommonExpand.GetDynamicValue(p, "FoodId_id", 0L), Mat = CommonExpand.GetDynamicValue(p, "PARENTMATERIALID_id", 0L), Stk = CommonExpand.GetDynamicValue(p, "SubStockId_Id", 0L) })
                 .Select(g => new {
                     Key = g.Key,
                     TotalBaseQty = g.Sum(p => Convert.ToDecimal(p["ParentBaseQty"]))
@@ -204,16 +204,16 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                 // A row is recalculated only if it matched a component group or a parent group on
                 // all four keys.
                 var match = false;
-                foreach (var group1 in group)
+                foreach (var subGroup in subGroups)
                 {
-                    if (group1.Key.Mat.Equals(materialId) && group1.Key.Food.Equals(foodId) && group1.Key.ComId.Equals(combineId))
+                    if (subGroup.Key.Mat.Equals(materialId) && subGroup.Key.Food.Equals(foodId) && subGroup.Key.ComId.Equals(combineId))
                     {
-                        if (group1.Key.Stk.Equals(storageId))
+                        if (subGroup.Key.Stk.Equals(storageId))
                         {
                             // For example, BaseQty 2, ReplaceBaseQty 5 and a component total of 3
                             // give 5 and 2. A parent total of 1 then gives 4 and 3.
-                            BaseQty = BaseQty + group1.TotalBaseQty;
-                            ReplaceBaseQty = ReplaceBaseQty - group1.TotalBaseQty;
+                            BaseQty = BaseQty + subGroup.TotalBaseQty;
+                            ReplaceBaseQty = ReplaceBaseQty - subGroup.TotalBaseQty;
                             // Records which component groups already have a row. Only groups
                             // without one get a new row below.
                             if (!matInfos.Any(p => p.EqualityComparer(storageId, foodId, combineId, materialId)))
@@ -228,16 +228,16 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                     }
                 }
                 //匹配父件物料分组
-                foreach (var group1 in parentMat)
+                foreach (var parentGroup in parentGroups)
                 {
-                    if (group1.Key.Mat.Equals(materialId) && group1.Key.Food.Equals(foodId) && group1.Key.ComId.Equals(combineId))
+                    if (parentGroup.Key.Mat.Equals(materialId) && parentGroup.Key.Food.Equals(foodId) && parentGroup.Key.ComId.Equals(combineId))
                     {
-                        if (group1.Key.Stk.Equals(storageId))
+                        if (parentGroup.Key.Stk.Equals(storageId))
                         {
                             // Unlike the forward pass, the parent total is not capped here, so
                             // BaseQty can become negative.
-                            BaseQty = BaseQty - group1.TotalBaseQty;
-                            ReplaceBaseQty = ReplaceBaseQty + group1.TotalBaseQty;
+                            BaseQty = BaseQty - parentGroup.TotalBaseQty;
+                            ReplaceBaseQty = ReplaceBaseQty + parentGroup.TotalBaseQty;
                             match = true;
                             break;
                         }
@@ -289,14 +289,14 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
             }
 
             //按组合子件物料，食品，组合，仓库 取matInfos并集
-            foreach (var group1 in group)
+            foreach (var subGroup in subGroups)
             {
                 // Component groups that matched no row are inserted as new rows with no substitute
                 // stock line.
-                if (!matInfos.Any(p => p.EqualityComparer(group1.Key.Stk, group1.Key.Food, group1.Key.ComId, group1.Key.Mat)))
+                if (!matInfos.Any(p => p.EqualityComparer(subGroup.Key.Stk, subGroup.Key.Food, subGroup.Key.ComId, subGroup.Key.Mat)))
                 {
-                    MatInfo matInfo = new MatInfo(group1.Key.Stk, group1.Key.Food, group1.Key.ComId, group1.Key.Mat);
-                    matInfo.BaseQty = group1.TotalBaseQty;
+                    MatInfo matInfo = new MatInfo(subGroup.Key.Stk, subGroup.Key.Food, subGroup.Key.ComId, subGroup.Key.Mat);
+                    matInfo.BaseQty = subGroup.TotalBaseQty;
                     CaculateInsertData(objcol, null, stockOrgId, matInfo, businessInfo);
                 }
             }

@@ -56,13 +56,13 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
             // BaseQty grows by addBaaseQty and ReplaceBaseQty shrinks by the same amount, so their
             // sum is unchanged. For example, BaseQty 10 and ReplaceBaseQty -10 with addBaaseQty 4
             // give 14 and -14, and the sum stays 0.
-            decimal addBaaseQty1 = BaseQty + addBaaseQty;
+            decimal newBaseQty = BaseQty + addBaaseQty;
             ReplaceBaseQty -= addBaaseQty;
             // Qty is recomputed from the new base total rather than incremented, so it stays
             // consistent with BaseQty under the unit rate.
-            dataEntity["Qty"] = uc.ConvertQty(addBaaseQty1, "");
+            dataEntity["Qty"] = uc.ConvertQty(newBaseQty, "");
             dataEntity["ReplaceBaseQty"] = ReplaceBaseQty;
-            dataEntity["BaseQty"] = addBaaseQty1;
+            dataEntity["BaseQty"] = newBaseQty;
             dataEntity["ReplaceQty"] = uc.ConvertQty(ReplaceBaseQty, "");
             long StockUnitId = Convert.ToInt64(dataEntity["StockUnitId_Id"]);
             // When the stock unit equals the line unit, Qty is reused and a second rate lookup is
@@ -77,7 +77,7 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                 // unit for this and later lookups.
                 convertArgs.DestUnitId = StockUnitId;
                 var stockuc = IxbeNo.BD.ServiceHelper.UnitConvertServiceHelper.GetUnitConvertRate(this.Context, convertArgs);
-                decimal Qty = stockuc.ConvertQty(addBaaseQty1, "");
+                decimal Qty = stockuc.ConvertQty(newBaseQty, "");
                 dataEntity["StockActualQty"] = Qty;
             }
             //计算辅助单位数量
@@ -90,8 +90,8 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                 var extauxuc = IxbeNo.BD.ServiceHelper.UnitConvertServiceHelper.GetUnitConvertRate(this.Context, convertArgs);
                 // Both auxiliary quantities come from the same base total, so they always hold the
                 // same value.
-                dataEntity["ExtAuxUnitQty"] = extauxuc.ConvertQty(addBaaseQty1, "");
-                dataEntity["SecActualQty"] = extauxuc.ConvertQty(addBaaseQty1, "");
+                dataEntity["ExtAuxUnitQty"] = extauxuc.ConvertQty(newBaseQty, "");
+                dataEntity["SecActualQty"] = extauxuc.ConvertQty(newBaseQty, "");
             }
         }
 
@@ -488,7 +488,7 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
             }
 
             //获取成本价格
-            string sql1 = string.Format($@"SELECT FMATERIALID,FLOT,FDEPrice
+            string sql = string.Format($@"SELECT FMATERIALID,FLOT,FDEPrice
                 FROM (
                     SELECT FMATERIALID,FLOT,FDEPrice,ROW_NUMBER()OVER(PARTITION BY FMATERIALID,FLOT ORDER BY HaveQty DESC,HaveFlot DESC,FUPDATETIME DESC,FLOT) num  
                     FROM (
@@ -504,7 +504,7 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
 
             // One row is returned per material and lot. Rows with positive stock rank first, then
             // rows with a lot, then the latest update.
-            DynamicObjectCollection PriceEndInit = DBUtils.ExecuteDynamicObject(this.Context, sql1);
+            DynamicObjectCollection PriceEndInit = DBUtils.ExecuteDynamicObject(this.Context, sql);
 
             DynamicObject currObj = billHeadData["CurrID"] as DynamicObject;
 
@@ -518,16 +518,16 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
 
                 // A zero Qty is skipped because the unit price below divides by it.
                 if (Qty == 0) continue;
-                foreach (DynamicObject item2 in PriceEndInit)
+                foreach (DynamicObject inventoryRow in PriceEndInit)
                 {
                     // Lot must match exactly, so lines without a lot only match inventory rows
                     // whose FLOT is 0.
-                    if (item2.GetDynamicValue<Int64>("FMATERIALID", 0) == id && item2.GetDynamicValue<Int64>("FLOT", 0) == lot)
+                    if (inventoryRow.GetDynamicValue<Int64>("FMATERIALID", 0) == id && inventoryRow.GetDynamicValue<Int64>("FLOT", 0) == lot)
                     {
                         // FDEPrice is treated as the price per base unit. For example, a price of
                         // 2 with BaseQty 12 and Qty 1 gives a ReferencePrice of 24 and a
                         // ReferenceAmount of 24.
-                        Price = item2.GetDynamicValue<decimal>("FDEPrice", 0);
+                        Price = inventoryRow.GetDynamicValue<decimal>("FDEPrice", 0);
                         pipp = int.Parse(currObj["PriceDigits"].ToString());
                         pip = int.Parse(currObj["AmountDigits"].ToString());
                         int roundType = Convert.ToInt32(currObj["RoundType"]);

@@ -128,20 +128,20 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                 if (orgIdArr != null && orgIdArr.Count() != 0)
                 {
                     // Only the first related org is used when several are returned.
-                    var head1 = Convert.ToInt64(orgIdArr[0]);
-                    var head2 = group.Key;
+                    var stockOrgId = Convert.ToInt64(orgIdArr[0]);
+                    var prdOrgId = group.Key;
                     // Finds a warehouse owned by the supplying org whose corresponding org is the
                     // production org. A result of 0 means none was found, and each row then falls
                     // back to the material's own warehouse further down.
-                    var stockId = GetStockID(this.Context, head1, head2);
-                    orgDelegateList.Add(new OrgDelegate(head2, head1, stockId));
+                    var stockId = GetStockID(this.Context, stockOrgId, prdOrgId);
+                    orgDelegateList.Add(new OrgDelegate(prdOrgId, stockOrgId, stockId));
                     foreach (var item in group.ToList())
                     {
-                        item.DataEntity["StockOrgId_Id"] = head1;
-                        var stckOrgDy = CommonServiceHelper.GetDynamicObjectValue(this.Context, "FStockOrgId", head1.ToString(), e.TargetBusinessInfo);
+                        item.DataEntity["StockOrgId_Id"] = stockOrgId;
+                        var stckOrgDy = CommonServiceHelper.GetDynamicObjectValue(this.Context, "FStockOrgId", stockOrgId.ToString(), e.TargetBusinessInfo);
                         item.DataEntity["StockOrgId"] = stckOrgDy;
-                        item.DataEntity["OwnerId_Id"] = head1;
-                        var ownerDy = CommonServiceHelper.GetDynamicObjectValue(this.Context, "FOwnerId0", head1.ToString(), e.TargetBusinessInfo);
+                        item.DataEntity["OwnerId_Id"] = stockOrgId;
+                        var ownerDy = CommonServiceHelper.GetDynamicObjectValue(this.Context, "FOwnerId0", stockOrgId.ToString(), e.TargetBusinessInfo);
                         item.DataEntity["OwnerId"] = ownerDy;
                         DynamicObjectCollection col = (DynamicObjectCollection)item["Entity"];
                         Dictionary<long, long> id_IdDictionary = new Dictionary<long, long>();
@@ -149,7 +149,7 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                         // Maps each source id to the id of the copy with the same master id that
                         // is used by the supplying org. Ids with no copy are absent from the
                         // dictionary.
-                        id_IdDictionary = GetMatRelateInfo(this.Context, head1, matList);
+                        id_IdDictionary = GetMatRelateInfo(this.Context, stockOrgId, matList);
                         Dictionary<long, DynamicObject> id_DyObjDictionary = new Dictionary<long, DynamicObject>();
                         foreach (var key in id_IdDictionary)
                         {
@@ -160,7 +160,7 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
 
                         Dictionary<long, long> foodId_IdDictionary = new Dictionary<long, long>();
                         List<long> foodIdList = col.Select(p => p.GetDynamicValue<long>("SumFoodId_Id")).Distinct().ToList();
-                        foodId_IdDictionary = GetFoodRelateInfo(this.Context, head1, foodIdList);
+                        foodId_IdDictionary = GetFoodRelateInfo(this.Context, stockOrgId, foodIdList);
                         Dictionary<long, DynamicObject> foodId_DyObjDictionary = new Dictionary<long, DynamicObject>();
                         foreach (var key in foodId_IdDictionary)
                         {
@@ -171,7 +171,7 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                         List<long> combineIdList = col.Select(p => p.GetDynamicValue<long>("CombineId_Id")).Distinct().ToList();
                         // Combos are looked up in the same food table as dishes, so
                         // GetFoodRelateInfo is reused here.
-                        combineId_IdDictionary = GetFoodRelateInfo(this.Context, head1, combineIdList);
+                        combineId_IdDictionary = GetFoodRelateInfo(this.Context, stockOrgId, combineIdList);
                         Dictionary<long, DynamicObject> combineId_DyObjDictionary = new Dictionary<long, DynamicObject>();
                         foreach (var key in combineId_IdDictionary)
                         {
@@ -180,7 +180,7 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
 
                         Dictionary<long, long> feelId_IdDictionary = new Dictionary<long, long>();
                         List<long> feelIdList = col.Select(p => p.GetDynamicValue<long>("FeelId_Id")).Distinct().ToList();
-                        feelId_IdDictionary = GetFeelRelateInfo(this.Context, head1, feelIdList);
+                        feelId_IdDictionary = GetFeelRelateInfo(this.Context, stockOrgId, feelIdList);
                         Dictionary<long, DynamicObject> feelId_DyObjDictionary = new Dictionary<long, DynamicObject>();
                         foreach (var key in feelId_IdDictionary)
                         {
@@ -189,14 +189,14 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
 
                         foreach (var r in col)
                         {
-                            r["OwnerId_Id"] = head1;
-                            var ownerDyV2 = CommonServiceHelper.GetDynamicObjectValue(this.Context, "FOwnerId", head1.ToString(), e.TargetBusinessInfo);
-                            r["OwnerId"] = ownerDyV2;
-                            r["KeeperId_Id"] = head1;
-                            var keeperDy = CommonServiceHelper.GetDynamicObjectValue(this.Context, "FKeeperId", head1.ToString(), e.TargetBusinessInfo);
+                            r["OwnerId_Id"] = stockOrgId;
+                            var entryOwnerDy = CommonServiceHelper.GetDynamicObjectValue(this.Context, "FOwnerId", stockOrgId.ToString(), e.TargetBusinessInfo);
+                            r["OwnerId"] = entryOwnerDy;
+                            r["KeeperId_Id"] = stockOrgId;
+                            var keeperDy = CommonServiceHelper.GetDynamicObjectValue(this.Context, "FKeeperId", stockOrgId.ToString(), e.TargetBusinessInfo);
                             r["KeeperId"] = keeperDy;
-                            r["ParentOwnerId_Id"] = head1;
-                            var parentOwnerDy = CommonServiceHelper.GetDynamicObjectValue(this.Context, "FParentOwnerId", head1.ToString(), e.TargetBusinessInfo);
+                            r["ParentOwnerId_Id"] = stockOrgId;
+                            var parentOwnerDy = CommonServiceHelper.GetDynamicObjectValue(this.Context, "FParentOwnerId", stockOrgId.ToString(), e.TargetBusinessInfo);
                             r["ParentOwnerId"] = parentOwnerDy;
                             var matId = Convert.ToInt64(r["MaterialId_Id"]);
                             // An unmapped id becomes 0 and its reference object becomes null. The
