@@ -163,13 +163,13 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                 strSql.AppendLine(" GROUP BY FSHOPID,DEPTID,aaa,FMATERIALID,FNumber,FRELATIONORGID ; ");
                 DBUtils.Execute(ctx, strSql.ToString());
                 strSql.Clear();
-                int iCount = DBUtils.ExecuteScalar<int>(ctx, $"select Count(1) from (select DISTINCT rownum from " +pubMaterialTableName +" ) st ", 0);//获取中间表条数
-                int iCount2 = DBUtils.ExecuteScalar<int>(ctx, $"select Count(1) from (select DISTINCT rowgroup from " +pubMaterialTableName +" ) st ", 0);//获取组数
-                if (iCount != 0 && iCount2 != 0)
+                int rowCount = DBUtils.ExecuteScalar<int>(ctx, $"select Count(1) from (select DISTINCT rownum from " +pubMaterialTableName +" ) st ", 0);//获取中间表条数
+                int groupCount = DBUtils.ExecuteScalar<int>(ctx, $"select Count(1) from (select DISTINCT rowgroup from " +pubMaterialTableName +" ) st ", 0);//获取组数
+                if (rowCount != 0 && groupCount != 0)
                 {
-                    primaryKeys = new SequenceReader(ctx).GetSequence<long>("DE_EstimateGoods", iCount2).ToList<long>();
+                    primaryKeys = new SequenceReader(ctx).GetSequence<long>("DE_EstimateGoods", groupCount).ToList<long>();
                     long startFID = Convert.ToInt64(primaryKeys[0]);
-                    long[] ees = new SequenceReader(ctx).GetSequence<long>("DE_EstimateGoodsEntry", iCount).ToArray();
+                    long[] ees = new SequenceReader(ctx).GetSequence<long>("DE_EstimateGoodsEntry", rowCount).ToArray();
                     long startEntryID = ees[0];
                     strSql.AppendLine("/*dialect*/ insert into " + pubEstimateGoodsTableName + "(FID,FEntryID,FSHOPID,DEPTID,FMATERIALID,FPurchaseOrgId,BOMTOTALQTY,FMINSTOCK,FSAFESTOCK,FBASEUNITID,FSTOREUNITID,FEXTAUXUNITID,rowgroup ,rowrank ,rownum) " );
                     strSql.AppendLine(" select rowgroup - 1 + " + startFID.ToString() + " as FID,rownum - 1 + " + startEntryID.ToString() + " as FEntryID,FSHOPID,DEPTID,T1.FMATERIALID,T1.FPurchaseOrgId,BOMTOTALQTY,TBMS.FMINSTOCK,TBMS.FSAFESTOCK,TBMB.FBASEUNITID,TBMS.FSTOREUNITID,TBMS.FAUXUNITID,rowgroup ,rowrank ,rownum ");

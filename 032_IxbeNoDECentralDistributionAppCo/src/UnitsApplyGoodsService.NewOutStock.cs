@@ -200,10 +200,10 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                     var poshStockMsg = CollStock.Where(s => Convert.ToInt64(s["FMATERIALID"]) == lMaterialId && Convert.ToDecimal(s["baseqty"]) > 0);
 
 
-                    // unitConvert1 converts from the base unit to the sales pricing unit and is
-                    // passed to every row. unitConvert2 converts from the base unit to the unit on
+                    // priceUnitConvert converts from the base unit to the sales pricing unit and is
+                    // passed to every row. applyUnitConvert converts from the base unit to the unit on
                     // the request and gives each row's quantity in that unit.
-                    UnitConvert unitConvert1 = getUnitConvert(ctx, FMaterialId, BaseUnitid_ID, unitId);//基本单位==》销售计价单位
+                    UnitConvert priceUnitConvert = getUnitConvert(ctx, FMaterialId, BaseUnitid_ID, unitId);//基本单位==》销售计价单位
                     //没有可用的批次库存时按申请数量新增一行
                     if (poshStockMsg.Count() <= 0)
                     {
@@ -222,7 +222,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                             ApSupplierId,
                             outDate,//发货日期
                             material,
-                            unitConvert1,
+                            priceUnitConvert,
                             info,
                             addNum
                             );
@@ -232,7 +232,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                     else
                     {
 
-                        UnitConvert unitConvert2 = getUnitConvert(ctx, FMaterialId, BaseUnitid_ID, UnitID_id);//基本单位==》申请单计价单位
+                        UnitConvert applyUnitConvert = getUnitConvert(ctx, FMaterialId, BaseUnitid_ID, UnitID_id);//基本单位==》申请单计价单位
                         //循环库存数据
                         foreach (DynamicObject pos in poshStockMsg)
                         {
@@ -246,7 +246,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                             // This starts as the whole remaining request. It is cut down to the
                             // batch quantity when the batch cannot cover it.
                             decimal baseUnitQty = RealApplyBaseQty;//分仓计价数量(条件过滤不会返回为0的)
-                            decimal apUnitQty = unitConvert2.ConvertQty(baseUnitQty, "");//申请计价单位带出分仓的计算数量(根据发出单位)
+                            decimal apUnitQty = applyUnitConvert.ConvertQty(baseUnitQty, "");//申请计价单位带出分仓的计算数量(根据发出单位)
 
                             bool isNextBatch = true;
                             // Stock is consumed batch by batch in the query's order (material,
@@ -267,7 +267,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                             else
                             {
                                 baseUnitQty = currentQty;
-                                apUnitQty = unitConvert2.ConvertQty(baseUnitQty, "");
+                                apUnitQty = applyUnitConvert.ConvertQty(baseUnitQty, "");
                                 // This batch is emptied and the loop goes on to the next batch.
                                 // The remainder of the request is carried in RealApplyBaseQty.
                                 pos["baseqty"] = 0;//内存中的数据实时更新!
@@ -288,7 +288,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                                 ApSupplierId,
                                 outDate,//发货日期
                                 material,
-                                unitConvert1,
+                                priceUnitConvert,
                                 info,
                                 addNum
                                 );
@@ -318,7 +318,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                         if (RealApplyBaseQty > 0)
                         {
                             DynamicObject addrow = new DynamicObject(billEntity.DynamicCollectionItemPropertyType);
-                            RealApplyQty = unitConvert2.ConvertQty(RealApplyBaseQty, "");
+                            RealApplyQty = applyUnitConvert.ConvertQty(RealApplyBaseQty, "");
                             SetValuenewRow(ctx,
                             addrow,//DynamicObject
                             lMaterialId,//物料Id;
@@ -332,7 +332,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                             ApSupplierId,
                             outDate,//发货日期
                             material,
-                            unitConvert1,
+                            priceUnitConvert,
                             info,
                             addNum);
 

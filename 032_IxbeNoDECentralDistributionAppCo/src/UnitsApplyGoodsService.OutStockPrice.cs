@@ -34,10 +34,10 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
             PriceDetailArg priceDetailArg; // 价格查询分录行参数
             int row;
             decimal dbaseqty;
-            List<string> lsKey = null;
-            List<string> lsKey2 = null;
-            bool mtr, stock;
-            long vvv;
+            List<string> stockKeys = null;
+            List<string> priceListKeys = null;
+            bool hasStockKeys, hasPriceList;
+            long rowMaterialId;
             //基础信息
             long lOrgId = Convert.ToInt64(billHeadData[headStockOrgORM + "_id"]);
             PriceArgs priceArgs = new PriceArgs()
@@ -64,8 +64,8 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
             //财务信息
             DynamicObject dyFIN = ((DynamicObjectCollection)billHeadData[FINEntryORM])[0];
             object auxPropInfo;
-            string sl= "0", lotMasterId = "0";
-            long ll = 0;
+            string lotNumber= "0", lotMasterId = "0";
+            long auxPropId = 0;
             foreach (var entryData in dyEntryRows)
             {
                 // Seq is 1-based, so the row index matches the collection position that price
@@ -76,48 +76,48 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                 // With no lot, "0" is sent as both the lot number and the lot master id.
                 if (auxPropInfo != null)
                 {
-                    DynamicObject dkkk = auxPropInfo as DynamicObject;
-                    sl= dkkk["Number"].ToString();
-                    lotMasterId = dkkk["msterID"].ToString();
+                    DynamicObject lotObj = auxPropInfo as DynamicObject;
+                    lotNumber= lotObj["Number"].ToString();
+                    lotMasterId = lotObj["msterID"].ToString();
                 }
                 else
                 {
-                    sl = "0";
+                    lotNumber = "0";
                     lotMasterId = "0";
                 }
                 auxPropInfo = entryData[auxPropIdORM];
-                DynamicObject dkkk2 = null;
+                DynamicObject auxPropObj = null;
                 if (auxPropInfo == null)
                 {
-                    ll = 0;
+                    auxPropId = 0;
                 }
                 else
                 {
-                    dkkk2 = auxPropInfo as DynamicObject;
-                    ll = Convert.ToInt64(dkkk2["Id"]);
+                    auxPropObj = auxPropInfo as DynamicObject;
+                    auxPropId = Convert.ToInt64(auxPropObj["Id"]);
                 }
 
-                mtr = TryParse(businessInfo, entryData, lsField, out lsKey, row);//检查必填项
-                stock = TryParse2(businessInfo, entryData, dyFIN, new List<string>() { materialORM, priceListORM }, out lsKey2, row, "ID");//检查必填项
+                hasStockKeys = TryParse(businessInfo, entryData, lsField, out stockKeys, row);//检查必填项
+                hasPriceList = TryParse2(businessInfo, entryData, dyFIN, new List<string>() { materialORM, priceListORM }, out priceListKeys, row, "ID");//检查必填项
                 // A row is priced when either all of material, owner and stock are set, or both
                 // the material and the header price list are set.
-                if (mtr || stock)
+                if (hasStockKeys || hasPriceList)
                 {
-                    vvv = long.Parse(((entryData[materialORM] as DynamicObject))["ID"].ToString());
-                    // lsKey[0] is only filled when TryParse succeeded. If only TryParse2 passed
-                    // and a required field was empty, indexing lsKey can fail.
-                    priceDetailArg = func(lOrgId, vvv,
-                        lsKey[0],
-                        row, sl, dbaseqty);
+                    rowMaterialId = long.Parse(((entryData[materialORM] as DynamicObject))["ID"].ToString());
+                    // stockKeys[0] is only filled when TryParse succeeded. If only TryParse2 passed
+                    // and a required field was empty, indexing stockKeys can fail.
+                    priceDetailArg = func(lOrgId, rowMaterialId,
+                        stockKeys[0],
+                        row, lotNumber, dbaseqty);
                     // When a price list is found, the inventory filter is dropped. Otherwise the
                     // query is narrowed to the row's material, owner, stock and lot master ids.
-                    priceDetailArg.StockInventoryWhere = stock ? string.Empty : string.Format(" FMATERIALID={0} and FSTOCKORGID={1} and FOWNERID={2} and FSTOCKID={3} and FLOT={4} ", lsKey[0], lOrgId, lsKey[1], lsKey[2], lotMasterId);
+                    priceDetailArg.StockInventoryWhere = hasPriceList ? string.Empty : string.Format(" FMATERIALID={0} and FSTOCKORGID={1} and FOWNERID={2} and FSTOCKID={3} and FLOT={4} ", stockKeys[0], lOrgId, stockKeys[1], stockKeys[2], lotMasterId);
                     priceDetailArg.TaxRate = Convert.ToDecimal(entryData["TaxRate"]);
-                    priceDetailArg.AuxProp = dkkk2;
-                    priceDetailArg.AuxPropId = ll;
+                    priceDetailArg.AuxProp = auxPropObj;
+                    priceDetailArg.AuxPropId = auxPropId;
                     // There is one price list per request, so the last qualifying row's value
                     // decides it for all rows; rows without a price list reset it to zero.
-                    priceArgs.PriceListId = stock ? Convert.ToInt32(lsKey2[1]) : 0;
+                    priceArgs.PriceListId = hasPriceList ? Convert.ToInt32(priceListKeys[1]) : 0;
                     priceArgs.PriceDetailArg.Add(priceDetailArg);
                 }
             }
@@ -138,7 +138,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
             // This method looks up prices for each detail row, converts them to the row's pricing
             // unit and rewrites tax, discount, amount and local-currency fields. Rows without a
             // usable price keep their values.
-            decimal dprice1, disc, dStockQty;
+            decimal dPrice, disc, dStockQty;
             if (array.Count > 0)
             {
                 // A supplied handler receives all results instead, and no row fields are written
@@ -171,7 +171,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                         }
                         disc = result.TaxRate;//税率
                         dyEntryRows[row]["TaxRate"] = disc;//税率
-                        dprice1 = 0;//不含税价格
+                        dPrice = 0;//不含税价格
                         decimal dTaxPrice = 0;//含税价格
                         decimal dConvertTimes = 1;//转换系数
                         if (detailFPRICEUNITIDORM != "UNITID")
@@ -190,7 +190,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                             }
                             if (destUnitId == result.PriceUnit)
                             {
-                                dprice1 = result.Price;
+                                dPrice = result.Price;
                                 dTaxPrice = result.TaxPrice; ;
                             }
                             else
@@ -201,7 +201,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                                 // line's pricing unit, so both prices scale the same way. Example:
                                 // price 1.50 per piece with a factor of 10 per box gives 15.00 per
                                 // box.
-                                dprice1 = result.Price * dConvertTimes;
+                                dPrice = result.Price * dConvertTimes;
                                 dTaxPrice = result.TaxPrice * dConvertTimes;
                             }
                         }
@@ -212,15 +212,15 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                                 // Base-unit quantity over stock quantity turns a per-base-unit
                                 // price into a per-stock-unit price. Example: price 2.00,
                                 // BaseUnitQty 12, Qty 1 gives 24.00 per stock unit.
-                                dprice1 = result.Price * dbaseqty / dStockQty;
+                                dPrice = result.Price * dbaseqty / dStockQty;
                                 dTaxPrice = result.TaxPrice * dbaseqty / dStockQty;
                             }
                         }
 
                         // A zero price never overwrites the existing reference price or tax price.
-                        if (dprice1 != 0)
+                        if (dPrice != 0)
                         { 
-                            dyEntryRows[row][detailReferencePrice] = dprice1;
+                            dyEntryRows[row][detailReferencePrice] = dPrice;
                         }
 
                         if (dTaxPrice != 0)
@@ -233,7 +233,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                         decimal dAddtionPrice = Convert.ToDecimal(dyEntryRows[row]["AddtionPrice"]);
                         // The pre-discount totals are written even when both prices stayed zero,
                         // which sets them to zero.
-                        dyEntryRows[row]["BefDisAmt"] = dprice1 * dPriceQty;
+                        dyEntryRows[row]["BefDisAmt"] = dPrice * dPriceQty;
                         dyEntryRows[row]["BefDisAllAmt"] = dTaxPrice * dPriceQty;
 
                         decimal addtionallamount, amount;
@@ -265,14 +265,14 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                                 dyEntryRows[row]["AllAmount_LC"] = (amount)*fExchangeRate;
                             }
                         }
-                        else if (dprice1 != 0)
+                        else if (dPrice != 0)
                         {
-                            addtionallamount = dAddtionPrice * dPriceQty + dAddtionRate * dprice1 * dPriceQty / 100;
+                            addtionallamount = dAddtionPrice * dPriceQty + dAddtionRate * dPrice * dPriceQty / 100;
                             dyEntryRows[row]["AddtionAmount"] = addtionallamount;
                             dyEntryRows[row]["Discount"] = -addtionallamount;
-                            dyEntryRows[row]["DiscountRate"] = -addtionallamount * 100 / (dprice1 * dPriceQty);
-                            dyEntryRows[row]["TaxNetPrice"] = dprice1 + addtionallamount / dPriceQty;
-                            amount = dprice1 * dPriceQty + addtionallamount;
+                            dyEntryRows[row]["DiscountRate"] = -addtionallamount * 100 / (dPrice * dPriceQty);
+                            dyEntryRows[row]["TaxNetPrice"] = dPrice + addtionallamount / dPriceQty;
+                            amount = dPrice * dPriceQty + addtionallamount;
                             dyEntryRows[row]["Amount"] = amount;
                             // Tax is added on top of the net amount. Example: amount 100 at 13%
                             // gives TaxAmount 13 and AllAmount 113.

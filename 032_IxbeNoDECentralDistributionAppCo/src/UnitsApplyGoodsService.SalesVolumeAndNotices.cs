@@ -38,9 +38,9 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                 return null;
             }
             int lengthA = 0;
-            foreach (var item1 in obj)
+            foreach (var inventoryArg in obj)
             {
-                lengthA += item1.FMasterIds.Count();
+                lengthA += inventoryArg.FMasterIds.Count();
             }
 
             // When no entity carries any material id, no SQL runs and null is returned.
@@ -120,10 +120,10 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                         decimal sqty = 0;
                         // Converts available base quantity to the stock unit, e.g. 24 base units
                         // at 12 per box give 2.
-                        IxbeNo.Core.BD.UnitConvert c1 = IxbeNo.BD.ServiceHelper.UnitConvertServiceHelper.GetUnitConvertRate(ctx, new GetUnitConvertRateArgs { MaterialId = Convert.ToInt32(item["FMASTERID"]), SourceUnitId = Convert.ToInt32(item["FBASEUNITID"]), DestUnitId = Convert.ToInt32(item["FSTOREUNITID"]) });
-                        qty = c1.ConvertQty(Convert.ToDecimal(item["qty"]), string.Empty);
+                        IxbeNo.Core.BD.UnitConvert stockUnitConvert = IxbeNo.BD.ServiceHelper.UnitConvertServiceHelper.GetUnitConvertRate(ctx, new GetUnitConvertRateArgs { MaterialId = Convert.ToInt32(item["FMASTERID"]), SourceUnitId = Convert.ToInt32(item["FBASEUNITID"]), DestUnitId = Convert.ToInt32(item["FSTOREUNITID"]) });
+                        qty = stockUnitConvert.ConvertQty(Convert.ToDecimal(item["qty"]), string.Empty);
                         //已订未配数量 T_SCMS_ApplyGools
-                        var strSql1 = $@"
+                        var orderedSql = $@"
 										select FORGID,FMATERIALID,FSTOREUNITID,FBASEUNITID,sum(FBASEQTY) as QTY from (
                                         select t2.FDISPATCHORGIDDETAIL as FORGID
                                         ,M3.FMATERIALID,M3.FMASTERID,MS.FSTOREUNITID,msb.FBASEUNITID,
@@ -144,15 +144,15 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                                         )tsum where FBASEQTY >=0
                                         GROUP BY FORGID,FMATERIALID,FSTOREUNITID,FBASEUNITID
                                          ";
-                        DynamicObjectCollection dy1 = DBServiceHelper.ExecuteDynamicObject(ctx, strSql1);
-                        if (dy1 != null && dy1.Count > 0)
+                        DynamicObjectCollection orderedRows = DBServiceHelper.ExecuteDynamicObject(ctx, orderedSql);
+                        if (orderedRows != null && orderedRows.Count > 0)
                         {
                             // Uses the same material and units as the stock row, so both sides are
                             // in the stock unit before subtracting.
-                            IxbeNo.Core.BD.UnitConvert c2 = IxbeNo.BD.ServiceHelper.UnitConvertServiceHelper.GetUnitConvertRate(ctx, new GetUnitConvertRateArgs { MaterialId = Convert.ToInt32(item["FMASTERID"]), SourceUnitId = Convert.ToInt32(item["FBASEUNITID"]), DestUnitId = Convert.ToInt32(item["FSTOREUNITID"]) });
+                            IxbeNo.Core.BD.UnitConvert orderedUnitConvert = IxbeNo.BD.ServiceHelper.UnitConvertServiceHelper.GetUnitConvertRate(ctx, new GetUnitConvertRateArgs { MaterialId = Convert.ToInt32(item["FMASTERID"]), SourceUnitId = Convert.ToInt32(item["FBASEUNITID"]), DestUnitId = Convert.ToInt32(item["FSTOREUNITID"]) });
                             // Only the first row is read; the query groups by org, material and
                             // units, so several unit combinations would leave the rest uncounted.
-                            sqty = c2.ConvertQty(Convert.ToDecimal(dy1[0]["Qty"]), string.Empty);
+                            sqty = orderedUnitConvert.ConvertQty(Convert.ToDecimal(orderedRows[0]["Qty"]), string.Empty);
                         }
                         else
                         {

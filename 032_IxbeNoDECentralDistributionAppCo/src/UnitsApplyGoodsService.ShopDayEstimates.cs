@@ -304,43 +304,43 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
         {
             string strDay = ReturnKSQLBillShopDayShort(BillShopDay);
             var iDay = BillShopDay.Count();
-            StringBuilder stb = new StringBuilder();
-            StringBuilder stb2 = new StringBuilder();
+            StringBuilder unionSql = new StringBuilder();
+            StringBuilder querySql = new StringBuilder();
             // This is only the inner union body. Each outer query below supplies the opening
             // "FROM(" before it, so it is reused as text in both queries.
-            stb.AppendLine(" SELECT FMATERIALID,fbaseqty AS BOMTOTALQTY,CONVERT(VARCHAR(10),TSM.FDATE,120) AS haveInfoDay ");
-            stb.AppendLine(" FROM T_SP_MATCUSTDATA TSMD ");
-            stb.AppendLine(" INNER JOIN T_SP_MatCust TSM ON TSM.FID = TSMD.FID AND TSM.FDOCUMENTSTATUS = 'C' AND TSM.FCANCELSTATUS = 'A' ");
-            stb.AppendLine(" AND FStockOrgId = @FORGID");
-            stb.AppendLine(" AND CONVERT(VARCHAR(10),TSM.FDATE,120) IN " + strDay);
-            stb.AppendLine(" UNION ALL select FMATERIALID ,-FBASEGAINQTY AS BOMTOTALQTY,CONVERT(VARCHAR(10),TSSG.FDATE,120) AS haveInfoDay ");
-            stb.AppendLine(" FROM T_STK_STKCOUNTGAIN TSSG, T_STK_STKCOUNTGAINENTRY TSSGE ");
-            stb.AppendLine(" WHERE TSSG.fid = TSSGE.fid AND TSSG.fdocumentStatus = 'C'");
-            stb.AppendLine(" AND TSSG.FSTOCKORGID = @FORGID");
-            stb.AppendLine(" AND CONVERT(VARCHAR(10),TSSG.FDATE,120) IN " + strDay);
-            stb.AppendLine(" UNION ALL  select FMATERIALID ,FBASELOSSQTY AS BOMTOTALQTY,CONVERT(VARCHAR(10),TSSL.FDATE,120) AS haveInfoDay");
-            stb.AppendLine(" FROM T_STK_STKCOUNTLOSS TSSL, T_STK_STKCOUNTLOSSENTRY TSSLE ");
-            stb.AppendLine(" WHERE TSSL.fid = TSSLE.fid AND TSSL.fdocumentStatus = 'C'");
-            stb.AppendLine(" AND TSSL.FSTOCKORGID = @FORGID");
-            stb.AppendLine(" AND CONVERT(VARCHAR(10),TSSL.FDATE,120) IN " + strDay);
-            stb.AppendLine(" ) st INNER JOIN t_bd_material TBM ON st.FMATERIALID = TBM.FMATERIALID AND TBM.FFORBIDSTATUS = 'A' AND TBM.FDOCUMENTSTATUS = 'C' ");
+            unionSql.AppendLine(" SELECT FMATERIALID,fbaseqty AS BOMTOTALQTY,CONVERT(VARCHAR(10),TSM.FDATE,120) AS haveInfoDay ");
+            unionSql.AppendLine(" FROM T_SP_MATCUSTDATA TSMD ");
+            unionSql.AppendLine(" INNER JOIN T_SP_MatCust TSM ON TSM.FID = TSMD.FID AND TSM.FDOCUMENTSTATUS = 'C' AND TSM.FCANCELSTATUS = 'A' ");
+            unionSql.AppendLine(" AND FStockOrgId = @FORGID");
+            unionSql.AppendLine(" AND CONVERT(VARCHAR(10),TSM.FDATE,120) IN " + strDay);
+            unionSql.AppendLine(" UNION ALL select FMATERIALID ,-FBASEGAINQTY AS BOMTOTALQTY,CONVERT(VARCHAR(10),TSSG.FDATE,120) AS haveInfoDay ");
+            unionSql.AppendLine(" FROM T_STK_STKCOUNTGAIN TSSG, T_STK_STKCOUNTGAINENTRY TSSGE ");
+            unionSql.AppendLine(" WHERE TSSG.fid = TSSGE.fid AND TSSG.fdocumentStatus = 'C'");
+            unionSql.AppendLine(" AND TSSG.FSTOCKORGID = @FORGID");
+            unionSql.AppendLine(" AND CONVERT(VARCHAR(10),TSSG.FDATE,120) IN " + strDay);
+            unionSql.AppendLine(" UNION ALL  select FMATERIALID ,FBASELOSSQTY AS BOMTOTALQTY,CONVERT(VARCHAR(10),TSSL.FDATE,120) AS haveInfoDay");
+            unionSql.AppendLine(" FROM T_STK_STKCOUNTLOSS TSSL, T_STK_STKCOUNTLOSSENTRY TSSLE ");
+            unionSql.AppendLine(" WHERE TSSL.fid = TSSLE.fid AND TSSL.fdocumentStatus = 'C'");
+            unionSql.AppendLine(" AND TSSL.FSTOCKORGID = @FORGID");
+            unionSql.AppendLine(" AND CONVERT(VARCHAR(10),TSSL.FDATE,120) IN " + strDay);
+            unionSql.AppendLine(" ) st INNER JOIN t_bd_material TBM ON st.FMATERIALID = TBM.FMATERIALID AND TBM.FFORBIDSTATUS = 'A' AND TBM.FDOCUMENTSTATUS = 'C' ");
 
-            stb2.AppendLine("/*dialect*/ ");
-            stb2.AppendLine(" SELECT FMATERIALID FROM ( ");
-            stb2.AppendLine(" SELECT FMATERIALID,COUNT(haveInfoDay) AS num FROM ( ");
-            stb2.AppendLine(" SELECT TBM.FMASTERID,haveInfoDay,SUM(BOMTOTALQTY) AS qty FROM( ");
-            stb2.Append(stb.ToString());
-            stb2.AppendLine(" GROUP BY TBM.FMASTERID,haveInfoDay ) sst ");
-            stb2.AppendLine(@" INNER JOIN t_bd_material TBM ON sst.FMASTERID = TBM.FMASTERID  AND TBM.FUSEORGID =" + ctx.CurrentOrganizationInfo.ID);
-            stb2.AppendLine(" WHERE qty > 0 ");
-            stb2.AppendLine(" GROUP BY FMATERIALID ) ssst ");
+            querySql.AppendLine("/*dialect*/ ");
+            querySql.AppendLine(" SELECT FMATERIALID FROM ( ");
+            querySql.AppendLine(" SELECT FMATERIALID,COUNT(haveInfoDay) AS num FROM ( ");
+            querySql.AppendLine(" SELECT TBM.FMASTERID,haveInfoDay,SUM(BOMTOTALQTY) AS qty FROM( ");
+            querySql.Append(unionSql.ToString());
+            querySql.AppendLine(" GROUP BY TBM.FMASTERID,haveInfoDay ) sst ");
+            querySql.AppendLine(@" INNER JOIN t_bd_material TBM ON sst.FMASTERID = TBM.FMASTERID  AND TBM.FUSEORGID =" + ctx.CurrentOrganizationInfo.ID);
+            querySql.AppendLine(" WHERE qty > 0 ");
+            querySql.AppendLine(" GROUP BY FMATERIALID ) ssst ");
             // A material counts as new when its positive-usage day count is below the number of
             // history days. For example, use on 3 of 7 days gives 3 < 7. The count includes
             // duplicate entries in BillShopDay.
-            stb2.AppendLine(" WHERE num < " + iDay + "");
+            querySql.AppendLine(" WHERE num < " + iDay + "");
             SqlParam[] sqlParams = new SqlParam[] { new SqlParam("@FORGID", KDDbType.Int64, Orgid) };
             //最终的数据是这个
-            var Dya = DBUtils.ExecuteDynamicObject(ctx, stb2.ToString(), null, null, CommandType.Text, sqlParams);
+            var Dya = DBUtils.ExecuteDynamicObject(ctx, querySql.ToString(), null, null, CommandType.Text, sqlParams);
             //没有的时候返回空
             if (Dya.Count() == 0)
             {
@@ -348,16 +348,16 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
             }
             //这里表示不为空
             var strMat = ReturnKSQLStr(Dya, "FMATERIALID");
-            stb2.Clear();
-            stb2.AppendLine("/*dialect*/ ");
-            stb2.AppendLine(" SELECT FMATERIALID,haveInfoDay FROM(");
-            stb2.AppendLine(" SELECT DISTINCT TBM.FMASTERID,haveInfoDay FROM(");
+            querySql.Clear();
+            querySql.AppendLine("/*dialect*/ ");
+            querySql.AppendLine(" SELECT FMATERIALID,haveInfoDay FROM(");
+            querySql.AppendLine(" SELECT DISTINCT TBM.FMASTERID,haveInfoDay FROM(");
 
-            stb2.AppendLine(stb.ToString());
-            stb2.AppendLine(@" ) sst INNER JOIN t_bd_material TBM ON sst.FMASTERID = TBM.FMASTERID  AND TBM.FUSEORGID =" + ctx.CurrentOrganizationInfo.ID);
-            stb2.AppendLine($" where FMATERIALID in {strMat} ");
-            stb2.AppendLine(" Order BY FMATERIALID ");
-            var DyaHaveInfo = DBUtils.ExecuteDynamicObject(ctx, stb2.ToString(), null, null, CommandType.Text, sqlParams);
+            querySql.AppendLine(unionSql.ToString());
+            querySql.AppendLine(@" ) sst INNER JOIN t_bd_material TBM ON sst.FMASTERID = TBM.FMASTERID  AND TBM.FUSEORGID =" + ctx.CurrentOrganizationInfo.ID);
+            querySql.AppendLine($" where FMATERIALID in {strMat} ");
+            querySql.AppendLine(" Order BY FMATERIALID ");
+            var DyaHaveInfo = DBUtils.ExecuteDynamicObject(ctx, querySql.ToString(), null, null, CommandType.Text, sqlParams);
 
             //返回表是包含涉及到日期的。
             return DyaHaveInfo;
