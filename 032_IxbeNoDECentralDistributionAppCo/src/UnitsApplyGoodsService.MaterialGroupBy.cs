@@ -35,7 +35,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
         /// </summary>
         public bool GetMaterialGroupBy(Context ctx, List<FoodInfo> foodData, List<long> orgIdList, List<string> materialFilter, string GUIDStr, DateTime EstimateTime, decimal safeParam)
         {
-            string orgId = "(" + string.Join<long>(",", orgIdList.Count > 0 ? orgIdList : foodData.Select(f => (long)f.FOrgID).Distinct().ToList()) + ")";
+            string orgId = "(" + string.Join<long>(",", orgIdList.Count > 0 ? orgIdList : foodData.Select(f => f.FOrgID).Distinct().ToList()) + ")";
             bool result = false;
             string materialFilterStr = string.Empty;
             if (materialFilter != null && materialFilter.Count > 0)//物料过滤
