@@ -175,7 +175,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
         /// <param name="objs"></param>
         private void CreatePayableFromAllotReceipt(DynamicObjectCollection objs, FormOperationEnum status)
         {
-            this.AddMsgResult((Dictionary<string, object>)BillAutoPushServiceHelper.AutoPush(this.Context, objs, "DE_SCMS_ALLOTRECEIPT", "AP_Payable", ResManager.LoadKDString("下推【应付单】", "016009000000886", SubSystemType.NONE), "DEFAULT", status, (string)null));
+            this.AddMsgResult(BillAutoPushServiceHelper.AutoPush(this.Context, objs, "DE_SCMS_ALLOTRECEIPT", "AP_Payable", ResManager.LoadKDString("下推【应付单】", "016009000000886", SubSystemType.NONE), "DEFAULT", status, (string)null));
         }
 
         /// <summary>

@@ -97,7 +97,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
         {
             int Rowindex = 0;
             long pricelistid = 0;
-            int digits = (int)6;
+            int digits = 6;
             int amountDigits = 2;//金额精度
             string strInventoryWhere = " FMATERIALID={0} and FSTOCKORGID={1} and FOWNERID={2} and FSTOCKID={3} and FLOT={4}";
             PriceArgs args = new PriceArgs();
@@ -126,7 +126,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                     // Result rows are matched back by Seq - 1. This assumes Seq runs 1..n in
                     // collection order, or colentry[Row] later hits the wrong line or goes out of
                     // range.
-                    Rowindex = (int)(Convert.ToInt32(item["Seq"]) - 1);
+                    Rowindex = Convert.ToInt32(item["Seq"]) - 1;
                     DynamicObject materialObj = (DynamicObject)item["MaterialId"];
                     DynamicObject ownerObj = (DynamicObject)item["ownerID"];
                     DynamicObject stockObj = (DynamicObject)item["stockID"];
@@ -275,7 +275,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
         {
             int Rowindex = 0;
             long addtionlistid = 0;
-            int digits = (int)6;
+            int digits = 6;
             int amountDigits = 2;//金额精度
             foreach (ExtendedDataEntity o in BillData)
             {
@@ -294,7 +294,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                     {
                         foreach (DynamicObject item in colentry)
                         {
-                            Rowindex = (int)(Convert.ToInt32(item["Seq"]) - 1);
+                            Rowindex = Convert.ToInt32(item["Seq"]) - 1;
                             DynamicObject materialObj = (DynamicObject)item["MaterialId"];
 
                             if (materialObj != null && Convert.ToDecimal(item["BaseUnitQty"]) != 0 && Convert.ToDecimal(item["RealQty"]) != 0)

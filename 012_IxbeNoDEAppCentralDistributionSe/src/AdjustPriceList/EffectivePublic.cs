@@ -49,7 +49,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AdjustPriceList
             //根据价目表id加载价目表数据包
             DynamicObject[] doPriceListArray = LoadPriceListArray(priceListObj["Id"]);
             // Passed on to the update helpers, which do not use it in the matching.
-            string sPriceObject = ((object)priceListObj["PriceObject"]).ToString();
+            string sPriceObject = priceListObj["PriceObject"].ToString();
             //更新或者插入价目表数据包
             UpdateSalPriceList(doSalAdjustPriceMaterials, doPriceListArray, sPriceObject, cxt);
 
