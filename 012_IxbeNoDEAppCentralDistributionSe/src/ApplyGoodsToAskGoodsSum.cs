@@ -77,8 +77,8 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 		{
 			// Each summary head first gets its summary entries, then its organisations, and
 			// neither step changes what the other writes.
-			ExtendedDataEntity[] array = e.Result.FindByEntityKey("FBillHead");
-			foreach (ExtendedDataEntity extendedDataEntity in array)
+			ExtendedDataEntity[] billHeads = e.Result.FindByEntityKey("FBillHead");
+			foreach (ExtendedDataEntity extendedDataEntity in billHeads)
 			{
 				this.GetSummaryList(extendedDataEntity, e.Context, e.TargetBusinessInfo);
 				this.SetRelationOrg(extendedDataEntity, e.Context, e.TargetBusinessInfo);
@@ -160,12 +160,12 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 		private void GetSummaryList(ExtendedDataEntity billHeadData, Context ctx, BusinessInfo businessInfo)
 		{
 			string groupBy = billHeadData["FSGROUPBY"].ToString();
-			global::System.Data.DataTable dataTable = new global::System.Data.DataTable();
+			global::System.Data.DataTable summaryTable = new global::System.Data.DataTable();
 			DynamicObject distributionOrg = (DynamicObject)billHeadData["FDistributionOrgId"];
 			int distributionOrgId = Convert.ToInt32(distributionOrg["ID"]);
 			DynamicObjectCollection dynamicObjectCollection = billHeadData["FEntity"] as DynamicObjectCollection;
-			dataTable = DistributionSumServiceHelper.GetSummaryList(ctx, distributionOrgId, groupBy, dynamicObjectCollection);
-			this.SetSumEntry(billHeadData, dataTable, ctx, businessInfo);
+			summaryTable = DistributionSumServiceHelper.GetSummaryList(ctx, distributionOrgId, groupBy, dynamicObjectCollection);
+			this.SetSumEntry(billHeadData, summaryTable, ctx, businessInfo);
 		}
 
 		/// <summary>
@@ -234,30 +234,30 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 		private void SetDetailSumField(ExtendedDataEntity billHeadData, long baseUnitId, int materialID, decimal sumStockBaseQty, decimal sumShortBaseQty, decimal sumBaseUnitQty, decimal sumApplyBaseQty, decimal sumAuxQty, decimal SumAuxStockQty, decimal AuxLeaveQty, Context ctx)
 		{
 			DynamicObjectCollection dynamicObjectCollection = billHeadData["FEntity"] as DynamicObjectCollection;
-			foreach (DynamicObject dynamicObject in dynamicObjectCollection)
+			foreach (DynamicObject entryRow in dynamicObjectCollection)
 			{
-				if (dynamicObject["MaterialId"] != null)
+				if (entryRow["MaterialId"] != null)
 				{
-					if (Convert.ToInt32((dynamicObject["MaterialId"] as DynamicObject)["Id"]) == materialID)
+					if (Convert.ToInt32((entryRow["MaterialId"] as DynamicObject)["Id"]) == materialID)
 					{
-						long sumStockUnitId = Convert.ToInt64(dynamicObject["SumStockUnitID_Id"]);
+						long sumStockUnitId = Convert.ToInt64(entryRow["SumStockUnitID_Id"]);
 						UnitConvert unitConvertRate = UnitConvertServiceHelper.GetUnitConvertRate(ctx, new GetUnitConvertRateArgs
 						{
 							MaterialId = (long)materialID,
 							SourceUnitId = baseUnitId,
 							DestUnitId = sumStockUnitId
 						});
-						dynamicObject["FSumStockBaseQty"] = sumStockBaseQty;
-						dynamicObject["FSumShortBaseQty"] = sumShortBaseQty;
-						dynamicObject["DSumApproveBaseQty"] = sumBaseUnitQty;
-						dynamicObject["DSUMApplyBaseQty"] = sumApplyBaseQty;
-						dynamicObject["FSumStockQty"] = unitConvertRate.ConvertQty(sumStockBaseQty, "");
-						dynamicObject["FSumShortQty"] = unitConvertRate.ConvertQty(sumShortBaseQty, "");
-						dynamicObject["FDSumApproveQty"] = unitConvertRate.ConvertQty(sumBaseUnitQty, "");
-						dynamicObject["DSumApplyQty"] = unitConvertRate.ConvertQty(sumApplyBaseQty, "");
-						dynamicObject["DSumAuxQty"] = sumAuxQty;
-						dynamicObject["DSumAuxStockQty"] = SumAuxStockQty;
-						dynamicObject["DAuxLeaveQty"] = AuxLeaveQty;
+						entryRow["FSumStockBaseQty"] = sumStockBaseQty;
+						entryRow["FSumShortBaseQty"] = sumShortBaseQty;
+						entryRow["DSumApproveBaseQty"] = sumBaseUnitQty;
+						entryRow["DSUMApplyBaseQty"] = sumApplyBaseQty;
+						entryRow["FSumStockQty"] = unitConvertRate.ConvertQty(sumStockBaseQty, "");
+						entryRow["FSumShortQty"] = unitConvertRate.ConvertQty(sumShortBaseQty, "");
+						entryRow["FDSumApproveQty"] = unitConvertRate.ConvertQty(sumBaseUnitQty, "");
+						entryRow["DSumApplyQty"] = unitConvertRate.ConvertQty(sumApplyBaseQty, "");
+						entryRow["DSumAuxQty"] = sumAuxQty;
+						entryRow["DSumAuxStockQty"] = SumAuxStockQty;
+						entryRow["DAuxLeaveQty"] = AuxLeaveQty;
 					}
 				}
 			}

@@ -397,7 +397,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                             int rowIndex,
                             string propertyName = "msterID")
         {
-            bool flag = true;
+            bool parsed = true;
             result = new List<string>();
             foreach (var field in objFieldList)
             {
@@ -410,7 +410,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                 // it.
                 if (fieldValue == null)
                 {
-                    flag = false;
+                    parsed = false;
                     break;
                 }
 
@@ -418,7 +418,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                 // here.
                 result.Add((fieldValue as DynamicObject)[propertyName].ToString());
             }
-            return flag;
+            return parsed;
         }
 
         /// <summary>
@@ -440,15 +440,15 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                         int rowIndex,
                         string propertyName = "msterID")
         {
-            bool flag = true;
+            bool parsed = true;
             result = new List<string>();
             var info = businessInfo.GetField("F" + objFieldList[0]);
             var fieldValue = entryRow[objFieldList[0]];
 
             if (fieldValue == null)
             {
-                flag = false;
-                return flag;
+                parsed = false;
+                return parsed;
             }
 
             result.Add((fieldValue as DynamicObject)[propertyName].ToString());
@@ -457,8 +457,8 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
             // false.
             if (objFieldList[1] == "")
             {
-                flag = false;
-                return flag;
+                parsed = false;
+                return parsed;
             }
             info = businessInfo.GetField("F" + objFieldList[1]);
             // The price list is read from the finance header row, not from the entry row.
@@ -466,13 +466,13 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 
             if (fieldValue == null)
             {
-                flag = false;
-                return flag;
+                parsed = false;
+                return parsed;
             }
 
             result.Add((fieldValue as DynamicObject)[propertyName].ToString());
 
-            return flag;
+            return parsed;
         }
     }
 }

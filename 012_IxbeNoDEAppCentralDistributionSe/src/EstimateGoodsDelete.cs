@@ -56,22 +56,22 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 
         private List<string> GetBillNoList(List<string> ids)
         {
-            var list = new List<string>() { };
+            var billNos = new List<string>() { };
             var sql = string.Format("select distinct FSrcBillNo from T_DE_EstimateGoods where fid in ({0})", string.Join(",", ids));
             var dyc = DBUtils.ExecuteDynamicObject(base.Context, sql);
             if (dyc != null && dyc.Count > 0)
             {
-                list = dyc.Select(p => p["FSrcBillNo"].ToString()).ToList();
+                billNos = dyc.Select(p => p["FSrcBillNo"].ToString()).ToList();
             }
-            return list;
+            return billNos;
         }
 
         private bool IsExistsBill(string srcBillNo)
         {
             // Counts estimates still referring to the source bill number after the delete.
             var sql = string.Format("select count(FID) from T_DE_EstimateGoods where FSrcBillNo = '{0}'", srcBillNo.Replace("'", "''"));
-            var num = DBUtils.ExecuteScalar<int>(this.Context, sql, 0);
-            return num > 0;
+            var count = DBUtils.ExecuteScalar<int>(this.Context, sql, 0);
+            return count > 0;
         }
     }
 }

@@ -41,8 +41,8 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Allotreceipt
 			{
 				// The non-stock flag is taken from each bill's own stock organisation, so bills of
 				// different organisations saved together can end up with different values.
-				long num = Convert.ToInt64(dynamicObject["StockOrgId_Id"]);
-				bool systemParamValue = CommonServiceHelper.GetSystemParamValue<bool>(base.Context, num, "JALMEREN_SCMS_OrderSystemParameter", "FReceiveNonStock", false);
+				long stockOrgId = Convert.ToInt64(dynamicObject["StockOrgId_Id"]);
+				bool systemParamValue = CommonServiceHelper.GetSystemParamValue<bool>(base.Context, stockOrgId, "JALMEREN_SCMS_OrderSystemParameter", "FReceiveNonStock", false);
 				dynamicObject["NonStock"] = systemParamValue;
 			}
 		}
@@ -67,22 +67,22 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Allotreceipt
 			// Entry ids from every selected receipt's InStockEntry rows are gathered into one
 			// comma list, for example "11,12,30", for a single check.
 			Collection<ExtendedDataEntity> collection = e.SelectedRows as Collection<ExtendedDataEntity>;
-			string text = string.Empty;
-			StringBuilder stringBuilder = new StringBuilder();
+			string entryIds = string.Empty;
+			StringBuilder entryIdBuilder = new StringBuilder();
 			OperateResult operateResult = new OperateResult();
 			for (int i = 0; i < collection.Count; i++)
 			{
-				foreach (DynamicObject dynamicObject in (collection[i].DataEntity["InStockEntry"] as DynamicObjectCollection))
+				foreach (DynamicObject entryRow in (collection[i].DataEntity["InStockEntry"] as DynamicObjectCollection))
 				{
-					stringBuilder.AppendFormat("{0},", dynamicObject["Id"].ToString());
+					entryIdBuilder.AppendFormat("{0},", entryRow["Id"].ToString());
 				}
 			}
-			if (stringBuilder.Length > 0)
+			if (entryIdBuilder.Length > 0)
 			{
-				text = stringBuilder.ToString().Substring(0, stringBuilder.Length - 1);
+				entryIds = entryIdBuilder.ToString().Substring(0, entryIdBuilder.Length - 1);
 				// One match blocks the unaudit of every selected receipt, because the check covers
 				// the combined entry list.
-				if (this.IsExistReturnBill(text))
+				if (this.IsExistReturnBill(entryIds))
 				{
 					e.Cancel = true;
 					operateResult.Name = "反审核校验不通过";
@@ -101,18 +101,18 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Allotreceipt
 		/// </summary>
 		private bool IsExistReturnBill(string strEntryId)
 		{
-			string text = "";
+			string sql = "";
 			if (strEntryId.Length <= 0)
 			{
 				return false;
 			}
-			text = "SELECT TOP 1 1 AS FISEXIST FROM T_SCMS_ALLOTRECEIPTENTRY_LK TAELK ";
-			text += "INNER JOIN T_SAL_RETURNSTOCKENTRY_LK TRELK ON TAELK.FSID = TRELK.FSID ";
-			text += "WHERE TAELK.FSTABLENAME = 'T_SAL_OUTSTOCKENTRY' AND TRELK.FSTABLENAME = 'T_SAL_OUTSTOCKENTRY'";
-			text += string.Format(" AND TAELK.FENTRYID IN({0});", strEntryId);
+			sql = "SELECT TOP 1 1 AS FISEXIST FROM T_SCMS_ALLOTRECEIPTENTRY_LK TAELK ";
+			sql += "INNER JOIN T_SAL_RETURNSTOCKENTRY_LK TRELK ON TAELK.FSID = TRELK.FSID ";
+			sql += "WHERE TAELK.FSTABLENAME = 'T_SAL_OUTSTOCKENTRY' AND TRELK.FSTABLENAME = 'T_SAL_OUTSTOCKENTRY'";
+			sql += string.Format(" AND TAELK.FENTRYID IN({0});", strEntryId);
 			// The query returns 1 only when a row exists; with no row the scalar comes back as the
 			// int default and is not "1".
-			if (DBUtils.ExecuteScalar<int>(base.Context, text, 3, new SqlParam[0]).ToString() == "1")
+			if (DBUtils.ExecuteScalar<int>(base.Context, sql, 3, new SqlParam[0]).ToString() == "1")
 			{
 				return true;
 			}
