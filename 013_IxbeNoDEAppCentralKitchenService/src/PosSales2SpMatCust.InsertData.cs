@@ -439,8 +439,8 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
             // price row matches.
             decimal Price = 0;
             decimal Qty = 0;
-            int pipp = 6;
-            int pip = 2;
+            int priceDigits = 6;
+            int amountDigits = 2;
             List<string> lotMaters = new List<string>();
             List<long> mastersIds = new List<long>();
             DynamicObjectCollection entity = (DynamicObjectCollection)billHeadData["Entity"];
@@ -528,13 +528,13 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                         // 2 with BaseQty 12 and Qty 1 gives a ReferencePrice of 24 and a
                         // ReferenceAmount of 24.
                         Price = inventoryRow.GetDynamicValue<decimal>("FDEPrice", 0);
-                        pipp = int.Parse(currObj["PriceDigits"].ToString());
-                        pip = int.Parse(currObj["AmountDigits"].ToString());
+                        priceDigits = int.Parse(currObj["PriceDigits"].ToString());
+                        amountDigits = int.Parse(currObj["AmountDigits"].ToString());
                         int roundType = Convert.ToInt32(currObj["RoundType"]);
                         //参考单价
-                        item["ReferencePrice"] = FieldFormatterUtil.MathRound(Price * Convert.ToDecimal(item["BaseQty"]) / Qty, BOSEnums.Enu_RoundType.Common, pipp);
+                        item["ReferencePrice"] = FieldFormatterUtil.MathRound(Price * Convert.ToDecimal(item["BaseQty"]) / Qty, BOSEnums.Enu_RoundType.Common, priceDigits);
                         //参考成本
-                        item["ReferenceAmount"] = Math.Round(Price * Convert.ToDecimal(item["BaseQty"]), pip, MidpointRounding.AwayFromZero);
+                        item["ReferenceAmount"] = Math.Round(Price * Convert.ToDecimal(item["BaseQty"]), amountDigits, MidpointRounding.AwayFromZero);
 
                         // Only the first matching price row is applied to each line.
                         break;
