@@ -358,61 +358,61 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
         {
             // Returns false on the first empty field and stops. Result then holds only the fields
             // read before it, in field-list order.
-            bool flg = true;
+            bool parsed = true;
             result = new List<string>();
-            object tmp;
+            object fieldValue;
             foreach (var x in objFieldList)
             {
                 businessInfo.GetField("F" + x);
-                tmp = entryRow[x];
-                if (tmp == null)
+                fieldValue = entryRow[x];
+                if (fieldValue == null)
                 {
-                    flg = false;
+                    parsed = false;
                     break;
                 }
                 // Organisation values contribute their Id; every other base data object
                 // contributes the named property, the master id by default.
-                if ((tmp as DynamicObject).DynamicObjectType.Name.Equals("Organization"))
+                if ((fieldValue as DynamicObject).DynamicObjectType.Name.Equals("Organization"))
                 {
-                    result.Add((tmp as DynamicObject)["Id"].ToString());
+                    result.Add((fieldValue as DynamicObject)["Id"].ToString());
                 }
                 else
                 {
-                    result.Add((tmp as DynamicObject)[propertyName].ToString());
+                    result.Add((fieldValue as DynamicObject)[propertyName].ToString());
                 }
             }
-            return flg;
+            return parsed;
         }
         private static bool TryParse2(BusinessInfo businessInfo, DynamicObject entryRow, DynamicObject Finobj, List<string> objFieldList, out List<string> result, int rowIndex, string propertyName = "msterID")
         {
-            bool flg = true;
+            bool parsed = true;
             result = new List<string>();
             businessInfo.GetField("F" + objFieldList[0]);
-            object tmp = entryRow[objFieldList[0]];//物料
-            if (tmp == null)
+            object fieldValue = entryRow[objFieldList[0]];//物料
+            if (fieldValue == null)
             {
-                flg = false;
-                return flg;
+                parsed = false;
+                return parsed;
             }
-            result.Add((tmp as DynamicObject)[propertyName].ToString());
+            result.Add((fieldValue as DynamicObject)[propertyName].ToString());
             // An empty price list field name counts as no price list; the material id is already
             // in the result.
             if (objFieldList[1] == "")
             {
-                flg = false;
-                return flg;
+                parsed = false;
+                return parsed;
             }
             businessInfo.GetField("F" + objFieldList[1]);
-            tmp = Finobj[objFieldList[1]];//价目表
-            if (tmp == null)
+            fieldValue = Finobj[objFieldList[1]];//价目表
+            if (fieldValue == null)
             {
-                flg = false;
-                return flg;
+                parsed = false;
+                return parsed;
             }
             // On success the result holds the material value then the price list value, both read
             // with the same property name.
-            result.Add((tmp as DynamicObject)[propertyName].ToString());
-            return flg;
+            result.Add((fieldValue as DynamicObject)[propertyName].ToString());
+            return parsed;
         }
         /// <summary>
         ///  返回转换系数对象

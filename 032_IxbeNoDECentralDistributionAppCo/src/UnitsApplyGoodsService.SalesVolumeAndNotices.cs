@@ -116,12 +116,12 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                     {
                         ReturnSalesvoEntity entity = new ReturnSalesvoEntity();
                         //当前库存数量
-                        decimal qty = 0;
-                        decimal sqty = 0;
+                        decimal stockQty = 0;
+                        decimal orderedQty = 0;
                         // Converts available base quantity to the stock unit, e.g. 24 base units
                         // at 12 per box give 2.
                         IxbeNo.Core.BD.UnitConvert stockUnitConvert = IxbeNo.BD.ServiceHelper.UnitConvertServiceHelper.GetUnitConvertRate(ctx, new GetUnitConvertRateArgs { MaterialId = Convert.ToInt32(item["FMASTERID"]), SourceUnitId = Convert.ToInt32(item["FBASEUNITID"]), DestUnitId = Convert.ToInt32(item["FSTOREUNITID"]) });
-                        qty = stockUnitConvert.ConvertQty(Convert.ToDecimal(item["qty"]), string.Empty);
+                        stockQty = stockUnitConvert.ConvertQty(Convert.ToDecimal(item["qty"]), string.Empty);
                         //已订未配数量 T_SCMS_ApplyGools
                         var orderedSql = $@"
 										select FORGID,FMATERIALID,FSTOREUNITID,FBASEUNITID,sum(FBASEQTY) as QTY from (
@@ -152,15 +152,15 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                             IxbeNo.Core.BD.UnitConvert orderedUnitConvert = IxbeNo.BD.ServiceHelper.UnitConvertServiceHelper.GetUnitConvertRate(ctx, new GetUnitConvertRateArgs { MaterialId = Convert.ToInt32(item["FMASTERID"]), SourceUnitId = Convert.ToInt32(item["FBASEUNITID"]), DestUnitId = Convert.ToInt32(item["FSTOREUNITID"]) });
                             // Only the first row is read; the query groups by org, material and
                             // units, so several unit combinations would leave the rest uncounted.
-                            sqty = orderedUnitConvert.ConvertQty(Convert.ToDecimal(orderedRows[0]["Qty"]), string.Empty);
+                            orderedQty = orderedUnitConvert.ConvertQty(Convert.ToDecimal(orderedRows[0]["Qty"]), string.Empty);
                         }
                         else
                         {
-                            sqty = 0;
+                            orderedQty = 0;
                         }
 
                         //剩余可订具体数量 =当前实际库存-已订未配数量                       
-                        sumSale = sumSale + (qty - sqty);
+                        sumSale = sumSale + (stockQty - orderedQty);
                         entity.FCanSale = sumSale;
                         entity.FMasterId = Convert.ToInt32(item["FMASTERID"]);
                         resultqty.Add(entity);
@@ -234,19 +234,19 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                                     where rownumber between {start} and {end}";
             }
             var dy = DBServiceHelper.ExecuteDynamicObject(ctx, strSql, null, null, CommandType.Text, sqlParams.ToArray());
-            var res = new List<Announcement>();
+            var announcements = new List<Announcement>();
             foreach (var item in dy)
             {
-                var an = new Announcement();
-                an.FOrgId = Convert.ToInt32(item["FORGID"]);
-                an.FRotationLength = Convert.ToInt32(item["FRotationLength"]);
-                an.FTitle = Convert.ToString(item["FTITLE"]);
-                an.FContent = Convert.ToString(item["Fcontent"]);
-                an.FApproveDate = Convert.ToString(item["FAPPROVEDATE"]);
-                an.FDistrDate = Convert.ToString(item["FDistrDate"]);
-                res.Add(an);
+                var announcement = new Announcement();
+                announcement.FOrgId = Convert.ToInt32(item["FORGID"]);
+                announcement.FRotationLength = Convert.ToInt32(item["FRotationLength"]);
+                announcement.FTitle = Convert.ToString(item["FTITLE"]);
+                announcement.FContent = Convert.ToString(item["Fcontent"]);
+                announcement.FApproveDate = Convert.ToString(item["FAPPROVEDATE"]);
+                announcement.FDistrDate = Convert.ToString(item["FDistrDate"]);
+                announcements.Add(announcement);
             }
-            return res;
+            return announcements;
         }
 
         /// <summary>
@@ -268,25 +268,25 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                                             order by t3.FDistrDate desc
                                         ";
             var dy = DBServiceHelper.ExecuteDynamicObject(ctx, strSql);
-            var res = new List<Advertisingpicture>();
+            var pictures = new List<Advertisingpicture>();
             foreach(var item in dy)
             {
-                var an = new Advertisingpicture();
-                an.FOrgId = Convert.ToInt32(item["FORGID"]);
-                an.FRotationLength = Convert.ToInt32(item["FRotationLength"]);
+                var picture = new Advertisingpicture();
+                picture.FOrgId = Convert.ToInt32(item["FORGID"]);
+                picture.FRotationLength = Convert.ToInt32(item["FRotationLength"]);
                 // The bill number is returned as the title, since pictures have no title column
                 // here.
-                an.FTitle = Convert.ToString(item["FBILLNO"]);                
-                an.FApproveDate = Convert.ToString(item["FAPPROVEDATE"]);
-                an.FDistrDate = Convert.ToString(item["FDistrDate"]);
-                an.FPicture1 = Convert.ToString(item["FPICTURE1"]);
-                an.FPicture2 = Convert.ToString(item["FPICTURE2"]);
-                an.FPicture3 = Convert.ToString(item["FPICTURE3"]);
-                an.FPicture4 = Convert.ToString(item["FPICTURE4"]);
-                an.FPicture5 = Convert.ToString(item["FPICTURE5"]);
-                res.Add(an);
+                picture.FTitle = Convert.ToString(item["FBILLNO"]);                
+                picture.FApproveDate = Convert.ToString(item["FAPPROVEDATE"]);
+                picture.FDistrDate = Convert.ToString(item["FDistrDate"]);
+                picture.FPicture1 = Convert.ToString(item["FPICTURE1"]);
+                picture.FPicture2 = Convert.ToString(item["FPICTURE2"]);
+                picture.FPicture3 = Convert.ToString(item["FPICTURE3"]);
+                picture.FPicture4 = Convert.ToString(item["FPICTURE4"]);
+                picture.FPicture5 = Convert.ToString(item["FPICTURE5"]);
+                pictures.Add(picture);
             }
-            return res;
+            return pictures;
         }
 
         /// <summary>
