@@ -59,26 +59,26 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AskGoods
 
                 // Only organizations with FForbidCancel switched on are restricted; when the
                 // parameter is missing it falls back to false and nothing is blocked.
-                var flag = DE.ServiceHelper.CommonServiceHelper.GetSystemParamValue<bool>(this.Context, orgid, "JALMEREN_SCMS_OrderSystemParameter", "FForbidCancel", false);
-                if (flag)
+                var forbidCancel = DE.ServiceHelper.CommonServiceHelper.GetSystemParamValue<bool>(this.Context, orgid, "JALMEREN_SCMS_OrderSystemParameter", "FForbidCancel", false);
+                if (forbidCancel)
                 {
                     //开始、结束时间不同时为空
-                    string a = DE.ServiceHelper.CommonServiceHelper.GetSystemParamValue<string>(this.Context, orgid, "JALMEREN_SCMS_OrderSystemParameter", "FValidBeginTime", "");
-                    string b = DE.ServiceHelper.CommonServiceHelper.GetSystemParamValue<string>(this.Context, orgid, "JALMEREN_SCMS_OrderSystemParameter", "FValidEndTime", "");
+                    string beginTime = DE.ServiceHelper.CommonServiceHelper.GetSystemParamValue<string>(this.Context, orgid, "JALMEREN_SCMS_OrderSystemParameter", "FValidBeginTime", "");
+                    string endTime = DE.ServiceHelper.CommonServiceHelper.GetSystemParamValue<string>(this.Context, orgid, "JALMEREN_SCMS_OrderSystemParameter", "FValidEndTime", "");
                     // When both ends are empty there is no window and the bill passes; when only
                     // one is empty, the default below stands in for that end.
-                    if (!(ObjectUtils.IsNullOrEmpty(a) && ObjectUtils.IsNullOrEmpty(b)))
+                    if (!(ObjectUtils.IsNullOrEmpty(beginTime) && ObjectUtils.IsNullOrEmpty(endTime)))
                     {
                         //其中一个为空，则给默认值
-                        if (ObjectUtils.IsNullOrEmpty(a))
-                        { a = "2000-10-01 00:00:01"; }
+                        if (ObjectUtils.IsNullOrEmpty(beginTime))
+                        { beginTime = "2000-10-01 00:00:01"; }
 
-                        if (ObjectUtils.IsNullOrEmpty(b))
-                        { b = "2020-10-01 23:59:59"; }
+                        if (ObjectUtils.IsNullOrEmpty(endTime))
+                        { endTime = "2020-10-01 23:59:59"; }
 
                         //统一时间
-                        var smalldate = Convert.ToDateTime(a);
-                        var bigdate = Convert.ToDateTime(b);
+                        var smalldate = Convert.ToDateTime(beginTime);
+                        var bigdate = Convert.ToDateTime(endTime);
                         var smalldatestr = smalldate.ToLongTimeString();
                         var bigdatestr = bigdate.ToLongTimeString();
                         // Both ends are reduced to a time of day in the same way as the current

@@ -87,8 +87,8 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.CDOutStock
             {
                 return;
             }
-            var cd = Convert.ToInt32(cdOrg["Id"]);
-            var rec = Convert.ToInt32(recOrg["Id"]);
+            var cdOrgId = Convert.ToInt32(cdOrg["Id"]);
+            var recOrgId = Convert.ToInt32(recOrg["Id"]);
             // The route and vehicle must be valid on the user's current date. The date is inserted
             // as a string, so the database has to parse this short date format.
             var currdate = TimeServiceHelper.GetUserDateTime(base.Context).ToShortDateString();
@@ -96,7 +96,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.CDOutStock
               @"SELECT a.fid FROM t_SCMS_DistributeRouteEntity a
                       LEFT JOIN t_SCMS_DistributeRoute b ON a.FID=b.FID
                       WHERE b.FFORBIDSTATUS='A' AND b.FDOCUMENTSTATUS='C' AND b.FDistributeOrgId={0} AND a.FSHOPID={1} AND ('{2}' BETWEEN a.FVALIDDATE AND a.FINVALIDDATE)",
-              cd, rec, currdate);
+              cdOrgId, recOrgId, currdate);
             DynamicObjectCollection routes = DBUtils.ExecuteDynamicObject(base.Context, routeSql);
             // When no active, audited route matches this distribution center and shop, the route
             // and vehicle fields are left unset.
@@ -109,7 +109,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.CDOutStock
                @"SELECT a.FDistributerouteid,FPlateNumber,FDriver,FDriverPhoneNumber,FHamal,FHamalPhoneNumber,FVehicleScale FROM  t_SCMS_VehicleManageEntity a
                       LEFT JOIN t_SCMS_VehicleManage b ON a.FID=b.FID
                    WHERE b.FFORBIDSTATUS='A' AND b.FDOCUMENTSTATUS='C' AND b.FDistributeOrgId={0} AND a.FDISTRIBUTEROUTEID={1} AND ('{2}' BETWEEN b.FVALIDDATE AND b.FINVALIDDATE)",
-              cd, fid, currdate);
+              cdOrgId, fid, currdate);
             DynamicObjectCollection vehicles = DBUtils.ExecuteDynamicObject(base.Context, vehicleSql);
             if (vehicles.Count() == 0)
             { return; }
