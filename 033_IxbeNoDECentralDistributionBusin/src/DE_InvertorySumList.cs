@@ -127,20 +127,20 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
 
         private string GetShowFields()
         {
-            List<string> list = new List<string>();
+            List<string> showFields = new List<string>();
             // Only visible columns count, so a hidden FMtoNo column is not passed on.
-            List<ColumnField> list2 = this.ListView.Model.FilterParameter.ColumnInfo.Where((ColumnField p) => p.Visible).ToList<ColumnField>();
-            foreach (ColumnField columnField in list2)
+            List<ColumnField> visibleColumns = this.ListView.Model.FilterParameter.ColumnInfo.Where((ColumnField p) => p.Visible).ToList<ColumnField>();
+            foreach (ColumnField columnField in visibleColumns)
             {
                 // The key comparison is case sensitive; the loop stops at the first match, so the
                 // result is either "FMTONO" or an empty string.
                 if (columnField.Key == "FMtoNo")
                 {
-                    list.Add(columnField.Key.ToUpper());
+                    showFields.Add(columnField.Key.ToUpper());
                     break;
                 }
             }
-            return string.Join(",", list);
+            return string.Join(",", showFields);
         }
     }
 }
