@@ -47,10 +47,10 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     isGet = true;
                     if (View.Model.GetValue("FSource").ToString() == CountSource.CYCLECOUNTPLAN)
                     {
-                        var item = View.GetBarItem("FBillEntry", "tbGetBackUpQty");
-                        item.Enabled = false;
-                        var item2 = View.GetBarItem("FBillEntry", "tbUpdateBackUpQty");
-                        item2.Enabled = true;
+                        var getBackUpItem = View.GetBarItem("FBillEntry", "tbGetBackUpQty");
+                        getBackUpItem.Enabled = false;
+                        var updateBackUpItem = View.GetBarItem("FBillEntry", "tbUpdateBackUpQty");
+                        updateBackUpItem.Enabled = true;
                     }
                     break;
                 case "tbUpdateBackUpQty":
@@ -186,14 +186,14 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     var backType = GetBackDate(FSchemeId);
                     if (backType == "Inventory")
                     {
-                        var item2 = View.GetBarItem("FBillEntry", "tbUpdateBackUpQty");
-                        item2.Enabled = false;
+                        var updateBackUpItem = View.GetBarItem("FBillEntry", "tbUpdateBackUpQty");
+                        updateBackUpItem.Enabled = false;
                     }
                 }
                 else if (FSource == CountSource.CYCLECOUNTPLAN)
                 {
-                    var item2 = View.GetBarItem("FBillEntry", "tbUpdateBackUpQty");
-                    item2.Enabled = false;
+                    var updateBackUpItem = View.GetBarItem("FBillEntry", "tbUpdateBackUpQty");
+                    updateBackUpItem.Enabled = false;
                 }
             }
             else
@@ -201,10 +201,10 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 var FSource = View.Model.GetValue("FSource").ToString();
                 if (FSource == CountSource.CYCLECOUNTPLAN)
                 {
-                    var item = View.GetBarItem("FBillEntry", "tbGetBackUpQty");
-                    item.Enabled = false;
-                    var item2 = View.GetBarItem("FBillEntry", "tbUpdateBackUpQty");
-                    item2.Enabled = true;
+                    var getBackUpItem = View.GetBarItem("FBillEntry", "tbGetBackUpQty");
+                    getBackUpItem.Enabled = false;
+                    var updateBackUpItem = View.GetBarItem("FBillEntry", "tbUpdateBackUpQty");
+                    updateBackUpItem.Enabled = true;
                 }
             }
         }
