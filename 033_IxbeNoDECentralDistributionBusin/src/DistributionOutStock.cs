@@ -108,20 +108,20 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     || (View.ParentFormView.OpenParameter.GetCustomParameter("CASEKey") == null ? "" : View.ParentFormView.OpenParameter.GetCustomParameter("CASEKey").ToString()) == "PSCKDLB"
                     || View.ParentFormView.BillBusinessInfo.GetForm().Id == "DE_SCMH_ApplyGoodsSum")
                 {
-                    DynamicObject dynamicObject = GetBaseDataByByNumber("FBillTypeID", "PSCKD", 0);
+                    DynamicObject billType = GetBaseDataByByNumber("FBillTypeID", "PSCKD", 0);
                     // If no bill type numbered PSCKD exists, GetBaseDataByByNumber returns null
                     // and this indexer throws.
-                    string id = dynamicObject["Id"] as string;
-                    ((BillOpenParameter)e.Paramter).DefaultBillTypeId = id;
+                    string billTypeId = billType["Id"] as string;
+                    ((BillOpenParameter)e.Paramter).DefaultBillTypeId = billTypeId;
                 }
             }
             else
             {
                 if ((View.OpenParameter.GetCustomParameter("CASEKey") == null ? "" : View.OpenParameter.GetCustomParameter("CASEKey").ToString()) == "PSCKD")
                 {
-                    DynamicObject dynamicObject2 = GetBaseDataByByNumber("FBillTypeID", "PSCKD", 0);
-                    string id2 = dynamicObject2["Id"] as string;
-                    ((BillOpenParameter)e.Paramter).DefaultBillTypeId = id2;
+                    DynamicObject billType = GetBaseDataByByNumber("FBillTypeID", "PSCKD", 0);
+                    string billTypeId = billType["Id"] as string;
+                    ((BillOpenParameter)e.Paramter).DefaultBillTypeId = billTypeId;
                 }
             }
             // Both the ImportView custom parameter and an IImportView view are required. Either
