@@ -129,16 +129,16 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                             {
                                 if (result.ReturnData != null)
                                 {
-                                    var result2 = result.ReturnData.ToString();
+                                    var pushWay = result.ReturnData.ToString();
                                     //获取返回值后进行回写单据
-                                    this.Model.SetValue("FAutoPushWay", result2);
+                                    this.Model.SetValue("FAutoPushWay", pushWay);
                                     foreach (var entityRow in EntityData)
                                     {
                                         if (Convert.ToBoolean(entityRow["FIsDelivery"]) == Convert.ToBoolean(entityRow["FIsOwnPurchase"]))
                                         {
                                             // Only the rows that caused the prompt get the chosen
                                             // way.
-                                            entityRow["FChooseWayToPush"] = result2;
+                                            entityRow["FChooseWayToPush"] = pushWay;
                                         }
                                     }
 
