@@ -509,20 +509,20 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             dt.BeginInit();
 
             #region 表头行
-            DataRow dr = dt.NewRow();
-            DataRow dr1 = dt.NewRow();
+            DataRow keyRow = dt.NewRow();
+            DataRow captionRow = dt.NewRow();
             foreach (var value in dic)
             {
-                dr[value.Key] = value.Key;
+                keyRow[value.Key] = value.Key;
                 if (value.Key.Contains("FOrgQty") && dicOrgName_Line[value.Value] != "0")
                 {
-                    dr1[value.Key] = dicOrgName_Line[value.Value] + "&" + value.Value;
+                    captionRow[value.Key] = dicOrgName_Line[value.Value] + "&" + value.Value;
                 }
                 else
-                    dr1[value.Key] = value.Value;
+                    captionRow[value.Key] = value.Value;
             }
-            dt.Rows.Add(dr);
-            dt.Rows.Add(dr1);
+            dt.Rows.Add(keyRow);
+            dt.Rows.Add(captionRow);
             #endregion
             #endregion
 
