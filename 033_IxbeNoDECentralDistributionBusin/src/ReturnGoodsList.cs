@@ -143,28 +143,28 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             else
             {
                 ListSelectedRow row = selectedRowsInfo.First<ListSelectedRow>();
-                long result = 0L;
-                // If the key does not parse, result stays 0 and LoadSingle is called with 0.
-                long.TryParse(row.PrimaryKeyValue, out result);
-                DynamicObject obj2 = BusinessDataServiceHelper.LoadSingle(ListView.Context, result, ListView.BillBusinessInfo.GetDynamicObjectType(), null);
-                string str = obj2["DocumentStatus"] as string;
+                long billId = 0L;
+                // If the key does not parse, billId stays 0 and LoadSingle is called with 0.
+                long.TryParse(row.PrimaryKeyValue, out billId);
+                DynamicObject returnBill = BusinessDataServiceHelper.LoadSingle(ListView.Context, billId, ListView.BillBusinessInfo.GetDynamicObjectType(), null);
+                string documentStatus = returnBill["DocumentStatus"] as string;
                 // Only a status outside "Z", "B" and "C" reaches the split. An unsaved, in-process
                 // or audited request never gets split.
-                if (str.Equals("Z"))
+                if (documentStatus.Equals("Z"))
                 {
                     this.View.ShowMessage(ResManager.LoadKDString("暂存不允许拆分", "016061000000938", SubSystemType.SCM, new object[0]), MessageBoxType.Notice);
                 }
-                else if (str.Equals("B"))
+                else if (documentStatus.Equals("B"))
                 {
                     this.View.ShowMessage(ResManager.LoadKDString("审核中不允许拆分", "016061000000939", SubSystemType.SCM, new object[0]), MessageBoxType.Notice);
                 }
-                else if (str.Equals("C"))
+                else if (documentStatus.Equals("C"))
                 {
                     this.View.ShowMessage(ResManager.LoadKDString("已审核不允许拆分", "016061000000940", SubSystemType.SCM, new object[0]), MessageBoxType.Notice);
                 }
                 else
                 {
-                    int count = (obj2["ReqEntry"] as DynamicObjectCollection).Count;
+                    int count = (returnBill["ReqEntry"] as DynamicObjectCollection).Count;
                     // Entry keys are compared with the ReqEntry line count. For example, selecting
                     // 3 of 3 lines is refused, because splitting must leave at least one line on
                     // the original request.
@@ -177,8 +177,8 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                         IEnumerable<ConvertRuleElement> convertRules = ConvertServiceHelper.GetConvertRules(this.View.Context, "DE_SCMS_ReturnGoods", "DE_SCMS_ReturnGoods");
                         // As with the merge, a missing split rule leads to the prompt to enable
                         // the conversion flow.
-                        ConvertRuleElement element2 = convertRules.FirstOrDefault<ConvertRuleElement>(t => t.Key == "ReturnGoodsSplitConvertRule");
-                        if (element2 == null)
+                        ConvertRuleElement splitRule = convertRules.FirstOrDefault<ConvertRuleElement>(t => t.Key == "ReturnGoodsSplitConvertRule");
+                        if (splitRule == null)
                         {
                             this.View.ShowMessage(ResManager.LoadKDString("请先启用单据转换流程！", "016061000000935", SubSystemType.SCM, new object[0]), MessageBoxType.Notice);
                             return;
@@ -187,7 +187,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                         // The split passes the selected rows with their entry keys, plus the entry
                         // table and "FEntryID". This lets the service move only those lines to the
                         // new request.
-                        DynamicObject[] objArray = MergeOrSplitBillServiceHelper.ReturnGoodsMergeOrSplitBill(Context, element2, ListView.BillBusinessInfo, selectedRowsInfo, "S", entityNode.TableName, "FEntryID");
+                        DynamicObject[] objArray = MergeOrSplitBillServiceHelper.ReturnGoodsMergeOrSplitBill(Context, splitRule, ListView.BillBusinessInfo, selectedRowsInfo, "S", entityNode.TableName, "FEntryID");
                         ListView.Refresh();
                         this.View.ShowNotificationMessage(ResManager.LoadKDString("单据拆分成功! 新单单据编码是", "016061000000942", SubSystemType.SCM, new object[0]) + objArray[0]["BillNo"].ToString(), "", MessageBoxType.Notice);
                     }
