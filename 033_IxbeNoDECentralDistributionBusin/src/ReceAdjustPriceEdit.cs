@@ -1440,7 +1440,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             if (sAdjustMethod == "0")
             {
                 DynamicObject docCurrency = (DynamicObject)this.View.Model.GetValue("FCurrencyId");
-                if (docCurrency != null && ((object)docCurrency["Id"]).ToString() != "0")
+                if (docCurrency != null && docCurrency["Id"].ToString() != "0")
                 {
                     Int16 sPrecision = Convert.ToInt16(docCurrency["PriceDigits"]);
                     this.View.GetFieldEditor<DecimalFieldEditor>("FAdjustRange", iRow).Scale = sPrecision;
@@ -1449,7 +1449,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             else
             {
                 DynamicObject docCurrency = (DynamicObject)this.View.Model.GetValue("FCurrencyId");
-                if (docCurrency != null && ((object)docCurrency["Id"]).ToString() != "0")
+                if (docCurrency != null && docCurrency["Id"].ToString() != "0")
                 {
                     DecimalFieldAppearance appeartoqty =
                               this.View.GetFieldEditor<DecimalFieldEditor>("FAdjustRange", iRow).ControlAppearance;
