@@ -86,16 +86,16 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             {
                 DynamicObject dObj = dynamicObjectCollection[i];
                 View.Model.CreateNewEntryRow("FEntity");
-                View.Model.SetValue("FInfluenceFactor", ((object)dObj["FSENAME"]).ToString(), i);
+                View.Model.SetValue("FInfluenceFactor", dObj["FSENAME"].ToString(), i);
                 View.Model.SetValue("FEffectValue", Convert.ToDecimal(dObj["FEFFECTVALUE"]), i);
-                View.Model.SetValue("FEntryText",  ((object)dObj["FENTRYID"]).ToString(), i);
-                View.Model.SetValue("FType", ((object)dObj["FDataType"]).ToString(), i);
-                View.Model.SetValue("FNatureCompute", ((object)dObj["FNatureCompute"]).ToString(), i);
+                View.Model.SetValue("FEntryText",  dObj["FENTRYID"].ToString(), i);
+                View.Model.SetValue("FType", dObj["FDataType"].ToString(), i);
+                View.Model.SetValue("FNatureCompute", dObj["FNatureCompute"].ToString(), i);
                 View.Model.SetValue("FEstimateDate", Convert.ToDateTime(dObj["EstimateDate"]), i);
-                View.Model.SetValue("FSpecialType", ((object)dObj["SpecialType"]).ToString(), i);
-                View.Model.SetValue("FEventName", ((object)dObj["EventName"]).ToString(), i);
+                View.Model.SetValue("FSpecialType", dObj["SpecialType"].ToString(), i);
+                View.Model.SetValue("FEventName", dObj["EventName"].ToString(), i);
                 // Rows whose NatureCompute is "1" start checked.
-                bool FCheckBox = (((object)dObj["FNatureCompute"]).ToString() == "1" ? true : false);
+                bool FCheckBox = (dObj["FNatureCompute"].ToString() == "1" ? true : false);
                 View.Model.SetValue("FCheckBox", FCheckBox, i);
             }
         }
