@@ -180,9 +180,9 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     }
                     break;
                 case "FSUPPLIERID": //供应商
-                    // Calling ToString twice still throws if FBusinessType is null. The supplier
+                    // ToString throws if FBusinessType is null. The supplier
                     // filter depends on the business type, which must always be set.
-                    businessType = ((object)this.View.Model.GetValue("FBusinessType").ToString()).ToString();
+                    businessType = this.View.Model.GetValue("FBusinessType").ToString();
                     filter = IxbeNo.Core.SCM.Common.GetSupplyClassifyFilter(businessType);
                     if (string.IsNullOrEmpty(e.ListFilterParameter.Filter))
                     {
@@ -241,7 +241,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     }
                     break;
                 case "FSUPPLIERID": //供应商
-                    businessType = ((object)this.View.Model.GetValue("FBusinessType").ToString()).ToString();
+                    businessType = this.View.Model.GetValue("FBusinessType").ToString();
                     filter = IxbeNo.Core.SCM.Common.GetSupplyClassifyFilter(businessType);
                     if (string.IsNullOrEmpty(e.Filter))
                     {
@@ -561,7 +561,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
         private void SetFOwnerIDValue()
         {
             //业务类型，A-供应商送货  B-委外发料
-            string businessType = ((object)this.View.Model.GetValue("FMRTYPE")).ToString();
+            string businessType = this.View.Model.GetValue("FMRTYPE").ToString();
             //送货供应商
             if (businessType == "A")
             {
