@@ -400,7 +400,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             base.DataChanged(e);
             switch (e.Field.Key.ToUpper())
             {
-                //#156持续流护栏参数和安全库存变更时，应同步计算预估订货量
+                //持续流护栏参数和安全库存变更时，应同步计算预估订货量
                 case "FSAFEPARAM":
                 case "FSAFESTOCKQTY":
                     {
@@ -762,7 +762,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     entryCollection[row]["RealApplyQty"] = feApplyQty;
                     entryCollection[row]["RealApplyBaseQty"] = applyQty;
                     row++;
-                    //#31450 千元消耗量 记录四舍五入前的千元消耗量
+                    //千元消耗量 记录四舍五入前的千元消耗量
                     string checkSql = "select count(1) from T_DE_TENTHOUSANDQTY where FUSEORGID = @FUSEORGID and FMASTERID = @FMASTERID and FSTARTDATE = @FSTARTDATE and FENDDATE = @FENDDATE ;";
                     SqlParam[] checkParams = new SqlParam[]
                     {
