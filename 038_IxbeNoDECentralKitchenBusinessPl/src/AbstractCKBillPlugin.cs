@@ -138,21 +138,21 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
 
     private void SetBillTitle(string title)
     {
-      string str = string.Empty;
+      string statusText = string.Empty;
       // Statuses other than add, edit and view leave the suffix empty, giving "Title - ".
       switch (this.View.OpenParameter.Status)
       {
         case OperationStatus.ADDNEW:
-          str = "新增";
+          statusText = "新增";
           break;
         case OperationStatus.EDIT:
-          str = "修改";
+          statusText = "修改";
           break;
         case OperationStatus.VIEW:
-          str = "查看";
+          statusText = "查看";
           break;
       }
-      this.View.SetFormTitle(new LocaleValue(string.Format("{0} - {1}", (object) title, (object) str), this.Context.UserLocale.LCID));
+      this.View.SetFormTitle(new LocaleValue(string.Format("{0} - {1}", (object) title, (object) statusText), this.Context.UserLocale.LCID));
       this.View.SetInnerTitle(new LocaleValue(title));
     }
 
@@ -185,17 +185,17 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
       base.PreOpenForm(e);
       if (!this.IsUsePreFormOpenMsgUpd || !this.InCentralKichen<PreOpenFormEventArgs>(e) || e.CancelMessage == null)
         return;
-      string str1 = e.CancelMessage;
+      string cancelMessage = e.CancelMessage;
       // Replacements run in dictionary order, so a later key can match text produced by an earlier
       // one.
       foreach (System.Collections.Generic.KeyValuePair<string, string> dic in this.dicBillTitle)
       {
         string key = dic.Key;
-        string str2 = dic.Value;
-        if (str1.Contains(key))
-          str1 = str1.Replace(key, str2);
+        string title = dic.Value;
+        if (cancelMessage.Contains(key))
+          cancelMessage = cancelMessage.Replace(key, title);
       }
-      e.CancelMessage = str1;
+      e.CancelMessage = cancelMessage;
     }
   }
 }

@@ -65,16 +65,16 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
       base.PreOpenForm(e);
       if (!this.IsUsePreFormOpenMsgUpd || !this.InCentralKichen<PreOpenFormEventArgs>(e) || e.CancelMessage == null)
         return;
-      string str1 = e.CancelMessage;
+      string cancelMessage = e.CancelMessage;
       // Every occurrence of the BOM change-log title is replaced with the kitchen wording.
       foreach (System.Collections.Generic.KeyValuePair<string, string> dic in this.dicBillTitle)
       {
         string key = dic.Key;
-        string str2 = dic.Value;
-        if (str1.Contains(key))
-          str1 = str1.Replace(key, str2);
+        string title = dic.Value;
+        if (cancelMessage.Contains(key))
+          cancelMessage = cancelMessage.Replace(key, title);
       }
-      e.CancelMessage = str1;
+      e.CancelMessage = cancelMessage;
     }
   }
 }
