@@ -223,7 +223,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
         /// </summary>
         private bool checkRequireQty()
         {
-            bool flag1 = true;
+            bool isValid = true;
 
             DynamicObjectCollection FProcessResourceDetailColl = this.Model.GetEntityDataObject(this.Model.BillBusinessInfo.GetEntity("FProcessResourceDetail"));
 
@@ -241,7 +241,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                     {
                         this.View.ShowErrMessage($"[{resourceName}]需求数量不能小于等于0");
 
-                        flag1 = false;
+                        isValid = false;
 
                         break;
                     }
@@ -252,7 +252,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                     {
                         this.View.ShowErrMessage($"[{resourceName}]需求比例不能小于等于0");
 
-                        flag1 = false;
+                        isValid = false;
 
                         break;
                     }
@@ -262,9 +262,9 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
 
             // Container lines are checked only after every resource line has passed, so the user
             // sees at most one message.
-            if(!flag1)
+            if(!isValid)
             {
-                return flag1;
+                return isValid;
             }
 
             DynamicObjectCollection FProcessResourceVesselColl = this.Model.GetEntityDataObject(this.Model.BillBusinessInfo.GetEntity("FProcessResourceVessel"));
@@ -283,7 +283,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                     {
                         this.View.ShowErrMessage($"[{vesselName}]需求数量不能小于等于0");
 
-                        flag1 = false;
+                        isValid = false;
 
                         break;
                     }
@@ -294,14 +294,14 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                     {
                         this.View.ShowErrMessage($"[{vesselName}]需求比例不能小于等于0");
 
-                        flag1 = false;
+                        isValid = false;
 
                         break;
                     }
                 }
             }
 
-            return flag1;
+            return isValid;
         }
 
         /// <summary>
@@ -309,7 +309,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
         /// </summary>
         private bool checkManifestType()
         {
-            bool flag = true;
+            bool isValid = true;
 
             int manifestType =Convert.ToInt32(this.Model.GetValue("FManifestType"));
 
@@ -320,12 +320,12 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                 if (material == null) {
                     this.View.ShowErrMessage($"产品编码为必录项!");
 
-                    flag = false;
+                    isValid = false;
                 }
             }
 
 
-            return flag;
+            return isValid;
         }
 
         public override void BeforeSave(BeforeSaveEventArgs e)
