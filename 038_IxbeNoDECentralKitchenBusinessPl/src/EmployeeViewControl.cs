@@ -19,7 +19,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
         {
             base.BeforeDoOperation(e);
             string operation = e.Operation.FormOperation.Operation;
-            string text;
+            string mobile;
             switch (operation)
             {
                 case "Save":
@@ -31,14 +31,14 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                     break;
                 case "Enable":
                     // Without a mobile number there is nothing to compare, so enabling goes ahead.
-                    text = null;
+                    mobile = null;
                     if (this.Model.GetValue("FMobile") == null)
                     {
                         return;
                     }
-                    text = this.Model.GetValue("FMobile").ToString();
+                    mobile = this.Model.GetValue("FMobile").ToString();
                     string sqlText = "select FID  from T_HR_EMPINFO where FMOBILE = @FMobile and FFORBIDSTATUS ='A';";
-                    DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(this.Context, sqlText, null, null, CommandType.Text, new SqlParam[] { new SqlParam("@FMobile", KDDbType.String, text) });
+                    DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(this.Context, sqlText, null, null, CommandType.Text, new SqlParam[] { new SqlParam("@FMobile", KDDbType.String, mobile) });
                     // A record being re-enabled is not active yet, so any active match at all is a
                     // different employee.
                     if (dynamicObjectCollection.Count > 0)
@@ -58,19 +58,19 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
         /// </summary>
         private bool isSamePhoneNubmer()
         {
-            string text = null;
-            string text2 = this.Model.GetValue("FDocumentStatus").ToString();
+            string mobile = null;
+            string documentStatus = this.Model.GetValue("FDocumentStatus").ToString();
             if (this.Model.GetValue("FMobile") == null)
             {
                 return false;
             }
-            text = this.Model.GetValue("FMobile").ToString();
+            mobile = this.Model.GetValue("FMobile").ToString();
             string sqlText = "select FID  from T_HR_EMPINFO where FMOBILE = @FMobile and FFORBIDSTATUS ='A' and FID <> @FID;";
             long currentId = Convert.ToInt64(this.Model.GetPKValue());
-            DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(base.Context, sqlText, null, null, CommandType.Text, new SqlParam[] { new SqlParam("@FMobile", KDDbType.String, text), new SqlParam("@FID", KDDbType.Int64, currentId) });
+            DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(base.Context, sqlText, null, null, CommandType.Text, new SqlParam[] { new SqlParam("@FMobile", KDDbType.String, mobile), new SqlParam("@FID", KDDbType.Int64, currentId) });
             // "Z" marks a record never saved, so even one match is a duplicate; a saved record's
             // own row is excluded from the search, so any match is a duplicate too.
-            if (text2 == "Z")
+            if (documentStatus == "Z")
             {
                 if (dynamicObjectCollection.Count > 0)
                 {
