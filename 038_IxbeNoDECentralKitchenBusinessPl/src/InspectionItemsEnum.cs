@@ -31,88 +31,87 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
         public override void AfterBindData(EventArgs e)
         {
             base.AfterBindData(e);
-            string text = string.Empty;
+            string selectedValue = string.Empty;
             // A list without ';' (a single option or none) builds no options, and FMain is set
             // blank.
             if (this.fall != null && this.fall.Contains(";"))
             {
-                string[] array = this.fall.Split(new char[]
+                string[] options = this.fall.Split(new char[]
                 {
                     ';'
                 });
                 ComboFieldEditor combo = this.View.GetControl<ComboFieldEditor>("FMain");
-                List<EnumItem> list = new List<EnumItem>();
+                List<EnumItem> comboItems = new List<EnumItem>();
                 // Leading blank option; choosing it returns an empty string.
-                EnumItem item = new EnumItem
+                EnumItem blankItem = new EnumItem
                 {
                     EnumId = "IdZero",
                     Value = "zero",
                     Caption = new LocaleValue("")
                 };
-                list.Add(item);
-                int num = 0;
-                string[] array2 = array;
-                for (int i = 0; i < array2.Length; i++)
+                comboItems.Add(blankItem);
+                int optionIndex = 0;
+                for (int i = 0; i < options.Length; i++)
                 {
-                    string text2 = array2[i];
+                    string option = options[i];
                     // Stops at the first empty piece, so a trailing ';' adds nothing and options
                     // after "a;;b" are dropped. For example, "a;b;" gives options 0=a and 1=b.
-                    if (text2 == null || text2 == "")
+                    if (option == null || option == "")
                     {
                         break;
                     }
-                    EnumItem item2 = new EnumItem
+                    EnumItem optionItem = new EnumItem
                     {
-                        EnumId = "Id" + num,
-                        Value = num.ToString(),
-                        Caption = new LocaleValue(text2)
+                        EnumId = "Id" + optionIndex,
+                        Value = optionIndex.ToString(),
+                        Caption = new LocaleValue(option)
                     };
-                    list.Add(item2);
+                    comboItems.Add(optionItem);
                     // The incoming value is matched by exact text; if nothing matches, the combo
                     // stays blank.
-                    if (this.value == text2)
+                    if (this.value == option)
                     {
-                        text = num.ToString();
+                        selectedValue = optionIndex.ToString();
                     }
                     // Maps the combo value (index text) back to the option text for Save.
-                    this.reCombo.Add(num.ToString(), text2);
-                    num++;
+                    this.reCombo.Add(optionIndex.ToString(), option);
+                    optionIndex++;
                 }
-                combo.SetComboItems(list);
+                combo.SetComboItems(comboItems);
             }
             this.Model.SetValue("FRowIndex", this.rowIndex);
-            this.Model.SetValue("FMain", text);
+            this.Model.SetValue("FMain", selectedValue);
             this.View.UpdateView("FMain");
         }
 
         public override void AfterButtonClick(AfterButtonClickEventArgs e)
         {
             base.AfterButtonClick(e);
-            string text = e.Key.ToUpper();
-            if (text == "FSAVE")
+            string buttonKey = e.Key.ToUpper();
+            if (buttonKey == "FSAVE")
             {
                 Dictionary<string, object> dictionary = new Dictionary<string, object>();
-                object value = this.Model.GetValue("FMain");
-                object value2 = this.Model.GetValue("FRowIndex");
+                object mainValue = this.Model.GetValue("FMain");
+                object rowIndexValue = this.Model.GetValue("FRowIndex");
                 // Blank, unset or the "zero" placeholder all return an empty string for the row.
-                if (value == null || value.ToString() == "" || value.ToString() == "zero")
+                if (mainValue == null || mainValue.ToString() == "" || mainValue.ToString() == "zero")
                 {
                     dictionary.Add("main", "");
-                    dictionary.Add("rowIndex", value2);
+                    dictionary.Add("rowIndex", rowIndexValue);
                     this.View.ReturnToParentWindow(dictionary);
                 }
                 else
                 {
                     // Looks up the text for the chosen index; values always come from reCombo keys
                     // built in AfterBindData.
-                    string text2 = this.reCombo[value.ToString()];
-                    dictionary.Add("main", text2);
-                    dictionary.Add("rowIndex", value2);
+                    string optionText = this.reCombo[mainValue.ToString()];
+                    dictionary.Add("main", optionText);
+                    dictionary.Add("rowIndex", rowIndexValue);
                     this.View.ReturnToParentWindow(dictionary);
                 }
                 this.View.Close();
             }
-            if (text == "FCLOSE")
+            if (buttonKey == "FCLOSE")
             {
                 this.View.Close();
             }
