@@ -150,12 +150,12 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
             // The organisation ID is parsed from its text form and must be a whole number.
             long headStockOrgId = long.Parse(headStockOrg["ID"].ToString());
             PriceDetailArg args;
-            List<string> result = null;
-            List<string> result2 = null;
+            List<string> stockFieldValues = null;
+            List<string> priceListValues = null;
             int rowIdx;
             decimal detailBaseQty;
             object detailLotno;
-            bool _tl1, _tl2;
+            bool hasStockFields, hasPriceList;
             long masterid;
             PriceArgs priceArgs = new PriceArgs
             {
@@ -239,23 +239,23 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                     // Returns true only when material, owner and stock all have values. Results
                     // come back in that order: master IDs for material and stock, and the plain Id
                     // for the owner.
-                    _tl1 = TryParse(plugIn, objFieldList, out result, rowIdx);
+                    hasStockFields = TryParse(plugIn, objFieldList, out stockFieldValues, rowIdx);
                     // The price list is read by "ID" rather than the master ID. An empty
                     // priceListKey names no field, so whether this succeeds depends on how the
                     // form resolves an empty key.
-                    _tl2 = TryParse(plugIn, new List<string>() { materialKey, priceListKey }, out result2, rowIdx, "ID");
-                    if (_tl1 || _tl2)
+                    hasPriceList = TryParse(plugIn, new List<string>() { materialKey, priceListKey }, out priceListValues, rowIdx, "ID");
+                    if (hasStockFields || hasPriceList)
                     {
                         //调价单是物料相关性属性的，所以加入物料ID 作为参数  
                         masterid = long.Parse((plugIn.Model.GetValue(materialKey, rowIdx) as DynamicObject)["ID"].ToString());
                         // Quantity sent to the price service is the base-unit quantity, not the
                         // entered quantity.
-                        args = func(headStockOrgId, masterid, result[0], rowIdx, lotno, detailBaseQty);
+                        args = func(headStockOrgId, masterid, stockFieldValues[0], rowIdx, lotno, detailBaseQty);
                         //如果返回的价格列表是基于物料、实际库存相关性属性，那么过滤当前明细的物料、合格库存组织、货主、仓库、批次
-                        args.StockInventoryWhere = _tl2
+                        args.StockInventoryWhere = hasPriceList
                             ? ""
-                            : string.Format(WHERECLAUSEFORMAT, result[0],
-                                headStockOrgId, result[1], result[2], masterLotno);
+                            : string.Format(WHERECLAUSEFORMAT, stockFieldValues[0],
+                                headStockOrgId, stockFieldValues[1], stockFieldValues[2], masterLotno);
 
                         args.TaxRate = Convert.ToDecimal(plugIn.View.Model.GetValue(taxRateKey, rowIdx));
                         args.AuxProp = auxObj;
@@ -263,7 +263,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                         // PriceListId sits on the shared request rather than on each line. Each
                         // qualifying row overwrites it, so the value sent is the one from the last
                         // such row.
-                        priceArgs.PriceListId = _tl2 ? Convert.ToInt32(result2[1]) : 0;
+                        priceArgs.PriceListId = hasPriceList ? Convert.ToInt32(priceListValues[1]) : 0;
                         priceArgs.PriceDetailArg.Add(args);
                     }
                 }
