@@ -94,10 +94,10 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                 // Workshop and process technic must both be filled, or the Id lookup throws.
                 var procId = ((DynamicObject)this.View.Model.GetValue("FWorkShopID", e.Row))["Id"].ToString();
                 var procTechId = ((DynamicObject)this.View.Model.GetValue("FPROCESSTECHNIC", e.Row))["Id"].ToString();
-                var entity2 = this.View.BusinessInfo.GetEntryEntity("FEntity");
-                var dc2 = this.View.Model.GetEntityDataObject(entity2);
+                var detailEntity = this.View.BusinessInfo.GetEntryEntity("FEntity");
+                var detailRows = this.View.Model.GetEntityDataObject(detailEntity);
                 i = 0;
-                foreach (var row in dc2)
+                foreach (var row in detailRows)
                 {
                     if (row["FDetailMaterialID_Id"].ToString() == matId)
                     {
