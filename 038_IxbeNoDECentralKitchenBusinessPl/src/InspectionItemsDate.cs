@@ -36,20 +36,20 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
         public override void AfterButtonClick(AfterButtonClickEventArgs e)
         {
             base.AfterButtonClick(e);
-            string text = e.Key.ToUpper();
-            if (text == "FSAVE")
+            string buttonKey = e.Key.ToUpper();
+            if (buttonKey == "FSAVE")
             {
                 Dictionary<string, object> dictionary = new Dictionary<string, object>();
-                object value = this.Model.GetValue("FMain");
-                object value2 = this.Model.GetValue("FRowIndex");
-                dictionary.Add("main", value);
-                dictionary.Add("rowIndex", value2);
+                object mainValue = this.Model.GetValue("FMain");
+                object rowIndexValue = this.Model.GetValue("FRowIndex");
+                dictionary.Add("main", mainValue);
+                dictionary.Add("rowIndex", rowIndexValue);
                 // The result is returned before closing. Close alone, as with FCLOSE, returns
                 // nothing and leaves the parent row unchanged.
                 this.View.ReturnToParentWindow(dictionary);
                 this.View.Close();
             }
-            if (text == "FCLOSE")
+            if (buttonKey == "FCLOSE")
             {
                 this.View.Close();
             }
