@@ -24,11 +24,11 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
 
             List<EnumItem> enums = new List<EnumItem>();
 
-            EnumItem item1 = new EnumItem() { EnumId = "Id1", Value = "A", Caption = new LocaleValue("普通作业") };
-            enums.Add(item1);
+            EnumItem normalWorkItem = new EnumItem() { EnumId = "Id1", Value = "A", Caption = new LocaleValue("普通作业") };
+            enums.Add(normalWorkItem);
 
-            EnumItem item2 = new EnumItem() { EnumId = "Id2", Value = "B", Caption = new LocaleValue("包装作业") };
-            enums.Add(item2);
+            EnumItem packingWorkItem = new EnumItem() { EnumId = "Id2", Value = "B", Caption = new LocaleValue("包装作业") };
+            enums.Add(packingWorkItem);
 
             combField.SetComboItems(enums);
             this.View.UpdateView("FFeatureFlag");
