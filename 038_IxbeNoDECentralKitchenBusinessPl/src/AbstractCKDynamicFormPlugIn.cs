@@ -40,21 +40,21 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
     /// </summary>
     public bool InCentralKichen<T>(T obj)
     {
-      DynamicFormOpenParameter formOpenParameter1 = (DynamicFormOpenParameter) null;
-      DynamicFormOpenParameter formOpenParameter2 = (DynamicFormOpenParameter) null;
+      DynamicFormOpenParameter openParameter = (DynamicFormOpenParameter) null;
+      DynamicFormOpenParameter parentOpenParameter = (DynamicFormOpenParameter) null;
       if (typeof (IDynamicFormView) == typeof (T))
       {
-        formOpenParameter1 = (obj as IDynamicFormView).OpenParameter;
+        openParameter = (obj as IDynamicFormView).OpenParameter;
         if ((obj as IDynamicFormView).ParentFormView != null)
-          formOpenParameter2 = (obj as IDynamicFormView).ParentFormView.OpenParameter;
+          parentOpenParameter = (obj as IDynamicFormView).ParentFormView.OpenParameter;
       }
       else if (typeof (PreOpenFormEventArgs) == typeof (T))
       {
-        formOpenParameter1 = (obj as PreOpenFormEventArgs).OpenParameter;
+        openParameter = (obj as PreOpenFormEventArgs).OpenParameter;
         if ((obj as PreOpenFormEventArgs).ParentView != null)
-          formOpenParameter2 = (obj as PreOpenFormEventArgs).ParentView.OpenParameter;
+          parentOpenParameter = (obj as PreOpenFormEventArgs).ParentView.OpenParameter;
       }
-      return formOpenParameter1.TopClassId == "60349f61a516b1" || formOpenParameter2 != null && formOpenParameter2.TopClassId == "60349f61a516b1";
+      return openParameter.TopClassId == "60349f61a516b1" || parentOpenParameter != null && parentOpenParameter.TopClassId == "60349f61a516b1";
     }
 
     /// <summary>

@@ -60,37 +60,37 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
       {
         List<ValidationErrorInfo> validationErrors = e.OperationResult.ValidationErrors;
         OperateResultCollection operateResult = e.OperationResult.OperateResult;
-        List<ValidationErrorInfo> validationErrorInfoList1 = new List<ValidationErrorInfo>();
-        List<ValidationErrorInfo> validationErrorInfoList2 = new List<ValidationErrorInfo>();
+        List<ValidationErrorInfo> replacedErrors = new List<ValidationErrorInfo>();
+        List<ValidationErrorInfo> workshopErrors = new List<ValidationErrorInfo>();
         // Matching messages are collected first and swapped in after the loop, because the list
         // can't change while it is being enumerated.
-        foreach (ValidationErrorInfo validationErrorInfo1 in validationErrors)
+        foreach (ValidationErrorInfo errorInfo in validationErrors)
         {
-          if (validationErrorInfo1.Message.Contains("该部门是出品部门，请录入部门仓"))
+          if (errorInfo.Message.Contains("该部门是出品部门，请录入部门仓"))
           {
-            validationErrorInfoList1.Add(validationErrorInfo1);
-            ValidationErrorInfo validationErrorInfo2 = new ValidationErrorInfo("", this.View.PageId, 0, 0, "001", "车间仓库不能为空，请录入", "保存失败", ErrorLevel.Error);
-            validationErrorInfoList2.Add(validationErrorInfo2);
+            replacedErrors.Add(errorInfo);
+            ValidationErrorInfo workshopError = new ValidationErrorInfo("", this.View.PageId, 0, 0, "001", "车间仓库不能为空，请录入", "保存失败", ErrorLevel.Error);
+            workshopErrors.Add(workshopError);
           }
-          else if (validationErrorInfo1.Message.Contains("的部门，单据状态为暂存、创建的数据才允许删除"))
+          else if (errorInfo.Message.Contains("的部门，单据状态为暂存、创建的数据才允许删除"))
           {
-            validationErrorInfoList1.Add(validationErrorInfo1);
+            replacedErrors.Add(errorInfo);
             // Takes the number from the open record, so every message in a batch shows the current
             // bill's number.
-            string str = this.Model.GetValue("FNumber").ToString();
-            ValidationErrorInfo validationErrorInfo2 = new ValidationErrorInfo("", this.View.PageId, 1, 1, "001", "编码为“" + str + "”的车间，单据状态为暂存、创建的数据才允许删除！", "保存失败", ErrorLevel.Error);
-            validationErrorInfoList2.Add(validationErrorInfo2);
+            string deptNumber = this.Model.GetValue("FNumber").ToString();
+            ValidationErrorInfo workshopError = new ValidationErrorInfo("", this.View.PageId, 1, 1, "001", "编码为“" + deptNumber + "”的车间，单据状态为暂存、创建的数据才允许删除！", "保存失败", ErrorLevel.Error);
+            workshopErrors.Add(workshopError);
           }
         }
-        if (validationErrorInfoList1 != null && validationErrorInfoList1.Count > 0)
-          validationErrors.RemoveAll((Predicate<ValidationErrorInfo>) (res => validationErrorInfoList1.Contains(res)));
-        if (validationErrorInfoList2 != null && validationErrorInfoList2.Count > 0)
-          validationErrors.AddRange((IEnumerable<ValidationErrorInfo>) validationErrorInfoList2);
+        if (replacedErrors != null && replacedErrors.Count > 0)
+          validationErrors.RemoveAll((Predicate<ValidationErrorInfo>) (res => replacedErrors.Contains(res)));
+        if (workshopErrors != null && workshopErrors.Count > 0)
+          validationErrors.AddRange((IEnumerable<ValidationErrorInfo>) workshopErrors);
         // Any operation message that mentions "的部门" has each "部门" in it turned into "车间".
-        foreach (OperateResult operateResult1 in operateResult)
+        foreach (OperateResult resultRow in operateResult)
         {
-          if (operateResult1.Message.Contains("的部门"))
-            operateResult1.Message = operateResult1.Message.Replace("部门", "车间");
+          if (resultRow.Message.Contains("的部门"))
+            resultRow.Message = resultRow.Message.Replace("部门", "车间");
         }
       }
     }
