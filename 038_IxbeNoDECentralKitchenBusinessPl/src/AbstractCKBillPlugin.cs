@@ -67,8 +67,8 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
     /// </summary>
     public bool InCentralKichen<T>(T obj)
     {
-      DynamicFormOpenParameter openParameter = (DynamicFormOpenParameter) null;
-      DynamicFormOpenParameter parentOpenParameter = (DynamicFormOpenParameter) null;
+      DynamicFormOpenParameter openParameter = null;
+      DynamicFormOpenParameter parentOpenParameter = null;
       if (typeof (IBillView) == typeof (T))
       {
         openParameter = (obj as IBillView).OpenParameter;
@@ -124,7 +124,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
     /// </summary>
     private void UpdBillTitle()
     {
-      string formTitle = ((object) this.View.GetFormTitle()).ToString();
+      string formTitle = this.View.GetFormTitle().ToString();
       string title = string.Empty;
       // Titles not in the table, including ones this method has already renamed, are left alone.
       if (!this.dicBillTitle.TryGetValue(formTitle, out title))
@@ -152,7 +152,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
           statusText = "查看";
           break;
       }
-      this.View.SetFormTitle(new LocaleValue(string.Format("{0} - {1}", (object) title, (object) statusText), this.Context.UserLocale.LCID));
+      this.View.SetFormTitle(new LocaleValue(string.Format("{0} - {1}", title, statusText), this.Context.UserLocale.LCID));
       this.View.SetInnerTitle(new LocaleValue(title));
     }
 

@@ -40,8 +40,8 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
     /// </summary>
     public bool InCentralKichen<T>(T obj)
     {
-      DynamicFormOpenParameter openParameter = (DynamicFormOpenParameter) null;
-      DynamicFormOpenParameter parentOpenParameter = (DynamicFormOpenParameter) null;
+      DynamicFormOpenParameter openParameter = null;
+      DynamicFormOpenParameter parentOpenParameter = null;
       if (typeof (IDynamicFormView) == typeof (T))
       {
         openParameter = (obj as IDynamicFormView).OpenParameter;

@@ -52,7 +52,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
     /// </summary>
     private void UpdListTitle()
     {
-      string title = ((object) this.View.GetFormTitle()).ToString();
+      string title = this.View.GetFormTitle().ToString();
       string name = string.Empty;
       if (!this.dicListTitle.TryGetValue(title, out name))
         return;
@@ -65,7 +65,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
     private void SetListTitle(string name)
     {
       // For example, "部门" becomes the title "车间列表".
-      string title = string.Format("{0}列表", (object) name);
+      string title = string.Format("{0}列表", name);
       this.View.SetFormTitle(new LocaleValue(title, this.Context.UserLocale.LCID));
       // The outer and inner titles both get the same text with the user's locale.
       this.View.SetInnerTitle(new LocaleValue(title, this.Context.UserLocale.LCID));
