@@ -14,7 +14,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
       base.OnInitialize(e);
       // Hides this tab on every BOM edit form, since this class does not check for the central
       // kitchen.
-      this.View.GetControl<TabControl>("FTABHEAD").InvokeControlMethod("HideTabItem", (object) "FTABHEAD_P");
+      this.View.GetControl<TabControl>("FTABHEAD").InvokeControlMethod("HideTabItem", "FTABHEAD_P");
     }
   }
 }

@@ -21,16 +21,16 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
       if (!this.IsCentralKichen)
         return;
       // The titles are changed after binding, so they replace the ones the form loaded with.
-      this.View.GetControl("FGroup").SetCustomPropertyValue("Title", (object) string.Format("车间分组"));
-      this.View.GetControl("FDeptStockID").SetCustomPropertyValue("Title", (object) string.Format("仓库"));
+      this.View.GetControl("FGroup").SetCustomPropertyValue("Title", string.Format("车间分组"));
+      this.View.GetControl("FDeptStockID").SetCustomPropertyValue("Title", string.Format("仓库"));
       this.View.UpdateView("FPanel");
       ((Control) this.View.GetControl("FDeptProperty")).SetEnabled("FDeptProperty", false);
       // Sets the department property to a fixed value and locks the field so users can't change
       // it.
-      this.View.Model.SetValue("FDeptProperty", (object) "4866f13a3a3940b9b2fe47895a6e7cbe");
+      this.View.Model.SetValue("FDeptProperty", "4866f13a3a3940b9b2fe47895a6e7cbe");
       this.View.UpdateView("FTab_PStock");
-      this.View.GetControl("FTab_PStock").SetCustomPropertyValue("Title", (object) string.Format("属性"));
-      this.View.GetControl("FDeptProperty").SetCustomPropertyValue("Title", (object) string.Format("属性"));
+      this.View.GetControl("FTab_PStock").SetCustomPropertyValue("Title", string.Format("属性"));
+      this.View.GetControl("FDeptProperty").SetCustomPropertyValue("Title", string.Format("属性"));
       // Opens the form on the third tab.
       this.View.GetControl<TabControl>("FTabMain").SelectedIndex = 2;
     }
@@ -83,9 +83,9 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
           }
         }
         if (replacedErrors != null && replacedErrors.Count > 0)
-          validationErrors.RemoveAll((Predicate<ValidationErrorInfo>) (res => replacedErrors.Contains(res)));
+          validationErrors.RemoveAll(res => replacedErrors.Contains(res));
         if (workshopErrors != null && workshopErrors.Count > 0)
-          validationErrors.AddRange((IEnumerable<ValidationErrorInfo>) workshopErrors);
+          validationErrors.AddRange(workshopErrors);
         // Any operation message that mentions "的部门" has each "部门" in it turned into "车间".
         foreach (OperateResult resultRow in operateResult)
         {

@@ -186,7 +186,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn.ProcWorkShop
                             outputRows[cnt]["BomUnit"] = this.GetUnitByNode(bomDefaultValueByMaterial["UnitNumber"].ToString(), bomDefaultValueByMaterial["UnitName"].ToString());
                             // FBomGetRate is stored as a percentage, so a rate of 95 gives an
                             // output quantity of 0.95.
-                            outputRows[cnt]["BomQty"] = ((decimal) Convert.ToDecimal(bomDefaultValueByMaterial["FBomGetRate"])) / 100M;
+                            outputRows[cnt]["BomQty"] = Convert.ToDecimal(bomDefaultValueByMaterial["FBomGetRate"]) / 100M;
                             cnt++;
                         }
                         else
