@@ -505,10 +505,10 @@ order by B.FAPPROVEDATE DESC", this.Context.UserLocale.LCID, materialId));
             // them empty.
             this.View.Model.DeleteEntryData(ENTITY_WORKCLOTHES);
             this.View.Model.DeleteEntryData(ENTITY_CONTAINER);
-            DynamicObjectCollection res = GetWorkClothesRecource(recourseId);
-            DynamicObjectCollection res2 = GetContainerRecource(recourseId);
+            DynamicObjectCollection workClothesResources = GetWorkClothesRecource(recourseId);
+            DynamicObjectCollection containerResources = GetContainerRecource(recourseId);
             var rowIndex = 0;
-            foreach (DynamicObject p in res)
+            foreach (DynamicObject p in workClothesResources)
             {
                 this.View.Model.CreateNewEntryRow(ENTITY_WORKCLOTHES);
                 this.View.Model.SetValue("FProcBomWorkEntryID", p["FENTRYID"], rowIndex);
@@ -517,7 +517,7 @@ order by B.FAPPROVEDATE DESC", this.Context.UserLocale.LCID, materialId));
                 rowIndex += 1;
             }
             rowIndex = 0;
-            foreach (DynamicObject p in res2)
+            foreach (DynamicObject p in containerResources)
             {
                 this.View.Model.CreateNewEntryRow(ENTITY_CONTAINER);
                 this.View.Model.SetValue("FProcBomContEntryID", p["FENTRYID"], rowIndex);
@@ -798,13 +798,13 @@ order by B.FAPPROVEDATE DESC", this.Context.UserLocale.LCID, materialId));
             FormMetadata resource = (FormMetadata)Kingdee.BOS.ServiceHelper.MetaDataServiceHelper.Load(this.Context, "BD_UNIT");
             DynamicObject resourceObj = new DynamicObject(resource.BusinessInfo.GetDynamicObjectType());
 
-            DynamicObjectCollection res = GetProceRouteInfo(proceRouteId);
-            DynamicObjectCollection res1 = GetProceRouteThrow(proceRouteId);
-            DynamicObjectCollection res2 = GetProceRouteWorkClothes(proceRouteId);
-            DynamicObjectCollection res3 = GetProceRouteContainer(proceRouteId);
-            DynamicObjectCollection res4 = GetProceRouteOutput(proceRouteId);
+            DynamicObjectCollection routeInfos = GetProceRouteInfo(proceRouteId);
+            DynamicObjectCollection routeThrows = GetProceRouteThrow(proceRouteId);
+            DynamicObjectCollection routeWorkClothes = GetProceRouteWorkClothes(proceRouteId);
+            DynamicObjectCollection routeContainers = GetProceRouteContainer(proceRouteId);
+            DynamicObjectCollection routeOutputs = GetProceRouteOutput(proceRouteId);
 
-            foreach (DynamicObject p in res)
+            foreach (DynamicObject p in routeInfos)
             {
                 this.View.Model.CreateNewEntryRow(ENTITY_INFO);
                 this.View.Model.SetValue("FRouteInfoEntryID", p["FEntryID"], rowIndex);
@@ -827,7 +827,7 @@ order by B.FAPPROVEDATE DESC", this.Context.UserLocale.LCID, materialId));
             {
                 int subIndex = 0;
                 DynamicObjectCollection throws = entryInfo.DynamicProperty.GetValue(d) as DynamicObjectCollection;
-                foreach (var t in res1)
+                foreach (var t in routeThrows)
                 {
                     // Route sub-rows are matched to a process line through the route entry id
                     // stored in RouteInfoEntryID.
@@ -846,7 +846,7 @@ order by B.FAPPROVEDATE DESC", this.Context.UserLocale.LCID, materialId));
                 }
                 subIndex = 0;
                 DynamicObjectCollection workClothess = entryThrow.DynamicProperty.GetValue(d) as DynamicObjectCollection;
-                foreach (var t in res2)
+                foreach (var t in routeWorkClothes)
                 {
                     if (Convert.ToInt32(t["FEntryID"]) == Convert.ToInt32(d["RouteInfoEntryID"]))
                     {
@@ -861,7 +861,7 @@ order by B.FAPPROVEDATE DESC", this.Context.UserLocale.LCID, materialId));
                 }
                 subIndex = 0;
                 DynamicObjectCollection containers = entryWorkClothes.DynamicProperty.GetValue(d) as DynamicObjectCollection;
-                foreach (var t in res3)
+                foreach (var t in routeContainers)
                 {
                     if (Convert.ToInt32(t["FEntryID"]) == Convert.ToInt32(d["RouteInfoEntryID"]))
                     {
@@ -874,7 +874,7 @@ order by B.FAPPROVEDATE DESC", this.Context.UserLocale.LCID, materialId));
                 }
                 subIndex = 0;
                 DynamicObjectCollection outputs = entryOutput.DynamicProperty.GetValue(d) as DynamicObjectCollection;
-                foreach (var t in res4)
+                foreach (var t in routeOutputs)
                 {
                     if (Convert.ToInt32(t["FEntryID"]) == Convert.ToInt32(d["RouteInfoEntryID"]))
                     {
