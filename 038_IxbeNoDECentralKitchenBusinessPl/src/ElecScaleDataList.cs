@@ -124,14 +124,14 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                     });
                     break;
                 case "BTPARAMETERSET":
-                    DynamicFormShowParameter param1 = new DynamicFormShowParameter();
-                    param1.ParentPageId = base.View.PageId;
-                    param1.OpenStyle.ShowType = ShowType.Modal;
-                    param1.PageId = SequentialGuid.NewGuid().ToString();
-                    param1.FormId = "JALMEREN_ElecScaleParameter";
+                    DynamicFormShowParameter showParameter = new DynamicFormShowParameter();
+                    showParameter.ParentPageId = base.View.PageId;
+                    showParameter.OpenStyle.ShowType = ShowType.Modal;
+                    showParameter.PageId = SequentialGuid.NewGuid().ToString();
+                    showParameter.FormId = "JALMEREN_ElecScaleParameter";
                     // paraValue may be empty when the list was opened for an unsupported pair.
-                    param1.CustomParams.Add("Parameter", paraValue);
-                    this.View.ShowForm(param1);
+                    showParameter.CustomParams.Add("Parameter", paraValue);
+                    this.View.ShowForm(showParameter);
                     break;
                 case "BTCREATELOG"://查看写数日志
                     ListShowParameter paras = new ListShowParameter();
