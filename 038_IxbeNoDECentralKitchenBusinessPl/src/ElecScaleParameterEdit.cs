@@ -24,14 +24,14 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
             base.AfterBindData(e);
             // The "Parameter" custom parameter picks which switch is shown; when it is absent or
             // holds any other value, both stay visible.
-            object obj = this.View.OpenParameter.GetCustomParameter("Parameter");
-            if (obj != null)
+            object parameter = this.View.OpenParameter.GetCustomParameter("Parameter");
+            if (parameter != null)
             {
-                if (obj.ToString() == "FMORptAduitToInSpectAndPrdIn")
+                if (parameter.ToString() == "FMORptAduitToInSpectAndPrdIn")
                 {
                     this.View.GetControl("FPurchaseOrderToInStock").Visible = false;
                 }
-                else if (obj.ToString() == "FPurchaseOrderToInStock")
+                else if (parameter.ToString() == "FPurchaseOrderToInStock")
                 {
                     this.View.GetControl("FMORptAduitToInSpectAndPrdIn").Visible = false;
                 }
@@ -66,13 +66,13 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
         private void SaveData()
         {
             // An unset checkbox (null) is stored as "0", the same as unchecked.
-            string arg = (this.View.Model.GetValue("FMORptAduitToInSpectAndPrdIn") == null) ? "0" : (Convert.ToBoolean(this.View.Model.GetValue("FMORptAduitToInSpectAndPrdIn")) ? "1" : "0");
-            string arg2 = (this.View.Model.GetValue("FPurchaseOrderToInStock") == null) ? "0" : (Convert.ToBoolean(this.View.Model.GetValue("FPurchaseOrderToInStock")) ? "1" : "0");
+            string moRptToInspectFlag = (this.View.Model.GetValue("FMORptAduitToInSpectAndPrdIn") == null) ? "0" : (Convert.ToBoolean(this.View.Model.GetValue("FMORptAduitToInSpectAndPrdIn")) ? "1" : "0");
+            string purOrderToInStockFlag = (this.View.Model.GetValue("FPurchaseOrderToInStock") == null) ? "0" : (Convert.ToBoolean(this.View.Model.GetValue("FPurchaseOrderToInStock")) ? "1" : "0");
             StringBuilder stringBuilder = new StringBuilder();
             // The delete and insert go in one batch, so the table always holds at most one
             // settings row; both switches are rewritten even when only one is visible.
             stringBuilder.Append("delete  from T_TALNOVEL_ElecScaleParameter;");
-            stringBuilder.AppendFormat("INSERT INTO T_TALNOVEL_ElecScaleParameter (FID,FMORptAduitToInSpectAndPrdIn,FPurchaseOrderToInStock,FMODIFYDATE) VALUES(NEWID(),'{0}','{1}',GETDATE());", arg, arg2);
+            stringBuilder.AppendFormat("INSERT INTO T_TALNOVEL_ElecScaleParameter (FID,FMORptAduitToInSpectAndPrdIn,FPurchaseOrderToInStock,FMODIFYDATE) VALUES(NEWID(),'{0}','{1}',GETDATE());", moRptToInspectFlag, purOrderToInStockFlag);
             DBUtils.Execute(this.Context, stringBuilder.ToString());
             this.View.ShowMessage("保存成功！", MessageBoxType.Notice);
         }
