@@ -621,15 +621,15 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                     return;
                 }
                 flag = false;
-                decimal decimal1 = System.Convert.ToDecimal(dataTable.Rows[i]["FBASEQTY"]);
+                decimal sliceQty = System.Convert.ToDecimal(dataTable.Rows[i]["FBASEQTY"]);
                 // Slices with no positive stock are skipped.
-                if (decimal1 > 0)
+                if (sliceQty > 0)
                 {
                     flag = false;
                     // The demand is larger than this slice, so the matching entry row is topped up
                     // to the slice's stock, or a new row takes the whole slice. The remainder then
                     // moves on to the next slice.
-                    if (SubActualBaseQty > decimal1)
+                    if (SubActualBaseQty > sliceQty)
                     {
                         foreach (var item in BomItems)
                         {
@@ -643,9 +643,9 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                                     // A matching row that already holds the slice's full stock
                                     // gets nothing more. The flag still stays true, so no
                                     // duplicate row is created for that slice.
-                                    if (decimal1 > System.Convert.ToDecimal(item["BaseQty"]))
+                                    if (sliceQty > System.Convert.ToDecimal(item["BaseQty"]))
                                     {
-                                        decimal need_baseqty = decimal1 - System.Convert.ToDecimal(item["BaseQty"]);
+                                        decimal need_baseqty = sliceQty - System.Convert.ToDecimal(item["BaseQty"]);
                                         doAddInsert(item, MaterialId, need_baseqty);
                                         SubActualBaseQty -= need_baseqty;
                                         break;
@@ -655,8 +655,8 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                         }
                         if (!flag)
                         {
-                            this.doNewInsert(objcol, MaterialId, StorageId, decimal1, dataTable.Rows[i]);
-                            SubActualBaseQty -= decimal1;
+                            this.doNewInsert(objcol, MaterialId, StorageId, sliceQty, dataTable.Rows[i]);
+                            SubActualBaseQty -= sliceQty;
                         }
                     }
                     else
@@ -668,9 +668,9 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                                 if (ObjectUtils.IsNullOrEmpty(dataTable.Rows[i]["FEXPIRYDATE"]) || ObjectUtils.IsNullOrEmpty(item["EXPIRYDATE"]) || (System.Convert.ToDateTime(dataTable.Rows[i]["FEXPIRYDATE"]) == System.Convert.ToDateTime(item["EXPIRYDATE"])))
                                 {//到期日一样才进行添加
                                     flag = true;
-                                    if (decimal1 > System.Convert.ToDecimal(item["BaseQty"]))
+                                    if (sliceQty > System.Convert.ToDecimal(item["BaseQty"]))
                                     {
-                                        decimal need_baseqty = decimal1 - System.Convert.ToDecimal(item["BaseQty"]);
+                                        decimal need_baseqty = sliceQty - System.Convert.ToDecimal(item["BaseQty"]);
                                         // Only the smaller of the row's free room and the
                                         // remaining demand is added.
                                         if (SubActualBaseQty > need_baseqty)
@@ -929,26 +929,26 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
             // An empty old warehouse (0) has no quantity to give back.
             if (oldStock != 0)
             {
-                var tmp0 = from s in entryCollection where System.Convert.ToInt64(s["MaterialId_id"]) == MaterialId && System.Convert.ToInt64(s["StockId_id"]) == oldStock select s;
-                DeleteMaterialIntoFEntity(tmp0, MaterialId, oldbaseqty);
+                var oldStockRows = from s in entryCollection where System.Convert.ToInt64(s["MaterialId_id"]) == MaterialId && System.Convert.ToInt64(s["StockId_id"]) == oldStock select s;
+                DeleteMaterialIntoFEntity(oldStockRows, MaterialId, oldbaseqty);
             }
             //取得新的仓库里的需要扣减的值
-            var tmp1 = from s in entryCollection where System.Convert.ToInt64(s["MaterialId_id"]) == MaterialId && System.Convert.ToInt64(s["StockId_id"]) == newStock select s;
+            var newStockRows = from s in entryCollection where System.Convert.ToInt64(s["MaterialId_id"]) == MaterialId && System.Convert.ToInt64(s["StockId_id"]) == newStock select s;
             // The quantity is read again after the give-back step, so the same base quantity is
             // moved into the new warehouse.
             oldbaseqty = System.Convert.ToDecimal(View.Model.GetValue("FSubActualBaseQty", RowIndex));
             long baseUnitId, unitId, masterId;
             UnitConvert tPoolUnitConvert;
-            foreach (var s1 in tmp1)
+            foreach (var entryRow in newStockRows)
             {
                 flag = true;
-                QTY = System.Convert.ToDecimal(s1["Qty"]);
-                ReplaceQty = System.Convert.ToDecimal(s1["ReplaceBaseQty"]);
-                baseUnitId = System.Convert.ToInt64(s1["BaseUnitID_Id"]);
-                unitId = System.Convert.ToInt64(s1["UnitID_Id"]);
-                masterId = System.Convert.ToInt64((s1["MATERIALID"] as DynamicObject)["msterId"]);
+                QTY = System.Convert.ToDecimal(entryRow["Qty"]);
+                ReplaceQty = System.Convert.ToDecimal(entryRow["ReplaceBaseQty"]);
+                baseUnitId = System.Convert.ToInt64(entryRow["BaseUnitID_Id"]);
+                unitId = System.Convert.ToInt64(entryRow["UnitID_Id"]);
+                masterId = System.Convert.ToInt64((entryRow["MATERIALID"] as DynamicObject)["msterId"]);
                 tPoolUnitConvert = GetUnitRate(baseUnitId, unitId, masterId);
-                iSEQ = System.Convert.ToInt32(s1["SEQ"]) - 1;
+                iSEQ = System.Convert.ToInt32(entryRow["SEQ"]) - 1;
                 View.Model.SetValue("FReplaceBaseQty", ReplaceQty - oldbaseqty, iSEQ);
                 View.Model.SetValue("FQty", QTY + tPoolUnitConvert.ConvertQty(oldbaseqty, ""), iSEQ);
                 // Only the first row in the new warehouse takes the whole quantity.
