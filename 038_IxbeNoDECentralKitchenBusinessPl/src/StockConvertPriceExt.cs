@@ -384,15 +384,15 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                 // TaxNetPrice is the unit price including the surcharge. Example: 11.3 + 5 / 10 =
                 // 11.8.
                 entityDyobj["TaxNetPrice"] = Math.Round(taxprice + addtionAmount / priceUnitQty, priceDigits, midpointRound);
-                decimal taxAmount1 = taxprice * priceUnitQty + addtionAmount;
+                decimal taxIncludedAmount = taxprice * priceUnitQty + addtionAmount;
                 // Amount and TaxAmount are each rounded from the unrounded all-in amount, and
                 // AllAmount is taken as their sum. This keeps Amount + TaxAmount == AllAmount even
                 // if the sum differs by a cent from the gross.
-                Amount = Math.Round(taxAmount1 / (1 + (taxrate / 100)), amountDigits, midpointRound);
-                TaxAmount = Math.Round(taxAmount1 - taxAmount1 / (1 + (taxrate / 100)), amountDigits, midpointRound);
+                Amount = Math.Round(taxIncludedAmount / (1 + (taxrate / 100)), amountDigits, midpointRound);
+                TaxAmount = Math.Round(taxIncludedAmount - taxIncludedAmount / (1 + (taxrate / 100)), amountDigits, midpointRound);
 
-                taxAmount1 = Amount + TaxAmount;
-                AllAmount = Math.Round(taxAmount1, amountDigits, midpointRound);
+                taxIncludedAmount = Amount + TaxAmount;
+                AllAmount = Math.Round(taxIncludedAmount, amountDigits, midpointRound);
             }
             else
             {
@@ -456,12 +456,12 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                 // ReturnPrice takes the price that matches the pricing mode: tax-inclusive in this
                 // branch and tax-exclusive in the other.
                 entityDyobj["ReturnPrice"] = taxprice;
-                decimal taxAmount1 = taxprice * priceUnitQty;
-                Amount = Math.Round(taxAmount1 / (1 + (taxrate / 100)), amountDigits, midpointRound);
-                TaxAmount = Math.Round(taxAmount1 - taxAmount1 / (1 + (taxrate / 100)), amountDigits, midpointRound);
+                decimal taxIncludedAmount = taxprice * priceUnitQty;
+                Amount = Math.Round(taxIncludedAmount / (1 + (taxrate / 100)), amountDigits, midpointRound);
+                TaxAmount = Math.Round(taxIncludedAmount - taxIncludedAmount / (1 + (taxrate / 100)), amountDigits, midpointRound);
 
-                taxAmount1 = Amount + TaxAmount;
-                AllAmount = Math.Round(taxAmount1, amountDigits, midpointRound);
+                taxIncludedAmount = Amount + TaxAmount;
+                AllAmount = Math.Round(taxIncludedAmount, amountDigits, midpointRound);
             }
             else
             {
