@@ -331,8 +331,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
             parameter.FilterClauseWihtKey = bsField.Controller.BuildCoreFilterWithNumber(
                 new Kingdee.BOS.Core.BasedataController.Args.BuildCoreFilterWithNumberArgs(this.Model, bsField, number, rowData));
             var dyObjs = Kingdee.BOS.ServiceHelper.BusinessDataServiceHelper.Load(this.Context, bsField.RefFormDynamicObjectType, parameter);
-            DynamicObject dyObjs1 = dyObjs.FirstOrDefault();
-            return dyObjs1;
+            return dyObjs.FirstOrDefault();
         }
     }
 }
