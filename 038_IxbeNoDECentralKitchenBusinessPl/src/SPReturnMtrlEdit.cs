@@ -54,7 +54,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                     // throws.
                     DynamicObject dyType = GetBaseDataByByNumber("FBillType", "BZJDTLD", 0);
                     string fTypeId = dyType["Id"] as string;
-                    ((BillOpenParameter)(object)e.Paramter).DefaultBillTypeId=fTypeId;
+                    ((BillOpenParameter)e.Paramter).DefaultBillTypeId=fTypeId;
                 }
             }else
             {//直接进
@@ -62,7 +62,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                 {
                     DynamicObject dyType = GetBaseDataByByNumber("FBillType", "BZJDTLD", 0);
                     string fTypeId = dyType["Id"] as string;
-                    ((BillOpenParameter)(object)e.Paramter).DefaultBillTypeId = fTypeId;
+                    ((BillOpenParameter)e.Paramter).DefaultBillTypeId = fTypeId;
                 }
             }            
             base.OnInitialize(e);
