@@ -252,11 +252,11 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                 }
 
                 //检查适用组织是否存在
-                var entity2 = Model.BusinessInfo.GetEntity("F_ApplyOrg_Entity");
-                var entity2rows = Model.GetEntityDataObject(entity2);
+                var applyOrgEntity = Model.BusinessInfo.GetEntity("F_ApplyOrg_Entity");
+                var applyOrgRows = Model.GetEntityDataObject(applyOrgEntity);
                 // With the cloud-store box ticked, at least one applicable organisation is
                 // required.
-                if (entity2rows.Count <= 0)
+                if (applyOrgRows.Count <= 0)
                 {
                     this.View.ShowWarnningMessage("勾选适用云店通时,适用组织为必填项!");
                     e.Cancel = true;
@@ -264,15 +264,15 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
 
                 // Every pair of apply-org rows is compared. The break leaves only the inner loop,
                 // so each earlier row can still report its own duplicate.
-                for (int i = 0; i < entity2rows.Count; i++)
+                for (int i = 0; i < applyOrgRows.Count; i++)
                 {
-                    var ApplyOrgId_Id = entity2rows[i]["ApplyOrgId_Id"].ToString();
-                    var Seq = entity2rows[i]["Seq"].ToString();
-                    for (int j = i + 1; j < entity2rows.Count; j++)
+                    var ApplyOrgId_Id = applyOrgRows[i]["ApplyOrgId_Id"].ToString();
+                    var Seq = applyOrgRows[i]["Seq"].ToString();
+                    for (int j = i + 1; j < applyOrgRows.Count; j++)
                     {
-                        if (ApplyOrgId_Id == entity2rows[j]["ApplyOrgId_Id"].ToString())
+                        if (ApplyOrgId_Id == applyOrgRows[j]["ApplyOrgId_Id"].ToString())
                         {
-                            var row = entity2rows[j]["Seq"].ToString();
+                            var row = applyOrgRows[j]["Seq"].ToString();
                             this.View.ShowWarnningMessage(string.Format("适用组织不能重复,第 {0} 和第 {1} 行重复!", Seq, row));
                             e.Cancel = true;
                             break;
@@ -297,9 +297,9 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                 var sqlstr = "select t.FNUMBER,t.FCBYUNDT,t.FDOCUMENTSTATUS,t.FFORBIDSTATUS, a.FAPPLYORGID,t.FSTARTDATE,t.FENDDATE from T_CRM_GiftFoodScheme t\r\nright join T_CRM_ZdsspApplyOrgEntity a on a.FID= t.FID \r\nwhere   t.FCBYUNDT='1' \r\nand t.FDOCUMENTSTATUS='C' and t.FFORBIDSTATUS='A'";
                 DynamicObjectCollection alldata = DBUtils.ExecuteDynamicObject(Context, sqlstr);
 
-                for (int i = 0; i < entity2rows.Count; i++)
+                for (int i = 0; i < applyOrgRows.Count; i++)
                 {
-                    var idStr = entity2rows[i]["ApplyOrgId_Id"].ToString();
+                    var idStr = applyOrgRows[i]["ApplyOrgId_Id"].ToString();
                     List<DynamicObject> orgdata = alldata.Where(m =>
                     {
                         if (m["FAPPLYORGID"].ToString() == idStr)
@@ -321,7 +321,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                     if (orgdata.Count > 0)
                     {
                         var FNUMBER = orgdata[0]["FNUMBER"].ToString();
-                        var Name = ((entity2rows[i]["ApplyOrgId"]) as DynamicObject)["Name"].ToString();
+                        var Name = ((applyOrgRows[i]["ApplyOrgId"]) as DynamicObject)["Name"].ToString();
                         this.View.ShowWarnningMessage(string.Format("与方案编码:{0}中的适用组织({1})存在重叠的时间范围!", FNUMBER, Name));
                         e.Cancel = true;
                         // Only the first organisation with an overlap is reported. One message is
