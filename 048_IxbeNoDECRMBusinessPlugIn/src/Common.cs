@@ -87,14 +87,14 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             // pairs from the right. For example, 0x0000665544332211 becomes 11-22-33-44-55-66.
             string mac = macinfo.ToString("x12");
             StringBuilder sb = new StringBuilder();
-            string str1;
+            string bytePair;
             int i = 0;
             if (mac != "000000000000" && mac.Length == 12)
             {
                 while (i < 12)
                 {
-                    str1 = mac.Substring(10 - i, 2);
-                    sb.Append(str1.ToUpper());
+                    bytePair = mac.Substring(10 - i, 2);
+                    sb.Append(bytePair.ToUpper());
                     if (i != 10)
                     {
                         sb.Append("-");
