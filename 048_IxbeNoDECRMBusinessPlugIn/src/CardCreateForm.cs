@@ -21,18 +21,18 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                 e.Control["IsExtended"] = true;
                 string path = @"\ClientBin\CustomControl\WPF\IxbeNo.DE.CRM.CustomControl.PlugIn.dll";
                 e.Control["SourcePath"] = path;
-                string str2 = "";
+                string md5String = "";
                 try
                 {
                     // An MD5 of the control DLL is sent to the client. Any read failure, including
                     // a CodeBase that is a URI and not a plain path, leaves it as an empty string.
-                    str2 = System.IO.File.ReadAllBytes(System.IO.Path.Combine(base.GetType().Assembly.CodeBase, path)).ToMD5String();
+                    md5String = System.IO.File.ReadAllBytes(System.IO.Path.Combine(base.GetType().Assembly.CodeBase, path)).ToMD5String();
                 }
                 catch
                 {
-                    str2 = "";
+                    md5String = "";
                 }
-                e.Control["MD5String"] = str2;
+                e.Control["MD5String"] = md5String;
                 e.Control["xtype"] = "kdcustomcontroldef";
             }
             if (StringUtils.EqualsIgnoreCase(e.ControlAppearance.Key, "FREADID"))
