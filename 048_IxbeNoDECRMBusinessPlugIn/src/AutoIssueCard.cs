@@ -169,10 +169,10 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                 }
                 else
                 {
-                    var ss = orgIds.Split(',').ToList();
-                    foreach (var item1 in ss)
+                    var orgIdTexts = orgIds.Split(',').ToList();
+                    foreach (var orgIdText in orgIdTexts)
                     {
-                        tmp.Add(int.Parse(item1));
+                        tmp.Add(int.Parse(orgIdText));
                     }
                 }
             }
