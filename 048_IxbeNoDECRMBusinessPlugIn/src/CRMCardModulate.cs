@@ -82,7 +82,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                         decimal addValue = new decimal(0);
                         // The notice amount is principal plus present adjustment, e.g. 50.00 +
                         // 10.00 = 60.00, rounded to two places.
-                        addValue = decimal.Parse(((object)dyBill["FModuPrincipalAmt"]).ToString()) + decimal.Parse(((object)dyBill["FModuPresentAmt"]).ToString());
+                        addValue = decimal.Parse(dyBill["FModuPrincipalAmt"].ToString()) + decimal.Parse(dyBill["FModuPresentAmt"].ToString());
                         wtm.value = decimal.Round(addValue, 2);
                         wtm.curvalue =Math.Round( Convert.ToDecimal(dyBill["CurrentBalance"]),2);
                         wtm.score = Math.Round(Convert.ToDecimal(dyBill["FModuScore"]),2);

@@ -299,7 +299,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             }
             DynamicObject dyncObj = e.OperationResult.Rows.ElementAt(0).DataEntity;
             //获取会员卡中的第三方id
-            string sql1 = $"/*dialect*/ select FTHIRDPARTYID from T_CRM_GUESTCARD where FID = {((object)dyncObj["GuestCardId_Id"]).ToString()} and FTHIRDPARTYTYPE='1' ;";
+            string sql1 = $"/*dialect*/ select FTHIRDPARTYID from T_CRM_GUESTCARD where FID = {dyncObj["GuestCardId_Id"].ToString()} and FTHIRDPARTYTYPE='1' ;";
             string FTHIRDPARTYID = DBUtils.ExecuteScalar<string>(this.Context, sql1, "", new SqlParam[0]);
             if (e.OperationResult.IsSuccess)
             {
@@ -313,9 +313,9 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                     if (freezeReal + freezePresent > 0)
                     {
                         StoreFreezeEntity sfe = new StoreFreezeEntity();
-                        sfe.FGUESTCARDID = ((object)dyncObj["GuestCardId_Id"]).ToString();
-                        sfe.FSTOREBILLID = ((object)dyncObj["Id"]).ToString();
-                        sfe.FSTOREBILLNO = ((object)dyncObj["BillNo"]).ToString();
+                        sfe.FGUESTCARDID = dyncObj["GuestCardId_Id"].ToString();
+                        sfe.FSTOREBILLID = dyncObj["Id"].ToString();
+                        sfe.FSTOREBILLNO = dyncObj["BillNo"].ToString();
                         sfe.FFREEZESTATE = "1";
                         sfe.FUNFREEZECONDITION = "1";
                         sfe.FFREEZEREAL = freezeReal;
@@ -353,7 +353,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                             };
                             DynamicObject dObj = dyncObj["OrgId"] as DynamicObject;
                             wechatMsg.shopid = Convert.ToInt32(dObj["Id"]);
-                            wechatMsg.shopname = ((object)dObj["Name"]).ToString();
+                            wechatMsg.shopname = dObj["Name"].ToString();
                             wechatMsg.freezeamt = freezeAmt;
                             // Messages are queued and posted later. The try block only catches
                             // errors raised while building the message, not while posting it.
@@ -383,7 +383,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                             {
                                 CouponService couponSvc = new CouponService();
                                 List<DynamicObject> listCoupon = couponSvc.DistributeCouponToGuest(this.Context, couponId, couponQty,
-                                    ((object)objGuest["Number"]).ToString(), 0, "", "");
+                                    objGuest["Number"].ToString(), 0, "", "");
                                 if (listCoupon.Count > 0)
                                 {
                                     // The issued coupon numbers are stored comma-joined on the
@@ -394,7 +394,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                                     DBUtils.Execute(this.Context, updSql, new List<SqlParam>
                                     {
                                         new SqlParam("@FCouponNumber", KDDbType.String, string.Join(",", listCoupon.Select(s => s["FCouponNo"]).ToList())),
-                                        new SqlParam("@FBillNo", KDDbType.String, ((object)this.View.Model.GetValue("FBILLNO")).ToString())
+                                        new SqlParam("@FBillNo", KDDbType.String, this.View.Model.GetValue("FBILLNO").ToString())
                                     });
                                     // The service may issue fewer coupons than requested. For
                                     // example, a request for 5 that yields 3 tells the operator "3
@@ -424,7 +424,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                     {
                         try
                         {
-                            string couponNumbers = ((object)this.View.Model.GetValue("FCouponNumber")).ToString();
+                            string couponNumbers = this.View.Model.GetValue("FCouponNumber").ToString();
                             List<string> listNumbers = couponNumbers.Split(',').ToList();
                             foreach (string number in listNumbers)
                             {
@@ -467,7 +467,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                                 DBUtils.Execute(Context, updSql, new List<SqlParam>
                                 {
                                     new SqlParam("@FThirdFlowId", KDDbType.String, Convert.ToString((object)refund.refundId)),
-                                    new SqlParam("@FID", KDDbType.String, (((object)View.Model.DataObject["Id"])).ToString())
+                                    new SqlParam("@FID", KDDbType.String, View.Model.DataObject["Id"].ToString())
                                 });
                                 View.ShowMessage("Cloud冲销成功,CRM退款成功!");
                                 View.Model.SetValue("FThirdFlowId", refund.refundId);
@@ -503,7 +503,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                             };
                             DynamicObject dObj = dyncObj["OrgId"] as DynamicObject;
                             wechatMsg.shopid = Convert.ToInt32(dObj["Id"]);
-                            wechatMsg.shopname = ((object)dObj["Name"]).ToString();
+                            wechatMsg.shopname = dObj["Name"].ToString();
                             WechatMessageQueue.Instance.EnqueueItem(() =>
                             {
                                 WechatManager.Instance.PostMessage(this.Context, wechatMsg);
@@ -555,7 +555,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                         this.View.Model.SetValue("FStoreAmount", Convert.ToDecimal(this.View.Model.GetValue("FREALFILLINGAMOUNT")));
                         return;
                     }
-                    string cardTypeId = ((object)guestCardObj["CardTypeID_Id"]).ToString();
+                    string cardTypeId = guestCardObj["CardTypeID_Id"].ToString();
                     decimal FREALFILLINGAMOUNT = Convert.ToDecimal(this.View.Model.GetValue("FREALFILLINGAMOUNT"));
                     DynamicObjectCollection dyList = Common.GetPresentAmount(this.Context, cardTypeId, FREALFILLINGAMOUNT, dt, orgId);
                     decimal FPresentAmount = new decimal(0.0);
@@ -566,7 +566,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                     {
                         // Rule kind 1 is a bonus amount, 2 is points and 3 is a coupon. If several
                         // rules of one kind come back, the last one wins.
-                        string ruleKind = ((object)dyList[i]["FPREFKIND"]).ToString();
+                        string ruleKind = dyList[i]["FPREFKIND"].ToString();
                         if (ruleKind == "1")
                         {
                             FPresentAmount = Convert.ToDecimal(dyList[i][1]);
