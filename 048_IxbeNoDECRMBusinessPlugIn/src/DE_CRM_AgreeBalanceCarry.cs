@@ -286,7 +286,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
 
                 // Balance is copied as text, and an empty value is stored when the column gives
                 // nothing. The query already turns a missing balance into 0.
-                dyChildObj["Balance"] = dr["FBALANCE"] != null && !string.IsNullOrEmpty(dr["FBALANCE"].ToString()) ? (object)dr["FBALANCE"].ToString() : "";
+                dyChildObj["Balance"] = dr["FBALANCE"] != null && !string.IsNullOrEmpty(dr["FBALANCE"].ToString()) ? dr["FBALANCE"].ToString() : "";
 
                 dyChildObj["Result"] = "";
                 dyChildObj["RetFlag"] = false;
@@ -1069,7 +1069,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                     dyChildObj["LastCarryDate"] = Convert.ToDateTime(dr["FCARRYDATE"]);
                 }
 
-                dyChildObj["Balance"] = dr["FBALANCE"] != null && !string.IsNullOrEmpty(dr["FBALANCE"].ToString()) ? (object)dr["FBALANCE"].ToString() : "";
+                dyChildObj["Balance"] = dr["FBALANCE"] != null && !string.IsNullOrEmpty(dr["FBALANCE"].ToString()) ? dr["FBALANCE"].ToString() : "";
 
                 dyChildObj["Result"] = "";
                 dyChildObj["RetFlag"] = false;

@@ -53,7 +53,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                     break;
             }
             // 返回结果
-            this.View.ReturnToParentWindow(new FormResult((object)new PopupFormReturnInfo(cancel, returnStr)));
+            this.View.ReturnToParentWindow(new FormResult(new PopupFormReturnInfo(cancel, returnStr)));
             this.View.Close();
         }
     }
