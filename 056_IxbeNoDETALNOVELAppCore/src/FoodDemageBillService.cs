@@ -77,12 +77,12 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
 
             if (!string.IsNullOrEmpty(remainingIDS))
             {
-                StringBuilder sb2 = new StringBuilder();
+                StringBuilder remainingSql = new StringBuilder();
                 // The first half repeats the default cost-card lookup for all keys, and the second
                 // half adds each remaining food's own material at quantity 1 in its base unit.
                 // When this runs it replaces dyn, so rows from the first query are never returned
                 // twice.
-                sb2.AppendFormat($@" SELECT PFM.FFOODID,TDMB.FMATERIALID,TDMB.FUNITID,TDMB.FQTY,TDMB.FBASEUNITID,TDMB.FUNITWOOLQTY
+                remainingSql.AppendFormat($@" SELECT PFM.FFOODID,TDMB.FMATERIALID,TDMB.FUNITID,TDMB.FQTY,TDMB.FBASEUNITID,TDMB.FUNITWOOLQTY
   FROM POS_FoodMaterialDef PFM 
   INNER JOIN t_TALNOVEL_MaterialList TDMB ON TDMB.fid = PFM.fid AND TDMB.FMATERIALTYPE = 1
   INNER JOIN T_BD_MATERIAL TDM ON TDM.FMATERIALID = TDMB.FMATERIALID
@@ -99,7 +99,7 @@ UNION ALL
  AND a.FDOCUMENTSTATUS='C' AND a.FFORBIDSTATUS='A'
  AND b.FDOCUMENTSTATUS='C'
  AND a.FOODID IN ({remainingIDS})");
-                dyn = DBUtils.ExecuteDynamicObject(ctx, sb2.ToString());
+                dyn = DBUtils.ExecuteDynamicObject(ctx, remainingSql.ToString());
             }
             return dyn;
         }
