@@ -252,21 +252,21 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                         pageno++;
                         MD5Code = this.MD5(deviceInfo + nonceString + shopDay + deviceInfo + nonceString + pageno + productId + reqType + queryId);
                         url = string.Format("{7}/down/downBill.action?reqType={0}&device_info={1}&nonce_str={2}&billDate={3}&pageno={4}&productid={5}&MD5Code={6}", reqType, deviceInfo, nonceString, shopDay, pageno, productId, MD5Code, combinationUrl);
-                        var list2 = Get.GetJson<PayWaterEntity>(url);
-                        if (list2.code == "1")
+                        var nextPage = Get.GetJson<PayWaterEntity>(url);
+                        if (nextPage.code == "1")
                         {
-                            if (list2.datacount <= 0)
+                            if (nextPage.datacount <= 0)
                             {
                                 break;
                             }
-                            dataCount = dataCount + list2.datacount;
-                            list.payDataList.AddRange(list2.payDataList);
+                            dataCount = dataCount + nextPage.datacount;
+                            list.payDataList.AddRange(nextPage.payDataList);
                         }
                         else
                         {
                             // One failing page drops the whole day, including the pages already
                             // fetched, so no partial day is ever stored.
-                            this.SetAccountTransInfoList(accountTransInfo, list2.message, false, ref returnAccountTransInfoList);
+                            this.SetAccountTransInfoList(accountTransInfo, nextPage.message, false, ref returnAccountTransInfoList);
                             return null;
                         }
                     }
