@@ -789,25 +789,25 @@ INNER JOIN T_BAS_ASSISTANTDATAENTRY_l l ON s.FSHOPMARK = l.FENTRYID) c ON a.fid 
         private List<RoomStatus> GetPosRoomStatus(Context ctx, int orgId, DateTime date, int shopPeriod, string roomState, string roomType, string roomName,string orderid)
         {
 
-            string sql3 = $@"select PRT.FID,PRTL.FNAME from POS_RoomType PRT
+            string roomTypeSql = $@"select PRT.FID,PRTL.FNAME from POS_RoomType PRT
             left join POS_RoomType_L PRTL on PRT.FID=PRTL.FID
             where PRT.FUSEORGID={orgId}";
 
 
-            var dataset3 = DBUtils.ExecuteDataSet(ctx, sql3);
-            var dt3 = dataset3.Tables[0];//房台类型
+            var roomTypeSet = DBUtils.ExecuteDataSet(ctx, roomTypeSql);
+            var roomTypes = roomTypeSet.Tables[0];//房台类型
 
 
-            string sql2 = "";
+            string roomFilter = "";
             List<SqlParam> roomParams = new List<SqlParam>();
             if (!string.IsNullOrEmpty(roomType))
             {
-                sql2 += " and  FRoomTypeInfo=@roomType ";
+                roomFilter += " and  FRoomTypeInfo=@roomType ";
                 roomParams.Add(new SqlParam("@roomType", KDDbType.String, roomType));
             }
             if (!string.IsNullOrEmpty(roomName))
             {
-                sql2 += " and  PRL.FName like @roomName ";
+                roomFilter += " and  PRL.FName like @roomName ";
                 roomParams.Add(new SqlParam("@roomName", KDDbType.String, "%" + roomName + "%"));
             }
             string sql = $@"select 
@@ -829,13 +829,13 @@ INNER JOIN T_BAS_ASSISTANTDATAENTRY_l l ON s.FSHOPMARK = l.FENTRYID) c ON a.fid 
             left join POS_RoomType_L PRTL on PRT.FID=PRTL.FID and PRTL.FLOCALEID={ctx.UserLocale.LCID}) PRT 
             on PRT.FID=PR.FROOMTYPEINFO
             where FUseOrgId={orgId} and pr.fdocumentstatus = 'C' AND pr.fforbidstatus='A'
-            {sql2}
+            {roomFilter}
             ";
             var dataset = DBUtils.ExecuteDataSet(ctx, sql, roomParams);//房态ds
             var dt = dataset.Tables[0];//房态dt
 
 
-            string strSql2 = $@"/*dialect*/
+            string shopPeriodSql = $@"/*dialect*/
             select
             PSP.FID 
             ,PSP.FUseOrgId   
@@ -850,16 +850,16 @@ INNER JOIN T_BAS_ASSISTANTDATAENTRY_l l ON s.FSHOPMARK = l.FENTRYID) c ON a.fid 
             left join POS_SHOPPERIOD_L PSPL 
             on PSP.FID=PSPL.FID and PSPL.FLOCALEID={ctx.UserLocale.LCID}
             where FUSEORGID={orgId} and PSP.FID={shopPeriod} AND PSP.fdocumentstatus = 'C' AND PSP.fforbidstatus='A'";
-            var dataset2 = DBUtils.ExecuteDataSet(ctx, strSql2);
+            var shopPeriodSet = DBUtils.ExecuteDataSet(ctx, shopPeriodSql);
 
             string shopPeriodStr = "";
-            if (dataset2 != null && dataset2.Tables.Count > 0)
+            if (shopPeriodSet != null && shopPeriodSet.Tables.Count > 0)
             {
-                var dt2 = dataset2.Tables[0];//时间
-                if (dt2 != null && dt2.Rows.Count > 0)
+                var shopPeriods = shopPeriodSet.Tables[0];//时间
+                if (shopPeriods != null && shopPeriods.Rows.Count > 0)
                 {
-                    var BEGINTIME = Convert.ToDateTime(dt2.Rows[0]["BEGINTIME"]);
-                    var ENDTIME = Convert.ToDateTime(dt2.Rows[0]["ENDTIME"]);
+                    var BEGINTIME = Convert.ToDateTime(shopPeriods.Rows[0]["BEGINTIME"]);
+                    var ENDTIME = Convert.ToDateTime(shopPeriods.Rows[0]["ENDTIME"]);
                     DateTime BeginTime = DateTime.Now;
                     DateTime EndTime = DateTime.Now;
                     BeginTime = new DateTime(date.Year, date.Month, date.Day, BEGINTIME.Hour, BEGINTIME.Minute, 0);
@@ -895,7 +895,7 @@ INNER JOIN T_BAS_ASSISTANTDATAENTRY_l l ON s.FSHOPMARK = l.FENTRYID) c ON a.fid 
                 }
             }
 
-            string sql1 = $@"
+            string orderSql = $@"
             select 
             TKRO.FID				--预定单id
             ,TKRO.FMealDate			--预定时间
@@ -910,13 +910,13 @@ INNER JOIN T_BAS_ASSISTANTDATAENTRY_l l ON s.FSHOPMARK = l.FENTRYID) c ON a.fid 
             {shopPeriodStr}
             ";
             
-            var dataset1 = DBUtils.ExecuteDataSet(ctx, sql1);
-            var dt1 = dataset1.Tables[0];//预定单
+            var orderSet = DBUtils.ExecuteDataSet(ctx, orderSql);
+            var reservationOrders = orderSet.Tables[0];//预定单
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 var fid = Convert.ToString(dt.Rows[i]["FID"]);
                 var ddStr = string.Format(" FRoomID='{0}' and (FOrderStatus='A' or FOrderStatus='B')  ", fid);
-                var dr = dt1.Select(ddStr).ToList();
+                var dr = reservationOrders.Select(ddStr).ToList();
                 dt.Rows[i]["RoomState"] = "0";
                 if (dr.Count > 0)
                 {
@@ -937,7 +937,7 @@ INNER JOIN T_BAS_ASSISTANTDATAENTRY_l l ON s.FSHOPMARK = l.FENTRYID) c ON a.fid 
 
                 if (orderid != "")
                 {
-                    var drss = dt1.Select($@"FID='{orderid}'").ToList();
+                    var drss = reservationOrders.Select($@"FID='{orderid}'").ToList();
                     for (int d = 0; d < drss.Count; d++)
                     {
                         if (fid == Convert.ToString(drss[d]["FRoomID"]) && Convert.ToString(dt.Rows[i]["RoomState"]) != "1")
@@ -976,16 +976,16 @@ INNER JOIN T_BAS_ASSISTANTDATAENTRY_l l ON s.FSHOPMARK = l.FENTRYID) c ON a.fid 
                 }
             }
             var ROOMTYPE = new List<RoomStatus>();
-            for (int i = 0; i < dt3.Rows.Count; i++) //房台类型
+            for (int i = 0; i < roomTypes.Rows.Count; i++) //房台类型
             {
                 var roomtype = new RoomStatus();
-                roomtype.roomTypeid = Convert.ToString(dt3.Rows[i]["FID"]);
-                roomtype.roomTypeName = Convert.ToString(dt3.Rows[i]["FNAME"]);
+                roomtype.roomTypeid = Convert.ToString(roomTypes.Rows[i]["FID"]);
+                roomtype.roomTypeName = Convert.ToString(roomTypes.Rows[i]["FNAME"]);
 
                 var roomlist = new List<RoomStatusInfo>();
                 for (int j = 0; j < dt.Rows.Count; j++)
                 {
-                    if (Convert.ToInt32(dt3.Rows[i]["FID"]) == Convert.ToInt32(dt.Rows[j]["FRoomTypeInfo"]))
+                    if (Convert.ToInt32(roomTypes.Rows[i]["FID"]) == Convert.ToInt32(dt.Rows[j]["FRoomTypeInfo"]))
                     {
                         var room = new RoomStatusInfo();
 
