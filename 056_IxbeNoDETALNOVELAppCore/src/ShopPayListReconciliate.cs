@@ -122,16 +122,16 @@ AND y.FSETTLECATEGORY IN ('20','110')  AND b.FORGID={0}", firstOrDefault.FSHOPID
 
             //读取三方账单
             loadmsg = "";
-            var bill1 = LoadDataMethod(ctx, "WeixinBill", accountWxf.FirstOrDefault(), firstOrDefault.SHOPDAY.ToShortDateString());
-            var bill2 = LoadDataMethod(ctx, "AliBill", accountAlif.FirstOrDefault(), firstOrDefault.SHOPDAY.ToShortDateString());
+            var weixinBill = LoadDataMethod(ctx, "WeixinBill", accountWxf.FirstOrDefault(), firstOrDefault.SHOPDAY.ToShortDateString());
+            var aliBill = LoadDataMethod(ctx, "AliBill", accountAlif.FirstOrDefault(), firstOrDefault.SHOPDAY.ToShortDateString());
             // Downloaded bills are stored before the third-party details are read back through
             // GetReconciliateDetail, so the comparison uses what is in the database. A failed
             // insert is logged as already existing and the run carries on.
-            if (bill1 != null && bill1.payDataList.Count > 0)
+            if (weixinBill != null && weixinBill.payDataList.Count > 0)
             {
                 try
                 {
-                    WeChatOriginalBillServiceHelper.AddWeixinBill(ctx, new List<PayWaterEntity> { bill1 });
+                    WeChatOriginalBillServiceHelper.AddWeixinBill(ctx, new List<PayWaterEntity> { weixinBill });
                 }
                 catch (Exception ex)
                 {
@@ -139,11 +139,11 @@ AND y.FSETTLECATEGORY IN ('20','110')  AND b.FORGID={0}", firstOrDefault.FSHOPID
                 }
             }
 
-            if (bill2 != null && bill2.payDataList.Count > 0)
+            if (aliBill != null && aliBill.payDataList.Count > 0)
             {
                 try
                 {
-                    WeChatOriginalBillServiceHelper.AddAliBill(ctx, new List<PayWaterEntity> { bill2 });
+                    WeChatOriginalBillServiceHelper.AddAliBill(ctx, new List<PayWaterEntity> { aliBill });
                 }
                 catch (Exception ex)
                 {
@@ -151,17 +151,17 @@ AND y.FSETTLECATEGORY IN ('20','110')  AND b.FORGID={0}", firstOrDefault.FSHOPID
                 }
             }
 
-            if (bill1 == null || bill2 == null)
+            if (weixinBill == null || aliBill == null)
             {
                 info.ReturnValue = loadmsg;
                 return info;
             }
-            bill1.forgid = firstOrDefault.FSHOPID;
-            bill2.forgid = firstOrDefault.FSHOPID;
+            weixinBill.forgid = firstOrDefault.FSHOPID;
+            aliBill.forgid = firstOrDefault.FSHOPID;
             List<int> lisAccountType = new List<int>
             {
-                bill1.jsfsid,
-                bill2.jsfsid
+                weixinBill.jsfsid,
+                aliBill.jsfsid
             };
 
 
@@ -256,7 +256,7 @@ AND y.FSETTLECATEGORY IN ('20','110')  AND b.FORGID={0}", firstOrDefault.FSHOPID
                 // Only the WeChat type is added to the returned summary. DifferAmt is the
                 // third-party total minus the auto-balanced total; for example, 500.00 third-party
                 // with 480.00 auto-balanced gives 20.00.
-                if (vo == bill1.jsfsid)
+                if (vo == weixinBill.jsfsid)
                 {
                     var responseInfo = new ResponseInfoForPosDzItem
                     {
