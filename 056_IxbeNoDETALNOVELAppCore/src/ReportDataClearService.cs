@@ -29,9 +29,9 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                 // used below.
                 if (string.IsNullOrWhiteSpace(schedule.ScheduleTypeId))
                 {
-                    Schedule schedule1 = ServiceFactory.GetScheduleBusinessService(ctx).GetSchedule(ctx, schedule.ScheduleId);
+                    Schedule cloudSchedule = ServiceFactory.GetScheduleBusinessService(ctx).GetSchedule(ctx, schedule.ScheduleId);
                     //云端的定时方案
-                    schedule.ScheduleTypeId = schedule1.ScheduleTypeId;
+                    schedule.ScheduleTypeId = cloudSchedule.ScheduleTypeId;
 
                 }
 
