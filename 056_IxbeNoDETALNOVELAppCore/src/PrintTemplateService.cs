@@ -130,8 +130,8 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
             var sql = @"SELECT T.FID FROM T_JALMEREN_PrintTemplate t
 INNER JOIN T_JALMEREN_PrintTemplate_l l ON t.FID = l.FID
 WHERE l.FNAME = @name";
-            var params1 = new List<SqlParam>() { new SqlParam("@name", KDDbType.String, name) };
-            var reader = DBUtils.ExecuteEnumerable(ctx, sql, CommandType.Text, params1.ToArray());
+            var sqlParams = new List<SqlParam>() { new SqlParam("@name", KDDbType.String, name) };
+            var reader = DBUtils.ExecuteEnumerable(ctx, sql, CommandType.Text, sqlParams.ToArray());
             return reader.Select(x => x.GetInt32(0)).ToList();
         }
         /// <summary>
