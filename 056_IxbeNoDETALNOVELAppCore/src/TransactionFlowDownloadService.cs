@@ -203,8 +203,8 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
 
             // Always rereads the stored URL, which is the freshly saved value after a successful
             // lookup or the last one saved before.
-            string strsql2 = string.Format("SELECT FBILLSERVICEURL FROM T_TALNOVEL_CollectionAccount WHERE FID={0}", accountTransInfo.FAccountID);
-            var urlResult = DBUtils.ExecuteDynamicObject(ctx, strsql2);
+            string urlSql = string.Format("SELECT FBILLSERVICEURL FROM T_TALNOVEL_CollectionAccount WHERE FID={0}", accountTransInfo.FAccountID);
+            var urlResult = DBUtils.ExecuteDynamicObject(ctx, urlSql);
             if (urlResult.Count() > 0)
             {
                 combinationUrl = urlResult[0]["FBILLSERVICEURL"] == null ? string.Empty : urlResult[0]["FBILLSERVICEURL"].ToString();
