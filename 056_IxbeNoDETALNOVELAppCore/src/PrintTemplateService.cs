@@ -142,7 +142,7 @@ WHERE l.FNAME = @name";
         private void UpdateStationRelation(Context ctx, long ptId)
         {
             var sql = "UPDATE T_JALMEREN_StationPT SET FPRINTTMPLID = FPRINTTMPLID WHERE FPRINTTMPLID=@ptid";
-            var reader2 = DBUtils.Execute(ctx, sql, new SqlParam("@ptid", KDDbType.Int64, ptId));
+            DBUtils.Execute(ctx, sql, new SqlParam("@ptid", KDDbType.Int64, ptId));
         }
 
         public ResponseInfo Process(Context ctx, ContactInfo contact)
