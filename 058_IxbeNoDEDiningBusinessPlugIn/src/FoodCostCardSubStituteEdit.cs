@@ -156,14 +156,14 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 return;
             }
             EntryEntity entryEntity = this.View.BusinessInfo.GetEntryEntity("FEntityMainItems");
-            DynamicObjectCollection entityDataObject = this.Model.GetEntityDataObject(entryEntity);
+            DynamicObjectCollection mainRows = this.Model.GetEntityDataObject(entryEntity);
             FCCBatchSubStitueOption fCCBatchSubStitueOption = new FCCBatchSubStitueOption();
             fCCBatchSubStitueOption.SubType = subType;
             fCCBatchSubStitueOption.ReplaceID = dataObject.GetDynamicValue<string>("ID", null);
             fCCBatchSubStitueOption.UseOrgId = dataObject.GetDynamicValue("UseOrgId_Id", 0L);
-            fCCBatchSubStitueOption.MainReplaceMaterialRows = entityDataObject;
+            fCCBatchSubStitueOption.MainReplaceMaterialRows = mainRows;
             // A main row without a material contributes 0 to this id list.
-            fCCBatchSubStitueOption.mainMaterialIdList = (from p in entityDataObject
+            fCCBatchSubStitueOption.mainMaterialIdList = (from p in mainRows
                                                           select p.GetDynamicValue("MaterialID_Id", 0L)).ToList<long>();
             DynamicFormShowParameter dynamicFormShowParameter = new DynamicFormShowParameter();
             dynamicFormShowParameter.OpenStyle.ShowType = ShowType.Default;
@@ -212,8 +212,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 }
                 // A substitute row may take the ordering flag only once a substitute material is
                 // chosen; rows without a material are blocked here.
-                object value = base.Model.GetValue("FSubMaterialID", e.Row);
-                if (ObjectUtils.IsNullOrEmpty(value))
+                object subMaterial = base.Model.GetValue("FSubMaterialID", e.Row);
+                if (ObjectUtils.IsNullOrEmpty(subMaterial))
                 {
                     e.Cancel = true;
                     base.View.ShowErrMessage("请先选择替代物料！", "", MessageBoxType.Notice);
@@ -243,50 +243,50 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     {
                         return;
                     }
-                    DynamicObjectCollection dynamicObjectCollection = base.View.Model.DataObject["EntityMainItems"] as DynamicObjectCollection;
-                    DynamicObject dynamicObject = dynamicObjectCollection[e.Row];
-                    EntryEntity entryEntity = base.View.BusinessInfo.GetEntryEntity("FSubEntity");
-                    DynamicObjectCollection dynamicObjectCollection2 = entryEntity.DynamicProperty.GetValue(dynamicObject) as DynamicObjectCollection;
-                    if (!dynamicObjectCollection2.Any((DynamicObject p) => p.GetDynamicValue("SubMaterialID_Id", 0L) != 0L))
+                    DynamicObjectCollection mainItems = base.View.Model.DataObject["EntityMainItems"] as DynamicObjectCollection;
+                    DynamicObject mainItem = mainItems[e.Row];
+                    EntryEntity subEntryEntity = base.View.BusinessInfo.GetEntryEntity("FSubEntity");
+                    DynamicObjectCollection subRows = subEntryEntity.DynamicProperty.GetValue(mainItem) as DynamicObjectCollection;
+                    if (!subRows.Any((DynamicObject p) => p.GetDynamicValue("SubMaterialID_Id", 0L) != 0L))
                     {
                         return;
                     }
                     // Only reached when some substitute row has a material; the flagged substitute,
                     // if any, is cleared, and nothing is done when none carries the flag. Seq is 1-based,
                     // so seq 3 clears row index 2.
-                    DynamicObject flaggedSub = dynamicObjectCollection2.FirstOrDefault((DynamicObject p) => p.GetDynamicValue("SubOrderGoods", false));
+                    DynamicObject flaggedSub = subRows.FirstOrDefault((DynamicObject p) => p.GetDynamicValue("SubOrderGoods", false));
                     if (flaggedSub == null)
                     {
                         return;
                     }
-                    int num = flaggedSub.GetDynamicValue("seq", 0) - 1;
-                    this.Model.SetValue("FSubOrderGoods", false, num);
+                    int flaggedRow = flaggedSub.GetDynamicValue("seq", 0) - 1;
+                    this.Model.SetValue("FSubOrderGoods", false, flaggedRow);
                     return;
                 }
-                DynamicObjectCollection dynamicObjectCollection3 = base.View.Model.DataObject["EntityMainItems"] as DynamicObjectCollection;
+                DynamicObjectCollection mainRows = base.View.Model.DataObject["EntityMainItems"] as DynamicObjectCollection;
                 int entryCurrentRowIndex = this.Model.GetEntryCurrentRowIndex("FEntityMainItems");
                 if (Convert.ToBoolean(e.NewValue))
                 {
-                    bool flag = Convert.ToBoolean(this.Model.GetValue("FOrderGoods", entryCurrentRowIndex));
-                    if (flag)
+                    bool mainOrderGoods = Convert.ToBoolean(this.Model.GetValue("FOrderGoods", entryCurrentRowIndex));
+                    if (mainOrderGoods)
                     {
                         // The main ingredient held the flag, so it is cleared to keep exactly one
                         // flag across the main ingredient and its substitutes.
-                        dynamicObjectCollection3[entryCurrentRowIndex]["OrderGoods"] = false;
+                        mainRows[entryCurrentRowIndex]["OrderGoods"] = false;
                     }
                     else
                     {
-                        EntryEntity entryEntity2 = base.View.BusinessInfo.GetEntryEntity("FSubEntity");
-                        DynamicObjectCollection entityDataObject = this.Model.GetEntityDataObject(entryEntity2);
+                        EntryEntity subEntryEntity = base.View.BusinessInfo.GetEntryEntity("FSubEntity");
+                        DynamicObjectCollection subRows = this.Model.GetEntityDataObject(subEntryEntity);
                         // Picks the other substitute that still holds the flag, skipping the row
                         // just ticked; nothing is cleared when no other substitute is flagged and
                         // the main ingredient is not either.
-                        DynamicObject flaggedSub = entityDataObject.Where((DynamicObject p) => p.GetDynamicValue("SubOrderGoods", false) && p.GetDynamicValue("seq", 0) - 1 != e.Row).FirstOrDefault<DynamicObject>();
+                        DynamicObject flaggedSub = subRows.Where((DynamicObject p) => p.GetDynamicValue("SubOrderGoods", false) && p.GetDynamicValue("seq", 0) - 1 != e.Row).FirstOrDefault<DynamicObject>();
                         if (flaggedSub != null)
                         {
-                            int dynamicValue = flaggedSub.GetDynamicValue("seq", 0) - 1;
-                            entityDataObject[dynamicValue]["SubOrderGoods"] = false;
-                            base.View.UpdateView("FSubEntity", dynamicValue);
+                            int flaggedRow = flaggedSub.GetDynamicValue("seq", 0) - 1;
+                            subRows[flaggedRow]["SubOrderGoods"] = false;
+                            base.View.UpdateView("FSubEntity", flaggedRow);
                         }
                     }
                 }
@@ -294,7 +294,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 {
                     // Unticking a substitute hands the flag back to the main ingredient of the
                     // current row, so the group never has zero flags.
-                    dynamicObjectCollection3[entryCurrentRowIndex]["OrderGoods"] = true;
+                    mainRows[entryCurrentRowIndex]["OrderGoods"] = true;
                 }
                 base.View.UpdateView("FEntityMainItems", entryCurrentRowIndex);
             }
@@ -318,42 +318,42 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         public override void BeforeF7Select(BeforeF7SelectEventArgs e)
         {
             base.BeforeF7Select(e);
-            string text = string.Empty;
+            string exclusionFilter = string.Empty;
             string fieldKey;
             if ((fieldKey = e.FieldKey) != null)
             {
                 if (fieldKey == "FSubMaterialID")
                 {
-                    text = this.BeforeSubMaterialF7();
+                    exclusionFilter = this.BeforeSubMaterialF7();
                 }
             }
-            if (ObjectUtils.IsNullOrEmptyOrWhiteSpace(text))
+            if (ObjectUtils.IsNullOrEmptyOrWhiteSpace(exclusionFilter))
             {
                 return;
             }
             // The exclusion is ANDed onto any filter already present instead of replacing it.
             if (ObjectUtils.IsNullOrEmptyOrWhiteSpace(e.ListFilterParameter.Filter))
             {
-                e.ListFilterParameter.Filter = text;
+                e.ListFilterParameter.Filter = exclusionFilter;
                 return;
             }
             IRegularFilterParameter listFilterParameter = e.ListFilterParameter;
-            listFilterParameter.Filter = listFilterParameter.Filter + " AND " + text;
+            listFilterParameter.Filter = listFilterParameter.Filter + " AND " + exclusionFilter;
         }
 
         public override void BeforeSetItemValueByNumber(BeforeSetItemValueByNumberArgs e)
         {
             base.BeforeSetItemValueByNumber(e);
-            string text = string.Empty;
+            string exclusionFilter = string.Empty;
             string baseDataFieldKey;
             if ((baseDataFieldKey = e.BaseDataFieldKey) != null)
             {
                 if (baseDataFieldKey == "FSubMaterialID")
                 {
-                    text = this.BeforeSubMaterialF7();
+                    exclusionFilter = this.BeforeSubMaterialF7();
                 }
             }
-            if (ObjectUtils.IsNullOrEmptyOrWhiteSpace(text))
+            if (ObjectUtils.IsNullOrEmptyOrWhiteSpace(exclusionFilter))
             {
                 return;
             }
@@ -361,35 +361,35 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             // cannot be entered by number either.
             if (ObjectUtils.IsNullOrEmptyOrWhiteSpace(e.Filter))
             {
-                e.Filter = text;
+                e.Filter = exclusionFilter;
                 return;
             }
-            e.Filter = e.Filter + " AND " + text;
+            e.Filter = e.Filter + " AND " + exclusionFilter;
         }
 
         private string BeforeSubMaterialF7()
         {
             EntryEntity entryEntity = base.View.BusinessInfo.GetEntryEntity("FSubEntity");
-            DynamicObjectCollection entityDataObject = this.Model.GetEntityDataObject(entryEntity);
+            DynamicObjectCollection subRows = this.Model.GetEntityDataObject(entryEntity);
             // The substitute collection belongs to the currently selected main row, so its parent
             // is that main ingredient.
-            DynamicObject dynamicObject = entityDataObject.Parent as DynamicObject;
-            long dynamicValue = dynamicObject.GetDynamicValue("MaterialID_Id", 0L);
-            List<long> list = (from p in entityDataObject
+            DynamicObject mainRow = subRows.Parent as DynamicObject;
+            long mainMaterialId = mainRow.GetDynamicValue("MaterialID_Id", 0L);
+            List<long> materialIds = (from p in subRows
                                select p.GetDynamicValue("SubMaterialID_Id", 0L)).ToList<long>();
-            list.Add(dynamicValue);
+            materialIds.Add(mainMaterialId);
             // The filter excludes every substitute already listed plus the main ingredient itself.
             // For example, main 10 with substitutes 11 and 12 gives " FMaterialId not in
             // (11,12,10) ". Empty substitute rows add 0 to the list.
-            return string.Format(" FMaterialId not in ({0}) ", string.Join<long>(",", list));
+            return string.Format(" FMaterialId not in ({0}) ", string.Join<long>(",", materialIds));
         }
 
 
         private void SetMainDefKeyItem()
         {
-            DynamicObjectCollection dynamicObjectCollection = (DynamicObjectCollection)this.View.Model.DataObject["EntityMainItems"];
-            bool flag = dynamicObjectCollection.Any((DynamicObject w) => w.GetDynamicObjectItemValue<bool>("IsKeyItem", false));
-            if (!flag)
+            DynamicObjectCollection mainRows = (DynamicObjectCollection)this.View.Model.DataObject["EntityMainItems"];
+            bool hasKeyItem = mainRows.Any((DynamicObject w) => w.GetDynamicObjectItemValue<bool>("IsKeyItem", false));
+            if (!hasKeyItem)
             {
                 // With no key item among the main rows, the first row becomes the key item.
                 this.View.Model.SetValue("FIsKeyItem", true, 0);
@@ -398,9 +398,9 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         }
         private void SetSubsDefKeyItem(int row = 0)
         {
-            DynamicObjectCollection dynamicObjectCollection = (DynamicObjectCollection)this.View.Model.DataObject["SubEntity"];
-            bool flag = dynamicObjectCollection.Any((DynamicObject w) => w.GetDynamicObjectItemValue<bool>("SubIsKeyItem", false));
-            if (!flag)
+            DynamicObjectCollection subRows = (DynamicObjectCollection)this.View.Model.DataObject["SubEntity"];
+            bool hasKeyItem = subRows.Any((DynamicObject w) => w.GetDynamicObjectItemValue<bool>("SubIsKeyItem", false));
+            if (!hasKeyItem)
             {
                 this.View.Model.SetValue("FSubIsKeyItem", true, row);
                 this.View.UpdateView("FSubEntity");
@@ -408,18 +408,18 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             }
             // The priorities of every substitute except the given row. With none, the row is left
             // unchanged.
-            IEnumerable<long> enumerable = from x in dynamicObjectCollection.Where((DynamicObject x) => dynamicObjectCollection.IndexOf(x) != row)
+            IEnumerable<long> otherPriorities = from x in subRows.Where((DynamicObject x) => subRows.IndexOf(x) != row)
                                            select OtherExtend.ConvertTo<long>(x["Priority"], 0L);
-            if (enumerable.Count<long>() == 0)
+            if (otherPriorities.Count<long>() == 0)
             {
                 return;
             }
-            object value = this.Model.GetValue("FSubMaterialID", row);
-            if (value == null)
+            object subMaterial = this.Model.GetValue("FSubMaterialID", row);
+            if (subMaterial == null)
             {
                 // A row without a substitute material gets a priority one above the current
                 // highest, for example 3 when the others are 1 and 2.
-                this.Model.SetValue("FPriority", enumerable.Max() + 1L, row);
+                this.Model.SetValue("FPriority", otherPriorities.Max() + 1L, row);
             }
             this.Model.SetValue("FSubIsKeyItem", true, row);
         }
@@ -436,8 +436,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             {
                 return;
             }
-            bool value = MFGBillUtil.GetValue<bool>(this.Model, "FIsKeyItem", row, false, null);
-            if (!value)
+            bool isKeyItem = MFGBillUtil.GetValue<bool>(this.Model, "FIsKeyItem", row, false, null);
+            if (!isKeyItem)
             {
                 return;
             }
@@ -459,20 +459,20 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         /// <param name="newValue"></param>
         private void SetSubsItemKey(int row, object newValue)
         {
-            bool flag = !(bool)newValue;
-            if (!flag)
+            bool isCleared = !(bool)newValue;
+            if (!isCleared)
             {
                 int priority = MFGBillUtil.GetValue<int>(this.Model, "FPriority", row, 0, null);
                 Entity entity = this.View.Model.BusinessInfo.GetEntryEntity("FSubEntity");
-                DynamicObjectCollection dynamicObjectCollection = this.Model.GetEntityDataObject(entity);
+                DynamicObjectCollection subRows = this.Model.GetEntityDataObject(entity);
                 // The key flag is unique per priority. Other substitutes sharing this row's
                 // priority lose it, while rows of other priorities keep theirs.
-                IEnumerable<DynamicObject> enumerable = (from w in dynamicObjectCollection
+                IEnumerable<DynamicObject> samePriorityRows = (from w in subRows
                                                          where w.GetDynamicObjectItemValue<int>("Priority", 0) == priority
                                                          select w).ToList<DynamicObject>();
-                foreach (DynamicObject dynamicObject in enumerable)
+                foreach (DynamicObject subRow in samePriorityRows)
                 {
-                    int rowIndex = this.View.Model.GetRowIndex(entity, dynamicObject);
+                    int rowIndex = this.View.Model.GetRowIndex(entity, subRow);
                     if (rowIndex != row)
                     {
                         this.View.Model.SetValue("FSubIsKeyItem", false, rowIndex);
@@ -488,44 +488,44 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         private void PriorityChanged(DynamicObject dyObj, object obj)
         {
             Entity entity = this.View.Model.BusinessInfo.GetEntryEntity("FEntityMainItems");
-            DynamicObjectCollection entityDataObject = this.View.Model.GetEntityDataObject(entity);
+            DynamicObjectCollection mainRows = this.View.Model.GetEntityDataObject(entity);
             // Copies the changed row's priority onto every other main row, so all rows share one
             // priority. Seq is 1-based, so the changed row's index is Seq minus 1.
-            int dynamicObjectItemValue = dyObj.GetDynamicObjectItemValue<int>("MainPriority", 0);
-            int dynamicObjectItemValue2 = dyObj.GetDynamicObjectItemValue<int>("Seq", 0);
-            for (int i = 0; i < entityDataObject.Count; i++)
+            int priority = dyObj.GetDynamicObjectItemValue<int>("MainPriority", 0);
+            int seq = dyObj.GetDynamicObjectItemValue<int>("Seq", 0);
+            for (int i = 0; i < mainRows.Count; i++)
             {
                 if (i != dyObj.GetDynamicObjectItemValue<int>("Seq", 0) - 1)
                 {
                     // Calling SetValue on the other rows does not loop back to change the source
                     // row, because the loop skips it.
-                    this.View.Model.SetValue("FMainPriority", dynamicObjectItemValue, i);
+                    this.View.Model.SetValue("FMainPriority", priority, i);
                 }
             }
         }
         private void DeleteSubEntry()
         {
             EntryEntity entryEntity = base.View.BusinessInfo.GetEntryEntity("FSubEntity");
-            DynamicObjectCollection entityDataObject = this.Model.GetEntityDataObject(entryEntity);
-            if (entityDataObject.Count == 0)
+            DynamicObjectCollection subRows = this.Model.GetEntityDataObject(entryEntity);
+            if (subRows.Count == 0)
             {
                 return;
             }
-            List<int> list = (from i in base.View.GetControl<EntryGrid>(entryEntity.Key).GetSelectedRows()
+            List<int> selectedRows = (from i in base.View.GetControl<EntryGrid>(entryEntity.Key).GetSelectedRows()
                               orderby i
                               select i).ToList<int>();
-            foreach (int num in list)
+            foreach (int selectedRow in selectedRows)
             {
-                if (entityDataObject[num].GetDynamicValue("SubOrderGoods", false))
+                if (subRows[selectedRow].GetDynamicValue("SubOrderGoods", false))
                 {
-                    EntryEntity entryEntity2 = base.View.BusinessInfo.GetEntryEntity("FEntityMainItems");
-                    DynamicObjectCollection entityDataObject2 = this.Model.GetEntityDataObject(entryEntity2);
+                    EntryEntity mainEntryEntity = base.View.BusinessInfo.GetEntryEntity("FEntityMainItems");
+                    DynamicObjectCollection mainRows = this.Model.GetEntityDataObject(mainEntryEntity);
                     int entryCurrentRowIndex = this.Model.GetEntryCurrentRowIndex("FEntityMainItems");
                     // Deleting a flagged substitute gives the flag back to the current main row,
                     // so the group keeps one flag. The loop stops at the first flagged selected
                     // row, since at most one can hold the flag. This handler only adjusts the
                     // flag.
-                    entityDataObject2[entryCurrentRowIndex]["OrderGoods"] = true;
+                    mainRows[entryCurrentRowIndex]["OrderGoods"] = true;
                     base.View.UpdateView("FEntityMainItems", entryCurrentRowIndex);
                     break;
                 }
@@ -540,27 +540,27 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         {
             bool result = true;
             EntryEntity entryEntity = base.View.BusinessInfo.GetEntryEntity("FEntityMainItems");
-            DynamicObjectCollection entityDataObject = this.Model.GetEntityDataObject(entryEntity);
+            DynamicObjectCollection mainRows = this.Model.GetEntityDataObject(entryEntity);
             EntryEntity subEntryEntity = base.View.BusinessInfo.GetEntryEntity("FSubEntity") as SubEntryEntity;
-            foreach (DynamicObject dynamicObject in entityDataObject)
+            foreach (DynamicObject mainRow in mainRows)
             {
                 // Rows without a main material are skipped, so blank lines do not block saving.
-                if (dynamicObject.GetDynamicValue("MaterialID_Id", 0L) != 0L)
+                if (mainRow.GetDynamicValue("MaterialID_Id", 0L) != 0L)
                 {
-                    bool dynamicValue = dynamicObject.GetDynamicValue("OrderGoods", false);
-                    DynamicObjectCollection dynamicObjectCollection = subEntryEntity.DynamicProperty.GetValue(dynamicObject) as DynamicObjectCollection;
-                    int dynamicValue2 = dynamicObjectCollection.Where((DynamicObject p) => p.GetDynamicValue("SubOrderGoods", false)).Count<DynamicObject>();
+                    bool mainOrderGoods = mainRow.GetDynamicValue("OrderGoods", false);
+                    DynamicObjectCollection subRows = subEntryEntity.DynamicProperty.GetValue(mainRow) as DynamicObjectCollection;
+                    int subOrderGoodsCount = subRows.Where((DynamicObject p) => p.GetDynamicValue("SubOrderGoods", false)).Count<DynamicObject>();
                     // Counts the main ingredient's flag together with its substitutes' flags. For
                     // example, main flagged plus one flagged substitute gives 2 and fails, while
                     // no flags at all gives 0 and also fails.
-                    int num = dynamicValue ? (dynamicValue2 + 1) : dynamicValue2;
-                    if (num != 1)
+                    int orderGoodsCount = mainOrderGoods ? (subOrderGoodsCount + 1) : subOrderGoodsCount;
+                    if (orderGoodsCount != 1)
                     {
-                        DynamicObject dynamicValue3 = dynamicObject.GetDynamicValue<DynamicObject>("MaterialID", null);
+                        DynamicObject material = mainRow.GetDynamicValue<DynamicObject>("MaterialID", null);
                         // Assumes a main ingredient with a nonzero id has its referenced material
                         // loaded with a Name.
-                        string arg = dynamicValue3["Name"].ToString();
-                        sMsg.AppendLine(string.Format("替代方案主料{0}及其所属替代料不满足订货标签有且仅有一条限制!", arg));
+                        string materialName = material["Name"].ToString();
+                        sMsg.AppendLine(string.Format("替代方案主料{0}及其所属替代料不满足订货标签有且仅有一条限制!", materialName));
                         result = false;
                     }
                 }
