@@ -117,10 +117,9 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         private bool ValidatePermission(string formId, string permission)
         {
             Context ctx = this.Context;
-            string formId2 = formId;
             PermissionAuthResult result = PermissionServiceHelper.FuncPermissionAuth(ctx, new BusinessObject
             {
-                Id = formId2,
+                Id = formId,
                 SubSystemId = this.View.Model.SubSytemId
             }, permission);
             return result.Passed;
