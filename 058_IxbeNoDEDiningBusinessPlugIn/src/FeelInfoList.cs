@@ -177,14 +177,14 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                         string sqlStr = string.Format(@"INSERT POS_FeelKind_Del(FGUIID,FID,FMODIFYDATE,FSHOPID) SELECT NEWID(), FID, GETDATE(), 1 FROM POS_FeelKind D WHERE D.FID = {0}", Convert.ToInt64(currGroupId));
                         Kingdee.BOS.App.Data.DBUtils.Execute(base.Context, sqlStr);
 
-                        OperateResultCollection result2 = vdeleteService.DeleteFormGroup(base.Context, vfromMetaData.BusinessInfo, vgroup.Id, vPrimaryKeys);
-                        if (result2 != null)
+                        OperateResultCollection deleteResults = vdeleteService.DeleteFormGroup(base.Context, vfromMetaData.BusinessInfo, vgroup.Id, vPrimaryKeys);
+                        if (deleteResults != null)
                         {
                             // A single result is shown as a plain message; several results go to
                             // the batch result view.
-                            if (result2.Count == 1)
+                            if (deleteResults.Count == 1)
                             {
-                                if (result2[0].SuccessStatus)
+                                if (deleteResults[0].SuccessStatus)
                                 {
                                     if (currGroupParentId != null)
                                     {
@@ -197,7 +197,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                                             groupNodePosition.Remove(currGroupParentId.ToString());
                                         }
                                     }
-                                    View.ShowMessage(result2[0].Message, MessageBoxType.Notice);
+                                    View.ShowMessage(deleteResults[0].Message, MessageBoxType.Notice);
                                     TreeView treeView = View.GetControl<TreeView>("FGroupTreeView");
                                     // The tree node is removed only after a successful delete, so
                                     // the tree matches the stored data.
@@ -206,13 +206,13 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                                 }
                                 else
                                 {
-                                    View.ShowErrMessage(result2[0].Message, "", MessageBoxType.Notice);
+                                    View.ShowErrMessage(deleteResults[0].Message, "", MessageBoxType.Notice);
                                     trans.Dispose();
                                 }
                             }
                             else
                             {
-                                View.ShowOperateResult(result2, "BOS_BatchTips");
+                                View.ShowOperateResult(deleteResults, "BOS_BatchTips");
                                 trans.Dispose();
                             }
                         }
