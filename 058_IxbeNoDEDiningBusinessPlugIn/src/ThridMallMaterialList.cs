@@ -25,26 +25,26 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             switch (e.BarItemKey.ToUpperInvariant())
             {
                 case "TBDOWNSHMATERIAL"://下载SH商城物料
-                    OperateResultCollection result = ThridMallMaterialServiceHelper.DownLoadShMaterial(this.Context);
-                    if (result == null || result.Count() <= 0)
+                    OperateResultCollection shDownloadResults = ThridMallMaterialServiceHelper.DownLoadShMaterial(this.Context);
+                    if (shDownloadResults == null || shDownloadResults.Count() <= 0)
                         return;
                     // Shown before refreshing, so the list reloads after the batch result appears.
-                    this.View.ShowOperateResult(result, "BOS_BatchTips");
+                    this.View.ShowOperateResult(shDownloadResults, "BOS_BatchTips");
                     this.View.Refresh();
                     break;
                 case "TBDOWNZHWDMATERIAL"://下载智慧我店商城物料
-                    OperateResultCollection result1 = ThridMallMaterialServiceHelper.DownLoadZhwdMaterial(this.Context);
-                    if (result1 == null || result1.Count() <= 0)
+                    OperateResultCollection zhwdDownloadResults = ThridMallMaterialServiceHelper.DownLoadZhwdMaterial(this.Context);
+                    if (zhwdDownloadResults == null || zhwdDownloadResults.Count() <= 0)
                         return;
-                    this.View.ShowOperateResult(result1, "BOS_BatchTips");
+                    this.View.ShowOperateResult(zhwdDownloadResults, "BOS_BatchTips");
                     this.View.Refresh();
                     break;
                 // Upload uses the same rule as the downloads, written as a positive check.
                 case "TBUPLOADZHWDMATERIAL"://上传智慧我店商城物料
-                    OperateResultCollection result2 = ThridMallMaterialServiceHelper.UploadZhwdMaterial(this.Context);
-                    if (result2 != null && result2.Count() > 0)
+                    OperateResultCollection zhwdUploadResults = ThridMallMaterialServiceHelper.UploadZhwdMaterial(this.Context);
+                    if (zhwdUploadResults != null && zhwdUploadResults.Count() > 0)
                     {
-                        this.View.ShowOperateResult(result2, "BOS_BatchTips");
+                        this.View.ShowOperateResult(zhwdUploadResults, "BOS_BatchTips");
                         this.View.Refresh();
                     }
                     break;
