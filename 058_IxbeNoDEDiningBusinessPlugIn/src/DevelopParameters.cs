@@ -158,19 +158,19 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
 				{
 					// 生成密钥
 					var appSecret = Guid.NewGuid().ToString().ToUpper();
-					string result2 = "";
+					string updateMessage = "";
 					if (SetOpenApiAuthInfo(appSecret))
 					{
-						result2 = "密钥更新成功！";
+						updateMessage = "密钥更新成功！";
 						// The field is updated only after the database row was changed, so the
 						// form never shows a secret that was not stored.
 						this.View.Model.SetValue("FCloudToken", appSecret);
 					}
 					else
 					{
-						result2 = "密钥更新失败！";
+						updateMessage = "密钥更新失败！";
 					}
-					this.View.ShowMessage(result2);
+					this.View.ShowMessage(updateMessage);
 				}
 				else
 					e.Cancel = true;
