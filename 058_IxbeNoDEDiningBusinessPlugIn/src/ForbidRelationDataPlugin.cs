@@ -197,12 +197,12 @@ UPDATE POS_FOODDEF SET FFORBIDSTATUS = 'B' WHERE FFORBIDSTATUS = 'A' AND  KINDNO
         /// </summary>
         private bool FoodKindHasBranchData(List<OperateResult> operateResultList, string kindIdString)
         {
-            bool reslut1,result2;
-            reslut1 = SetRowMessage(operateResultList, "食品子类", GetSql("POS_FOODGROUP", "KINDNO", kindIdString));
-            result2 = SetRowMessage(operateResultList, "食品", GetSql("POS_FOODDEF", "KINDNO", kindIdString, "FOODID"));
+            bool hasFoodSubKinds,hasFoods;
+            hasFoodSubKinds = SetRowMessage(operateResultList, "食品子类", GetSql("POS_FOODGROUP", "KINDNO", kindIdString));
+            hasFoods = SetRowMessage(operateResultList, "食品", GetSql("POS_FOODDEF", "KINDNO", kindIdString, "FOODID"));
             // Both queries always run so that both kinds of rows are added to the message list.
             // The result is true if either query found rows.
-            return reslut1 || result2;
+            return hasFoodSubKinds || hasFoods;
         }
 
         /// <summary>
