@@ -118,9 +118,9 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             incomeTypeStrs.AppendFormat("支付宝类别：{0}\n", GetIncomeTypesStr(result, 110));
             incomeTypeStrs.AppendFormat("银行类别：{0}\n", GetIncomeTypesStr(result, 113));       
 
-            View.ShowMessage(incomeTypeStrs.ToString(), MessageBoxOptions.YesNo, result1 =>
+            View.ShowMessage(incomeTypeStrs.ToString(), MessageBoxOptions.YesNo, answer =>
             {
-                if (result1 == MessageBoxResult.Yes)
+                if (answer == MessageBoxResult.Yes)
                 {
                     // Bills are created only after the user confirms the listed payment methods;
                     // answering No leaves the form open with nothing written.
