@@ -172,21 +172,21 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 case "FTAXRATE":
                     {
                         // 现体显示界面对象
-                        Kingdee.BOS.Core.Metadata.EntityElement.Entity entity1 = this.Model.BillBusinessInfo.GetEntity("FEntity");
-                        DynamicObject billBillHeadExt1 = this.Model.GetEntityDataObject(entity1, e.Row);
+                        Kingdee.BOS.Core.Metadata.EntityElement.Entity foodEntity = this.Model.BillBusinessInfo.GetEntity("FEntity");
+                        DynamicObject foodRow = this.Model.GetEntityDataObject(foodEntity, e.Row);
 
-                        DynamicObject dySelectedFoodID2 = (DynamicObject)billBillHeadExt1["FoodID"];
+                        DynamicObject selectedFood = (DynamicObject)foodRow["FoodID"];
 
                         // Without a food on the row there is nothing to price, so the handler
                         // returns early and the base call is skipped.
-                        if (dySelectedFoodID2 == null)
+                        if (selectedFood == null)
                         {
                             return;
                         }
                         if (TaxBox)
                         {
-                            decimal FNewPrice = (decimal)billBillHeadExt1["NewPrice"];
-                            decimal BillHeadTaxRate = (decimal)billBillHeadExt1["FTAXRATE"];
+                            decimal FNewPrice = (decimal)foodRow["NewPrice"];
+                            decimal BillHeadTaxRate = (decimal)foodRow["FTAXRATE"];
                             // With tax included, the net price is derived from the gross: net =
                             // gross / (100 + rate) * 100, so a gross of 113 at rate 13 gives a net
                             // of 100.
@@ -198,8 +198,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
 
                         if (!TaxBox)
                         {
-                            decimal FPrice = (decimal)billBillHeadExt1["FPrice"];
-                            decimal BillHeadTaxRate = (decimal)billBillHeadExt1["FTAXRATE"];
+                            decimal FPrice = (decimal)foodRow["FPrice"];
+                            decimal BillHeadTaxRate = (decimal)foodRow["FTAXRATE"];
                             // Without tax included, the gross price is derived from the net: gross
                             // = net * (100 + rate) / 100, so a net of 100 at rate 13 gives a gross
                             // of 113.
@@ -220,17 +220,17 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                         {
                             {
                                 // 现体显示界面对象
-                                Kingdee.BOS.Core.Metadata.EntityElement.Entity entity1 = this.Model.BillBusinessInfo.GetEntity("FEntity");
-                                DynamicObject billBillHeadExt1 = this.Model.GetEntityDataObject(entity1, e.Row);
+                                Kingdee.BOS.Core.Metadata.EntityElement.Entity foodEntity = this.Model.BillBusinessInfo.GetEntity("FEntity");
+                                DynamicObject foodRow = this.Model.GetEntityDataObject(foodEntity, e.Row);
 
-                                DynamicObject dySelectedFoodID2 = (DynamicObject)billBillHeadExt1["FoodID"];
+                                DynamicObject selectedFood = (DynamicObject)foodRow["FoodID"];
 
-                                if (dySelectedFoodID2 == null)
+                                if (selectedFood == null)
                                 {
                                     return;
                                 }
-                                decimal FNewPrice = (decimal)billBillHeadExt1["NewPrice"];
-                                decimal BillHeadTaxRate = (decimal)billBillHeadExt1["FTAXRATE"];
+                                decimal FNewPrice = (decimal)foodRow["NewPrice"];
+                                decimal BillHeadTaxRate = (decimal)foodRow["FTAXRATE"];
                                 decimal FPrice = (FNewPrice / (new decimal(100) + BillHeadTaxRate)) * new decimal(100);
                                 this.Model.SetValue("FPrice", FPrice, e.Row);
 
@@ -248,17 +248,17 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                         if (!TaxBox)
                         {
                             // 现体显示界面对象
-                            Kingdee.BOS.Core.Metadata.EntityElement.Entity entity1 = this.Model.BillBusinessInfo.GetEntity("FEntity");
-                            DynamicObject billBillHeadExt1 = this.Model.GetEntityDataObject(entity1, e.Row);
+                            Kingdee.BOS.Core.Metadata.EntityElement.Entity foodEntity = this.Model.BillBusinessInfo.GetEntity("FEntity");
+                            DynamicObject foodRow = this.Model.GetEntityDataObject(foodEntity, e.Row);
 
-                            DynamicObject dySelectedFoodID2 = (DynamicObject)billBillHeadExt1["FoodID"];
+                            DynamicObject selectedFood = (DynamicObject)foodRow["FoodID"];
 
-                            if (dySelectedFoodID2 == null)
+                            if (selectedFood == null)
                             {
                                 return;
                             }
-                            decimal FPrice = (decimal)billBillHeadExt1["FPrice"];
-                            decimal BillHeadTaxRate = (decimal)billBillHeadExt1["FTAXRATE"];
+                            decimal FPrice = (decimal)foodRow["FPrice"];
+                            decimal BillHeadTaxRate = (decimal)foodRow["FTAXRATE"];
                             decimal FNewPrice = FPrice * (new decimal(100) + BillHeadTaxRate) / new decimal(100);
                             this.Model.SetValue("FNewPrice", FNewPrice, e.Row);
                             this.View.UpdateView("FNewPrice", e.Row);
