@@ -585,26 +585,26 @@ and p.zfsj < '{4}' and p.FORGID in ({5}) ORDER BY p.FORGID,p.FPaymentMethod,p.zf
             string  posMatch = string.Empty;
             foreach (DynamicObject item in transacDycol)//交易流水
             {
-                foreach (DynamicObject item1 in posdycol)//POS账单
+                foreach (DynamicObject posRow in posdycol)//POS账单
                 {
                     // posMatch holds the POS entry IDs already used in this run, as ",id,id". The
                     // test wraps both sides in commas so that ID 12 is not found inside ",123".
                     // This keeps any POS row from being paired twice.
-                    if (item["FPayTime"] != null && item1["FPayTimeTo"] != null && item1["FPaySerialNoTo"] != null && !(posMatch + ",").Contains("," + item1["FEntityIDto"].ToString() + ","))
+                    if (item["FPayTime"] != null && posRow["FPayTimeTo"] != null && posRow["FPaySerialNoTo"] != null && !(posMatch + ",").Contains("," + posRow["FEntityIDto"].ToString() + ","))
                     {
                         // Each enabled criterion is compared as text. An unchecked criterion is
                         // skipped, so with every box cleared, only the organization check below
                         // decides a match.
-                        if (isZfsj && item1["FPayTimeTo"].ToString() != item["FPayTime"].ToString())//支付时间
+                        if (isZfsj && posRow["FPayTimeTo"].ToString() != item["FPayTime"].ToString())//支付时间
                             continue;
-                        if (isZffs && item1["FPayMethodCodeTo_id"].ToString() != item["FPayMethodCode_id"].ToString())//支付方式
+                        if (isZffs && posRow["FPayMethodCodeTo_id"].ToString() != item["FPayMethodCode_id"].ToString())//支付方式
                             continue;
-                        if (isZflsh && item1["FPaySerialNoTo"].ToString() != Convert.ToString(item["FPaySerialNo"]))//支付流水号
+                        if (isZflsh && posRow["FPaySerialNoTo"].ToString() != Convert.ToString(item["FPaySerialNo"]))//支付流水号
                             continue;
-                        if (isZfje && item1["FPayAmountTo"].ToString() != item["FPayAmount"].ToString())//支付金额
+                        if (isZfje && posRow["FPayAmountTo"].ToString() != item["FPayAmount"].ToString())//支付金额
                             continue;
                         // The organization must always match, whatever the settings say.
-                        if (item1["Fposorgid"].ToString() != item["Fjyorgid"].ToString())//营业组织
+                        if (posRow["Fposorgid"].ToString() != item["Fjyorgid"].ToString())//营业组织
                             continue;
                         // A match writes two records, one for the transaction and one for the POS
                         // bill. They share one FGUID, which pairs them in the record list.
@@ -622,17 +622,17 @@ and p.zfsj < '{4}' and p.FORGID in ({5}) ORDER BY p.FORGID,p.FPaymentMethod,p.zf
                         listAcJy.FSETTLETYPE = Convert.ToInt32(item["FPayMethodCode_id"].ToString());
                         lstac.Add(listAcJy);
                         AccountRecordEntity listAcPos = new AccountRecordEntity();
-                        listAcPos.forgid = Convert.ToInt32(item1["Fposorgid_id"].ToString());
-                        listAcPos.FBILLTYPE = item1["FBillTypeIdTo"].ToString();
+                        listAcPos.forgid = Convert.ToInt32(posRow["Fposorgid_id"].ToString());
+                        listAcPos.FBILLTYPE = posRow["FBillTypeIdTo"].ToString();
                         listAcPos.FGUID = listAcJy.FGUID;
-                        listAcPos.FNUMBER = item1["FBillNoto"] == null ? "" : item1["FBillNoto"].ToString();
-                        listAcPos.FPOSID = item1["FEntityIDto"].ToString();
-                        listAcPos.FSETTLEAMOUNT = Convert.ToDecimal(item1["FPayAmountto"].ToString());
-                        listAcPos.FSETTLEDATE = item1["FPayTimeto"].ToString();
-                        listAcPos.FSETTLELISTNO = item1["FPaySerialNoto"] == null ? "" : item1["FPaySerialNoto"].ToString();
-                        listAcPos.FSETTLETYPE = Convert.ToInt32(item1["FPayMethodCodeto_id"].ToString());
+                        listAcPos.FNUMBER = posRow["FBillNoto"] == null ? "" : posRow["FBillNoto"].ToString();
+                        listAcPos.FPOSID = posRow["FEntityIDto"].ToString();
+                        listAcPos.FSETTLEAMOUNT = Convert.ToDecimal(posRow["FPayAmountto"].ToString());
+                        listAcPos.FSETTLEDATE = posRow["FPayTimeto"].ToString();
+                        listAcPos.FSETTLELISTNO = posRow["FPaySerialNoto"] == null ? "" : posRow["FPaySerialNoto"].ToString();
+                        listAcPos.FSETTLETYPE = Convert.ToInt32(posRow["FPayMethodCodeto_id"].ToString());
                         lstac.Add(listAcPos);
-                        posMatch += "," + item1["FEntityIDto"].ToString();
+                        posMatch += "," + posRow["FEntityIDto"].ToString();
                         //跳出循环，减少循环次数】
                         switch (item["FPayMethodMark"].ToString())
                         {
