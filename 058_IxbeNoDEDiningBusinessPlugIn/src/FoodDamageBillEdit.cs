@@ -180,12 +180,12 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     //清空物料汇总的分录
                     this.Model.DeleteEntryData("FWLENTITY");
                     //读取物料明细的分录
-                    var entity2 = this.Model.BillBusinessInfo.GetEntity("FMaterialDetailEntity");
-                    DynamicObjectCollection dyOjbs2 = this.Model.GetEntityDataObject(entity2);
-                    if (dyOjbs2 != null)
+                    var detailEntity = this.Model.BillBusinessInfo.GetEntity("FMaterialDetailEntity");
+                    DynamicObjectCollection detailRows = this.Model.GetEntityDataObject(detailEntity);
+                    if (detailRows != null)
                     {
                         //对物料明细的分录以物料id分组然后求和
-                        var datas = dyOjbs2.ToList()
+                        var datas = detailRows.ToList()
                             .GroupBy(p => new { matid = CommonExpand.GetDynamicObjectItemValue<string>(p, "DetailMaterialNumber_Id", null) })
                             .Select(s => new
                             {
