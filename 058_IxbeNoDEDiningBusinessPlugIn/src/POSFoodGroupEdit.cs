@@ -330,16 +330,16 @@ WHERE   P.FDOCUMENTSTATUS = 'C'
                     // own result, and the loop goes on, so all gaps are reported together.
                     foreach (var org in orgs)
                     {
-                        var isCanceled1 = false;
+                        var isAllocated = false;
                         foreach (var food in foods)
                         {
                             if (org["FORGID"].ToString() == food["FUSEORGID"].ToString())
                             {
-                                isCanceled1 = true;
+                                isAllocated = true;
                                 break;
                             }
                         }
-                        if (!isCanceled1)
+                        if (!isAllocated)
                         {
                             OperateResult result = new OperateResult()
                             {
