@@ -104,8 +104,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             {
                 // The schedule record and its parameter record are saved inside one required
                 // transaction scope, so a failure on the second save also rolls back the first.
-                FormMetadata formMetadata1 = MetaDataServiceHelper.Load(Context, "BOS_SCHEDULETYPE", true) as FormMetadata;
-                DynamicObject obj = new DynamicObject(formMetadata1.BusinessInfo.GetDynamicObjectType());
+                FormMetadata scheduleTypeMetadata = MetaDataServiceHelper.Load(Context, "BOS_SCHEDULETYPE", true) as FormMetadata;
+                DynamicObject obj = new DynamicObject(scheduleTypeMetadata.BusinessInfo.GetDynamicObjectType());
                 DynamicObject dataObject = this.Model.DataObject;
 
                 // 创建计划任务
