@@ -23,13 +23,13 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 switch (e.BarItemKey.ToUpperInvariant())
                 {
                     case "TBDOWNLOADPAYSTREAM":
-                        DynamicFormShowParameter parameter2 = new DynamicFormShowParameter();
-                        parameter2.ParentPageId = this.View.PageId;
-                        parameter2.OpenStyle.ShowType = ShowType.MainNewTabPage;
-                        parameter2.PageId = SequentialGuid.NewGuid().ToString();
-                        parameter2.FormId = "JALMEREN_TALNOVEL_PAYWATER";//付款流水单
+                        DynamicFormShowParameter showParameter = new DynamicFormShowParameter();
+                        showParameter.ParentPageId = this.View.PageId;
+                        showParameter.OpenStyle.ShowType = ShowType.MainNewTabPage;
+                        showParameter.PageId = SequentialGuid.NewGuid().ToString();
+                        showParameter.FormId = "JALMEREN_TALNOVEL_PAYWATER";//付款流水单
                         // When the pay-water page closes, AfterShowLock refreshes this list.
-                        this.View.ShowForm(parameter2, new Action<FormResult>(this.AfterShowLock));
+                        this.View.ShowForm(showParameter, new Action<FormResult>(this.AfterShowLock));
                         break;
                     case "TBCHECKRECORD":
                         //查看对账表(对账成功和对账失败)
