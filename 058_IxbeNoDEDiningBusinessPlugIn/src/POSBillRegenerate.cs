@@ -333,14 +333,14 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             foreach (var row in orgDataSetCol)
             {
 
-                EnumItem enum1 = new EnumItem(new DynamicObject(EnumItem.EnumItemType));
-                enum1.EnumId = row["FORGID"].ToString();
+                EnumItem orgItem = new EnumItem(new DynamicObject(EnumItem.EnumItemType));
+                orgItem.EnumId = row["FORGID"].ToString();
 
-                enum1.Value = row["FORGID"].ToString();
+                orgItem.Value = row["FORGID"].ToString();
                 // 2052 is the locale id for Simplified Chinese, so captions are stored under that
                 // language only.
-                enum1.Caption = new LocaleValue(row["FName"].ToString(), 2052);
-                listEnum.Add(enum1);
+                orgItem.Caption = new LocaleValue(row["FName"].ToString(), 2052);
+                listEnum.Add(orgItem);
             }
 
             return listEnum;
