@@ -63,8 +63,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                         // and business day.
                         if (!this.HasEndDay(orgId, date))
                         {
-                            var message1 = string.Format("组织【{0}】营业日期【{1}】原始账单数据未上传完成！", orgName, date.ToShortDateString());
-                            this.View.ShowMessage(message1, Kingdee.BOS.Core.DynamicForm.MessageBoxType.Notice);
+                            var message = string.Format("组织【{0}】营业日期【{1}】原始账单数据未上传完成！", orgName, date.ToShortDateString());
+                            this.View.ShowMessage(message, Kingdee.BOS.Core.DynamicForm.MessageBoxType.Notice);
                             return;
                         }
 
