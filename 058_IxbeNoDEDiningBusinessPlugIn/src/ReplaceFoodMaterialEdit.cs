@@ -606,13 +606,13 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         private IBillView CreateView(Context cxt, string TargetFormId)
         {
             FormMetadata targetForm = (MetaDataServiceHelper.Load(cxt, TargetFormId, true) as FormMetadata);
-            Form targetForm2 = targetForm.BusinessInfo.GetForm();
+            Form form = targetForm.BusinessInfo.GetForm();
             // The import bill view is created by type name from Kingdee.BOS.Web, so it can run
             // without a UI. Type.GetType returns null if that assembly cannot be loaded.
             Type type = System.Type.GetType("Kingdee.BOS.Web.Import.ImportBillView,Kingdee.BOS.Web");
             IDynamicFormViewService iDynamicFormViewService = (IDynamicFormViewService)Activator.CreateInstance(type);
             BillOpenParameter billOpenParameter = CreateOpenParameter(cxt, targetForm);
-            IResourceServiceProvider formServiceProvider = targetForm2.GetFormServiceProvider(false);
+            IResourceServiceProvider formServiceProvider = form.GetFormServiceProvider(false);
             iDynamicFormViewService.Initialize(billOpenParameter, formServiceProvider);
             return iDynamicFormViewService as IBillView;
         }
