@@ -65,8 +65,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
 
                     Entity entryEntity = View.Model.BillBusinessInfo.GetEntity("F_JALMEREN_Entity");
                     DynamicObjectCollection rows = View.Model.GetEntityDataObject(entryEntity);
-                    int rows1 = View.Model.GetEntryRowCount("F_JALMEREN_Entity");
-                    for (int i = 0; i < rows1; i++)
+                    int rowCount = View.Model.GetEntryRowCount("F_JALMEREN_Entity");
+                    for (int i = 0; i < rowCount; i++)
                     {
                         // Only ticked rows are returned; a null FCompanyID or FGroupID converts to
                         // 0, and a null text field converts to an empty string.
