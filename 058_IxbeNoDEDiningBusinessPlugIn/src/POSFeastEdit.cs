@@ -133,8 +133,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             // 更新可更换命键的指定时，要清空子单据体
             if (key == "FFOOD")
             {
-                var e1 = this.View.BillBusinessInfo.GetEntity("FSubEntity");
-                DynamicObjectCollection entities = this.View.Model.GetEntityDataObject(e1);
+                var subEntity = this.View.BillBusinessInfo.GetEntity("FSubEntity");
+                DynamicObjectCollection entities = this.View.Model.GetEntityDataObject(subEntity);
                 // Reference comparison: boxed values that are equal but distinct objects still
                 // count as a change and clear the replacements.
                 if (!ReferenceEquals(e.NewValue, e.OldValue))
@@ -160,8 +160,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         /// </summary>
         private void UpdatePrice()
         {
-            var e1 = this.View.BillBusinessInfo.GetEntity("FEntity");
-            DynamicObjectCollection entities = this.View.Model.GetEntityDataObject(e1);
+            var entity = this.View.BillBusinessInfo.GetEntity("FEntity");
+            DynamicObjectCollection entities = this.View.Model.GetEntityDataObject(entity);
             decimal actPrice = new decimal(0);
             foreach (DynamicObject item in entities)
             {
