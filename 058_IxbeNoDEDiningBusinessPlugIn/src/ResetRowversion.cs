@@ -127,10 +127,9 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         public override void BarItemClick(BarItemClickEventArgs e)
         {
             string barItemKey = e.BarItemKey;
-            string barItemKey2 = barItemKey;
-            if (barItemKey2 != null)
+            if (barItemKey != null)
             {
-                if (barItemKey2 == "tbReset")
+                if (barItemKey == "tbReset")
                 {
                     Reset();
                     // Cancel is set so that only Reset handles the reset button and the base
