@@ -88,7 +88,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 case "FPAYMENTACCOUNT":
                     //获取当前组织Id
                     int orgId = Convert.ToInt32(((IDynamicFormModel)base.View.Model).DataObject["OrgId_id"].ToString());
-                    ((ListShowParameter)(object)e.DynamicFormShowParameter).IsIsolationOrg = false;
+                    e.DynamicFormShowParameter.IsIsolationOrg = false;
                     // Only collection accounts in status C, forbid status A, with an entry for the
                     // current org are offered. orgId is an int, so the formatted SQL holds only a
                     // number.

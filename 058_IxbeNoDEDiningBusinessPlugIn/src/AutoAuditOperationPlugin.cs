@@ -79,7 +79,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             // p[0] is taken as the primary key of each entity not yet in status C.
             object[] array = (from p in e.DataEntitys
                               where p["DocumentStatus"].ToString() != "C"
-                              select (object)p[0]).ToArray<object>();
+                              select p[0]).ToArray<object>();
             if (array.Length == 0)
             {
                 return;

@@ -145,8 +145,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 View.ShowMessage(ResManager.LoadKDString("请选择有效的分组节点!", "002426030027346", SubSystemType.K3CLOUD, new object[0]), MessageBoxType.Notice);
                 return;
             }
-            FormGroup currGroup = this.ListView.OpenParameter.FormMetaData.BusinessInfo.GetForm().GetFormGroup(((Kingdee.BOS.Core.List.ITreeListModel)(object)Model).CurrGroupId);
-            object currGroupParentId = ((Kingdee.BOS.Core.List.ITreeListModel)(object)Model).CurrGroupParentId;
+            FormGroup currGroup = this.ListView.OpenParameter.FormMetaData.BusinessInfo.GetForm().GetFormGroup(((Kingdee.BOS.Core.List.ITreeListModel)Model).CurrGroupId);
+            object currGroupParentId = ((Kingdee.BOS.Core.List.ITreeListModel)Model).CurrGroupParentId;
             Kingdee.BOS.Orm.OperateOption operateOption = Kingdee.BOS.Orm.OperateOption.Create();
             Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType dynamicObjectType = ((ILookUpField)currGroup.GroupField).RefFormDynamicObjectType;
             // The confirmation text shows the number and name of the parent group, which is loaded
@@ -189,8 +189,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                                     if (currGroupParentId != null)
                                     {
                                         //从首次打开分组树节点集中移除已删除的分组，用于防止删除后，添加同一分组树节点时，同一节点出现多次
-                                        ((Kingdee.BOS.Core.List.ITreeListModel)(object)Model).LoadedGroupNodes.RemoveAll((TreeNode n) => n.id == currGroupParentId.ToString());
-                                        Dictionary<string, int> groupNodePosition = ((Kingdee.BOS.Core.List.ITreeListModel)(object)Model).GroupNodePosition;
+                                        ((Kingdee.BOS.Core.List.ITreeListModel)Model).LoadedGroupNodes.RemoveAll((TreeNode n) => n.id == currGroupParentId.ToString());
+                                        Dictionary<string, int> groupNodePosition = ((Kingdee.BOS.Core.List.ITreeListModel)Model).GroupNodePosition;
                                         if (groupNodePosition.ContainsKey(currGroupParentId.ToString()))
                                         {
                                             //将已经删除的节点从位置节点集中移除
