@@ -37,7 +37,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 //取消对账
                 case "tbCancelDevision":
                     {
-                        var docustatus = ((object)this.View.Model.GetValue("FDocumentStatus")).ToString();
+                        var docustatus = this.View.Model.GetValue("FDocumentStatus").ToString();
                         // Undo is only allowed in document status D or A, which the message names
                         // as created and re-audit.
                         if (docustatus != "D" && docustatus != "A")

@@ -241,8 +241,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     }
                     else
                     {
-                        string documentStatus = ((object)this.View.Model.GetValue("FDOCUMENTSTATUS")).ToString();//单据状态
-                        string forbidStatus = ((object)this.View.Model.GetValue("FFORBIDSTATUS")).ToString();//禁用状态
+                        string documentStatus = this.View.Model.GetValue("FDOCUMENTSTATUS").ToString();//单据状态
+                        string forbidStatus = this.View.Model.GetValue("FFORBIDSTATUS").ToString();//禁用状态
                         // Setting the default card is allowed only when the document status is C
                         // and the forbid status is A.
                         if (documentStatus != "C" || forbidStatus != "A")

@@ -44,7 +44,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
 				string orgNumber = org["Number"].ToString();
 				string shopday = Convert.ToDateTime(this.View.Model.GetValue("FShopDate")).ToString("yyyy-MM-dd");
 
-				this.View.ReturnToParentWindow(new FormResult((object)string.Format("{0}|{1}|{2}", orgId, shopday,orgNumber)));
+				this.View.ReturnToParentWindow(new FormResult(string.Format("{0}|{1}|{2}", orgId, shopday,orgNumber)));
 				this.View.Close();
 			}
 			if (StringUtils.EqualsIgnoreCase(e.Key, "FtbCancel"))
