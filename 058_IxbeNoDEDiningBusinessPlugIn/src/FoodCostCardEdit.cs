@@ -225,10 +225,9 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         public override void BarItemClick(BarItemClickEventArgs e)
         {
             string barItemKey = e.BarItemKey;
-            string text;
-            if ((text = barItemKey) != null)
+            if (barItemKey != null)
             {
-                if (text == "tbSetDefault")
+                if (barItemKey == "tbSetDefault")
                 {
                     long useOrgId = Convert.ToInt64(((DynamicObject)this.View.Model.GetValue("FUSEORGID"))["Id"]);//使用组织
 
