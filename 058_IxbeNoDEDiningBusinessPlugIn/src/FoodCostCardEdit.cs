@@ -512,9 +512,9 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     var mainGroup = entityCollection.Where(p => p.GetDynamicValue<long>("MATERIALID_ID") > 0 && (p.GetDynamicValue<int>("ReplaceGroup") == group)).ToList();
                     
                     var haveGroupFirst = mainGroup.FirstOrDefault();
-                    // num is the 0-based index of the group's first row, which is the fallback
+                    // firstRowIndex is the 0-based index of the group's first row, which is the fallback
                     // ordered row and the row that gets expanded.
-                    int num = Convert.ToInt32(haveGroupFirst["Seq"]) - 1;
+                    int firstRowIndex = Convert.ToInt32(haveGroupFirst["Seq"]) - 1;
                     int changeRowIndex = -1;
                     if (Convert.ToBoolean(e.NewValue))
                     {
@@ -533,7 +533,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                         // Unticking gives the order back to the group's first row. If that first
                         // row is the row being changed, it is ticked again.
                         haveGroupFirst["OrderGoods"] = true;
-                        changeRowIndex = num;
+                        changeRowIndex = firstRowIndex;
                     }
 
 
@@ -550,7 +550,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
 
 
                     TreeEntryGrid treeEntityGridControl = this.View.GetControl<TreeEntryGrid>("FEntityList");
-                    treeEntityGridControl.ExpandedRow(num);
+                    treeEntityGridControl.ExpandedRow(firstRowIndex);
 
                     break;
                 case "FCanCalc":
