@@ -39,13 +39,13 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
         {
             try
             {
-                string str = e.FieldKey.ToUpperInvariant();
-                if (str != null && str == "FFOODID")
+                string fieldKey = e.FieldKey.ToUpperInvariant();
+                if (fieldKey != null && fieldKey == "FFOODID")
                 {
                     // The department is read from the same row, so each row filters foods by its
                     // own department. A row with no department cannot open the food lookup at all.
-                    DynamicObject dynamicObject = Model.GetValue("FDepartmentId", e.Row) as DynamicObject;
-                    if (dynamicObject == null)
+                    DynamicObject department = Model.GetValue("FDepartmentId", e.Row) as DynamicObject;
+                    if (department == null)
                     {
                         View.ShowErrMessage("请先输入部门的内容！", "", MessageBoxType.Advise);
                         e.Cancel = true;
@@ -53,7 +53,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     }
                     // The filter allows only foods with status 'A' and document status 'C' whose
                     // kind belongs to this department.
-                    long departmentId = Convert.ToInt64(dynamicObject["id"]);
+                    long departmentId = Convert.ToInt64(department["id"]);
                     e.ListFilterParameter.Filter = string.Format(@"FOODID in (SELECT DISTINCT PFD.foodid FROM POS_FOODDEF PFD
  INNER JOIN POS_FOODKIND PFK ON PFK.fid = PFD.KindNo 
  WHERE PFD.FFORBIDSTATUS = 'A' AND PFD.FDOCUMENTSTATUS = 'C' AND 
@@ -82,17 +82,17 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             base.BeforeSetItemValueByNumber(e);
             try
             {
-                string str = e.BaseDataFieldKey.ToUpperInvariant();
-                if (str != null && str == "FFOODID")
+                string fieldKey = e.BaseDataFieldKey.ToUpperInvariant();
+                if (fieldKey != null && fieldKey == "FFOODID")
                 {
-                    DynamicObject dynamicObject = Model.GetValue("FDepartmentId", e.Row) as DynamicObject;
-                    if (dynamicObject == null)
+                    DynamicObject department = Model.GetValue("FDepartmentId", e.Row) as DynamicObject;
+                    if (department == null)
                     {
                         View.ShowErrMessage("请先输入部门的内容！", "", MessageBoxType.Advise);
                         e.Cancel = true;
                         return;
                     }
-                    long departmentId = Convert.ToInt64(dynamicObject["id"]);
+                    long departmentId = Convert.ToInt64(department["id"]);
                     // This repeats the lookup filter so that typing a food number cannot set a
                     // food that the lookup would hide.
                     e.Filter = string.Format(@"FOODID in (SELECT DISTINCT PFD.foodid FROM POS_FOODDEF PFD
@@ -111,8 +111,8 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
         {
             try
             {
-                string str = e.Key.ToUpper();
-                if (str != null && str == "FFOODID")
+                string fieldKey = e.Key.ToUpper();
+                if (fieldKey != null && fieldKey == "FFOODID")
                 {
                     F7FilterHasChosenCommon f7FilterHasChosenCommon = new F7FilterHasChosenCommon();
                     // The helper's result decides whether the new food value is rejected.
