@@ -53,18 +53,18 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                         // ordinal of an attachment here matches its index there.
                         string sql = @"select FID,FBILLNO,FFILESTORAGE,FFILEID,FATTACHMENT,FATTACHMENTNAME,FEXTNAME from T_BAS_ATTACHMENT 
                                 where FBILLTYPE = 'DE_SCMS_DRB' and FINTERID  in (select FID from T_SCMS_DRB where FBILLNO = @FBillNo) order by FID ";
-                        DynamicObjectCollection dynamicObjectCollection = DBServiceHelper.ExecuteDynamicObject(this.Context, sql, null, null, CommandType.Text, new SqlParam[] { new SqlParam("@FBillNo", KDDbType.String, masterId.BillNo) });
-                        if (dynamicObjectCollection != null && dynamicObjectCollection.Count > 0)
+                        DynamicObjectCollection attachments = DBServiceHelper.ExecuteDynamicObject(this.Context, sql, null, null, CommandType.Text, new SqlParam[] { new SqlParam("@FBillNo", KDDbType.String, masterId.BillNo) });
+                        if (attachments != null && attachments.Count > 0)
                         {
                             var j = 1;
-                            foreach (DynamicObject dynamicObject in dynamicObjectCollection)
+                            foreach (DynamicObject attachment in attachments)
                             {
                                 // GetFile receives the folder and returns the folder for the next
                                 // call, so target is reassigned each time. The archive and the
                                 // cleanup below use whatever value the last call returned. j
                                 // restarts at 1 for every bill, so its numbering is per bill and
                                 // not across the whole selection.
-                                target = export.GetFile(this.Context, dynamicObject, target, j);
+                                target = export.GetFile(this.Context, attachment, target, j);
                                 j++;
                             }
                         }
@@ -99,18 +99,18 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                         where FBILLTYPE = 'DE_SCMS_DRB' 
                         GROUP BY FBILLNO
                         order by coun desc");
-            DynamicObjectCollection dynamicObjectCollection = DBServiceHelper.ExecuteDynamicObject(this.Context, sql, null, null, CommandType.Text, new SqlParam[0]);
+            DynamicObjectCollection attachmentCounts = DBServiceHelper.ExecuteDynamicObject(this.Context, sql, null, null, CommandType.Text, new SqlParam[0]);
             // One extra header is added for each attachment of the bill with the most
             // attachments. Numbering starts at 1, so the keys are FENCLOSURE1, FENCLOSURE2 and
             // so on. The ForeColor property carries the key.
-            int maxCount = (dynamicObjectCollection != null && dynamicObjectCollection.Count > 0) ? Convert.ToInt32(dynamicObjectCollection[0]["coun"]) : 0;
+            int maxCount = (attachmentCounts != null && attachmentCounts.Count > 0) ? Convert.ToInt32(attachmentCounts[0]["coun"]) : 0;
             int j = 1;
             while (j <= maxCount)
             {
-                var num = new ExcelField();
-                num.FieldName = "附件" + j.ToString();
-                num.ForeColor = "FENCLOSURE" + j.ToString();
-                e.Headers.Add(num);
+                var header = new ExcelField();
+                header.FieldName = "附件" + j.ToString();
+                header.ForeColor = "FENCLOSURE" + j.ToString();
+                e.Headers.Add(header);
                 j++;
             }
         }
@@ -207,26 +207,26 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
         /// </summary>
         public DynamicObject Enclosure(string FBIllNO, int index)
         {
-            Kingdee.BOS.Orm.DataEntity.DynamicObject dynamicObject;
+            Kingdee.BOS.Orm.DataEntity.DynamicObject attachment;
             string sql = @"select FID,FBILLNO,FFILESTORAGE,FFILEID,FATTACHMENT,FATTACHMENTNAME,FEXTNAME from T_BAS_ATTACHMENT 
                                 where FBILLTYPE = 'DE_SCMS_DRB' and FINTERID  in (select FID from T_SCMS_DRB where FBILLNO = @FBillNo) order by FID";
-            DynamicObjectCollection dynamicObjectCollection = DBServiceHelper.ExecuteDynamicObject(this.Context, sql, null, null, CommandType.Text, new SqlParam[] { new SqlParam("@FBillNo", KDDbType.String, FBIllNO) }); ;
-            if (dynamicObjectCollection != null && dynamicObjectCollection.Count > 0)
+            DynamicObjectCollection attachments = DBServiceHelper.ExecuteDynamicObject(this.Context, sql, null, null, CommandType.Text, new SqlParam[] { new SqlParam("@FBillNo", KDDbType.String, FBIllNO) }); ;
+            if (attachments != null && attachments.Count > 0)
             {
-                if (dynamicObjectCollection.Count > index)
+                if (attachments.Count > index)
                 {
-                    dynamicObject = dynamicObjectCollection[index];
+                    attachment = attachments[index];
                 }
                 else
                 {
-                    dynamicObject = null;
+                    attachment = null;
                 }
             }
             else
             {
-                dynamicObject = null;
+                attachment = null;
             }
-            return dynamicObject;
+            return attachment;
         }
     }
 }
