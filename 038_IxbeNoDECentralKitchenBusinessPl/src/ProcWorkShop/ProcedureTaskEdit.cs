@@ -153,8 +153,8 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn.ProcWorkShop
                     DynamicObject bom = this.Model.GetValue("FProdBom") as DynamicObject;
                     // Only a BOM with use "2" and decompose flag "1" switches outputs to the
                     // co-product query. Any other BOM sets processType back to 0.
-                    Boolean flag = bom != null && bom["BOMUSE"].ToString().Equals("2") && bom["IsDecompose"].ToString().Equals("1");
-                    if (flag)
+                    Boolean isCoProductBom = bom != null && bom["BOMUSE"].ToString().Equals("2") && bom["IsDecompose"].ToString().Equals("1");
+                    if (isCoProductBom)
                     {
                         processType = 1;
                     }
@@ -375,14 +375,14 @@ ORDER BY FAPPROVEDATE DESC", metarialId));
             foreach (DynamicObject p in res)
             {
                 string type = string.Empty;
-                var num = Convert.ToInt32(p["TYPE"]);
+                var coProductType = Convert.ToInt32(p["TYPE"]);
                 // Co-product type 1 is stored as output type "2", type 2 as "3", and anything else
                 // as "1".
-                if (num.Equals(1))
+                if (coProductType.Equals(1))
                 {
                     type = "2";
                 }
-                else if (num.Equals(2))
+                else if (coProductType.Equals(2))
                 {
                     type = "3";
                 }
