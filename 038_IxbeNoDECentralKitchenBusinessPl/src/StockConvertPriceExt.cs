@@ -515,7 +515,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
         /// </summary>
         private static bool TryParse(BusinessInfo businessInfo, DynamicObject entryRow, List<string> objFieldList, out List<string> result, int rowIndex, string propertyName = "msterID")
         {
-            bool flag = true;
+            bool allFound = true;
             result = new List<string>();
             foreach (var i in objFieldList)
             {
@@ -524,13 +524,13 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                 var value = entryRow[i];
                 if (value == null)
                 {
-                    flag = false;
+                    allFound = false;
                     break;
                 }
                 else
                 {
-                    var dynamicObject = (value as DynamicObject).DynamicObjectType;
-                    if (dynamicObject.Name.Equals("Organization"))
+                    var objectType = (value as DynamicObject).DynamicObjectType;
+                    if (objectType.Name.Equals("Organization"))
                     {
                         result.Add((value as DynamicObject)["Id"].ToString());
                     }
@@ -540,7 +540,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                     }
                 }
             }
-            return flag;
+            return allFound;
         }
 
         /// <summary>
@@ -549,34 +549,34 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
         /// </summary>
         private static bool TryParse2(BusinessInfo businessInfo, DynamicObject entryRow, DynamicObject Finobj, List<string> objFieldList, out List<string> result, int rowIndex, string propertyName = "msterID")
         {
-            bool flag = true;
+            bool allFound = true;
             result = new List<string>();
             businessInfo.GetField("F" + objFieldList[0]);
             var value = entryRow[objFieldList[0]];
             if (value == null)
             {
-                flag = false;
-                return flag;
+                allFound = false;
+                return allFound;
             }
             result.Add((value as DynamicObject)[propertyName].ToString());
 
 
             if (objFieldList[1] == "")
             {
-                flag = false;
-                return flag;
+                allFound = false;
+                return allFound;
             }
 
             businessInfo.GetField("F" + objFieldList[1]);
             value = Finobj[objFieldList[1]];
             if (value == null)
             {
-                flag = false;
-                return flag;
+                allFound = false;
+                return allFound;
             }
             result.Add((value as DynamicObject)[propertyName].ToString());
 
-            return flag;
+            return allFound;
 
 
         }
