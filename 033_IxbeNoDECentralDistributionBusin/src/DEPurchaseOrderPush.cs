@@ -54,9 +54,9 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                     {
                         // Returns the push flag and the no-more-tips flag as "1"/"0" to the parent
                         // form. With no parent, OK neither returns a value nor closes the form.
-                        this.View.ReturnToParentWindow(new ak<string, string>(
-                                strIsPush == "True" ? "1" : "0",
-                                strIsNoMoreTips == "True" ? "1" : "0"));
+                        this.View.ReturnToParentWindow(new {
+                                IsPush = strIsPush == "True" ? "1" : "0",
+                                NoMoreTips = strIsNoMoreTips == "True" ? "1" : "0" });
                         this.View.Close();
                     }
                     break;

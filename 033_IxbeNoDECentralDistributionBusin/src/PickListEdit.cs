@@ -730,11 +730,11 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             listFid = dyColl.Select(s => s["FID"].ToString()).Distinct().ToList();
 
             var gb = dyColl.OrderBy(p => p["OutStockLine"].ToString()).ThenByDescending(p => p["seq"].ToString()).Select(p =>
-            new bi<string, string, string>(p["FRECORGNAME"].ToString(), p["FORGID"].ToString(), p["OutStockLine"].ToString())).Distinct();
+            new { OrgName = p["FRECORGNAME"].ToString(), OrgId = p["FORGID"].ToString(), Line = p["OutStockLine"].ToString() }).Distinct();
 
             //获取所有门店 所有编码 所有名称 对应单据
-            dicOrgName_OrgId = gb.GroupBy(x => x.a).ToDictionary(g => g.Key, g => Convert.ToInt64(g.First().b));
-            dicOrgName_Line = gb.GroupBy(x => x.a).ToDictionary(g => g.Key, g => g.First().c);
+            dicOrgName_OrgId = gb.GroupBy(x => x.OrgName).ToDictionary(g => g.Key, g => Convert.ToInt64(g.First().OrgId));
+            dicOrgName_Line = gb.GroupBy(x => x.OrgName).ToDictionary(g => g.Key, g => g.First().Line);
             listOrgName = dicOrgName_OrgId.Keys.ToList();
             if (dicOrgName_OrgId.Keys.Count() == 0)
             {
