@@ -136,12 +136,12 @@ using Kingdee.BOS;namespace IxbeNo.DE.Mobile.Web.API
                 else
                 {
                     //传递参数格式转换成json字符串
-                    JSONObject params1 = new JSONObject();
+                    JSONObject payResultParams = new JSONObject();
                     // Only merOrderId and the payment status reach the service, as a JSON string
                     // in place of PosData.
-                    params1.Add("merOrderId", merOrderId);
-                    params1.Add("payStatus", returnjsonData.GetString("kdTransStatus"));
-                    string jsonStr = params1.ToString();
+                    payResultParams.Add("merOrderId", merOrderId);
+                    payResultParams.Add("payStatus", returnjsonData.GetString("kdTransStatus"));
+                    string jsonStr = payResultParams.ToString();
                     if (bdebug)
                     {
                         BaseFunc.DebugLog(string.Format("开始业务逻辑之前的耗时，key:{0}，action:{1}，time：{2}", key, action, sw.ElapsedMilliseconds));

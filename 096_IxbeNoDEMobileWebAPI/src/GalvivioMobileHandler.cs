@@ -208,9 +208,9 @@ namespace IxbeNo.DE.Mobile.Web.API
                         }
                     case "COMMONQUERY":
                          var queryResult = WebApiServiceCall.ExecuteBillQuery(BOSContext, PosData);
-                        var commonResult2 = KDObjectConverter.SerializeObject(queryResult.ToArray());
+                        var queryResultJson = KDObjectConverter.SerializeObject(queryResult.ToArray());
                         context.Response.ContentType = "application/json";
-                        context.Response.Write(commonResult2);
+                        context.Response.Write(queryResultJson);
                         return;
                     case "COMMONDRAFT":
                         resultObj = WebApiServiceCall.Draft(this.BOSContext, lightAppId, PosData);
@@ -218,10 +218,10 @@ namespace IxbeNo.DE.Mobile.Web.API
                         break;
                     case "COMMONSAVE":
                         var saveService = new SaveService();
-                        var result2 = saveService.ExecuteService(this.BOSContext, lightAppId, PosData);
-                        var commonResult3 = KDObjectConverter.SerializeObject(result2);
+                        var saveResult = saveService.ExecuteService(this.BOSContext, lightAppId, PosData);
+                        var saveResultJson = KDObjectConverter.SerializeObject(saveResult);
                         context.Response.ContentType = "application/json";
-                        context.Response.Write(commonResult3);
+                        context.Response.Write(saveResultJson);
                         break;
                     case "COMMONSUBMIT":
                         resultObj = WebApiServiceCall.Submit(this.BOSContext, lightAppId, PosData);
@@ -245,38 +245,38 @@ namespace IxbeNo.DE.Mobile.Web.API
                         break;
                     case "CONVERTSERVICE":
                         var convertService = new IxbeNo.DE.SCM.App.Core.ConvertService();
-                        var result3 = convertService.ExecuteService(PosData, this.BOSContext);
-                        var commonResult4 = KDObjectConverter.SerializeObject(result3);
+                        var convertResult = convertService.ExecuteService(PosData, this.BOSContext);
+                        var convertResultJson = KDObjectConverter.SerializeObject(convertResult);
                         context.Response.ContentType = "application/json";
-                        context.Response.Write(commonResult4);
+                        context.Response.Write(convertResultJson);
                         break;
                     case "INVENTORYSERVICE":
                         var inventoryService = new IxbeNo.DE.SCM.App.Core.InventoryService();
-                        var result4 = inventoryService.ExecuteService(PosData, this.BOSContext);
-                        var commonResult5 = KDObjectConverter.SerializeObject(result4);
+                        var inventoryResult = inventoryService.ExecuteService(PosData, this.BOSContext);
+                        var inventoryResultJson = KDObjectConverter.SerializeObject(inventoryResult);
                         context.Response.ContentType = "application/json";
-                        context.Response.Write(commonResult5);
+                        context.Response.Write(inventoryResultJson);
                         break;
                     case "PERMISSIONSERVICE":
                         var permissionService = new IxbeNo.DE.SCM.App.Core.PermissionService();
-                        var result5 = permissionService.ExecuteService(PosData, this.BOSContext);
-                        var commonResult6 = KDObjectConverter.SerializeObject(result5);
+                        var permissionResult = permissionService.ExecuteService(PosData, this.BOSContext);
+                        var permissionResultJson = KDObjectConverter.SerializeObject(permissionResult);
                         context.Response.ContentType = "application/json";
-                        context.Response.Write(commonResult6);
+                        context.Response.Write(permissionResultJson);
                         break;
                     case "DELIVERYPRICESERVICE":
                         var priceService = new IxbeNo.DE.SCM.App.Core.PriceService();
-                        var result6 = priceService.GetDeliveryPrice(PosData, this.BOSContext);
-                        var commonResult7 = KDObjectConverter.SerializeObject(result6);
+                        var deliveryPriceResult = priceService.GetDeliveryPrice(PosData, this.BOSContext);
+                        var deliveryPriceResultJson = KDObjectConverter.SerializeObject(deliveryPriceResult);
                         context.Response.ContentType = "application/json";
-                        context.Response.Write(commonResult7);
+                        context.Response.Write(deliveryPriceResultJson);
                         break;
                     case "PURCHASEPRICESERVICE":
-                        var priceService2 = new IxbeNo.DE.SCM.App.Core.PriceService();
-                        var result7 = priceService2.GetPurchasePrice(PosData, this.BOSContext);
-                        var commonResult8 = KDObjectConverter.SerializeObject(result7);
+                        var purchasePriceService = new IxbeNo.DE.SCM.App.Core.PriceService();
+                        var purchasePriceResult = purchasePriceService.GetPurchasePrice(PosData, this.BOSContext);
+                        var purchasePriceResultJson = KDObjectConverter.SerializeObject(purchasePriceResult);
                         context.Response.ContentType = "application/json";
-                        context.Response.Write(commonResult8);
+                        context.Response.Write(purchasePriceResultJson);
                         break;
                     case "ORDERDATESERVICE":
                         var orderDateService = new IxbeNo.DE.SCM.App.Core.OrderDateService();
@@ -328,50 +328,50 @@ namespace IxbeNo.DE.Mobile.Web.API
                         context.Response.Write(rechargeResultjson);
                         break;
                     case "RECHARGERESULTSERVICE":
-                        var rechargeService2 = new IxbeNo.DE.SCM.App.Core.OnlinePayService();
-                        var rechargeResult2 = rechargeService2.QueryRechargeOrder(PosData, this.BOSContext, context);
-                        var rechargeResultjson2 = KDObjectConverter.SerializeObject(rechargeResult2);
+                        var rechargeQueryService = new IxbeNo.DE.SCM.App.Core.OnlinePayService();
+                        var rechargeQueryResult = rechargeQueryService.QueryRechargeOrder(PosData, this.BOSContext, context);
+                        var rechargeQueryResultjson = KDObjectConverter.SerializeObject(rechargeQueryResult);
                         context.Response.ContentType = "application/json";
-                        context.Response.Write(rechargeResultjson2);
+                        context.Response.Write(rechargeQueryResultjson);
                         break;
                     case "ONLINEPAYSERVICE":
                         var onlinePayService = new IxbeNo.DE.SCM.App.Core.OnlinePayService();
-                        var onlineResult2 = onlinePayService.OnlinePay(PosData, this.BOSContext, context);
-                        var onlineResultjson = KDObjectConverter.SerializeObject(onlineResult2);
+                        var onlinePayResult = onlinePayService.OnlinePay(PosData, this.BOSContext, context);
+                        var onlineResultjson = KDObjectConverter.SerializeObject(onlinePayResult);
                         context.Response.ContentType = "application/json";
                         context.Response.Write(onlineResultjson);
                         break;
                     case "ONLINEPAYRESULTSERVICE":
-                        var onlinePayService2 = new IxbeNo.DE.SCM.App.Core.OnlinePayService();
-                        var onlineResult = onlinePayService2.QueryOrder(PosData, this.BOSContext, context);
-                        var onlineResultjson2 = KDObjectConverter.SerializeObject(onlineResult);
+                        var onlinePayQueryService = new IxbeNo.DE.SCM.App.Core.OnlinePayService();
+                        var onlineResult = onlinePayQueryService.QueryOrder(PosData, this.BOSContext, context);
+                        var onlineQueryResultjson = KDObjectConverter.SerializeObject(onlineResult);
                         context.Response.ContentType = "application/json";
-                        context.Response.Write(onlineResultjson2);
+                        context.Response.Write(onlineQueryResultjson);
                         break;
                     case "INVENTORYCHECKSERVICE":
                         var inventoryCheckService = new IxbeNo.DE.SCM.App.Core.InventoryCheckService();
-                        var result9 = inventoryCheckService.ExecuteService(PosData, this.BOSContext);
-                        var commonResult9 = KDObjectConverter.SerializeObject(result9);
+                        var inventoryCheckResult = inventoryCheckService.ExecuteService(PosData, this.BOSContext);
+                        var inventoryCheckResultJson = KDObjectConverter.SerializeObject(inventoryCheckResult);
                         context.Response.ContentType = "application/json";
-                        context.Response.Write(commonResult9);
+                        context.Response.Write(inventoryCheckResultJson);
                         break;
                     case "DELIVERYORGSERVICE":
                         var bizRelationshipService = new BizRelationshipService();
                         var bizRelationshipResult = bizRelationshipService.GetDeliveryOrg(PosData, this.BOSContext);
-                        var commonResult10 = KDObjectConverter.SerializeObject(bizRelationshipResult);
+                        var bizRelationshipResultJson = KDObjectConverter.SerializeObject(bizRelationshipResult);
                         context.Response.ContentType = "application/json";
-                        context.Response.Write(commonResult10);
+                        context.Response.Write(bizRelationshipResultJson);
                         break;
                     case "SWITCHORGSERVICE":
                         var arg = KDObjectConverter.DeserializeObject<SwitchOrgArg>(PosData);
                         var jsonstr = "";
                         if (arg.OrgId != 0)
                         {
-                            var result13 = OrganizationServiceHelper.ReadOrgInfoByOrgId(BOSContext, arg.OrgId);
-                            BOSContext.CurrentOrganizationInfo.AcctOrgType = result13.AcctOrgType;
-                            BOSContext.CurrentOrganizationInfo.FunctionIds = result13.OrgFunctions.Split(',').ToList().Select(item => long.Parse(item)).ToList();
-                            BOSContext.CurrentOrganizationInfo.ID = result13.Id;
-                            BOSContext.CurrentOrganizationInfo.Name = result13.Name;
+                            var orgInfo = OrganizationServiceHelper.ReadOrgInfoByOrgId(BOSContext, arg.OrgId);
+                            BOSContext.CurrentOrganizationInfo.AcctOrgType = orgInfo.AcctOrgType;
+                            BOSContext.CurrentOrganizationInfo.FunctionIds = orgInfo.OrgFunctions.Split(',').ToList().Select(item => long.Parse(item)).ToList();
+                            BOSContext.CurrentOrganizationInfo.ID = orgInfo.Id;
+                            BOSContext.CurrentOrganizationInfo.Name = orgInfo.Name;
                             jsonstr = KDObjectConverter.SerializeObject(BOSContext.CurrentOrganizationInfo);
                         }
                         HandlerSuccessRespone(context, SUCCESS, JSONObject.Parse(jsonstr));
@@ -379,9 +379,9 @@ namespace IxbeNo.DE.Mobile.Web.API
                     case "GETWXSDKCONFIG":
                         var wechatService = new WeChatService();
                         var wechatResult = wechatService.GetSDKConfig(BOSContext, jsonParam.GetLong("OrgId"), jsonParam.GetString("AppId"), jsonParam.GetString("PageUrl"));
-                        var commonResult11 = KDObjectConverter.SerializeObject(wechatResult);
+                        var wechatResultJson = KDObjectConverter.SerializeObject(wechatResult);
                         context.Response.ContentType = "application/json";
-                        context.Response.Write(commonResult11);
+                        context.Response.Write(wechatResultJson);
                         break;
                     case "DELIVERYMETHODSERVICE":
                         DeliveryMethodHelper.Select(PosData, this.BOSContext, context);
@@ -397,10 +397,10 @@ namespace IxbeNo.DE.Mobile.Web.API
                         break;
                     case "CANSALEQTYSERVICE":
                         var canSaleQtyService = new IxbeNo.DE.SCM.App.Core.CanSaleQtyService();
-                        var result17 = canSaleQtyService.ExecuteService(PosData, this.BOSContext);
-                        var commonResult12 = KDObjectConverter.SerializeObject(result17);
+                        var canSaleQtyResult = canSaleQtyService.ExecuteService(PosData, this.BOSContext);
+                        var canSaleQtyResultJson = KDObjectConverter.SerializeObject(canSaleQtyResult);
                         context.Response.ContentType = "application/json";
-                        context.Response.Write(commonResult12);
+                        context.Response.Write(canSaleQtyResultJson);
                         break;
                     case "GETMATERIAL":
                         MaterialHelper.GetMaterials(PosData, this.BOSContext, context);

@@ -63,8 +63,8 @@ namespace IxbeNo.DE.Mobile.Web.API
                     sw.Start();
                 }
                 // The same file-name gate as the other handlers: only Mobile.cymapi passes.
-                string action2 = BaseFunc.GetActionMethod(context).ToUpper();
-                if (action2 != "MOBILE")
+                string actionMethod = BaseFunc.GetActionMethod(context).ToUpper();
+                if (actionMethod != "MOBILE")
                 {
                     BaseFunc.HandlerFailRespone(context, ResponseEnum.UNDEFINE_API, "接口不存在。");
                     return;

@@ -53,8 +53,8 @@ namespace IxbeNo.DE.Mobile.Web.API
                     key = random.Next();
                     sw.Start();
                 }
-                string action2 = BaseFunc.GetActionMethod(context).ToUpper();
-                if (action2 != "MOBILE")
+                string actionMethod = BaseFunc.GetActionMethod(context).ToUpper();
+                if (actionMethod != "MOBILE")
                 {
                     BaseFunc.HandlerFailRespone(context, ResponseEnum.UNDEFINE_API, "接口不存在。");
                     return;
