@@ -16,8 +16,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
             // MobileCommonService.
             var msgCenter = new MessageCenterService();
             var jo = msgCenter.HandleMessage(BOSContext, posData);
-            var jo1 = MobileCommonService.WrapSuccess(jo, 0);
-            return jo1;
+            return MobileCommonService.WrapSuccess(jo, 0);
         }
     }
 }

@@ -39,7 +39,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
             return BaseFunc.GetCommonResponse(ResponseCode.Success, new
                 {
                     Key = systemProfileQueryArgs.Key,
-                    Value = (object)commonService.GetSystemProfile(BOSContext, systemProfileQueryArgs.OrgId, formId, systemProfileQueryArgs.Key, systemProfileQueryArgs.DefaultValue)
+                    Value = commonService.GetSystemProfile(BOSContext, systemProfileQueryArgs.OrgId, formId, systemProfileQueryArgs.Key, systemProfileQueryArgs.DefaultValue)
                 }, ResponseMessage.Success);
         }
     }
