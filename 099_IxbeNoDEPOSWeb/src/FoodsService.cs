@@ -298,17 +298,17 @@ namespace IxbeNo.DE.POS.Web
             {
                 var obj = new
                 {
-                    FENTRYID = long.Parse(((object)row["FENTRYID"]).ToString()),
-                    FOGNO = long.Parse(row["FOGNO"] == null ? "0" : ((object)row["FOGNO"]).ToString()),
-                    FNUMBER = row["FNUMBER"] == null ? "" : ((object)row["FNUMBER"]).ToString(),
-                    FNAME = row["FNAME"] == null ? "" : ((object)row["FNAME"]).ToString(),
-                    FPRICE = double.Parse(row["FPRICE"] == null ? "0" : ((object)row["FPRICE"]).ToString()),
-                    QTY = double.Parse(row["QTY"] == null ? "0" : ((object)row["QTY"]).ToString()),
-                    AMT = double.Parse(row["AMT"] == null ? "0" : ((object)row["AMT"]).ToString()),
-                    FOODID = long.Parse(row["FOODID"] == null ? "0" : ((object)row["FOODID"]).ToString()),
-                    SELECTQTY = double.Parse(row["SELECTQTY"] == null ? "0" : ((object)row["SELECTQTY"]).ToString()),
-                    MUTEXGROUP = long.Parse(row["MUTEXGROUP"] == null ? "0" : ((object)row["MUTEXGROUP"]).ToString()),
-                    ISSELECT = row["ISSELECT"] == null ? "" : ((object)row["ISSELECT"]).ToString(),
+                    FENTRYID = long.Parse(row["FENTRYID"].ToString()),
+                    FOGNO = long.Parse(row["FOGNO"] == null ? "0" : row["FOGNO"].ToString()),
+                    FNUMBER = row["FNUMBER"] == null ? "" : row["FNUMBER"].ToString(),
+                    FNAME = row["FNAME"] == null ? "" : row["FNAME"].ToString(),
+                    FPRICE = double.Parse(row["FPRICE"] == null ? "0" : row["FPRICE"].ToString()),
+                    QTY = double.Parse(row["QTY"] == null ? "0" : row["QTY"].ToString()),
+                    AMT = double.Parse(row["AMT"] == null ? "0" : row["AMT"].ToString()),
+                    FOODID = long.Parse(row["FOODID"] == null ? "0" : row["FOODID"].ToString()),
+                    SELECTQTY = double.Parse(row["SELECTQTY"] == null ? "0" : row["SELECTQTY"].ToString()),
+                    MUTEXGROUP = long.Parse(row["MUTEXGROUP"] == null ? "0" : row["MUTEXGROUP"].ToString()),
+                    ISSELECT = row["ISSELECT"] == null ? "" : row["ISSELECT"].ToString(),
                 };
 
                 results.Add(obj);
@@ -361,7 +361,7 @@ namespace IxbeNo.DE.POS.Web
 
                 for (var i = 0; i < results_combine.Count; i++)
                 {
-                    if (((object)row["FOODID"]).ToString() == results_combine[i].GetType().GetProperty("FOODID").GetValue(results_combine[i], null).ToString())
+                    if (row["FOODID"].ToString() == results_combine[i].GetType().GetProperty("FOODID").GetValue(results_combine[i], null).ToString())
                     {
                         myfoodCombine_sub.Add(results_combine[i]);
                     }
@@ -369,24 +369,24 @@ namespace IxbeNo.DE.POS.Web
 
                 var obj = new
                 {
-                    FOODID = long.Parse(((object)row["FOODID"]).ToString()),
-                    FOODTYPE = long.Parse(row["FOODTYPE"] == null ? "1" : ((object)row["FOODTYPE"]).ToString()),
-                    FNUMBER = row["FNUMBER"] == null ? "0" : ((object)row["FNUMBER"]).ToString(),
-                    FPRICE = double.Parse(row["FPRICE"] == null ? "0" : ((object)row["FPRICE"]).ToString()),
-                    FNAME = row["FNAME"] == null ? "" : ((object)row["FNAME"]).ToString(),
-                    KINDNO = long.Parse(row["KINDNO"] == null ? "0" : ((object)row["KINDNO"]).ToString()),
-                    FUSEORGID = long.Parse(row["FUSEORGID"] == null ? "0" : ((object)row["FUSEORGID"]).ToString()),
-                    FFOODGROUP = long.Parse(row["FFOODGROUP"] == null ? "0" : ((object)row["FFOODGROUP"]).ToString()),
-                    FOODCODE = row["FOODCODE"] == null ? "" : ((object)row["FOODCODE"]).ToString(),
-                    BARDCODE = row["BARDCODE"] == null ? "" : ((object)row["BARDCODE"]).ToString(),
-                    ISREVOKED = row["ISREVOKED"] == null ? "0" : ((object)row["ISREVOKED"]).ToString(),
-                    ISDISALE = row["ISDISALE"] == null ? "" : ((object)row["ISDISALE"]).ToString(),
+                    FOODID = long.Parse(row["FOODID"].ToString()),
+                    FOODTYPE = long.Parse(row["FOODTYPE"] == null ? "1" : row["FOODTYPE"].ToString()),
+                    FNUMBER = row["FNUMBER"] == null ? "0" : row["FNUMBER"].ToString(),
+                    FPRICE = double.Parse(row["FPRICE"] == null ? "0" : row["FPRICE"].ToString()),
+                    FNAME = row["FNAME"] == null ? "" : row["FNAME"].ToString(),
+                    KINDNO = long.Parse(row["KINDNO"] == null ? "0" : row["KINDNO"].ToString()),
+                    FUSEORGID = long.Parse(row["FUSEORGID"] == null ? "0" : row["FUSEORGID"].ToString()),
+                    FFOODGROUP = long.Parse(row["FFOODGROUP"] == null ? "0" : row["FFOODGROUP"].ToString()),
+                    FOODCODE = row["FOODCODE"] == null ? "" : row["FOODCODE"].ToString(),
+                    BARDCODE = row["BARDCODE"] == null ? "" : row["BARDCODE"].ToString(),
+                    ISREVOKED = row["ISREVOKED"] == null ? "0" : row["ISREVOKED"].ToString(),
+                    ISDISALE = row["ISDISALE"] == null ? "" : row["ISDISALE"].ToString(),
                     EATTYPE = 1,
-                    FKIND_FNUMBER = row["KIND_FNUMBER"] == null ? "" : ((object)row["KIND_FNUMBER"]).ToString(),
-                    FUnit = long.Parse(row["FUnit"] == null ? "0" : ((object)row["FUnit"]).ToString()),
-                    FUNITNAME = row["FUNITNAME"] == null ? "" : ((object)row["FUNITNAME"]).ToString(),
+                    FKIND_FNUMBER = row["KIND_FNUMBER"] == null ? "" : row["KIND_FNUMBER"].ToString(),
+                    FUnit = long.Parse(row["FUnit"] == null ? "0" : row["FUnit"].ToString()),
+                    FUNITNAME = row["FUNITNAME"] == null ? "" : row["FUNITNAME"].ToString(),
                     FCOMBINE = myfoodCombine_sub,
-                    FMATERIALBARCODE = row["FMATERIALBARCODE"] == null ? "" : ((object)row["FMATERIALBARCODE"]).ToString(),
+                    FMATERIALBARCODE = row["FMATERIALBARCODE"] == null ? "" : row["FMATERIALBARCODE"].ToString(),
                 };
                 results.Add(obj);
             }
@@ -409,17 +409,17 @@ namespace IxbeNo.DE.POS.Web
 
                 var obj = new
                 {
-                    FENTRYID = long.Parse(((object)row["FENTRYID"]).ToString()),
-                    FOGNO = long.Parse(row["FOGNO"] == null ? "0" : ((object)row["FOGNO"]).ToString()),
-                    FNUMBER = row["FNUMBER"] == null ? "" : ((object)row["FNUMBER"]).ToString(),
-                    FNAME = row["FNAME"] == null ? "" : ((object)row["FNAME"]).ToString(),
-                    FPRICE = double.Parse(row["FPRICE"] == null ? "0" : ((object)row["FPRICE"]).ToString()),
-                    QTY = double.Parse(row["QTY"] == null ? "0" : ((object)row["QTY"]).ToString()),
-                    AMT = double.Parse(row["AMT"] == null ? "0" : ((object)row["AMT"]).ToString()),
-                    FOODID = long.Parse(row["FOODID"] == null ? "0" : ((object)row["FOODID"]).ToString()),
-                    SELECTQTY = double.Parse(row["SELECTQTY"] == null ? "0" : ((object)row["SELECTQTY"]).ToString()),
-                    MUTEXGROUP = long.Parse(row["MUTEXGROUP"] == null ? "0" : ((object)row["MUTEXGROUP"]).ToString()),
-                    ISSELECT = row["ISSELECT"] == null ? "" : ((object)row["ISSELECT"]).ToString(),
+                    FENTRYID = long.Parse(row["FENTRYID"].ToString()),
+                    FOGNO = long.Parse(row["FOGNO"] == null ? "0" : row["FOGNO"].ToString()),
+                    FNUMBER = row["FNUMBER"] == null ? "" : row["FNUMBER"].ToString(),
+                    FNAME = row["FNAME"] == null ? "" : row["FNAME"].ToString(),
+                    FPRICE = double.Parse(row["FPRICE"] == null ? "0" : row["FPRICE"].ToString()),
+                    QTY = double.Parse(row["QTY"] == null ? "0" : row["QTY"].ToString()),
+                    AMT = double.Parse(row["AMT"] == null ? "0" : row["AMT"].ToString()),
+                    FOODID = long.Parse(row["FOODID"] == null ? "0" : row["FOODID"].ToString()),
+                    SELECTQTY = double.Parse(row["SELECTQTY"] == null ? "0" : row["SELECTQTY"].ToString()),
+                    MUTEXGROUP = long.Parse(row["MUTEXGROUP"] == null ? "0" : row["MUTEXGROUP"].ToString()),
+                    ISSELECT = row["ISSELECT"] == null ? "" : row["ISSELECT"].ToString(),
                 };
                 results.Add(obj); ;
             }
@@ -460,23 +460,23 @@ namespace IxbeNo.DE.POS.Web
             {
                 var obj = new
                 {
-                    FOODID = long.Parse(((object)row["FOODID"]).ToString()),
-                    FOODTYPE = long.Parse(row["FOODTYPE"] == null ? "1" : ((object)row["FOODTYPE"]).ToString()),
-                    FNUMBER = row["FNUMBER"] == null ? "0" : ((object)row["FNUMBER"]).ToString(),
-                    FPRICE = double.Parse(row["FPRICE"] == null ? "0" : ((object)row["FPRICE"]).ToString()),
-                    FNAME = row["FNAME"] == null ? "" : ((object)row["FNAME"]).ToString(),
-                    KINDNO = long.Parse(row["KINDNO"] == null ? "0" : ((object)row["KINDNO"]).ToString()),
-                    FUSEORGID = long.Parse(row["FUSEORGID"] == null ? "0" : ((object)row["FUSEORGID"]).ToString()),
-                    FFOODGROUP = long.Parse(row["FFOODGROUP"] == null ? "0" : ((object)row["FFOODGROUP"]).ToString()),
-                    FOODCODE = row["FOODCODE"] == null ? "" : ((object)row["FOODCODE"]).ToString(),
-                    BARDCODE = row["BARDCODE"] == null ? "" : ((object)row["BARDCODE"]).ToString(),
-                    ISREVOKED = row["ISREVOKED"] == null ? "0" : ((object)row["ISREVOKED"]).ToString(),
-                    ISDISALE = row["ISDISALE"] == null ? "" : ((object)row["ISDISALE"]).ToString(),
-                    FKIND_FNUMBER = row["KIND_FNUMBER"] == null ? "" : ((object)row["KIND_FNUMBER"]).ToString(),
-                    FUnit = long.Parse(row["FUnit"] == null ? "0" : ((object)row["FUnit"]).ToString()),
-                    FUNITNAME = row["FUNITNAME"] == null ? "" : ((object)row["FUNITNAME"]).ToString(),
-                    FCOMBINE = GetFoodCombineInfo(ctx, long.Parse(((object)row["FOODID"]).ToString())),
-                    FMATERIALBARCODE = row["FMATERIALBARCODE"] == null ? "" : ((object)row["FMATERIALBARCODE"]).ToString(),
+                    FOODID = long.Parse(row["FOODID"].ToString()),
+                    FOODTYPE = long.Parse(row["FOODTYPE"] == null ? "1" : row["FOODTYPE"].ToString()),
+                    FNUMBER = row["FNUMBER"] == null ? "0" : row["FNUMBER"].ToString(),
+                    FPRICE = double.Parse(row["FPRICE"] == null ? "0" : row["FPRICE"].ToString()),
+                    FNAME = row["FNAME"] == null ? "" : row["FNAME"].ToString(),
+                    KINDNO = long.Parse(row["KINDNO"] == null ? "0" : row["KINDNO"].ToString()),
+                    FUSEORGID = long.Parse(row["FUSEORGID"] == null ? "0" : row["FUSEORGID"].ToString()),
+                    FFOODGROUP = long.Parse(row["FFOODGROUP"] == null ? "0" : row["FFOODGROUP"].ToString()),
+                    FOODCODE = row["FOODCODE"] == null ? "" : row["FOODCODE"].ToString(),
+                    BARDCODE = row["BARDCODE"] == null ? "" : row["BARDCODE"].ToString(),
+                    ISREVOKED = row["ISREVOKED"] == null ? "0" : row["ISREVOKED"].ToString(),
+                    ISDISALE = row["ISDISALE"] == null ? "" : row["ISDISALE"].ToString(),
+                    FKIND_FNUMBER = row["KIND_FNUMBER"] == null ? "" : row["KIND_FNUMBER"].ToString(),
+                    FUnit = long.Parse(row["FUnit"] == null ? "0" : row["FUnit"].ToString()),
+                    FUNITNAME = row["FUNITNAME"] == null ? "" : row["FUNITNAME"].ToString(),
+                    FCOMBINE = GetFoodCombineInfo(ctx, long.Parse(row["FOODID"].ToString())),
+                    FMATERIALBARCODE = row["FMATERIALBARCODE"] == null ? "" : row["FMATERIALBARCODE"].ToString(),
                 };
                 results.Add(obj); ;
             }
@@ -530,9 +530,9 @@ namespace IxbeNo.DE.POS.Web
             var querydo = DBUtils.ExecuteDynamicObject(ctx, strSql);
             foreach (var row in querydo)
             {
-                var bardcode = row["BARDCODE"] == null ? "" : ((object)row["BARDCODE"]).ToString();
+                var bardcode = row["BARDCODE"] == null ? "" : row["BARDCODE"].ToString();
 
-                var fpricex = double.Parse(row["FPRICE"] == null ? "0" : ((object)row["FPRICE"]).ToString());
+                var fpricex = double.Parse(row["FPRICE"] == null ? "0" : row["FPRICE"].ToString());
                 // 价格乘以100，转为整数字符串，左侧补 0 补齐到5位
                 var strx = Math.Round(fpricex*100, 0).ToString().PadLeft(5, '0');
 
@@ -541,24 +541,24 @@ namespace IxbeNo.DE.POS.Web
 
                 var obj = new
                 {
-                    FOODID = long.Parse(((object)row["FOODID"]).ToString()),
-                    FOODTYPE = long.Parse(row["FOODTYPE"] == null ? "1" : ((object)row["FOODTYPE"]).ToString()),
-                    FNUMBER = row["FNUMBER"] == null ? "0" : ((object)row["FNUMBER"]).ToString(),
-                    FPRICE = double.Parse(row["FPRICE"] == null ? "0" : ((object)row["FPRICE"]).ToString()),
-                    FNAME = row["FNAME"] == null ? "" : ((object)row["FNAME"]).ToString(),
-                    KINDNO = long.Parse(row["KINDNO"] == null ? "0" : ((object)row["KINDNO"]).ToString()),
-                    FUSEORGID = long.Parse(row["FUSEORGID"] == null ? "0" : ((object)row["FUSEORGID"]).ToString()),
-                    FFOODGROUP = long.Parse(row["FFOODGROUP"] == null ? "0" : ((object)row["FFOODGROUP"]).ToString()),
-                    FOODCODE = row["FOODCODE"] == null ? "" : ((object)row["FOODCODE"]).ToString(),
-                    BARDCODE = row["BARDCODE"] == null ? "" : ((object)row["BARDCODE"]).ToString(),
+                    FOODID = long.Parse(row["FOODID"].ToString()),
+                    FOODTYPE = long.Parse(row["FOODTYPE"] == null ? "1" : row["FOODTYPE"].ToString()),
+                    FNUMBER = row["FNUMBER"] == null ? "0" : row["FNUMBER"].ToString(),
+                    FPRICE = double.Parse(row["FPRICE"] == null ? "0" : row["FPRICE"].ToString()),
+                    FNAME = row["FNAME"] == null ? "" : row["FNAME"].ToString(),
+                    KINDNO = long.Parse(row["KINDNO"] == null ? "0" : row["KINDNO"].ToString()),
+                    FUSEORGID = long.Parse(row["FUSEORGID"] == null ? "0" : row["FUSEORGID"].ToString()),
+                    FFOODGROUP = long.Parse(row["FFOODGROUP"] == null ? "0" : row["FFOODGROUP"].ToString()),
+                    FOODCODE = row["FOODCODE"] == null ? "" : row["FOODCODE"].ToString(),
+                    BARDCODE = row["BARDCODE"] == null ? "" : row["BARDCODE"].ToString(),
                     FTAGCODE = tagCode,
-                    ISREVOKED = row["ISREVOKED"] == null ? "0" : ((object)row["ISREVOKED"]).ToString(),
-                    ISDISALE = row["ISDISALE"] == null ? "" : ((object)row["ISDISALE"]).ToString(),
-                    FKIND_FNUMBER = row["KIND_FNUMBER"] == null ? "" : ((object)row["KIND_FNUMBER"]).ToString(),
-                    FUnit = long.Parse(row["FUnit"] == null ? "0" : ((object)row["FUnit"]).ToString()),
-                    FUNITNAME = row["FUNITNAME"] == null ? "" : ((object)row["FUNITNAME"]).ToString(),
-                    FCOMBINE = GetFoodCombineInfo(ctx, long.Parse(((object)row["FOODID"]).ToString())),
-                    FMATERIALBARCODE = row["FMATERIALBARCODE"] == null ? "" : ((object)row["FMATERIALBARCODE"]).ToString(),
+                    ISREVOKED = row["ISREVOKED"] == null ? "0" : row["ISREVOKED"].ToString(),
+                    ISDISALE = row["ISDISALE"] == null ? "" : row["ISDISALE"].ToString(),
+                    FKIND_FNUMBER = row["KIND_FNUMBER"] == null ? "" : row["KIND_FNUMBER"].ToString(),
+                    FUnit = long.Parse(row["FUnit"] == null ? "0" : row["FUnit"].ToString()),
+                    FUNITNAME = row["FUNITNAME"] == null ? "" : row["FUNITNAME"].ToString(),
+                    FCOMBINE = GetFoodCombineInfo(ctx, long.Parse(row["FOODID"].ToString())),
+                    FMATERIALBARCODE = row["FMATERIALBARCODE"] == null ? "" : row["FMATERIALBARCODE"].ToString(),
                     FTAGURL = miniProgramurl.ToString() + tagCode,
                 };
                 results.Add(obj); ;
@@ -579,15 +579,15 @@ namespace IxbeNo.DE.POS.Web
 
                 var obj = new
                 {
-                    FORGID = long.Parse(((object)row["FORGID"]).ToString()),
-                    FNUMBER = row["FNUMBER"] == null ? "0" : ((object)row["FNUMBER"]).ToString(),
-                    FNAME = row["FNAME"] == null ? "" : ((object)row["FNAME"]).ToString(),
-                    FCONTACT = row["FCONTACT"] == null ? "" : ((object)row["FCONTACT"]).ToString(),
-                    FTEL = row["FTEL"] == null ? "" : ((object)row["FTEL"]).ToString(),
-                    FADDRESS = row["FADDRESS"] == null ? "" : ((object)row["FADDRESS"]).ToString(),
-                    FFORBIDSTATUS = row["FFORBIDSTATUS"] == null ? "" : ((object)row["FFORBIDSTATUS"]).ToString(),
-                    FDOCUMENTSTATUS = row["FDOCUMENTSTATUS"] == null ? "" : ((object)row["FDOCUMENTSTATUS"]).ToString(),
-                    FDESCRIPTION = row["FDESCRIPTION"] == null ? "" : ((object)row["FDESCRIPTION"]).ToString(),
+                    FORGID = long.Parse(row["FORGID"].ToString()),
+                    FNUMBER = row["FNUMBER"] == null ? "0" : row["FNUMBER"].ToString(),
+                    FNAME = row["FNAME"] == null ? "" : row["FNAME"].ToString(),
+                    FCONTACT = row["FCONTACT"] == null ? "" : row["FCONTACT"].ToString(),
+                    FTEL = row["FTEL"] == null ? "" : row["FTEL"].ToString(),
+                    FADDRESS = row["FADDRESS"] == null ? "" : row["FADDRESS"].ToString(),
+                    FFORBIDSTATUS = row["FFORBIDSTATUS"] == null ? "" : row["FFORBIDSTATUS"].ToString(),
+                    FDOCUMENTSTATUS = row["FDOCUMENTSTATUS"] == null ? "" : row["FDOCUMENTSTATUS"].ToString(),
+                    FDESCRIPTION = row["FDESCRIPTION"] == null ? "" : row["FDESCRIPTION"].ToString(),
                 };
                 results.Add(obj); ;
             }
@@ -610,12 +610,12 @@ namespace IxbeNo.DE.POS.Web
 
                 var obj = new
                 {
-                    FORGID = long.Parse(((object)row["FUSEORGID"]).ToString()),
-                    FDEPTID = long.Parse(((object)row["FDEPTID"]).ToString()),
-                    FNUMBER = row["FNUMBER"] == null ? "0" : ((object)row["FNUMBER"]).ToString(),
-                    FNAME = row["FNAME"] == null ? "" : ((object)row["FNAME"]).ToString(),
-                    FFORBIDSTATUS = row["FFORBIDSTATUS"] == null ? "" : ((object)row["FFORBIDSTATUS"]).ToString(),
-                    FDESCRIPTION = row["FDESCRIPTION"] == null ? "" : ((object)row["FDESCRIPTION"]).ToString(),
+                    FORGID = long.Parse(row["FUSEORGID"].ToString()),
+                    FDEPTID = long.Parse(row["FDEPTID"].ToString()),
+                    FNUMBER = row["FNUMBER"] == null ? "0" : row["FNUMBER"].ToString(),
+                    FNAME = row["FNAME"] == null ? "" : row["FNAME"].ToString(),
+                    FFORBIDSTATUS = row["FFORBIDSTATUS"] == null ? "" : row["FFORBIDSTATUS"].ToString(),
+                    FDESCRIPTION = row["FDESCRIPTION"] == null ? "" : row["FDESCRIPTION"].ToString(),
                 };
                 results.Add(obj); ;
             }
@@ -634,11 +634,11 @@ namespace IxbeNo.DE.POS.Web
 
                 var obj = new
                 {
-                    FID = long.Parse(((object)row["FID"]).ToString()),
-                    FNUMBER = row["FNUMBER"] == null ? "0" : ((object)row["FNUMBER"]).ToString(),
-                    FNAME = row["FNAME"] == null ? "" : ((object)row["FNAME"]).ToString(),
-                    FFORBIDSTATUS = row["FFORBIDSTATUS"] == null ? "" : ((object)row["FFORBIDSTATUS"]).ToString(),
-                    MAXDISCPERCENT = long.Parse(row["MAXDISCPERCENT"] == null ? "0" : ((object)row["MAXDISCPERCENT"]).ToString()),
+                    FID = long.Parse(row["FID"].ToString()),
+                    FNUMBER = row["FNUMBER"] == null ? "0" : row["FNUMBER"].ToString(),
+                    FNAME = row["FNAME"] == null ? "" : row["FNAME"].ToString(),
+                    FFORBIDSTATUS = row["FFORBIDSTATUS"] == null ? "" : row["FFORBIDSTATUS"].ToString(),
+                    MAXDISCPERCENT = long.Parse(row["MAXDISCPERCENT"] == null ? "0" : row["MAXDISCPERCENT"].ToString()),
                 };
                 results.Add(obj); ;
             }
@@ -658,10 +658,10 @@ namespace IxbeNo.DE.POS.Web
 
                 var obj = new
                 {
-                    FID = long.Parse(((object)row["FID"]).ToString()),
-                    FNUMBER = row["FNUMBER"] == null ? "0" : ((object)row["FNUMBER"]).ToString(),
-                    FNAME = row["FNAME"] == null ? "" : ((object)row["FNAME"]).ToString(),
-                    FFORBIDSTATUS = row["FFORBIDSTATUS"] == null ? "" : ((object)row["FFORBIDSTATUS"]).ToString(),
+                    FID = long.Parse(row["FID"].ToString()),
+                    FNUMBER = row["FNUMBER"] == null ? "0" : row["FNUMBER"].ToString(),
+                    FNAME = row["FNAME"] == null ? "" : row["FNAME"].ToString(),
+                    FFORBIDSTATUS = row["FFORBIDSTATUS"] == null ? "" : row["FFORBIDSTATUS"].ToString(),
                 };
                 results.Add(obj); ;
             }
@@ -685,13 +685,13 @@ namespace IxbeNo.DE.POS.Web
 
                 var obj = new
                 {
-                    FID = long.Parse(((object)row["FID"]).ToString()),
-                    FNUMBER = row["FNUMBER"] == null ? "0" : ((object)row["FNUMBER"]).ToString(),
-                    FNAME = row["FNAME"] == null ? "" : ((object)row["FNAME"]).ToString(),
-                    FFORBIDSTATUS = row["FFORBIDSTATUS"] == null ? "" : ((object)row["FFORBIDSTATUS"]).ToString(),
-                    FEELCODE = row["FEELCODE"] == null ? "" : ((object)row["FEELCODE"]).ToString(),
-                    FEELKIND = row["FEELKIND"] == null ? "" : ((object)row["FEELKIND"]).ToString(),
-                    FEELKINDFNAME = row["FEELKINDFNAME"] == null ? "" : ((object)row["FEELKINDFNAME"]).ToString(),
+                    FID = long.Parse(row["FID"].ToString()),
+                    FNUMBER = row["FNUMBER"] == null ? "0" : row["FNUMBER"].ToString(),
+                    FNAME = row["FNAME"] == null ? "" : row["FNAME"].ToString(),
+                    FFORBIDSTATUS = row["FFORBIDSTATUS"] == null ? "" : row["FFORBIDSTATUS"].ToString(),
+                    FEELCODE = row["FEELCODE"] == null ? "" : row["FEELCODE"].ToString(),
+                    FEELKIND = row["FEELKIND"] == null ? "" : row["FEELKIND"].ToString(),
+                    FEELKINDFNAME = row["FEELKINDFNAME"] == null ? "" : row["FEELKINDFNAME"].ToString(),
                 };
                 results.Add(obj); ;
             }
@@ -713,14 +713,14 @@ namespace IxbeNo.DE.POS.Web
 
                 var obj = new
                 {
-                    FID = long.Parse(((object)row["FID"]).ToString()),
-                    FNUMBER = row["FNUMBER"] == null ? "0" : ((object)row["FNUMBER"]).ToString(),
-                    FNAME = row["FNAME"] == null ? "" : ((object)row["FNAME"]).ToString(),
-                    FFORBIDSTATUS = row["FFORBIDSTATUS"] == null ? "" : ((object)row["FFORBIDSTATUS"]).ToString(),
-                    ESTTIME = long.Parse(row["ESTTIME"] == null ? "0" : ((object)row["ESTTIME"]).ToString()),
-                    ROOMSIZE = long.Parse(row["ROOMSIZE"] == null ? "0" : ((object)row["ROOMSIZE"]).ToString()),
-                    SERVICE = long.Parse(row["SERVICE"] == null ? "0" : ((object)row["SERVICE"]).ToString()),
-                    TEAPRICE = double.Parse(row["TEAPRICE"] == null ? "0" : ((object)row["TEAPRICE"]).ToString()),
+                    FID = long.Parse(row["FID"].ToString()),
+                    FNUMBER = row["FNUMBER"] == null ? "0" : row["FNUMBER"].ToString(),
+                    FNAME = row["FNAME"] == null ? "" : row["FNAME"].ToString(),
+                    FFORBIDSTATUS = row["FFORBIDSTATUS"] == null ? "" : row["FFORBIDSTATUS"].ToString(),
+                    ESTTIME = long.Parse(row["ESTTIME"] == null ? "0" : row["ESTTIME"].ToString()),
+                    ROOMSIZE = long.Parse(row["ROOMSIZE"] == null ? "0" : row["ROOMSIZE"].ToString()),
+                    SERVICE = long.Parse(row["SERVICE"] == null ? "0" : row["SERVICE"].ToString()),
+                    TEAPRICE = double.Parse(row["TEAPRICE"] == null ? "0" : row["TEAPRICE"].ToString()),
                 };
                 results.Add(obj); ;
             }
@@ -739,10 +739,10 @@ namespace IxbeNo.DE.POS.Web
 
                 var obj = new
                 {
-                    FID = long.Parse(((object)row["FID"]).ToString()),
-                    FNUMBER = row["FNUMBER"] == null ? "0" : ((object)row["FNUMBER"]).ToString(),
-                    FNAME = row["FNAME"] == null ? "" : ((object)row["FNAME"]).ToString(),
-                    FFORBIDSTATUS = row["FFORBIDSTATUS"] == null ? "A" : ((object)row["FFORBIDSTATUS"]).ToString(),
+                    FID = long.Parse(row["FID"].ToString()),
+                    FNUMBER = row["FNUMBER"] == null ? "0" : row["FNUMBER"].ToString(),
+                    FNAME = row["FNAME"] == null ? "" : row["FNAME"].ToString(),
+                    FFORBIDSTATUS = row["FFORBIDSTATUS"] == null ? "A" : row["FFORBIDSTATUS"].ToString(),
                 };
                 results.Add(obj); ;
             }
@@ -775,23 +775,23 @@ namespace IxbeNo.DE.POS.Web
 
                 var obj = new
                 {
-                    FID = long.Parse(((object)row["FID"]).ToString()),
-                    FNUMBER = row["FNUMBER"] == null ? "0" : ((object)row["FNUMBER"]).ToString(),
-                    FNAME = row["FNAME"] == null ? "" : ((object)row["FNAME"]).ToString(),
-                    FFORBIDSTATUS = row["FFORBIDSTATUS"] == null ? "" : ((object)row["FFORBIDSTATUS"]).ToString(),
-                    FFLOORINFO = long.Parse(row["FFLOORINFO"] == null ? "0" : ((object)row["FFLOORINFO"]).ToString()),
-                    FFLOORNAME = row["FFLOORNAME"] == null ? "" : ((object)row["FFLOORNAME"]).ToString(),
-                    FROOMSTATEINFO = long.Parse(row["FROOMSTATEINFO"] == null ? "0" : ((object)row["FROOMSTATEINFO"]).ToString()),
-                    FROOMSTATENAME = row["FROOMSTATENAME"] == null ? "" : ((object)row["FROOMSTATENAME"]).ToString(),
-                    FROOMTYPEINFO = long.Parse(row["FROOMTYPEINFO"] == null ? "0" : ((object)row["FROOMTYPEINFO"]).ToString()),
-                    FROOMTYPENAME = row["FROOMTYPENAME"] == null ? "" : ((object)row["FROOMTYPENAME"]).ToString(),
-                    PERSONNUM = long.Parse(row["PERSONNUM"] == null ? "0" : ((object)row["PERSONNUM"]).ToString()),
-                    BOOKNO = row["BOOKNO"] == null ? "" : ((object)row["BOOKNO"]).ToString(),
-                    PRICE1 = double.Parse(row["PRICE1"] == null ? "0" : ((object)row["PRICE1"]).ToString()),
-                    CANBOOK = row["CANBOOK"] == null ? "" : ((object)row["CANBOOK"]).ToString(),
-                    ISSERVICE = row["ISSERVICE"] == null ? "" : ((object)row["ISSERVICE"]).ToString(),
-                    ISNOTOPEN = row["ISNOTOPEN"] == null ? "" : ((object)row["ISNOTOPEN"]).ToString(),
-                    ISVISIBLE = row["ISVISIBLE"] == null ? "" : ((object)row["ISVISIBLE"]).ToString(),
+                    FID = long.Parse(row["FID"].ToString()),
+                    FNUMBER = row["FNUMBER"] == null ? "0" : row["FNUMBER"].ToString(),
+                    FNAME = row["FNAME"] == null ? "" : row["FNAME"].ToString(),
+                    FFORBIDSTATUS = row["FFORBIDSTATUS"] == null ? "" : row["FFORBIDSTATUS"].ToString(),
+                    FFLOORINFO = long.Parse(row["FFLOORINFO"] == null ? "0" : row["FFLOORINFO"].ToString()),
+                    FFLOORNAME = row["FFLOORNAME"] == null ? "" : row["FFLOORNAME"].ToString(),
+                    FROOMSTATEINFO = long.Parse(row["FROOMSTATEINFO"] == null ? "0" : row["FROOMSTATEINFO"].ToString()),
+                    FROOMSTATENAME = row["FROOMSTATENAME"] == null ? "" : row["FROOMSTATENAME"].ToString(),
+                    FROOMTYPEINFO = long.Parse(row["FROOMTYPEINFO"] == null ? "0" : row["FROOMTYPEINFO"].ToString()),
+                    FROOMTYPENAME = row["FROOMTYPENAME"] == null ? "" : row["FROOMTYPENAME"].ToString(),
+                    PERSONNUM = long.Parse(row["PERSONNUM"] == null ? "0" : row["PERSONNUM"].ToString()),
+                    BOOKNO = row["BOOKNO"] == null ? "" : row["BOOKNO"].ToString(),
+                    PRICE1 = double.Parse(row["PRICE1"] == null ? "0" : row["PRICE1"].ToString()),
+                    CANBOOK = row["CANBOOK"] == null ? "" : row["CANBOOK"].ToString(),
+                    ISSERVICE = row["ISSERVICE"] == null ? "" : row["ISSERVICE"].ToString(),
+                    ISNOTOPEN = row["ISNOTOPEN"] == null ? "" : row["ISNOTOPEN"].ToString(),
+                    ISVISIBLE = row["ISVISIBLE"] == null ? "" : row["ISVISIBLE"].ToString(),
                 };
                 results.Add(obj); ;
             }
@@ -812,10 +812,10 @@ namespace IxbeNo.DE.POS.Web
 
                 var obj = new
                 {
-                    FID = long.Parse(((object)row["FID"]).ToString()),
-                    FNUMBER = row["FNUMBER"] == null ? "0" : ((object)row["FNUMBER"]).ToString(),
-                    FNAME = row["FNAME"] == null ? "" : ((object)row["FNAME"]).ToString(),
-                    FFORBIDSTATUS = row["FFORBIDSTATUS"] == null ? "" : ((object)row["FFORBIDSTATUS"]).ToString(),
+                    FID = long.Parse(row["FID"].ToString()),
+                    FNUMBER = row["FNUMBER"] == null ? "0" : row["FNUMBER"].ToString(),
+                    FNAME = row["FNAME"] == null ? "" : row["FNAME"].ToString(),
+                    FFORBIDSTATUS = row["FFORBIDSTATUS"] == null ? "" : row["FFORBIDSTATUS"].ToString(),
                 };
                 results.Add(obj); ;
             }
@@ -833,10 +833,10 @@ namespace IxbeNo.DE.POS.Web
 
                 var obj = new
                 {
-                    BLNCTYPE = row["BLNCTYPE"] == null ? "0" : ((object)row["BLNCTYPE"]).ToString(),
-                    BLNCTYPENAME = row["BLNCTYPENAME"] == null ? "" : ((object)row["BLNCTYPENAME"]).ToString(),
-                    PAYTYPE = long.Parse(((object)row["PAYTYPE"]).ToString()),
-                    CANSCORE = row["CANSCORE"] == null ? "" : ((object)row["CANSCORE"]).ToString(),
+                    BLNCTYPE = row["BLNCTYPE"] == null ? "0" : row["BLNCTYPE"].ToString(),
+                    BLNCTYPENAME = row["BLNCTYPENAME"] == null ? "" : row["BLNCTYPENAME"].ToString(),
+                    PAYTYPE = long.Parse(row["PAYTYPE"].ToString()),
+                    CANSCORE = row["CANSCORE"] == null ? "" : row["CANSCORE"].ToString(),
                 };
                 results.Add(obj); ;
             }
@@ -943,9 +943,9 @@ namespace IxbeNo.DE.POS.Web
             {
                 var obj = new
                 {
-                    FID = long.Parse(((object)row["FID"]).ToString()),
-                    FNUMBER = row["FNUMBER"] == null ? "0" : ((object)row["FNUMBER"]).ToString(),
-                    FNAME = row["FNAME"] == null ? "" : ((object)row["FNAME"]).ToString(),
+                    FID = long.Parse(row["FID"].ToString()),
+                    FNUMBER = row["FNUMBER"] == null ? "0" : row["FNUMBER"].ToString(),
+                    FNAME = row["FNAME"] == null ? "" : row["FNAME"].ToString(),
                 };
                 results.Add(obj); ;
             }
@@ -962,9 +962,9 @@ INNER JOIN T_ORG_ORGANIZATIONS_l ORGL ON ORG.FORGID = ORGL.FORGID AND ORGL.FLOCA
 
                 var obj = new
                 {
-                    FORGID = long.Parse(((object)row["FORGID"]).ToString()),
-                    FNUMBER = row["FNUMBER"] == null ? "0" : ((object)row["FNUMBER"]).ToString(),
-                    FNAME = row["FNAME"] == null ? "" : ((object)row["FNAME"]).ToString(),
+                    FORGID = long.Parse(row["FORGID"].ToString()),
+                    FNUMBER = row["FNUMBER"] == null ? "0" : row["FNUMBER"].ToString(),
+                    FNAME = row["FNAME"] == null ? "" : row["FNAME"].ToString(),
                     FPrintBarCode = false
                 };
                 results.Add(obj); ;
