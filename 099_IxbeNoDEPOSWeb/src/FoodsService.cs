@@ -845,7 +845,7 @@ namespace IxbeNo.DE.POS.Web
         public static bool InsertPOSTrunEndTableCount(Context ctx, JToken filter)
         {
             var strError = "";
-            bool flag = true;
+            bool inserted = true;
             var FShopID = filter.GetValue<string>("FShopID");
             var FShopDay = filter.GetValue<string>("FShopDay");
             var FTableName = filter.GetValue<string>("FTableName");
@@ -882,14 +882,14 @@ namespace IxbeNo.DE.POS.Web
             catch (Exception e) {
                 strError = "插入失败（POS_TrunEndTableCount）！" + e.Message;
                 Logger.Debug("InsertPOSTrunEndTableCount", strError);
-                flag = false;
+                inserted = false;
             }
-            return flag;
+            return inserted;
         }
 
         public static bool InsertPOSTrunEndDataCount(Context ctx, JToken filter)
         {
-            bool flag = true;
+            bool inserted = true;
             var FShopID = filter.GetValue<string>("FShopID");
             var FShopDay = filter.GetValue<string>("FShopDay");
             var FStationNo = filter.GetValue<string>("FStationNo");
@@ -926,9 +926,9 @@ namespace IxbeNo.DE.POS.Web
             catch (Exception e) {
                 var strError = "插入失败（POS_TrunEndDataCount）！" + e.Message;
                 Logger.Debug("POS_TrunEndDataCount", strError);
-                flag = false;
+                inserted = false;
             }
-            return flag;
+            return inserted;
         }
         public List<object> GetPrintInfo(Context ctx, long orgId)
         {
