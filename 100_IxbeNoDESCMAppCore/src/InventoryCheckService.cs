@@ -112,8 +112,8 @@ namespace IxbeNo.DE.SCM.App.Core
 
                 ICommonService commonService = IxbeNo.DE.Contracts.ServiceFactory.GetLocalService<ICommonService>();
                 IxbeNo.DE.SCM.Contracts.IStockCountService stockCountService = IxbeNo.DE.SCM.Contracts.ServiceFactory.GetService<IxbeNo.DE.SCM.Contracts.IStockCountService>(ctx);
-                string allowEndDateRepeatConfig = ((object)commonService.GetSystemProfile(
-                    ctx, ctx.CurrentOrganizationInfo.ID, "JALMEREN_StockParameter", "FIsAllowEndDateRepeat", false)).ToString();
+                string allowEndDateRepeatConfig = commonService.GetSystemProfile(
+                    ctx, ctx.CurrentOrganizationInfo.ID, "JALMEREN_StockParameter", "FIsAllowEndDateRepeat", false).ToString();
                 if (StringUtils.EqualsIgnoreCase(allowEndDateRepeatConfig, "true"))
                 {
                     //检查是否允许成交截止日期重复

@@ -1187,7 +1187,7 @@ namespace IxbeNo.DE.SCM.App.Core
                 {
                     // CreateNewEntryRow adds the row to schemeEntryCol at index i. That is why the
                     // property writes below can address schemeEntryCol[i] directly.
-                    this.billView.Model.CreateNewEntryRow(entryRow, (SubEntryEntity)(object)schemeEntity, i);
+                    this.billView.Model.CreateNewEntryRow(entryRow, (SubEntryEntity)schemeEntity, i);
                     JSONObject schemeParamEntity = schemeEntries[i] as JSONObject;
                     schemeEntryCol[i]["SchemeId"] = GetParamValue(schemeParamEntity, "FSchemeId");
                     schemeEntryCol[i]["SchemeEntryId"] = GetParamValue(schemeParamEntity, "FSchemeEntryId");
@@ -1326,7 +1326,7 @@ namespace IxbeNo.DE.SCM.App.Core
                     id = Convert.ToInt64(dynamicObject["Id"]);
                     // numberKey is "Number" for the template forms and "BillNo" for the others, as
                     // chosen in FillPropertys.
-                    number = ((object)dynamicObject[numberKey]).ToString();
+                    number = dynamicObject[numberKey].ToString();
                 }
                 //成功了
                 return this.WrapSuccess(id, number);

@@ -202,19 +202,19 @@ namespace IxbeNo.DE.SCM.App.Core.OnlinePay
             {
                 var dataJObject = response.GetJSONObject("data");
                 var nonce = dataJObject.GetString("nonce");
-                var dataJObject2 = JSONObject.Parse(this.KdPayDecrypt(kdKey, dataJObject.GetString("sign")));
-                var verifyNonce = dataJObject2.GetString("nonce");
+                var signJObject = JSONObject.Parse(this.KdPayDecrypt(kdKey, dataJObject.GetString("sign")));
+                var verifyNonce = signJObject.GetString("nonce");
 
                 #region 电子支付测试
                 if (IsTest)
                 {
-                    Logger.Info(LogSystem, String.Format("{0}接口调用，请求参数data为：{1}，响应data为：{2}", opName, JsonConvert.SerializeObject(data), JsonConvert.SerializeObject(dataJObject2.GetJSONObject("data"))));
+                    Logger.Info(LogSystem, String.Format("{0}接口调用，请求参数data为：{1}，响应data为：{2}", opName, JsonConvert.SerializeObject(data), JsonConvert.SerializeObject(signJObject.GetJSONObject("data"))));
                 }
                 #endregion
 
                 if (nonce == verifyNonce)
                 {
-                    return MobileCommonService.WrapSuccess(dataJObject2.GetJSONObject("data"));
+                    return MobileCommonService.WrapSuccess(signJObject.GetJSONObject("data"));
                 }
                 else
                 {
@@ -312,7 +312,7 @@ namespace IxbeNo.DE.SCM.App.Core.OnlinePay
                 return null;
             }
             data = HttpUtility.UrlDecode(data);
-            byte[] buffer2 = Convert.FromBase64String(data);
+            byte[] cipherBytes = Convert.FromBase64String(data);
             RijndaelManaged rijndaelManaged;
 
             rijndaelManaged = new RijndaelManaged
@@ -323,7 +323,7 @@ namespace IxbeNo.DE.SCM.App.Core.OnlinePay
             };
 
             ICryptoTransform cryptoTransform = rijndaelManaged.CreateDecryptor();
-            byte[] buffer = cryptoTransform.TransformFinalBlock(buffer2, 0, buffer2.Length);
+            byte[] buffer = cryptoTransform.TransformFinalBlock(cipherBytes, 0, cipherBytes.Length);
             var resultStr = Encoding.UTF8.GetString(buffer);
             return resultStr;
         }

@@ -25,9 +25,9 @@ namespace IxbeNo.DE.SCM.App.Core.OnlinePay
             // Fields are read with ToString without null checks, so the account is expected to
             // have passed ValidateHQReceiptAccount.
             var receiptAccount = hqReceiptAccountService.LoadHQReceiptAccount(ctx, payParm.ReceiptAccountId);
-            var payId = ((object)receiptAccount["FPayId"]).ToString();
-            var paySecret = ((object)receiptAccount["FPaySecret"]).ToString();
-            var subAppId = ((object)receiptAccount["FSubAppId"]).ToString();
+            var payId = receiptAccount["FPayId"].ToString();
+            var paySecret = receiptAccount["FPaySecret"].ToString();
+            var subAppId = receiptAccount["FSubAppId"].ToString();
 
             // The same request data is signed into the URL and sent, so it must not change between
             // these two calls.
@@ -84,7 +84,7 @@ namespace IxbeNo.DE.SCM.App.Core.OnlinePay
         public override void ValidateHQReceiptAccount(DynamicObject receiptAccount)
         {
             base.ValidateHQReceiptAccount(receiptAccount);
-            string number = ((object)receiptAccount["FNumber"]).ToString();
+            string number = receiptAccount["FNumber"].ToString();
             if (string.IsNullOrWhiteSpace(System.Convert.ToString(receiptAccount["FPayId"])))
             {
                 throw new KDException($"{AbstractPay.LogSystem}", $"总部收款账户{number}没有设置金蝶支付AppId");

@@ -33,9 +33,9 @@ namespace IxbeNo.DE.SCM.App.Core.OnlinePay
             var settleTypeId = payParm.SettleTypeId;
             HQReceiptAccountService hqReceiptAccountService = new HQReceiptAccountService();
             var receiptAccount = hqReceiptAccountService.LoadHQReceiptAccount(ctx,payParm.ReceiptAccountId);
-            var payId = ((object)receiptAccount["FPayId"]).ToString();
-            var paySecret = ((object)receiptAccount["FPaySecret"]).ToString();
-            var subAppId = ((object)receiptAccount["FSubAppId"]).ToString();
+            var payId = receiptAccount["FPayId"].ToString();
+            var paySecret = receiptAccount["FPaySecret"].ToString();
+            var subAppId = receiptAccount["FSubAppId"].ToString();
             // Ordinal, case-sensitive match; the session app id must equal the account's sub-app
             // id exactly or the openId belongs to another account.
             if(!wxAppId.Equals(subAppId,StringComparison.Ordinal))
@@ -85,7 +85,7 @@ namespace IxbeNo.DE.SCM.App.Core.OnlinePay
         public override void ValidateHQReceiptAccount(DynamicObject receiptAccount)
         {
             base.ValidateHQReceiptAccount(receiptAccount);
-            string number = ((object)receiptAccount["FNumber"]).ToString();
+            string number = receiptAccount["FNumber"].ToString();
             if (string.IsNullOrWhiteSpace(Convert.ToString(receiptAccount["FPayId"])))
             {
                 throw new Kingdee.BOS.KDException(LogSystem, $"总部收款账户{number}没有设置金蝶支付AppId");

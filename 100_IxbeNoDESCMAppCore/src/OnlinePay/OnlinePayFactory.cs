@@ -15,20 +15,20 @@ namespace IxbeNo.DE.SCM.App.Core.OnlinePay
             PayType payType,
             int settleTypeId)
         {
-            AbstractPay onlinePay = (AbstractPay)null;
+            AbstractPay onlinePay = null;
             switch (payType)
             {
                 case PayType.AliH5:
-                    onlinePay = (AbstractPay)new KDAliH5Pay();
+                    onlinePay = new KDAliH5Pay();
                     break;
                 case PayType.WXH5:
-                    onlinePay = (AbstractPay)new KDWXH5Pay();
+                    onlinePay = new KDWXH5Pay();
                     break;
                 case PayType.WXPublic:
-                    onlinePay = (AbstractPay)new KDWXPublicPay();
+                    onlinePay = new KDWXPublicPay();
                     break;
                 case PayType.WXMiniProgram:
-                    onlinePay = (AbstractPay)new KDWXMiniProgramPay();
+                    onlinePay = new KDWXMiniProgramPay();
                     break;
                 case PayType.OtherOnlinePay:
                     // Throws before reflection when the settlement type is missing, not audited,
@@ -62,7 +62,7 @@ namespace IxbeNo.DE.SCM.App.Core.OnlinePay
             System.Collections.Generic.List<SelectorItemInfo> selectorItemInfoList = new System.Collections.Generic.List<SelectorItemInfo>();
             selectorItemInfoList.Add(new SelectorItemInfo("FNumber"));
             selectorItemInfoList.Add(new SelectorItemInfo("FOnlinePayPlugin"));
-            string filterString = $"FID = '{((object)settleTypeId)}' and FDOCUMENTSTATUS='C' and FFORBIDSTATUS='A' ";
+            string filterString = $"FID = '{settleTypeId}' and FDOCUMENTSTATUS='C' and FFORBIDSTATUS='A' ";
             OQLFilter filter = OQLFilter.CreateHeadEntityFilter(filterString);
             var dynamicObjectArray = BusinessDataServiceHelper.Load(ctx, "BD_SETTLETYPE", (System.Collections.Generic.IEnumerable<SelectorItemInfo>)selectorItemInfoList, filter);
             if (dynamicObjectArray == null || dynamicObjectArray.Length == 0)
@@ -71,7 +71,7 @@ namespace IxbeNo.DE.SCM.App.Core.OnlinePay
             string str = dynamicObjectArray[0]["OnlinePayPlugin"].ToString();
             if (string.IsNullOrWhiteSpace(str))
             {
-                string msg = $"结算方式【{((object)dynamicObjectArray[0]["Number"]).ToString()}】插件配置错误！";
+                string msg = $"结算方式【{dynamicObjectArray[0]["Number"].ToString()}】插件配置错误！";
                 throw new KDException("线上支付", msg);
             }
             return str;
