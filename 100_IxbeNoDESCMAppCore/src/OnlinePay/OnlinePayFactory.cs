@@ -33,19 +33,19 @@ namespace IxbeNo.DE.SCM.App.Core.OnlinePay
                 case PayType.OtherOnlinePay:
                     // Throws before reflection when the settlement type is missing, not audited,
                     // forbidden, or has no plugin name.
-                    string str1 = OnlinePayFactory.LoadPluginConfig(ctx, settleTypeId);
+                    string pluginTypeName = OnlinePayFactory.LoadPluginConfig(ctx, settleTypeId);
                     try
                     {
                         // Type.GetType returns null for an unknown name, so CreateInstance throws
                         // and the catch reports the name; a type that is not an AbstractPay yields
                         // null instead.
-                        onlinePay = System.Activator.CreateInstance(System.Type.GetType(str1)) as AbstractPay;
+                        onlinePay = System.Activator.CreateInstance(System.Type.GetType(pluginTypeName)) as AbstractPay;
                         break;
                     }
                     catch (System.Exception ex)
                     {
-                        string str2 = $"无法创建支付插件【{str1}】";
-                        throw new KDException("线上支付", str2);
+                        string msg = $"无法创建支付插件【{pluginTypeName}】";
+                        throw new KDException("线上支付", msg);
                     }
                 default:
                     throw new KDException("线上支付", "支付插件创建失败,PayType类型错误！");
@@ -64,17 +64,17 @@ namespace IxbeNo.DE.SCM.App.Core.OnlinePay
             selectorItemInfoList.Add(new SelectorItemInfo("FOnlinePayPlugin"));
             string filterString = $"FID = '{settleTypeId}' and FDOCUMENTSTATUS='C' and FFORBIDSTATUS='A' ";
             OQLFilter filter = OQLFilter.CreateHeadEntityFilter(filterString);
-            var dynamicObjectArray = BusinessDataServiceHelper.Load(ctx, "BD_SETTLETYPE", (System.Collections.Generic.IEnumerable<SelectorItemInfo>)selectorItemInfoList, filter);
-            if (dynamicObjectArray == null || dynamicObjectArray.Length == 0)
+            var settleTypeRows = BusinessDataServiceHelper.Load(ctx, "BD_SETTLETYPE", (System.Collections.Generic.IEnumerable<SelectorItemInfo>)selectorItemInfoList, filter);
+            if (settleTypeRows == null || settleTypeRows.Length == 0)
                 throw new KDException("线上支付", "结算方式无效！");
 
-            string str = dynamicObjectArray[0]["OnlinePayPlugin"].ToString();
-            if (string.IsNullOrWhiteSpace(str))
+            string pluginTypeName = settleTypeRows[0]["OnlinePayPlugin"].ToString();
+            if (string.IsNullOrWhiteSpace(pluginTypeName))
             {
-                string msg = $"结算方式【{dynamicObjectArray[0]["Number"].ToString()}】插件配置错误！";
+                string msg = $"结算方式【{settleTypeRows[0]["Number"].ToString()}】插件配置错误！";
                 throw new KDException("线上支付", msg);
             }
-            return str;
+            return pluginTypeName;
         }
     }
 }
