@@ -220,8 +220,7 @@ namespace IxbeNo.DE.SCM.App.Core
             }
             ICryptoTransform transform = aes.CreateEncryptor();
             byte[] cipherText = transform.TransformFinalBlock(plainText, 0, plainText.Length);
-            string cipherText2 = Convert.ToBase64String(cipherText, 0, cipherText.Length);
-            return HttpUtility.UrlEncode(cipherText2);
+            return HttpUtility.UrlEncode(Convert.ToBase64String(cipherText, 0, cipherText.Length));
         }
 
         private string KdPayDecrypt(string kdKey, string data)
