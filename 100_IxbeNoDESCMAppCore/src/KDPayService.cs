@@ -153,15 +153,15 @@ namespace IxbeNo.DE.SCM.App.Core
             JSONObject result = JSONObject.Parse(response);
             if (result.GetInt("code") == 0)
             {
-                JSONObject data1 = result.GetJSONObject("data");
-                string nonce1 = data1.GetString("nonce");
-                JSONObject sign = JSONObject.Parse(this.KdPayDecrypt(kdKey, data1.GetString("sign")));
-                string nonce2 = sign.GetString("nonce");
+                JSONObject responseData = result.GetJSONObject("data");
+                string responseNonce = responseData.GetString("nonce");
+                JSONObject sign = JSONObject.Parse(this.KdPayDecrypt(kdKey, responseData.GetString("sign")));
+                string verifyNonce = sign.GetString("nonce");
                 if (IsTest)
                 {
                     Logger.Info(KDPayService.LogSystem, string.Format("{0}接口调用，请求参数data为：{1}，响应data为：{2}", logTitle, Newtonsoft.Json.JsonConvert.SerializeObject(data), Newtonsoft.Json.JsonConvert.SerializeObject(sign.GetJSONObject("data"))));
                 }
-                if (nonce1 == nonce2)
+                if (responseNonce == verifyNonce)
                 {
                     return MobileCommonService.WrapSuccess(sign.GetJSONObject("data"));
                 }
@@ -182,10 +182,10 @@ namespace IxbeNo.DE.SCM.App.Core
             sign.Add("data", data);
             sign.Add("version", "1.0");
             Dictionary<string, object> query = new Dictionary<string, object>();
-            string sign1 = this.KdPayEncrypt(kdKey, sign);
+            string encryptedSign = this.KdPayEncrypt(kdKey, sign);
             query.Add("kdAppId", kdAppId);
             query.Add("nonce", nonce);
-            query.Add("sign", sign1);
+            query.Add("sign", encryptedSign);
             query.Add("signType", "AES");
             return query;
         }
