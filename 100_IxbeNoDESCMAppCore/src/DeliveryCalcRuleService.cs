@@ -141,10 +141,10 @@ END
             // department, so one argument can yield several results.
             foreach (DynamicObject dr in dyn)
             {
-                foreach(DeliveryCalcRuleArg arg1 in lst)
+                foreach(DeliveryCalcRuleArg calcRuleArg in lst)
                 {
-                    if(Convert.ToInt32(dr["FORG"]) == arg1.FOrgId 
-                        && Convert.ToInt32(dr["FDEPT"]) == arg1.FDeptId
+                    if(Convert.ToInt32(dr["FORG"]) == calcRuleArg.FOrgId 
+                        && Convert.ToInt32(dr["FDEPT"]) == calcRuleArg.FDeptId
                         )
                     {
                         decimal deliveryAmt = 0;//配送费用
@@ -156,7 +156,7 @@ END
                         
                         // Quantities are converted to the rule's unit and summed; a negative
                         // conversion result marks the whole sum as -1 and stops the loop.
-                        foreach (var material in arg1.FMaterial)//物料数量转换
+                        foreach (var material in calcRuleArg.FMaterial)//物料数量转换
                         {
                             int fMasterId = material.FMasterId;
                             int fUnitId = material.FUnitId;
@@ -209,7 +209,7 @@ END
                                 deliveryAmt = decStandardAmt + Math.Ceiling(decRemainNum / getContinueNum) * getAddCost;//配送费=基础金额+向上取整（剩余数量/每次续件数）*每次续件费
                             }
                         }
-                        lstJSON.Add(GetResponse(arg1, iUnitId, skusum, deliveryAmt));
+                        lstJSON.Add(GetResponse(calcRuleArg, iUnitId, skusum, deliveryAmt));
                     }
                 }
             }

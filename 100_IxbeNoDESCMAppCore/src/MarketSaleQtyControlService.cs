@@ -157,11 +157,11 @@ namespace IxbeNo.DE.SCM.App.Core
                     // are counted.
                     if (blIsSchemeMaterial && pItem.FOrgId == (int)dyBusiScheme["FAPPLYORGID"] && pItem.FDeptId == (int)dyBusiScheme["FAPPLYDEPID"])
                     {
-                        bool blCondition2 = false; //申请单的申请部门是否为营销活动的指定部门
+                        bool blIsSchemeDept = false; //申请单的申请部门是否为营销活动的指定部门
                         if (pItem.FOrgId == (int)dyBusiScheme["FAPPLYORGID"] && pItem.FDeptId == (int)dyBusiScheme["FAPPLYDEPID"])
                         {
                             blBusiSchemeExist = true;
-                            blCondition2 = true;
+                            blIsSchemeDept = true;
                         }
                         decimal totalQty = Convert.ToDecimal(dyBusiScheme["FTOTALSALEQTY"]);    //销售数量
                         decimal strictQty = Convert.ToDecimal(dyBusiScheme["FPURLIMITQTY"]);    //限购数量
@@ -200,7 +200,7 @@ namespace IxbeNo.DE.SCM.App.Core
                             // toward the store's subscribed quantity below.
                             totalSaleRelQty += convertSubscribedQty;
                             totalSetQty += setmenuReqQty;
-                            if (blCondition2 && (int)dyGoods["FAPPLICATIONORGID"] == (int)dyBusiScheme["FAPPLYORGID"] && (int)dyGoods["FAPPLICATIONDEPTID"] == (int)dyBusiScheme["FAPPLYDEPID"])
+                            if (blIsSchemeDept && (int)dyGoods["FAPPLICATIONORGID"] == (int)dyBusiScheme["FAPPLYORGID"] && (int)dyGoods["FAPPLICATIONDEPTID"] == (int)dyBusiScheme["FAPPLYDEPID"])
                             {
                                 subscribedQty += convertSubscribedQty;
                             }
@@ -212,7 +212,7 @@ namespace IxbeNo.DE.SCM.App.Core
                         // Store-level limit. Example: limit 10, this store has ordered 7, request
                         // 4; remaining is 3, which is below 4, so the order is refused and
                         // FStoreQty reports 3.
-                        if (blCondition2 && pItem.FBusiSchemeTypeId == 3)
+                        if (blIsSchemeDept && pItem.FBusiSchemeTypeId == 3)
                         {
                             // The remainder is floored at zero so an over-ordered store reports 0
                             // rather than a negative quantity.

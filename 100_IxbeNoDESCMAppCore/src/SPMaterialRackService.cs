@@ -90,7 +90,7 @@ namespace IxbeNo.DE.SCM.App.Core
 
             // This must run after the MERGE in the same batch: both filter on FEXECUTESTATUS =
             // 'A', so marking rows 'B' first would leave the MERGE with nothing to apply.
-            string sql1 = $@"UPDATE T_SCMH_MatRackEntry 
+            string markExecutedSql = $@"UPDATE T_SCMH_MatRackEntry 
             SET FEXECUTESTATUS = 'B' 
             FROM T_SCMH_MaterialRackApply TSM,T_SCMH_MatRackEntry TSME
             WHERE TSME.FID = TSM.FID 
@@ -102,7 +102,7 @@ namespace IxbeNo.DE.SCM.App.Core
 
             // Both statements go in one Execute call so the status update and the executed flag
             // are sent together with the same @DATE value.
-            DBUtils.Execute(ctx, sql + sql1, parameter);
+            DBUtils.Execute(ctx, sql + markExecutedSql, parameter);
 
             // Runs after the rows are set to 'B', so its query filters on FEXECUTESTATUS =
             // 'B' to find the materials whose rows were just marked executed.

@@ -33,11 +33,11 @@ namespace IxbeNo.DE.SCM.App.Core
             //计算预约补货日上限值
             DateTime dtLimitDay = GetLimitDay(sysDate, schedule);
             //补货至本次计算截止日往后六天（集采7天）
-            DateTime dtLimitDay1 = dtLimitDay.AddDays(-1).AddDays(7);
+            DateTime dtReplenishEndDay = dtLimitDay.AddDays(-1).AddDays(7);
             //先插入审核状态的补货规则单中首次开始题补货的部分数据
-            InsertValidApplyDayInfo(sysDate, dtLimitDay1);
+            InsertValidApplyDayInfo(sysDate, dtReplenishEndDay);
             //根据补货规则单，获取所需数据
-            DynamicObjectCollection dyColValidRule = GetValidRuleInfo(sysDate, dtLimitDay1);
+            DynamicObjectCollection dyColValidRule = GetValidRuleInfo(sysDate, dtReplenishEndDay);
             //创建日期插入表
             DataTable insertDateTable = CreateInsertDateTable("T_CD_OrderScheduling");
             foreach (var dyRule in dyColValidRule)
@@ -68,20 +68,20 @@ namespace IxbeNo.DE.SCM.App.Core
                         {//以周期为单位追加
                             dtNextStartDay = dtNextStartDay.AddDays(cycle);
                         }
-                        InsertApplyDayInfo(dtLimitDay1, insertDateTable, out_org_id, org_id, dtEXpiryDate, dtNextStartDay, cycle);
+                        InsertApplyDayInfo(dtReplenishEndDay, insertDateTable, out_org_id, org_id, dtEXpiryDate, dtNextStartDay, cycle);
                         break;
                     case "2"://单双日
                         string singelarOrDouble = CommonExpand.GetDynamicValue<string>(dyRule, "FRULE");
                         // Odd/even and weekday rules have no phase, so they start from the later
                         // of the effective date and today.
                         dtNextStartDay = dtEffectiveDate >= sysDate ? dtEffectiveDate : sysDate;
-                        InsertSingelarOrDoubleDayInfo(dtLimitDay1, insertDateTable, out_org_id, org_id, dtEXpiryDate, dtNextStartDay, singelarOrDouble);
+                        InsertSingelarOrDoubleDayInfo(dtReplenishEndDay, insertDateTable, out_org_id, org_id, dtEXpiryDate, dtNextStartDay, singelarOrDouble);
                         break;
                     case "3":
                         //星期
                         List<string> weekStr = CommonExpand.GetDynamicValue<string>(dyRule, "FRULE").Split(',').ToList();
                         dtNextStartDay = dtEffectiveDate >= sysDate ? dtEffectiveDate : sysDate;
-                        InsertWeekDayInfo(dtLimitDay1, insertDateTable, out_org_id, org_id, dtEXpiryDate, dtNextStartDay, weekStr);
+                        InsertWeekDayInfo(dtReplenishEndDay, insertDateTable, out_org_id, org_id, dtEXpiryDate, dtNextStartDay, weekStr);
                         break;
                     default:
                         break;
@@ -214,11 +214,11 @@ namespace IxbeNo.DE.SCM.App.Core
         {
             DataTable data = new DataTable(tableName);
             DataColumn dc = new DataColumn("FDISTRIBUTEORGID", typeof(long));
-            var dc1 = new DataColumn("FORGID", typeof(long));
-            var dc2 = new DataColumn("FDATE", typeof(DateTime));
+            var orgIdColumn = new DataColumn("FORGID", typeof(long));
+            var dateColumn = new DataColumn("FDATE", typeof(DateTime));
             data.Columns.Add(dc);
-            data.Columns.Add(dc1);
-            data.Columns.Add(dc2);
+            data.Columns.Add(orgIdColumn);
+            data.Columns.Add(dateColumn);
             return data;
         }
 

@@ -145,9 +145,9 @@ namespace IxbeNo.DE.SCM.App.Core
                 ) IT2
                 ON (IT.FENTRYID = IT2.FENTRYID)
                 WHEN MATCHED THEN UPDATE SET IT.FBASEACCTQTY = IT2.FBASEQTY, IT.FSECACCTQTY = IT2.FSECQTY", tableId);
-                List<SqlParam> pars1 = new List<SqlParam>();
-                pars1.Add(new SqlParam("@InputId", KDDbType.Int64, fid));
-                sqlObjs.Add(new SqlObject(sSql, pars1));
+                List<SqlParam> sqlParams = new List<SqlParam>();
+                sqlParams.Add(new SqlParam("@InputId", KDDbType.Int64, fid));
+                sqlObjs.Add(new SqlObject(sSql, sqlParams));
 
                 //把初始化数据的库存单位的数量作为单据体当前库存的存在库存单位的数量，
                 //然后根据转化关系更新其它数量
@@ -168,8 +168,8 @@ namespace IxbeNo.DE.SCM.App.Core
                     hnull = "ISNULL";
                 }
                 
-                pars1 = new List<SqlParam>();
-                pars1.Add(new SqlParam(sFid, KDDbType.Int64, fid));
+                sqlParams = new List<SqlParam>();
+                sqlParams.Add(new SqlParam(sFid, KDDbType.Int64, fid));
 
                 UnitConvertParam param = new UnitConvertParam(true);
                 param.TablePrimaryKey = "FENTRYID";
@@ -188,7 +188,7 @@ namespace IxbeNo.DE.SCM.App.Core
                 ON (IT.FENTRYID = IT2.FENTRYID)
                 WHEN MATCHED THEN UPDATE SET 
                 IT.FACCTQTY = IT.FBASEACCTQTY * IT2.FCONVERTNUMERATOR / IT2.FCONVERTDENOMINATOR  {1}", ConvertSqlNew, hrroer);
-                sqlObjs.Add(new SqlObject(sSql, pars1));
+                sqlObjs.Add(new SqlObject(sSql, sqlParams));
                 
 
                 //现存库存单位、现存辅助单位的数量与现存主单位的数量一定要满足单位换算，
@@ -206,7 +206,7 @@ namespace IxbeNo.DE.SCM.App.Core
                 ON (IT.FENTRYID = IT2.FENTRYID)
                 WHEN MATCHED THEN UPDATE SET 
                 IT.FACCTQTY = IT2.FACCTQTY {2}", roundSql.Replace("ISNULL", hnull),sFid,hrroer);
-                sqlObjs.Add(new SqlObject(sSql, pars1));
+                sqlObjs.Add(new SqlObject(sSql, sqlParams));
 
                 param = new UnitConvertParam(true);
                 param.TablePrimaryKey = "FENTRYID";
@@ -225,7 +225,7 @@ namespace IxbeNo.DE.SCM.App.Core
                 ON (IT.FENTRYID = IT2.FENTRYID)
                 WHEN MATCHED THEN UPDATE SET 
                 IT.FEXTSECACCTQTY = IT.FSECACCTQTY * IT2.FCONVERTNUMERATOR / IT2.FCONVERTDENOMINATOR {1}", ConvertSqlNew, hrroer);
-                sqlObjs.Add(new SqlObject(sSql, pars1));
+                sqlObjs.Add(new SqlObject(sSql, sqlParams));
                 roundSql = IxbeNo.Core.MFG.EntityHelper.SqlMetaUtil.GetRoundSqlString("T1.FEXTSECACCTQTY", "TMU", "TMU.FROUNDTYPE");
                 sSql = string.Format(@"/*dialect*/ 
                 merge into T_STK_STKCOUNTINPUTENTRY IT 
@@ -236,7 +236,7 @@ namespace IxbeNo.DE.SCM.App.Core
                 ON (IT.FENTRYID = IT2.FENTRYID)
                 WHEN MATCHED THEN UPDATE SET 
                 IT.FEXTSECACCTQTY = IT2.FEXTSECACCTQTY {2}", roundSql.Replace("ISNULL", hnull), sFid, hrroer);
-                sqlObjs.Add(new SqlObject(sSql, pars1));
+                sqlObjs.Add(new SqlObject(sSql, sqlParams));
 
                 sSql = string.Format(@"/*dialect*/ 
                 merge into T_STK_STKCOUNTINPUTENTRY IT 
@@ -261,7 +261,7 @@ namespace IxbeNo.DE.SCM.App.Core
                 IT.FCOUNTERROR = IT2.FCOUNTERROR, IT.FEXTSECGAINQTY = IT2.FEXTSECGAINQTY, IT.FEXTSECLOSSQTY = IT2.FEXTSECLOSSQTY
                 {1}
                 ", sFid, hrroer);
-                sqlObjs.Add(new SqlObject(sSql, pars1));
+                sqlObjs.Add(new SqlObject(sSql, sqlParams));
                 DBUtils.ExecuteBatch(ctx, sqlObjs);
                 result = true;
                 #endregion
@@ -935,8 +935,8 @@ namespace IxbeNo.DE.SCM.App.Core
                 suppliers.Count);
                 //注意优化器提示的问题，在from T_BD_SUPPLIERBUSINESS T1 之后直接加提示 用T1别名，不然可能没法区提示的内容，导致失效或者报错
 
-                SqlParam param1 = new SqlParam("@FID", KDDbType.udt_inttable, suppliers.ToArray());
-                using (IDataReader reader = DBUtils.ExecuteReader(ctx, sSql, param1))
+                SqlParam supplierIdsParam = new SqlParam("@FID", KDDbType.udt_inttable, suppliers.ToArray());
+                using (IDataReader reader = DBUtils.ExecuteReader(ctx, sSql, supplierIdsParam))
                 {
                     while (reader.Read())
                     {
@@ -1405,8 +1405,8 @@ namespace IxbeNo.DE.SCM.App.Core
 
                 string TempTableName = "";
                 string sql = "";
-                var service0 = Kingdee.BOS.App.ServiceHelper.GetService<IMetaDataService>();
-                FormMetadata billFormMetadata = (FormMetadata)service0.Load(ctx, "STK_StkCountSchemeFilterFileds", true);
+                var metaDataService = Kingdee.BOS.App.ServiceHelper.GetService<IMetaDataService>();
+                FormMetadata billFormMetadata = (FormMetadata)metaDataService.Load(ctx, "STK_StkCountSchemeFilterFileds", true);
                 var bill = billFormMetadata.BusinessInfo;
 
                 TempTableName = GetSchemeFilter(ctx, dataObject["Source"].ToString(), schemes[0], true, orgDate);

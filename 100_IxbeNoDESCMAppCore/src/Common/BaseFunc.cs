@@ -742,9 +742,9 @@ WHERE ADE.FID=@FID AND ADE.FENTRYID=@FENTRYID
         {
             // Because of the * quantifier, "" matches and returns true. Only ASCII digits pass,
             // with no sign or decimal point. A null str makes IsMatch throw.
-            System.Text.RegularExpressions.Regex reg1 =
+            System.Text.RegularExpressions.Regex regex =
              new System.Text.RegularExpressions.Regex(@"^[0-9]*$");
-            return reg1.IsMatch(str);
+            return regex.IsMatch(str);
         }
     }
 }
