@@ -119,7 +119,7 @@ namespace IxbeNo.DE.GM.Business.PlugIn
                               FFoodCostPrice = s.Sum(p => Convert.ToDecimal(p["FRate"]) == 0 ? Convert.ToDecimal(p["FQty"]) * Convert.ToDecimal(p["FOrderPrice"]) : Convert.ToDecimal(p["FQty"]) * Convert.ToDecimal(p["FOrderPrice"])/ Convert.ToDecimal(p["FRate"])),
                           };
 
-            var results2 = from p in results
+            var profitResults = from p in results
                            select new
                            {
                                FDeptID = p.FDeptID,
@@ -135,13 +135,13 @@ namespace IxbeNo.DE.GM.Business.PlugIn
                            };
             
             // Rows are shown from the highest profit rate to the lowest.
-            var results3 = results2.OrderByDescending(p => p.FProfitRate );
+            var sortedResults = profitResults.OrderByDescending(p => p.FProfitRate );
 
             // Clears the grid first so that rebuilding never duplicates rows.
             View.Model.DeleteEntryData("FEntity");
             var dyCollEntity = View.Model.GetEntityDataObject(View.Model.BusinessInfo.GetEntity("FEntity"));
             
-            foreach (var item in results3)
+            foreach (var item in sortedResults)
             {
                 var row = new Kingdee.BOS.Orm.DataEntity.DynamicObject(View.Model.BusinessInfo.GetEntity("FEntity").DynamicObjectType);
                 // Ids are turned back into base data objects so that the grid shows numbers and
@@ -290,17 +290,17 @@ namespace IxbeNo.DE.GM.Business.PlugIn
             // them even when a statement fails.
             using (SessionScope scope = new SessionScope())
             {
-                string definition1 = "(FUNITID INT,FBaseUnitID INT)";
-                string definition2 = "(FMASTERID INT,FUnitID INT,FPRICE DECIMAL(23,10))";
+                string unitTableDefinition = "(FUNITID INT,FBaseUnitID INT)";
+                string materialPriceTableDefinition = "(FMASTERID INT,FUnitID INT,FPRICE DECIMAL(23,10))";
                 //分组计算成本
-                string definition3 = "(FDeptID INT,FFoodKindID INT,FFoodID INT,FFOODBOMID INT,FPRICE DECIMAL(23,10),FFoodWeight DECIMAL(23,10),FUnitID INT,FMEALNUMBERCHECK char(1),\r\n                    FMASTERID INT,FSrcUnitID INT,FSrcBaseUnitID INT,FQty DECIMAL(23,10),FOrderPrice DECIMAL(23,10),FDesUnitID INT,FDesBaseUnitID INT)";
+                string foodInfoTableDefinition = "(FDeptID INT,FFoodKindID INT,FFoodID INT,FFOODBOMID INT,FPRICE DECIMAL(23,10),FFoodWeight DECIMAL(23,10),FUnitID INT,FMEALNUMBERCHECK char(1),\r\n                    FMASTERID INT,FSrcUnitID INT,FSrcBaseUnitID INT,FQty DECIMAL(23,10),FOrderPrice DECIMAL(23,10),FDesUnitID INT,FDesBaseUnitID INT)";
                 //分组计算利润
-                string definition4 = "(FDeptID INT,FFoodKindID INT,FFoodID INT,FFOODBOMID INT,FPRICE DECIMAL(23,10),FFoodWeight DECIMAL(23,10),FUnitID INT,FMEALNUMBERCHECK char(1),\r\n                    FMASTERID INT,FSrcUnitID INT,FSrcBaseUnitID INT,FQty DECIMAL(23,10),FOrderPrice DECIMAL(23,10),FDesUnitID INT,FDesBaseUnitID INT, FRate DECIMAL(23,10))";
+                string foodInfoAllTableDefinition = "(FDeptID INT,FFoodKindID INT,FFoodID INT,FFOODBOMID INT,FPRICE DECIMAL(23,10),FFoodWeight DECIMAL(23,10),FUnitID INT,FMEALNUMBERCHECK char(1),\r\n                    FMASTERID INT,FSrcUnitID INT,FSrcBaseUnitID INT,FQty DECIMAL(23,10),FOrderPrice DECIMAL(23,10),FDesUnitID INT,FDesBaseUnitID INT, FRate DECIMAL(23,10))";
 
-                string session1 = DBUtils.CreateSessionTemplateTable(ctx, "TM_MealUnit", definition1);
-                string session2 = DBUtils.CreateSessionTemplateTable(ctx, "TM_MealMaterialPrice", definition2);
-                string session3 = DBUtils.CreateSessionTemplateTable(ctx, "TM_MealFoodInfo", definition3);
-                string session4 = DBUtils.CreateSessionTemplateTable(ctx, "TM_MealFoodInfoAll", definition4);
+                string unitTable = DBUtils.CreateSessionTemplateTable(ctx, "TM_MealUnit", unitTableDefinition);
+                string materialPriceTable = DBUtils.CreateSessionTemplateTable(ctx, "TM_MealMaterialPrice", materialPriceTableDefinition);
+                string foodInfoTable = DBUtils.CreateSessionTemplateTable(ctx, "TM_MealFoodInfo", foodInfoTableDefinition);
+                string foodInfoAllTable = DBUtils.CreateSessionTemplateTable(ctx, "TM_MealFoodInfoAll", foodInfoAllTableDefinition);
                 try
                 {
                     try
@@ -324,18 +324,18 @@ namespace IxbeNo.DE.GM.Business.PlugIn
 		                    group by ml.FMASTERID		
 	                    ) c on a.FEFFECTIVEDATE=c.FEffectiveDate and ml.FMASTERID=c.FMASTERID
 	                    where a.FDOCUMENTSTATUS = 'C' and a.FFORBIDSTATUS = 'A' and (a.FCREATEORGID = {3} or Exists(select 1 from T_PUR_PRICELIST_ISSUE d
-                        where d.FID=a.FID and d.FISSUEORGID = {3})) and a.FEXPIRYDATE >= '{2}'", session1, session2, date.ToString("yyyy-MM-dd"), orgId);
+                        where d.FID=a.FID and d.FISSUEORGID = {3})) and a.FEXPIRYDATE >= '{2}'", unitTable, materialPriceTable, date.ToString("yyyy-MM-dd"), orgId);
                         // The unit and price tables must be filled before the food-info insert,
                         // which joins both of them.
                         DBUtils.Execute(ctx, sql);
 
                         //插入索引
-                        string indexSql1 = string.Format("CREATE INDEX idx_{0}_FUnitID ON {0} (FUNITID);" +
+                        string unitAndPriceIndexSql = string.Format("CREATE INDEX idx_{0}_FUnitID ON {0} (FUNITID);" +
                         "CREATE INDEX idx_{1}_FMASTERID ON {1} (FMASTERID);" +
                         "CREATE INDEX idx_{1}_FUNITID ON {1} (FUNITID);",
-                        session1, session2);
+                        unitTable, materialPriceTable);
                         //创建索引
-                        DBUtils.CreateSessionTemplateTableIndex(ctx, indexSql1);
+                        DBUtils.CreateSessionTemplateTableIndex(ctx, unitAndPriceIndexSql);
 
                         // One row per ordered ingredient (FORDERGOODS='1') of each dish on the
                         // selected meal-period menu. An ingredient with no current price gets
@@ -351,15 +351,15 @@ namespace IxbeNo.DE.GM.Business.PlugIn
                     left join {3} f on ml.FMASTERID=f.FMASTERID
                     left join {4} us on d.FUNITID=us.FUNITID  
                     left join {4} ud on f.FUNITID=ud.FUNITID
-                    where b.FDocumentStatus = 'C' and b.FForbidStatus = 'A' and b.FUseOrgId={5}", session3, assistUnitField, tableName, session2, session1, orgId);
+                    where b.FDocumentStatus = 'C' and b.FForbidStatus = 'A' and b.FUseOrgId={5}", foodInfoTable, assistUnitField, tableName, materialPriceTable, unitTable, orgId);
                         DBUtils.Execute(ctx, sql);
 
                         //插入索引
-                        string indexSql2 = string.Format("CREATE INDEX idx_{0}_1 ON {0} (FDeptID,FFoodKindID,FFoodID,FFOODBOMID,FMASTERID);" +
+                        string foodInfoIndexSql = string.Format("CREATE INDEX idx_{0}_1 ON {0} (FDeptID,FFoodKindID,FFoodID,FFOODBOMID,FMASTERID);" +
                             "CREATE INDEX idx_{0}_2 ON {0} (FSrcUnitID,FDesUnitID,FMASTERID);" +
-                            "CREATE INDEX idx_{0}_3 ON {0} (FSrcBaseUnitID,FDesBaseUnitID,FMASTERID);", session3);
+                            "CREATE INDEX idx_{0}_3 ON {0} (FSrcBaseUnitID,FDesBaseUnitID,FMASTERID);", foodInfoTable);
                         //创建索引
-                        DBUtils.CreateSessionTemplateTableIndex(ctx, indexSql2);
+                        DBUtils.CreateSessionTemplateTableIndex(ctx, foodInfoIndexSql);
 
                         // Builds one conversion rate per ingredient row, from the recipe unit to
                         // the purchase price unit. Each of the four union branches tries a
@@ -422,16 +422,16 @@ namespace IxbeNo.DE.GM.Business.PlugIn
 @"left join T_BD_UNITCONVERTRATE d on a.FDesUnitID=d.FCurrentUnitid and a.FDesBaseUnitID=d.FDestUnitId            " +
 "and (d.FMASTERID = 0 OR d.FMASTERID=a.FMASTERID) " +
 "where b.FUNITCONVERTRATEID > 0 " +
-@") a group by FDeptID,FFoodKindID,FFoodID,FFOODBOMID,FPRICE,FFoodWeight,FUnitID,FMEALNUMBERCHECK,FMASTERID,FSrcUnitID,FSrcBaseUnitID,FQty,FOrderPrice,FDesUnitID,FDesBaseUnitID", session3, session4);
+@") a group by FDeptID,FFoodKindID,FFoodID,FFOODBOMID,FPRICE,FFoodWeight,FUnitID,FMEALNUMBERCHECK,FMASTERID,FSrcUnitID,FSrcBaseUnitID,FQty,FOrderPrice,FDesUnitID,FDesBaseUnitID", foodInfoTable, foodInfoAllTable);
                         DBUtils.Execute(ctx, sql);
                         //插入索引
-                        string indexSql3 = string.Format("CREATE INDEX idx_{0}_1 ON {0} (FDeptID,FFoodKindID,FFoodID,FFOODBOMID,FMASTERID)", session4);
+                        string foodInfoAllIndexSql = string.Format("CREATE INDEX idx_{0}_1 ON {0} (FDeptID,FFoodKindID,FFoodID,FFOODBOMID,FMASTERID)", foodInfoAllTable);
                         //创建索引
-                        DBUtils.CreateSessionTemplateTableIndex(ctx, indexSql3);
+                        DBUtils.CreateSessionTemplateTableIndex(ctx, foodInfoAllIndexSql);
 
                         //获取数据
                         sql = string.Format(@"/*dialect*/ select a.FDeptID,a.FFoodKindID,a.FFoodID,a.FFOODBOMID,a.FPRICE,a.FFoodWeight,a.FUnitID,a.FMEALNUMBERCHECK,a.FMASTERID,a.FSrcUnitID,a.FSrcBaseUnitID,a.FQty,a.FOrderPrice,a.FDesUnitID,a.FDesBaseUnitID,isnull(b.FRate,0) FRate from {0} a 
-                        left join {1} b on a.FDeptID=b.FDeptID and a.FFoodKindID=b.FFoodKindID and a.FFoodID=b.FFoodID and a.FFOODBOMID=b.FFOODBOMID and a.FMASTERID=b.FMASTERID ", session3, session4);
+                        left join {1} b on a.FDeptID=b.FDeptID and a.FFoodKindID=b.FFoodKindID and a.FFoodID=b.FFoodID and a.FFOODBOMID=b.FFOODBOMID and a.FMASTERID=b.FMASTERID ", foodInfoTable, foodInfoAllTable);
 
                         // Returns one row per ingredient. FillEntity aggregates these rows into
                         // dishes.
@@ -445,10 +445,10 @@ namespace IxbeNo.DE.GM.Business.PlugIn
                 }
                 finally
                 {
-                    DBUtils.DropSessionTemplateTable(ctx, session1);
-                    DBUtils.DropSessionTemplateTable(ctx, session2);
-                    DBUtils.DropSessionTemplateTable(ctx, session3);
-                    DBUtils.DropSessionTemplateTable(ctx, session4);
+                    DBUtils.DropSessionTemplateTable(ctx, unitTable);
+                    DBUtils.DropSessionTemplateTable(ctx, materialPriceTable);
+                    DBUtils.DropSessionTemplateTable(ctx, foodInfoTable);
+                    DBUtils.DropSessionTemplateTable(ctx, foodInfoAllTable);
                 }
             }
 
