@@ -88,48 +88,48 @@ namespace IxbeNo.DE.GM.Business.PlugIn
                     e.ListFilterParameter.Filter = string.Format("FFOODID = {0}", foodid);
                     break;
                 case "FLUNFOODBOMID"://食品成本卡（餐标信息表体字段）
-                    var valueFFOODID_Bom2 = this.View.Model.GetValue("FLunFoodId", e.Row) as DynamicObject;
-                    if (valueFFOODID_Bom2 == null)//没有输入食品编码
+                    var lunFood = this.View.Model.GetValue("FLunFoodId", e.Row) as DynamicObject;
+                    if (lunFood == null)//没有输入食品编码
                     {
                         this.View.ShowErrMessage("请先输入食品编码！");
                         e.Cancel = true;
                         return;
                     }
-                    int foodid2 = Convert.ToInt32(valueFFOODID_Bom2["id"]);//食品   
-                    e.ListFilterParameter.Filter = string.Format("FFOODID = {0}", foodid2);
+                    int lunFoodId = Convert.ToInt32(lunFood["id"]);//食品   
+                    e.ListFilterParameter.Filter = string.Format("FFOODID = {0}", lunFoodId);
                     break;
                 case "FDINFOODBOMID"://食品成本卡（餐标信息表体字段）
-                    var valueFFOODID_Bom3 = this.View.Model.GetValue("FTalnovelFoodId", e.Row) as DynamicObject;
-                    if (valueFFOODID_Bom3 == null)//没有输入食品编码
+                    var talnovelFood = this.View.Model.GetValue("FTalnovelFoodId", e.Row) as DynamicObject;
+                    if (talnovelFood == null)//没有输入食品编码
                     {
                         this.View.ShowErrMessage("请先输入食品编码！");
                         e.Cancel = true;
                         return;
                     }
-                    int foodid3 = Convert.ToInt32(valueFFOODID_Bom3["id"]);//食品  
-                    e.ListFilterParameter.Filter = string.Format("FFOODID = {0}", foodid3);
+                    int talnovelFoodId = Convert.ToInt32(talnovelFood["id"]);//食品  
+                    e.ListFilterParameter.Filter = string.Format("FFOODID = {0}", talnovelFoodId);
                     break;
                 case "FYXOFOODBOMID"://食品成本卡（餐标信息表体字段）
-                    var valueFFOODID_Bom4 = this.View.Model.GetValue("FYxoFoodId", e.Row) as DynamicObject;
-                    if (valueFFOODID_Bom4 == null)//没有输入食品编码
+                    var yxoFood = this.View.Model.GetValue("FYxoFoodId", e.Row) as DynamicObject;
+                    if (yxoFood == null)//没有输入食品编码
                     {
                         this.View.ShowErrMessage("请先输入食品编码！");
                         e.Cancel = true;
                         return;
                     }
-                    int foodid4 = Convert.ToInt32(valueFFOODID_Bom4["id"]);//食品  
-                    e.ListFilterParameter.Filter = string.Format("FFOODID = {0}", foodid4);
+                    int yxoFoodId = Convert.ToInt32(yxoFood["id"]);//食品  
+                    e.ListFilterParameter.Filter = string.Format("FFOODID = {0}", yxoFoodId);
                     break;
                 case "FYXTFOODBOMID"://食品成本卡（餐标信息表体字段）
-                    var valueFFOODID_Bom5 = this.View.Model.GetValue("FYxtFoodId", e.Row) as DynamicObject;
-                    if (valueFFOODID_Bom5 == null)//没有输入食品编码
+                    var yxtFood = this.View.Model.GetValue("FYxtFoodId", e.Row) as DynamicObject;
+                    if (yxtFood == null)//没有输入食品编码
                     {
                         this.View.ShowErrMessage("请先输入食品编码！");
                         e.Cancel = true;
                         return;
                     }
-                    int foodid5 = Convert.ToInt32(valueFFOODID_Bom5["id"]);//食品  
-                    e.ListFilterParameter.Filter = string.Format("FFOODID = {0}", foodid5);
+                    int yxtFoodId = Convert.ToInt32(yxtFood["id"]);//食品  
+                    e.ListFilterParameter.Filter = string.Format("FFOODID = {0}", yxtFoodId);
                     break;
 
             }
@@ -258,52 +258,52 @@ namespace IxbeNo.DE.GM.Business.PlugIn
             base.BeforeSave(e);
              OperateResultCollection operateResults = new OperateResultCollection();
 
-            DynamicObjectCollection diningObjColl1 = this.Model.DataObject["DE_CMMealTimesEntity"] as DynamicObjectCollection;//早餐
-            DynamicObjectCollection lunObjColl2 = this.Model.DataObject["DE_CMMealTimesLunEntity"] as DynamicObjectCollection;//午餐
-            DynamicObjectCollection talnovelObjColl3 = this.Model.DataObject["DE_CMMealTimesTalnovelEntity"] as DynamicObjectCollection;//晚餐
-            DynamicObjectCollection yxoObjColl4 = this.Model.DataObject["DE_CMMealTimesYxOEntity"] as DynamicObjectCollection;//夜宵
-            DynamicObjectCollection yxtObjColl5 = this.Model.DataObject["DE_CMMealTimesYxTEntity"] as DynamicObjectCollection;//特殊
-            if (diningObjColl1 != null && diningObjColl1.Count() != 0)
+            DynamicObjectCollection diningObjColl = this.Model.DataObject["DE_CMMealTimesEntity"] as DynamicObjectCollection;//早餐
+            DynamicObjectCollection lunObjColl = this.Model.DataObject["DE_CMMealTimesLunEntity"] as DynamicObjectCollection;//午餐
+            DynamicObjectCollection talnovelObjColl = this.Model.DataObject["DE_CMMealTimesTalnovelEntity"] as DynamicObjectCollection;//晚餐
+            DynamicObjectCollection yxoObjColl = this.Model.DataObject["DE_CMMealTimesYxOEntity"] as DynamicObjectCollection;//夜宵
+            DynamicObjectCollection yxtObjColl = this.Model.DataObject["DE_CMMealTimesYxTEntity"] as DynamicObjectCollection;//特殊
+            if (diningObjColl != null && diningObjColl.Count() != 0)
             {
                 // A row fails if either its price or its weight is exactly zero. One message is
                 // added per meal, however many rows fail.
-                if (diningObjColl1.Where(a => Convert.ToDecimal(a["BfPrice"]) == 0.0M || Convert.ToDecimal(a["BfSingleAmt"]) == 0.0M).Count() > 0)
+                if (diningObjColl.Where(a => Convert.ToDecimal(a["BfPrice"]) == 0.0M || Convert.ToDecimal(a["BfSingleAmt"]) == 0.0M).Count() > 0)
                 {
                     SetOperateResultCol(operateResults, "餐标售价和单份重量都必须大于零！", "餐次信息-早餐", false);
                 }
-                VerifyDeptAndFoodId(operateResults, diningObjColl1, "Dept", "FoodId", "早餐");
+                VerifyDeptAndFoodId(operateResults, diningObjColl, "Dept", "FoodId", "早餐");
             }
-            if (lunObjColl2 != null && lunObjColl2.Count() != 0)
+            if (lunObjColl != null && lunObjColl.Count() != 0)
             {
-                if (lunObjColl2.Where(a => Convert.ToDecimal(a["LuBfPrice"]) == 0.0M || Convert.ToDecimal(a["LuSingleAmt"]) == 0.0M).Count() > 0)
+                if (lunObjColl.Where(a => Convert.ToDecimal(a["LuBfPrice"]) == 0.0M || Convert.ToDecimal(a["LuSingleAmt"]) == 0.0M).Count() > 0)
                 {
                     SetOperateResultCol(operateResults, "餐标售价和单份重量都必须大于零！", "餐次信息-午餐", false);
                 }
-                VerifyDeptAndFoodId(operateResults, lunObjColl2, "LunDept", "LunFoodId", "午餐");
+                VerifyDeptAndFoodId(operateResults, lunObjColl, "LunDept", "LunFoodId", "午餐");
             }
-            if (talnovelObjColl3 != null && talnovelObjColl3.Count() != 0)
+            if (talnovelObjColl != null && talnovelObjColl.Count() != 0)
             {
-                if (talnovelObjColl3.Where(a => Convert.ToDecimal(a["TalnovelPrice"]) == 0.0M || Convert.ToDecimal(a["TalnovelSingleAmt"]) == 0.0M).Count() > 0)
+                if (talnovelObjColl.Where(a => Convert.ToDecimal(a["TalnovelPrice"]) == 0.0M || Convert.ToDecimal(a["TalnovelSingleAmt"]) == 0.0M).Count() > 0)
                 {
                     SetOperateResultCol(operateResults, "餐标售价和单份重量都必须大于零！", "餐次信息-晚餐", false);
                 }
-                VerifyDeptAndFoodId(operateResults, talnovelObjColl3, "TalnovelDept", "TalnovelFoodId", "晚餐");
+                VerifyDeptAndFoodId(operateResults, talnovelObjColl, "TalnovelDept", "TalnovelFoodId", "晚餐");
             }
-            if (yxoObjColl4 != null && yxoObjColl4.Count() != 0)
+            if (yxoObjColl != null && yxoObjColl.Count() != 0)
             {
-                if (yxoObjColl4.Where(a => Convert.ToDecimal(a["YxoBfPrice"]) == 0.0M || Convert.ToDecimal(a["YxoSingleAmt"]) == 0.0M).Count() > 0)
+                if (yxoObjColl.Where(a => Convert.ToDecimal(a["YxoBfPrice"]) == 0.0M || Convert.ToDecimal(a["YxoSingleAmt"]) == 0.0M).Count() > 0)
                 {
                     SetOperateResultCol(operateResults, "餐标售价和单份重量都必须大于零！", "餐次信息-夜宵", false);
                 }
-                VerifyDeptAndFoodId(operateResults, yxoObjColl4, "YxoDept", "YxoFoodId", "夜宵");
+                VerifyDeptAndFoodId(operateResults, yxoObjColl, "YxoDept", "YxoFoodId", "夜宵");
             }
-            if (yxtObjColl5 != null && yxtObjColl5.Count() != 0)
+            if (yxtObjColl != null && yxtObjColl.Count() != 0)
             {
-                if (yxtObjColl5.Where(a => Convert.ToDecimal(a["YxtPrice"]) == 0.0M || Convert.ToDecimal(a["YxtSingleAmt"]) == 0.0M).Count() > 0)
+                if (yxtObjColl.Where(a => Convert.ToDecimal(a["YxtPrice"]) == 0.0M || Convert.ToDecimal(a["YxtSingleAmt"]) == 0.0M).Count() > 0)
                 {
                     SetOperateResultCol(operateResults, "餐标售价和单份重量都必须大于零！", "餐次信息-特殊餐次", false);
                 }
-                VerifyDeptAndFoodId(operateResults, yxtObjColl5, "YxtDept", "YxtFoodId", "特殊餐次");
+                VerifyDeptAndFoodId(operateResults, yxtObjColl, "YxtDept", "YxtFoodId", "特殊餐次");
             }
             // All five meals are checked first, so every message is shown together. Only then is
             // the save cancelled.
@@ -403,11 +403,11 @@ namespace IxbeNo.DE.GM.Business.PlugIn
             }
             int defunitId = 0;
             //查询“(jin斤)”计量单位ID
-            string sqlStr2 = "select FUNITID from T_BD_UNIT WHERE FNUMBER='jin'";
-            DynamicObjectCollection dyObjColl2 = DBUtils.ExecuteDynamicObject(this.Context, sqlStr2);
-            if (dyObjColl2 != null && dyObjColl2.Count != 0)
+            string unitSql = "select FUNITID from T_BD_UNIT WHERE FNUMBER='jin'";
+            DynamicObjectCollection unitObjColl = DBUtils.ExecuteDynamicObject(this.Context, unitSql);
+            if (unitObjColl != null && unitObjColl.Count != 0)
             {
-                defunitId = Convert.ToInt32(dyObjColl2[0]["FUNITID"]);
+                defunitId = Convert.ToInt32(unitObjColl[0]["FUNITID"]);
             }
             // A unit from the group-meal system parameter wins over the "jin" unit. This relies on
             // AfterBindData setting defaultUintId before this method runs. "jin" is used only when
@@ -421,24 +421,24 @@ namespace IxbeNo.DE.GM.Business.PlugIn
             // as it was.
             this.View.Model.DeleteEntryData("FDiningEntity");
             DynamicObject dataObj = this.Model.DataObject;
-            DynamicObjectCollection dyEntryObjColl1 = dataObj["DE_CMDiningEntity"] as DynamicObjectCollection;
-            Entity desEntity1 = this.View.Model.BillBusinessInfo.GetEntity("FDiningEntity");
+            DynamicObjectCollection dyEntryObjColl = dataObj["DE_CMDiningEntity"] as DynamicObjectCollection;
+            Entity desEntity = this.View.Model.BillBusinessInfo.GetEntity("FDiningEntity");
             // One row per child item, in the order of the parent number and then the child number.
             // Seq is 1-based, so three results give Seq 1, 2 and 3.
             for (int i = 0; i < dyObj.Count(); i++)
             {
-                DynamicObject dyObj1 = new DynamicObject(desEntity1.DynamicObjectType);
-                dyObj1["Seq"] = i + 1;
+                DynamicObject dyEntryRow = new DynamicObject(desEntity.DynamicObjectType);
+                dyEntryRow["Seq"] = i + 1;
                 // Rows are added straight to the data object instead of through SetValue. So both
                 // the _Id value and the loaded reference object are set by hand here, and no
                 // change events fire.
-                dyObj1["FIncomeIndicators_Id"] = dyObj[i]["fID"].ToString();
-                dyObj1["FIncomeIndicators"] = CommonServiceHelper.GetDynamicObjectValue(this.Context, "FIncomeIndicators", dyObj[i]["fID"].ToString(), this.View.BusinessInfo);
-                dyObj1["FMealTimes_Id"] = dyObj[i]["FENTRYID"].ToString();
-                dyObj1["FMealTimes"] = CommonServiceHelper.GetDynamicObjectValue(this.Context, "FMealTimes", dyObj[i]["FENTRYID"].ToString(), this.View.BusinessInfo);
-                dyObj1["Funit_Id"] = defunitId;
-                dyObj1["Funit"] = CommonServiceHelper.GetDynamicObjectValue(this.Context, "Funit", defunitId.ToString(), this.View.BusinessInfo);
-                dyEntryObjColl1.Add(dyObj1);
+                dyEntryRow["FIncomeIndicators_Id"] = dyObj[i]["fID"].ToString();
+                dyEntryRow["FIncomeIndicators"] = CommonServiceHelper.GetDynamicObjectValue(this.Context, "FIncomeIndicators", dyObj[i]["fID"].ToString(), this.View.BusinessInfo);
+                dyEntryRow["FMealTimes_Id"] = dyObj[i]["FENTRYID"].ToString();
+                dyEntryRow["FMealTimes"] = CommonServiceHelper.GetDynamicObjectValue(this.Context, "FMealTimes", dyObj[i]["FENTRYID"].ToString(), this.View.BusinessInfo);
+                dyEntryRow["Funit_Id"] = defunitId;
+                dyEntryRow["Funit"] = CommonServiceHelper.GetDynamicObjectValue(this.Context, "Funit", defunitId.ToString(), this.View.BusinessInfo);
+                dyEntryObjColl.Add(dyEntryRow);
             }
             // The rows were added to the data object directly, so the grid is only redrawn here.
             this.View.UpdateView("FDiningEntity");
@@ -465,13 +465,13 @@ namespace IxbeNo.DE.GM.Business.PlugIn
             Entity desEntity = this.View.Model.BillBusinessInfo.GetEntity("FIndicatorEntity");
             for (int i = 0; i < dyObj.Count(); i++)
             {
-                DynamicObject dyObj1 = new DynamicObject(desEntity.DynamicObjectType);
-                dyObj1["Seq"] = i + 1;
-                dyObj1["FIndicatorClass_Id"] = dyObj[i]["fID"].ToString();
-                dyObj1["FIndicatorClass"] = CommonServiceHelper.GetDynamicObjectValue(this.Context, "FIndicatorClass", dyObj[i]["fID"].ToString(), this.View.BusinessInfo);
-                dyObj1["FIdicatorProject_Id"] = dyObj[i]["FENTRYID"].ToString();
-                dyObj1["FIdicatorProject"] = CommonServiceHelper.GetDynamicObjectValue(this.Context, "FIdicatorProject", dyObj[i]["FENTRYID"].ToString(), this.View.BusinessInfo);
-                dyEntryObjColl.Add(dyObj1);
+                DynamicObject dyEntryRow = new DynamicObject(desEntity.DynamicObjectType);
+                dyEntryRow["Seq"] = i + 1;
+                dyEntryRow["FIndicatorClass_Id"] = dyObj[i]["fID"].ToString();
+                dyEntryRow["FIndicatorClass"] = CommonServiceHelper.GetDynamicObjectValue(this.Context, "FIndicatorClass", dyObj[i]["fID"].ToString(), this.View.BusinessInfo);
+                dyEntryRow["FIdicatorProject_Id"] = dyObj[i]["FENTRYID"].ToString();
+                dyEntryRow["FIdicatorProject"] = CommonServiceHelper.GetDynamicObjectValue(this.Context, "FIdicatorProject", dyObj[i]["FENTRYID"].ToString(), this.View.BusinessInfo);
+                dyEntryObjColl.Add(dyEntryRow);
             }
             // The view is refreshed because the rows bypassed the model's SetValue.
             this.View.UpdateView("FIndicatorEntity");
