@@ -1431,11 +1431,11 @@ namespace IxbeNo.DE.GM.Business.PlugIn
             if (obj_usePerPerson != null && Convert.ToDecimal(obj_usePerPerson) > new decimal(0))
             {
                 long incomeUnitId = Convert.ToInt64((GetIndexValue("FIncomeEntity", "FIncomeIndexItem_Id", mealTimes, "FUnitID") as DynamicObject)["Id"]);
-                decimal c1 = SPPickMtrlServiceHelper.GetConvertTimes(Context, weightUnitId, incomeUnitId);
+                decimal incomeConvertTimes = SPPickMtrlServiceHelper.GetConvertTimes(Context, weightUnitId, incomeUnitId);
                 // Diners = estimated weight / (per-person use × conversion to the income index
                 // unit), rounded with Math.Round's default banker's rounding; 10000 / (250 × 1) =
                 // 40.
-                this.SetEntityValue(entityType, entityType + "PeopleNumber", Math.Round(foodWeight * conversionRate * Convert.ToDecimal(mealNumber) / (Convert.ToDecimal(obj_usePerPerson) * c1)), row);
+                this.SetEntityValue(entityType, entityType + "PeopleNumber", Math.Round(foodWeight * conversionRate * Convert.ToDecimal(mealNumber) / (Convert.ToDecimal(obj_usePerPerson) * incomeConvertTimes)), row);
             }
             //计算主食份量
             if (Convert.ToBoolean(this.Model.GetValue($"{entityType}EdibleAccumulation", row)))
@@ -1531,10 +1531,10 @@ namespace IxbeNo.DE.GM.Business.PlugIn
             if (obj_usePerPerson != null && Convert.ToDecimal(obj_usePerPerson) > new decimal(0))
             {
                 long incomeUnitId = Convert.ToInt64((GetIndexValue("FIncomeEntity", "FIncomeIndexItem_Id", mealTimes, "FUnitID") as DynamicObject)["Id"]);
-                decimal c1 = SPPickMtrlServiceHelper.GetConvertTimes(Context, weightUnitId, incomeUnitId);
+                decimal incomeConvertTimes = SPPickMtrlServiceHelper.GetConvertTimes(Context, weightUnitId, incomeUnitId);
                 // Diners come straight from the entered weight and the per-person use; a zero
                 // per-person value skips this step to avoid dividing by zero.
-                SetEntityValue(entityType, entityType + "PeopleNumber", Math.Round(Convert.ToDecimal(weightQty) / (Convert.ToDecimal(obj_usePerPerson) * c1)), row);
+                SetEntityValue(entityType, entityType + "PeopleNumber", Math.Round(Convert.ToDecimal(weightQty) / (Convert.ToDecimal(obj_usePerPerson) * incomeConvertTimes)), row);
             }
             //计算主食份量
             if (Convert.ToBoolean(this.Model.GetValue($"{entityType}EdibleAccumulation", row)))
@@ -1590,19 +1590,19 @@ namespace IxbeNo.DE.GM.Business.PlugIn
             }
             long weightUnitId = Convert.ToInt64((this.Model.GetValue(entityType + "WEIGHTUNITID", row) as DynamicObject)["Id"]);
             long incomeUnitId = Convert.ToInt64((GetIndexValue("FIncomeEntity", "FIncomeIndexItem_Id", mealTimes, "FUnitID") as DynamicObject)["Id"]);
-            decimal c1 = SPPickMtrlServiceHelper.GetConvertTimes(Context, weightUnitId, incomeUnitId);
+            decimal incomeConvertTimes = SPPickMtrlServiceHelper.GetConvertTimes(Context, weightUnitId, incomeUnitId);
             //设置预估重量
-            SetEntityValue(entityType, entityType + "WeightQty", Convert.ToDecimal(peopleNumber) * Convert.ToDecimal(obj_usePerPerson) * c1, row);
+            SetEntityValue(entityType, entityType + "WeightQty", Convert.ToDecimal(peopleNumber) * Convert.ToDecimal(obj_usePerPerson) * incomeConvertTimes, row);
             decimal foodWeight = Convert.ToDecimal(this.View.Model.GetValue(entityType + "FoodWeight", row));
             if (foodWeight > new decimal(0))
             {
                 long unitId = Convert.ToInt64((this.Model.GetValue(entityType + "UNITID", row) as DynamicObject)["Id"]);
-                decimal c2 = SPPickMtrlServiceHelper.GetConvertTimes(Context, weightUnitId, unitId);
+                decimal convertTimes = SPPickMtrlServiceHelper.GetConvertTimes(Context, weightUnitId, unitId);
                 // Portions = that weight / (food weight × its conversion), rounded: 10000 / (0.2 ×
                 // 1000) = 50.
-                SetEntityValue(entityType, entityType + "MealNumber", Math.Round(Convert.ToDecimal(peopleNumber) * Convert.ToDecimal(obj_usePerPerson) * c1 / (foodWeight * c2)), row);
+                SetEntityValue(entityType, entityType + "MealNumber", Math.Round(Convert.ToDecimal(peopleNumber) * Convert.ToDecimal(obj_usePerPerson) * incomeConvertTimes / (foodWeight * convertTimes)), row);
                 //金额设置
-                SetCostAndSaleAmount(entityType, Math.Round(Convert.ToDecimal(peopleNumber) * Convert.ToDecimal(obj_usePerPerson) * c1 / (foodWeight * c2)), row);
+                SetCostAndSaleAmount(entityType, Math.Round(Convert.ToDecimal(peopleNumber) * Convert.ToDecimal(obj_usePerPerson) * incomeConvertTimes / (foodWeight * convertTimes)), row);
             }
             //计算主食份量
             if (Convert.ToBoolean(this.Model.GetValue($"{entityType}EdibleAccumulation", row)))
@@ -1784,7 +1784,7 @@ namespace IxbeNo.DE.GM.Business.PlugIn
             }
             long weightUnitId = Convert.ToInt64((this.Model.GetValue(entityType + "WEIGHTUNITID", row) as DynamicObject)["Id"]);
             long incomeUnitId = Convert.ToInt64((GetIndexValue("FIncomeEntity", "FIncomeIndexItem_Id", mealTimes, "FUnitID") as DynamicObject)["Id"]);
-            decimal c1 = SPPickMtrlServiceHelper.GetConvertTimes(Context, weightUnitId, incomeUnitId);
+            decimal incomeConvertTimes = SPPickMtrlServiceHelper.GetConvertTimes(Context, weightUnitId, incomeUnitId);
             decimal foodWeight = Convert.ToDecimal(this.Model.GetValue(entityType + "FoodWeight", row));
             if (foodWeight > new decimal(0))
             {
@@ -1792,7 +1792,7 @@ namespace IxbeNo.DE.GM.Business.PlugIn
                 decimal convertTimes = SPPickMtrlServiceHelper.GetConvertTimes(Context, weightUnitId, unitId);
                 // Old portions are derived from the previous diner count through weight, the same
                 // chain SetValueOfPeopleNumberChanged uses for the new value.
-                oldMealNumber = Convert.ToInt32(Math.Round(Convert.ToDecimal(oldPeopleNumber) * Convert.ToDecimal(obj_usePerPerson) * c1 / (foodWeight * convertTimes)));
+                oldMealNumber = Convert.ToInt32(Math.Round(Convert.ToDecimal(oldPeopleNumber) * Convert.ToDecimal(obj_usePerPerson) * incomeConvertTimes / (foodWeight * convertTimes)));
             }
             List<CostIndex> list = GetCostIndex(ctx, orgId, bomId, newMealNumber, oldMealNumber);
             decimal totalAmount = GetTotalAmount();
