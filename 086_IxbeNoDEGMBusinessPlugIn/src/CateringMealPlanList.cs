@@ -215,16 +215,16 @@ namespace IxbeNo.DE.GM.Business.PlugIn
 
                 foreach (var item in dd.Value)
                 {
-                    DataRow row1 = dt.NewRow();
+                    DataRow foodRow = dt.NewRow();
                     // The date is formatted with the server's current culture short date pattern.
-                    row1["FDate"] = item.FDate.ToShortDateString();
-                    row1["FMealTimes"] = item.FMealTimes;
-                    row1["FDeptName"] = item.FDeptName;
-                    row1["FFoodKindName"] = item.FFoodKindName;
-                    row1["FFoodNo"] = item.FFoodNo;
-                    row1["FFoodName"] = item.FFoodName;
-                    row1["FPrice"] = item.FPrice;
-                    dt.Rows.Add(row1);
+                    foodRow["FDate"] = item.FDate.ToShortDateString();
+                    foodRow["FMealTimes"] = item.FMealTimes;
+                    foodRow["FDeptName"] = item.FDeptName;
+                    foodRow["FFoodKindName"] = item.FFoodKindName;
+                    foodRow["FFoodNo"] = item.FFoodNo;
+                    foodRow["FFoodName"] = item.FFoodName;
+                    foodRow["FPrice"] = item.FPrice;
+                    dt.Rows.Add(foodRow);
                 }
                 dt.EndInit();
             }
@@ -310,7 +310,7 @@ namespace IxbeNo.DE.GM.Business.PlugIn
 
             // The meal names are fixed captions per entry table, not the assistant-data values
             // that GetMealTimesName reads.
-            string strSql3 = @"select a.FORGID,org.FName FOrgName,a.FDate,b.FMealTimes,dept.FName FDeptName,kind.FName FFoodKindName,b.FFoodNo,food.FName FFoodName,FSALEPRICE 
+            string strSql = @"select a.FORGID,org.FName FOrgName,a.FDate,b.FMealTimes,dept.FName FDeptName,kind.FName FFoodKindName,b.FFoodNo,food.FName FFoodName,FSALEPRICE 
                 from T_GM_CateringMealPlan a inner join 
                 (
                 select FID,'早餐' as FMealTimes,FDEPTID,FFOODKINDID,FFOODID,FFoodNo,FSALEPRICE from T_GM_BreakFastMealEntry  
@@ -330,7 +330,7 @@ namespace IxbeNo.DE.GM.Business.PlugIn
                 left join POS_FOODDEF_L food on food.FoodID=b.FFOODID ";
 
             SqlParam resultparam = new SqlParam("@ID", Kingdee.BOS.KDDbType.udt_inttable, ids.ToArray());
-            DynamicObjectCollection foodInfos = DBServiceHelper.ExecuteDynamicObject(Context, strSql3, null, null, System.Data.CommandType.Text, new SqlParam[1] { resultparam });
+            DynamicObjectCollection foodInfos = DBServiceHelper.ExecuteDynamicObject(Context, strSql, null, null, System.Data.CommandType.Text, new SqlParam[1] { resultparam });
 
             foreach (var orgid in orgIds)
             {
