@@ -398,7 +398,7 @@ namespace IxbeNo.DE.Mobile.Business.PlugIn.Order
             operateResult.SuccessStatus = SuccessStauts;
             // The primary-key value defaults to the literal text "OrgId" rather than a real
             // organization id; rows are told apart only by the message text.
-            operateResult.PKValue = (object)pkValue;
+            operateResult.PKValue = pkValue;
             operateResults.Add(operateResult);
         }
     }
