@@ -140,17 +140,17 @@ namespace IxbeNo.DE.Mobile.Business.PlugIn.Order
                 return;
             }
             this.View.Model.SetValue("FReceiptAccountId", 0);
-            DynamicObject obj1 = GetObjectValue("FSettleTypeId");
-            if (obj1 == null)
+            DynamicObject settleType = GetObjectValue("FSettleTypeId");
+            if (settleType == null)
             {
                 return;
             }
-            DynamicObject obj2 = GetObjectValue("FRechargeOrgId");
-            if (obj2 == null)
+            DynamicObject rechargeOrg = GetObjectValue("FRechargeOrgId");
+            if (rechargeOrg == null)
             {
                 return;
             }
-            DynamicObjectCollection receiptAccounts = RechargeBillServiceHelper.GetHQReceiptAccount(this.Context, Convert.ToInt64(obj2["Id"]), Convert.ToInt32(obj1["Id"]));
+            DynamicObjectCollection receiptAccounts = RechargeBillServiceHelper.GetHQReceiptAccount(this.Context, Convert.ToInt64(rechargeOrg["Id"]), Convert.ToInt32(settleType["Id"]));
             // When several accounts match, the first row returned is taken.
             if (receiptAccounts.Count > 0)
             {
@@ -176,8 +176,8 @@ namespace IxbeNo.DE.Mobile.Business.PlugIn.Order
                 return;
             }
             this.View.Model.SetValue("FReceiptOrg", 0);
-            DynamicObject obj2 = GetObjectValue("FRechargeOrgId");
-            if (obj2 == null)
+            DynamicObject rechargeOrg = GetObjectValue("FRechargeOrgId");
+            if (rechargeOrg == null)
             {
                 return;
             }
@@ -186,7 +186,7 @@ namespace IxbeNo.DE.Mobile.Business.PlugIn.Order
             {
                 return;
             }
-            DynamicObject storeAcctSetting = RechargeBillServiceHelper.GetStoreAcctSetting(this.Context, Convert.ToInt32(obj2["Id"]), accType);
+            DynamicObject storeAcctSetting = RechargeBillServiceHelper.GetStoreAcctSetting(this.Context, Convert.ToInt32(rechargeOrg["Id"]), accType);
             if (storeAcctSetting != null)
             {
                 this.View.Model.SetValue("FReceiptOrg", storeAcctSetting["FAccountDeductionOrgId"]);
