@@ -216,14 +216,14 @@ namespace IxbeNo.DE.Mobile.Business.PlugIn.Order
         private bool Validate(DynamicObjectCollection dyObjects, ref string strMessage)
         {
             int index = 0;
-            bool flag = false;
+            bool hasRowToSave = false;
             System.Collections.ArrayList array = new System.Collections.ArrayList();
             foreach (DynamicObject dyObject in dyObjects)
             {
                 if (dyObject["FStatus"].ToString() == "0")
                 {
                     // At least one row with status "0" must exist for the save to go ahead.
-                    flag = true;
+                    hasRowToSave = true;
                 }
                 DynamicObject org = dyObject["FORG"] as DynamicObject;
                 if (dyObject["FStatus"].ToString() == "0")
@@ -299,7 +299,7 @@ namespace IxbeNo.DE.Mobile.Business.PlugIn.Order
                 #endregion
                 index++;
             }
-            if (!flag)
+            if (!hasRowToSave)
             {
                 // The message has no placeholder, so index + 1 is ignored.
                 strMessage = string.Format("没有需要保存的记录，请输入新的记录。", index + 1);

@@ -160,18 +160,18 @@ WHERE DCRR.FENTITYORGID IN ({4}) {5} AND FBEGINDATE>=@BeginDate AND FENDDATE<=@E
                     foreach (DynamicObject d in dataset)
                     {
                         int orgid = Convert.ToInt32(d["FENTITYORGID"]);
-                        string num = d["FNumber"].ToString();
+                        string schemeNumber = d["FNumber"].ToString();
                         string name = d["FName"].ToString();
                         // Every scope row with the conflicting organization is reported, counting
                         // all rows including empty ones. This numbering differs from the duplicate
                         // check above.
                         row = 0;
-                        foreach (DynamicObject reg1 in regData)
+                        foreach (DynamicObject regRow in regData)
                         {
-                            int entityOrgId = Convert.ToInt32(reg1["FEntityOrgId_Id"]);
+                            int entityOrgId = Convert.ToInt32(regRow["FEntityOrgId_Id"]);
                             if (entityOrgId == orgid)
                             {
-                                sbError.AppendLine(string.Format("适用范围中，第{0}行组织信息，在生效期内与方案[{1} - {2}]中适用范围的组织信息重复，请重新输入。", row + 1, num, name));
+                                sbError.AppendLine(string.Format("适用范围中，第{0}行组织信息，在生效期内与方案[{1} - {2}]中适用范围的组织信息重复，请重新输入。", row + 1, schemeNumber, name));
                             }
                             row++;
                         }
