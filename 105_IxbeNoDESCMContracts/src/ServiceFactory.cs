@@ -23,8 +23,8 @@ namespace IxbeNo.DE.SCM.Contracts
 		/// </summary>
 		public static T GetLocalService<T>()
 		{
-			bool flag = ServiceFactory._mapServer == null;
-			if (flag)
+			bool noMapServer = ServiceFactory._mapServer == null;
+			if (noMapServer)
 			{
 				ServiceFactory.RegisterService();
 			}
@@ -37,21 +37,21 @@ namespace IxbeNo.DE.SCM.Contracts
 		/// </summary>
 		private static T GetService<T>(Context ctx, string url)
 		{
-			bool flag = ctx == null;
-			if (flag)
+			bool noContext = ctx == null;
+			if (noContext)
 			{
 				throw new Exception("{ctx == null}");
 			}
 			// Registration is keyed on this flag, not on the map, so the first call through either
 			// path fills the shared container.
-			bool flag2 = ServiceFactory.notRegistered;
-			if (flag2)
+			bool needsRegistration = ServiceFactory.notRegistered;
+			if (needsRegistration)
 			{
 				ServiceFactory.RegisterService();
 			}
 			T t = ServiceFactory._mapServer.GetService<T>(typeof(T).AssemblyQualifiedName, url);
-			bool flag3 = t == null;
-			if (flag3)
+			bool noInstance = t == null;
+			if (noInstance)
 			{
 				throw new KDException("???", "instance==null");
 			}
@@ -64,8 +64,8 @@ namespace IxbeNo.DE.SCM.Contracts
 		public static void CloseService(object service)
 		{
 			IDisposable disposable = service as IDisposable;
-			bool flag = disposable != null;
-			if (flag)
+			bool isDisposable = disposable != null;
+			if (isDisposable)
 			{
 				disposable.Dispose();
 			}
@@ -78,8 +78,8 @@ namespace IxbeNo.DE.SCM.Contracts
 		public static void RegisterService()
 		{
 			ServiceFactory._mapServer = new ServicesContainer();
-			bool flag = ServiceFactory.notRegistered;
-			if (flag)
+			bool needsRegistration = ServiceFactory.notRegistered;
+			if (needsRegistration)
 			{
 				ServiceFactory._mapServer.Add(typeof(IStockCountService).AssemblyQualifiedName, "IxbeNo.DE.SCM.App.Core.StockCountService,IxbeNo.DE.SCM.App.Core");
 				ServiceFactory._mapServer.Add(typeof(ISPMatCustService).AssemblyQualifiedName, "IxbeNo.DE.SCM.App.Core.SPMatCustService,IxbeNo.DE.SCM.App.Core");
