@@ -137,7 +137,7 @@ namespace IxbeNo.DE.FIN.HS.App.Report
         /// <returns></returns>
         public override DataTable GetList(IRptParams filter)
         {
-            DataTable dt = (DataTable)null;
+            DataTable dt = null;
             using (SessionScope ss = new SessionScope())
             {
                 dt = GetDetailList(filter);
@@ -759,17 +759,17 @@ namespace IxbeNo.DE.FIN.HS.App.Report
                 }
 
                 //开始年
-                if (((DynamicObject)paramsobj)["BeginYear"].ToString() != "0")
+                if (paramsobj["BeginYear"].ToString() != "0")
                 {
-                    strSql.AppendLine(string.Format(@" AND ACG.FYEAR >= '{0}'", ((DynamicObject)paramsobj)["BeginYear"].ToString()));
+                    strSql.AppendLine(string.Format(@" AND ACG.FYEAR >= '{0}'", paramsobj["BeginYear"].ToString()));
                 }
                 //结束年
-                if (((DynamicObject)paramsobj)["EndYear"].ToString() != "0")
+                if (paramsobj["EndYear"].ToString() != "0")
                 {
-                    strSql.AppendLine(string.Format(@" AND ACG.FYEAR <= '{0}'", ((DynamicObject)paramsobj)["EndYear"].ToString()));
+                    strSql.AppendLine(string.Format(@" AND ACG.FYEAR <= '{0}'", paramsobj["EndYear"].ToString()));
                 }
                 //开始期间
-                if (((DynamicObject)paramsobj)["BeginPeriod"].ToString() != "0")
+                if (paramsobj["BeginPeriod"].ToString() != "0")
                 {
                     if (paramsobj["BeginYear"].ToString() != "0")
                     {
@@ -794,43 +794,43 @@ namespace IxbeNo.DE.FIN.HS.App.Report
                 }
 
                 //开始部门  
-                if (((DynamicObject)paramsobj)["BeginDept_Id"].ToString() != "0")
+                if (paramsobj["BeginDept_Id"].ToString() != "0")
                 {
                     strSql.AppendLine(string.Format(@" AND TDPT.FNUMBER >= '{0}'", ((DynamicObject)paramsobj["BeginDept"])["Number"].ToString().Replace("'", "''")));
                 }
                 //结束部门
-                if (((DynamicObject)paramsobj)["EndDept_Id"].ToString() != "0")
+                if (paramsobj["EndDept_Id"].ToString() != "0")
                 {
                     strSql.AppendLine(string.Format(@" AND TDPT.FNUMBER <= '{0}'", ((DynamicObject)paramsobj["EndDept"])["Number"].ToString().Replace("'", "''")));
                 }
 
                 //开始食品大类
-                if (((DynamicObject)paramsobj)["BeginFoodKindID_Id"].ToString() != "0")
+                if (paramsobj["BeginFoodKindID_Id"].ToString() != "0")
                 {
                     strSql.AppendLine(string.Format(@" AND PFK.FNUMBER >= '{0}'", ((DynamicObject)paramsobj["BeginFoodKindID"])["Number"].ToString().Replace("'", "''")));
                 }
                 //结束食品大类
-                if (((DynamicObject)paramsobj)["EndFoodKindID_Id"].ToString() != "0")
+                if (paramsobj["EndFoodKindID_Id"].ToString() != "0")
                 {
                     strSql.AppendLine(string.Format(@" AND PFK.FNUMBER <= '{0}'", ((DynamicObject)paramsobj["EndFoodKindID"])["Number"].ToString().Replace("'", "''")));
                 }
                 //开始食品
-                if (((DynamicObject)paramsobj)["BeginFoodId_Id"].ToString() != "0")
+                if (paramsobj["BeginFoodId_Id"].ToString() != "0")
                 {
                     strSql.AppendLine(string.Format(@" AND PFD.FNUMBER >= '{0}'", ((DynamicObject)paramsobj["BeginFoodId"])["Number"].ToString().Replace("'", "''")));
                 }
                 //结束食品
-                if (((DynamicObject)paramsobj)["EndFoodId_Id"].ToString() != "0")
+                if (paramsobj["EndFoodId_Id"].ToString() != "0")
                 {
                     strSql.AppendLine(string.Format(@" AND PFD.FNUMBER <= '{0}'", ((DynamicObject)paramsobj["EndFoodId"])["Number"].ToString().Replace("'", "''")));
                 }
                 //开始物料
-                if (((DynamicObject)paramsobj)["FMATERIALID_Id"].ToString() != "0")
+                if (paramsobj["FMATERIALID_Id"].ToString() != "0")
                 {
                     strSql.AppendLine(string.Format(@" AND ML.FNUMBER >= '{0}'", ((DynamicObject)paramsobj["FMATERIALID"])["Number"].ToString().Replace("'", "''")));
                 }
                 //结束物料
-                if (((DynamicObject)paramsobj)["FENDMATERIALID_Id"].ToString() != "0")
+                if (paramsobj["FENDMATERIALID_Id"].ToString() != "0")
                 {
                     strSql.AppendLine(string.Format(@" AND ML.FNUMBER <= '{0}'", ((DynamicObject)paramsobj["FENDMATERIALID"])["Number"].ToString().Replace("'", "''")));
                 }
