@@ -184,20 +184,20 @@ namespace IxbeNo.DE.FIN.HS.App.Report
             header.AddChild("FFOODKINDID", new LocaleValue(ResManager.LoadKDString("食品大类", "016003000000283", SubSystemType.BOS), base.Context.UserLocale.LCID));
             header.AddChild("FDEPTID", new LocaleValue(ResManager.LoadKDString("部门名称", "016003000000282", SubSystemType.BOS), base.Context.UserLocale.LCID));
 
-            ListHeader header2 = header.AddChild();
-            header2.Caption = new LocaleValue(ResManager.LoadKDString("销售", "016003000000286", SubSystemType.BOS), base.Context.UserLocale.LCID);
-            header2.AddChild("FCOSTQTY", new LocaleValue(ResManager.LoadKDString("数量", "016003000000287", SubSystemType.BOS), base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
-            header2.AddChild("FINCOMEAMT", new LocaleValue(ResManager.LoadKDString("金额", "016003000000180", SubSystemType.BOS), base.Context.UserLocale.LCID), SqlStorageType.SqlMoney);
+            ListHeader salesHeader = header.AddChild();
+            salesHeader.Caption = new LocaleValue(ResManager.LoadKDString("销售", "016003000000286", SubSystemType.BOS), base.Context.UserLocale.LCID);
+            salesHeader.AddChild("FCOSTQTY", new LocaleValue(ResManager.LoadKDString("数量", "016003000000287", SubSystemType.BOS), base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
+            salesHeader.AddChild("FINCOMEAMT", new LocaleValue(ResManager.LoadKDString("金额", "016003000000180", SubSystemType.BOS), base.Context.UserLocale.LCID), SqlStorageType.SqlMoney);
 
-            ListHeader header3 = header.AddChild();
-            header3.Caption = new LocaleValue(ResManager.LoadKDString("标准成本", "016003000000292", SubSystemType.BOS), base.Context.UserLocale.LCID);
-            header3.AddChild("FSTANDARDCOSTPRICE", new LocaleValue(ResManager.LoadKDString("成本价", "016003000000293", SubSystemType.BOS), base.Context.UserLocale.LCID), SqlStorageType.SqlMoney);
-            header3.AddChild("FSTANDARDCOSTAMOUNT", new LocaleValue(ResManager.LoadKDString("成本金额", "016003000000294", SubSystemType.BOS), base.Context.UserLocale.LCID), SqlStorageType.SqlMoney);
+            ListHeader standardCostHeader = header.AddChild();
+            standardCostHeader.Caption = new LocaleValue(ResManager.LoadKDString("标准成本", "016003000000292", SubSystemType.BOS), base.Context.UserLocale.LCID);
+            standardCostHeader.AddChild("FSTANDARDCOSTPRICE", new LocaleValue(ResManager.LoadKDString("成本价", "016003000000293", SubSystemType.BOS), base.Context.UserLocale.LCID), SqlStorageType.SqlMoney);
+            standardCostHeader.AddChild("FSTANDARDCOSTAMOUNT", new LocaleValue(ResManager.LoadKDString("成本金额", "016003000000294", SubSystemType.BOS), base.Context.UserLocale.LCID), SqlStorageType.SqlMoney);
 
-            ListHeader header4 = header.AddChild();
-            header4.Caption = new LocaleValue(ResManager.LoadKDString("实际成本", "016003000000243", SubSystemType.BOS), base.Context.UserLocale.LCID);
-            header4.AddChild("FACTUALCOSTPRICE", new LocaleValue(ResManager.LoadKDString("成本价", "016003000000293", SubSystemType.BOS), base.Context.UserLocale.LCID), SqlStorageType.SqlMoney);
-            header4.AddChild("FACTUALCOSTAMOUNT", new LocaleValue(ResManager.LoadKDString("成本金额", "016003000000294", SubSystemType.BOS), base.Context.UserLocale.LCID), SqlStorageType.SqlMoney);
+            ListHeader actualCostHeader = header.AddChild();
+            actualCostHeader.Caption = new LocaleValue(ResManager.LoadKDString("实际成本", "016003000000243", SubSystemType.BOS), base.Context.UserLocale.LCID);
+            actualCostHeader.AddChild("FACTUALCOSTPRICE", new LocaleValue(ResManager.LoadKDString("成本价", "016003000000293", SubSystemType.BOS), base.Context.UserLocale.LCID), SqlStorageType.SqlMoney);
+            actualCostHeader.AddChild("FACTUALCOSTAMOUNT", new LocaleValue(ResManager.LoadKDString("成本金额", "016003000000294", SubSystemType.BOS), base.Context.UserLocale.LCID), SqlStorageType.SqlMoney);
 
             header.AddChild("FASRATE", new LocaleValue(ResManager.LoadKDString("实际标准成本比", "016003000000295", SubSystemType.BOS), base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
             header.AddChild("FPROFITAMOUNT", new LocaleValue(ResManager.LoadKDString("利润额", "016003000000297", SubSystemType.BOS), base.Context.UserLocale.LCID), SqlStorageType.SqlMoney);

@@ -475,10 +475,10 @@ namespace IxbeNo.DE.FIN.HS.App.Report
             where.AppendLine(String.Format(" and  b.FORGID={0}", currentRow["FORGID"].ToString()));
             String sql = string.Format("SELECT FPERIODSTARTDATE,FPERIODENDDATE FROM T_DEHS_FOODACCTG WHERE FID=@FACCTGID ");
             // The sales date range comes from the accounting record of the current row, and
-            // ds01[0] assumes that record exists. Both ends of the range are inclusive.
-            var ds01 = DBUtils.ExecuteDynamicObject(base.Context, sql, null, null, System.Data.CommandType.Text, new[] { new SqlParam("@FACCTGID", KDDbType.Int32, currentRow["FACCTGID"]) });
-            DateTime startDate = DateTime.Parse(ds01[0]["FPERIODSTARTDATE"].ToString());
-            DateTime endDate = DateTime.Parse(ds01[0]["FPERIODENDDATE"].ToString());
+            // acctgPeriods[0] assumes that record exists. Both ends of the range are inclusive.
+            var acctgPeriods = DBUtils.ExecuteDynamicObject(base.Context, sql, null, null, System.Data.CommandType.Text, new[] { new SqlParam("@FACCTGID", KDDbType.Int32, currentRow["FACCTGID"]) });
+            DateTime startDate = DateTime.Parse(acctgPeriods[0]["FPERIODSTARTDATE"].ToString());
+            DateTime endDate = DateTime.Parse(acctgPeriods[0]["FPERIODENDDATE"].ToString());
             where.AppendFormat("  and  b.FBUSINESSDATE >= '{0}' AND b.FBUSINESSDATE <= '{1}'", startDate, endDate);
 
             //核算维度范围
