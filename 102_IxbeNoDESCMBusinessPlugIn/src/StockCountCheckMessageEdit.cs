@@ -43,9 +43,9 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
             View.UpdateView("FEntity");
             // A result of 2 means the check failed; one failure disables confirm. A null list
             // leaves confirm enabled.
-            bool flag = itemList != null && itemList.Where(p => p.FCheckResult == 2).ToList().Count > 0;//检查结果有存在：检查未通过，则菜单变灰
+            bool hasFailedCheck = itemList != null && itemList.Where(p => p.FCheckResult == 2).ToList().Count > 0;//检查结果有存在：检查未通过，则菜单变灰
 
-            View.GetControl("FbtnOK").SetCustomPropertyValue("disabled", flag);
+            View.GetControl("FbtnOK").SetCustomPropertyValue("disabled", hasFailedCheck);
         }
 
         public override void EntryButtonCellClick(EntryButtonCellClickEventArgs e)

@@ -72,7 +72,7 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
         /// <remarks></remarks>
         private bool CheckExistCountScheme(Kingdee.BOS.Orm.DataEntity.DynamicObject[] listDatas, ref string message)
         {
-            bool flag = false;
+            bool hasConflict = false;
             DateTime dateTime = TimeServiceHelper.GetUserDateTime(this.Context);
             //traversal data of schemes;
             DateTime month;
@@ -128,12 +128,12 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
                                  };
                 // Only groups with more than one scheme conflict here; a single scheme per
                 // organisation and month passes this step.
-                var result1 = from p in result where p.count > 1 select p;
-                foreach (var item in result1)
+                var duplicates = from p in result where p.count > 1 select p;
+                foreach (var item in duplicates)
                 {
                     // 筛选盘点方案中，库存组织【{0}】存在多笔【{1}】年【{2}】月物料盘点方案，审核不通过！
                     message = string.Format((message + Environment.NewLine + "筛选盘点方案中，库存组织【{0}】存在多笔【{1}】年【{2}】月物料盘点方案，审核不通过！"), item.name, item.month.Year, item.month.Month);
-                    flag = true;
+                    hasConflict = true;
                 }
                 // Every organisation and month group is checked against existing count jobs,
                 // including groups already reported as duplicates, so one group can add two lines.
@@ -142,10 +142,10 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
                     if (ExistsCountSchemeInCurrentMonth(item.orgId, item.month))
                     {
                         message = string.Format((message + Environment.NewLine + "库存组织【{0}】已存在【{1}】年【{2}】月物料盘点作业，审核不通过！"), item.name, item.month.Year, item.month.Month);
-                        flag = true;
+                        hasConflict = true;
                     }
                 }
-                return flag;
+                return hasConflict;
             }
         }
         /// <summary>

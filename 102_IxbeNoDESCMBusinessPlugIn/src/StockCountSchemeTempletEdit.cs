@@ -148,13 +148,13 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
                 // For flex value lookups the key holds the flex id after the dot with an "FF"
                 // prefix. For example, "x.FF1001" gives 1001, which limits the list to FID=1001. A
                 // key with no dot throws, and a non-numeric remainder makes Convert.ToInt64 throw.
-                string str = e.Key.Split(new char[] { '.' })[1].Replace("FF", "");
+                string flexId = e.Key.Split(new char[] { '.' })[1].Replace("FF", "");
                 // Any existing filter is joined with "and" so it is not replaced.
                 if (e.ListFilterParameter.Filter.Trim().Length > 0)
                 {
                     e.ListFilterParameter.Filter += " and ";
                 }
-                e.ListFilterParameter.Filter += string.Format(" FID={0} ", Convert.ToInt64(str));
+                e.ListFilterParameter.Filter += string.Format(" FID={0} ", Convert.ToInt64(flexId));
             }
 
         }
@@ -181,8 +181,8 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
                     DynamicObjectCollection dycOln = this.Model.DataObject["STK_STKCOUNTSCHEMESEPB"] as DynamicObjectCollection;
                     // A rule option may appear only once among the separation rows. The value is
                     // compared as a string with the SepBillItemId of every row.
-                    DynamicObject audyc1 = string.IsNullOrEmpty(val) ? null : dycOln.Where(d => Convert.ToString(d["SepBillItemId"]) == val).FirstOrDefault();
-                    if (audyc1 != null)
+                    DynamicObject sameSepBillItem = string.IsNullOrEmpty(val) ? null : dycOln.Where(d => Convert.ToString(d["SepBillItemId"]) == val).FirstOrDefault();
+                    if (sameSepBillItem != null)
                     {
                         this.View.ShowErrMessage("不允许添加重复的规则选项！");
                         e.Cancel = true;
@@ -206,12 +206,12 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
                 // row, or clears them when the rule is cleared. If the value matches no cached
                 // item, the row is left as it is.
                 string newVal = Convert.ToString(e.NewValue);
-                DynamicObject audyc1 = newVal.Length == 0 ? null : dycSepBillItem.Where(d => Convert.ToString(d["Value"]) == newVal).FirstOrDefault();
-                if (audyc1 != null || newVal.Length == 0)
+                DynamicObject sepBillItem = newVal.Length == 0 ? null : dycSepBillItem.Where(d => Convert.ToString(d["Value"]) == newVal).FirstOrDefault();
+                if (sepBillItem != null || newVal.Length == 0)
                 {
-                    this.Model.SetValue("FSrcFieldName", audyc1?["FSRCFIELDNAME"], e.Row);
-                    this.Model.SetValue("FTableName", audyc1?["FTableName"], e.Row);
-                    this.Model.SetValue("FTableRelation", audyc1?["FTABLERELATION"], e.Row);
+                    this.Model.SetValue("FSrcFieldName", sepBillItem?["FSRCFIELDNAME"], e.Row);
+                    this.Model.SetValue("FTableName", sepBillItem?["FTableName"], e.Row);
+                    this.Model.SetValue("FTableRelation", sepBillItem?["FTABLERELATION"], e.Row);
 
                 }
             }
@@ -291,18 +291,18 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
 
         private DateTime? GetUserNow(FilterObject filter)
         {
-            bool flag = false;
+            bool hasDateField = false;
             foreach (FilterRow row in filter.FilterRows)
             {
                 // Only the first date-like field matters; once one is found, the user's current
                 // time is needed to resolve relative date conditions.
-                flag = (row.FilterField.FieldType == (SqlStorageType.Sqlsmalldatetime)) || (row.FilterField.FieldType == (SqlStorageType.SqlTimestamp)) || (row.FilterField.FieldType == (SqlStorageType.SqlDatetime));
-                if (flag)
+                hasDateField = (row.FilterField.FieldType == (SqlStorageType.Sqlsmalldatetime)) || (row.FilterField.FieldType == (SqlStorageType.SqlTimestamp)) || (row.FilterField.FieldType == (SqlStorageType.SqlDatetime));
+                if (hasDateField)
                 {
                     break;
                 }
             }
-            if (flag)
+            if (hasDateField)
             {
                 return new DateTime?(TimeServiceHelper.GetUserDateTime(base.Context));
             }
@@ -528,7 +528,7 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
                 List<Int64> templateIds = new List<long>();
                 templateIds.Add(Convert.ToInt64(((IDynamicFormModel)this.View.Model).DataObject["Id"]));
 
-                List<long> templateIds1 = new List<long>();
+                List<long> usedTemplateIds = new List<long>();
 
                 //判断组织业务参数（是否允许截止日期重复生成）
 
@@ -539,15 +539,15 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
 
                 if (StringUtils.EqualsIgnoreCase(IsAllowEndDateRepeat.ToString(), "true"))
                 {
-                    templateIds1 = StockCountServiceHelper.HasStockCountInputForTELDANO(this.Context, templateIds, CountSchemeTemplet);
+                    usedTemplateIds = StockCountServiceHelper.HasStockCountInputForTELDANO(this.Context, templateIds, CountSchemeTemplet);
                 }
                 else
                 {
-                    templateIds1 = StockCountServiceHelper.HasStockCountInput(this.Context, templateIds, CountSchemeTemplet);
+                    usedTemplateIds = StockCountServiceHelper.HasStockCountInput(this.Context, templateIds, CountSchemeTemplet);
                 }
 
                 // Generation is allowed only when no count sheet already exists for this template.
-                rslt = templateIds1.Count <= 0;
+                rslt = usedTemplateIds.Count <= 0;
 
 
             }

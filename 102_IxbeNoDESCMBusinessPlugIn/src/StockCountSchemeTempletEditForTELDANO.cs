@@ -27,8 +27,8 @@ namespace IxbeNo.DE.SCM.Business.PlugIn
                 string FBackUpDATE = Convert.ToDateTime(this.Model.GetValue("FBackUpDATE")).ToString("yyyy-MM-dd");
                 List<Int64> templateIds = new List<long>();
                 templateIds.Add(Convert.ToInt64(((IDynamicFormModel)this.View.Model).DataObject["Id"]));
-                List<long> templateIds1 = StockCountServiceHelper.HasStockCountInputForTELDANO(this.Context, templateIds, CountSchemeTemplet);
-                rslt = templateIds1.Count <= 0;
+                List<long> usedTemplateIds = StockCountServiceHelper.HasStockCountInputForTELDANO(this.Context, templateIds, CountSchemeTemplet);
+                rslt = usedTemplateIds.Count <= 0;
             }
 
             return rslt;

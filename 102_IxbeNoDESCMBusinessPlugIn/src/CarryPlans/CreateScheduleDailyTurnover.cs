@@ -213,8 +213,8 @@ namespace IxbeNo.DE.SCM.Business.PlugIn.CarryPlans
             bool isHave = false;
             // Counts every row regardless of status, so even a stopped assistant blocks creating
             // another.
-            string str = "SELECT COUNT(1) FROM T_TALNOVEL_DailyTurnoverService ;";
-            int ret = DBUtils.ExecuteScalar<int>(this.Context, str, 0);
+            string countSql = "SELECT COUNT(1) FROM T_TALNOVEL_DailyTurnoverService ;";
+            int ret = DBUtils.ExecuteScalar<int>(this.Context, countSql, 0);
             if (ret > 0)
             {
                 isHave = true;
