@@ -23,8 +23,8 @@ namespace IxbeNo.DE.Exchange.Area.Base
                 Request.InputStream.Seek(0, System.IO.SeekOrigin.Begin);
                 Request.InputStream.Read(btRead, 0, btRead.Length);
 
-                string encoding2 = Request.Headers["Content-Encoding"];
-                return encoding.GetString(Decompress(btRead, encoding2));
+                string contentEncoding = Request.Headers["Content-Encoding"];
+                return encoding.GetString(Decompress(btRead, contentEncoding));
             }
             catch (Exception ex)
             {

@@ -338,12 +338,12 @@ namespace IxbeNo.DE.Exchange.Data.UpDeal_Process
                 throw new Exception("获取Cloud账单数据失败");
             }
 
-            int i1 = 0;
+            int tableIndex = 0;
             Dictionary<string, DataTable> dicTableNameCloudBillInfo = new Dictionary<string, DataTable>(StringComparer.OrdinalIgnoreCase);
             foreach (string tableName in dicTableNamePkTable.Keys)
             {
-                dicTableNameCloudBillInfo[tableName] = cloudBI.Tables[i1];
-                i1++;
+                dicTableNameCloudBillInfo[tableName] = cloudBI.Tables[tableIndex];
+                tableIndex++;
             }
 
             return dicTableNameCloudBillInfo;
