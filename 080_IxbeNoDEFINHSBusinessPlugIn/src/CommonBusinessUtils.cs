@@ -1122,13 +1122,13 @@ namespace IxbeNo.DE.FIN.HS.Business.PlugIn
         private static List<TreeNode> GetAcctOrgTreeNodeList(Context ctx, string parentNodeId, List<TreeNode> nodeAcctOrg, List<TreeNode> nodeAcctPol)
         {
             List<TreeNode> childrenNode = new List<TreeNode>();
-            QueryBuilderParemeter para1 = new QueryBuilderParemeter()
+            QueryBuilderParemeter acctOrgQuery = new QueryBuilderParemeter()
             {
                 FormId = "Org_AccountSystem",
                 SelectItems = SelectorItemInfo.CreateItems("FACCTSYSTEMID,FMAINORGID as FOrgID,FMAINORGID.FNumber as FNumber,FMAINORGID.FName as FName"),
                 FilterClauseWihtKey = string.Format("FACCTSYSTEMID={0}", parentNodeId),
             };
-            DynamicObjectCollection acctOrgData = QueryServiceHelper.GetDynamicObjectCollection(ctx, para1);
+            DynamicObjectCollection acctOrgData = QueryServiceHelper.GetDynamicObjectCollection(ctx, acctOrgQuery);
             if (acctOrgData != null)
             {
                 foreach (DynamicObject item in acctOrgData)
@@ -1161,7 +1161,7 @@ namespace IxbeNo.DE.FIN.HS.Business.PlugIn
         private static List<TreeNode> GetAcctPolicyTreeNodeList(Context ctx, string parentNodeId, string gradeParentNode, List<TreeNode> nodeAcctPol)
         {
             List<TreeNode> childrenNode = new List<TreeNode>();
-            QueryBuilderParemeter para2 = new QueryBuilderParemeter()
+            QueryBuilderParemeter acctPolicyQuery = new QueryBuilderParemeter()
             {
                 FormId = "BD_ACCTPOLICY",
                 SelectItems = SelectorItemInfo.CreateItems("FACCTPOLICYID,FNUMBER,FNAME"),
@@ -1169,7 +1169,7 @@ namespace IxbeNo.DE.FIN.HS.Business.PlugIn
                 {0} HS WHERE HS.FACCTGORGID={1} AND HS.FACCTGSYSTEMID={2} AND T0.FACCTPOLICYID=HS.FACCTPOLICYID)",
                 "T_HS_ACCTGRANGE", parentNodeId, gradeParentNode),
             };
-            DynamicObjectCollection acctPolData = QueryServiceHelper.GetDynamicObjectCollection(ctx, para2);
+            DynamicObjectCollection acctPolData = QueryServiceHelper.GetDynamicObjectCollection(ctx, acctPolicyQuery);
             if (acctPolData != null)
             {
                 foreach (DynamicObject item in acctPolData)
