@@ -233,29 +233,29 @@ namespace IxbeNo.DE.Utils
 
 			}
 
-			string url2 = "https://api.example/msgsrv/sms?client_id=" + appid + "&client_secret=" + appsecret;
+			string url = "https://api.example/msgsrv/sms?client_id=" + appid + "&client_secret=" + appsecret;
 
-			string param2 = "country_code=86&phone=" + phoneNumber + "&smscode=" + smscode + "&client_id=" + appid + "&content=" + Uri.EscapeDataString(param);
+			string postData = "country_code=86&phone=" + phoneNumber + "&smscode=" + smscode + "&client_id=" + appid + "&content=" + Uri.EscapeDataString(param);
 
-			HttpWebRequest request2 = WebRequest.Create(url2) as HttpWebRequest;
+			HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
 
-			request2.Method = "POST";
+			request.Method = "POST";
 
-			request2.ContentType = "application/x-www-form-urlencoded";
+			request.ContentType = "application/x-www-form-urlencoded";
 
-			byte[] buffer2 = Encoding.UTF8.GetBytes(param2);
+			byte[] buffer = Encoding.UTF8.GetBytes(postData);
 
-			using (Stream stream2 = request2.GetRequestStream())
+			using (Stream stream = request.GetRequestStream())
 
 			{
 
-				stream2.Write(buffer2, 0, buffer2.Length);
+				stream.Write(buffer, 0, buffer.Length);
 
 			}
 
-			HttpWebResponse response2 = request2.GetResponse() as HttpWebResponse;
+			HttpWebResponse response = request.GetResponse() as HttpWebResponse;
 
-			return JSONHelper.DeserializeObject<JsonInfo>(GetWebResponseText(response2));
+			return JSONHelper.DeserializeObject<JsonInfo>(GetWebResponseText(response));
 
 		}
 
