@@ -174,13 +174,13 @@ namespace IxbeNo.DE.Exchange.RequestPool
             }
             lock (m_Pool_Lock)
             {
-                bool flag = dicUseRequset_userKey_type_Request.ContainsKey(userKey) && dicUseRequset_userKey_type_Request[userKey].ContainsKey(requestType)
+                bool connectExists = dicUseRequset_userKey_type_Request.ContainsKey(userKey) && dicUseRequset_userKey_type_Request[userKey].ContainsKey(requestType)
                     && dicUseRequset_userKey_type_Request[userKey][requestType].Exists(p => p.requestConId == requestConId);
-                if (!flag)
+                if (!connectExists)
                 {
                     LogHelper.WriteInfoLog("CheckRequestConnect", string.Format("{0},{1},{2}", userKey, requestType, requestConId));
                 }
-                return flag;
+                return connectExists;
             }
         }
     }
