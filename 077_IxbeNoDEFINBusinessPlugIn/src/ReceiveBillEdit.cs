@@ -61,13 +61,13 @@ namespace IxbeNo.DE.FIN.Business.PlugIn
         {
             get
             {
-                bool flag = false;
+                bool isCRMPush = false;
                 // A missing parent view counts as a CRM push, so a form opened with no parent also
                 // gets its linked actions locked.
                 var parentFormView = this.GetParentFormView(Context, ((DynamicFormOpenParameter) View.OpenParameter).ParentPageId);
                 if (parentFormView == null)
                 {
-                    flag = true;
+                    isCRMPush = true;
                 }
                 else
                 {
@@ -76,13 +76,13 @@ namespace IxbeNo.DE.FIN.Business.PlugIn
                     //CRM_StoredCard  收款界面来源储值卡时，也标记已记录标记
                     //CRM_ReceivableNote 收款界面来源收款通知单时，也标记已记录标记
                     //CRM_GuestCard 收款界面来源客户维护时，也标记已记录标记
-                    flag = parentFormId.Equals("CRM_StoredCard", StringComparison.CurrentCultureIgnoreCase)
+                    isCRMPush = parentFormId.Equals("CRM_StoredCard", StringComparison.CurrentCultureIgnoreCase)
                            || parentFormId.Equals("CRM_ReceivableNote", StringComparison.CurrentCultureIgnoreCase)
                            || parentFormId.Equals("CRM_GuestCard", StringComparison.CurrentCultureIgnoreCase);
                 }
                 // True when there is no parent or the parent form Id matches one of the three CRM
                 // forms, ignoring case.
-                return flag;
+                return isCRMPush;
             }
         }
 
