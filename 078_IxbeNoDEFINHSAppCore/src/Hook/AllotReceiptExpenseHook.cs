@@ -57,8 +57,8 @@ namespace IxbeNo.DE.FIN.HS.App.Core.Hook
 
             // Each early return still clears the current user's temp table, because the SQL
             // queries below join on strPayBillTempTable.
-            bool flag = GetHookPayBillTempData(priceHeadIds);
-            if (!flag)
+            bool hasTempData = GetHookPayBillTempData(priceHeadIds);
+            if (!hasTempData)
             {
                 //删除当前用户临时表数据
                 DeleteHookPayBillToHooTempTable();
