@@ -376,8 +376,8 @@ namespace IxbeNo.DE.GM.Business.PlugIn
             var valueFUseOrgId = this.View.Model.GetValue("FUseOrgId") as DynamicObject; //使用组织
             // Only the default cost card of the food in the bill's use organisation counts, and it
             // must be audited and not forbidden.
-            string str = string.Format(@"select fid from POS_FoodMaterialDef  WHERE FUseOrgId={0} AND FFoodId={1} AND FIsDefault='1' AND FDOCUMENTSTATUS='C' AND FFORBIDSTATUS='A' ", Convert.ToInt32(valueFUseOrgId["id"]), Convert.ToInt32(e.NewValue));
-            var dy = DBUtils.ExecuteDynamicObject(base.Context, str);
+            string sqlStr = string.Format(@"select fid from POS_FoodMaterialDef  WHERE FUseOrgId={0} AND FFoodId={1} AND FIsDefault='1' AND FDOCUMENTSTATUS='C' AND FFORBIDSTATUS='A' ", Convert.ToInt32(valueFUseOrgId["id"]), Convert.ToInt32(e.NewValue));
+            var dy = DBUtils.ExecuteDynamicObject(base.Context, sqlStr);
             if (dy.Count() == 0)
             {
                 return 0;
