@@ -60,10 +60,10 @@ namespace IxbeNo.DE.GM.Contracts
         /// </summary>
         public static void CloseService(object service)
         {
-            var obj = service as IDisposable;
-            if (obj != null)
+            var disposable = service as IDisposable;
+            if (disposable != null)
             {
-                obj.Dispose();
+                disposable.Dispose();
             }
         }
 

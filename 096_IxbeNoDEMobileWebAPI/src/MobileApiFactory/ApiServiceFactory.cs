@@ -19,8 +19,8 @@ namespace IxbeNo.DE.Mobile.Web.API.MobileApiFactory
         {
             string typeName = string.Format("{0},{1}", fullName, assemblyName);
             Type set = Type.GetType(typeName, true, true);
-            object obj = Activator.CreateInstance(set, true);
-            return ((T)obj);
+            object instance = Activator.CreateInstance(set, true);
+            return ((T)instance);
         }
         /// <summary>
         /// 创建实例( 支持分离形式【完整类名eg：IxbeNo.DIS.Core.Service.KingdeeService】，程序集名称，命名空间 )
