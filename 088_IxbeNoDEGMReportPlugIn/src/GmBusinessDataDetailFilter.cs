@@ -37,10 +37,10 @@ namespace IxbeNo.DE.GM.Report.PlugIn
 		{
 			try
 			{
-				string text = e.Key.ToUpperInvariant();
+				string key = e.Key.ToUpperInvariant();
 				// Only the OK button is checked. Other buttons go straight to the base handler for
 				// quick dates.
-				if(text != null && text == "FBTNOK")
+				if(key != null && key == "FBTNOK")
 				{
                     DynamicObjectCollection dynamicObjectCollection = this.View.Model.GetValue("FOrgid") as DynamicObjectCollection;
 					if (dynamicObjectCollection.Count == 0)

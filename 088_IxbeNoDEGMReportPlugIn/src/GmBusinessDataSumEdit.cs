@@ -14,8 +14,8 @@ namespace IxbeNo.DE.GM.Report.PlugIn
 		public override void EntryButtonCellClick(EntryButtonCellClickEventArgs e)
 		{
 			base.EntryButtonCellClick(e);
-            string text = e.FieldKey.ToUpperInvariant();
-            if(text != null && text == "FQUERYDETAIL")
+            string fieldKey = e.FieldKey.ToUpperInvariant();
+            if(fieldKey != null && fieldKey == "FQUERYDETAIL")
 			{
 				// Row -1 is not a data row, so there is nothing to drill into.
 				if (e.Row == -1)

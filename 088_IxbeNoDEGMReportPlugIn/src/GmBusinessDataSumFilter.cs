@@ -29,9 +29,9 @@ namespace IxbeNo.DE.GM.Report.PlugIn
 		{
 			try
 			{
-                string text = e.Key.ToUpperInvariant();
+                string key = e.Key.ToUpperInvariant();
                 // Only OK is checked. Other buttons fall through to the base quick-date handling.
-                if(text != null && text == "FBTNOK")
+                if(key != null && key == "FBTNOK")
 				{
 					DynamicObjectCollection dynamicObjectCollection = this.View.Model.GetValue("FOrgid") as DynamicObjectCollection;
 					if (dynamicObjectCollection.Count == 0)
