@@ -47,21 +47,21 @@ namespace IxbeNo.DE.Update.ServerManage
         private void LoadData()
         {
             DataSet ds = null;
-            int flag = TaskManage.SelectALLEnableShop(out ds);
-            if (flag == 1)
+            int selectResult = TaskManage.SelectALLEnableShop(out ds);
+            if (selectResult == 1)
             {
                 shopTable = ds.Tables[0];
                 clb_shop.DataSource = shopTable;
                 clb_shop.ValueMember = "shopId";
                 clb_shop.DisplayMember = "shopName";
             }
-            else if (flag == 0)
+            else if (selectResult == 0)
             {
                 clb_shop.DataSource = null;
                 MessageBox.Show("获取门店信息为空");
                 return;
             }
-            else if (flag == -1)
+            else if (selectResult == -1)
             {
                 clb_shop.DataSource = null;
                 MessageBox.Show("获取门店信息异常，详情请查看更目录异常日志");
@@ -69,13 +69,13 @@ namespace IxbeNo.DE.Update.ServerManage
             }
             // Table 0 holds the current patch, and only its first row is used. Table 1 holds the
             // shops already in the task.
-            flag = TaskManage.SelectCurrentPatchAndStatus(out ds);
-            if (flag == -1)
+            selectResult = TaskManage.SelectCurrentPatchAndStatus(out ds);
+            if (selectResult == -1)
             {
                 MessageBox.Show("获取补丁信息异常，详情请查看更目录异常日志");
                 return;
             }
-            else if (flag == 1)
+            else if (selectResult == 1)
             {
                 if (ds.Tables[0].Rows.Count > 0)
                 {
@@ -136,10 +136,10 @@ namespace IxbeNo.DE.Update.ServerManage
                             }));
                     }
 
-                    int flag = TaskManage.SelectPatchStatus(out ds);
+                    int selectResult = TaskManage.SelectPatchStatus(out ds);
                     // A -1 result skips this pass, so the grid keeps its current rows until the
                     // next minute.
-                    if (flag != -1)
+                    if (selectResult != -1)
                     {
                         foreach (DataRow row in ds.Tables[0].Rows)
                         {
@@ -314,8 +314,8 @@ namespace IxbeNo.DE.Update.ServerManage
             }
             if (list.Count > 0)
             {
-                int flag = Sys_PatchStatusOper.AddPatchTask(cur_patch_no, cur_implement_time, list);
-                if (flag == 1)
+                int addResult = Sys_PatchStatusOper.AddPatchTask(cur_patch_no, cur_implement_time, list);
+                if (addResult == 1)
                 {
                     MessageBox.Show("添加任务成功");
                     LoadData();
@@ -323,7 +323,7 @@ namespace IxbeNo.DE.Update.ServerManage
                 }
                 else
                 {
-                    MessageBox.Show(string.Format("加入失败，错误码：{0},详情请查看更目录异常日志",flag));
+                    MessageBox.Show(string.Format("加入失败，错误码：{0},详情请查看更目录异常日志",addResult));
                     return;
                 }
             }

@@ -33,16 +33,16 @@ namespace IxbeNo.DE.Update.ServerManage
         }
         private static void Application_ThreadException(object sender, ThreadExceptionEventArgs e)
         {
-            string str = GetExceptionMsg(e.Exception, e.ToString());
-            MessageBox.Show(str, @"系统错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            string msg = GetExceptionMsg(e.Exception, e.ToString());
+            MessageBox.Show(msg, @"系统错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
 
         private static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
             // ExceptionObject need not be an Exception; the cast then yields null and the fallback
             // text is used.
-            string str = GetExceptionMsg(e.ExceptionObject as Exception, e.ToString());
-            MessageBox.Show(str, @"系统错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            string msg = GetExceptionMsg(e.ExceptionObject as Exception, e.ToString());
+            MessageBox.Show(msg, @"系统错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
         /// <summary>
         /// 生成自定义异常消息
