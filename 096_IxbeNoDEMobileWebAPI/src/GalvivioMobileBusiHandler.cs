@@ -51,9 +51,9 @@ using Kingdee.BOS;namespace IxbeNo.DE.Mobile.Web.API
                     key = random.Next();
                     sw.Start();
                 }
-                string action2 = BaseFunc.GetActionMethod(context).ToUpper();
+                string actionMethod = BaseFunc.GetActionMethod(context).ToUpper();
                 // Only requests whose file name is Mobile.cymapi, in any letter case, are served.
-                if (action2 != "MOBILE")
+                if (actionMethod != "MOBILE")
                 {
                     BaseFunc.HandlerFailRespone(context, ResponseEnum.UNDEFINE_API, "接口不存在。");
                     return;
