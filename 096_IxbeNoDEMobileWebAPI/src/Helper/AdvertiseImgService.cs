@@ -15,8 +15,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
         public override JSONObject Execute(string formId, string posData, Context BOSContext, HttpContext context)
         {
             var service = new SCM.App.Core.AdvertiseImgService();
-            var result = service.ExecuteService(posData, BOSContext);
-            return result;
+            return service.ExecuteService(posData, BOSContext);
         }
     }
 }

@@ -15,8 +15,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
         public override JSONObject Execute(string formId, string posData, Context BOSContext, HttpContext context)
         {
             var service = new QueryAuxPropService();
-            var result = service.ExecuteService(formId, posData, BOSContext);
-            return result;
+            return service.ExecuteService(formId, posData, BOSContext);
         }
     }
 }

@@ -17,8 +17,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
         public override JSONObject Execute(string formId, string posData, Context BOSContext, HttpContext context)
         {
             var service = new SaveService();
-            var result = service.ExecuteService(BOSContext,formId,  posData);
-            return result;
+            return service.ExecuteService(BOSContext,formId,  posData);
         }
     }
 }

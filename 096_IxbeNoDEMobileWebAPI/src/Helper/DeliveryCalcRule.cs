@@ -17,8 +17,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
         {
 
             var service = new SCM.App.Core.DeliveryCalcRuleService();
-            var result = service.ExecuteService(posData, BOSContext);
-            return result;
+            return service.ExecuteService(posData, BOSContext);
         }
     }
 }

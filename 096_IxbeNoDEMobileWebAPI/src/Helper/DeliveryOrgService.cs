@@ -16,8 +16,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
         public override JSONObject Execute(string formId, string posData, Context BOSContext, HttpContext context)
         {
             var service = new BizRelationshipService();
-            var result = service.GetDeliveryOrg(posData, BOSContext);
-            return result;
+            return service.GetDeliveryOrg(posData, BOSContext);
         }
 
     }

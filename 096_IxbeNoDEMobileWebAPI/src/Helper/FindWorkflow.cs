@@ -17,8 +17,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
             // The workflow result is wrapped as a success with code 0 and an empty message.
             JSONObject jsonObj = workflowService.FindWorkflow(BOSContext, formId, posData);
             // No exception handling here, so errors from FindWorkflow pass up to the caller.
-            JSONObject result = MobileCommonService.WrapSuccess(jsonObj, 0, "");
-            return result;
+            return MobileCommonService.WrapSuccess(jsonObj, 0, "");
         }
     }
 }

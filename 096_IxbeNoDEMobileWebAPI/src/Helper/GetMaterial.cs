@@ -15,8 +15,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
         public override JSONObject Execute(string formId, string posData, Context BOSContext, HttpContext context)
         {
             var service = new SCM.App.Core.MaterialService();
-            var result = service.GetMaterials(posData, BOSContext);
-            return result;
+            return service.GetMaterials(posData, BOSContext);
         }
     }
 }

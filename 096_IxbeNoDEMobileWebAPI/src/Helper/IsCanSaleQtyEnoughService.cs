@@ -15,8 +15,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
         public override JSONObject Execute(string formId, string posData, Context BOSContext, HttpContext context)
         {
             var service = new SCM.App.Core.CanSaleQtyService();
-            var result = service.CheckIsEnough(posData, BOSContext);
-            return result;
+            return service.CheckIsEnough(posData, BOSContext);
         }
     }
 }

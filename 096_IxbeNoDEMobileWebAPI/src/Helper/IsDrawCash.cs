@@ -13,8 +13,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
         public override JSONObject Execute(string formId, string posData, Context BOSContext, HttpContext context)
         {
             var service = new ShopOrderDrawCashService();
-            var result = service.IsAllowDrawCashService(posData, BOSContext);
-            return result;
+            return service.IsAllowDrawCashService(posData, BOSContext);
         }
 
     }

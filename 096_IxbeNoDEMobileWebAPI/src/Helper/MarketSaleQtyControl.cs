@@ -13,8 +13,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
         public override JSONObject Execute(string formId, string posData, Context BOSContext, HttpContext context)
         {
             var control = new MarketSaleQtyControlService();
-            var jo = control.ExecuteService(posData, BOSContext);
-            return jo;
+            return control.ExecuteService(posData, BOSContext);
         }
     }
 }

@@ -14,8 +14,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
         public override JSONObject Execute(string formId, string posData, Context BOSContext, HttpContext context)
         {
             var notice = new IxbeNo.DE.SCM.App.Core.NoticeService();
-            var jo = notice.ExecuteService(posData, BOSContext);
-            return jo;
+            return notice.ExecuteService(posData, BOSContext);
         }
     }
 }

@@ -14,8 +14,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
         public override JSONObject Execute(string formId, string posData, Context BOSContext, HttpContext context)
         {
             var onlinePayService = new IxbeNo.DE.SCM.App.Core.OnlinePayService();
-            var jo = onlinePayService.QueryOrder(posData, BOSContext, context);
-            return jo;
+            return onlinePayService.QueryOrder(posData, BOSContext, context);
         }
     }
 }

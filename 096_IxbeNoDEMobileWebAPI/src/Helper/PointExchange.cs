@@ -13,8 +13,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
         public override JSONObject Execute(string formId, string posData, Context BOSContext, HttpContext context)
         {
             var areaService = new PointExchangeService();
-            var jo = areaService.ExecuteService(posData, BOSContext);
-            return jo;
+            return areaService.ExecuteService(posData, BOSContext);
         }
     }
 }

@@ -13,8 +13,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
         public override JSONObject Execute(string formId, string posData, Context BOSContext, HttpContext context)
         {
             var priceService = new PriceService();
-            var jo = priceService.GetDefaultPurchasePriceList(posData, BOSContext);
-            return jo;
+            return priceService.GetDefaultPurchasePriceList(posData, BOSContext);
         }
     }
 }

@@ -17,8 +17,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
         public override JSONObject Execute(string formId, string posData, Context BOSContext, HttpContext context)
         {
             var service = new IxbeNo.DE.SCM.App.Core.OnlinePayService();
-            var result = service.Recharge(posData, BOSContext,context);
-            return result;
+            return service.Recharge(posData, BOSContext,context);
         }
     }
 }

@@ -14,8 +14,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
         public override JSONObject Execute(string formId, string posData, Context BOSContext, HttpContext context)
         {
             var service = new ShopAccTypeSortService();
-            var result = service.SelectService(posData, BOSContext);
-            return result;
+            return service.SelectService(posData, BOSContext);
         }
     }
 }

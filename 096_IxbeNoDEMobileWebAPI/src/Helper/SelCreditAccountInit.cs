@@ -14,8 +14,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
         public override JSONObject Execute(string formId, string posData, Context BOSContext, HttpContext context)
         {
             var StoreSelOrderService = new CreditAccountInitService();
-            var jo = StoreSelOrderService.ExecuteService(posData, BOSContext);
-            return jo;
+            return StoreSelOrderService.ExecuteService(posData, BOSContext);
         }
     }
 }

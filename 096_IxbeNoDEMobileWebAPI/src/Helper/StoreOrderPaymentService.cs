@@ -12,8 +12,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
             // Delegates store order payment to the core service of the same name and returns its
             // reply.
             var orderService = new IxbeNo.DE.SCM.App.Core.StoreOrderPaymentService();
-            var jo = orderService.ExecuteService(posData, BOSContext);
-            return jo;
+            return orderService.ExecuteService(posData, BOSContext);
         }
     }
 }

@@ -11,8 +11,7 @@ namespace IxbeNo.DE.Mobile.Web.API.Helper
         {
             // Delegates to the core SystemParamService and returns its reply unchanged.
             var sysParamService = new IxbeNo.DE.SCM.App.Core.SystemParamService();
-            var jo = sysParamService.ExecuteService(posData, BOSContext);
-            return jo;
+            return sysParamService.ExecuteService(posData, BOSContext);
         }
     }
 }
