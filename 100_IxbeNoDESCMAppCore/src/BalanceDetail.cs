@@ -60,8 +60,7 @@ namespace IxbeNo.DE.SCM.App.Core
             sb.AppendLine(GetWhere(arg));
             sb.AppendLine(") a1");
             sb.AppendLine(") a2 " + $"where rownumber between {start} and {end}");
-            var dy = DBUtils.ExecuteDynamicObject(ctx, sb.ToString(), null);
-            return dy;
+            return DBUtils.ExecuteDynamicObject(ctx, sb.ToString(), null);
         }
 
         private string GetWhere(BalanceDetailArg arg)

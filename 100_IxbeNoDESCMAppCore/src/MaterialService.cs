@@ -34,8 +34,7 @@ namespace IxbeNo.DE.SCM.App.Core
             this.ctx = ctx;
             var arg = KDObjectConverter.DeserializeObject<MaterialArg>(parameter);
             var materialInfo = this.SelectMaterialInfo(arg);
-            JSONObject result = MobileCommonService.WrapSuccess(materialInfo);
-            return result;
+            return MobileCommonService.WrapSuccess(materialInfo);
         }
         
         /// <summary>

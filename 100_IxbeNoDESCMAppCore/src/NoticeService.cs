@@ -26,8 +26,7 @@ namespace IxbeNo.DE.SCM.App.Core
             // A null list from the helper is replaced by an empty one, so the client always
             // receives an array.
             announcementlist = announcementlist == null ? new List<Announcement>() : announcementlist;
-            JSONObject result = MobileCommonService.WrapSuccess(announcementlist);
-            return result;
+            return MobileCommonService.WrapSuccess(announcementlist);
         }
     }
 }

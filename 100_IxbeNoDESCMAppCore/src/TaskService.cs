@@ -354,8 +354,7 @@ namespace IxbeNo.DE.SCM.App.Core
             {
                 sqlStr = sqlStr + string.Format(" and FStockDeptId = {0}", arg.FDeptId);
             }
-            DynamicObjectCollection result = DBUtils.ExecuteDynamicObject(this.ctx, sqlStr);
-            return result;
+            return DBUtils.ExecuteDynamicObject(this.ctx, sqlStr);
         }
 
         /// <summary>

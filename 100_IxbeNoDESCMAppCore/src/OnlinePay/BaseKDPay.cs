@@ -324,8 +324,7 @@ namespace IxbeNo.DE.SCM.App.Core.OnlinePay
 
             ICryptoTransform cryptoTransform = rijndaelManaged.CreateDecryptor();
             byte[] buffer = cryptoTransform.TransformFinalBlock(cipherBytes, 0, cipherBytes.Length);
-            var resultStr = Encoding.UTF8.GetString(buffer);
-            return resultStr;
+            return Encoding.UTF8.GetString(buffer);
         }
 
         /// <summary>
