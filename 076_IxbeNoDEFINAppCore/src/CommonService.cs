@@ -65,8 +65,7 @@ namespace IxbeNo.DE.FIN.App.Core
 
             // Returns an empty collection when the policy has no approved, active calendar or no
             // period with that year and number.
-            DynamicObjectCollection rst = DBUtils.ExecuteDynamicObject(ctx, sb.ToString(), null);
-            return rst;
+            return DBUtils.ExecuteDynamicObject(ctx, sb.ToString(), null);
         }
         /// <summary>
         /// 根据核算项目Id查询核算项目不为空的记录
