@@ -1693,8 +1693,8 @@ namespace IxbeNo.DE.GM.Business.PlugIn
                     cost = list.Where(p => StringUtils.EqualsIgnoreCase(p.FItem, dataList[i]["FIndexItem_Id"].ToString())).FirstOrDefault();
                     if (cost != null)
                     {
-                        oldAmount = (decimal)cost.FOldCostAmount;
-                        newAmount = (decimal)cost.FNewCostAmount;
+                        oldAmount = cost.FOldCostAmount;
+                        newAmount = cost.FNewCostAmount;
                         // Example: stored cost 300, new 120, old 100 gives 320. Items absent from
                         // the BOM keep their stored cost.
                         costAmount = costAmount + newAmount - oldAmount;
@@ -1748,8 +1748,8 @@ namespace IxbeNo.DE.GM.Business.PlugIn
                     cost = list.Where(p => StringUtils.EqualsIgnoreCase(p.FItem, dataList[i]["FIndexItem_Id"].ToString())).FirstOrDefault();
                     if (cost != null)
                     {
-                        oldAmount = (decimal)cost.FOldCostAmount;
-                        newAmount = (decimal)cost.FNewCostAmount;
+                        oldAmount = cost.FOldCostAmount;
+                        newAmount = cost.FNewCostAmount;
                         costAmount = costAmount + newAmount - oldAmount;
                         this.Model.SetValue("FCostAmount", costAmount, i);
                     }
@@ -1806,8 +1806,8 @@ namespace IxbeNo.DE.GM.Business.PlugIn
                     cost = list.Where(p => StringUtils.EqualsIgnoreCase(p.FItem, dataList[i]["FIndexItem_Id"].ToString())).FirstOrDefault();
                     if (cost != null)
                     {
-                        oldAmount = (decimal)cost.FOldCostAmount;
-                        newAmount = (decimal)cost.FNewCostAmount;
+                        oldAmount = cost.FOldCostAmount;
+                        newAmount = cost.FNewCostAmount;
                         costAmount = costAmount + newAmount - oldAmount;
                         this.Model.SetValue("FCostAmount", costAmount, i);
                     }
