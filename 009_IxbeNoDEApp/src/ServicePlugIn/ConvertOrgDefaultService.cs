@@ -26,7 +26,7 @@ namespace IxbeNo.DE.App.ServicePlugIn
 		{
 			base.OnAfterCreateLink(e);
 			this._targetinfo = e.TargetBusinessInfo;
-			ExtendedDataEntity[] array = e.TargetExtendedDataEntities.FindByEntityKey("FBillHead");
+			ExtendedDataEntity[] billHeads = e.TargetExtendedDataEntities.FindByEntityKey("FBillHead");
 			OrgField mainOrgField = e.TargetBusinessInfo.MainOrgField;
 			this._orgFields = new List<OrgField>(from p in e.TargetBusinessInfo.GetFieldList()
 			where p is OrgField
@@ -53,13 +53,13 @@ namespace IxbeNo.DE.App.ServicePlugIn
 						}
 					}
 				}
-				foreach (ExtendedDataEntity extendedDataEntity in array)
+				foreach (ExtendedDataEntity extendedDataEntity in billHeads)
 				{
 					// The main org value already on each converted head drives the whole chain.
 					// SetBizRelOrgValue is called directly, so the main org field itself is not
 					// rewritten.
-					long value = mainOrgField.RefIDDynamicProperty.GetValue<long>(extendedDataEntity.DataEntity);
-					this.SetBizRelOrgValue(mainOrgField, value, extendedDataEntity.DataEntity);
+					long mainOrgId = mainOrgField.RefIDDynamicProperty.GetValue<long>(extendedDataEntity.DataEntity);
+					this.SetBizRelOrgValue(mainOrgField, mainOrgId, extendedDataEntity.DataEntity);
 				}
 				// Multi-org handling ends here; the single-org path below must not run as well.
 				return;
@@ -68,18 +68,18 @@ namespace IxbeNo.DE.App.ServicePlugIn
 			{
 				while (enumerator.MoveNext())
 				{
-					OrgField orgField2 = enumerator.Current;
-					if (!string.IsNullOrWhiteSpace(orgField2.EntityKey))
+					OrgField orgField = enumerator.Current;
+					if (!string.IsNullOrWhiteSpace(orgField.EntityKey))
 					{
 						// Fields are grouped by the key of the entity they live on, so
 						// SetCurrentOrgValue can walk each entity's rows once.
-						this.AddRelOrgField(this._entityorgfields, orgField2.EntityKey, orgField2);
+						this.AddRelOrgField(this._entityorgfields, orgField.EntityKey, orgField);
 					}
 				}
 			}
-			foreach (ExtendedDataEntity extendedDataEntity2 in array)
+			foreach (ExtendedDataEntity extendedDataEntity in billHeads)
 			{
-				this.SetCurrentOrgValue(e.TargetBusinessInfo, extendedDataEntity2.DataEntity);
+				this.SetCurrentOrgValue(e.TargetBusinessInfo, extendedDataEntity.DataEntity);
 			}
 		}
 
@@ -120,21 +120,21 @@ namespace IxbeNo.DE.App.ServicePlugIn
 						else if (orgField.Entity is SubHeadEntity)
 						{
 							SubHeadEntity subHeadEntity = orgField.Entity as SubHeadEntity;
-							DynamicObjectCollection value = subHeadEntity.DynamicProperty.GetValue<DynamicObjectCollection>(dataitem);
+							DynamicObjectCollection subHeadRows = subHeadEntity.DynamicProperty.GetValue<DynamicObjectCollection>(dataitem);
 							// A sub-head holds a single row, so only the first element is filled;
 							// a missing or empty collection is skipped.
-							if (!ObjectUtils.IsNullOrEmpty(value) && value.Count >= 1)
+							if (!ObjectUtils.IsNullOrEmpty(subHeadRows) && subHeadRows.Count >= 1)
 							{
-								this.SetDestOrgValue(orgField, orgId, value[0], orgBizRelation);
+								this.SetDestOrgValue(orgField, orgId, subHeadRows[0], orgBizRelation);
 							}
 						}
 						else
 						{
 							EntryEntity entryEntity = orgField.Entity as EntryEntity;
-							DynamicObjectCollection value2 = entryEntity.DynamicProperty.GetValue<DynamicObjectCollection>(dataitem);
-							if (!ObjectUtils.IsNullOrEmpty(value2))
+							DynamicObjectCollection entryRows = entryEntity.DynamicProperty.GetValue<DynamicObjectCollection>(dataitem);
+							if (!ObjectUtils.IsNullOrEmpty(entryRows))
 							{
-								foreach (DynamicObject entrydata in value2)
+								foreach (DynamicObject entrydata in entryRows)
 								{
 									this.SetDestOrgValue(orgField, orgId, entrydata, orgBizRelation);
 								}
@@ -149,8 +149,8 @@ namespace IxbeNo.DE.App.ServicePlugIn
 		{
 			// A target that already holds an org id above zero is kept, so values brought over by
 			// the conversion are never overwritten.
-			long value = destOrgField.RefIDDynamicProperty.GetValue<long>(dataitem);
-			if (value > 0L)
+			long currentOrgId = destOrgField.RefIDDynamicProperty.GetValue<long>(dataitem);
+			if (currentOrgId > 0L)
 			{
 				return;
 			}
@@ -166,10 +166,10 @@ namespace IxbeNo.DE.App.ServicePlugIn
 				{
 					// When several default entries match, the first one returned by the query
 					// wins.
-					OrgBizRelationEntry[] array = enumerable.ToArray<OrgBizRelationEntry>();
-					if (array.Length > 0)
+					OrgBizRelationEntry[] defaultEntries = enumerable.ToArray<OrgBizRelationEntry>();
+					if (defaultEntries.Length > 0)
 					{
-						long relationOrgId = array[0].RelationOrgId;
+						long relationOrgId = defaultEntries[0].RelationOrgId;
 						this.SetOrgValue(destOrgField, relationOrgId, dataitem);
 					}
 				}
@@ -231,11 +231,11 @@ namespace IxbeNo.DE.App.ServicePlugIn
 			if (entity is SubHeadEntity)
 			{
 				SubHeadEntity subHeadEntity = (SubHeadEntity)entity;
-				DynamicObjectCollection value = subHeadEntity.DynamicProperty.GetValue<DynamicObjectCollection>(headdata);
+				DynamicObjectCollection subHeadRows = subHeadEntity.DynamicProperty.GetValue<DynamicObjectCollection>(headdata);
 				// FirstOrDefault gives null when the sub-head has no row; such a sub-head is
 				// skipped.
-				DynamicObject arg = value.FirstOrDefault<DynamicObject>();
-				if (arg == null)
+				DynamicObject subHeadRow = subHeadRows.FirstOrDefault<DynamicObject>();
+				if (subHeadRow == null)
 				{
 					return;
 				}
@@ -244,7 +244,7 @@ namespace IxbeNo.DE.App.ServicePlugIn
 					while (enumerator.MoveNext())
 					{
 						OrgField orgField = enumerator.Current;
-						this.SetSingleOrg(orgField, base.Context.CurrentOrganizationInfo.ID, arg);
+						this.SetSingleOrg(orgField, base.Context.CurrentOrganizationInfo.ID, subHeadRow);
 					}
 					return;
 				}
@@ -256,8 +256,8 @@ namespace IxbeNo.DE.App.ServicePlugIn
 				{
 					while (enumerator.MoveNext())
 					{
-						OrgField orgField2 = enumerator.Current;
-						this.SetSingleOrg(orgField2, base.Context.CurrentOrganizationInfo.ID, headdata);
+						OrgField orgField = enumerator.Current;
+						this.SetSingleOrg(orgField, base.Context.CurrentOrganizationInfo.ID, headdata);
 					}
 					return;
 				}
@@ -268,22 +268,22 @@ namespace IxbeNo.DE.App.ServicePlugIn
 			{
 				SubEntryEntity subEntryEntity = (SubEntryEntity)entity;
 				EntryEntity parentEntity = subEntryEntity.ParentEntity;
-				DynamicObjectCollection value2 = parentEntity.DynamicProperty.GetValue<DynamicObjectCollection>(headdata);
+				DynamicObjectCollection parentRows = parentEntity.DynamicProperty.GetValue<DynamicObjectCollection>(headdata);
 				// Every sub-entry row of every parent entry row receives the current org.
-				foreach (DynamicObject entryData in value2)
+				foreach (DynamicObject entryData in parentRows)
 				{
-					DynamicObjectCollection value3 = subEntryEntity.DynamicProperty.GetValue<DynamicObjectCollection>(entryData);
-					using (IEnumerator<DynamicObject> enumerator3 = value3.GetEnumerator())
+					DynamicObjectCollection subEntryRows = subEntryEntity.DynamicProperty.GetValue<DynamicObjectCollection>(entryData);
+					using (IEnumerator<DynamicObject> rowEnumerator = subEntryRows.GetEnumerator())
 					{
-						while (enumerator3.MoveNext())
+						while (rowEnumerator.MoveNext())
 						{
-							DynamicObject entrydata = enumerator3.Current;
-							using (List<OrgField>.Enumerator enumerator4 = this._entityorgfields[entity.Key].GetEnumerator())
+							DynamicObject entrydata = rowEnumerator.Current;
+							using (List<OrgField>.Enumerator fieldEnumerator = this._entityorgfields[entity.Key].GetEnumerator())
 							{
-								while (enumerator4.MoveNext())
+								while (fieldEnumerator.MoveNext())
 								{
-									OrgField orgField3 = enumerator4.Current;
-									this.SetSingleOrg(orgField3, base.Context.CurrentOrganizationInfo.ID, entrydata);
+									OrgField orgField = fieldEnumerator.Current;
+									this.SetSingleOrg(orgField, base.Context.CurrentOrganizationInfo.ID, entrydata);
 								}
 								continue;
 							}
@@ -296,18 +296,18 @@ namespace IxbeNo.DE.App.ServicePlugIn
 			if (entity is EntryEntity)
 			{
 				EntryEntity entryEntity = (EntryEntity)entity;
-				DynamicObjectCollection value4 = entryEntity.DynamicProperty.GetValue<DynamicObjectCollection>(headdata);
-				using (IEnumerator<DynamicObject> enumerator6 = value4.GetEnumerator())
+				DynamicObjectCollection entryRows = entryEntity.DynamicProperty.GetValue<DynamicObjectCollection>(headdata);
+				using (IEnumerator<DynamicObject> rowEnumerator = entryRows.GetEnumerator())
 				{
-					while (enumerator6.MoveNext())
+					while (rowEnumerator.MoveNext())
 					{
-						DynamicObject entrydata2 = enumerator6.Current;
-						using (List<OrgField>.Enumerator enumerator7 = this._entityorgfields[entity.Key].GetEnumerator())
+						DynamicObject entrydata = rowEnumerator.Current;
+						using (List<OrgField>.Enumerator fieldEnumerator = this._entityorgfields[entity.Key].GetEnumerator())
 						{
-							while (enumerator7.MoveNext())
+							while (fieldEnumerator.MoveNext())
 							{
-								OrgField orgField4 = enumerator7.Current;
-								this.SetSingleOrg(orgField4, base.Context.CurrentOrganizationInfo.ID, entrydata2);
+								OrgField orgField = fieldEnumerator.Current;
+								this.SetSingleOrg(orgField, base.Context.CurrentOrganizationInfo.ID, entrydata);
 							}
 						}
 					}
@@ -321,9 +321,9 @@ namespace IxbeNo.DE.App.ServicePlugIn
 			// any existing value.
 			DynamicObjectType dynamicObjectType = (DynamicObjectType)((IComplexProperty)orgField.DynamicProperty).ComplexPropertyType;
 			IViewService serviceImpl = ServiceHelper.GetService<IViewService>();
-			DynamicObject value = serviceImpl.LoadSingle(base.Context, orgId, dynamicObjectType);
+			DynamicObject orgData = serviceImpl.LoadSingle(base.Context, orgId, dynamicObjectType);
 			orgField.RefIDDynamicProperty.SetValue(dataitem, orgId);
-			orgField.DynamicProperty.SetValue(dataitem, value);
+			orgField.DynamicProperty.SetValue(dataitem, orgData);
 		}
 
 		/// <summary>
@@ -378,13 +378,13 @@ namespace IxbeNo.DE.App.ServicePlugIn
 
 		private OrgBizRelation[] GetOrgBizRelation(long orgId)
 		{
-			OrgBizRelation[] array = null;
+			OrgBizRelation[] relations = null;
 			// Results are cached per org id for the life of this plug-in instance. An org with no
 			// relations caches an empty array, so it is not queried again.
-			this._dctOrgBizRelation.TryGetValue(orgId, out array);
-			if (array != null)
+			this._dctOrgBizRelation.TryGetValue(orgId, out relations);
+			if (relations != null)
 			{
-				return array;
+				return relations;
 			}
 			List<SelectorItemInfo> selectorFields = new List<SelectorItemInfo>
 			{
@@ -400,16 +400,16 @@ namespace IxbeNo.DE.App.ServicePlugIn
 			oqlfilterHeadEntityItem.FilterString = string.Format(" FOrgID=" + orgId.ToString());
 			oqlfilter.Add(oqlfilterHeadEntityItem);
 			IViewService serviceImpl = ServiceHelper.GetService<IViewService>();
-			DynamicObject[] array2 = serviceImpl.Load(base.Context, "ORG_BizRelation", selectorFields, oqlfilter);
-			array = new OrgBizRelation[array2.Length];
-			int num = 0;
-			foreach (DynamicObject item in array2)
+			DynamicObject[] relationRows = serviceImpl.Load(base.Context, "ORG_BizRelation", selectorFields, oqlfilter);
+			relations = new OrgBizRelation[relationRows.Length];
+			int index = 0;
+			foreach (DynamicObject item in relationRows)
 			{
-				array[num] = new OrgBizRelation(item);
-				num++;
+				relations[index] = new OrgBizRelation(item);
+				index++;
 			}
-			this._dctOrgBizRelation.Add(orgId, array);
-			return array;
+			this._dctOrgBizRelation.Add(orgId, relations);
+			return relations;
 		}
 
 		private Organization ReadOrgInfo(long orgId)
@@ -461,20 +461,20 @@ namespace IxbeNo.DE.App.ServicePlugIn
 				}
 				else if (entity is SubEntryEntity)
 				{
-					Entity entity2 = ((SubEntryEntity)entity).ParentEntity;
+					Entity parentEntity = ((SubEntryEntity)entity).ParentEntity;
 					do
 					{
-						list.Add(entity2.Key);
-						if (entity2 is SubEntryEntity)
+						list.Add(parentEntity.Key);
+						if (parentEntity is SubEntryEntity)
 						{
-							entity2 = ((SubEntryEntity)entity2).ParentEntity;
+							parentEntity = ((SubEntryEntity)parentEntity).ParentEntity;
 						}
 						else
 						{
-							entity2 = null;
+							parentEntity = null;
 						}
 					}
-					while (entity2 != null);
+					while (parentEntity != null);
 					list.Add(headEntity.Key);
 				}
 			}
