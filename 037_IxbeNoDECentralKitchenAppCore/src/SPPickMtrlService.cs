@@ -75,9 +75,9 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
         /// </summary>
         public DynamicObjectCollection GetSourceBillInfo(Context ctx, string fids, long orgid, SubBillType billType)
         {
-            string sql1 = "";
+            string sql = "";
 
-            sql1 = string.Format(@"/*dialect*/ WITH T AS
+            sql = string.Format(@"/*dialect*/ WITH T AS
                (SELECT DISTINCT TDP.FID 
                 FROM T_TALNOVEL_POSSalesBill TDP
                 INNER JOIN T_TALNOVEL_POSSalesBillMaterial TDPM ON TDPM.FID = TDP.FID AND FJOINBASEQTY > 0
@@ -92,13 +92,13 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
 
             if (billType == SubBillType.FoodDamageBill)
             {
-                sql1 = sql1 = sql1.Replace("FBUSINESSDATE", "FDATE")
+                sql = sql.Replace("FBUSINESSDATE", "FDATE")
                                   .Replace(",FBILLMARK", "")
                     .Replace("T_TALNOVEL_POSSalesBillMaterial", "T_TALNOVEL_FoodDemageMaterial")
                     .Replace("T_TALNOVEL_POSSalesBill", "T_TALNOVEL_FOODDAMAGE");
             }
 
-            return DBUtils.ExecuteDynamicObject(ctx, sql1);
+            return DBUtils.ExecuteDynamicObject(ctx, sql);
         }
         /// <summary>
         /// 获取已生成单据的基本单位物料数量
@@ -578,7 +578,7 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
         /// </summary>
         public DynamicObjectCollection GetNeedReplaceInfo(Context ctx, long orgid, string ids, string delegateStr, SubBillType billType)
         {
-            string sql1 = string.Format(@"/*dialect*/WITH RLT AS({0})
+            string sql = string.Format(@"/*dialect*/WITH RLT AS({0})
                 ,T AS(
                  SELECT STOCKID,FMATERIALID,FMASTERID,FFORBIDSTATUS,SUM(BaseQTY) BaseQTY FROM
 	                (SELECT CASE WHEN RLT.stockId <> 0 THEN RLT.stockId ELSE TBMS.FSTOCKID END STOCKID,TBM2.FMATERIALID,TBM2.FMASTERID,TBM2.FFORBIDSTATUS, 
@@ -609,12 +609,12 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
 
             if (billType == SubBillType.FoodDamageBill)
             {
-                sql1 = sql1.Replace("AND FBillMark = 'A'", "")
+                sql = sql.Replace("AND FBillMark = 'A'", "")
                     .Replace("T_TALNOVEL_POSSalesBillMaterial", "T_TALNOVEL_FoodDemageMaterial")
                     .Replace("T_TALNOVEL_POSSalesBill", "T_TALNOVEL_FOODDAMAGE");
             }
 
-            return DBUtils.ExecuteDynamicObject(ctx, sql1);
+            return DBUtils.ExecuteDynamicObject(ctx, sql);
         }
         /// <summary>
         /// 获取替换中的物料
