@@ -470,24 +470,24 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
                 commonExcutSql(weekSalesSql, lastWeekBtranchSalesdic);
                 commonExcutSql(monthSalesSql, lastMonthBtranchSalesdic);
 
-                foreach (var item3 in aBaseBill)
+                foreach (var materialRow in aBaseBill)
                 {
                     DataRow tbRow = dt.NewRow();
                     //物料编码
-                    var itemNumber = ((string)item3["FNUMBER"]).ToString();
+                    var itemNumber = ((string)materialRow["FNUMBER"]).ToString();
                     //获取辅助单位的key
-                    var itemNumberF = ((string)item3["FNUMBER"]).ToString() + "F";
+                    var itemNumberF = ((string)materialRow["FNUMBER"]).ToString() + "F";
 
                     //分组
-                    tbRow["Fgroupby"] = ((string)item3["groLNAME"]).ToString();
+                    tbRow["Fgroupby"] = ((string)materialRow["groLNAME"]).ToString();
                     //物料编码
                     tbRow["FMATERIALNUMBER"] = itemNumber;
                     //物料名称
-                    tbRow["FMATERIALNAME"] = ((string)item3["MNAME"]).ToString();
+                    tbRow["FMATERIALNAME"] = ((string)materialRow["MNAME"]).ToString();
                     //库存单位
-                    tbRow["FSTOCKUNIT"] = (string)item3["KCNAME"] == null ? "" : ((string)item3["KCNAME"]).ToString(); ;
+                    tbRow["FSTOCKUNIT"] = (string)materialRow["KCNAME"] == null ? "" : ((string)materialRow["KCNAME"]).ToString(); ;
                     //辅助单位
-                    tbRow["FFSTOCKUNIT"] = (string)item3["FKCNAME"] == null ? "" : ((string)item3["FKCNAME"]).ToString(); ;
+                    tbRow["FFSTOCKUNIT"] = (string)materialRow["FKCNAME"] == null ? "" : ((string)materialRow["FKCNAME"]).ToString(); ;
                     //总仓库存
                     tbRow["FTotalStockQty"] =!TotalStockQtydic.ContainsKey(itemNumber) ? 0: TotalStockQtydic[itemNumber];
                     //总仓库存（辅助单位）
