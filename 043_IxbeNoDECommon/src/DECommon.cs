@@ -305,7 +305,7 @@ where  a.FDOCUMENTSTATUS='C' and a.FFORBIDSTATUS='A' and a.FEFFECTIVEDATE<='{0}'
             string baseOrgId = null;
             if (baseOrgObj != null)
             {
-                baseOrgId = ((object)baseOrgObj["Id"]).ToString();
+                baseOrgId = baseOrgObj["Id"].ToString();
             }
 
             //获取业务对象关系的组织
