@@ -259,8 +259,8 @@ AND FGF.FOODID = {Convert.ToInt64(this.View.Model.DataObject["Id"])}";
                         {
                             if (dcol[i]["FFeelID"] != null)
                             {
-                                long feelKindEntryId1 = Convert.ToInt64((dcol[i]["FFeelID"] as DynamicObject)["FeelKindEntry_Id"]);//获取当前口味
-                                if (i != e.Row && feelKindEntryId1 == feelKindEntryId)
+                                long rowFeelKindEntryId = Convert.ToInt64((dcol[i]["FFeelID"] as DynamicObject)["FeelKindEntry_Id"]);//获取当前口味
+                                if (i != e.Row && rowFeelKindEntryId == feelKindEntryId)
                                 {
                                     this.Model.SetValue("FIsGroupDefault", false, i);
                                 }
@@ -430,21 +430,21 @@ from POS_FOODDEF d inner join POS_FOODDEF_L l on d.FOODID = l.FOODID where (d.FF
             entity = this.Model.BillBusinessInfo.GetEntity("FoodCombineEntry");//套餐食品
             dcol = this.Model.GetEntityDataObject(entity);
             //分组
-            var entity2 = this.Model.BillBusinessInfo.GetEntity("FCombineGroupEntity");
-            var dcol2 = this.Model.GetEntityDataObject(entity2);
+            var groupEntity = this.Model.BillBusinessInfo.GetEntity("FCombineGroupEntity");
+            var groupCol = this.Model.GetEntityDataObject(groupEntity);
             //分组明细
-            var entity3 = this.Model.BillBusinessInfo.GetEntity("FCombineGroupSubEntity");
-            var dcol3 = this.Model.GetEntityDataObject(entity3);
+            var groupSubEntity = this.Model.BillBusinessInfo.GetEntity("FCombineGroupSubEntity");
+            var groupSubCol = this.Model.GetEntityDataObject(groupSubEntity);
             if (strFoodType != "3")
             {
                 dcol.Clear();
                 //更新显示
                 this.View.UpdateView("FoodCombineEntry");
                 //套餐分组清除
-                dcol2.Clear();
-                dcol3.Clear();
+                groupCol.Clear();
+                groupSubCol.Clear();
             }
-            else if (dcol2.Count() == 0)
+            else if (groupCol.Count() == 0)
             {
                 // A set meal without groups needs at least one component row with a component set.
                 if (dcol.Count ==0 || Convert.ToInt64(dcol[0]["FFoGNo_Id"]) == 0)
@@ -463,7 +463,7 @@ from POS_FOODDEF d inner join POS_FOODDEF_L l on d.FOODID = l.FOODID where (d.FF
             var dyCol = this.Model.GetValue("FPosFoodGroup") as DynamicObjectCollection;
 
             string strVal = "";
-            string strVal1 = "";
+            string strGroupText = "";
             DynamicObject kindCol = this.Model.GetValue("FKindNo") as DynamicObject; //食品类别
             if (kindCol != null)
             {
@@ -481,11 +481,11 @@ from POS_FOODDEF d inner join POS_FOODDEF_L l on d.FOODID = l.FOODID where (d.FF
                     {
                         DynamicObject dyFoodGroup = item["FPosFoodGroup"] as DynamicObject;
                         strVal += string.Format(".{0}.{1};", strKindVal, (dyFoodGroup["Number"]).ToString());
-                        strVal1 += dyFoodGroup["Name"].ToString() + ";";
+                        strGroupText += dyFoodGroup["Name"].ToString() + ";";
                     }
                 }
                 this.Model.SetValue("FPosGroupHideField", strVal);
-                this.Model.SetValue("FPosGroupText", strVal1);
+                this.Model.SetValue("FPosGroupText", strGroupText);
             }
             #region 自助餐编码校验
             entity = this.Model.BusinessInfo.GetEntity("FBuffetEntity");//自助食品
@@ -500,10 +500,10 @@ from POS_FOODDEF d inner join POS_FOODDEF_L l on d.FOODID = l.FOODID where (d.FF
                     // more than one message.
                     for (int j = i + 1; j < dcol.Count; j++)
                     {
-                        DynamicObject foodId1 = dcol[j]["BuffetId"] as DynamicObject;
-                        if (foodId1 != null)
+                        DynamicObject checkFoodId = dcol[j]["BuffetId"] as DynamicObject;
+                        if (checkFoodId != null)
                         {
-                            string checkFoodNumber = ((foodId1)["Number"]).ToString();
+                            string checkFoodNumber = ((checkFoodId)["Number"]).ToString();
                             if (curFoodNumber == checkFoodNumber)
                             {
                                 View.ShowErrMessage($"自助餐编码{curFoodNumber}不能重复!");
@@ -540,8 +540,8 @@ from POS_FOODDEF d inner join POS_FOODDEF_L l on d.FOODID = l.FOODID where (d.FF
             // for this record's id.
             if (this.View.OpenParameter.ParentPageId != null)
             {
-                var child1 = this.View.GetChildenPageIds();
-                foreach (var item in child1)
+                var childPageIds = this.View.GetChildenPageIds();
+                foreach (var item in childPageIds)
                 {
                     IDynamicFormView childForm = this.View.GetView(item);
                     if (childForm != null)
@@ -611,15 +611,15 @@ from POS_FOODDEF d inner join POS_FOODDEF_L l on d.FOODID = l.FOODID where (d.FF
                 {
                     return false;
                 }
-                string number1 = (this.View.Model.GetValue("FNumber")).ToString();
+                string numberText = (this.View.Model.GetValue("FNumber")).ToString();
                 // A non-numeric FNumber gives no barcode, and the save is not blocked.
-                if (long.TryParse(number1, out number))
+                if (long.TryParse(numberText, out number))
                 {
                     // A short numeric number goes through GenerateBarCode. A number of six or more
                     // digits is cut to its first six, e.g. "12345678" gives "123456".
-                    if (number1.Length < 6)
+                    if (numberText.Length < 6)
                     {
-                        barCode = GenerateBarCode(number1, dyCol, ref msg);
+                        barCode = GenerateBarCode(numberText, dyCol, ref msg);
                         // A non-empty msg here means the generated value went past 999999. The
                         // field is left unchanged and the save is not blocked.
                         if (msg != "")
@@ -629,7 +629,7 @@ from POS_FOODDEF d inner join POS_FOODDEF_L l on d.FOODID = l.FOODID where (d.FF
                     }
                     else
                     {
-                        barCode = number1.Substring(0, 6);
+                        barCode = numberText.Substring(0, 6);
                         if (dyCol != null && dyCol.Count > 0)
                         {
                             foreach (DynamicObject row in dyCol)
