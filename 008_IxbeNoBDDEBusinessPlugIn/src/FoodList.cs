@@ -157,18 +157,18 @@ where d.FFORBIDSTATUS = 'A' and def.FOODID IN ({0})", string.Join(",", nocombine
                     // that are still disabled (B), because enabling the set meal would then
                     // reference them.
                     var combinefood = nrows.Where(x => x.DataRow["FFoodType"].ToString() == "3");
-                    var sql2 = string.Format(@"select def.FOODID, def.FNUMBER foodnumber, l.FNAME foodname, d.FNUMBER refnumber, defl.FNAME refname from POS_FOODDEF def 
+                    var enableSql = string.Format(@"select def.FOODID, def.FNUMBER foodnumber, l.FNAME foodname, d.FNUMBER refnumber, defl.FNAME refname from POS_FOODDEF def 
 inner join POS_FOODDEF_L l on def.FOODID = l.FOODID
 inner join POS_FoodCombine fc on def.FOODID = fc.FOODID 
 inner join POS_FOODDEF d on fc.FOGNO = d.foodid
 inner join POS_FOODDEF_L defl on d.FOODID = defl.foodid
 where d.FFORBIDSTATUS='B'
 and def.FOODID IN ({0})", string.Join(",", combinefood.Count() == 0 ? nrows.Select(x => x.DataRow["FOODID"]) : combinefood.Select(x => x.DataRow["FOODID"])));
-                    var foodlist2 = DBUtils.ExecuteDynamicObject(this.Context, sql2);
-                    if (foodlist2 != null && foodlist2.Count > 0)
+                    var disabledFoodList = DBUtils.ExecuteDynamicObject(this.Context, enableSql);
+                    if (disabledFoodList != null && disabledFoodList.Count > 0)
                     {
                         var errMsg = string.Empty;
-                        foreach (var item in foodlist2)
+                        foreach (var item in disabledFoodList)
                         {
                             errMsg += string.Format("食品套餐【{0}】【{1}】中食品【{2}】【{3}】是禁用状态\n", item["foodnumber"], item["foodname"], item["refnumber"], item["refname"]);
                         }
