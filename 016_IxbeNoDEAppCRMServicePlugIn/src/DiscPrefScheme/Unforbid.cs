@@ -100,38 +100,38 @@ left join T_ORG_ORGANIZATIONS_L a on t.FORGID=a.FORGID";
 
                         // Unlike the check operation, this does no end-date or today checks; it
                         // runs only the overlap check. The apply orgs come from stored rows.
-                        string sql2 = $@"select t.FCBYUNDT,t.FDOCUMENTSTATUS,t.FFORBIDSTATUS, a.FAPPLYORGID,t.FSTARTDATE,t.FENDDATE from T_CRM_Normal_DiscPrefScheme t
+                        string applyOrgSql = $@"select t.FCBYUNDT,t.FDOCUMENTSTATUS,t.FFORBIDSTATUS, a.FAPPLYORGID,t.FSTARTDATE,t.FENDDATE from T_CRM_Normal_DiscPrefScheme t
 right join T_CRM_KhzkyhApplyOrgEntity a on a.FID= t.FID
  where t.FID={id}  and  t.FCBYUNDT='1'";
                         //当前单据
-                        var org2 = DBUtils.ExecuteDynamicObject(ctx, sql2);
+                        var applyOrgRows = DBUtils.ExecuteDynamicObject(ctx, applyOrgSql);
                         // Compared against all audited, not forbidden cloud-made schemes, one row
                         // per apply org.
-                        string sql3 = @"select t.FNUMBER,t.FCBYUNDT,t.FDOCUMENTSTATUS,t.FFORBIDSTATUS, a.FAPPLYORGID,t.FSTARTDATE,t.FENDDATE from T_CRM_Normal_DiscPrefScheme t
+                        string auditedSchemeSql = @"select t.FNUMBER,t.FCBYUNDT,t.FDOCUMENTSTATUS,t.FFORBIDSTATUS, a.FAPPLYORGID,t.FSTARTDATE,t.FENDDATE from T_CRM_Normal_DiscPrefScheme t
 right join T_CRM_KhzkyhApplyOrgEntity a on a.FID= t.FID 
 where   t.FCBYUNDT='1' 
 and t.FDOCUMENTSTATUS='C' and t.FFORBIDSTATUS='A'";
                         //云端审核有效单据
-                        var org3 = DBUtils.ExecuteDynamicObject(ctx, sql3);
+                        var auditedSchemeRows = DBUtils.ExecuteDynamicObject(ctx, auditedSchemeSql);
                         // One error is added per overlapping apply org.
-                        for (int j = 0; j < org2.Count; j++)
+                        for (int j = 0; j < applyOrgRows.Count; j++)
                         {
-                            var idStr = org2[j]["FAPPLYORGID"].ToString();
+                            var idStr = applyOrgRows[j]["FAPPLYORGID"].ToString();
                             // Inclusive overlap: the other period covers this start, covers this
                             // end, or lies within. Boundaries that only touch still count.
-                            var listorg3 = org3.Where(m => 
+                            var overlappingSchemes = auditedSchemeRows.Where(m => 
                             m["FAPPLYORGID"].ToString() == idStr
                             && ((Convert.ToDateTime(m["FSTARTDATE"]) <= startDate && Convert.ToDateTime(m["FENDDATE"]) >= startDate)
                             || (Convert.ToDateTime(m["FSTARTDATE"]) <= endDate && Convert.ToDateTime(m["FENDDATE"]) >= endDate)
                             ||(Convert.ToDateTime(m["FSTARTDATE"]) >= startDate && Convert.ToDateTime(m["FENDDATE"]) <= endDate))
                             ).ToList();
 
-                            if (listorg3.Count == 0)
+                            if (overlappingSchemes.Count == 0)
                             {
                                 continue;
                             }
                             // Only the first matching scheme is named in the message.
-                            string fnumber = listorg3[0]["FNUMBER"].ToString();
+                            string fnumber = overlappingSchemes[0]["FNUMBER"].ToString();
                             var list = org.Where(m => m["FORGID"].ToString() == idStr).Select(r => r["FNAME"].ToString()).ToList();
                             var fname = list[0];
                             str = "校验：" + number;
