@@ -56,8 +56,8 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.Coupon
                         string pkId= dataobj["Id"].ToString();
                         // Reference type 1 asks the CRM whether the rule is referenced. errcode
                         // "-1" blocks, and any code other than "-1" or "0" is treated as an error.
-                        CRMQuoteResult result2 = WechatManager.Instance.CrmQuoteResult(base.Context, pkId);//CRM系统接口检查券引用
-                        if (result2.errcode == "-1")
+                        CRMQuoteResult quoteResult = WechatManager.Instance.CrmQuoteResult(base.Context, pkId);//CRM系统接口检查券引用
+                        if (quoteResult.errcode == "-1")
                         {
                             OperateResult operateResult = new OperateResult();
                             operateResult.Message = "所选券规则已被其他营销活动所引用，不允许禁用!";
@@ -69,11 +69,11 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.Coupon
                             e.Cancel = true;
                             return;
                         }
-                        else if (result2.errcode == "0")
+                        else if (quoteResult.errcode == "0")
                         {
                             // With errcode "0", status 0 or 1 blocks disabling. Any other status
                             // lets this row pass.
-                            if (result2.status != 0 && result2.status != 1) 
+                            if (quoteResult.status != 0 && quoteResult.status != 1) 
                             {
                                 continue;
                             }
