@@ -28,9 +28,9 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.BuyTakeSendScheme
                 #region 查询当前部门
                 // Loads every organisation with its name rows. It is used only to put an org name
                 // into the overlap message, and it is read again for each entity.
-                string sql2 = @"select t.FORGID,a.FNAME  from T_ORG_ORGANIZATIONS t
+                string orgSql = @"select t.FORGID,a.FNAME  from T_ORG_ORGANIZATIONS t
 left join T_ORG_ORGANIZATIONS_L a on t.FORGID=a.FORGID";
-                DynamicObjectCollection dt = DBUtils.ExecuteDynamicObject(this.Context, sql2);
+                DynamicObjectCollection dt = DBUtils.ExecuteDynamicObject(this.Context, orgSql);
                 #endregion
                 #region 如果存在克云档案
                 // Schemes without FCbYunDT set get no checks and no errors.
@@ -42,7 +42,7 @@ left join T_ORG_ORGANIZATIONS_L a on t.FORGID=a.FORGID";
                     FStartDate = Convert.ToDateTime(dataEntity["FStartDate"]);
                     FEndDate = Convert.ToDateTime(dataEntity["FEndDate"]);
                     // The comparison is by date only, so an end date equal to today passes.
-                    DateTime dt2 = DateTime.Now.Date;
+                    DateTime today = DateTime.Now.Date;
                     // The two date checks are independent. A scheme can get both errors at once.
                     if (FEndDate < FStartDate)
                     {
@@ -51,7 +51,7 @@ left join T_ORG_ORGANIZATIONS_L a on t.FORGID=a.FORGID";
                         var errorInfo = new ValidationErrorInfo("", FNumber, dataEntity.DataEntityIndex, dataEntity.RowIndex, FNumber, msgInfo, fieldKeys, ErrorLevel.Error);
                         validateContext.AddError(dataEntity.DataEntity, errorInfo);
                     }
-                    if (FEndDate < dt2)
+                    if (FEndDate < today)
                     {
                         fieldKeys = "校验：" + FNumber;
                         msgInfo = string.Format("方案编码:{0}结束日期不能小于当前日期!", FNumber);

@@ -63,9 +63,9 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.BuyTakeSendScheme
                 foreach (ExtendedDataEntity dataEntity in dataEntities)
                 {
                     #region 查询当前部门
-                    string sql2 = @"select t.FORGID,a.FNAME  from T_ORG_ORGANIZATIONS t
+                    string orgSql = @"select t.FORGID,a.FNAME  from T_ORG_ORGANIZATIONS t
 left join T_ORG_ORGANIZATIONS_L a on t.FORGID=a.FORGID";
-                    DynamicObjectCollection dt = DBUtils.ExecuteDynamicObject(this.Context, sql2);
+                    DynamicObjectCollection dt = DBUtils.ExecuteDynamicObject(this.Context, orgSql);
                     #endregion
                     #region 如果存在克云档案
                     // Only audited ('C') schemes with FCbYunDT set are checked. Any other status

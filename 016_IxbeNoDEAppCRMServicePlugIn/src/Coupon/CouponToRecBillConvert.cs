@@ -81,8 +81,8 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.Coupon
                     entryObj[index]["RECAMOUNTFOR_E"] = sumAmountFor;
                     index++;
                 }
-                var entryObj2 = dataObj.DataEntity[RECEIVEBILLSRCENTRY] as DynamicObjectCollection;
-                foreach (DynamicObject obj in entryObj2)
+                var srcEntryRows = dataObj.DataEntity[RECEIVEBILLSRCENTRY] as DynamicObjectCollection;
+                foreach (DynamicObject obj in srcEntryRows)
                 {
                     // Sets every source-entry currency to id 1.
                     obj["SRCCURRENCYID_Id"] = 1;

@@ -100,8 +100,8 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.CreditBill
 
             // Keys are "settlementOrgId&remark", for example "100&A01", with duplicates removed.
             // Bills with an empty REMARK are skipped.
-            var list2 = bills.Where(s => !ObjectUtils.IsNullOrEmpty(s["REMARK"])).Select(p => p[SettleOrgIdORM + "_Id"].ToString() + "&" + p["REMARK"].ToString()).Distinct().ToList();
-            DEConvertServiceHelper.SetcontactUnitField(base.Context, bills, list2, contactUnitField, SettleOrgIdORM);
+            var contactUnitKeys = bills.Where(s => !ObjectUtils.IsNullOrEmpty(s["REMARK"])).Select(p => p[SettleOrgIdORM + "_Id"].ToString() + "&" + p["REMARK"].ToString()).Distinct().ToList();
+            DEConvertServiceHelper.SetcontactUnitField(base.Context, bills, contactUnitKeys, contactUnitField, SettleOrgIdORM);
             for (int i = 0; i < bills.Length; i++)
             {
                 DynamicObject dyobj = bills[i].DataEntity;
