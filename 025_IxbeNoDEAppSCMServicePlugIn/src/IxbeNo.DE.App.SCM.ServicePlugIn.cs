@@ -215,22 +215,22 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
 
         public override void EndOperationTransaction(EndOperationTransactionArgs e)
         {
-            if (((OperationTransactionArgs)e).DataEntitys.Length <= 0)
+            if (e.DataEntitys.Length <= 0)
                 return;
             IxbeNo.DE.Contracts.ICommonService localService = IxbeNo.DE.Contracts.ServiceFactory.GetLocalService<IxbeNo.DE.Contracts.ICommonService>();
-            long lngOrgId = Convert.ToInt64(((OperationTransactionArgs)e).DataEntitys[0]["PurchaseOrgId_Id"]);
-            object systemProfile = localService.GetSystemProfile(this.Context, lngOrgId, "PUR_SystemParameter", "FAutoPurchaseToInStock", (object)false);
+            long lngOrgId = Convert.ToInt64(e.DataEntitys[0]["PurchaseOrgId_Id"]);
+            object systemProfile = localService.GetSystemProfile(this.Context, lngOrgId, "PUR_SystemParameter", "FAutoPurchaseToInStock", false);
 
             if (StringUtils.EqualsIgnoreCase(systemProfile.ToString(), "true"))
             {
                 DynamicObjectCollection dynamicObjectCollection =
-                    (DynamicObjectCollection)((OperationTransactionArgs)e).DataEntitys[0]["POOrderEntry"];
+                    (DynamicObjectCollection)e.DataEntitys[0]["POOrderEntry"];
                 Decimal num = new Decimal(0);
                 foreach (DynamicObject dynamicObject in (Collection<DynamicObject>)dynamicObjectCollection)
                     num += Convert.ToDecimal(dynamicObject["Qty"]);
                 if (num > new Decimal(0))
                 {
-                    string str = localService.GetSystemProfile(this.Context, lngOrgId, "PUR_SystemParameter", "AutoInStatus", (object)"").ToString();
+                    string str = localService.GetSystemProfile(this.Context, lngOrgId, "PUR_SystemParameter", "AutoInStatus", "").ToString();
 
                     FormOperationEnum status;
                     if (str == "A")
@@ -242,14 +242,14 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
                     else//default
                         status = FormOperationEnum.Draft;
 
-                    this.CreateInStockFromPurchase(((OperationTransactionArgs)e).DataEntitys, status);
+                    this.CreateInStockFromPurchase(e.DataEntitys, status);
                 }
             }
 
-            var autosh  = localService.GetSystemProfile(this.Context, lngOrgId, "PUR_SystemParameter", "FAutoPurchaseToShXsdd", (object)false);
+            var autosh  = localService.GetSystemProfile(this.Context, lngOrgId, "PUR_SystemParameter", "FAutoPurchaseToShXsdd", false);
             if (StringUtils.EqualsIgnoreCase(autosh.ToString(), "true"))
             {
-                foreach (DynamicObject dataEntity in ((OperationTransactionArgs)e).DataEntitys)
+                foreach (DynamicObject dataEntity in e.DataEntitys)
                 {
                     //判断采购组织商品列表傻瓜帮助是否有供应商,如果存在才进行上传
                     var sql = string.Format(@"SELECT COUNT(1)  FROM POS_YZInfoDEF a
@@ -282,7 +282,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
             operateResult.Message = message;
             operateResult.Name = name;
             operateResult.SuccessStatus = SuccessStauts;
-            operateResult.PKValue = (object)pkValue;
+            operateResult.PKValue = pkValue;
             this.OperationResult.OperateResult.Add(operateResult);
         }
 
@@ -308,13 +308,13 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
             Dictionary<string, object> dictionary = new Dictionary<string, object>();
             string billnos = "";
             if (entitys.Length < 1)
-                return (Dictionary<string, object>)null;
+                return null;
             IMetaDataService service1 = ServiceHelper.GetService<IMetaDataService>();
             List<ConvertRuleElement> convertRules = service1.GetConvertRules(ctx, sourceBill, targetBill);
             ConvertRuleElement convertElement = convertRules.FirstOrDefault((Func<ConvertRuleElement, bool>)(t => t.IsDefault));
             if (flowKey != "DEFAULT")
                 convertElement = convertRules.FirstOrDefault((Func<ConvertRuleElement, bool>)(t => t.Key == flowKey));
-            Kingdee.BOS.Contracts.ServiceFactory.CloseService((object)service1);
+            Kingdee.BOS.Contracts.ServiceFactory.CloseService(service1);
             if (convertElement == null)
                 throw new Exception("未找到默认单据转换规则，请检查单据转换设置！");
             ListSelectedRow[] array = new ListSelectedRow[entitys.Length];
@@ -329,12 +329,12 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
                 pushArgs.TargetBillTypeId = targetBillTypeId;
             ConvertOperationResult convertOperationResult = service2.Push(ctx, (IConvertPushArgs)pushArgs, (OperateOption)null);
             DynamicObject[] array2 = convertOperationResult.TargetDataEntities.Select(p => p.DataEntity).ToArray();
-            Kingdee.BOS.Contracts.ServiceFactory.CloseService((object)service2);
+            Kingdee.BOS.Contracts.ServiceFactory.CloseService(service2);
             FormMetadata formMetadata = (FormMetadata)service1.Load(ctx, targetBill);
             List<BillNoInfo> billNo = this.GetBillNo(ctx, formMetadata.BusinessInfo, array2);
             for (int index = 0; index < array2.Length; ++index)
             {
-                array2[index]["BillNo"] = (object)billNo[index].BillNo;
+                array2[index]["BillNo"] = billNo[index].BillNo;
                 billnos = billnos + billNo[index].BillNo + ",";
             }
             OperateOption create = OperateOption.Create();
@@ -342,14 +342,14 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
             ISetStatusService service3 = ServiceHelper.GetService<ISetStatusService>();
             List<KeyValuePair<object, object>> objectList1 = new List<KeyValuePair<object, object>>();
             List<object> objectList2 = new List<object>();
-            ISaveService saveService = (ISaveService)new SaveService();
-            IOperationResult operationResult1 = (IOperationResult)null;
-            IOperationResult operationResult2 = (IOperationResult)null;
-            IOperationResult operationResult3 = (IOperationResult)null;
-            IOperationResult operationResult4 = (IOperationResult)null;
+            ISaveService saveService = new SaveService();
+            IOperationResult operationResult1 = null;
+            IOperationResult operationResult2 = null;
+            IOperationResult operationResult3 = null;
+            IOperationResult operationResult4 = null;
             try
             {
-                operationResult1 = (IOperationResult)new DraftService().Draft(ctx, formMetadata.BusinessInfo, array2, create, FormOperationEnum.Draft.ToString());
+                operationResult1 = new DraftService().Draft(ctx, formMetadata.BusinessInfo, array2, create, FormOperationEnum.Draft.ToString());
                 object[] objArray = new object[operationResult1.OperateResult.Count];
                 int index = 0;
                 this.AddMsgResult("自动下推成功", pushMessage + "成功！单据编号：" + billnos, true);
@@ -357,16 +357,16 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
                 {
                     operateResult.Add(operateResult1);
                     objArray[index] = operateResult1.PKValue;
-                    objectList1.Add(new KeyValuePair<object, object>((object)operateResult1.PKValue, (object)""));
+                    objectList1.Add(new KeyValuePair<object, object>(operateResult1.PKValue, ""));
                     ++index;
                 }
-                if (((IOperationResult)operationResult1).OperateResult.Count > 0)
+                if (operationResult1.OperateResult.Count > 0)
                 {
                     if (OperationEnum == FormOperationEnum.Save || OperationEnum == FormOperationEnum.Submit || OperationEnum == FormOperationEnum.Audit)
                     {
                         if (operationResult1 != null && operationResult1.IsSuccess)
                         {
-                            operationResult2 = (IOperationResult)new SaveService().Save(ctx, formMetadata.BusinessInfo, array2, create,
+                            operationResult2 = new SaveService().Save(ctx, formMetadata.BusinessInfo, array2, create,
                                 FormOperationEnum.Save.ToString());
                             foreach (OperateResult operateResult1 in (Collection<OperateResult>)operationResult2.OperateResult)
                                 operateResult.Add(operateResult1);
@@ -377,7 +377,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
                     if (OperationEnum == FormOperationEnum.Submit || OperationEnum == FormOperationEnum.Audit) {
                         if (operationResult2 != null && operationResult2.OperateResult.Count > 0)
                         {
-                            operationResult3 = (IOperationResult)new SubmitService().Submit(ctx, formMetadata.BusinessInfo,
+                            operationResult3 = new SubmitService().Submit(ctx, formMetadata.BusinessInfo,
                                 objArray, FormOperationEnum.Submit.ToString(), create);
                             foreach (OperateResult operateResult1 in (Collection<OperateResult>)operationResult3.OperateResult)
                                 operateResult.Add(operateResult1);
@@ -406,8 +406,8 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
             {
                 validationErrors.Add(new ValidationErrorInfo("FBillNo", array[0].PrimaryKeyValue, 0, 0, array[0].FormID, pushMessage + "失败：" + ex.Message, "自动下推", ErrorLevel.Error));
             }
-            dictionary.Add("OperateResult", (object)operateResult);
-            dictionary.Add("ValidationInfo", (object)validationErrors);
+            dictionary.Add("OperateResult", operateResult);
+            dictionary.Add("ValidationInfo", validationErrors);
             if (operationResult1 != null && !operationResult1.IsSuccess)
             {
                 StringBuilder strBuilder = new StringBuilder();
@@ -417,7 +417,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
             }
             else
             {
-                Kingdee.BOS.Contracts.ServiceFactory.CloseService((object)saveService);
+                Kingdee.BOS.Contracts.ServiceFactory.CloseService(saveService);
                 return dictionary;
             }
         }
