@@ -225,19 +225,19 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
             {
                 DynamicObjectCollection dynamicObjectCollection =
                     (DynamicObjectCollection)e.DataEntitys[0]["POOrderEntry"];
-                Decimal num = new Decimal(0);
+                Decimal totalQty = new Decimal(0);
                 foreach (DynamicObject dynamicObject in (Collection<DynamicObject>)dynamicObjectCollection)
-                    num += Convert.ToDecimal(dynamicObject["Qty"]);
-                if (num > new Decimal(0))
+                    totalQty += Convert.ToDecimal(dynamicObject["Qty"]);
+                if (totalQty > new Decimal(0))
                 {
-                    string str = localService.GetSystemProfile(this.Context, lngOrgId, "PUR_SystemParameter", "AutoInStatus", "").ToString();
+                    string autoInStatus = localService.GetSystemProfile(this.Context, lngOrgId, "PUR_SystemParameter", "AutoInStatus", "").ToString();
 
                     FormOperationEnum status;
-                    if (str == "A")
+                    if (autoInStatus == "A")
                         status = FormOperationEnum.Save;
-                    else if (str == "B")
+                    else if (autoInStatus == "B")
                         status = FormOperationEnum.Submit;//提交
-                    else if (str == "C")
+                    else if (autoInStatus == "C")
                         status = FormOperationEnum.Audit;
                     else//default
                         status = FormOperationEnum.Draft;
@@ -309,93 +309,93 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
             string billnos = "";
             if (entitys.Length < 1)
                 return null;
-            IMetaDataService service1 = ServiceHelper.GetService<IMetaDataService>();
-            List<ConvertRuleElement> convertRules = service1.GetConvertRules(ctx, sourceBill, targetBill);
+            IMetaDataService metaDataService = ServiceHelper.GetService<IMetaDataService>();
+            List<ConvertRuleElement> convertRules = metaDataService.GetConvertRules(ctx, sourceBill, targetBill);
             ConvertRuleElement convertElement = convertRules.FirstOrDefault((Func<ConvertRuleElement, bool>)(t => t.IsDefault));
             if (flowKey != "DEFAULT")
                 convertElement = convertRules.FirstOrDefault((Func<ConvertRuleElement, bool>)(t => t.Key == flowKey));
-            Kingdee.BOS.Contracts.ServiceFactory.CloseService(service1);
+            Kingdee.BOS.Contracts.ServiceFactory.CloseService(metaDataService);
             if (convertElement == null)
                 throw new Exception("未找到默认单据转换规则，请检查单据转换设置！");
-            ListSelectedRow[] array = new ListSelectedRow[entitys.Length];
+            ListSelectedRow[] selectedRows = new ListSelectedRow[entitys.Length];
             for (int index = 0; index < entitys.Length; ++index)
-                array[index] = new ListSelectedRow(entitys[index]["Id"].ToString(), "", 0, sourceBill)
+                selectedRows[index] = new ListSelectedRow(entitys[index]["Id"].ToString(), "", 0, sourceBill)
                 {
                     BillNo = entitys[index]["BillNo"].ToString()
                 };
-            IConvertService service2 = ServiceHelper.GetService<IConvertService>();
-            PushArgs pushArgs = new PushArgs(convertElement, array);
+            IConvertService convertService = ServiceHelper.GetService<IConvertService>();
+            PushArgs pushArgs = new PushArgs(convertElement, selectedRows);
             if (!string.IsNullOrEmpty(targetBillTypeId))
                 pushArgs.TargetBillTypeId = targetBillTypeId;
-            ConvertOperationResult convertOperationResult = service2.Push(ctx, (IConvertPushArgs)pushArgs, (OperateOption)null);
-            DynamicObject[] array2 = convertOperationResult.TargetDataEntities.Select(p => p.DataEntity).ToArray();
-            Kingdee.BOS.Contracts.ServiceFactory.CloseService(service2);
-            FormMetadata formMetadata = (FormMetadata)service1.Load(ctx, targetBill);
-            List<BillNoInfo> billNo = this.GetBillNo(ctx, formMetadata.BusinessInfo, array2);
-            for (int index = 0; index < array2.Length; ++index)
+            ConvertOperationResult convertOperationResult = convertService.Push(ctx, (IConvertPushArgs)pushArgs, (OperateOption)null);
+            DynamicObject[] targetBills = convertOperationResult.TargetDataEntities.Select(p => p.DataEntity).ToArray();
+            Kingdee.BOS.Contracts.ServiceFactory.CloseService(convertService);
+            FormMetadata formMetadata = (FormMetadata)metaDataService.Load(ctx, targetBill);
+            List<BillNoInfo> billNo = this.GetBillNo(ctx, formMetadata.BusinessInfo, targetBills);
+            for (int index = 0; index < targetBills.Length; ++index)
             {
-                array2[index]["BillNo"] = billNo[index].BillNo;
+                targetBills[index]["BillNo"] = billNo[index].BillNo;
                 billnos = billnos + billNo[index].BillNo + ",";
             }
             OperateOption create = OperateOption.Create();
             OperateOptionUtils.SetIgnoreWarning(create, false);
-            ISetStatusService service3 = ServiceHelper.GetService<ISetStatusService>();
-            List<KeyValuePair<object, object>> objectList1 = new List<KeyValuePair<object, object>>();
-            List<object> objectList2 = new List<object>();
+            ISetStatusService setStatusService = ServiceHelper.GetService<ISetStatusService>();
+            List<KeyValuePair<object, object>> pkValues = new List<KeyValuePair<object, object>>();
+            List<object> statusValues = new List<object>();
             ISaveService saveService = new SaveService();
-            IOperationResult operationResult1 = null;
-            IOperationResult operationResult2 = null;
-            IOperationResult operationResult3 = null;
-            IOperationResult operationResult4 = null;
+            IOperationResult draftResult = null;
+            IOperationResult saveResult = null;
+            IOperationResult submitResult = null;
+            IOperationResult auditResult = null;
             try
             {
-                operationResult1 = new DraftService().Draft(ctx, formMetadata.BusinessInfo, array2, create, FormOperationEnum.Draft.ToString());
-                object[] objArray = new object[operationResult1.OperateResult.Count];
+                draftResult = new DraftService().Draft(ctx, formMetadata.BusinessInfo, targetBills, create, FormOperationEnum.Draft.ToString());
+                object[] objArray = new object[draftResult.OperateResult.Count];
                 int index = 0;
                 this.AddMsgResult("自动下推成功", pushMessage + "成功！单据编号：" + billnos, true);
-                foreach (OperateResult operateResult1 in (Collection<OperateResult>)operationResult1.OperateResult)
+                foreach (OperateResult opResult in (Collection<OperateResult>)draftResult.OperateResult)
                 {
-                    operateResult.Add(operateResult1);
-                    objArray[index] = operateResult1.PKValue;
-                    objectList1.Add(new KeyValuePair<object, object>(operateResult1.PKValue, ""));
+                    operateResult.Add(opResult);
+                    objArray[index] = opResult.PKValue;
+                    pkValues.Add(new KeyValuePair<object, object>(opResult.PKValue, ""));
                     ++index;
                 }
-                if (operationResult1.OperateResult.Count > 0)
+                if (draftResult.OperateResult.Count > 0)
                 {
                     if (OperationEnum == FormOperationEnum.Save || OperationEnum == FormOperationEnum.Submit || OperationEnum == FormOperationEnum.Audit)
                     {
-                        if (operationResult1 != null && operationResult1.IsSuccess)
+                        if (draftResult != null && draftResult.IsSuccess)
                         {
-                            operationResult2 = new SaveService().Save(ctx, formMetadata.BusinessInfo, array2, create,
+                            saveResult = new SaveService().Save(ctx, formMetadata.BusinessInfo, targetBills, create,
                                 FormOperationEnum.Save.ToString());
-                            foreach (OperateResult operateResult1 in (Collection<OperateResult>)operationResult2.OperateResult)
-                                operateResult.Add(operateResult1);
-                            foreach (ValidationErrorInfo validationError in operationResult2.ValidationErrors)
+                            foreach (OperateResult opResult in (Collection<OperateResult>)saveResult.OperateResult)
+                                operateResult.Add(opResult);
+                            foreach (ValidationErrorInfo validationError in saveResult.ValidationErrors)
                                 validationErrors.Add(validationError);
                         }
                     }
                     if (OperationEnum == FormOperationEnum.Submit || OperationEnum == FormOperationEnum.Audit) {
-                        if (operationResult2 != null && operationResult2.OperateResult.Count > 0)
+                        if (saveResult != null && saveResult.OperateResult.Count > 0)
                         {
-                            operationResult3 = new SubmitService().Submit(ctx, formMetadata.BusinessInfo,
+                            submitResult = new SubmitService().Submit(ctx, formMetadata.BusinessInfo,
                                 objArray, FormOperationEnum.Submit.ToString(), create);
-                            foreach (OperateResult operateResult1 in (Collection<OperateResult>)operationResult3.OperateResult)
-                                operateResult.Add(operateResult1);
-                            foreach (ValidationErrorInfo validationError in operationResult3.ValidationErrors)
+                            foreach (OperateResult opResult in (Collection<OperateResult>)submitResult.OperateResult)
+                                operateResult.Add(opResult);
+                            foreach (ValidationErrorInfo validationError in submitResult.ValidationErrors)
                                 validationErrors.Add(validationError);
                         }
                     }
 
                     if (OperationEnum == FormOperationEnum.Audit ) {
-                        if (operationResult3!=null && operationResult3.OperateResult.Count > 0)
+                        if (submitResult!=null && submitResult.OperateResult.Count > 0)
                         {
-                            objectList2.Add("1");
-                            objectList2.Add("");
-                            operationResult4 = service3.SetBillStatus(ctx, formMetadata.BusinessInfo, objectList1, objectList2, FormOperationEnum.Audit.ToString(),
+                            statusValues.Add("1");
+                            statusValues.Add("");
+                            auditResult = setStatusService.SetBillStatus(ctx, formMetadata.BusinessInfo, pkValues, statusValues, FormOperationEnum.Audit.ToString(),
                                 (OperateOption)null);
-                            foreach (OperateResult operateResult1 in (Collection<OperateResult>)operationResult4.OperateResult)
-                                operateResult.Add(operateResult1);
-                            foreach (ValidationErrorInfo validationError in operationResult4.ValidationErrors)
+                            foreach (OperateResult opResult in (Collection<OperateResult>)auditResult.OperateResult)
+                                operateResult.Add(opResult);
+                            foreach (ValidationErrorInfo validationError in auditResult.ValidationErrors)
                                 validationErrors.Add(validationError);
                         }
                     }
@@ -404,15 +404,15 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
             }
             catch (Exception ex)
             {
-                validationErrors.Add(new ValidationErrorInfo("FBillNo", array[0].PrimaryKeyValue, 0, 0, array[0].FormID, pushMessage + "失败：" + ex.Message, "自动下推", ErrorLevel.Error));
+                validationErrors.Add(new ValidationErrorInfo("FBillNo", selectedRows[0].PrimaryKeyValue, 0, 0, selectedRows[0].FormID, pushMessage + "失败：" + ex.Message, "自动下推", ErrorLevel.Error));
             }
             dictionary.Add("OperateResult", operateResult);
             dictionary.Add("ValidationInfo", validationErrors);
-            if (operationResult1 != null && !operationResult1.IsSuccess)
+            if (draftResult != null && !draftResult.IsSuccess)
             {
                 StringBuilder strBuilder = new StringBuilder();
-                for (int index = 0; index < operationResult1.OperateResult.Count; ++index)
-                    strBuilder.AppendLine(operationResult1.OperateResult[index].Message);
+                for (int index = 0; index < draftResult.OperateResult.Count; ++index)
+                    strBuilder.AppendLine(draftResult.OperateResult[index].Message);
                 throw new KDException("", strBuilder.ToString());
             }
             else
