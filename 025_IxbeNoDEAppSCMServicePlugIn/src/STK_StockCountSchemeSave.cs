@@ -81,7 +81,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
                 var billNos = DBUtils.ExecuteDynamicObject(this.Context, sql);
                 if(billNos.Count() > 0)
                 {
-                    var nos = billNos.Select(x => ((object)x["FBILLNO"]).ToString()).ToList();
+                    var nos = billNos.Select(x => x["FBILLNO"].ToString()).ToList();
                     return string.Join(",", nos);
                 }
                 return string.Empty;
@@ -89,7 +89,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
 
             private DateTime GetBackDate(Kingdee.BOS.Core.ExtendedDataEntity dataEntity)
             {
-                var backupDateType = ((object)dataEntity["BackUpType"]).ToString();
+                var backupDateType = dataEntity["BackUpType"].ToString();
                 DateTime date = DateTime.Now;
                 if (backupDateType == "Inventory")
                 {
@@ -97,7 +97,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
                 }
                 else
                 {
-                    date = Convert.ToDateTime(((object)dataEntity["BackUpDATE"]).ToString());
+                    date = Convert.ToDateTime(dataEntity["BackUpDATE"].ToString());
                 }
                 return date;
             }

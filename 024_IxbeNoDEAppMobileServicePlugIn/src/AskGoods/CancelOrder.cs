@@ -90,7 +90,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.AskGoods
 
             // Only bills whose status is "C" (audited) are considered. Bills in any other status
             // are cancelled without any refund handling.
-            DynamicObject[] cancelBillLst = e.DataEntitys.Where(p => ((object)p["DocumentStatus"]).ToString().Equals(OperationAudit, StringComparison.OrdinalIgnoreCase))
+            DynamicObject[] cancelBillLst = e.DataEntitys.Where(p => p["DocumentStatus"].ToString().Equals(OperationAudit, StringComparison.OrdinalIgnoreCase))
                 .ToArray();//已审核的门店要货申请单
             if (cancelBillLst == null || cancelBillLst.Length == 0) { return; }
 
@@ -99,7 +99,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.AskGoods
                 .SelectMany(p => {
                     // Only payment entries whose pay mode counts as online are refunded here.
                     // Other payment entries produce no refund record.
-                    return ((p["FPaymentEntity"] as DynamicObjectCollection)).Where(k => OnlinePayHelper.IsOnlinePay(((object)k["FPayMode"]).ToString()));
+                    return ((p["FPaymentEntity"] as DynamicObjectCollection)).Where(k => OnlinePayHelper.IsOnlinePay(k["FPayMode"].ToString()));
                 }).ToArray();
 
             // When no audited, paid bill has an online payment entry, nothing is created and no
@@ -236,7 +236,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.AskGoods
         {
             // Each element is a payment entry row, so these ids are entry ids. They are matched
             // against FSOURCEBILLENTRYID.
-            List<string> entryIds = dataEntitys.Select(e => ((object)e["Id"]).ToString()).ToList<string>();
+            List<string> entryIds = dataEntitys.Select(e => e["Id"].ToString()).ToList<string>();
 
             FormMetadata formMetadata = MetaDataServiceHelper.Load(this.Context, "JALMEREN_Mobile_OnlinePayDetail", true) as FormMetadata;
 

@@ -38,7 +38,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords {
                     if (amount < outStockFee)
                     {
                         var msg = string.Format("单据编号为“{0}”的门店要货申请单，代采业务，支付金额小于订单配送费！", name.BillNo);
-                        var info = new ValidationErrorInfo("", ((object)name["Id"]).ToString(), name.DataEntityIndex, name.RowIndex, "0", msg, "",
+                        var info = new ValidationErrorInfo("", name["Id"].ToString(), name.DataEntityIndex, name.RowIndex, "0", msg, "",
                             ErrorLevel.Error);
                         // At most one error is added per bill, after which the loop moves to the
                         // next bill.
@@ -54,7 +54,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords {
                     if (payAmount < sumAmount)
                     {
                         var msg = string.Format("单据编号为“{0}”的门店要货申请单，支付金额小于订单金额合计！", name.BillNo);
-                        var info = new ValidationErrorInfo("", ((object)name["Id"]).ToString(), name.DataEntityIndex, name.RowIndex, "0", msg, "",
+                        var info = new ValidationErrorInfo("", name["Id"].ToString(), name.DataEntityIndex, name.RowIndex, "0", msg, "",
                             ErrorLevel.Error);
                         validateContext.AddError(name, info);
                         continue;

@@ -57,7 +57,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords {
                     continue;
                 }
                 //未审核的条目
-                DynamicObject[] fentrys = fcreditEntry.Where(e => ((object)e["FStatus"]).ToString().Equals("0")).ToArray();
+                DynamicObject[] fentrys = fcreditEntry.Where(e => e["FStatus"].ToString().Equals("0")).ToArray();
                 if (fentrys == null || fentrys.Length == 0) {
                     continue;
                 }
@@ -96,7 +96,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords {
                 if (fcreditEntry == null || fcreditEntry.Count == 0) {
                     return false;
                 }
-                return fcreditEntry.Any(p => ((object)p["FStatus"]).ToString().Equals("0"));
+                return fcreditEntry.Any(p => p["FStatus"].ToString().Equals("0"));
             }).ToArray();
             if (billDatas == null || billDatas.Length == 0) {
                 return;

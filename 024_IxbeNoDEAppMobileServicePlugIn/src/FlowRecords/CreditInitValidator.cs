@@ -23,7 +23,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords {
                 return;
             }
             //未审核的条目才参与校验
-            var names = dataEntities.Where(e => ((object)e["FStatus"]).ToString().Equals("0")).ToArray();
+            var names = dataEntities.Where(e => e["FStatus"].ToString().Equals("0")).ToArray();
             if (names.Length == 0)
             {
                 return;
@@ -39,7 +39,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords {
                 if (!onlinePayOrgIds.Contains(Convert.ToInt32(name[OrgFieldIdKey])))
                 {
                     // The row is identified in the message by its seq value.
-                    var msg = string.Format("信用账户初始化，第{1}行分录，门店未启用在线支付。", name.BillNo, ((object)name["seq"]).ToString());
+                    var msg = string.Format("信用账户初始化，第{1}行分录，门店未启用在线支付。", name.BillNo, name["seq"].ToString());
                     var info = new ValidationErrorInfo("", "", name.DataEntityIndex, name.RowIndex, "1", msg, "",
                         ErrorLevel.Error);
                     validateContext.AddError(name, info);

@@ -33,7 +33,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords
                 if (!payOnlineOrgs.Contains(Convert.ToInt32(item[OrgFieldIdKey])))
                 {
                     string billNo = string.Format("单据编号为“{0}”的门店退货单，门店未启用在线支付！", item.BillNo);
-                    ValidationErrorInfo errorInfo = new ValidationErrorInfo("", ((object)item["Id"]).ToString(), item.DataEntityIndex, item.RowIndex, "1", billNo, "");
+                    ValidationErrorInfo errorInfo = new ValidationErrorInfo("", item["Id"].ToString(), item.DataEntityIndex, item.RowIndex, "1", billNo, "");
                     validateContext.AddError(item, errorInfo);
                 }
             }

@@ -33,8 +33,8 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords
                 // 判断组织是否启用在线支付
                 if (!payOnlineOrgIds.Contains(Convert.ToInt32(item[OrgFieldIdKey])))
                 {
-                    string billNo = string.Format("单据编号为“{0}”的积分充值单，第{1}行分录，门店未启用在线支付。", item.BillNo, ((object)item["seq"]).ToString());
-                    ValidationErrorInfo errorInfo = new ValidationErrorInfo("", ((object)item["Id"]).ToString(), item.DataEntityIndex, item.RowIndex, "1", billNo, "");
+                    string billNo = string.Format("单据编号为“{0}”的积分充值单，第{1}行分录，门店未启用在线支付。", item.BillNo, item["seq"].ToString());
+                    ValidationErrorInfo errorInfo = new ValidationErrorInfo("", item["Id"].ToString(), item.DataEntityIndex, item.RowIndex, "1", billNo, "");
                     validateContext.AddError(item, errorInfo);
                 }
             }

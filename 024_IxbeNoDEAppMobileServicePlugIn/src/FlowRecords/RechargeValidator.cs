@@ -37,14 +37,14 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords
                 if (!payOnlineOrgIds.Contains(Convert.ToInt32(item[OrgFieldIdKey])))
                 {
                     string billNo1 = string.Format("单据编号为“{0}”的充值单，门店未启用在线支付！", item.BillNo);
-                    ValidationErrorInfo errorInfo1 = new ValidationErrorInfo("", ((object)item["Id"]).ToString(), item.DataEntityIndex, item.RowIndex, "1", billNo1, "");
+                    ValidationErrorInfo errorInfo1 = new ValidationErrorInfo("", item["Id"].ToString(), item.DataEntityIndex, item.RowIndex, "1", billNo1, "");
                     validateContext.AddError(item, errorInfo1);
                 }
                 // 判断支付状态是否为支付成功
-                if (!((object)item["FTransStatus"]).ToString().Equals(PaySuccess, System.StringComparison.OrdinalIgnoreCase) && ((object)item["FBillTypeID_Id"]).ToString() != "5c99873aeee667")
+                if (!item["FTransStatus"].ToString().Equals(PaySuccess, System.StringComparison.OrdinalIgnoreCase) && item["FBillTypeID_Id"].ToString() != "5c99873aeee667")
                 {
                     string billNo = string.Format("单据编号为“{0}”的充值单，只有支付状态为支付成功的单据才能审核！", item.BillNo);
-                    ValidationErrorInfo errorInfo = new ValidationErrorInfo("", ((object)item["Id"]).ToString(), item.DataEntityIndex, item.RowIndex, "2", billNo, "");
+                    ValidationErrorInfo errorInfo = new ValidationErrorInfo("", item["Id"].ToString(), item.DataEntityIndex, item.RowIndex, "2", billNo, "");
                     validateContext.AddError(item, errorInfo);
                 }
             }

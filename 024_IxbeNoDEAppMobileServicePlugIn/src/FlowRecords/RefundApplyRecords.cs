@@ -27,7 +27,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords
         {
             base.UnAudit(ctx, billDatas, formId, operationId);
             // 只处理未退款且包含账户支付明细的单据
-            billDatas = (from e in billDatas where ((object)e["RefundType"]).ToString().Equals(UnRefunded, System.StringComparison.OrdinalIgnoreCase) && ((e["PaymentEntity"] as DynamicObjectCollection).Any(p => IsAccountPay(p["SettleTypeId"] as DynamicObject)))
+            billDatas = (from e in billDatas where e["RefundType"].ToString().Equals(UnRefunded, System.StringComparison.OrdinalIgnoreCase) && ((e["PaymentEntity"] as DynamicObjectCollection).Any(p => IsAccountPay(p["SettleTypeId"] as DynamicObject)))
                          select e).ToArray();
             if (billDatas == null || billDatas.Length <= 0)
             {
@@ -84,7 +84,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords
         private AccountType GetAccountType(DynamicObject entity)
         {
             AccountType accType;
-            string number = ((object)(entity["SettleTypeId"] as DynamicObject)["Number"]).ToString();
+            string number = (entity["SettleTypeId"] as DynamicObject)["Number"].ToString();
             switch (number)
             {
                 case StoredValueNumber:
@@ -113,7 +113,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords
 
         private bool IsAccountPay(DynamicObject paymentType)
         {
-            string number = ((object)paymentType["Number"]).ToString();
+            string number = paymentType["Number"].ToString();
             // Ordinal compare, so the case must match exactly, unlike the refund-type check.
             return number.Equals(StoredValueNumber, System.StringComparison.Ordinal) || number.Equals(CreditNumber, System.StringComparison.Ordinal) || number.Equals(PointsNumber, System.StringComparison.Ordinal) || number.Equals(BalanceNumber, System.StringComparison.Ordinal);
         }

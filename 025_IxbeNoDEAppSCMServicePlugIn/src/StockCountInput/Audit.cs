@@ -25,7 +25,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountInput
             base.EndOperationTransaction(e);
             foreach (var dataEntity in e.DataEntitys)
             {
-                string source = ((object)dataEntity["Source"]).ToString();
+                string source = dataEntity["Source"].ToString();
                 //脚本开店前日 清机 审核保存盘点日历，生成盘点作业表
                 //DIN创建脚本开店 保存盘点日历
                 if (source == CountSource.COUNTSCHEME || source == "4")

@@ -37,7 +37,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountInput
                             // One error is added for each missing bill, and every error is attached to
                             // the entity being checked.
                             ValidationErrorInfo error = new ValidationErrorInfo("",
-                                           ((object)dataEntity["Id"]).ToString(),
+                                           dataEntity["Id"].ToString(),
                                            dataEntity.DataEntityIndex,
                                            0,
                                            "STKACCOUNT005", string.Format("账存日期为【{0}】的{1}不存在，不允许保存！",backDate.ToShortDateString(),item.Key),

@@ -68,7 +68,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountInput
             // Only type-4 templates backed up by close date keep their links after unapprove;
             // these are the links cleaned up here. Duplicate ids are collapsed.
             List<long> countSchemeIds = e.DataEntitys
-                .Where(p => Convert.ToInt32(((object)p["FTempletType"]).ToString()) == 4 && StringUtils.EqualsIgnoreCase(Convert.ToString(p["FBackUpType"]), "CloseDate"))
+                .Where(p => Convert.ToInt32(p["FTempletType"].ToString()) == 4 && StringUtils.EqualsIgnoreCase(Convert.ToString(p["FBackUpType"]), "CloseDate"))
                 .Select(p => Convert.ToInt64(p["Id"]))
                 .Distinct()
                 .ToList();
@@ -104,10 +104,10 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountInput
                     var scheme = dataEntities.SingleOrDefault(p => Convert.ToInt64(p["Id"]) == Convert.ToInt64(item["FSchemeID"]));
                     // A plan that has produced sheets may be unapproved only if it is template
                     // type 4 with close-date backup; any other combination is blocked.
-                    if ((Convert.ToInt32(((object)scheme.DataEntity["FTempletType"]).ToString()) != 4 || (!StringUtils.EqualsIgnoreCase(Convert.ToString(scheme.DataEntity["FBackUpType"]), "CloseDate"))))
+                    if ((Convert.ToInt32(scheme.DataEntity["FTempletType"].ToString()) != 4 || (!StringUtils.EqualsIgnoreCase(Convert.ToString(scheme.DataEntity["FBackUpType"]), "CloseDate"))))
                     {
                         ValidationErrorInfo error = new ValidationErrorInfo("",
-                               ((object)item["FSchemeID"]).ToString(),
+                               item["FSchemeID"].ToString(),
                                scheme.DataEntityIndex,
                                0,
                                "STKACCOUNT001", "盘点方案模板已经生成盘点作业表，不能反审核！",

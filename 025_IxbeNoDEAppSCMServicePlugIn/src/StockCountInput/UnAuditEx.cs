@@ -42,7 +42,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountInput
 
             foreach (var item in e.DataEntitys)
             {
-                string billType = ((object)item["Source"]).ToString();
+                string billType = item["Source"].ToString();
                 // Only sheets from a count plan or from source "4" have count-date rows to remove.
                 // Other sources are left alone.
                 if (billType == IxbeNo.Core.SCM.CountSource.COUNTSCHEME || billType == "4")

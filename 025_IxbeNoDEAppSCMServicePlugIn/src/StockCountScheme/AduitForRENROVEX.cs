@@ -58,7 +58,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountScheme
                 // By default the range ends at the current server time. Close-date plans instead
                 // end at their own backup date.
                 var locktime = Kingdee.BOS.App.ServiceHelper.GetService<ITimeService>().GetSystemDateTime(ctx);
-                if(((object)scheme["BackUpType"]).ToString() == "CloseDate")
+                if(scheme["BackUpType"].ToString() == "CloseDate")
                 {
                     locktime = Convert.ToDateTime(scheme["BackUpDATE"]);
                 }
@@ -81,10 +81,10 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountScheme
                         // One error is raised for each unapproved bill, and each names its bill
                         // number.
                         ValidationErrorInfo error = new ValidationErrorInfo("",
-                              ((object)scheme["Id"]).ToString(),
+                              scheme["Id"].ToString(),
                               dataEntities.SingleOrDefault(p => Convert.ToInt64(p["Id"]) == Convert.ToInt64(scheme["Id"])).DataEntityIndex,
                               0,
-                              "FoodDamageAduit", string.Format("食品报损单中单据{0}未审核，不允许审核此盘点方案！",(((object)dyBill["FBillNO"]).ToString())),
+                              "FoodDamageAduit", string.Format("食品报损单中单据{0}未审核，不允许审核此盘点方案！",(dyBill["FBillNO"].ToString())),
                               "",
                               ErrorLevel.Error);
                         validateContext.AddError(dataEntities.SingleOrDefault(p => Convert.ToInt64(p["Id"]) == Convert.ToInt64(scheme["Id"])).DataEntity, error);
