@@ -619,20 +619,20 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.BalanceDetail
                             // 当前行的来源是物料需求汇总表
                             case "DE_SCMH_ApplyGoodsSum":
                                 int toid = Convert.ToInt32(link["SId"]);
-                                StringBuilder sb2 = new StringBuilder();
-                                sb2.AppendLine("select");
-                                sb2.AppendLine("ag.FId, ag.FBillNo, ag.FBillTypeId, ag.FCurrencyId, ag.FTotalAmount, ag.FIsUnFreeze");
-                                sb2.AppendLine("from T_SCMH_ApplyGoolsSumEntry_LK ags");
-                                sb2.AppendLine("inner join T_SCMS_ApplyGools ag on ags.FSBILLID = ag.FID");
-                                sb2.AppendLine(string.Format("where ags.FEntryId = {0}", toid));
+                                StringBuilder sb = new StringBuilder();
+                                sb.AppendLine("select");
+                                sb.AppendLine("ag.FId, ag.FBillNo, ag.FBillTypeId, ag.FCurrencyId, ag.FTotalAmount, ag.FIsUnFreeze");
+                                sb.AppendLine("from T_SCMH_ApplyGoolsSumEntry_LK ags");
+                                sb.AppendLine("inner join T_SCMS_ApplyGools ag on ags.FSBILLID = ag.FID");
+                                sb.AppendLine(string.Format("where ags.FEntryId = {0}", toid));
                                 // Indexing [0] throws if the summary entry has no linked request.
-                                dyApplyGood = DBUtils.ExecuteDynamicObject(Context, sb2.ToString())[0];
+                                dyApplyGood = DBUtils.ExecuteDynamicObject(Context, sb.ToString())[0];
                                 break;
                             // 当前行的来源是物料需求单
                             case "DE_SCMS_ApplyGools":
                                 int applyGoodId = Convert.ToInt32(link["SBillId"]);
-                                string sql2 = $@"select FId, FBillNo, FBillTypeId, FCurrencyId, FTotalAmount, FIsUnFreeze from T_SCMS_ApplyGools where FID = {applyGoodId}";
-                                dyApplyGood = DBUtils.ExecuteDynamicObject(Context, sql2)[0];
+                                string sql = $@"select FId, FBillNo, FBillTypeId, FCurrencyId, FTotalAmount, FIsUnFreeze from T_SCMS_ApplyGools where FID = {applyGoodId}";
+                                dyApplyGood = DBUtils.ExecuteDynamicObject(Context, sql)[0];
                                 break;
                         }
                         if(dyApplyGood!= null)

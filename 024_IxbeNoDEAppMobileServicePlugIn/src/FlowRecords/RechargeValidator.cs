@@ -36,9 +36,9 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords
                 // 判断组织是否启用在线支付
                 if (!payOnlineOrgIds.Contains(Convert.ToInt32(item[OrgFieldIdKey])))
                 {
-                    string billNo1 = string.Format("单据编号为“{0}”的充值单，门店未启用在线支付！", item.BillNo);
-                    ValidationErrorInfo errorInfo1 = new ValidationErrorInfo("", item["Id"].ToString(), item.DataEntityIndex, item.RowIndex, "1", billNo1, "");
-                    validateContext.AddError(item, errorInfo1);
+                    string billNo = string.Format("单据编号为“{0}”的充值单，门店未启用在线支付！", item.BillNo);
+                    ValidationErrorInfo errorInfo = new ValidationErrorInfo("", item["Id"].ToString(), item.DataEntityIndex, item.RowIndex, "1", billNo, "");
+                    validateContext.AddError(item, errorInfo);
                 }
                 // 判断支付状态是否为支付成功
                 if (!item["FTransStatus"].ToString().Equals(PaySuccess, System.StringComparison.OrdinalIgnoreCase) && item["FBillTypeID_Id"].ToString() != "5c99873aeee667")

@@ -111,10 +111,10 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.RechargeBill
                 int fReceiptAccountId = Convert.ToInt32(rechargeBills["FRECEIPTACCOUNTID"]);
 
                 //查询充值单的支付订单
-                var result2 = OnlinePayServiceHelper.QueryOrder(this.Context, new QueryOrderParameter(orgId, 0, fSettleTypeId, payMode, fReceiptAccountId, fMerOrderId));
+                var queryResult = OnlinePayServiceHelper.QueryOrder(this.Context, new QueryOrderParameter(orgId, 0, fSettleTypeId, payMode, fReceiptAccountId, fMerOrderId));
                 // One query result is added per row of result, in the same order, so index i below
                 // pairs each result with its bill row.
-                paySuccessRechargeBills.Add(result2.DeepClone());
+                paySuccessRechargeBills.Add(queryResult.DeepClone());
             }
 
             //将成功和失败的都存储，失败的交易状态为空,成功将交易状态设置为查询的状态
@@ -267,12 +267,12 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.RechargeBill
         {
             // Messages pile up in opResults across the whole operation and are attached to
             // OperationResult in AfterExecuteOperationTransaction.
-            OperateResult optResult1 = new OperateResult();
-            optResult1.Message = message;
-            optResult1.Name = name;
-            optResult1.SuccessStatus = successstatus;
-            optResult1.PKValue = billId;
-            this.opResults.Add(optResult1);
+            OperateResult optResult = new OperateResult();
+            optResult.Message = message;
+            optResult.Name = name;
+            optResult.SuccessStatus = successstatus;
+            optResult.PKValue = billId;
+            this.opResults.Add(optResult);
         }
         #endregion
     }
