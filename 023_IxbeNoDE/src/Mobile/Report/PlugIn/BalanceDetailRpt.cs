@@ -151,8 +151,8 @@ left join T_MDL_FORMOPERATIONTYPE_L fotl on b.FFormOperationTypeId = fotl.FID an
             if (this.GetDataByKey(customFilter, "FBeginDate") != string.Empty)
             {
                 // The begin date is cut to midnight, so ">=" includes the whole first day.
-                DateTime dateTime2 = Convert.ToDateTime(this.GetDataByKey(customFilter, "FBeginDate"));
-                dateTime = dateTime2.Date;
+                DateTime beginDate = Convert.ToDateTime(this.GetDataByKey(customFilter, "FBeginDate"));
+                dateTime = beginDate.Date;
                 stringBuilder.Append(string.Format(" and b.FDate >= '{0}'", dateTime.ToShortDateString()));
             }
             if (this.GetDataByKey(customFilter, "FEndDate") != string.Empty)
@@ -164,30 +164,30 @@ left join T_MDL_FORMOPERATIONTYPE_L fotl on b.FFormOperationTypeId = fotl.FID an
                 dateTime = dateTime.AddDays(1.0);
                 stringBuilder.Append(string.Format(" and b.FDate < '{0}'", dateTime.ToShortDateString()));
             }
-            DynamicObjectCollection dynamicObjectCollection = customFilter["FOrgMul"] as DynamicObjectCollection;
+            DynamicObjectCollection orgRows = customFilter["FOrgMul"] as DynamicObjectCollection;
             // An empty org selection adds no condition, and movements of every org are listed.
-            if (dynamicObjectCollection.Count > 0)
+            if (orgRows.Count > 0)
             {
-                IEnumerable<object> value = from item in dynamicObjectCollection
+                IEnumerable<object> orgIds = from item in orgRows
                                             select item["FOrgMul"] as DynamicObject into item
                                             select item["Id"];
-                stringBuilder.Append(string.Format(" and b.FOrgId in ({0})", string.Join(",", value)));
+                stringBuilder.Append(string.Format(" and b.FOrgId in ({0})", string.Join(",", orgIds)));
             }
-            DynamicObjectCollection dynamicObjectCollection2 = customFilter["FDeptMul"] as DynamicObjectCollection;
+            DynamicObjectCollection deptRows = customFilter["FDeptMul"] as DynamicObjectCollection;
             // An empty department selection likewise leaves departments unfiltered.
-            if (dynamicObjectCollection2.Count > 0)
+            if (deptRows.Count > 0)
             {
-                IEnumerable<object> value2 = from item in dynamicObjectCollection2
+                IEnumerable<object> deptIds = from item in deptRows
                                              select item["FDeptMul"] as DynamicObject into item
                                              select item["Id"];
-                stringBuilder.Append(string.Format(" and b.FDeptId in ({0})", string.Join(",", value2)));
+                stringBuilder.Append(string.Format(" and b.FDeptId in ({0})", string.Join(",", deptIds)));
             }
             // Only applied when an account type is chosen. The value passes through
             // Convert.ToInt32, so only an integer reaches the SQL text.
             if (customFilter["FOrderAccoType"] != null && customFilter["FOrderAccoType"].ToString() != "")
             {
-                int num = Convert.ToInt32(customFilter["FOrderAccoType"]);
-                stringBuilder.Append(string.Format(" and b.FACCOUNTTYPE = {0}", num));
+                int accountType = Convert.ToInt32(customFilter["FOrderAccoType"]);
+                stringBuilder.Append(string.Format(" and b.FACCOUNTTYPE = {0}", accountType));
             }
             return stringBuilder.ToString();
         }
