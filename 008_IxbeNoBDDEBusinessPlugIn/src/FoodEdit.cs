@@ -772,8 +772,7 @@ from POS_FOODDEF d inner join POS_FOODDEF_L l on d.FOODID = l.FOODID where (d.FF
                 msg = "条码超出最大值999999！";
                 return "";
             }
-            string bCode = barCode.ToString().PadLeft(6, '0');
-            return bCode;
+            return barCode.ToString().PadLeft(6, '0');
         }
         /// <summary>
         /// In view mode, a branch copy (Id differs from msterId) takes the master's picture, but
