@@ -365,8 +365,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
             // FSRCID. If no entry exists, it returns the default 0, which callers treat as meaning
             // no calendar exists.
             tempHeadSql.AppendFormat(" SELECT TOP 1 FID FROM T_CRM_SchemeCalendarEntry WHERE FSRCID = {0} ", centerID);
-            var Sqlcount = DBUtils.ExecuteScalar<int>(this.Context, tempHeadSql.ToString(), 0);
-            return Sqlcount;
+            return DBUtils.ExecuteScalar<int>(this.Context, tempHeadSql.ToString(), 0);
         }
 
 

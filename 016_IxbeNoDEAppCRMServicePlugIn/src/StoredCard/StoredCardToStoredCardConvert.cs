@@ -138,8 +138,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.StoredCard
             strBuilder.AppendLine(" LEFT JOIN T_CRM_GUESTCARD_ISSUE GCI ON GCI.FID = GC.FID ");
             strBuilder.AppendLine(string.Format(" WHERE GC.FID = {0} AND (GC.FUSEORGID  = {1} OR GCI.FISSUEORGID = {1}) ", lGuestCardID, lUseOrgID));
 
-            DynamicObjectCollection DataTotalAmount = DBUtils.ExecuteDynamicObject(this.Context, strBuilder.ToString(), null, null, CommandType.Text, null);
-            return DataTotalAmount;
+            return DBUtils.ExecuteDynamicObject(this.Context, strBuilder.ToString(), null, null, CommandType.Text, null);
         }
     }
 }
