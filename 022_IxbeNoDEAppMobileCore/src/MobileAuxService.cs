@@ -522,8 +522,7 @@ namespace IxbeNo.DE.App.Mobile.Core
             var currentObject = GetLookUpObjects();
             // FormId is compared with exact case; null is returned when the value source names no
             // lookup object.
-            var obj = currentObject.Where(x => x.FormId == dataSource).FirstOrDefault();
-            return obj;
+            return currentObject.Where(x => x.FormId == dataSource).FirstOrDefault();
         }
 
         /// <summary>
