@@ -94,8 +94,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn
         public static List<long> GenIds(Context ctx, int count)
         {
             IDBService dbobj = ServiceFactory.GetService<IDBService>(ctx);
-            List<long> numbers = dbobj.GetSequenceInt64(ctx, ENTITY_NAME, count).ToList();
-            return numbers;
+            return dbobj.GetSequenceInt64(ctx, ENTITY_NAME, count).ToList();
         }
 
         public DynamicObjectCollection GetEntryData(Context ctx)
@@ -104,8 +103,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn
             strSQL.AppendLine("SELECT FID,FORGID,FDEPTID,FCREDITAMOUNT,FREMAININGAMOUNT,FDATE,FSTATUS ");
             strSQL.AppendLine(string.Format(" FROM {0} ", ENTITY_NAME));
             strSQL.AppendLine("WHERE FSTATUS=0 ");
-            DynamicObjectCollection objEntities = DBUtils.ExecuteDynamicObject(ctx, strSQL.ToString());
-            return objEntities;
+            return DBUtils.ExecuteDynamicObject(ctx, strSQL.ToString());
         }
 
         /// <summary>

@@ -38,8 +38,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords
             // each organisation appears once, however many parameter rows it has.
             string sqlExist = string.Format("select DISTINCT FOrgId from T_MOB_OrderParam where FPayOnline = '1' and FOrgId in ({0})", string.Join<int>(",", orgIds));
             List<DynamicObject> listOrgIds = DBUtils.ExecuteDynamicObject(ctx, sqlExist).ToList();
-            List<int> existOrgIds = listOrgIds.Select(e => Convert.ToInt32(e["FOrgId"])).ToList();
-            return existOrgIds;
+            return listOrgIds.Select(e => Convert.ToInt32(e["FOrgId"])).ToList();
         }
     }
 }

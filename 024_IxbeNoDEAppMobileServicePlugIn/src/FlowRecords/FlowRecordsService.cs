@@ -66,8 +66,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords
             // Ids come from the platform sequence for T_MOB_BalanceDetail, so they do not collide
             // with ids issued elsewhere for that table.
             IDBService service = ServiceFactory.GetService<IDBService>(ctx);
-            List<long> ids = service.GetSequenceInt64(ctx, "T_MOB_BalanceDetail", count).ToList();
-            return ids;
+            return service.GetSequenceInt64(ctx, "T_MOB_BalanceDetail", count).ToList();
         }
     }
 }

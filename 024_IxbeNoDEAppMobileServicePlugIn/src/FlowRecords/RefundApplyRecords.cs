@@ -107,8 +107,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords
 
         private decimal GetAmountByKey(DynamicObject entity)
         {
-            decimal result = Convert.ToDecimal(entity["PaymentAmount"]);
-            return result;
+            return Convert.ToDecimal(entity["PaymentAmount"]);
         }
 
         private bool IsAccountPay(DynamicObject paymentType)

@@ -39,8 +39,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.RechargeBill
             StringBuilder sb = new StringBuilder();
             // An empty source entry gives "IN ()", which the database rejects.
             sb.AppendLine($"SELECT FPAYTYPE,SUM(FRECHARGEAMOUNT) FRECHARGEAMOUNT FROM T_MOB_RechargeBill WHERE FID IN ({string.Join(",",srcBills)}) GROUP BY FPAYTYPE");
-            var dataCol = DBUtils.ExecuteDynamicObject(ctx, sb.ToString());
-            return dataCol;
+            return DBUtils.ExecuteDynamicObject(ctx, sb.ToString());
         }
     }
 }

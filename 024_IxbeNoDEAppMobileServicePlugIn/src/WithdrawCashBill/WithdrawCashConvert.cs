@@ -66,8 +66,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.WithdrawCashBill
             // Ids are joined into the IN list as numeric text; SUM over no matching rows returns
             // one row with a null amount.
             sbSelect.AppendLine(string.Format(@"SELECT SUM(FWITHDRAWAMOUNT) FWITHDRAWAMOUNT FROM T_MOB_WithdrawCash WHERE FID IN ({0}) ", string.Join(",", sourceIds)));
-            var dbobjs = DBUtils.ExecuteDynamicObject(ctx, sbSelect.ToString());
-            return dbobjs;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSelect.ToString());
         }
     }
 
