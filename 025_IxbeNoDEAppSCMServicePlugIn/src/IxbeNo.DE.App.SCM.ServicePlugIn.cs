@@ -434,8 +434,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
             options["CodeTime"] = 0;
             options["UpdateMaxNum"] = 1;
             BusinessDataService service = new BusinessDataService();
-            List<BillNoInfo> beforeCodes = service.GetBillNo(ctx, businessInfo, DataObject, options);
-            return beforeCodes;
+            return service.GetBillNo(ctx, businessInfo, DataObject, options);
         }
     }
 }

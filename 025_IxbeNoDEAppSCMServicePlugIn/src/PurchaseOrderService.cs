@@ -137,8 +137,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
             req.order = purchaseOrder;
             req.order.RestauProductNo = this.ProductId;
             req.orderDetails = purchaseOrderDetails;
-            string json = JsonConvert.SerializeObject(new k<CloudOrder>(req));
-            return json;
+            return JsonConvert.SerializeObject(new k<CloudOrder>(req));
         }
     }
 

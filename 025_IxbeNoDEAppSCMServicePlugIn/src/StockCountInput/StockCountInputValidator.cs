@@ -263,8 +263,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountInput
         }
         private string GetDateFormat(Context ctx, DateTime dt)
         {
-            string strDt = ctx.DatabaseType == DatabaseType.Oracle ? string.Format("to_date('{0}','yyyy-mm-dd hh24-mi-ss')", dt.ToString("yyyy-MM-dd HH-mm-ss", System.Globalization.CultureInfo.InvariantCulture)) : string.Format("'{0}'", dt.ToString());
-            return strDt;
+            return ctx.DatabaseType == DatabaseType.Oracle ? string.Format("to_date('{0}','yyyy-mm-dd hh24-mi-ss')", dt.ToString("yyyy-MM-dd HH-mm-ss", System.Globalization.CultureInfo.InvariantCulture)) : string.Format("'{0}'", dt.ToString());
         }
         private string GetBillSelectString(Context ctx, long id, BusinessInfo info, string filter, string tmpTableName)
         {
