@@ -56,8 +56,7 @@ namespace IxbeNo.DE.BossReport.DataClear.DAL
               cmd.Parameters.Add("@BeginDate", SqlDbType.DateTime).Value = beginDate;
               cmd.Parameters.Add("@EndDate", SqlDbType.DateTime).Value =endDate;
               cmd.Parameters.Add("@TaskId", SqlDbType.Int).Value = taskId;
-               int rtncode =  DBExchange.IDUCmd(cmd);
-                  return rtncode;
+               return DBExchange.IDUCmd(cmd);
         }
         /// <summary>
         /// 更新任务有效性
