@@ -41,8 +41,7 @@ namespace IxbeNo.DE.CentralDistribution.Contracts
                 RegisterService();
             }
             var container = new ServicesContainer();
-            var service = container.GetService<T>(faceco, "");
-            return service;
+            return container.GetService<T>(faceco, "");
         }
 
         /// <summary>
