@@ -81,8 +81,7 @@ namespace IxbeNo.DE.CentralDistribution.Report.PlugIn
                 SubSystemId = this.View.ParentFormView.Model.SubSytemId
             };
 
-            List<long> retList = PermissionServiceHelper.GetPermissionOrg(this.Context, businessObject, "6e44119a58cb4a8e86f6c385e14a17ad");
-            return retList;
+            return PermissionServiceHelper.GetPermissionOrg(this.Context, businessObject, "6e44119a58cb4a8e86f6c385e14a17ad");
         }
 
         protected virtual EnumItem GetEnumItem(DynamicObject org)
