@@ -516,8 +516,7 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
             refreshInfo["CodeTime"] = 0;
             refreshInfo["UpdateMaxNum"] = 1;
             var tmpBillSrv = new BusinessDataService();
-            List<BillNoInfo> toBillNoInfo = tmpBillSrv.GetBillNo(ctx, businessInfo, DataObject, refreshInfo, "");
-            return toBillNoInfo;
+            return tmpBillSrv.GetBillNo(ctx, businessInfo, DataObject, refreshInfo, "");
         }
 
         /// <summary>

@@ -188,8 +188,7 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
             }
 
             #endregion
-            DynamicObjectCollection dts = DBUtils.ExecuteDynamicObject(ctx, sqlnum);
-            return dts;
+            return DBUtils.ExecuteDynamicObject(ctx, sqlnum);
         }
 
         /// <summary>
@@ -216,8 +215,7 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
                 sqlnum = sqlnum.Replace("T_TALNOVEL_POSSalesBillMaterial", "T_TALNOVEL_FoodDemageMaterial");
             }
             #endregion
-            DynamicObjectCollection dts = DBUtils.ExecuteDynamicObject(ctx, sqlnum);
-            return dts;
+            return DBUtils.ExecuteDynamicObject(ctx, sqlnum);
         }
         /// <summary>
         /// 获取盘点组织下餐厅还原BOM中的物料信息
@@ -679,8 +677,7 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
                 GROUP BY FStockId,TBM.FMATERIALID,TBM.FMASTERID,FLOT,FPRODUCEDATE,FEXPIRYDATE,FAUXPROPID  
                 HAVING SUM(FBASEQTY) > 0
                 ORDER BY FEXPIRYDATE,FLOT,FAUXPROPID ", orgId, string.Join(",", masterIdList));
-            DynamicObjectCollection dts1 = DBUtils.ExecuteDynamicObject(ctx, sqlnum1);
-            return dts1;
+            return DBUtils.ExecuteDynamicObject(ctx, sqlnum1);
         }
         /// <summary>
         /// 获取餐厅还原中替换了的物料
@@ -716,8 +713,7 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
                 bom = bom.Replace("T_TALNOVEL_POSSalesBillMaterial", "T_TALNOVEL_FoodDemageMaterial")
                     .Replace("T_TALNOVEL_POSSalesBill", "T_TALNOVEL_FOODDAMAGE");
             }
-            DynamicObjectCollection dts = DBUtils.ExecuteDynamicObject(ctx, bom);
-            return dts;
+            return DBUtils.ExecuteDynamicObject(ctx, bom);
         }
         /// <summary>
         /// 获取销售单中的物料信息
