@@ -41,8 +41,7 @@ namespace IxbeNo.DE.CentralKitchen.Common.Core
             // The outer LEFT JOINs keep a header with no child lines as one all-null row, so this
             // filter drops it. It also keeps only child lines whose type is '1'.
             sbSql.AppendLine("WHERE BC.FMATERIALID is not null AND BC.FMATERIALTYPE='1' ");
-            var result = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return result;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
         #endregion
 
@@ -70,8 +69,7 @@ namespace IxbeNo.DE.CentralKitchen.Common.Core
             sbSql.AppendLine("    from T_ENG_BOM where FDOCUMENTSTATUS='C' AND FFORBIDSTATUS='A' ");
             sbSql.AppendLine("    ) CDB ON CDB.FMATERIALID=BC.FMATERIALID AND row=1 ");
             sbSql.AppendLine("WHERE BC.FMATERIALID is not null");
-            var result = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return result;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
         #endregion
 
@@ -89,8 +87,7 @@ namespace IxbeNo.DE.CentralKitchen.Common.Core
             // of the joined tables. resourceId is the header FID of the resource record.
             sbSql.AppendLine($@"SELECT CD.FENTRYID,CD.FRESOURCEID RESOURCE,CD.FUNITID UNIT,CD.FREQUIREQTY QTY FROM T_CK_CraftworkSRCDetail CD LEFT JOIN T_CK_CraftworkResource CR ON CR.FID=CD.FID 
                             WHERE CD.FID={resourceId} AND FDOCUMENTSTATUS='C' AND FFORBIDSTATUS='A' ");
-            var result = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return result;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
         #endregion
 
@@ -108,8 +105,7 @@ namespace IxbeNo.DE.CentralKitchen.Common.Core
             // under the alias RESOURCE so callers can read both results alike.
             sbSql.AppendLine($@"SELECT CD.FENTRYID,CD.FVESSELID RESOURCE,CD.FUNITID UNIT,CD.FREQUIREQTY QTY FROM T_CK_CraftworkSRCVessel CD LEFT JOIN T_CK_CraftworkResource CR ON CR.FID=CD.FID 
                             WHERE CD.FID={resourceId} AND FDOCUMENTSTATUS='C' AND FFORBIDSTATUS='A' ");
-            var result = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return result;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
         #endregion
     }
