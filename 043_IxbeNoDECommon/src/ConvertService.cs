@@ -445,8 +445,7 @@ namespace IxbeNo.DE.Common
             par["CodeTime"] = 0;
             par["UpdateMaxNum"] = 1;
             BusinessDataService billNoServcie = new BusinessDataService();
-            List<BillNoInfo> billNoList = billNoServcie.GetBillNo(ctx, businessInfo, DataObject, par, "");
-            return billNoList;
+            return billNoServcie.GetBillNo(ctx, businessInfo, DataObject, par, "");
         }
         /// <summary>
         /// 添加下推消息

@@ -124,8 +124,7 @@ where  a.FDOCUMENTSTATUS='C' and a.FFORBIDSTATUS='A' and a.FEFFECTIVEDATE<='{0}'
         public static DynamicObject GetListRowData(AbstractListPlugIn plugin, string pk, string formID)
         {
             FormMetadata meta = (FormMetadata)MetaDataServiceHelper.GetFormMetaData(plugin.Context, formID);
-            DynamicObject selectedRow = (DynamicObject)BusinessDataServiceHelper.LoadSingle(plugin.View.Context, pk, meta.BusinessInfo.GetDynamicObjectType(), null);
-            return selectedRow;
+            return (DynamicObject)BusinessDataServiceHelper.LoadSingle(plugin.View.Context, pk, meta.BusinessInfo.GetDynamicObjectType(), null);
         }
         /// <summary>
         /// 获取多行，DynamicObject数组

@@ -125,8 +125,7 @@ namespace IxbeNo.DE.Common
                 SubSystemId = this.View.ParentFormView.Model.SubSytemId
             };
             // 按权限项过滤，找到有权限的组织
-            List<long> lstOrg = PermissionServiceHelper.GetPermissionOrg(this.Context, bizObject, "6e44119a58cb4a8e86f6c385e14a17ad");
-            return lstOrg;
+            return PermissionServiceHelper.GetPermissionOrg(this.Context, bizObject, "6e44119a58cb4a8e86f6c385e14a17ad");
         }
 
         /// <summary>

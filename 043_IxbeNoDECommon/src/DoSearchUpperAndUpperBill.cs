@@ -234,8 +234,7 @@ namespace IxbeNo.DE.Common
             LoadInstancesByEntityIdArgs args = new LoadInstancesByEntityIdArgs(formId, entityKey, entityIds);
 
             //加载实例对象
-            BusinessFlowInstanceCollection insts = BusinessFlowDataServiceHelper.LoadInstancesByEntityId(ccc, args);
-            return insts;
+            return BusinessFlowDataServiceHelper.LoadInstancesByEntityId(ccc, args);
         }
         /// <summary>
         /// 返回实体在数据库里的真实表名
