@@ -59,11 +59,11 @@ namespace IxbeNo.DE.App.Dining.ServicePlugIn
             string strBeginDate = dataEntity["FDayStart"].ToString();
             string strEndDate = dataEntity["FDayEnd"].ToString();
             string strSecond = dataEntity["FText"].ToString();
-            string strEndDate1 = dataEntity["FTimeEnd"].ToString();
+            string strTimeEnd = dataEntity["FTimeEnd"].ToString();
             // The date fields and time fields are joined as text and parsed together, for example
             // "2024-01-01" + " " + "08:00".
             string strBeginTime = strBeginDate + " " + strSecond;
-            string strEndTime = strEndDate + " " + strEndDate1;
+            string strEndTime = strEndDate + " " + strTimeEnd;
 
             if (!StringHelper.IsDate(strBeginTime))
             {

@@ -24,17 +24,17 @@ namespace IxbeNo.DE.App.Dining.ServicePlugIn
 from   T_ST_PUR
 where  ((ISNULL(FINSTOCK_ID,0)<>0 AND ISNULL(FINSTOCK_ISINVALID,0)=0 AND ISNULL(FRECEIVE_ISINVALID,0)=0)
 		or (ISNULL(FRECEIVE_ID,0)<>0 AND ISNULL(FRECEIVE_ISINVALID,0)=0)) and FPURCHARSED_ID={0}", id.ToString());
-                decimal amount1 = DBUtils.ExecuteScalar<decimal>(ctx, stri, 0m);
+                decimal receivedAmount = DBUtils.ExecuteScalar<decimal>(ctx, stri, 0m);
                 stri = string.Format(@"select isnull(sum(famount),0) as FAmount
 from   T_ST_PUR
 where  ((ISNULL(FFREEGOODS_ID,0)<>0 AND ISNULL(FFREEGOODS_ISINVALID,0)=0) 
 		or (ISNULL(FReturnNoReplenish_ID,0)<>0 AND ISNULL(FReturnNoReplenish_ISINVALID,0)=0)) and FPURCHARSED_ID={0}", id.ToString());
                 // Free goods and returns without replenishment are subtracted, so the joined
                 // quantity can be negative.
-                decimal amount2 = DBUtils.ExecuteScalar<decimal>(ctx, stri, 0m);
+                decimal deductedAmount = DBUtils.ExecuteScalar<decimal>(ctx, stri, 0m);
                 // The value is recomputed from T_ST_PUR every time, not added to, so rerunning
                 // gives the same result.
-                entryItem.DataEntity["BaseJoinQty"] = amount1 - amount2;
+                entryItem.DataEntity["BaseJoinQty"] = receivedAmount - deductedAmount;
             }
         }
         public static void WriteBackPOReturnQty(Context ctx, BusinessInfo info, ExtendedDataEntitySet sourceEntitySet)
