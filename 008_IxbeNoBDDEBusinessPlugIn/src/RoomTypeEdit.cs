@@ -202,14 +202,14 @@ namespace IxbeNo.BD.DE.Business.PlugIn
                 this.View.Model.SetValue("FEndTime", new System.DateTime(1899, 12, 30).Add(dtEnd.TimeOfDay), i);
                 // The values are read back after SetValue, so the comparison uses the stored,
                 // date-stripped times.
-                DateTime dtStart1 = System.Convert.ToDateTime(entityDyns[i]["FStartTime"]);
-                DateTime dtEnd1 = System.Convert.ToDateTime(entityDyns[i]["FEndTime"]);
+                DateTime storedStart = System.Convert.ToDateTime(entityDyns[i]["FStartTime"]);
+                DateTime storedEnd = System.Convert.ToDateTime(entityDyns[i]["FEndTime"]);
                 // An end equal to the start is rejected, so a range can never cross midnight.
-                if (dtEnd1 <= dtStart1)
+                if (storedEnd <= storedStart)
                 {
                     bIsGoOn = false;
                     sbMsg.AppendLine(string.Format(ResManager.LoadKDString("单据体'开台送食品'第{0}条分录字段结束时间[{1}]必须大于开始时间[{2}]", ""),
-                        (i + 1).ToString(), dtEnd1.ToString("HH:mm:ss"), dtStart1.ToString("HH:mm:ss")));
+                        (i + 1).ToString(), storedEnd.ToString("HH:mm:ss"), storedStart.ToString("HH:mm:ss")));
                 }
             }
             #endregion
@@ -228,13 +228,13 @@ namespace IxbeNo.BD.DE.Business.PlugIn
                 DateTime dtEnd = System.Convert.ToDateTime(entityDyns[i]["FEndTimeAuto"]);
                 this.View.Model.SetValue("FBeginTimeAuto", new System.DateTime(1899, 12, 30).Add(dtStart.TimeOfDay), i);
                 this.View.Model.SetValue("FEndTimeAuto", new System.DateTime(1899, 12, 30).Add(dtEnd.TimeOfDay), i);
-                DateTime dtStart1 = System.Convert.ToDateTime(entityDyns[i]["FBeginTimeAuto"]);
-                DateTime dtEnd1 = System.Convert.ToDateTime(entityDyns[i]["FEndTimeAuto"]);
-                if (dtEnd1 <= dtStart1)
+                DateTime storedStart = System.Convert.ToDateTime(entityDyns[i]["FBeginTimeAuto"]);
+                DateTime storedEnd = System.Convert.ToDateTime(entityDyns[i]["FEndTimeAuto"]);
+                if (storedEnd <= storedStart)
                 {
                     bIsGoOn = false;
                     sbMsg.AppendLine(string.Format(ResManager.LoadKDString("单据体'自动打折'第{0}条分录字段结束时间[{1}]必须大于开始时间[{2}]", ""),
-                        (i + 1).ToString(), dtEnd1.ToString("HH:mm:ss"), dtStart1.ToString("HH:mm:ss")));
+                        (i + 1).ToString(), storedEnd.ToString("HH:mm:ss"), storedStart.ToString("HH:mm:ss")));
                 }
 
                 //处理同分录行间的重叠问题
@@ -249,7 +249,7 @@ namespace IxbeNo.BD.DE.Business.PlugIn
                     // A later row is flagged when it has a forward range, starts at or before
                     // row i ends and ends at or after row i starts. Touching ends count as
                     // overlap: 10:00–12:00 followed by 12:00–14:00 is rejected.
-                    if (dtEndB > dtStartB && dtStartB <= dtEnd1 && dtEndB >= dtStart1)
+                    if (dtEndB > dtStartB && dtStartB <= storedEnd && dtEndB >= storedStart)
                     {
                         bIsGoOn = false;
                         sbMsg.AppendLine(string.Format(ResManager.LoadKDString("同一房台类型下，不允许自动打折的时间段重叠", ""), 

@@ -807,14 +807,14 @@ WHERE a.FID in ({Convert.ToInt32(this.Model.DataObject["Id"])}) ORDER BY a.FID D
                     //第二层循环
                     for (int j = i + 1; j < count; j++)
                     {
-                        DynamicObject fParaCode2 = entityDataObject[j]["FParaCode"] as DynamicObject;
-                        long id2 = fParaCode2 == null ? 0 : Convert.ToInt64(fParaCode2["Id"]);
+                        DynamicObject otherParaCode = entityDataObject[j]["FParaCode"] as DynamicObject;
+                        long otherId = otherParaCode == null ? 0 : Convert.ToInt64(otherParaCode["Id"]);
 
                         // Rows with no code (id 0) never count as duplicates.
-                        if (id2 != 0)
+                        if (otherId != 0)
                         {
                             //若与其他分录行代号相同，提醒且拦截
-                            if (id2 == id)
+                            if (otherId == id)
                             {
                                 this.View.ShowErrMessage(string.Format(ResManager.LoadKDString("单据体'参数'分录第{0}行与第{1}行的参数代号不能重复", " ", SubSystemType.SCM, new object[0]), (i + 1).ToString(), (j + 1).ToString()));
                                 return false;
@@ -838,18 +838,18 @@ WHERE a.FID in ({Convert.ToInt32(this.Model.DataObject["Id"])}) ORDER BY a.FID D
             for (int i = 0; i < entityDataObject.Count; i++)
             {
 
-                DynamicObject fParaCode = entityDataObject[i]["PrintTmplID"] as DynamicObject;
+                DynamicObject printTmpl = entityDataObject[i]["PrintTmplID"] as DynamicObject;
 
-                if (fParaCode != null)
+                if (printTmpl != null)
                 {
 
                     //第二层循环                    
                     for (int j = i + 1; j < entityDataObject.Count; j++)
                     {
-                        DynamicObject fParaCode2 = entityDataObject[j]["PrintTmplID"] as DynamicObject;
-                        if (fParaCode2 != null)
+                        DynamicObject otherPrintTmpl = entityDataObject[j]["PrintTmplID"] as DynamicObject;
+                        if (otherPrintTmpl != null)
                         {
-                            if (fParaCode["TemplateType"].ToString() == fParaCode2["TemplateType"].ToString())
+                            if (printTmpl["TemplateType"].ToString() == otherPrintTmpl["TemplateType"].ToString())
                             {
                                 lineTipStr += $"第【{i + 1}】行与第【{j + 1}】行的打印模板类型重复";
                             }
