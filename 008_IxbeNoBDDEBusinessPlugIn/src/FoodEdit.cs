@@ -729,8 +729,8 @@ from POS_FOODDEF d inner join POS_FOODDEF_L l on d.FOODID = l.FOODID where (d.FF
             // The number gets a leading digit one place above its own length. For "123": count =
             // 1000, so 1*1000 + 123 = 1123, which becomes "001123".
             int count = (int)(Math.Pow(10, number.Length));
-            int i1 = 1;
-            intCusId = i1 * count + intCusId;
+            int prefix = 1;
+            intCusId = prefix * count + intCusId;
             // If this food is the first or last holder in the sorted list, the candidate is taken
             // as is.
             if (dyCol[0]["FOODID"].ToString() == cusId || (dyCol[dyCol.Count - 1]["FOODID"]).ToString() == cusId)
@@ -749,8 +749,8 @@ from POS_FOODDEF d inner join POS_FOODDEF_L l on d.FOODID = l.FOODID where (d.FF
                 // 1123 clashing gives 2*1000 + 1123 = 3123.
                 if (intCusId == Convert.ToInt32(dyCol[i]["BARDCODE"]))
                 {
-                    i1++;
-                    intCusId = i1 * count + intCusId;
+                    prefix++;
+                    intCusId = prefix * count + intCusId;
                 }
 
                 // The search stops when the next row belongs to this food, or when the candidate
@@ -1038,14 +1038,14 @@ and def.FOODID=" + Convert.ToInt64(this.View.Model.DataObject["Id"]).ToString();
             bool isSelect = Convert.ToBoolean(dcol[pk]["FisSelect"]);
             for (int i = 0; i < RowCount; i++)
             {
-                bool IsSelect1 = Convert.ToBoolean(dcol[pk]["FisSelect"]);
+                bool isEditedRowSelected = Convert.ToBoolean(dcol[pk]["FisSelect"]);
                 // FSelectQty can only be edited while FisSelect is ticked on the edited row.
                 this.View.StyleManager.SetEnabled("FSelectQty",
-                    this.GetEntryItem("FoodCombineEntry", e.Row), "LockFieldService", IsSelect1);
+                    this.GetEntryItem("FoodCombineEntry", e.Row), "LockFieldService", isEditedRowSelected);
                 if (i != pk)
                 {
-                    long mutexGroup1 = Convert.ToInt64(dcol[i]["FMutexGroup"]);
-                    if (mutexGroup == mutexGroup1)
+                    long rowMutexGroup = Convert.ToInt64(dcol[i]["FMutexGroup"]);
+                    if (mutexGroup == rowMutexGroup)
                     {
                         if (sKey == "MUTEXGROUP")
                         {
@@ -1058,7 +1058,7 @@ and def.FOODID=" + Convert.ToInt64(this.View.Model.DataObject["Id"]).ToString();
                         }
                         else if (sKey == "SELECTQTY")
                         {
-                            var mutexGroup2 = Convert.ToInt64(dcol[i]["FMutexGroup"]);
+                            var sameRowMutexGroup = Convert.ToInt64(dcol[i]["FMutexGroup"]);
                             this.Model.SetValue("FSelectQty", selectQty, i);
                         }
                         else
@@ -1090,11 +1090,11 @@ and def.FOODID=" + Convert.ToInt64(this.View.Model.DataObject["Id"]).ToString();
                 long mutexGroup = Convert.ToInt64(dcol[rowIndex]["FMutexGroup"]);
                 for (int i = 0; i < RowCount; i++)
                 {
-                    long mutexGroup1 = Convert.ToInt64(dcol[i]["FMutexGroup"]);
-                    if (mutexGroup == mutexGroup1)//判断是否勾选任选 
+                    long rowMutexGroup = Convert.ToInt64(dcol[i]["FMutexGroup"]);
+                    if (mutexGroup == rowMutexGroup)//判断是否勾选任选 
                     {
-                        bool isSelect1 = Convert.ToBoolean(dcol[i]["FIsDefaultFood"]);
-                        if (isSelect1)
+                        bool rowIsDefault = Convert.ToBoolean(dcol[i]["FIsDefaultFood"]);
+                        if (rowIsDefault)
                         {
                             ss += 1;
                         }
@@ -1114,16 +1114,16 @@ and def.FOODID=" + Convert.ToInt64(this.View.Model.DataObject["Id"]).ToString();
                 long mutexGroup = Convert.ToInt64(dcol[rowIndex]["FMutexGroup"]);
                 for (int i = 0; i < RowCount; i++)
                 {
-                    long mutexGroup1 = Convert.ToInt64(dcol[i]["FMutexGroup"]);
-                    if (mutexGroup == mutexGroup1)
+                    long rowMutexGroup = Convert.ToInt64(dcol[i]["FMutexGroup"]);
+                    if (mutexGroup == rowMutexGroup)
                     {
-                        bool isSelect1 = Convert.ToBoolean(dcol[i]["FisSelect"]);
-                        if (isSelect1)
+                        bool rowIsSelect = Convert.ToBoolean(dcol[i]["FisSelect"]);
+                        if (rowIsSelect)
                         {
                             isSelectRow += 1;
                         }
-                        bool isSelect11 = Convert.ToBoolean(dcol[i]["FIsDefaultFood"]);
-                        if (isSelect11)
+                        bool rowIsDefault = Convert.ToBoolean(dcol[i]["FIsDefaultFood"]);
+                        if (rowIsDefault)
                         {
                             ss += 1;
                         }
@@ -1270,17 +1270,17 @@ and def.FOODID=" + Convert.ToInt64(this.View.Model.DataObject["Id"]).ToString();
             }
 
             long pk = Convert.ToInt64(this.View.Model.DataObject["Id"]);
-            var dyCol1 = dcol.Select(x => Convert.ToInt64(x["FFoGNo_Id"])).ToList();
+            var componentIds = dcol.Select(x => Convert.ToInt64(x["FFoGNo_Id"])).ToList();
             // The column check lets the query return no rows when POS_FoodCombine lacks FMasterId.
             // Because of that, an empty result is taken as nothing to check.
             string strSql = $@"/*dialect*/ if exists(select 1 from SysColumns where name='FMasterId' and ID=Object_ID('POS_FoodCombine'))
                 BEGIN SELECT FEntryId,FOGNO FROM POS_FoodCombine WHERE FOODID = {pk} END;";//兼容目标环境表结构未同步的情况
-            var dyCol2 = DBUtils.ExecuteDynamicObject(Context, strSql);
-            if (dyCol2.Count() == 0)
+            var savedComponents = DBUtils.ExecuteDynamicObject(Context, strSql);
+            if (savedComponents.Count() == 0)
             {
                 return false;
             }
-            var listOldFEntryId = dyCol2.Select(s => Convert.ToInt64(s["FEntryId"])).ToList();
+            var listOldFEntryId = savedComponents.Select(s => Convert.ToInt64(s["FEntryId"])).ToList();
             // Components on the page whose entry id is not in the database yet, i.e. rows added in
             // this edit.
             var listViewFFOGNO = dcol.Where(x=> !listOldFEntryId.Contains(Convert.ToInt64(x["Id"]))).Select(s => Convert.ToInt64(s["FFOGNO_Id"])).ToList();
@@ -1305,7 +1305,7 @@ and def.FOODID=" + Convert.ToInt64(this.View.Model.DataObject["Id"]).ToString();
              INNER JOIN T_ORG_ORGANIZATIONS TOO ON PFD.FUSEORGID = TOO.FORGID and TOO.FDocumentStatus  = 'C'  AND  TOO.FForbidStatus  =  'A' 
              LEFT JOIN T_ORG_ORGANIZATIONS_L TOO_L ON PFD.FUSEORGID = TOO_L.FORGID AND TOO_L.FLOCALEID = {Context.UserLocale.LCID.ToString()}
              WHERE PFC.FMasterId = 0
-              AND PFDEX.FMASTERID IN ({string.Join(",", dyCol1)}) ";
+              AND PFDEX.FMASTERID IN ({string.Join(",", componentIds)}) ";
 
             // Branches with an unlocked component field are only checked against the newly added
             // components. Rows already saved are not checked again there.
