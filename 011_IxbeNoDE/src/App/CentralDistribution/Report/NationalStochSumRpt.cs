@@ -348,8 +348,8 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
             
             //商品过滤
             string aItems = "";
-            string bItems = "";
-            string bItems2 = "";
+            string totalStockItems = "";
+            string branchStockItems = "";
 
             DynamicObjectCollection materialList = customfilter["MaterialId"] as DynamicObjectCollection;
             if (materialList != null && materialList.Count > 0)
@@ -367,7 +367,7 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
             {
                 // The "StockId" filter selects the central warehouses. The same fragment feeds the
                 // central stock and central transit queries.
-                bItems = bItems + $" AND  ts.FNUMBER IN ('{string.Join(@"','", totalList.Select(s => EscapeSql((s["StockId"] as DynamicObject)["NUMBER"])).ToList())}') ";
+                totalStockItems = totalStockItems + $" AND  ts.FNUMBER IN ('{string.Join(@"','", totalList.Select(s => EscapeSql((s["StockId"] as DynamicObject)["NUMBER"])).ToList())}') ";
             }
 
             //分仓过滤
@@ -377,7 +377,7 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
                 // The "StockIds" filter selects the branch warehouses. It feeds the branch stock
                 // and branch transit queries, and every sales query too, so sales are counted only
                 // for the branch warehouses chosen.
-                bItems2 = bItems2 + $" AND  ts.FNUMBER IN ('{string.Join(@"','", branchList.Select(s => EscapeSql((s["StockIds"] as DynamicObject)["NUMBER"])).ToList())}') ";
+                branchStockItems = branchStockItems + $" AND  ts.FNUMBER IN ('{string.Join(@"','", branchList.Select(s => EscapeSql((s["StockIds"] as DynamicObject)["NUMBER"])).ToList())}') ";
             }
 
             //特殊仓库过滤
@@ -396,9 +396,9 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
             // these tables themselves. aTempTable is passed as the returns table of the sales
             // batch.
             string aTempTable = dbService.CreateTemporaryTableName(base.Context);
-            string bTempTable = dbService.CreateTemporaryTableName(base.Context);
-            string bTempTable2 = dbService.CreateTemporaryTableName(base.Context);
-            string bTempTable3 = dbService.CreateTemporaryTableName(base.Context);
+            string transferInTempTable = dbService.CreateTemporaryTableName(base.Context);
+            string transferOutTempTable = dbService.CreateTemporaryTableName(base.Context);
+            string salesOutTempTable = dbService.CreateTemporaryTableName(base.Context);
             try
             {
                 // The templates hold literal {n} markers because the doubled braces in the
@@ -409,8 +409,8 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
                 string commonSql = GetCommonSql();
                 // One stock template is run up to three times, differing only in the warehouse
                 // filter: central, branch, and the special warehouse.
-                string commonSqlQuery = string.Format(commonSql, OrgfilterStr, aItems, bItems, item);
-                string commonSqlQuery2 = string.Format(commonSql, OrgfilterStr, aItems, bItems2, item);
+                string totalStockSql = string.Format(commonSql, OrgfilterStr, aItems, totalStockItems, item);
+                string branchStockSql = string.Format(commonSql, OrgfilterStr, aItems, branchStockItems, item);
 
                 string specialSqlQuery = "";
                 if (!string.IsNullOrEmpty(specialItem))
@@ -418,24 +418,24 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
                     specialSqlQuery = string.Format(commonSql, OrgfilterStr, aItems, specialItem, item);
                 }
 
-                string TransitSql = GetCommonTransitSql(bTempTable, bTempTable2);
+                string TransitSql = GetCommonTransitSql(transferInTempTable, transferOutTempTable);
                 // The transit template has no organisation filter. Only the material and warehouse
                 // fragments are inserted, as {0} and {1}.
-                string commonSqlQuery3 = string.Format(TransitSql, aItems, bItems);
-                string commonSqlQuery4 = string.Format(TransitSql, aItems, bItems2);
+                string totalTransitSql = string.Format(TransitSql, aItems, totalStockItems);
+                string branchTransitSql = string.Format(TransitSql, aItems, branchStockItems);
 
                 DateTime nowDate = TimeServiceHelper.GetUserDateTime(Context);
-                string BtranchSalesSql = GetBtranchSalesSql(bTempTable3, aTempTable);
+                string BtranchSalesSql = GetBtranchSalesSql(salesOutTempTable, aTempTable);
                 // Each window ends yesterday and includes both end dates, counted from the user's
                 // local date. Yesterday is one day, the week covers days -7..-1 (7 days), and the
                 // month covers days -30..-1 (30 days). These counts match the divisors 7 and 30
                 // used below.
                 string FDateItem = $" AND TI.FDATE BETWEEN '{nowDate.AddDays(-1).ToString("yyyy-MM-dd")}' AND '{nowDate.AddDays(-1).ToString("yyyy-MM-dd")}' ";
-                string yesterdaySalesSql = string.Format(BtranchSalesSql, OrgfilterStr, aItems, bItems2, FDateItem);
+                string yesterdaySalesSql = string.Format(BtranchSalesSql, OrgfilterStr, aItems, branchStockItems, FDateItem);
                 FDateItem = $" AND TI.FDATE BETWEEN '{nowDate.AddDays(-7).ToString("yyyy-MM-dd")}' AND '{nowDate.AddDays(-1).ToString("yyyy-MM-dd")}' ";
-                string weekSalesSql = string.Format(BtranchSalesSql, OrgfilterStr, aItems, bItems2, FDateItem);
+                string weekSalesSql = string.Format(BtranchSalesSql, OrgfilterStr, aItems, branchStockItems, FDateItem);
                 FDateItem = $" AND TI.FDATE BETWEEN '{nowDate.AddDays(-30).ToString("yyyy-MM-dd")}' AND '{nowDate.AddDays(-1).ToString("yyyy-MM-dd")}' ";
-                string monthSalesSql = string.Format(BtranchSalesSql, OrgfilterStr, aItems, bItems2, FDateItem);
+                string monthSalesSql = string.Format(BtranchSalesSql, OrgfilterStr, aItems, branchStockItems, FDateItem);
 
                 //总仓库存
                 TotalStockQtydic = new Dictionary<string, decimal>();
@@ -458,14 +458,14 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
                 // Every dictionary is rebuilt fresh on each run, so values from an earlier query
                 // cannot carry over.
                 DynamicObjectCollection aBaseBill = DBUtils.ExecuteDynamicObject(Context, bbSql);
-                commonExcutSql(commonSqlQuery, TotalStockQtydic);
-                commonExcutSql(commonSqlQuery2, BranchStockQtydic);
+                commonExcutSql(totalStockSql, TotalStockQtydic);
+                commonExcutSql(branchStockSql, BranchStockQtydic);
                 if (!string.IsNullOrEmpty(specialSqlQuery))
                 {
                     commonExcutSql(specialSqlQuery, SpecialStockQtydic);
                 }
-                commonExcutSql(commonSqlQuery3, TotalTransitQtydic);
-                commonExcutSql(commonSqlQuery4, BranchTransitQtydic);
+                commonExcutSql(totalTransitSql, TotalTransitQtydic);
+                commonExcutSql(branchTransitSql, BranchTransitQtydic);
                 commonExcutSql(yesterdaySalesSql, yesterdayBtranchSalesdic);
                 commonExcutSql(weekSalesSql, lastWeekBtranchSalesdic);
                 commonExcutSql(monthSalesSql, lastMonthBtranchSalesdic);
