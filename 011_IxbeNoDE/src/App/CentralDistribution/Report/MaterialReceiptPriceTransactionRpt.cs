@@ -431,8 +431,8 @@ CREATE TABLE {0}
         {
             DynamicObject dyFilter = filter.FilterParameter.CustomFilter;
             string strMoreFilter = filter.FilterParameter.FilterString.Trim();
-            string strMoreFilter1 = BuildCustomFilter(dyFilter);//单据条件替换,
-            string strMoreFilter2 = RebuildmoreFilter(strMoreFilter);
+            string strCustomFilter = BuildCustomFilter(dyFilter);//单据条件替换,
+            string strRebuiltMoreFilter = RebuildmoreFilter(strMoreFilter);
 
 
             StringBuilder strWhere = new StringBuilder();
@@ -443,16 +443,16 @@ CREATE TABLE {0}
             strWhere.AppendLine(" and i.FLOCALEID=2052  ");
             strWhere.AppendLine(" and j.FLOCALEID=2052  ");
             strWhere.AppendLine(" and a.FDOCUMENTSTATUS <> 'A' ");
-            if (!string.IsNullOrWhiteSpace(strMoreFilter1))
+            if (!string.IsNullOrWhiteSpace(strCustomFilter))
             {
-                strWhere.AppendLine(strMoreFilter1);
+                strWhere.AppendLine(strCustomFilter);
             }
 
 
-            if (!string.IsNullOrWhiteSpace(strMoreFilter2))
+            if (!string.IsNullOrWhiteSpace(strRebuiltMoreFilter))
             {
                 strWhere.AppendLine(" and ");
-                strWhere.AppendLine(strMoreFilter2);
+                strWhere.AppendLine(strRebuiltMoreFilter);
             }
 
 

@@ -114,13 +114,13 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
                 dr["FINVENTRYQty"] = Convert.ToDecimal(row["FBASEQTY"]);
 
                 //取门店订货量
-                decimal pdRemainQty2 = 0;
+                decimal pdRemainQty = 0;
                 // The key is organisation id plus "_" plus material id, the same format
                 // SearchApplyGoods builds. The store order side uses the dispatch organisation's
                 // own material id, so that it matches the FMATERIALID returned for inventory.
                 if (FPDRemain != null && FPDRemain.Count > 0 && FPDRemain.ContainsKey(Convert.ToString(row["FORGID"]) + "_" + Convert.ToString(row["FMATERIALID"])))
                 {
-                    pdRemainQty2 = Convert.ToDecimal(FPDRemain[Convert.ToString(row["FORGID"]) + "_" + Convert.ToString(row["FMATERIALID"])]);
+                    pdRemainQty = Convert.ToDecimal(FPDRemain[Convert.ToString(row["FORGID"]) + "_" + Convert.ToString(row["FMATERIALID"])]);
                     // Remove the key once it has been used, so the store order quantity is
                     // subtracted only once per organisation and material. The inventory query
                     // returns one row per expiry date and reservation, so the first row takes the
@@ -128,7 +128,7 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
                     // together.
                     FPDRemain.Remove(Convert.ToString(row["FORGID"]) + "_" + Convert.ToString(row["FMATERIALID"]));
                 }
-                dr["FPDRemainQty"] = pdRemainQty2;
+                dr["FPDRemainQty"] = pdRemainQty;
 
                 //临期天数=到期日期 - 当前日期
                 long exp = 0;
@@ -164,13 +164,13 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
                     // Available equals inventory less open store orders less near-expiry stock.
                     // For example, 100 on hand, 30 ordered and 40 near expiry leave 30. This can
                     // go negative.
-                    dr["FAvailableQty"] = (inv - pdRemainQty2) - FKSurplusFPeriodQty;
+                    dr["FAvailableQty"] = (inv - pdRemainQty) - FKSurplusFPeriodQty;
                 }
                 else
                 {
                     // Without the expiry option, near-expiry stock is not deducted. For example,
                     // 100 on hand and 30 ordered leave 70.
-                    dr["FAvailableQty"] = (inv - pdRemainQty2);
+                    dr["FAvailableQty"] = (inv - pdRemainQty);
                 }
 
                 dt.Rows.Add(dr);
@@ -443,7 +443,7 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
             // then reads.
             SearchApplyGoods(ctx, filter);
             string sqlWhere = string.Empty;
-            string sqlWhere2 = string.Empty;
+            string materialWhere = string.Empty;
             DynamicObject customFilter = filter.FilterParameter.CustomFilter as DynamicObject;
             if (GetDataByKey(customFilter, "OrgMul").Length > 0)
             {
@@ -469,11 +469,11 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
             {
                 // Single quotes are doubled because the material number is placed inside a SQL
                 // string literal.
-                sqlWhere2 += string.Format(" AND M.FNUMBER >= '{0}' ", ((DynamicObject)customFilter["BeginMaterialId"])["Number"].ToString().Replace("'", "''"));
+                materialWhere += string.Format(" AND M.FNUMBER >= '{0}' ", ((DynamicObject)customFilter["BeginMaterialId"])["Number"].ToString().Replace("'", "''"));
             }
             if (customFilter["EndMaterialId_id"].ToString() != "0")
             {
-                sqlWhere2 += string.Format(" AND M.FNUMBER <= '{0}' ", ((DynamicObject)customFilter["EndMaterialId"])["Number"].ToString().Replace("'", "''"));
+                materialWhere += string.Format(" AND M.FNUMBER <= '{0}' ", ((DynamicObject)customFilter["EndMaterialId"])["Number"].ToString().Replace("'", "''"));
             }
 
             // This flag drives both the near-expiry deduction and whether the near-expiry column
@@ -512,7 +512,7 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
                                         GROUP BY TLKE.FSUPPLYINTERID) TSUB ON TI.FID = TSUB.FINVENTRYID  where  TI.FBASEQTY <>0 
                                         GROUP BY OL.FNAME,OL.FORGID ,M.FNUMBER,ML.FNAME,M.FMATERIALID,TI.FEXPIRYDATE
                                         ,TUL2.FNAME,MS.FEXPPERIOD,TUS.FNUMBER,TSUB.FINVENTRYID,TUS.FNUMBER ,M.FMASTERID,TI.FBASEUNITID
-                                        ", sqlWhere, sqlWhere2);
+                                        ", sqlWhere, materialWhere);
 
             return DBServiceHelper.ExecuteDynamicObject(this.Context, sqls);
         }
