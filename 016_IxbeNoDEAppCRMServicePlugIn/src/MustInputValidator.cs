@@ -112,11 +112,11 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                 // A blank or whitespace-only value counts as missing, the same as null.
                 if (objc[ORMENTITYKEY_WEEKID] == null || objc[ORMENTITYKEY_WEEKID].ToString().Trim() == "")
                 {
-										string message1 = string.Format(ResManager.LoadKDString("{0}{1}第{2}行分录规则类型是周，周字段不能为空，{3}{4}不成功！", "016025000000417", SubSystemType.CRMS), BillName, objc.BillNo, objc["Seq"], this.BillName, OperationName);
-										ValidationErrorInfo error1 = new ValidationErrorInfo("", id, objc.DataEntityIndex, 0, "CRMValid010", message1, "", ErrorLevel.Error);
+										string message = string.Format(ResManager.LoadKDString("{0}{1}第{2}行分录规则类型是周，周字段不能为空，{3}{4}不成功！", "016025000000417", SubSystemType.CRMS), BillName, objc.BillNo, objc["Seq"], this.BillName, OperationName);
+										ValidationErrorInfo error = new ValidationErrorInfo("", id, objc.DataEntityIndex, 0, "CRMValid010", message, "", ErrorLevel.Error);
                     // The error is attached to the row's parent entity, so it is reported against
                     // the whole bill while still naming the row's Seq.
-                    validateContext.AddError(objc.DataEntity.Parent, error1);
+                    validateContext.AddError(objc.DataEntity.Parent, error);
                     return;
                 }
             }
@@ -135,9 +135,9 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
             {
                 if (objc[ORMENTITYKEY_DAYID] == null || objc[ORMENTITYKEY_DAYID].ToString().Trim() == "")
                 {
-										string message1 = string.Format(ResManager.LoadKDString("{0}{1}第{2}行分录规则类型是月，日字段不能为空，{3}{4}不成功！", "016025000000418", SubSystemType.CRMS), BillName, objc.BillNo, objc["Seq"], this.BillName, OperationName);
-										ValidationErrorInfo error1 = new ValidationErrorInfo("", id, objc.DataEntityIndex, 0, "CRMValid010", message1, "", ErrorLevel.Error);
-                    validateContext.AddError(objc.DataEntity.Parent, error1);
+										string message = string.Format(ResManager.LoadKDString("{0}{1}第{2}行分录规则类型是月，日字段不能为空，{3}{4}不成功！", "016025000000418", SubSystemType.CRMS), BillName, objc.BillNo, objc["Seq"], this.BillName, OperationName);
+										ValidationErrorInfo error = new ValidationErrorInfo("", id, objc.DataEntityIndex, 0, "CRMValid010", message, "", ErrorLevel.Error);
+                    validateContext.AddError(objc.DataEntity.Parent, error);
                     return;
                 }
             }
@@ -158,9 +158,9 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                 if (objc[ORMENTITYKEY_MONTHID] == null || objc[ORMENTITYKEY_MONTHID].ToString().Trim() == ""
                     || objc[ORMENTITYKEY_DAYID] == null || objc[ORMENTITYKEY_DAYID].ToString().Trim() == "")
                 {
-										string message1 = string.Format(ResManager.LoadKDString("{0}{1}第{2}行分录规则类型是年，月和日字段都不能为空，{3}{4}不成功！", "016025000000419", SubSystemType.CRMS), BillName, objc.BillNo, objc["Seq"], this.BillName, OperationName);
-										ValidationErrorInfo error1 = new ValidationErrorInfo("", id, objc.DataEntityIndex, 0, "CRMValid010", message1, "", ErrorLevel.Error);
-                    validateContext.AddError(objc.DataEntity.Parent, error1);
+										string message = string.Format(ResManager.LoadKDString("{0}{1}第{2}行分录规则类型是年，月和日字段都不能为空，{3}{4}不成功！", "016025000000419", SubSystemType.CRMS), BillName, objc.BillNo, objc["Seq"], this.BillName, OperationName);
+										ValidationErrorInfo error = new ValidationErrorInfo("", id, objc.DataEntityIndex, 0, "CRMValid010", message, "", ErrorLevel.Error);
+                    validateContext.AddError(objc.DataEntity.Parent, error);
                     return;
                 }
             }
@@ -179,9 +179,9 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
             {
                 if (objc[ORMENTITYKEY_FIXDATE] == null || objc[ORMENTITYKEY_FIXDATE].ToString().Trim() == "")
                 {
-										string message1 = string.Format(ResManager.LoadKDString("{0}{1}第{2}行分录规则类型是固定日期，日期字段不能为空，{3}{4}不成功！", "016025000000420", SubSystemType.CRMS), BillName, objc.BillNo, objc["Seq"], this.BillName, OperationName);
-										ValidationErrorInfo error1 = new ValidationErrorInfo("", id, objc.DataEntityIndex, 0, "CRMValid010", message1, "", ErrorLevel.Error);
-                    validateContext.AddError(objc.DataEntity.Parent, error1);
+										string message = string.Format(ResManager.LoadKDString("{0}{1}第{2}行分录规则类型是固定日期，日期字段不能为空，{3}{4}不成功！", "016025000000420", SubSystemType.CRMS), BillName, objc.BillNo, objc["Seq"], this.BillName, OperationName);
+										ValidationErrorInfo error = new ValidationErrorInfo("", id, objc.DataEntityIndex, 0, "CRMValid010", message, "", ErrorLevel.Error);
+                    validateContext.AddError(objc.DataEntity.Parent, error);
                     return;
                 }
             }
@@ -203,9 +203,9 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
                 objc[ORMENTITYKEY_NORMALDISCPREFSCHEME] == null && objc[ORMENTITYKEY_BUYTAKESENDSCHEME] == null &&
                 objc[ORMENTITYKEY_GIFTFOODSCHEME] == null && objc[ORMENTITYKEY_COUPONSCHEME] == null)
             {
-								string message1 = string.Format(ResManager.LoadKDString("{0}{1}第{2}行分录所有方案不能同时为空，{3}{4}不成功！", "016025000000421", SubSystemType.CRMS), BillName, objc.BillNo, objc["Seq"], this.BillName, OperationName);
-								ValidationErrorInfo error1 = new ValidationErrorInfo("", id, objc.DataEntityIndex, 0, "CRMValid010", message1, "", ErrorLevel.Error);
-                validateContext.AddError(objc.DataEntity.Parent, error1);
+								string message = string.Format(ResManager.LoadKDString("{0}{1}第{2}行分录所有方案不能同时为空，{3}{4}不成功！", "016025000000421", SubSystemType.CRMS), BillName, objc.BillNo, objc["Seq"], this.BillName, OperationName);
+								ValidationErrorInfo error = new ValidationErrorInfo("", id, objc.DataEntityIndex, 0, "CRMValid010", message, "", ErrorLevel.Error);
+                validateContext.AddError(objc.DataEntity.Parent, error);
                 return;
             }
         }

@@ -181,7 +181,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.CreditBillChangeBill
             // The placeholder order differs from the first batch: {0} is the old customer, {1} the
             // new customer's entry ID, {2} the new customer ID, {3} the new agreement ID used in
             // the old-customer row's FID filter, {6} and {7} the old and new agreement IDs.
-            var rSql2 = string.Format(sSql,
+            var guestSwapSql = string.Format(sSql,
                 dataEntity["FOldGuestId_Id"], //原客户ID
                 dataEntity["FNewGuestId_Id"], //新客户ID
                 NewGuestEntryObj["FAGREEGUESTID"], //新客户ENTRYID   
@@ -204,7 +204,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.CreditBillChangeBill
             };
 
             // Both batches go out in one call and share the same parameter list.
-            DBUtils.Execute(this.Context, rSql + rSql2, paramList);
+            DBUtils.Execute(this.Context, rSql + guestSwapSql, paramList);
             #endregion
             }
         }

@@ -34,7 +34,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.GiftFoodScheme
 left join T_ORG_ORGANIZATIONS_L a on t.FORGID=a.FORGID";
                 // Every organisation with its name is read once per bill. It is used only to put
                 // the organisation's name into the overlap message.
-                DynamicObjectCollection dync1 = DBUtils.ExecuteDynamicObject(this.Context, sqlOrg);
+                DynamicObjectCollection orgNameRows = DBUtils.ExecuteDynamicObject(this.Context, sqlOrg);
                 if (Convert.ToBoolean(dataEntity["FCbYunDT"]))
                 {
                     id = Convert.ToInt64(dataEntity["Id"]);
@@ -92,7 +92,7 @@ right join T_CRM_ZdsspApplyOrgEntity a on a.FID= t.FID
 right join T_CRM_ZdsspApplyOrgEntity a on a.FID= t.FID 
 where   t.FCBYUNDT='1' 
 and t.FDOCUMENTSTATUS='C' and t.FFORBIDSTATUS='A' and t.FID<>@FID";
-                    DynamicObjectCollection dync2 = DBUtils.ExecuteDynamicObject(this.Context, sqlAboutOrgIds, null, null, System.Data.CommandType.Text, new SqlParam("@FID", KDDbType.Int64, id));
+                    DynamicObjectCollection auditedSchemeRows = DBUtils.ExecuteDynamicObject(this.Context, sqlAboutOrgIds, null, null, System.Data.CommandType.Text, new SqlParam("@FID", KDDbType.Int64, id));
 
                     // Each applicable organisation row of this scheme is checked on its own.
                     for (int i = 0; i < dync.Count; i++)
@@ -102,20 +102,20 @@ and t.FDOCUMENTSTATUS='C' and t.FFORBIDSTATUS='A' and t.FID<>@FID";
                         // There are three overlap cases: the other range holds this start date,
                         // holds this end date, or lies inside this range. Ends are inclusive, so
                         // 1-10 against 10-20 counts as an overlap.
-                        List<DynamicObject> qty3 = dync2.Where(m => ((m["FAPPLYORGID"].ToString() == idStr) && (
+                        List<DynamicObject> overlappingSchemes = auditedSchemeRows.Where(m => ((m["FAPPLYORGID"].ToString() == idStr) && (
                         ((Convert.ToDateTime(m["FSTARTDATE"]) <= startDate) && (Convert.ToDateTime(m["FENDDATE"]) >= startDate)) ||
                         ((Convert.ToDateTime(m["FSTARTDATE"]) <= endDate) && (Convert.ToDateTime(m["FENDDATE"]) >= endDate)) ||
                         ((Convert.ToDateTime(m["FSTARTDATE"]) >= startDate) && (Convert.ToDateTime(m["FENDDATE"]) <= endDate))))).ToList();
 
                         // One error is raised per clashing organisation row, and it names only the
                         // first matching scheme.
-                        if (qty3.Count > 0)
+                        if (overlappingSchemes.Count > 0)
                         {
-                            string txt_Id3 = qty3[0]["FNUMBER"].ToString();
-                            List<string> forgnamelist = dync1.Where(m => m["FORGID"].ToString() == idStr).Select(r => r["FNAME"].ToString()).ToList();
+                            string overlapSchemeNumber = overlappingSchemes[0]["FNUMBER"].ToString();
+                            List<string> forgnamelist = orgNameRows.Where(m => m["FORGID"].ToString() == idStr).Select(r => r["FNAME"].ToString()).ToList();
                             string forgname = forgnamelist[0];
                             txt_Id = "校验：" + number;
-                            txt = string.Format("方案编码:{0}与{1}中的适用组织({2})存在重叠的时间范围!", number, txt_Id3, forgname);
+                            txt = string.Format("方案编码:{0}与{1}中的适用组织({2})存在重叠的时间范围!", number, overlapSchemeNumber, forgname);
 
                             ValidationErrorInfo info =
                             new ValidationErrorInfo(

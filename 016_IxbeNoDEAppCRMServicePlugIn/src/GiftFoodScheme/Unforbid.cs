@@ -64,7 +64,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.GiftFoodScheme
                 {
                     string sqlOrg = @"select t.FORGID,a.FNAME  from T_ORG_ORGANIZATIONS t
 left join T_ORG_ORGANIZATIONS_L a on t.FORGID=a.FORGID";
-                    DynamicObjectCollection dync1 = DBUtils.ExecuteDynamicObject(this.Context, sqlOrg);
+                    DynamicObjectCollection orgNameRows = DBUtils.ExecuteDynamicObject(this.Context, sqlOrg);
                     // Schemes not yet audited are skipped here.
                     if (Convert.ToBoolean(dataEntity["FCbYunDT"])&& 
                         dataEntity["DocumentStatus"].ToString() == "C")
@@ -86,7 +86,7 @@ right join T_CRM_ZdsspApplyOrgEntity a on a.FID= t.FID
 right join T_CRM_ZdsspApplyOrgEntity a on a.FID= t.FID 
 where   t.FCBYUNDT='1' 
 and t.FDOCUMENTSTATUS='C' and t.FFORBIDSTATUS='A'";
-                        DynamicObjectCollection dync2 = DBUtils.ExecuteDynamicObject(this.Context, sqlAboutOrgIds);
+                        DynamicObjectCollection auditedSchemeRows = DBUtils.ExecuteDynamicObject(this.Context, sqlAboutOrgIds);
 
                         for (int i = 0; i < dync.Count; i++)
                         {
@@ -94,19 +94,19 @@ and t.FDOCUMENTSTATUS='C' and t.FFORBIDSTATUS='A'";
                             string idStr = dync[i]["FAPPLYORGID"].ToString();
                             // Both ends are inclusive. For example, an existing scheme 5-20 and
                             // this scheme 1-10 overlap because 5 <= 10 and 20 >= 10.
-                            List<DynamicObject> qty3 = dync2.Where(m => ((m["FAPPLYORGID"].ToString() == idStr) && (
+                            List<DynamicObject> overlappingSchemes = auditedSchemeRows.Where(m => ((m["FAPPLYORGID"].ToString() == idStr) && (
                             ((Convert.ToDateTime(m["FSTARTDATE"]) <= startDate) && (Convert.ToDateTime(m["FENDDATE"]) >= startDate)) ||
                             ((Convert.ToDateTime(m["FSTARTDATE"]) <= endDate) && (Convert.ToDateTime(m["FENDDATE"]) >= endDate)) ||
                             ((Convert.ToDateTime(m["FSTARTDATE"]) >= startDate) && (Convert.ToDateTime(m["FENDDATE"]) <= endDate))))).ToList();
 
                             // Only the first matching scheme's number goes into the message.
-                            if (qty3.Count > 0)
+                            if (overlappingSchemes.Count > 0)
                             {
-                                string txt_Id3 = qty3[0]["FNUMBER"].ToString();
-                                List<string> forgnamelist = dync1.Where(m => m["FORGID"].ToString() == idStr).Select(r => r["FNAME"].ToString()).ToList();
+                                string overlapSchemeNumber = overlappingSchemes[0]["FNUMBER"].ToString();
+                                List<string> forgnamelist = orgNameRows.Where(m => m["FORGID"].ToString() == idStr).Select(r => r["FNAME"].ToString()).ToList();
                                 string forgname = forgnamelist[0];
                                 txt_Id = "校验：" + number;
-                                txt = string.Format("方案编码:{0}与{1}中的适用组织({2})存在重叠的时间范围!", number, txt_Id3, forgname);
+                                txt = string.Format("方案编码:{0}与{1}中的适用组织({2})存在重叠的时间范围!", number, overlapSchemeNumber, forgname);
 
                                 ValidationErrorInfo info =
                                 new ValidationErrorInfo(
