@@ -175,10 +175,10 @@ namespace IxbeNo.DE.App.GM.Report
                     //获取源数据并写入临时表
                     QueryDataAndSetDt(dt);
                     //临时表结构重写查询过程
-                    string strv1 = $@"/*dialect*/select {KSQL_SEQ},a.* into {tableName}
+                    string seqTableSql = $@"/*dialect*/select {KSQL_SEQ},a.* into {tableName}
                                         from (select * from {this.tmpRptTbl}) a
                                         ";
-                    DBUtils.Execute(Context, strv1);
+                    DBUtils.Execute(Context, seqTableSql);
                     //执行基类的构建数据库
                     base.BuilderReportSqlAndTempTable(filter, tableName);
                 }
