@@ -163,11 +163,11 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.AskGoods
                 //支付方式
                 int payMode = Convert.ToInt32(payInfo["PayMode"]);
 
-                JSONObject jsonResult2 = null;
+                JSONObject queryResult = null;
                 try
                 {
                     // 调接口，查询订单支付结果
-                    jsonResult2 = OnlinePayServiceHelper.QueryOrder(this.Context, new QueryOrderParameter(ownerOrg, 0, settleTypeId, payMode, accountId, tranSerialNo));
+                    queryResult = OnlinePayServiceHelper.QueryOrder(this.Context, new QueryOrderParameter(ownerOrg, 0, settleTypeId, payMode, accountId, tranSerialNo));
                 }
                 catch (Exception ex)
                 {
@@ -177,20 +177,20 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.AskGoods
                     // checked.
                     throw new KDException("CY_Mobile", errorInfo, ex.InnerException, true);
                 }
-                if (jsonResult2 == null)
+                if (queryResult == null)
                 {
                     string errorInfo = string.Format("在线支付查询异常,返回结果为null,交易流水号{0}！", tranSerialNo);
                     throw new KDException("CY_Mobile", errorInfo, true);
                 }
                 // A code of 0 means the query itself worked; the payment status is the separate
                 // kdTransStatus value in data.
-                if (jsonResult2.GetInt("code") == 0)
+                if (queryResult.GetInt("code") == 0)
                 {
-                    transStatus = jsonResult2.GetJSONObject("data").GetString("kdTransStatus");
+                    transStatus = queryResult.GetJSONObject("data").GetString("kdTransStatus");
                 }
                 else
                 {
-                    string errorInfo = string.Format("在线支付查询失败,交易流水号“{0}”：{1}!", tranSerialNo, jsonResult2.GetString("msg"));
+                    string errorInfo = string.Format("在线支付查询失败,交易流水号“{0}”：{1}!", tranSerialNo, queryResult.GetString("msg"));
 
                     OperateResult operateResult = new OperateResult();
                     // The warning is keyed by the record's source bill id rather than the payment

@@ -287,11 +287,11 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.BalanceDetail
             {
                 // An org with no T_MOB_Balance row keeps its amounts at zero. The returned rows
                 // show which orgs already have a balance row.
-                DynamicObject balance1 = balanceAmount.FirstOrDefault(b => Convert.ToInt64(b["FOrgId"]) == balance.OrgId);
-                if (balance1 != null)
+                DynamicObject balanceRow = balanceAmount.FirstOrDefault(b => Convert.ToInt64(b["FOrgId"]) == balance.OrgId);
+                if (balanceRow != null)
                 {
-                    balance.AvailableAmount = Convert.ToDecimal(balance1["FAvailableAmount"]);
-                    balance.FreezeAmount = Convert.ToDecimal(balance1["FFreezeAmount"]);
+                    balance.AvailableAmount = Convert.ToDecimal(balanceRow["FAvailableAmount"]);
+                    balance.FreezeAmount = Convert.ToDecimal(balanceRow["FFreezeAmount"]);
                 }
             }
             return balanceAmount;

@@ -110,8 +110,8 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords
                     else
                     {
                         // 新额度小于授信金额，则变更授信额度，减少可用额度，记录流水
-                        decimal amt1 = org.CreditLine - org.CurrentCredit;
-                        if (newCreditAmt < amt1)
+                        decimal usedCredit = org.CreditLine - org.CurrentCredit;
+                        if (newCreditAmt < usedCredit)
                         {
                             // Throwing here aborts the whole batch before anything is saved,
                             // including entries that were already processed.

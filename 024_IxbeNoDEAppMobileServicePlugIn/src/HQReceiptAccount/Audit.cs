@@ -58,11 +58,11 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.HQReceiptAccount
                 var entrys       = dy["FEntity"] as DynamicObjectCollection;
                 for (var index = 0; index < entrys.Count; index++)
                 {
-                    for (var index1 = 0; index1 < dysOrgId.Count; index1++)
+                    for (var orgIndex = 0; orgIndex < dysOrgId.Count; orgIndex++)
                     {
                         // Compared as Int64 on both sides, so differing boxed numeric types still
                         // match.
-                        if (Convert.ToInt64(entrys[index]["FItemOrgId_Id"]) == Convert.ToInt64(dysOrgId[index1]["FItemOrgId"]))
+                        if (Convert.ToInt64(entrys[index]["FItemOrgId_Id"]) == Convert.ToInt64(dysOrgId[orgIndex]["FItemOrgId"]))
                         {
                             validateContext.AddError(dy,
                                                      new ValidationErrorInfo("FItemOrgId",
