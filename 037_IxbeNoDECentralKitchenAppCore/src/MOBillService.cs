@@ -277,7 +277,7 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
                 //因每个物料都有相同工序，重复产生无意义工序，故需要屏蔽
                 long parentMaterialId = Convert.ToInt64(item["FParentMaterialID"]);
                 long bomId = Convert.ToInt64(item["FBOMID"]);
-                long materialId2 = Convert.ToInt64(item["FMATERIALID"]);
+                long rowMaterialId = Convert.ToInt64(item["FMATERIALID"]);
                 DynamicObject pickMtrlRow = null;
                 // Type "1" rows are matched to the pick lists by parent material and BOM only.
                 // They take a share of 1 and entry id 0. Their input quantity is the parent's
@@ -289,7 +289,7 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
                     if (pickMtrlRow != null)
                     {
                         ProductProcessEntity Col = new ProductProcessEntity();
-                        Col.FMaterialID = materialId2;
+                        Col.FMaterialID = rowMaterialId;
                         Col.FMaterialType = Convert.ToInt32(item["FMaterialType"]);
                         // Type "1" rows keep the order item's unit, which is the unit that
                         // GetParentMaterialQty converts into.
@@ -305,7 +305,7 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
                         // later process steps of that material get 0, so the per-step sums do not
                         // count the same quantity once per step. This depends on rows for one
                         // material arriving next to each other.
-                        if (materialId2 != materialId)
+                        if (rowMaterialId != materialId)
                         {
                             Col.FBOMInQty = GetParentMaterialQty(ctx, pickMtrlRow["FMOBILLNO"].ToString(), parentMaterialId, bomId, Convert.ToInt64(item["FUNITID"]));
                         }
@@ -326,11 +326,11 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
                     // Other rows must also match the component material. They take the pick row's
                     // unit, share, actual quantity and entry id. A route component with no
                     // matching pick row adds no line.
-                    foreach (DynamicObject matchedRow in pickMtrlCol.Where(p => Convert.ToInt64(p["FParentMaterialID"]) == parentMaterialId && Convert.ToInt64(p["FBOMID"]) == bomId && Convert.ToInt64(p["FMATERIALID"]) == materialId2).ToList())
+                    foreach (DynamicObject matchedRow in pickMtrlCol.Where(p => Convert.ToInt64(p["FParentMaterialID"]) == parentMaterialId && Convert.ToInt64(p["FBOMID"]) == bomId && Convert.ToInt64(p["FMATERIALID"]) == rowMaterialId).ToList())
                     {
                         pickMtrlRow = matchedRow;
                         ProductProcessEntity Col = new ProductProcessEntity();
-                        Col.FMaterialID = materialId2;
+                        Col.FMaterialID = rowMaterialId;
                         Col.FMaterialType = Convert.ToInt32(item["FMaterialType"]);
                         Col.FUnitID = Convert.ToInt64(pickMtrlRow["FUNITID"]);
                         Col.FProcessSeq = Convert.ToInt32(item["FProcessSeq"]);
@@ -338,7 +338,7 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
                         Col.FProcessTechnic = item["FPROCESSTECHNIC"].ToString();
                         Col.FYieldRate = Convert.ToDecimal(item["FYIELDRATE"]);
                         Col.FQtyRate = Convert.ToDecimal(pickMtrlRow["FQtyRate"]);
-                        if (materialId2 != materialId)
+                        if (rowMaterialId != materialId)
                         {
                             Col.FBOMInQty = Convert.ToDecimal(pickMtrlRow["FActualQty"]);
                         }
@@ -355,7 +355,7 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
                 }
                 // The tracker is updated even when no line was added, so the next row is compared
                 // with this route row's material.
-                materialId = materialId2;
+                materialId = rowMaterialId;
             }
             return productProcessEntityList;
         }

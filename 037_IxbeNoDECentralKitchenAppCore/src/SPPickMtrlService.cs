@@ -295,8 +295,8 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
             decimal fstandardrate = 0;
             decimal fsrcrate = 0;
 
-            string sqlnum2 = string.Format(" SELECT FMASTERID FROM T_BD_MATERIAL WHERE FMATERIALID = {0} ", MaterialId);
-            long ufid = DBUtils.ExecuteScalar<long>(ctx, sqlnum2, 0);
+            string masterIdSql = string.Format(" SELECT FMASTERID FROM T_BD_MATERIAL WHERE FMATERIALID = {0} ", MaterialId);
+            long ufid = DBUtils.ExecuteScalar<long>(ctx, masterIdSql, 0);
             //直接取匹配
             string sqlnum = string.Format(@" select ROUND(FConvertDenominator/FConvertNumerator,10) from T_BD_UNITCONVERTRATE 
                                  where FCurrentUnitid =  {0} and FDestUnitId = {1}
@@ -311,30 +311,30 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
             else
             {
                 //通过基本单位匹配
-                string sqlnum1 = string.Format(@" SELECT FUNITID FROM T_BD_UNIT WHERE FUNITGROUPID IN (SELECT FUNITGROUPID FROM T_BD_UNIT WHERE FUNITID = {0}) AND FISBASEUNIT = 1  ", unit);
-                string sqlnum3 = string.Format(@" SELECT FUNITID FROM T_BD_UNIT WHERE FUNITGROUPID IN (SELECT FUNITGROUPID FROM T_BD_UNIT WHERE FUNITID = {0}) AND FISBASEUNIT = 1  ", baseunit);
+                string unitBaseUnitSql = string.Format(@" SELECT FUNITID FROM T_BD_UNIT WHERE FUNITGROUPID IN (SELECT FUNITGROUPID FROM T_BD_UNIT WHERE FUNITID = {0}) AND FISBASEUNIT = 1  ", unit);
+                string baseUnitBaseUnitSql = string.Format(@" SELECT FUNITID FROM T_BD_UNIT WHERE FUNITGROUPID IN (SELECT FUNITGROUPID FROM T_BD_UNIT WHERE FUNITID = {0}) AND FISBASEUNIT = 1  ", baseunit);
 
-                long FCURRENTUNITID = DBUtils.ExecuteScalar<long>(ctx, sqlnum1, 0);
-                long FSRCUNITID = DBUtils.ExecuteScalar<long>(ctx, sqlnum3, 0);
-                string sqlnum4 = string.Format(@" select ROUND(FConvertDenominator/FConvertNumerator,10) from T_BD_UNITCONVERTRATE 
+                long FCURRENTUNITID = DBUtils.ExecuteScalar<long>(ctx, unitBaseUnitSql, 0);
+                long FSRCUNITID = DBUtils.ExecuteScalar<long>(ctx, baseUnitBaseUnitSql, 0);
+                string baseRateSql = string.Format(@" select ROUND(FConvertDenominator/FConvertNumerator,10) from T_BD_UNITCONVERTRATE 
                 where FCurrentUnitid =  {0} and FDestUnitId = {1}
                 AND (FMATERIALID = 0 OR FMATERIALID = {2}) 
                  UNION select ROUND(FConvertNumerator/FConvertDenominator,10) from T_BD_UNITCONVERTRATE                        
                         where FCurrentUnitid =  {1} and FDestUnitId =  {0}             
                  AND (FMATERIALID = 0 OR FMATERIALID = {2}) ", FCURRENTUNITID, FSRCUNITID, ufid);
 
-                ConvertTimes = DBUtils.ExecuteScalar<decimal>(ctx, sqlnum4, 0);
+                ConvertTimes = DBUtils.ExecuteScalar<decimal>(ctx, baseRateSql, 0);
 
-                string sqlnum5 = string.Format(@" select ROUND(FConvertDenominator/FConvertNumerator,10) from T_BD_UNITCONVERTRATE 
+                string standardRateSql = string.Format(@" select ROUND(FConvertDenominator/FConvertNumerator,10) from T_BD_UNITCONVERTRATE 
                                  where FCurrentUnitid =  {0} and FDestUnitId = {1}
                 AND (FMATERIALID = 0 OR FMATERIALID = {2}) ", unit, FCURRENTUNITID, ufid);
-                fstandardrate = DBUtils.ExecuteScalar<decimal>(ctx, sqlnum5, 0);
+                fstandardrate = DBUtils.ExecuteScalar<decimal>(ctx, standardRateSql, 0);
 
 
-                string sqlnum6 = string.Format(@" select ROUND(FConvertDenominator/FConvertNumerator,10) from T_BD_UNITCONVERTRATE 
+                string srcRateSql = string.Format(@" select ROUND(FConvertDenominator/FConvertNumerator,10) from T_BD_UNITCONVERTRATE 
                                  where FCurrentUnitid =  {0} and FDestUnitId = {1}
                 AND (FMATERIALID = 0 OR FMATERIALID = {2}) ", baseunit, FSRCUNITID, ufid);
-                fsrcrate = DBUtils.ExecuteScalar<decimal>(ctx, sqlnum6, 0);
+                fsrcrate = DBUtils.ExecuteScalar<decimal>(ctx, srcRateSql, 0);
                 ConvertTimes = ConvertTimes * fstandardrate / fsrcrate;
             }
             #endregion
@@ -662,7 +662,7 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
         /// </summary>
         public DynamicObjectCollection GetReplaceMatStkQty(Context ctx, long orgId, List<long> masterIdList)
         {
-            string sqlnum1 = string.Format(@"/*dialect*/ SELECT FStockId,TBM.FMATERIALID,TBM.FMASTERID,FLOT,FPRODUCEDATE,FEXPIRYDATE,FAUXPROPID,SUM(FBASEQTY) FBASEQTY 
+            string sqlnum = string.Format(@"/*dialect*/ SELECT FStockId,TBM.FMATERIALID,TBM.FMASTERID,FLOT,FPRODUCEDATE,FEXPIRYDATE,FAUXPROPID,SUM(FBASEQTY) FBASEQTY 
                 FROM (
                 SELECT FStockId,FMATERIALID,FLOT,FPRODUCEDATE,FEXPIRYDATE,FAUXPROPID, SUM(FBASEQTY) AS FBASEQTY 
                     FROM T_STK_INVENTORY 
@@ -677,7 +677,7 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
                 GROUP BY FStockId,TBM.FMATERIALID,TBM.FMASTERID,FLOT,FPRODUCEDATE,FEXPIRYDATE,FAUXPROPID  
                 HAVING SUM(FBASEQTY) > 0
                 ORDER BY FEXPIRYDATE,FLOT,FAUXPROPID ", orgId, string.Join(",", masterIdList));
-            return DBUtils.ExecuteDynamicObject(ctx, sqlnum1);
+            return DBUtils.ExecuteDynamicObject(ctx, sqlnum);
         }
         /// <summary>
         /// 获取餐厅还原中替换了的物料
