@@ -182,13 +182,13 @@ where  a.FDOCUMENTSTATUS='C' and a.FFORBIDSTATUS='A' and a.FEFFECTIVEDATE<='{0}'
             }
             // Only pieces with exactly one "=" become entries. Pieces without one, or with more
             // than one, are skipped. A duplicate key reaches JSONObject.Add again.
-            string[] tmpArr = param.Split(',');
-            for (int i = 0; i < tmpArr.Length; i++)
+            string[] pairs = param.Split(',');
+            for (int i = 0; i < pairs.Length; i++)
             {
-                string[] tmpArr2 = tmpArr[i].Split('=');
-                if (tmpArr2.Length == 2)
+                string[] keyValue = pairs[i].Split('=');
+                if (keyValue.Length == 2)
                 {
-                    jsonObject.Add(tmpArr2[0].Trim(), tmpArr2[1].Trim());
+                    jsonObject.Add(keyValue[0].Trim(), keyValue[1].Trim());
                 }
             }
             return jsonObject;
