@@ -65,8 +65,8 @@ namespace IxbeNo.DE.Common
             var TargetFBillHead = e.TargetExtendedDataEntities.FindByEntityKey("FBillHead"); //单据头
             var srcCostId = e.TargetBusinessInfo.GetField("FCOSTID");//目标单据(合同)成本对象
             OrgField ReceiveOrgIdBdField = e.TargetBusinessInfo.GetField(ReceiveOrgId) as OrgField;
-            OrgField PayOrgIdBDField = e.TargetBusinessInfo.GetField(SettleOrgBD) as OrgField;
-            OrgField PayOrgIdBDField1 = e.TargetBusinessInfo.GetField(PayOrgIdID) as OrgField;
+            OrgField settleOrgField = e.TargetBusinessInfo.GetField(SettleOrgBD) as OrgField;
+            OrgField payOrgField = e.TargetBusinessInfo.GetField(PayOrgIdID) as OrgField;
             Field contactUnit = e.TargetBusinessInfo.GetField("FCONTACTUNIT");
             // Empty org references are dropped before the Id is read, so Convert.ToInt64 never
             // sees a missing object.
@@ -77,7 +77,7 @@ namespace IxbeNo.DE.Common
             // The settlement org is filled from the sales (receiving) org through the settlement
             // field's org business relation.
             DEConvertServiceHelper.SetRelationOrgByOrg(ctx, TargetFBillHead, consignOrgIds,
-            ReceiveOrgIdBdField, PayOrgIdBDField, PayOrgIdBDField.OrgBizRel);
+            ReceiveOrgIdBdField, settleOrgField, settleOrgField.OrgBizRel);
             // settleOrgIds is read after the call above, so it holds the settlement orgs that call
             // wrote. The pay org is derived from those settlement orgs.
             var settleOrgIds = TargetFBillHead
@@ -85,7 +85,7 @@ namespace IxbeNo.DE.Common
                .Where(p => !p.IsNullOrEmpty())
                .Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
             DEConvertServiceHelper.SetRelationOrgByOrg(ctx, TargetFBillHead, settleOrgIds,
-            PayOrgIdBDField, PayOrgIdBDField1, PayOrgIdBDField1.OrgBizRel);
+            settleOrgField, payOrgField, payOrgField.OrgBizRel);
             // Only heads whose settle type has SETTLECATEGORY 49 are kept. The sales org ids are
             // read straight from the "_Id" column and de-duplicated. Key and value are the same
             // id. When no head qualifies, the customer step is skipped.
