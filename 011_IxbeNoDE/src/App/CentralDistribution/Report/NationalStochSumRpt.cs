@@ -953,10 +953,10 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
                 else {
                     title.AddTitle("FStockId", "全部");
                 }
-                DynamicObjectCollection StockIdAllList2 = customfilter["StockIds"] as DynamicObjectCollection;
-                if (StockIdAllList2 != null && StockIdAllList2.Count > 0)
+                DynamicObjectCollection branchStockIdList = customfilter["StockIds"] as DynamicObjectCollection;
+                if (branchStockIdList != null && branchStockIdList.Count > 0)
                 {
-                    title.AddTitle("FStockIds", string.Join(",", StockIdAllList2.Select(s => (s["StockIds"] as DynamicObject)["NAME"]).ToList()));
+                    title.AddTitle("FStockIds", string.Join(",", branchStockIdList.Select(s => (s["StockIds"] as DynamicObject)["NAME"]).ToList()));
                 }
                 else
                 {
