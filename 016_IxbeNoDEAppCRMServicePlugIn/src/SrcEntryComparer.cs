@@ -40,11 +40,11 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn
             }
             foreach (var propName in listProp)
             {
-                var x1 = x[propName];
-                var y1 = y[propName];
+                var xValue = x[propName];
+                var yValue = y[propName];
                 // Values are compared through their string forms, so an id of 5 and a string "5"
                 // are treated as equal.
-                if (x1 != null && y1 != null && (x1.ToString() != y1.ToString()))
+                if (xValue != null && yValue != null && (xValue.ToString() != yValue.ToString()))
                 {
                     return false;
                 }
