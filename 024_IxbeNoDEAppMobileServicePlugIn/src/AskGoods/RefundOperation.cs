@@ -175,7 +175,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.AskGoods
                 JSONObject queryResponse = null;
                 try {
                     queryResponse = OnlinePayServiceHelper.QueryOrder(
-                        this.Context, new QueryOrderParameter(orgId, (long)0, settleTypeId, payMode, receiptAccountId, tranSerialNo));
+                        this.Context, new QueryOrderParameter(orgId, 0, settleTypeId, payMode, receiptAccountId, tranSerialNo));
                 } catch(Exception ex) {
                     string msg = string.Format("在线支付查询异常,交易流水号{0}！",tranSerialNo);
                     // Any service exception aborts the whole operation. Statuses refreshed so far
@@ -247,7 +247,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.AskGoods
                 //此处调用退款查询接口
                 try {
                     refundResponse = OnlinePayServiceHelper.QueryRefund(this.Context, new QueryRefundParameter(
-                        orgId, (long)0, settleTypeId, payMode,receiptAccountId, tranSerialNo, refundSerialNo));
+                        orgId, 0, settleTypeId, payMode,receiptAccountId, tranSerialNo, refundSerialNo));
                 } catch (Exception ex) {
                     string msg = string.Format("退款查询异常,退款流水号{0}！",refundSerialNo);
                     throw new KDException("CY_Mobile", msg, ex.InnerException);
@@ -402,7 +402,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.AskGoods
                 JSONObject refundResponse = null;
                 try {
                     refundResponse = OnlinePayServiceHelper.ApplyRefund(this.Context, new RefundParameter(
-                        orgId, (long)0, settleTypeId, payMode, receiptAccountId, tranSerialNo, refundSerialNo, amount, remark));
+                        orgId, 0, settleTypeId, payMode, receiptAccountId, tranSerialNo, refundSerialNo, amount, remark));
                 } catch(Exception ex) {
                     string msg = string.Format("提交申请退款异常,请重新进行退款操作:{0}", ex.Message);
                     throw new KDException("CY_Mobile", msg, ex.InnerException);
