@@ -206,9 +206,9 @@ namespace IxbeNo.DE.App.ServicePlugIn
 			}
 			DynamicObjectType dynamicObjectType = (DynamicObjectType)((IComplexProperty)orgField.DynamicProperty).ComplexPropertyType;
 			IViewService serviceImpl = ServiceHelper.GetService<IViewService>();
-			DynamicObject dynamicObject = serviceImpl.LoadSingle(base.Context, orgId, dynamicObjectType);
+			DynamicObject orgData = serviceImpl.LoadSingle(base.Context, orgId, dynamicObjectType);
 			orgField.RefIDDynamicProperty.SetValue(dataitem, orgId);
-			orgField.DynamicProperty.SetValue(dataitem, dynamicObject);
+			orgField.DynamicProperty.SetValue(dataitem, orgData);
 			// Setting an org can chain: fields related to this one are filled next, from the
 			// relationships of the newly set org. Those fields still skip anything that already
 			// has a value above zero.
@@ -432,11 +432,11 @@ namespace IxbeNo.DE.App.ServicePlugIn
 			oqlfilterHeadEntityItem.FilterString = string.Format(" FOrgID={0}", orgId);
 			oqlfilter.Add(oqlfilterHeadEntityItem);
 			IViewService serviceImpl = ServiceHelper.GetService<IViewService>();
-			DynamicObject[] array = serviceImpl.Load(base.Context, "ORG_Organizations", selectorFields, oqlfilter);
+			DynamicObject[] orgRows = serviceImpl.Load(base.Context, "ORG_Organizations", selectorFields, oqlfilter);
 			// Only a found org is cached, so an id with no record is queried again on each call.
-			if (array.Count<DynamicObject>() > 0)
+			if (orgRows.Count<DynamicObject>() > 0)
 			{
-				organization = new Organization(array[0]);
+				organization = new Organization(orgRows[0]);
 				this._dctOrganization.Add(orgId, organization);
 			}
 			return organization;
