@@ -148,7 +148,7 @@ namespace IxbeNo.DE.App.Dining.ServicePlugIn.ConvertPlugIn
                 modelProxy.CreateNewEntryRow(entrys, i);
                 entryCollection[i]["FISPOST"] = CNServiceCommonFun.GetSysParaIsPostByOrg(Context, Convert.ToInt64(modelProxy.DataObject["FPAYORGID_ID"]));
                 entryCollection[i]["FPOSTDATE"] = modelProxy.DataObject["Date"];
-                decimal num = dynamicObject.GetValue<decimal>("REALRECAMOUNT");
+                decimal realRecAmount = dynamicObject.GetValue<decimal>("REALRECAMOUNT");
                 // The settlement type is copied only when the source has a positive Id, leaving
                 // the row default otherwise.
                 if (Convert.ToInt64(dynamicObject["SRCSETTLETYPEID_ID"]) > 0L)
@@ -162,10 +162,10 @@ namespace IxbeNo.DE.App.Dining.ServicePlugIn.ConvertPlugIn
                     entryCollection[i]["PURPOSEID"] = Fpurpose;
 
                 }
-                entryCollection[i]["RECTOTALAMOUNTFOR"] = num;
-                entryCollection[i]["SETTLERECAMOUNTFOR"] = num;
-                entryCollection[i]["REALRECAMOUNTFOR"] = num;
-                entryCollection[i]["RECAMOUNTFOR_E"] = num;
+                entryCollection[i]["RECTOTALAMOUNTFOR"] = realRecAmount;
+                entryCollection[i]["SETTLERECAMOUNTFOR"] = realRecAmount;
+                entryCollection[i]["REALRECAMOUNTFOR"] = realRecAmount;
+                entryCollection[i]["RECAMOUNTFOR_E"] = realRecAmount;
                 i++;
             }
         }
@@ -190,7 +190,7 @@ namespace IxbeNo.DE.App.Dining.ServicePlugIn.ConvertPlugIn
                 modelProxy.CreateNewEntryRow(entrys, i);
                 entryCollection[i]["FISPOST"] = CNServiceCommonFun.GetSysParaIsPostByOrg(Context, Convert.ToInt64(modelProxy.DataObject["FPAYORGID_ID"]));
                 entryCollection[i]["FPOSTDATE"] = modelProxy.DataObject["Date"];
-                decimal num = item.Value.Sum(x => Convert.ToDecimal(x["REALRECAMOUNT"]));
+                decimal realRecAmount = item.Value.Sum(x => Convert.ToDecimal(x["REALRECAMOUNT"]));
                 // The first entry of a group stands for the group's settlement type, since all
                 // entries in it share that Id.
                 if (Convert.ToInt64(item.Value[0]["SRCSETTLETYPEID_ID"]) > 0L)
@@ -204,10 +204,10 @@ namespace IxbeNo.DE.App.Dining.ServicePlugIn.ConvertPlugIn
                     entryCollection[i]["PURPOSEID"] = Fpurpose;
 
                 }
-                entryCollection[i]["RECTOTALAMOUNTFOR"] = num;
-                entryCollection[i]["SETTLERECAMOUNTFOR"] = num;
-                entryCollection[i]["REALRECAMOUNTFOR"] = num;
-                entryCollection[i]["RECAMOUNTFOR_E"] = num;
+                entryCollection[i]["RECTOTALAMOUNTFOR"] = realRecAmount;
+                entryCollection[i]["SETTLERECAMOUNTFOR"] = realRecAmount;
+                entryCollection[i]["REALRECAMOUNTFOR"] = realRecAmount;
+                entryCollection[i]["RECAMOUNTFOR_E"] = realRecAmount;
                 i++;
             }
         }
