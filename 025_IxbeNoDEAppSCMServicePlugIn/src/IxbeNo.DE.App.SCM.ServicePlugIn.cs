@@ -350,13 +350,13 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
             try
             {
                 draftResult = new DraftService().Draft(ctx, formMetadata.BusinessInfo, targetBills, create, FormOperationEnum.Draft.ToString());
-                object[] objArray = new object[draftResult.OperateResult.Count];
+                object[] draftedPkValues = new object[draftResult.OperateResult.Count];
                 int index = 0;
                 this.AddMsgResult("自动下推成功", pushMessage + "成功！单据编号：" + billnos, true);
                 foreach (OperateResult opResult in (Collection<OperateResult>)draftResult.OperateResult)
                 {
                     operateResult.Add(opResult);
-                    objArray[index] = opResult.PKValue;
+                    draftedPkValues[index] = opResult.PKValue;
                     pkValues.Add(new KeyValuePair<object, object>(opResult.PKValue, ""));
                     ++index;
                 }
@@ -378,7 +378,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
                         if (saveResult != null && saveResult.OperateResult.Count > 0)
                         {
                             submitResult = new SubmitService().Submit(ctx, formMetadata.BusinessInfo,
-                                objArray, FormOperationEnum.Submit.ToString(), create);
+                                draftedPkValues, FormOperationEnum.Submit.ToString(), create);
                             foreach (OperateResult opResult in (Collection<OperateResult>)submitResult.OperateResult)
                                 operateResult.Add(opResult);
                             foreach (ValidationErrorInfo validationError in submitResult.ValidationErrors)
