@@ -65,16 +65,16 @@ namespace IxbeNo.DE.TALNOVEL.ServiceHelper
 		public static bool PostCompanyInfoToLocalPos(Kingdee.BOS.Context ctx, string companyInfo, string url)
 		{
 			IYunDianTongPosOnlineService service = IxbeNo.DE.TALNOVEL.Contracts.ServiceFactory.GetService<IYunDianTongPosOnlineService>(ctx);
-			bool flag;
+			bool result;
 			try
 			{
-				flag = service.PostCompanyInfoToLocalPos(ctx, companyInfo, url);
+				result = service.PostCompanyInfoToLocalPos(ctx, companyInfo, url);
 			}
 			finally
 			{
 				IxbeNo.DE.TALNOVEL.Contracts.ServiceFactory.CloseService(service);
 			}
-			return flag;
+			return result;
 		}
 		/// <summary>
 		/// All Post*ToPosOnLine helpers pass selectIds, accessToken and the access parameters to
