@@ -385,11 +385,10 @@ namespace IxbeNo.BD.DE.Business.PlugIn
         public override void BarItemClick(BarItemClickEventArgs e)
         {
 
-            string text = e.BarItemKey;
-            string a = text;
-            if (a != null)
+            string barItemKey = e.BarItemKey;
+            if (barItemKey != null)
             {
-                if (a == "tbEnable")
+                if (barItemKey == "tbEnable")
                 {
                     e.Cancel = this.getorderinformation("Enable");
                 }
@@ -502,10 +501,10 @@ namespace IxbeNo.BD.DE.Business.PlugIn
                     break;
                 case "FHostMacIP":
 
-                    var text = this.View.Model.GetValue("FHostMacIP") == null
+                    var hostMacIp = this.View.Model.GetValue("FHostMacIP") == null
 ? string.Empty
 : this.View.Model.GetValue("FHostMacIP").ToString();
-                    valueResult = IsIDValid(text, "HostMacIP");
+                    valueResult = IsIDValid(hostMacIp, "HostMacIP");
                     if (!valueResult.Item1 && !string.IsNullOrWhiteSpace(valueResult.Item2))
                     {
                         this.View.ShowErrMessage(valueResult.Item2);
@@ -707,10 +706,10 @@ namespace IxbeNo.BD.DE.Business.PlugIn
             if (this.View.OpenParameter.Status == OperationStatus.EDIT && this.Model.DataObject["DocumentStatus"].ToString() != "Z")
             {
                 
-                string text = $@"SELECT a.FID,FUSEORGID,FDEVICEID,FDEVICENAME,FAPPLICATIONTYPE,FDEVICTYPE,FNUMBER,b.FNAME,HOSTMACIP,FFORBIDSTATUS FROM POS_StationMacIP a 
+                string sql = $@"SELECT a.FID,FUSEORGID,FDEVICEID,FDEVICENAME,FAPPLICATIONTYPE,FDEVICTYPE,FNUMBER,b.FNAME,HOSTMACIP,FFORBIDSTATUS FROM POS_StationMacIP a 
 inner join POS_StationMacIP_L b on a.fid=b.fid AND b.FLOCALEID={this.Context.UserLocale.LCID}
 WHERE a.FID in ({Convert.ToInt32(this.Model.DataObject["Id"])}) ORDER BY a.FID DESC";
-                DynamicObjectCollection devices = DBUtils.ExecuteDynamicObject(this.Context, text);
+                DynamicObjectCollection devices = DBUtils.ExecuteDynamicObject(this.Context, sql);
                 var wanglai = devices[0]["FDEVICEID"].ToString();
                 if (wanglai!= this.Model.DataObject["FDeviceId"].ToString())
                 {
