@@ -39,7 +39,7 @@ namespace IxbeNo.DE.Common
         private bool updEvent(int rowCount, BeforeUpdateValueEventArgs updE, DynamicObjectCollection dbc)
         {
             bool bResult = false;
-            string num = "";
+            string number = "";
             Dictionary<int, string> dic = new Dictionary<int, string>();
             DynamicObject dy = updE.Value as DynamicObject;
             for (int i = 0; i < rowCount; i++)
@@ -49,8 +49,8 @@ namespace IxbeNo.DE.Common
                     // Rows up to rowCount are read from dbc, which assumes the row count matches
                     // the entity collection.
                     DynamicObject dobj = dbc[i][updE.Key] as DynamicObject;
-                    num = dobj == null ? "" : Convert.ToString(dobj["Number"]);
-                    dic.Add(i, num);
+                    number = dobj == null ? "" : Convert.ToString(dobj["Number"]);
+                    dic.Add(i, number);
                 }
             }
             string newValue = dy == null ? "" : dy["Number"].ToString();
