@@ -15,10 +15,10 @@ namespace IxbeNo.DE.App
                 IxbeNo.DE.Contracts.ServiceFactory.RegisterService();
             }
 
-            string text = string.Empty;
+            string url = string.Empty;
             // The service is resolved by the interface's assembly-qualified name, so T must be the
             // contract interface the service is registered under.
-            return new Kingdee.BOS.ServicesContainer().GetService<T>(typeof(T).AssemblyQualifiedName, text);
+            return new Kingdee.BOS.ServicesContainer().GetService<T>(typeof(T).AssemblyQualifiedName, url);
         }
 
         /// <summary>
