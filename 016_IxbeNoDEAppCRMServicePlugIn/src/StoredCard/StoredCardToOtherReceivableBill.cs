@@ -40,28 +40,28 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.StoredCard
             base.OnAfterCreateLink(e);
             // Each entry is one target bill header; organization, cost center, currency and amount
             // steps below all work on this array.
-            ExtendedDataEntity[] list = e.TargetExtendedDataEntities.FindByEntityKey("FBillHead");
+            ExtendedDataEntity[] billHeads = e.TargetExtendedDataEntities.FindByEntityKey("FBillHead");
 
             Field COSTID = e.TargetBusinessInfo.GetField("FCOSTID");
             OrgField ConsignOrgCol = e.TargetBusinessInfo.GetField(ConsignORgIdKey) as OrgField;
             OrgField AttorneyOrgCol = e.TargetBusinessInfo.GetField(AttorneyOrgIdKey) as OrgField;
 
             //先设置货主关联组织
-            List<long> ConsignIDorgId = list.Select(x => x[this.ConsignORgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
+            List<long> ConsignIDorgId = billHeads.Select(x => x[this.ConsignORgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
             // The payment organization is set from the settlement organization through its
             // business relation, so this must run before the currency step that keys on
             // SETTLEORGID.
-            DEConvertServiceHelper.SetRelationOrgByOrg(this.Context, list, ConsignIDorgId, (Field)ConsignOrgCol, (Field)AttorneyOrgCol, AttorneyOrgCol.OrgBizRel);
+            DEConvertServiceHelper.SetRelationOrgByOrg(this.Context, billHeads, ConsignIDorgId, (Field)ConsignOrgCol, (Field)AttorneyOrgCol, AttorneyOrgCol.OrgBizRel);
 
             //设置成本中心
-            List<long> costIdOrgId = list.Select(x => x["SETTLETYPEID"] as DynamicObject).Distinct().Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).ToList();
+            List<long> costIdOrgId = billHeads.Select(x => x["SETTLETYPEID"] as DynamicObject).Distinct().Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).ToList();
             // The cost center is looked up from the distinct settlement types on the bills; bills
             // with no settlement type add no id.
-            DEConvertServiceHelper.SetCostId(this.Context, list, costIdOrgId, COSTID);
+            DEConvertServiceHelper.SetCostId(this.Context, billHeads, costIdOrgId, COSTID);
 
             //设置结算币别相关的字段；
-            DEConvertServiceHelper.SetCurrencyIdAndExchangeType(this.Context, list, e.TargetBusinessInfo, "FMAINBOOKSTDCURRID", "CURRENCYID", "FEXCHANGETYPE", "ExchangeRate", this.ConsignORgIdORM);
-            SetBaseAmount(list);
+            DEConvertServiceHelper.SetCurrencyIdAndExchangeType(this.Context, billHeads, e.TargetBusinessInfo, "FMAINBOOKSTDCURRID", "CURRENCYID", "FEXCHANGETYPE", "ExchangeRate", this.ConsignORgIdORM);
+            SetBaseAmount(billHeads);
         }
 
 

@@ -43,11 +43,11 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.StoredCard
             base.OnAfterCreateLink(e);
 
             //设置分录收款类型
-            ExtendedDataEntity[] list = e.TargetExtendedDataEntities.FindByEntityKey("FBillHead");
+            ExtendedDataEntity[] billHeads = e.TargetExtendedDataEntities.FindByEntityKey("FBillHead");
             // One model proxy is reused for every bill; its DataObject is switched to the current
             // bill so new rows land in that bill.
             var dynComSource = GetModelProxy(e);
-            foreach (ExtendedDataEntity item in list)
+            foreach (ExtendedDataEntity item in billHeads)
             {
                 dynComSource.DataObject = item.DataEntity;
 
@@ -91,7 +91,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.StoredCard
         {
             base.AfterConvert(e);
 
-            ExtendedDataEntity[] list = e.Result.FindByEntityKey("FBillHead");
+            ExtendedDataEntity[] billHeads = e.Result.FindByEntityKey("FBillHead");
 
             OrgField ConsignOrgCol = e.TargetBusinessInfo.GetField(ConsignORgIdKey) as OrgField;
             // The payment organization field is read by its literal key, which is the same value
@@ -99,8 +99,8 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.StoredCard
             OrgField AttorneyOrgCol = e.TargetBusinessInfo.GetField("FPAYORGID") as OrgField;
 
             //设置被关联组织
-            List<long> ConsignIDorgId = list.Select(x => x[this.ConsignORgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
-            DEConvertServiceHelper.SetRelationOrgByOrg(this.Context, list, ConsignIDorgId, (Field)ConsignOrgCol, (Field)AttorneyOrgCol, AttorneyOrgCol.OrgBizRel);
+            List<long> ConsignIDorgId = billHeads.Select(x => x[this.ConsignORgIdORM] as DynamicObject).Where(p => !ObjectUtils.IsNullOrEmpty(p)).Select(s => Convert.ToInt64(s["Id"])).Distinct().ToList();
+            DEConvertServiceHelper.SetRelationOrgByOrg(this.Context, billHeads, ConsignIDorgId, (Field)ConsignOrgCol, (Field)AttorneyOrgCol, AttorneyOrgCol.OrgBizRel);
             //设置收款类型
 
             var purposeField = e.TargetBusinessInfo.GetField("FPURPOSEID");
@@ -109,9 +109,9 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.StoredCard
             // The receipt purpose is loaded once with id 89000 and applied to every entry; when
             // nothing is found, entries keep their purpose unchanged.
             DynamicObject[] BrtypeObj = viewService.LoadFromCache(this.Context, new object[] { 89000 }, purposeCol.RefFormDynamicObjectType);
-            for (int i = 0; i < list.Length; i++)
+            for (int i = 0; i < billHeads.Length; i++)
             {
-                var bill = list[i].DataEntity;
+                var bill = billHeads[i].DataEntity;
                 if (BrtypeObj.Length > 0)
                 {
                     DynamicObjectCollection entrys = (DynamicObjectCollection)bill[RECEIVEBILLENTRY];
@@ -124,13 +124,13 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.StoredCard
             }
 
             //设置本位币相关的字段
-            DEConvertServiceHelper.SetCurrencyIdAndExchangeType(this.Context, list, e.TargetBusinessInfo, "FMAINBOOKCURID", "CURRENCYID", "FEXCHANGETYPE", "EXCHANGERATE", this.AttorneyOrgIdORM);
+            DEConvertServiceHelper.SetCurrencyIdAndExchangeType(this.Context, billHeads, e.TargetBusinessInfo, "FMAINBOOKCURID", "CURRENCYID", "FEXCHANGETYPE", "EXCHANGERATE", this.AttorneyOrgIdORM);
             //结算币别对应税务本位币
-            DEConvertServiceHelper.SetCurrencyIdAndExchangeType(this.Context, list, e.TargetBusinessInfo, "FMAINBOOKCURID", "SETTLECUR", "FEXCHANGETYPE", "SETTLERATE", this.AttorneyOrgIdORM);
+            DEConvertServiceHelper.SetCurrencyIdAndExchangeType(this.Context, billHeads, e.TargetBusinessInfo, "FMAINBOOKCURID", "SETTLECUR", "FEXCHANGETYPE", "SETTLERATE", this.AttorneyOrgIdORM);
 
             // Runs after the rates are set; the header and entry local amounts are the foreign
             // amount × EXCHANGERATE.
-            SetBaseAmount(list);
+            SetBaseAmount(billHeads);
         }
 
         private void SetBaseAmount(ExtendedDataEntity[] bills)

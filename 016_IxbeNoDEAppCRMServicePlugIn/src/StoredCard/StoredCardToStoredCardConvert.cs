@@ -77,8 +77,8 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.StoredCard
 
 
             //获取本次缴费产生的金额信息
-            ExtendedDataEntity[] list = e.TargetExtendedDataEntities.FindByEntityKey("FBillHead");
-            foreach (ExtendedDataEntity item in list)
+            ExtendedDataEntity[] billHeads = e.TargetExtendedDataEntities.FindByEntityKey("FBillHead");
+            foreach (ExtendedDataEntity item in billHeads)
             {
                 DynamicObject dataEntity = item.DataEntity;
                 // The reversal bill's amounts are added to the card balances, so they are expected
