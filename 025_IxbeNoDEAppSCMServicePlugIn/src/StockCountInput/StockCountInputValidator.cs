@@ -320,9 +320,9 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountInput
         /// <returns></returns>
         private Boolean ExistPOSSalesBill(Context ctx,long orgId, OrgDate date)
         {
-            string str = string.Format("select count(*) from T_TALNOVEL_POSSalesBill WHERE FCLOSESTATUS = 'A' and  FOrgId = {0} and FBUSINESSDATE between '{1}' and '{2}'", orgId,
+            string sql = string.Format("select count(*) from T_TALNOVEL_POSSalesBill WHERE FCLOSESTATUS = 'A' and  FOrgId = {0} and FBUSINESSDATE between '{1}' and '{2}'", orgId,
                 date.BeginDate.ToShortDateString(), date.EndDate.ToShortDateString());
-            int ret = DBUtils.ExecuteScalar<int>(ctx, str, 0);
+            int ret = DBUtils.ExecuteScalar<int>(ctx, sql, 0);
             return ret > 0;
         }
     }
@@ -360,9 +360,9 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.StockCountInput
         /// <returns></returns>
         private Boolean ExistFoodDamageBill(Context ctx, long orgId, OrgDate date)
         {
-            string str = string.Format("select count(*) from T_TALNOVEL_FOODDAMAGE WHERE FCLOSESTATUS = 'A' and  FOrgId = {0} and FDATE between '{1}' and '{2}'", orgId,
+            string sql = string.Format("select count(*) from T_TALNOVEL_FOODDAMAGE WHERE FCLOSESTATUS = 'A' and  FOrgId = {0} and FDATE between '{1}' and '{2}'", orgId,
                  date.BeginDate.ToShortDateString(), date.EndDate.ToShortDateString());
-            int ret = DBUtils.ExecuteScalar<int>(ctx, str, 0);
+            int ret = DBUtils.ExecuteScalar<int>(ctx, sql, 0);
             return ret > 0;
         }
     }
