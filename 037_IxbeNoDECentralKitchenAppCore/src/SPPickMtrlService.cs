@@ -105,9 +105,9 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
         /// </summary>
         public DynamicObjectCollection GetPushedMaterialQty(Context ctx, string fids, SubBillType billType)
         {
-            StringBuilder str = new StringBuilder();
+            StringBuilder sql = new StringBuilder();
 
-            str.AppendFormat(@" SELECT TDPM.FMATERIALID,TBM.FMASTERID,SUM(TDPM.FJOINBASEQTY)  AS JOINBASEQTY
+            sql.AppendFormat(@" SELECT TDPM.FMATERIALID,TBM.FMASTERID,SUM(TDPM.FJOINBASEQTY)  AS JOINBASEQTY
                                 FROM T_TALNOVEL_POSSalesBill TDPB
                                 INNER JOIN T_TALNOVEL_POSSalesBillMaterial TDPM ON TDPB.FID = TDPM.FID  
                                 INNER JOIN T_BD_MATERIAL TBM ON TBM.FMATERIALID = TDPM.FMATERIALID
@@ -116,11 +116,11 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
 
             if (billType == SubBillType.FoodDamageBill)
             {
-                str = str.Replace("T_TALNOVEL_POSSalesBillMaterial", "T_TALNOVEL_FoodDemageMaterial")
+                sql = sql.Replace("T_TALNOVEL_POSSalesBillMaterial", "T_TALNOVEL_FoodDemageMaterial")
                                   .Replace("T_TALNOVEL_POSSalesBill", "T_TALNOVEL_FOODDAMAGE");
             }
 
-            return DBUtils.ExecuteDynamicObject(ctx, str.ToString());
+            return DBUtils.ExecuteDynamicObject(ctx, sql.ToString());
         }
         /// <summary>
         /// 获取已转单的物料信息
