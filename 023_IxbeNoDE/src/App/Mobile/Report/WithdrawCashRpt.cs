@@ -73,17 +73,17 @@ namespace IxbeNo.DE.App.Mobile.Report
         /// <returns></returns>
         private string GetEntityNameList(DynamicObject dyFilter, string strField)
         {
-            StringBuilder list = new StringBuilder();
+            StringBuilder numbers = new StringBuilder();
             DynamicObjectCollection objSub = dyFilter[strField] as DynamicObjectCollection;
             foreach (DynamicObject obj in objSub)
             {
-                if (list.Length > 0) { list.Append(";"); }
+                if (numbers.Length > 0) { numbers.Append(";"); }
                 // The row object uses the same key as the collection, following the multi-select
                 // base data layout also used in GetOrgNameList.
                 DynamicObject item = obj[strField] as DynamicObject;
-                list.Append(string.Format("{0}",item["Number"]));
+                numbers.Append(string.Format("{0}",item["Number"]));
             }
-            return list.ToString();
+            return numbers.ToString();
         }
 
         /// <summary>
