@@ -144,11 +144,11 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.AskGoods
                 int accountId = Convert.ToInt32(online["FReceiptAccountId_Id"]);
                 string remarks = string.Format("单据编号为“{0}”的门店要货申请单申请退款！", Convert.ToString(online["SourceBillNo"]));
 
-                JSONObject obj = null;
+                JSONObject refundResponse = null;
                 try
                 {
                     RefundParameter para = new RefundParameter(orgId, 0L, settleTypeId, payMode, accountId, transOrderId, refundOrderId, amount, remarks);
-                    obj = OnlinePayServiceHelper.ApplyRefund(this.Context, para);
+                    refundResponse = OnlinePayServiceHelper.ApplyRefund(this.Context, para);
                 }
                 catch (Exception ex)
                 {
@@ -164,7 +164,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.AskGoods
                     continue;
                 }
 
-                if (obj == null)
+                if (refundResponse == null)
                 {
                     this.OperationResult.OperateResult.Add(new OperateResult()
                     {
@@ -179,9 +179,9 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.AskGoods
 
                 // Code 0 means the service accepted the call. Only the returned status "04"
                 // (refund in progress) is reported as success to the user.
-                if (obj.GetInt("code") == 0)
+                if (refundResponse.GetInt("code") == 0)
                 {
-                    var transStatus = obj.GetJSONObject("data").GetString("kdTransStatus");
+                    var transStatus = refundResponse.GetJSONObject("data").GetString("kdTransStatus");
                     online["PayStatus"] = transStatus;
                     online["FIsFinish"] = true;
 
@@ -197,7 +197,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.AskGoods
                     }
                     else
                     {
-                        var msg = string.Format("提交申请退款失败:{0}", obj.GetString("msg"));
+                        var msg = string.Format("提交申请退款失败:{0}", refundResponse.GetString("msg"));
                         this.OperationResult.OperateResult.Add(new OperateResult()
                         {
                             PKValue = Convert.ToString(online["SourceBillId"]),
@@ -212,7 +212,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.AskGoods
                     // FIsFinish is set even when the call fails. The message tells the user to
                     // redo the refund by hand.
                     online["FIsFinish"] = true;
-                    var msg = string.Format("提交申请退款失败,请手工进行重新退款操作:{0}", obj.GetString("msg"));
+                    var msg = string.Format("提交申请退款失败,请手工进行重新退款操作:{0}", refundResponse.GetString("msg"));
                     this.OperationResult.OperateResult.Add(new OperateResult()
                     {
                         PKValue = Convert.ToString(online["SourceBillId"]),
