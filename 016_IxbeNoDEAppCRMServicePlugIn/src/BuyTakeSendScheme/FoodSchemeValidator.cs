@@ -74,7 +74,7 @@ right join T_CRM_SpmsApplyOrgEntity a on a.FID= t.FID
 right join T_CRM_SpmsApplyOrgEntity a on a.FID= t.FID 
 where   t.FCBYUNDT='1' 
 and t.FDOCUMENTSTATUS='C' and t.FFORBIDSTATUS='A' and t.FID<>@FID";
-                    DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(base.Context, ssql, null, null, System.Data.CommandType.Text, new SqlParam("@FID", KDDbType.Int64, Fid));
+                    DynamicObjectCollection auditedSchemeRows = DBUtils.ExecuteDynamicObject(base.Context, ssql, null, null, System.Data.CommandType.Text, new SqlParam("@FID", KDDbType.Int64, Fid));
                     #endregion
 
                     #region 当前适用组织的时间范围不可以交叉
@@ -85,7 +85,7 @@ and t.FDOCUMENTSTATUS='C' and t.FFORBIDSTATUS='A' and t.FID<>@FID";
                         // Ranges are inclusive. A scheme for 1–10 March overlaps another for 10–20
                         // March, because a shared day counts. It does not overlap one for 11–20
                         // March.
-                        var ResultData = dynamicObjectCollection.Where(m => m["FAPPLYORGID"].ToString() == idStr && ((Convert.ToDateTime(m["FSTARTDATE"]) <= FStartDate && Convert.ToDateTime(m["FENDDATE"]) >= FStartDate) || (Convert.ToDateTime(m["FSTARTDATE"]) <= FEndDate && Convert.ToDateTime(m["FENDDATE"]) >= FEndDate) || ((Convert.ToDateTime(m["FSTARTDATE"]) >= FStartDate && Convert.ToDateTime(m["FENDDATE"]) <= FEndDate)))).ToList();
+                        var ResultData = auditedSchemeRows.Where(m => m["FAPPLYORGID"].ToString() == idStr && ((Convert.ToDateTime(m["FSTARTDATE"]) <= FStartDate && Convert.ToDateTime(m["FENDDATE"]) >= FStartDate) || (Convert.ToDateTime(m["FSTARTDATE"]) <= FEndDate && Convert.ToDateTime(m["FENDDATE"]) >= FEndDate) || ((Convert.ToDateTime(m["FSTARTDATE"]) >= FStartDate && Convert.ToDateTime(m["FENDDATE"]) <= FEndDate)))).ToList();
                         if (ResultData.Count > 0)
                         {
                             // Only the first overlapping scheme is named. Each apply org adds at

@@ -92,7 +92,7 @@ right join T_CRM_SpmsApplyOrgEntity a on a.FID= t.FID
 right join T_CRM_SpmsApplyOrgEntity a on a.FID= t.FID 
 where   t.FCBYUNDT='1' 
 and t.FDOCUMENTSTATUS='C' and t.FFORBIDSTATUS='A'";
-                            DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(base.Context, ssql);
+                            DynamicObjectCollection auditedSchemeRows = DBUtils.ExecuteDynamicObject(base.Context, ssql);
                             #endregion
 
                             #region 当前适用组织的时间范围不可以交叉
@@ -102,7 +102,7 @@ and t.FDOCUMENTSTATUS='C' and t.FFORBIDSTATUS='A'";
                             string idStr = timespantime[i]["FAPPLYORGID"].ToString();
                             // Both ends are inclusive. For example, 1–10 March clashes with 10–20
                             // March but not with 11–20 March.
-                            var ResultData = dynamicObjectCollection.Where(m => m["FAPPLYORGID"].ToString() == idStr && ((Convert.ToDateTime(m["FSTARTDATE"]) <= FStartDate && Convert.ToDateTime(m["FENDDATE"]) >= FStartDate) || (Convert.ToDateTime(m["FSTARTDATE"]) <= FEndDate && Convert.ToDateTime(m["FENDDATE"]) >= FEndDate) || ((Convert.ToDateTime(m["FSTARTDATE"]) >= FStartDate && Convert.ToDateTime(m["FENDDATE"]) <= FEndDate)))).ToList();
+                            var ResultData = auditedSchemeRows.Where(m => m["FAPPLYORGID"].ToString() == idStr && ((Convert.ToDateTime(m["FSTARTDATE"]) <= FStartDate && Convert.ToDateTime(m["FENDDATE"]) >= FStartDate) || (Convert.ToDateTime(m["FSTARTDATE"]) <= FEndDate && Convert.ToDateTime(m["FENDDATE"]) >= FEndDate) || ((Convert.ToDateTime(m["FSTARTDATE"]) >= FStartDate && Convert.ToDateTime(m["FENDDATE"]) <= FEndDate)))).ToList();
                             if (ResultData.Count > 0)
                                 {
                                     // Only the first clashing scheme is named, so each apply org
