@@ -137,7 +137,7 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
             req.order = purchaseOrder;
             req.order.RestauProductNo = this.ProductId;
             req.orderDetails = purchaseOrderDetails;
-            return JsonConvert.SerializeObject(new k<CloudOrder>(req));
+            return JsonConvert.SerializeObject(new { data = req });
         }
     }
 
