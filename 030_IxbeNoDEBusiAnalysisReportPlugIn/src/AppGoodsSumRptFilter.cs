@@ -28,14 +28,14 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 		{
 			base.DataChanged(e);
 			// Keys are compared in upper case, so differences in field-key casing do not matter.
-			string text = ((AbstractElement)e.Field).Key.ToUpperInvariant();
-			if (text != null)
+			string fieldKey = ((AbstractElement)e.Field).Key.ToUpperInvariant();
+			if (fieldKey != null)
 			{
-				if (!(text == "FDISPATCHORGID"))
+				if (!(fieldKey == "FDISPATCHORGID"))
 				{
 				// Only a change to the apply organization updates selOrgId. A change to the
 				// dispatch organization leaves the current selection as it is.
-				if (!(text == "FAPPLYORGID"))
+				if (!(fieldKey == "FAPPLYORGID"))
 					{
 						return;
 					}
@@ -74,10 +74,10 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 		{
 			base.BeforeF7Select(e);
 			string orgFilter = string.Empty;
-			string text2 = e.FieldKey.ToUpperInvariant();
-			if (text2 != null)
+			string fieldKey = e.FieldKey.ToUpperInvariant();
+			if (fieldKey != null)
 			{
-				if (text2 == "FBEGINMATERIALID" || text2 == "FENDMATERIALID")
+				if (fieldKey == "FBEGINMATERIALID" || fieldKey == "FENDMATERIALID")
 				{
 					// With no organization remembered, the material lookup is cancelled and no
 					// list opens.
@@ -109,13 +109,13 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 			base.BeforeSetItemValueByNumber(e);
 			if (e.BaseDataField is BaseDataField)
 			{
-				string text = string.Empty;
-				string text2 = e.BaseDataFieldKey.ToUpperInvariant();
-				if (text2 != null)
+				string orgFilter = string.Empty;
+				string fieldKey = e.BaseDataFieldKey.ToUpperInvariant();
+				if (fieldKey != null)
 				{
 					// Typed-in numbers cover departments as well as materials. The F7 lookup
 					// covers only materials.
-					if (text2 == "FBEGINMATERIALID" || text2 == "FENDMATERIALID" || text2 == "FBEGINDEPTID" || text2 == "FENDDEPTID")
+					if (fieldKey == "FBEGINMATERIALID" || fieldKey == "FENDMATERIALID" || fieldKey == "FBEGINDEPTID" || fieldKey == "FENDDEPTID")
 					{
 						// With no organization chosen, a notice is shown and the typed number is
 						// cancelled.
@@ -125,17 +125,17 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 							e.Cancel = true;
 							return;
 						}
-						text = base.GetOrgFilter();
+						orgFilter = base.GetOrgFilter();
 					}
 				}
-				if (!string.IsNullOrWhiteSpace(text))
+				if (!string.IsNullOrWhiteSpace(orgFilter))
 				{
 					if (string.IsNullOrWhiteSpace(e.Filter))
 					{
-						e.Filter = text;
+						e.Filter = orgFilter;
 						return;
 					}
-					e.Filter = e.Filter + " AND " + text;
+					e.Filter = e.Filter + " AND " + orgFilter;
 				}
 			}
 		}
@@ -143,10 +143,10 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 		public override void ButtonClick(ButtonClickEventArgs e)
 		{
 			base.ButtonClick(e);
-			string text = e.Key.ToUpperInvariant();
-			if (text != null)
+			string buttonKey = e.Key.ToUpperInvariant();
+			if (buttonKey != null)
 			{
-				if (!(text == "FBTNOK"))
+				if (!(buttonKey == "FBTNOK"))
 				{
 					return;
 				}
@@ -165,20 +165,20 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 		{
 			bool result = true;
 			StringBuilder stringBuilder = new StringBuilder();
-			DateTime t = DateTime.Now;
+			DateTime beginDate = DateTime.Now;
 			// A blank or null date counts as now. For example, a blank begin date with an end date
 			// of yesterday fails.
 			if (this.View.Model.GetValue("FBeginDate") != null && this.View.Model.GetValue("FBeginDate").ToString().Trim().Length > 0)
 			{
-				t = Convert.ToDateTime(this.View.Model.GetValue("FBeginDate"));
+				beginDate = Convert.ToDateTime(this.View.Model.GetValue("FBeginDate"));
 			}
-			DateTime t2 = DateTime.Now;
+			DateTime endDate = DateTime.Now;
 			if (this.View.Model.GetValue("FEndDate") != null && this.View.Model.GetValue("FEndDate").ToString().Trim().Length > 0)
 			{
-				t2 = Convert.ToDateTime(this.View.Model.GetValue("FEndDate"));
+				endDate = Convert.ToDateTime(this.View.Model.GetValue("FEndDate"));
 			}
 			// Equal dates pass. Only a begin date later than the end date is rejected.
-			if (DateTime.Compare(t, t2) > 0)
+			if (DateTime.Compare(beginDate, endDate) > 0)
 			{
 				stringBuilder.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。", "016054000000429", SubSystemType.INV, new object[0]));
 				result = false;
