@@ -155,18 +155,18 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         public override void ButtonClick(ButtonClickEventArgs e)
         {
             base.ButtonClick(e);
-            string text = e.Key.ToUpperInvariant();
-            if (text != null)
+            string buttonKey = e.Key.ToUpperInvariant();
+            if (buttonKey != null)
             {
                 // Only the OK button is validated. Other buttons pass through unchanged.
-                if (!(text == "FBTNOK"))
+                if (!(buttonKey == "FBTNOK"))
                 {
                     return;
                 }
-                string text2 = string.Empty;
-                if (!this.OkValidate(out text2))
+                string errMsg = string.Empty;
+                if (!this.OkValidate(out errMsg))
                 {
-                    this.View.ShowMessage(text2, 0, ResManager.LoadKDString("账单查询", "016054000000436", SubSystemType.BASE, new object[0]), 0);
+                    this.View.ShowMessage(errMsg, 0, ResManager.LoadKDString("账单查询", "016054000000436", SubSystemType.BASE, new object[0]), 0);
                     // Cancelling the click keeps the filter open, so the user can correct the
                     // dates.
                     e.Cancel = true;
@@ -177,29 +177,29 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 
         private bool OkValidate(out string errMsg)
         {
-            bool flag = true;
+            bool isValid = true;
             StringBuilder stringBuilder = new StringBuilder();
             // A blank date counts as the current time. For example, with a blank start and an end
             // date of yesterday, the check fails.
-            DateTime dateTime = DateTime.Now;
+            DateTime beginDate = DateTime.Now;
             if (this.View.Model.GetValue("FBeginDate") != null && this.View.Model.GetValue("FBeginDate").ToString().Trim().Length > 0)
             {
-                dateTime = Convert.ToDateTime(this.View.Model.GetValue("FBeginDate"));
+                beginDate = Convert.ToDateTime(this.View.Model.GetValue("FBeginDate"));
             }
-            DateTime dateTime2 = System.DateTime.Now;
+            DateTime endDate = System.DateTime.Now;
             if (this.View.Model.GetValue("FEndDate") != null && this.View.Model.GetValue("FEndDate").ToString().Trim().Length > 0)
             {
-                dateTime2 = Convert.ToDateTime(this.View.Model.GetValue("FEndDate"));
+                endDate = Convert.ToDateTime(this.View.Model.GetValue("FEndDate"));
             }
             // Equal dates pass. Only a start later than the end is rejected.
-            if (DateTime.Compare(dateTime, dateTime2) > 0)
+            if (DateTime.Compare(beginDate, endDate) > 0)
             {
                 stringBuilder.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。", "016054000000429", SubSystemType.BASE, new object[0]));
-                flag = false;
+                isValid = false;
             }
 
             errMsg = stringBuilder.ToString();
-            return flag;
+            return isValid;
         }
     }
 }

@@ -27,14 +27,14 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 		public override void DataChanged(DataChangedEventArgs e)
 		{
 			base.DataChanged(e);
-			string text = ((AbstractElement)e.Field).Key.ToUpperInvariant();
-			if (text != null)
+			string fieldKey = ((AbstractElement)e.Field).Key.ToUpperInvariant();
+			if (fieldKey != null)
 			{
-				if (!(text == "FCDORGID"))
+				if (!(fieldKey == "FCDORGID"))
 				{
 				// Only a change to the shop organization updates selOrgId. A change to the
 				// delivery organization leaves it as it is.
-				if (!(text == "FSHOPORGID"))
+				if (!(fieldKey == "FSHOPORGID"))
 					{
 						return;
 					}
@@ -72,10 +72,10 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 		{
 			base.BeforeF7Select(e);
 			string orgFilter = string.Empty;
-			string text2 = e.FieldKey.ToUpperInvariant();
-			if (text2 != null)
+			string fieldKey = e.FieldKey.ToUpperInvariant();
+			if (fieldKey != null)
 			{
-				if (text2 == "FBEGINMATERIALID" || text2 == "FENDMATERIALID")
+				if (fieldKey == "FBEGINMATERIALID" || fieldKey == "FENDMATERIALID")
 				{
 					// With no shop organization remembered, the material lookup is cancelled
 					// before any list opens.
@@ -106,13 +106,13 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 			base.BeforeSetItemValueByNumber(e);
 			if (e.BaseDataField is BaseDataField)
 			{
-				string text = string.Empty;
-				string text2 = e.BaseDataFieldKey.ToUpperInvariant();
-				if (text2 != null)
+				string orgFilter = string.Empty;
+				string fieldKey = e.BaseDataFieldKey.ToUpperInvariant();
+				if (fieldKey != null)
 				{
 					// Only material fields are limited here. Other typed-in numbers resolve
 					// without an organization condition.
-					if (text2 == "FBEGINMATERIALID" || text2 == "FENDMATERIALID")
+					if (fieldKey == "FBEGINMATERIALID" || fieldKey == "FENDMATERIALID")
 					{
 						// With no organization chosen, a notice is shown and the typed number is
 						// cancelled.
@@ -122,17 +122,17 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 							e.Cancel = true;
 							return;
 						}
-						text = base.GetOrgFilter();
+						orgFilter = base.GetOrgFilter();
 					}
 				}
-				if (!string.IsNullOrWhiteSpace(text))
+				if (!string.IsNullOrWhiteSpace(orgFilter))
 				{
 					if (string.IsNullOrWhiteSpace(e.Filter))
 					{
-						e.Filter = text;
+						e.Filter = orgFilter;
 						return;
 					}
-					e.Filter = e.Filter + " AND " + text;
+					e.Filter = e.Filter + " AND " + orgFilter;
 				}
 			}
 		}
@@ -140,10 +140,10 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 		public override void ButtonClick(ButtonClickEventArgs e)
 		{
 			base.ButtonClick(e);
-			string text = e.Key.ToUpperInvariant();
-			if (text != null)
+			string buttonKey = e.Key.ToUpperInvariant();
+			if (buttonKey != null)
 			{
-				if (!(text == "FBTNOK"))
+				if (!(buttonKey == "FBTNOK"))
 				{
 					return;
 				}
@@ -161,20 +161,20 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 		{
 			bool result = true;
 			StringBuilder stringBuilder = new StringBuilder();
-			DateTime t = DateTime.Now;
+			DateTime beginDate = DateTime.Now;
 			// A missing or blank date counts as now. For example, a begin date of tomorrow with a
 			// blank end date fails.
 			if (this.View.Model.GetValue("FBeginDate") != null && this.View.Model.GetValue("FBeginDate").ToString().Trim().Length > 0)
 			{
-				t = Convert.ToDateTime(this.View.Model.GetValue("FBeginDate"));
+				beginDate = Convert.ToDateTime(this.View.Model.GetValue("FBeginDate"));
 			}
-			DateTime t2 = DateTime.Now;
+			DateTime endDate = DateTime.Now;
 			if (this.View.Model.GetValue("FEndDate") != null && this.View.Model.GetValue("FEndDate").ToString().Trim().Length > 0)
 			{
-				t2 = Convert.ToDateTime(this.View.Model.GetValue("FEndDate"));
+				endDate = Convert.ToDateTime(this.View.Model.GetValue("FEndDate"));
 			}
 			// Same-day ranges are accepted. Only a begin date later than the end date is rejected.
-			if (DateTime.Compare(t, t2) > 0)
+			if (DateTime.Compare(beginDate, endDate) > 0)
 			{
 				stringBuilder.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。", "004024030000919", SubSystemType.BD, new object[0]));
 				result = false;
