@@ -37,12 +37,12 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
             switch (e.BarItemKey)
             {
                 case "tbBackLog":
-                    BackupResult result2 = POSServiceHelper.BackupLog(base.Context, POSConst.PostRule);
+                    BackupResult backupResult = POSServiceHelper.BackupLog(base.Context, POSConst.PostRule);
                     // Backuped is false when the row count is below the threshold. The message is
                     // shown and no log entry is written.
-                    if (!result2.Backuped)
+                    if (!backupResult.Backuped)
                     {
-                        this.View.ShowMessage(result2.Message);
+                        this.View.ShowMessage(backupResult.Message);
                         return;
                     }
                     // The archive page opened earlier is refreshed only if it is still open, so it
@@ -52,13 +52,13 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                         this.View.GetView(this.operateLogBKPageId).Refresh();
                         this.View.SendDynamicFormAction(this.View.GetView(this.operateLogBKPageId));
                     }
-                    string text = string.Format(ResManager.LoadKDString("归档完成，处理了{0}条记录。", "016036000000704", SubSystemType.INVT, new object[0]), result2.Count);
-                    this.View.ShowMessage(text);
+                    string message = string.Format(ResManager.LoadKDString("归档完成，处理了{0}条记录。", "016036000000704", SubSystemType.INVT, new object[0]), backupResult.Count);
+                    this.View.ShowMessage(message);
                     LogObject logObject = new LogObject();
                     logObject.Environment = OperatingEnvironment.Client;
                     logObject.OperateName = ResManager.LoadKDString("归档", "016036000000705", SubSystemType.INVT, new object[0]);
                     logObject.ObjectTypeId = this.View.Model.BillBusinessInfo.GetForm().Id;
-                    logObject.Description = text;
+                    logObject.Description = message;
                     logObject.SubSystemId = this.View.OpenParameter.SubSystemId;
                     // Every successful archive writes an operation log entry recording how many
                     // rows were moved.
@@ -99,23 +99,23 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                     // A new page ID is used each time, and it is stored so that a later archive
                     // can refresh this page.
                     this.operateLogBKPageId = Guid.NewGuid().ToString();
-                    SysReportShowParameter parameter2 = new SysReportShowParameter();
-                    parameter2.FormId = POSConst.BakLogForm;
-                    parameter2.SubSystemId = this.View.OpenParameter.SubSystemId;
-                    parameter2.PageId = this.operateLogBKPageId;
-                    parameter2.CustomParams.Add("ShowBK", "ShowBK");
+                    SysReportShowParameter reportShowParameter = new SysReportShowParameter();
+                    reportShowParameter.FormId = POSConst.BakLogForm;
+                    reportShowParameter.SubSystemId = this.View.OpenParameter.SubSystemId;
+                    reportShowParameter.PageId = this.operateLogBKPageId;
+                    reportShowParameter.CustomParams.Add("ShowBK", "ShowBK");
                     // Inside the main console the archive list opens as a new main tab. Anywhere
                     // else it opens from this view.
                     if (this.View.ParentFormView != null && StringUtils.EqualsIgnoreCase(this.View.ParentFormView.BusinessInfo.GetForm().Id, FormIdConst.BOS_MainConsoleSutra))
                     {
-                        parameter2.OpenStyle.ShowType = ShowType.MainNewTabPage;
-                        parameter2.OpenStyle.TagetKey = "FMainTab";
-                        this.View.ParentFormView.ShowForm(parameter2);
+                        reportShowParameter.OpenStyle.ShowType = ShowType.MainNewTabPage;
+                        reportShowParameter.OpenStyle.TagetKey = "FMainTab";
+                        this.View.ParentFormView.ShowForm(reportShowParameter);
                         this.View.SendDynamicFormAction(this.View.ParentFormView);
                     }
                     else
                     {
-                        this.View.ShowForm(parameter2);
+                        this.View.ShowForm(reportShowParameter);
                     }
                     break;
             }

@@ -57,9 +57,8 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
             {
                 // Keys are compared upper-case, so the casing of the button key in the form
                 // metadata does not matter.
-                string text = e.Key.ToUpperInvariant();
-                string text2 = text;
-                if (text2 != null && text2 == "FBTNOK")
+                string buttonKey = e.Key.ToUpperInvariant();
+                if (buttonKey != null && buttonKey == "FBTNOK")
                 {
                     DynamicObjectCollection dynamicObjectCollection = base.View.Model.GetValue("FOrgid") as DynamicObjectCollection;
                     // An empty store selection cancels before any platform call is made.
@@ -143,7 +142,7 @@ where a.FDOCUMENTSTATUS='C' AND a.FFORBIDSTATUS='A'", ids);
                         return;
                     }
 
-                    var text3 = string.Empty;
+                    var noCodeShopNames = string.Empty;
                     if (retObj["data"] == null)
                     {
                         View.ShowMessage("商户平台服务出错，请联系管理员！");
@@ -159,9 +158,9 @@ where a.FDOCUMENTSTATUS='C' AND a.FFORBIDSTATUS='A'", ids);
                         {
                             for (int i = 0; i < noShopIds.Count(); i++)
                             {
-                                text3 += data.FirstOrDefault(org => org["FORGID"].ToString() == noShopIds[i].ToString())["FNAME"] + ",";
+                                noCodeShopNames += data.FirstOrDefault(org => org["FORGID"].ToString() == noShopIds[i].ToString())["FNAME"] + ",";
                             }
-                            this.View.ShowMessage(string.Format("门店：{0}没有在商户平台配置门店编码！", text3.TrimEnd(',')));
+                            this.View.ShowMessage(string.Format("门店：{0}没有在商户平台配置门店编码！", noCodeShopNames.TrimEnd(',')));
                             e.Cancel = true;
                             return;
                         }

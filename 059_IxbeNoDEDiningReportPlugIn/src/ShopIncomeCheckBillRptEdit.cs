@@ -20,9 +20,8 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
     {
         public override void ButtonClick(ButtonClickEventArgs e)
         {
-            string text = e.Key.ToUpper();
-            string text2 = text;
-            if (text2 != null && text2 == "F_DE_BTN_ADD")
+            string buttonKey = e.Key.ToUpper();
+            if (buttonKey != null && buttonKey == "F_DE_BTN_ADD")
             {
                 // The button and the toolbar item both lead to the same create form.
                 OpenCreateCheckingBillForm();
@@ -33,11 +32,10 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
         public override void BarItemClick(BarItemClickEventArgs e)
         {
             base.BarItemClick(e);
-            string text = e.BarItemKey.ToUpper();
-            string text3;
-            if ((text3 = text) != null)
+            string barItemKey = e.BarItemKey.ToUpper();
+            if (barItemKey != null)
             {
-                if (!(text3 == "BTN_ADD"))
+                if (!(barItemKey == "BTN_ADD"))
                 {
                     return;
                 }
@@ -50,9 +48,9 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
             base.CellDbClick(e);
             // Opens the bill by the current row's bill code and business date, so both columns
             // must be present in the report.
-            String text2 = (this.View as ISysReportViewService).GetCurrentRowValue("FBillCode").ToString();
+            String billCode = (this.View as ISysReportViewService).GetCurrentRowValue("FBillCode").ToString();
             String fbusdate = (this.View as ISysReportViewService).GetCurrentRowValue("FBusDate").ToString();
-            OpenCreateCheckingBillWithBillId(text2, fbusdate);
+            OpenCreateCheckingBillWithBillId(billCode, fbusdate);
         }
 
         private void OpenCreateCheckingBillForm()

@@ -100,8 +100,8 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                 object n = this.View.Model.GetValue("F_BHR_EndTime");
                 if (m != null && n != null)
                 {
-                    DateTime t1 = (DateTime)m;
-                    if (t1 > (DateTime)n)
+                    DateTime startTime = (DateTime)m;
+                    if (startTime > (DateTime)n)
                     {
                         this.View.Model.SetValue("F_BHR_EndTime", m);
                     }
@@ -113,8 +113,8 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                 object n = this.View.Model.GetValue("F_BHR_EndTime");
                 if (n != null && m != null)
                 {
-                    DateTime t2 = (DateTime)n;
-                    if (t2 < (DateTime)m)
+                    DateTime endTime = (DateTime)n;
+                    if (endTime < (DateTime)m)
                     {
                         this.View.Model.SetValue("F_BHR_Starttime", n);
                     }
@@ -142,11 +142,11 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
 
         private bool CheckDate()
         {
-            DateTime dt1 = Convert.ToDateTime(this.View.Model.GetValue("F_BHR_Starttime"));
-            DateTime dt2 = Convert.ToDateTime(this.View.Model.GetValue("F_BHR_EndTime"));
+            DateTime startTime = Convert.ToDateTime(this.View.Model.GetValue("F_BHR_Starttime"));
+            DateTime endTime = Convert.ToDateTime(this.View.Model.GetValue("F_BHR_EndTime"));
 
             // Equal start and end times are allowed.
-            if (dt1.CompareTo(dt2) > 0)
+            if (startTime.CompareTo(endTime) > 0)
             {
                 this.View.ShowErrMessage("开始时段不能大于结束时段", "", MessageBoxType.Notice);
                 return false;
