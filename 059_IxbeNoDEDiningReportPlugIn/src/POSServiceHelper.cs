@@ -64,8 +64,8 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                     // Background callers with no user are recorded as the administrator.
                     fID = FormConst.AdministratorID;
                 }
-                IDBService service2 = ServiceHelper.GetService<IDBService>();
-                string tableNames = service2.CreateTemporaryTableName(ctx);
+                IDBService dbService = ServiceHelper.GetService<IDBService>();
+                string tableNames = dbService.CreateTemporaryTableName(ctx);
                 // The key set is taken before the copy, so the copy and the delete handle exactly
                 // the same rows, even if new rows are logged between the two steps.
                 string sql = string.Format("select {0} into {1} from {2}", e.PrimaryKey, tableNames, e.LogTableName);
@@ -78,7 +78,7 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                 sqls.Add(new SqlObject(builder.ToString(), new List<SqlParam>()));
                 sqls.Add(new SqlObject(string.Format("delete from {0} WHERE EXISTS(SELECT 1 FROM {1} WHERE {1}.{2}={0}.{2})", e.LogTableName, tableNames, e.PrimaryKey), new List<SqlParam>()));
                 DBUtils.ExecuteBatch(ctx, sqls);
-                service2.DeleteTemporaryTableName(ctx, new string[] { tableNames });
+                dbService.DeleteTemporaryTableName(ctx, new string[] { tableNames });
                 scope.Complete();
             }
             return result;

@@ -102,22 +102,22 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                     o.Seq = item;
                     billTypeList.Add(o);
                     item++;
-                    EnumItem o2 = new EnumItem();
+                    EnumItem noneItem = new EnumItem();
                     // This fixed entry holds -88888 and Seq 1, so database rows start at Seq 2.
-                    o2.Caption = new LocaleValue(string.Format("{0}", "（无）"), this.Context.UserLocale.LCID);
-                    o2.EnumId = string.Format("{0}", "-88888");
-                    o2.Value = string.Format("{0}", "-88888");
-                    o2.Seq = item;
-                    billTypeList.Add(o2);
+                    noneItem.Caption = new LocaleValue(string.Format("{0}", "（无）"), this.Context.UserLocale.LCID);
+                    noneItem.EnumId = string.Format("{0}", "-88888");
+                    noneItem.Value = string.Format("{0}", "-88888");
+                    noneItem.Seq = item;
+                    billTypeList.Add(noneItem);
                     item++;
-                    foreach (DataRow item1 in dt.Rows)
+                    foreach (DataRow row in dt.Rows)
                     {
-                        EnumItem o1 = new EnumItem();
-                        o1.Caption = new LocaleValue(string.Format("{0}", item1["FName"]), this.Context.UserLocale.LCID);
-                        o1.EnumId = string.Format("{0}", item1["BILLTYPE"]);
-                        o1.Value = string.Format("{0}", item1["BILLTYPE"]);
-                        o1.Seq = item;
-                        billTypeList.Add(o1);
+                        EnumItem billTypeItem = new EnumItem();
+                        billTypeItem.Caption = new LocaleValue(string.Format("{0}", row["FName"]), this.Context.UserLocale.LCID);
+                        billTypeItem.EnumId = string.Format("{0}", row["BILLTYPE"]);
+                        billTypeItem.Value = string.Format("{0}", row["BILLTYPE"]);
+                        billTypeItem.Seq = item;
+                        billTypeList.Add(billTypeItem);
                         item++;
                     }
                 }
@@ -144,12 +144,12 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                         this.Context.UserLocale.LCID);
                     DataTable dt = (DBServiceHelper.ExecuteDataSet(Context, strSql)).Tables[0];
                     int item = 0;
-                    foreach (DataRow item1 in dt.Rows)
+                    foreach (DataRow row in dt.Rows)
                     {
                         EnumItem o = new EnumItem();
-                        o.Caption = new LocaleValue(string.Format("{0}", item1["FName"]), this.Context.UserLocale.LCID);
-                        o.EnumId = string.Format("{0}", item1["BLNCTYPE"]);
-                        o.Value = string.Format("{0}", item1["BLNCTYPE"]);
+                        o.Caption = new LocaleValue(string.Format("{0}", row["FName"]), this.Context.UserLocale.LCID);
+                        o.EnumId = string.Format("{0}", row["BLNCTYPE"]);
+                        o.Value = string.Format("{0}", row["BLNCTYPE"]);
                         o.Seq = item;
                         blncTypeList.Add(o);
                         item++;
@@ -430,9 +430,9 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
             if (this.View.ParentFormView != null)
                 lstStockOrg = GetPermissionOrg(this.View.ParentFormView.BillBusinessInfo.GetForm().Id);
             // The combo offers only stock organisations that are also in the permitted list.
-            List<EnumItem> lstStockOrg1 = GetOrganization(this.View.Context, true);
+            List<EnumItem> stockOrgItems = GetOrganization(this.View.Context, true);
             ComboFieldEditor cbe = this.View.GetFieldEditor<ComboFieldEditor>("FMulStockOrg", 0);
-            cbe.SetComboItems(lstStockOrg1);
+            cbe.SetComboItems(stockOrgItems);
             object value = this.Model.GetValue("FMulStockOrg");
             // A default is set only when nothing is selected, so a value loaded from a scheme is
             // kept.

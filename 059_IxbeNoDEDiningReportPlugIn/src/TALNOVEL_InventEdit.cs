@@ -82,18 +82,18 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                     // document form.
                     if (IsCanAudit("SP_PickMtrl", "47afe3d45bc84016b416a1206e121d45"))
                     {
-                        List<ReportTitle> titleList2 = SysReportView.Model.ReportTitles.ToList();
+                        List<ReportTitle> reportTitles = SysReportView.Model.ReportTitles.ToList();
 
-                        string matParameters2 = "";
+                        string stockOrgFilter = "";
 
-                        foreach (var m in titleList2)
+                        foreach (var m in reportTitles)
                         {
                             if (m.TitleKey == "FStockOrgId")
                             {
                                 // Only the last FStockOrgId title is used; the filter keeps
                                 // numeric org ids only and falls back to IN (-1), so an empty or
                                 // non-numeric title matches no bill instead of all bills.
-                                matParameters2 = BuildStockOrgFilter(m.TitleValue);
+                                stockOrgFilter = BuildStockOrgFilter(m.TitleValue);
                             }
                         }
 
@@ -114,7 +114,7 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                         // The org filter is built against FSTOCKORGID, but the sales bill head
                         // stores the org as FORGID, so the column name is swapped here and again
                         // in the SQL below.
-                        headItem.FilterString = string.Format(" FDOCUMENTSTATUS IN('B','D')  {0} ", matParameters2.Replace("FSTOCKORGID", "FORGID"));
+                        headItem.FilterString = string.Format(" FDOCUMENTSTATUS IN('B','D')  {0} ", stockOrgFilter.Replace("FSTOCKORGID", "FORGID"));
                         oqlFilter.Add(headItem);
 
                         var objs = Kingdee.BOS.ServiceHelper.BusinessDataServiceHelper.Load(this.View.Context, "DE_POSSalesBill", selectorItems, oqlFilter);
@@ -169,11 +169,11 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                         if (isHigherThanRelatedQty)
                         {
                             // 先将其设置为已下推状态，防止下推后插入
-                            string sql = string.Format("SELECT FID,FBILLNO FROM T_TALNOVEL_POSSalesBill WHERE FDOCUMENTSTATUS IN('B','D')  {0} ", matParameters2.Replace("FSTOCKORGID", "FORGID"));
+                            string sql = string.Format("SELECT FID,FBILLNO FROM T_TALNOVEL_POSSalesBill WHERE FDOCUMENTSTATUS IN('B','D')  {0} ", stockOrgFilter.Replace("FSTOCKORGID", "FORGID"));
                             // This second query repeats the status and org filter as raw SQL
                             // because AutoPush takes rows carrying FID and FBILLNO, not the loaded
                             // business objects.
-                            DynamicObjectCollection results1 = DBUtils.ExecuteDynamicObject(
+                            DynamicObjectCollection posSaleBills = DBUtils.ExecuteDynamicObject(
                                 Context,
                                 sql,
                                 null,
@@ -197,7 +197,7 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                             foreach (Kingdee.BOS.Core.Validation.ValidationErrorInfo item in res.ValidationErrors)
                             {
                                 validationInfo.Add(item);
-                                DynamicObjectCollection target = results1;
+                                DynamicObjectCollection target = posSaleBills;
                                 var removeCommodityList = target.Where(dy => dy["FID"].ToString() == item.Id).ToList();
                                 foreach (DynamicObject itemNoCommodity in removeCommodityList)
                                 {
@@ -211,7 +211,7 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                                 results.Add(item);
                                 if (!item.SuccessStatus)
                                 {
-                                    DynamicObjectCollection target = results1;
+                                    DynamicObjectCollection target = posSaleBills;
                                     var removeCommodityList = target.Where(dy => Convert.ToString(dy["FID"]) == Convert.ToString(item.PKValue)).ToList();
                                     foreach (DynamicObject itemNoCommodity in removeCommodityList)
                                     {
@@ -222,10 +222,10 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
 
                             // When every bill was dropped, no push is attempted and only the
                             // earlier errors are listed.
-                            if (results1.Count() > 0)
+                            if (posSaleBills.Count() > 0)
                             {
                                 // 生成领料单
-                                Dictionary<string, object> dictPicks = CreatePickMtrlFromPOSBill(results1);
+                                Dictionary<string, object> dictPicks = CreatePickMtrlFromPOSBill(posSaleBills);
 
                                 if (dictPicks.Count() > 0)
                                 {

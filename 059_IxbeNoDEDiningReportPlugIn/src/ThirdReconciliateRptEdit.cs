@@ -133,21 +133,21 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                         }
 
                         //弹出对账窗体
-                        var showParameter1 = new DynamicFormShowParameter();
-                        showParameter1.ParentPageId = this.View.PageId;
-                        showParameter1.OpenStyle.ShowType = ShowType.MainNewTabPage;
-                        showParameter1.PageId = SequentialGuid.NewGuid().ToString();
-                        showParameter1.FormId = "JALMEREN_TALNOVEL_BillReconciliating";
-                        showParameter1.CustomParams.Add("BeginDate", dBeginDate.ToShortDateString());
-                        showParameter1.CustomParams.Add("EndDate", dEndDate.ToShortDateString());
-                        showParameter1.CustomParams.Add("ParentFormId", "JALMEREN_ThirdReconciliateRpt");
+                        var reconcilingShowParameter = new DynamicFormShowParameter();
+                        reconcilingShowParameter.ParentPageId = this.View.PageId;
+                        reconcilingShowParameter.OpenStyle.ShowType = ShowType.MainNewTabPage;
+                        reconcilingShowParameter.PageId = SequentialGuid.NewGuid().ToString();
+                        reconcilingShowParameter.FormId = "JALMEREN_TALNOVEL_BillReconciliating";
+                        reconcilingShowParameter.CustomParams.Add("BeginDate", dBeginDate.ToShortDateString());
+                        reconcilingShowParameter.CustomParams.Add("EndDate", dEndDate.ToShortDateString());
+                        reconcilingShowParameter.CustomParams.Add("ParentFormId", "JALMEREN_ThirdReconciliateRpt");
                         // 复杂类型：组织ID明细
-                        showParameter1.CustomComplexParams.Add("ThirdReconciliateInfoList", listInfo);
+                        reconcilingShowParameter.CustomComplexParams.Add("ThirdReconciliateInfoList", listInfo);
 
                         // Refreshes the report only when the child form returns data with an
                         // isReconciliate property that converts to true; a closed form with no
                         // return data leaves the report as is.
-                        this.View.ShowForm(showParameter1, result =>
+                        this.View.ShowForm(reconcilingShowParameter, result =>
                         {
                             var backResult = result.ReturnData;
 
