@@ -223,7 +223,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         /// <returns></returns>
         private bool OkValidate(out string errMsg)
         {
-            bool flag = true;
+            bool isValid = true;
             StringBuilder builder = new StringBuilder();
 
             //检查：组织必填
@@ -246,7 +246,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             {
                 // Grade summary needs a summary basis. A null FSummaryBasis counts as empty.
                 builder.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", SubSystemType.MF));
-                flag = false;
+                isValid = false;
             }
 
             //检查：日期截止日不早于起始日
@@ -265,12 +265,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             if (DateTime.Compare(dtStart, dtEnd) > 0)
             {
                 builder.AppendLine(string.Format(ResManager.LoadKDString("截止日期{0}必须大于等于起始日期{1}。", "016054000000434", SubSystemType.MF), dtEnd.ToShortDateString(), dtStart.ToShortDateString()));
-                flag = false;
+                isValid = false;
             }
 
             errMsg = builder.ToString();
 
-            return flag;
+            return isValid;
         }
     }
 }

@@ -109,14 +109,14 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         /// <returns></returns>
         private bool OkValidate(out string errMsg)
         {
-            bool flag = true;
+            bool isValid = true;
             StringBuilder errorMsg = new StringBuilder();
             // Unlike the other filters, this one never restores the selection from a field; an
             // empty selOrgId fails validation directly.
             if (selOrgId.Length == 0)
             {
                 errorMsg.AppendLine(ResManager.LoadKDString("请至少选择一个组织！", "016054000000428", SubSystemType.DINING));
-                flag = false;
+                isValid = false;
             }
             // A blank date defaults to DateTime.Now, time of day included, so a date without time
             // entered on the same day counts as earlier than a blank one.
@@ -136,10 +136,10 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             if (DateTime.Compare(dtStartDate, dtEndDate) > 0)
             {
                 errorMsg.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期", "016054000000429", SubSystemType.DINING));
-                flag = false;
+                isValid = false;
             }
             errMsg = errorMsg.ToString();
-            return flag;
+            return isValid;
         }
     }
 }

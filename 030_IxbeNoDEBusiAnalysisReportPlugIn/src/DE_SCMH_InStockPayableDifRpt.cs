@@ -166,12 +166,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 
         private bool OkValidate(out string errMsg)
         {
-            bool flag = true;
+            bool isValid = true;
             System.Text.StringBuilder strMsg = new System.Text.StringBuilder();
             // No condition is checked, so the message is always empty and the result is always
             // true.
             errMsg = strMsg.ToString();
-            return flag;
+            return isValid;
         }
     }
     [Description("外购（直拨）入库单与应付价格差异表客户端插件")]

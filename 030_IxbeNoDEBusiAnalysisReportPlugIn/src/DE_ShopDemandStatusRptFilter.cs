@@ -183,22 +183,22 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             // An empty date falls back to DateTime.Now, time of day included. An end date with no
             // time part, set to today, is therefore earlier than a blank begin date and fails the
             // check.
-            DateTime d1 = DateTime.Now;
-            if (this.View.Model.GetValue("FBeginDate") != null && this.View.Model.GetValue("FBeginDate").ToString().Trim().Length > 0) d1 = Convert.ToDateTime(this.View.Model.GetValue("FBeginDate"));
-            DateTime d2 = DateTime.Now;
-            if (this.View.Model.GetValue("FEndDate") != null && this.View.Model.GetValue("FEndDate").ToString().Trim().Length > 0) d2 = Convert.ToDateTime(this.View.Model.GetValue("FEndDate"));
-            if (DateTime.Compare(d1, d2) > 0)
+            DateTime beginDate = DateTime.Now;
+            if (this.View.Model.GetValue("FBeginDate") != null && this.View.Model.GetValue("FBeginDate").ToString().Trim().Length > 0) beginDate = Convert.ToDateTime(this.View.Model.GetValue("FBeginDate"));
+            DateTime endDate = DateTime.Now;
+            if (this.View.Model.GetValue("FEndDate") != null && this.View.Model.GetValue("FEndDate").ToString().Trim().Length > 0) endDate = Convert.ToDateTime(this.View.Model.GetValue("FEndDate"));
+            if (DateTime.Compare(beginDate, endDate) > 0)
             {
                 strMsg.AppendLine(ResManager.LoadKDString("要货日期的截止日期必须大于等于起始日期。", "016054000000429", SubSystemType.MFG));
                 result = false;
             }
             // The approval-date range is checked on its own after the demand-date range. Both
             // failures are gathered into a single message.
-            d1 = DateTime.Now;
-            if (this.View.Model.GetValue("FApproveBeginDate") != null && this.View.Model.GetValue("FApproveBeginDate").ToString().Trim().Length > 0) d1 = Convert.ToDateTime(this.View.Model.GetValue("FApproveBeginDate"));
-            d2 = DateTime.Now;
-            if (this.View.Model.GetValue("FApproveEndDate") != null && this.View.Model.GetValue("FApproveEndDate").ToString().Trim().Length > 0) d2 = Convert.ToDateTime(this.View.Model.GetValue("FApproveEndDate"));
-            if (DateTime.Compare(d1, d2) > 0)
+            beginDate = DateTime.Now;
+            if (this.View.Model.GetValue("FApproveBeginDate") != null && this.View.Model.GetValue("FApproveBeginDate").ToString().Trim().Length > 0) beginDate = Convert.ToDateTime(this.View.Model.GetValue("FApproveBeginDate"));
+            endDate = DateTime.Now;
+            if (this.View.Model.GetValue("FApproveEndDate") != null && this.View.Model.GetValue("FApproveEndDate").ToString().Trim().Length > 0) endDate = Convert.ToDateTime(this.View.Model.GetValue("FApproveEndDate"));
+            if (DateTime.Compare(beginDate, endDate) > 0)
             {
                 strMsg.AppendLine(ResManager.LoadKDString("审核日期的截止日期必须大于等于起始日期。", "016054000000429", SubSystemType.MFG));
                 result = false;

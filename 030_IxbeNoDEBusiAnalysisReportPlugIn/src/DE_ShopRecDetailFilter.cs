@@ -217,7 +217,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         /// </summary>
         private bool OkValidate(out string errMsg)
         {
-            bool flag = true;
+            bool isValid = true;
             StringBuilder stringBuilder = new StringBuilder();
             // A blank begin date falls back to the current time. Together with the end-date
             // fallback, a blank begin with a future end date passes the check.
@@ -241,11 +241,11 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             if (DateTime.Compare(beginDate, endDate) > 0)
             {
                 stringBuilder.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。","004024030000919",SubSystemType.SCM));
-                flag = false;
+                isValid = false;
             }
             // errMsg is always assigned, and it is empty when validation passes.
             errMsg = stringBuilder.ToString();
-            return flag;
+            return isValid;
         }
         #endregion
     }

@@ -212,7 +212,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         /// </summary>
         private bool OkValidate(out string errMsg)
         {
-            bool flag = true;
+            bool isValid = true;
             StringBuilder stringBuilder = new StringBuilder();
             // A blank begin date falls back to the current time. With a future end date, that
             // still passes.
@@ -235,10 +235,10 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             if (DateTime.Compare(beginDate, endDate) > 0)
             {
                 stringBuilder.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。", "004024030000919", SubSystemType.SCM));
-                flag = false;
+                isValid = false;
             }
             errMsg = stringBuilder.ToString();
-            return flag;
+            return isValid;
         }
         #endregion
     }

@@ -188,7 +188,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         /// <returns></returns>
         private bool OkValidate(out string errMsg)
         {
-            bool flag = true;
+            bool isValid = true;
             StringBuilder errorMsg = new StringBuilder();
             // If selOrgId is empty, it and dctSelOrg are restored from FOrgId. Every id must parse
             // as Int64 and be a key in dctAllOrg.
@@ -212,11 +212,11 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0)
             {
                 errorMsg.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", SubSystemType.DINING));
-                flag = false;
+                isValid = false;
             }
 
             errMsg = errorMsg.ToString();
-            return flag;
+            return isValid;
         }
     }
 }

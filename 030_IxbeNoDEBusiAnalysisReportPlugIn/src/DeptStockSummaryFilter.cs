@@ -263,15 +263,15 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             }
             // An empty date falls back to today. For example, if only the begin date is set to a
             // future day, it is compared with today and fails.
-            DateTime d1 = DateTime.Today;
-            DateTime d2 = DateTime.Today;
-            if (this.View.Model.GetValue("FBeginDate") != null && this.View.Model.GetValue("FBeginDate").ToString().Trim().Length > 0) d1 = Convert.ToDateTime(this.View.Model.GetValue("FBeginDate"));
-            if (this.View.Model.GetValue("FEndDate") != null && this.View.Model.GetValue("FEndDate").ToString().Trim().Length > 0) d2 = Convert.ToDateTime(this.View.Model.GetValue("FEndDate"));
-            if (DateTime.Compare(d1, d2) > 0)
+            DateTime beginDate = DateTime.Today;
+            DateTime endDate = DateTime.Today;
+            if (this.View.Model.GetValue("FBeginDate") != null && this.View.Model.GetValue("FBeginDate").ToString().Trim().Length > 0) beginDate = Convert.ToDateTime(this.View.Model.GetValue("FBeginDate"));
+            if (this.View.Model.GetValue("FEndDate") != null && this.View.Model.GetValue("FEndDate").ToString().Trim().Length > 0) endDate = Convert.ToDateTime(this.View.Model.GetValue("FEndDate"));
+            if (DateTime.Compare(beginDate, endDate) > 0)
             {
                 // The end date goes into {0} and the begin date into {1}, matching the wording of
                 // the message.
-                strMsg.AppendLine(string.Format(ResManager.LoadKDString("截止日期{0}必须大于等于起始日期{1}。", "016054000000434", SubSystemType.MFG), d2.ToShortDateString(), d1.ToShortDateString()));
+                strMsg.AppendLine(string.Format(ResManager.LoadKDString("截止日期{0}必须大于等于起始日期{1}。", "016054000000434", SubSystemType.MFG), endDate.ToShortDateString(), beginDate.ToShortDateString()));
                 result = false;
             }
 

@@ -340,19 +340,19 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             }
 
             // As in the cost filter, blank dates fall back to now, and equal dates pass.
-            DateTime d1 = System.DateTime.Now;
+            DateTime beginDate = System.DateTime.Now;
             if (this.View.Model.GetValue("FBeginDate") != null &&
                 this.View.Model.GetValue("FBeginDate").ToString().Trim().Length > 0)
             {
-                d1 = Convert.ToDateTime(this.View.Model.GetValue("FBeginDate"));
+                beginDate = Convert.ToDateTime(this.View.Model.GetValue("FBeginDate"));
             }
-            DateTime d2 = System.DateTime.Now;
+            DateTime endDate = System.DateTime.Now;
             if (this.View.Model.GetValue("FEndDate") != null &&
                 this.View.Model.GetValue("FEndDate").ToString().Trim().Length > 0)
             {
-                d2 = Convert.ToDateTime(this.View.Model.GetValue("FEndDate"));
+                endDate = Convert.ToDateTime(this.View.Model.GetValue("FEndDate"));
             }
-            if (DateTime.Compare(d1, d2) > 0)
+            if (DateTime.Compare(beginDate, endDate) > 0)
             {
                 errBuilder.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期!", "004024030000919", SubSystemType.BASE));
                 result = false;

@@ -247,22 +247,22 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 
             // A blank date falls back to now. If both dates are blank they compare as the two
             // reads of the clock, and the end date is never earlier.
-            DateTime d1 = System.DateTime.Now;
+            DateTime beginDate = System.DateTime.Now;
             if (this.View.Model.GetValue("FBusinessDateFrom") != null &&
              this.View.Model.GetValue("FBusinessDateFrom").ToString().Trim().Length > 0)
             {
-                d1 = Convert.ToDateTime(this.View.Model.GetValue("FBusinessDateFrom"));
+                beginDate = Convert.ToDateTime(this.View.Model.GetValue("FBusinessDateFrom"));
             }
 
-            DateTime d2 = System.DateTime.Now;
+            DateTime endDate = System.DateTime.Now;
             if (this.View.Model.GetValue("FBusinessDateTo") != null &&
                             this.View.Model.GetValue("FBusinessDateTo").ToString().Trim().Length > 0)
             {
-                d2 = Convert.ToDateTime(this.View.Model.GetValue("FBusinessDateTo"));
+                endDate = Convert.ToDateTime(this.View.Model.GetValue("FBusinessDateTo"));
             }
 
             // Equal dates pass, so a single-day range is allowed.
-            if (DateTime.Compare(d1, d2) > 0)
+            if (DateTime.Compare(beginDate, endDate) > 0)
             {
                 errBuilder.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。", "004024030000919", SubSystemType.BASE));
                 result = false;

@@ -31,7 +31,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 
         private bool OkValidate(out string errMsg)
         {
-            bool flag = true;
+            bool isValid = true;
             StringBuilder strMsg = new StringBuilder();
 
             // Uses Today, not Now, so an empty date defaults to midnight of today.
@@ -55,12 +55,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                         endDate.ToShortDateString(),
                         beginDate.ToShortDateString()
                     ));
-                flag = false;
+                isValid = false;
             }
 
             errMsg = strMsg.ToString();
 
-            return flag;
+            return isValid;
         }
 
         #region 设置默认年度、期间

@@ -175,7 +175,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         /// <returns></returns>
         private bool OkValidate(out string errMsg)
         {
-            bool flag = true;
+            bool isValid = true;
             StringBuilder errorMsg = new StringBuilder();
             // If selOrgId is empty, it and dctSelOrg are restored from FOrgId. Each id must parse
             // as Int64 and exist in dctAllOrg.
@@ -199,7 +199,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             if (Convert.ToBoolean(this.View.Model.GetValue("FGradeSummary")) && Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0)
             {
                 errorMsg.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", SubSystemType.DINING));
-                flag = false;
+                isValid = false;
             }
 
             // A blank begin or end date counts as today.
@@ -218,11 +218,11 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             if (DateTime.Compare(beginDate, endDate) > 0)
             {
                 errorMsg.AppendLine(string.Format(ResManager.LoadKDString("截止日期{0}必须大于等于起始日期{1}。", "016054000000434", SubSystemType.DINING), endDate.ToShortDateString(), beginDate.ToShortDateString()));
-                flag = false;
+                isValid = false;
             }
 
             errMsg = errorMsg.ToString();
-            return flag;
+            return isValid;
         }
     }
 }

@@ -171,7 +171,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 
         private bool OkValidate(out string errMsg)
         {
-            bool flag = true;
+            bool isValid = true;
             System.Text.StringBuilder strMsg = new System.Text.StringBuilder();
 
             // An empty date defaults to the current time, the same as in the supply summary
@@ -191,12 +191,12 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             if (intResult > 0)
             {
                 strMsg.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。", "004024030000919", SubSystemType.MFG, new object[0]));
-                flag = false;
+                isValid = false;
             }
 
             errMsg = strMsg.ToString();
 
-            return flag;
+            return isValid;
         }
     }
 }

@@ -171,14 +171,14 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         /// <returns></returns>
         private bool OkValidate(out string errMsg)
         {
-            bool flag = true;
+            bool isValid = true;
             var sbErrMsg = new StringBuilder();
 
             //表头组织
             if (selOrgId.Length == 0)
             {
                 sbErrMsg.AppendLine(ResManager.LoadKDString("请至少选择一个组织来进行报表查询。", "016054000000428", SubSystemType.BD));
-                flag = false;
+                isValid = false;
             }
 
             //起始日期
@@ -203,7 +203,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             if (DateTime.Compare(dtBegin, dtEnd) > 0)
             {
                 sbErrMsg.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。", "016054000000429", SubSystemType.BD));
-                flag = false;
+                isValid = false;
             }
 
             // The range must stay inside one calendar month: begin 2024-02-10 with end 2024-03-01
@@ -211,13 +211,13 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             if (DateTime.Compare(dtEnd, dtMonthEnd) > 0)
             {
                 sbErrMsg.AppendLine(ResManager.LoadKDString("截止日期不能大于起始日期所在月月末。", "016054000000508", SubSystemType.BD));
-                flag = false;
+                isValid = false;
             }
 
             // All failed rules are gathered into one message, one per line, rather than stopping
             // at the first.
             errMsg = sbErrMsg.ToString();
-            return flag;
+            return isValid;
         }
     }
 }

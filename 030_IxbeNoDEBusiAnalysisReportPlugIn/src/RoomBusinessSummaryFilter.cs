@@ -170,7 +170,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         /// <returns></returns>
         private bool OkValidate(out string errMsg)
         {
-            bool flag = true;
+            bool isValid = true;
             var sbErrMsg = new StringBuilder();
 
             //查询组织
@@ -195,7 +195,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 Convert.ToString(this.View.Model.GetValue("FSummaryBasis")).Length == 0)
             {
                 sbErrMsg.AppendLine(ResManager.LoadKDString("勾选了[分级汇总]，则必须选择[汇总依据]。", "016054000000433", SubSystemType.BD));
-                flag = false;
+                isValid = false;
             }
 
             //起始日期
@@ -219,11 +219,11 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 sbErrMsg.AppendLine(
                     string.Format(ResManager.LoadKDString("截止日期{0}必须大于等于起始日期{1}。", "016054000000434", SubSystemType.BD),
                         dtEnd.ToShortDateString(), dtBegin.ToShortDateString()));
-                flag = false;
+                isValid = false;
             }
 
             errMsg = sbErrMsg.ToString();
-            return flag;
+            return isValid;
         }
     }
 }

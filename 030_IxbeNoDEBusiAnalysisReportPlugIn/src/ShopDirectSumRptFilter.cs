@@ -104,33 +104,33 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         {
             // The result turns false whenever a message is appended, so the returned value and the
             // message text always agree.
-            bool flag = true;
+            bool isValid = true;
             StringBuilder sb = new StringBuilder();
 
             // 结账时段范围校验
-            DateTime sdate1 = System.DateTime.Now;
+            DateTime beginDate = System.DateTime.Now;
             // A missing or blank start date falls back to the current time, and the end date does
             // the same. A blank start with an end in the past therefore fails.
             if (this.View.Model.GetValue("FBeginDate") != null && this.View.Model.GetValue("FBeginDate").ToString().Trim().Length > 0)
             {
-                sdate1 = Convert.ToDateTime(this.View.Model.GetValue("FBeginDate"));
+                beginDate = Convert.ToDateTime(this.View.Model.GetValue("FBeginDate"));
             }
-            DateTime edate2 = System.DateTime.Now;
+            DateTime endDate = System.DateTime.Now;
             if (this.View.Model.GetValue("FEndDate") != null && this.View.Model.GetValue("FEndDate").ToString().Trim().Length > 0)
             {
-                edate2 = Convert.ToDateTime(this.View.Model.GetValue("FEndDate"));
+                endDate = Convert.ToDateTime(this.View.Model.GetValue("FEndDate"));
             }
             // Equal dates pass. The check fails only when the start is later than the end, for
             // example a start one day after the end.
-            if (!(System.DateTime.Compare(sdate1, edate2) <= 0))
+            if (!(System.DateTime.Compare(beginDate, endDate) <= 0))
             {
                 sb.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。", "004024030000919", (SubSystemType)5, new object[0]));
-                flag = false;
+                isValid = false;
             }
 
             errMsg = sb.ToString();
 
-            return flag;
+            return isValid;
         }
         #endregion
     }

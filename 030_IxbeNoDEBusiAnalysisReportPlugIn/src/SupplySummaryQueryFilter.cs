@@ -153,7 +153,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 
         private bool OkValidate(out string errMsg)
         {
-            bool flag = true;
+            bool isValid = true;
             System.Text.StringBuilder strMsg = new System.Text.StringBuilder();
 
             // An empty date falls back to the current time, so a range with one side blank is
@@ -174,11 +174,11 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             if (intResult > 0)
             {
                 strMsg.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。", "016054000000429", SubSystemType.HS, new object[0]));
-                flag = false;
+                isValid = false;
             }
 
             errMsg = strMsg.ToString();
-            return flag;
+            return isValid;
         }
     }
 

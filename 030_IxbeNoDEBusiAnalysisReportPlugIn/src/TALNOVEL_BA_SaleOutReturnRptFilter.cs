@@ -193,11 +193,11 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 
             // Empty dates default to DateTime.Now, including the time of day, so a blank begin
             // date is compared against the current moment.
-            DateTime d1 = DateTime.Now;
-            if (this.View.Model.GetValue("FBeginDate") != null && this.View.Model.GetValue("FBeginDate").ToString().Trim().Length > 0) d1 = Convert.ToDateTime(this.View.Model.GetValue("FBeginDate"));
-            DateTime d2 = DateTime.Now;
-            if (this.View.Model.GetValue("FEndDate") != null && this.View.Model.GetValue("FEndDate").ToString().Trim().Length > 0) d2 = Convert.ToDateTime(this.View.Model.GetValue("FEndDate"));
-            if (DateTime.Compare(d1, d2) > 0)
+            DateTime beginDate = DateTime.Now;
+            if (this.View.Model.GetValue("FBeginDate") != null && this.View.Model.GetValue("FBeginDate").ToString().Trim().Length > 0) beginDate = Convert.ToDateTime(this.View.Model.GetValue("FBeginDate"));
+            DateTime endDate = DateTime.Now;
+            if (this.View.Model.GetValue("FEndDate") != null && this.View.Model.GetValue("FEndDate").ToString().Trim().Length > 0) endDate = Convert.ToDateTime(this.View.Model.GetValue("FEndDate"));
+            if (DateTime.Compare(beginDate, endDate) > 0)
             {
                 strMsg.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。", "016054000000429", SubSystemType.MFG));
                 result = false;

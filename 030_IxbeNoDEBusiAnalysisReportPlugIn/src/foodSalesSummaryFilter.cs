@@ -216,18 +216,18 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             }
             // An empty date counts as today. For example, a begin date of tomorrow with no end
             // date fails the check.
-            DateTime dt1 = DateTime.Today, dt2 = DateTime.Today;
+            DateTime beginDate = DateTime.Today, endDate = DateTime.Today;
             if (this.View.Model.GetValue("FBeginDate") != null && this.View.Model.GetValue("FBeginDate").ToString().Trim().Length > 0)
             {
-                dt1 = Convert.ToDateTime(this.View.Model.GetValue("FBeginDate"));
+                beginDate = Convert.ToDateTime(this.View.Model.GetValue("FBeginDate"));
             }
             if (this.View.Model.GetValue("FEndDate") != null && this.View.Model.GetValue("FEndDate").ToString().Trim().Length > 0)
             {
-                dt2 = Convert.ToDateTime(this.View.Model.GetValue("FEndDate"));
+                endDate = Convert.ToDateTime(this.View.Model.GetValue("FEndDate"));
             }
-            if (DateTime.Compare(dt1, dt2) > 0)
+            if (DateTime.Compare(beginDate, endDate) > 0)
             {
-                sb.AppendLine(string.Format(ResManager.LoadKDString("截止日期{0}必须大于等于起始日期{1}。", "016054000000434", SubSystemType.HR, new object[0]), dt1.ToShortDateString(), dt2.ToShortDateString()));
+                sb.AppendLine(string.Format(ResManager.LoadKDString("截止日期{0}必须大于等于起始日期{1}。", "016054000000434", SubSystemType.HR, new object[0]), beginDate.ToShortDateString(), endDate.ToShortDateString()));
                 result = false;
             }
 
