@@ -742,7 +742,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 
             // Organization ids are reparsed as numbers. An empty selection adds 1<>1, so no rows
             // return instead of all organizations.
-            string orgIds = GetDataByKey(customFilter, "OrgId").Length > 0 ? ToIdList(((object)customFilter["OrgId"]).ToString()) : string.Empty;
+            string orgIds = GetDataByKey(customFilter, "OrgId").Length > 0 ? ToIdList(customFilter["OrgId"].ToString()) : string.Empty;
             if (orgIds.Length > 0)
             {
                 strSql.AppendLine(string.Format(" AND {0} in ({1})", RECORGID, orgIds));

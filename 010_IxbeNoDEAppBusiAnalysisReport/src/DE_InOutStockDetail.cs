@@ -542,10 +542,10 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             var endmaterial = filterDyo["ENDMATERIALID"] as DynamicObject;
             if (material != null)
             {
-                var materialStart = ((object)material["Number"]).ToString().Replace("'", "''");
+                var materialStart = material["Number"].ToString().Replace("'", "''");
                 if (endmaterial != null)
                 {
-                    var materialEnd = ((object)endmaterial["Number"]).ToString().Replace("'", "''");
+                    var materialEnd = endmaterial["Number"].ToString().Replace("'", "''");
                     sbWhere.AppendFormat(" and {0}.FMATERIALID >= '{1}' and {0}.FMATERIALID<='{2}'", asTableName, materialStart, materialEnd);
                 }
                 else
@@ -555,13 +555,13 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             }
             else if (endmaterial != null)
             {
-                sbWhere.AppendFormat(" and {0}.FMATERIALID <= '{1}'", asTableName, ((object)endmaterial["Number"]).ToString().Replace("'", "''"));
+                sbWhere.AppendFormat(" and {0}.FMATERIALID <= '{1}'", asTableName, endmaterial["Number"].ToString().Replace("'", "''"));
             }
             //核算范围
             var acctgOrgRange = filterDyo["ACCTGRANGEID"] as DynamicObject;
             if (acctgOrgRange != null)
             {
-                var acctgOrgRangeNumber = ((object)acctgOrgRange["Number"]).ToString().Replace("'", "''");
+                var acctgOrgRangeNumber = acctgOrgRange["Number"].ToString().Replace("'", "''");
                 var acctgOrgRangeID = Convert.ToInt64(acctgOrgRange["Id"]);
 
                 if (filetrKey!= "list") {
@@ -593,10 +593,10 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                  var expenseEnd = filterDyo["ENDEXPENID"] as DynamicObject;
                 if (expenseStart != null)
                 {
-                    var expenseStartNumber = ((object)expenseStart["Number"]).ToString().Replace("'", "''");
+                    var expenseStartNumber = expenseStart["Number"].ToString().Replace("'", "''");
                     if (expenseEnd != null)
                     {
-                        var expenseEndNumber = ((object)expenseEnd["Number"]).ToString().Replace("'", "''");
+                        var expenseEndNumber = expenseEnd["Number"].ToString().Replace("'", "''");
                         sbWhere.AppendFormat(" and {0}.FEXPENSEID >= '{1}' and {0}.FEXPENSEID<='{2}'", asTableName, expenseStartNumber, expenseEndNumber);
                     }
                     else
@@ -606,7 +606,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 }
                 else if (expenseEnd != null)
                 {
-                    sbWhere.AppendFormat(" and {0}.FEXPENSEID <= '{1}'", asTableName, ((object)expenseEnd["Number"]).ToString().Replace("'", "''"));
+                    sbWhere.AppendFormat(" and {0}.FEXPENSEID <= '{1}'", asTableName, expenseEnd["Number"].ToString().Replace("'", "''"));
                 }  
             }
             //库存状态
@@ -616,7 +616,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 string sStockStatus = string.Empty;
                 foreach (var stockStatus in stockStatusLst)
                 {
-                    sStockStatus += ((object)stockStatus["STOCKSTATUSID_Id"]).ToString() + ",";
+                    sStockStatus += stockStatus["STOCKSTATUSID_Id"].ToString() + ",";
                 }
                 if (!string.IsNullOrWhiteSpace(sStockStatus))
                 {

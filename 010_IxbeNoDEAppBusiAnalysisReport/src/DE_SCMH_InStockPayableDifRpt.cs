@@ -404,11 +404,11 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             }
 
             //物料
-            if (((object)customFilter["BeginMaterialId_id"]).ToString() != "0")
+            if (customFilter["BeginMaterialId_id"].ToString() != "0")
             {
                 sql.AppendLine(string.Format(" AND TMAT.FNUMBER >= '{0}'", ((DynamicObject)customFilter["BeginMaterialId"])["Number"].ToString().Replace("'", "''")));
             }
-            if (((object)customFilter["EndMaterialId_id"]).ToString() != "0")
+            if (customFilter["EndMaterialId_id"].ToString() != "0")
             {
                 sql.AppendLine(string.Format(" AND TMAT.FNUMBER <= '{0}'", ((DynamicObject)customFilter["EndMaterialId"])["Number"].ToString().Replace("'", "''")));
             }

@@ -281,48 +281,48 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             DynamicObject reportFilter = filter.FilterParameter.CustomFilter;
             if (GetDataByKey(reportFilter, "StockOrgId").Length > 0)
             {
-                strSql.AppendLine(string.Format(" AND TS.FSTOCKORGID IN ({0})", ToIdList(((object)reportFilter["StockOrgId"]).ToString())));
+                strSql.AppendLine(string.Format(" AND TS.FSTOCKORGID IN ({0})", ToIdList(reportFilter["StockOrgId"].ToString())));
                 strSql.AppendLine(string.Format(" AND TS.FDATE >= '{0}' AND TS.FDATE < DATEADD(DD, 1, '{1}') ", Convert.ToDateTime(GetDataByKey(reportFilter, "BeginDate")).ToShortDateString(), Convert.ToDateTime(GetDataByKey(reportFilter, "EndDate")).ToShortDateString()));
             }
             else
             {  // 1.组织为空时，不显示数据
                 strSql.AppendLine(" AND 1<>1");
             }
-            if (((object)reportFilter["BeginMaterialGroup_id"]).ToString() != "0")
+            if (reportFilter["BeginMaterialGroup_id"].ToString() != "0")
             {
-                strSql.AppendLine(string.Format(" AND TMG.FNUMBER >= '{0}'", EscapeSqlText(((object)((DynamicObject)(object)reportFilter["BeginMaterialGroup"])["Number"]).ToString())));
+                strSql.AppendLine(string.Format(" AND TMG.FNUMBER >= '{0}'", EscapeSqlText(((DynamicObject)reportFilter["BeginMaterialGroup"])["Number"].ToString())));
             }
-            if (((object)reportFilter["EndMaterialGroup_id"]).ToString() != "0")
+            if (reportFilter["EndMaterialGroup_id"].ToString() != "0")
             {
-                strSql.AppendLine(string.Format(" AND TMG.FNUMBER <= '{0}'", EscapeSqlText(((object)((DynamicObject)(object)reportFilter["EndMaterialGroup"])["Number"]).ToString())));
+                strSql.AppendLine(string.Format(" AND TMG.FNUMBER <= '{0}'", EscapeSqlText(((DynamicObject)reportFilter["EndMaterialGroup"])["Number"].ToString())));
             }
-            if (((object)reportFilter["BeginMaterialId_id"]).ToString() != "0")
+            if (reportFilter["BeginMaterialId_id"].ToString() != "0")
             {
-                strSql.AppendLine(string.Format(" AND TM.FNUMBER >= '{0}'", EscapeSqlText(((object)((DynamicObject)(object)reportFilter["BeginMaterialId"])["Number"]).ToString())));
+                strSql.AppendLine(string.Format(" AND TM.FNUMBER >= '{0}'", EscapeSqlText(((DynamicObject)reportFilter["BeginMaterialId"])["Number"].ToString())));
             }
-            if (((object)reportFilter["EndMaterialId_id"]).ToString() != "0")
+            if (reportFilter["EndMaterialId_id"].ToString() != "0")
             {
-                strSql.AppendLine(string.Format(" AND TM.FNUMBER <= '{0}'", EscapeSqlText(((object)((DynamicObject)(object)reportFilter["EndMaterialId"])["Number"]).ToString())));
+                strSql.AppendLine(string.Format(" AND TM.FNUMBER <= '{0}'", EscapeSqlText(((DynamicObject)reportFilter["EndMaterialId"])["Number"].ToString())));
             }
-            if (((object)reportFilter["BeginStockId_id"]).ToString() != "0")
+            if (reportFilter["BeginStockId_id"].ToString() != "0")
             {
-                strSql.AppendLine(string.Format(" AND TSTK.FNUMBER >= '{0}'", EscapeSqlText(((object)((DynamicObject)(object)reportFilter["BeginStockId"])["Number"]).ToString())));
+                strSql.AppendLine(string.Format(" AND TSTK.FNUMBER >= '{0}'", EscapeSqlText(((DynamicObject)reportFilter["BeginStockId"])["Number"].ToString())));
             }
-            if (((object)reportFilter["EndStockId_id"]).ToString() != "0")
+            if (reportFilter["EndStockId_id"].ToString() != "0")
             {
-                strSql.AppendLine(string.Format(" AND TSTK.FNUMBER <= '{0}'", EscapeSqlText(((object)((DynamicObject)(object)reportFilter["EndStockId"])["Number"]).ToString())));
+                strSql.AppendLine(string.Format(" AND TSTK.FNUMBER <= '{0}'", EscapeSqlText(((DynamicObject)reportFilter["EndStockId"])["Number"].ToString())));
             }
-            if (((object)reportFilter["BeginLotNo_id"]).ToString() != "0")
+            if (reportFilter["BeginLotNo_id"].ToString() != "0")
             {
-                strSql.AppendLine(string.Format(" AND TSE.FLOT_TEXT >= '{0}'", EscapeSqlText(((object)reportFilter["BeginLotNo_Text"]).ToString())));
+                strSql.AppendLine(string.Format(" AND TSE.FLOT_TEXT >= '{0}'", EscapeSqlText(reportFilter["BeginLotNo_Text"].ToString())));
             }
-            if (((object)reportFilter["EndLotNo_id"]).ToString() != "0")
+            if (reportFilter["EndLotNo_id"].ToString() != "0")
             {
-                strSql.AppendLine(string.Format(" AND TSE.FLOT_TEXT <= '{0}'", EscapeSqlText(((object)reportFilter["EndLotNo_Text"]).ToString())));
+                strSql.AppendLine(string.Format(" AND TSE.FLOT_TEXT <= '{0}'", EscapeSqlText(reportFilter["EndLotNo_Text"].ToString())));
             }
-            if (((object)reportFilter["DocumentStatus"]).ToString().ToUpper() != "ALL")
+            if (reportFilter["DocumentStatus"].ToString().ToUpper() != "ALL")
             {
-                strSql.AppendLine(string.Format(" AND TS.FDOCUMENTSTATUS = '{0}'", EscapeSqlText(((object)reportFilter["DocumentStatus"]).ToString())));
+                strSql.AppendLine(string.Format(" AND TS.FDOCUMENTSTATUS = '{0}'", EscapeSqlText(reportFilter["DocumentStatus"].ToString())));
             }
 
             return strSql.ToString();
@@ -551,7 +551,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             if (GetDataByKey(reportFilter, "ShopOrgId").Length > 0)
             {
                 sbSql.AppendLine("select FORGID,FNAME from T_ORG_Organizations_L");
-                sbSql.AppendLine(string.Format("WHERE FORGID in ({0})", ToOrgIdList(((object)reportFilter["ShopOrgId"]).ToString())));
+                sbSql.AppendLine(string.Format("WHERE FORGID in ({0})", ToOrgIdList(reportFilter["ShopOrgId"].ToString())));
                 sbSql.AppendLine(string.Format("AND FLOCALEID={0} ", this.Context.UserLocale.LCID.ToString()));
                 var dt = DBUtils.ExecuteDataSet(this.Context, sbSql.ToString()).Tables[0];
                 ShopOrgIdScope = dt.Rows[0]["FNAME"].ToString();
@@ -562,7 +562,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 retTitle.AddTitle("FPSOrgScope", ShopOrgIdScope);
                 retTitle.AddTitle("FBeginDate", GetDataByKey(reportFilter, "BeginDate"));
                 retTitle.AddTitle("FEndDate", GetDataByKey(reportFilter, "EndDate"));
-                retTitle.AddTitle("FMaterialScope", GetTitleScrope((DynamicObject)((object)reportFilter["BeginMaterialId"]), (DynamicObject)((object)reportFilter["EndMaterialId"])));
+                retTitle.AddTitle("FMaterialScope", GetTitleScrope((DynamicObject)reportFilter["BeginMaterialId"], (DynamicObject)reportFilter["EndMaterialId"]));
 
             }
             return retTitle;
@@ -590,9 +590,9 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 
         protected string GetDataByKey(DynamicObject dy, string key)
         {
-            if (dy != null && dy[key] != null && !string.IsNullOrWhiteSpace(((object)dy[key]).ToString()))
+            if (dy != null && dy[key] != null && !string.IsNullOrWhiteSpace(dy[key].ToString()))
             {
-                return ((object)dy[key]).ToString();
+                return dy[key].ToString();
             }
             return string.Empty;
         }

@@ -124,19 +124,19 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
       string str = string.Empty;
       if (this.GetDataByKey(dy, "BeginBillNumber").Length > 0 && this.GetDataByKey(dy, "EndBillNumber").Length > 0)
       {
-        str = string.Format("{0}", (object) this.GetDataByKey(dy, "BeginBillNumber"));
+        str = string.Format("{0}", this.GetDataByKey(dy, "BeginBillNumber"));
         str += "--";
-        str += string.Format("{0}", (object) this.GetDataByKey(dy, "EndBillNumber"));
+        str += string.Format("{0}", this.GetDataByKey(dy, "EndBillNumber"));
       }
       else if (this.GetDataByKey(dy, "BeginBillNumber").Length > 0)
       {
-        str = string.Format("{0}", (object) this.GetDataByKey(dy, "BeginBillNumber"));
+        str = string.Format("{0}", this.GetDataByKey(dy, "BeginBillNumber"));
         str += "--";
       }
       else if (this.GetDataByKey(dy, "EndBillNumber").Length > 0)
       {
         str = "--";
-        str += string.Format("{0}", (object) this.GetDataByKey(dy, "EndBillNumber"));
+        str += string.Format("{0}", this.GetDataByKey(dy, "EndBillNumber"));
       }
       else
         str = ResManager.LoadKDString("全部", "016053000000042", SubSystemType.BD, new object[0]);
@@ -153,19 +153,19 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
       string str = string.Empty;
       if (this.GetDataByKey(from, "Number").Length > 0 && this.GetDataByKey(to, "Number").Length > 0)
       {
-        str = string.Format("{0}({1})", (object) this.GetDataByKey(from, "Number"), (object) this.GetDataByKey(from, "Name"));
+        str = string.Format("{0}({1})", this.GetDataByKey(from, "Number"), this.GetDataByKey(from, "Name"));
         str += "--";
-        str += string.Format("{0}({1})", (object) this.GetDataByKey(to, "Number"), (object) this.GetDataByKey(to, "Name"));
+        str += string.Format("{0}({1})", this.GetDataByKey(to, "Number"), this.GetDataByKey(to, "Name"));
       }
       else if (this.GetDataByKey(from, "Number").Length > 0)
       {
-        str = string.Format("{0}({1})", (object) this.GetDataByKey(from, "Number"), (object) this.GetDataByKey(from, "Name"));
+        str = string.Format("{0}({1})", this.GetDataByKey(from, "Number"), this.GetDataByKey(from, "Name"));
         str += "--";
       }
       else if (this.GetDataByKey(to, "Number").Length > 0)
       {
         str = "--";
-        str += string.Format("{0}({1})", (object) this.GetDataByKey(to, "Number"), (object) this.GetDataByKey(to, "Name"));
+        str += string.Format("{0}({1})", this.GetDataByKey(to, "Number"), this.GetDataByKey(to, "Name"));
       }
       else
         str = ResManager.LoadKDString("全部", "016053000000042", SubSystemType.BD, new object[0]);

@@ -136,7 +136,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             // With no stock organization GetRptData returns early, and the else branch copies
             // tmpRptGbTbl as it stands without rebuilding it.
             if (filter.FilterParameter.CustomFilter["StockOrgId"] != null
-                && ((object)filter.FilterParameter.CustomFilter["StockOrgId"]).ToString() != "")
+                && filter.FilterParameter.CustomFilter["StockOrgId"].ToString() != "")
             {
                 // lstSql is cleared both before and after, so no statements carry over from
                 // earlier calls.
@@ -219,8 +219,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 
 
             // Without a stock organization nothing is extracted and tmpRptTbl stays as it was.
-            if (customFilter["StockOrgId"] == null || string.IsNullOrWhiteSpace(((object)customFilter["StockOrgId"]).ToString())) return;
-            stkOrgIdCollect = ((object)customFilter["StockOrgId"]).ToString();
+            if (customFilter["StockOrgId"] == null || string.IsNullOrWhiteSpace(customFilter["StockOrgId"].ToString())) return;
+            stkOrgIdCollect = customFilter["StockOrgId"].ToString();
 
             // Organization and page data are loaded only when nothing is cached.
             if (base.CacheDataList == null || base.CacheDataList.Count == 0)
@@ -333,7 +333,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             // An empty or blank basis falls back to material category. Numeric text that does not
             // match the enum is still cast and reaches the default header case.
             if (filter.FilterParameter.CustomFilter["SummaryBasis"] != null
-                && ((object)filter.FilterParameter.CustomFilter["SummaryBasis"]).ToString().Trim().Length > 0)
+                && filter.FilterParameter.CustomFilter["SummaryBasis"].ToString().Trim().Length > 0)
             {
                 this.summaryBasis = (SendReceiveRptEnums.Enu_SummaryBasis)Convert.ToInt32(filter.FilterParameter.CustomFilter["SummaryBasis"]);
             }
