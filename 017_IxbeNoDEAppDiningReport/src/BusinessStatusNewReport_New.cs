@@ -304,7 +304,7 @@ namespace IxbeNo.DE.App.Dining.Report
             foreach (DynamicObject dy in coll)
             {
                 //根据结算方式获取费用
-                switch (((object)dy["BLNCTYPE"]).ToString())
+                switch (dy["BLNCTYPE"].ToString())
                 {
                     case "ST08":
                         ReportData.MealsAmount = Convert.ToDecimal(dy["FSeetAmount"]);

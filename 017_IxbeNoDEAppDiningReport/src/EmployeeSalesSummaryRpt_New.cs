@@ -71,8 +71,8 @@ namespace IxbeNo.DE.App.Dining.Report
                 //排序字段
                 string sortString = "FOrgId";               
                 string KSQL = "/*dialect*/ SELECT *,{2} into {3} from (SELECT newid() {0},{1} FROM ( {4} where  {5} {6} ) as T   ) tmp;";
-                string insertString = string.Format("order by {0}", (object)(filterParameter.SortString.Length > 0 ? filterParameter.SortString : sortString));
-                KSQL_SEQ = string.Format("ROW_NUMBER() OVER({0}) FIDENTITYID", (object)insertString);
+                string insertString = string.Format("order by {0}", filterParameter.SortString.Length > 0 ? filterParameter.SortString : sortString);
+                KSQL_SEQ = string.Format("ROW_NUMBER() OVER({0}) FIDENTITYID", insertString);
                 KSQL = string.Format(KSQL, qryTable, QryString, KSQL_SEQ, tableName, ViewTable, this.GetFilterString(filter),GroupByString);               
                 DBUtils.ExecuteBatchWithTime(this.Context, BuildSQLArray(filter, tableName, KSQL), 1, 300);
             }
