@@ -102,7 +102,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             {
                 // dyFilter["FProductSumTypeId"] is dereferenced without a null check, so this
                 // throws if the filter form does not supply that field.
-                if (((object)dyFilter["FProductSumTypeId"]).ToString().ToUpper() == "1")
+                if (dyFilter["FProductSumTypeId"].ToString().ToUpper() == "1")
                 {
                     base.View.GetControl("FSummaryType").Text = ResManager.LoadKDString("－－部门出品数量分析－－", "016054000000440", SubSystemType.BD, new object[0]);
                     base.View.GetControl("FSummaryType1").Text = ResManager.LoadKDString("－－部门营业金额分析－－", "016054000000441", SubSystemType.BD, new object[0]);
@@ -138,9 +138,9 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 this.View.Model.SetValue("FEndDate", Convert.ToDateTime(GetDataByKey(dyFilter, "FEndDate")).ToShortDateString());
                 this.View.Model.SetValue("FFloorScope", GetTitleScrope(dyFilter["FBeginFloorId"] as DynamicObject, dyFilter["FEndFloorId"] as DynamicObject));
                 this.View.Model.SetValue("FStationScope", GetTitleScrope(dyFilter["FBeginStationId"] as DynamicObject, dyFilter["FEndStationId"] as DynamicObject));
-                this.View.Model.SetValue("FMoreContScope", GetTitleScropeStr(((object)dyFilter["FBeginMoreCont"]).ToString(), ((object)dyFilter["FEndMoreCont"]).ToString()));
-                this.View.Model.SetValue("FReportType", GetTitleReportType(((object)dyFilter["FReportTypeId"]).ToString()));
-                this.View.Model.SetValue("FProductSumType", GetTitleProductSumType(((object)dyFilter["FProductSumTypeId"]).ToString()));
+                this.View.Model.SetValue("FMoreContScope", GetTitleScropeStr(dyFilter["FBeginMoreCont"].ToString(), dyFilter["FEndMoreCont"].ToString()));
+                this.View.Model.SetValue("FReportType", GetTitleReportType(dyFilter["FReportTypeId"].ToString()));
+                this.View.Model.SetValue("FProductSumType", GetTitleProductSumType(dyFilter["FProductSumTypeId"].ToString()));
                 this.View.Model.SetValue("FOrgList", OrgNameList(Convert.ToString(GetDataByKey(dyFilter, "FOrgId"))));
             }
         }
@@ -451,7 +451,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     // FSettleType is read inside the field loop but depends only on the row. The
                     // marker texts must match the service helper's labels exactly, and rows with
                     // any other text keep their default color.
-                    string s = ((object)entryrows[i]["FSettleType"]).ToString();
+                    string s = entryrows[i]["FSettleType"].ToString();
                     if (s == "***营业收入***" || s == "***非营业收入***")
                     {
                         this.View.GetControl<EntryGrid>(entryentity.Key).SetBackcolor(field.Key, @"#A2B5CD", i);
@@ -669,9 +669,9 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         {
             // Null objects, missing values and whitespace-only values all give string.Empty, so
             // callers can test Length > 0.
-            if (dy != null && dy[key] != null && !string.IsNullOrWhiteSpace(((object)dy[key]).ToString()))
+            if (dy != null && dy[key] != null && !string.IsNullOrWhiteSpace(dy[key].ToString()))
             {
-                return ((object)dy[key]).ToString();
+                return dy[key].ToString();
             }
             return string.Empty;
         }
@@ -775,9 +775,9 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 foreach (DynamicObject dy in dyOrgs)
                 {
                     sbOrgs.Append("[");
-                    sbOrgs.Append(((object)dy["FNUMBER"]).ToString());
+                    sbOrgs.Append(dy["FNUMBER"].ToString());
                     sbOrgs.Append("]");
-                    sbOrgs.Append(((object)dy["FNAME"]).ToString());
+                    sbOrgs.Append(dy["FNAME"].ToString());
                     sbOrgs.Append(";");
                 }
                 titleBitch = sbOrgs.ToString();

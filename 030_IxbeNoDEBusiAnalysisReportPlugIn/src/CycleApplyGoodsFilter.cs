@@ -37,7 +37,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FSTOCKORGID":
                     // The stock organization value is converted to text and stored as the
                     // selection before the selected-organization map is rebuilt.
-                    selOrgId = Convert.ToString((object)e.NewValue);
+                    selOrgId = Convert.ToString(e.NewValue);
                     SetDctSelOrgId();
                     break;
                 default:

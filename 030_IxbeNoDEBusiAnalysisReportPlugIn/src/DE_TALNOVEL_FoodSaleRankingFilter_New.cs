@@ -41,7 +41,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FORGIDMUL":
                     // NewValue is either a string array, joined with commas, or a single value
                     // converted to text. FOrgId is then rebuilt from the rows of FOrgIdMul.
-                    string orgid = e.NewValue == null ? string.Empty : (((object)e.NewValue).GetType().Name == "String[]" ? string.Join(",", (string[])(e.NewValue)) : ((object)e.NewValue).ToString());
+                    string orgid = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[])(e.NewValue)) : e.NewValue.ToString());
                     selOrgId = orgid;
                     SetDctSelOrgId();
                     var fOrgIdMul = this.View.Model.GetValue("FOrgIdMul") as DynamicObjectCollection;

@@ -183,7 +183,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 
                     // The department lookup is limited to the use-org chosen in FStockOrgId. Any
                     // existing list filter is replaced, not extended.
-                    string mstId = ((object)this.View.Model.GetValue("FStockOrgId")).ToString();
+                    string mstId = this.View.Model.GetValue("FStockOrgId").ToString();
                     ((ListShowParameter)e.DynamicFormShowParameter).IsIsolationOrg = false;
                     if (mstId != "")
                     {
@@ -213,7 +213,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                             e.Cancel = true;
                             break;
                         }
-                        string mstId = ((object)this.View.Model.GetValue("FStockOrgId")).ToString();
+                        string mstId = this.View.Model.GetValue("FStockOrgId").ToString();
                         if (mstId != "")
                         {
                             e.Filter = String.Format("FUSEORGID IN ({0})", mstId);

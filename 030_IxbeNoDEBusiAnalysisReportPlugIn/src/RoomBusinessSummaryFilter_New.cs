@@ -47,7 +47,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FORGIDMUL":
                     // NewValue arrives either as a string array or as a single value; an array is
                     // joined with commas, for example {"100","101"} becomes "100,101".
-                    string orgid = e.NewValue == null ? string.Empty : (((object)e.NewValue).GetType().Name == "String[]" ? string.Join(",", (string[])(e.NewValue)) : ((object)e.NewValue).ToString());
+                    string orgid = e.NewValue == null ? string.Empty : (e.NewValue.GetType().Name == "String[]" ? string.Join(",", (string[])(e.NewValue)) : e.NewValue.ToString());
                     selOrgId = orgid;
                     SetDctSelOrgId();
                     var fOrgIdMul = this.View.Model.GetValue("FOrgIdMul") as DynamicObjectCollection;
