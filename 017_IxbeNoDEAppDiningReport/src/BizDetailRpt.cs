@@ -467,7 +467,7 @@ namespace IxbeNo.DE.App.Dining.Report
             #region 源数据
             DataTable dt = base.GetReportData(tablename,filter);
 
-            DataTable dt1 = dt.Clone();
+            DataTable resultTable = dt.Clone();
             // A null or empty result is returned as it is, with no renumbering.
             if (dt == null || dt.Rows.Count == 0)
                 return dt;
@@ -502,12 +502,12 @@ namespace IxbeNo.DE.App.Dining.Report
                 // row numbers have no gaps after the select. Each row is copied into the cloned,
                 // empty table.
                 row[ReportProperty.IdentityFieldName] = idx;
-                dt1.ImportRow(row);
+                resultTable.ImportRow(row);
                 idx++;
             }
 
             #endregion
-            return dt1;
+            return resultTable;
         }
 
         #endregion //InheritMethod

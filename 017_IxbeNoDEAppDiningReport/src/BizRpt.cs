@@ -48,7 +48,7 @@ namespace IxbeNo.DE.App.Dining.Report
             {
                 // The options are read for org 1 only. A missing row gives the default: 0 here,
                 // 0.002 for both rates.
-                var opt1 = DBUtils.ExecuteScalar<int>(Context,
+                var clearReportOption = DBUtils.ExecuteScalar<int>(Context,
                             "SELECT STRVALUE FROM SYS_OPTION WHERE FNUMBER = 'OptClearReport' AND FUSEORGID = 1", 0);
 
                 var wxRate = DBUtils.ExecuteScalar<decimal>(Context,
@@ -74,7 +74,7 @@ namespace IxbeNo.DE.App.Dining.Report
 
                 // Every opt1 == 1 branch adds select columns that depend on the matching opt1
                 // joins, such as BK1 and FJDYCashAmt. These branches must change together.
-                if (opt1 == 1)
+                if (clearReportOption == 1)
                 {
                     builder.Append("\t,U1.FDISCUSERNO,U1.FDISCUserName");
                 }
@@ -97,7 +97,7 @@ namespace IxbeNo.DE.App.Dining.Report
                 builder.Append(" ,B.TakeOutCommissionAmt as FTakeOutCommissionAmt");
                 builder.Append(" ,bs1.FZfbsxf,bs1.FWxsxf");
 
-                if (opt1 == 1)
+                if (clearReportOption == 1)
                 {
                     // The CASE branches are tried in order, so the member-discount test wins over
                     // the manual-discount test, and scheme deduction is used only when neither
@@ -115,7 +115,7 @@ namespace IxbeNo.DE.App.Dining.Report
                 builder.Append(" ,R.FTableSeatNum ");
                 builder.Append(" ,TS.FTableNumSum,TS.FTableSeatNumSum ");
 
-                if (opt1 == 1)
+                if (clearReportOption == 1)
                 {
                     builder.Append(" ,BS.FJDYCashAmt ");
                 }
@@ -147,7 +147,7 @@ namespace IxbeNo.DE.App.Dining.Report
                 builder.Append("\tLEFT JOIN (SELECT FShopID,BILLID");
                 builder.Append(",sum(TotalAmt) FTotal,sum(FSchemeDeductedAmt) FSchemeDeductedAmt,sum(FFoodDiscAmt) FFoodDiscAmt FROM POS_BILLFOOD GROUP BY FShopID,BILLID) BK ON B.FShopID=BK.FShopID AND B.BillID=BK.BillID");
 
-                if (opt1 == 1)
+                if (clearReportOption == 1)
                 {
                     // FOR XML PATH joins the distinct scheme entry names into one comma list.
                     // STUFF then drops the leading comma, so each bill keeps one row.
@@ -157,7 +157,7 @@ namespace IxbeNo.DE.App.Dining.Report
                 builder.Append("\tLEFT JOIN (SELECT FShopID,BillID");
                 builder.Append(CrossBlncTypeInfo.Item2);
 
-                if (opt1 == 1)
+                if (clearReportOption == 1)
                 {
                     // Rows with BlncType 'BAMT' are left out of every balance sum.
                     builder.Append(",sum(ISNULL(Debit,0.0)) FDebit,sum(ISNULL(Credit,0.0)) FCredit,sum(ISNULL(Debit,0.0)-ISNULL(Credit,0.0)) FRealAmt," +
@@ -266,7 +266,7 @@ namespace IxbeNo.DE.App.Dining.Report
         {
             get
             {
-                var opt1 = DBUtils.ExecuteScalar<int>(Context,
+                var clearReportOption = DBUtils.ExecuteScalar<int>(Context,
                             "SELECT STRVALUE FROM SYS_OPTION WHERE FNUMBER = 'OptClearReport' AND FUSEORGID = 1", 0);
 
                 // The cached column set is rebuilt when it is empty or when PayWayType is set.
@@ -304,7 +304,7 @@ namespace IxbeNo.DE.App.Dining.Report
 
                         // When OptClearReport is 1, every type except JSFS01_SYS shows debit only.
                         // Otherwise each column is debit minus credit.
-                        if (opt1 == 1)
+                        if (clearReportOption == 1)
                         {
                             if (dr["BLNCTYPE"].ToString() == "JSFS01_SYS")
                             {

@@ -62,9 +62,9 @@ namespace IxbeNo.DE.App.Dining.Report
                 var startTime = Convert.ToDateTime(this.GetDataByKey(param, "FBeginDate"));
                 var startDate = startTime.ToString("yyyy-MM-dd");
                 var endDate = Convert.ToDateTime(this.GetDataByKey(param, "FEndDate")).ToString("yyyy-MM-dd");
-                var array = SysReportBaseServiceExt.GetSplitTableSQL(this.Context, "POS_Bill", startDate, endDate);// 拆分表得到最终的SQL
-                var array2 = SysReportBaseServiceExt.GetSplitTableSQL(this.Context, "POS_BillState", startDate, endDate);// 拆分表得到最终的SQL
-                var array3 = SysReportBaseServiceExt.GetSplitTableSQL(this.Context, "POS_BillBalance", startDate, endDate);// 拆分表得到最终的SQL          
+                var billTableSql = SysReportBaseServiceExt.GetSplitTableSQL(this.Context, "POS_Bill", startDate, endDate);// 拆分表得到最终的SQL
+                var billStateTableSql = SysReportBaseServiceExt.GetSplitTableSQL(this.Context, "POS_BillState", startDate, endDate);// 拆分表得到最终的SQL
+                var billBalanceTableSql = SysReportBaseServiceExt.GetSplitTableSQL(this.Context, "POS_BillBalance", startDate, endDate);// 拆分表得到最终的SQL          
                 var pos_BillFood = SysReportBaseServiceExt.GetSplitTableSQL(this.Context, "POS_BillFood", startDate, endDate);// 拆分表得到最终的SQL          
 
                 var sb = new StringBuilder();
@@ -116,7 +116,7 @@ namespace IxbeNo.DE.App.Dining.Report
                 // 100000+42 becomes "100042", and characters 2 to 6 give "00042".
                 sb.AppendFormat(" FROM (SELECT B.FShopID,B.BillID,substring(convert(char(6),100000 + BS.streamID),2,5) AS FBILLNO, B.RoomNo,B.CloseEmpID,B.ShopDay"
                     + ",BS.PersonNum,BS.ActionTime,BS.DoneTime,BS.OrderAmt,BS.ServAmt,ISNull(BS.RoomAmt,0.0) RoomAmt,BS.DiscAmt,BS.DiscPerAmt,BS.DiscType2,BS.DiscPercent,BS.DiscCouponAmt,B.DiscCouponAmt FDiscCouponAmtDisplay,BS.BillAmt,isnull(BS.BillAmt-BS.TaxNotBillAmt,0) as FTAXAMOUNT ,BS.TaxNotBillAmt ,BS.TaxNotOrderAmt ,BS.TaxNotServAmt"
-                    + " FROM {0} B INNER JOIN {1} BS ON B.FShopID=BS.FShopID AND B.BillStateID=BS.BillStateID AND B.ISREVOKED = 0 AND BS.BillState=49 ) B", array, array2);
+                    + " FROM {0} B INNER JOIN {1} BS ON B.FShopID=BS.FShopID AND B.BillStateID=BS.BillStateID AND B.ISREVOKED = 0 AND BS.BillState=49 ) B", billTableSql, billStateTableSql);
                 sb.Append("\tLEFT JOIN (SELECT a.FORGID,FNUMBER FOrgNumber,FNAME FOrgName FROM T_ORG_ORGANIZATIONS a LEFT JOIN T_ORG_ORGANIZATIONS_L al ON a.FORGID=al.FORGID AND AL.FLocaleID={0}) O ON B.FShopId=O.FOrgID");
                 // A bill matches a time slot by its done-time of day falling between the slot's
                 // start and end. If slots overlap, the bill row is repeated once per matching
@@ -136,7 +136,7 @@ namespace IxbeNo.DE.App.Dining.Report
                 // yields one joined row. FRealAmt is debit minus credit. FCashAmt counts settle
                 // category 1. FTakingAmt and FNotTakingAmt split on whether NOTTAKING is '0' or
                 // null.
-                sb.AppendFormat(",sum(ISNULL(Debit,0.0)) FDebit,sum(ISNULL(Credit,0.0)) FCredit,sum(ISNULL(Debit,0.0)-ISNULL(Credit,0.0)) FRealAmt,sum(CASE BS.FSETTLECATEGORY WHEN 1 THEN ISNULL(debit,0.0) - ISNULL(credit,0.0) ELSE 0.00 END) FCashAmt,sum(CASE WHEN ISNULL(BS.NOTTAKING,'0')='0' THEN ISNULL(debit,0.0) - ISNULL(credit,0.0) ELSE 0.00 END) FTakingAmt,sum(CASE WHEN ISNULL(BS.NOTTAKING,'0')<>'0' THEN ISNULL(debit,0.0) - ISNULL(credit,0.0) ELSE 0.00 END) FNotTakingAmt FROM {0} BB LEFT JOIN T_BD_SETTLETYPE BS ON BB.BLNCTYPE=BS.FNUMBER WHERE BlncType<>'BAMT' GROUP BY FShopID,BillID) BS ON B.FShopID=BS.FShopID AND B.BillID=BS.BillID", array3);//账单支付关联
+                sb.AppendFormat(",sum(ISNULL(Debit,0.0)) FDebit,sum(ISNULL(Credit,0.0)) FCredit,sum(ISNULL(Debit,0.0)-ISNULL(Credit,0.0)) FRealAmt,sum(CASE BS.FSETTLECATEGORY WHEN 1 THEN ISNULL(debit,0.0) - ISNULL(credit,0.0) ELSE 0.00 END) FCashAmt,sum(CASE WHEN ISNULL(BS.NOTTAKING,'0')='0' THEN ISNULL(debit,0.0) - ISNULL(credit,0.0) ELSE 0.00 END) FTakingAmt,sum(CASE WHEN ISNULL(BS.NOTTAKING,'0')<>'0' THEN ISNULL(debit,0.0) - ISNULL(credit,0.0) ELSE 0.00 END) FNotTakingAmt FROM {0} BB LEFT JOIN T_BD_SETTLETYPE BS ON BB.BLNCTYPE=BS.FNUMBER WHERE BlncType<>'BAMT' GROUP BY FShopID,BillID) BS ON B.FShopID=BS.FShopID AND B.BillID=BS.BillID", billBalanceTableSql);//账单支付关联
 
                 sb.Append(" LEFT JOIN POS_BillInvoice BI with (nolock) ON B.FShopID=BI.FShopID AND B.BillID=BI.BillID"); //发票信息
                 // This merges the distinct table move, merge and split notes for each target bill
@@ -221,13 +221,13 @@ namespace IxbeNo.DE.App.Dining.Report
             var ids = new List<string>();
             foreach (var part in Convert.ToString(value).Split(','))
             {
-                var text = part.Trim();
-                if (text.Length > 0)
+                var idText = part.Trim();
+                if (idText.Length > 0)
                 {
                     // Each id is parsed as Int64 before being put into the SQL, so a non-numeric
                     // part throws instead of being inlined. Empty parts are skipped, and an empty
                     // input gives an empty list.
-                    ids.Add(Convert.ToInt64(text).ToString(CultureInfo.InvariantCulture));
+                    ids.Add(Convert.ToInt64(idText).ToString(CultureInfo.InvariantCulture));
                 }
             }
             return string.Join(",", ids);

@@ -283,11 +283,11 @@ namespace IxbeNo.DE.App.Dining.Report
             // supper. When turnover is 0 the rate strings are left unset.
             if (ReportData.Turnover > 0)
             { 
-                decimal percent = Math.Round(ReportData.BreakfastAmount / ReportData.Turnover * 100, 2);
-                ReportData.BreakfastRate = percent.ToString() + "%";
-                decimal percent1 = Math.Round(ReportData.LunchAmount / ReportData.Turnover * 100, 2);
-                ReportData.LunchRate = percent1.ToString() + "%";
-                ReportData.SupperRate = (100 - percent - percent1).ToString() + "%";
+                decimal breakfastPercent = Math.Round(ReportData.BreakfastAmount / ReportData.Turnover * 100, 2);
+                ReportData.BreakfastRate = breakfastPercent.ToString() + "%";
+                decimal lunchPercent = Math.Round(ReportData.LunchAmount / ReportData.Turnover * 100, 2);
+                ReportData.LunchRate = lunchPercent.ToString() + "%";
+                ReportData.SupperRate = (100 - breakfastPercent - lunchPercent).ToString() + "%";
             }
             //堂食招待餐
             sql = @"/*dialect*/ select count(1) as FCount,sum(FAmount) as FAmount
@@ -464,12 +464,12 @@ namespace IxbeNo.DE.App.Dining.Report
             // #TmpBusinessStatusReport only holds bills from the start date onward, so this query
             // can only find rows if that day is in the table. The time comparisons apply to a
             // time-only string.
-            string endDateQian1 = ((DateTime)filter.FilterParameter.CustomFilter["FStartDate"]).AddDays(-1).ToString("yyyy-MM-dd");
+            string previousDay = ((DateTime)filter.FilterParameter.CustomFilter["FStartDate"]).AddDays(-1).ToString("yyyy-MM-dd");
             sql = string.Format(@"/*dialect*/ select isnull(sum(ba.PayAmt),0) as FSeetAmount
                     from #TmpBusinessStatusReport b(nolock)
                     inner join #TmpBillBalance ba(nolock) ON b.BillID = ba.BillID AND b.FShopID = ba.FShopID and ba.BLNCTYPE = 'JSFS01_SYS'
                     where ((b.FTime<'{0} 05:00:00' or b.FTime>'{0} 15:00:00') or b.FMorecont>1) 
-                    and b.SHOPDAY >= '{0}' and b.SHOPDAY <='{0}' {1}", endDateQian1, withSql);
+                    and b.SHOPDAY >= '{0}' and b.SHOPDAY <='{0}' {1}", previousDay, withSql);
             decimal QMan = DBUtils.ExecuteScalar<decimal>(this.Context, sql, 0);
             // Amount to deposit = early + late − last day's late + previous day's late. The daily
             // difference then subtracts the cash and the bank receipts. Example: 800 + 600 − 150 +
@@ -482,10 +482,10 @@ namespace IxbeNo.DE.App.Dining.Report
             // already be set.
             sql = string.Format(@"/*dialect*/ select sum(ba.PayAmt) as FSeetAmount  from #TmpBillBalance ba(nolock)
 		inner join T_BD_SETTLETYPE seet(nolock) on ba.BLNCTYPE = seet.FNUMBER WHERE SEET.FTYPE='1' AND SEET.FSETTLECATEGORY='1'");
-            var dyCol1 = DBUtils.ExecuteDynamicObject(this.Context, sql, null, null, CommandType.Text);
-            if (dyCol1 != null && dyCol1.Any())
+            var settleAmountRows = DBUtils.ExecuteDynamicObject(this.Context, sql, null, null, CommandType.Text);
+            if (settleAmountRows != null && settleAmountRows.Any())
             {
-                ReportData.RealitySumAmount = ReportData.RealFillingAmount + dyCol1.First().GetValue<decimal>("FSeetAmount") - ReportData.ShortageAmount;
+                ReportData.RealitySumAmount = ReportData.RealFillingAmount + settleAmountRows.First().GetValue<decimal>("FSeetAmount") - ReportData.ShortageAmount;
             }
 
             return reportTempTable;

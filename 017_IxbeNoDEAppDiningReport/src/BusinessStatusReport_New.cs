@@ -239,15 +239,15 @@ from POS_BILL_SHOPDAY a
                     // Breakfast and lunch are their own share, e.g. 250 of 1000 gives 25.00%.
                     // Supper is the remainder, so the three shares always add up to 100. With
                     // 25.00 and 40.00, supper is 35.00% whatever SupperAmount holds.
-                    var rate = Math.Round(statusData.BreakfastAmount / statusData.Turnover * 100, 2); 
-                    statusData.BreakfastRate = rate.ToString() + "%";
-                    var rate1 = Math.Round(statusData.LunchAmount / statusData.Turnover * 100, 2);
-                    statusData.LunchRate = rate1.ToString() + "%";
+                    var breakfastRate = Math.Round(statusData.BreakfastAmount / statusData.Turnover * 100, 2); 
+                    statusData.BreakfastRate = breakfastRate.ToString() + "%";
+                    var lunchRate = Math.Round(statusData.LunchAmount / statusData.Turnover * 100, 2);
+                    statusData.LunchRate = lunchRate.ToString() + "%";
                     // When the breakfast and lunch shares are both 0, supper is shown as "0%" and
                     // not as 100%.
-                    if (rate != 0 || rate1 != 0)
+                    if (breakfastRate != 0 || lunchRate != 0)
                     {
-                        statusData.SupperRate = (100 - rate - rate1).ToString() + "%";
+                        statusData.SupperRate = (100 - breakfastRate - lunchRate).ToString() + "%";
                     }
                     else
                     {
@@ -267,13 +267,13 @@ from POS_BILL_SHOPDAY a
                 {
                     // Same rule as the meal periods: the other and take-out shares come from their
                     // amounts, and eat-in is 100 minus both. When both are 0, eat-in is "0%".
-                    var rate = Math.Round(statusData.BesidesAmount / statusData.Turnover * 100, 2);
-                    statusData.BesidesRate = rate.ToString() + "%";
-                    var rate1 = Math.Round(statusData.TakeOutAmount / statusData.Turnover * 100, 2);
-                    statusData.TakeOutRate = rate1.ToString() + "%";
-                    if (rate != 0 || rate1 != 0)
+                    var besidesRate = Math.Round(statusData.BesidesAmount / statusData.Turnover * 100, 2);
+                    statusData.BesidesRate = besidesRate.ToString() + "%";
+                    var takeOutRate = Math.Round(statusData.TakeOutAmount / statusData.Turnover * 100, 2);
+                    statusData.TakeOutRate = takeOutRate.ToString() + "%";
+                    if (besidesRate != 0 || takeOutRate != 0)
                     {
-                        statusData.EatInRate = (100 - rate - rate1).ToString() + "%";
+                        statusData.EatInRate = (100 - besidesRate - takeOutRate).ToString() + "%";
                     }
                     else
                     {

@@ -183,8 +183,8 @@ namespace IxbeNo.DE.App.Dining.Report
                 }
             }
             string condition = " ";
-            DynamicObject customFilter1 = filter.FilterParameter.CustomFilter;
-            if (customFilter1["FRadioGroup"].ToString() == "0")
+            DynamicObject reportCustomFilter = filter.FilterParameter.CustomFilter;
+            if (reportCustomFilter["FRadioGroup"].ToString() == "0")
             {
                 List<string> beginPropNames = new List<string> { "FOrgId", "FBeginDate", "FEndDate", 
                                                                  "FActionTimeTimeFrom", "FActionTimeTimeTo",
@@ -222,7 +222,7 @@ namespace IxbeNo.DE.App.Dining.Report
                                                                 FieldType.FIELD_BEGINNUMBER, FieldType.FIELD_ENDNUMBER};
                 condition = this.GetFilterString(filter, beginPropNames, endPropnames, typeList, true);
             }
-            else if (customFilter1["FRadioGroup"].ToString() == "1")
+            else if (reportCustomFilter["FRadioGroup"].ToString() == "1")
             {
                 List<string> beginPropNames = new List<string> { "FOrgId", "FActionStartDatetime", "FActionEndDatetime", 
                                                                  "FActionTimeTimeFrom", "FActionTimeTimeTo",

@@ -411,24 +411,24 @@ namespace IxbeNo.DE.App.Dining.Report
             s.AppendLine("    UPDATE SET t.FRealFillingAmount = src.FRealFillingAmount;");
             DBUtils.Execute(this.Context, s.ToString());
             //更新现金短缺
-            StringBuilder s1 = new StringBuilder();
-            s1.AppendFormat("MERGE INTO {0} T ", tmpRptTbl);
-            s1.AppendLine(" USING ( SELECT  b.FSHOPID,b.SHOPDAY,b.MORECONT,b.OPENSTATION,sum(b.FInputAmt) as FInputAmt from ");
-            s1.AppendFormat(" (select ");
-            s1.AppendFormat(" FShopID,");
-            s1.AppendFormat(" ShopDay,");
-            s1.AppendFormat(" MoreCont,");
-            s1.AppendFormat(" StationNo as OPENSTATION, ");
-            s1.AppendFormat(" isnull(FInputAmt,0) as FInputAmt ");
-            s1.AppendFormat(" from POS_TrunBlncAmt ");
-            s1.AppendFormat(" ) b where 1=1 ");
-            s1.AppendFormat(this.GetCommonWhere(customFilter));
-            s1.AppendFormat(" group by FSHOPID,SHOPDAY,MORECONT,OPENSTATION");
-            s1.AppendFormat(" ) src ");
-            s1.AppendLine("  ON src.FSHOPID = t.FORGID AND src.SHOPDAY = t.FSHOPDAY and src.MORECONT = t.FMORECONT and src.OPENSTATION = t.FCASHSTATION ");
-            s1.AppendLine("  WHEN MATCHED THEN");
-            s1.AppendLine("    UPDATE SET t.FInputAmt = src.FInputAmt;");
-            DBUtils.Execute(this.Context, s1.ToString());
+            StringBuilder mergeSql = new StringBuilder();
+            mergeSql.AppendFormat("MERGE INTO {0} T ", tmpRptTbl);
+            mergeSql.AppendLine(" USING ( SELECT  b.FSHOPID,b.SHOPDAY,b.MORECONT,b.OPENSTATION,sum(b.FInputAmt) as FInputAmt from ");
+            mergeSql.AppendFormat(" (select ");
+            mergeSql.AppendFormat(" FShopID,");
+            mergeSql.AppendFormat(" ShopDay,");
+            mergeSql.AppendFormat(" MoreCont,");
+            mergeSql.AppendFormat(" StationNo as OPENSTATION, ");
+            mergeSql.AppendFormat(" isnull(FInputAmt,0) as FInputAmt ");
+            mergeSql.AppendFormat(" from POS_TrunBlncAmt ");
+            mergeSql.AppendFormat(" ) b where 1=1 ");
+            mergeSql.AppendFormat(this.GetCommonWhere(customFilter));
+            mergeSql.AppendFormat(" group by FSHOPID,SHOPDAY,MORECONT,OPENSTATION");
+            mergeSql.AppendFormat(" ) src ");
+            mergeSql.AppendLine("  ON src.FSHOPID = t.FORGID AND src.SHOPDAY = t.FSHOPDAY and src.MORECONT = t.FMORECONT and src.OPENSTATION = t.FCASHSTATION ");
+            mergeSql.AppendLine("  WHEN MATCHED THEN");
+            mergeSql.AppendLine("    UPDATE SET t.FInputAmt = src.FInputAmt;");
+            DBUtils.Execute(this.Context, mergeSql.ToString());
 
         }
         /// <summary>

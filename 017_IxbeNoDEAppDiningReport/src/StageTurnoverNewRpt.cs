@@ -315,10 +315,10 @@ namespace IxbeNo.DE.App.Dining.Report
             if(temp.Count > 0)
             {
                 var oldStartDate = startDate;
-                foreach (var orgId2 in orgIds)
+                foreach (var shopOrgId in orgIds)
                 {
                     startDate = oldStartDate;
-                    var amountbd = temp.Where(o => o.GetDynamicObjectItemValue<string>("F_BHR_OrgId") == orgId2)
+                    var amountbd = temp.Where(o => o.GetDynamicObjectItemValue<string>("F_BHR_OrgId") == shopOrgId)
                     .Sum(item => Convert.ToDecimal(item["F_BHR_ATurnover"]));
                     var sumTradeAmount = 0m;
                     var totalTradeTimes = 0M;
@@ -336,18 +336,18 @@ namespace IxbeNo.DE.App.Dining.Report
                             var rangBillData = temp.Where(item =>
                             Convert.ToDateTime(item["F_BHR_TimeTnterval"]) >= startDate
                             && Convert.ToDateTime(item["F_BHR_TimeTnterval"]) < periodEndDate
-                            && item.GetDynamicObjectItemValue<string>("F_BHR_OrgId") == orgId2).ToList();
+                            && item.GetDynamicObjectItemValue<string>("F_BHR_OrgId") == shopOrgId).ToList();
                             orgBillData.AddRange(rangBillData);
                             // 相加每天相同时间段的数据
                             for (int i = 0; i < (endDate.Date - startDate.Date).Days; i++)
                             {
                                 if (start.AddDays(1) > endDate)
                                     break;
-                                var rangBillData2 = temp.Where(item =>
+                                var nextDayBillData = temp.Where(item =>
                                 Convert.ToDateTime(item["F_BHR_TimeTnterval"]) >= start.AddDays(1)
                                 && Convert.ToDateTime(item["F_BHR_TimeTnterval"]) < end.AddDays(1)
-                                && item.GetDynamicObjectItemValue<string>("F_BHR_OrgId") == orgId2).ToList();
-                                orgBillData.AddRange(rangBillData2);
+                                && item.GetDynamicObjectItemValue<string>("F_BHR_OrgId") == shopOrgId).ToList();
+                                orgBillData.AddRange(nextDayBillData);
                                 start = start.AddDays(1);
                                 end = end.AddDays(1);
                             }
@@ -357,7 +357,7 @@ namespace IxbeNo.DE.App.Dining.Report
                             orgBillData = temp.Where(item =>
                             Convert.ToDateTime(item["F_BHR_TimeTnterval"]) >= startDate
                             && Convert.ToDateTime(item["F_BHR_TimeTnterval"]) < periodEndDate
-                            && item.GetDynamicObjectItemValue<string>("F_BHR_OrgId") == orgId2).ToList();
+                            && item.GetDynamicObjectItemValue<string>("F_BHR_OrgId") == shopOrgId).ToList();
                         }
 
                         decimal sumTurnover = 0m;
@@ -375,7 +375,7 @@ namespace IxbeNo.DE.App.Dining.Report
                         List<Tuple<long, long>> waimaiList = new List<Tuple<long, long>>();
                         List<Tuple<long, long>> waidaiList = new List<Tuple<long, long>>();
 
-                        var org = orgs.First(o => o.GetDynamicObjectItemValue<string>("Id") == orgId2);     // 取门店
+                        var org = orgs.First(o => o.GetDynamicObjectItemValue<string>("Id") == shopOrgId);     // 取门店
 
                         var orgNo = org["Number"];
                         var orgName = org["Name"];

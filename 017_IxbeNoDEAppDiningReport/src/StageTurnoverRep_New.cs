@@ -387,7 +387,7 @@ namespace IxbeNo.DE.App.Dining.Report
                             //交易时间
                             var tradingTime = 0;
                             //交易时间
-                            var tradingTime2 = 0.00M;
+                            var dineInTradingTime = 0.00M;
                             //就餐人数
                             var theNumber = 0.00M;
 
@@ -447,7 +447,7 @@ namespace IxbeNo.DE.App.Dining.Report
                                 oBMoumts = o.GetDynamicObjectItemValue("F_BHR_ATurnover", 0.00M) - o.GetDynamicObjectItemValue("WDAoumut", 0.00M) - o.GetDynamicObjectItemValue("WMAoumut", 0.00M);
                                 if (oBMoumts > 0.00M)
                                 {
-                                    tradingTime2 = tradingTime - wmTc - wdTc;
+                                    dineInTradingTime = tradingTime - wmTc - wdTc;
                                     pTc += oBMoumts;
                                 }
                             }
@@ -517,7 +517,7 @@ namespace IxbeNo.DE.App.Dining.Report
                                     rw["F_BHR_PerCapAmount"] = System.Convert.ToDecimal(atumover / theNumber);
 
                                 }
-                                rw["F_BHR_TSTC"] = tradingTime2;
+                                rw["F_BHR_TSTC"] = dineInTradingTime;
                                 rw["F_BHR_TSAmount"] = pTc;
                                 rw["F_BHR_WDTC"] = wdTc;
                                 rw["F_BHR_WDAmount"] = wdBa;

@@ -195,24 +195,24 @@
             //获取报表头显示内容 
             public override ReportTitles GetReportTitles(IRptParams filter)
             {
-                DynamicObject list = filter.FilterParameter.CustomFilter;
+                DynamicObject customFilter = filter.FilterParameter.CustomFilter;
                 // With no shop chosen, the titles come from the base class, and no date or range
                 // titles are added.
-                if (list["FOrgId"] == null || string.IsNullOrWhiteSpace(list["FOrgId"].ToString()))
+                if (customFilter["FOrgId"] == null || string.IsNullOrWhiteSpace(customFilter["FOrgId"].ToString()))
                 {
                     return base.GetReportTitles(filter);//如果没录入组织号，就传递查询融合的Title
                 }
                 ReportTitles title = new ReportTitles();
                 //不指定组织则日期为空  
-                if (this.GetDataByKey(list, "FOrgId").Length > 0)
+                if (this.GetDataByKey(customFilter, "FOrgId").Length > 0)
                 {
-                    if (!string.IsNullOrWhiteSpace(this.GetDataByKey(list, "FBeginDate")))
+                    if (!string.IsNullOrWhiteSpace(this.GetDataByKey(customFilter, "FBeginDate")))
                     {
-                        title.AddTitle("FBeginDate", Convert.ToDateTime(this.GetDataByKey(list, "FBeginDate")).ToShortDateString());
+                        title.AddTitle("FBeginDate", Convert.ToDateTime(this.GetDataByKey(customFilter, "FBeginDate")).ToShortDateString());
                     }
-                    if (!string.IsNullOrWhiteSpace(this.GetDataByKey(list, "FEndDate")))
+                    if (!string.IsNullOrWhiteSpace(this.GetDataByKey(customFilter, "FEndDate")))
                     {
-                        title.AddTitle("FEndDate", Convert.ToDateTime(this.GetDataByKey(list, "FEndDate")).ToShortDateString());
+                        title.AddTitle("FEndDate", Convert.ToDateTime(this.GetDataByKey(customFilter, "FEndDate")).ToShortDateString());
                     }
                     // The room, department, kind and dish ranges are added even when empty, so
                     // these headers always appear once a shop is chosen.

@@ -91,9 +91,9 @@ namespace IxbeNo.DE.App.Dining.Report.FoodCause
         {
             get
             {
-                List<DecimalControlField> list = base.DecimalControlList;
+                List<DecimalControlField> decimalControlFields = base.DecimalControlList;
                 DecimalControlField decimalControlField = null;
-                List<string> list2 = new List<string>
+                List<string> fieldKeys = new List<string>
                 {
                     "FPrice",
                     "FCauseQty",
@@ -104,14 +104,14 @@ namespace IxbeNo.DE.App.Dining.Report.FoodCause
                 };
                 // Every listed amount, quantity and rate takes its decimal places from the row's
                 // FDecimal, which is why FDecimal is also selected and grouped on.
-                foreach (string item in list2)
+                foreach (string item in fieldKeys)
                 {
                     decimalControlField = new DecimalControlField();
                     decimalControlField.ByDecimalControlFieldName = item;
                     decimalControlField.DecimalControlFieldName = "FDecimal";
-                    list.Add(decimalControlField);
+                    decimalControlFields.Add(decimalControlField);
                 }
-                return list;
+                return decimalControlFields;
             }
         }
 
