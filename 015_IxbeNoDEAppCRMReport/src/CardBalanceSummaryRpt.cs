@@ -334,30 +334,30 @@ namespace IxbeNo.DE.App.CRM.Report
             header.AddChild("FENDTIME", new LocaleValue(ResManager.LoadKDString("有效期至","016024000000474",SubSystemType.CRM), base.Context.UserLocale.LCID), SqlStorageType.SqlDatetime, true);
             header.AddChild("FCreatorOrgName", new LocaleValue(ResManager.LoadKDString("开卡组织","016024000000475",SubSystemType.CRM), base.Context.UserLocale.LCID), SqlStorageType.Sqlvarchar, true);
             header.AddChild("FACTIVEDATE", new LocaleValue(ResManager.LoadKDString("开卡日期","016024000000476",SubSystemType.CRM), base.Context.UserLocale.LCID), SqlStorageType.SqlDatetime, true);
-            var group1 = header.AddChild();
-            group1.Caption = new LocaleValue(ResManager.LoadKDString("期初余额","016024000000478",SubSystemType.CRM), base.Context.UserLocale.LCID);
-            group1.AddChild("FLASTPRINCIPALBALANCE", new LocaleValue(ResManager.LoadKDString("本金","016024000000479",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
-            group1.AddChild("FLASTPRESENTBALANCE", new LocaleValue(ResManager.LoadKDString("赠送","016024000000480",SubSystemType.CRM), base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            group1.AddChild("FLASTUSABLETOTALSCORE", new LocaleValue(ResManager.LoadKDString("积分","016024000000481",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
+            var openingBalanceHeader = header.AddChild();
+            openingBalanceHeader.Caption = new LocaleValue(ResManager.LoadKDString("期初余额","016024000000478",SubSystemType.CRM), base.Context.UserLocale.LCID);
+            openingBalanceHeader.AddChild("FLASTPRINCIPALBALANCE", new LocaleValue(ResManager.LoadKDString("本金","016024000000479",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
+            openingBalanceHeader.AddChild("FLASTPRESENTBALANCE", new LocaleValue(ResManager.LoadKDString("赠送","016024000000480",SubSystemType.CRM), base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            openingBalanceHeader.AddChild("FLASTUSABLETOTALSCORE", new LocaleValue(ResManager.LoadKDString("积分","016024000000481",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
 
-            var group2 = header.AddChild();
-            group2.Caption = new LocaleValue(ResManager.LoadKDString("本期收入","016024000000482",SubSystemType.CRM), base.Context.UserLocale.LCID);
-            group2.AddChild("FREALFILLINGAMOUNT", new LocaleValue(ResManager.LoadKDString("本金","016024000000479",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
-            group2.AddChild("FPRESENTAMOUNT", new LocaleValue(ResManager.LoadKDString("赠送","016024000000480",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
-            group2.AddChild("FPOINTDECIMAL", new LocaleValue(ResManager.LoadKDString("积分","016024000000481",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
+            var incomeHeader = header.AddChild();
+            incomeHeader.Caption = new LocaleValue(ResManager.LoadKDString("本期收入","016024000000482",SubSystemType.CRM), base.Context.UserLocale.LCID);
+            incomeHeader.AddChild("FREALFILLINGAMOUNT", new LocaleValue(ResManager.LoadKDString("本金","016024000000479",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
+            incomeHeader.AddChild("FPRESENTAMOUNT", new LocaleValue(ResManager.LoadKDString("赠送","016024000000480",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
+            incomeHeader.AddChild("FPOINTDECIMAL", new LocaleValue(ResManager.LoadKDString("积分","016024000000481",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
 
-            var group3 = header.AddChild();
-            group3.Caption = new LocaleValue(ResManager.LoadKDString("本期支出","016024000000483",SubSystemType.CRM), base.Context.UserLocale.LCID);
-            group3.AddChild("FRELCONSUMEAMOUNT", new LocaleValue(ResManager.LoadKDString("本金","016024000000479",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
-            group3.AddChild("FPRESENTCONSUMEAMOUNT", new LocaleValue(ResManager.LoadKDString("赠送","016024000000480",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
-            group3.AddChild("FDEDUCTIONDECIMAL", new LocaleValue(ResManager.LoadKDString("积分","016024000000481",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
+            var expenseHeader = header.AddChild();
+            expenseHeader.Caption = new LocaleValue(ResManager.LoadKDString("本期支出","016024000000483",SubSystemType.CRM), base.Context.UserLocale.LCID);
+            expenseHeader.AddChild("FRELCONSUMEAMOUNT", new LocaleValue(ResManager.LoadKDString("本金","016024000000479",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
+            expenseHeader.AddChild("FPRESENTCONSUMEAMOUNT", new LocaleValue(ResManager.LoadKDString("赠送","016024000000480",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
+            expenseHeader.AddChild("FDEDUCTIONDECIMAL", new LocaleValue(ResManager.LoadKDString("积分","016024000000481",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
 
-            var group4 = header.AddChild();
-            group4.Caption = new LocaleValue(ResManager.LoadKDString("期末结余","016024000000485",SubSystemType.CRM), base.Context.UserLocale.LCID);
-            group4.AddChild("FCURRENTBALANCE", new LocaleValue(ResManager.LoadKDString("卡余额","016024000000486",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
-            group4.AddChild("FPRINCIPALBALANCE", new LocaleValue(ResManager.LoadKDString("本金","016024000000479",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
-            group4.AddChild("FPRESENTBALANCE", new LocaleValue(ResManager.LoadKDString("赠送","016024000000480",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
-            group4.AddChild("FUSABLETOTALSCORE", new LocaleValue(ResManager.LoadKDString("积分","016024000000481",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
+            var closingBalanceHeader = header.AddChild();
+            closingBalanceHeader.Caption = new LocaleValue(ResManager.LoadKDString("期末结余","016024000000485",SubSystemType.CRM), base.Context.UserLocale.LCID);
+            closingBalanceHeader.AddChild("FCURRENTBALANCE", new LocaleValue(ResManager.LoadKDString("卡余额","016024000000486",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
+            closingBalanceHeader.AddChild("FPRINCIPALBALANCE", new LocaleValue(ResManager.LoadKDString("本金","016024000000479",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
+            closingBalanceHeader.AddChild("FPRESENTBALANCE", new LocaleValue(ResManager.LoadKDString("赠送","016024000000480",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
+            closingBalanceHeader.AddChild("FUSABLETOTALSCORE", new LocaleValue(ResManager.LoadKDString("积分","016024000000481",SubSystemType.CRM), base.Context.UserLocale.LCID),  SqlStorageType.SqlDecimal, true);
 
             return header;
         }

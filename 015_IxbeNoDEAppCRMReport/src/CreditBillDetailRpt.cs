@@ -96,9 +96,9 @@ namespace IxbeNo.DE.App.CRM.Report
         private void SetRptData(string tableName, IRptParams filter)
         {
             List<SqlObject> lstSql = new List<SqlObject>();
-            StringBuilder tempSql1 = new StringBuilder();
-            tempSql1.AppendLine(GetRptDataSql(tableName, filter));
-            lstSql.Add(new SqlObject(tempSql1.ToString(), new List<SqlParam>()));
+            StringBuilder rptDataSql = new StringBuilder();
+            rptDataSql.AppendLine(GetRptDataSql(tableName, filter));
+            lstSql.Add(new SqlObject(rptDataSql.ToString(), new List<SqlParam>()));
             DBUtils.ExecuteBatch(this.Context, lstSql);
         }
 
@@ -212,10 +212,10 @@ namespace IxbeNo.DE.App.CRM.Report
             sb.AppendLine("     FORDER  VARCHAR(10) not null default(''), --排序");
             sb.AppendLine("     FSUMSORT  INT  default(0) --0：明细行，100:小计 101：合计，");          
             sb.AppendLine(@" ) ");
-            using (KDTransactionScope transactionScope2 = new KDTransactionScope(TransactionScopeOption.RequiresNew))
+            using (KDTransactionScope transactionScope = new KDTransactionScope(TransactionScopeOption.RequiresNew))
             {
                 DBUtils.Execute(this.Context, sb.ToString());
-                transactionScope2.Complete();
+                transactionScope.Complete();
             }
         }
 
@@ -266,7 +266,7 @@ namespace IxbeNo.DE.App.CRM.Report
             tempSql.AppendLine("     FORDER, --排序");
             tempSql.AppendLine("     FSUMSORT --0：明细行，100:小计 101：合计，");
             tempSql.AppendLine(@" )");            
-            string create1 = @"
+            string creditSelectSql = @"
             SELECT E.* FROM (
                 SELECT 
                     TCC.FDate AS FDate,						            --挂账业务日期 
@@ -324,12 +324,12 @@ namespace IxbeNo.DE.App.CRM.Report
                     LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L TBALG ON TBALG.FENTRYID = TCG.FLEVELID AND TBALG.FLOCALEID = {2}
                     WHERE TCC.FDOCUMENTSTATUS = 'C' AND TCC.FBILLNO NOT IN (SELECT DISTINCT FSOURCEBILLNO FROM T_CRM_CreditBillChangeBill) 
             ) E WHERE 1=1 {0} {1} ";
-            tempSql.AppendLine(string.Format(create1, GetWhere(filter),getAdvancedWhere(filter),base.Context.UserLocale.LCID.ToString()));
+            tempSql.AppendLine(string.Format(creditSelectSql, GetWhere(filter),getAdvancedWhere(filter),base.Context.UserLocale.LCID.ToString()));
             
-            using (KDTransactionScope transactionScope2 = new KDTransactionScope(TransactionScopeOption.RequiresNew))
+            using (KDTransactionScope transactionScope = new KDTransactionScope(TransactionScopeOption.RequiresNew))
             {
                 DBUtils.Execute(this.Context, tempSql.ToString());
-                transactionScope2.Complete();
+                transactionScope.Complete();
             }
         }
         #endregion
@@ -381,7 +381,7 @@ namespace IxbeNo.DE.App.CRM.Report
             tempSql.AppendLine("     FORDER, --排序");
             tempSql.AppendLine("     FSUMSORT --0：明细行，100:小计 101：合计，");
             tempSql.AppendLine(@" )");
-            string create2 = @"
+            string receivedSelectSql = @"
             SELECT E.* FROM (
                 SELECT  
                     TCC.FDate AS FDate,						            --挂账业务日期 
@@ -443,12 +443,12 @@ namespace IxbeNo.DE.App.CRM.Report
                     LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L TBALG ON TBALG.FENTRYID = TCG.FLEVELID AND TBALG.FLOCALEID = {2}  
                     WHERE TCR.FDOCUMENTSTATUS = 'C' 
             ) E WHERE 1=1 {0} {1} ";
-            tempSql.AppendLine(string.Format(create2, GetWhere(filter), getAdvancedWhere(filter), base.Context.UserLocale.LCID.ToString()));
+            tempSql.AppendLine(string.Format(receivedSelectSql, GetWhere(filter), getAdvancedWhere(filter), base.Context.UserLocale.LCID.ToString()));
 
-            using (KDTransactionScope transactionScope2 = new KDTransactionScope(TransactionScopeOption.RequiresNew))
+            using (KDTransactionScope transactionScope = new KDTransactionScope(TransactionScopeOption.RequiresNew))
             {
                 DBUtils.Execute(this.Context, tempSql.ToString());
-                transactionScope2.Complete();
+                transactionScope.Complete();
             }
         }
         #endregion
@@ -664,12 +664,12 @@ namespace IxbeNo.DE.App.CRM.Report
                         }
                         withdata = i;
                         orderamout = 0;
-                        decimal ss1 = Convert.ToDecimal(originalData.Rows[i]["FBillAmount"]);
+                        decimal billAmount = Convert.ToDecimal(originalData.Rows[i]["FBillAmount"]);
                     }
 
                     if (originalData.Rows[i]["FORDER"] != DBNull.Value && Convert.ToInt32(originalData.Rows[i]["FORDER"]) == 0)
                     {
-                        decimal ss1 = Convert.ToDecimal(originalData.Rows[i]["FReceivableAmt"]);
+                        decimal receivableAmt = Convert.ToDecimal(originalData.Rows[i]["FReceivableAmt"]);
                         orderamout = orderamout + Convert.ToDecimal(originalData.Rows[i]["FReceivedAmt"]);
 
                         //明细重复不显示

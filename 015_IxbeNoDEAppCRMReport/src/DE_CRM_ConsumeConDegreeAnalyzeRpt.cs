@@ -43,9 +43,9 @@ namespace IxbeNo.DE.App.CRM.Report
             header.AddChild("FORGID", new LocaleValue("组织"));
             header.AddChild("FGuestNo", new LocaleValue("会员编号"));
             header.AddChild("FGuestName", new LocaleValue("会员姓名"));
-            var header2 = header.AddChild();
-            header2.AddChild("FConTriCount", new LocaleValue(ResManager.LoadKDString("贡献次数", "016024000000479", SubSystemType.CRM), base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            header2.AddChild("FConTriMOUNT", new LocaleValue(ResManager.LoadKDString("贡献金额", "016024000000479", SubSystemType.CRM), base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            var contributionHeader = header.AddChild();
+            contributionHeader.AddChild("FConTriCount", new LocaleValue(ResManager.LoadKDString("贡献次数", "016024000000479", SubSystemType.CRM), base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            contributionHeader.AddChild("FConTriMOUNT", new LocaleValue(ResManager.LoadKDString("贡献金额", "016024000000479", SubSystemType.CRM), base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
             return header;
         }
 

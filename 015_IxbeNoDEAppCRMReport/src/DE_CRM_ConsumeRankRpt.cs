@@ -470,11 +470,11 @@ namespace IxbeNo.DE.App.CRM.Report
         protected void SetDecimalControl()
         {
             List<DecimalControlField> decimalControlField = new List<DecimalControlField>();
-            DecimalControlField row1 = new DecimalControlField();
+            DecimalControlField posBillAmtDecimal = new DecimalControlField();
             // FPosBillAmt takes its decimal places from the FDecimal field.
-            row1.ByDecimalControlFieldName = "FPosBillAmt";
-            row1.DecimalControlFieldName = "FDecimal";            
-            decimalControlField.Add(row1);
+            posBillAmtDecimal.ByDecimalControlFieldName = "FPosBillAmt";
+            posBillAmtDecimal.DecimalControlFieldName = "FDecimal";            
+            decimalControlField.Add(posBillAmtDecimal);
             this.ReportProperty.DecimalControlFieldList = decimalControlField;
         }
 

@@ -69,22 +69,22 @@ namespace IxbeNo.DE.App.CRM.Report
             DynamicObject customFilter = filter.FilterParameter.CustomFilter;
             reportHeader.AddChild("FDoneOrgName", new LocaleValue(ResManager.LoadKDString("业务发生组织", "016024000000476", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID), SqlStorageType.Sqlvarchar, true);
             reportHeader.AddChild("FDate", new LocaleValue(ResManager.LoadKDString("业务日期", "016024000000477", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID), SqlStorageType.Sqldatetime, true);
-            ListHeader listHeader = reportHeader.AddChild();
-            listHeader.Caption = new LocaleValue(ResManager.LoadKDString("期初余额", "016024000000478", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID);
-            listHeader.AddChild("FLASTPRINCIPALBALANCE", new LocaleValue(ResManager.LoadKDString("本金", "016024000000479", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
-            listHeader.AddChild("FLASTPRESENTBALANCE", new LocaleValue(ResManager.LoadKDString("赠送", "016024000000480", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
-            ListHeader listHeader1 = reportHeader.AddChild();
-            listHeader1.Caption = new LocaleValue(ResManager.LoadKDString("本期收入", "016024000000482", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID);
-            listHeader1.AddChild("FREALFILLINGAMOUNT", new LocaleValue(ResManager.LoadKDString("本金", "016024000000479", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
-            listHeader1.AddChild("FPRESENTAMOUNT", new LocaleValue(ResManager.LoadKDString("赠送", "016024000000480", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
-            ListHeader listHeader2 = reportHeader.AddChild();
-            listHeader2.Caption = new LocaleValue(ResManager.LoadKDString("本期支出", "016024000000483", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID);
-            listHeader2.AddChild("FRELCONSUMEAMOUNT", new LocaleValue(ResManager.LoadKDString("本金", "016024000000479", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
-            listHeader2.AddChild("FPRESENTCONSUMEAMOUNT", new LocaleValue(ResManager.LoadKDString("赠送", "016024000000480", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
-            ListHeader listHeader3 = reportHeader.AddChild();
-            listHeader3.Caption = new LocaleValue(ResManager.LoadKDString("期末结余", "016024000000485", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID);
-            listHeader3.AddChild("FPRINCIPALBALANCE", new LocaleValue(ResManager.LoadKDString("本金", "016024000000479", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
-            listHeader3.AddChild("FPRESENTBALANCE", new LocaleValue(ResManager.LoadKDString("赠送", "016024000000480", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
+            ListHeader openingBalanceHeader = reportHeader.AddChild();
+            openingBalanceHeader.Caption = new LocaleValue(ResManager.LoadKDString("期初余额", "016024000000478", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID);
+            openingBalanceHeader.AddChild("FLASTPRINCIPALBALANCE", new LocaleValue(ResManager.LoadKDString("本金", "016024000000479", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
+            openingBalanceHeader.AddChild("FLASTPRESENTBALANCE", new LocaleValue(ResManager.LoadKDString("赠送", "016024000000480", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
+            ListHeader incomeHeader = reportHeader.AddChild();
+            incomeHeader.Caption = new LocaleValue(ResManager.LoadKDString("本期收入", "016024000000482", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID);
+            incomeHeader.AddChild("FREALFILLINGAMOUNT", new LocaleValue(ResManager.LoadKDString("本金", "016024000000479", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
+            incomeHeader.AddChild("FPRESENTAMOUNT", new LocaleValue(ResManager.LoadKDString("赠送", "016024000000480", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
+            ListHeader expenseHeader = reportHeader.AddChild();
+            expenseHeader.Caption = new LocaleValue(ResManager.LoadKDString("本期支出", "016024000000483", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID);
+            expenseHeader.AddChild("FRELCONSUMEAMOUNT", new LocaleValue(ResManager.LoadKDString("本金", "016024000000479", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
+            expenseHeader.AddChild("FPRESENTCONSUMEAMOUNT", new LocaleValue(ResManager.LoadKDString("赠送", "016024000000480", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
+            ListHeader closingBalanceHeader = reportHeader.AddChild();
+            closingBalanceHeader.Caption = new LocaleValue(ResManager.LoadKDString("期末结余", "016024000000485", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID);
+            closingBalanceHeader.AddChild("FPRINCIPALBALANCE", new LocaleValue(ResManager.LoadKDString("本金", "016024000000479", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
+            closingBalanceHeader.AddChild("FPRESENTBALANCE", new LocaleValue(ResManager.LoadKDString("赠送", "016024000000480", SubSystemType.FI, new object[0]), base.Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
             return reportHeader;
         }
         public override void BuilderReportSqlAndTempTable(IRptParams filter, string tableName)

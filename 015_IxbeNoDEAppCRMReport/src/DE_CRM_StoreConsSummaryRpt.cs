@@ -62,26 +62,26 @@ namespace IxbeNo.DE.App.CRM.Report
             DynamicObject parameter = filter.FilterParameter.CustomFilter;
 
             header.AddChild("FDoneOrgName", new LocaleValue(ResManager.LoadKDString("业务发生组织", "016024000000476", SubSystemType.CRM), this.Context.UserLocale.LCID));
-            ListHeader group2 = header.AddChild();
-            group2.Caption = new LocaleValue(ResManager.LoadKDString("期初余额", "016024000000478", SubSystemType.CRM), this.Context.UserLocale.LCID);
-            group2.AddChild("FLASTPRINCIPALBALANCE", new LocaleValue(ResManager.LoadKDString("本金", "016024000000479", SubSystemType.CRM), this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
-            group2.AddChild("FLASTPRESENTBALANCE", new LocaleValue(ResManager.LoadKDString("赠送", "016024000000480", SubSystemType.CRM), this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
+            ListHeader openingBalanceHeader = header.AddChild();
+            openingBalanceHeader.Caption = new LocaleValue(ResManager.LoadKDString("期初余额", "016024000000478", SubSystemType.CRM), this.Context.UserLocale.LCID);
+            openingBalanceHeader.AddChild("FLASTPRINCIPALBALANCE", new LocaleValue(ResManager.LoadKDString("本金", "016024000000479", SubSystemType.CRM), this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
+            openingBalanceHeader.AddChild("FLASTPRESENTBALANCE", new LocaleValue(ResManager.LoadKDString("赠送", "016024000000480", SubSystemType.CRM), this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
             
-            ListHeader groupA = header.AddChild();
-            groupA.Caption = new LocaleValue(ResManager.LoadKDString("本期收入", "016024000000482", SubSystemType.CRM), this.Context.UserLocale.LCID);
-            groupA.AddChild("FREALFILLINGAMOUNT", new LocaleValue(ResManager.LoadKDString("本金", "016024000000479", SubSystemType.CRM), this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
-            groupA.AddChild("FPRESENTAMOUNT", new LocaleValue(ResManager.LoadKDString("赠送", "016024000000480", SubSystemType.CRM), this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
+            ListHeader incomeHeader = header.AddChild();
+            incomeHeader.Caption = new LocaleValue(ResManager.LoadKDString("本期收入", "016024000000482", SubSystemType.CRM), this.Context.UserLocale.LCID);
+            incomeHeader.AddChild("FREALFILLINGAMOUNT", new LocaleValue(ResManager.LoadKDString("本金", "016024000000479", SubSystemType.CRM), this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
+            incomeHeader.AddChild("FPRESENTAMOUNT", new LocaleValue(ResManager.LoadKDString("赠送", "016024000000480", SubSystemType.CRM), this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
             
-            ListHeader groupB = header.AddChild();
-            groupB.Caption = new LocaleValue(ResManager.LoadKDString("本期支出", "016024000000483", SubSystemType.CRM), this.Context.UserLocale.LCID);
-            groupB.AddChild("FRELCONSUMEAMOUNT", new LocaleValue(ResManager.LoadKDString("本金", "016024000000479", SubSystemType.CRM), this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
-            groupB.AddChild("FPRESENTCONSUMEAMOUNT", new LocaleValue(ResManager.LoadKDString("赠送", "016024000000480", SubSystemType.CRM), this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
+            ListHeader expenseHeader = header.AddChild();
+            expenseHeader.Caption = new LocaleValue(ResManager.LoadKDString("本期支出", "016024000000483", SubSystemType.CRM), this.Context.UserLocale.LCID);
+            expenseHeader.AddChild("FRELCONSUMEAMOUNT", new LocaleValue(ResManager.LoadKDString("本金", "016024000000479", SubSystemType.CRM), this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
+            expenseHeader.AddChild("FPRESENTCONSUMEAMOUNT", new LocaleValue(ResManager.LoadKDString("赠送", "016024000000480", SubSystemType.CRM), this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
 
 
-            ListHeader groupC = header.AddChild();
-            groupC.Caption = new LocaleValue(ResManager.LoadKDString("期末结余", "016024000000485", SubSystemType.CRM), this.Context.UserLocale.LCID);
-            groupC.AddChild("FPRINCIPALBALANCE", new LocaleValue(ResManager.LoadKDString("本金", "016024000000479", SubSystemType.CRM), this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
-            groupC.AddChild("FPRESENTBALANCE", new LocaleValue(ResManager.LoadKDString("赠送", "016024000000480", SubSystemType.CRM), this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);            
+            ListHeader closingBalanceHeader = header.AddChild();
+            closingBalanceHeader.Caption = new LocaleValue(ResManager.LoadKDString("期末结余", "016024000000485", SubSystemType.CRM), this.Context.UserLocale.LCID);
+            closingBalanceHeader.AddChild("FPRINCIPALBALANCE", new LocaleValue(ResManager.LoadKDString("本金", "016024000000479", SubSystemType.CRM), this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
+            closingBalanceHeader.AddChild("FPRESENTBALANCE", new LocaleValue(ResManager.LoadKDString("赠送", "016024000000480", SubSystemType.CRM), this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);            
             return header;
         }
 

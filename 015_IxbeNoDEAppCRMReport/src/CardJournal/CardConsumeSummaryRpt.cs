@@ -64,18 +64,18 @@ namespace IxbeNo.DE.App.CRM.Report.CardJournal
             control.ByDecimalControlFieldName = "FBILLAMT";
             control.DecimalControlFieldName = "FAmountDecimal";
             list.Add(control);
-            DecimalControlField control1 = new DecimalControlField();
-            control1.ByDecimalControlFieldName = "FSUMQTY";
-            control1.DecimalControlFieldName = "FQTYDecimalControl";
-            list.Add(control1);
-            control1 = new DecimalControlField();
-            control1.ByDecimalControlFieldName = "FPRICE";
-            control1.DecimalControlFieldName = "FPRICEDecimalControl";
-            list.Add(control1);
-            control1 = new DecimalControlField();
-            control1.ByDecimalControlFieldName = "FTOTALPRICE";
-            control1.DecimalControlFieldName = "FPRICEDecimalControl";
-            list.Add(control1);
+            DecimalControlField foodDecimalControl = new DecimalControlField();
+            foodDecimalControl.ByDecimalControlFieldName = "FSUMQTY";
+            foodDecimalControl.DecimalControlFieldName = "FQTYDecimalControl";
+            list.Add(foodDecimalControl);
+            foodDecimalControl = new DecimalControlField();
+            foodDecimalControl.ByDecimalControlFieldName = "FPRICE";
+            foodDecimalControl.DecimalControlFieldName = "FPRICEDecimalControl";
+            list.Add(foodDecimalControl);
+            foodDecimalControl = new DecimalControlField();
+            foodDecimalControl.ByDecimalControlFieldName = "FTOTALPRICE";
+            foodDecimalControl.DecimalControlFieldName = "FPRICEDecimalControl";
+            list.Add(foodDecimalControl);
             this.ReportProperty.DecimalControlFieldList = list;
         }
 
@@ -98,10 +98,10 @@ namespace IxbeNo.DE.App.CRM.Report.CardJournal
                     list.Add(sumCol);
                     break;
                 case SummaryType.SUAMMAYBYFOODLIST://按食品列表显示
-                    var sumCol1 = new SummaryField("FSUMQTY", BOSEnums.Enu_SummaryType.SUM);
-                    list.Add(sumCol1);
-                    sumCol1 = new SummaryField("FTOTALPRICE", BOSEnums.Enu_SummaryType.SUM);
-                    list.Add(sumCol1);
+                    var foodSumCol = new SummaryField("FSUMQTY", BOSEnums.Enu_SummaryType.SUM);
+                    list.Add(foodSumCol);
+                    foodSumCol = new SummaryField("FTOTALPRICE", BOSEnums.Enu_SummaryType.SUM);
+                    list.Add(foodSumCol);
                     break;
                 default:
                     break;
@@ -151,41 +151,41 @@ namespace IxbeNo.DE.App.CRM.Report.CardJournal
                 return base.GetReportTitles(filter);
             }
             headerTitle.AddTitle("FOrgId", GetOrgName(this.GetDataByKey(objs, "FOrgId").ToString()));
-            var field = "FBeginDate";
-            var field1 = "FEndDate";
+            var beginDateKey = "FBeginDate";
+            var endDateKey = "FEndDate";
             // Dates are optional. An empty value shows no title rather than failing in
             // Convert.ToDateTime.
-            if (!string.IsNullOrWhiteSpace(this.GetDataByKey(objs, field)))
+            if (!string.IsNullOrWhiteSpace(this.GetDataByKey(objs, beginDateKey)))
             {
-                headerTitle.AddTitle("FBeginDate", Convert.ToDateTime(this.GetDataByKey(objs, field)).ToShortDateString());
+                headerTitle.AddTitle("FBeginDate", Convert.ToDateTime(this.GetDataByKey(objs, beginDateKey)).ToShortDateString());
             }
-            if (!string.IsNullOrWhiteSpace(this.GetDataByKey(objs, field1)))
+            if (!string.IsNullOrWhiteSpace(this.GetDataByKey(objs, endDateKey)))
             {
-                headerTitle.AddTitle("FEndDate", Convert.ToDateTime(this.GetDataByKey(objs, field1)).ToShortDateString());
+                headerTitle.AddTitle("FEndDate", Convert.ToDateTime(this.GetDataByKey(objs, endDateKey)).ToShortDateString());
             }
             headerTitle.AddTitle("FVIEWTYPE", (int)this.summaryType == 0 ? "账单列表" : "食品列表");
 
-            var field2 = "FGuestId";
+            var guestKey = "FGuestId";
             // Member details are shown only when a guest object is selected. Level and creating
             // org are added only if they are set.
-            var obj2 = objs[field2] as DynamicObject;
-            if (obj2 != null)
+            var guest = objs[guestKey] as DynamicObject;
+            if (guest != null)
             {
-                headerTitle.AddTitle("FGuestName", obj2["Name"].ToString());
-                headerTitle.AddTitle("FGuestId", obj2["GuestNo"].ToString());
-                headerTitle.AddTitle("FCreateDate", obj2["CreateDate"].ToString());
-                headerTitle.AddTitle("FMobile", obj2["Mobile"].ToString());
-                headerTitle.AddTitle("FIsMember", obj2["IsMember"].ToString());
-                var money = obj2["LevelID"] as DynamicObject;
-                if (money != null)
+                headerTitle.AddTitle("FGuestName", guest["Name"].ToString());
+                headerTitle.AddTitle("FGuestId", guest["GuestNo"].ToString());
+                headerTitle.AddTitle("FCreateDate", guest["CreateDate"].ToString());
+                headerTitle.AddTitle("FMobile", guest["Mobile"].ToString());
+                headerTitle.AddTitle("FIsMember", guest["IsMember"].ToString());
+                var level = guest["LevelID"] as DynamicObject;
+                if (level != null)
                 {
-                    headerTitle.AddTitle("FLevelId", money["Name"].ToString());
+                    headerTitle.AddTitle("FLevelId", level["Name"].ToString());
                 }
 
-                var obj = obj2["CreateOrgId"] as DynamicObject;
-                if (obj != null)
+                var createOrg = guest["CreateOrgId"] as DynamicObject;
+                if (createOrg != null)
                 {
-                    headerTitle.AddTitle("FCreateOrgId", obj["Name"].ToString());
+                    headerTitle.AddTitle("FCreateOrgId", createOrg["Name"].ToString());
                 }
 
 
@@ -296,7 +296,7 @@ namespace IxbeNo.DE.App.CRM.Report.CardJournal
 			                                2       as FQtyDecimal--数量精度
                                               ,  {0} into {1}");
                         var SQL_01 = sb.ToString();
-                        var sb1 = @"
+                        var fromWhereSql = @"
                                             from T_CRM_GUEST t
                                             inner join T_CRM_GUESTCARD c on t.FID=c.FGUESTID
                                             inner join T_CRM_GUEST_L cl on t.FID=cl.FID
@@ -331,7 +331,7 @@ namespace IxbeNo.DE.App.CRM.Report.CardJournal
                         // The org id list fills both the POS bill subquery and the guest's use-org
                         // filter. Without it, bills from other stores would join to this member's
                         // journal rows.
-                        sb.AppendLine(string.Format(sb1, reOrgId));
+                        sb.AppendLine(string.Format(fromWhereSql, reOrgId));
                         //格式化排序依据
                         seqSql = string.Format(KSQL_SEQ, " cj.FSHOPDAY asc");
                         break;
