@@ -149,33 +149,33 @@ namespace IxbeNo.DE.App.CRM.Report
 		public ReportTitles BuildRptTitle(IRptParams filter)
 		{
 			// 标题
-			DynamicObject obj = filter.FilterParameter.CustomFilter;
+			DynamicObject customFilter = filter.FilterParameter.CustomFilter;
 			ReportTitles rptTitles = new ReportTitles();
 
 			// Titles are added only when an organisation is chosen; with no FOrgId the report gets
 			// an empty ReportTitles and none of the other filters are read.
-			if (string.IsNullOrWhiteSpace(this.GetDataByKey(obj, "FOrgId")) != true)
+			if (string.IsNullOrWhiteSpace(this.GetDataByKey(customFilter, "FOrgId")) != true)
 			{
 				// GetDataByKey returns an empty string when the date is missing; that date's title
 				// is then left empty.
-				rptTitles.AddTitle("FBeginDate", GetDataByKey(obj, "FBeginDate").Length > 0 ? Convert.ToDateTime(GetDataByKey(obj, "FBeginDate")).ToShortDateString() : string.Empty);
-				rptTitles.AddTitle("FEndDate", GetDataByKey(obj, "FEndDate").Length > 0 ? Convert.ToDateTime(GetDataByKey(obj, "FEndDate")).ToShortDateString() : string.Empty);
+				rptTitles.AddTitle("FBeginDate", GetDataByKey(customFilter, "FBeginDate").Length > 0 ? Convert.ToDateTime(GetDataByKey(customFilter, "FBeginDate")).ToShortDateString() : string.Empty);
+				rptTitles.AddTitle("FEndDate", GetDataByKey(customFilter, "FEndDate").Length > 0 ? Convert.ToDateTime(GetDataByKey(customFilter, "FEndDate")).ToShortDateString() : string.Empty);
 			
 				// Both ends are cast to DynamicObject directly; a null end is passed through and
 				// GetTitleScrope treats it as an open bound.
-				rptTitles.AddTitle("FGuestRange", this.GetTitleScrope((DynamicObject)obj["FBeginGuestNo"], (DynamicObject)obj["FEndGuestNo"]));
+				rptTitles.AddTitle("FGuestRange", this.GetTitleScrope((DynamicObject)customFilter["FBeginGuestNo"], (DynamicObject)customFilter["FEndGuestNo"]));
 
-				if (obj["FGuestLevel"] != null)
+				if (customFilter["FGuestLevel"] != null)
 				{
-					rptTitles.AddTitle("FGuestLevel", ((DynamicObject)obj["FGuestLevel"])["FDataValue"].ToString());
+					rptTitles.AddTitle("FGuestLevel", ((DynamicObject)customFilter["FGuestLevel"])["FDataValue"].ToString());
 				}
-				if (obj["FAgreementType"] != null)
+				if (customFilter["FAgreementType"] != null)
 				{
-					rptTitles.AddTitle("FAgreementType", ((DynamicObject)obj["FAgreementType"])["FDataValue"].ToString());
+					rptTitles.AddTitle("FAgreementType", ((DynamicObject)customFilter["FAgreementType"])["FDataValue"].ToString());
 				}
 				// Unlike the level and type fields, FReceivedStatus is not null-checked, so
 				// ToString throws if the filter has no settlement status.
-				rptTitles.AddTitle("FReceivedStatus", this.GetTitleInvStatus(obj["FReceivedStatus"].ToString()));
+				rptTitles.AddTitle("FReceivedStatus", this.GetTitleInvStatus(customFilter["FReceivedStatus"].ToString()));
 			}
 			return rptTitles;
 		}
@@ -370,10 +370,9 @@ namespace IxbeNo.DE.App.CRM.Report
 		protected string GetTitleInvStatus(string selItem)
 		{
 			string records = string.Empty;
-			string text;
 			// Only "A" and "B" map to a settled state; any other value, including an empty string,
 			// is shown as all.
-			switch (text = selItem)
+			switch (selItem)
 			{
 				case "A":
 					records = (string)new LocaleValue(ResManager.LoadKDString("已结清", "016024000000540", SubSystemType.SCM, new object[0]), base.Context.UserLocale.LCID);
