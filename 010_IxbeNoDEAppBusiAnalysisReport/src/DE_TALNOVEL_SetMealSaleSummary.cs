@@ -149,7 +149,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         protected string GetRptDataSql(string tableName, IRptParams filter)
         {
             IDBService service = ServiceHelper.GetService<IDBService>();
-            string tmpRptTbl1 = service.CreateTemporaryTableName(Context);
+            string cancelFreeTbl = service.CreateTemporaryTableName(Context);
             string billFoodTbl = service.CreateTemporaryTableName(Context);
             tmpRptTbl = service.CreateTemporaryTableName(Context);
 
@@ -210,7 +210,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             #region 取取消和招待的金额
             str.AppendLine("SELECT FShopID, FreeCancID, SUM(CASE WHEN cancelqty > 0 THEN ABS(TotalAmt) ELSE 0 END) AS CancelAmt, ");
             str.AppendLine("SUM(CASE WHEN freeqty > 0 THEN ABS(TotalAmt) ELSE 0 END) AS FreeAmt ");
-            str.AppendLine($"INTO {tmpRptTbl1} ");
+            str.AppendLine($"INTO {cancelFreeTbl} ");
             str.AppendLine($"FROM {billFoodTbl} WHERE FreeCancID > 0 and  qty < 0 ");
             str.AppendLine("GROUP BY FShopID, FreeCancID ");
             #endregion
@@ -261,7 +261,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             str.AppendLine(" LEFT JOIN pos_fooddef fd ON bf.foodid = fd.foodid and bf.fshopid = fd.FUSEORGID  ");
             str.AppendLine($" LEFT JOIN T_TALNOVEL_FoodGroup_L fgl ON fgl.FID =  bf.FFoodGroupID and fgl.FLocaleID={Context.UserLocale.LCID.ToString()}");
             str.AppendLine($@" LEFT JOIN T_BD_DEPARTMENT_L dl ON dl.FDEPTID = bf.FFoodDeptID and dl.FLocaleID={Context.UserLocale.LCID.ToString()}   ");
-            str.AppendLine($" LEFT JOIN {tmpRptTbl1} tmp ON tmp.FShopID = bf.FShopID and tmp.FreeCancID = bf.OrderID");
+            str.AppendLine($" LEFT JOIN {cancelFreeTbl} tmp ON tmp.FShopID = bf.FShopID and tmp.FreeCancID = bf.OrderID");
             #endregion
 
             #region where条件
@@ -284,7 +284,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             str.AppendLine($@"  FFreeAmt,FSCHEMEDEDUCTEDAMT,FNetSalesQty,FNetSalesAmt,ROUND((CASE WHEN FNetSalesQty = 0 THEN 0 ELSE (FNetSalesAmt/FNetSalesQty) END),2) AS FNetAvgPrice,FDiscAmt,FAfterDiscAmt,FPriceDecimal, FAmountDecimal ,FQtyDecimal,FSUMSORT, FFoodDeptNumber, FFoodGroupNumber");
             str.AppendLine($" , {KSQL_SEQ} INTO {tableName} FROM {tmpRptTbl}");
             str.AppendLine($" {orderBy}");
-            tmpTblNames = new string[] { tmpRptTbl1, billFoodTbl, tmpRptTbl };
+            tmpTblNames = new string[] { cancelFreeTbl, billFoodTbl, tmpRptTbl };
             #endregion
             return str.ToString();
         }
@@ -425,25 +425,25 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         /// <returns></returns>
         private string getAdvancedWhere(IRptParams filter)
         {
-            string str4 = "";
-            str4 = filter.FilterParameter.FilterString.Trim();
-            str4 = str4.Replace("FOrgNumber", "org.FNUMBER");
-            str4 = str4.Replace("FOrgName", "orgl.FNAME");
-            str4 = str4.Replace("FFloorNumber", "f.FNUMBER");
-            str4 = str4.Replace("FFloorName", "fl.FNAME");
-            str4 = str4.Replace("FRoomNumber", "b.RoomNO");
-            str4 = str4.Replace("FRoomName", "rml.FNAME");
-            str4 = str4.Replace("FFoodDeptNumber", "bf.FFoodDeptNumber");
-            str4 = str4.Replace("FFoodDeptName", "dl.FNAME");
-            str4 = str4.Replace("FFoodKindNumber", "bf.KINDNO");
-            str4 = str4.Replace("FFoodKindName", "fkl.FNAME");
-            str4 = str4.Replace("FFoodNumber", "bf.foodno");
-            str4 = str4.Replace("FFoodName", "bf.foodname");
-            if (str4 != "")
+            string advancedWhere = "";
+            advancedWhere = filter.FilterParameter.FilterString.Trim();
+            advancedWhere = advancedWhere.Replace("FOrgNumber", "org.FNUMBER");
+            advancedWhere = advancedWhere.Replace("FOrgName", "orgl.FNAME");
+            advancedWhere = advancedWhere.Replace("FFloorNumber", "f.FNUMBER");
+            advancedWhere = advancedWhere.Replace("FFloorName", "fl.FNAME");
+            advancedWhere = advancedWhere.Replace("FRoomNumber", "b.RoomNO");
+            advancedWhere = advancedWhere.Replace("FRoomName", "rml.FNAME");
+            advancedWhere = advancedWhere.Replace("FFoodDeptNumber", "bf.FFoodDeptNumber");
+            advancedWhere = advancedWhere.Replace("FFoodDeptName", "dl.FNAME");
+            advancedWhere = advancedWhere.Replace("FFoodKindNumber", "bf.KINDNO");
+            advancedWhere = advancedWhere.Replace("FFoodKindName", "fkl.FNAME");
+            advancedWhere = advancedWhere.Replace("FFoodNumber", "bf.foodno");
+            advancedWhere = advancedWhere.Replace("FFoodName", "bf.foodname");
+            if (advancedWhere != "")
             {
-                str4 = " AND " + str4;
+                advancedWhere = " AND " + advancedWhere;
             }
-            return str4;
+            return advancedWhere;
         }
 
         #endregion

@@ -507,12 +507,12 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             DynamicObjectCollection result =
              DBUtils.ExecuteDynamicObject(this.Context, sbSql.ToString());
 
-            string list1 = "";
+            string comboFoodIds = "";
             foreach (DynamicObject item in result)
             {
-                list1 = list1 + item["FFoodId"] + ",";
+                comboFoodIds = comboFoodIds + item["FFoodId"] + ",";
             }
-            list1 = list1.Length > 0 ? list1.Substring(0, list1.Length - 1) : "NULL";
+            comboFoodIds = comboFoodIds.Length > 0 ? comboFoodIds.Substring(0, comboFoodIds.Length - 1) : "NULL";
 
             sbSql.Clear();
             sbSql.Append(string.Format(@"/*dialect*/
@@ -521,17 +521,17 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                             WHERE   FOODID IN ( {0} )
                             ", ToIdList(currParentRow["FFoodId"])));
 
-            DynamicObjectCollection result2 =
+            DynamicObjectCollection mainOrderRows =
              DBUtils.ExecuteDynamicObject(this.Context, sbSql.ToString());
 
-            string list2 = "";
-            foreach (DynamicObject item in result2)
+            string mainOrderIds = "";
+            foreach (DynamicObject item in mainOrderRows)
             {
-                list2 = list2 + item["MAINORDERID"] + ",";
+                mainOrderIds = mainOrderIds + item["MAINORDERID"] + ",";
             }
-            list2 = list2.Length > 0 ? list2.Substring(0, list2.Length - 1) : "NULL";
+            mainOrderIds = mainOrderIds.Length > 0 ? mainOrderIds.Substring(0, mainOrderIds.Length - 1) : "NULL";
 
-            resultStr = string.Format(" {0} and bf.FoodID IN ( {1} ) and MAINORDERID IN ( {2} ) ", parentFilterParm.QuickFilterString, list1, list2);
+            resultStr = string.Format(" {0} and bf.FoodID IN ( {1} ) and MAINORDERID IN ( {2} ) ", parentFilterParm.QuickFilterString, comboFoodIds, mainOrderIds);
 
             return resultStr;
         }

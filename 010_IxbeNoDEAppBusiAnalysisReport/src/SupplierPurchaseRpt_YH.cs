@@ -58,14 +58,14 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 FilterParameter filterParameter = filter.FilterParameter;
                 // Builds a SELECT … INTO statement; the four placeholders are the column list, the
                 // row-number column, the target temp table and the aggregated derived table.
-                string text = "SELECT {0},{1} into {2} FROM {3} ";
+                string sql = "SELECT {0},{1} into {2} FROM {3} ";
                 // Sorts by the user's chosen column, or by FSUPPLIERNUMBER when SortString is
                 // empty, so FIDENTITYID always has a defined order.
-                string text2 = string.Format("order by {0}", (filterParameter.SortString.Length > 0) ? filterParameter.SortString : "FSUPPLIERNUMBER");
+                string orderBy = string.Format("order by {0}", (filterParameter.SortString.Length > 0) ? filterParameter.SortString : "FSUPPLIERNUMBER");
                 // FIDENTITYID numbers the rows in display order; the ROW_NUMBER window reuses the
                 // ORDER BY clause built above.
-                this.KSQL_SEQ = string.Format("ROW_NUMBER() OVER({0}) FIDENTITYID", text2);
-                text = string.Format(text, new object[]
+                this.KSQL_SEQ = string.Format("ROW_NUMBER() OVER({0}) FIDENTITYID", orderBy);
+                sql = string.Format(sql, new object[]
                 {
                     this.QryString,
                     this.KSQL_SEQ,
@@ -74,8 +74,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 });
                 // The statement is translated for the current database type and marked as dialect
                 // SQL, so it runs as translated and is not parsed again.
-                text = string.Format("/*dialect*/ {0}", TransUtil.Translate(text, (int)base.Context.DatabaseType));
-                DBUtils.Execute(base.Context, text);
+                sql = string.Format("/*dialect*/ {0}", TransUtil.Translate(sql, (int)base.Context.DatabaseType));
+                DBUtils.Execute(base.Context, sql);
             }
             // The base builder still runs after the branch above has already filled tableName.
             base.BuilderReportSqlAndTempTable(filter, tableName);
@@ -88,7 +88,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         {
             StringBuilder stringBuilder = new StringBuilder();
             DynamicObject customFilter = filter.FilterParameter.CustomFilter;
-            bool flag = false;
+            bool hasSelect = false;
             // FDecimal is the constant 2 on every row; SUM(FAMOUNT) nets receipts against returns,
             // so a supplier with 100 received and 30 returned shows 70.
             stringBuilder.Append("SELECT FSUPPLIERNUMBER,FSUPPLIERNAME,SUM(FAMOUNT) FAMOUNTSUM,2 FDecimal  From ( ");
@@ -100,9 +100,9 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             ','
             }).Contains("5fb172652c004717bb08bfa85972982b"))
             {
-                // flag records that an earlier branch added a SELECT, so UNION ALL is placed only
+                // hasSelect records that an earlier branch added a SELECT, so UNION ALL is placed only
                 // between branches, never before the first.
-                if (flag)
+                if (hasSelect)
                 {
                     stringBuilder.Append(" UNION ALL ");
                 }
@@ -119,14 +119,14 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 // Only approved (FDOCUMENTSTATUS 'C') and not-cancelled (FCANCELSTATUS 'A')
                 // documents are counted.
                 stringBuilder.Append(" WHERE CGBT.FBILLTYPEID='5fb172652c004717bb08bfa85972982b' AND CGBT.FDOCUMENTSTATUS='C' AND CGBT.FCANCELSTATUS='A'");
-                flag = true;
+                hasSelect = true;
             }
             if (customFilter["FBillTypeList"].ToString().Split(new char[]
             {
             ','
             }).Contains("a1ff32276cd9469dad3bf2494366fa4f"))
             {
-                if (flag)
+                if (hasSelect)
                 {
                     stringBuilder.Append(" UNION ALL ");
                 }
@@ -139,14 +139,14 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 stringBuilder.Append(" LEFT JOIN t_BD_Supplier BS ON CGBT.FSUPPLIERID=BS.FSUPPLIERID");
                 stringBuilder.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGBT.FSUPPLIERID=BSL.FSUPPLIERID AND BSL.FLOCALEID=" + base.Context.UserLocale.LCID);
                 stringBuilder.Append(" WHERE CGBT.FBILLTYPEID='a1ff32276cd9469dad3bf2494366fa4f' AND CGBT.FDOCUMENTSTATUS='C' AND CGBT.FCANCELSTATUS='A'");
-                flag = true;
+                hasSelect = true;
             }
             if (customFilter["FBillTypeList"].ToString().Split(new char[]
             {
             ','
             }).Contains("e3f4411a35224a0f94de42b352ddf92e"))
             {
-                if (flag)
+                if (hasSelect)
                 {
                     stringBuilder.Append(" UNION ALL ");
                 }
@@ -161,14 +161,14 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 stringBuilder.Append(" LEFT JOIN t_BD_Supplier BS ON CGTBT.FSUPPLIERID=BS.FSUPPLIERID");
                 stringBuilder.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGTBT.FSUPPLIERID=BSL.FSUPPLIERID AND BSL.FLOCALEID=" + base.Context.UserLocale.LCID);
                 stringBuilder.Append(" WHERE CGTBT.FBILLTYPEID='e3f4411a35224a0f94de42b352ddf92e' AND CGTBT.FDOCUMENTSTATUS='C' AND CGTBT.FCANCELSTATUS='A'");
-                flag = true;
+                hasSelect = true;
             }
             if (customFilter["FBillTypeList"].ToString().Split(new char[]
             {
             ','
             }).Contains("583ed26e77664a9d8346e78aa917ce08"))
             {
-                if (flag)
+                if (hasSelect)
                 {
                     stringBuilder.Append(" UNION ALL ");
                 }
@@ -181,9 +181,9 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 stringBuilder.Append(" LEFT JOIN t_BD_Supplier BS ON CGTBT.FSUPPLIERID=BS.FSUPPLIERID");
                 stringBuilder.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGTBT.FSUPPLIERID=BSL.FSUPPLIERID AND BSL.FLOCALEID=" + base.Context.UserLocale.LCID);
                 stringBuilder.Append(" WHERE CGTBT.FBILLTYPEID='583ed26e77664a9d8346e78aa917ce08' AND CGTBT.FDOCUMENTSTATUS='C' AND CGTBT.FCANCELSTATUS='A'");
-                flag = true;
+                hasSelect = true;
             }
-            if (!flag)
+            if (!hasSelect)
             {
                 stringBuilder.Append(" SELECT CGBT.FSUPPLIERID,CGBT.FBILLNO FSUPPLIERNUMBER,CGBT.FBILLNO FSUPPLIERNAME,CGBT.FSUPPLIERID FMATERIALID,CGBT.FBILLNO FMATERIALGROUPNAME,0 FAMOUNT FROM t_STK_InStock CGBT WHERE 1=0");
             }
