@@ -130,10 +130,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         /// <returns></returns>
         public override System.Data.DataTable GetList(IRptParams filter)
         {
-            DataTable list = null;
-
-            list = base.GetList(filter);
-            return list;
+            return base.GetList(filter);
         }
 
 
