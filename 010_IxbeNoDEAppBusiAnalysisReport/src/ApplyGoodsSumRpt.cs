@@ -295,36 +295,36 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         private string GetWhere(IRptParams filter)
         {
             StringBuilder sbSql = new StringBuilder();
-            DynamicObject obj = filter.FilterParameter.CustomFilter;
-            if (GetDataByKey(obj, "ApplyOrgId").Length > 0)
+            DynamicObject customFilter = filter.FilterParameter.CustomFilter;
+            if (GetDataByKey(customFilter, "ApplyOrgId").Length > 0)
             {
-                sbSql.AppendLine(string.Format(" AND T1.FDISPATCHORGID IN ({0})", ToIdList(obj["DispatchOrgId"].ToString())));
-                sbSql.AppendLine(string.Format(" AND T1.FAPPLICATIONORGID IN ({0})", ToIdList(obj["ApplyOrgId"].ToString())));
-                sbSql.AppendLine(string.Format(" AND T1.FAPPLICATIONDATE BETWEEN '{0}' AND '{1}' ", System.Convert.ToDateTime(GetDataByKey(obj, "BeginDate")).ToShortDateString(), System.Convert.ToDateTime(GetDataByKey(obj, "EndDate")).ToShortDateString()));
+                sbSql.AppendLine(string.Format(" AND T1.FDISPATCHORGID IN ({0})", ToIdList(customFilter["DispatchOrgId"].ToString())));
+                sbSql.AppendLine(string.Format(" AND T1.FAPPLICATIONORGID IN ({0})", ToIdList(customFilter["ApplyOrgId"].ToString())));
+                sbSql.AppendLine(string.Format(" AND T1.FAPPLICATIONDATE BETWEEN '{0}' AND '{1}' ", System.Convert.ToDateTime(GetDataByKey(customFilter, "BeginDate")).ToShortDateString(), System.Convert.ToDateTime(GetDataByKey(customFilter, "EndDate")).ToShortDateString()));
             }
             else
             {
                 sbSql.AppendLine(" AND 1<>1");
             }
-            if (obj["BeginMaterialId_id"].ToString() != "0")
+            if (customFilter["BeginMaterialId_id"].ToString() != "0")
             {
-                sbSql.AppendLine(string.Format(" AND TM.FNUMBER >= '{0}'", ((DynamicObject)obj["BeginMaterialId"])["Number"].ToString().Replace("'", "''")));
+                sbSql.AppendLine(string.Format(" AND TM.FNUMBER >= '{0}'", ((DynamicObject)customFilter["BeginMaterialId"])["Number"].ToString().Replace("'", "''")));
             }
-            if (obj["EndMaterialId_id"].ToString() != "0")
+            if (customFilter["EndMaterialId_id"].ToString() != "0")
             {
-                sbSql.AppendLine(string.Format(" AND TM.FNUMBER <= '{0}'", ((DynamicObject)obj["EndMaterialId"])["Number"].ToString().Replace("'", "''")));
+                sbSql.AppendLine(string.Format(" AND TM.FNUMBER <= '{0}'", ((DynamicObject)customFilter["EndMaterialId"])["Number"].ToString().Replace("'", "''")));
             }
-            if (obj["BeginStockId_id"].ToString() != "0")
+            if (customFilter["BeginStockId_id"].ToString() != "0")
             {
-                sbSql.AppendLine(string.Format(" AND TBS.FNUMBER >= '{0}'", ((DynamicObject)obj["BeginStockId"])["Number"].ToString().Replace("'", "''")));
+                sbSql.AppendLine(string.Format(" AND TBS.FNUMBER >= '{0}'", ((DynamicObject)customFilter["BeginStockId"])["Number"].ToString().Replace("'", "''")));
             }
-            if (obj["EndStockId_id"].ToString() != "0")
+            if (customFilter["EndStockId_id"].ToString() != "0")
             {
-                sbSql.AppendLine(string.Format(" AND TBS.FNUMBER <= '{0}'", ((DynamicObject)obj["EndStockId"])["Number"].ToString().Replace("'", "''")));
+                sbSql.AppendLine(string.Format(" AND TBS.FNUMBER <= '{0}'", ((DynamicObject)customFilter["EndStockId"])["Number"].ToString().Replace("'", "''")));
             }
-            if (obj["BillStatus"].ToString().ToUpper() != "ALL")
+            if (customFilter["BillStatus"].ToString().ToUpper() != "ALL")
             {
-                sbSql.AppendLine(string.Format(" AND T1.FDOCUMENTSTATUS = '{0}'", obj["BillStatus"].ToString().Replace("'", "''")));
+                sbSql.AppendLine(string.Format(" AND T1.FDOCUMENTSTATUS = '{0}'", customFilter["BillStatus"].ToString().Replace("'", "''")));
             }
             return sbSql.ToString();
         }

@@ -63,37 +63,37 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             DynamicObject filterparam = filter.FilterParameter.CustomFilter;
             StringBuilder sb = new StringBuilder();
             sb.Append(" 1=1 ");
-            bool flag = false;
+            bool hasExclusion = false;
 
             // Each non-empty multi-select list adds a NOT IN condition on the matching number
             // column; the conditions are joined with AND behind the leading 1=1.
             if ((filterparam["FACCTGRANGEID_DE"] as DynamicObjectCollection).Count > 0)
             {
-                flag = true;
+                hasExclusion = true;
                 sb.AppendFormat(" and facctgrangeno Not IN ({0}) ",
                     this.ConvertDOCToString(filterparam["FACCTGRANGEID_DE"] as DynamicObjectCollection, "FACCTGRANGEID_DE"));
             }
             if ((filterparam["FSTOCKID_DE"] as DynamicObjectCollection).Count > 0)
             {
-                flag = true;
+                hasExclusion = true;
                 sb.AppendFormat(" and FstockNo Not IN ({0}) ",
                     this.ConvertDOCToString(filterparam["FSTOCKID_DE"] as DynamicObjectCollection, "FSTOCKID_DE"));
             }
             if ((filterparam["FSTOCKORGID_DE"] as DynamicObjectCollection).Count > 0)
             {
-                flag = true;
+                hasExclusion = true;
                 sb.AppendFormat(" and FstockOrgNo Not IN ({0}) ",
                     this.ConvertDOCToString(filterparam["FSTOCKORGID_DE"] as DynamicObjectCollection, "FSTOCKORGID_DE"));
             }
             if ((filterparam["FOwnerID_DE"] as DynamicObjectCollection).Count > 0)
             {
-                flag = true;
+                hasExclusion = true;
                 sb.AppendFormat(" and FownerNo Not IN ({0}) ",
                     this.ConvertDOCToString(filterparam["FOwnerID_DE"] as DynamicObjectCollection, "FOwnerID_DE"));
             }
             // Only when at least one exclusion list is non-empty; otherwise the table and its
             // numbering stay as the base report built them.
-            if (flag)
+            if (hasExclusion)
             {
                 StringBuilder report = new StringBuilder();//update fidentityid字段
                 // One dialect batch: delete the excluded rows, then renumber fidentityid as 1..n

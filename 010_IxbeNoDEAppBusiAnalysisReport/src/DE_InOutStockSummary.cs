@@ -274,9 +274,9 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 
             var columns = filter.FilterParameter.ColumnInfo;
 
-            var obj = filter.FilterParameter.CustomFilter;
+            var customFilter = filter.FilterParameter.CustomFilter;
 
-            string groupKey = obj["COMBOTotalType"].ToString();
+            string groupKey = customFilter["COMBOTotalType"].ToString();
 
             if (string.IsNullOrWhiteSpace(groupKey))
                 groupKey = "0";//默认按物料显示

@@ -174,8 +174,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         private void SetRptData(string tableName, IRptParams filter)
         {
             string advance = GetWhere(filter);
-            var flag = GetRptDataSql(advance);
-            if (flag)
+            var hasData = GetRptDataSql(advance);
+            if (hasData)
             {
 
                 StringBuilder insertFinalSB = new StringBuilder();

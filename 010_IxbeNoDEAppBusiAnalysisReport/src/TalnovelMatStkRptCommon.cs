@@ -69,14 +69,14 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             DynamicObject location = DBUtils.ExecuteDynamicObject(ctx, "SELECT * FROM T_BAS_FLEXVALUESDETAIL WHERE FID = @Id", null, null,
                 System.Data.CommandType.Text, new SqlParam("@Id", KDDbType.Int64, stockLocId)).FirstOrDefault();
             if (location == null) return string.Empty;
-            string text = string.Empty;
+            string locationText = string.Empty;
             foreach (var group in stockLocGroups.Where(g => location.DynamicObjectType.Properties.Contains(g.Key)))
             {
                 string value = DBUtils.ExecuteScalar<string>(ctx, "SELECT FNAME FROM T_BAS_FLEXVALUESENTRY_L WHERE FENTRYID = @Entry AND FLOCALEID = @LocaleId", null,
                     new SqlParam("@Entry", KDDbType.Int64, Convert.ToInt64(location[group.Key])), new SqlParam("@LocaleId", KDDbType.Int32, ctx.UserLocale.LCID));
-                if (!string.IsNullOrEmpty(value)) text += group.Value + ":" + value + ";";
+                if (!string.IsNullOrEmpty(value)) locationText += group.Value + ":" + value + ";";
             }
-            return text;
+            return locationText;
         }
 
         /// <summary>The page table's indexes: by row and by material.</summary>
