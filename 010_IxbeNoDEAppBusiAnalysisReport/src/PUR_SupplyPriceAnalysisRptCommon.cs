@@ -191,11 +191,10 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
     protected bool IsCanViewAmount(string fromId)
     {
       Kingdee.BOS.Contracts.IPermissionService permissionService = Kingdee.BOS.Contracts.ServiceFactory.GetPermissionService(this.Context);
-      Kingdee.BOS.Contracts.IPermissionService permissionService1 = permissionService;
       Kingdee.BOS.Context context = this.Context;
       Kingdee.BOS.Core.Permission.BusinessObject businessObject = new Kingdee.BOS.Core.Permission.BusinessObject();
       businessObject.Id = fromId;
-      PermissionAuthResult permissionAuthResult = permissionService1.FuncPermissionAuth(context, businessObject, "1ff7fbd3148440809820b8f039a228a9");
+      PermissionAuthResult permissionAuthResult = permissionService.FuncPermissionAuth(context, businessObject, "1ff7fbd3148440809820b8f039a228a9");
       // If FuncPermissionAuth throws, this close is skipped.
       Kingdee.BOS.Contracts.ServiceFactory.CloseService(permissionService);
       return permissionAuthResult.Passed;
