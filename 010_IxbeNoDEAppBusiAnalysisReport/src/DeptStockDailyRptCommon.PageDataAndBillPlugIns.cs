@@ -327,9 +327,9 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         {
 
             string strSql = "SELECT * FROM T_BAS_UPDATESTOCKRPTSET WHERE FRPTTYPE = @RptType OR FRPTTYPE = '' OR FRPTTYPE = ' '";
-            SqlParam param1 = new SqlParam("@RptType", DbType.AnsiString, rptType);
+            SqlParam rptTypeParam = new SqlParam("@RptType", DbType.AnsiString, rptType);
             DynamicObjectCollection EntryRowCollection = DBUtils.ExecuteDynamicObject(
-                this.Context, strSql, null, null, CommandType.Text, param1);
+                this.Context, strSql, null, null, CommandType.Text, rptTypeParam);
             return EntryRowCollection;
         }
 

@@ -612,12 +612,12 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 
         protected string GetBaseDataByKey(DynamicObject dy, string key, string val)
         {
-            string val2 = "0";
+            string value = "0";
             if (dy != null && dy[key] != null && !string.IsNullOrWhiteSpace(((DynamicObject)dy[key])[val].ToString()))
             {
-                val2 = ((DynamicObject)dy[key])[val].ToString();
+                value = ((DynamicObject)dy[key])[val].ToString();
             }
-            return val2;
+            return value;
 
         }
         protected string GetDataByKey(DynamicObject dy, string key)

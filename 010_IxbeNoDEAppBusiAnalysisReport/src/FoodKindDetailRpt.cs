@@ -89,12 +89,12 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 				// On drill-down from the summary, the parent's quick filter is narrowed to the
 				// selected row's organization and business day, so only that row's bills are
 				// listed.
-				var qfilter2 = string.Format("{0} And {1} and {2}", parentFilterParameter.QuickFilterString, this.GetSingleByKey(pkRow, "FOrgID"), this.GetSingleByKey(pkRow, "FShopDay"));// 只分析当前选中行
+				var quickFilter = string.Format("{0} And {1} and {2}", parentFilterParameter.QuickFilterString, this.GetSingleByKey(pkRow, "FOrgID"), this.GetSingleByKey(pkRow, "FShopDay"));// 只分析当前选中行
 				// Clearing the custom parameters is required because data-pool lookups over linked
 				// documents need the filter information in JSON form; other entries left here
 				// would break that lookup.
 				filter.CustomParams.Clear(); // 为保证BOTP关联获取数据使用数据池时，要求过滤信息是Json格式，所以在这里做一个清空
-				return qfilter2;
+				return quickFilter;
 			}
 
 			string filterstring = " ";

@@ -281,7 +281,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             string groupSumLevelFieldName = base.ReportProperty.GroupSummaryInfoData.GroupLevelFieldName;
             string groupingFieldName = base.ReportProperty.GroupSummaryInfoData.GroupingFieldName;
             DataTable reportData = base.GetReportData(tablename, filter);
-            DataTable reportData2 = reportData.Clone();
+            DataTable resultData = reportData.Clone();
             if (reportData == null || reportData.Rows.Count == 0)
             {
                 return reportData;
@@ -293,9 +293,9 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             }
             foreach (System.Data.DataRow dr in rows)
             {
-                reportData2.ImportRow(dr);
+                resultData.ImportRow(dr);
             }
-            return reportData2;
+            return resultData;
         }
 
         private string GetWhere(IRptParams filter)

@@ -61,12 +61,12 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 // An empty store selection is shown as "全部", the same as an unfiltered range.
                 if (dor.Count > 0)
                 {
-                    StringBuilder sb2 = new StringBuilder();
+                    StringBuilder storeNames = new StringBuilder();
                     foreach (var item in dor)
                     {
-                        sb2.Append(CommonExpand.GetDynamicValue<DynamicObject>(item, "OrgId", null)["Name"].ToString() + ";");
+                        storeNames.Append(CommonExpand.GetDynamicValue<DynamicObject>(item, "OrgId", null)["Name"].ToString() + ";");
                     }
-                    _title.AddTitle("FStoreScope", sb2.ToString().TrimEnd(';'));
+                    _title.AddTitle("FStoreScope", storeNames.ToString().TrimEnd(';'));
                 }
                 else
                 {

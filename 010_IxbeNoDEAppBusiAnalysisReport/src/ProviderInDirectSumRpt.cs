@@ -106,18 +106,18 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 
             StringBuilder strSql = new StringBuilder();
             string fBillTypeID = string.Empty;
-            string fBillTypeID1 = string.Empty;
+            string returnBillTypeId = string.Empty;
 
             if (InStockType == 0)
             {
                 fBillTypeID = "a1ff32276cd9469dad3bf2494366fa4f";//进仓入库
-                fBillTypeID1 = "583ed26e77664a9d8346e78aa917ce08";//进仓退料        
+                returnBillTypeId = "583ed26e77664a9d8346e78aa917ce08";//进仓退料        
                 strSql.AppendLine("select M.FMATERIALGROUP as FColNameInStock,M.FMATERIALGROUP as FNumberInStock,isnull(MGL.FNAME,'空物料分组') as FNameInStock ");
             }
             else
             {
                 fBillTypeID = "5fb172652c004717bb08bfa85972982b";//直拨入库
-                fBillTypeID1 = "e3f4411a35224a0f94de42b352ddf92e";//直拨退料             
+                returnBillTypeId = "e3f4411a35224a0f94de42b352ddf92e";//直拨退料             
                 strSql.AppendLine("select M.FMATERIALGROUP as FColNameDirect,M.FMATERIALGROUP as FNumberDirect,isnull(MGL.FNAME,'空物料分组') as FNameDirect ");
             }
             strSql.AppendLine(" from (");
@@ -129,7 +129,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             strSql.AppendLine("select ST.FPURCHASEORGID,ST.FSUPPLIERID,ST.FPURCHASERID,ST.FDATE,STE.FMATERIALID ");
             strSql.AppendLine("from T_PUR_MRB ST ");
             strSql.AppendLine("left join T_PUR_MRBENTRY STE on ST.FID=STE.FID ");
-            strSql.AppendLine(string.Format("inner join T_BAS_BILLTYPE BT on ST.FBILLTYPEID=BT.FBILLTYPEID and BT.FBILLTYPEID='{0}' ", fBillTypeID1));
+            strSql.AppendLine(string.Format("inner join T_BAS_BILLTYPE BT on ST.FBILLTYPEID=BT.FBILLTYPEID and BT.FBILLTYPEID='{0}' ", returnBillTypeId));
             strSql.AppendLine(" ) ST");
             strSql.AppendLine("left join T_ORG_Organizations ORG on ST.FPURCHASEORGID=ORG.FORGID ");
             strSql.AppendLine(string.Format("left join T_ORG_ORGANIZATIONS_L ORGL on ST.FPURCHASEORGID=ORGL.FORGID and ORGL.FLOCALEID={0} ", this.Context.UserLocale.LCID.ToString()));

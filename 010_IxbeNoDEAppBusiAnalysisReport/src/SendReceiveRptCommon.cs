@@ -1359,17 +1359,17 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 //根据物料ID，辅助属性ID查找
                 lAuxPropId = Convert.ToInt64(dy["FAUXPROPID"]);
                 // Every aux property id taken from the report is assumed to have a row in the flex
-                // table. If one is missing, dy1 is null and the loop below throws.
-                var dy1 = docFlex.Where(p => Convert.ToInt64(p["FID"]) == lAuxPropId).FirstOrDefault();
+                // table. If one is missing, flexRow is null and the loop below throws.
+                var flexRow = docFlex.Where(p => Convert.ToInt64(p["FID"]) == lAuxPropId).FirstOrDefault();
 
                 List<string> lstTmpFlex = new List<string>();
-                foreach (DynamicProperty dp in dy1.DynamicObjectType.Properties)
+                foreach (DynamicProperty dp in flexRow.DynamicObjectType.Properties)
                 {
-                    if (dp.Name.ToUpperInvariant().IndexOf("FF") >= 0 && dy1[dp.Name] != null && !string.IsNullOrWhiteSpace(dy1[dp.Name].ToString()))
+                    if (dp.Name.ToUpperInvariant().IndexOf("FF") >= 0 && flexRow[dp.Name] != null && !string.IsNullOrWhiteSpace(flexRow[dp.Name].ToString()))
                     {
-                        if (!lstTmpFlex.Contains(dy1[dp.Name].ToString()))
+                        if (!lstTmpFlex.Contains(flexRow[dp.Name].ToString()))
                         {
-                            lstTmpFlex.Add(dy1[dp.Name].ToString());
+                            lstTmpFlex.Add(flexRow[dp.Name].ToString());
                         }
                     }
                 }

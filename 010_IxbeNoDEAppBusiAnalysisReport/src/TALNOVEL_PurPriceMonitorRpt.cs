@@ -424,9 +424,9 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             List<SqlObject> listSql = new List<SqlObject>();
 
             #region 插入数据
-            StringBuilder strSql1 = new StringBuilder();
-            strSql1.AppendLine(GetRptDataSql(tableName, filter));
-            listSql.Add(new SqlObject(strSql1.ToString(), new List<SqlParam>()));
+            StringBuilder rptDataSql = new StringBuilder();
+            rptDataSql.AppendLine(GetRptDataSql(tableName, filter));
+            listSql.Add(new SqlObject(rptDataSql.ToString(), new List<SqlParam>()));
             DBUtils.ExecuteBatch(this.Context, listSql);
             #endregion
         }

@@ -104,7 +104,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             DynamicObject customFilter = filter.FilterParameter.CustomFilter;
             ReportTitles reportTitles = new ReportTitles();
             string stkOrg = string.Empty;
-            StringBuilder builder0 = new StringBuilder();
+            StringBuilder orgNameSql = new StringBuilder();
             if (GetDataByKey(customFilter, "PurchaseOrgId").Length > 0)
             {
                 // Keeps only comma-separated parts that parse as long after trimming spaces and
@@ -113,14 +113,14 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 string orgIds = string.Join(",", customFilter["PurchaseOrgId"].ToString().Split(',')
                     .Select(x => x.Trim().Trim('\''))
                     .Where(x => { long id; return long.TryParse(x, out id); }));
-                builder0.AppendLine("select FORGID,FNAME from T_ORG_Organizations_L");
+                orgNameSql.AppendLine("select FORGID,FNAME from T_ORG_Organizations_L");
                 // If no part parses, orgIds is empty and the statement becomes "in ()", which the
                 // database rejects.
-                builder0.AppendLine(string.Format("WHERE FORGID in ({0})", orgIds));//FOrgId
+                orgNameSql.AppendLine(string.Format("WHERE FORGID in ({0})", orgIds));//FOrgId
                 // Names are read in the user's language, so an organization with no name row in
                 // that locale is left out.
-                builder0.AppendLine(string.Format("AND FLOCALEID={0} ", this.Context.UserLocale.LCID.ToString()));
-                DataTable dt = DBUtils.ExecuteDataSet(this.Context, builder0.ToString()).Tables[0];
+                orgNameSql.AppendLine(string.Format("AND FLOCALEID={0} ", this.Context.UserLocale.LCID.ToString()));
+                DataTable dt = DBUtils.ExecuteDataSet(this.Context, orgNameSql.ToString()).Tables[0];
                 // Stays empty when no organization row is returned; the first name
                 // seeds the string and the rest are appended with ";" as in "OrgA;OrgB".
                 stkOrg = dt.Rows.Count > 0 ? dt.Rows[0]["FNAME"].ToString() : string.Empty;

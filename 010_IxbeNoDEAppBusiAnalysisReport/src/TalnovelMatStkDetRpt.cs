@@ -1404,8 +1404,8 @@ WHERE FIDENTITYID IN (SELECT T3.FIDENTITYID
         {
             // An empty table is returned as is. Its schema still gives the client the column
             // layout.
-            string sqlTop1 = string.Format(@" SELECT TOP 1 * FROM {0} ", tablename);
-            DataTable dtEmpty = DBUtils.ExecuteDataSet(Context, sqlTop1).Tables[0];
+            string topRowSql = string.Format(@" SELECT TOP 1 * FROM {0} ", tablename);
+            DataTable dtEmpty = DBUtils.ExecuteDataSet(Context, topRowSql).Tables[0];
             if (dtEmpty.Rows == null || dtEmpty.Rows.Count < 1)
             {
                 return dtEmpty;
@@ -1699,8 +1699,8 @@ WHERE FIDENTITYID IN (SELECT T3.FIDENTITYID
         /// <param name="endRow"></param>
         private void ConvertStartEndRow(string tablename, string sumGroupKey, ref long startRow, ref long endRow)
         {
-            string sqlS1 = string.Format("SELECT ISNULL(COUNT(1), 0) FCNT FROM {0} WHERE {1} > 0", tablename, sumGroupKey);
-            int iSumCount = DBUtils.ExecuteScalar<int>(base.Context, sqlS1, 0);
+            string sumRowSql = string.Format("SELECT ISNULL(COUNT(1), 0) FCNT FROM {0} WHERE {1} > 0", tablename, sumGroupKey);
+            int iSumCount = DBUtils.ExecuteScalar<int>(base.Context, sumRowSql, 0);
             // A start beyond the number of summary rows sets both bounds to -1, which tells the
             // caller to return no rows.
             if (startRow > iSumCount)
@@ -1711,16 +1711,16 @@ WHERE FIDENTITYID IN (SELECT T3.FIDENTITYID
             }
             // This takes the identity of the Nth summary row in identity order. For example, with
             // summary rows at identities 4, 9 and 15, a startRow of 2 becomes 9.
-            sqlS1 = " SELECT MAX({0}) FROM (SELECT TOP {1} {0} FROM {2} WHERE {3} > 0  ORDER BY {0} ) T1 ";
+            sumRowSql = " SELECT MAX({0}) FROM (SELECT TOP {1} {0} FROM {2} WHERE {3} > 0  ORDER BY {0} ) T1 ";
             // A startRow of 1 is left unchanged, so the page starts at the table's first row
             // rather than at the first summary row.
             if (startRow > 1)
             {
-                startRow = DBUtils.ExecuteScalar<long>(base.Context, string.Format(sqlS1, base.ReportProperty.IdentityFieldName, startRow.ToString(), tablename, sumGroupKey), startRow);
+                startRow = DBUtils.ExecuteScalar<long>(base.Context, string.Format(sumRowSql, base.ReportProperty.IdentityFieldName, startRow.ToString(), tablename, sumGroupKey), startRow);
             }
             if (endRow != -1)
             {
-                endRow = DBUtils.ExecuteScalar<long>(base.Context, string.Format(sqlS1, base.ReportProperty.IdentityFieldName, endRow.ToString(), tablename, sumGroupKey), endRow);
+                endRow = DBUtils.ExecuteScalar<long>(base.Context, string.Format(sumRowSql, base.ReportProperty.IdentityFieldName, endRow.ToString(), tablename, sumGroupKey), endRow);
             }
         }
 

@@ -544,12 +544,12 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             }
             catch (Exception ex)
             {
-                StringBuilder sbSql2 = new StringBuilder();
+                StringBuilder failedSql = new StringBuilder();
                 foreach (SqlObject sqlo in lstSql)
                 {
-                    sbSql2.AppendLine(sqlo.Sql);
+                    failedSql.AppendLine(sqlo.Sql);
                 }
-                Logger.Error("GetRptFullDataSql()->DBUtils.ExecuteBatch(this.Context, lstSql);", string.Format("{0}:{1}", ex.Message, sbSql2.ToString()));
+                Logger.Error("GetRptFullDataSql()->DBUtils.ExecuteBatch(this.Context, lstSql);", string.Format("{0}:{1}", ex.Message, failedSql.ToString()));
                 throw;
             }
             // The list is cleared after the batch has run, so the caller's later statements do not

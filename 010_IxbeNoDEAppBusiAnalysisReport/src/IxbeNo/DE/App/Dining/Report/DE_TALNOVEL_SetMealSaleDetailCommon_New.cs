@@ -146,13 +146,13 @@ namespace IxbeNo.DE.App.Dining.Report
         {
             //过滤
             DynamicObject dyFilter = g_filter.FilterParameter.CustomFilter;
-            string beginDate1 = Convert.ToDateTime(this.GetDataByKey(dyFilter, "FBeginDate")).ToString("yyyy-MM-dd");
-            string endDate1 = Convert.ToDateTime(this.GetDataByKey(dyFilter, "FEndDate")).ToString("yyyy-MM-dd");
-            string FPOS_Bill = SysReportBaseServiceExt.GetSplitTableSQL(this.Context, "POS_Bill", beginDate1, endDate1);
-            string FPOS_BillState = SysReportBaseServiceExt.GetSplitTableSQL(this.Context, "POS_BillState", beginDate1, endDate1);
-            string FPOS_BillBalance = SysReportBaseServiceExt.GetSplitTableSQL(this.Context, "POS_BillBalance", beginDate1, endDate1);
-            string FPOS_BillFood = SysReportBaseServiceExt.GetSplitTableSQL(this.Context, "POS_BillFood", beginDate1, endDate1);
-            string FPOS_BillFoodFeel = SysReportBaseServiceExt.GetSplitTableSQL(this.Context, "POS_BillFoodFeel", beginDate1, endDate1);
+            string beginDateText = Convert.ToDateTime(this.GetDataByKey(dyFilter, "FBeginDate")).ToString("yyyy-MM-dd");
+            string endDateText = Convert.ToDateTime(this.GetDataByKey(dyFilter, "FEndDate")).ToString("yyyy-MM-dd");
+            string FPOS_Bill = SysReportBaseServiceExt.GetSplitTableSQL(this.Context, "POS_Bill", beginDateText, endDateText);
+            string FPOS_BillState = SysReportBaseServiceExt.GetSplitTableSQL(this.Context, "POS_BillState", beginDateText, endDateText);
+            string FPOS_BillBalance = SysReportBaseServiceExt.GetSplitTableSQL(this.Context, "POS_BillBalance", beginDateText, endDateText);
+            string FPOS_BillFood = SysReportBaseServiceExt.GetSplitTableSQL(this.Context, "POS_BillFood", beginDateText, endDateText);
+            string FPOS_BillFoodFeel = SysReportBaseServiceExt.GetSplitTableSQL(this.Context, "POS_BillFoodFeel", beginDateText, endDateText);
 
             string orderby = string.Format("order by {0}", g_filter.FilterParameter.SortString.Length > 0 ? g_filter.FilterParameter.SortString : DefaultOrder);
             KSQL_SEQ = string.Format("ROW_NUMBER() OVER({0}) FIDENTITYID", orderby);
@@ -185,9 +185,9 @@ namespace IxbeNo.DE.App.Dining.Report
 
             if (employeeType == "2")
             {
-                builder.AppendLine(string.Format(@"/*dialect*/SELECT PB.BillID,PB.orderempid,substring(convert(char(6),100000 + BS.streamID),2,5) AS FBILLNO, PB.SHOPDAY,ROOMNO,PB.FSHOPID,BS.DoneTime INTO {0} FROM {1} PB INNER JOIN {2} BS ON PB.FShopID=BS.FShopID AND PB.BillID=BS.BillID AND PB.BillStateID=BS.BillStateID AND BS.BillState=49 AND PB.FShopID in ({3}) AND PB.SHOPDAY>='{4}' AND PB.SHOPDAY<='{5}'", tmpBill, FPOS_Bill, FPOS_BillState, tmporg, beginDate1, endDate1));
+                builder.AppendLine(string.Format(@"/*dialect*/SELECT PB.BillID,PB.orderempid,substring(convert(char(6),100000 + BS.streamID),2,5) AS FBILLNO, PB.SHOPDAY,ROOMNO,PB.FSHOPID,BS.DoneTime INTO {0} FROM {1} PB INNER JOIN {2} BS ON PB.FShopID=BS.FShopID AND PB.BillID=BS.BillID AND PB.BillStateID=BS.BillStateID AND BS.BillState=49 AND PB.FShopID in ({3}) AND PB.SHOPDAY>='{4}' AND PB.SHOPDAY<='{5}'", tmpBill, FPOS_Bill, FPOS_BillState, tmporg, beginDateText, endDateText));
                 builder.AppendLine(string.Format(@"SELECT a.FID FTimePeriodID,a.FNUMBER FTimePeriodNo,al.FNAME FTimePeriodName,FTimeStart,FTimeEnd,a.FUSEORGID INTO {0} FROM v_POS_ShopPeriod A LEFT JOIN POS_SHOPPERIOD_L AL ON A.FID=AL.FID AND AL.FLocaleID={1}", tmTimePeriod, this.Context.UserLocale.LCID));
-                builder.AppendLine(string.Format(@"select bf.* INTO {0} from {1} bf inner join {2} b on b.billid=bf.billid and bf.fshopid=b.fshopid WHERE b.FShopID in ({3}) AND b.SHOPDAY>='{4}' AND b.SHOPDAY<='{5}'", tmPOS_BillFood,FPOS_BillFood,tmpBill,tmporg,beginDate1,endDate1));
+                builder.AppendLine(string.Format(@"select bf.* INTO {0} from {1} bf inner join {2} b on b.billid=bf.billid and bf.fshopid=b.fshopid WHERE b.FShopID in ({3}) AND b.SHOPDAY>='{4}' AND b.SHOPDAY<='{5}'", tmPOS_BillFood,FPOS_BillFood,tmpBill,tmporg,beginDateText,endDateText));
 
                 builder.AppendLine(string.Format(@"SELECT bf.ORDERID ,
                                                             bf.FSHOPID ,
@@ -295,9 +295,9 @@ namespace IxbeNo.DE.App.Dining.Report
             }
             else
             {
-                builder.AppendLine(string.Format(@"/*dialect*/SELECT PB.BillID,PB.orderempid,substring(convert(char(6),100000 + BS.streamID),2,5) AS FBILLNO, PB.SHOPDAY,ROOMNO,PB.FSHOPID,BS.DoneTime INTO {0} FROM {1} PB INNER JOIN {2} BS ON PB.FShopID=BS.FShopID AND PB.BillID=BS.BillID AND PB.BillStateID=BS.BillStateID AND BS.BillState=49 AND PB.FShopID in ({3}) AND PB.SHOPDAY>='{4}' AND PB.SHOPDAY<='{5}'", tmpBill, FPOS_Bill, FPOS_BillState, tmporg, beginDate1, endDate1));
+                builder.AppendLine(string.Format(@"/*dialect*/SELECT PB.BillID,PB.orderempid,substring(convert(char(6),100000 + BS.streamID),2,5) AS FBILLNO, PB.SHOPDAY,ROOMNO,PB.FSHOPID,BS.DoneTime INTO {0} FROM {1} PB INNER JOIN {2} BS ON PB.FShopID=BS.FShopID AND PB.BillID=BS.BillID AND PB.BillStateID=BS.BillStateID AND BS.BillState=49 AND PB.FShopID in ({3}) AND PB.SHOPDAY>='{4}' AND PB.SHOPDAY<='{5}'", tmpBill, FPOS_Bill, FPOS_BillState, tmporg, beginDateText, endDateText));
                 builder.AppendLine(string.Format(@"SELECT a.FID FTimePeriodID,a.FNUMBER FTimePeriodNo,al.FNAME FTimePeriodName,FTimeStart,FTimeEnd,a.FUSEORGID INTO {0} FROM v_POS_ShopPeriod A with (nolock) LEFT JOIN POS_SHOPPERIOD_L AL with (nolock) ON A.FID=AL.FID AND AL.FLocaleID={1}", tmTimePeriod, this.Context.UserLocale.LCID));
-                builder.AppendLine(string.Format(@"select bf.* INTO {0} from {1} bf inner join {2} b on b.billid=bf.billid and bf.fshopid=b.fshopid where b.FShopID in ({3}) AND b.SHOPDAY>='{4}' AND b.SHOPDAY<='{5}'", tmPOS_BillFood, FPOS_BillFood, tmpBill, tmporg, beginDate1, endDate1));
+                builder.AppendLine(string.Format(@"select bf.* INTO {0} from {1} bf inner join {2} b on b.billid=bf.billid and bf.fshopid=b.fshopid where b.FShopID in ({3}) AND b.SHOPDAY>='{4}' AND b.SHOPDAY<='{5}'", tmPOS_BillFood, FPOS_BillFood, tmpBill, tmporg, beginDateText, endDateText));
 
 
                 builder.AppendLine(string.Format(@"SELECT bf.ORDERID ,
@@ -450,10 +450,10 @@ namespace IxbeNo.DE.App.Dining.Report
         /// </summary>
         public override void BuilderReportSqlAndTempTable(IRptParams filter, string tableName)
         {
-            var filterInfo1 = filter.GetParentReportFilter();
-            if (filterInfo1 != null && !string.IsNullOrWhiteSpace(filterInfo1.QuickFilterString))
+            var parentFilter = filter.GetParentReportFilter();
+            if (parentFilter != null && !string.IsNullOrWhiteSpace(parentFilter.QuickFilterString))
             {
-                employeeType = this.GetDataByKey(filterInfo1.CustomFilter, "FEmployeeType");
+                employeeType = this.GetDataByKey(parentFilter.CustomFilter, "FEmployeeType");
             }
             else
             {
@@ -461,10 +461,10 @@ namespace IxbeNo.DE.App.Dining.Report
             }
             this.Getfilter(filter);
 
-            if (filterInfo1 != null && this.IsPostBack == false)
+            if (parentFilter != null && this.IsPostBack == false)
             {
                 string orderString = filter.FilterParameter.SortString;
-                filter.FilterParameter = filterInfo1;
+                filter.FilterParameter = parentFilter;
                 filter.FilterParameter.SortString = orderString;
                 this.IsPostBack = true;
             }
