@@ -314,19 +314,19 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             List<string> lstFlexField = new List<string>();
             foreach (DynamicObject item in lstTempAuxDb)
             {
-                foreach (DynamicProperty item1 in item.DynamicObjectType.Properties)
+                foreach (DynamicProperty property in item.DynamicObjectType.Properties)
                 {
                     // Only columns whose upper-cased name contains "FF" are treated as flex value
                     // columns. Other columns of the view are ignored, as are empty values.
-                    if (item1.Name.ToUpperInvariant().IndexOf("FF") < 0)
+                    if (property.Name.ToUpperInvariant().IndexOf("FF") < 0)
                         continue;
-                    if (item[item1.Name] == null || string.IsNullOrWhiteSpace(item[item1.Name].ToString()))
+                    if (item[property.Name] == null || string.IsNullOrWhiteSpace(item[property.Name].ToString()))
                         continue;
                     // Collects each distinct flex value across all combinations, so the lookup of
                     // value names below runs once instead of once per row.
-                    if (!lstFlexField.Contains(item[item1.Name].ToString()))
+                    if (!lstFlexField.Contains(item[property.Name].ToString()))
                     {
-                        lstFlexField.Add(item[item1.Name].ToString());
+                        lstFlexField.Add(item[property.Name].ToString());
                     }
                 }
             }
@@ -357,15 +357,15 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 // second query is not run again for every material.
                 DynamicObject dicFilter = lstTempAuxDb.Where(p => Convert.ToInt64(p["FID"]) == auxpropId).FirstOrDefault();
                 List<string> lstTmpFlex = new List<string>();
-                foreach (DynamicProperty item1 in dicFilter.DynamicObjectType.Properties)
+                foreach (DynamicProperty property in dicFilter.DynamicObjectType.Properties)
                 {
-                    if (item1.Name.ToUpperInvariant().IndexOf("FF") < 0)
+                    if (property.Name.ToUpperInvariant().IndexOf("FF") < 0)
                         continue;
-                    if (dicFilter[item1.Name] == null || string.IsNullOrWhiteSpace(dicFilter[item1.Name].ToString()))
+                    if (dicFilter[property.Name] == null || string.IsNullOrWhiteSpace(dicFilter[property.Name].ToString()))
                         continue;
-                    if (!lstTmpFlex.Contains(dicFilter[item1.Name].ToString()))
+                    if (!lstTmpFlex.Contains(dicFilter[property.Name].ToString()))
                     {
-                        lstTmpFlex.Add(dicFilter[item1.Name].ToString());
+                        lstTmpFlex.Add(dicFilter[property.Name].ToString());
                     }
                 }
                 // Keeps only the value names that belong to this material and to one of this

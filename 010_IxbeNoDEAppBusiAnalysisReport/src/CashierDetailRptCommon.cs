@@ -105,33 +105,33 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             // the same row, so all six columns round alike. A new amount column needs its own
             // entry here, or it shows unrounded.
             List<DecimalControlField> displayControlFields = new List<DecimalControlField>();
-            DecimalControlField field1 = new DecimalControlField();
-            field1.ByDecimalControlFieldName = "FBillAmt";
-            field1.DecimalControlFieldName = "FAmountDecimal";
-            displayControlFields.Add(field1);
-            field1 = new DecimalControlField();
-            field1.ByDecimalControlFieldName = "FActualAmt";
-            field1.DecimalControlFieldName = "FAmountDecimal";
-            displayControlFields.Add(field1);
-            field1 = new DecimalControlField();
-            field1.ByDecimalControlFieldName = "FCredit";
-            field1.DecimalControlFieldName = "FAmountDecimal";
-            displayControlFields.Add(field1);
-            field1 = new DecimalControlField();
-            field1.ByDecimalControlFieldName = "FInvAmt";
-            field1.DecimalControlFieldName = "FAmountDecimal";
-            displayControlFields.Add(field1);
-            field1 = new DecimalControlField();
-            field1.ByDecimalControlFieldName = "FBusinessAmt";
-            field1.DecimalControlFieldName = "FAmountDecimal";
-            displayControlFields.Add(field1);            
-            field1 = new DecimalControlField();
-            field1.ByDecimalControlFieldName = "FNoBusinessAmt";
-            field1.DecimalControlFieldName = "FAmountDecimal";
-            displayControlFields.Add(field1);           
+            DecimalControlField decimalControlField = new DecimalControlField();
+            decimalControlField.ByDecimalControlFieldName = "FBillAmt";
+            decimalControlField.DecimalControlFieldName = "FAmountDecimal";
+            displayControlFields.Add(decimalControlField);
+            decimalControlField = new DecimalControlField();
+            decimalControlField.ByDecimalControlFieldName = "FActualAmt";
+            decimalControlField.DecimalControlFieldName = "FAmountDecimal";
+            displayControlFields.Add(decimalControlField);
+            decimalControlField = new DecimalControlField();
+            decimalControlField.ByDecimalControlFieldName = "FCredit";
+            decimalControlField.DecimalControlFieldName = "FAmountDecimal";
+            displayControlFields.Add(decimalControlField);
+            decimalControlField = new DecimalControlField();
+            decimalControlField.ByDecimalControlFieldName = "FInvAmt";
+            decimalControlField.DecimalControlFieldName = "FAmountDecimal";
+            displayControlFields.Add(decimalControlField);
+            decimalControlField = new DecimalControlField();
+            decimalControlField.ByDecimalControlFieldName = "FBusinessAmt";
+            decimalControlField.DecimalControlFieldName = "FAmountDecimal";
+            displayControlFields.Add(decimalControlField);            
+            decimalControlField = new DecimalControlField();
+            decimalControlField.ByDecimalControlFieldName = "FNoBusinessAmt";
+            decimalControlField.DecimalControlFieldName = "FAmountDecimal";
+            displayControlFields.Add(decimalControlField);           
             // The object created here is never added to the list and has no effect on the control
             // list.
-            field1 = new DecimalControlField();
+            decimalControlField = new DecimalControlField();
             // This replaces any list already set on the report property rather than adding to it.
             this.ReportProperty.DecimalControlFieldList = displayControlFields;
         }

@@ -67,11 +67,11 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             header.AddChild("FShopDay", new LocaleValue("营业日期", base.Context.UserLocale.LCID));
             header.AddChild("FDate", new LocaleValue("存款日期", base.Context.UserLocale.LCID));
             header.AddChild("FBeginAmount", new LocaleValue("期初金额", base.Context.UserLocale.LCID));
-            ListHeader group1 = header.AddChild();
-            group1.Caption= new LocaleValue("应存金额", base.Context.UserLocale.LCID);
-            group1.AddChild("FStoreAmount", new LocaleValue("储值现金", base.Context.UserLocale.LCID));
-            group1.AddChild("FBusinessAmount", new LocaleValue("营业现金", base.Context.UserLocale.LCID));
-            group1.AddChild("FTotalAmount", new LocaleValue("合计", base.Context.UserLocale.LCID));
+            ListHeader depositAmountHeader = header.AddChild();
+            depositAmountHeader.Caption= new LocaleValue("应存金额", base.Context.UserLocale.LCID);
+            depositAmountHeader.AddChild("FStoreAmount", new LocaleValue("储值现金", base.Context.UserLocale.LCID));
+            depositAmountHeader.AddChild("FBusinessAmount", new LocaleValue("营业现金", base.Context.UserLocale.LCID));
+            depositAmountHeader.AddChild("FTotalAmount", new LocaleValue("合计", base.Context.UserLocale.LCID));
             header.AddChild("FDepositAmount", new LocaleValue("实存金额", base.Context.UserLocale.LCID));
             header.AddChild("FEndAmount", new LocaleValue("应存余额", base.Context.UserLocale.LCID));
 

@@ -88,13 +88,13 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 var lstTmpFlex = new List<string>();
                 // dr is taken from the same detail rows whose FIDs came from lstTmpAux, but a
                 // property id with no detail row would leave dr null and throw here.
-                foreach (var item1 in dr.DynamicObjectType.Properties)
+                foreach (var property in dr.DynamicObjectType.Properties)
                 {
-                    if (item1.Name.ToUpperInvariant().IndexOf("FF") >= 0 &&
-                          dr[item1.Name] != null && !string.IsNullOrWhiteSpace(dr[item1.Name].ToString()) &&
-                          !lstTmpFlex.Contains(dr[item1.Name].ToString()))
+                    if (property.Name.ToUpperInvariant().IndexOf("FF") >= 0 &&
+                          dr[property.Name] != null && !string.IsNullOrWhiteSpace(dr[property.Name].ToString()) &&
+                          !lstTmpFlex.Contains(dr[property.Name].ToString()))
                     {
-                        lstTmpFlex.Add(dr[item1.Name].ToString());
+                        lstTmpFlex.Add(dr[property.Name].ToString());
                     }
                 }
                 // Names are matched per material, so an attribute value shared by several

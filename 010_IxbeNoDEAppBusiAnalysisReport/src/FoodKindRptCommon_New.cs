@@ -66,20 +66,20 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                     // index n.
                     var i = 0;
                     var j = 0;
-                    foreach (var item in q)
+                    foreach (var kindGroup in q)
                     {
-                        foreach (var item2 in item)
+                        foreach (var namedKind in kindGroup)
                         {
                             // Single quotes are doubled so the category number stays one SQL
                             // string literal.
-                            string kindNo = (item2.KindNo ?? string.Empty).Replace("'", "''");
-                            ttList.Add(new Tuple<string, string, string>(string.Format(@"{0}", item2.FName), string.Format(@"FKind{0}", i), string.Format(@"FKindDisc{0}", i)));
+                            string kindNo = (namedKind.KindNo ?? string.Empty).Replace("'", "''");
+                            ttList.Add(new Tuple<string, string, string>(string.Format(@"{0}", namedKind.FName), string.Format(@"FKind{0}", i), string.Format(@"FKindDisc{0}", i)));
                             // Gross amount is the line total less cancelled value; zero-quantity
                             // lines count as nothing.
-                            caseWhenClause.Append(string.Format(@",sum(case when (KindNo='{1}' and ({2}) and Qty<>0) then isnull(aa.TotalAmt,0)-isnull(B.FCancelAmt,0) else 0 end) FKind{0}", i++, kindNo, SplitQuoteName(item2.NameGrp)));
+                            caseWhenClause.Append(string.Format(@",sum(case when (KindNo='{1}' and ({2}) and Qty<>0) then isnull(aa.TotalAmt,0)-isnull(B.FCancelAmt,0) else 0 end) FKind{0}", i++, kindNo, SplitQuoteName(namedKind.NameGrp)));
                             // Discounted amount also subtracts the free value and the scheme
                             // deduction, e.g. total 100, cancel 10, free 5, scheme 3 gives 82.
-                            caseWhenClause.Append(string.Format(@",sum(case when (KindNo='{1}' and ({2}) and Qty<>0) then isnull(aa.TotalAmt,0)-isnull(B.FCancelAmt,0)-isnull(C.FFreeAmt,0)-isnull(aa.FSchemeDeductedAmt,0) else 0 end) FKindDisc{0}", j++, kindNo, SplitQuoteName(item2.NameGrp)));
+                            caseWhenClause.Append(string.Format(@",sum(case when (KindNo='{1}' and ({2}) and Qty<>0) then isnull(aa.TotalAmt,0)-isnull(B.FCancelAmt,0)-isnull(C.FFreeAmt,0)-isnull(aa.FSchemeDeductedAmt,0) else 0 end) FKindDisc{0}", j++, kindNo, SplitQuoteName(namedKind.NameGrp)));
                         }
                     }
                     crossKindInfo = new Tuple<List<Tuple<string, string, string>>, string>(ttList, caseWhenClause.ToString());

@@ -133,17 +133,17 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 
             #region 构造SQL语句
 
-            StringBuilder sb0 = new StringBuilder();
-            StringBuilder sb1 = new StringBuilder();
-            StringBuilder sb2 = new StringBuilder();
-            StringBuilder sb3 = new StringBuilder();
+            StringBuilder orgQtyColumns = new StringBuilder();
+            StringBuilder pivotSourceColumns = new StringBuilder();
+            StringBuilder pivotColumns = new StringBuilder();
+            StringBuilder orgQtySum = new StringBuilder();
             for (int i = 0; i < listOrgName.Count; i++)
             {
                 string orgColumn = (listOrgName[i] ?? string.Empty).Replace("]", "]]");
-                sb0.AppendFormat(" ,FOrgQty{0}", i);
-                sb1.AppendFormat(",ISNULL([{0}],0)", orgColumn);//用于转行
-                sb2.AppendFormat(",[{0}]", orgColumn);//行转列，只配置列名
-                sb3.AppendFormat(" FOrgQty{0} +", i);
+                orgQtyColumns.AppendFormat(" ,FOrgQty{0}", i);
+                pivotSourceColumns.AppendFormat(",ISNULL([{0}],0)", orgColumn);//用于转行
+                pivotColumns.AppendFormat(",[{0}]", orgColumn);//行转列，只配置列名
+                orgQtySum.AppendFormat(" FOrgQty{0} +", i);
             }
 
 
@@ -151,17 +151,17 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             inserSB.Append($@"/*dialect*/INSERT INTO {tmpShowTbl}
             (FStockId,FStockNO,FStockNAME,
             FMaterialId,FmasterId,FMATERIALNO,FMATERIALNAME,FMATERIALMODEL,FMATERIALGROUPID,FMATERIALGROUPNAME,
-            FSTOREUNITID,FQtyDecimal,FSTOREUNITNAME,FInStockQty,FSumQty{sb0.ToString()})
+            FSTOREUNITID,FQtyDecimal,FSTOREUNITNAME,FInStockQty,FSumQty{orgQtyColumns.ToString()})
             SELECT FStockId,FStockNo,FStockName,         
 	        FMaterialId,FMasterId,FMATERIALNO,FMATERIALNAME,FMATERIALMODEL,FMATERIALGROUPID,FMATERIALGROUPNAME,
-            FSTOREUNITID,FPRECISION,FStoreUnitName,FInstockQty,FSumQty{sb1.ToString()}
+            FSTOREUNITID,FPRECISION,FStoreUnitName,FInstockQty,FSumQty{pivotSourceColumns.ToString()}
             FROM(
             SELECT Org_L.FNAME FOrgName,TKPD.FStockId,TBS.FNUMBER FStockNo,TBS_L.FNAME FStockName,             
 	        TBM.FMaterialId,TBM.FMasterId,TBM.FNUMBER FMATERIALNO,TBM_L.FNAME FMATERIALNAME,TBM_L.FSPECIFICATION FMATERIALMODEL,TMC.FID FMATERIALGROUPID,TMC_L.FName FMATERIALGROUPNAME,
             TKPD.FSTOREUNITID,TBU.FPRECISION,TBU_L.FNAME FStoreUnitName,TKPD.FInstockQty,TKPD.FSumQty,FOrgQty");
             inserSB.Append(fromSb.ToString());
-            inserSB.Append($@") ST PIVOT(SUM(FOrgQty) FOR FOrgName IN({sb2.ToString().TrimStart(',')})) AS T ;");
-            var tempSumSql = $@"update {tmpShowTbl} set FSumQty = {sb3.ToString().Trim('+')};";
+            inserSB.Append($@") ST PIVOT(SUM(FOrgQty) FOR FOrgName IN({pivotColumns.ToString().TrimStart(',')})) AS T ;");
+            var tempSumSql = $@"update {tmpShowTbl} set FSumQty = {orgQtySum.ToString().Trim('+')};";
             inserSB.Append(tempSumSql);
             #endregion 构造SQL语句
 
