@@ -130,8 +130,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 
             GetRptData(filter);
 
-            StringBuilder strSql2 = new StringBuilder();
-            List<SqlObject> lstSqlB2 = new List<SqlObject>();
+            StringBuilder finalSql = new StringBuilder();
+            List<SqlObject> finalSqlList = new List<SqlObject>();
 
             // With no stock organization GetRptData returns early, and the else branch copies
             // tmpRptGbTbl as it stands without rebuilding it.
@@ -146,57 +146,57 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 GetGroupbySql2();
 
                 // 生成SQL写入“临时表”
-                strSql2.Clear();
-                strSql2.AppendLine(" SELECT FMATERIALNUMBER,FMATERIALNAME,FMATERIALMODEL,FMATERIALTYPENAME,");
-                strSql2.AppendLine(" FSTOCKNAME,FDEPTNAME,FSTOCKUNITNAME,FINQTY FBASEINQTY,FINPRICE FBASEINPRICE,");
-                strSql2.AppendLine(" FINAMOUNT,FOUTQTY FBASEOUTQTY,FOUTPRICE FBASEOUTPRICE,FOUTAMOUNT,");
-                strSql2.AppendLine(" FQtyDecimal,FPriceDecimal,FAmountDecimal");
-                strSql2.AppendLine(string.Format(" , {0} INTO {1} FROM {2}", KSQL_SEQ, tableName, tmpRptGbTbl));
+                finalSql.Clear();
+                finalSql.AppendLine(" SELECT FMATERIALNUMBER,FMATERIALNAME,FMATERIALMODEL,FMATERIALTYPENAME,");
+                finalSql.AppendLine(" FSTOCKNAME,FDEPTNAME,FSTOCKUNITNAME,FINQTY FBASEINQTY,FINPRICE FBASEINPRICE,");
+                finalSql.AppendLine(" FINAMOUNT,FOUTQTY FBASEOUTQTY,FOUTPRICE FBASEOUTPRICE,FOUTAMOUNT,");
+                finalSql.AppendLine(" FQtyDecimal,FPriceDecimal,FAmountDecimal");
+                finalSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2}", KSQL_SEQ, tableName, tmpRptGbTbl));
                 if (this.onlyShowSummary)
                 {
-                    strSql2.AppendLine(" WHERE FMATERIALNUMBER_H IN ('ZZZZZZZZZZZW','ZZZZZZZZZZZZ')");
+                    finalSql.AppendLine(" WHERE FMATERIALNUMBER_H IN ('ZZZZZZZZZZZW','ZZZZZZZZZZZZ')");
                 }
                 //根据明细样式设置sql
                 switch (this.summaryBasis)
                 {
                     case SendReceiveRptEnums.Enu_SummaryBasis.KdMtrlType://物料类别
-                        strSql2.AppendLine(string.Format(" {0}", "ORDER BY FORDERBY,FMATERIALTYPENAME,FMATERIALNUMBER_H"));
+                        finalSql.AppendLine(string.Format(" {0}", "ORDER BY FORDERBY,FMATERIALTYPENAME,FMATERIALNUMBER_H"));
                         break;
 
                     case SendReceiveRptEnums.Enu_SummaryBasis.KdStkAndDeptAndMt://仓库+部门+物料类别
-                        strSql2.AppendLine(string.Format(" {0}", "ORDER BY FORDERBY,FMATERIALTYPENAME,FSTOCKNUMBER,FDEPTNUMBER,FMATERIALNUMBER_H"));
+                        finalSql.AppendLine(string.Format(" {0}", "ORDER BY FORDERBY,FMATERIALTYPENAME,FSTOCKNUMBER,FDEPTNUMBER,FMATERIALNUMBER_H"));
                         break;
 
                     case SendReceiveRptEnums.Enu_SummaryBasis.KdStockAndDept://仓库+部门
-                        strSql2.AppendLine(string.Format(" {0}", "ORDER BY FORDERBY,FSTOCKNUMBER,FDEPTNUMBER,FMATERIALNUMBER_H"));
+                        finalSql.AppendLine(string.Format(" {0}", "ORDER BY FORDERBY,FSTOCKNUMBER,FDEPTNUMBER,FMATERIALNUMBER_H"));
                         break;
                 }
-                lstSqlB2.Add(new SqlObject(strSql2.ToString(), new List<SqlParam>()));
+                finalSqlList.Add(new SqlObject(finalSql.ToString(), new List<SqlParam>()));
 
                 // 删除临时表数据
-                strSql2.Clear();
-                strSql2.AppendLine(string.Format(" TRUNCATE TABLE {0} ", this.tmpRptGbTbl)); // 明细表 
-                strSql2.AppendLine(string.Format(" TRUNCATE TABLE {0} ", this.tmpRptTbl)); // 汇总表
-                strSql2.AppendLine(string.Format(" TRUNCATE TABLE {0} ", this.tmpFullTbl)); // 全量表
-                strSql2.AppendLine(string.Format(" TRUNCATE TABLE {0} ", this.tmpListTbl)); // 分页临时表
-                lstSqlB2.Add(new SqlObject(strSql2.ToString(), new List<SqlParam>()));
+                finalSql.Clear();
+                finalSql.AppendLine(string.Format(" TRUNCATE TABLE {0} ", this.tmpRptGbTbl)); // 明细表 
+                finalSql.AppendLine(string.Format(" TRUNCATE TABLE {0} ", this.tmpRptTbl)); // 汇总表
+                finalSql.AppendLine(string.Format(" TRUNCATE TABLE {0} ", this.tmpFullTbl)); // 全量表
+                finalSql.AppendLine(string.Format(" TRUNCATE TABLE {0} ", this.tmpListTbl)); // 分页临时表
+                finalSqlList.Add(new SqlObject(finalSql.ToString(), new List<SqlParam>()));
 
-                strSql2.Clear();
-                DBUtils.ExecuteBatch(this.Context, lstSqlB2);
+                finalSql.Clear();
+                DBUtils.ExecuteBatch(this.Context, finalSqlList);
             }
             else
             {
                 // 生成SQL写入“临时表”
-                strSql2.Clear();
-                strSql2.AppendLine(" SELECT FMATERIALNUMBER,FMATERIALNAME,FMATERIALMODEL,FMATERIALTYPENAME,");
-                strSql2.AppendLine(" FSTOCKNAME,FDEPTNAME,FSTOCKUNITNAME,FINQTY FBASEINQTY,FINPRICE FBASEINPRICE,");
-                strSql2.AppendLine(" FINAMOUNT,FOUTQTY FBASEOUTQTY,FOUTPRICE FBASEOUTPRICE,FOUTAMOUNT,");
-                strSql2.AppendLine(" FQtyDecimal,FPriceDecimal,FAmountDecimal");
-                strSql2.AppendLine(string.Format(" , {0} INTO {1} FROM {2}", KSQL_SEQ, tableName, tmpRptGbTbl));
-                lstSqlB2.Add(new SqlObject(strSql2.ToString(), new List<SqlParam>()));
+                finalSql.Clear();
+                finalSql.AppendLine(" SELECT FMATERIALNUMBER,FMATERIALNAME,FMATERIALMODEL,FMATERIALTYPENAME,");
+                finalSql.AppendLine(" FSTOCKNAME,FDEPTNAME,FSTOCKUNITNAME,FINQTY FBASEINQTY,FINPRICE FBASEINPRICE,");
+                finalSql.AppendLine(" FINAMOUNT,FOUTQTY FBASEOUTQTY,FOUTPRICE FBASEOUTPRICE,FOUTAMOUNT,");
+                finalSql.AppendLine(" FQtyDecimal,FPriceDecimal,FAmountDecimal");
+                finalSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2}", KSQL_SEQ, tableName, tmpRptGbTbl));
+                finalSqlList.Add(new SqlObject(finalSql.ToString(), new List<SqlParam>()));
 
-                strSql2.Clear();
-                DBUtils.ExecuteBatch(this.Context, lstSqlB2);
+                finalSql.Clear();
+                DBUtils.ExecuteBatch(this.Context, finalSqlList);
             }
 
             lstSql.Clear();
@@ -690,8 +690,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 
         private void SetRptDate(string tableName)
         {
-            List<SqlObject> lstSqlB3 = new List<SqlObject>();
-            StringBuilder strSql3 = new StringBuilder();
+            List<SqlObject> finalSqlList = new List<SqlObject>();
+            StringBuilder finalSql = new StringBuilder();
 
             // Unlike the main path, this selects from tmpRptTbl and filters on FORDERBY
             // 100/200/300.
@@ -699,31 +699,31 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 
             #region MyRegion
             // 查询汇总数据、小计数据、总计数据  FORDERBY IN (100,200,300)
-            strSql3.AppendLine(" SELECT ");
-            strSql3.AppendLine(this.GetRptFieldSql());
-            strSql3.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", KSQL_SEQ, tableName, tmpRptTbl));
+            finalSql.AppendLine(" SELECT ");
+            finalSql.AppendLine(this.GetRptFieldSql());
+            finalSql.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", KSQL_SEQ, tableName, tmpRptTbl));
             if (!onlyShowSummary)
             {
-                strSql3.AppendLine(" WHERE FORDERBY IN (100,200,300)");
+                finalSql.AppendLine(" WHERE FORDERBY IN (100,200,300)");
             }
             else
             {
                 // The summary-only option keeps just the rows tagged 300.
-                strSql3.AppendLine(" WHERE FORDERBY IN (300)");
+                finalSql.AppendLine(" WHERE FORDERBY IN (300)");
             }
-            strSql3.AppendLine(string.Format(" ORDER BY {0} ", this.sumOrderby));
-            lstSqlB3.Add(new SqlObject(strSql3.ToString(), new List<SqlParam>()));
-            strSql3.Clear();
+            finalSql.AppendLine(string.Format(" ORDER BY {0} ", this.sumOrderby));
+            finalSqlList.Add(new SqlObject(finalSql.ToString(), new List<SqlParam>()));
+            finalSql.Clear();
 
             // 删除临时表数据
-            strSql3.AppendLine(string.Format(" DELETE FROM {0} ", this.tmpRptTbl));
-            strSql3.AppendLine(string.Format(" DELETE FROM {0} ", this.tmpFullTbl));
+            finalSql.AppendLine(string.Format(" DELETE FROM {0} ", this.tmpRptTbl));
+            finalSql.AppendLine(string.Format(" DELETE FROM {0} ", this.tmpFullTbl));
 
-            lstSqlB3.Add(new SqlObject(strSql3.ToString(), new List<SqlParam>()));
+            finalSqlList.Add(new SqlObject(finalSql.ToString(), new List<SqlParam>()));
             #endregion
 
             // 执行SQL
-            DBUtils.ExecuteBatch(this.Context, lstSqlB3);
+            DBUtils.ExecuteBatch(this.Context, finalSqlList);
         }
 
 

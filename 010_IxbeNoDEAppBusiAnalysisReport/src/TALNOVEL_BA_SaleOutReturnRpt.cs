@@ -529,25 +529,25 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             header.AddChild("FAUXUNITNAME", new LocaleValue(ResManager.LoadKDString("配送单位(辅助)", "016003000000226", SubSystemType.SCM), Context.UserLocale.LCID));
 
             // 金额相关列头
-            ListHeader subHeader1 = header.AddChild();
-            subHeader1.Caption = new LocaleValue(ResManager.LoadKDString("配送出库", "016003000000227", SubSystemType.SCM), this.Context.UserLocale.LCID);
-            subHeader1.AddChild("FBASICOUTQTY", new LocaleValue(ResManager.LoadKDString("数量(基本)", "016003000000177", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
-            subHeader1.AddChild("FSTOREOUTQTY", new LocaleValue(ResManager.LoadKDString("数量(库存)", "016003000000178", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
-            subHeader1.AddChild("FAUXOUTQTY", new LocaleValue(ResManager.LoadKDString("数量(辅助)", "016003000000179", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
-            subHeader1.AddChild("FBASICOUTPRICE", new LocaleValue(ResManager.LoadKDString("单价(基本)", "016003000000209", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.SqlMoney, true);
-            subHeader1.AddChild("FSTOREOUTPRICE", new LocaleValue(ResManager.LoadKDString("单价(库存)", "016003000000210", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.SqlMoney, true);
-            subHeader1.AddChild("FAUXOUTPRICE", new LocaleValue(ResManager.LoadKDString("单价(辅助)", "016003000000211", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.SqlMoney, true);
-            subHeader1.AddChild("FOUTAMOUNT", new LocaleValue(ResManager.LoadKDString("金额", "016003000000180", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.SqlMoney, true);
+            ListHeader distributionOutHeader = header.AddChild();
+            distributionOutHeader.Caption = new LocaleValue(ResManager.LoadKDString("配送出库", "016003000000227", SubSystemType.SCM), this.Context.UserLocale.LCID);
+            distributionOutHeader.AddChild("FBASICOUTQTY", new LocaleValue(ResManager.LoadKDString("数量(基本)", "016003000000177", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
+            distributionOutHeader.AddChild("FSTOREOUTQTY", new LocaleValue(ResManager.LoadKDString("数量(库存)", "016003000000178", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
+            distributionOutHeader.AddChild("FAUXOUTQTY", new LocaleValue(ResManager.LoadKDString("数量(辅助)", "016003000000179", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
+            distributionOutHeader.AddChild("FBASICOUTPRICE", new LocaleValue(ResManager.LoadKDString("单价(基本)", "016003000000209", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.SqlMoney, true);
+            distributionOutHeader.AddChild("FSTOREOUTPRICE", new LocaleValue(ResManager.LoadKDString("单价(库存)", "016003000000210", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.SqlMoney, true);
+            distributionOutHeader.AddChild("FAUXOUTPRICE", new LocaleValue(ResManager.LoadKDString("单价(辅助)", "016003000000211", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.SqlMoney, true);
+            distributionOutHeader.AddChild("FOUTAMOUNT", new LocaleValue(ResManager.LoadKDString("金额", "016003000000180", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.SqlMoney, true);
 
-            ListHeader subHeader2 = header.AddChild();
-            subHeader2.Caption = new LocaleValue(ResManager.LoadKDString("配送退库", "016003000000228", SubSystemType.SCM), this.Context.UserLocale.LCID);
-            subHeader2.AddChild("FBASICINQTY", new LocaleValue(ResManager.LoadKDString("数量(基本)", "016003000000177", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
-            subHeader2.AddChild("FSTOREINQTY", new LocaleValue(ResManager.LoadKDString("数量(库存)", "016003000000178", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
-            subHeader2.AddChild("FAUXINQTY", new LocaleValue(ResManager.LoadKDString("数量(辅助)", "016003000000179", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
-            subHeader2.AddChild("FBASICINPRICE", new LocaleValue(ResManager.LoadKDString("单价(基本)", "016003000000209", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.SqlMoney, true);
-            subHeader2.AddChild("FSTOREINPRICE", new LocaleValue(ResManager.LoadKDString("单价(库存)", "016003000000210", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.SqlMoney, true);
-            subHeader2.AddChild("FAUXINPRICE", new LocaleValue(ResManager.LoadKDString("单价(辅助)", "016003000000211", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.SqlMoney, true);
-            subHeader2.AddChild("FINAMOUNT", new LocaleValue(ResManager.LoadKDString("金额", "016003000000180", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.SqlMoney, true);
+            ListHeader distributionReturnHeader = header.AddChild();
+            distributionReturnHeader.Caption = new LocaleValue(ResManager.LoadKDString("配送退库", "016003000000228", SubSystemType.SCM), this.Context.UserLocale.LCID);
+            distributionReturnHeader.AddChild("FBASICINQTY", new LocaleValue(ResManager.LoadKDString("数量(基本)", "016003000000177", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
+            distributionReturnHeader.AddChild("FSTOREINQTY", new LocaleValue(ResManager.LoadKDString("数量(库存)", "016003000000178", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
+            distributionReturnHeader.AddChild("FAUXINQTY", new LocaleValue(ResManager.LoadKDString("数量(辅助)", "016003000000179", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.Sqldecimal, true);
+            distributionReturnHeader.AddChild("FBASICINPRICE", new LocaleValue(ResManager.LoadKDString("单价(基本)", "016003000000209", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.SqlMoney, true);
+            distributionReturnHeader.AddChild("FSTOREINPRICE", new LocaleValue(ResManager.LoadKDString("单价(库存)", "016003000000210", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.SqlMoney, true);
+            distributionReturnHeader.AddChild("FAUXINPRICE", new LocaleValue(ResManager.LoadKDString("单价(辅助)", "016003000000211", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.SqlMoney, true);
+            distributionReturnHeader.AddChild("FINAMOUNT", new LocaleValue(ResManager.LoadKDString("金额", "016003000000180", SubSystemType.SCM), Context.UserLocale.LCID), SqlStorageType.SqlMoney, true);
             return header;
         }
         /// <summary>
@@ -778,18 +778,18 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 decimal ra = 0;
                 decimal rb = 0;
                 strSql = string.Format(" SELECT FUNITID FROM T_BD_UNIT WHERE FUNITGROUPID IN (SELECT FUNITGROUPID FROM T_BD_UNIT WHERE FUNITID = {0}) AND FISBASEUNIT = 1  ", unit);
-                string strSql1 = string.Format(" SELECT FUNITID FROM T_BD_UNIT WHERE FUNITGROUPID IN (SELECT FUNITGROUPID FROM T_BD_UNIT WHERE FUNITID = {0}) AND FISBASEUNIT = 1  ", baseunit);
-                long unit1 = DBUtils.ExecuteScalar<long>(ctx, strSql, 0);
-                long baseunit1 = DBUtils.ExecuteScalar<long>(ctx, strSql1, 0);
+                string baseunitStandardSql = string.Format(" SELECT FUNITID FROM T_BD_UNIT WHERE FUNITGROUPID IN (SELECT FUNITGROUPID FROM T_BD_UNIT WHERE FUNITID = {0}) AND FISBASEUNIT = 1  ", baseunit);
+                long unitStandard = DBUtils.ExecuteScalar<long>(ctx, strSql, 0);
+                long baseunitStandard = DBUtils.ExecuteScalar<long>(ctx, baseunitStandardSql, 0);
                 //先用A库存转换成A标准转换成B标准,最后转B库存
-                string sql1 = string.Format(" select ROUND(FConvertDenominator/FConvertNumerator,10) from T_BD_UNITCONVERTRATE \r\n                where FCurrentUnitid =  {0} and FDestUnitId = {1}\r\n                AND (FMATERIALID = 0 OR FMATERIALID = {2}) \r\n                 UNION select ROUND(FConvertNumerator/FConvertDenominator,10) from T_BD_UNITCONVERTRATE                        \r\n                        where FCurrentUnitid =  {1} and FDestUnitId =  {0}             \r\n                 AND (FMATERIALID = 0 OR FMATERIALID = {2}) ", unit1, baseunit1, nMastId);
-                r = unit1 == baseunit1 ? 1 : DBUtils.ExecuteScalar<decimal>(ctx, sql1, 0);
+                string standardRateSql = string.Format(" select ROUND(FConvertDenominator/FConvertNumerator,10) from T_BD_UNITCONVERTRATE \r\n                where FCurrentUnitid =  {0} and FDestUnitId = {1}\r\n                AND (FMATERIALID = 0 OR FMATERIALID = {2}) \r\n                 UNION select ROUND(FConvertNumerator/FConvertDenominator,10) from T_BD_UNITCONVERTRATE                        \r\n                        where FCurrentUnitid =  {1} and FDestUnitId =  {0}             \r\n                 AND (FMATERIALID = 0 OR FMATERIALID = {2}) ", unitStandard, baseunitStandard, nMastId);
+                r = unitStandard == baseunitStandard ? 1 : DBUtils.ExecuteScalar<decimal>(ctx, standardRateSql, 0);
                 //A库存转A标准
-                string sql2 = string.Format(" select ROUND(FConvertDenominator/FConvertNumerator,10) from T_BD_UNITCONVERTRATE \r\n                                 where FCurrentUnitid =  {0} and FDestUnitId = {1}\r\n                AND (FMATERIALID = 0 OR FMATERIALID = {2}) ", unit, unit1, nMastId);
-                ra = unit == unit1 ? 1 : DBUtils.ExecuteScalar<decimal>(ctx, sql2, 0);
+                string unitRateSql = string.Format(" select ROUND(FConvertDenominator/FConvertNumerator,10) from T_BD_UNITCONVERTRATE \r\n                                 where FCurrentUnitid =  {0} and FDestUnitId = {1}\r\n                AND (FMATERIALID = 0 OR FMATERIALID = {2}) ", unit, unitStandard, nMastId);
+                ra = unit == unitStandard ? 1 : DBUtils.ExecuteScalar<decimal>(ctx, unitRateSql, 0);
                 //B标转b库存
-                string sql3 = string.Format(" select ROUND(FConvertDenominator/FConvertNumerator,10) from T_BD_UNITCONVERTRATE \r\n                                 where FCurrentUnitid =  {0} and FDestUnitId = {1}\r\n                AND (FMATERIALID = 0 OR FMATERIALID = {2}) ", baseunit, baseunit1, nMastId);
-                rb = baseunit == baseunit1 ? 1 : DBUtils.ExecuteScalar<decimal>(ctx, sql3, 0);
+                string baseunitRateSql = string.Format(" select ROUND(FConvertDenominator/FConvertNumerator,10) from T_BD_UNITCONVERTRATE \r\n                                 where FCurrentUnitid =  {0} and FDestUnitId = {1}\r\n                AND (FMATERIALID = 0 OR FMATERIALID = {2}) ", baseunit, baseunitStandard, nMastId);
+                rb = baseunit == baseunitStandard ? 1 : DBUtils.ExecuteScalar<decimal>(ctx, baseunitRateSql, 0);
                 r = rb == 0 ? 0 : r * ra / rb;
             }
             return r;
