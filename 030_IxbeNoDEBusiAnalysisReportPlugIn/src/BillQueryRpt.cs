@@ -172,33 +172,33 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     {
                         _repFormID = selectedRow.DetailReportFormId;
                     }
-                    DynamicFormShowParameter para1 = null;
+                    DynamicFormShowParameter showParameter = null;
                     // The parameter type follows the report property's detail type, not the form
                     // actually chosen. For a tree or move report, FormType must be set to match
                     // its class.
                     if (rp.DetailReportType == Kingdee.BOS.Core.Report.ReportType.REPORT_TREE)
                     {
-                        para1 = new TreeReportShowParameter();
-                        ((TreeReportShowParameter)para1).FormType = FormConst.FORMTYPE_TREEREPORT;
+                        showParameter = new TreeReportShowParameter();
+                        ((TreeReportShowParameter)showParameter).FormType = FormConst.FORMTYPE_TREEREPORT;
                     }
                     else if (rp.DetailReportType == Kingdee.BOS.Core.Report.ReportType.REPORT_MOVE)
                     {
-                        para1 = new MoveReportShowParameter();
-                        ((MoveReportShowParameter)para1).FormType = FormConst.FORMTYPE_MOVEREPORT;
+                        showParameter = new MoveReportShowParameter();
+                        ((MoveReportShowParameter)showParameter).FormType = FormConst.FORMTYPE_MOVEREPORT;
                     }
                     else
                     {
-                        para1 = new SysReportShowParameter();
+                        showParameter = new SysReportShowParameter();
                     }
 
                     // ParentPageId ties the new tab to this report page, so the opened report can
                     // link back to it as a connected detail.
-                    para1.FormId = _repFormID;
-                    para1.ParentPageId = this.View.PageId;
-                    ((SysReportShowParameter)para1).IsShowFilter = false;
-                    ((SysReportShowParameter)para1).IsConnDetail = true;
-                    para1.OpenStyle.ShowType = ShowType.MainNewTabPage;
-                    this.View.ShowForm(para1);
+                    showParameter.FormId = _repFormID;
+                    showParameter.ParentPageId = this.View.PageId;
+                    ((SysReportShowParameter)showParameter).IsShowFilter = false;
+                    ((SysReportShowParameter)showParameter).IsConnDetail = true;
+                    showParameter.OpenStyle.ShowType = ShowType.MainNewTabPage;
+                    this.View.ShowForm(showParameter);
                 }
             }
         }

@@ -56,98 +56,98 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             int rowIndex = AddNewRowToEntity(entryKey);
             // Every label is loaded under the same resource ID, so the Chinese default text passed
             // here is what tells the labels apart.
-            String sfieldName1 = (String)new LocaleValue(ResManager.LoadKDString("门店编码", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
-            View.Model.SetValue("F_JALMEREN_FieldName1", sfieldName1, rowIndex);
+            String fieldCaption = (String)new LocaleValue(ResManager.LoadKDString("门店编码", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
+            View.Model.SetValue("F_JALMEREN_FieldName1", fieldCaption, rowIndex);
             View.Model.SetValue("F_JALMEREN_Desc1", "门店编码", rowIndex);
             rowIndex = AddNewRowToEntity(entryKey);
-            sfieldName1 = (String)new LocaleValue(ResManager.LoadKDString("门店名称", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
-            View.Model.SetValue("F_JALMEREN_FieldName1", sfieldName1, rowIndex);
+            fieldCaption = (String)new LocaleValue(ResManager.LoadKDString("门店名称", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
+            View.Model.SetValue("F_JALMEREN_FieldName1", fieldCaption, rowIndex);
             View.Model.SetValue("F_JALMEREN_Desc1", "门店名称", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
-            sfieldName1 = (String)new LocaleValue(ResManager.LoadKDString("时段", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
-            View.Model.SetValue("F_JALMEREN_FieldName1", sfieldName1, rowIndex);
+            fieldCaption = (String)new LocaleValue(ResManager.LoadKDString("时段", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
+            View.Model.SetValue("F_JALMEREN_FieldName1", fieldCaption, rowIndex);
             View.Model.SetValue("F_JALMEREN_Desc1", "统计时段", rowIndex);
             rowIndex = AddNewRowToEntity(entryKey);
-            sfieldName1 = (String)new LocaleValue(ResManager.LoadKDString("结账金额", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
-            View.Model.SetValue("F_JALMEREN_FieldName1", sfieldName1, rowIndex);
+            fieldCaption = (String)new LocaleValue(ResManager.LoadKDString("结账金额", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
+            View.Model.SetValue("F_JALMEREN_FieldName1", fieldCaption, rowIndex);
             View.Model.SetValue("F_JALMEREN_Desc1", "各时段账单交易额之和", rowIndex);
             rowIndex = AddNewRowToEntity(entryKey);
-            sfieldName1 = (String)new LocaleValue(ResManager.LoadKDString("账单数", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
-            View.Model.SetValue("F_JALMEREN_FieldName1", sfieldName1, rowIndex);
+            fieldCaption = (String)new LocaleValue(ResManager.LoadKDString("账单数", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
+            View.Model.SetValue("F_JALMEREN_FieldName1", fieldCaption, rowIndex);
             View.Model.SetValue("F_JALMEREN_Desc1", "时段内的账单数", rowIndex);
             rowIndex = AddNewRowToEntity(entryKey);
-            sfieldName1 = (String)new LocaleValue(ResManager.LoadKDString("累计账单数", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
-            View.Model.SetValue("F_JALMEREN_FieldName1", sfieldName1, rowIndex);
+            fieldCaption = (String)new LocaleValue(ResManager.LoadKDString("累计账单数", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
+            View.Model.SetValue("F_JALMEREN_FieldName1", fieldCaption, rowIndex);
             View.Model.SetValue("F_JALMEREN_Desc1", "累积账单数", rowIndex);
             rowIndex = AddNewRowToEntity(entryKey);
-            sfieldName1 = (String)new LocaleValue(ResManager.LoadKDString("平均结账金额", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
-            View.Model.SetValue("F_JALMEREN_FieldName1", sfieldName1, rowIndex);
+            fieldCaption = (String)new LocaleValue(ResManager.LoadKDString("平均结账金额", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
+            View.Model.SetValue("F_JALMEREN_FieldName1", fieldCaption, rowIndex);
             // The average uses the bill count from the same period as its divisor, so the ratio
             // follows the per-period figures, e.g. 1200 over 40 bills gives 30.
             View.Model.SetValue("F_JALMEREN_Desc1", "平均结账金额=结账金额/账单数", rowIndex);
             rowIndex = AddNewRowToEntity(entryKey);
-            sfieldName1 = (String)new LocaleValue(ResManager.LoadKDString("累计结账金额", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
-            View.Model.SetValue("F_JALMEREN_FieldName1", sfieldName1, rowIndex);
+            fieldCaption = (String)new LocaleValue(ResManager.LoadKDString("累计结账金额", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
+            View.Model.SetValue("F_JALMEREN_FieldName1", fieldCaption, rowIndex);
             View.Model.SetValue("F_JALMEREN_Desc1", "累积交易金额", rowIndex);
             rowIndex = AddNewRowToEntity(entryKey);
-            sfieldName1 = (String)new LocaleValue(ResManager.LoadKDString("累计平均结账金额", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
-            View.Model.SetValue("F_JALMEREN_FieldName1", sfieldName1, rowIndex);
+            fieldCaption = (String)new LocaleValue(ResManager.LoadKDString("累计平均结账金额", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
+            View.Model.SetValue("F_JALMEREN_FieldName1", fieldCaption, rowIndex);
             // The running average divides running totals rather than averaging the per-period
             // averages: 300 over 10 bills then 900 over 20 gives 1200 over 30, which is 40, not
             // 37.5.
             View.Model.SetValue("F_JALMEREN_Desc1", "累计平均结账金额=累计结账金额/累积账单数", rowIndex);
             rowIndex = AddNewRowToEntity(entryKey);
-            sfieldName1 = (String)new LocaleValue(ResManager.LoadKDString("时段营业占比", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
-            View.Model.SetValue("F_JALMEREN_FieldName1", sfieldName1, rowIndex);
+            fieldCaption = (String)new LocaleValue(ResManager.LoadKDString("时段营业占比", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
+            View.Model.SetValue("F_JALMEREN_FieldName1", fieldCaption, rowIndex);
             // Shown as a percentage, e.g. 250 out of a 1000 total gives 25.
             View.Model.SetValue("F_JALMEREN_Desc1", "时段结账金额占总金额比例，时段营业占比=时段内结账金额/总结账额*100", rowIndex);
             rowIndex = AddNewRowToEntity(entryKey);
-            sfieldName1 = (String)new LocaleValue(ResManager.LoadKDString("TC百分比", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
-            View.Model.SetValue("F_JALMEREN_FieldName1", sfieldName1, rowIndex);
+            fieldCaption = (String)new LocaleValue(ResManager.LoadKDString("TC百分比", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
+            View.Model.SetValue("F_JALMEREN_FieldName1", fieldCaption, rowIndex);
             // Unlike the sales share above, this ratio has no times 100.
             View.Model.SetValue("F_JALMEREN_Desc1", "时段内账单次数/总账单数", rowIndex);
             rowIndex = AddNewRowToEntity(entryKey);
-            sfieldName1 = (String)new LocaleValue(ResManager.LoadKDString("人数", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
-            View.Model.SetValue("F_JALMEREN_FieldName1", sfieldName1, rowIndex);
+            fieldCaption = (String)new LocaleValue(ResManager.LoadKDString("人数", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
+            View.Model.SetValue("F_JALMEREN_FieldName1", fieldCaption, rowIndex);
             View.Model.SetValue("F_JALMEREN_Desc1", "消费人数", rowIndex);
             rowIndex = AddNewRowToEntity(entryKey);
-            sfieldName1 = (String)new LocaleValue(ResManager.LoadKDString("累积人数", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
-            View.Model.SetValue("F_JALMEREN_FieldName1", sfieldName1, rowIndex);
+            fieldCaption = (String)new LocaleValue(ResManager.LoadKDString("累积人数", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
+            View.Model.SetValue("F_JALMEREN_FieldName1", fieldCaption, rowIndex);
             View.Model.SetValue("F_JALMEREN_Desc1", "累积人数", rowIndex);
             rowIndex = AddNewRowToEntity(entryKey);
-            sfieldName1 = (String)new LocaleValue(ResManager.LoadKDString("人均消费", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
-            View.Model.SetValue("F_JALMEREN_FieldName1", sfieldName1, rowIndex);
+            fieldCaption = (String)new LocaleValue(ResManager.LoadKDString("人均消费", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
+            View.Model.SetValue("F_JALMEREN_FieldName1", fieldCaption, rowIndex);
             View.Model.SetValue("F_JALMEREN_Desc1", "人均消费=结账金额/人数", rowIndex);
             rowIndex = AddNewRowToEntity(entryKey);
-            sfieldName1 = (String)new LocaleValue(ResManager.LoadKDString("堂食TC", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
-            View.Model.SetValue("F_JALMEREN_FieldName1", sfieldName1, rowIndex);
+            fieldCaption = (String)new LocaleValue(ResManager.LoadKDString("堂食TC", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
+            View.Model.SetValue("F_JALMEREN_FieldName1", fieldCaption, rowIndex);
             // Dine-in figures are derived as what is left after delivery and takeaway are
             // subtracted, e.g. 50 bills minus 12 delivery minus 8 takeaway gives 30.
             View.Model.SetValue("F_JALMEREN_Desc1", "堂食TC=账单数-外卖TC-外带TC", rowIndex);
             rowIndex = AddNewRowToEntity(entryKey);
-            sfieldName1 = (String)new LocaleValue(ResManager.LoadKDString("堂食结账金额", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
-            View.Model.SetValue("F_JALMEREN_FieldName1", sfieldName1, rowIndex);
+            fieldCaption = (String)new LocaleValue(ResManager.LoadKDString("堂食结账金额", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
+            View.Model.SetValue("F_JALMEREN_FieldName1", fieldCaption, rowIndex);
             View.Model.SetValue("F_JALMEREN_Desc1", "堂食结账金额=结账金额-外卖结账金额-外带结账金额", rowIndex);
             rowIndex = AddNewRowToEntity(entryKey);
-            sfieldName1 = (String)new LocaleValue(ResManager.LoadKDString("外卖TC", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
-            View.Model.SetValue("F_JALMEREN_FieldName1", sfieldName1, rowIndex);
+            fieldCaption = (String)new LocaleValue(ResManager.LoadKDString("外卖TC", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
+            View.Model.SetValue("F_JALMEREN_FieldName1", fieldCaption, rowIndex);
             View.Model.SetValue("F_JALMEREN_Desc1", "外卖账单数", rowIndex);
             rowIndex = AddNewRowToEntity(entryKey);
-            sfieldName1 = (String)new LocaleValue(ResManager.LoadKDString("外卖结账金额", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
-            View.Model.SetValue("F_JALMEREN_FieldName1", sfieldName1, rowIndex);
+            fieldCaption = (String)new LocaleValue(ResManager.LoadKDString("外卖结账金额", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
+            View.Model.SetValue("F_JALMEREN_FieldName1", fieldCaption, rowIndex);
             View.Model.SetValue("F_JALMEREN_Desc1", "外卖结账金额", rowIndex);
             rowIndex = AddNewRowToEntity(entryKey);
-            sfieldName1 = (String)new LocaleValue(ResManager.LoadKDString("外带TC", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
-            View.Model.SetValue("F_JALMEREN_FieldName1", sfieldName1, rowIndex);
+            fieldCaption = (String)new LocaleValue(ResManager.LoadKDString("外带TC", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
+            View.Model.SetValue("F_JALMEREN_FieldName1", fieldCaption, rowIndex);
             View.Model.SetValue("F_JALMEREN_Desc1", "外带账单数", rowIndex);
             rowIndex = AddNewRowToEntity(entryKey);
-            sfieldName1 = (String)new LocaleValue(ResManager.LoadKDString("外带结账金额", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
-            View.Model.SetValue("F_JALMEREN_FieldName1", sfieldName1, rowIndex);
+            fieldCaption = (String)new LocaleValue(ResManager.LoadKDString("外带结账金额", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
+            View.Model.SetValue("F_JALMEREN_FieldName1", fieldCaption, rowIndex);
             View.Model.SetValue("F_JALMEREN_Desc1", "外带结账金额", rowIndex);
             rowIndex = AddNewRowToEntity(entryKey);
-            sfieldName1 = (String)new LocaleValue(ResManager.LoadKDString("累计人均消费", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
-            View.Model.SetValue("F_JALMEREN_FieldName1", sfieldName1, rowIndex);
+            fieldCaption = (String)new LocaleValue(ResManager.LoadKDString("累计人均消费", "016054000000442", SubSystemType.FP), Context.UserLocale.LCID);
+            View.Model.SetValue("F_JALMEREN_FieldName1", fieldCaption, rowIndex);
             View.Model.SetValue("F_JALMEREN_Desc1", "累积人均消费=累积结账金额/累积人数", rowIndex);
             // The grid is refreshed only after initialisation ends, so it shows the complete list
             // in one pass.

@@ -73,31 +73,31 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         private List<EnumItem> setBillType()
         {
             List<EnumItem> BillType = new List<EnumItem>();
-            EnumItem item = new EnumItem(new DynamicObject(EnumItem.EnumItemType));
+            EnumItem directPurchaseItem = new EnumItem(new DynamicObject(EnumItem.EnumItemType));
             // EnumId and Value hold the same id, and that value is what FBillTypeList stores.
-            item.EnumId = "5fb172652c004717bb08bfa85972982b";
-            item.Value = "5fb172652c004717bb08bfa85972982b";
-            item.Caption = new LocaleValue("外购直拨单", base.Context.UserLocale.LCID);
+            directPurchaseItem.EnumId = "5fb172652c004717bb08bfa85972982b";
+            directPurchaseItem.Value = "5fb172652c004717bb08bfa85972982b";
+            directPurchaseItem.Caption = new LocaleValue("外购直拨单", base.Context.UserLocale.LCID);
 
-            EnumItem item1 = new EnumItem(new DynamicObject(EnumItem.EnumItemType));
-            item1.EnumId = "a1ff32276cd9469dad3bf2494366fa4f";
-            item1.Value = "a1ff32276cd9469dad3bf2494366fa4f";
-            item1.Caption = new LocaleValue("标准采购入库", base.Context.UserLocale.LCID);
+            EnumItem purchaseInStockItem = new EnumItem(new DynamicObject(EnumItem.EnumItemType));
+            purchaseInStockItem.EnumId = "a1ff32276cd9469dad3bf2494366fa4f";
+            purchaseInStockItem.Value = "a1ff32276cd9469dad3bf2494366fa4f";
+            purchaseInStockItem.Caption = new LocaleValue("标准采购入库", base.Context.UserLocale.LCID);
 
-            EnumItem item2 = new EnumItem(new DynamicObject(EnumItem.EnumItemType));
-            item2.EnumId = "e3f4411a35224a0f94de42b352ddf92e";
-            item2.Value = "e3f4411a35224a0f94de42b352ddf92e";
-            item2.Caption = new LocaleValue("直拨退货单", base.Context.UserLocale.LCID);
+            EnumItem directReturnItem = new EnumItem(new DynamicObject(EnumItem.EnumItemType));
+            directReturnItem.EnumId = "e3f4411a35224a0f94de42b352ddf92e";
+            directReturnItem.Value = "e3f4411a35224a0f94de42b352ddf92e";
+            directReturnItem.Caption = new LocaleValue("直拨退货单", base.Context.UserLocale.LCID);
 
-            EnumItem item3 = new EnumItem(new DynamicObject(EnumItem.EnumItemType));
-            item3.EnumId = "583ed26e77664a9d8346e78aa917ce08";
-            item3.Value = "583ed26e77664a9d8346e78aa917ce08";
-            item3.Caption = new LocaleValue("标准退料单", base.Context.UserLocale.LCID);
+            EnumItem returnMaterialItem = new EnumItem(new DynamicObject(EnumItem.EnumItemType));
+            returnMaterialItem.EnumId = "583ed26e77664a9d8346e78aa917ce08";
+            returnMaterialItem.Value = "583ed26e77664a9d8346e78aa917ce08";
+            returnMaterialItem.Caption = new LocaleValue("标准退料单", base.Context.UserLocale.LCID);
 
-            BillType.Add(item);
-            BillType.Add(item1);
-            BillType.Add(item2);
-            BillType.Add(item3);
+            BillType.Add(directPurchaseItem);
+            BillType.Add(purchaseInStockItem);
+            BillType.Add(directReturnItem);
+            BillType.Add(returnMaterialItem);
             return BillType;
         }
         private void CheckRight(ButtonClickEventArgs e)
