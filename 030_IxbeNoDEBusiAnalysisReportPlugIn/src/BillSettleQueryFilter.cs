@@ -81,7 +81,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                     // are cancelled with a message until one is chosen.
                     if (this.selOrgId.Length == 0)
                     {
-                        this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016054000000403", SubSystemType.BASE, new object[0]), 0);
+                        this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016054000000403", SubSystemType.BASE, new object[0]), MessageBoxType.Notice);
                         e.Cancel = true;
                     }
                     break;
@@ -116,7 +116,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FENDFLOORNUMBER":
                     if (this.selOrgId.Length == 0)
                     {
-                        this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016054000000403", SubSystemType.BASE, new object[0]), 0);
+                        this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016054000000403", SubSystemType.BASE, new object[0]), MessageBoxType.Notice);
                         // With no organisation chosen, the message is shown and the typed number is
                         // cancelled.
                         e.Cancel = true;
@@ -134,7 +134,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 case "FENDROOMNNUMBER":
                     if (this.selOrgId.Length == 0)
                     {
-                        this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016054000000403", SubSystemType.BASE, new object[0]), 0);
+                        this.View.ShowMessage(ResManager.LoadKDString("请先选择组织！", "016054000000403", SubSystemType.BASE, new object[0]), MessageBoxType.Notice);
                         e.Cancel = true;
                         return;
                     }
@@ -166,7 +166,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
                 string errMsg = string.Empty;
                 if (!this.OkValidate(out errMsg))
                 {
-                    this.View.ShowMessage(errMsg, 0, ResManager.LoadKDString("账单查询", "016054000000436", SubSystemType.BASE, new object[0]), 0);
+                    this.View.ShowMessage(errMsg, MessageBoxOptions.OK, ResManager.LoadKDString("账单查询", "016054000000436", SubSystemType.BASE, new object[0]), MessageBoxType.Notice);
                     // Cancelling the click keeps the filter open, so the user can correct the
                     // dates.
                     e.Cancel = true;
