@@ -331,55 +331,55 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
         private DataTable CreateBillTable(string tableName)
         {
             DataTable billTable = new DataTable(tableName);
-            DataColumn dc0 = new DataColumn("FID", typeof(long));
-            DataColumn dc1 = new DataColumn("FFormId", typeof(string));
-            DataColumn dc2 = new DataColumn("FBILLNO", typeof(string));
-            DataColumn dc3 = new DataColumn("FORGID", typeof(int));
-            DataColumn dc8 = new DataColumn("FBILLSTATUS", typeof(char));
-            DataColumn dc9 = new DataColumn("FCREATORID", typeof(int));
-            DataColumn dc10 = new DataColumn("FCREATEDATE", typeof(DateTime));
-            DataColumn dc11 = new DataColumn("FMODIFIERID", typeof(int));
-            DataColumn dc12 = new DataColumn("FMODIFYDATE", typeof(DateTime));
-            DataColumn dc13 = new DataColumn("FAPPROVERID", typeof(int));
-            DataColumn dc14 = new DataColumn("FAPPROVEDATE", typeof(DateTime));
-            DataColumn dc15 = new DataColumn("FSHOPDATE", typeof(DateTime));
-            DataColumn dc16 = new DataColumn("FRECONCILIATEDATE", typeof(DateTime));
-            DataColumn dc17 = new DataColumn("FRECONCILIATEID", typeof(int));
-            DataColumn dc18 = new DataColumn("FBOOKEDAMT", typeof(decimal));
-            DataColumn dc19 = new DataColumn("FAUTOAMTSUM", typeof(decimal));
-            DataColumn dc21 = new DataColumn("FDIFFERSTATUS", typeof(string));
+            DataColumn dcId = new DataColumn("FID", typeof(long));
+            DataColumn dcFormId = new DataColumn("FFormId", typeof(string));
+            DataColumn dcBillNo = new DataColumn("FBILLNO", typeof(string));
+            DataColumn dcOrgId = new DataColumn("FORGID", typeof(int));
+            DataColumn dcBillStatus = new DataColumn("FBILLSTATUS", typeof(char));
+            DataColumn dcCreatorId = new DataColumn("FCREATORID", typeof(int));
+            DataColumn dcCreateDate = new DataColumn("FCREATEDATE", typeof(DateTime));
+            DataColumn dcModifierId = new DataColumn("FMODIFIERID", typeof(int));
+            DataColumn dcModifyDate = new DataColumn("FMODIFYDATE", typeof(DateTime));
+            DataColumn dcApproverId = new DataColumn("FAPPROVERID", typeof(int));
+            DataColumn dcApproveDate = new DataColumn("FAPPROVEDATE", typeof(DateTime));
+            DataColumn dcShopDate = new DataColumn("FSHOPDATE", typeof(DateTime));
+            DataColumn dcReconciliateDate = new DataColumn("FRECONCILIATEDATE", typeof(DateTime));
+            DataColumn dcReconciliateId = new DataColumn("FRECONCILIATEID", typeof(int));
+            DataColumn dcBookedAmt = new DataColumn("FBOOKEDAMT", typeof(decimal));
+            DataColumn dcAutoAmtSum = new DataColumn("FAUTOAMTSUM", typeof(decimal));
+            DataColumn dcDifferStatus = new DataColumn("FDIFFERSTATUS", typeof(string));
 
             // The header schema differs by table: trade-payment headers carry FSETTLETYPE, and
             // every other table carries FTAKEOUTCHANNEL. Column names must match the target table
             // for BulkInserts.
             if (tableName == "T_TALNOVEL_ThirdRetRecord")
             {
-                DataColumn dc5 = new DataColumn("FSETTLETYPE", typeof(int));
-                billTable.Columns.Add(dc5);
+                DataColumn dcSettleType = new DataColumn("FSETTLETYPE", typeof(int));
+                billTable.Columns.Add(dcSettleType);
             }
             else
             {
-                DataColumn dcthirdBillNo = new DataColumn("FTAKEOUTCHANNEL", typeof(string));
-                billTable.Columns.Add(dcthirdBillNo);
+                DataColumn dcTakeoutChannel = new DataColumn("FTAKEOUTCHANNEL", typeof(string));
+                billTable.Columns.Add(dcTakeoutChannel);
             }
 
-            billTable.Columns.Add(dc0);
-            billTable.Columns.Add(dc1);
-            billTable.Columns.Add(dc2);
-            billTable.Columns.Add(dc3);
-            billTable.Columns.Add(dc8);
-            billTable.Columns.Add(dc9);
-            billTable.Columns.Add(dc10);
-            billTable.Columns.Add(dc11);
-            billTable.Columns.Add(dc12);
-            billTable.Columns.Add(dc13);
-            billTable.Columns.Add(dc14);
-            billTable.Columns.Add(dc15);
-            billTable.Columns.Add(dc16);
-            billTable.Columns.Add(dc17);
-            billTable.Columns.Add(dc18);
-            billTable.Columns.Add(dc19);
-            billTable.Columns.Add(dc21);
+            billTable.Columns.Add(dcId);
+            billTable.Columns.Add(dcFormId);
+            billTable.Columns.Add(dcBillNo);
+            billTable.Columns.Add(dcOrgId);
+            billTable.Columns.Add(dcBillStatus);
+            billTable.Columns.Add(dcCreatorId);
+            billTable.Columns.Add(dcCreateDate);
+            billTable.Columns.Add(dcModifierId);
+            billTable.Columns.Add(dcModifyDate);
+            billTable.Columns.Add(dcApproverId);
+            billTable.Columns.Add(dcApproveDate);
+            billTable.Columns.Add(dcShopDate);
+            billTable.Columns.Add(dcReconciliateDate);
+            billTable.Columns.Add(dcReconciliateId);
+            billTable.Columns.Add(dcBookedAmt);
+            billTable.Columns.Add(dcAutoAmtSum);
+            billTable.Columns.Add(dcDifferStatus);
             return billTable;
         }
         /// <summary>
@@ -389,17 +389,17 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
         private DataTable CreateBillItemTable(string tableName)
         {
             DataTable billItemTable = new DataTable(tableName);
-            DataColumn dcd0 = new DataColumn("FEntryID", typeof(long));
-            DataColumn dcd1 = new DataColumn("FID", typeof(long));
-            DataColumn dcd2 = new DataColumn("FSETTLELISTNO", typeof(string)); //流水编码
-            DataColumn dcd3 = new DataColumn("FPOSBILLNO", typeof(string));
-            DataColumn dcd4 = new DataColumn("FPOSDATETIME", typeof(DateTime));
-            DataColumn dcd6 = new DataColumn("FPOSAMT", typeof(decimal));
-            DataColumn dcd7 = new DataColumn("FAUTOAMT", typeof(decimal));
-            DataColumn dcd8 = new DataColumn("FSUREAMT", typeof(decimal));
-            DataColumn dcd9 = new DataColumn("FSeq", typeof(int));
-            DataColumn dcd10 = new DataColumn("FENTITYDIFFERSTATUS", typeof(string));
-            DataColumn dcd11 = new DataColumn("FDIFFEREXPLAIN", typeof(string));
+            DataColumn dcEntryId = new DataColumn("FEntryID", typeof(long));
+            DataColumn dcId = new DataColumn("FID", typeof(long));
+            DataColumn dcSettleListNo = new DataColumn("FSETTLELISTNO", typeof(string)); //流水编码
+            DataColumn dcPosBillNo = new DataColumn("FPOSBILLNO", typeof(string));
+            DataColumn dcPosDateTime = new DataColumn("FPOSDATETIME", typeof(DateTime));
+            DataColumn dcPosAmt = new DataColumn("FPOSAMT", typeof(decimal));
+            DataColumn dcAutoAmt = new DataColumn("FAUTOAMT", typeof(decimal));
+            DataColumn dcSureAmt = new DataColumn("FSUREAMT", typeof(decimal));
+            DataColumn dcSeq = new DataColumn("FSeq", typeof(int));
+            DataColumn dcEntityDifferStatus = new DataColumn("FENTITYDIFFERSTATUS", typeof(string));
+            DataColumn dcDifferExplain = new DataColumn("FDIFFEREXPLAIN", typeof(string));
             // Only the trade-payment entry table gets the FTHIRD* columns. Both takeout entry
             // tables get the FTAKE* columns.
             if (tableName == "T_TALNOVEL_ThirdRetRecordEntity")
@@ -421,17 +421,17 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                 billItemTable.Columns.Add(dctakeoutAmt);
             }
 
-            billItemTable.Columns.Add(dcd0);
-            billItemTable.Columns.Add(dcd1);
-            billItemTable.Columns.Add(dcd2);
-            billItemTable.Columns.Add(dcd3);
-            billItemTable.Columns.Add(dcd4);
-            billItemTable.Columns.Add(dcd6);
-            billItemTable.Columns.Add(dcd7);
-            billItemTable.Columns.Add(dcd8);
-            billItemTable.Columns.Add(dcd9);
-            billItemTable.Columns.Add(dcd10);
-            billItemTable.Columns.Add(dcd11);
+            billItemTable.Columns.Add(dcEntryId);
+            billItemTable.Columns.Add(dcId);
+            billItemTable.Columns.Add(dcSettleListNo);
+            billItemTable.Columns.Add(dcPosBillNo);
+            billItemTable.Columns.Add(dcPosDateTime);
+            billItemTable.Columns.Add(dcPosAmt);
+            billItemTable.Columns.Add(dcAutoAmt);
+            billItemTable.Columns.Add(dcSureAmt);
+            billItemTable.Columns.Add(dcSeq);
+            billItemTable.Columns.Add(dcEntityDifferStatus);
+            billItemTable.Columns.Add(dcDifferExplain);
 
             return billItemTable;
         }
