@@ -283,24 +283,24 @@ namespace IxbeNo.DE.App.Dining.Report
 
                     var header = new List<Tuple<string, string>>();
                     var builder = new StringBuilder();
-                    int num = 0;
+                    int columnIndex = 0;
                     foreach (DataRow dr in dt.Rows)
                     {
                         // A settle type of category 49 gets two extra columns, principal and
-                        // present, before its total column. num is advanced on every alias, so
+                        // present, before its total column. columnIndex is advanced on every alias, so
                         // header names and SQL aliases stay in the same order. For example, a
                         // category-49 type first gives FBlncType0, 1 and 2, and the next type gets
                         // FBlncType3.
                         if (dr["FSETTLECATEGORY"].ToString().Trim() == "49")
                         {
-                            header.Add(new Tuple<string, string>(string.Format(ResManager.LoadKDString("{0}(本金)", "016082000000659", SubSystemType.COMMON), dr["FName"]), string.Format("FBlncType{0}", num)));
-                            builder.AppendFormat(",sum(case BLNCTYPE when '{1}' then FPrincipalAmt else 0 end) FBlncType{0}", num++, dr["BLNCTYPE"]);
+                            header.Add(new Tuple<string, string>(string.Format(ResManager.LoadKDString("{0}(本金)", "016082000000659", SubSystemType.COMMON), dr["FName"]), string.Format("FBlncType{0}", columnIndex)));
+                            builder.AppendFormat(",sum(case BLNCTYPE when '{1}' then FPrincipalAmt else 0 end) FBlncType{0}", columnIndex++, dr["BLNCTYPE"]);
 
-                            header.Add(new Tuple<string, string>(string.Format(ResManager.LoadKDString("{0}(赠送)", "016082000000660", SubSystemType.COMMON), dr["FName"]), string.Format("FBlncType{0}", num)));
-                            builder.AppendFormat(",sum(case BLNCTYPE when '{1}' then FPresentAmt else 0 end) FBlncType{0}", num++, dr["BLNCTYPE"]);
+                            header.Add(new Tuple<string, string>(string.Format(ResManager.LoadKDString("{0}(赠送)", "016082000000660", SubSystemType.COMMON), dr["FName"]), string.Format("FBlncType{0}", columnIndex)));
+                            builder.AppendFormat(",sum(case BLNCTYPE when '{1}' then FPresentAmt else 0 end) FBlncType{0}", columnIndex++, dr["BLNCTYPE"]);
                         }
 
-                        header.Add(new Tuple<string, string>(string.Format("{0}", dr["FName"]), string.Format("FBlncType{0}", num)));
+                        header.Add(new Tuple<string, string>(string.Format("{0}", dr["FName"]), string.Format("FBlncType{0}", columnIndex)));
 
                         // When OptClearReport is 1, every type except JSFS01_SYS shows debit only.
                         // Otherwise each column is debit minus credit.
@@ -308,16 +308,16 @@ namespace IxbeNo.DE.App.Dining.Report
                         {
                             if (dr["BLNCTYPE"].ToString() == "JSFS01_SYS")
                             {
-                                builder.AppendFormat(",sum(case BLNCTYPE when '{1}' then ISNULL(debit,0.0) - ISNULL(credit,0.0) else 0 end) FBlncType{0}", num++, dr["BLNCTYPE"]);
+                                builder.AppendFormat(",sum(case BLNCTYPE when '{1}' then ISNULL(debit,0.0) - ISNULL(credit,0.0) else 0 end) FBlncType{0}", columnIndex++, dr["BLNCTYPE"]);
                             }
                             else
                             {
-                                builder.AppendFormat(",sum(case BLNCTYPE when '{1}' then ISNULL(debit,0.0) else 0 end) FBlncType{0}", num++, dr["BLNCTYPE"]);
+                                builder.AppendFormat(",sum(case BLNCTYPE when '{1}' then ISNULL(debit,0.0) else 0 end) FBlncType{0}", columnIndex++, dr["BLNCTYPE"]);
                             }
                         }
                         else
                         {
-                            builder.AppendFormat(",sum(case BLNCTYPE when '{1}' then ISNULL(debit,0.0) - ISNULL(credit,0.0) else 0 end) FBlncType{0}", num++, dr["BLNCTYPE"]);
+                            builder.AppendFormat(",sum(case BLNCTYPE when '{1}' then ISNULL(debit,0.0) - ISNULL(credit,0.0) else 0 end) FBlncType{0}", columnIndex++, dr["BLNCTYPE"]);
                         }
                     }
                     crossBlncTypeInfo = new Tuple<List<Tuple<string, string>>, string>(header, builder.ToString());
