@@ -49,8 +49,8 @@ namespace IxbeNo.DE.App.Dining.Report
         {
             // The settlement-type choice comes from this report's own filter only when it is not
             // opened from a parent report.
-            var filter1 = filter.GetParentReportFilter();
-            if (filter1 == null)
+            var parentFilter = filter.GetParentReportFilter();
+            if (parentFilter == null)
             {
                 PayWayType = filter.FilterParameter.CustomFilter["MulBlncType"].ToString();
             }

@@ -73,12 +73,12 @@ namespace IxbeNo.DE.App.Dining.Report.Compare
             header.AddChild("FTABLECOUNT2", new LocaleValue("上期账单数", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal, false);
             header.AddChild("FDecimal", new LocaleValue("精度", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal, false);
 
-            ListHeader hSubGroup1 = header.AddChild();
-            hSubGroup1.Caption = new LocaleValue("结账金额", this.Context.UserLocale.LCID);
-            hSubGroup1.AddChild("FBILLAMT1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup1.AddChild("FBILLAMT2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup1.AddChild("FBILLAMT3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup1.AddChild("FBILLAMT4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            ListHeader billAmtGroup = header.AddChild();
+            billAmtGroup.Caption = new LocaleValue("结账金额", this.Context.UserLocale.LCID);
+            billAmtGroup.AddChild("FBILLAMT1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            billAmtGroup.AddChild("FBILLAMT2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            billAmtGroup.AddChild("FBILLAMT3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            billAmtGroup.AddChild("FBILLAMT4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
 
             ListHeader hSubGroup = header.AddChild();
             hSubGroup.Caption = new LocaleValue("原单金额", this.Context.UserLocale.LCID);
@@ -87,59 +87,59 @@ namespace IxbeNo.DE.App.Dining.Report.Compare
             hSubGroup.AddChild("FRealAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
             hSubGroup.AddChild("FRealAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
 
-            ListHeader hSubGroup2 = header.AddChild();
-            hSubGroup2.Caption = new LocaleValue("优惠金额", this.Context.UserLocale.LCID);
-            hSubGroup2.AddChild("FDiscAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup2.AddChild("FDiscAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup2.AddChild("FDiscAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup2.AddChild("FDiscAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            ListHeader discAmtGroup = header.AddChild();
+            discAmtGroup.Caption = new LocaleValue("优惠金额", this.Context.UserLocale.LCID);
+            discAmtGroup.AddChild("FDiscAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            discAmtGroup.AddChild("FDiscAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            discAmtGroup.AddChild("FDiscAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            discAmtGroup.AddChild("FDiscAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
 
-            ListHeader hSubGroup3 = header.AddChild();
-            hSubGroup3.Caption = new LocaleValue("原价食品金额", this.Context.UserLocale.LCID);         
-            hSubGroup3.AddChild("FFoodAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup3.AddChild("FFoodAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup3.AddChild("FFoodAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup3.AddChild("FFoodAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            ListHeader foodAmtGroup = header.AddChild();
+            foodAmtGroup.Caption = new LocaleValue("原价食品金额", this.Context.UserLocale.LCID);         
+            foodAmtGroup.AddChild("FFoodAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            foodAmtGroup.AddChild("FFoodAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            foodAmtGroup.AddChild("FFoodAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            foodAmtGroup.AddChild("FFoodAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
 
-            ListHeader hSubGroup4 = header.AddChild();
-            hSubGroup4.Caption = new LocaleValue("折后食品金额", this.Context.UserLocale.LCID);
-            hSubGroup4.AddChild("FDiscFoodAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup4.AddChild("FDiscFoodAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup4.AddChild("FDiscFoodAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup4.AddChild("FDiscFoodAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            ListHeader discFoodAmtGroup = header.AddChild();
+            discFoodAmtGroup.Caption = new LocaleValue("折后食品金额", this.Context.UserLocale.LCID);
+            discFoodAmtGroup.AddChild("FDiscFoodAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            discFoodAmtGroup.AddChild("FDiscFoodAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            discFoodAmtGroup.AddChild("FDiscFoodAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            discFoodAmtGroup.AddChild("FDiscFoodAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
 
-            ListHeader hSubGroup5 = header.AddChild();
-            hSubGroup5.Caption = new LocaleValue("消费人数", this.Context.UserLocale.LCID);
-            hSubGroup5.AddChild("FPERSONNUM1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup5.AddChild("FPERSONNUM2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup5.AddChild("FPERSONNUM3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup5.AddChild("FPERSONNUM4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            ListHeader personNumGroup = header.AddChild();
+            personNumGroup.Caption = new LocaleValue("消费人数", this.Context.UserLocale.LCID);
+            personNumGroup.AddChild("FPERSONNUM1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            personNumGroup.AddChild("FPERSONNUM2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            personNumGroup.AddChild("FPERSONNUM3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            personNumGroup.AddChild("FPERSONNUM4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
 
-            ListHeader hSubGroup6 = header.AddChild();
-            hSubGroup6.Caption = new LocaleValue("人均消费", this.Context.UserLocale.LCID);
-            hSubGroup6.AddChild("FAvgAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);                  
-            hSubGroup6.AddChild("FAvgAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup6.AddChild("FAvgAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup6.AddChild("FAvgAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            ListHeader perPersonGroup = header.AddChild();
+            perPersonGroup.Caption = new LocaleValue("人均消费", this.Context.UserLocale.LCID);
+            perPersonGroup.AddChild("FAvgAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);                  
+            perPersonGroup.AddChild("FAvgAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            perPersonGroup.AddChild("FAvgAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            perPersonGroup.AddChild("FAvgAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
 
-            ListHeader hSubGroup7 = header.AddChild();
-            hSubGroup7.Caption = new LocaleValue("单均消费", this.Context.UserLocale.LCID);
-            hSubGroup7.AddChild("FSingleAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup7.AddChild("FSingleAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup7.AddChild("FSingleAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup7.AddChild("FSingleAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            ListHeader perBillGroup = header.AddChild();
+            perBillGroup.Caption = new LocaleValue("单均消费", this.Context.UserLocale.LCID);
+            perBillGroup.AddChild("FSingleAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            perBillGroup.AddChild("FSingleAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            perBillGroup.AddChild("FSingleAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            perBillGroup.AddChild("FSingleAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
 
-            ListHeader hSubGroup8 = header.AddChild();
-            hSubGroup8.Caption = new LocaleValue("上座率", this.Context.UserLocale.LCID);
-            hSubGroup8.AddChild("FAttendance1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup8.AddChild("FAttendance2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup8.AddChild("FAttendance3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            ListHeader seatRateGroup = header.AddChild();
+            seatRateGroup.Caption = new LocaleValue("上座率", this.Context.UserLocale.LCID);
+            seatRateGroup.AddChild("FAttendance1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            seatRateGroup.AddChild("FAttendance2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            seatRateGroup.AddChild("FAttendance3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
 
-            ListHeader hSubGroup9 = header.AddChild();
-            hSubGroup9.Caption = new LocaleValue("翻台率", this.Context.UserLocale.LCID);
-            hSubGroup9.AddChild("FRockOverRate1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup9.AddChild("FRockOverRate2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
-            hSubGroup9.AddChild("FRockOverRate3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            ListHeader tableTurnRateGroup = header.AddChild();
+            tableTurnRateGroup.Caption = new LocaleValue("翻台率", this.Context.UserLocale.LCID);
+            tableTurnRateGroup.AddChild("FRockOverRate1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            tableTurnRateGroup.AddChild("FRockOverRate2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
+            tableTurnRateGroup.AddChild("FRockOverRate3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.Sqldecimal);
 
             return header;
         }
@@ -201,8 +201,8 @@ namespace IxbeNo.DE.App.Dining.Report.Compare
             string L_sPOS_BillBalance = SysReportBaseServiceExt.GetSplitTableSQL(this.Context, "POS_BillBalance", lastBeginDate, lastEndDate);
             string L_sPOS_BillFood = SysReportBaseServiceExt.GetSplitTableSQL(this.Context, "POS_BillFood", lastBeginDate, lastEndDate);
 
-            string tmpTable1 = this.GetTmpTableName();
-            string tmpTable2 = this.GetTmpTableName();
+            string thisPeriodTable = this.GetTmpTableName();
+            string lastPeriodTable = this.GetTmpTableName();
 
             StringBuilder sb = new StringBuilder();
 
@@ -362,8 +362,8 @@ select *,ROW_NUMBER() OVER(order by {0}) FIDENTITYID into {1}
         , this.GetOrgIdList(customFilter)
         , sPOS_Bill, sPOS_BillState, sPOS_BillFood, sPOS_BillBalance
         , L_sPOS_Bill, L_sPOS_BillState, L_sPOS_BillFood, L_sPOS_BillBalance
-        , tmpTable1
-        , tmpTable2
+        , thisPeriodTable
+        , lastPeriodTable
                 ));      
             DBUtils.Execute(this.Context, sb.ToString());
         }

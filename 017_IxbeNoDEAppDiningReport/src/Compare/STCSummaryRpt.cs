@@ -59,75 +59,75 @@ namespace IxbeNo.DE.App.Dining.Report.Compare
             header.AddChild("FTABLECOUNT2", new LocaleValue("上期账单数", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, false);
             //精度控制字段
             header.AddChild("FDecimal", new LocaleValue("精度", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, false);
-            var child1 = header.AddChild();
-            child1.Caption = new LocaleValue("结账金额", this.Context.UserLocale.LCID);
-            child1.AddChild("FBILLAMT1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child1.AddChild("FBILLAMT2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child1.AddChild("FBILLAMT3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child1.AddChild("FBILLAMT4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            var billAmtGroup = header.AddChild();
+            billAmtGroup.Caption = new LocaleValue("结账金额", this.Context.UserLocale.LCID);
+            billAmtGroup.AddChild("FBILLAMT1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            billAmtGroup.AddChild("FBILLAMT2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            billAmtGroup.AddChild("FBILLAMT3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            billAmtGroup.AddChild("FBILLAMT4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
 
-            var child2 = header.AddChild();
-            child2.Caption = new LocaleValue("原单金额", this.Context.UserLocale.LCID);
-            child2.AddChild("FRealAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child2.AddChild("FRealAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child2.AddChild("FRealAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child2.AddChild("FRealAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            var realAmtGroup = header.AddChild();
+            realAmtGroup.Caption = new LocaleValue("原单金额", this.Context.UserLocale.LCID);
+            realAmtGroup.AddChild("FRealAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            realAmtGroup.AddChild("FRealAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            realAmtGroup.AddChild("FRealAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            realAmtGroup.AddChild("FRealAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
 
-            var child3 = header.AddChild();
-            child3.Caption = new LocaleValue("优惠金额", this.Context.UserLocale.LCID);
-            child3.AddChild("FDiscAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child3.AddChild("FDiscAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child3.AddChild("FDiscAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child3.AddChild("FDiscAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            var discAmtGroup = header.AddChild();
+            discAmtGroup.Caption = new LocaleValue("优惠金额", this.Context.UserLocale.LCID);
+            discAmtGroup.AddChild("FDiscAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            discAmtGroup.AddChild("FDiscAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            discAmtGroup.AddChild("FDiscAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            discAmtGroup.AddChild("FDiscAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
 
-            var child4 = header.AddChild();
-            child4.Caption = new LocaleValue("原价食品金额", this.Context.UserLocale.LCID);
-            child4.AddChild("FFoodAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child4.AddChild("FFoodAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child4.AddChild("FFoodAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child4.AddChild("FFoodAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            var foodAmtGroup = header.AddChild();
+            foodAmtGroup.Caption = new LocaleValue("原价食品金额", this.Context.UserLocale.LCID);
+            foodAmtGroup.AddChild("FFoodAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            foodAmtGroup.AddChild("FFoodAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            foodAmtGroup.AddChild("FFoodAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            foodAmtGroup.AddChild("FFoodAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
 
-            var child5 = header.AddChild();
-            child5.Caption = new LocaleValue("折后食品金额", this.Context.UserLocale.LCID);
-            child5.AddChild("FDiscFoodAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child5.AddChild("FDiscFoodAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child5.AddChild("FDiscFoodAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child5.AddChild("FDiscFoodAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            var discFoodAmtGroup = header.AddChild();
+            discFoodAmtGroup.Caption = new LocaleValue("折后食品金额", this.Context.UserLocale.LCID);
+            discFoodAmtGroup.AddChild("FDiscFoodAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            discFoodAmtGroup.AddChild("FDiscFoodAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            discFoodAmtGroup.AddChild("FDiscFoodAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            discFoodAmtGroup.AddChild("FDiscFoodAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
 
-            var child6 = header.AddChild();
-            child6.Caption = new LocaleValue("消费人数", this.Context.UserLocale.LCID);
-            child6.AddChild("FPERSONNUM1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child6.AddChild("FPERSONNUM2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child6.AddChild("FPERSONNUM3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child6.AddChild("FPERSONNUM4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            var personNumGroup = header.AddChild();
+            personNumGroup.Caption = new LocaleValue("消费人数", this.Context.UserLocale.LCID);
+            personNumGroup.AddChild("FPERSONNUM1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            personNumGroup.AddChild("FPERSONNUM2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            personNumGroup.AddChild("FPERSONNUM3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            personNumGroup.AddChild("FPERSONNUM4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
 
-            var child7 = header.AddChild();
-            child7.Caption = new LocaleValue("人均消费", this.Context.UserLocale.LCID);
-            child7.AddChild("FAvgAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child7.AddChild("FAvgAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child7.AddChild("FAvgAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child7.AddChild("FAvgAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            var perPersonGroup = header.AddChild();
+            perPersonGroup.Caption = new LocaleValue("人均消费", this.Context.UserLocale.LCID);
+            perPersonGroup.AddChild("FAvgAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            perPersonGroup.AddChild("FAvgAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            perPersonGroup.AddChild("FAvgAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            perPersonGroup.AddChild("FAvgAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
 
-            var child8 = header.AddChild();
-            child8.Caption = new LocaleValue("单均消费", this.Context.UserLocale.LCID);
-            child8.AddChild("FSingleAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child8.AddChild("FSingleAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child8.AddChild("FSingleAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child8.AddChild("FSingleAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            var perBillGroup = header.AddChild();
+            perBillGroup.Caption = new LocaleValue("单均消费", this.Context.UserLocale.LCID);
+            perBillGroup.AddChild("FSingleAmt1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            perBillGroup.AddChild("FSingleAmt2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            perBillGroup.AddChild("FSingleAmt3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            perBillGroup.AddChild("FSingleAmt4", new LocaleValue("增减比", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
 
 
 
-            var child9 = header.AddChild();
-            child9.Caption = new LocaleValue("上座率", this.Context.UserLocale.LCID);
-            child9.AddChild("FAttendance1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child9.AddChild("FAttendance2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child9.AddChild("FAttendance3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            var seatRateGroup = header.AddChild();
+            seatRateGroup.Caption = new LocaleValue("上座率", this.Context.UserLocale.LCID);
+            seatRateGroup.AddChild("FAttendance1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            seatRateGroup.AddChild("FAttendance2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            seatRateGroup.AddChild("FAttendance3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
 
-            var child10 = header.AddChild();
-            child10.Caption = new LocaleValue("翻台率", this.Context.UserLocale.LCID);
-            child10.AddChild("FRockOverRate1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child10.AddChild("FRockOverRate2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
-            child10.AddChild("FRockOverRate3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            var tableTurnRateGroup = header.AddChild();
+            tableTurnRateGroup.Caption = new LocaleValue("翻台率", this.Context.UserLocale.LCID);
+            tableTurnRateGroup.AddChild("FRockOverRate1", new LocaleValue("本期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            tableTurnRateGroup.AddChild("FRockOverRate2", new LocaleValue("上期", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
+            tableTurnRateGroup.AddChild("FRockOverRate3", new LocaleValue("增减额", this.Context.UserLocale.LCID), SqlStorageType.SqlDecimal, true);
 
 
             return header;
