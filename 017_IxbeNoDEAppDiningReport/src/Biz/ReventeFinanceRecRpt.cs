@@ -339,25 +339,25 @@ namespace IxbeNo.DE.App.Dining.Report.Biz
         {
             DataTable dt = new DataTable(tableName);
             DataColumn idCol = new DataColumn("FOrgid", typeof(int));
-            DataColumn col1 = new DataColumn("FDate", typeof(DateTime));
-            DataColumn col2 = new DataColumn("FPosBillNum", typeof(int));
-            DataColumn col3 = new DataColumn("FRevenueFinancialNum", typeof(int));
-            DataColumn col4 = new DataColumn("FPosAmt", typeof(decimal));
-            DataColumn col5 = new DataColumn("FRevenueFinancialAmt", typeof(decimal));
-            DataColumn col6 = new DataColumn("FDifferAmt", typeof(decimal));
+            DataColumn colDate = new DataColumn("FDate", typeof(DateTime));
+            DataColumn colPosBillNum = new DataColumn("FPosBillNum", typeof(int));
+            DataColumn colRevenueFinancialNum = new DataColumn("FRevenueFinancialNum", typeof(int));
+            DataColumn colPosAmt = new DataColumn("FPosAmt", typeof(decimal));
+            DataColumn colRevenueFinancialAmt = new DataColumn("FRevenueFinancialAmt", typeof(decimal));
+            DataColumn colDifferAmt = new DataColumn("FDifferAmt", typeof(decimal));
             // FDifferState holds "1" for a matching day and "2" for a differing day.
-            DataColumn col7 = new DataColumn("FDifferState", typeof(char));
-            DataColumn col8 = new DataColumn("FQueryDetail", typeof(string));
+            DataColumn colDifferState = new DataColumn("FDifferState", typeof(char));
+            DataColumn colQueryDetail = new DataColumn("FQueryDetail", typeof(string));
 
             dt.Columns.Add(idCol);
-            dt.Columns.Add(col1);
-            dt.Columns.Add(col2);
-            dt.Columns.Add(col3);
-            dt.Columns.Add(col4);
-            dt.Columns.Add(col5);
-            dt.Columns.Add(col6);
-            dt.Columns.Add(col7);
-            dt.Columns.Add(col8);
+            dt.Columns.Add(colDate);
+            dt.Columns.Add(colPosBillNum);
+            dt.Columns.Add(colRevenueFinancialNum);
+            dt.Columns.Add(colPosAmt);
+            dt.Columns.Add(colRevenueFinancialAmt);
+            dt.Columns.Add(colDifferAmt);
+            dt.Columns.Add(colDifferState);
+            dt.Columns.Add(colQueryDetail);
 
             return dt;
         }

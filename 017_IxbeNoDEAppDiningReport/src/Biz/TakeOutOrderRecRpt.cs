@@ -307,32 +307,32 @@ namespace IxbeNo.DE.App.Dining.Report.Biz
         private DataTable CreateDt(string tableName)
         {
             DataTable result = new DataTable(tableName);
-            DataColumn col4 = new DataColumn("FOrgid", typeof(int));
-            DataColumn col5 = new DataColumn("FDate", typeof(DateTime));
-            DataColumn col6 = new DataColumn("FTakeOutChannel", typeof(string));
-            DataColumn col7 = new DataColumn("FTakeOutchnName", typeof(string));
-            DataColumn col8 = new DataColumn("FPosQty", typeof(int));
-            DataColumn col9 = new DataColumn("FTakeOutQty", typeof(int));
-            DataColumn col10 = new DataColumn("FPosAmt", typeof(decimal));
-            DataColumn col11 = new DataColumn("FTakeOutAmt", typeof(decimal));
-            DataColumn col12 = new DataColumn("FDifferAmt", typeof(decimal));
-            DataColumn col13 = new DataColumn("FReconciliateAmt", typeof(decimal));
-            DataColumn col14 = new DataColumn("FAutoReconciliateAmt", typeof(decimal));
-            DataColumn col15 = new DataColumn("FDifferState", typeof(char));
-            DataColumn col16 = new DataColumn("FQueryDetail", typeof(string));
-            result.Columns.Add(col4);
-            result.Columns.Add(col5);
-            result.Columns.Add(col6);
-            result.Columns.Add(col7);
-            result.Columns.Add(col8);
-            result.Columns.Add(col9);
-            result.Columns.Add(col10);
-            result.Columns.Add(col11);
-            result.Columns.Add(col12);
-            result.Columns.Add(col13);
-            result.Columns.Add(col14);
-            result.Columns.Add(col15);
-            result.Columns.Add(col16);
+            DataColumn colOrgId = new DataColumn("FOrgid", typeof(int));
+            DataColumn colDate = new DataColumn("FDate", typeof(DateTime));
+            DataColumn colTakeOutChannel = new DataColumn("FTakeOutChannel", typeof(string));
+            DataColumn colTakeOutChnName = new DataColumn("FTakeOutchnName", typeof(string));
+            DataColumn colPosQty = new DataColumn("FPosQty", typeof(int));
+            DataColumn colTakeOutQty = new DataColumn("FTakeOutQty", typeof(int));
+            DataColumn colPosAmt = new DataColumn("FPosAmt", typeof(decimal));
+            DataColumn colTakeOutAmt = new DataColumn("FTakeOutAmt", typeof(decimal));
+            DataColumn colDifferAmt = new DataColumn("FDifferAmt", typeof(decimal));
+            DataColumn colReconciliateAmt = new DataColumn("FReconciliateAmt", typeof(decimal));
+            DataColumn colAutoReconciliateAmt = new DataColumn("FAutoReconciliateAmt", typeof(decimal));
+            DataColumn colDifferState = new DataColumn("FDifferState", typeof(char));
+            DataColumn colQueryDetail = new DataColumn("FQueryDetail", typeof(string));
+            result.Columns.Add(colOrgId);
+            result.Columns.Add(colDate);
+            result.Columns.Add(colTakeOutChannel);
+            result.Columns.Add(colTakeOutChnName);
+            result.Columns.Add(colPosQty);
+            result.Columns.Add(colTakeOutQty);
+            result.Columns.Add(colPosAmt);
+            result.Columns.Add(colTakeOutAmt);
+            result.Columns.Add(colDifferAmt);
+            result.Columns.Add(colReconciliateAmt);
+            result.Columns.Add(colAutoReconciliateAmt);
+            result.Columns.Add(colDifferState);
+            result.Columns.Add(colQueryDetail);
             return result;
 
         }
