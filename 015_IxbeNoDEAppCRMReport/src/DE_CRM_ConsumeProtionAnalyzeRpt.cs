@@ -85,7 +85,7 @@ namespace IxbeNo.DE.App.CRM.Report
             {
                 seq = string.Format(KSQL_SEQ, " " + filter.FilterParameter.SortString.ToString() + " ");
             }
-            string sql1 = string.Format(@"/*dialect*/
+            string sql = string.Format(@"/*dialect*/
                         select*,{0} into {1} from (
                         select *, newid() FID, case FBillAmt when 0   then 0.00 else convert(decimal(18,2),FPosBillAmt*100.0/FBillAmt) end as FAmtPpt
                         from
@@ -114,7 +114,7 @@ namespace IxbeNo.DE.App.CRM.Report
                         )bbb
                         )a  {3} ", seq, tableName, BuildFilters(filter), getAdvancedWhere(filter), this.Context.UserLocale.LCID);
 
-            DBUtils.ExecuteDynamicObject(this.Context, sql1);
+            DBUtils.ExecuteDynamicObject(this.Context, sql);
 
         }
 

@@ -83,7 +83,7 @@ namespace IxbeNo.DE.App.CRM.Report
             {
                 seq = string.Format(KSQL_SEQ, " " + param.SortString.ToString() + " ");
             }
-             string sql1 = string.Format(@"/*dialect*/
+             string sql = string.Format(@"/*dialect*/
 
                                     select * ,{0} into {1} from
                                     (
@@ -107,7 +107,7 @@ namespace IxbeNo.DE.App.CRM.Report
 							                                    LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L ad2 on ad2.FENTRYID=t.FCARDTYPEID AND ad2.FLOCALEID=2052
                                     ) a group by FCreateDate,FCardTypeName,FCardTypeId,FCardSource	
                                     ) b	where 1=1  {2} {3} ", seq, tableName, BuildFilters(filter), getAdvancedWhere(filter));
-            DBUtils.ExecuteDynamicObject(this.Context, sql1);
+            DBUtils.ExecuteDynamicObject(this.Context, sql);
         }
 
 
