@@ -29,14 +29,12 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 
         public override ReportTitles GetReportTitles(IRptParams filter)
         {
-            ReportTitles result = BuildRptTitle(filter);
-            return result;
+            return BuildRptTitle(filter);
         }
 
         public override ReportHeader GetReportHeaders(IRptParams filter)
         {
-            ReportHeader result = BuildRptHeader(filter);
-            return result;
+            return BuildRptHeader(filter);
         }
 
         public override void BuilderReportSqlAndTempTable(IRptParams filter, string tableName)

@@ -109,8 +109,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         /// <returns></returns>
         public override ReportTitles GetReportTitles(IRptParams filter)
         {
-            ReportTitles titles = base.GetReportTitles(filter);
-            return titles;
+            return base.GetReportTitles(filter);
         }
         /// <summary>
         /// 创建临时表

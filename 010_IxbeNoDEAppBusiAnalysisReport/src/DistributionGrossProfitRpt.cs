@@ -494,8 +494,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 , FieldType.TextTo
                 , FieldType.TextFrom
                 , FieldType.TextTo };
-            string rtn = SysReportBaseServiceExt.GetFilterString(this, filter, keys, fieldNames, fieldTypes, true).ToString();
-            return rtn;
+            return SysReportBaseServiceExt.GetFilterString(this, filter, keys, fieldNames, fieldTypes, true).ToString();
         }
 
         //重写父级方法这是获取报表数据，获得本地可改性的DataTable重写

@@ -84,8 +84,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 			var fieldName = new List<string>() { "FOrgId", "FBeginDate", "FEndDate", "FBeginPeriodId,Number", "FEndPeriodId,Number", "FBeginFloorId,Number", "FEndFloorId,Number", "FBeginRoomId,Number", "FEndRoomId,Number", "FInvState" };
 			var rowName = new List<string>() { "FOrgId", "FShopDay", "FShopDay", "FTimePeriodNo", "FTimePeriodNo", "FFloorNO", "FFloorNO", "FRoomNO", "FRoomNO", "FInvState" };
 			var fieldTypes = new List<FieldType>() { FieldType.BaseData, FieldType.DateFrom, FieldType.DateTo, FieldType.BaseDataNumberFrom, FieldType.BaseDataNumberTo, FieldType.BaseDataNumberFrom, FieldType.BaseDataNumberTo, FieldType.BaseDataNumberFrom, FieldType.BaseDataNumberTo, FieldType.BaseData };
-			var filterstring = this.GetFilterString(filter, fieldName, rowName, fieldTypes,true);
-			return filterstring;
+			return this.GetFilterString(filter, fieldName, rowName, fieldTypes,true);
 		}
 
 		/// <summary>

@@ -166,8 +166,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             #endregion 构造SQL语句
 
 
-            bool result = DBUtils.Execute(base.Context, inserSB.ToString()) > 0;
-            return result;
+            return DBUtils.Execute(base.Context, inserSB.ToString()) > 0;
 
         }
 

@@ -220,8 +220,7 @@ namespace IxbeNo.DE.App.Dining.Report
                     // {0} receives the user's locale ID for every _L name table. {1} names the
                     // constant-0 column after FGOrder. The SQL holds no other braces, so adding
                     // literal braces would break string.Format.
-                    string tmpTableSql = string.Format("({0}) tmpTbl", string.Format(ssb.ToString(), Context.UserLocale.LCID, FGOrder));
-                    return tmpTableSql;
+                    return string.Format("({0}) tmpTbl", string.Format(ssb.ToString(), Context.UserLocale.LCID, FGOrder));
                     #endregion
                 }
                 
@@ -323,8 +322,7 @@ namespace IxbeNo.DE.App.Dining.Report
                 #endregion
                 // Same placeholders as the payer branch: {0} is the locale ID and {1} is the
                 // FGOrder column name.
-                string tableSql = string.Format("({0}) tmpTbl", string.Format(sb.ToString(), Context.UserLocale.LCID, FGOrder));
-                return tableSql;
+                return string.Format("({0}) tmpTbl", string.Format(sb.ToString(), Context.UserLocale.LCID, FGOrder));
                 #endregion
             }
         }
