@@ -334,8 +334,7 @@ namespace IxbeNo.DE.App.CRM.Report
 		{
 			// Produces a literal such as {ts '2024-03-05 14:30:00'}; seconds are kept but
 			// milliseconds are dropped, so an end-of-day bound of 23:59:59.997 becomes 23:59:59.
-			string result = "{ts '" + dateTime.ToString("yyyy-MM-dd HH:mm:ss") + "'}";
-			return result;
+			return "{ts '" + dateTime.ToString("yyyy-MM-dd HH:mm:ss") + "'}";
 		}
 		/// <summary>
 		/// 非条件查询组合

@@ -459,8 +459,7 @@ namespace IxbeNo.DE.App.CRM.Report
             var x = new List<string> { "FOrgId", "FBeginAgreeId,Number", "FEndAgreeId,Number", "FBeginGuestNo,GuestNo", "FEndGuestNo,GuestNo", "FAgreeTypeID,FNumber" };
             var y = new List<string> { "FOrgId", "FAgreeID", "FAgreeID", "FGuestNo", "FGuestNo", "FAgreeTypeID" };
             var type = new List<FieldType> { FieldType.BaseDataRef, FieldType.TextRangeBegin, FieldType.TextRangeEnd, FieldType.TextRangeBegin, FieldType.TextRangeEnd, FieldType.BaseDataRef };
-            var toFilterstring = this.GetFilterString(filter, x, y, type, true);
-            return toFilterstring;
+            return this.GetFilterString(filter, x, y, type, true);
         }
 
         /// <summary>

@@ -238,8 +238,7 @@ namespace IxbeNo.DE.App.CRM.Report
                                                             , FieldType.STRING_END
                                                             , FieldType.ENUM};
 
-            string filterString = this.GetFilterString(filter, fieldCaptionList, fieldSqlList, fieldTypeList, true);
-            return filterString;
+            return this.GetFilterString(filter, fieldCaptionList, fieldSqlList, fieldTypeList, true);
             #endregion 过滤
         }
 

@@ -35,8 +35,7 @@ namespace IxbeNo.DE.App.Dining.Report
         {
             var customFilter = filter.FilterParameter.CustomFilter;
 
-            ReportTitles reportTitles = new ReportTitles();
-            return reportTitles;
+            return new ReportTitles();
         }
 
         public override ReportHeader GetReportHeaders(IRptParams filter)

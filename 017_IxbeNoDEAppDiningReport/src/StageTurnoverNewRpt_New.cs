@@ -55,8 +55,7 @@ namespace IxbeNo.DE.App.Dining.Report
         /// <returns></returns>
         public override ReportTitles GetReportTitles(IRptParams filter)
         {
-            ReportTitles result = this.BuildRptTitle(filter);
-            return result;
+            return this.BuildRptTitle(filter);
         }
         /// <summary>
         /// 设置报表合计字段集合

@@ -185,8 +185,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 			};
 			// The permission is checked against a fixed permission item id for the parent form's
 			// business object.
-			List<long> lstOrg = PermissionServiceHelper.GetPermissionOrg(base.Context, busObj, "6e44119a58cb4a8e86f6c385e14a17ad");
-			return lstOrg;
+			return PermissionServiceHelper.GetPermissionOrg(base.Context, busObj, "6e44119a58cb4a8e86f6c385e14a17ad");
 		}
 
 		protected List<EnumItem> GetOrganization(Context ctx, bool IsSaleOrg)

@@ -161,8 +161,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         protected int AddNewRowToEntity(string entryKey)
         {
             View.Model.CreateNewEntryRow(entryKey);
-            int r = View.Model.GetEntryRowCount(entryKey) - 1;
-            return r;
+            return View.Model.GetEntryRowCount(entryKey) - 1;
         }
 
         /// <summary>

@@ -160,8 +160,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             // The new row is taken to be the last one, so its index is the row count minus one,
             // e.g. 0 for the first row of an emptied entry.
             this.View.Model.CreateNewEntryRow(entryKey);
-            int EntryRowCount = View.Model.GetEntryRowCount(entryKey) - 1;
-            return EntryRowCount;
+            return View.Model.GetEntryRowCount(entryKey) - 1;
         }
 
         /// <summary>

@@ -460,8 +460,7 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                 SubSystemId = this.View.ParentFormView.Model.SubSytemId
             };
 
-            List<Int64> lstOrgId = PermissionServiceHelper.GetPermissionOrg(this.Context, bo, "6e44119a58cb4a8e86f6c385e14a17ad");
-            return lstOrgId;
+            return PermissionServiceHelper.GetPermissionOrg(this.Context, bo, "6e44119a58cb4a8e86f6c385e14a17ad");
         }
 
         /// <summary>

@@ -253,8 +253,7 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                 SubSystemId = this.View.ParentFormView.Model.SubSytemId
             };
             //“查看”权限 查使用组织
-            List<long> permissionOrg = PermissionServiceHelper.GetPermissionOrg(this.Context, permissionObject, "6e44119a58cb4a8e86f6c385e14a17ad");
-            return permissionOrg;
+            return PermissionServiceHelper.GetPermissionOrg(this.Context, permissionObject, "6e44119a58cb4a8e86f6c385e14a17ad");
         }
 
         #region 获取支持过滤上下文中组织类型的组织枚举值

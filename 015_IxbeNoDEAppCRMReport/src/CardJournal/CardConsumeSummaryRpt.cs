@@ -125,8 +125,7 @@ namespace IxbeNo.DE.App.CRM.Report.CardJournal
              FieldType.ENDDATEFIELD,
             };
             //获取条件 类型为基本类型为一个参数对应数据源中的一个字段，类型为范围时，为两个参数对应到数据源中的一个字段 
-            var result = this.GetFilterString(filter, filterFields, whereFields, filterFieldsType, true);
-            return result;
+            return this.GetFilterString(filter, filterFields, whereFields, filterFieldsType, true);
         }
 
 

@@ -398,8 +398,7 @@ select *,ROW_NUMBER() OVER(order by {0}) FIDENTITYID into {1}
             {
                 strSql += string.Format(" order by {0} ", orderBy);
             }
-            DataTable result = DBUtils.ExecuteDataSet(this.Context, strSql).Tables[0];
-            return result;
+            return DBUtils.ExecuteDataSet(this.Context, strSql).Tables[0];
         }
         #endregion
 

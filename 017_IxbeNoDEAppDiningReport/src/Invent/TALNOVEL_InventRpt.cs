@@ -361,8 +361,7 @@ where ISNULL(S0.FQTY,0)<>0 or ISNULL(S0.FSTOCKACTUALQTY,0)<>0 ";
                 // FieldNumberTo entries on one field.
                 StringBuilder sb = new StringBuilder(this.GetFilterString(filter, filterValues, fieldNames, fieldTypes, true));
 
-                string strReturn = sb.ToString();
-                return strReturn;
+                return sb.ToString();
             }
 
             /// <summary>
