@@ -30,20 +30,20 @@ namespace IxbeNo.DE.App.Core.CRM
 			// One row per coupon rule in the package. {0} and {1} add the guest's per-rule issued
 			// count, {2} is the package ID and {3} is the user's locale. Only approved,
 			// non-forbidden packages and rules with coupon medium '2' are returned.
-			string str = "/*dialect*/select \r\n\t\t\t\t\t\t\t\t\t\tTGCC.FID --券包ID\r\n\t\t\t\t\t\t\t\t\t\t,TGCC_L.FNAME FGroupCouponName --券包名称\r\n\t\t\t\t\t\t\t\t\t\t,tcbc.FNAME FCouponName --券名称 \r\n\t\t\t\t\t\t\t\t\t\t,tcbc.FID FBatchRuleId --券规则\r\n\t\t\t\t\t\t\t\t\t\t,tcbc.FCouponMedium --券优惠介质\r\n\t\t\t\t\t\t\t\t\t\t,tcbc.FCouponKind  --券优惠种类\r\n\t\t\t\t\t\t\t\t\t\t,tcbc.FCouponType  --券优惠方式\r\n\t\t\t\t\t\t\t\t\t\t,tcbc.FDenomination --面额\r\n\t\t\t\t\t\t\t\t\t\t,tcbc.FDiscRate --折扣率\r\n                                        ,tcbc.FDISCAMT as FDiscAmt --折扣金额\r\n\t\t\t\t\t\t\t\t\t\t,(case when TCBC.FCOUPONTYPE='4' and  TCBC.FISNEW ='1' then (select \r\n\t\t\t\t\t\t\t\t\t\t\t\tFcouponFoodId = (\r\n\t\t\t\t\t\t\t\t\t\t\t\t\tSTUFF((select distinct ','+ CONVERT(varchar,au.FCOUPONFOODID) from T_CRM_CouponExchangeFood au\r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\twhere au.FID=TCBC.FID\tfor xml path('')),1,1,''))\r\n\t\t\t\t\t\t\t\t\t\t\t\t)\r\n\t\t\t\t\t\t\t\t\t\t else convert(varchar,TCBC.FCOUPONFOODID) end ) as FCouponFoodId\r\n\t\t\t\t\t\t\t\t\t\t,(case when  TCBC.FCOUPONTYPE='4' and  TCBC.FISNEW ='1'  then (select\r\n\t\t\t\t\t\t\t\t\t\t\t\t\tFCouponFoodName = (STUFF((select  distinct ','+au.FNAME  \r\n\t\t\t\t\t\t\t\t\t\t\t\t\t                   from POS_FOODDEF_L au where au.FOODID in\r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t   (select au.FCOUPONFOODID from T_CRM_CouponExchangeFood au\r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t   \r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\twhere au.FID=TCBC.FID)  for xml path('')), 1,\t1,'')))\r\n\t\t\t\t\t\t\t\t\t\t  else FDL.FNAME  end ) as FoodName                                        \r\n\t\t\t\t\t\t\t\t\t\t,FMinOrderAmt --订单最小金额\r\n\t\t\t\t\t\t\t\t\t\t,FMaxForEach --券每人限领\r\n\t\t\t\t\t\t\t\t\t\t,FBatchQty --券总张数\r\n\t\t\t\t\t\t\t\t\t\t, ISNULL(FDistributedQty,0) FDistributedQty --已发放张数\r\n\t\t\t\t\t\t\t\t\t\t, TCBC.FEnableType --有效类型(已作废)\r\n                                        ,ISNULL(TCBC.FRadioValidTypeGroup,0)  FRadioValidTypeGroup--是否动态日期(1固定日期,2动态日期)\r\n\t\t\t\t\t\t\t\t\t\t,ISNULL(TCBC.FRadioDynamicDateGroup,0) FRadioDynamicDateGroup --动态日期类别(1按天，2按周)\r\n\t\t\t\t\t\t\t\t\t\t,TCBC.FEffectWeek --每周几生效\r\n\t\t\t\t\t\t\t\t\t\t, TCBC.FEndTime --有效期至\r\n                                        ,TCBC.FPublishDate  --发行日期\r\n                                        ,ISNULL(TCBC.FUntilStartDays, 0) FUntilStartDays--(领取后*天生效）\r\n\t\t\t\t\t\t\t\t\t\t, ISNULL(TCBC.FDays, 0) FDays --有效天数\r\n\t\t\t\t\t\t\t\t\t\t, TCBC.FPhoneShowName --手机端显示名称\r\n\r\n                                        ,STUFF((select distinct ','+ CONVERT(varchar, au.FEXCEPTFOODGROUPID) from T_CRM_CouponBatchExceptFG au\r\n\t\t\t\t\t\t\t\t\t\twhere au.FID=tcbc.FID for xml path('')),1,1,'') FexceptFoodGroupId\r\n\r\n\t\t\t\t\t\t\t\t\t\t,STUFF((select distinct ','+ CONVERT(varchar, fk.FNUMBER) \r\n\t\t\t\t\t\t\t\t\t\tfrom T_CRM_CouponBatchExceptFG au\r\n\t\t\t\t\t\t\t\t\t\tleft join Pos_FoodKind fk on fk.FID=au.FEXCEPTFOODGROUPID\r\n\t\t\t\t\t\t\t\t\t\twhere au.FID=tcbc.FID\tfor xml path('')),1,1,'') FexceptFoodGroupNo\r\n\r\n\t\t\t\t\t\t\t\t\t\t,STUFF((select distinct ','+ CONVERT(varchar, fkl.FNAME) \r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\tfrom T_CRM_CouponBatchExceptFG au\r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\tleft join Pos_FoodKind fk on fk.FID=au.FEXCEPTFOODGROUPID\r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\tleft join POS_FOODKIND_L fkl on fkl.FID = fk.FID and fkl.FLOCALEID={3}\r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\twhere au.FID=tcbc.FID\tfor xml path('')),1,1,'') FexceptFoodGroupName\r\n\t\t\t\t\t\t\t\t\t\t\r\n                                        --适用食品\r\n\t\t\t\t\t\t\t\t\t\t,'' FIncludeFoodGroupId\r\n\r\n\t\t\t\t\t\t\t\t\t\t,'' FIncludeFoodGroupNo\r\n\r\n\t\t\t\t\t\t\t\t\t\t,'' FIncludeFoodGroupName\r\n\r\n                                        {0}\r\n\t\t\t\t\t\t\t\t\t\tfrom  \r\n\t\t\t\t\t\t\t\t\t\tT_CRM_GroupCreateCoupon TGCC \r\n\t\t\t\t\t\t\t\t\t\tinner join T_CRM_BatchRuleDeatil TNRD on TNRD.FID=TGCC.FID \r\n\t\t\t\t\t\t\t\t\t\tand TGCC.FDOCUMENTSTATUS='C' and TGCC.FFORBIDSTATUS='A'\r\n\t\t\t\t\t\t\t\t\t    and FCOUPONMEDIUM='2' \r\n                                        --and FAPPLYENDDATE>=Convert(date, GETDATE(),101)\r\n\t\t\t\t\t\t\t\t\t\t--积分兑换券包\r\n\t\t\t\t\t\t\t\t\t\tinner join T_CRM_CouponBatchCreate TCBC on TNRD.FCOUPONID=TCBC.FID  --券注册发行 \r\n\t\t\t\t\t\t\t\t\t\tand TCBC.FDOCUMENTSTATUS='C' and TCBC.FFORBIDSTATUS='A'\r\n\t\t\t\t\t\t\t\t\t\t--and ((FENABLETYPE = '1' and FENDTIME >=  Convert(date, GETDATE(),101)) or FENABLETYPE = '2')\r\n\t\t\t\t\t\t\t\t\t\tleft join POS_FOODDEF_L FDL on FDL.FOODID= FCOUPONFOODID and FDL.FLOCALEID={3}\r\n                                        inner join T_CRM_GroupCreateCoupon_L TGCC_L on  TGCC_L.FID=TGCC.FID and TGCC_L.FLOCALEID={3} --券包多语言\r\n                                        {1}\r\n                                        where TGCC.FID={2}\r\n                        ";
-			string empty = string.Empty;
-			string str2 = string.Empty;
+			string groupSql = "/*dialect*/select \r\n\t\t\t\t\t\t\t\t\t\tTGCC.FID --券包ID\r\n\t\t\t\t\t\t\t\t\t\t,TGCC_L.FNAME FGroupCouponName --券包名称\r\n\t\t\t\t\t\t\t\t\t\t,tcbc.FNAME FCouponName --券名称 \r\n\t\t\t\t\t\t\t\t\t\t,tcbc.FID FBatchRuleId --券规则\r\n\t\t\t\t\t\t\t\t\t\t,tcbc.FCouponMedium --券优惠介质\r\n\t\t\t\t\t\t\t\t\t\t,tcbc.FCouponKind  --券优惠种类\r\n\t\t\t\t\t\t\t\t\t\t,tcbc.FCouponType  --券优惠方式\r\n\t\t\t\t\t\t\t\t\t\t,tcbc.FDenomination --面额\r\n\t\t\t\t\t\t\t\t\t\t,tcbc.FDiscRate --折扣率\r\n                                        ,tcbc.FDISCAMT as FDiscAmt --折扣金额\r\n\t\t\t\t\t\t\t\t\t\t,(case when TCBC.FCOUPONTYPE='4' and  TCBC.FISNEW ='1' then (select \r\n\t\t\t\t\t\t\t\t\t\t\t\tFcouponFoodId = (\r\n\t\t\t\t\t\t\t\t\t\t\t\t\tSTUFF((select distinct ','+ CONVERT(varchar,au.FCOUPONFOODID) from T_CRM_CouponExchangeFood au\r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\twhere au.FID=TCBC.FID\tfor xml path('')),1,1,''))\r\n\t\t\t\t\t\t\t\t\t\t\t\t)\r\n\t\t\t\t\t\t\t\t\t\t else convert(varchar,TCBC.FCOUPONFOODID) end ) as FCouponFoodId\r\n\t\t\t\t\t\t\t\t\t\t,(case when  TCBC.FCOUPONTYPE='4' and  TCBC.FISNEW ='1'  then (select\r\n\t\t\t\t\t\t\t\t\t\t\t\t\tFCouponFoodName = (STUFF((select  distinct ','+au.FNAME  \r\n\t\t\t\t\t\t\t\t\t\t\t\t\t                   from POS_FOODDEF_L au where au.FOODID in\r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t   (select au.FCOUPONFOODID from T_CRM_CouponExchangeFood au\r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t   \r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\twhere au.FID=TCBC.FID)  for xml path('')), 1,\t1,'')))\r\n\t\t\t\t\t\t\t\t\t\t  else FDL.FNAME  end ) as FoodName                                        \r\n\t\t\t\t\t\t\t\t\t\t,FMinOrderAmt --订单最小金额\r\n\t\t\t\t\t\t\t\t\t\t,FMaxForEach --券每人限领\r\n\t\t\t\t\t\t\t\t\t\t,FBatchQty --券总张数\r\n\t\t\t\t\t\t\t\t\t\t, ISNULL(FDistributedQty,0) FDistributedQty --已发放张数\r\n\t\t\t\t\t\t\t\t\t\t, TCBC.FEnableType --有效类型(已作废)\r\n                                        ,ISNULL(TCBC.FRadioValidTypeGroup,0)  FRadioValidTypeGroup--是否动态日期(1固定日期,2动态日期)\r\n\t\t\t\t\t\t\t\t\t\t,ISNULL(TCBC.FRadioDynamicDateGroup,0) FRadioDynamicDateGroup --动态日期类别(1按天，2按周)\r\n\t\t\t\t\t\t\t\t\t\t,TCBC.FEffectWeek --每周几生效\r\n\t\t\t\t\t\t\t\t\t\t, TCBC.FEndTime --有效期至\r\n                                        ,TCBC.FPublishDate  --发行日期\r\n                                        ,ISNULL(TCBC.FUntilStartDays, 0) FUntilStartDays--(领取后*天生效）\r\n\t\t\t\t\t\t\t\t\t\t, ISNULL(TCBC.FDays, 0) FDays --有效天数\r\n\t\t\t\t\t\t\t\t\t\t, TCBC.FPhoneShowName --手机端显示名称\r\n\r\n                                        ,STUFF((select distinct ','+ CONVERT(varchar, au.FEXCEPTFOODGROUPID) from T_CRM_CouponBatchExceptFG au\r\n\t\t\t\t\t\t\t\t\t\twhere au.FID=tcbc.FID for xml path('')),1,1,'') FexceptFoodGroupId\r\n\r\n\t\t\t\t\t\t\t\t\t\t,STUFF((select distinct ','+ CONVERT(varchar, fk.FNUMBER) \r\n\t\t\t\t\t\t\t\t\t\tfrom T_CRM_CouponBatchExceptFG au\r\n\t\t\t\t\t\t\t\t\t\tleft join Pos_FoodKind fk on fk.FID=au.FEXCEPTFOODGROUPID\r\n\t\t\t\t\t\t\t\t\t\twhere au.FID=tcbc.FID\tfor xml path('')),1,1,'') FexceptFoodGroupNo\r\n\r\n\t\t\t\t\t\t\t\t\t\t,STUFF((select distinct ','+ CONVERT(varchar, fkl.FNAME) \r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\tfrom T_CRM_CouponBatchExceptFG au\r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\tleft join Pos_FoodKind fk on fk.FID=au.FEXCEPTFOODGROUPID\r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\tleft join POS_FOODKIND_L fkl on fkl.FID = fk.FID and fkl.FLOCALEID={3}\r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\twhere au.FID=tcbc.FID\tfor xml path('')),1,1,'') FexceptFoodGroupName\r\n\t\t\t\t\t\t\t\t\t\t\r\n                                        --适用食品\r\n\t\t\t\t\t\t\t\t\t\t,'' FIncludeFoodGroupId\r\n\r\n\t\t\t\t\t\t\t\t\t\t,'' FIncludeFoodGroupNo\r\n\r\n\t\t\t\t\t\t\t\t\t\t,'' FIncludeFoodGroupName\r\n\r\n                                        {0}\r\n\t\t\t\t\t\t\t\t\t\tfrom  \r\n\t\t\t\t\t\t\t\t\t\tT_CRM_GroupCreateCoupon TGCC \r\n\t\t\t\t\t\t\t\t\t\tinner join T_CRM_BatchRuleDeatil TNRD on TNRD.FID=TGCC.FID \r\n\t\t\t\t\t\t\t\t\t\tand TGCC.FDOCUMENTSTATUS='C' and TGCC.FFORBIDSTATUS='A'\r\n\t\t\t\t\t\t\t\t\t    and FCOUPONMEDIUM='2' \r\n                                        --and FAPPLYENDDATE>=Convert(date, GETDATE(),101)\r\n\t\t\t\t\t\t\t\t\t\t--积分兑换券包\r\n\t\t\t\t\t\t\t\t\t\tinner join T_CRM_CouponBatchCreate TCBC on TNRD.FCOUPONID=TCBC.FID  --券注册发行 \r\n\t\t\t\t\t\t\t\t\t\tand TCBC.FDOCUMENTSTATUS='C' and TCBC.FFORBIDSTATUS='A'\r\n\t\t\t\t\t\t\t\t\t\t--and ((FENABLETYPE = '1' and FENDTIME >=  Convert(date, GETDATE(),101)) or FENABLETYPE = '2')\r\n\t\t\t\t\t\t\t\t\t\tleft join POS_FOODDEF_L FDL on FDL.FOODID= FCOUPONFOODID and FDL.FLOCALEID={3}\r\n                                        inner join T_CRM_GroupCreateCoupon_L TGCC_L on  TGCC_L.FID=TGCC.FID and TGCC_L.FLOCALEID={3} --券包多语言\r\n                                        {1}\r\n                                        where TGCC.FID={2}\r\n                        ";
+			string hadCountColumns = string.Empty;
+			string hadCountJoin = string.Empty;
 			// FHadCount and FGuestId exist in the result only when a guest is given. Callers
 			// reading FHadCount rely on a positive guestId.
 			if (guestId > 0)
 			{
-				empty = ",ISNULL(A.FHadCount,0) FHadCount, ISNULL(A.FGuestId,0) FGuestId";
+				hadCountColumns = ",ISNULL(A.FHadCount,0) FHadCount, ISNULL(A.FGuestId,0) FGuestId";
 				// Counts the coupons this guest already holds for each rule, so per-guest limits
 				// can subtract them. Rules the guest never received come back as 0 through ISNULL.
-				str2 = string.Format("left join (select count(0) FHadCount,FGuestId, FBATCHRULEID from T_CRM_COUPON  c \r\n            \t\t\t\t\t\t\t\twhere c.FGuestID  = {0} \r\n            \t\t\t\t\t\t\t\tgroup by FGuestID, FBATCHRULEID) A on A.FBATCHRULEID = tcbc.FID", guestId);
+				hadCountJoin = string.Format("left join (select count(0) FHadCount,FGuestId, FBATCHRULEID from T_CRM_COUPON  c \r\n            \t\t\t\t\t\t\t\twhere c.FGuestID  = {0} \r\n            \t\t\t\t\t\t\t\tgroup by FGuestID, FBATCHRULEID) A on A.FBATCHRULEID = tcbc.FID", guestId);
 			}
 			DataTable dt = new DataTable();
-			DataSet dataSet = DBUtils.ExecuteDataSet(ctx, string.Format(str, empty, str2, FID, ctx.UserLocale.LCID));
+			DataSet dataSet = DBUtils.ExecuteDataSet(ctx, string.Format(groupSql, hadCountColumns, hadCountJoin, FID, ctx.UserLocale.LCID));
 			if (dataSet != null || dataSet.Tables.Count > 0)
 			{
 				dt = dataSet.Tables[0];
@@ -57,11 +57,11 @@ namespace IxbeNo.DE.App.Core.CRM
 					new SqlParam("@FID", KDDbType.udt_inttable, (from r in dt.AsEnumerable()
 														   select Convert.ToInt32(r["FBatchRuleId"])).ToArray<int>())
 				};
-				string str4 = "select au.fid,au.FINCLUDEFOODGROUPID FIncludeFoodGroupId,fk.FNUMBER FIncludeFoodGroupNo,fkl.FNAME FIncludeFoodGroupName \r\n                from T_CRM_CouponBatchIncludeFG au\r\n                left join POS_FOODDEF fk on fk.FOODID=au.FINCLUDEFOODGROUPID\r\n                left join POS_FOODDEF_L fkl on fkl.FOODID = fk.FOODID and fkl.FLOCALEID=2052\r\n                where EXISTS (SELECT 1 FROM TABLE(fn_StrSplit(@FID, ',',1)) B WHERE B.FID=au.FID)";
-				DynamicObjectCollection objs = DBUtils.ExecuteDynamicObject(ctx, str4, null, null, CommandType.Text, listSqlParams.ToArray());
+				string includeFoodSql = "select au.fid,au.FINCLUDEFOODGROUPID FIncludeFoodGroupId,fk.FNUMBER FIncludeFoodGroupNo,fkl.FNAME FIncludeFoodGroupName \r\n                from T_CRM_CouponBatchIncludeFG au\r\n                left join POS_FOODDEF fk on fk.FOODID=au.FINCLUDEFOODGROUPID\r\n                left join POS_FOODDEF_L fkl on fkl.FOODID = fk.FOODID and fkl.FLOCALEID=2052\r\n                where EXISTS (SELECT 1 FROM TABLE(fn_StrSplit(@FID, ',',1)) B WHERE B.FID=au.FID)";
+				DynamicObjectCollection objs = DBUtils.ExecuteDynamicObject(ctx, includeFoodSql, null, null, CommandType.Text, listSqlParams.ToArray());
 				// Collapses the include rows of each rule into comma lists. For example, rule 7
 				// with foods A and B becomes "A,B" in each of the three include columns.
-				var enumerable = (from g in objs.GroupBy(p => new
+				var includeFoods = (from g in objs.GroupBy(p => new
 				{
 					fid = Convert.ToInt32(p["fid"])
 				})
@@ -79,18 +79,18 @@ namespace IxbeNo.DE.App.Core.CRM
 				for (int i = 0; i < dt.Rows.Count; i++)
 				{
 					
-						if (enumerable != null || enumerable.Count() > 0)
+						if (includeFoods != null || includeFoods.Count() > 0)
 						{
-							var enumerable2 = (from x in enumerable
+							var includeFood = (from x in includeFoods
 											   where x.FID == Convert.ToInt32(dt.Rows[i]["FBatchRuleId"])
 											   select x).FirstOrDefault();
-							if (enumerable2 != null)
+							if (includeFood != null)
 							{
 								// These overwrite the empty placeholder columns that the main
 								// query selected for every rule.
-								dt.Rows[i]["FIncludeFoodGroupId"] = enumerable2.FIncludeFoodGroupId;
-								dt.Rows[i]["FIncludeFoodGroupNo"] = enumerable2.FIncludeFoodGroupNo;
-								dt.Rows[i]["FIncludeFoodGroupName"] = enumerable2.FIncludeFoodGroupName;
+								dt.Rows[i]["FIncludeFoodGroupId"] = includeFood.FIncludeFoodGroupId;
+								dt.Rows[i]["FIncludeFoodGroupNo"] = includeFood.FIncludeFoodGroupNo;
+								dt.Rows[i]["FIncludeFoodGroupName"] = includeFood.FIncludeFoodGroupName;
 							}
 							else
 							{
@@ -182,25 +182,25 @@ namespace IxbeNo.DE.App.Core.CRM
 			}
 
 			// Here batchRuleId is used as the package ID, and the guest filter uses the guest ID.
-			DataTable dataTable4 = GetScoreExchangeSchameGroupInfo(ctx, batchRuleId, Convert.ToInt32(dynamicCard["FGuestId"]));
+			DataTable packageCoupons = GetScoreExchangeSchameGroupInfo(ctx, batchRuleId, Convert.ToInt32(dynamicCard["FGuestId"]));
 			// Every coupon in the package is checked before any write, so one exhausted coupon
 			// rejects the whole exchange.
-			for (int i = 0; i < dataTable4.Rows.Count; i++)
+			for (int i = 0; i < packageCoupons.Rows.Count; i++)
 			{
-				int num3 = Convert.ToInt32(dataTable4.Rows[i]["FMaxForEach"]);//每个客户限领
-				int num4 = Convert.ToInt32(dataTable4.Rows[i]["FHadCount"]);//客户已领券
+				int maxForEach = Convert.ToInt32(packageCoupons.Rows[i]["FMaxForEach"]);//每个客户限领
+				int hadCount = Convert.ToInt32(packageCoupons.Rows[i]["FHadCount"]);//客户已领券
 				// The allowance is the per-guest limit minus what the guest already holds. For
 				// example, limit 5 with 3 held allows qty up to 2.
-				if (qty > num3 - num4)//兑换次数*兑换券数量 > 每个客户限领数量-已领取张数
+				if (qty > maxForEach - hadCount)//兑换次数*兑换券数量 > 每个客户限领数量-已领取张数
 				{
-					throw new Exception(string.Format("当前兑换数量'{0}'不能大于客户最大可领取数'{1}'.", qty, num3 - num4));
+					throw new Exception(string.Format("当前兑换数量'{0}'不能大于客户最大可领取数'{1}'.", qty, maxForEach - hadCount));
 				}
-				int num5 = (dataTable4.Rows[i]["FDistributedQty"] == null) ? 0 : Convert.ToInt32(dataTable4.Rows[i]["FDistributedQty"]);//已发券总量
+				int distributedQty = (packageCoupons.Rows[i]["FDistributedQty"] == null) ? 0 : Convert.ToInt32(packageCoupons.Rows[i]["FDistributedQty"]);//已发券总量
 				// Same test against the batch total. For example, 1000 issued out of 1000 allows
 				// nothing more.
-				if (qty > Convert.ToInt32(dataTable4.Rows[i]["FBatchQty"]) - num5)//兑换次数*兑换券数量 > 总数-已发券总量
+				if (qty > Convert.ToInt32(packageCoupons.Rows[i]["FBatchQty"]) - distributedQty)//兑换次数*兑换券数量 > 总数-已发券总量
 				{
-					throw new Exception(string.Format("当前兑换数量'{0}'不能大于该券最大可领取数'{1}'.", qty, Convert.ToInt32(dataTable4.Rows[i]["FBatchQty"]) - num5));
+					throw new Exception(string.Format("当前兑换数量'{0}'不能大于该券最大可领取数'{1}'.", qty, Convert.ToInt32(packageCoupons.Rows[i]["FBatchQty"]) - distributedQty));
 				}
 			}
 
@@ -302,13 +302,13 @@ namespace IxbeNo.DE.App.Core.CRM
 				using (var scope = new KDTransactionScope(TransactionScopeOption.Required))
 				{
 					//  更新会员卡
-					int num5 = DBUtils.ExecuteBatch(ctx, new List<SqlObject>
+					int updatedRows = DBUtils.ExecuteBatch(ctx, new List<SqlObject>
 				{
 					cardJournalService.GetCardSqlObject(cardEntry)
 				});
 					// Any count other than one aborts with 424 before the journal or coupons are
 					// written, so points are never deducted without a journal.
-					if (1 != num5)
+					if (1 != updatedRows)
 					{
 						throw new CustomerException(424, "");
 					}
@@ -321,15 +321,15 @@ namespace IxbeNo.DE.App.Core.CRM
 
 					// Writes one detail row and issues qty coupons for each rule in the package,
 					// using the journal ID as the source.
-					for (int i = 0; i < dataTable4.Rows.Count; i++)
+					for (int i = 0; i < packageCoupons.Rows.Count; i++)
 					{
 						var detailIds = new SequenceReader(ctx).GetSequence<long>("T_CRM_UseConvertGroupDl", 1).ToArray();
 						DBUtils.ExecuteBatch(ctx, new List<SqlObject>
 							{
-							GetSetConvertGroupEntryDL(entryIds[0],detailIds[0],Convert.ToInt32(dataTable4.Rows[i]["FBatchRuleId"]),qty)
+							GetSetConvertGroupEntryDL(entryIds[0],detailIds[0],Convert.ToInt32(packageCoupons.Rows[i]["FBatchRuleId"]),qty)
 							});
 						//  发券到客户
-						var result = couponService.DistributeCouponToGuest(ctx, Convert.ToInt32(dataTable4.Rows[i]["FBatchRuleId"]), qty, guestCardNo, (int)journalEntry.FID, "", "");
+						var result = couponService.DistributeCouponToGuest(ctx, Convert.ToInt32(packageCoupons.Rows[i]["FBatchRuleId"]), qty, guestCardNo, (int)journalEntry.FID, "", "");
 						// Only the first coupon returned for each rule is reported back to the
 						// till.
 						if (result.Count > 0)
