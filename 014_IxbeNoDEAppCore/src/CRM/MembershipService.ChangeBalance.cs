@@ -233,9 +233,9 @@ namespace IxbeNo.DE.App.Core.CRM
                 decimal fAccumulativePresent = Convert.ToDecimal(cardInfo["FAccumulativePresent"]);  //累计获得赠送金额
                 decimal fAccumulativeTotalScore = Convert.ToDecimal(cardInfo["FAccumulativeTotalScore"]);  //累计获得积分 
 
-                decimal num1 = newPrincipalBalance > fAccumulativePrincipalAmount ? newPrincipalBalance : fAccumulativePrincipalAmount;
-                decimal num2 = newPresentBalance > fAccumulativePresent ? newPresentBalance : fAccumulativePresent;
-                decimal num3 = newUsableTotalScore > fAccumulativeTotalScore ? newUsableTotalScore : fAccumulativeTotalScore;
+                decimal newAccumulativePrincipalAmount = newPrincipalBalance > fAccumulativePrincipalAmount ? newPrincipalBalance : fAccumulativePrincipalAmount;
+                decimal newAccumulativePresent = newPresentBalance > fAccumulativePresent ? newPresentBalance : fAccumulativePresent;
+                decimal newAccumulativeTotalScore = newUsableTotalScore > fAccumulativeTotalScore ? newUsableTotalScore : fAccumulativeTotalScore;
 
                 string modifyBalanceSql = @"/*dialect*/update T_CRM_GUESTCARD set FCURRENTBALANCE=@FCURRENTBALANCE, FPRINCIPALBALANCE=@FPRINCIPALBALANCE, 
 											FPRESENTBALANCE=@FPRESENTBALANCE, FUSABLETOTALSCORE=@FUSABLETOTALSCORE, FUNINVOICEDAMOUNT=@FUNINVOICEDAMOUNT,
@@ -248,9 +248,9 @@ namespace IxbeNo.DE.App.Core.CRM
 					new SqlParam("@FPRESENTBALANCE", KDDbType.Decimal, newPresentBalance),
 					new SqlParam("@FUSABLETOTALSCORE", KDDbType.Decimal, newUsableTotalScore),
 					new SqlParam("@FUNINVOICEDAMOUNT", KDDbType.Decimal, newUnInvoicedAmount),
-					new SqlParam("@FAccumulativePrincipalAmount", KDDbType.Decimal, num1),
-                    new SqlParam("@FAccumulativePresent", KDDbType.Decimal, num2),
-					new SqlParam("@FAccumulativeTotalScore", KDDbType.Decimal, num3),
+					new SqlParam("@FAccumulativePrincipalAmount", KDDbType.Decimal, newAccumulativePrincipalAmount),
+                    new SqlParam("@FAccumulativePresent", KDDbType.Decimal, newAccumulativePresent),
+					new SqlParam("@FAccumulativeTotalScore", KDDbType.Decimal, newAccumulativeTotalScore),
 					new SqlParam("@FGUESTCARDID", KDDbType.Int64, guestCardId)
 				};
 
