@@ -256,12 +256,12 @@ namespace IxbeNo.DE.App.Core.CRM
             if (ds2.Tables.Count > 0)
             {
                 spjn = ds2.Tables[0];
-                for (int i5 = 0; i5 < spjn.Rows.Count; i5++)
+                for (int i = 0; i < spjn.Rows.Count; i++)
                 {
-                    if (Convert.ToString(spjn.Rows[i5]["FMEMORIALDATE"]) != "")
+                    if (Convert.ToString(spjn.Rows[i]["FMEMORIALDATE"]) != "")
                     {
-                        var date0 = Convert.ToDateTime(spjn.Rows[i5]["FMEMORIALDATE"]);
-                        spjn.Rows[i5]["DATESTR"] = date0.ToString("MM/dd") + "(" + GetNLMonth(date0) + GetNLDay(date0) + ")";
+                        var memorialDate = Convert.ToDateTime(spjn.Rows[i]["FMEMORIALDATE"]);
+                        spjn.Rows[i]["DATESTR"] = memorialDate.ToString("MM/dd") + "(" + GetNLMonth(memorialDate) + GetNLDay(memorialDate) + ")";
                     }
                 }
             }
@@ -367,24 +367,24 @@ namespace IxbeNo.DE.App.Core.CRM
                     FoodName = string.Join(",", g.Select(k => k["FOODNAME"].ToString()))
                 });
 
-                for (int i11 = 0; i11 < dt.Rows.Count; i11++)
+                for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     if (grouped != null || grouped.Count() > 0)
                     {
-                        var get = grouped.FirstOrDefault(x => x.fshopid == Convert.ToString(dt.Rows[i11]["FShopId"]) && x.billid == Convert.ToString(dt.Rows[i11]["BillId"]));
+                        var get = grouped.FirstOrDefault(x => x.fshopid == Convert.ToString(dt.Rows[i]["FShopId"]) && x.billid == Convert.ToString(dt.Rows[i]["BillId"]));
                         if (get != null)
                         {
-                            dt.Rows[i11]["FoodName"] = get.FoodName;
+                            dt.Rows[i]["FoodName"] = get.FoodName;
                         }
 
                         else
                         {
-                            dt.Rows[i11]["FoodName"] = "";
+                            dt.Rows[i]["FoodName"] = "";
                         }
                     }
-                    if ((dt.Rows[i11]["DoneTime"] != null) && Convert.ToString(dt.Rows[i11]["DoneTime"]) != "")
+                    if ((dt.Rows[i]["DoneTime"] != null) && Convert.ToString(dt.Rows[i]["DoneTime"]) != "")
                     {
-                        dt.Rows[i11]["DoneTimeStr"] = Convert.ToDateTime(dt.Rows[i11]["DoneTime"]).ToString("yyyy-MM-dd");
+                        dt.Rows[i]["DoneTimeStr"] = Convert.ToDateTime(dt.Rows[i]["DoneTime"]).ToString("yyyy-MM-dd");
                     }
                 }
             }
