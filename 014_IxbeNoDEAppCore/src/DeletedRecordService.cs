@@ -24,16 +24,16 @@ namespace IxbeNo.DE.App.Core
         /// </summary>
         public bool InsertDeletedRecord(Context ctx, DynamicObject dataEntity, BusinessInfo businessInfo)
         {
-            long num = Convert.ToInt64(dataEntity["Id"]);
-            long num2 = Convert.ToInt64(dataEntity["UseOrgId_Id"]);
+            long billId = Convert.ToInt64(dataEntity["Id"]);
+            long orgId = Convert.ToInt64(dataEntity["UseOrgId_Id"]);
             StringBuilder stringBuilder = new StringBuilder();
 
             foreach (var BoyEntry in businessInfo.Entrys)
             {
-                string text = ((AbstractElement)BoyEntry).Key;
+                string entryKey = ((AbstractElement)BoyEntry).Key;
                 // The bill head has no deleted detail rows to log, so it is skipped. The match
                 // ignores case.
-                if (text.ToUpperInvariant() != "FBILLHEAD")
+                if (entryKey.ToUpperInvariant() != "FBILLHEAD")
                 {
                     AbstractElement abstractElement = businessInfo.Elements.FirstOrDefault((Element x) => ((AbstractElement)x).Key == ((AbstractElement)BoyEntry).Key);
                     // Sub-entries are skipped here because they are reached below through their
@@ -41,17 +41,17 @@ namespace IxbeNo.DE.App.Core
                     if (abstractElement != null && !(abstractElement is SubEntryEntity))
                     {
                         EntryEntity parentEntryEntity = abstractElement as EntryEntity;
-                        DynamicObjectCollection dynamicObjectCollection2 = (DynamicObjectCollection)dataEntity[((Entity)parentEntryEntity).EntryName];
-                        SetInsertSql(stringBuilder, dynamicObjectCollection2.DeleteRows, ((Entity)parentEntryEntity).TableName, num2);
+                        DynamicObjectCollection parentRows = (DynamicObjectCollection)dataEntity[((Entity)parentEntryEntity).EntryName];
+                        SetInsertSql(stringBuilder, parentRows.DeleteRows, ((Entity)parentEntryEntity).TableName, orgId);
 
                         // Sub-entry rows hang under each surviving parent row, so deletions are
                         // collected from every parent row in the collection.
                         foreach (SubEntryEntity childrenEntry in parentEntryEntity.ChildEntitys)
                         {
                             EntryEntity entryEntity = businessInfo.Elements.FirstOrDefault((Element x) => ((AbstractElement)x).Key == ((AbstractElement)childrenEntry).Key) as EntryEntity;
-                            foreach (DynamicObject dynamicObject in dynamicObjectCollection2)
+                            foreach (DynamicObject dynamicObject in parentRows)
                             {
-                                SetInsertSql(stringBuilder, ((DynamicObjectCollection)dynamicObject[((Entity)entryEntity).EntryName]).DeleteRows, ((Entity)entryEntity).TableName, num2);
+                                SetInsertSql(stringBuilder, ((DynamicObjectCollection)dynamicObject[((Entity)entryEntity).EntryName]).DeleteRows, ((Entity)entryEntity).TableName, orgId);
                             }
                         }
                     }
