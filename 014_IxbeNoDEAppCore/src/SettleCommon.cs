@@ -39,8 +39,8 @@ namespace IxbeNo.DE.App.Core
         public List<string> GetBillNO(Context ctx, int count, string code)
         {
             string strSql = "SELECT * FROM T_BAS_SYSTEMPROFILE WHERE FKEY = @code;";
-            int num = 0;
-            int num2 = 0;
+            int endNo = 0;
+            int startNo = 0;
             // Touch the row first so it stays write-locked until the caller's transaction ends.
             string lockSql = "UPDATE T_BAS_SYSTEMPROFILE SET FVALUE = FVALUE WHERE FKEY = @code;";
             DBUtils.Execute(ctx, lockSql, new List<SqlParam> { new SqlParam("@code", DbType.String, code) });
@@ -49,34 +49,34 @@ namespace IxbeNo.DE.App.Core
             {
                 // FVALUE is the next unused number; after the update it points just past the last
                 // one handed out. Example: FVALUE 5 and count 3 give 5, 6, 7 and store 8.
-                num2 = Convert.ToInt32(profiles[0]["FVALUE"]);
-                num = num2 + count;
-                string str2 = "UPDATE T_BAS_SYSTEMPROFILE SET FVALUE = @value WHERE FKEY = @code;";
+                startNo = Convert.ToInt32(profiles[0]["FVALUE"]);
+                endNo = startNo + count;
+                string updateSql = "UPDATE T_BAS_SYSTEMPROFILE SET FVALUE = @value WHERE FKEY = @code;";
                 List<SqlParam> updateParams = new List<SqlParam>();
-                updateParams.Add(new SqlParam("@value", DbType.String, num.ToString()));
+                updateParams.Add(new SqlParam("@value", DbType.String, endNo.ToString()));
                 updateParams.Add(new SqlParam("@code", DbType.String, code));
-                DBUtils.Execute(ctx, str2, updateParams);
+                DBUtils.Execute(ctx, updateSql, updateParams);
             }
             else
             {
                 // A key with no row starts at 1, so the first call with count 3 gives 1, 2, 3 and
                 // stores 4 in the new row.
-                num2 = 1;
-                num = num2 + count;
-                string str3 = "INSERT INTO T_BAS_SYSTEMPROFILE VALUES('GL','0','1',@code,@value)";
+                startNo = 1;
+                endNo = startNo + count;
+                string insertSql = "INSERT INTO T_BAS_SYSTEMPROFILE VALUES('GL','0','1',@code,@value)";
                 List<SqlParam> insertParams = new List<SqlParam>();
                 insertParams.Add(new SqlParam("@code", DbType.String, code));
-                insertParams.Add(new SqlParam("@value", DbType.String, num.ToString()));
-                DBUtils.Execute(ctx, str3, insertParams);
+                insertParams.Add(new SqlParam("@value", DbType.String, endNo.ToString()));
+                DBUtils.Execute(ctx, insertSql, insertParams);
             }
-            List<string> list = new List<string>();
+            List<string> billNos = new List<string>();
             // Zero count gives an empty list but still writes the row; the read and the write are
             // separate statements, so numbering relies on the caller's transaction.
-            for (int i = num2; i < num; i++)
+            for (int i = startNo; i < endNo; i++)
             {
-                list.Add(code + i.ToString("D8"));
+                billNos.Add(code + i.ToString("D8"));
             }
-            return list;
+            return billNos;
         }
     }
 }
