@@ -91,26 +91,26 @@ namespace IxbeNo.DE.App.Core
                 // service.
                 if (orgId > 0)
                 {
-                    object obj = SystemParameterServiceHelper.GetParamter(ctx, orgId, 0, "JALMEREN_SMSSetting", "Url", 0);
-                    if (obj != null)
+                    object smsUrl = SystemParameterServiceHelper.GetParamter(ctx, orgId, 0, "JALMEREN_SMSSetting", "Url", 0);
+                    if (smsUrl != null)
                     {
                         // Convert.ToBoolean on a null parameter value returns false, so a missing
                         // Enable setting counts as disabled.
                         bool enable = Convert.ToBoolean(SystemParameterServiceHelper.GetParamter(ctx, orgId, 0, "JALMEREN_SMSSetting", "Enable", 0));
                         if (enable)
                         {
-                            object obj2 = SystemParameterServiceHelper.GetParamter(ctx, orgId, 0, "JALMEREN_SMSSetting", "UserNo", 0);
-                            object obj3 = SystemParameterServiceHelper.GetParamter(ctx, orgId, 0, "JALMEREN_SMSSetting", "Password", 0);
+                            object userNo = SystemParameterServiceHelper.GetParamter(ctx, orgId, 0, "JALMEREN_SMSSetting", "UserNo", 0);
+                            object password = SystemParameterServiceHelper.GetParamter(ctx, orgId, 0, "JALMEREN_SMSSetting", "Password", 0);
                             // Phones and message are URL-encoded with the system default code
                             // page, not UTF-8, so the gateway receives text in the server's ANSI
                             // encoding; an empty phone list yields an empty dst.
                             var uri = string.Format("{0}?name={1}&pwd={2}&dst={3}&msg={4}", 
-                                obj, obj2, obj3, string.Join(",", phoneInfoList.Select(x => HttpUtility.UrlEncode(x.Phone, Encoding.Default))), 
+                                smsUrl, userNo, password, string.Join(",", phoneInfoList.Select(x => HttpUtility.UrlEncode(x.Phone, Encoding.Default))), 
                                 HttpUtility.UrlEncode(smsMsg, Encoding.Default));
                             // Same URL with the password masked, used only for logging so
                             // credentials stay out of the log.
                             var logUri = string.Format("{0}?name={1}&pwd={2}&dst={3}&msg={4}",
-                                obj, obj2, "******", string.Join(",", phoneInfoList.Select(x => HttpUtility.UrlEncode(x.Phone, Encoding.Default))),
+                                smsUrl, userNo, "******", string.Join(",", phoneInfoList.Select(x => HttpUtility.UrlEncode(x.Phone, Encoding.Default))),
                                 HttpUtility.UrlEncode(smsMsg, Encoding.Default));
                             string result = string.Empty;
                             try
