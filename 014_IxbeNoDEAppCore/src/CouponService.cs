@@ -423,7 +423,7 @@ left join (
             for (int i = 0; i < obj.Count; i++)
             {
                 //可用机构,排除菜品分类
-                string str1 = @"/*dialect*/if (select  FCOUPONMEDIUM from T_CRM_Coupon  where FID=@FID) ='2' 
+                string exceptSql = @"/*dialect*/if (select  FCOUPONMEDIUM from T_CRM_Coupon  where FID=@FID) ='2' 
 									select allOrg.FALLOWUSEORGID, exceptFoodGroup.FEXCEPTFOODGROUPID, exceptFoodGroup.FEXCEPTFOODGROUPNO
 									from T_CRM_Coupon A
 									left join (
@@ -540,7 +540,7 @@ else
 
                 // Only the first row is used. The batch-rule and per-coupon branches each return
                 // at most one row for a single coupon.
-                DynamicObjectCollection exceptObj = DBUtils.ExecuteDynamicObject(ctx, str1, null, null, CommandType.Text, param.ToArray());
+                DynamicObjectCollection exceptObj = DBUtils.ExecuteDynamicObject(ctx, exceptSql, null, null, CommandType.Text, param.ToArray());
                 if (exceptObj.Count > 0)
                 {
                     // A null outlet list or excluded-group list is replaced with an empty string.
