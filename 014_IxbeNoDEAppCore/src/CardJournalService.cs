@@ -895,22 +895,22 @@ WHERE FORGID = @FOrgId AND FPOSFLOWID=@FPOSFLOWID";
                 sql += " where pf.FOODID= " + foodid;
             var result = new List<object>();
             var rows = DBUtils.ExecuteDynamicObject(ctx, sql);
-            foreach (var row1 in rows)
+            foreach (var row in rows)
             {
                 var con = new
                 {
-                    fentryid = long.Parse(row1["FENTRYID"].ToString()),
-                    fogno = long.Parse(row1["FOGNO"].ToString()),
-                    fnumber = long.Parse(row1["FNUMBER"].ToString()),
-                    fname = row1["FNAME"] == null ? "" : row1["FNAME"].ToString(),
-                    fprice = double.Parse(row1["FPRICE"].ToString()),
-                    qty = double.Parse(row1["QTY"].ToString()),
-                    amt = double.Parse(row1["AMT"].ToString()),
-                    foodid = long.Parse(row1["FOODID"].ToString()),
-                    selectqty = double.Parse(row1["SELECTQTY"].ToString()),
-                    mutexgroup = long.Parse(row1["MUTEXGROUP"].ToString()),
-                    isselect = row1["ISSELECT"] == null ? "" : row1["ISSELECT"].ToString(),
-                    isdefaultfood = row1["FISDEFAULTFOOD"] == null ? "" : row1["FISDEFAULTFOOD"].ToString()
+                    fentryid = long.Parse(row["FENTRYID"].ToString()),
+                    fogno = long.Parse(row["FOGNO"].ToString()),
+                    fnumber = long.Parse(row["FNUMBER"].ToString()),
+                    fname = row["FNAME"] == null ? "" : row["FNAME"].ToString(),
+                    fprice = double.Parse(row["FPRICE"].ToString()),
+                    qty = double.Parse(row["QTY"].ToString()),
+                    amt = double.Parse(row["AMT"].ToString()),
+                    foodid = long.Parse(row["FOODID"].ToString()),
+                    selectqty = double.Parse(row["SELECTQTY"].ToString()),
+                    mutexgroup = long.Parse(row["MUTEXGROUP"].ToString()),
+                    isselect = row["ISSELECT"] == null ? "" : row["ISSELECT"].ToString(),
+                    isdefaultfood = row["FISDEFAULTFOOD"] == null ? "" : row["FISDEFAULTFOOD"].ToString()
                 };
                 result.Add(con);
             }
@@ -1024,12 +1024,12 @@ WHERE FORGID = @FOrgId AND FPOSFLOWID=@FPOSFLOWID";
                 ) A", orgId, orgId, orgId, orgId, orgId, orgId, orgId);
             List<object> result = new List<object>();
             DynamicObjectCollection cols = DBUtils.ExecuteDynamicObject(ctx, chkSql);
-            foreach (DynamicObject row1 in cols)
+            foreach (DynamicObject row in cols)
             {
                 var con = new
                 {
-                    fname = row1["FName"] == null ? "" : row1["FName"].ToString(),
-                    fmaxid = long.Parse(row1["FMaxID"].ToString())
+                    fname = row["FName"] == null ? "" : row["FName"].ToString(),
+                    fmaxid = long.Parse(row["FMaxID"].ToString())
                 };
                 result.Add(con);
             }
