@@ -404,13 +404,13 @@ namespace IxbeNo.DE.App.Core
                     if (DeleteResult.IsShowMessage)
                     {
                         OperationResultExt.MergeValidateErrors(DeleteResult);
-                        StringBuilder sb1 = new StringBuilder();
+                        StringBuilder messages = new StringBuilder();
                         foreach (var m in DeleteResult.OperateResult)
                         {
-                            sb1.Append(m.Message);
+                            messages.Append(m.Message);
                         }
                         response.Result = false;
-                        response.ReturnValue = string.Format("酒席预订单删除失败！{0}", sb1.ToString());
+                        response.ReturnValue = string.Format("酒席预订单删除失败！{0}", messages.ToString());
                     }
                     else
                     {
@@ -424,13 +424,13 @@ namespace IxbeNo.DE.App.Core
                 if (uAuditResult.IsShowMessage)
                 {
                     OperationResultExt.MergeValidateErrors(uAuditResult);
-                    StringBuilder sb1 = new StringBuilder();
+                    StringBuilder messages = new StringBuilder();
                     foreach (var m in uAuditResult.OperateResult)
                     {
-                        sb1.Append(m.Message);
+                        messages.Append(m.Message);
                     }
                     response.Result = false;
-                    response.ReturnValue = string.Format("酒席预订单删除失败！{0}", sb1.ToString());
+                    response.ReturnValue = string.Format("酒席预订单删除失败！{0}", messages.ToString());
                 }
                 else
                 {
