@@ -123,10 +123,10 @@ namespace IxbeNo.DE.App.Core
                             {
                                 // Both switches are read from organisation 1 only, so they apply
                                 // to every shop. Generation runs only when a value is exactly 1.
-                                string sql1 = @"SELECT FNUMBER,STRVALUE FROM SYS_OPTION WHERE FNUMBER IN( 'OptIsPosApiToYscwjzd','OptIsPosApiToSpxsqd') AND FUSEORGID = 1";
-                                DynamicObjectCollection d1 = DBUtils.ExecuteDynamicObject(ctx, sql1);
+                                string optionSql = @"SELECT FNUMBER,STRVALUE FROM SYS_OPTION WHERE FNUMBER IN( 'OptIsPosApiToYscwjzd','OptIsPosApiToSpxsqd') AND FUSEORGID = 1";
+                                DynamicObjectCollection optionRows = DBUtils.ExecuteDynamicObject(ctx, optionSql);
 
-                                foreach (DynamicObject item in d1)
+                                foreach (DynamicObject item in optionRows)
                                 {
                                     if (item["FNUMBER"].ToString() == "OptIsPosApiToSpxsqd")
                                     {
@@ -163,11 +163,11 @@ namespace IxbeNo.DE.App.Core
                                     // One food sales list and one bookkeeping document are
                                     // generated for each shop and business-day pair. For example,
                                     // bills from two business days give two calls each.
-                                    var t = from c in billobjs group c by c["fshopid"].ToString();//根据shopid分组
-                                    foreach (var item in t)
+                                    var shopGroups = from c in billobjs group c by c["fshopid"].ToString();//根据shopid分组
+                                    foreach (var item in shopGroups)
                                     {
-                                        var t1 = from a in item group a by a["shopday"].ToString();//根据营业日期分组
-                                        foreach (var a in t1)
+                                        var shopDayGroups = from a in item group a by a["shopday"].ToString();//根据营业日期分组
+                                        foreach (var a in shopDayGroups)
                                         {
                                             String posbillid = "";
                                             // This lists the bills of this shop and day, joined
