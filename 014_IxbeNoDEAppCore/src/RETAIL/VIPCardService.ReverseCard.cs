@@ -34,8 +34,8 @@ namespace IxbeNo.DE.App.Core.RETAIL
             cardid = Convert.ToString(guestIDs.First()["FCardID"]);
             // The balance and score are read before any reversal, so the record added at the end
             // can show the state before and after this cancellation.
-            decimal value = VIPCardService.FCORED(ctx, cardid);
-            decimal value2 = VIPCardService.FCOREQ(ctx, cardid);
+            decimal lastBalance = VIPCardService.FCORED(ctx, cardid);
+            decimal lastScore = VIPCardService.FCOREQ(ctx, cardid);
             // The OpenID joined through the card's member row identifies the customer to the
             // provider callback. A card whose member has no row in the join is rejected below.
             string openid = @"/*dialect*/select t1.FOPENID from  CMK_T_VIP_Member t
@@ -163,10 +163,10 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     data.Add("return_points", 0);
                     data.Add("type", "1");
                     data.Add("cancel_time", DateTime.Now);
-                    HttpWebResponse response1c = VIPCardService.CreateHttpResponse(url, data.ToString(), VIPCardService.post, true);
-                    var reader2c = new StreamReader(response1c.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
-                    JObject value5c = JObject.Parse(reader2c.ReadToEnd());
-                    if (value5c["code"].ToString().Equals("false"))
+                    HttpWebResponse providerResponse = VIPCardService.CreateHttpResponse(url, data.ToString(), VIPCardService.post, true);
+                    var providerReader = new StreamReader(providerResponse.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
+                    JObject providerReply = JObject.Parse(providerReader.ReadToEnd());
+                    if (providerReply["code"].ToString().Equals("false"))
                     {
                         throw new CustomerException(403, "");
                     }
@@ -209,10 +209,10 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     jsonData.Add("isEncrypt", false);
                     // The account service receives a form body whose single Params field holds the
                     // JSON text.
-                    string send_data2 = "Params=" + jsonData.ToString();
+                    string sendData = "Params=" + jsonData.ToString();
                     try
                     {
-                        using (HttpWebResponse responses = VIPCardService.CreateHttpResponse(VIPCardService.CardAcctTransURLs, send_data2, VIPCardService.post, false))
+                        using (HttpWebResponse responses = VIPCardService.CreateHttpResponse(VIPCardService.CardAcctTransURLs, sendData, VIPCardService.post, false))
                         using (var reader = new StreamReader(responses.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
                         {
                             string ret = reader.ReadToEnd();
@@ -250,10 +250,10 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     // where the money refund used "1".
                     data.Add("type", "-1");
                     data.Add("cancel_time", DateTime.Now);
-                    HttpWebResponse response1 = VIPCardService.CreateHttpResponse(url, data.ToString(), VIPCardService.post, true);
-                    var reader2 = new StreamReader(response1.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
-                    JObject value5 = JObject.Parse(reader2.ReadToEnd());
-                    if (value5["code"].ToString().Equals("false"))
+                    HttpWebResponse providerResponse = VIPCardService.CreateHttpResponse(url, data.ToString(), VIPCardService.post, true);
+                    var providerReader = new StreamReader(providerResponse.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
+                    JObject providerReply = JObject.Parse(providerReader.ReadToEnd());
+                    if (providerReply["code"].ToString().Equals("false"))
                     {
                         throw new CustomerException(403, "");
                     }
@@ -296,10 +296,10 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     jsonData.Add("passWord", VIPCardService.passWord);
                     jsonData.Add("userToken", "");
                     jsonData.Add("isEncrypt", false);
-                    string send_data2 = "Params=" + jsonData.ToString();
+                    string sendData = "Params=" + jsonData.ToString();
                     try
                     {
-                        using (HttpWebResponse responses = VIPCardService.CreateHttpResponse(VIPCardService.CardAcctTransURLs, send_data2, VIPCardService.post, false))
+                        using (HttpWebResponse responses = VIPCardService.CreateHttpResponse(VIPCardService.CardAcctTransURLs, sendData, VIPCardService.post, false))
                         using (var reader = new StreamReader(responses.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
                         {
                             string ret = reader.ReadToEnd();
@@ -330,10 +330,10 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     data.Add("return_points", gamt);
                     data.Add("type", "-1");
                     data.Add("cancel_time", DateTime.Now);
-                    HttpWebResponse response1 = VIPCardService.CreateHttpResponse(url, data.ToString(), VIPCardService.post, true);
-                    var reader2 = new StreamReader(response1.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
-                    JObject value5 = JObject.Parse(reader2.ReadToEnd());
-                    if (value5["code"].ToString().Equals("false"))
+                    HttpWebResponse providerResponse = VIPCardService.CreateHttpResponse(url, data.ToString(), VIPCardService.post, true);
+                    var providerReader = new StreamReader(providerResponse.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
+                    JObject providerReply = JObject.Parse(providerReader.ReadToEnd());
+                    if (providerReply["code"].ToString().Equals("false"))
                     {
                         throw new CustomerException(403, "");
                     }
@@ -376,10 +376,10 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     jsonData.Add("passWord", VIPCardService.passWord);
                     jsonData.Add("userToken", "");
                     jsonData.Add("isEncrypt", false);
-                    string send_data2 = "Params=" + jsonData.ToString();
+                    string sendData = "Params=" + jsonData.ToString();
                     try
                     {
-                        using (HttpWebResponse responses = VIPCardService.CreateHttpResponse(VIPCardService.CardAcctTransURLs, send_data2, VIPCardService.post, false))
+                        using (HttpWebResponse responses = VIPCardService.CreateHttpResponse(VIPCardService.CardAcctTransURLs, sendData, VIPCardService.post, false))
                         using (var reader = new StreamReader(responses.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
                         {
                             string ret = reader.ReadToEnd();
@@ -401,10 +401,10 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     data.Add("return_points", amt);
                     data.Add("type", "1");
                     data.Add("cancel_time", DateTime.Now);
-                    HttpWebResponse response1c = VIPCardService.CreateHttpResponse(url, data.ToString(), VIPCardService.post, true);
-                    var reader2c = new StreamReader(response1c.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
-                    JObject value5c = JObject.Parse(reader2c.ReadToEnd());
-                    if (value5c["code"].ToString().Equals("false"))
+                    HttpWebResponse providerResponse = VIPCardService.CreateHttpResponse(url, data.ToString(), VIPCardService.post, true);
+                    var providerReader = new StreamReader(providerResponse.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
+                    JObject providerReply = JObject.Parse(providerReader.ReadToEnd());
+                    if (providerReply["code"].ToString().Equals("false"))
                     {
                         throw new CustomerException(403, "");
                     }
@@ -445,10 +445,10 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     jsonData.Add("passWord", VIPCardService.passWord);
                     jsonData.Add("userToken", "");
                     jsonData.Add("isEncrypt", false);
-                    string send_data2 = "Params=" + jsonData.ToString();
+                    string sendData = "Params=" + jsonData.ToString();
                     try
                     {
-                        using (HttpWebResponse responses = VIPCardService.CreateHttpResponse(VIPCardService.CardAcctTransURLs, send_data2, VIPCardService.post, false))
+                        using (HttpWebResponse responses = VIPCardService.CreateHttpResponse(VIPCardService.CardAcctTransURLs, sendData, VIPCardService.post, false))
                         using (var reader = new StreamReader(responses.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
                         {
                             string ret = reader.ReadToEnd();
@@ -492,11 +492,11 @@ namespace IxbeNo.DE.App.Core.RETAIL
                 },
                 {
                     "FLastCurrentBalance",
-                    value
+                    lastBalance
                 },
                 {
                     "FLastPrincipalBalance",
-                    value
+                    lastBalance
                 },
                 {
                     "FLastPresentBalance",
@@ -504,11 +504,11 @@ namespace IxbeNo.DE.App.Core.RETAIL
                 },
                 {
                     "FLastAccumulativeTotalScore",
-                    value2
+                    lastScore
                 },
                 {
                     "FLastUsableTotalScore",
-                    value2
+                    lastScore
                 },
                 {
                     "FCurrentBalance",
@@ -524,7 +524,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
                 },
                 {
                     "fconsumescore",
-                    dde - value2
+                    dde - lastScore
                 },
                 {
                     "fusabletotalscore",
