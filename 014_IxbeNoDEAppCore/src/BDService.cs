@@ -47,10 +47,10 @@ namespace IxbeNo.DE.App.Core
             // Only an entry of the given type that is in use and has a default detail row counts;
             // if several rows match, ExecuteScalar takes the first.
             string sSQL = "SELECT B.FOPERATORGROUPID FROM T_BD_OPERATORENTRY A INNER JOIN T_BD_OPERATORDETAILS B ON A.FENTRYID = B.FENTRYID WHERE A.FOPERATORTYPE = @type AND A.FISUSE = '1' AND B.FISDEFAULT='1' AND A.FENTRYID=@operatorId";
-            List<SqlParam> list = new List<SqlParam>();
-            list.Add(new SqlParam("@type", DbType.String, type));
-            list.Add(new SqlParam("@operatorId", DbType.Int64, id));
-            return DBUtils.ExecuteScalar<long>(ctx, sSQL, 0L, list.ToArray());
+            List<SqlParam> sqlParams = new List<SqlParam>();
+            sqlParams.Add(new SqlParam("@type", DbType.String, type));
+            sqlParams.Add(new SqlParam("@operatorId", DbType.Int64, id));
+            return DBUtils.ExecuteScalar<long>(ctx, sSQL, 0L, sqlParams.ToArray());
         }
 
         /// <summary>
@@ -138,12 +138,12 @@ T_BD_OPERATORENTRY a
 inner join T_BD_OPERATORDETAILS b on a.FEntryId = b.FEntryId
 inner join T_BD_OPERATORGROUPENTRY c on b.FOperatorGroupId = c.Fentryid
 where a.FIsUse = '1' and c.FIsUse='1' and c.FOperatorGroupType = @OperatorGroupType and FNumber = @VarNumber; ";
-            List<SqlParam> list = new List<SqlParam>() {
+            List<SqlParam> sqlParams = new List<SqlParam>() {
                 new SqlParam("@OperatorGroupType", DbType.String, OperatorGroupType),
                 new SqlParam("@VarNumber", DbType.String, number)
             };
             #endregion
-            return DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, list.ToArray());
+            return DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, sqlParams.ToArray());
 
         }
 
@@ -154,10 +154,10 @@ where a.FIsUse = '1' and c.FIsUse='1' and c.FOperatorGroupType = @OperatorGroupT
         /// <param name="sType">操作类型</param>
         public long GetOperatorId(Context ctx, string sType = "")
         {
-            string str = " select FOperatorId from T_BD_OPERATOR where FOperatorType = @OperatorType ";
+            string sql = " select FOperatorId from T_BD_OPERATOR where FOperatorType = @OperatorType ";
             SqlParam param = new SqlParam("@OperatorType", DbType.String, sType);
             // With several operators of the type, only the first row is returned; none gives 0.
-            long num = DBUtils.ExecuteScalar<long>(ctx, str, 0L, new SqlParam[] { param });
+            long num = DBUtils.ExecuteScalar<long>(ctx, sql, 0L, new SqlParam[] { param });
             return num;
         }
 
@@ -168,9 +168,9 @@ where a.FIsUse = '1' and c.FIsUse='1' and c.FOperatorGroupType = @OperatorGroupT
         /// <param name="sType">操作类型</param>
         public long GetOperatorGroupId(Context ctx, string sType = "")
         {
-            string str = " select FOperatorGroupId from T_BD_OPERATORGROUP where FOperatorGroupType = @OperatorGroupType ";
+            string sql = " select FOperatorGroupId from T_BD_OPERATORGROUP where FOperatorGroupType = @OperatorGroupType ";
             SqlParam param = new SqlParam("@OperatorGroupType", DbType.String, sType);
-            long num = DBUtils.ExecuteScalar<long>(ctx, str, 0L, new SqlParam[] { param });
+            long num = DBUtils.ExecuteScalar<long>(ctx, sql, 0L, new SqlParam[] { param });
             return num;
         }
     }
