@@ -23,7 +23,6 @@ namespace IxbeNo.DE.App.Core
             {
                 return 0L;
             }
-            long num = 0L;
             string sSQL = "select foperatorgroupid from t_BD_OperatorGroupEntry where foperatorid = @operatorId and fisdefault = '1'";
             SqlParam param = new SqlParam("@operatorId", DbType.Int64, id);
             return DBUtils.ExecuteScalar<long>(ctx, sSQL, 0L, new SqlParam[] { param });
@@ -43,7 +42,6 @@ namespace IxbeNo.DE.App.Core
             {
                 return 0L;
             }
-            long num = 0L;
             // Only an entry of the given type that is in use and has a default detail row counts;
             // if several rows match, ExecuteScalar takes the first.
             string sSQL = "SELECT B.FOPERATORGROUPID FROM T_BD_OPERATORENTRY A INNER JOIN T_BD_OPERATORDETAILS B ON A.FENTRYID = B.FENTRYID WHERE A.FOPERATORTYPE = @type AND A.FISUSE = '1' AND B.FISDEFAULT='1' AND A.FENTRYID=@operatorId";
@@ -157,8 +155,7 @@ where a.FIsUse = '1' and c.FIsUse='1' and c.FOperatorGroupType = @OperatorGroupT
             string sql = " select FOperatorId from T_BD_OPERATOR where FOperatorType = @OperatorType ";
             SqlParam param = new SqlParam("@OperatorType", DbType.String, sType);
             // With several operators of the type, only the first row is returned; none gives 0.
-            long num = DBUtils.ExecuteScalar<long>(ctx, sql, 0L, new SqlParam[] { param });
-            return num;
+            return DBUtils.ExecuteScalar<long>(ctx, sql, 0L, new SqlParam[] { param });
         }
 
         /// <summary>
@@ -170,8 +167,7 @@ where a.FIsUse = '1' and c.FIsUse='1' and c.FOperatorGroupType = @OperatorGroupT
         {
             string sql = " select FOperatorGroupId from T_BD_OPERATORGROUP where FOperatorGroupType = @OperatorGroupType ";
             SqlParam param = new SqlParam("@OperatorGroupType", DbType.String, sType);
-            long num = DBUtils.ExecuteScalar<long>(ctx, sql, 0L, new SqlParam[] { param });
-            return num;
+            return DBUtils.ExecuteScalar<long>(ctx, sql, 0L, new SqlParam[] { param });
         }
     }
 }
