@@ -97,13 +97,13 @@ namespace IxbeNo.DE.App.Core.RETAIL
                 }
 
                 string path = "";
-                string num = guestCardNo.Substring(0, 3);
+                string cardPrefix = guestCardNo.Substring(0, 3);
 
-                if (num == "001")
+                if (cardPrefix == "001")
                 {
                     path = "http://apps.brand-one.example/api/RestaurantCallback/synchronizationVIPCardConsumeData";
                 }
-                else if (num == "002")
+                else if (cardPrefix == "002")
                 {
                     path = "http://apps.brand-two.example/api/RestaurantCallback/synchronizationVIPCardConsumeData";
                 }
