@@ -64,13 +64,13 @@ namespace IxbeNo.DE.App.Core.CRM
 
                 //定义n个概率段的左右区间的列表
                 List<int> lstRandomRate = new List<int>();
-                int num = 0;
+                int cumulativeRate = 0;
                 for (int i = 0; i < entrys.Count; i++)
                 {
                     // Running totals form the cumulative upper bounds of each probability band.
                     // Example: rates 0.3 and 0.7 scaled by 1000 give bounds 300 and 1000.
-                    num += (int)entrys[i].FRandomRate;
-                    lstRandomRate.Add(num);
+                    cumulativeRate += (int)entrys[i].FRandomRate;
+                    lstRandomRate.Add(cumulativeRate);
                 }
 
                 //得到一个1~100000以内的随机数（这个随机数表明了n个会员折扣概率段里，需要随机生成的哪个会员折扣）
