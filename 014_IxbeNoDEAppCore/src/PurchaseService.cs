@@ -529,8 +529,7 @@ namespace IxbeNo.DE.App.Core
         public int UpdateSupplyDefPrice(Context ctx, DynamicObject priceList)
         {
             // This always returns 0 and has no other effect.
-            int num = 0;
-            return num;
+            return 0;
         }
 
         #endregion
