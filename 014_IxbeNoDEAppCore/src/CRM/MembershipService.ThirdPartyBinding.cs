@@ -205,8 +205,8 @@ namespace IxbeNo.DE.App.Core.CRM
 
             using (KDTransactionScope ts = new KDTransactionScope(TransactionScopeOption.Required))
             {
-                int num = DBUtils.ExecuteBatch(ctx, sqlParams);
-                if (num > 0)
+                int updatedRows = DBUtils.ExecuteBatch(ctx, sqlParams);
+                if (updatedRows > 0)
                 {
                     response.Result = true;
                     response.ReturnValue = "操作成功。";
