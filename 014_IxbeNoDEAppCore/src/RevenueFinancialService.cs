@@ -184,10 +184,10 @@ namespace IxbeNo.DE.App.Core
         //从上线取数据组成数据集
         private List<RevenueFinancial> GetBillsFromSource(Context ctx, int orgId, DateTime shopDay, bool isSupply = false,string  posBillIds="")
         {
-            bool flag = false;
+            bool hasBillIds = false;
             if (!string.IsNullOrWhiteSpace(posBillIds))
             {
-                flag = true;
+                hasBillIds = true;
             }
             // Each id is trimmed of spaces and single quotes and kept only if it parses as a long,
             // so only digits and commas reach the IN list. For example "12, '34',x" becomes
@@ -213,7 +213,7 @@ namespace IxbeNo.DE.App.Core
             B.IsRevoked = 0 AND BS.BillState = 49 AND B.ShopDay = '{1}' Where B.FShopID = {0} ", orgId, shopDay.ToShortDateString());
             if (isSupply)
                 sql += noExists;
-            if (flag)
+            if (hasBillIds)
                 sql += wherewithBillID;
             string sqlFood = string.Format(@"/*dialect*/ SELECT BF.FoodID, FK.DeptID, SUM(BF.qty) AS Qty, SUM(BF.TotalAmt) AS TotalAmt, SUM(BF.RateNotTotalAmt) AS RateNotTotalAmt, 
             SUM(BF.RateAmt) AS RateAmt FROM POS_BillFood BF INNER JOIN POS_FoodKind FK ON BF.KINDNO = FK.FNUMBER AND BF.ISSEND = 1 and BF.FShopID = FK.FUSEORGID INNER JOIN 
@@ -223,7 +223,7 @@ namespace IxbeNo.DE.App.Core
             B.IsRevoked = 0 AND BS.BillState = 49 AND B.ShopDay = '{1}' Where B.FShopID = {0} ", orgId, shopDay.ToShortDateString());
             if (isSupply)
                 sqlFood += noExists;
-            if (flag)
+            if (hasBillIds)
                 sqlFood += wherewithBillID;
             // GROUP BY is added after the optional clauses because they extend the WHERE part and
             // must come before the grouping.
@@ -236,7 +236,7 @@ namespace IxbeNo.DE.App.Core
            B.IsRevoked = 0 AND BS.BillState = 49 AND B.ShopDay = '{1}' where b.FShopID = {0} ", orgId, shopDay.ToShortDateString());
             if (isSupply)
                 sqlJSFS += noExists;
-            if (flag)
+            if (hasBillIds)
                 sqlJSFS += wherewithBillID;
             sqlJSFS += " GROUP BY BT.FID ;";
             // Stream ids are left-padded with zeros and the rightmost five characters are kept.
@@ -246,7 +246,7 @@ namespace IxbeNo.DE.App.Core
             inner join POS_BillState bs on b.BillStateID = bs.BillStateID AND  b.FShopID = bs.FShopID AND bs.BillState = 49 and b.ShopDay='{1}' and b.IsRevoked=0 Where b.FShopID = {0}", orgId, shopDay.ToShortDateString());
             if (isSupply)
                 sqlPos += noExists;
-            if (flag)
+            if (hasBillIds)
                 sqlPos += wherewithBillID;
 
             DynamicObjectCollection dycPosBill = DBUtils.ExecuteDynamicObject(ctx, sql);//结算账单信息
