@@ -47,8 +47,8 @@ namespace IxbeNo.DE.App.Core.CRM
             if (DBUtils.Execute(ctx, sql, updateParams) > 0)
             {
                 long orgId = DBUtils.ExecuteScalar<long>(ctx, $@"/*dialect*/ select FCREATEORGID from T_CRM_GUESTCARD where FID={guestCardId}", 0);
-                var lastSql2 = string.Format(@" AND t.FID={0} ", guestCardId);
-                var rst = DBUtils.ExecuteDynamicObject(ctx, string.Format(selectSql + lastSql, orgId) + lastSql2);
+                var cardIdFilter = string.Format(@" AND t.FID={0} ", guestCardId);
+                var rst = DBUtils.ExecuteDynamicObject(ctx, string.Format(selectSql + lastSql, orgId) + cardIdFilter);
                 response.Result = rst.Count > 0;
                 response.ReturnValue = rst;
             }
@@ -114,23 +114,23 @@ namespace IxbeNo.DE.App.Core.CRM
             var sql = $@"/*dialect*/ select FID, FCREATEORGID, FGUESTID, FNUMBER, FCARDTYPEID, FTHIRDPARTYTYPE, FTHIRDPARTYID, FTHIRDPARTYNO
                         , FDOCUMENTSTATUS, FFORBIDSTATUS, FRPTLOSTSTATUS
                         from T_CRM_GUESTCARD where FTHIRDPARTYTYPE=@FTHIRDPARTYTYPE and FTHIRDPARTYID=@FTHIRDPARTYID";
-            var objInfo = DBUtils.ExecuteDynamicObject(ctx, sql, null, null, System.Data.CommandType.Text,
+            var boundCards = DBUtils.ExecuteDynamicObject(ctx, sql, null, null, System.Data.CommandType.Text,
                 new SqlParam("@FTHIRDPARTYTYPE", KDDbType.String, thirdPartyType),
                 new SqlParam("@FTHIRDPARTYID", KDDbType.String, thirdPartyId));
             switch (operatorType)
             {
                 case 1:
-                    if (objInfo.Count <= 0)
+                    if (boundCards.Count <= 0)
                     {
                         return new ResponseInfo { Result = false, ReturnValue = $"找不到该电子会员卡记录。" };
                     }
-                    DynamicObject guestCardRow = new DynamicObject(objInfo.DynamicCollectionItemPropertyType);
-                    guestCardRow = objInfo.Where(r => Convert.ToInt32(r["FID"]) == oldGuestCardId).FirstOrDefault();
-                    if (guestCardRow != null && Convert.ToInt32(guestCardRow["FID"]) > 0 && oldGuestCardId > 0)
+                    DynamicObject unbindCard = new DynamicObject(boundCards.DynamicCollectionItemPropertyType);
+                    unbindCard = boundCards.Where(r => Convert.ToInt32(r["FID"]) == oldGuestCardId).FirstOrDefault();
+                    if (unbindCard != null && Convert.ToInt32(unbindCard["FID"]) > 0 && oldGuestCardId > 0)
                     {
-                        var e = $@"/*dialect*/ update T_CRM_GUESTCARD set FTHIRDPARTYTYPE='0', FTHIRDPARTYID='', 
+                        var unbindSql = $@"/*dialect*/ update T_CRM_GUESTCARD set FTHIRDPARTYTYPE='0', FTHIRDPARTYID='', 
                                         FTHIRDPARTYNO='' where FID=@FID";
-                        sqlParams.Add(new SqlObject(e, new SqlParam("@FID", KDDbType.Int32, oldGuestCardId)));
+                        sqlParams.Add(new SqlObject(unbindSql, new SqlParam("@FID", KDDbType.Int32, oldGuestCardId)));
                     }
                     else
                     {
@@ -138,7 +138,7 @@ namespace IxbeNo.DE.App.Core.CRM
                     }
                     break;
                 case 2:
-                    if (objInfo.Count > 0)
+                    if (boundCards.Count > 0)
                     {
                         return new ResponseInfo { Result = false, ReturnValue = $"该电子会员已绑定线下会员卡，要重新绑定请先解绑。" };
                     }
@@ -147,15 +147,15 @@ namespace IxbeNo.DE.App.Core.CRM
                         return new ResponseInfo { Result = false, ReturnValue = $"解绑必须传入待绑定的会员ID。" };
                     }
 
-                    var sql2 = $@"/*dialect*/ select FTHIRDPARTYID from T_CRM_GUESTCARD where FID ={newGuestCardId} ;";
-                    var objInfo2 = DBUtils.ExecuteScalar(ctx, sql2,string.Empty);
-                    if (!string.IsNullOrEmpty(objInfo2.Trim()))
+                    var bindCheckSql = $@"/*dialect*/ select FTHIRDPARTYID from T_CRM_GUESTCARD where FID ={newGuestCardId} ;";
+                    var bindCardThirdPartyId = DBUtils.ExecuteScalar(ctx, bindCheckSql,string.Empty);
+                    if (!string.IsNullOrEmpty(bindCardThirdPartyId.Trim()))
                     {
                         return new ResponseInfo { Result = false, ReturnValue = $"该线下会员卡已绑定电子会员，要重新绑定请先解绑。" };
                     }
-                    var e2 = $@"/*dialect*/ update T_CRM_GUESTCARD set FTHIRDPARTYTYPE='1', 
+                    var bindSql = $@"/*dialect*/ update T_CRM_GUESTCARD set FTHIRDPARTYTYPE='1', 
                                     FTHIRDPARTYID=@FTHIRDPARTYID, FTHIRDPARTYNO=@FTHIRDPARTYNO where FID=@FID";
-                    sqlParams.Add(new SqlObject(e2, new List<SqlParam>() {
+                    sqlParams.Add(new SqlObject(bindSql, new List<SqlParam>() {
                                         new SqlParam("@FTHIRDPARTYID", KDDbType.String, thirdPartyId),
                                         new SqlParam("@FTHIRDPARTYNO", KDDbType.String, thirdPartyNo),
                                         new SqlParam("@FID", KDDbType.Int32, newGuestCardId) 
@@ -166,17 +166,17 @@ namespace IxbeNo.DE.App.Core.CRM
                     {
                         return new ResponseInfo { Result = false, ReturnValue = $"必须传入待解绑和待绑定的会员卡ID。" };
                     }
-                    if (objInfo.Count <= 0)
+                    if (boundCards.Count <= 0)
                     {
                         return new ResponseInfo { Result = false, ReturnValue = $"找不到该电子会员卡记录。" };
                     }
-                    DynamicObject guestCardRow2 = new DynamicObject(objInfo.DynamicCollectionItemPropertyType);
-                    guestCardRow2 = objInfo.Where(r => Convert.ToInt32(r["FID"]) == oldGuestCardId).FirstOrDefault();
-                    if (guestCardRow2 != null && Convert.ToInt32(guestCardRow2["FID"]) > 0 && oldGuestCardId > 0)
+                    DynamicObject rebindOldCard = new DynamicObject(boundCards.DynamicCollectionItemPropertyType);
+                    rebindOldCard = boundCards.Where(r => Convert.ToInt32(r["FID"]) == oldGuestCardId).FirstOrDefault();
+                    if (rebindOldCard != null && Convert.ToInt32(rebindOldCard["FID"]) > 0 && oldGuestCardId > 0)
                     {
-                        var e = $@"/*dialect*/ update T_CRM_GUESTCARD set FTHIRDPARTYTYPE='0', FTHIRDPARTYID='', 
+                        var unbindSql = $@"/*dialect*/ update T_CRM_GUESTCARD set FTHIRDPARTYTYPE='0', FTHIRDPARTYID='', 
                                         FTHIRDPARTYNO='' where FID=@FID";
-                        sqlParams.Add(new SqlObject(e, new SqlParam("@FID", KDDbType.Int32, oldGuestCardId)));
+                        sqlParams.Add(new SqlObject(unbindSql, new SqlParam("@FID", KDDbType.Int32, oldGuestCardId)));
                     }
                     else
                     {
@@ -187,15 +187,15 @@ namespace IxbeNo.DE.App.Core.CRM
                     {
                         return new ResponseInfo { Result = false, ReturnValue = $"未找到要绑定的实体卡。" };
                     }
-                    var sql22 = $@"/*dialect*/ select FTHIRDPARTYID from T_CRM_GUESTCARD where FID ={newGuestCardId} ;";
-                    var objInfo22 = DBUtils.ExecuteScalar(ctx, sql22, string.Empty);
-                    if (!string.IsNullOrEmpty(objInfo22.Trim()))
+                    var rebindCheckSql = $@"/*dialect*/ select FTHIRDPARTYID from T_CRM_GUESTCARD where FID ={newGuestCardId} ;";
+                    var rebindCardThirdPartyId = DBUtils.ExecuteScalar(ctx, rebindCheckSql, string.Empty);
+                    if (!string.IsNullOrEmpty(rebindCardThirdPartyId.Trim()))
                     {
                         return new ResponseInfo { Result = false, ReturnValue = $"该线下会员卡已绑定电子会员，要重新绑定请先解绑。" };
                     }
-                    var e22 = $@"/*dialect*/ update T_CRM_GUESTCARD set FTHIRDPARTYTYPE='1', 
+                    var rebindSql = $@"/*dialect*/ update T_CRM_GUESTCARD set FTHIRDPARTYTYPE='1', 
                                     FTHIRDPARTYID=@FTHIRDPARTYID, FTHIRDPARTYNO=@FTHIRDPARTYNO where FID=@FID";
-                    sqlParams.Add(new SqlObject(e22, new List<SqlParam>() {
+                    sqlParams.Add(new SqlObject(rebindSql, new List<SqlParam>() {
                                         new SqlParam("@FTHIRDPARTYID", KDDbType.String, thirdPartyId),
                                         new SqlParam("@FTHIRDPARTYNO", KDDbType.String, string.IsNullOrEmpty(thirdPartyNo) ? "" : thirdPartyNo),
                                         new SqlParam("@FID", KDDbType.Int32, newGuestCardId)
