@@ -120,13 +120,13 @@ LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L tba on tba.FENTRYID=t.FANNUITYCARDTYPE AND 
             {
                 m--;
             }
-            string nStr1 = "正二三四五六七八九十";
-            string str = isLeap ? "闰" : "";
-            if (m <= 10) str += nStr1.Substring(m - 1, 1);
-            else if (m == 11) str += "十一";
-            else str += "腊";
+            string monthNames = "正二三四五六七八九十";
+            string monthText = isLeap ? "闰" : "";
+            if (m <= 10) monthText += monthNames.Substring(m - 1, 1);
+            else if (m == 11) monthText += "十一";
+            else monthText += "腊";
 
-            return str + "月";
+            return monthText + "月";
         }
 
         /// <summary>
@@ -138,14 +138,14 @@ LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L tba on tba.FENTRYID=t.FANNUITYCARDTYPE AND 
         {
             string day = "";
             int d = chinaCal.GetDayOfMonth(date);
-            string nStr1 = "初十廿三";
-            string nStr2 = "一二三四五六七八九十";
+            string tensNames = "初十廿三";
+            string digitNames = "一二三四五六七八九十";
             if (d == 20) day = "二十";
             else if (d == 30) day = "三十";
             else
             {
-                day = nStr1.Substring((d - 1) / 10, 1);
-                day += nStr2.Substring((d - 1) % 10, 1);
+                day = tensNames.Substring((d - 1) / 10, 1);
+                day += digitNames.Substring((d - 1) % 10, 1);
             }
             return day;
         }
@@ -394,11 +394,11 @@ LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L tba on tba.FENTRYID=t.FANNUITYCARDTYPE AND 
                 throw new Exception("原密码输入错误。");
             }
             newPassword = FormsAuthentication.HashPasswordForStoringInConfigFile(newPassword, "MD5").ToLower();
-            string sql1 = string.Format(@"/*dialect*/update T_CRM_GuestCard set FPASSWORD='{0}' where FID={1};
+            string updatePasswordSql = string.Format(@"/*dialect*/update T_CRM_GuestCard set FPASSWORD='{0}' where FID={1};
 
 						insert into T_CRM_GuestCardPassword(FID, FGUESTCARD, FOPTTYPE, FMODIFIERID, FMODIFYDATE)
 						values((select ISNULL(max(FID), 100000)+1 from T_CRM_GuestCardPassword), {1}, '1', {2}, GETDATE());", newPassword, guestCardId, ctx.UserId);
-            if (DBUtils.Execute(ctx, sql1) > 0)
+            if (DBUtils.Execute(ctx, updatePasswordSql) > 0)
             {
                 responseInfo.Result = true;
                 responseInfo.ReturnValue = "修改密码成功";
@@ -458,18 +458,18 @@ LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L tba on tba.FENTRYID=t.FANNUITYCARDTYPE AND 
             {
                 throw new CustomerException(302, "缺少操作类型Type参数");
             }
-            string sql1 = string.Format("update T_CRM_GUESTCARD set FPASSWORD='{0}' where FNUMBER in (@FNumber);",
+            string updatePasswordSql = string.Format("update T_CRM_GUESTCARD set FPASSWORD='{0}' where FNUMBER in (@FNumber);",
                 CRMCommonHelper.GetMD5Hash(newPwd));
 
-            string sql2 = string.Format(@"insert into T_CRM_GuestCardPassword(FID, FGUESTCARD, FOPTTYPE, FMODIFIERID, FMODIFYDATE)
+            string logPasswordSql = string.Format(@"insert into T_CRM_GuestCardPassword(FID, FGUESTCARD, FOPTTYPE, FMODIFIERID, FMODIFYDATE)
 						values((select ISNULL(max(FID), 100000)+1 from T_CRM_GuestCardPassword), {0}, '{1}', {2}, GETDATE());",
                     objs[0]["FID"], type, ctx.UserId);
-            bool isOk = DBUtils.Execute(ctx, sql1, new List<SqlParam> { new SqlParam("@FNumber", KDDbType.String, cardNo) }) > 0;
+            bool isOk = DBUtils.Execute(ctx, updatePasswordSql, new List<SqlParam> { new SqlParam("@FNumber", KDDbType.String, cardNo) }) > 0;
             if (isOk)
             {
                 try
                 {
-                    DBUtils.Execute(ctx, sql2);
+                    DBUtils.Execute(ctx, logPasswordSql);
                 }
                 catch (Exception ex)
                 {
