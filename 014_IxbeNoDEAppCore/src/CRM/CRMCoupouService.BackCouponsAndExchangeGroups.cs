@@ -218,9 +218,9 @@ WHERE RH.FUSEORGID = {0} AND RH.FFORBIDSTATUS = 'A'  And SE.FISENABLE='1' AND RH
 						// The journal records the coupon numbers and the count actually created,
 						// not the scheme quantity. If 2 of 3 were created, FCOUPONQT is 2.
 						string fcouponps = string.Join(",", lisR.Select(r => r["FCouponNo"].ToString()).ToList());
-						string sql3 = string.Format(@"/*dialect*/update T_CRM_CARDJOURNALACCOUNT set FCOUPONNOS='{0}' ,FCOUPONQT={1} where FPOSFLOWID='{2}'",
+						string journalUpdateSql = string.Format(@"/*dialect*/update T_CRM_CARDJOURNALACCOUNT set FCOUPONNOS='{0}' ,FCOUPONQT={1} where FPOSFLOWID='{2}'",
 							fcouponps, succReocrds, fposflowid.Replace("'", "''"));
-						DBUtils.Execute(ctx, sql3);
+						DBUtils.Execute(ctx, journalUpdateSql);
 					}
 
 
@@ -315,17 +315,17 @@ WHERE RH.FUSEORGID = {0} AND RH.FFORBIDSTATUS = 'A'  And SE.FISENABLE='1' AND RH
                         ";
 			if (orgId <= 0)
 				throw new CustomerException(302, "");
-			String subSql1 = string.Empty;
-			String subSql2 = string.Empty;
-			String subSql3 = string.Empty;
+			String extraColumns = string.Empty;
+			String extraJoins = string.Empty;
+			String levelAndCardTypeFilter = string.Empty;
 			if (!string.IsNullOrEmpty(guestLevelId))
-				subSql3 += string.Format(@"and TSCGE.FCOUPONGROUPGUESTLEVELID='{0}'", guestLevelId.Replace("'", "''"));
+				levelAndCardTypeFilter += string.Format(@"and TSCGE.FCOUPONGROUPGUESTLEVELID='{0}'", guestLevelId.Replace("'", "''"));
 			if (!string.IsNullOrEmpty(cardTypeId))
-				subSql3 += string.Format(@"and TSCGE.FCOUPONGROUPCARDTYPEID='{0}'", cardTypeId.Replace("'", "''"));
+				levelAndCardTypeFilter += string.Format(@"and TSCGE.FCOUPONGROUPCARDTYPEID='{0}'", cardTypeId.Replace("'", "''"));
 			// The placeholders are filled as follows: {0} and {1} are empty here, {2} is the
 			// organisation, {3} the calendar date, {4} the optional level and card filters, and
 			// {5} the user's locale id for the name lookups.
-			var strSql = string.Format(sql, subSql1, subSql2, orgId, date, subSql3, ctx.UserLocale.LCID);
+			var strSql = string.Format(sql, extraColumns, extraJoins, orgId, date, levelAndCardTypeFilter, ctx.UserLocale.LCID);
 
 
             //查询符合的数据
@@ -343,10 +343,10 @@ WHERE RH.FUSEORGID = {0} AND RH.FFORBIDSTATUS = 'A'  And SE.FISENABLE='1' AND RH
                 new SqlParam("@FID", Kingdee.BOS.KDDbType.udt_inttable, dt.AsEnumerable().Select(r => Convert.ToInt32(r["FBatchRuleId"])).ToArray()) };
 
                 //查询包含的券规则
-                string sql2 = @"select TNRD.FID,TCBC.FNAME from T_CRM_BatchRuleDeatil TNRD
+                string ruleNameSql = @"select TNRD.FID,TCBC.FNAME from T_CRM_BatchRuleDeatil TNRD
 				inner join T_CRM_CouponBatchCreate TCBC on TNRD.FCOUPONID=TCBC.FID
                 where EXISTS (SELECT 1 FROM TABLE(fn_StrSplit(@FID, ',',1)) B WHERE B.FID=TNRD.FID)";
-                var dycRules = DBUtils.ExecuteDynamicObject(ctx, sql2, null, null, CommandType.Text, sqlPara.ToArray());
+                var dycRules = DBUtils.ExecuteDynamicObject(ctx, ruleNameSql, null, null, CommandType.Text, sqlPara.ToArray());
                 // Names are grouped per batch rule id and joined with commas. For example, rule 5
                 // holding coupons A and B gives "A,B".
                 var dcRules = dycRules.GroupBy(p => new { fid = Convert.ToInt32(p["fid"]) }).Select(
