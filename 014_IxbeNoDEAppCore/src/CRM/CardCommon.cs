@@ -797,8 +797,8 @@ and {1}
             cbri = new CardBalanceReceiptInfo();
             errMsg = "";
             // freezereal 冻结本金 freezepresent 冻结赠金
-            decimal currentPrincipalAmt1 = currentPrincipalAmt - freezeReal;
-            decimal currentPresentAmt1= currentPresentAmt - freezePresent;
+            decimal usablePrincipalAmt = currentPrincipalAmt - freezeReal;
+            decimal usablePresentAmt= currentPresentAmt - freezePresent;
             if (posBillAmt > ((currentPrincipalAmt + currentPresentAmt) - freezeReal - freezePresent))
             {
                 errMsg = "订单金额大于当前可用余额，无法进行扣减。";
@@ -810,17 +810,17 @@ and {1}
             switch (settings.deductType)
             {
                 case CARDBALANCEDEDUCTTYPE.PRINCIPALFIRST:
-                    cbri.FPrincipalAmt = currentPrincipalAmt1 >= posBillAmt ? posBillAmt : currentPrincipalAmt1;
+                    cbri.FPrincipalAmt = usablePrincipalAmt >= posBillAmt ? posBillAmt : usablePrincipalAmt;
                     cbri.FPresentAmt = posBillAmt - cbri.FPrincipalAmt;
                     cbri.FConsumePercent = "PrincipalFirst";
                     break;
                 case CARDBALANCEDEDUCTTYPE.PRESENTFIRST:
-                    cbri.FPresentAmt = currentPresentAmt1 >= posBillAmt ? posBillAmt : currentPresentAmt1;
+                    cbri.FPresentAmt = usablePresentAmt >= posBillAmt ? posBillAmt : usablePresentAmt;
                     cbri.FPrincipalAmt = posBillAmt - cbri.FPresentAmt;
                     cbri.FConsumePercent = "PresentFirst";
                     break;
                 case CARDBALANCEDEDUCTTYPE.PRINCIPALONLY:
-                    if (currentPrincipalAmt1 < posBillAmt)
+                    if (usablePrincipalAmt < posBillAmt)
                     {
                         errMsg = "当前本金可用余额不足以进行账单扣减!";
                         isCorrect = false;
@@ -829,7 +829,7 @@ and {1}
                     cbri.FConsumePercent = "PrincipalOnly";
                     break;
                 case CARDBALANCEDEDUCTTYPE.PRESENTONLY:
-                    if (currentPresentAmt1 < posBillAmt)
+                    if (usablePresentAmt < posBillAmt)
                     {
                         errMsg = "当前赠金可用余额不足以进行账单扣减!";
                         isCorrect = false;
@@ -840,21 +840,21 @@ and {1}
                 case CARDBALANCEDEDUCTTYPE.MEANWHILE:
                     decimal tmpprincipalAmt = Math.Round(posBillAmt * settings.principalAmtPercent / (settings.principalAmtPercent + settings.presentAmtPercent), 2);
                     decimal tmppresentAmt = posBillAmt - tmpprincipalAmt;
-                    if (currentPrincipalAmt1 >= tmpprincipalAmt && currentPresentAmt1 >= tmppresentAmt)
+                    if (usablePrincipalAmt >= tmpprincipalAmt && usablePresentAmt >= tmppresentAmt)
                     {
                         cbri.FPrincipalAmt = tmpprincipalAmt;
                         cbri.FPresentAmt = tmppresentAmt;
                         cbri.FConsumePercent = $"{settings.principalAmtPercent}:{settings.presentAmtPercent}";
                     }
-                    else if (currentPrincipalAmt1 >= tmpprincipalAmt && currentPresentAmt1 < tmppresentAmt)
+                    else if (usablePrincipalAmt >= tmpprincipalAmt && usablePresentAmt < tmppresentAmt)
                     {
-                        cbri.FPresentAmt = currentPresentAmt1;
+                        cbri.FPresentAmt = usablePresentAmt;
                         cbri.FPrincipalAmt = posBillAmt - cbri.FPresentAmt;
                         cbri.FConsumePercent = $"{settings.principalAmtPercent}:{settings.presentAmtPercent}-{"可用赠金不足，本金补齐"}";
                     }
-                    else if (currentPrincipalAmt1 < tmpprincipalAmt && currentPresentAmt1 >= tmppresentAmt)
+                    else if (usablePrincipalAmt < tmpprincipalAmt && usablePresentAmt >= tmppresentAmt)
                     {
-                        cbri.FPrincipalAmt = currentPrincipalAmt1;
+                        cbri.FPrincipalAmt = usablePrincipalAmt;
                         cbri.FPresentAmt = posBillAmt - cbri.FPrincipalAmt;
                         cbri.FConsumePercent = $"{settings.principalAmtPercent}:{settings.presentAmtPercent}-{"可用本金不足，赠金补齐"}";
                     }
