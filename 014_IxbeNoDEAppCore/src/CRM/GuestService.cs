@@ -163,7 +163,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 // One T_BAS_ITEM sequence value serves as both FID and FMASTERID in the insert.
                 int[] ids = DBServiceHelper.GetSequenceInt32(ctx, "T_BAS_ITEM", 1).ToArray();
                 int rid = DBServiceHelper.GetSequenceInt32(ctx, "T_CRM_GUEST_L", 1).ToArray()[0];
-                string billNo1 = this.commonService.GetBillNo(ctx, "CRM_GUEST").ElementAt(0).BillNo;
+                string guestNo = this.commonService.GetBillNo(ctx, "CRM_GUEST").ElementAt(0).BillNo;
                 long lngFCreateOrgId = filter.GetValue<long>("FCreateOrgId");
                 // The front end sends 1 for male and 2 for female. GetGenderId maps that value to
                 // the stored gender id.
@@ -187,7 +187,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 sqlbuilder.Add(new SqlObject(str, new List<SqlParam>() {
                                 new SqlParam("@FID",KDDbType.Int32, ids[0]),
                                 new SqlParam("@FCREATEORGID",KDDbType.Int32,lngFCreateOrgId),
-                                new SqlParam("@FNUMBER",KDDbType.String, billNo1) ,
+                                new SqlParam("@FNUMBER",KDDbType.String, guestNo) ,
                                 new SqlParam("@FGENDERID", KDDbType.String, gendlerId),
                                 new SqlParam("@FMOBILE",KDDbType.String, CRMPhoneEncrypt.Encrypt( phoneNum)),
                                 new SqlParam("@FBIRTHDAY",KDDbType.DateTime ,birthday),
