@@ -80,10 +80,10 @@ namespace IxbeNo.DE.App.Core.CRM
                 List<SqlParam> paramArray = new List<SqlParam>{
                    new SqlParam("@FID",KDDbType.udt_inttable,dt.AsEnumerable().Select(r =>Convert.ToInt32(r["FBatchRuleId"])).ToArray())
                 };
-                string sql1 = @"select TNRD.FID,TCBC.FNAME from T_CRM_BatchRuleDeatil TNRD
+                string ruleNameSql = @"select TNRD.FID,TCBC.FNAME from T_CRM_BatchRuleDeatil TNRD
 				inner join T_CRM_CouponBatchCreate TCBC on TNRD.FCOUPONID=TCBC.FID
                 where EXISTS (SELECT 1 FROM TABLE(fn_StrSplit(@FID, ',',1)) B WHERE B.FID=TNRD.FID)";
-                DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(ctx, sql1, null, null, CommandType.Text, paramArray.ToArray());
+                DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(ctx, ruleNameSql, null, null, CommandType.Text, paramArray.ToArray());
                 // Coupon names are grouped per pack id and joined with commas, e.g. pack 12
                 // holding rules "A" and "B" gives CouponInfo "A,B".
                 var rlt = dynamicObjectCollection.GroupBy(p => new
