@@ -47,8 +47,8 @@ namespace IxbeNo.DE.App.Core.CRM
         /// <returns></returns>
         private ResponseInfo AddThirdPartyCard(Context ctx, ContactInfo contactInfo, bool isClearPhone = false)
         {
-            DateTime start0 = DateTime.Now;
-            DateTime start = start0;
+            DateTime callStart = DateTime.Now;
+            DateTime start = callStart;
             string logS = string.Empty;
 
             ResponseInfo response = new ResponseInfo() { Result = false, ReturnValue = string.Empty };
@@ -370,7 +370,7 @@ select NEWID(), @GUESTCARDID,  FORGID , @FCREATORID, GETDATE() from T_ORG_ORGANI
                     }
                     response.Result = cardData.Count > 0;
                     response.ReturnValue = cardData;
-                    Logger.Info("CY_AddThirdPartyCard", string.Format("{0}s-{1}-{2}", (DateTime.Now - start0).TotalSeconds.ToString("F"), logS, KDObjectConverter.SerializeObject(contactInfo)));
+                    Logger.Info("CY_AddThirdPartyCard", string.Format("{0}s-{1}-{2}", (DateTime.Now - callStart).TotalSeconds.ToString("F"), logS, KDObjectConverter.SerializeObject(contactInfo)));
 
                     return response;
                 }

@@ -96,13 +96,13 @@ namespace IxbeNo.DE.App.Core.CRM
                     case "getwxcard":
                         if (CardCommon.GetVipPlatform(ctx) == "1")
                         {
-                            var st0 = DateTime.Now;
+                            var callStart = DateTime.Now;
                             responseInfo = RETAIL.VIPCardService.GetOrCreateGuestCard(ctx, contactInfo);
-                            Logger.Info("CY_GetOrCreateGuestCard", $"{(DateTime.Now - st0).TotalSeconds.ToString("F")}s-{KDObjectConverter.SerializeObject(contactInfo)}");
+                            Logger.Info("CY_GetOrCreateGuestCard", $"{(DateTime.Now - callStart).TotalSeconds.ToString("F")}s-{KDObjectConverter.SerializeObject(contactInfo)}");
                         }
                         else
                         {
-                            var st0 = DateTime.Now;
+                            var callStart = DateTime.Now;
                             responseInfo = GetOrCreateGuestCard(ctx, contactInfo); //通过交易会员信息返回交易会员资料和交易会员卡信息
                             if (responseInfo.Result)
                             {
@@ -154,7 +154,7 @@ namespace IxbeNo.DE.App.Core.CRM
                                     });
                                 }
                             }
-                            Logger.Info("CY_GetOrCreateGuestCard", $"{(DateTime.Now - st0).TotalSeconds.ToString("F")}s-{KDObjectConverter.SerializeObject(contactInfo)}");
+                            Logger.Info("CY_GetOrCreateGuestCard", $"{(DateTime.Now - callStart).TotalSeconds.ToString("F")}s-{KDObjectConverter.SerializeObject(contactInfo)}");
                         }
                         break;
                     case "charge":

@@ -513,8 +513,8 @@ namespace IxbeNo.DE.App.Core.CRM
             }
             #endregion
             #region 查询会员卡信息
-            string filter2 = guestCardId > 0 ? string.Format(" and t.FID={0};", guestCardId) : string.Format(" and t.FNUMBER='{0}';", guestCardNo.Replace("'", "''"));
-            DynamicObjectCollection dbos = GetGuestCardObject(ctx, orgId, filter2);
+            string cardFilter = guestCardId > 0 ? string.Format(" and t.FID={0};", guestCardId) : string.Format(" and t.FNUMBER='{0}';", guestCardNo.Replace("'", "''"));
+            DynamicObjectCollection dbos = GetGuestCardObject(ctx, orgId, cardFilter);
             if (dbos.Count <= 0)
             {
                 throw new CustomerException((int)BussException.CRM_PARAM_CARD_UNFOUND, "");
@@ -526,20 +526,20 @@ namespace IxbeNo.DE.App.Core.CRM
             }
             #endregion
             #region 调用内核命令更新会员冻结表
-            string strWhere2 = guestCardId > 0 ? string.Format(" FID={0};", guestCardId) : string.Format(" FNUMBER='{0}';", guestCardNo.Replace("'", "''"));
+            string cardWhere = guestCardId > 0 ? string.Format(" FID={0};", guestCardId) : string.Format(" FNUMBER='{0}';", guestCardNo.Replace("'", "''"));
             string strSql = string.Empty;
             string returnStr = string.Empty;
             if (status == "B")//冻结
             {
                 returnStr = "冻结操作成功";
                 strSql = string.Format(@"/*dialect*/ update T_CRM_GUESTCARD set FFREEZESTATUS='{0}', FFREEZEID={1}, FFREEZEDATE='{2}' where {3}",
-                    status, ctx.UserId, DateTime.Now, strWhere2);
+                    status, ctx.UserId, DateTime.Now, cardWhere);
             }
             else if (status == "A")//解冻
             {
                 returnStr = "解冻操作成功";
                 strSql = string.Format(@"/*dialect*/ update T_CRM_GUESTCARD set FFREEZESTATUS='{0}', FFREEZEID={1}, FFREEZEDATE='{2}' where {3}",
-                    status, 0, "", strWhere2);
+                    status, 0, "", cardWhere);
             }
             else
             {

@@ -321,8 +321,8 @@ namespace IxbeNo.DE.App.Core.CRM
                     decimal lastPreAmt = presentAmt - (divedePreAmt * (returnNum - 1));//最后一期/余数
                     List<StoreFreezeEntity> storeFreezeEntityLst = new List<StoreFreezeEntity>();
 
-                    DateTime Date1 = DateTime.Parse(System.DateTime.Now.ToString("yyyy-MM-dd") + " 00:00:00");//当前日期
-                    DateTime lastDate = Date1.AddDays(1 - Date1.Day);//当前月第一天
+                    DateTime today = DateTime.Parse(System.DateTime.Now.ToString("yyyy-MM-dd") + " 00:00:00");//当前日期
+                    DateTime lastDate = today.AddDays(1 - today.Day);//当前月第一天
 
                     for (int i = 0; i < returnNum; i++)
                     {

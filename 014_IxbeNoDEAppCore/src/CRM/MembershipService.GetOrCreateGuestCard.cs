@@ -83,11 +83,11 @@ namespace IxbeNo.DE.App.Core.CRM
                 //既有三方Id，又有手机号的情况，匹配是否存在匹配结果
                 if (objectsM.Count > 0)
                 {
-                    List<DynamicObject> infos1 = objectsM.Where(r => r["FMobile"].ToString() == phone).ToList();
-                    if (infos1.Count <= 0)
+                    List<DynamicObject> phoneMatches = objectsM.Where(r => r["FMobile"].ToString() == phone).ToList();
+                    if (phoneMatches.Count <= 0)
                         throw new CustomerException(408);
                     responseInfo.Result = true;
-                    responseInfo.ReturnValue = infos1;
+                    responseInfo.ReturnValue = phoneMatches;
                     return responseInfo;
                 }
 

@@ -353,13 +353,13 @@ FROM    T_CRM_CARDJOURNALACCOUNT t
                 //菜品信息
                 objJson["FPosFoodDetail"] = posFood;
                 List<object> coupons = new List<object>();
-                string strSql2 = @"/*dialect*/ select cl.FNAME, c.FNUMBER from T_CRM_COUPON c
+                string couponSql = @"/*dialect*/ select cl.FNAME, c.FNUMBER from T_CRM_COUPON c
 											left join T_CRM_COUPON_L cl on cl.FID = c.FID
 											where FUSEORGID={0} and FPOSUSEBILLID=@PosUseBillId;";
                 // Coupons are matched on the organisation and the bill id used at the till. An
                 // empty result gives an empty FCoupons list.
-                DynamicObjectCollection posFood2 = DBUtils.ExecuteDynamicObject(ctx, string.Format(strSql2, orgId), null, null, CommandType.Text, new SqlParam("@PosUseBillId", KDDbType.String, queryObj["FPosBillId"].ToString()));
-                foreach (DynamicObject item in posFood2)
+                DynamicObjectCollection usedCoupons = DBUtils.ExecuteDynamicObject(ctx, string.Format(couponSql, orgId), null, null, CommandType.Text, new SqlParam("@PosUseBillId", KDDbType.String, queryObj["FPosBillId"].ToString()));
+                foreach (DynamicObject item in usedCoupons)
                 {
                     var coupon = new
                     {

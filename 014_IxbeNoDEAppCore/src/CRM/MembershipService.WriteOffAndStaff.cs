@@ -225,7 +225,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 throw new Exception("该服务员不存在");
             }
             DynamicObject user = userInfo[0];
-            var postData1 = new
+            var waiterInfo = new
             {
                 FUserId = user["FUSERID"],
                 FNumber = user["FNUMBER"],
@@ -249,7 +249,7 @@ namespace IxbeNo.DE.App.Core.CRM
             };
 
             responseInfo.Result = true;
-            responseInfo.ReturnValue = postData1;
+            responseInfo.ReturnValue = waiterInfo;
             return responseInfo;
         }
 
