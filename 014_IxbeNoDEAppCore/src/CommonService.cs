@@ -132,17 +132,17 @@ namespace IxbeNo.DE.App.Core
             if (paramValue != null && paramValue != "")
                 return paramValue;
             //当系统参数表里取不到时，以下方式兼容当SystemProfile数据库表类型是tinyint类型时，取到的值默认为true
-            string paramValue1 = this.GetParamDefaultValue(ctx, sysParamId, key, defvalue == null ? null : defvalue.ToString());
+            string defaultParamValue = this.GetParamDefaultValue(ctx, sysParamId, key, defvalue == null ? null : defvalue.ToString());
             // When the caller's default is a bool, the result is always a bool. Only the text
             // "true" in any letter case gives true. Example: "True" gives true, while "1" or null
             // gives false.
             if (defvalue != null && defvalue.GetType() == typeof(bool))
             {
-                if (StringUtils.EqualsIgnoreCase(paramValue1, "true"))
+                if (StringUtils.EqualsIgnoreCase(defaultParamValue, "true"))
                     return true;
                 else return false;
             }
-            return paramValue1;
+            return defaultParamValue;
         }
 
         /// <summary>
@@ -1024,7 +1024,7 @@ namespace IxbeNo.DE.App.Core
         public string GetCustomMaterialInfo(Context ctx, string custMatID, long customerID)
         {
             //客户物料码（主数据）从具体单据体中Import导入
-            string strSql1 = string.Format(@"SELECT  FNUMBER,FCUSTID,FNAME,FMATERIALID FROM T_SAL_CUSTMATERIAL WHERE FID=@CustMatID AND  FCUSTID=@CUSTMASTERID ");
+            string custMatSql = string.Format(@"SELECT  FNUMBER,FCUSTID,FNAME,FMATERIALID FROM T_SAL_CUSTMATERIAL WHERE FID=@CustMatID AND  FCUSTID=@CUSTMASTERID ");
             List<SqlParam> liSqlpara = new List<SqlParam>()
             {
                 new SqlParam("@CustMatID", DbType.String, custMatID),
@@ -1032,7 +1032,7 @@ namespace IxbeNo.DE.App.Core
 
             };
             string strMaterialId = string.Empty;
-            using (IDataReader r = DBUtils.ExecuteReader(ctx, strSql1, liSqlpara))
+            using (IDataReader r = DBUtils.ExecuteReader(ctx, custMatSql, liSqlpara))
             {
                 // If several rows match, the material id of the last one read is kept. With no
                 // match, the result is empty.
@@ -1056,7 +1056,7 @@ namespace IxbeNo.DE.App.Core
         public List<CustomerMaterialResult> GetRelativeCodeByMaterial(Context ctx, string materialID, long customerID)
         {
             //客户物料码（主数据）从具体单据体中Import导入
-            string strSql1 = string.Format(@"SELECT Top 1 FID, FNUMBER,FCUSTID,FNAME,FMATERIALID FROM T_SAL_CUSTMATERIAL WHERE FMATERIALID=@MaterialId AND  FCUSTID=@CUSTMASTERID ");
+            string custMatSql = string.Format(@"SELECT Top 1 FID, FNUMBER,FCUSTID,FNAME,FMATERIALID FROM T_SAL_CUSTMATERIAL WHERE FMATERIALID=@MaterialId AND  FCUSTID=@CUSTMASTERID ");
             List<SqlParam> liSqlpara = new List<SqlParam>()
             {
                 new SqlParam("@MaterialId", DbType.String, materialID),
@@ -1065,7 +1065,7 @@ namespace IxbeNo.DE.App.Core
             };
             CustomerMaterialResult relativeCodeEntity = null;
             List<CustomerMaterialResult> relativeCodeList = new List<CustomerMaterialResult>();
-            using (IDataReader r = DBUtils.ExecuteReader(ctx, strSql1, liSqlpara))
+            using (IDataReader r = DBUtils.ExecuteReader(ctx, custMatSql, liSqlpara))
             {
                 while (r.Read())
                 {
