@@ -2251,8 +2251,7 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
             if (paramValue != null && paramValue != "")
                 return (T)Convert.ChangeType(paramValue, typeof(T));
             //当系统参数表里取不到时，取系统参数元数据中的默认值
-            T paramValue1 = this.GetParamDefaultValue<T>(ctx, sysParamId, key, defaultValue);
-            return paramValue1;
+            return this.GetParamDefaultValue<T>(ctx, sysParamId, key, defaultValue);
         }
 
         /// <summary>
@@ -2266,8 +2265,7 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
             if (paramValue != null && paramValue != "")
                 return (T)Convert.ChangeType(paramValue, typeof(T));
             //当系统参数表里取不到时，取系统参数元数据中的默认值
-            T paramValue1 = this.GetParamDefaultValue<T>(ctx, sysParamId, key, defaultValue);
-            return paramValue1;
+            return this.GetParamDefaultValue<T>(ctx, sysParamId, key, defaultValue);
         }
 
 
