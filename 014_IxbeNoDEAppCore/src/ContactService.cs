@@ -88,7 +88,7 @@ namespace IxbeNo.DE.App.Core
                 try
                 {
                     IExchangeDataService exchange = new CloudExchangeDataService();
-                    ITransObjectService implements2 = new AWSTransObjectService();
+                    ITransObjectService transService = new AWSTransObjectService();
 
                     ActionIn action = new ActionIn();
                     action.TargetType = filter.GetValue<string>("TargetType");
@@ -104,7 +104,7 @@ namespace IxbeNo.DE.App.Core
 
                     foreach (TransFileInfo transFile in files)
                     {
-                        implements2.ReadObject(transFile.Value,
+                        transService.ReadObject(transFile.Value,
                             data => { action.FileParam = transFile; if (!exchange.InsertData(ctx, action, data)) { throw new Exception("合并数据异常！"); } });
                     }
                     ResultInfo resultInfo = new ResultInfo();
@@ -134,7 +134,7 @@ namespace IxbeNo.DE.App.Core
         private string GetTransXmlList(Context ctx, int shopId, int localId, string targetType, long rowVersion)
         {
             IExchangeDataService exchange = new CloudExchangeDataService();
-            ITransObjectService implements = new AWSTransObjectService();
+            ITransObjectService transService = new AWSTransObjectService();
 
             ActionOut action = new ActionOut();
             action.TargetType = targetType;
@@ -161,7 +161,7 @@ namespace IxbeNo.DE.App.Core
                     object objects = exchange.GetData(ctx, action, task);
                     if (objects != null)
                     {
-                        implements.UploadObject(transFile.Value, objects);
+                        transService.UploadObject(transFile.Value, objects);
                         param.Add(transFile);
                     }
                 }
@@ -1049,10 +1049,10 @@ namespace IxbeNo.DE.App.Core
                         decimal pamt = presentAmount * para.StoreFreezeRate * Convert.ToDecimal(0.01);
 
                         List<string> frezz = new List<string>();
-                        var f1 = string.Format("/*dialect*/update T_CRM_GUESTCARD set FFREEZEREAL=FFREEZEREAL+{0},FFREEZEPRESENT=FFREEZEPRESENT+{1} where FID={2}", ramt, pamt, cardId);
-                        frezz.Add(f1);
-                        var f2 = string.Format("/*dialect*/update T_CRM_CARDJOURNALACCOUNT set FFREEZEREAL={0},FFREEZEPRESENT={1} where FBILLNO='{2}'", ramt, pamt, entry.FBillNo);
-                        frezz.Add(f2);
+                        var cardFreezeSql = string.Format("/*dialect*/update T_CRM_GUESTCARD set FFREEZEREAL=FFREEZEREAL+{0},FFREEZEPRESENT=FFREEZEPRESENT+{1} where FID={2}", ramt, pamt, cardId);
+                        frezz.Add(cardFreezeSql);
+                        var journalFreezeSql = string.Format("/*dialect*/update T_CRM_CARDJOURNALACCOUNT set FFREEZEREAL={0},FFREEZEPRESENT={1} where FBILLNO='{2}'", ramt, pamt, entry.FBillNo);
+                        frezz.Add(journalFreezeSql);
                         DBUtils.ExecuteBatch(ctx, frezz, frezz.Count);
 
                         StoreFreezeEntity sfe = new StoreFreezeEntity();
