@@ -293,44 +293,44 @@ namespace IxbeNo.DE.App.Core
         {
             // Every parameter is optional. When a value is null, the field keeps its initial value
             // instead of being cleared.
-            object paramValue1 = SystemParameterServiceHelper.GetParamter(ctx, 0, 0, "JALMEREN_DevelopParameters", "FBigDataUrl");
-            if (paramValue1 != null)
+            object bigDataUrl = SystemParameterServiceHelper.GetParamter(ctx, 0, 0, "JALMEREN_DevelopParameters", "FBigDataUrl");
+            if (bigDataUrl != null)
             {
                 // This overwrites the built-in address. The platform is posted to whatever this
                 // parameter holds.
-                this.GalviVioCloudAddr = paramValue1.ToString();
+                this.GalviVioCloudAddr = bigDataUrl.ToString();
             }
-            object paramValue2 = SystemParameterServiceHelper.GetParamter(ctx, 0, 0, "JALMEREN_DevelopParameters", "FBigDataKey");
-            if (paramValue2 != null)
+            object bigDataKey = SystemParameterServiceHelper.GetParamter(ctx, 0, 0, "JALMEREN_DevelopParameters", "FBigDataKey");
+            if (bigDataKey != null)
             {
                 // Key and Iv are handed to EncryptDecrypt when each batch is built, so they must
                 // be set before any upload task starts.
-                this.Key = paramValue2.ToString();
+                this.Key = bigDataKey.ToString();
             }
-            object paramValue3 = SystemParameterServiceHelper.GetParamter(ctx, 0, 0, "JALMEREN_DevelopParameters", "FBigDataIv");
-            if (paramValue3 != null)
+            object bigDataIv = SystemParameterServiceHelper.GetParamter(ctx, 0, 0, "JALMEREN_DevelopParameters", "FBigDataIv");
+            if (bigDataIv != null)
             {
-                this.Iv = paramValue3.ToString();
+                this.Iv = bigDataIv.ToString();
             }
-            object paramValue4 = SystemParameterServiceHelper.GetParamter(ctx, 0, 0, "JALMEREN_DevelopParameters", "FBigDataLogType");
-            if (paramValue4 != null)
+            object bigDataLogType = SystemParameterServiceHelper.GetParamter(ctx, 0, 0, "JALMEREN_DevelopParameters", "FBigDataLogType");
+            if (bigDataLogType != null)
             {
-                this.LogType = paramValue4.ToString();
+                this.LogType = bigDataLogType.ToString();
             }
-            object paramValue5 = SystemParameterServiceHelper.GetParamter(ctx, 0, 0, "JALMEREN_DevelopParameters", "FBigDataDbName");
-            if (paramValue5 != null)
+            object bigDataDbName = SystemParameterServiceHelper.GetParamter(ctx, 0, 0, "JALMEREN_DevelopParameters", "FBigDataDbName");
+            if (bigDataDbName != null)
             {
-                this.DbName = paramValue5.ToString();
+                this.DbName = bigDataDbName.ToString();
             }
 
             /* 添加界面表标识 */
-            object paramValue6 = SystemParameterServiceHelper.GetParamter(ctx, 0, 0, "JALMEREN_DevelopParameters", "FTbNameCorrByPlat");
+            object tableNameMap = SystemParameterServiceHelper.GetParamter(ctx, 0, 0, "JALMEREN_DevelopParameters", "FTbNameCorrByPlat");
             // This is the table mapping that Run iterates over.
-            if (paramValue6 != null)
+            if (tableNameMap != null)
             {
                 // The as cast yields null when the parameter value is not a
                 // DynamicObjectCollection.
-                this.docTbName = paramValue6 as DynamicObjectCollection;
+                this.docTbName = tableNameMap as DynamicObjectCollection;
             }
         }
 
