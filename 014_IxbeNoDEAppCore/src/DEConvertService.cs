@@ -247,8 +247,8 @@ namespace IxbeNo.DE.App.Core
         /// <returns></returns>
         public long GetCustmorByOrgId(Context ctx, long RecOrg, long StockOrg)
         {
-            string sql1 = $@"select TOP 1 FSTRATEGYTYPE from T_META_BASEDATATYPE  WHERE FBASEDATATYPEID='BD_Customer'";
-            int StrategyType = DBUtils.ExecuteScalar<int>(ctx, sql1, 0);
+            string strategyTypeSql = $@"select TOP 1 FSTRATEGYTYPE from T_META_BASEDATATYPE  WHERE FBASEDATATYPEID='BD_Customer'";
+            int StrategyType = DBUtils.ExecuteScalar<int>(ctx, strategyTypeSql, 0);
             String sql = String.Empty;
             //组织隔离 
             if (StrategyType == 1)
@@ -424,10 +424,10 @@ namespace IxbeNo.DE.App.Core
             {
                 #region 新增费用 结算类型和费用类型编码重复报错 很多新增操作
                 IMetaDataService metaService = Kingdee.BOS.Contracts.ServiceFactory.GetMetaDataService(ctx);
-                FormMetadata meta2 = (FormMetadata)metaService.Load(ctx, "BD_EXPENSE", true);
+                FormMetadata expenseMeta = (FormMetadata)metaService.Load(ctx, "BD_EXPENSE", true);
 
 
-                BusinessInfo businessInfo = meta2.BusinessInfo;
+                BusinessInfo businessInfo = expenseMeta.BusinessInfo;
                 DynamicObjectType type = businessInfo.GetDynamicObjectType();
                 DynamicObject fCostIdNew = new DynamicObject(type);
 
