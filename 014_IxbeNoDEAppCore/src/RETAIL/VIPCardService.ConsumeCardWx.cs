@@ -111,8 +111,8 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     {
                       
                         string sql = @"/*dialect*/ select FTRANSSERIAL from CMK_VIP_T_CardAction where  FTRANSSERIAL= @FTransSerial;";
-                        DynamicObjectCollection queryResult1 = DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, new SqlParam("@FTransSerial", KDDbType.String, posFlowId));
-                        if (queryResult1.Count != 0)
+                        DynamicObjectCollection existingSerials = DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, new SqlParam("@FTransSerial", KDDbType.String, posFlowId));
+                        if (existingSerials.Count != 0)
                         {
                             throw new Exception("账单流水已存在!");
                         }
@@ -131,7 +131,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
                             {
 
 
-                                 DynamicObjectCollection queryResults1 = DBUtils.ExecuteDynamicObject(ctx, string.Format(@"/*dialect*/select t2.FCYFDISCOUNTRATE as FDiscountRate,t3.FNUMBER as FNumber,t3.FID as FID 
+                                 DynamicObjectCollection branchRows = DBUtils.ExecuteDynamicObject(ctx, string.Format(@"/*dialect*/select t2.FCYFDISCOUNTRATE as FDiscountRate,t3.FNUMBER as FNumber,t3.FID as FID 
                     from CMK_T_VIP_CardLevel t1
                     inner join ora_t_Cust_FCatering t2 on t1.FCardLevelID = t2.FCardLevelID
                     inner join CMK_LS_Branch t3 on t2.FCANYISTORE = t3.FID
@@ -140,22 +140,22 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     inner join CMK_T_VIP_CARD t6 on t6.FCARDLEVELID = t1.FCardLevelID 
                     where t6.FNUMBER = @FNumber AND t2.FCANYIORGID = {0}", orgId), null, null, CommandType.Text, new SqlParam("@FNumber", KDDbType.String, guestCardNo));
 
-                                if (queryResults1 != null && queryResults1.Count > 0)
+                                if (branchRows != null && branchRows.Count > 0)
                                 {
-                                    rate = Convert.ToInt64(queryResults1.First()["FDiscountRate"]);
-                                    BranchNumber = Convert.ToString(queryResults1.First()["FNumber"]);
-                                    FID = Convert.ToInt64(queryResults1.First()["FID"]);
+                                    rate = Convert.ToInt64(branchRows.First()["FDiscountRate"]);
+                                    BranchNumber = Convert.ToString(branchRows.First()["FNumber"]);
+                                    FID = Convert.ToInt64(branchRows.First()["FID"]);
                                 }
 
 
                                 cardid = @"select FCardID  from CMK_T_VIP_CARD  where FNUMBER = @FNumber";
-                                DynamicObjectCollection queryResults2 = DBUtils.ExecuteDynamicObject(ctx, cardid, null, null, CommandType.Text, new SqlParam("@FNumber", KDDbType.String, guestCardNo));
+                                DynamicObjectCollection cardIdRows = DBUtils.ExecuteDynamicObject(ctx, cardid, null, null, CommandType.Text, new SqlParam("@FNumber", KDDbType.String, guestCardNo));
 
-                                if (queryResults2 == null || queryResults2.Count == 0)
+                                if (cardIdRows == null || cardIdRows.Count == 0)
                                 {
                                     throw new CustomerException(401);
                                 }
-                                cardid = Convert.ToString(queryResults2.First()["FCardID"]);
+                                cardid = Convert.ToString(cardIdRows.First()["FCardID"]);
                                 RE = FCORED(ctx, cardid);
                                 DE = FCOREQ(ctx, cardid);
 
@@ -252,8 +252,8 @@ namespace IxbeNo.DE.App.Core.RETAIL
                                         string postDataStr = "Params=" + json.ToString();
                                         try
                                         {
-                                            using (HttpWebResponse response1 = CreateHttpResponse(CardAcctTransActionURL, postDataStr, post, false))
-                                            using (StreamReader readers = new StreamReader(response1.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
+                                            using (HttpWebResponse response = CreateHttpResponse(CardAcctTransActionURL, postDataStr, post, false))
+                                            using (StreamReader readers = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("UTF-8")))
                                             {
                                             }
                                         }
@@ -420,11 +420,11 @@ namespace IxbeNo.DE.App.Core.RETAIL
                                 }
 
 
-                                JObject json1 = new JObject();
-                                json1.Add("cardno", guestCardNo);
-                                HttpWebResponse response3 = CreateHttpResponse(url, json1.ToString(), post, true);
-                                StreamReader reader3 = new StreamReader(response3.GetResponseStream(), Encoding.GetEncoding("UTF-8"));//我们的服务器在linux上一般是用UTF-8编码字符串的，还有常用的就是GB2312编码格式，不过在这里不能写gb2312，只能写GBK，要不会出现乱码的
-                                JObject resultC = JObject.Parse(reader3.ReadToEnd());
+                                JObject cardQuery = new JObject();
+                                cardQuery.Add("cardno", guestCardNo);
+                                HttpWebResponse cardResponse = CreateHttpResponse(url, cardQuery.ToString(), post, true);
+                                StreamReader cardReader = new StreamReader(cardResponse.GetResponseStream(), Encoding.GetEncoding("UTF-8"));//我们的服务器在linux上一般是用UTF-8编码字符串的，还有常用的就是GB2312编码格式，不过在这里不能写gb2312，只能写GBK，要不会出现乱码的
+                                JObject resultC = JObject.Parse(cardReader.ReadToEnd());
                                 if (resultC["code"].ToString().Equals("false"))
                                 {
                                     throw new System.Exception("交易失败!");
@@ -467,7 +467,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
                             filter["FReceiptItems"].HandleToken(receiptItem =>
                             {
 
-                                DynamicObjectCollection queryResults2 = DBUtils.ExecuteDynamicObject(ctx, string.Format(@"/*dialect*/select t2.FCYFDISCOUNTRATE as FDiscountRate,t3.FNUMBER as FNumber 
+                                DynamicObjectCollection branchRows = DBUtils.ExecuteDynamicObject(ctx, string.Format(@"/*dialect*/select t2.FCYFDISCOUNTRATE as FDiscountRate,t3.FNUMBER as FNumber 
                     from CMK_T_VIP_CardLevel t1
                     inner join ora_t_Cust_FCatering t2 on t1.FCardLevelID = t2.FCardLevelID
                     inner join CMK_LS_Branch t3 on t2.FCANYISTORE = t3.FID
@@ -476,33 +476,33 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     inner join CMK_T_VIP_CARD t6 on t6.FCARDLEVELID = t1.FCardLevelID 
                     where t6.FNUMBER = @FNumber AND t2.FCANYIORGID = {0}", orgId), null, null, CommandType.Text, new SqlParam("@FNumber", KDDbType.String, guestCardNo));
 
-                                if (queryResults2 != null && queryResults2.Count > 0)
+                                if (branchRows != null && branchRows.Count > 0)
                                 {
-                                    rate = Convert.ToInt64(queryResults2.First()["FDiscountRate"]);
-                                    BranchNumber = Convert.ToString(queryResults2.First()["FNumber"]);
+                                    rate = Convert.ToInt64(branchRows.First()["FDiscountRate"]);
+                                    BranchNumber = Convert.ToString(branchRows.First()["FNumber"]);
                                 }
 
 
                                 cardid = @"select FCardID  from CMK_T_VIP_CARD  where FNUMBER = @FNumber";
-                                DynamicObjectCollection queryResultss2 = DBUtils.ExecuteDynamicObject(ctx, cardid, null, null, CommandType.Text, new SqlParam("@FNumber", KDDbType.String, guestCardNo));
+                                DynamicObjectCollection cardIdRows = DBUtils.ExecuteDynamicObject(ctx, cardid, null, null, CommandType.Text, new SqlParam("@FNumber", KDDbType.String, guestCardNo));
 
-                                if (queryResultss2 == null || queryResultss2.Count == 0)
+                                if (cardIdRows == null || cardIdRows.Count == 0)
                                 {
                                     throw new CustomerException(401);
                                 }
-                                cardid = Convert.ToString(queryResultss2.First()["FCardID"]);
+                                cardid = Convert.ToString(cardIdRows.First()["FCardID"]);
                                 RE = FCORED(ctx, cardid);
                                 DE = FCOREQ(ctx, cardid);
-                                string sql2 = @"/*dialect*/select t1.FOPENID from  CMK_T_VIP_Member t
+                                string openIdSql = @"/*dialect*/select t1.FOPENID from  CMK_T_VIP_Member t
                                                inner join CMK_T_VIP_CARD t1 on t1.FVIPMEMBERID = t.FVIPID where t1.FNUMBER= @FNumber";
-                                DynamicObjectCollection queryResulest2 = DBUtils.ExecuteDynamicObject(ctx, sql2, null, null, CommandType.Text, new SqlParam("@FNumber", KDDbType.String, guestCardNo));
+                                DynamicObjectCollection openIdRows = DBUtils.ExecuteDynamicObject(ctx, openIdSql, null, null, CommandType.Text, new SqlParam("@FNumber", KDDbType.String, guestCardNo));
 
-                                if (queryResulest2 == null || queryResulest2.Count == 0)
+                                if (openIdRows == null || openIdRows.Count == 0)
                                 {
                                     throw new Exception("查询会员OPPENID失败!");
                                 }
                                
-                                string FOPENID = Convert.ToString(queryResulest2.First()["FOPENID"]);
+                                string FOPENID = Convert.ToString(openIdRows.First()["FOPENID"]);
                              
 
                                 string url = "";
