@@ -354,11 +354,11 @@ namespace IxbeNo.DE.App.Core.RETAIL
                                 CASE t1.FCARDSTATUS WHEN 'E' THEN '空卡' WHEN 'A' THEN '正常' WHEN 'G' THEN '挂失' WHEN 'X' THEN '销户' WHEN 'T' THEN '退卡' END AS FCardStatus, 
                                 t2.FAcctDateEnd, CASE FFreezeStatus WHEN 'B' THEN '冻结' ELSE '正常' END AS FFreezeStatus 
                             FROM CMK_T_VIP_CARD t1 INNER JOIN CMK_T_VIP_CARDACCTS t2 ON t1.FCardId = t2.FCardId WHERE t1.FNumber = @CardNumber AND t2.FAccountId = @AccountId ";
-                            DynamicObjectCollection dc1 = DBUtils.ExecuteDynamicObject(ctx, sSql, null, null, CommandType.Text,
+                            DynamicObjectCollection cardAccounts = DBUtils.ExecuteDynamicObject(ctx, sSql, null, null, CommandType.Text,
                                 new SqlParam("@CardNumber", KDDbType.String, FCardNumber),
                                 new SqlParam("@AccountId", KDDbType.Int64, AccountId));
-                            DynamicObject d1 = dc1.First();
-                            AddValue = Convert.ToDecimal(d1["FValue"]);
+                            DynamicObject cardAccount = cardAccounts.First();
+                            AddValue = Convert.ToDecimal(cardAccount["FValue"]);
                             // This overwrites the balance with the value computed from the earlier
                             // read, rather than adding to it in SQL. That read holds an update lock
                             // on the account row, so no concurrent change can come in between.
@@ -372,7 +372,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
                             // Reserves one id for CMK_VIP_T_CardAction. The insert below takes it
                             // from the first column of the first row.
                             sSql = @"EXEC CMK_PR_GetTableSequence @TableName = 'CMK_VIP_T_CardAction', @Count = 1 ";
-                            DynamicObjectCollection dc2 = DBUtils.ExecuteDynamicObject(ctx, sSql);
+                            DynamicObjectCollection sequenceRows = DBUtils.ExecuteDynamicObject(ctx, sSql);
 
                             // The log row copies card level, status, freeze and validity from the
                             // card row as they stand at write time. It stores both the amount
@@ -383,7 +383,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
 			                    @Date, @Date, FCARDLEVELID, FCARDSTATUS, FFREEZESTATUS, FVALIDCONTROL, FDATESTART, FDATEEND, '', @OperType, @UserID, 0, @Note, @TransSerial  
 		                    FROM CMK_T_VIP_CARD WHERE FCardID = @FCardID ";
                             sqlParam = new List<SqlParam>();
-                            sqlParam.Add(new SqlParam("@FID", KDDbType.Int64, dc2.First()[0]));
+                            sqlParam.Add(new SqlParam("@FID", KDDbType.Int64, sequenceRows.First()[0]));
                             sqlParam.Add(new SqlParam("@FCardId", KDDbType.Int64, FCardId));
                             sqlParam.Add(new SqlParam("@CardAccID", KDDbType.Int64, AccountId));
                             sqlParam.Add(new SqlParam("@UserID", KDDbType.Int64, ctx.UserId));
@@ -411,18 +411,18 @@ namespace IxbeNo.DE.App.Core.RETAIL
                         infolist.Add(info);
                     }
 
-                    List<SqlParam> sqlParam1 = new List<SqlParam>();
+                    List<SqlParam> ticketParams = new List<SqlParam>();
                     // The voucher is consumed once per request, after the account loop, whatever
                     // the number of entries in dataAccts.
-                    string sSql2 = @"EXEC CMK_PR_WebTicketConsume @BranchID, @BillNo, @TicketNo, @SettleAmt, 0, 0, 0, @UserID,@TransSerial,@Note ";
-                    sqlParam1.Add(new SqlParam("@BranchID", KDDbType.String, BranchID));
-                    sqlParam1.Add(new SqlParam("@BillNo", KDDbType.String, sFBillNO));
-                    sqlParam1.Add(new SqlParam("@TicketNo", KDDbType.String, sTicketNo));
-                    sqlParam1.Add(new SqlParam("@SettleAmt", KDDbType.Decimal, iSettleAmt));
-                    sqlParam1.Add(new SqlParam("@UserID", KDDbType.Int64, ctx.UserId));
-                    sqlParam1.Add(new SqlParam("@TransSerial", KDDbType.String, sTransSerial));//交易流水号
-                    sqlParam1.Add(new SqlParam("@Note", KDDbType.String, Note));
-                    DBUtils.Execute(ctx, sSql2, sqlParam1.ToArray());
+                    string ticketSql = @"EXEC CMK_PR_WebTicketConsume @BranchID, @BillNo, @TicketNo, @SettleAmt, 0, 0, 0, @UserID,@TransSerial,@Note ";
+                    ticketParams.Add(new SqlParam("@BranchID", KDDbType.String, BranchID));
+                    ticketParams.Add(new SqlParam("@BillNo", KDDbType.String, sFBillNO));
+                    ticketParams.Add(new SqlParam("@TicketNo", KDDbType.String, sTicketNo));
+                    ticketParams.Add(new SqlParam("@SettleAmt", KDDbType.Decimal, iSettleAmt));
+                    ticketParams.Add(new SqlParam("@UserID", KDDbType.Int64, ctx.UserId));
+                    ticketParams.Add(new SqlParam("@TransSerial", KDDbType.String, sTransSerial));//交易流水号
+                    ticketParams.Add(new SqlParam("@Note", KDDbType.String, Note));
+                    DBUtils.Execute(ctx, ticketSql, ticketParams.ToArray());
 
                     // Complete is reached only after every account has been written and the
                     // voucher has been consumed. Leaving it last is what ties the voucher
