@@ -378,10 +378,10 @@ namespace IxbeNo.DE.App.Core.RETAIL
                 obj.Add("cardno", guestCardNo);
 
                 //调用者向HttpResponse发送请求实例
-                HttpWebResponse response1 = CreateHttpResponse(path, obj.ToString(), post, true);
+                HttpWebResponse providerResponse = CreateHttpResponse(path, obj.ToString(), post, true);
                 //初始化流对响应的读取，
-                StreamReader sreader1 = new StreamReader(response1.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
-                var resData = JObject.Parse(sreader1.ReadToEnd());
+                StreamReader providerReader = new StreamReader(providerResponse.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
+                var resData = JObject.Parse(providerReader.ReadToEnd());
 
                 if (resData["code"].ToString().Equals("false"))
                 {
@@ -394,23 +394,23 @@ namespace IxbeNo.DE.App.Core.RETAIL
                 var rre = FCORED(ctx, cardid);
                 var dde = FCOREQ(ctx, cardid);
 
-                var jobject1 = new JObject();
-                jobject1.Add("FOrgId", orgId);// 门店ID
-                jobject1.Add("FPOSFlowId", posFlowId);// 交易子流水号
-                jobject1.Add("FGuestCardId", cardid);// 会员卡id
-                jobject1.Add("FCardNumber", guestCardNo);//会员卡号
-                jobject1.Add("FDirectionId", 1);// 交易方向枚举
-                jobject1.Add("FLastCurrentBalance", RE);//交易前会员卡总金额
-                jobject1.Add("FLastPrincipalBalance", RE);//交易前本金余额
-                jobject1.Add("FLastPresentBalance", 0d);//交易前赠送金额金额
-                jobject1.Add("FLastAccumulativeTotalScore", DE);//交易前总积分
-                jobject1.Add("FLastUsableTotalScore", DE);//交易前可用积分
-                jobject1.Add("FCurrentBalance", rre);//交易成功后会员卡账户总金额  //传入rre
-                jobject1.Add("fprincipalbalance", rre); //交易成功后本金余额   //传入rre
-                jobject1.Add("fpresentbalance", 0d); //交易成功后赠送余额
-                jobject1.Add("fconsumescore", dde - DE);//本次消费积分
-                jobject1.Add("fusabletotalscore", dde);//交易成功后可用积分
-                resultDatas.Add(jobject1);
+                var cardRecord = new JObject();
+                cardRecord.Add("FOrgId", orgId);// 门店ID
+                cardRecord.Add("FPOSFlowId", posFlowId);// 交易子流水号
+                cardRecord.Add("FGuestCardId", cardid);// 会员卡id
+                cardRecord.Add("FCardNumber", guestCardNo);//会员卡号
+                cardRecord.Add("FDirectionId", 1);// 交易方向枚举
+                cardRecord.Add("FLastCurrentBalance", RE);//交易前会员卡总金额
+                cardRecord.Add("FLastPrincipalBalance", RE);//交易前本金余额
+                cardRecord.Add("FLastPresentBalance", 0d);//交易前赠送金额金额
+                cardRecord.Add("FLastAccumulativeTotalScore", DE);//交易前总积分
+                cardRecord.Add("FLastUsableTotalScore", DE);//交易前可用积分
+                cardRecord.Add("FCurrentBalance", rre);//交易成功后会员卡账户总金额  //传入rre
+                cardRecord.Add("fprincipalbalance", rre); //交易成功后本金余额   //传入rre
+                cardRecord.Add("fpresentbalance", 0d); //交易成功后赠送余额
+                cardRecord.Add("fconsumescore", dde - DE);//本次消费积分
+                cardRecord.Add("fusabletotalscore", dde);//交易成功后可用积分
+                resultDatas.Add(cardRecord);
 
             });
 
