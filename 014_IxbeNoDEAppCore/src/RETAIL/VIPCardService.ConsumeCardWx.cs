@@ -422,9 +422,9 @@ namespace IxbeNo.DE.App.Core.RETAIL
 
                                 JObject cardQuery = new JObject();
                                 cardQuery.Add("cardno", guestCardNo);
-                                HttpWebResponse cardResponse = CreateHttpResponse(url, cardQuery.ToString(), post, true);
-                                StreamReader cardReader = new StreamReader(cardResponse.GetResponseStream(), Encoding.GetEncoding("UTF-8"));//我们的服务器在linux上一般是用UTF-8编码字符串的，还有常用的就是GB2312编码格式，不过在这里不能写gb2312，只能写GBK，要不会出现乱码的
-                                JObject resultC = JObject.Parse(cardReader.ReadToEnd());
+                                HttpWebResponse providerResponse = CreateHttpResponse(url, cardQuery.ToString(), post, true);
+                                StreamReader providerReader = new StreamReader(providerResponse.GetResponseStream(), Encoding.GetEncoding("UTF-8"));//我们的服务器在linux上一般是用UTF-8编码字符串的，还有常用的就是GB2312编码格式，不过在这里不能写gb2312，只能写GBK，要不会出现乱码的
+                                JObject resultC = JObject.Parse(providerReader.ReadToEnd());
                                 if (resultC["code"].ToString().Equals("false"))
                                 {
                                     throw new System.Exception("交易失败!");
