@@ -203,7 +203,7 @@ where t10.FNUMBER = @FNumber and t1.FTICKETCHANNEL = '04'";
                     };
                     return new SqlObject(COUPONUPSUSECHANGE, parameters);
                 }
-                List<SqlParam> parameters1 = new List<SqlParam>()
+                List<SqlParam> useParameters = new List<SqlParam>()
                 {
                     new SqlParam("@FUserID", DbType.Int64, entry.FOperaterId),  //无须存储使用人ID
                     new SqlParam("@FUseOrgID", DbType.Int64, entry.FOrgID),
@@ -215,7 +215,7 @@ where t10.FNUMBER = @FNumber and t1.FTICKETCHANNEL = '04'";
                     new SqlParam("@FPOSUSECAMT", DbType.Decimal, entry.FDiscAmt),
                     new SqlParam("@FID", DbType.Int32, entry.FCouponId)
                 };
-                return new SqlObject(COUPONUPSUSE, parameters1);
+                return new SqlObject(COUPONUPSUSE, useParameters);
             }
         }
 
@@ -231,13 +231,13 @@ where t10.FNUMBER = @FNumber and t1.FTICKETCHANNEL = '04'";
             ResponseInfo responseInfo = new ResponseInfo();
             responseInfo.Result = false;
             responseInfo.ReturnValue = string.Empty;
-            DateTime ddda = System.DateTime.Now;
+            DateTime startAt = System.DateTime.Now;
             // Timestamps are stored as yyyyMMddHHmmss numbers. Differences between them are not
             // durations: going from second 59 to second 00 of the next minute differs by 41, not
             // 1. Each difference subtracts the later value from the start, so it is zero or
             // negative.
-            long time = Convert.ToInt64(ddda.ToString("yyyyMMddHHmmss"));
-            Logger.Info("礼券查询开始时间：", time.ToString());
+            long startStamp = Convert.ToInt64(startAt.ToString("yyyyMMddHHmmss"));
+            Logger.Info("礼券查询开始时间：", startStamp.ToString());
             int guestId = 0;
             int isUsed = 0;
             int isOutdated = 0;
@@ -257,10 +257,10 @@ where t10.FNUMBER = @FNumber and t1.FTICKETCHANNEL = '04'";
                 CARDNO = filter.GetValue<string>("FCardNo");//卡号CARDNO
                 isUseOrgAndFood = string.IsNullOrEmpty(filter.GetValue<string>("FIsUseOrgAndFood")) ? 0 : Convert.ToInt32(filter.GetValue<string>("FIsUseOrgAndFood"));
             });
-            DateTime dda = System.DateTime.Now;
-            long time1 = Convert.ToInt64(dda.ToString("yyyyMMddHHmmss"));
-            long timeHC2 = time - time1;
-            Logger.Info("礼券查询参数时间：", timeHC2.ToString());
+            DateTime paramsReadAt = System.DateTime.Now;
+            long paramsReadStamp = Convert.ToInt64(paramsReadAt.ToString("yyyyMMddHHmmss"));
+            long paramsReadDiff = startStamp - paramsReadStamp;
+            Logger.Info("礼券查询参数时间：", paramsReadDiff.ToString());
             // guestId is required here, but the query itself filters only by card number.
             if (guestId <= 0)
             {
@@ -273,10 +273,10 @@ where t10.FNUMBER = @FNumber and t1.FTICKETCHANNEL = '04'";
             //礼券查询
             string professionSql = "";
             string bizCarnoSql = "/*dialect*/select FBIZORGID from CMK_T_VIP_CARD where FNUMBER = @FNumber";
-            DynamicObjectCollection dataKind2 = DBUtils.ExecuteDynamicObject(ctx, bizCarnoSql, null, null, CommandType.Text, new SqlParam("@FNumber", KDDbType.String, CARDNO));
+            DynamicObjectCollection bizOrgRows = DBUtils.ExecuteDynamicObject(ctx, bizCarnoSql, null, null, CommandType.Text, new SqlParam("@FNumber", KDDbType.String, CARDNO));
             // First() throws if no card has this number. The card's business org then decides
             // which query text is used.
-            string bizOrgId = Convert.ToString(dataKind2.First()["FBIZORGID"]);
+            string bizOrgId = Convert.ToString(bizOrgRows.First()["FBIZORGID"]);
             // The two query texts are identical except for the FGETBRANCHID value in the final
             // join condition.
             if (bizOrgId == "104465")
@@ -375,10 +375,10 @@ where t10.FNUMBER = @FCardNo and  t1.FTICKETCHANNEL = '04') t1 on t1.FID = t.FID
                 whereSql += string.Format(" and t1.FID in ({0})", string.IsNullOrEmpty(safeRuleIds) ? "0" : safeRuleIds);
             }
             string searchSql = professionSql + whereSql;
-            DateTime dd1 = System.DateTime.Now;
-            long time2 = Convert.ToInt64(dd1.ToString("yyyyMMddHHmmss"));
-            long time3 = time - time2;
-            Logger.Info("礼券查询SQL执行时间：", time3.ToString());
+            DateTime sqlBuiltAt = System.DateTime.Now;
+            long sqlBuiltStamp = Convert.ToInt64(sqlBuiltAt.ToString("yyyyMMddHHmmss"));
+            long sqlBuiltDiff = startStamp - sqlBuiltStamp;
+            Logger.Info("礼券查询SQL执行时间：", sqlBuiltDiff.ToString());
             List<SqlParam> parameters = new List<SqlParam>()
             {
                 new SqlParam("@FCardNo", KDDbType.String, CARDNO)
@@ -386,10 +386,10 @@ where t10.FNUMBER = @FCardNo and  t1.FTICKETCHANNEL = '04') t1 on t1.FID = t.FID
             // The query again has no {0} placeholder, so formatting with the locale id does not
             // change it. The card number is passed only as @FCardNo.
             DataSet dataSet = DBUtils.ExecuteDataSet(ctx, string.Format(searchSql, ctx.UserLocale.LCID), parameters);
-            DateTime dd11 = System.DateTime.Now;
-            long time4 = Convert.ToInt64(dd11.ToString("yyyyMMddHHmmss"));
-            long time5 = time - time4;
-            Logger.Info("礼券SQL完成执行时间：", time5.ToString());
+            DateTime sqlDoneAt = System.DateTime.Now;
+            long sqlDoneStamp = Convert.ToInt64(sqlDoneAt.ToString("yyyyMMddHHmmss"));
+            long sqlDoneDiff = startStamp - sqlDoneStamp;
+            Logger.Info("礼券SQL完成执行时间：", sqlDoneDiff.ToString());
             // The logged SQL includes the appended filters but not the card number, which is bound
             // separately.
             Logger.Info("礼券SQL：", searchSql.ToString());
