@@ -23,7 +23,7 @@ namespace IxbeNo.DE.App.Core
         public string CopyBump(Context ctx, long Id)
         {
             StringBuilder strSql = new StringBuilder();
-            string strSql1 = string.Empty;
+            string maxIdSql = string.Empty;
             long maxid = 0;
             long maxMasterID = 0;
             long maxPKID = 0;
@@ -66,17 +66,17 @@ namespace IxbeNo.DE.App.Core
             // New keys are taken as current maximum plus row number, computed after the deletes.
             // Example: max FID 40 and two target dishes give FIDs 41 and 42. MAX on an empty table
             // yields DBNull, which Convert.ToInt64 turns into 0.
-            strSql1 = "SELECT MaxID = MAX(FID), MaxMasterID = MAX(FMASTERID) FROM POS_BumpFoodDef";
-            doc = DBUtils.ExecuteDynamicObject(ctx, strSql1, null, null,System.Data.CommandType.Text);
+            maxIdSql = "SELECT MaxID = MAX(FID), MaxMasterID = MAX(FMASTERID) FROM POS_BumpFoodDef";
+            doc = DBUtils.ExecuteDynamicObject(ctx, maxIdSql, null, null,System.Data.CommandType.Text);
             maxid = Convert.ToInt64(doc[0][0]);
             maxMasterID = Convert.ToInt64(doc[0][1]);
 
-            strSql1 = "SELECT MaxPKID = MAX(FPKID)  FROM POS_BumpFoodDef_L";
-            doc = DBUtils.ExecuteDynamicObject(ctx, strSql1, null, null, System.Data.CommandType.Text);
+            maxIdSql = "SELECT MaxPKID = MAX(FPKID)  FROM POS_BumpFoodDef_L";
+            doc = DBUtils.ExecuteDynamicObject(ctx, maxIdSql, null, null, System.Data.CommandType.Text);
             maxPKID = Convert.ToInt64(doc[0][0]);
 
-            strSql1 = "SELECT MaxEntryID  = ISNULL(MAX(FENTRYID), 0)  FROM POS_BumpFoodDefEntry";
-            doc = DBUtils.ExecuteDynamicObject(ctx, strSql1, null, null, System.Data.CommandType.Text);
+            maxIdSql = "SELECT MaxEntryID  = ISNULL(MAX(FENTRYID), 0)  FROM POS_BumpFoodDefEntry";
+            doc = DBUtils.ExecuteDynamicObject(ctx, maxIdSql, null, null, System.Data.CommandType.Text);
             maxEntyID = Convert.ToInt64(doc[0][0]);
 
             strSql.Clear();
