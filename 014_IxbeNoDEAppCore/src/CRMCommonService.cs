@@ -462,9 +462,9 @@ inner join T_ORG_ORGANIZATIONS_L gl on gl.FORGID=org.FORGID and gl.FLOCALEID=205
 								 and FPARENTID={parentId} and el.FLOCALEID=2052
 								  for xml path('')), 1, 1, '')");
 
-            string str = DBUtils.ExecuteScalar<string>(ctx, sql, string.Empty);
-            result.Result = !string.IsNullOrEmpty(str);
-            result.ReturnValue = str;
+            string areaDetails = DBUtils.ExecuteScalar<string>(ctx, sql, string.Empty);
+            result.Result = !string.IsNullOrEmpty(areaDetails);
+            result.ReturnValue = areaDetails;
             return result;
         }
 
