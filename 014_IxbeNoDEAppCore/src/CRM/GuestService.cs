@@ -103,7 +103,7 @@ namespace IxbeNo.DE.App.Core.CRM
         private ResponseInfo AddGuest(Context ctx, ContactInfo contactInfo)
         {
             ResponseInfo res = new ResponseInfo { Result = false, ReturnValue = string.Empty };
-            string str = @"/*dialect*/
+            string insertGuestSql = @"/*dialect*/
 						INSERT INTO  T_CRM_GUEST 
 									   ( FID 
 									   , FMASTERID 
@@ -184,7 +184,7 @@ namespace IxbeNo.DE.App.Core.CRM
 
                 var sqlbuilder = new List<SqlObject>();
 
-                sqlbuilder.Add(new SqlObject(str, new List<SqlParam>() {
+                sqlbuilder.Add(new SqlObject(insertGuestSql, new List<SqlParam>() {
                                 new SqlParam("@FID",KDDbType.Int32, ids[0]),
                                 new SqlParam("@FCREATEORGID",KDDbType.Int32,lngFCreateOrgId),
                                 new SqlParam("@FNUMBER",KDDbType.String, guestNo) ,
