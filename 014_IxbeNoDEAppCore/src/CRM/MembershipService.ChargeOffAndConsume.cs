@@ -80,7 +80,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 dyc = cardJournalService.GetChargeJournalInfoDetail(ctx, posFlowId, orgId);
             }
             List<SqlObject> sqlArray = new List<SqlObject>();
-            StringBuilder str = new StringBuilder();
+            StringBuilder errors = new StringBuilder();
             // An empty result means the flow number is unknown for this organization. This check
             // must stay ahead of any use of dyc[0].
             if (dyc.Count <= 0)
@@ -99,29 +99,29 @@ namespace IxbeNo.DE.App.Core.CRM
             // after the coupon-recharge check.
             if (dyc.Any(r => Convert.ToInt32(r["FPushedToOtherRecAmt"]) > 0 || Convert.ToInt32(r["FPushedToRecAmt"]) > 0))
             {
-                str.AppendLine("当前单据已下推其他应收单或收款单，不能被冲销。");
+                errors.AppendLine("当前单据已下推其他应收单或收款单，不能被冲销。");
             }
 
             if (dyc.Any(r => r["FOpSourceType"].ToString() == "0"))
             {
-                str.AppendLine("储值冲销仅限于非Cloud端操作的记录。");
+                errors.AppendLine("储值冲销仅限于非Cloud端操作的记录。");
             }
 
             if (dyc.Any(r => r["CardStatus"].ToString() != "0"))
             {
-                str.AppendLine("业务会员卡不处于已审核、未禁用、未挂失、未冻结状态。");
+                errors.AppendLine("业务会员卡不处于已审核、未禁用、未挂失、未冻结状态。");
             }
 
             // Exactly one journal row is expected per flow number. More than one is reported as a
             // data problem, but the checks below still read only the first row.
             if (dyc.Count > 1)
             {
-                str.AppendLine("当前储值单据数据异常，请联系管理员处理。");
+                errors.AppendLine("当前储值单据数据异常，请联系管理员处理。");
             }
 
             if (dyc.Any(r => r["FUNFREEZECONDITION"].ToString() == "2"))
             {
-                str.AppendLine("此单参与了分月返还活动,不允许冲销!");
+                errors.AppendLine("此单参与了分月返还活动,不允许冲销!");
             }
 
             DynamicObject crjObj = dyc[0];
@@ -129,28 +129,28 @@ namespace IxbeNo.DE.App.Core.CRM
             // and points. Otherwise the reversal would leave a negative figure.
             if (Convert.ToDecimal(crjObj["CardPrincipalBalance"]) < Convert.ToDecimal(crjObj["FRealFillingAmount"]))
             {
-                str.AppendLine("会员卡本金余额不足，不能冲销。");
+                errors.AppendLine("会员卡本金余额不足，不能冲销。");
             }
 
             if (Convert.ToDecimal(crjObj["CardPresentBalance"]) < Convert.ToDecimal(crjObj["FPresentAmount"]))
             {
-                str.AppendLine("会员卡赠金余额不足，不能冲销。");
+                errors.AppendLine("会员卡赠金余额不足，不能冲销。");
             }
 
             if (Convert.ToDecimal(crjObj["CardUsableTotalScore"]) < Convert.ToDecimal(crjObj["FPointDecimal"]))
             {
-                str.AppendLine("会员卡积分不足，不能冲销。");
+                errors.AppendLine("会员卡积分不足，不能冲销。");
             }
 
             // Settle category 201 marks a top-up paid by recharge coupon, which cannot be
             // reversed.
             if (dyc.Any(r => Convert.ToInt32(r["FSETTLECATEGORY"]) == 201))
             {
-                str.AppendLine("充值券储值不能被冲销");
+                errors.AppendLine("充值券储值不能被冲销");
             }
-            if (str.Length > 0)
+            if (errors.Length > 0)
             {
-                throw new Exception(str.ToString());
+                throw new Exception(errors.ToString());
             }
             // Coupons are only looked at when the top-up both granted a coupon and belongs to a
             // guest.
@@ -395,7 +395,7 @@ namespace IxbeNo.DE.App.Core.CRM
         #region 并发处理商业版
         /// <summary>
         /// Books a card consumption. All work runs inside the token callback, so res is only filled
-        /// once the callback has finished. Balance problems collected in str are passed on to
+        /// once the callback has finished. Balance problems collected in errors are passed on to
         /// cardJournalService.ConsumeCard.
         /// </summary>
         private ResponseInfo ConsumeCard(Context ctx, ContactInfo contactInfo)
@@ -506,7 +506,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 if (fUsedScore > 0) { fCountingCardAmount = fUsedScore; }
                 string cFilterString = "/*dialect*/select * from T_CRM_GuestCard where FNumber =@FNumber";
                 DynamicObjectCollection cCollection = DBUtils.ExecuteDynamicObject(ctx, cFilterString, null, null, CommandType.Text, new SqlParam("@FNumber", KDDbType.String, cardNumber));
-                StringBuilder str = new StringBuilder();
+                StringBuilder errors = new StringBuilder();
                 if (cCollection.Count > 0)
                 {
                     DynamicObject cardObj = cCollection[0];
@@ -521,16 +521,16 @@ namespace IxbeNo.DE.App.Core.CRM
                         // points-shortfall message is used.
                         if (Convert.ToDecimal(cardObj["FTotalAmount"]) != Convert.ToDecimal(fTotalConsumeAmount))
                         {
-                            str.AppendLine("会员卡金额与客户发送的交易金额不一致。");
-                            str.AppendLine(string.Format("会员卡：{0} ,储值余额:{1} ,客户发送的交易金额：{2}", cardNumber, cardObj["FTotalAmount"], fTotalConsumeAmount));
+                            errors.AppendLine("会员卡金额与客户发送的交易金额不一致。");
+                            errors.AppendLine(string.Format("会员卡：{0} ,储值余额:{1} ,客户发送的交易金额：{2}", cardNumber, cardObj["FTotalAmount"], fTotalConsumeAmount));
                         }
                         else if (clientCardBal < fCountingCardAmount && clientCardBal < (fCountingCardAmount + fUsedScore))
                         {
-                            str.AppendLine("储值余额不足");
+                            errors.AppendLine("储值余额不足");
                         }
                         else if (clientCardBal < (fCountingCardAmount + fUsedScore))
                         {
-                            str.AppendLine("储值金额与积分兑换额度不足");
+                            errors.AppendLine("储值金额与积分兑换额度不足");
                         }
 
                         string aaaa = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
@@ -549,15 +549,15 @@ namespace IxbeNo.DE.App.Core.CRM
                         // message is added to the collected errors.
                         if (cleck.Any(r => Convert.ToInt32(r["FIsSufficient"]) == 1))
                         {
-                            str.AppendLine(cleck[0]["FErrMs"].ToString());
+                            errors.AppendLine(cleck[0]["FErrMs"].ToString());
                         }
                     }
                 }
                 else
                 {
                     // An unknown card number is only recorded as a message here. The booking below
-                    // still receives str.
-                    str.AppendLine($@"CRM会员卡:{cardNumber}不存在。");
+                    // still receives errors.
+                    errors.AppendLine($@"CRM会员卡:{cardNumber}不存在。");
                 }
                 string finishTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 cj["FCARDNUMBER"] = cardNumber;//卡号
@@ -621,7 +621,7 @@ namespace IxbeNo.DE.App.Core.CRM
                         // The card lock is taken inside the transaction and released in finally on
                         // every path, including thrown errors.
                         LockCard(ctx, cardNumber, Convert.ToInt64(cj["FGuestCardId"]), ref lockNumbers);
-                        cardJournalService.ConsumeCard(ctx, cj, objType, out resultInfoList, out CouponList, str);
+                        cardJournalService.ConsumeCard(ctx, cj, objType, out resultInfoList, out CouponList, errors);
                         // Reads resultInfoList[0], so the booking call must return at least one
                         // result.
                         ChargeCreateCurrentCoupon(ctx, resultInfoList[0].CouponNumber, ref couponNumList, activityRewardList, questionnaireReward);

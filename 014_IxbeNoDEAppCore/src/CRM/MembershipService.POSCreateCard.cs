@@ -377,14 +377,14 @@ namespace IxbeNo.DE.App.Core.CRM
 											insert into T_CRM_GUESTCARD_ISSUE
 											(FISSUEPKID, FID, FISSUEORGID, FISSUEMAN, FISSUEDATE) 
 											values {0} ;";
-            StringBuilder str = new StringBuilder();
+            StringBuilder issueOrgValues = new StringBuilder();
             foreach (int outOrgId in outOrgIds)
             {
-                str.AppendLine(string.Format(@"(NEWID(), @IssueGuestCardId, {0}, {1}, GETDATE()),", outOrgId, ctx.UserId));
+                issueOrgValues.AppendLine(string.Format(@"(NEWID(), @IssueGuestCardId, {0}, {1}, GETDATE()),", outOrgId, ctx.UserId));
             }
-            if (str.Length > 0)
+            if (issueOrgValues.Length > 0)
             {
-                string outOrgStr = str.ToString().TrimEnd();
+                string outOrgStr = issueOrgValues.ToString().TrimEnd();
                 sqlArray.Add(new SqlObject(string.Format(updateCardOrgsql, outOrgStr.Substring(0, outOrgStr.Length - 1)),
                     new List<SqlParam>() { new SqlParam("@FGUESTCARDNUMBER", KDDbType.String, guestCardNo)}));
             }
