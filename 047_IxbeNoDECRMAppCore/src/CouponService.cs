@@ -637,7 +637,7 @@ namespace IxbeNo.DE.CRM.App.Core
                 throw new Exception("取券FID失败!");
             }
             //产生新券
-            string strSql2 = "";
+            string createCouponSql = "";
             List<SqlParam> lstParam = null;
             // A null FRADIOGROUP falls through to sequential numbering.
             if (batchRule["FRADIOGROUP"] != null && batchRule["FRADIOGROUP"].ToString() == "2")
@@ -653,7 +653,7 @@ namespace IxbeNo.DE.CRM.App.Core
                 // random digits. The coupon is written already fetched and distributed ('B'/'B').
                 // The same script also adds the language row and increments FDISTRIBUTEDQTY on the
                 // rule.
-                strSql2 = @"/*dialect*/
+                createCouponSql = @"/*dialect*/
                 declare @COUPONNUMBER varchar(32);
                 select @COUPONNUMBER= RIGHT('00000000'+CONVERT(varchar(10),@MaxId),8)+RIGHT(100000000000 + CONVERT(bigint, ABS(CHECKSUM(NEWID()))),@RANDOMLENGTH ); 
 
@@ -859,7 +859,7 @@ update T_CRM_CouponBatchCreate set FDISTRIBUTEDQTY = ISNULL(FDISTRIBUTEDQTY,0) +
                 // all.
                 using (var scope = new KDTransactionScope(TransactionScopeOption.Required))
                 {
-                    DBUtils.ExecuteBatch(ctx, new List<SqlObject>() { new SqlObject(strSql2, lstParam) });
+                    DBUtils.ExecuteBatch(ctx, new List<SqlObject>() { new SqlObject(createCouponSql, lstParam) });
                     scope.Complete();
                 }
             }
@@ -874,7 +874,7 @@ update T_CRM_CouponBatchCreate set FDISTRIBUTEDQTY = ISNULL(FDISTRIBUTEDQTY,0) +
                     // rule plus one; a rule with no coupons yet starts at FSTART. STR pads with
                     // spaces, which REPLACE turns into zeros. For example, prefix "A", length 5
                     // and existing A00041 give A00042.
-                    strSql2 = @"/*dialect*/	                            
+                    createCouponSql = @"/*dialect*/	                            
                 declare @COUPONNUMBER varchar(32);
 if ISNULL((select max(cast(SUBSTRING(FNUMBER, LEN(@FPrefix)+1, @FValueLen) as int))+1 from T_CRM_Coupon where FBATCHRULEID=@FBATCHRULEID), 0) > 0
 	select @COUPONNUMBER = ISNULL(@FPrefix,'')+ REPLACE(str(max(cast(SUBSTRING(FNUMBER, LEN(@FPrefix)+1, @FValueLen) as int))+1, @FValueLen),space(1), 0) + ISNULL(@FAppendix,'')
@@ -1066,7 +1066,7 @@ update T_CRM_CouponBatchCreate set FDISTRIBUTEDQTY = ISNULL(FDISTRIBUTEDQTY,0) +
                     lstParam.Add(lstFENDTIME);
                     using (var scope = new KDTransactionScope(TransactionScopeOption.Required))
                     {
-                        DBUtils.ExecuteBatch(ctx, new List<SqlObject>() { new SqlObject(strSql2, lstParam) });
+                        DBUtils.ExecuteBatch(ctx, new List<SqlObject>() { new SqlObject(createCouponSql, lstParam) });
                         scope.Complete();
                     }
                 }
@@ -1075,7 +1075,7 @@ update T_CRM_CouponBatchCreate set FDISTRIBUTEDQTY = ISNULL(FDISTRIBUTEDQTY,0) +
             // FState packs the three status letters, where 'A' is 0 and 'B' is 1: fetch +
             // 2×distribute + 4×use. A new coupon that is fetched, distributed and unused gives 1 +
             // 2 + 0 = 3. FEndTime comes back as a decimal day count.
-            string strSql3 = string.Format(@"/*dialect*/ select A.FID,AL.FName as FCouponName,A.FNumber FCouponNo,A.FCouponType,EL.FCAPTION as FCouponTypeName
+            string couponListSql = string.Format(@"/*dialect*/ select A.FID,AL.FName as FCouponName,A.FNumber FCouponNo,A.FCouponType,EL.FCAPTION as FCouponTypeName
 ,A.FDenomination
 ,A.FDiscRate
 ,A.FDiscAmt
@@ -1105,7 +1105,7 @@ update T_CRM_CouponBatchCreate set FDISTRIBUTEDQTY = ISNULL(FDISTRIBUTEDQTY,0) +
              , maxId, guestId, batchRuleId);
             // The inner joins on the coupon-type enum drop the row when the type has no Chinese
             // caption, and then null is returned even though the coupon was inserted.
-            var coupons = DBUtils.ExecuteDynamicObject(ctx, strSql3);
+            var coupons = DBUtils.ExecuteDynamicObject(ctx, couponListSql);
             if (coupons.Count <= 0)
             {
                 return null;
@@ -1195,7 +1195,7 @@ update T_CRM_CouponBatchCreate set FDISTRIBUTEDQTY = ISNULL(FDISTRIBUTEDQTY,0) +
                 throw new Exception("取券FID失败!");
             }
             //产生新券
-            string strSql2 = "";
+            string createCouponSql = "";
             List<SqlParam> lstParam = null;
             if (batchRule["FRADIOGROUP"] != null && batchRule["FRADIOGROUP"].ToString() == "2")
             {
@@ -1206,7 +1206,7 @@ update T_CRM_CouponBatchCreate set FDISTRIBUTEDQTY = ISNULL(FDISTRIBUTEDQTY,0) +
                 }
                 // 随机段长度
                 int remainLength = MaxIdLength - 8;
-                strSql2 = @"/*dialect*/
+                createCouponSql = @"/*dialect*/
                 declare @COUPONNUMBER varchar(32);
                 select @COUPONNUMBER= RIGHT('00000000'+CONVERT(varchar(10),@MaxId),8)+RIGHT(100000000000 + CONVERT(bigint, ABS(CHECKSUM(NEWID()))),@RANDOMLENGTH ); 
 
@@ -1352,7 +1352,7 @@ update T_CRM_CouponBatchCreate set FDISTRIBUTEDQTY = ISNULL(FDISTRIBUTEDQTY,0) +
 
                 using (var scope = new KDTransactionScope(TransactionScopeOption.Required))
                 {
-                    DBUtils.ExecuteBatch(ctx, new List<SqlObject>() { new SqlObject(strSql2, lstParam) });
+                    DBUtils.ExecuteBatch(ctx, new List<SqlObject>() { new SqlObject(createCouponSql, lstParam) });
                     scope.Complete();
                 }
             }
@@ -1361,7 +1361,7 @@ update T_CRM_CouponBatchCreate set FDISTRIBUTEDQTY = ISNULL(FDISTRIBUTEDQTY,0) +
                 // lockCoupondt is static, so this serializes across every caller in the process.
                 lock (lockCoupondt)
                 {
-                    strSql2 = @"/*dialect*/	                            
+                    createCouponSql = @"/*dialect*/	                            
                 declare @COUPONNUMBER varchar(32);
 if ISNULL((select max(cast(SUBSTRING(FNUMBER, LEN(@FPrefix)+1, @FValueLen) as int))+1 from T_CRM_Coupon where FBATCHRULEID=@FBATCHRULEID), 0) > 0
 	select @COUPONNUMBER = ISNULL(@FPrefix,'')+ REPLACE(str(max(cast(SUBSTRING(FNUMBER, LEN(@FPrefix)+1, @FValueLen) as int))+1, @FValueLen),space(1), 0) + ISNULL(@FAppendix,'')
@@ -1510,13 +1510,13 @@ update T_CRM_CouponBatchCreate set FDISTRIBUTEDQTY = ISNULL(FDISTRIBUTEDQTY,0) +
 
                     using (var scope = new KDTransactionScope(TransactionScopeOption.Required))
                     {
-                        DBUtils.ExecuteBatch(ctx, new List<SqlObject>() { new SqlObject(strSql2, lstParam) });
+                        DBUtils.ExecuteBatch(ctx, new List<SqlObject>() { new SqlObject(createCouponSql, lstParam) });
                         scope.Complete();
                     }
                 }
 
             }
-            string strSql3 = string.Format(@"/*dialect*/ select A.FID,AL.FName as FCouponName,A.FNumber FCouponNo,A.FCouponType,EL.FCAPTION as FCouponTypeName
+            string couponListSql = string.Format(@"/*dialect*/ select A.FID,AL.FName as FCouponName,A.FNumber FCouponNo,A.FCouponType,EL.FCAPTION as FCouponTypeName
 ,A.FDenomination
 ,A.FDiscRate
 ,A.FDiscAmt
@@ -1545,7 +1545,7 @@ update T_CRM_CouponBatchCreate set FDISTRIBUTEDQTY = ISNULL(FDISTRIBUTEDQTY,0) +
 			where A.FID={0} and FGuestID={1} and FBATCHRULEID={2};"
                  , maxId, guestId, batchRuleId);
             // The result table may have zero rows; callers must check Rows.Count as well as null.
-            var couponsDt = DBUtils.ExecuteDataSet(ctx, strSql3).Tables[0];
+            var couponsDt = DBUtils.ExecuteDataSet(ctx, couponListSql).Tables[0];
             if (couponsDt == null)
             {
                 return null;
@@ -1670,21 +1670,21 @@ update T_CRM_CouponBatchCreate set FDISTRIBUTEDQTY = ISNULL(FDISTRIBUTEDQTY,0) +
             {
                 // BETWEEN on strings matches numeric order only because LEN is fixed and every
                 // value is zero-padded to the same width.
-                string number1 = lStart.ToString().PadLeft((int)lValueLen, '0');
-                string number2 = lEnd.ToString().PadLeft((int)lValueLen, '0');
+                string startNumber = lStart.ToString().PadLeft((int)lValueLen, '0');
+                string endNumber = lEnd.ToString().PadLeft((int)lValueLen, '0');
                 fnumberWhere = string.Format(" LEN(FNUMBER) = {0} AND FNUMBER BETWEEN @FRangeStart AND @FRangeEnd", lValueLen);
-                rangeStart = number1;
-                rangeEnd = number2;
+                rangeStart = startNumber;
+                rangeEnd = endNumber;
             }
             else if (!isPrefixEmpty && isSufixEmpty == true)
             {
                 //由于前缀的长度是是物理设置的如:A00000,B0000000等应组织为[Where FNUMBER LIKE 'A%' AND LEN(FNUMBER) = 5 AND FNUMBER BETWEEN 'A00000' AND 'A99999']
-                string number1 = strPrefix + lStart.ToString().PadLeft((int)lValueLen, '0');
-                string number2 = strPrefix + lEnd.ToString().PadLeft((int)lValueLen, '0');
+                string startNumber = strPrefix + lStart.ToString().PadLeft((int)lValueLen, '0');
+                string endNumber = strPrefix + lEnd.ToString().PadLeft((int)lValueLen, '0');
                 long singleNumberLen = lValueLen + strPrefix.Length;
                 fnumberWhere = string.Format("FNUMBER LIKE @FNumber AND LEN(FNUMBER) = {0} AND FNUMBER BETWEEN @FRangeStart AND @FRangeEnd", singleNumberLen);
-                rangeStart = number1;
-                rangeEnd = number2;
+                rangeStart = startNumber;
+                rangeEnd = endNumber;
                 // The LIKE pattern is narrowed to the prefix alone, so it does not pick up the
                 // trailing % and suffix from the default pattern.
                 tempFnumberCondition = strPrefix + "%";
@@ -1693,12 +1693,12 @@ update T_CRM_CouponBatchCreate set FDISTRIBUTEDQTY = ISNULL(FDISTRIBUTEDQTY,0) +
             else if (isPrefixEmpty && !isSufixEmpty)
             {
                 //只有后缀时按后缀通配并限定长度和区间
-                string number1 = lStart.ToString().PadLeft((int)lValueLen, '0') + strAppendfix;
-                string number2 = lEnd.ToString().PadLeft((int)lValueLen, '0') + strAppendfix;
+                string startNumber = lStart.ToString().PadLeft((int)lValueLen, '0') + strAppendfix;
+                string endNumber = lEnd.ToString().PadLeft((int)lValueLen, '0') + strAppendfix;
                 long singleNumberLen = lValueLen + strAppendfix.Length;
                 fnumberWhere = string.Format("FNUMBER LIKE @FNumber AND LEN(FNUMBER) = {0} AND FNUMBER BETWEEN @FRangeStart AND @FRangeEnd", singleNumberLen);
-                rangeStart = number1;
-                rangeEnd = number2;
+                rangeStart = startNumber;
+                rangeEnd = endNumber;
                 // The leading % plus a fixed LEN pins the suffix to the end of the number.
                 tempFnumberCondition = "%" + strAppendfix;
             }
@@ -1791,11 +1791,11 @@ update T_CRM_CouponBatchCreate set FDISTRIBUTEDQTY = ISNULL(FDISTRIBUTEDQTY,0) +
         /// <returns></returns>  
         public int GetGuestHasCouponCount(Context ctx, int batchRuleId, int guestId)
         {
-            string strSql2 = string.Format(@"/*dialect*/select count(0) from T_CRM_COUPON  c
+            string countSql = string.Format(@"/*dialect*/select count(0) from T_CRM_COUPON  c
 						where c.FGuestID  = {0} and FBATCHRULEID={1} group by FGuestID;", guestId, batchRuleId);
             // GROUP BY returns no row when the member has none, and then the default 0 is
             // returned.
-            return DBUtils.ExecuteScalar<int>(ctx, strSql2, 0);
+            return DBUtils.ExecuteScalar<int>(ctx, countSql, 0);
         }
 
         /// <summary>
