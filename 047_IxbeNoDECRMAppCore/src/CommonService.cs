@@ -83,8 +83,8 @@ namespace IxbeNo.DE.CRM.App.Core
  inner join   (select t.FGUESTCARDID ,sum(FFREEZEPRESENT) FFREEZEPRESENT  From T_CRM_CARDFREEZEFUNDS t Where  t.FUNFREEZECONDITION='2' and t.FFREEZESTATE='1' and  DateDiff(month, t.FUNFREEZEDATETIME, GetDate()) = 0 group by t.FGUESTCARDID) b on b.FGUESTCARDID=a.FID");
             sqlList.Add(sql);
 
-            var sql1 = string.Format(@"/*dialect*/  update T_CRM_CARDFREEZEFUNDS set FFREEZESTATE='2' ,  FUNFREEZEDATETIME= GetDate() where FUNFREEZECONDITION='2' and FFREEZESTATE='1' and  DateDiff(month, FUNFREEZEDATETIME, GetDate()) = 0");
-            sqlList.Add(sql1);
+            var unfreezeStateSql = string.Format(@"/*dialect*/  update T_CRM_CARDFREEZEFUNDS set FFREEZESTATE='2' ,  FUNFREEZEDATETIME= GetDate() where FUNFREEZECONDITION='2' and FFREEZESTATE='1' and  DateDiff(month, FUNFREEZEDATETIME, GetDate()) = 0");
+            sqlList.Add(unfreezeStateSql);
 
            
             // Both updates run in one transaction, so balances and freeze states change together.
@@ -163,8 +163,8 @@ namespace IxbeNo.DE.CRM.App.Core
                         var sql = @"/*dialect*/ select ISNULL(MAX(FID)+10, 1) from T_CRM_Coupon;";
                         int fid = DBUtils.ExecuteScalar<int>(ctx, sql, 0);
 
-                        var sql2 = @"/*dialect*/ select ISNULL(MAX(FPKID)+10, 1) from T_CRM_Coupon_L;";
-                        int flid = DBUtils.ExecuteScalar<int>(ctx, sql2, 0);
+                        var couponLangIdSql = @"/*dialect*/ select ISNULL(MAX(FPKID)+10, 1) from T_CRM_Coupon_L;";
+                        int flid = DBUtils.ExecuteScalar<int>(ctx, couponLangIdSql, 0);
                         for (int j = 0; j < 500; j++)
                         {
                             CouponIdQuenceDic[ctx.DBId].Enqueue(new int[] { fid + j, flid + j });
