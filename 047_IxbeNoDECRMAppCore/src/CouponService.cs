@@ -1579,15 +1579,15 @@ update T_CRM_CouponBatchCreate set FDISTRIBUTEDQTY = ISNULL(FDISTRIBUTEDQTY,0) +
             //2.调用产生券方法
             for (int i = 0; i < count; i++)
             {
-                DynamicObject obj = null;
+                DynamicObject coupon = null;
                 try
                 {
                     // The source type is "2", with no receipt and no prize flag. The app name and
                     // app id are passed in that order to CreateCoupon's name and appid parameters.
-                    obj = CreateCoupon(ctx, batchRuleId, guestId, journalId, 0, "2", publicAppName, publicAppId, "");
-                    if (obj != null)
+                    coupon = CreateCoupon(ctx, batchRuleId, guestId, journalId, 0, "2", publicAppName, publicAppId, "");
+                    if (coupon != null)
                     {
-                        coupons.Add(obj);
+                        coupons.Add(coupon);
                     }
                 }
                 catch (Exception ex)
@@ -1718,9 +1718,9 @@ update T_CRM_CouponBatchCreate set FDISTRIBUTEDQTY = ISNULL(FDISTRIBUTEDQTY,0) +
             var objs = DBUtils.ExecuteDynamicObject(ctx, strSql, null, null, CommandType.Text, lstParam.ToArray<SqlParam>());
             if (objs.Count > 0)
             {
-                DynamicObject obj = objs[0];
-                long fMax = Convert.ToInt64(obj["FMax"]);
-                long fMin = Convert.ToInt64(obj["FMin"]);
+                DynamicObject rangeRow = objs[0];
+                long fMax = Convert.ToInt64(rangeRow["FMax"]);
+                long fMin = Convert.ToInt64(rangeRow["FMin"]);
                 // Ranges overlap when the stored [min, max] intersects [lStart, lEnd]. For
                 // example, stored 100–200 against a request of 150–300 returns 1, while a request
                 // of 201–300 returns 0. Gaps inside the stored range also count as overlap.
