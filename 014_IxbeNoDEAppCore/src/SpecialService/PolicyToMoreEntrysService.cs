@@ -182,7 +182,7 @@ namespace IxbeNo.DE.App.Core.SpecialService
                 // First throws if the current row's sub-list has no entry with this organization
                 // id. The loaded organizations come from ids read out of these same selected rows,
                 // so a match is expected.
-                DynamicObject dyComp = ((DynamicObjectCollection)curEntry[subEntityKey]).First(x => ((object)x[stroeOrm + "_Id"]).ToString() == ((object)compl["id"]).ToString());
+                DynamicObject dyComp = ((DynamicObjectCollection)curEntry[subEntityKey]).First(x => x[stroeOrm + "_Id"].ToString() == compl["id"].ToString());
                 complectStore.Add(dyComp);
             }
             //等待共享前的所有仓库
@@ -224,7 +224,7 @@ namespace IxbeNo.DE.App.Core.SpecialService
                 // rows, and the count fixes where new rows are inserted further down.
                 for (int i = storeList.Count-1; i >=0; i--)
                 {
-                    if (((object)storeList[i][stroeOrm + "_Id"]).ToString().Equals("0"))
+                    if (storeList[i][stroeOrm + "_Id"].ToString().Equals("0"))
                     {
                         countZero++;
                     }
@@ -234,7 +234,7 @@ namespace IxbeNo.DE.App.Core.SpecialService
                     // A target row gets an organization only when no row in its sub-list already
                     // has the same id. Running the action twice therefore adds nothing new.
                     var filterPros = from x in storeList
-                                         where ((object)x[stroeOrm + "_Id"]).ToString() == ((object)tempStore[stroeOrm + "_Id"]).ToString()
+                                         where x[stroeOrm + "_Id"].ToString() == tempStore[stroeOrm + "_Id"].ToString()
                                          select x;
                     if (ListUtils.IsEmpty(filterPros))
                     {
@@ -397,7 +397,7 @@ namespace IxbeNo.DE.App.Core.SpecialService
             DynamicObjectCollection props = (DynamicObjectCollection)((IDynamicFormModel)view.Model).DataObject[entityKey];
             foreach (var compl in orgsObjs)
             {
-                DynamicObject dyComp = ((DynamicObjectCollection)curEntry[subEntityKey]).First(x => ((object)x[stroeOrm+"_Id"]).ToString() == ((object)compl["id"]).ToString());
+                DynamicObject dyComp = ((DynamicObjectCollection)curEntry[subEntityKey]).First(x => x[stroeOrm+"_Id"].ToString() == compl["id"].ToString());
                 complectStore.Add(dyComp);
             }
             //等待共享前的所有仓库
@@ -446,7 +446,7 @@ namespace IxbeNo.DE.App.Core.SpecialService
                     {
                         // An id that appears in several rows puts each of those rows on the list,
                         // so every duplicate is removed.
-                        if (((object)storeList[i][stroeOrm + "_Id"]).ToString() == ((object)tempStore[stroeOrm + "_Id"]).ToString())
+                        if (storeList[i][stroeOrm + "_Id"].ToString() == tempStore[stroeOrm + "_Id"].ToString())
                         {
                             willDelDy.Add(storeList[i]);
                         }
