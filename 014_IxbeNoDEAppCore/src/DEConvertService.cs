@@ -51,7 +51,7 @@ namespace IxbeNo.DE.App.Core
                     String REMARK = obj.ToString();
                     foreach (DynamicObject item in dynamicObjectCollection)
                     {
-                        if (((object)item["Fnumber"]).ToString() == REMARK && ((object)item["FUSEORGID"]).ToString() == ((object)billHead[actOrgIdOrm + "_id"]).ToString())//客户编码 ，使用组织ID
+                        if (item["Fnumber"].ToString() == REMARK && item["FUSEORGID"].ToString() == billHead[actOrgIdOrm + "_id"].ToString())//客户编码 ，使用组织ID
                         {
                             long FCUSTID = Convert.ToInt64(item["FCUSTID"]);
                             SetFieldById(ctx, billHead, viewService, contactUnit, FCUSTID);
@@ -753,7 +753,7 @@ WHERE TCG.Fnumber = '{Fnumber}' AND TBC.FUSEORGID = {orgId} ";
             var cols = DBUtils.ExecuteDynamicObject(ctx, sql);
             if (cols.Count() > 0)
             {
-                List<string> names = cols.Select(x => ((object)x["FNAME"]).ToString()).ToList();
+                List<string> names = cols.Select(x => x["FNAME"].ToString()).ToList();
                 throw new KDException("", "组织(" + string.Join(",", names) + ")未设置组织业务关系(销售-结算)对应默认受托组织，请用administrator登录设置");
             }
         }
@@ -785,7 +785,7 @@ WHERE TCG.Fnumber = '{Fnumber}' AND TBC.FUSEORGID = {orgId} ";
 
             if (cols.Count() > 0)
             {
-                List<string> names = cols.Select(x => ((object)x["FNAME"]).ToString()).ToList();
+                List<string> names = cols.Select(x => x["FNAME"].ToString()).ToList();
                 throw new KDException("", "组织(" + string.Join(",", names) + ")未设置组织业务关系(结算-收付)对应默认受托组织，请用administrator登录设置");
             }
         }
@@ -812,7 +812,7 @@ WHERE TCG.Fnumber = '{Fnumber}' AND TBC.FUSEORGID = {orgId} ";
 
             if (cols.Count() > 0)
             {
-                List<string> names = cols.Select(x => ((object)x["FNAME"]).ToString()).ToList();
+                List<string> names = cols.Select(x => x["FNAME"].ToString()).ToList();
                 throw new KDException("", "组织(" + string.Join(",", names) + ")未设置组织业务关系(结算-收付)对应默认受托组织，请用administrator登录设置");
             }
         }
@@ -848,7 +848,7 @@ WHERE TCG.Fnumber = '{Fnumber}' AND TBC.FUSEORGID = {orgId} ";
 
             if (cols.Count() > 0)
             {
-                List<string> names = cols.Select(x => ((object)x["FNAME"]).ToString()).ToList();
+                List<string> names = cols.Select(x => x["FNAME"].ToString()).ToList();
                 throw new KDException("", "组织(" + string.Join(",", names) + ")未在应收款模块初始化启用日期设置，请先进行设置");
             }
         }
@@ -872,7 +872,7 @@ WHERE TCG.Fnumber = '{Fnumber}' AND TBC.FUSEORGID = {orgId} ";
 
             if (cols.Count() > 0)
             {
-                List<string> names = cols.Select(x => ((object)x["FNAME"]).ToString()).ToList();
+                List<string> names = cols.Select(x => x["FNAME"].ToString()).ToList();
                 throw new KDException("", "组织(" + string.Join(",", names) + ")未在应收款模块初始化启用日期设置，请先进行设置");
             }
         }
