@@ -72,7 +72,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 }
                 var objCardFrom = odsCardFrom[0];
                 CardCommon.VerifyCardStatus(objCardFrom);
-                LockCard(ctx, ((object)objCardFrom["FGuestCardNo"]).ToString(), guestCardId, ref lockKeys);
+                LockCard(ctx, objCardFrom["FGuestCardNo"].ToString(), guestCardId, ref lockKeys);
                 //加锁后重新读取卡余额
                 odsCardFrom = GetGuestCardObject(ctx, (int)orgId, " and " + cdFrom.GetWhereStr("t"));
                 objCardFrom = odsCardFrom[0];
