@@ -80,10 +80,10 @@ namespace IxbeNo.DE.App.Core.Entry
       // property names (for example "FOrgId" for FOrgID and lower-case "fprincipalbalance"), so
       // any reader must use these exact keys.
       info.AddValue("FOrgId", this.FOrgID);
-      info.AddValue("FPOSFlowId", (object) this.FPOSFlowId);
+      info.AddValue("FPOSFlowId", this.FPOSFlowId);
       info.AddValue("FGuestCardId", this.FGuestCardID);
-      info.AddValue("FCardNumber", (object) this.FCardNumber);
-      info.AddValue("FDirectionId", (object) this.FDirectionID);
+      info.AddValue("FCardNumber", this.FCardNumber);
+      info.AddValue("FDirectionId", this.FDirectionID);
       info.AddValue("FLastCurrentBalance", this.FLastCurrentBalance);
       info.AddValue("FLastPrincipalBalance", this.FLastPrincipalBalance);
       info.AddValue("FLastPresentBalance", this.FLastPresentBalance);
