@@ -48,12 +48,12 @@ namespace IxbeNo.DE.App.Core.CRM
             // name and kind are read directly and need to be present in the posted JSON.
             contact.PostData.HandleToken((tk) =>
             {
-                fid = tk.getFromJToken2Key("id", (long)0);
+                fid = tk.getFromJToken2Key("id", 0L);
                 FCouponMedium = tk["FCouponMedium"].ToString();
                 name = tk["name"].ToString();
                 FCouponKind = tk["FCouponKind"].ToString();
-                filterOutdated = tk.getFromJToken2Key("filterOutdated", (int)0);
-                FGuestId = tk.getFromJToken2Key("GuestId", (int)0);
+                filterOutdated = tk.getFromJToken2Key("filterOutdated", 0);
+                FGuestId = tk.getFromJToken2Key("GuestId", 0);
                 fPublicAppId = tk.getFromJToken2Key("fConsumePointPublicAppId", "");
             });
             if (fid > 0)
