@@ -2126,7 +2126,7 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
             CRMAccessParamInfo accessParam = new CRMAccessParamInfo();
 
             //访问URL 请求地址
-            var objUrl = SystemParameterServiceHelper.GetParamter(ctx, (long)0, 0, "JALMEREN_DevelopParameters", "FO2OUrl");
+            var objUrl = SystemParameterServiceHelper.GetParamter(ctx, 0L, 0, "JALMEREN_DevelopParameters", "FO2OUrl");
             if (objUrl != null)
             {
                 accessParam.Url = objUrl.ToString();
@@ -2134,13 +2134,13 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
             }
 
             //client_id
-            var objClient_Id = SystemParameterServiceHelper.GetParamter(ctx, (long)0, 0, "JALMEREN_DevelopParameters", "FO2OClientID");
+            var objClient_Id = SystemParameterServiceHelper.GetParamter(ctx, 0L, 0, "JALMEREN_DevelopParameters", "FO2OClientID");
             if (objClient_Id != null)
             {
                 accessParam.ClientID = objClient_Id.ToString();
             }
 
-            var objToken = SystemParameterServiceHelper.GetParamter(ctx, (long)0, 0, "JALMEREN_DevelopParameters", "FO2OToken");
+            var objToken = SystemParameterServiceHelper.GetParamter(ctx, 0L, 0, "JALMEREN_DevelopParameters", "FO2OToken");
             if (objToken != null) accessParam.Token = objToken.ToString();
 
             return accessParam;
@@ -2189,7 +2189,7 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
             PlatformAccessParamInfo accessParam = new PlatformAccessParamInfo();
 
             //平台URL
-            var objUrl = SystemParameterServiceHelper.GetParamter(ctx, (long)0, 0, "JALMEREN_DevelopParameters", "FPlatformUrl");
+            var objUrl = SystemParameterServiceHelper.GetParamter(ctx, 0L, 0, "JALMEREN_DevelopParameters", "FPlatformUrl");
             if (objUrl != null)
             {
                 accessParam.PlatUrl = objUrl.ToString();
@@ -2197,7 +2197,7 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
             }
 
             //本地版POS
-            var objIsLocalPos = SystemParameterServiceHelper.GetParamter(ctx, (long)0, 0, "JALMEREN_DevelopParameters", "FUseLocal");
+            var objIsLocalPos = SystemParameterServiceHelper.GetParamter(ctx, 0L, 0, "JALMEREN_DevelopParameters", "FUseLocal");
             // Cloud mode, where FUseLocal is absent or false, reuses the platform URL as the POS
             // URL. Local mode reads FLocalPosUrl and adds a trailing slash the same way.
             if (objIsLocalPos == null || !Convert.ToBoolean(objIsLocalPos))
@@ -2209,7 +2209,7 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
             {
                 accessParam.IsLocalPos = true;
                 //本地版POS，取POS接口地址
-                var objPosUrl = SystemParameterServiceHelper.GetParamter(ctx, (long)0, 0, "JALMEREN_DevelopParameters", "FLocalPosUrl");
+                var objPosUrl = SystemParameterServiceHelper.GetParamter(ctx, 0L, 0, "JALMEREN_DevelopParameters", "FLocalPosUrl");
                 if (objPosUrl != null)
                 {
                     accessParam.Url = objPosUrl.ToString();
@@ -2218,26 +2218,26 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
             }
 
             // 访问域
-            var objAppId = SystemParameterServiceHelper.GetParamter(ctx, (long)0, 0, "JALMEREN_DevelopParameters", "FPlatformAppID");
+            var objAppId = SystemParameterServiceHelper.GetParamter(ctx, 0L, 0, "JALMEREN_DevelopParameters", "FPlatformAppID");
             if (objAppId != null) accessParam.AppId = objAppId.ToString();
 
-            var objToken = SystemParameterServiceHelper.GetParamter(ctx, (long)0, 0, "JALMEREN_DevelopParameters", "FPlatformToken");
+            var objToken = SystemParameterServiceHelper.GetParamter(ctx, 0L, 0, "JALMEREN_DevelopParameters", "FPlatformToken");
             if (objToken != null) accessParam.Token = objToken.ToString();
 
-            var objCompanyId = SystemParameterServiceHelper.GetParamter(ctx, (long)0, 0, "JALMEREN_DevelopParameters", "FKDCustomerID");
+            var objCompanyId = SystemParameterServiceHelper.GetParamter(ctx, 0L, 0, "JALMEREN_DevelopParameters", "FKDCustomerID");
             if (objCompanyId != null) accessParam.CompanyId = objCompanyId.ToString();
 
-            var objCompanyNo = SystemParameterServiceHelper.GetParamter(ctx, (long)0, 0, "JALMEREN_DevelopParameters", "FKDCustomerNo");
+            var objCompanyNo = SystemParameterServiceHelper.GetParamter(ctx, 0L, 0, "JALMEREN_DevelopParameters", "FKDCustomerNo");
             if (objCompanyNo != null) accessParam.CompanyNo = objCompanyNo.ToString();
 
-            var objCloudUrl = SystemParameterServiceHelper.GetParamter(ctx, (long)0, 0, "JALMEREN_DevelopParameters", "FCloudUrl");
+            var objCloudUrl = SystemParameterServiceHelper.GetParamter(ctx, 0L, 0, "JALMEREN_DevelopParameters", "FCloudUrl");
             if (objCloudUrl != null) accessParam.CloudUrl = objCloudUrl.ToString();
 
             // FCloudUser is stored as a data object, and its Name is used as the user text.
-            var objCloudUser = (DynamicObject)SystemParameterServiceHelper.GetParamter(ctx, (long)0, 0, "JALMEREN_DevelopParameters", "FCloudUser");
+            var objCloudUser = (DynamicObject)SystemParameterServiceHelper.GetParamter(ctx, 0L, 0, "JALMEREN_DevelopParameters", "FCloudUser");
             if (objCloudUser != null) accessParam.CloudUser = objCloudUser["Name"].ToString();
 
-            var objCloudUserPassword = SystemParameterServiceHelper.GetParamter(ctx, (long)0, 0, "JALMEREN_DevelopParameters", "FCloudUserPassWord");
+            var objCloudUserPassword = SystemParameterServiceHelper.GetParamter(ctx, 0L, 0, "JALMEREN_DevelopParameters", "FCloudUserPassWord");
             if (objCloudUserPassword != null) accessParam.CloudUserPassWord = objCloudUserPassword.ToString();
 
             return accessParam;
