@@ -260,7 +260,7 @@ WHERE RH.FUSEORGID = {0} AND RH.FFORBIDSTATUS = 'A'  And SE.FISENABLE='1' AND RH
 			// A missing or non-positive organisation is rejected with code 302 before any query
 			// runs.
 			if (orgId <= 0)
-				throw new CustomerException(302, "");
+				throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "");
 			var dt = GetScoreExchangeSchemaGroup(ctx, orgId, guestId, date, guestLevelId, cardTypeId);
 			response.ReturnValue = dt;
 			response.Result = dt.Rows.Count > 0;
@@ -314,7 +314,7 @@ WHERE RH.FUSEORGID = {0} AND RH.FFORBIDSTATUS = 'A'  And SE.FISENABLE='1' AND RH
                         {4}
                         ";
 			if (orgId <= 0)
-				throw new CustomerException(302, "");
+				throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "");
 			String extraColumns = string.Empty;
 			String extraJoins = string.Empty;
 			String levelAndCardTypeFilter = string.Empty;

@@ -210,12 +210,12 @@ namespace IxbeNo.DE.App.Core.CRM
 
             if (orgId <= 0 || string.IsNullOrEmpty(couponNo))
             {
-                throw new CustomerException(302);
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS);
             }
             var table = GetCoupon(ctx, 0, couponNo);
             if (table.Rows.Count <= 0)
             {
-                throw new CustomerException(412);
+                throw new CustomerException(MessageHelper.ERROR_COUPONNOTFOUND);
             }
             var row = table.Rows[0];
 
@@ -304,7 +304,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 int isCheck = DBUtils.ExecuteScalar<int>(ctx, sqlIsCheck, 0, new SqlParam("@FNumber", KDDbType.String, couponNo));
                 if (isCheck < 0 || isCheck == 0)
                 {
-                    throw new CustomerException(4121);
+                    throw new CustomerException(MessageHelper.ERROR_COUPONUSENUM);
                 }
 
                 #endregion
@@ -514,7 +514,7 @@ namespace IxbeNo.DE.App.Core.CRM
 
             if (orgId <= 0)
             {
-                throw new CustomerException(302);
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS);
             }
 
             var results = GetScoreExchangeSchema(ctx, orgId, guestId, currentDate, guestLevelId, cardTypeId, publicAppId);

@@ -36,7 +36,7 @@ namespace IxbeNo.DE.App.Core.CRM
 
             if (string.IsNullOrEmpty(couponNo))
             {
-                throw new CustomerException(302, "");
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "");
             }
 
             IxbeNo.DE.Contracts.ResponseInfo responseInfo = new IxbeNo.DE.Contracts.ResponseInfo()

@@ -131,7 +131,7 @@ namespace IxbeNo.DE.App.Core.CRM
 			// the request fails with code 302 before anything is read from the database.
 			if (orgId <= 0 || qty <= 0 || string.IsNullOrEmpty(guestCardNo) || batchRuleId <= 0 || string.IsNullOrEmpty(FPOSFlowId))
 			{
-				throw new CustomerException(302, "");
+				throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "");
 			}
 			// A flow ID already recorded for this organisation and business type means the till
 			// resubmitted. Success with "1" is returned without deducting points or issuing
@@ -155,7 +155,7 @@ namespace IxbeNo.DE.App.Core.CRM
 			DynamicObject dynamicCard = dyc.Count > 0 ? dyc[0] : null;
 			if (dynamicCard == null)
 			{
-				throw new CustomerException(401, "");
+				throw new CustomerException(MessageHelper.ERROR_MEMBERNOTFOUND, "");
 			}
 
 			CardCommon.VerifyCardStatus(dynamicCard);
@@ -310,7 +310,7 @@ namespace IxbeNo.DE.App.Core.CRM
 					// written, so points are never deducted without a journal.
 					if (1 != updatedRows)
 					{
-						throw new CustomerException(424, "");
+						throw new CustomerException(MessageHelper.ERROR_ACCOUNTCHANGED, "");
 					}
 
 					DBUtils.ExecuteBatch(ctx, new List<SqlObject>

@@ -170,7 +170,7 @@ namespace IxbeNo.DE.App.Core.CRM
             // code 302 before any update.
             if (refType < 0 || ids.Count <= 0)
             {
-                throw new CustomerException(302, "");
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "");
             }
             string CouponIds = String.Join(",", ids.ToArray());
             // The integer is turned into the enum without a range check, so a value with no named
@@ -261,7 +261,7 @@ namespace IxbeNo.DE.App.Core.CRM
             // 无规则域发放规则ID参数时抛出异常
             if (batchRuleId <= 0 && guestId <= 0)
             {
-                throw new CustomerException(302, AppExceptionCode.PassingParamsError_Msg);
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, AppExceptionCode.PassingParamsError_Msg);
             }
 
             string where = string.Empty;
@@ -327,7 +327,7 @@ namespace IxbeNo.DE.App.Core.CRM
             // The rule id is required here; the organization filter is optional.
             if (batchRuleId <= 0)
             {
-                throw new CustomerException(302, AppExceptionCode.PassingParamsError_Msg);
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, AppExceptionCode.PassingParamsError_Msg);
             }
 
             // Only coupons with use status B are listed; the left joins keep coupons with no guest

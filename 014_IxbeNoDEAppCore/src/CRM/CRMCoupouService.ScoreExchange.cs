@@ -40,7 +40,7 @@ namespace IxbeNo.DE.App.Core.CRM
             var sql = "/*dialect*/select TSC.FUseOrgId, TSCE.FDate, TSCCE.FCOUPONGUESTLEVELID FGuestLevelId, TADE.FDATAVALUE FGuestLevelName, TSCCE.FCOUPONCARDTYPEID FCardTypeId,\r\n\t\t\t\t\t\t\t\t\t\tTADE1.FDATAVALUE FCardTypeName, TSCCE.FConsumeScore, tcbc.FNAME FCouponName, tcbc.FID FBatchRuleId,tcbc.FCouponMedium, tcbc.FCouponKind, tcbc.FCouponType,\r\n\t\t\t\t\t\t\t\t\t\ttcbc.FDenomination, FDiscRate\r\n, TCBC.FPublicAppId --公众号APPID\r\n, TCBC.FDiscAmt\r\n--,ISNULL(FCouponFoodId,0) FCouponFoodId\r\n--,ISNULL(FDL.FNAME,'') FoodName\r\n,(case when TCBC.FCOUPONTYPE='4' and  TCBC.FISNEW ='1' then (select \r\n\t\t\t\t\t\t\t\t\t\t\t\tFcouponFoodId = (\r\n\t\t\t\t\t\t\t\t\t\t\t\t\tSTUFF((select distinct ','+ CONVERT(varchar,au.FCOUPONFOODID) from T_CRM_CouponExchangeFood au\r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\twhere au.FID=TCBC.FID\tfor xml path('')),1,1,''))\r\n\t\t\t\t\t\t\t\t\t\t\t\t)\r\n                    else convert(varchar,TCBC.FCOUPONFOODID) end ) as FCouponFoodId\r\n\r\n\r\n,(case when  TCBC.FCOUPONTYPE='4' and  TCBC.FISNEW ='1'  then (select\r\n\t\t\t\t\t\t\t\t\t\t\t\t\tFCouponFoodName = (STUFF((select  distinct ','+au.FNAME  \r\n\t\t\t\t\t\t\t\t\t\t\t\t\t                   from POS_FOODDEF_L au where au.FOODID in\r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t   (select au.FCOUPONFOODID from T_CRM_CouponExchangeFood au\r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t   \r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\twhere au.FID=TCBC.FID)  for xml path('')), 1,\t1,'')))\r\n                      else FDL.FNAME  end ) as FoodName\r\n,FMinOrderAmt,FMaxForEach,FBatchQty\r\n, ISNULL(FDistributedQty,0) FDistributedQty, TCBC.FEnableType, TCBC.FEndTime, ISNULL(TCBC.FDays, 0) FDays, TCBC.FPhoneShowName\r\n                                        ,ISNULL(TCBC.FRadioValidTypeGroup,0)  FRadioValidTypeGroup --是否动态日期(1固定日期,2动态日期)\r\n\t\t\t\t\t\t\t\t\t\t,ISNULL(TCBC.FRadioDynamicDateGroup,0) FRadioDynamicDateGroup --动态日期类别(1按天，2按周)\r\n\t\t\t\t\t\t\t\t\t\t,TCBC.FEffectWeek --每周几生效\r\n                                        ,TCBC.FPUBLISHDATE FPublishDate --发行日期\r\n                                        ,ISNULL(TCBC.FUntilStartDays, 0) FUntilStartDays--(领取后*天生效）\r\n\r\n                                        ,STUFF((select distinct ','+ CONVERT(varchar, au.FEXCEPTFOODGROUPID) from T_CRM_CouponBatchExceptFG au\r\n\t\t\t\t\t\t\t\t\t\twhere au.FID=tcbc.FID for xml path('')),1,1,'') FexceptFoodGroupId\r\n\r\n\t\t\t\t\t\t\t\t\t\t,STUFF((select distinct ','+ CONVERT(varchar, fk.FNUMBER) \r\n\t\t\t\t\t\t\t\t\t\tfrom T_CRM_CouponBatchExceptFG au\r\n\t\t\t\t\t\t\t\t\t\tleft join Pos_FoodKind fk on fk.FID=au.FEXCEPTFOODGROUPID\r\n\t\t\t\t\t\t\t\t\t\twhere au.FID=tcbc.FID\tfor xml path('')),1,1,'') FexceptFoodGroupNo\r\n\r\n\t\t\t\t\t\t\t\t\t\t,STUFF((select distinct ','+ CONVERT(varchar, fkl.FNAME) \r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\tfrom T_CRM_CouponBatchExceptFG au\r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\tleft join Pos_FoodKind fk on fk.FID=au.FEXCEPTFOODGROUPID\r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\tleft join POS_FOODKIND_L fkl on fkl.FID = fk.FID and fkl.FLOCALEID=2052\r\n\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\twhere au.FID=tcbc.FID\tfor xml path('')),1,1,'') FexceptFoodGroupName\r\n\t\t\t\t\t\t\t\t\t\t--fj 新加适用食品\r\n\t\t\t\t\t\t\t\t\t\t,'' FIncludeFoodGroupId\r\n\t\t\t\t\t\t\t\t\t\t,'' FIncludeFoodGroupNo\r\n\t\t\t\t\t\t\t\t\t\t,'' FIncludeFoodGroupName                                            \r\n\r\n\t\t\t\t\t\t\t\t\t\t{0}\r\n\t\t\t\t\t\t\t\t\t\tfrom T_CRM_SchemeCalendar TSC\r\n\t\t\t\t\t\t\t\t\t\tinner join T_CRM_SchemeCalendarEntry TSCE on TSCE.FID = TSC.FID and TSCE.FISENABLE='1'\r\n\t\t\t\t\t\t\t\t\t\tinner join T_CRM_SetConvertIntegral TSCI on TSCI.FID = TSCE.FCONVERTINTEGRALSCHEME  and TSCI.FDOCUMENTSTATUS='C' and TSCI.FFORBIDSTATUS='A'\r\n\t\t\t\t\t\t\t\t\t\tinner join T_CRM_SetConvertCouponEntry TSCCE on TSCCE.FID=TSCI.FID \r\n\t\t\t\t\t\t\t\t\t\tinner join T_CRM_CouponBatchCreate TCBC on TCBC.FID=TSCCE.FCOUPONID and TCBC.FDOCUMENTSTATUS='C' and TCBC.FFORBIDSTATUS='A'\r\n\t\t\t\t\t\t\t\t\t\t\tand FCOUPONMEDIUM='2' and FCOUPONKIND='3' and ((FENABLETYPE = '1' and FENDTIME >=  Convert(date, GETDATE(),101)) or FENABLETYPE = '2')\r\n\t\t\t\t\t\t\t\t\t\tinner join T_BAS_ASSISTANTDATAENTRY_L TADE on TADE.FENTRYID=TSCCE.FCOUPONGUESTLEVELID and TADE.FLOCALEID={5}\r\n\t\t\t\t\t\t\t\t\t\tinner join T_BAS_ASSISTANTDATAENTRY_L TADE1 on TADE1.FENTRYID=TSCCE.FCOUPONCARDTYPEID and TADE1.FLOCALEID={5}\r\n\t\t\t\t\t\t\t\t\t\tleft join POS_FOODDEF_L FDL on FDL.FOODID= FCOUPONFOODID and FDL.FLOCALEID={5}\r\n\t\t\t\t\t\t\t\t\t\t{1}\r\n\t\t\t\t\t\t\t\t\t\twhere TSC.FUSEORGID = {2} and TSC.FDOCUMENTSTATUS='C' and TSC.FFORBIDSTATUS='A'\r\n\t\t\t\t\t\t\t\t\t\tand TSCE.FDATE='{3}' \r\n\t\t\t\t\t\t\t\t\t\tand TSCI.FUSEORGID={2}\r\n\t\t\t\t\t\t\t\t\t\t{4}\r\n\t\t\t\t\t\t\t\t\t\t";
             if (orgId <= 0)
             {
-                throw new CustomerException(302, "");
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "");
             }
             var selfields = string.Empty;
             var joincondition = string.Empty;
@@ -165,7 +165,7 @@ namespace IxbeNo.DE.App.Core.CRM
             // and name are optional and only passed on to coupon issuing.
             if (orgId <= 0 || qty <= 0 || string.IsNullOrEmpty(guestCardNo) || batchRuleId <= 0 || string.IsNullOrEmpty(FPOSFlowId))
             {
-                throw new CustomerException(302, "");
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "");
             }
 
             // The lock covers only this duplicate check. Deduction and issuing run outside it and
@@ -192,7 +192,7 @@ namespace IxbeNo.DE.App.Core.CRM
             var guestCard = guestCards.Count > 0 ? guestCards[0] : null;
             if (guestCard == null)
             {
-                throw new CustomerException(401, "");
+                throw new CustomerException(MessageHelper.ERROR_MEMBERNOTFOUND, "");
             }
             CardCommon.VerifyCardStatus(guestCard);
             // Level and card type select which exchange rules apply, so a card without either
@@ -336,7 +336,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 using (var txScope = new KDTransactionScope(System.Transactions.TransactionScopeOption.Required))
                 {
                     //修改并保存会员卡总积分信息
-                    if (1 != DBUtils.ExecuteBatch(ctx, new List<SqlObject>() { cardJournalService.GetCardSqlObject(cardModel) })) { throw new CustomerException(424, ""); }
+                    if (1 != DBUtils.ExecuteBatch(ctx, new List<SqlObject>() { cardJournalService.GetCardSqlObject(cardModel) })) { throw new CustomerException(MessageHelper.ERROR_ACCOUNTCHANGED, ""); }
                     // The journal and the exchange entry are written in one batch, after the card
                     // update has succeeded.
                     DBUtils.ExecuteBatch(ctx, new List<SqlObject>() { cardJournalService.GetCardJournalSqlObject(jnlModel), GetSetConvertCouponEntry(entryIds[0], jnlModel.FID, batchRuleId, consumeScore, qty) });
