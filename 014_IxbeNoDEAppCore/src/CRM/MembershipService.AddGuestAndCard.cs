@@ -81,7 +81,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 //没有填手机时可以重复添加
                 if (!string.IsNullOrEmpty(mobile) && CRMCommonHelper.IsExistPhoneNumber(ctx, mobile, ""))
                 {
-                    throw new CustomerException(406, "");
+                    throw new CustomerException(MessageHelper.ERROR_PHONEDUPLICATE, "");
                 }
                 var icNumberId = DBServiceHelper.GetSequenceInt32(ctx, "T_BAS_ITEM", 2);
                 var FGuestID = icNumberId[0];

@@ -88,7 +88,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 || sThirdPartyType.Length != 1
                 )
             {
-                throw new CustomerException(302, "");
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "");
             }
             GuestGender FGender = new GuestGender();
             FGender = string.IsNullOrEmpty(FGenderId) ? GuestGender.Unknown : FGenderId == "0" ? GuestGender.Unknown : GuestGender.Gender;
@@ -99,7 +99,7 @@ namespace IxbeNo.DE.App.Core.CRM
             //3. 判断手机号码是否存在
             if (CRMCommonHelper.IsExistPhoneNumber(ctx, sMobile, ""))
             {
-                throw new CustomerException(406, "");
+                throw new CustomerException(MessageHelper.ERROR_PHONEDUPLICATE, "");
             }
             logS += string.Format("checkFmobile:{0}-", (DateTime.Now - start).TotalSeconds.ToString("F"));
 
@@ -110,7 +110,7 @@ namespace IxbeNo.DE.App.Core.CRM
             DynamicObject dyRule = DBUtils.ExecuteDynamicObject(ctx, fIssueRule, null, null, CommandType.Text).FirstOrDefault();
             if (dyRule == null)
             {
-                throw new CustomerException(407, "");
+                throw new CustomerException(MessageHelper.ERROR_NOCREATEWXCARDRULE, "");
             }
 
             logS += string.Format("getrule:{0}-", (DateTime.Now - start).TotalSeconds.ToString("F"));

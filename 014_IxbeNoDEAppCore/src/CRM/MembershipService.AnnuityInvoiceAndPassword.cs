@@ -207,7 +207,7 @@ LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L tba on tba.FENTRYID=t.FANNUITYCARDTYPE AND 
 
             if (orgId <= 0 || guestCardId <= 0 || invoiceAmt <= 0 || string.IsNullOrEmpty(noteId))
             {
-                throw new CustomerException(302, "");
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "");
             }
 
             lock (MembershipService.invoiceObj)
@@ -215,14 +215,14 @@ LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L tba on tba.FENTRYID=t.FANNUITYCARDTYPE AND 
             DynamicObjectCollection cardObjs = GetGuestCardObject(ctx, orgId, string.Format(" and t.FID={0} ", guestCardId));
             if (cardObjs.Count <= 0)
             {
-                throw new CustomerException(401, "");
+                throw new CustomerException(MessageHelper.ERROR_MEMBERNOTFOUND, "");
             }
             else
             {
                 DynamicObject cardObj = cardObjs[0];
                 if (Convert.ToDecimal(cardObj["FUnInvoicedAmount"]) < invoiceAmt)
                 {
-                    throw new CustomerException(423, "");
+                    throw new CustomerException(MessageHelper.ERROR_UNINVOICEAMOUNTNOTENOUGH, "");
                 }
             }
 
@@ -230,7 +230,7 @@ LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L tba on tba.FENTRYID=t.FANNUITYCARDTYPE AND 
             {
                 if (CardCommon.CheckInvoiceNoteExist(ctx, orgId, noteId))
                 {
-                    throw new CustomerException(417, "");
+                    throw new CustomerException(MessageHelper.ERROR_POSFLOWISEXISTS, "");
                 }
             }
             List<SqlObject> sqlObjs = new List<SqlObject>();
@@ -332,7 +332,7 @@ LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L tba on tba.FENTRYID=t.FANNUITYCARDTYPE AND 
             }
             else
             {
-                throw new CustomerException(302, "");
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "");
             }
 
             List<object> invoiceList = new List<object>();
@@ -376,7 +376,7 @@ LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L tba on tba.FENTRYID=t.FANNUITYCARDTYPE AND 
 
             if (orgId <= 0 || string.IsNullOrEmpty(newPassword))
             {
-                throw new CustomerException(302, "");
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "");
             }
             if (!CRMCommonHelper.IsValidCardPassword(newPassword))
             {
@@ -437,26 +437,26 @@ LEFT JOIN T_BAS_ASSISTANTDATAENTRY_L tba on tba.FENTRYID=t.FANNUITYCARDTYPE AND 
 
             if (string.IsNullOrEmpty(cardNo))
             {
-                throw new CustomerException(302, "卡号不能为空！");
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "卡号不能为空！");
             }
             if (!CRMCommonHelper.IsValidCardPassword(newPwd))
             {
-                throw new CustomerException(302, "密码必须为6位数字！");
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "密码必须为6位数字！");
             }
             string sql = "select FPASSWORD, FID from T_CRM_GUESTCARD where FNUMBER in (@FNumber);";
             DynamicObjectCollection objs = DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text,
                 new SqlParam("@FNumber", KDDbType.String, cardNo));
             if (objs.Count <= 0)
             {
-                throw new CustomerException(401, string.Format("卡号'{0}'不存在。", cardNo));
+                throw new CustomerException(MessageHelper.ERROR_MEMBERNOTFOUND, string.Format("卡号'{0}'不存在。", cardNo));
             }
             if (type == 1 && objs[0]["FPASSWORD"].ToString() != CRMCommonHelper.GetMD5Hash(originalPwd))
             {
-                throw new CustomerException(302, "原密码输入错误！");
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "原密码输入错误！");
             }
             if (type != 1 && type != 2)
             {
-                throw new CustomerException(302, "缺少操作类型Type参数");
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "缺少操作类型Type参数");
             }
             string updatePasswordSql = string.Format("update T_CRM_GUESTCARD set FPASSWORD='{0}' where FNUMBER in (@FNumber);",
                 CRMCommonHelper.GetMD5Hash(newPwd));

@@ -301,7 +301,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 string whereStr = CardCommon.GetFilterField(ctx, filter, "a");
                 if (whereStr.IndexOf("FTHIRDPARTYID='null'") != -1)
                 {
-                    throw new CustomerException(419, "");//二维码已过期，请重新生成
+                    throw new CustomerException(MessageHelper.ERROR_WECHATDECODEFAILED, "");//二维码已过期，请重新生成
                 }
                 var orgId = ContactExtension.GetValue<int>(filter, "FOrgId");
                 var shopDate = ContactExtension.GetValue<DateTime>(filter, "FShopDay");
@@ -309,7 +309,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 var cardInfo = CardCommon.GetCardInfo(ctx, whereStr, orgId, shopDate.Date);
                 if (cardInfo.Count <= 0)
                 {
-                    throw new CustomerException(401, "ERROR_MEMBERNOTFOUND");
+                    throw new CustomerException(MessageHelper.ERROR_MEMBERNOTFOUND, "ERROR_MEMBERNOTFOUND");
                 }
                 res.Result = cardInfo.Count > 0;
                 res.ReturnValue = cardInfo[0];

@@ -98,7 +98,7 @@ namespace IxbeNo.DE.App.Core.CRM
             {
                 if (!CardCommon.IsPwdTrue(ctx, guestCardNo, dString))
                 {
-                    throw new CustomerException(428);
+                    throw new CustomerException(MessageHelper.ERROR_FPASSWORD);
                 }
             }
 
@@ -108,7 +108,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 {
                     if (opSourceType == "7")
                     {
-                        throw new CustomerException(429);
+                        throw new CustomerException(MessageHelper.ERROR_ORDEREXIST);
                     }
                     responseInfo.Result = true;
                     responseInfo.ReturnValue = "1";    //变更流水已经存在
@@ -121,7 +121,7 @@ namespace IxbeNo.DE.App.Core.CRM
             DynamicObject cardInfo = cardInfos.Count > 0 ? cardInfos[0] : null;
             if (cardInfo == null)
             {
-                throw new CustomerException(401);
+                throw new CustomerException(MessageHelper.ERROR_MEMBERNOTFOUND);
             }
 
 
@@ -141,7 +141,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 cardInfo = cardInfos.Count > 0 ? cardInfos[0] : null;
                 if (cardInfo == null)
                 {
-                    throw new CustomerException(401);
+                    throw new CustomerException(MessageHelper.ERROR_MEMBERNOTFOUND);
                 }
 
                 decimal currentBalance = Convert.ToDecimal(cardInfo["FCurrentBalance"]);
@@ -454,7 +454,7 @@ namespace IxbeNo.DE.App.Core.CRM
         {
             if (!netWorkCtrl.InsertNetworkCtrl(ctx, guestCardId, guestCardNo, NetCtrlCode, ctx.CurrentOrganizationInfo.ID))
             {
-                throw new CustomerException(425);
+                throw new CustomerException(MessageHelper.ERROR_CARDLOCKED);
             }
 
             lockCards.Add(guestCardId);

@@ -76,7 +76,7 @@ namespace IxbeNo.DE.App.Core.CRM
             DynamicObject guestCardObj = objs.Count > 0 ? objs[0] : null;
             if (guestCardObj == null)
             {
-                throw new CustomerException(401, "");
+                throw new CustomerException(MessageHelper.ERROR_MEMBERNOTFOUND, "");
             }
             CardCommon.VerifyCardStatus(guestCardObj);
 
@@ -276,7 +276,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 {
                     if ((updateSql.Count > 0) && (updateSql.Count != DBUtils.ExecuteBatch(ctx, updateSql)))
                     {
-                        throw new CustomerException(424, "");
+                        throw new CustomerException(MessageHelper.ERROR_ACCOUNTCHANGED, "");
                     }
                     DBUtils.ExecuteBatch(ctx, insertSql);
                     scope.Complete();

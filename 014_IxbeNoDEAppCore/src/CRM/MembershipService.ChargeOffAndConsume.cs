@@ -69,7 +69,7 @@ namespace IxbeNo.DE.App.Core.CRM
             // before any database access.
             if (orgId <= 0 || string.IsNullOrEmpty(posFlowId))
             {
-                throw new CustomerException(302, "");
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "");
             }
 
             DynamicObjectCollection dyc = null;
@@ -92,7 +92,7 @@ namespace IxbeNo.DE.App.Core.CRM
             // collected messages.
             if (dyc.Any(r => r["FDirectionId"].ToString() == "2"))
             {
-                throw new CustomerException(418, "");
+                throw new CustomerException(MessageHelper.ERROR_POSBILLRECALLED, "");
             }
 
             // From here on each failed rule only appends a line. The exception is raised once,

@@ -77,13 +77,13 @@ namespace IxbeNo.DE.App.Core.CRM
             // fails with 302 before any lock or flow id is taken.
             if (orgId <= 0 || string.IsNullOrEmpty(posFlowId) || string.IsNullOrEmpty(guestCardNo) || amt <= 0)
             {
-                throw new CustomerException(302);
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS);
             }
             // A flow id already recorded in the card journal for this bill type and org means the
             // top-up was already posted, so the request is rejected with 417.
             if (cardJournalService.FPosFlowIdIsExists(ctx, posFlowId, orgId, "f3d3e2e688c441abb293c80a83666f76"))
             {
-                throw new CustomerException(417);
+                throw new CustomerException(MessageHelper.ERROR_POSFLOWISEXISTS);
             }
             // Top-ups with monthly bonus return cannot be paid with a top-up coupon.
             if (!string.IsNullOrEmpty(couponNo))
@@ -92,7 +92,7 @@ namespace IxbeNo.DE.App.Core.CRM
             }
             if (CRMCommonService.ContainsFlowId(posFlowId))
             {
-                throw new CustomerException(426);
+                throw new CustomerException(MessageHelper.ERROR_BILLPROCESSING);
             }
             if (receiptId <= 0)
             {
@@ -102,7 +102,7 @@ namespace IxbeNo.DE.App.Core.CRM
             DynamicObject card = (cardInfo.Count > 0) ? cardInfo[0] : null;
             if (card == null)
             {
-                throw new CustomerException(401);
+                throw new CustomerException(MessageHelper.ERROR_MEMBERNOTFOUND);
             }
             CardCommon.VerifyCardStatus(card);
             List<long> lockedCardIds = new List<long>();
@@ -295,7 +295,7 @@ namespace IxbeNo.DE.App.Core.CRM
                     // gives a lower count and aborts the whole transaction with 424.
                     if (cardRowCount != DBUtils.ExecuteBatch(ctx, cardSqlObjects))
                     {
-                        throw new CustomerException(424);
+                        throw new CustomerException(MessageHelper.ERROR_ACCOUNTCHANGED);
                     }
                     DBUtils.ExecuteBatch(ctx, journalSqlObjects);
                     if (otherSqlObjects.Count > 0)

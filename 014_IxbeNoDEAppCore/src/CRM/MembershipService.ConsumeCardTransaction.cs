@@ -54,7 +54,7 @@ namespace IxbeNo.DE.App.Core.CRM
 				{
 					// Every later step is keyed by the flow id, so a payment without one is
 					// rejected before the card is looked up.
-					throw new CustomerException(427);
+					throw new CustomerException(MessageHelper.ERROR_FLOWIDISNULL);
 				}
 				string FPOSBillNo = filter.GetValue<string>("FPOSBillNo");
 				decimal fposBillAmt = filter.GetValue<decimal>("FPOSBillAmt");
@@ -71,7 +71,7 @@ namespace IxbeNo.DE.App.Core.CRM
 				DynamicObject guestCard = guestCards.Count > 0 ? guestCards[0] : null;
 				if (guestCard == null)
 				{
-					throw new CustomerException(401);
+					throw new CustomerException(MessageHelper.ERROR_MEMBERNOTFOUND);
 				}
 				CardCommon.VerifyCardStatus(guestCard);
 				int guestId = Convert.ToInt32(guestCard["FGuestId"]);
@@ -94,7 +94,7 @@ namespace IxbeNo.DE.App.Core.CRM
 					// instead.
 					if (!CRMCommonService.ConsumeFlowId.Add(posFlowId))
 					{
-						throw new CustomerException(426);
+						throw new CustomerException(MessageHelper.ERROR_BILLPROCESSING);
 					}
 					flowIdAdded = true;
 					// Card ids are added to lockedCardIds as they are locked, so the finally block
@@ -112,7 +112,7 @@ namespace IxbeNo.DE.App.Core.CRM
 							int recordCount = CardCommon.CheckJournalAcountRecord(ctx, posFlowId, directionId.ToString(), CardCommon.KXF_BILLTYPEID);
 							if (recordCount > 0)
 							{
-								throw new CustomerException(417, "ERROR_POSFLOWISEXISTS");
+								throw new CustomerException(MessageHelper.ERROR_POSFLOWISEXISTS, "ERROR_POSFLOWISEXISTS");
 							}
 						}
 
@@ -192,7 +192,7 @@ namespace IxbeNo.DE.App.Core.CRM
 						// any SQL is built.
 						if (lastUsableTotalScore < decimal.Zero)
 						{
-							throw new CustomerException(430);
+							throw new CustomerException(MessageHelper.ERROR_SCORECONSUME);
 						}
 						lastAccumulativeTotalScore += pointTotal;
 						cardEntries.Add(new CardEntry
@@ -315,7 +315,7 @@ namespace IxbeNo.DE.App.Core.CRM
 					{
 						if (cardSqlObjects.Count > 0 && cardSqlObjects.Count != DBUtils.ExecuteBatch(ctx, cardSqlObjects))
 						{
-							throw new CustomerException(424);
+							throw new CustomerException(MessageHelper.ERROR_ACCOUNTCHANGED);
 						}
 						DBUtils.ExecuteBatch(ctx, journalSqlObjects);
 						kdTransactionScope.Complete();

@@ -54,7 +54,7 @@ namespace IxbeNo.DE.App.Core.CRM
 
             if (string.IsNullOrEmpty(thirdPartyType) || string.IsNullOrEmpty(thirdPartyId) || string.IsNullOrEmpty(phone))
             {
-                throw new CustomerException(302);
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS);
             }
 
             if (!CRMCommonHelper.IsValidPhoneFormat(phone))
@@ -74,7 +74,7 @@ namespace IxbeNo.DE.App.Core.CRM
             {
                 if (objectsM.Count > 0)
                 {
-                    throw new CustomerException(410);
+                    throw new CustomerException(MessageHelper.ERROR_THIRDPARTYIDNOTMATACH);
                 }
                 return AddThirdPartyCard(ctx, contactInfo, false);
             }
@@ -85,7 +85,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 {
                     List<DynamicObject> phoneMatches = objectsM.Where(r => r["FMobile"].ToString() == phone).ToList();
                     if (phoneMatches.Count <= 0)
-                        throw new CustomerException(408);
+                        throw new CustomerException(MessageHelper.ERROR_THIRDPATRYIDEXISTS);
                     responseInfo.Result = true;
                     responseInfo.ReturnValue = phoneMatches;
                     return responseInfo;
@@ -114,7 +114,7 @@ namespace IxbeNo.DE.App.Core.CRM
 
                         //异常，表示手机号已存在
                         {
-                            throw new CustomerException(409);
+                            throw new CustomerException(MessageHelper.ERROR_PHONENOTMATACH);
                         }
                     }
 
@@ -222,13 +222,13 @@ namespace IxbeNo.DE.App.Core.CRM
 
             if (string.IsNullOrEmpty(thirdPartyId))
             {
-                throw new CustomerException(302);
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS);
             }
 
             DynamicObject wxrule = CardCommon.GetWxRule(ctx);
             if (wxrule == null)
             {
-                throw new CustomerException(407);
+                throw new CustomerException(MessageHelper.ERROR_NOCREATEWXCARDRULE);
             }
             if (string.IsNullOrEmpty(fCreateOrgId))
             {

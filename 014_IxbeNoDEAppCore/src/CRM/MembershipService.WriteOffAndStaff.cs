@@ -38,7 +38,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 FRefundAmt = filter.GetValue<decimal>("FRefundAmt");
                 FPoundage = filter.GetValue<decimal>("FPoundage");
             });
-            if (FOrgId <= 0 || string.IsNullOrEmpty(FGuestCardNo)) { throw new CustomerException(302); }
+            if (FOrgId <= 0 || string.IsNullOrEmpty(FGuestCardNo)) { throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS); }
 
             var sqlSVip = $@"/*dialect*/
 							SELECT 
