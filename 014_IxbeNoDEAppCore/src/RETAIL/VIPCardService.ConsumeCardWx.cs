@@ -59,7 +59,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
                 DateTime fOpTime = DateTime.Now;
                 var posFlowId = filter.GetValue<string>("FPOSFlowId");//交易流水号
                 var fbillid = filter.GetValue<string>("FPOSBillId");//餐厅存储单据id "131231231"
-                if (string.IsNullOrEmpty(posFlowId)) throw new CustomerException(427);
+                if (string.IsNullOrEmpty(posFlowId)) throw new CustomerException(MessageHelper.ERROR_FLOWIDISNULL);
                 var fbillno = filter.GetValue<string>("FPOSBillNo");//房吧存储单据编号 "123123213232"
                 decimal fposbillamt = filter.GetValue<decimal>("FPOSBillAmt");//交易金额
                 if (!string.IsNullOrEmpty(filter.GetValue<string>("FOpSourceType")))//POS付款来源类型
@@ -68,7 +68,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
                 }
                 var guestCardNo = filter.GetValue<string>("FGuestCardNo");//卡号
                 WechatTemplateMessage wtm = new WechatTemplateMessage();
-                if (!CRMCommonService.ConsumeFlowId.Add(posFlowId)) throw new CustomerException(426); //重复提交
+                if (!CRMCommonService.ConsumeFlowId.Add(posFlowId)) throw new CustomerException(MessageHelper.ERROR_BILLPROCESSING); //重复提交
                 try
                 {
                     List<long> couponIds = new List<long>();
@@ -153,7 +153,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
 
                                 if (cardIdRows == null || cardIdRows.Count == 0)
                                 {
-                                    throw new CustomerException(401);
+                                    throw new CustomerException(MessageHelper.ERROR_MEMBERNOTFOUND);
                                 }
                                 cardid = Convert.ToString(cardIdRows.First()["FCardID"]);
                                 RE = FCORED(ctx, cardid);
@@ -488,7 +488,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
 
                                 if (cardIdRows == null || cardIdRows.Count == 0)
                                 {
-                                    throw new CustomerException(401);
+                                    throw new CustomerException(MessageHelper.ERROR_MEMBERNOTFOUND);
                                 }
                                 cardid = Convert.ToString(cardIdRows.First()["FCardID"]);
                                 RE = FCORED(ctx, cardid);
@@ -882,7 +882,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     using (KDTransactionScope scope = new KDTransactionScope(TransactionScopeOption.Required))
                     {
                         if (actionsR.Count > 0 && actionsR.Count != DBUtils.ExecuteBatch(ctx, actionsR))
-                            throw new CustomerException(424);
+                            throw new CustomerException(MessageHelper.ERROR_ACCOUNTCHANGED);
                         DBUtils.ExecuteBatch(ctx, actions);
 
                         scope.Complete();

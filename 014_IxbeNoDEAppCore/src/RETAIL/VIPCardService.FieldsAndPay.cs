@@ -228,7 +228,7 @@ where ";
                 // so it never reaches the shared set.
                 if (string.IsNullOrEmpty(posFlowId))
                 {
-                    throw new CustomerException(427, "");
+                    throw new CustomerException(MessageHelper.ERROR_FLOWIDISNULL, "");
                 }
                 // Claims the flow number for the whole call; a second concurrent call with the
                 // same number fails with 426 until the finally block releases it, so the same bill
@@ -236,7 +236,7 @@ where ";
                 if (!CRMCommonService.ConsumeFlowId.Add(posFlowId))
                 {
                     posFlowId = null;
-                    throw new CustomerException(426, "");
+                    throw new CustomerException(MessageHelper.ERROR_BILLPROCESSING, "");
                 }
                 string posBillId = filter.GetValue<string>("FPOSBillId");
                 string posBillNo = filter.GetValue<string>("FPOSBillNo");
@@ -405,7 +405,7 @@ where ";
                     {
                         // Throwing before Complete leaves the scope incomplete, so the coupon
                         // batch below is never committed with a partial journal.
-                        throw new CustomerException(424, "");
+                        throw new CustomerException(MessageHelper.ERROR_ACCOUNTCHANGED, "");
                     }
                     // Coupon usage is written in the same transaction as the journal statements,
                     // so both commit together or neither does.

@@ -66,7 +66,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
 
                 if (cnt <= 0)
                 {
-                    throw new CustomerException(411, "");
+                    throw new CustomerException(MessageHelper.ERROR_GUESTNOTFOUND, "");
                 }
                 List<SqlObject> stsl = new List<SqlObject>();
                 List<String> usejzl = new List<string>();

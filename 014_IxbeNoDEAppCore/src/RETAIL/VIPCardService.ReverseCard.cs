@@ -29,7 +29,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
             DynamicObjectCollection guestIDs = DBUtils.ExecuteDynamicObject(ctx, cardid, null, null, CommandType.Text, new SqlParam("@FNumber", KDDbType.String, guestCardNo));
             if (guestIDs == null || guestIDs.Count == 0)
             {
-                throw new CustomerException(401, "");
+                throw new CustomerException(MessageHelper.ERROR_MEMBERNOTFOUND, "");
             }
             cardid = Convert.ToString(guestIDs.First()["FCardID"]);
             // The balance and score are read before any reversal, so the record added at the end
@@ -43,7 +43,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
             DynamicObjectCollection oIDs = DBUtils.ExecuteDynamicObject(ctx, openid, null, null, CommandType.Text, new SqlParam("@FNumber", KDDbType.String, guestCardNo));
             if (oIDs == null || oIDs.Count == 0)
             {
-                throw new CustomerException(401, "卡没有绑定微信,请确认");
+                throw new CustomerException(MessageHelper.ERROR_MEMBERNOTFOUND, "卡没有绑定微信,请确认");
             }
             openid = Convert.ToString(oIDs.First()["FOPENID"]);
             // The discount rate comes from the card level's catering row for this organisation,

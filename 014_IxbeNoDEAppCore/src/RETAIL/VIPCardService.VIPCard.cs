@@ -72,7 +72,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
                 var ccard = DBUtils.ExecuteDynamicObject(ctx, cardid, null, null, CommandType.Text, new SqlParam("@FNUMBER", KDDbType.String, guestCardNo));
                 if (ccard == null || ccard.Count == 0)
                 {
-                    throw new CustomerException(401, "");
+                    throw new CustomerException(MessageHelper.ERROR_MEMBERNOTFOUND, "");
                 }
                 cardid = Convert.ToString(ccard.First()["FCardID"]);
                 long RE = FCORED(ctx, cardid);
