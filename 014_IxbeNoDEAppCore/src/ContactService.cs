@@ -686,7 +686,7 @@ namespace IxbeNo.DE.App.Core
             ///基础校验
             if (orgId <= 0 || string.IsNullOrEmpty(posFlowId) || string.IsNullOrEmpty(guestCardNo) || amt <= 0)
             {
-                throw new CustomerException(302, "");
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "");
             }
 
             //是否已存储单据
@@ -732,7 +732,7 @@ namespace IxbeNo.DE.App.Core
             DynamicObject settleInfo = deConvertService.GetSettleTypeInfoById(ctx, receiptId);
             if (settleInfo == null)
             {
-                throw new CustomerException(302, "结算方式不存在");
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "结算方式不存在");
             }
             int settleCategory = Convert.ToInt32(settleInfo["FSETTLECATEGORY"]);
 
@@ -746,7 +746,7 @@ namespace IxbeNo.DE.App.Core
                 DataTable dt = crmCoupouService.GetCoupon(ctx, 0, couponNo);
                 if (dt.Rows.Count <= 0)
                 {
-                    throw new CustomerException(412, "");
+                    throw new CustomerException(MessageHelper.ERROR_COUPONNOTFOUND, "");
                 }
                 DataRow drCoupon = dt.Rows[0];
                 StringBuilder sb = new StringBuilder();
@@ -778,7 +778,7 @@ namespace IxbeNo.DE.App.Core
             DynamicObject card = cards.Count > 0 ? cards[0] : null;
             if (card == null)
             {
-                throw new CustomerException(401, "");
+                throw new CustomerException(MessageHelper.ERROR_MEMBERNOTFOUND, "");
             }
 
             //防止高并发
@@ -1028,7 +1028,7 @@ namespace IxbeNo.DE.App.Core
                 {
                     if (cardSqlObj.Count != DBUtils.ExecuteBatch(ctx, cardSqlObj))
                     {
-                        throw new CustomerException(424, "");
+                        throw new CustomerException(MessageHelper.ERROR_ACCOUNTCHANGED, "");
                     }
                     DBUtils.ExecuteBatch(ctx, sqlObj);
                     if (couponState.Count > 0)
@@ -1153,12 +1153,12 @@ namespace IxbeNo.DE.App.Core
                     posFlowId = filter.GetValue<string>("FPOSFlowId");
                     if (string.IsNullOrEmpty(posFlowId))
                     {
-                        throw new CustomerException(427, "");
+                        throw new CustomerException(MessageHelper.ERROR_FLOWIDISNULL, "");
                     }
 
                     if (!CRMCommonService.ConsumeFlowId.Add(posFlowId))
                     {
-                        throw new CustomerException(426, "");
+                        throw new CustomerException(MessageHelper.ERROR_BILLPROCESSING, "");
                     }
                     flowIdAdded = true;
                     string posBillId = filter.GetValue<string>("FPOSBillId");
@@ -1201,7 +1201,7 @@ namespace IxbeNo.DE.App.Core
                                 DynamicObject dyObj = cards.Count > 0 ? cards[0] : null;
                                 if (dyObj == null)
                                 {
-                                    throw new CustomerException(401, "");
+                                    throw new CustomerException(MessageHelper.ERROR_MEMBERNOTFOUND, "");
                                 }
 
                                 //防止高并发
@@ -1721,7 +1721,7 @@ namespace IxbeNo.DE.App.Core
 
                         if (cardSqls.Count != ret)
                         {
-                            throw new CustomerException(424, "");
+                            throw new CustomerException(MessageHelper.ERROR_ACCOUNTCHANGED, "");
                         }
 
                         DBUtils.ExecuteBatch(ctx, saveSqls);
@@ -1821,7 +1821,7 @@ namespace IxbeNo.DE.App.Core
             var ret = netWorkCtrl.InsertNetworkCtrl(ctx, guestCardId, guestCardNo, NetCtrlCode, ctx.CurrentOrganizationInfo.ID);
             if (!ret)
             {
-                throw new CustomerException(425, "");
+                throw new CustomerException(MessageHelper.ERROR_CARDLOCKED, "");
             }
             //记录锁住的卡
             lockCards.Add(guestCardId);

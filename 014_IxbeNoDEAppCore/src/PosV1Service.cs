@@ -272,7 +272,7 @@ namespace IxbeNo.DE.App.Core
                             }
                             catch (Exception ex)
                             {
-                                throw new CustomerException(404, ex.Message);
+                                throw new CustomerException(MessageHelper.ERROR_EXCEPTIONOCCUR, ex.Message);
                             }
                         });
                         break;
@@ -286,7 +286,7 @@ namespace IxbeNo.DE.App.Core
                             }
                             catch (Exception ex)
                             {
-                                throw new CustomerException(404, ex.Message);
+                                throw new CustomerException(MessageHelper.ERROR_EXCEPTIONOCCUR, ex.Message);
                             }
                         });
                         break;

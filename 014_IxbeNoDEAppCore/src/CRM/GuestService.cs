@@ -179,7 +179,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 // written.
                 if (CRMCommonHelper.IsExistPhoneNumber(ctx, phoneNum))
                 {
-                    throw new CustomerException(406, "");
+                    throw new CustomerException(MessageHelper.ERROR_PHONEDUPLICATE, "");
                 }
 
                 var sqlbuilder = new List<SqlObject>();
@@ -238,14 +238,14 @@ namespace IxbeNo.DE.App.Core.CRM
             DynamicObjectCollection dynamicObjs = GetGuestObject(ctx, guestId, guestNo);
             if (dynamicObjs.Count <= 0)
             {
-                throw new CustomerException(411, "");//客户不存在或已删除。
+                throw new CustomerException(MessageHelper.ERROR_GUESTNOTFOUND, "");//客户不存在或已删除。
             }
 
             DynamicObject dynamicObject = dynamicObjs[0];
             // Only guests in status A or Z can be deleted. Any other status gets code 304.
             if (dynamicObject["FDocumentStatus"].ToString() != "A" && dynamicObject["FDocumentStatus"].ToString() != "Z")
             {
-                throw new CustomerException(304, "");//单据非保存或重新审核状态。
+                throw new CustomerException(MessageHelper.ERROR_INVALIDDOCUMENTSTATUS, "");//单据非保存或重新审核状态。
             }
 
             // The main row and its localized rows are deleted in one command, inside a
@@ -290,7 +290,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 int existsId = DBUtils.ExecuteScalar<int>(ctx, $"/*dialect*/ select 1 from T_CRM_GUEST where FID={guestId};", 0);
                 if (existsId <= 0)
                 {
-                    throw new CustomerException(411, "");
+                    throw new CustomerException(MessageHelper.ERROR_GUESTNOTFOUND, "");
                 }
 
                 var sqlbuilder = new List<SqlObject>();
@@ -414,7 +414,7 @@ namespace IxbeNo.DE.App.Core.CRM
             // with AND.
             if (guestId <= 0 && string.IsNullOrEmpty(guestNo) && string.IsNullOrEmpty(mobile))
             {
-                throw new CustomerException(302, "");
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "");
             }
 
             string sqlstr = "where 1=1 ";
@@ -536,7 +536,7 @@ namespace IxbeNo.DE.App.Core.CRM
             });
             if (string.IsNullOrEmpty(guestNo))
             {
-                throw new CustomerException(302, "客户编码不能为空。");//必填参数为空。
+                throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "客户编码不能为空。");//必填参数为空。
             }
             DynamicObjectCollection dynamicObjs = GetAddressDynamicObjects(ctx, " and g.FNUMBER in (@FGUESTNO)", new SqlParam("@FGUESTNO", KDDbType.String, guestNo));
             respInfo.Result = dynamicObjs.Count > 0;
@@ -569,13 +569,13 @@ namespace IxbeNo.DE.App.Core.CRM
                 // county, code and detail may be empty.
                 if (string.IsNullOrEmpty(guestNo) || string.IsNullOrEmpty(addressNo) || string.IsNullOrEmpty(contact) || string.IsNullOrEmpty(tele))
                 {
-                    throw new CustomerException(302, "客户编码、地址编码、联系人、手机号不能为空。");//必填参数为空。
+                    throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "客户编码、地址编码、联系人、手机号不能为空。");//必填参数为空。
                 }
                 string queryGuestSQL = "/*dialect*/select FID from T_CRM_GUEST where FNUMBER in (@FGUESTNO)";
                 int guestId = DBUtils.ExecuteScalar<int>(ctx, queryGuestSQL, 0, new SqlParam("@FGUESTNO", KDDbType.String, guestNo));
                 if (guestId <= 0)
                 {
-                    throw new CustomerException(411, "");//客户不存在或已删除。
+                    throw new CustomerException(MessageHelper.ERROR_GUESTNOTFOUND, "");//客户不存在或已删除。
                 }
 
                 // Address numbers are checked across all guests, not only this one.
@@ -697,13 +697,13 @@ namespace IxbeNo.DE.App.Core.CRM
                 // The required fields are the same as in AddAddress.
                 if (string.IsNullOrEmpty(guestNo) || string.IsNullOrEmpty(addressNo) || string.IsNullOrEmpty(contact) || string.IsNullOrEmpty(tele))
                 {
-                    throw new CustomerException(302, "客户编码、地址编码、联系人、手机号不能为空。");//必填参数为空。
+                    throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS, "客户编码、地址编码、联系人、手机号不能为空。");//必填参数为空。
                 }
                 string queryGuestSQL = "/*dialect*/select FID from T_CRM_GUEST where FNUMBER in (@FGUESTNO)";
                 int guestId = DBUtils.ExecuteScalar<int>(ctx, queryGuestSQL, 0, new SqlParam("@FGUESTNO", KDDbType.String, guestNo));
                 if (guestId <= 0)
                 {
-                    throw new CustomerException(411, "");//客户不存在或已删除。
+                    throw new CustomerException(MessageHelper.ERROR_GUESTNOTFOUND, "");//客户不存在或已删除。
                 }
 
                 if (!CRMCommonHelper.IsValidPhoneFormat(tele))

@@ -158,7 +158,7 @@ namespace IxbeNo.DE.App.Core.CRM
 			// 302 response.
 			if (orgId <= 0)
 			{
-				throw new CustomerException(302);
+				throw new CustomerException(MessageHelper.ERROR_INVALIDPARAMS);
 			}
 
 			CardBalanceDeduct deduct = CardCommon.GetDeductRateSettings(ctx, orgId);
