@@ -151,8 +151,8 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     result = DBUtils.ExecuteBatch(ctx, stsl);
                     // The refreshed record is read even when nothing was updated. When result is
                     // 0, the failure message below overwrites ReturnValue.
-                    DynamicObjectCollection dynamicObject = DBUtils.ExecuteDynamicObject(ctx, gxselectSql + string.Format(@" where t.FVIPID={0};", guestId));
-                    res.ReturnValue = dynamicObject;
+                    DynamicObjectCollection members = DBUtils.ExecuteDynamicObject(ctx, gxselectSql + string.Format(@" where t.FVIPID={0};", guestId));
+                    res.ReturnValue = members;
                     trans.Complete();
                 }
 
@@ -188,18 +188,18 @@ namespace IxbeNo.DE.App.Core.RETAIL
         {
             var cardInfo = GetCardInfo(ctx, guestCardNo, orgId, dateTime);
             // Only the first card row is used when GetCardInfo returns several.
-            var dynamicObject = cardInfo.Count > 0 ? cardInfo[0] : null;
-            if (dynamicObject != null)
+            var card = cardInfo.Count > 0 ? cardInfo[0] : null;
+            if (card != null)
             {
                 var jsonObject = new JSONObject();
-                jsonObject.Put("CardInfo", dynamicObject);
+                jsonObject.Put("CardInfo", card);
                 //获取可抵扣金额
 
 
-                if (dynamicObject["FGuestLevel"] != null && dynamicObject["FGuestCardType"] != null)
+                if (card["FGuestLevel"] != null && card["FGuestCardType"] != null)
                 {
-                    var guestLevelID = dynamicObject["FGuestLevel"].ToString();
-                    var cardTypeID = dynamicObject["FGuestCardType"].ToString();
+                    var guestLevelID = card["FGuestLevel"].ToString();
+                    var cardTypeID = card["FGuestCardType"].ToString();
                     // Convert.ToInt32 throws on a null or DBNull usable score and overflows above
                     // Int32.MaxValue. That makes the whole lookup fail rather than yield zero
                     // points.
@@ -268,7 +268,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
             // orgId is formatted into the text as a number, while the card number is bound as a
             // parameter. Both joins with FLocaleID 2052 require a name row in that locale for the
             // branch and the card level, or the card yields no rate.
-            DynamicObjectCollection dynamicObject = DBUtils.ExecuteDynamicObject(ctx, string.Format(@"/*dialect*/select t2.FCYFDISCOUNTRATE as FDiscountRate,t3.FNUMBER as FNumber 
+            DynamicObjectCollection branchRows = DBUtils.ExecuteDynamicObject(ctx, string.Format(@"/*dialect*/select t2.FCYFDISCOUNTRATE as FDiscountRate,t3.FNUMBER as FNumber 
                     from CMK_T_VIP_CardLevel t1
                     inner join ora_t_Cust_FCatering t2 on t1.FCardLevelID = t2.FCardLevelID
                     inner join CMK_LS_Branch t3 on t2.FCANYISTORE = t3.FID
@@ -279,12 +279,12 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     new SqlParam("@CardNumber", KDDbType.String, CardNumber ?? string.Empty));
             // If no row matches, the rate stays 0 and BranchNumber stays empty. Callers get no
             // other signal that the card has no store rate.
-            if (dynamicObject != null && dynamicObject.Count > 0)
+            if (branchRows != null && branchRows.Count > 0)
             {
                 // Only the first matching row is taken. When a level has several store rows for
                 // the org, which one wins depends on database row order.
-                PointRate = Convert.ToInt64(dynamicObject.First()["FDiscountRate"]);
-                BranchNumber = Convert.ToString(dynamicObject.First()["FNumber"]);
+                PointRate = Convert.ToInt64(branchRows.First()["FDiscountRate"]);
+                BranchNumber = Convert.ToString(branchRows.First()["FNumber"]);
             }
 
 
@@ -298,11 +298,11 @@ namespace IxbeNo.DE.App.Core.RETAIL
         internal static long FCORED(Context ctx, string CardID)
         {
             int FVALUE = 0;
-            DynamicObjectCollection dynamicObject = DBUtils.ExecuteDynamicObject(ctx, @"/*dialect*/ select FVALUE  from CMK_T_VIP_CARDACCTS  where FCardID = @FCardID AND FACCOUNTID = 2 ", null, null, CommandType.Text,
+            DynamicObjectCollection accountRows = DBUtils.ExecuteDynamicObject(ctx, @"/*dialect*/ select FVALUE  from CMK_T_VIP_CARDACCTS  where FCardID = @FCardID AND FACCOUNTID = 2 ", null, null, CommandType.Text,
                 new SqlParam("@FCardID", KDDbType.String, CardID));
-            if (dynamicObject != null && dynamicObject.Count > 0)
+            if (accountRows != null && accountRows.Count > 0)
             {
-                FVALUE = Convert.ToInt32(dynamicObject.First()["FVALUE"]);
+                FVALUE = Convert.ToInt32(accountRows.First()["FVALUE"]);
             }
             return FVALUE;
         }
@@ -313,11 +313,11 @@ namespace IxbeNo.DE.App.Core.RETAIL
         internal static long FCOREQ(Context ctx, string CardID)
         {
             int FVALUE = 0;
-            DynamicObjectCollection dynamicObject = DBUtils.ExecuteDynamicObject(ctx, @"/*dialect*/select FVALUE  from CMK_T_VIP_CARDACCTS  where FCardID = @FCardID AND FACCOUNTID = 1  ", null, null, CommandType.Text,
+            DynamicObjectCollection accountRows = DBUtils.ExecuteDynamicObject(ctx, @"/*dialect*/select FVALUE  from CMK_T_VIP_CARDACCTS  where FCardID = @FCardID AND FACCOUNTID = 1  ", null, null, CommandType.Text,
                 new SqlParam("@FCardID", KDDbType.String, CardID));
-            if (dynamicObject != null && dynamicObject.Count > 0)
+            if (accountRows != null && accountRows.Count > 0)
             {
-                FVALUE = Convert.ToInt32(dynamicObject.First()["FVALUE"]);
+                FVALUE = Convert.ToInt32(accountRows.First()["FVALUE"]);
             }
             return FVALUE;
         }
