@@ -248,8 +248,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
             // The query text contains no format placeholders, so string.Format leaves it
             // unchanged. Only @IntegralQty among the bound parameters is referenced by the SQL;
             // the others are not referenced by it.
-            var dynamicObject = DBUtils.ExecuteDynamicObject(ctx, string.Format(sql, ctx.UserLocale.LCID), null, null, System.Data.CommandType.Text, lstParams.ToArray());
-            return dynamicObject;
+            return DBUtils.ExecuteDynamicObject(ctx, string.Format(sql, ctx.UserLocale.LCID), null, null, System.Data.CommandType.Text, lstParams.ToArray());
         }
 
         /// <summary>
@@ -352,8 +351,7 @@ inner join CMK_T_VIP_CARDACCTS tv on tv.FCardID = tc.FCardID where tv.FACCOUNTID
             lstParams.Add(new Kingdee.BOS.SqlParam("@FOrgId", System.Data.DbType.Int64, orgId));
             // The SQL has no format placeholders and never references @FOrgId, so neither the LCID
             // nor orgId filters the result.
-            var dynamicObject = DBUtils.ExecuteDynamicObject(ctx, string.Format(sql, ctx.UserLocale.LCID), null, null, System.Data.CommandType.Text, lstParams.ToArray());
-            return dynamicObject;
+            return DBUtils.ExecuteDynamicObject(ctx, string.Format(sql, ctx.UserLocale.LCID), null, null, System.Data.CommandType.Text, lstParams.ToArray());
         }
     }
 }
