@@ -81,8 +81,7 @@ namespace IxbeNo.DE.App.Core
             sbSql.AppendLine($" {strWhere} {strAdvancedWhere}");
 
 
-            DynamicObjectCollection dycResult = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return dycResult;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
 
         /// <summary>
@@ -131,8 +130,7 @@ namespace IxbeNo.DE.App.Core
                 sbSql.AppendLine($" {strWhere} {strAdvancedWhere}");
 
 
-                DynamicObjectCollection dycResult = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-                return dycResult;
+                return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
             }
 
 
@@ -166,8 +164,7 @@ namespace IxbeNo.DE.App.Core
             sbSql.AppendLine($" {strWhere} {strAdvancedWhere}");
 
 
-            DynamicObjectCollection dycResult = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return dycResult;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
 
 
@@ -450,8 +447,7 @@ namespace IxbeNo.DE.App.Core
             sbSql.AppendLine("DROP TABLE #TempTotal");
 
 
-            DynamicObjectCollection dycResult = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return dycResult;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
         #endregion
 
@@ -602,8 +598,7 @@ namespace IxbeNo.DE.App.Core
             #endregion
 
 
-            DynamicObjectCollection dycResult = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return dycResult;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
 
         /// <summary>
@@ -685,8 +680,7 @@ namespace IxbeNo.DE.App.Core
             sbSql.AppendLine("DROP TABLE #TempDetail");
             sbSql.AppendLine("IF  EXISTS (SELECT 1 FROM KSQL_USERTABLES WHERE KSQL_TABNAME = '#TempBalance') ");
             sbSql.AppendLine("DROP TABLE #TempBalance");
-            DynamicObjectCollection dycResult = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return dycResult;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
         #endregion
 
@@ -730,8 +724,7 @@ namespace IxbeNo.DE.App.Core
 
             sbSql.AppendLine("IF EXISTS (SELECT 1 FROM KSQL_USERTABLES WHERE KSQL_TABNAME = '#TempGuest') ");
             sbSql.AppendLine("DROP TABLE #TempGuest");
-            DynamicObjectCollection dycResult = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return dycResult;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
         #endregion
 
@@ -759,8 +752,7 @@ namespace IxbeNo.DE.App.Core
 
             sbSql.AppendLine("IF EXISTS (SELECT 1 FROM KSQL_USERTABLES WHERE KSQL_TABNAME = '#TempBlindGiveInfo') ");
             sbSql.AppendLine("DROP TABLE #TempBlindGiveInfo");
-            DynamicObjectCollection dycResult = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return dycResult;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
         #endregion
 
@@ -800,8 +792,7 @@ namespace IxbeNo.DE.App.Core
 
             sbSql.AppendLine("IF EXISTS (SELECT 1 FROM KSQL_USERTABLES WHERE KSQL_TABNAME = '#TempSubscriptionInfo') ");
             sbSql.AppendLine("DROP TABLE #TempSubscriptionInfo");
-            DynamicObjectCollection dycResult = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return dycResult;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
 
         #endregion
@@ -846,8 +837,7 @@ namespace IxbeNo.DE.App.Core
 
             sbSql.AppendLine("IF EXISTS (SELECT 1 FROM KSQL_USERTABLES WHERE KSQL_TABNAME = '#TempBillSource') ");
             sbSql.AppendLine("DROP TABLE #TempBillSource");
-            DynamicObjectCollection dycResult = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return dycResult;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
         #endregion
 
@@ -1003,8 +993,7 @@ namespace IxbeNo.DE.App.Core
 
             DataSet dsResult = DBUtils.ExecuteDataSet(ctx, sbSql.ToString());
 
-            DataTable dtResult = dsResult.Tables[0];
-            return dtResult;
+            return dsResult.Tables[0];
         }
         #endregion
 
