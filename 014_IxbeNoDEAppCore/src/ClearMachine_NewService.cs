@@ -83,8 +83,7 @@ namespace IxbeNo.DE.App.Core
             sbSql.AppendLine(@"INNER JOIN T_BD_SettleType  bt ON bl.blnctype = bt.FNumber ");
             sbSql.AppendLine(@"WHERE bl.BlncType <> 'BAMT' AND b.IsRevoked = 0");
             sbSql.AppendLine($@" {strWhere} {strAdvancedWhere}");
-            var data = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return data;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
         private Kingdee.BOS.Orm.DataEntity.DynamicObjectCollection GetBaseData2(Context ctx, Dictionary<string, object> dctFilter)
         {
@@ -126,8 +125,7 @@ namespace IxbeNo.DE.App.Core
                 sbSql.AppendLine(@"LEFT JOIN POS_BillINVOICE bi ON b.BillID = bi.BillID AND bi.FShopID = b.FShopID ");
                 sbSql.AppendLine(@"WHERE bs.BillState = 49 AND  b.IsRevoked = 0 ");
                 sbSql.AppendLine($@" {strWhere} {strAdvancedWhere}");
-                var data = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-                return data;
+                return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
             }
             return null;
         }
@@ -152,8 +150,7 @@ namespace IxbeNo.DE.App.Core
             sbSql.AppendLine($@" LEFT JOIN POS_StationMacIP_L sl ON sl.FID =s.FID and sl.FLocaleID = {LCID}  ");
             sbSql.AppendLine(@"WHERE bs.BillState = 50 AND  b.IsRevoked = 0");
             sbSql.AppendLine($@" {strWhere} {strAdvancedWhere}");
-            var data = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return data;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
         #endregion
 
@@ -297,8 +294,7 @@ namespace IxbeNo.DE.App.Core
             sbSql.AppendLine(@"DROP TABLE #TempSummary");
             sbSql.AppendLine(@"IF EXISTS ( select 1 from tempdb..sysobjects where id=object_id('tempdb..#TempTotal'))  ");
             sbSql.AppendLine(@"DROP TABLE #TempTotal");
-            var data = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return data;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
         #endregion
         #region 部门统计
@@ -424,8 +420,7 @@ namespace IxbeNo.DE.App.Core
             sbSql.AppendLine(@"IF EXISTS ( select 1 from tempdb..sysobjects where id=object_id('tempdb..#TempDetail'))  ");
             sbSql.AppendLine(@"DROP TABLE #TempDetail");
 
-            var data = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return data;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
 
 
         }
@@ -501,8 +496,7 @@ namespace IxbeNo.DE.App.Core
             sbSql.AppendLine(@"DROP TABLE #TempDetail");
             sbSql.AppendLine(@"IF EXISTS ( select 1 from tempdb..sysobjects where id=object_id('tempdb..#TempBalance'))");
             sbSql.AppendLine(@"DROP TABLE #TempBalance");
-            var data = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return data;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
 
         #endregion
@@ -544,8 +538,7 @@ namespace IxbeNo.DE.App.Core
             sbSql.AppendLine(@"ORDER BY FINDEX");
             sbSql.AppendLine(@"IF EXISTS ( select 1 from tempdb..sysobjects where id=object_id('tempdb..#TempGuest'))");
             sbSql.AppendLine(@"DROP TABLE #TempGuest");
-            var data = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return data;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
         #endregion
         #region 盲交统计
@@ -569,8 +562,7 @@ namespace IxbeNo.DE.App.Core
             sbSql.AppendLine(@"SELECT * FROM #TempBlindGiveInfo");
             sbSql.AppendLine(@"IF EXISTS ( select 1 from tempdb..sysobjects where id=object_id('tempdb..#TempBlindGiveInfo')) ");
             sbSql.AppendLine(@"DROP TABLE #TempBlindGiveInfo");
-            var data = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return data;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
         #endregion
         #region 预付订金统计
@@ -604,8 +596,7 @@ namespace IxbeNo.DE.App.Core
             sbSql.AppendLine(@"ORDER BY FINDEX");
             sbSql.AppendLine(@"IF EXISTS ( select 1 from tempdb..sysobjects where id=object_id('tempdb..#TempSubscriptionInfo')) ");
             sbSql.AppendLine(@"DROP TABLE #TempSubscriptionInfo");
-            var data = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return data;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
         #endregion
 
@@ -650,8 +641,7 @@ namespace IxbeNo.DE.App.Core
             sbSql.AppendLine(@"IF EXISTS ( select 1 from tempdb..sysobjects where id=object_id('tempdb..#TempBillSource')) ");
             sbSql.AppendLine(@" DROP TABLE #TempBillSource ");
 
-            var data = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return data;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
         #endregion
 
@@ -821,8 +811,7 @@ namespace IxbeNo.DE.App.Core
         {
             sbSql.Clear();
             sbSql.AppendLine(string.Format(@"SELECT * FROM T_TALNOVEL_ClearMachineExport WHERE FID = {0} Order By FIndex ", Id));
-            var data = DBUtils.ExecuteDataSet(ctx, sbSql.ToString()).Tables[0];
-            return data;
+            return DBUtils.ExecuteDataSet(ctx, sbSql.ToString()).Tables[0];
         }
 
         /// <summary>
