@@ -1259,8 +1259,7 @@ and {1}
             newDynamicObject["StoreBillNo"] = storeFreezeEntity.FSTOREBILLNO;
             newDynamicObject["UnFreezeCondition"] = storeFreezeEntity.FUNFREEZECONDITION;
             dynamicObjectList.Add(newDynamicObject);
-            var result = BusinessDataServiceHelper.Save(ctx, dynamicObjectList.ToArray());
-            return result;
+            return BusinessDataServiceHelper.Save(ctx, dynamicObjectList.ToArray());
 
         }
 
@@ -1300,8 +1299,7 @@ and {1}
             }
 
 
-            var result = BusinessDataServiceHelper.Save(ctx, dynamicObjectList.ToArray());
-            return result;
+            return BusinessDataServiceHelper.Save(ctx, dynamicObjectList.ToArray());
 
         }
 
@@ -1419,8 +1417,7 @@ end ", cardId, DateTime.Now);
             newDynamicObject["IsCancel"] = '0';
             newDynamicObject["DocumentStatus"] = 'C';
             dynamicObjectList.Add(newDynamicObject);
-            var result = BusinessDataServiceHelper.Save(ctx, dynamicObjectList.ToArray());
-            return result;
+            return BusinessDataServiceHelper.Save(ctx, dynamicObjectList.ToArray());
 
         }
         /// <summary>
