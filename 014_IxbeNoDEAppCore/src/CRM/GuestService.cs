@@ -460,8 +460,7 @@ namespace IxbeNo.DE.App.Core.CRM
             SqlParam[] sqlParams = fId > 0 ? new SqlParam[0] : new SqlParam[] { new SqlParam("@FNUMBER", KDDbType.String, fNumber) };
 
       
-            DynamicObjectCollection dynamicObjs = DBUtils.ExecuteDynamicObject(ctx, selectSql + sqlwhere, null, null, CommandType.Text, sqlParams);
-            return dynamicObjs;
+            return DBUtils.ExecuteDynamicObject(ctx, selectSql + sqlwhere, null, null, CommandType.Text, sqlParams);
         }
 
         #region CY
