@@ -1678,8 +1678,7 @@ AND FTYPE IN ({2})", statusid, filterTypeList, statusTypeList);
             // The scheme calendar must itself be audited, not forbidden, and belong to the same
             // use organization.
             strSql.AppendFormat(@" AND EXISTS (SELECT 1 FROM T_CRM_SCHEMECALENDAR O WHERE O.FDOCUMENTSTATUS='C' AND O.FFORBIDSTATUS='A' AND O.FUSEORGID={0}  AND O.FID=SE.FID)", lUseOrgID);
-            DynamicObjectCollection dyCol = DBUtils.ExecuteDynamicObject(ctx, strSql.ToString(), null, null, CommandType.Text, new SqlParam("@CardKind", DbType.String, sCardKind));
-            return dyCol;
+            return DBUtils.ExecuteDynamicObject(ctx, strSql.ToString(), null, null, CommandType.Text, new SqlParam("@CardKind", DbType.String, sCardKind));
         }
         #endregion
 
