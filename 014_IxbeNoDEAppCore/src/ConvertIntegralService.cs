@@ -70,8 +70,7 @@ namespace IxbeNo.DE.App.Core
             };
             // All matching rows are returned, and the collection may be empty; choosing a row is
             // left to the caller.
-            DynamicObjectCollection dyCol = DBUtils.ExecuteDynamicObject(ctx, sb.ToString(), null, null, CommandType.Text, parms.ToArray());
-            return dyCol;
+            return DBUtils.ExecuteDynamicObject(ctx, sb.ToString(), null, null, CommandType.Text, parms.ToArray());
         }
 
         /// <summary>
