@@ -689,8 +689,7 @@ WHERE TCG.Fnumber = '{Fnumber}' AND TBC.FUSEORGID = {orgId} ";
             string sql = string.Format("SELECT * FROM T_BD_SETTLETYPE s,T_BD_SETTLETYPE_L sl WHERE s.FID IN ({0}) AND s.FID=sl.FID "
                 + "AND FNUMBER NOT IN (SELECT DISTINCT FNUMBER from T_BD_EXPENSE) AND sl.FLOCALEID={1}", settleTypeIds
                 , ctx.UserLocale.LCID);
-            var dynamic = DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text);
-            return dynamic;
+            return DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text);
 
         }
 
@@ -703,8 +702,7 @@ WHERE TCG.Fnumber = '{Fnumber}' AND TBC.FUSEORGID = {orgId} ";
         private DynamicObjectCollection GetExpenseBySettleTypeId(Context ctx, string settleTypeIds)
         {
             string sql = string.Format(" SELECT FID,FEXPID,TBS.FNUMBER \r\n                                 FROM T_BD_SETTLETYPE TBS\r\n                                 INNER JOIN T_BD_EXPENSE TBE ON TBS.FNUMBER = TBE.FNUMBER\r\n                                 WHERE TBS.FID IN ({0}) ", settleTypeIds);
-            var dynamic = DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text);
-            return dynamic;
+            return DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text);
 
         }
 
