@@ -61,8 +61,7 @@ namespace IxbeNo.DE.App.Core
                 new SqlParam("@amt",DbType.Decimal, amt)
             };
 
-            DynamicObjectCollection dyCol = DBUtils.ExecuteDynamicObject(ctx, sb.ToString(), null, null, CommandType.Text, parms.ToArray());
-            return dyCol;
+            return DBUtils.ExecuteDynamicObject(ctx, sb.ToString(), null, null, CommandType.Text, parms.ToArray());
         }
 
         /// <summary>
