@@ -131,8 +131,7 @@ namespace IxbeNo.DE.App.Core
             BusinessInfo prdoinfo = WorkSheetMetadata.BusinessInfo;
             DynamicObjectType Type = prdoinfo.GetDynamicObjectType();
             IViewService viewlsv = Kingdee.BOS.App.ServiceHelper.GetService<IViewService>();
-            var objects = viewlsv.Load(ctx, objlist.ToArray(), Type);
-            return objects;
+            return viewlsv.Load(ctx, objlist.ToArray(), Type);
         }
 
         /// <summary>
