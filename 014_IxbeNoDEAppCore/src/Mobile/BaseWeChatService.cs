@@ -90,8 +90,7 @@ namespace IxbeNo.DE.App.Core.Mobile
             String message;
             try
             {
-                var result = busiService.ExecuteService();
-                return result;
+                return busiService.ExecuteService();
             }
             catch (Exception ex)
             {
