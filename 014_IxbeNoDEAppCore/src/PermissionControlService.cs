@@ -331,8 +331,7 @@ where p.FRoleID={1} ", ctx.UserLocale.LCID, roleID));
                 default:
                     break;
             }
-            var dyn = DBUtils.ExecuteDynamicObject(ctx, sql);
-            return dyn;
+            return DBUtils.ExecuteDynamicObject(ctx, sql);
         }
 
         /// <summary>
@@ -349,8 +348,7 @@ where p.FRoleID={1} ", ctx.UserLocale.LCID, roleID));
             sbSql.AppendLine(string.Format("inner join {0}_L gl on gl.FID=g.FID and gl.FLocaleID={1}", tableName, ctx.UserLocale.LCID));
             // A parentID of 0 returns the top-level nodes.
             sbSql.AppendLine(string.Format("where g.FParentID = {0}", parentID));
-            var dyn = DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
-            return dyn;
+            return DBUtils.ExecuteDynamicObject(ctx, sbSql.ToString());
         }
 
         /// <summary>
@@ -1468,8 +1466,7 @@ where p.FRoleID={1} ", ctx.UserLocale.LCID, roleID));
             string sqlWhere = string.Empty;
             // Results are ordered by data type, then org, then number, for display.
             sqlWhere = "select * from t_TALNOVEL_CheckResult order by FBaseDataType, FUseorgID,FNumber";
-            var dyn = DBUtils.ExecuteDynamicObject(ctx, sqlWhere);
-            return dyn;
+            return DBUtils.ExecuteDynamicObject(ctx, sqlWhere);
         }
 
     }
