@@ -1033,8 +1033,7 @@ namespace IxbeNo.DE.App.Core
                 new SqlParam("@shopId",DbType.Int32, shopId)
             };
 
-            var result = DBUtils.ExecuteScalar<int>(ctx, sql, 0, lstSqlParam.ToArray());
-            return result;
+            return DBUtils.ExecuteScalar<int>(ctx, sql, 0, lstSqlParam.ToArray());
         }
         private int CheckShop(Context ctx, string shopNo)
         {
@@ -1044,8 +1043,7 @@ namespace IxbeNo.DE.App.Core
                 new SqlParam("@orgNo",DbType.String,shopNo)
             };
 
-            var result = DBUtils.ExecuteScalar<int>(ctx, sql, 0, lstSqlParam.ToArray());
-            return result;
+            return DBUtils.ExecuteScalar<int>(ctx, sql, 0, lstSqlParam.ToArray());
         }
         private object InsertSubscriptionInfo(Context ctx, JToken filter)
         {
@@ -1458,8 +1456,7 @@ namespace IxbeNo.DE.App.Core
                 new SqlParam("@foodno",DbType.String, foodno)
             };
 
-            var result = DBUtils.ExecuteScalar<int>(ctx, sql, 0, lstSqlParam.ToArray());
-            return result;
+            return DBUtils.ExecuteScalar<int>(ctx, sql, 0, lstSqlParam.ToArray());
         }
         private int CheckBlncType(Context ctx, string blncType)
         {
@@ -1469,8 +1466,7 @@ namespace IxbeNo.DE.App.Core
                 new SqlParam("@blnctype",DbType.String,blncType)
             };
 
-            var result = DBUtils.ExecuteScalar<int>(ctx, sql, 0, lstSqlParam.ToArray());
-            return result;
+            return DBUtils.ExecuteScalar<int>(ctx, sql, 0, lstSqlParam.ToArray());
         }
         string GetBillSource(Context ctx, string billSrouceNo)
         {
@@ -1482,8 +1478,7 @@ namespace IxbeNo.DE.App.Core
 
             // An unknown source code gives an empty string, and the caller treats that as "does
             // not exist".
-            var result = DBUtils.ExecuteScalar<string>(ctx, sql, "", lstSqlParam.ToArray());
-            return result;
+            return DBUtils.ExecuteScalar<string>(ctx, sql, "", lstSqlParam.ToArray());
         }
 
         int GetBillTypeID(Context ctx, string billTypeNo)
@@ -1496,8 +1491,7 @@ namespace IxbeNo.DE.App.Core
                 new SqlParam("@fnumber",DbType.String, billTypeNo)
             };
 
-            var result = DBUtils.ExecuteScalar<int>(ctx, sql, 0, lstSqlParam.ToArray());
-            return result;
+            return DBUtils.ExecuteScalar<int>(ctx, sql, 0, lstSqlParam.ToArray());
         }
         #endregion
 
