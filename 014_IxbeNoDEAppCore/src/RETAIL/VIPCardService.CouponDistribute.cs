@@ -64,8 +64,7 @@ where t10.FNUMBER = @FNumber and t1.FTICKETCHANNEL = '04'";
             };
             // The SQL has no {0} placeholder, so string.Format with the locale id leaves the text
             // unchanged. Locale 2052 is fixed inside the query.
-            DynamicObjectCollection dataKind = DBUtils.ExecuteDynamicObject(ctx, string.Format(professionSql, ctx.UserLocale.LCID), null, null, CommandType.Text, parameters.ToArray());
-            return dataKind;
+            return DBUtils.ExecuteDynamicObject(ctx, string.Format(professionSql, ctx.UserLocale.LCID), null, null, CommandType.Text, parameters.ToArray());
         }
 
         /// <summary>
