@@ -492,8 +492,7 @@ namespace IxbeNo.DE.App.Core
                     newBillList.Add(NewBill);
                 }
                 //生成营收--财务记账单
-                DynamicObject[] newBills = BusinessDataServiceHelper.Save(ctx, newBillList.ToArray());
-                return newBills;
+                return BusinessDataServiceHelper.Save(ctx, newBillList.ToArray());
             }
             catch (Exception ex)
             {
