@@ -97,8 +97,7 @@ namespace IxbeNo.DE.Core.Wechat
                         " FNUMBER='OptGuestsSendWxMsg'";
             // A missing or disabled option row yields false, so messages stay off unless the
             // option is present, approved and not forbidden.
-            var val = DBUtils.ExecuteScalar<bool>(ctx, sqlSting, false);
-            return val;
+            return DBUtils.ExecuteScalar<bool>(ctx, sqlSting, false);
         }
         /// <summary>
         /// 微信消息服务商选项是否打开
