@@ -830,8 +830,7 @@ namespace IxbeNo.DE.Core.O2O
             {
                 using (StreamReader reader = new StreamReader(responseStream, Encoding.GetEncoding("utf-8")))
                 {
-                    String responseContent = reader.ReadToEnd();
-                    return responseContent;
+                    return reader.ReadToEnd();
                 }
             }
         }
@@ -948,8 +947,7 @@ namespace IxbeNo.DE.Core.O2O
                 // headers.
                 using (StreamReader reader = new StreamReader(responseStream, Encoding.GetEncoding("utf-8")))
                 {
-                    String responseContent = reader.ReadToEnd();
-                    return responseContent;
+                    return reader.ReadToEnd();
                 }
             }
         }
