@@ -74,9 +74,9 @@ namespace IxbeNo.DE.Core.CRM
 									left join T_BAS_ASSISTANTDATAENTRY_L el on el.FENTRYID = e.FENTRYID and el.FLOCALEID = 2052
 									where t.FID in ('{0}') and e.FDOCUMENTSTATUS='C' and e.FFORBIDSTATUS='A';", GetAssistDateTypeStr(type));
             // The FID is built into the SQL text, so it must only come from GetAssistDateTypeStr.
-            DynamicObjectCollection list = DBUtils.ExecuteDynamicObject(ctx, sSql);
+            DynamicObjectCollection assistEntries = DBUtils.ExecuteDynamicObject(ctx, sSql);
             AssistDataEntity adEntity;
-            foreach (DynamicObject entity in list)
+            foreach (DynamicObject entity in assistEntries)
             {
                 adEntity = new AssistDataEntity
                 {
