@@ -248,13 +248,13 @@ namespace IxbeNo.DE.Core.PlugIn
         /// <returns></returns>
         public static object[] GetSelectedIds(this AbstractDynamicFormPlugIn plugIn, IListView view)
         {
-            object[] array = null;
+            object[] selectedIds = null;
             ListSelectedRowCollection selectedRows = view.CanDealWithRows;
             if (selectedRows != null && selectedRows.Count > 0)
             {
-                array = selectedRows.GetPrimaryKeyValues();
+                selectedIds = selectedRows.GetPrimaryKeyValues();
             }
-            return array;
+            return selectedIds;
         }
 
         /// <summary>
