@@ -46,10 +46,10 @@ namespace IxbeNo.DE.Core.PlugIn
                 {
                     if (i != row)
                     {
-                        var obj = dyc[i][ice.MapObjKey] as DynamicObject;
+                        var mappedObj = dyc[i][ice.MapObjKey] as DynamicObject;
                         // Rows with an empty reference add 0. For example, rows with Id 5, no
                         // value and 9 give "5,0,9,".
-                        strIDs = strIDs + (obj == null ? 0 : Convert.ToInt64(obj["Id"])) + ",";
+                        strIDs = strIDs + (mappedObj == null ? 0 : Convert.ToInt64(mappedObj["Id"])) + ",";
                     }
 
                 }
