@@ -1099,10 +1099,10 @@ namespace IxbeNo.DE.App.Core
                     if (couponid > 0 && couponqty > 0)
                     {
                         IxbeNo.DE.CRM.App.Core.CouponService acs = new IxbeNo.DE.CRM.App.Core.CouponService();
-                        List<DynamicObject> list = acs.DistributeCouponToGuest(ctx, couponid, couponqty, card["FCardNo"].ToString(), (int)entry.FID, "", "");
-                        if (list.Count > 0)
+                        List<DynamicObject> coupons = acs.DistributeCouponToGuest(ctx, couponid, couponqty, card["FCardNo"].ToString(), (int)entry.FID, "", "");
+                        if (coupons.Count > 0)
                         {
-                            string upsql = string.Format("/*dailect*/update T_CRM_CARDJOURNALACCOUNT set FCouponNumber='{0}',FCouponQty={1} where FBILLNO='{2}';", string.Join(",", list.Select(s => s["FCouponNo"]).ToList()), list.Count, entry.FBillNo);
+                            string upsql = string.Format("/*dailect*/update T_CRM_CARDJOURNALACCOUNT set FCouponNumber='{0}',FCouponQty={1} where FBILLNO='{2}';", string.Join(",", coupons.Select(s => s["FCouponNo"]).ToList()), coupons.Count, entry.FBillNo);
                             DBUtils.Execute(ctx, upsql);
                         }
 

@@ -417,10 +417,10 @@ left join (
                 new SqlParam("@FNUMBER", KDDbType.String, fNumber)
             };
 
-            var obj = DBUtils.ExecuteDynamicObject(ctx, string.Format(couponSql, ctx.UserLocale.LCID), null, null, CommandType.Text, paramsList.ToArray());
+            var couponRows = DBUtils.ExecuteDynamicObject(ctx, string.Format(couponSql, ctx.UserLocale.LCID), null, null, CommandType.Text, paramsList.ToArray());
 
             //每个券再进行可用机构，排除菜品分类
-            for (int i = 0; i < obj.Count; i++)
+            for (int i = 0; i < couponRows.Count; i++)
             {
                 //可用机构,排除菜品分类
                 string exceptSql = @"/*dialect*/if (select  FCOUPONMEDIUM from T_CRM_Coupon  where FID=@FID) ='2' 
@@ -535,7 +535,7 @@ else
                 where @FID=cc.FID";
                 var param = new List<SqlParam>()
                 {
-                     new SqlParam("@FID", KDDbType.Int32, obj[i]["FID"])
+                     new SqlParam("@FID", KDDbType.Int32, couponRows[i]["FID"])
                 };
 
                 // Only the first row is used. The batch-rule and per-coupon branches each return
@@ -544,9 +544,9 @@ else
                 if (exceptObj.Count > 0)
                 {
                     // A null outlet list or excluded-group list is replaced with an empty string.
-                    obj[i]["FAllowUseOrgId"] = exceptObj[0]["FAllowUseOrgId"] != null ? exceptObj[0]["FAllowUseOrgId"] : "";
-                    obj[i]["FExceptFoodGroupId"] = exceptObj[0]["FExceptFoodGroupId"] != null ? exceptObj[0]["FExceptFoodGroupId"] : "";
-                    obj[i]["FExceptFoodGroupNo"] = exceptObj[0]["FExceptFoodGroupNo"] != null ? exceptObj[0]["FExceptFoodGroupNo"] : "";
+                    couponRows[i]["FAllowUseOrgId"] = exceptObj[0]["FAllowUseOrgId"] != null ? exceptObj[0]["FAllowUseOrgId"] : "";
+                    couponRows[i]["FExceptFoodGroupId"] = exceptObj[0]["FExceptFoodGroupId"] != null ? exceptObj[0]["FExceptFoodGroupId"] : "";
+                    couponRows[i]["FExceptFoodGroupNo"] = exceptObj[0]["FExceptFoodGroupNo"] != null ? exceptObj[0]["FExceptFoodGroupNo"] : "";
                 }
 
                 //券包含菜品表
@@ -568,35 +568,35 @@ else
                     var info = grouInfos.FirstOrDefault();
                     if (info != null)
                     {
-                        obj[i]["FIncludeFoodGroupId"] = info.FIncludeFoodGroupId != null ? info.FIncludeFoodGroupId : "";
-                        obj[i]["FIncludeFoodGroupNo"] = info.FIncludeFoodGroupNo != null ? info.FIncludeFoodGroupNo : "";
+                        couponRows[i]["FIncludeFoodGroupId"] = info.FIncludeFoodGroupId != null ? info.FIncludeFoodGroupId : "";
+                        couponRows[i]["FIncludeFoodGroupNo"] = info.FIncludeFoodGroupNo != null ? info.FIncludeFoodGroupNo : "";
                     }
                 }
 
                 //以下属性为实体属性，下发时需要计算，并不传送到客户端
                 //满足定时规则, 但没有规则设置
-                if (Convert.ToInt32(obj[i]["FIsOutDated"]) == 0 && Convert.ToString(obj[i]["FRadioValidTypeGroup"]) != "")
+                if (Convert.ToInt32(couponRows[i]["FIsOutDated"]) == 0 && Convert.ToString(couponRows[i]["FRadioValidTypeGroup"]) != "")
                 {
                     //未过期情况
-                    if (DateTime.Compare(Convert.ToDateTime(obj[i]["FPublishDate"]), DateTime.Now.Date) <= 0)//发布日期小于今天
+                    if (DateTime.Compare(Convert.ToDateTime(couponRows[i]["FPublishDate"]), DateTime.Now.Date) <= 0)//发布日期小于今天
                     {
                         //如果是从发布日开始 -- 且指定了星期
-                        if (Convert.ToInt32(obj[i]["FRadioDynamicDateGroup"]) == 2 && Convert.ToInt32(obj[i]["FRadioValidTypeGroup"]) == 2)
+                        if (Convert.ToInt32(couponRows[i]["FRadioDynamicDateGroup"]) == 2 && Convert.ToInt32(couponRows[i]["FRadioValidTypeGroup"]) == 2)
                         {
                             //那么 如果今天不属于设定的星期，设置为过期
-                            if (!Convert.ToString(obj[i]["FEffectWeek"]).Contains(Convert.ToString((int)DateTime.Now.DayOfWeek)))
+                            if (!Convert.ToString(couponRows[i]["FEffectWeek"]).Contains(Convert.ToString((int)DateTime.Now.DayOfWeek)))
                             {
-                                obj[i]["FIsOutDated"] = "1";
+                                couponRows[i]["FIsOutDated"] = "1";
                             }
                         }
                     }
                     else
                     {
-                        obj[i]["FIsOutDated"] = "1";
+                        couponRows[i]["FIsOutDated"] = "1";
                     }
                 }
             }
-            return obj;
+            return couponRows;
         }
         #endregion
 

@@ -38,18 +38,18 @@ namespace IxbeNo.DE.App.Core
         public void SetcontactUnitField(Context ctx, ExtendedDataEntity[] bills, List<String> listCustomerId, Field contactUnitField, String actOrgIdOrm)
         {
             string sql = GetBDCustomerId(ctx, listCustomerId);//根据备注过滤使用组织对应的客户信息
-            DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text);
+            DynamicObjectCollection customerRows = DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text);
             BaseDataField contactUnit = contactUnitField as BaseDataField;
             IViewService viewService = Kingdee.BOS.App.ServiceHelper.GetService<IViewService>();//缓存通知
             for (int i = 0; i < bills.Length; i++)
             {
                 DynamicObject billHead = bills[i].DataEntity;
                 //设置财务会计客户 从备注字段中获取客户代码
-                object obj = billHead["REMARK"];
-                if (obj != null)
+                object remark = billHead["REMARK"];
+                if (remark != null)
                 {
-                    String REMARK = obj.ToString();
-                    foreach (DynamicObject item in dynamicObjectCollection)
+                    String REMARK = remark.ToString();
+                    foreach (DynamicObject item in customerRows)
                     {
                         if (item["Fnumber"].ToString() == REMARK && item["FUSEORGID"].ToString() == billHead[actOrgIdOrm + "_id"].ToString())//客户编码 ，使用组织ID
                         {

@@ -241,9 +241,9 @@ namespace IxbeNo.DE.App.Core.CRM
                 throw new CustomerException(MessageHelper.ERROR_GUESTNOTFOUND, "");//客户不存在或已删除。
             }
 
-            DynamicObject dynamicObject = dynamicObjs[0];
+            DynamicObject guest = dynamicObjs[0];
             // Only guests in status A or Z can be deleted. Any other status gets code 304.
-            if (dynamicObject["FDocumentStatus"].ToString() != "A" && dynamicObject["FDocumentStatus"].ToString() != "Z")
+            if (guest["FDocumentStatus"].ToString() != "A" && guest["FDocumentStatus"].ToString() != "Z")
             {
                 throw new CustomerException(MessageHelper.ERROR_INVALIDDOCUMENTSTATUS, "");//单据非保存或重新审核状态。
             }
@@ -251,8 +251,8 @@ namespace IxbeNo.DE.App.Core.CRM
             // The main row and its localized rows are deleted in one command, inside a
             // transaction.
             string strWhere = $@"/*dialect*/ 
-								delete from T_CRM_GUEST where FID={dynamicObject["FGuestId"]};
-								delete from T_CRM_GUEST_L where FID={dynamicObject["FGuestId"]};";
+								delete from T_CRM_GUEST where FID={guest["FGuestId"]};
+								delete from T_CRM_GUEST_L where FID={guest["FGuestId"]};";
             using (KDTransactionScope tsservice = new KDTransactionScope(TransactionScopeOption.Required))
             {
                 DBUtils.Execute(ctx, strWhere);

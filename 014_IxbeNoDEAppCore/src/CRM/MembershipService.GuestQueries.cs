@@ -194,26 +194,26 @@ namespace IxbeNo.DE.App.Core.CRM
 			left join T_BAS_ASSISTANTDATAENTRY_L TBAYL on TBAYL.FENTRYID=TCGC.FCARDTYPEID and TBAYL.FLOCALEID={1}
             where TCGC.FID is not null and SUBSTRING(TCG.FMOBILE, 10, 11) = @FMobile ", FMobile, ctx.UserLocale.LCID);
 
-            DataSet dataSet1 = DBUtils.ExecuteDataSet(ctx, sql, new List<SqlParam> { new SqlParam("@FMobile", KDDbType.String, FMobile) });
+            DataSet cardSet = DBUtils.ExecuteDataSet(ctx, sql, new List<SqlParam> { new SqlParam("@FMobile", KDDbType.String, FMobile) });
             DataTable dataTable1 = new DataTable();
-            if (dataSet1.Tables.Count > 0 || dataSet1 != null)
+            if (cardSet.Tables.Count > 0 || cardSet != null)
             {
-                dataTable1 = dataSet1.Tables[0];
+                dataTable1 = cardSet.Tables[0];
             }
 
-            var sql0 = string.Format(@"/*dialect*/
+            var couponSql = string.Format(@"/*dialect*/
             select TCC.FID,TCCL.FName,TCC.FCOUPONMEDIUM,FDISCRATE,FDISCAMT,FDENOMINATION 
             from T_CRM_Coupon TCC left join T_CRM_Coupon_L TCCL on TCC.FID=TCCL.FID and TCCL.FLOCALEID={1}
             where FGUESTID={0}  AND  (GETDATE()<FENDTIME or FIsOutDated=0)", dataTable.Rows[0]["FID"], ctx.UserLocale.LCID);
 
-            DataSet ds0 = DBUtils.ExecuteDataSet(ctx, sql0);
+            DataSet couponSet = DBUtils.ExecuteDataSet(ctx, couponSql);
             DataTable dtc = new DataTable();
-            if (ds0.Tables.Count > 0 || ds0 != null)
+            if (couponSet.Tables.Count > 0 || couponSet != null)
             {
-                dtc = ds0.Tables[0];
+                dtc = couponSet.Tables[0];
             }
 
-            var sql1 = string.Format(@"/*dialect*/
+            var hobbySql = string.Format(@"/*dialect*/
                 select 
                 TCHY.FID			--客户id
                 ,TCHY.FEntryId 		--客户分类id
@@ -228,14 +228,14 @@ namespace IxbeNo.DE.App.Core.CRM
                  left join  T_BAS_ASSISTANTDATAENTRY_L TBAYL
                  on TBAYL.FENTRYID=TBAY.FENTRYID and TBAYL.FLOCALEID={1}
                  where  TCHY.FID={0}", dataTable.Rows[0]["FID"], ctx.UserLocale.LCID);
-            DataSet ds1 = DBUtils.ExecuteDataSet(ctx, sql1);
+            DataSet hobbySet = DBUtils.ExecuteDataSet(ctx, hobbySql);
             DataTable spfl = new DataTable();
-            if (ds1.Tables.Count > 0 || ds1 != null)
+            if (hobbySet.Tables.Count > 0 || hobbySet != null)
             {
-                spfl = ds1.Tables[0];
+                spfl = hobbySet.Tables[0];
             }
 
-            var sql2 = string.Format(@"/*dialect*/select 
+            var memorialSql = string.Format(@"/*dialect*/select 
                  TCGY.FID
                  ,TCGY.FENTRYID
                  ,TCGY.FMEMORIALID
@@ -251,11 +251,11 @@ namespace IxbeNo.DE.App.Core.CRM
                  on TBAYL.FENTRYID=TBAY.FENTRYID
                  where TCGY.FID={0}", dataTable.Rows[0]["FID"]);
 
-            DataSet ds2 = DBUtils.ExecuteDataSet(ctx, sql2);
+            DataSet memorialSet = DBUtils.ExecuteDataSet(ctx, memorialSql);
             DataTable spjn = new DataTable();
-            if (ds2.Tables.Count > 0)
+            if (memorialSet.Tables.Count > 0)
             {
-                spjn = ds2.Tables[0];
+                spjn = memorialSet.Tables[0];
                 for (int i = 0; i < spjn.Rows.Count; i++)
                 {
                     if (Convert.ToString(spjn.Rows[i]["FMEMORIALDATE"]) != "")
@@ -317,7 +317,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 }
             }
 
-            string sql1 = $@" 
+            string billSql = $@" 
             SELECT 
             b.BillId 		--账单id
             ,b.FShopId 		--店铺id
@@ -337,7 +337,7 @@ namespace IxbeNo.DE.App.Core.CRM
             AND (b.GUESTID = @GuestId OR b.GUESTDISCID = @GuestId or b.GUESTSCOREID = @GuestId)";
 
             DataTable dt = new DataTable();
-            DataSet ds = DBUtils.ExecuteDataSet(ctx, sql1, new List<SqlParam> { new SqlParam("@GuestId", KDDbType.String, guestid) });
+            DataSet ds = DBUtils.ExecuteDataSet(ctx, billSql, new List<SqlParam> { new SqlParam("@GuestId", KDDbType.String, guestid) });
             if (ds != null || ds.Tables.Count > 0)
             {
                 dt = ds.Tables[0];
@@ -350,7 +350,7 @@ namespace IxbeNo.DE.App.Core.CRM
                     new SqlParam("@BillId", KDDbType.NVarChar, string.Join(",", dt.AsEnumerable().Select(r => Convert.ToString(r["BillId"])).Distinct())),
                     new SqlParam("@FShopId", KDDbType.NVarChar, string.Join(",", dt.AsEnumerable().Select(r => Convert.ToString(r["FShopId"])).Distinct()))
                 };
-                string sql2 = @"select  
+                string billFoodSql = @"select  
                 FShopID		
                 ,BILLID		
                 ,FOODNAME	 
@@ -359,7 +359,7 @@ namespace IxbeNo.DE.App.Core.CRM
                 and EXISTS (SELECT 1 FROM TABLE(fn_StrSplit(@BillId, ',',1)) B WHERE B.FID=A.BILLID)
                 and EXISTS (SELECT 1 FROM TABLE(fn_StrSplit(@FShopId, ',',1)) C WHERE C.FID=A.FShopID)
                 ";
-                var dy = DBUtils.ExecuteDynamicObject(ctx, sql2, parameters: param.ToArray());
+                var dy = DBUtils.ExecuteDynamicObject(ctx, billFoodSql, parameters: param.ToArray());
                 var grouped = dy.GroupBy(p => new { fshopid = Convert.ToString(p["fshopid"]), billid = Convert.ToString(p["billid"]) }).Select(g => new
                 {
                     g.Key.fshopid,
@@ -437,7 +437,7 @@ namespace IxbeNo.DE.App.Core.CRM
 
             #region 
 
-            string sql1 = $@" 
+            string totalsSql = $@" 
             SELECT 
 			count(b.BillId) BillNum	        --账单总数
             ,isnull(sum(bs.PerSonNum),0) PerNum 	    --消费总人数
@@ -448,7 +448,7 @@ namespace IxbeNo.DE.App.Core.CRM
             LEFT JOIN T_ORG_ORGANIZATIONS_L orgL ON orgL.FORGID = b.FSHOPID AND orgL.FLOCALEID = {ctx.UserLocale.LCID}
             WHERE b.ISREVOKED = 0 AND bs.BILLSTATE = 49
             AND (b.GUESTID = @GuestId OR b.GUESTDISCID = @GuestId or b.GUESTSCOREID = @GuestId)";
-            var ds = DBUtils.ExecuteDataSet(ctx, sql1, new List<SqlParam> { new SqlParam("@GuestId", KDDbType.String, guestid) });
+            var ds = DBUtils.ExecuteDataSet(ctx, totalsSql, new List<SqlParam> { new SqlParam("@GuestId", KDDbType.String, guestid) });
 
             int BillNum = 0;
             decimal AmtNum = 0;
@@ -469,7 +469,7 @@ namespace IxbeNo.DE.App.Core.CRM
             }
             #endregion
 
-            string sql2 = $@"
+            string foodKindCountSql = $@"
               select FD.FName,COUNT(b.BILLID) Num from POS_BILL b   --账单
             INNER JOIN POS_BILLSTATE bs --账单信息
             on b.BILLSTATEID = bs.BILLSTATEID AND b.FSHOPID = bs.FSHOPID
@@ -489,11 +489,11 @@ namespace IxbeNo.DE.App.Core.CRM
             group by FD.FNAME        
             ";
 
-            var ds3 = DBUtils.ExecuteDataSet(ctx, sql2, new List<SqlParam> { new SqlParam("@GuestId", KDDbType.String, guestid) });
+            var foodKindCountSet = DBUtils.ExecuteDataSet(ctx, foodKindCountSql, new List<SqlParam> { new SqlParam("@GuestId", KDDbType.String, guestid) });
             DataTable dt = new DataTable();
-            if (ds3 != null && ds3.Tables.Count > 0)
+            if (foodKindCountSet != null && foodKindCountSet.Tables.Count > 0)
             {
-                dt = ds3.Tables[0];
+                dt = foodKindCountSet.Tables[0];
             }
             var dat = new { BillNum, AmtNum, DBNum, SRNum, dt };
             result.ReturnValue = dat;

@@ -157,8 +157,8 @@ namespace IxbeNo.DE.App.Core.RETAIL
                 }
                 // A missing key, a non-array value or an empty array is rejected here. That
                 // guarantees the loop below runs at least once before the voucher is consumed.
-                JArray list = jd["dataAccts"] as JArray;
-                if (list == null || list.Count == 0)
+                JArray accounts = jd["dataAccts"] as JArray;
+                if (accounts == null || accounts.Count == 0)
                 {
                     result["Message"] = "参数【dataAccts：卡账户数据包】未设置！";
                     return result.ToString();
@@ -221,7 +221,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
                 // for earlier accounts in the same request are rolled back along with the rest.
                 using (KDTransactionScope t = new KDTransactionScope(System.Transactions.TransactionScopeOption.RequiresNew))
                 {
-                    foreach (JToken jt in list)
+                    foreach (JToken jt in accounts)
                     {
                         JObject j = (JObject)jt;
 
