@@ -160,14 +160,4 @@ namespace IxbeNo.DE.App.Core.CRM
         public object FJournal { get; set; }
         public List<string> CouponNumber { get; set; }
     }
-
-    /// <summary>
-    /// 结果码与结果数据
-    /// </summary>
-    public class fp<TCode, TData> : System.Tuple<TCode, TData>
-    {
-        public fp(TCode code, TData data) : base(code, data)
-        {
-        }
-    }
 }

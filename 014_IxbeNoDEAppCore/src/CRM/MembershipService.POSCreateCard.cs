@@ -153,7 +153,7 @@ namespace IxbeNo.DE.App.Core.CRM
             {
                 if (!isGuestExists)
                 {
-                    var entity = new fp<int, DynamicObject>(409, l_guest[0]);
+                    var entity = Tuple.Create(409, l_guest[0]);
                     return new IxbeNo.DE.Contracts.ResponseInfo()
                     {
                         Result = false,
