@@ -129,7 +129,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             ListSelectedRowCollection rows = this.ListView.SelectedRowsInfo;
             string id = string.Empty;
             string title = string.Empty;
-            bool flag = true;
+            bool nonePublished = true;
             // Unlike publish and cancel, the query accepts several rows. Their keys are joined
             // with commas, e.g. keys 5 and 7 give "5,7".
             if (rows != null && rows.Count > 0)
@@ -139,11 +139,11 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 foreach (var item in rows)
                 {
                     listRow = item.DataRow;
-                    // flag stays true only when no selected row has status C. One published row
+                    // nonePublished stays true only when no selected row has status C. One published row
                     // among the selection is enough to open the query.
                     if (listRow["FDOCUMENTSTATUS"].ToString().ToUpperInvariant().Equals("C"))
                     {
-                        flag = false;
+                        nonePublished = false;
                     }
                     if (i == 0)
                     {
@@ -159,7 +159,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                         title = title + "," + listRow["FBILLNO"];
                     }
                 }
-                if (flag)
+                if (nonePublished)
                 {
                     this.View.ShowMessage("选择的单据未发布!");
                     return;
@@ -193,8 +193,8 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
         {
             if (result.ReturnData != null)
             {
-                int flag = Convert.ToInt32(result.ReturnData);
-                if (flag == 0)
+                int returnCode = Convert.ToInt32(result.ReturnData);
+                if (returnCode == 0)
                 {
                     this.View.InvokeFormOperation("Unpublish");
                     this.View.ShowMessage("取消发布成功!");
@@ -210,8 +210,8 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
         {
             if (result.ReturnData != null)
             {
-                int flag = Convert.ToInt32(result.ReturnData);
-                if (flag != 0)
+                int returnCode = Convert.ToInt32(result.ReturnData);
+                if (returnCode != 0)
                 {
                     this.View.InvokeFormOperation("Release");
                 }

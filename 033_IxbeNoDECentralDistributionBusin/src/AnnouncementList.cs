@@ -89,8 +89,8 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             {
                 // Reached when the collection is null or its count is not 1; the null case is not
                 // guarded here, unlike in the cancel method.
-                bool flag = currrowinfo.Count == 0;
-                if (flag)
+                bool noneSelected = currrowinfo.Count == 0;
+                if (noneSelected)
                 {
                     this.View.ShowMessage("请选择单据发布!");
                 }
