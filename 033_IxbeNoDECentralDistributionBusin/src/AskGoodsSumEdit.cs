@@ -747,30 +747,30 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
         private void ShowPriceList(string formID)
         {
             int currentrow;
-            DynamicObject dynamicObject;
+            DynamicObject entryRow;
             DynamicFormShowParameter dynamicFormShowParameter = new DynamicFormShowParameter();
             dynamicFormShowParameter.MultiSelect = false;
             dynamicFormShowParameter.ParentPageId = this.View.PageId;
             dynamicFormShowParameter.FormId = formID;
 
             DynamicObject org = this.Model.DataObject["FDistributionOrgId"] as DynamicObject;
-            if(this.Model.TryGetEntryCurrentRow("FEntity", out dynamicObject, out currentrow))
+            if(this.Model.TryGetEntryCurrentRow("FEntity", out entryRow, out currentrow))
             {
                 long mainOrgID, appOrgID;
                 string appDate;
                 //取当前行的数据传入参数
-                if ((DynamicObject)dynamicObject["MaterialId"] != null)
+                if ((DynamicObject)entryRow["MaterialId"] != null)
                 {
                     // Despite its name, this variable holds the material master id, and it is sent
                     // as MaterialMasterID.
-                    mainOrgID = Convert.ToInt32(((DynamicObject)dynamicObject["MaterialId"])["msterID"]);
+                    mainOrgID = Convert.ToInt32(((DynamicObject)entryRow["MaterialId"])["msterID"]);
                 }
                 else
                 {
                     mainOrgID = 0;
                 }
                 long distributionId = Convert.ToInt32(org["Id"]);
-                appOrgID = Convert.ToInt32(dynamicObject["FApplicationOrgId_id"]);
+                appOrgID = Convert.ToInt32(entryRow["FApplicationOrgId_id"]);
                 appDate = this.Model.GetValue("FSDate").ToString();
                 if (mainOrgID != 0)
                 {

@@ -57,9 +57,9 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             if (rowIndex == -1)
             {
                 DynamicObjectCollection objs = this.View.Model.DataObject["FEntity"] as DynamicObjectCollection;
-                foreach (DynamicObject dynamicObject in objs)
+                foreach (DynamicObject entryRow in objs)
                 {
-                    rowIndex = Convert.ToInt32(dynamicObject["Seq"]) - 1;
+                    rowIndex = Convert.ToInt32(entryRow["Seq"]) - 1;
                     setPurPricelistValue(rowIndex);
                 }
             }
@@ -86,12 +86,12 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 // wins. With none, both fields are cleared to 0.
                 if (objs.Count > 0)
                 {
-                    foreach (DynamicObject dynamicObject in objs)
+                    foreach (DynamicObject supplierRow in objs)
                     {
                         //供应商
-                        View.Model.SetValue("FSupplierId", dynamicObject["FSUPPLIERID"], rowIndex);
+                        View.Model.SetValue("FSupplierId", supplierRow["FSUPPLIERID"], rowIndex);
                         //价目表
-                        View.Model.SetValue("FPurPriceList", dynamicObject["FID"], rowIndex);
+                        View.Model.SetValue("FPurPriceList", supplierRow["FID"], rowIndex);
 
                         //刷新供应商界面
                         View.UpdateView("FSupplierId", rowIndex);
