@@ -490,7 +490,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
         #region 校验功能
         private bool CheckMddhTimeControl()
         {
-            bool flag = false;
+            bool notScheduled = false;
             // A row for the current organization and today's user date means ordering is allowed
             // today.
             string sql = "select count(*) from T_CD_OrderScheduling where forgid=@FORGID and fdate=@FDATE";
@@ -502,9 +502,9 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             int quantity = DBUtils.ExecuteScalar<int>(this.Context, sql, 0, sqlParams);
             if (quantity == 0)
             {
-                flag = true;
+                notScheduled = true;
             }
-            return flag;
+            return notScheduled;
         }
         #endregion
 
@@ -967,7 +967,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
         private bool isAllShopHaveEstimateInfo()
         {
             haveNoEstimateInfoShop.Clear();
-            bool flag = true;
+            bool allHaveEstimate = true;
             EntryEntity fEstimateEntity = this.View.BusinessInfo.GetEntryEntity("FEstimateEntity");
             DynamicObjectCollection enEstimateEntityDos = this.View.Model.GetEntityDataObject(fEstimateEntity);
             foreach (DynamicObject date in enEstimateEntityDos)
@@ -978,10 +978,10 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 if (dy == null || dyResult.Count() == 0)
                 {
                     haveNoEstimateInfoShop.Add(Convert.ToInt64(date["EstimateOrgId_id"]), ((date["EstimateOrgId"] as DynamicObject)["name"]).ToString());
-                    flag = false;
+                    allHaveEstimate = false;
                 }
             }
-            return flag;
+            return allHaveEstimate;
         }
         #endregion
         #region 当前用户组织权限

@@ -252,7 +252,7 @@ LEFT JOIN T_ORG_ORGANIZATIONS_L b ON a.FORGID=b.FORGID  WHERE FFORBIDSTATUS='A' 
                 foreach (var vo in ratelst)
                 {
                     //判断必填
-                    int num = 0;
+                    int dateMissing = 0;
                     if(vo["FValidDate"] == null || vo["FInvalidDate"] == null)
                     {
                         OperateResult result = new OperateResult();
@@ -263,13 +263,13 @@ LEFT JOIN T_ORG_ORGANIZATIONS_L b ON a.FORGID=b.FORGID  WHERE FFORBIDSTATUS='A' 
                         result.SuccessStatus = false;
                         result.PKValue = "Exists";
                         operateLogs.Add(result);
-                        num = 1;
+                        dateMissing = 1;
 
                     }
 
                     // Rows with a missing date skip the overlap checks, because Convert.ToDateTime
                     // would turn a null date into DateTime.MinValue and report false overlaps.
-                    if (num != 1)
+                    if (dateMissing != 1)
                     {
                         // Two rows of the same shop clash when each starts on or before the other
                         // ends, so periods that only touch on a shared day still count as
