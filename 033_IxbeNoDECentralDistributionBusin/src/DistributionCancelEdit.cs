@@ -82,14 +82,14 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             // k tracks the new row's index, which only advances for rows actually created.
             int k = 0;
             //写入单据
-            foreach (var dynamicObject in returnObj)
+            foreach (var orgRow in returnObj)
             {
-                if (orglist.Contains(Convert.ToInt32(dynamicObject["FORGID"])))
+                if (orglist.Contains(Convert.ToInt32(orgRow["FORGID"])))
                 {
                     View.Model.CreateNewEntryRow("FEntity");
-                    View.Model.SetValue("FOrgNumber", dynamicObject["FNUMBER"], k);
-                    View.Model.SetValue("FOrgName", dynamicObject["FNAME"], k); ;
-                    View.Model.SetValue("FORGID", dynamicObject["FORGID"], k); ;
+                    View.Model.SetValue("FOrgNumber", orgRow["FNUMBER"], k);
+                    View.Model.SetValue("FOrgName", orgRow["FNAME"], k); ;
+                    View.Model.SetValue("FORGID", orgRow["FORGID"], k); ;
                     k++;
                 }
             }
@@ -107,9 +107,9 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             DynamicObjectCollection returnObj;
             string Sql = $"select * from T_SCMS_AnnouncementEntity where FID = {FID} and FTYPE = @FTYPE ";
             returnObj = DBServiceHelper.ExecuteDynamicObject(Context, Sql, null, null, CommandType.Text, new SqlParam("@FTYPE", KDDbType.String, FTYPE));
-            foreach (var dynamicObject in returnObj)
+            foreach (var distributionRow in returnObj)
             {
-                ORG.Add(Convert.ToInt32(dynamicObject["FORGID"]));
+                ORG.Add(Convert.ToInt32(distributionRow["FORGID"]));
             }
             return ORG;
         }

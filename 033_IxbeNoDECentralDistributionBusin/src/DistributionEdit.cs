@@ -76,16 +76,16 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             int k = 0;
 
             //写入单据
-            foreach (var dynamicObject in returnObj)
+            foreach (var orgRow in returnObj)
             {
                 // Negated check: only organizations without an existing row are offered, so one
                 // cannot be published twice from this screen.
-                if (!orglist.Contains(Convert.ToInt32(dynamicObject["FORGID"])))
+                if (!orglist.Contains(Convert.ToInt32(orgRow["FORGID"])))
                 {
                     View.Model.CreateNewEntryRow("FEntity");
-                    View.Model.SetValue("FOrgNumber", dynamicObject["FNUMBER"], k);
-                    View.Model.SetValue("FOrgName", dynamicObject["FNAME"], k); ;
-                    View.Model.SetValue("FORGID", dynamicObject["FORGID"], k); ;
+                    View.Model.SetValue("FOrgNumber", orgRow["FNUMBER"], k);
+                    View.Model.SetValue("FOrgName", orgRow["FNAME"], k); ;
+                    View.Model.SetValue("FORGID", orgRow["FORGID"], k); ;
                     k++;
                 }
             }
@@ -99,9 +99,9 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             DynamicObjectCollection returnObj;
             string Sql = $"select * from T_SCMS_AnnouncementEntity where FID = {FID} and FTYPE = @FTYPE ";
             returnObj = DBServiceHelper.ExecuteDynamicObject(Context, Sql, null, null, CommandType.Text, new SqlParam("@FTYPE", KDDbType.String, FTYPE));
-            foreach (var dynamicObject in returnObj)
+            foreach (var distributionRow in returnObj)
             {
-                ORG.Add(Convert.ToInt32(dynamicObject["FORGID"]));
+                ORG.Add(Convert.ToInt32(distributionRow["FORGID"]));
             }
             return ORG;
         }
@@ -127,14 +127,14 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 DataTable table = CreateOrderFcParamTempTable();
                 table.BeginInit();
                 //构造数据体
-                foreach (var dynamicObject in returnObj)
+                foreach (var entryRow in returnObj)
                 {
                    
-                        if (dynamicObject["CheckBox"].ToString().ToUpperInvariant().Equals("TRUE"))
+                        if (entryRow["CheckBox"].ToString().ToUpperInvariant().Equals("TRUE"))
                         {
                         DataRow row = table.NewRow();
                         row["FID"] = FID;
-                        row["FORGID"] = Convert.ToInt32(dynamicObject["ORGID"]);
+                        row["FORGID"] = Convert.ToInt32(entryRow["ORGID"]);
                         row["FTYPE"] = FTYPE;
                         // Every selected organization gets the same click time as its distribution
                         // date.
