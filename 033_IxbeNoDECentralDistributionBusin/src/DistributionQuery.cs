@@ -124,26 +124,26 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             }   
 
             //写入单据
-            foreach (var dynamicObject in obj)
+            foreach (var distributionRow in obj)
             {
-                if (ORGIDS.Count()>0&&ORGIDS.Contains(Convert.ToString(dynamicObject["FORGID"])))
+                if (ORGIDS.Count()>0&&ORGIDS.Contains(Convert.ToString(distributionRow["FORGID"])))
                 {
                     View.Model.CreateNewEntryRow("FEntity");
-                    View.Model.SetValue("FOrgNumber", dynamicObject["FNUMBER"], k);
-                    View.Model.SetValue("FOrgName", dynamicObject["FNAME"], k);
-                    View.Model.SetValue("FDistrDate", dynamicObject["FDistrDate"], k);
+                    View.Model.SetValue("FOrgNumber", distributionRow["FNUMBER"], k);
+                    View.Model.SetValue("FOrgName", distributionRow["FNAME"], k);
+                    View.Model.SetValue("FDistrDate", distributionRow["FDistrDate"], k);
                     // Throws KeyNotFoundException if a row's FID has no title entry, for example
                     // when FTYPE matches neither known type.
-                    View.Model.SetValue("Ftitle", title[Convert.ToInt32(dynamicObject["FID"])], k);
+                    View.Model.SetValue("Ftitle", title[Convert.ToInt32(distributionRow["FID"])], k);
                     k++;
                 }
                 else if(ORGIDS.Count() == 0)
                 {
                     View.Model.CreateNewEntryRow("FEntity");
-                    View.Model.SetValue("FOrgNumber", dynamicObject["FNUMBER"], k);
-                    View.Model.SetValue("FOrgName", dynamicObject["FNAME"], k);
-                    View.Model.SetValue("FDistrDate", dynamicObject["FDistrDate"], k);
-                    View.Model.SetValue("Ftitle", title[Convert.ToInt32(dynamicObject["FID"])], k);
+                    View.Model.SetValue("FOrgNumber", distributionRow["FNUMBER"], k);
+                    View.Model.SetValue("FOrgName", distributionRow["FNAME"], k);
+                    View.Model.SetValue("FDistrDate", distributionRow["FDistrDate"], k);
+                    View.Model.SetValue("Ftitle", title[Convert.ToInt32(distributionRow["FID"])], k);
                     k++;
                 }
             }
@@ -170,10 +170,10 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                                     where FID in ({FID}) ";
             }
             DynamicObjectCollection returnObj = DBServiceHelper.ExecuteDynamicObject(Context, Sql);
-            foreach (var dynamicObject in returnObj)
+            foreach (var titleRow in returnObj)
             {
-                if (!FTITLE.ContainsKey(Convert.ToInt32(dynamicObject["FID"])))
-                    FTITLE.Add(Convert.ToInt32(dynamicObject["FID"]), Convert.ToString(dynamicObject["FBILLNO"]));
+                if (!FTITLE.ContainsKey(Convert.ToInt32(titleRow["FID"])))
+                    FTITLE.Add(Convert.ToInt32(titleRow["FID"]), Convert.ToString(titleRow["FBILLNO"]));
             }
             return FTITLE;
         }
