@@ -238,26 +238,26 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
         /// </summary>
         private void ExportDataTemplateToExcel()
         {
-            DataSet dataSet = new DataSet();
-            DataTable dataTable = dataSet.Tables.Add("DistributionScope");
+            DataSet templateSet = new DataSet();
+            DataTable templateTable = templateSet.Tables.Add("DistributionScope");
 
             #region 表头
-            dataTable.Columns.Add("FOrgNum");
-            dataTable.Columns.Add("FOrgName");
+            templateTable.Columns.Add("FOrgNum");
+            templateTable.Columns.Add("FOrgName");
 
-            dataTable.Columns.Add("FProvinceNum");
-            dataTable.Columns.Add("FProvinceName");
+            templateTable.Columns.Add("FProvinceNum");
+            templateTable.Columns.Add("FProvinceName");
 
-            dataTable.Columns.Add("FCityNum");
-            dataTable.Columns.Add("FCityName");
+            templateTable.Columns.Add("FCityNum");
+            templateTable.Columns.Add("FCityName");
 
-            dataTable.Columns.Add("FAreaNum");
-            dataTable.Columns.Add("FAreaName");
+            templateTable.Columns.Add("FAreaNum");
+            templateTable.Columns.Add("FAreaName");
 
-            dataTable.BeginInit();
+            templateTable.BeginInit();
             // The first data row carries the Chinese captions. The import reads these captions as
             // column names.
-            DataRow dataRowTitles = dataTable.NewRow();
+            DataRow dataRowTitles = templateTable.NewRow();
             dataRowTitles["FOrgNum"] = "组织编码";
             dataRowTitles["FOrgName"] = "组织名称";
 
@@ -271,10 +271,10 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             dataRowTitles["FAreaName"] = "地区名称";
 
 
-            dataTable.Rows.Add(dataRowTitles);
+            templateTable.Rows.Add(dataRowTitles);
             #endregion
 
-            dataTable.EndInit();
+            templateTable.EndInit();
 
             // The timestamp goes down to hundredths of a second, so repeated exports produce
             // different files.
@@ -286,7 +286,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             string ftpServerPath = PathUtils.GetServerPath(KeyConst.TEMPFILEPATH, fileName) + ".xls";//组装FTP路径
             ExcelOperation excelOperation = new ExcelOperation(this.View);
             excelOperation.BeginExport();
-            excelOperation.ExportToFile(dataSet, null);
+            excelOperation.ExportToFile(templateSet, null);
             excelOperation.EndExport(opFilePath, SaveFileType.Excel);
 
             var showParameter = new DynamicFormShowParameter();
