@@ -79,12 +79,12 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             // incloudFood is true only when the parameter is absent. Any value passed, even false,
             // makes it false.
             bool incloudFood = View.OpenParameter.GetCustomParameter("incloudFood") == null ? true : false;
-            DynamicObjectCollection dynamicObjectCollection = UnitsApplyGoodsServiceHelper.GetFoodInfluence(Context, orgId, estimateDate, 1, incloudFood);
+            DynamicObjectCollection influenceRows = UnitsApplyGoodsServiceHelper.GetFoodInfluence(Context, orgId, estimateDate, 1, incloudFood);
             // Existing rows are cleared first so rebinding does not append duplicates.
             View.Model.DeleteEntryData("FEntity");
-            for (int i = 0; i < dynamicObjectCollection.Count; i++)
+            for (int i = 0; i < influenceRows.Count; i++)
             {
-                DynamicObject dObj = dynamicObjectCollection[i];
+                DynamicObject dObj = influenceRows[i];
                 View.Model.CreateNewEntryRow("FEntity");
                 View.Model.SetValue("FInfluenceFactor", dObj["FSENAME"].ToString(), i);
                 View.Model.SetValue("FEffectValue", Convert.ToDecimal(dObj["FEFFECTVALUE"]), i);

@@ -104,9 +104,9 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
         public override void EntityRowClick(EntityRowClickEventArgs e)
         {
             base.EntityRowClick(e);
-            string text = e.Key.ToUpper();
+            string upperKey = e.Key.ToUpper();
             string key;
-            if ((key = text) != null)
+            if ((key = upperKey) != null)
             {
                 if (!(key == "FENTITY"))
                 {
