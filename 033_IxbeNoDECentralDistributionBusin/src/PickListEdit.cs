@@ -253,8 +253,8 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                         return;
                     }
 
-                    bool flag = SavePickListData("A");
-                    if (flag)
+                    bool isSaved = SavePickListData("A");
+                    if (isSaved)
                     {
                         View.ShowMessage("拣货数据保存成功", MessageBoxType.Advise);
                     }

@@ -73,21 +73,21 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
                 SelectItems = SelectorItemInfo.CreateItems("FDocumentStatus,FCancelStatus,FBillTypeID,FSrcBillNo"),
                 FilterClauseWihtKey = string.Format("FID in ({0})", string.Join(",", selectedRowsInfo.GetPrimaryKeyValues()))
             };
-            DynamicObjectCollection dynamicObjectCollection = QueryServiceHelper.GetDynamicObjectCollection(base.Context, query, null);
-            int num = 0;
+            DynamicObjectCollection selectedBills = QueryServiceHelper.GetDynamicObjectCollection(base.Context, query, null);
+            int count = 0;
             // Counts selected requests that are not status "A" or have a cancel status other than
             // "A". A single such request blocks the whole merge.
-            num = dynamicObjectCollection.Where(p => (!object.Equals(p["FDocumentStatus"], "A") || !object.Equals(p["FCancelStatus"], "A"))).Count();
-            if (num > 0)
+            count = selectedBills.Where(p => (!object.Equals(p["FDocumentStatus"], "A") || !object.Equals(p["FCancelStatus"], "A"))).Count();
+            if (count > 0)
             {
                 this.View.ShowErrMessage(ResManager.LoadKDString("创建、且未作废的单据才允许合并，请重新选择！", "016061000001053", SubSystemType.SCM, new object[0]), "", MessageBoxType.Notice);
                 return false;
             }
-            num = 0;
+            count = 0;
             // Every selected request must share one bill type. For example, three requests with
             // types X, X and Y give two distinct values, so the merge is refused.
-            num = (from p in dynamicObjectCollection select p["FBillTypeID"]).Distinct<object>().Count<object>();
-            if (num > 1)
+            count = (from p in selectedBills select p["FBillTypeID"]).Distinct<object>().Count<object>();
+            if (count > 1)
             {
                 this.View.ShowErrMessage(ResManager.LoadKDString("单据类型相同的单据才能进行合并，请重新选择！", "016061000001054", SubSystemType.SCM, new object[0]), "", MessageBoxType.Notice);
                 return false;
