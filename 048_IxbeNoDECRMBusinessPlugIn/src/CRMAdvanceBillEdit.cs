@@ -57,8 +57,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             var filter = e.ListFilterParameter.Filter;
             // The original filter is overwritten by the out parameter. A true return cancels the
             // lookup, and a non-empty filter is appended to the list filter.
-            var flag = this.GetF8Filter(e.FieldKey, out filter);
-            if (flag)
+            var isError = this.GetF8Filter(e.FieldKey, out filter);
+            if (isError)
             {
                 e.Cancel = true;
                 return;

@@ -141,10 +141,10 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                 {
                     var item = items.First();
 
-                    var text = string.Format("{0}{1}", this.GetPropertyValue(item["FFoodKindNo"], "Name"), this.GetPropertyValue(item["FFoodNo"], "Name"));
+                    var foodName = string.Format("{0}{1}", this.GetPropertyValue(item["FFoodKindNo"], "Name"), this.GetPropertyValue(item["FFoodNo"], "Name"));
                     // Duplicate rows are passed to IsNullMutex along with the time and room-type
                     // names.
-                    e.Cancel = this.IsNullMutex(items, new List<string> { "FTimeName", "FRoomTypeName" }, text) | e.Cancel;
+                    e.Cancel = this.IsNullMutex(items, new List<string> { "FTimeName", "FRoomTypeName" }, foodName) | e.Cancel;
                 }
             }
 
