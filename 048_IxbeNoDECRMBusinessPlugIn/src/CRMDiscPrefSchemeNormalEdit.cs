@@ -208,8 +208,8 @@ and t.FDOCUMENTSTATUS='C' and t.FFORBIDSTATUS='A'";
                     // its stored dates can match its own organisations.
                     var j = out_list.Where(m =>
                     {
-                        bool flag = m["FAPPLYORGID"].ToString() == idStr;
-                        if (flag)
+                        bool isSameOrg = m["FAPPLYORGID"].ToString() == idStr;
+                        if (isSameOrg)
                         {
                             // The three clauses cover an existing range that holds the new start,
                             // holds the new end, or lies inside the new range. Two ranges that

@@ -274,11 +274,11 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             int valuelen = Convert.ToInt32(this.View.Model.GetValue(batchCode.ValueLenKey).ToString());
             string start = this.View.Model.GetValue(batchCode.StartKey).ToString();
             string end = this.View.Model.GetValue(batchCode.EndKey).ToString();
-            // Both ends are parsed as Int32 even though num is long, so start and end must fit in
+            // Both ends are parsed as Int32 even though cardCount is long, so start and end must fit in
             // int. Example: start 1, end 2000 gives 2000 cards, the largest batch allowed at the
             // default count.
-            long num = Convert.ToInt32(end) - Convert.ToInt32(start) + 1;
-            if (num > count)
+            long cardCount = Convert.ToInt32(end) - Convert.ToInt32(start) + 1;
+            if (cardCount > count)
             {
                 batchCode.ErrorMessage = string.Format(ResManager.LoadKDString("单批次生成条目不得大于{0}条", "016108000000568"), count);
                 return false;
