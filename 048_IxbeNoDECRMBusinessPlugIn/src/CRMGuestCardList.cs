@@ -590,13 +590,13 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             base.BeforeImportData(e);
             for (int i = 0; i < e.DataSource.Tables.Count; i++)
             {
-                // flag records whether the sheet supplied FPASSWORD itself. A column added below
+                // hasPasswordColumn records whether the sheet supplied FPASSWORD itself. A column added below
                 // is empty, so its rows get the encryption of an empty string rather than a read
                 // value.
-                bool flag = true;
+                bool hasPasswordColumn = true;
                 if (!e.DataSource.Tables[i].Columns.Contains("FPASSWORD"))
                 {
-                    flag = false;
+                    hasPasswordColumn = false;
                     //增加密码行
                     e.DataSource.Tables[i].Columns.Add("FPASSWORD", typeof(string));
                 }
@@ -613,7 +613,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                     //获取密码
                     string pwd = e.DataSource.Tables[i].Rows[j]["FPASSWORD"] == null ? string.Empty : e.DataSource.Tables[i].Rows[j]["FPASSWORD"].ToString().Trim();
                     //加密密码
-                    string cPassSecret = flag ? this.CRMEncrypt(pwd) : this.CRMEncrypt(string.Empty);
+                    string cPassSecret = hasPasswordColumn ? this.CRMEncrypt(pwd) : this.CRMEncrypt(string.Empty);
                     //赋值密码
                     e.DataSource.Tables[i].Rows[j]["FPASSWORD"] = cPassSecret;
                     //赋值确认密码

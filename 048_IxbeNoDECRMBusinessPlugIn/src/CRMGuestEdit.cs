@@ -511,8 +511,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                         this.View.ShowMessage("数据返回错误！");
                         return;
                     }
-                    string text = string.Format("UPDATE  T_CRM_GUESTCARD SET FGUESTID={0} WHERE FID= {1}", this.View.Model.DataObject["Id"], guestCardId);
-                    if (DBServiceHelper.Execute(this.Context, text) <= 0)
+                    string sql = string.Format("UPDATE  T_CRM_GUESTCARD SET FGUESTID={0} WHERE FID= {1}", this.View.Model.DataObject["Id"], guestCardId);
+                    if (DBServiceHelper.Execute(this.Context, sql) <= 0)
                     {
                         this.View.ShowErrMessage("绑定会员卡失败！");
                     }
