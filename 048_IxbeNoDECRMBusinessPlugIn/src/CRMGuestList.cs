@@ -184,16 +184,16 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             // operation is an export.
             if (!needEcryptPhoneNumber && needShowPhoneNumber)
             {
-                var dataSet = e.obj as DataSet;
-                if (dataSet != null && dataSet.Tables[0].Columns.Contains("FMOBILE"))
+                var exportData = e.obj as DataSet;
+                if (exportData != null && exportData.Tables[0].Columns.Contains("FMOBILE"))
                 {
-                    for (int index = 0; index < dataSet.Tables[0].Rows.Count; ++index)
+                    for (int index = 0; index < exportData.Tables[0].Rows.Count; ++index)
                     {
                         // Rows 0 and 1 are left as they are; decryption starts from the third row.
                         if (index > 1)
                         {
-                            string tmpStr = CRMPhoneEncrypt.Decrypt(dataSet.Tables[0].Rows[index]["FMOBILE"].ToString());
-                            dataSet.Tables[0].Rows[index]["FMOBILE"] = tmpStr;
+                            string tmpStr = CRMPhoneEncrypt.Decrypt(exportData.Tables[0].Rows[index]["FMOBILE"].ToString());
+                            exportData.Tables[0].Rows[index]["FMOBILE"] = tmpStr;
                         }
                     }
                 }

@@ -61,8 +61,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             // Remembers the card on the form before a toolbar action; AfterCreateNewData later
             // releases the lock on it if a new document replaces this one, then resets it to zero.
             base.BarItemClick(e);
-            DynamicObject dynamicObject = this.Model.GetValue("FGuestCardId") as DynamicObject;
-            if (dynamicObject != null)
+            DynamicObject guestCard = this.Model.GetValue("FGuestCardId") as DynamicObject;
+            if (guestCard != null)
             {
                 oldCardID = Convert.ToInt32(((DynamicObject)this.Model.GetValue("FGuestCardId"))["Id"]);
             }

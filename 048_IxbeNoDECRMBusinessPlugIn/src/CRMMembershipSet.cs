@@ -24,15 +24,15 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
         public override void AfterBindData(EventArgs e)
         {
             base.AfterBindData(e);
-            var dynamicObject = GetData();
+            var settingRows = GetData();
             // If the table is empty, the form keeps its default values.
-            if (dynamicObject.Count > 0)
+            if (settingRows.Count > 0)
             {
                 // The flag is stored as a number; only 1 counts as enabled.
-                var isFreeze = Convert.ToInt16(dynamicObject[0]["FIsFreeze"]) == 1;
+                var isFreeze = Convert.ToInt16(settingRows[0]["FIsFreeze"]) == 1;
                 View.Model.SetValue("FIsFreeze", isFreeze);
-                View.Model.SetValue("FStoreFreezeRate", dynamicObject[0]["FStoreFreezeRate"]);
-                View.Model.SetValue("FStoreFreezeNum", dynamicObject[0]["FStoreFreezeNum"]);
+                View.Model.SetValue("FStoreFreezeRate", settingRows[0]["FStoreFreezeRate"]);
+                View.Model.SetValue("FStoreFreezeNum", settingRows[0]["FStoreFreezeNum"]);
                 View.UpdateView("FIsFreeze");
                 View.UpdateView("FStoreFreezeRate");
                 View.UpdateView("FStoreFreezeNum");
