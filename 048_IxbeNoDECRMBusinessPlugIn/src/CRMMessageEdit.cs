@@ -486,33 +486,33 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             // The message starts with a newline and tab. Each empty field is then appended,
             // followed by another newline and tab, so every name ends up on its own indented line.
             string msg = string.Format(ResManager.LoadKDString("启用校验失败，原因为如下字段为空：{0}", "016108000001081", SubSystemType.BASE), "\n\t");
-            bool flag = true;
+            bool allFilled = true;
             // SendModes is a flag set, so this masks out the Message bit. A setting whose modes
             // include Message along with other modes passes this check.
             WarnEnums.SendModes sendModes = model.SendModes & WarnEnums.SendModes.Message;
             if (sendModes != WarnEnums.SendModes.Message)
             {
                 msg = string.Format(ResManager.LoadKDString("{0}消息发送方式{1}", "016108000001082", SubSystemType.BASE), msg, "\n\t");
-                flag = false;
+                allFilled = false;
             }
             // Only a null receiver list counts as empty here.
             if (model.Receivers == null)
             {
                 msg = string.Format(ResManager.LoadKDString("{0}接收人{1}", "016108000001083", SubSystemType.BASE), msg, "\n\t");
-                flag = false;
+                allFilled = false;
             }
             if (string.IsNullOrWhiteSpace(model.TitleSetting))
             {
                 msg = string.Format(ResManager.LoadKDString("{0}主题{1}", "016108000001084", SubSystemType.BASE), msg, "\n\t");
-                flag = false;
+                allFilled = false;
             }
             if (string.IsNullOrWhiteSpace(model.ContentSetting))
             {
                 msg = string.Format(ResManager.LoadKDString("{0}正文{1}", "016108000001085", SubSystemType.BASE), msg, "\n\t");
-                flag = false;
+                allFilled = false;
             }
             // An empty string means every required field is present.
-            return flag ? string.Empty : msg;
+            return allFilled ? string.Empty : msg;
         }
 
         #region 消息发送结果

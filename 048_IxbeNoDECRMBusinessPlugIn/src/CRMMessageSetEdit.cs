@@ -236,15 +236,15 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
 					orderby x.Name
 					select x)
 				{
-					JSONArray array = new JSONArray();
-					array.Add(item.EntityName);
-					array.Add(item.FiledName);
-					array.Add(item.Name);
-					array.Add(item.EntityKey);
-					array.Add(item.ParticipantType);
-					array.Add(item.Key);
-					array.Add(item.GroupName);
-					this.veriables.Add(array);
+					JSONArray variableRow = new JSONArray();
+					variableRow.Add(item.EntityName);
+					variableRow.Add(item.FiledName);
+					variableRow.Add(item.Name);
+					variableRow.Add(item.EntityKey);
+					variableRow.Add(item.ParticipantType);
+					variableRow.Add(item.Key);
+					variableRow.Add(item.GroupName);
+					this.veriables.Add(variableRow);
 				}
 			}
 			// With no variables, the FContent control keeps its earlier data and the helper is not
