@@ -214,12 +214,12 @@ SELECT sc.FNUMBER, scl.FNAME,
 INNER JOIN T_CRM_SchemeCalendar_l scl ON sc.FID = scl.FID AND SCL.FLOCALEID = {1}
 WHERE sc.FID IN ({2}))A GROUP BY A.FNUMBER,A.FNAME", judgeSql.TrimEnd('+'), Context.UserLocale.LCID, string.Join(",", fids.ToArray()));
 
-                            DynamicObjectCollection dynamicObjectCollection
+                            DynamicObjectCollection calendarRows
                                 = DBUtils.ExecuteDynamicObject(Context, sql, null, null, CommandType.Text, new SqlParam[0]);
-                            if (dynamicObjectCollection != null && dynamicObjectCollection.Count > 0)
+                            if (calendarRows != null && calendarRows.Count > 0)
                             {
                                 string notTimelyMsg = string.Empty;
-                                foreach (DynamicObject item in dynamicObjectCollection)
+                                foreach (DynamicObject item in calendarRows)
                                 {
                                     // Only calendars with at least one disabled and approved
                                     // scheme are listed; all of them are reported in one message,

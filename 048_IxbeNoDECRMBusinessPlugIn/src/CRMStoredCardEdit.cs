@@ -113,10 +113,10 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
 
         public override void BeforeF7Select(BeforeF7SelectEventArgs e)
         {
-            string text;
-            if ((text = e.FieldKey.ToLower()) != null)
+            string fieldKey;
+            if ((fieldKey = e.FieldKey.ToLower()) != null)
             {
-                if (text == "frechargeticketnum")
+                if (fieldKey == "frechargeticketnum")
                 {
                     // The picker lists only approved, enabled, distributed, fetched and unused
                     // recharge coupons (type 5) that are inside their validity window.
@@ -133,8 +133,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
         {
             // 保存按钮事件和分单保存按钮事件
             base.BarItemClick(e);
-            string text;
-            if ((text = e.BarItemKey.ToUpper()) != null && (text == "TBSPLITSAVE" || text == "TBSAVE"))
+            string barItemKey;
+            if ((barItemKey = e.BarItemKey.ToUpper()) != null && (barItemKey == "TBSPLITSAVE" || barItemKey == "TBSAVE"))
             {
                 // 判断单据类型
                 var receiptId = this.View.Model.GetValue("FReceiptId") as DynamicObject;
