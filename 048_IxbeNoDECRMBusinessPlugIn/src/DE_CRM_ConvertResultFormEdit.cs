@@ -71,11 +71,11 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             if (CardPush)
             {
                 DeleteNetworkCtrl(new List<string>() { currentKey });
-                DynamicObject dynamicObject = View.Model.GetEntityDataObject(View.Model.BillBusinessInfo.GetEntity("FResultList"), e.Row);
+                DynamicObject resultRow = View.Model.GetEntityDataObject(View.Model.BillBusinessInfo.GetEntity("FResultList"), e.Row);
                 // Rows without a card keep the old key, and that key has already been released.
-                if (dynamicObject != null && dynamicObject["GuestCardID_Id"] != null)
+                if (resultRow != null && resultRow["GuestCardID_Id"] != null)
                 {
-                    currentKey = dynamicObject["GuestCardID_Id"].ToString();
+                    currentKey = resultRow["GuestCardID_Id"].ToString();
                 }
             }
             base.EntityRowClick(e);

@@ -135,7 +135,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn.DynamicForm
             // GetFilterCard returns null only on empty lists, and those are already rejected
             // above.
             var dt = GetFilterCard(sourceOrgList, cardTypeList, destOrgList);
-            int num = 0;
+            int rowIndex = 0;
             foreach (DynamicObject row in dt)
             {
                 var dynObjType = entity.DynamicObjectType;
@@ -147,8 +147,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn.DynamicForm
                 entryRow["FCardType"] = row["FCardType"].ToString();
                 // Rows are inserted at increasing indexes, so the grid keeps the query's FSeq
                 // order.
-                View.Model.CreateNewEntryRow(entity, num, entryRow);
-                num++;
+                View.Model.CreateNewEntryRow(entity, rowIndex, entryRow);
+                rowIndex++;
             }
 
             View.Model.SetValue("FSuccCount", 0);
