@@ -52,13 +52,13 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
         {
             // Only the first row is read, which matches SaveData keeping exactly one row.
             string sqlText = "SELECT FMORptAduitToInSpectAndPrdIn,FPurchaseOrderToInStock FROM T_TALNOVEL_ElecScaleParameter";
-            DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(this.Context, sqlText, null, null, CommandType.Text, new SqlParam[0]);
-            if (dynamicObjectCollection != null && dynamicObjectCollection.Count > 0)
+            DynamicObjectCollection parameterRows = DBUtils.ExecuteDynamicObject(this.Context, sqlText, null, null, CommandType.Text, new SqlParam[0]);
+            if (parameterRows != null && parameterRows.Count > 0)
             {
                 // Any stored value other than "0" shows as checked, so "1" reads as True.
-                this.View.Model.SetValue("FMORptAduitToInSpectAndPrdIn", (dynamicObjectCollection[0]["FMORptAduitToInSpectAndPrdIn"].ToString() == "0") ? "False" : "True");
+                this.View.Model.SetValue("FMORptAduitToInSpectAndPrdIn", (parameterRows[0]["FMORptAduitToInSpectAndPrdIn"].ToString() == "0") ? "False" : "True");
                 this.View.UpdateView("FMORptAduitToInSpectAndPrdIn");
-                this.View.Model.SetValue("FPurchaseOrderToInStock", (dynamicObjectCollection[0]["FPurchaseOrderToInStock"].ToString() == "0") ? "False" : "True");
+                this.View.Model.SetValue("FPurchaseOrderToInStock", (parameterRows[0]["FPurchaseOrderToInStock"].ToString() == "0") ? "False" : "True");
                 this.View.UpdateView("FPurchaseOrderToInStock");
             }
         }
@@ -68,12 +68,12 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
             // An unset checkbox (null) is stored as "0", the same as unchecked.
             string moRptToInspectFlag = (this.View.Model.GetValue("FMORptAduitToInSpectAndPrdIn") == null) ? "0" : (Convert.ToBoolean(this.View.Model.GetValue("FMORptAduitToInSpectAndPrdIn")) ? "1" : "0");
             string purOrderToInStockFlag = (this.View.Model.GetValue("FPurchaseOrderToInStock") == null) ? "0" : (Convert.ToBoolean(this.View.Model.GetValue("FPurchaseOrderToInStock")) ? "1" : "0");
-            StringBuilder stringBuilder = new StringBuilder();
+            StringBuilder sql = new StringBuilder();
             // The delete and insert go in one batch, so the table always holds at most one
             // settings row; both switches are rewritten even when only one is visible.
-            stringBuilder.Append("delete  from T_TALNOVEL_ElecScaleParameter;");
-            stringBuilder.AppendFormat("INSERT INTO T_TALNOVEL_ElecScaleParameter (FID,FMORptAduitToInSpectAndPrdIn,FPurchaseOrderToInStock,FMODIFYDATE) VALUES(NEWID(),'{0}','{1}',GETDATE());", moRptToInspectFlag, purOrderToInStockFlag);
-            DBUtils.Execute(this.Context, stringBuilder.ToString());
+            sql.Append("delete  from T_TALNOVEL_ElecScaleParameter;");
+            sql.AppendFormat("INSERT INTO T_TALNOVEL_ElecScaleParameter (FID,FMORptAduitToInSpectAndPrdIn,FPurchaseOrderToInStock,FMODIFYDATE) VALUES(NEWID(),'{0}','{1}',GETDATE());", moRptToInspectFlag, purOrderToInStockFlag);
+            DBUtils.Execute(this.Context, sql.ToString());
             this.View.ShowMessage("保存成功！", MessageBoxType.Notice);
         }
     }

@@ -38,10 +38,10 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                     }
                     mobile = this.Model.GetValue("FMobile").ToString();
                     string sqlText = "select FID  from T_HR_EMPINFO where FMOBILE = @FMobile and FFORBIDSTATUS ='A';";
-                    DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(this.Context, sqlText, null, null, CommandType.Text, new SqlParam[] { new SqlParam("@FMobile", KDDbType.String, mobile) });
+                    DynamicObjectCollection employeeRows = DBUtils.ExecuteDynamicObject(this.Context, sqlText, null, null, CommandType.Text, new SqlParam[] { new SqlParam("@FMobile", KDDbType.String, mobile) });
                     // A record being re-enabled is not active yet, so any active match at all is a
                     // different employee.
-                    if (dynamicObjectCollection.Count > 0)
+                    if (employeeRows.Count > 0)
                     {
                         this.View.ShowErrMessage("反禁用失败,存在相同手机号", "", MessageBoxType.Notice);
                         e.Cancel = true;
@@ -67,17 +67,17 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
             mobile = this.Model.GetValue("FMobile").ToString();
             string sqlText = "select FID  from T_HR_EMPINFO where FMOBILE = @FMobile and FFORBIDSTATUS ='A' and FID <> @FID;";
             long currentId = Convert.ToInt64(this.Model.GetPKValue());
-            DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(base.Context, sqlText, null, null, CommandType.Text, new SqlParam[] { new SqlParam("@FMobile", KDDbType.String, mobile), new SqlParam("@FID", KDDbType.Int64, currentId) });
+            DynamicObjectCollection employeeRows = DBUtils.ExecuteDynamicObject(base.Context, sqlText, null, null, CommandType.Text, new SqlParam[] { new SqlParam("@FMobile", KDDbType.String, mobile), new SqlParam("@FID", KDDbType.Int64, currentId) });
             // "Z" marks a record never saved, so even one match is a duplicate; a saved record's
             // own row is excluded from the search, so any match is a duplicate too.
             if (documentStatus == "Z")
             {
-                if (dynamicObjectCollection.Count > 0)
+                if (employeeRows.Count > 0)
                 {
                     return true;
                 }
             }
-            else if (dynamicObjectCollection.Count > 0)
+            else if (employeeRows.Count > 0)
             {
                 return true;
             }

@@ -135,10 +135,10 @@ where m.FENTRYID=@FENTRYID
                 return;
             }
             DynamicObjectCollection dataEntities = this.ListModel.GetData(this.ListView.SelectedRowsInfo);
-            foreach (DynamicObject dynamicObject in dataEntities)
+            foreach (DynamicObject orderRow in dataEntities)
             {
 
-                if (dynamicObject["FDOCUMENTSTATUS"].ToString() == "Z")
+                if (orderRow["FDOCUMENTSTATUS"].ToString() == "Z")
                 {
                     this.View.ShowErrMessage("暂存的单据不允许查询，请先保存单据！", "", MessageBoxType.Notice);
                     return;
