@@ -608,24 +608,24 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
         /// <param name="SubActualBaseQty"></param>
         private void doAddOrNewInsert(DynamicObjectCollection objcol, IEnumerable<DynamicObject> BomItems, long StorageId, long MaterialId, decimal SubActualBaseQty)
         {
-            bool flag;
+            bool lotMatched;
             long orgId = System.Convert.ToInt64((View.Model.GetValue("FStockOrgId") as DynamicObject)["Id"]);
-            DataTable dataTable = SPPickMtrlServiceHelper.GetStkQty(Context, orgId, StorageId, MaterialId);
+            DataTable stockTable = SPPickMtrlServiceHelper.GetStkQty(Context, orgId, StorageId, MaterialId);
             // Stock rows are visited in the order GetStkQty returns them, each one a lot or expiry
             // slice of this material in this warehouse. The loop stops once the quantity to place
             // reaches zero.
-            for (int i = 0; i < dataTable.Rows.Count; i++)
+            for (int i = 0; i < stockTable.Rows.Count; i++)
             {
                 if (SubActualBaseQty <= 0)
                 {
                     return;
                 }
-                flag = false;
-                decimal sliceQty = System.Convert.ToDecimal(dataTable.Rows[i]["FBASEQTY"]);
+                lotMatched = false;
+                decimal sliceQty = System.Convert.ToDecimal(stockTable.Rows[i]["FBASEQTY"]);
                 // Slices with no positive stock are skipped.
                 if (sliceQty > 0)
                 {
-                    flag = false;
+                    lotMatched = false;
                     // The demand is larger than this slice, so the matching entry row is topped up
                     // to the slice's stock, or a new row takes the whole slice. The remainder then
                     // moves on to the next slice.
@@ -633,15 +633,15 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                     {
                         foreach (var item in BomItems)
                         {
-                            if (System.Convert.ToInt64(dataTable.Rows[i]["FLot"]) == System.Convert.ToInt64(item["lot_id"]))
+                            if (System.Convert.ToInt64(stockTable.Rows[i]["FLot"]) == System.Convert.ToInt64(item["lot_id"]))
                             {
                                 // A row matches a slice by lot. A missing expiry on either side
                                 // counts as a match, otherwise the dates must be equal.
-                                if (ObjectUtils.IsNullOrEmpty(dataTable.Rows[i]["FEXPIRYDATE"]) || ObjectUtils.IsNullOrEmpty(item["EXPIRYDATE"]) || (System.Convert.ToDateTime(dataTable.Rows[i]["FEXPIRYDATE"]) == System.Convert.ToDateTime(item["EXPIRYDATE"])))
+                                if (ObjectUtils.IsNullOrEmpty(stockTable.Rows[i]["FEXPIRYDATE"]) || ObjectUtils.IsNullOrEmpty(item["EXPIRYDATE"]) || (System.Convert.ToDateTime(stockTable.Rows[i]["FEXPIRYDATE"]) == System.Convert.ToDateTime(item["EXPIRYDATE"])))
                                 {//到期日一样才进行添加
-                                    flag = true;
+                                    lotMatched = true;
                                     // A matching row that already holds the slice's full stock
-                                    // gets nothing more. The flag still stays true, so no
+                                    // gets nothing more. lotMatched still stays true, so no
                                     // duplicate row is created for that slice.
                                     if (sliceQty > System.Convert.ToDecimal(item["BaseQty"]))
                                     {
@@ -653,9 +653,9 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                                 }
                             }
                         }
-                        if (!flag)
+                        if (!lotMatched)
                         {
-                            this.doNewInsert(objcol, MaterialId, StorageId, sliceQty, dataTable.Rows[i]);
+                            this.doNewInsert(objcol, MaterialId, StorageId, sliceQty, stockTable.Rows[i]);
                             SubActualBaseQty -= sliceQty;
                         }
                     }
@@ -663,11 +663,11 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                     {
                         foreach (var item in BomItems)
                         {
-                            if (System.Convert.ToInt64(dataTable.Rows[i]["FLot"]) == System.Convert.ToInt64(item["lot_id"]))
+                            if (System.Convert.ToInt64(stockTable.Rows[i]["FLot"]) == System.Convert.ToInt64(item["lot_id"]))
                             {
-                                if (ObjectUtils.IsNullOrEmpty(dataTable.Rows[i]["FEXPIRYDATE"]) || ObjectUtils.IsNullOrEmpty(item["EXPIRYDATE"]) || (System.Convert.ToDateTime(dataTable.Rows[i]["FEXPIRYDATE"]) == System.Convert.ToDateTime(item["EXPIRYDATE"])))
+                                if (ObjectUtils.IsNullOrEmpty(stockTable.Rows[i]["FEXPIRYDATE"]) || ObjectUtils.IsNullOrEmpty(item["EXPIRYDATE"]) || (System.Convert.ToDateTime(stockTable.Rows[i]["FEXPIRYDATE"]) == System.Convert.ToDateTime(item["EXPIRYDATE"])))
                                 {//到期日一样才进行添加
-                                    flag = true;
+                                    lotMatched = true;
                                     if (sliceQty > System.Convert.ToDecimal(item["BaseQty"]))
                                     {
                                         decimal need_baseqty = sliceQty - System.Convert.ToDecimal(item["BaseQty"]);
@@ -691,9 +691,9 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
                         }
                         // No row exists for this lot, so a new row takes the whole remainder and
                         // the loop ends.
-                        if (!flag)
+                        if (!lotMatched)
                         {
-                            this.doNewInsert(objcol, MaterialId, StorageId, SubActualBaseQty, dataTable.Rows[i]);
+                            this.doNewInsert(objcol, MaterialId, StorageId, SubActualBaseQty, stockTable.Rows[i]);
                             SubActualBaseQty = 0;
                             break;
                         }
@@ -916,7 +916,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
         {
             EntryEntity entryEntity = View.BusinessInfo.GetEntryEntity("FEntity");
             DynamicObjectCollection entryCollection = View.Model.GetEntityDataObject(entryEntity);
-            bool flag = false;
+            bool hasNewStockRow = false;
             int iSEQ;
             decimal oldbaseqty, QTY, ReplaceQty;
             object o_subid = View.Model.GetValue("FSubMaterialId", RowIndex);
@@ -941,7 +941,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
             UnitConvert tPoolUnitConvert;
             foreach (var entryRow in newStockRows)
             {
-                flag = true;
+                hasNewStockRow = true;
                 QTY = System.Convert.ToDecimal(entryRow["Qty"]);
                 ReplaceQty = System.Convert.ToDecimal(entryRow["ReplaceBaseQty"]);
                 baseUnitId = System.Convert.ToInt64(entryRow["BaseUnitID_Id"]);
@@ -956,7 +956,7 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
             }
             // With no row in the new warehouse, one is created carrying the quantity as
             // substituted (negative FReplaceBaseQty).
-            if (!flag)
+            if (!hasNewStockRow)
             {
                 RowIndex = entryCollection.Count;
                 View.Model.CreateNewEntryRow("FEntity");
@@ -1204,8 +1204,8 @@ namespace IxbeNo.DE.CentralKitchen.Business.PlugIn
             DynamicObjectCollection entryCollectionSub = View.Model.GetEntityDataObject(entryEntitySub);
             long orgId = System.Convert.ToInt64((View.Model.GetValue("FStockOrgId") as DynamicObject)["Id"]);
             decimal FUsefullQty = new decimal(0);
-            DataTable dataTable = SPPickMtrlServiceHelper.GetStkQty(Context, orgId, StorageId, oldMaterialId);
-            foreach (DataRow item in dataTable.Rows)
+            DataTable stockTable = SPPickMtrlServiceHelper.GetStkQty(Context, orgId, StorageId, oldMaterialId);
+            foreach (DataRow item in stockTable.Rows)
             {
                 FUsefullQty += System.Convert.ToDecimal(item["FBASEQTY"]);
             }
