@@ -449,9 +449,9 @@ namespace IxbeNo.DE.CentralKitchen.App.Core
                 case "PRD_INSTOCK": sql = " select distinct a.FID,a.FDocumentStatus from T_PRD_INSTOCK a inner join T_PRD_INSTOCKEntry_A b on a.FID=b.FID WHERE b.FReqBillNo=@SrcBillNo"; break;
                 default:break;
             }
-            var dynamicObject = DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, new SqlParam("@SrcBillNo", KDDbType.String, srcBillNo));
-            if (dynamicObject == null || dynamicObject.Count <= 0) return null;
-            return dynamicObject[0];
+            var billRows = DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, new SqlParam("@SrcBillNo", KDDbType.String, srcBillNo));
+            if (billRows == null || billRows.Count <= 0) return null;
+            return billRows[0];
         }
 
         private void DeleteData(Context ctx, OperateResultCollection operateResults, string formId,object id,string billStatus)
