@@ -28,11 +28,11 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 			if (StringUtils.EqualsIgnoreCase(autoPushFlag, "true"))
 			{
 				string outStockIds = string.Empty;
-				foreach (DynamicObject dynamicObject in e.DataEntitys)
+				foreach (DynamicObject notice in e.DataEntitys)
 				{
 					// Each notice's outbound delivery ids are traced through the store receipt and
 					// joined with commas, for example "101,205" for two notices.
-					outStockIds = outStockIds + DoSearchUpperAndUpperBill.DoSearchSrcPO(long.Parse(dynamicObject["Id"].ToString()), base.Context, "配送异常通知单", "DE_SCMS_DistUnusualNotice", "FEntity", "门店收货单", "DE_SCMS_ALLOTRECEIPT", "FEntity", "配送出库单", "SAL_OUTSTOCK", "FEntity") + ",";
+					outStockIds = outStockIds + DoSearchUpperAndUpperBill.DoSearchSrcPO(long.Parse(notice["Id"].ToString()), base.Context, "配送异常通知单", "DE_SCMS_DistUnusualNotice", "FEntity", "门店收货单", "DE_SCMS_ALLOTRECEIPT", "FEntity", "配送出库单", "SAL_OUTSTOCK", "FEntity") + ",";
 				}
 				outStockIds = outStockIds.TrimEnd(new char[] { ',' });
 				// If any trace reports "false", nothing is pushed for the whole batch, not just
