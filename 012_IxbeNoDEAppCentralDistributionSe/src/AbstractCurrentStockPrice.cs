@@ -100,9 +100,9 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
             // Gathers one record per entry line, turning quantity and price into base-unit terms
             // before grouping.
             List<InStockEntry> entries = new List<InStockEntry>();
-            foreach (var dynamicObject in dataEntitys)
+            foreach (var inStockBill in dataEntitys)
             {
-                DynamicObjectCollection inStockEntrys = dynamicObject[inStockEntryMapKey] as DynamicObjectCollection;
+                DynamicObjectCollection inStockEntrys = inStockBill[inStockEntryMapKey] as DynamicObjectCollection;
                 foreach (var inStockEntry in inStockEntrys)
                 {
                     // Reads the "msterID" of each base-data reference, so the same material, unit
@@ -132,7 +132,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
                         new InStockEntry()
                         {
                             MaterialId = materialId,
-                            StockOrgId = Convert.ToInt32(dynamicObject[inStockStockOrgKey]),
+                            StockOrgId = Convert.ToInt32(inStockBill[inStockStockOrgKey]),
                             StockId = Convert.ToInt32(((DynamicObject)inStockEntry[inStockEntryStockIDMapKey])["msterID"]),
                             OwnerId = Convert.ToInt32(((DynamicObject)inStockEntry[inStockEntryOwnerMapKey])["msterID"]),
                             Lot = inStockEntry[inStockEntryLotKey] == null ? 0 : Convert.ToInt32(((DynamicObject)inStockEntry[inStockEntryLotKey])["msterID"]),
