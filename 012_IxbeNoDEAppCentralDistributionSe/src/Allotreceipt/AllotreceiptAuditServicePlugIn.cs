@@ -37,13 +37,13 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.Allotreceipt
 		public override void BeginOperationTransaction(BeginOperationTransactionArgs e)
 		{
 			base.BeginOperationTransaction(e);
-			foreach (DynamicObject dynamicObject in e.DataEntitys)
+			foreach (DynamicObject receipt in e.DataEntitys)
 			{
 				// The non-stock flag is taken from each bill's own stock organisation, so bills of
 				// different organisations saved together can end up with different values.
-				long stockOrgId = Convert.ToInt64(dynamicObject["StockOrgId_Id"]);
+				long stockOrgId = Convert.ToInt64(receipt["StockOrgId_Id"]);
 				bool systemParamValue = CommonServiceHelper.GetSystemParamValue<bool>(base.Context, stockOrgId, "JALMEREN_SCMS_OrderSystemParameter", "FReceiveNonStock", false);
-				dynamicObject["NonStock"] = systemParamValue;
+				receipt["NonStock"] = systemParamValue;
 			}
 		}
 
