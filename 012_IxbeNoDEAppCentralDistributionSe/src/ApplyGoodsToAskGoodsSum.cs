@@ -92,8 +92,8 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 		private void SetRelationOrg(ExtendedDataEntity billHeadData, Context ctx, BusinessInfo businessInfo)
 		{
 			long distributionOrgId = Convert.ToInt64(billHeadData["FDistributionOrgId_Id"]);
-			DynamicObjectCollection dynamicObjectCollection = billHeadData["FEntity"] as DynamicObjectCollection;
-			long purchaseOrgId = CommonExpand.GetDynamicValue<long>(dynamicObjectCollection.First<DynamicObject>(), "FPurchaseOrgId_Id", 0L);
+			DynamicObjectCollection entryRows = billHeadData["FEntity"] as DynamicObjectCollection;
+			long purchaseOrgId = CommonExpand.GetDynamicValue<long>(entryRows.First<DynamicObject>(), "FPurchaseOrgId_Id", 0L);
 			DynamicObject purchaseOrg = null;
 			DynamicObject processOrg = null;
 			bool setPurchaseOrg = false;
@@ -107,7 +107,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 				purchaseOrgId = ((purchaseOrgIds != null && purchaseOrgIds.Length > 0) ? Convert.ToInt64(purchaseOrgIds[0]) : distributionOrgId);
 				purchaseOrg = CommonServiceHelper.GetDynamicObjectValue(ctx, "FPurchaseOrgId", purchaseOrgId.ToString(), businessInfo);
 			}
-			long processOrgId = CommonExpand.GetDynamicValue<long>(dynamicObjectCollection.First<DynamicObject>(), "FProcessOrgId_Id", 0L);
+			long processOrgId = CommonExpand.GetDynamicValue<long>(entryRows.First<DynamicObject>(), "FProcessOrgId_Id", 0L);
 			if (processOrgId == 0L)
 			{
 				setProcessOrg = true;
@@ -119,7 +119,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 			DynamicObject planOrg = CommonServiceHelper.GetDynamicObjectValue(ctx, "FPlanOrgId", distributionOrgId.ToString(), businessInfo);
 			// Distinct material master ids are used to look up each material's workshop in the
 			// process organisation.
-			List<long> masterIds = dynamicObjectCollection.Select((DynamicObject p) => CommonExpand.GetDynamicValue<long>(CommonExpand.GetDynamicValue<DynamicObject>(p, "materialId", null), "msterId", 0L)).Distinct<long>().ToList<long>();
+			List<long> masterIds = entryRows.Select((DynamicObject p) => CommonExpand.GetDynamicValue<long>(CommonExpand.GetDynamicValue<DynamicObject>(p, "materialId", null), "msterId", 0L)).Distinct<long>().ToList<long>();
 			DynamicObjectCollection fdeptIdByMaterialMasterId = this.GetFDeptIdByMaterialMasterId(ctx, processOrgId, masterIds);
 			Dictionary<long, long> workshopByMasterId = new Dictionary<long, long>();
 			if (fdeptIdByMaterialMasterId.Count > 0)
@@ -127,7 +127,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 				// ToDictionary throws if one master id returns two workshop rows.
 				workshopByMasterId = fdeptIdByMaterialMasterId.ToDictionary((DynamicObject p) => CommonExpand.GetDynamicValue<long>(p, "FMASTERID", 0L), (DynamicObject p) => CommonExpand.GetDynamicValue<long>(p, "FWORKSHOPID", 0L));
 			}
-			foreach (DynamicObject entryRow in dynamicObjectCollection)
+			foreach (DynamicObject entryRow in entryRows)
 			{
 				if (setPurchaseOrg)
 				{
@@ -163,8 +163,8 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 			global::System.Data.DataTable summaryTable = new global::System.Data.DataTable();
 			DynamicObject distributionOrg = (DynamicObject)billHeadData["FDistributionOrgId"];
 			int distributionOrgId = Convert.ToInt32(distributionOrg["ID"]);
-			DynamicObjectCollection dynamicObjectCollection = billHeadData["FEntity"] as DynamicObjectCollection;
-			summaryTable = DistributionSumServiceHelper.GetSummaryList(ctx, distributionOrgId, groupBy, dynamicObjectCollection);
+			DynamicObjectCollection entryRows = billHeadData["FEntity"] as DynamicObjectCollection;
+			summaryTable = DistributionSumServiceHelper.GetSummaryList(ctx, distributionOrgId, groupBy, entryRows);
 			this.SetSumEntry(billHeadData, summaryTable, ctx, businessInfo);
 		}
 
@@ -173,10 +173,10 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 		/// </summary>
 		private void SetSumEntry(ExtendedDataEntity billHeadData, System.Data.DataTable dtSummary, Context ctx, BusinessInfo businessInfo)
 		{
-			DynamicObjectCollection dynamicObjectCollection = billHeadData["FEntity1"] as DynamicObjectCollection;
+			DynamicObjectCollection sumRows = billHeadData["FEntity1"] as DynamicObjectCollection;
 			for (int i = 0; i < dtSummary.Rows.Count; i++)
 			{
-				DynamicObject sumRow = new DynamicObject(dynamicObjectCollection.DynamicCollectionItemPropertyType);
+				DynamicObject sumRow = new DynamicObject(sumRows.DynamicCollectionItemPropertyType);
 				long materialId = Convert.ToInt64(dtSummary.Rows[i]["FMaterialId_id"]);
 				DynamicObject material = CommonServiceHelper.GetDynamicObjectValue(base.Context, "FMaterialId", materialId.ToString(), businessInfo);
 				// Base and stock units come from the first MaterialBase and MaterialStock rows; a
@@ -220,7 +220,7 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 				sumRow["SumAuxQty"] = Convert.ToDecimal(dtSummary.Rows[i]["FAUXQTY"]);
 				sumRow["SumAuxStockQty"] = Convert.ToDecimal(dtSummary.Rows[i]["FLeaveSECQty"]);
 				sumRow["FAuxLeaveQty"] = Convert.ToDecimal(dtSummary.Rows[i]["FAUXShortQty"]);
-				dynamicObjectCollection.Add(sumRow);
+				sumRows.Add(sumRow);
 				// The totals are also copied back onto each detail row for the same material, in
 				// that row's own stock unit.
 				this.SetDetailSumField(billHeadData, baseUnitId, Convert.ToInt32(dtSummary.Rows[i]["FMaterialId_id"]), Convert.ToDecimal(dtSummary.Rows[i]["FLeaveStockQty"]), Convert.ToDecimal(dtSummary.Rows[i]["FShortQty"]), Convert.ToDecimal(dtSummary.Rows[i]["FSUMBaseUnitQty"]), Convert.ToDecimal(dtSummary.Rows[i]["FSUMApplyBaseQty"]), Convert.ToDecimal(dtSummary.Rows[i]["FAUXQTY"]), Convert.ToDecimal(dtSummary.Rows[i]["FLeaveSECQty"]), Convert.ToDecimal(dtSummary.Rows[i]["FAUXShortQty"]), ctx);
@@ -233,8 +233,8 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 		/// </summary>
 		private void SetDetailSumField(ExtendedDataEntity billHeadData, long baseUnitId, int materialID, decimal sumStockBaseQty, decimal sumShortBaseQty, decimal sumBaseUnitQty, decimal sumApplyBaseQty, decimal sumAuxQty, decimal SumAuxStockQty, decimal AuxLeaveQty, Context ctx)
 		{
-			DynamicObjectCollection dynamicObjectCollection = billHeadData["FEntity"] as DynamicObjectCollection;
-			foreach (DynamicObject entryRow in dynamicObjectCollection)
+			DynamicObjectCollection entryRows = billHeadData["FEntity"] as DynamicObjectCollection;
+			foreach (DynamicObject entryRow in entryRows)
 			{
 				if (entryRow["MaterialId"] != null)
 				{
