@@ -82,10 +82,10 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AskGoods
                     //FDispatchOrgIdDetail是列表里面要货申请的配送组织
 
                     //检验配送组织是否重复，如下代码则没有添加重复的配送组织
-                    bool flag = Orglist.Any(a => a.orgid == OrgId);
+                    bool isListed = Orglist.Any(a => a.orgid == OrgId);
 
                     //申请信息没有重复的配送组织则进行添加操作
-                    if (!flag)
+                    if (!isListed)
                     {
                         ApplyTimeValidatorOrgClass newOrg = new ApplyTimeValidatorOrgClass();
                         newOrg.orgid = OrgId;
