@@ -54,11 +54,11 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AskGoodsSum
         {
             base.BeginOperationTransaction(e);
             // 设置发货超发控制
-            foreach (var dynamicObject in e.DataEntitys)
+            foreach (var bill in e.DataEntitys)
             {
                 // Sets the flag on the entities before they are written, so it is stored with
                 // the bill.
-                SetDeliveryControl(dynamicObject);
+                SetDeliveryControl(bill);
             }
         }
         public override void EndOperationTransaction(EndOperationTransactionArgs e)
@@ -264,10 +264,10 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AskGoodsSum
         /// <summary>
         /// 从参数设置读出 发货数量以订单为限
         /// </summary>
-        /// <param name="dynamicObject"></param>
-        private void SetDeliveryControl(DynamicObject dynamicObject)
+        /// <param name="bill"></param>
+        private void SetDeliveryControl(DynamicObject bill)
         {
-            DynamicObjectCollection entries = dynamicObject["FEntity"] as DynamicObjectCollection;
+            DynamicObjectCollection entries = bill["FEntity"] as DynamicObjectCollection;
             // Reads the parameter once per distinct application org, so many lines from the same
             // org cost a single lookup.
             Dictionary<long, bool> keyValuePairs = new Dictionary<long, bool>();
@@ -291,23 +291,23 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AskGoodsSum
         /// <summary>
         /// 设置汇率
         /// </summary>
-        /// <param name="dynamicObject"></param>
-        private void SetExchangeRate(DynamicObject dynamicObject)
+        /// <param name="bill"></param>
+        private void SetExchangeRate(DynamicObject bill)
         {
-            long baseCurrId = Convert.ToInt64(dynamicObject["FCurrencyIdBase_Id"]);
-            long settleCurrId = Convert.ToInt64(dynamicObject["SettleCurrId_Id"]);
+            long baseCurrId = Convert.ToInt64(bill["FCurrencyIdBase_Id"]);
+            long settleCurrId = Convert.ToInt64(bill["SettleCurrId_Id"]);
             // When the currencies match, the rate is fixed at 1 and no rate lookup is made.
             if (baseCurrId == settleCurrId)
             {
-                dynamicObject["FExchangeRate1"] = 1;
+                bill["FExchangeRate1"] = 1;
                 return;
             }
-            int exchangeTypeId = Convert.ToInt32(dynamicObject["ExchangeTypeId_Id"]);
-            DateTime sDate = Convert.ToDateTime(dynamicObject["SDate"]);
+            int exchangeTypeId = Convert.ToInt32(bill["ExchangeTypeId_Id"]);
+            DateTime sDate = Convert.ToDateTime(bill["SDate"]);
             // Looks up the settlement-to-base rate on SDate, used as both start and end of the
             // range, and rounds to the precision that comes back with it.
             KeyValuePair<decimal, int> decimalInt = CommonServiceHelper.GetExchangeRateAndDecimal(this.Context, settleCurrId, baseCurrId, exchangeTypeId, sDate, sDate);
-            dynamicObject["FExchangeRate1"] = Math.Round(decimalInt.Key, decimalInt.Value);
+            bill["FExchangeRate1"] = Math.Round(decimalInt.Key, decimalInt.Value);
         }
 
         /// <summary>
