@@ -77,11 +77,11 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 			ListSelectedRow[] selectedRows = new ListSelectedRow[objs.Count<DynamicObject>()];
 			for (int i = 0; i < objs.Count<DynamicObject>(); i++)
 			{
-				DynamicObject dynamicObject = objs[i];
+				DynamicObject sourceRow = objs[i];
 				// Every source row must carry non-null FID and FBILLNO values; a null in either
 				// throws here.
-				ListSelectedRow listSelectedRow = new ListSelectedRow(dynamicObject["FID"].ToString(), "", 0, sourceBill);
-				listSelectedRow.BillNo = dynamicObject["FBILLNO"].ToString();
+				ListSelectedRow listSelectedRow = new ListSelectedRow(sourceRow["FID"].ToString(), "", 0, sourceBill);
+				listSelectedRow.BillNo = sourceRow["FBILLNO"].ToString();
 				selectedRows[i] = listSelectedRow;
 			}
 			IConvertService convertService = Kingdee.BOS.App.ServiceHelper.GetService<IConvertService>();
@@ -224,12 +224,12 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 			// status change are not rethrown and only show up in the collected results.
 			if (draftResult != null && !draftResult.IsSuccess)
 			{
-				StringBuilder stringBuilder = new StringBuilder();
+				StringBuilder draftMessages = new StringBuilder();
 				for (int k = 0; k < draftResult.OperateResult.Count; k++)
 				{
-					stringBuilder.AppendLine(draftResult.OperateResult[k].Message);
+					draftMessages.AppendLine(draftResult.OperateResult[k].Message);
 				}
-				throw new KDException("", stringBuilder.ToString());
+				throw new KDException("", draftMessages.ToString());
 			}
 			ServiceFactory.CloseService(saveService);
 			return dicOpResult;
@@ -291,9 +291,9 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 				ListSelectedRow[] selectedRows = new ListSelectedRow[objs.Count<DynamicObject>()];
 				for (int i = 0; i < objs.Count<DynamicObject>(); i++)
 				{
-					DynamicObject dynamicObject = objs[i];
-					ListSelectedRow listSelectedRow = new ListSelectedRow(dynamicObject["FID"].ToString(), "", 0, sourceBill);
-					listSelectedRow.BillNo = dynamicObject["FBILLNO"].ToString();
+					DynamicObject sourceRow = objs[i];
+					ListSelectedRow listSelectedRow = new ListSelectedRow(sourceRow["FID"].ToString(), "", 0, sourceBill);
+					listSelectedRow.BillNo = sourceRow["FBILLNO"].ToString();
 					selectedRows[i] = listSelectedRow;
 				}
 				IConvertService convertService = Kingdee.BOS.App.ServiceHelper.GetService<IConvertService>();
@@ -409,12 +409,12 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 				// processed stay drafted or saved.
 				if (draftResult != null && !draftResult.IsSuccess)
 				{
-					StringBuilder stringBuilder = new StringBuilder();
+					StringBuilder draftMessages = new StringBuilder();
 					for (int k = 0; k < draftResult.OperateResult.Count; k++)
 					{
-						stringBuilder.AppendLine(draftResult.OperateResult[k].Message);
+						draftMessages.AppendLine(draftResult.OperateResult[k].Message);
 					}
-					throw new KDException("", stringBuilder.ToString());
+					throw new KDException("", draftMessages.ToString());
 				}
 				ServiceFactory.CloseService(saveService);
 				pairIndex++;
