@@ -110,17 +110,17 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.ConvertPlugIn
                         && Convert.ToString(p["CarryBillNo"]).Equals(Convert.ToString(srcDynamicObject["FCarryBillNo"]), StringComparison.OrdinalIgnoreCase)))
                         continue;
 
-                    DynamicObject dynamicObject = new DynamicObject(targetSumEntityKey.DynamicObjectType);
-                    targetAllEntrys.Add(dynamicObject);
+                    DynamicObject traceRow = new DynamicObject(targetSumEntityKey.DynamicObjectType);
+                    targetAllEntrys.Add(traceRow);
 
-                    dynamicObject["LogComId_Id"] = Convert.ToInt32(srcDynamicObject["FLogComId"]);
+                    traceRow["LogComId_Id"] = Convert.ToInt32(srcDynamicObject["FLogComId"]);
                     // Both the id and the loaded object are set so the reference is complete
                     // without a reload. First() throws if the cache returns nothing for the id.
-                    dynamicObject["LogComId"] = BusinessDataServiceHelper.LoadFromCache(base.Context, new object[] { srcDynamicObject["FLogComId"] }, comDybType).First();
+                    traceRow["LogComId"] = BusinessDataServiceHelper.LoadFromCache(base.Context, new object[] { srcDynamicObject["FLogComId"] }, comDybType).First();
 
-                    dynamicObject["CarryBillNo"] = srcDynamicObject["FCarryBillNo"];
-                    dynamicObject["DelTime"] = srcDynamicObject["FDelTime"]; ;
-                    dynamicObject["PhoneNumber"] = srcDynamicObject["FPhoneNumber"]; 
+                    traceRow["CarryBillNo"] = srcDynamicObject["FCarryBillNo"];
+                    traceRow["DelTime"] = srcDynamicObject["FDelTime"]; ;
+                    traceRow["PhoneNumber"] = srcDynamicObject["FPhoneNumber"]; 
                 }
             }
 
