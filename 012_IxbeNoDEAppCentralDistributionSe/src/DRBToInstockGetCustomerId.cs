@@ -224,14 +224,14 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
 
                 // TryParse yields material master id, owner and stock master ids, in the order of
                 // listMaterialDatas.
-                bool flag = TryParse(businessInfo, row, listMaterialDatas, out strResult, rowIndex);
+                bool stockParsed = TryParse(businessInfo, row, listMaterialDatas, out strResult, rowIndex);
                 // TryParse2 yields the material ID and the header price list ID, in that order,
                 // and fails when the price list is empty.
                 bool flagFin = TryParse2(businessInfo, row, Finentrys, new List<string>() { materialORM, priceListORM }, out strFinResult, rowIndex, "ID");
 
                 // If only flagFin is true, strResult holds fewer than three entries; the material
                 // id at index 0 is still present, so strResult[0] stays readable.
-                if (flag || flagFin)
+                if (stockParsed || flagFin)
                 {
                     long materialId = long.Parse((row[materialORM] as DynamicObject)["ID"].ToString());
                     var item = getPriceDetailArg(stockOrgId, materialId, strResult[0], rowIndex, lotText, baseUnitQty);
