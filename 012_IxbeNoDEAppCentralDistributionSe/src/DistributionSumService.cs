@@ -42,11 +42,11 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
         {
             var bizObjFormData = (Kingdee.BOS.Core.Metadata.FormMetadata)Kingdee.BOS.Contracts.ServiceFactory.GetMetaDataService(ctx).Load(ctx, "DE_SCMH_ApplyGoodsSum", true);
             BusinessInfo bizObjBusinessInfo = bizObjFormData.BusinessInfo;
-            DynamicObjectType dynamicObjectType = bizObjBusinessInfo.GetDynamicObjectType();
+            DynamicObjectType billType = bizObjBusinessInfo.GetDynamicObjectType();
 
             var viewService = ServiceHelper.GetService<IViewService>();
             //循环加载业务对象集合
-            return viewService.Load(ctx, objlist.ToArray(), dynamicObjectType);
+            return viewService.Load(ctx, objlist.ToArray(), billType);
         }
 
         private void ResortEntry(DynamicObjectCollection entry)
