@@ -89,12 +89,12 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn
             paramList.Add(new SqlParam("@FID", KDDbType.udt_inttable, storeIds.ToArray()));
             paramList.Add(new SqlParam("@LocId", KDDbType.Int64, this.Context.UserLocale.LCID));
 
-            DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(Context, querySql, null, null, CommandType.Text, paramList.ToArray());
+            DynamicObjectCollection lockedStores = DBUtils.ExecuteDynamicObject(Context, querySql, null, null, CommandType.Text, paramList.ToArray());
             // Any store org that has FRackStatus locked in its material control policy blocks the
             // whole audit, and the names of those orgs are listed.
-            if (dynamicObjectCollection.Count > 0)
+            if (lockedStores.Count > 0)
             {
-                List<string> storeNames = dynamicObjectCollection.Select(p => p.GetDynamicValue<string>("FNAME")).ToList();
+                List<string> storeNames = lockedStores.Select(p => p.GetDynamicValue<string>("FNAME")).ToList();
                 throw new KDException("Audit",
                     string.Format("组织【{0}】下物料的控制策略,字段上下架状态为不可修改,无法执行上下级状态变更，请登录Administrator设置！", string.Join(",", storeNames)));
             }
