@@ -110,21 +110,21 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
             var listSelectedRow = new ListSelectedRow[objs.Count()];
             for (int i = 0; i < objs.Count(); i++)
             {
-                var dynamicObject = objs[i];
+                var sourceRow = objs[i];
                 ListSelectedRow row = null;
-                var dynamicProperties = dynamicObject.DynamicObjectType.Properties;
+                var dynamicProperties = sourceRow.DynamicObjectType.Properties;
                 if (dynamicProperties.Contains("FEntryID"))
                 {
-                    row = new ListSelectedRow(dynamicObject["FID"].ToString(), dynamicObject["FEntryID"].ToString(), i, sourceBill);
+                    row = new ListSelectedRow(sourceRow["FID"].ToString(), sourceRow["FEntryID"].ToString(), i, sourceBill);
                     row.EntryEntityKey = "FEntity";
                 }
                 else
                 {
                     // Header-level rows all get index 0, while entry-level rows keep their
                     // position i.
-                    row = new ListSelectedRow(dynamicObject["FID"].ToString(), "", 0, sourceBill);
+                    row = new ListSelectedRow(sourceRow["FID"].ToString(), "", 0, sourceBill);
                 }
-                row.BillNo = dynamicObject["FBILLNO"].ToString();
+                row.BillNo = sourceRow["FBILLNO"].ToString();
                 listSelectedRow[i] = row;
             }
             IConvertService convertService = Kingdee.BOS.App.ServiceHelper.GetService<IConvertService>();
@@ -182,7 +182,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
             {
                 daftResult = new Kingdee.BOS.App.Core.DraftService().Draft(ctx, f.BusinessInfo, targetObjs, option, FormOperationEnum.Draft.ToString());
                 var pkIds = new object[daftResult.OperateResult.Count];
-                int num = 0;
+                int pkIndex = 0;
                 // The success message is added once the draft call returns; it is written even if
                 // later save, submit or audit steps report errors.
                 AddMsgResult(result, ResManager.LoadKDString("自动下推成功", "016059000000900", Kingdee.BOS.Resource.SubSystemType.BOS,new object[0]), pushMessage + ResManager.LoadKDString("成功！单据编号：", "016059000000901", Kingdee.BOS.Resource.SubSystemType.BOS, new object[0]) + strBillNo, true);
@@ -195,11 +195,11 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                     {
                         result.Add(item);
                     }
-                    pkIds[num] = item.PKValue;
+                    pkIds[pkIndex] = item.PKValue;
                     // Audit uses these keys with an empty entry id, so the status is set on whole
                     // bills.
                     entryIds.Add(new KeyValuePair<object, object>(item.PKValue, ""));
-                    num++;
+                    pkIndex++;
                 }
                 if (daftResult.OperateResult.Count != 0)
                 {
