@@ -121,14 +121,14 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
             DynamicObjectCollection dyDel = new DynamicObjectCollection(dyExists.DynamicCollectionItemPropertyType, null);
 
             int iFID;
-            bool flag;
+            bool isUpdated;
             int iFID2;
 
             //第一步，把界面数据集和原始数据集进行对比
             foreach (DynamicObject dyExist in dyExists)
             {
                 iFID = Convert.ToInt32(dyExist["FID"]);
-                flag = false;
+                isUpdated = false;
                 foreach (DynamicObject dyObject in dyObjects)
                 {
                     // Each stored row is matched against the edited rows in a nested loop, which
@@ -138,14 +138,14 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                     //2.1，如果存在，则为修改动作
                     if (iFID == iFID2)
                     {
-                        flag = true;
+                        isUpdated = true;
                         dyUpd.Add(dyObject);
                         break;
                     }
                 }
 
                 //2.2，如果不存在，则为删除动作
-                if (!flag)
+                if (!isUpdated)
                 {
                     dyDel.Add(dyExist);
                 }
