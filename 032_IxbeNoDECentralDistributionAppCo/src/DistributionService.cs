@@ -99,8 +99,8 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
             sql = string.Format(sql, linkTable, string.Join(",", fid.Select(x => Convert.ToInt64(x))));
             // The query returns 1 when any row matches. When no row matches, ExecuteScalar falls
             // back to -1, so the result is false.
-            var flag = DBUtils.ExecuteScalar<int>(ctx, sql, -1, null);
-            return flag == 1;
+            var found = DBUtils.ExecuteScalar<int>(ctx, sql, -1, null);
+            return found == 1;
         }
 
         public int GetPURReqEntryEntryRowNum(Context ctx, long fid)

@@ -88,8 +88,8 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
         {
             string sql = "select top 1 1 from {0} where fsbillid in ({1})";
             sql = string.Format(sql, linkTable, string.Join(",", fid.Select(x => Convert.ToInt64(x))));
-            var flag = DBUtils.ExecuteScalar<int>(ctx, sql, -1, null);
-            return flag == 1;
+            var found = DBUtils.ExecuteScalar<int>(ctx, sql, -1, null);
+            return found == 1;
         }
 
         public int GetPURReqEntryEntryRowNum(Context ctx, long fid)
