@@ -417,7 +417,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
         }
         public bool CancelGetMaterialGroupBy(Context ctx, string GUIDStr)
         {
-            bool flag = false;
+            bool isDeleted = false;
             string sql = " where ESTIMATEBATCHID = @GUIDStr ";
             string getsql = $"select count(1) from T_DE_EstimateGoods {sql} and FBILLSTATUS = 'C';";
 
@@ -430,10 +430,10 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
             if (count == 0)
             {
                 getsql = $"DELETE T_DE_EstimateGoods {sql}; DELETE T_DE_EstimateGoodsEntry {sql};";
-                flag = true;
+                isDeleted = true;
             }
             DBUtils.Execute(ctx, getsql, para);
-            return flag;
+            return isDeleted;
         }
     }
 }

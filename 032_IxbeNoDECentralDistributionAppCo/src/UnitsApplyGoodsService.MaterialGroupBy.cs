@@ -70,7 +70,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                 FShopId = food.FOrgID;
                 long DepId = 0;
                 long FoodId = food.FFoodID;
-                decimal num = food.FQty;
+                decimal qty = food.FQty;
                 if (string.IsNullOrWhiteSpace(food.FMealTimes))
                 {
                     str = service.GetSystemProfile(ctx, FShopId, "DE_CD_SystemParameter", "FDeptCheckBox", false).ToString();
@@ -87,10 +87,10 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                 {
                     DepId = food.FDeptID;
                 }
-                if (num > 0)
+                if (qty > 0)
                 {
                     strSql.AppendLine(" INSERT INTO " + pubFoodTableName + "(FSHOPID,DEPTID,FOODID,QTY)  ");
-                    strSql.AppendLine(" values ( " + FShopId + "," + DepId + "," + FoodId + "," + num + ")");
+                    strSql.AppendLine(" values ( " + FShopId + "," + DepId + "," + FoodId + "," + qty + ")");
                 }
             }
             //创建物料临时表

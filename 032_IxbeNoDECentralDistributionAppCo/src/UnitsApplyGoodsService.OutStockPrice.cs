@@ -134,18 +134,18 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
             }
 
             // 根据价目方案，查询符合条件的物料的价格
-            var array = PriceServiceHelper.GetDispatchPriceArray(cxt, priceArgs,bsetPrice);
+            var priceResults = PriceServiceHelper.GetDispatchPriceArray(cxt, priceArgs,bsetPrice);
             // This method looks up prices for each detail row, converts them to the row's pricing
             // unit and rewrites tax, discount, amount and local-currency fields. Rows without a
             // usable price keep their values.
             decimal dPrice, disc, dStockQty;
-            if (array.Count > 0)
+            if (priceResults.Count > 0)
             {
                 // A supplied handler receives all results instead, and no row fields are written
                 // here.
                 if (changeHandler == null)
                 {
-                    foreach (PriceResult result in array)
+                    foreach (PriceResult result in priceResults)
                     {
                         // 关联行
                         row = result.Row;
@@ -286,7 +286,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                     }
                 }
                 else {
-                    changeHandler(array);
+                    changeHandler(priceResults);
                 }
             }
         }
@@ -436,7 +436,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
 
         private DataTable CreateBillItemTable(Context ctx, String tableName)
         {
-            DataTable dataTable = new DataTable(tableName);
+            DataTable billItemTable = new DataTable(tableName);
             DataColumn FGUID = new DataColumn("FGUID", typeof(String));
             // Organisation, department and food ids are stored as int here although the saved
             // values are converted from long.
@@ -448,14 +448,14 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
             DataColumn FQTY = new DataColumn("FQTY", typeof(decimal));
             // Columns are added in a different order from their declaration; the bulk insert
             // receives them in this order.
-            dataTable.Columns.Add(FGUID);
-            dataTable.Columns.Add(FORGID);
-            dataTable.Columns.Add(FDEPTID);
-            dataTable.Columns.Add(FFOODID);
-            dataTable.Columns.Add(FAPPLYTIME);
-            dataTable.Columns.Add(FESTIMATEDATE);
-            dataTable.Columns.Add(FQTY);
-            return dataTable;
+            billItemTable.Columns.Add(FGUID);
+            billItemTable.Columns.Add(FORGID);
+            billItemTable.Columns.Add(FDEPTID);
+            billItemTable.Columns.Add(FFOODID);
+            billItemTable.Columns.Add(FAPPLYTIME);
+            billItemTable.Columns.Add(FESTIMATEDATE);
+            billItemTable.Columns.Add(FQTY);
+            return billItemTable;
         }
 
         private void SaveData(Context ctx, params DataTable[] dts)
