@@ -466,23 +466,23 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                 }
             }
 
-            StringBuilder stringBuilder = new StringBuilder();
+            StringBuilder materialFilter = new StringBuilder();
             if (mastersIds.Count > 0)
             {
-                stringBuilder.AppendFormat(" FMATERIALID in ({0})", string.Join(",", mastersIds));
+                materialFilter.AppendFormat(" FMATERIALID in ({0})", string.Join(",", mastersIds));
             }
             if (lotMaters.Count > 0)
             {
                 if (mastersIds.Count > 0)
                 {
-                    stringBuilder.Append(" OR ");
+                    materialFilter.Append(" OR ");
                 }
-                stringBuilder.Append(string.Join(" OR ", lotMaters));
+                materialFilter.Append(string.Join(" OR ", lotMaters));
             }
 
             // An empty filter would leave "AND ()" in the SQL, so the method returns early with no
             // prices set.
-            if (stringBuilder.Length == 0)
+            if (materialFilter.Length == 0)
             {
                 return;
             }
@@ -496,7 +496,7 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                         CASE WHEN FLOT <> 0 THEN 1 ELSE 0 END AS HaveFlot,
                         CASE WHEN FBASEQTY > 0 THEN 1 ELSE 0 END AS HaveQty
                         FROM T_STK_INVENTORY 
-                        WHERE FSTOCKSTATUSID = 10000 AND FSTOCKORGID = {stockOrgId} AND FOWNERID={stockOrgId} AND FSTOCKID = {storageId} AND ({stringBuilder.ToString()})
+                        WHERE FSTOCKSTATUSID = 10000 AND FSTOCKORGID = {stockOrgId} AND FOWNERID={stockOrgId} AND FSTOCKID = {storageId} AND ({materialFilter.ToString()})
                         ) ST
                     ) SST
                 WHERE num = 1");
