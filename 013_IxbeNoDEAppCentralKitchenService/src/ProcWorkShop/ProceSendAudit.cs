@@ -298,11 +298,11 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn.ProcWorkShop
             sbBuild.AppendLine(string.Format(@"
 select FISOPENLOCATION,FDEFSTOCKSTATUSID,FSTOCKSTATUSTYPE from t_BD_Stock where fstockid={0}
 ", key, this.Context.UserLocale.LCID));
-            var dynamicObjectCollection = DBUtils.ExecuteDynamicObject(this.Context, sbBuild.ToString());
+            var stockRows = DBUtils.ExecuteDynamicObject(this.Context, sbBuild.ToString());
             // Returns null when no stock row matches the key, so callers must check for it.
-            if (dynamicObjectCollection.Count > 0)
+            if (stockRows.Count > 0)
             {
-                return dynamicObjectCollection[0];
+                return stockRows[0];
             }
             return null;
         }
