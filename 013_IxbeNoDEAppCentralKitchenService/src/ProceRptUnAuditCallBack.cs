@@ -33,12 +33,12 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
         public override void BeginOperationTransaction(BeginOperationTransactionArgs e)
         {
             base.BeginOperationTransaction(e);
-            DynamicObject[] array = e.DataEntitys;
-            if (array.Length == 0)
+            DynamicObject[] reports = e.DataEntitys;
+            if (reports.Length == 0)
                 return;
             List<string> jsql = new List<string>();
             StringBuilder sql_builder = new StringBuilder();
-            foreach (DynamicObject obj in array)
+            foreach (DynamicObject obj in reports)
             {
                 DynamicObjectCollection dyCol = obj[OPT_RPT_ENTRY] as DynamicObjectCollection;
                 foreach (DynamicObject item in dyCol)
