@@ -32,13 +32,13 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
             // Each source bill is checked once even when several of its entry rows are being
             // pushed.
             List<long> srcIdList = e.SourceData.Select(p => p.GetDynamicValue<long>("FId", 0)).Distinct().ToList();
-            DynamicObjectCollection dynamicObjectCollection = GetUnPushNumber(srcIdList);
+            DynamicObjectCollection unpushedBills = GetUnPushNumber(srcIdList);
             // A bill whose entries all have zero delivered base quantity has never been pushed to
             // a dispatch outbound order. Any such bill aborts the whole push, because only a
             // partial refund against dispatched goods is allowed.
-            if (dynamicObjectCollection.Count > 0)
+            if (unpushedBills.Count > 0)
             {
-                List<string> srcBillNoList = dynamicObjectCollection.Select(p => p.GetDynamicValue<string>("FBILLNO", null)).ToList();
+                List<string> srcBillNoList = unpushedBills.Select(p => p.GetDynamicValue<string>("FBILLNO", null)).ToList();
                 throw new Kingdee.BOS.KDException("", $"仅支持部分退款，门店要货申请单{string.Join(",",srcBillNoList)}未下推配送出库单，不允许下推!");
             }
         }
