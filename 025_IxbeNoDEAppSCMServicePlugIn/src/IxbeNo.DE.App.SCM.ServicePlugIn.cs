@@ -101,11 +101,11 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn.POSSalesBill
             if (data.Count() != 0)
             {
                 var union = new StringBuilder();
-                int num = 0;
+                int itemCount = 0;
                 foreach (var item in data)
                 {
                     union.Append($"union SELECT {item.OrgId} ForgId,CONVERT(varchar(100), '{item.Date}', 23) FBusinessDate ");
-                    num++;
+                    itemCount++;
                 }
                 delSql = $@"/*dialect*/ with TPD as({union.ToString().Substring(6)})
              delete T from T_TALNOVEL_POSBUSINESSSTATUS T,TPD
@@ -223,11 +223,11 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
 
             if (StringUtils.EqualsIgnoreCase(systemProfile.ToString(), "true"))
             {
-                DynamicObjectCollection dynamicObjectCollection =
+                DynamicObjectCollection orderEntries =
                     (DynamicObjectCollection)e.DataEntitys[0]["POOrderEntry"];
                 Decimal totalQty = new Decimal(0);
-                foreach (DynamicObject dynamicObject in (Collection<DynamicObject>)dynamicObjectCollection)
-                    totalQty += Convert.ToDecimal(dynamicObject["Qty"]);
+                foreach (DynamicObject entry in (Collection<DynamicObject>)orderEntries)
+                    totalQty += Convert.ToDecimal(entry["Qty"]);
                 if (totalQty > new Decimal(0))
                 {
                     string autoInStatus = localService.GetSystemProfile(this.Context, lngOrgId, "PUR_SystemParameter", "AutoInStatus", "").ToString();
