@@ -178,15 +178,15 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
         /// <returns></returns>
         public CloudOrder GetBaseinfo(Context ctx, int PkID)
         {
-            StringBuilder stringBuilder = new StringBuilder();
-            stringBuilder.AppendLine(@"select TBS.Fmobile ProviderContactNum from t_PUR_POOrder tpp 
+            StringBuilder sql = new StringBuilder();
+            sql.AppendLine(@"select TBS.Fmobile ProviderContactNum from t_PUR_POOrder tpp 
                             INNER JOIN t_BD_SupplierContact TBS ON TBS.FSUPPLIERID = tpp.FSUPPLIERID and tpp.FPROVIDERCONTACTID = tbs.FCONTACTID");
-            stringBuilder.AppendLine($@" 	where tpp.fid = {PkID}");
+            sql.AppendLine($@" 	where tpp.fid = {PkID}");
             CloudOrder cloudOrder = new CloudOrder();
-            DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(ctx, stringBuilder.ToString());
-            foreach (DynamicObject dynamicObject in dynamicObjectCollection)
+            DynamicObjectCollection contactRows = DBUtils.ExecuteDynamicObject(ctx, sql.ToString());
+            foreach (DynamicObject contactRow in contactRows)
             {
-                cloudOrder.ProviderContactNum = dynamicObject["ProviderContactNum"] == null ? "" : dynamicObject["ProviderContactNum"].ToString();
+                cloudOrder.ProviderContactNum = contactRow["ProviderContactNum"] == null ? "" : contactRow["ProviderContactNum"].ToString();
             }
             return cloudOrder;
         }
@@ -201,8 +201,8 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
         /// <returns></returns>
         public t_scm_purchaseorder GetPurchaseOrderBill(Context ctx, int PkID, string erpurl)
         {
-            StringBuilder stringBuilder = new StringBuilder();
-            stringBuilder.AppendLine($@"select tpp.fid ERPOrderID,
+            StringBuilder sql = new StringBuilder();
+            sql.AppendLine($@"select tpp.fid ERPOrderID,
                             '' as RestauProductNo,
                             tpp.FSUPPLIERID SupplierMchID,
                             tpp.Fbillno FBillNo,
@@ -224,25 +224,25 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
                             left join V_BD_BUYER_l vbl on vb.fid=vbl.fid
                             left join T_HR_EMPINFO the on vb.FNUMBER = the.FNUMBER
                             left join T_HR_EMPINFO_L thel on the.FID = thel.FID and thel.FLOCALEID={ctx.LogLocale.LCID}");
-            stringBuilder.AppendLine($@" 	where tpp.fid = {PkID}");
+            sql.AppendLine($@" 	where tpp.fid = {PkID}");
 
             t_scm_purchaseorder purchaseOrder = new t_scm_purchaseorder();
-            DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(ctx, stringBuilder.ToString());
+            DynamicObjectCollection orderRows = DBUtils.ExecuteDynamicObject(ctx, sql.ToString());
 
-            foreach (DynamicObject dynamicObject in dynamicObjectCollection)
+            foreach (DynamicObject orderRow in orderRows)
             {
-                purchaseOrder.ERPOrderID = long.Parse(dynamicObject["ERPOrderID"].ToString());
-                purchaseOrder.RestauProductNo = dynamicObject["RestauProductNo"] == null ? "" : dynamicObject["RestauProductNo"].ToString();
-                purchaseOrder.SupplierMchID = long.Parse(dynamicObject["SupplierMchID"].ToString());
-                purchaseOrder.FBillNo = dynamicObject["FBillNo"] == null ? "" : dynamicObject["FBillNo"].ToString();
-                purchaseOrder.ProviderName = dynamicObject["ProviderName"] == null ? "" : dynamicObject["ProviderName"].ToString();
-                purchaseOrder.OrderDate = dynamicObject["OrderDate"] == null ? "" : dynamicObject["OrderDate"].ToString();
-                purchaseOrder.DeliveryDate = dynamicObject["DeliveryDate"] == null ? "" : dynamicObject["DeliveryDate"].ToString();
-                purchaseOrder.RestauContact = dynamicObject["RestauContact"] == null ? "" : dynamicObject["RestauContact"].ToString();
-                purchaseOrder.PurchaseContact = dynamicObject["PurchaseContact"] == null ? "" : dynamicObject["PurchaseContact"].ToString();
-                purchaseOrder.PurchasePhoneno = dynamicObject["PurchasePhoneno"] == null ? "" : dynamicObject["PurchasePhoneno"].ToString();
-                purchaseOrder.ShopAddr = dynamicObject["ShopAddr"] == null ? "" : dynamicObject["ShopAddr"].ToString();
-                purchaseOrder.OrderStatus = dynamicObject["OrderStatus"] == null ? "" : dynamicObject["OrderStatus"].ToString();
+                purchaseOrder.ERPOrderID = long.Parse(orderRow["ERPOrderID"].ToString());
+                purchaseOrder.RestauProductNo = orderRow["RestauProductNo"] == null ? "" : orderRow["RestauProductNo"].ToString();
+                purchaseOrder.SupplierMchID = long.Parse(orderRow["SupplierMchID"].ToString());
+                purchaseOrder.FBillNo = orderRow["FBillNo"] == null ? "" : orderRow["FBillNo"].ToString();
+                purchaseOrder.ProviderName = orderRow["ProviderName"] == null ? "" : orderRow["ProviderName"].ToString();
+                purchaseOrder.OrderDate = orderRow["OrderDate"] == null ? "" : orderRow["OrderDate"].ToString();
+                purchaseOrder.DeliveryDate = orderRow["DeliveryDate"] == null ? "" : orderRow["DeliveryDate"].ToString();
+                purchaseOrder.RestauContact = orderRow["RestauContact"] == null ? "" : orderRow["RestauContact"].ToString();
+                purchaseOrder.PurchaseContact = orderRow["PurchaseContact"] == null ? "" : orderRow["PurchaseContact"].ToString();
+                purchaseOrder.PurchasePhoneno = orderRow["PurchasePhoneno"] == null ? "" : orderRow["PurchasePhoneno"].ToString();
+                purchaseOrder.ShopAddr = orderRow["ShopAddr"] == null ? "" : orderRow["ShopAddr"].ToString();
+                purchaseOrder.OrderStatus = orderRow["OrderStatus"] == null ? "" : orderRow["OrderStatus"].ToString();
                 purchaseOrder.ERPurl = erpurl;
             }
             return purchaseOrder;
@@ -258,30 +258,30 @@ namespace IxbeNo.DE.App.SCM.ServicePlugIn
         /// <returns></returns>
         public List<t_scm_purchaseorderdetail> GetPurchaseOrderBillDetail(Context ctx, int PkID)
         {
-            StringBuilder stringBuilder = new StringBuilder();
-            stringBuilder.AppendLine($@"             select tppe.fentryid ERPOrderDetailID, tppe.fid PurOrderID,tppe.fMaterialID MaterialID,tbml.fname MaterialName,tbml.FSPECIFICATION FMode,tul.fname UnitName,tppef.FTAXPRICE Price,
+            StringBuilder sql = new StringBuilder();
+            sql.AppendLine($@"             select tppe.fentryid ERPOrderDetailID, tppe.fid PurOrderID,tppe.fMaterialID MaterialID,tbml.fname MaterialName,tbml.FSPECIFICATION FMode,tul.fname UnitName,tppef.FTAXPRICE Price,
                             tppe.FQty Qty,tppef.FALLAMOUNT Amt
                             from t_PUR_POOrderEntry tppe
                             left join t_PUR_POOrderEntry_F tppef on tppe.fid=tppef.fid and tppe.fentryid=tppef.fentryid
                             left join T_BD_MATERIAL tbm on tppe.fMaterialID=tbm.fMaterialID
                             left join T_BD_MATERIAL_L tbml on tppe.fMaterialID=tbml.fMaterialID and tbml.FLOCALEID = {ctx.UserLocale.LCID}
                             left join T_BD_UNIT_L tul on tppe.FUNITID=tul.FUNITID and tul.FLOCALEID = " + ctx.UserLocale.LCID);
-            stringBuilder.AppendLine($@" 	where tppe.fid = {PkID}");
+            sql.AppendLine($@" 	where tppe.fid = {PkID}");
 
             List<t_scm_purchaseorderdetail> purchaseOrderDetails = new List<t_scm_purchaseorderdetail>();
-            DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(ctx, stringBuilder.ToString());
-            foreach (DynamicObject dynamicObject in dynamicObjectCollection)
+            DynamicObjectCollection detailRows = DBUtils.ExecuteDynamicObject(ctx, sql.ToString());
+            foreach (DynamicObject detailRow in detailRows)
             {
                 t_scm_purchaseorderdetail b = new t_scm_purchaseorderdetail();
-                b.ERPOrderDetailID = long.Parse(dynamicObject["ERPOrderDetailID"].ToString());
-                b.PurOrderID = long.Parse(dynamicObject["PurOrderID"].ToString());
-                b.MaterialID = long.Parse(dynamicObject["MaterialID"].ToString());
-                b.MaterialName = dynamicObject["MaterialName"] == null ? "" : dynamicObject["MaterialName"].ToString();
-                b.FMode = dynamicObject["FMode"] == null ? "" : dynamicObject["FMode"].ToString();
-                b.UnitName = dynamicObject["UnitName"] == null ? "" : dynamicObject["UnitName"].ToString();
-                b.Price = Convert.ToDecimal(dynamicObject["Price"]);
-                b.Qty = Convert.ToDecimal(dynamicObject["Qty"]);
-                b.Amt = Convert.ToDecimal(dynamicObject["Amt"]);
+                b.ERPOrderDetailID = long.Parse(detailRow["ERPOrderDetailID"].ToString());
+                b.PurOrderID = long.Parse(detailRow["PurOrderID"].ToString());
+                b.MaterialID = long.Parse(detailRow["MaterialID"].ToString());
+                b.MaterialName = detailRow["MaterialName"] == null ? "" : detailRow["MaterialName"].ToString();
+                b.FMode = detailRow["FMode"] == null ? "" : detailRow["FMode"].ToString();
+                b.UnitName = detailRow["UnitName"] == null ? "" : detailRow["UnitName"].ToString();
+                b.Price = Convert.ToDecimal(detailRow["Price"]);
+                b.Qty = Convert.ToDecimal(detailRow["Qty"]);
+                b.Amt = Convert.ToDecimal(detailRow["Amt"]);
 
                 purchaseOrderDetails.Add(b);
             }
