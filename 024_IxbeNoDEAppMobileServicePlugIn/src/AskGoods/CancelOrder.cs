@@ -335,17 +335,17 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.AskGoods
             // Merges the validation errors into OperateResult, so their messages are included in
             // the text built below.
             Kingdee.BOS.Core.DynamicForm.OperationResultExt.MergeValidateErrors(saveResult);
-            System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
+            System.Text.StringBuilder message = new System.Text.StringBuilder();
             foreach (OperateResult operateResult in saveResult.OperateResult)
             {
-                stringBuilder.Append(operateResult.Message);
+                message.Append(operateResult.Message);
             }
             // Uses the interaction message only when no operation messages were collected.
-            if (stringBuilder.Length <= 0 && saveResult.InteractionContext != null)
+            if (message.Length <= 0 && saveResult.InteractionContext != null)
             {
-                stringBuilder.Append(saveResult.InteractionContext.SimpleMessage);
+                message.Append(saveResult.InteractionContext.SimpleMessage);
             }
-            return stringBuilder.ToString();
+            return message.ToString();
         }
     }
 }
