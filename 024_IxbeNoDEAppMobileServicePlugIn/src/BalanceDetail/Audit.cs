@@ -193,10 +193,10 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.BalanceDetail
                 // frozen for any organisation.
                 throw new KDException("", s);
             }
-            // One detail ID per bill, used in the order the nested loops visit them through num.
+            // One detail ID per bill, used in the order the nested loops visit them through idIndex.
             List<long> balanceDetailIds = Common.GenIds(this.Context, entitys.Length);
             List<string> sqls = new List<string>();
-            int num = 0;
+            int idIndex = 0;
             decimal amount = 0;
             foreach (OrgBalance item in groupEntitys)
             {
@@ -213,8 +213,8 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.BalanceDetail
                     // bill, so rows for one organisation show balances going down in the order the
                     // bills are visited.
                     sqls.Add(string.Format("insert into T_MOB_BalanceDetail values ({0}, {1}, GETDATE(), '{2}', {3}, {4}, {5}, '{6}', '{7}', {8}, 0)",
-                        balanceDetailIds[num], item.OrgId, 'D', entity["CurrencyId_Id"], amount, item.AvailableAmount, EscapeSql(entity["BillTypeID_Id"]), EscapeSql(entity["BillNo"]), this.FormOperation.OperationId));
-                    num++;
+                        balanceDetailIds[idIndex], item.OrgId, 'D', entity["CurrencyId_Id"], amount, item.AvailableAmount, EscapeSql(entity["BillTypeID_Id"]), EscapeSql(entity["BillNo"]), this.FormOperation.OperationId));
+                    idIndex++;
                 }
                 // One balance update per organisation holds its final figures after every bill in
                 // the group.
@@ -235,7 +235,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.BalanceDetail
             int count = entitys.Length+applyGoods.Where(a=>!a.IsUnFreeze).Count();
             List<long> balanceDetailIds = Common.GenIds(this.Context, count);
             List<string> sqls = new List<string>();
-            int num = 0;
+            int idIndex = 0;
             StringBuilder msg = new StringBuilder();
             foreach (OrgBalance item in groupEntitys)
             {
@@ -263,8 +263,8 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.BalanceDetail
                             item.FreezeAmount -= applyGoodAmount;
                             sqls.Add(string.Format("update T_SCMS_ApplyGools set FIsUnFreeze = '1' where FId = {0}", applyGood.Id));
                             sqls.Add(string.Format("insert into T_MOB_BalanceDetail values ({0}, {1}, GETDATE(), '{2}', {3}, {4}, {5}, '{6}', '{7}', {8}, 0)",
-                                balanceDetailIds[num], item.OrgId, 'E', applyGood.CurrencyId, applyGoodAmount, item.AvailableAmount, EscapeSql(applyGood.BillTypeId), EscapeSql(applyGood.BillNo), 0));
-                            num++;
+                                balanceDetailIds[idIndex], item.OrgId, 'E', applyGood.CurrencyId, applyGoodAmount, item.AvailableAmount, EscapeSql(applyGood.BillTypeId), EscapeSql(applyGood.BillNo), 0));
+                            idIndex++;
                         }
                     }
                     // Only the first finance row is read; an order whose finance collection is
@@ -279,8 +279,8 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.BalanceDetail
                     // 0.
                     item.AvailableAmount -= amount;
                     sqls.Add(string.Format("insert into T_MOB_BalanceDetail values ({0}, {1}, GETDATE(), '{2}', {3}, {4}, {5}, '{6}', '{7}', {8}, 0)",
-                        balanceDetailIds[num], item.OrgId, 'C', finance["SettleCurrID_Id"], amount, item.AvailableAmount, EscapeSql(entity["BillTypeID_Id"]), EscapeSql(entity["BillNo"]), this.FormOperation.OperationId));
-                    num++;
+                        balanceDetailIds[idIndex], item.OrgId, 'C', finance["SettleCurrID_Id"], amount, item.AvailableAmount, EscapeSql(entity["BillTypeID_Id"]), EscapeSql(entity["BillNo"]), this.FormOperation.OperationId));
+                    idIndex++;
                 }
                 sqls.Add(string.Format("update T_MOB_Balance set FAvailableAmount = {1}, FFreezeAmount = {2} where FOrgId = {0}",
                         item.OrgId, item.AvailableAmount, item.FreezeAmount));
@@ -319,7 +319,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.BalanceDetail
             var dy = Common.GetBalanceAmount(this.Context, groupEntitys);
             List<long> balanceDetailIds = Common.GenIds(this.Context, entitys.Length);
             List<string> sqls = new List<string>();
-            int num = 0;
+            int idIndex = 0;
             decimal amount = 0;
             foreach (OrgBalance item in groupEntitys)
             {
@@ -330,8 +330,8 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.BalanceDetail
                     // Unlike the other detail inserts, this one uses the bill's creation date
                     // instead of GETDATE().
                     sqls.Add(string.Format("insert into T_MOB_BalanceDetail values ({0}, {1}, '{2}', '{3}', {4}, {5}, {6}, '{7}', '{8}', {9}, 0)",
-                        balanceDetailIds[num], item.OrgId, entity["FCreateDate"], 'A', entity["FCurrencyId_Id"], amount, item.AvailableAmount, EscapeSql(entity["FBillTypeID_Id"]), EscapeSql(entity["BillNo"]), this.FormOperation.OperationId));
-                    num++;
+                        balanceDetailIds[idIndex], item.OrgId, entity["FCreateDate"], 'A', entity["FCurrencyId_Id"], amount, item.AvailableAmount, EscapeSql(entity["FBillTypeID_Id"]), EscapeSql(entity["BillNo"]), this.FormOperation.OperationId));
+                    idIndex++;
                 }
                 // Without an existing balance row the update would change nothing, so a new row is
                 // inserted using the currency of the organisation's first recharge.
@@ -406,7 +406,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.BalanceDetail
             }
             List<long> balanceDetailIds = Common.GenIds(this.Context, entitys.Length);
             List<string> sqls = new List<string>();
-            int num = 0;
+            int idIndex = 0;
             decimal amount = 0;
             foreach (OrgBalance item in groupEntitys)
             {
@@ -418,8 +418,8 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.BalanceDetail
                     sqls.Add(string.Format("update T_MOB_WithdrawCash set FIsUnFreeze = '0' where FId = {0}",
                         Convert.ToInt64(entity["Id"])));
                     sqls.Add(string.Format("insert into T_MOB_BalanceDetail values ({0}, {1}, GETDATE(), '{2}', {3}, {4}, {5}, '{6}', '{7}', {8}, 0)",
-                        balanceDetailIds[num], item.OrgId, 'D', entity["FCurrencyId_Id"], amount, item.AvailableAmount, EscapeSql(entity["FBillTypeID_Id"]), EscapeSql(entity["BillNo"]), this.FormOperation.OperationId));
-                    num++;
+                        balanceDetailIds[idIndex], item.OrgId, 'D', entity["FCurrencyId_Id"], amount, item.AvailableAmount, EscapeSql(entity["FBillTypeID_Id"]), EscapeSql(entity["BillNo"]), this.FormOperation.OperationId));
+                    idIndex++;
                 }
                 sqls.Add(string.Format("update T_MOB_Balance set FAvailableAmount = {1}, FFreezeAmount = {2} where FOrgId = {0}",
                         item.OrgId, item.AvailableAmount, item.FreezeAmount));
@@ -445,7 +445,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.BalanceDetail
             int count = wcEntitys.Length + wcBills.Count(wc => !wc.IsUnFreeze);
             List<long> balanceDetailIds = Common.GenIds(this.Context, count);
             List<string> sqls = new List<string>();
-            int num = 0;
+            int idIndex = 0;
             StringBuilder msg = new StringBuilder();
             decimal applyGoodAmount = 0;
             List<WithdrawCash> wbs;
@@ -470,8 +470,8 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.BalanceDetail
                             item.FreezeAmount -= applyGoodAmount;
                             sqls.Add(string.Format("update T_MOB_WithdrawCash set FIsUnFreeze = '1' where FId = {0}", wb.Id));
                             sqls.Add(string.Format("insert into T_MOB_BalanceDetail values ({0}, {1}, GETDATE(), '{2}', {3}, {4}, {5}, '{6}', '{7}', {8}, 0)",
-                                balanceDetailIds[num], item.OrgId, 'E', wb.CurrencyId, applyGoodAmount, item.AvailableAmount, EscapeSql(wb.BillTypeId), EscapeSql(wb.BillNo), 0));
-                            num++;
+                                balanceDetailIds[idIndex], item.OrgId, 'E', wb.CurrencyId, applyGoodAmount, item.AvailableAmount, EscapeSql(wb.BillTypeId), EscapeSql(wb.BillNo), 0));
+                            idIndex++;
                         }
                     }
                     payBillEntries = entity["PAYBILLSRCENTRY"] as DynamicObjectCollection;
@@ -480,8 +480,8 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.BalanceDetail
                     amount = payBillEntries.Sum(entry => Convert.ToDecimal(entry["REALPAYAMOUNT"]));
                     item.AvailableAmount -= amount;
                     sqls.Add(string.Format("insert into T_MOB_BalanceDetail values ({0}, {1}, GETDATE(), '{2}', {3}, {4}, {5}, '{6}', '{7}', {8}, 0)",
-                        balanceDetailIds[num], item.OrgId, 'B', entity["CurrencyId_Id"], amount, item.AvailableAmount, EscapeSql(entity["BillTypeID_Id"]), EscapeSql(entity["BillNo"]), this.FormOperation.OperationId));
-                    num++;
+                        balanceDetailIds[idIndex], item.OrgId, 'B', entity["CurrencyId_Id"], amount, item.AvailableAmount, EscapeSql(entity["BillTypeID_Id"]), EscapeSql(entity["BillNo"]), this.FormOperation.OperationId));
+                    idIndex++;
                 }
                 sqls.Add(string.Format("update T_MOB_Balance set FAvailableAmount = {1}, FFreezeAmount = {2} where FOrgId = {0}",
                         item.OrgId, item.AvailableAmount, item.FreezeAmount));
@@ -511,7 +511,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.BalanceDetail
 
             List<long> balanceDetailIds = Common.GenIds(this.Context, entitys.Length);
             List<string> sqls = new List<string>();
-            int num = 0;
+            int idIndex = 0;
             decimal amount = 0;
             DynamicObject finance = null;
             foreach (OrgBalance item in groupEntitys)
@@ -524,8 +524,8 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.BalanceDetail
                     // amount.
                     item.AvailableAmount += amount;
                     sqls.Add(string.Format("insert into T_MOB_BalanceDetail values ({0}, {1}, GETDATE(), '{2}', {3}, {4}, {5}, '{6}', '{7}', {8}, 0)",
-                        balanceDetailIds[num], item.OrgId, 'F', finance["SettleCurrId_Id"], amount, item.AvailableAmount, EscapeSql(entity["BillTypeID_Id"]), EscapeSql(entity["BillNo"]), this.FormOperation.OperationId));
-                    num++;
+                        balanceDetailIds[idIndex], item.OrgId, 'F', finance["SettleCurrId_Id"], amount, item.AvailableAmount, EscapeSql(entity["BillTypeID_Id"]), EscapeSql(entity["BillNo"]), this.FormOperation.OperationId));
+                    idIndex++;
                 }
                 sqls.Add(string.Format("update T_MOB_Balance set FAvailableAmount = {1}, FFreezeAmount = {2} where FOrgId = {0}",
                         item.OrgId, item.AvailableAmount, item.FreezeAmount));
