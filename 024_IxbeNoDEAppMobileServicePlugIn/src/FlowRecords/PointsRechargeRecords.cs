@@ -26,12 +26,12 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.FlowRecords
         protected override List<StoreOrderAccount> GroupEntitys(DynamicObject[] entitys, string idKey)
         {
             List<StoreOrderAccount> list = new List<StoreOrderAccount>();
-            foreach (DynamicObject dynamicObject in entitys)
+            foreach (DynamicObject bill in entitys)
             {
-                DynamicObjectCollection dynamicObjectCollection = dynamicObject["FEntity"] as DynamicObjectCollection;
-                if (dynamicObjectCollection != null && dynamicObjectCollection.Count != 0)
+                DynamicObjectCollection entryRows = bill["FEntity"] as DynamicObjectCollection;
+                if (entryRows != null && entryRows.Count != 0)
                 {
-                    foreach (DynamicObject obj in dynamicObjectCollection)
+                    foreach (DynamicObject obj in entryRows)
                     {
                         int orgId = Convert.ToInt32(obj[idKey + "_Id"]);
                         string orgName = (obj[idKey] as DynamicObject)["Name"].ToString();
