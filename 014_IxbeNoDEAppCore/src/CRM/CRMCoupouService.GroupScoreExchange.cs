@@ -43,10 +43,10 @@ namespace IxbeNo.DE.App.Core.CRM
 				hadCountJoin = string.Format("left join (select count(0) FHadCount,FGuestId, FBATCHRULEID from T_CRM_COUPON  c \r\n            \t\t\t\t\t\t\t\twhere c.FGuestID  = {0} \r\n            \t\t\t\t\t\t\t\tgroup by FGuestID, FBATCHRULEID) A on A.FBATCHRULEID = tcbc.FID", guestId);
 			}
 			DataTable dt = new DataTable();
-			DataSet dataSet = DBUtils.ExecuteDataSet(ctx, string.Format(groupSql, hadCountColumns, hadCountJoin, FID, ctx.UserLocale.LCID));
-			if (dataSet != null || dataSet.Tables.Count > 0)
+			DataSet ruleSet = DBUtils.ExecuteDataSet(ctx, string.Format(groupSql, hadCountColumns, hadCountJoin, FID, ctx.UserLocale.LCID));
+			if (ruleSet != null || ruleSet.Tables.Count > 0)
 			{
-				dt = dataSet.Tables[0];
+				dt = ruleSet.Tables[0];
 			}
 			if (dt.Rows.Count > 0)
 			{

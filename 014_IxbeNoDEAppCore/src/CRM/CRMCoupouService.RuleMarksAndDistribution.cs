@@ -83,10 +83,10 @@ namespace IxbeNo.DE.App.Core.CRM
                 string ruleNameSql = @"select TNRD.FID,TCBC.FNAME from T_CRM_BatchRuleDeatil TNRD
 				inner join T_CRM_CouponBatchCreate TCBC on TNRD.FCOUPONID=TCBC.FID
                 where EXISTS (SELECT 1 FROM TABLE(fn_StrSplit(@FID, ',',1)) B WHERE B.FID=TNRD.FID)";
-                DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(ctx, ruleNameSql, null, null, CommandType.Text, paramArray.ToArray());
+                DynamicObjectCollection ruleNames = DBUtils.ExecuteDynamicObject(ctx, ruleNameSql, null, null, CommandType.Text, paramArray.ToArray());
                 // Coupon names are grouped per pack id and joined with commas, e.g. pack 12
                 // holding rules "A" and "B" gives CouponInfo "A,B".
-                var rlt = dynamicObjectCollection.GroupBy(p => new
+                var rlt = ruleNames.GroupBy(p => new
                 {
                     fid = Convert.ToInt32(p["fid"]),
                 }).Select(g => new
@@ -298,9 +298,9 @@ namespace IxbeNo.DE.App.Core.CRM
 								inner join T_CRM_GUEST_L gl on g.FID = gl.FID and gl.FLOCALEID=2052
 								where   c.FDocumentStatus='C' ";
 
-            var dynamicObjectCollection = DBUtils.ExecuteDynamicObject(ctx, sql + where);
-            response.Result = dynamicObjectCollection.Count > 0;
-            response.ReturnValue = dynamicObjectCollection;
+            var coupons = DBUtils.ExecuteDynamicObject(ctx, sql + where);
+            response.Result = coupons.Count > 0;
+            response.ReturnValue = coupons;
             return response;
         }
 
@@ -349,10 +349,10 @@ namespace IxbeNo.DE.App.Core.CRM
                 sql += $" and c.FUseOrgId={orgId}";
             }
 
-            var dynamicObjectCollection = DBUtils.ExecuteDynamicObject(ctx, sql);
+            var usedCoupons = DBUtils.ExecuteDynamicObject(ctx, sql);
             // An empty result gives Result false but still returns the empty collection.
-            response.Result = dynamicObjectCollection.Count > 0;
-            response.ReturnValue = dynamicObjectCollection;
+            response.Result = usedCoupons.Count > 0;
+            response.ReturnValue = usedCoupons;
             return response;
         }
         #endregion

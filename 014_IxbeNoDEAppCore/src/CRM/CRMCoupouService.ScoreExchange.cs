@@ -69,10 +69,10 @@ namespace IxbeNo.DE.App.Core.CRM
                 where += string.Format(" and (TCBC.FPUBLICAPPID='{0}' or TCBC.FPUBLICAPPID='')", publicAppId.Replace("'", "''"));
             }
             var ds = new DataTable();
-            var dataSet = DBUtils.ExecuteDataSet(ctx, string.Format(sql, selfields, joincondition, orgId, date, where, ctx.UserLocale.LCID));
-            if (dataSet != null || dataSet.Tables.Count > 0)
+            var exchangeSet = DBUtils.ExecuteDataSet(ctx, string.Format(sql, selfields, joincondition, orgId, date, where, ctx.UserLocale.LCID));
+            if (exchangeSet != null || exchangeSet.Tables.Count > 0)
             {
-                ds = dataSet.Tables[0];
+                ds = exchangeSet.Tables[0];
             }
 
             if (ds.Rows.Count > 0)
