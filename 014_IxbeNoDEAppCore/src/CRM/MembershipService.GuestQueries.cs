@@ -153,27 +153,27 @@ namespace IxbeNo.DE.App.Core.CRM
             --left join T_CRM_GuestCard TCGC on TCG.FID=TCGC.FGUESTID --会员卡表
             where SUBSTRING(TCG.FMOBILE, 10, 11) = @FMobile ", FMobile, ctx.UserLocale.LCID);
 
-            DataSet dataSet = DBUtils.ExecuteDataSet(ctx, sql, new List<SqlParam> { new SqlParam("@FMobile", KDDbType.String, FMobile) });
+            DataSet guestSet = DBUtils.ExecuteDataSet(ctx, sql, new List<SqlParam> { new SqlParam("@FMobile", KDDbType.String, FMobile) });
             string FID = string.Empty;
             string FName = string.Empty;
             string FMobile1 = string.Empty;
             string FBirthday = string.Empty;
             string FDescription = string.Empty;
 
-            if (dataSet == null || dataSet.Tables.Count <= 0)
+            if (guestSet == null || guestSet.Tables.Count <= 0)
             {
                 result.Result = false;
                 return result;
             }
 
-            DataTable dataTable = dataSet.Tables[0];
-            if (dataTable.Rows.Count > 0)
+            DataTable guestTable = guestSet.Tables[0];
+            if (guestTable.Rows.Count > 0)
             {
-                FID = Convert.ToString(dataTable.Rows[0]["FID"]);
-                FName = Convert.ToString(dataTable.Rows[0]["FName"]);
+                FID = Convert.ToString(guestTable.Rows[0]["FID"]);
+                FName = Convert.ToString(guestTable.Rows[0]["FName"]);
                 FMobile1 = phone;
-                FBirthday = Convert.ToString(dataTable.Rows[0]["FBirthday"]);
-                FDescription = Convert.ToString(dataTable.Rows[0]["FDescription"]);
+                FBirthday = Convert.ToString(guestTable.Rows[0]["FBirthday"]);
+                FDescription = Convert.ToString(guestTable.Rows[0]["FDescription"]);
             }
             else
             {
@@ -204,7 +204,7 @@ namespace IxbeNo.DE.App.Core.CRM
             var couponSql = string.Format(@"/*dialect*/
             select TCC.FID,TCCL.FName,TCC.FCOUPONMEDIUM,FDISCRATE,FDISCAMT,FDENOMINATION 
             from T_CRM_Coupon TCC left join T_CRM_Coupon_L TCCL on TCC.FID=TCCL.FID and TCCL.FLOCALEID={1}
-            where FGUESTID={0}  AND  (GETDATE()<FENDTIME or FIsOutDated=0)", dataTable.Rows[0]["FID"], ctx.UserLocale.LCID);
+            where FGUESTID={0}  AND  (GETDATE()<FENDTIME or FIsOutDated=0)", guestTable.Rows[0]["FID"], ctx.UserLocale.LCID);
 
             DataSet couponSet = DBUtils.ExecuteDataSet(ctx, couponSql);
             DataTable dtc = new DataTable();
@@ -227,7 +227,7 @@ namespace IxbeNo.DE.App.Core.CRM
                  on TCHY.FHOBBYTYPEID=TBAY.FMASTERID
                  left join  T_BAS_ASSISTANTDATAENTRY_L TBAYL
                  on TBAYL.FENTRYID=TBAY.FENTRYID and TBAYL.FLOCALEID={1}
-                 where  TCHY.FID={0}", dataTable.Rows[0]["FID"], ctx.UserLocale.LCID);
+                 where  TCHY.FID={0}", guestTable.Rows[0]["FID"], ctx.UserLocale.LCID);
             DataSet hobbySet = DBUtils.ExecuteDataSet(ctx, hobbySql);
             DataTable spfl = new DataTable();
             if (hobbySet.Tables.Count > 0 || hobbySet != null)
@@ -249,7 +249,7 @@ namespace IxbeNo.DE.App.Core.CRM
                  on TCGY.FMEMORIALID=TBAY.FMASTERID
                  left join  T_BAS_ASSISTANTDATAENTRY_L TBAYL
                  on TBAYL.FENTRYID=TBAY.FENTRYID
-                 where TCGY.FID={0}", dataTable.Rows[0]["FID"]);
+                 where TCGY.FID={0}", guestTable.Rows[0]["FID"]);
 
             DataSet memorialSet = DBUtils.ExecuteDataSet(ctx, memorialSql);
             DataTable spjn = new DataTable();

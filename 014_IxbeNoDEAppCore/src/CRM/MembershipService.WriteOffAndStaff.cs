@@ -267,9 +267,9 @@ namespace IxbeNo.DE.App.Core.CRM
  where t.FNUMBER=@FNumber and  t.FDOCUMENTSTATUS='C' and FFORBIDSTATUS='A'";
             CRMCommonHelper.LogInfoToFile("CY_GetStaffMsgSql:", sSql);
 
-            var dataSet = DBUtils.ExecuteDataSet(ctx, sSql, new List<SqlParam> { new SqlParam("@FNumber", KDDbType.String, FNumber ?? string.Empty) });
-            if (dataSet == null || dataSet.Tables.Count == 0) { throw new Exception("找不到数据!"); }
-            var table = dataSet.Tables[0];
+            var staffSet = DBUtils.ExecuteDataSet(ctx, sSql, new List<SqlParam> { new SqlParam("@FNumber", KDDbType.String, FNumber ?? string.Empty) });
+            if (staffSet == null || staffSet.Tables.Count == 0) { throw new Exception("找不到数据!"); }
+            var table = staffSet.Tables[0];
             responseInfo.Result = table.Rows.Count > 0;
             if (responseInfo.Result)
             {
