@@ -26,7 +26,7 @@ namespace IxbeNo.DE.App.Core
         {
             long billId = Convert.ToInt64(dataEntity["Id"]);
             long orgId = Convert.ToInt64(dataEntity["UseOrgId_Id"]);
-            StringBuilder stringBuilder = new StringBuilder();
+            StringBuilder sql = new StringBuilder();
 
             foreach (var BoyEntry in businessInfo.Entrys)
             {
@@ -42,27 +42,27 @@ namespace IxbeNo.DE.App.Core
                     {
                         EntryEntity parentEntryEntity = abstractElement as EntryEntity;
                         DynamicObjectCollection parentRows = (DynamicObjectCollection)dataEntity[((Entity)parentEntryEntity).EntryName];
-                        SetInsertSql(stringBuilder, parentRows.DeleteRows, ((Entity)parentEntryEntity).TableName, orgId);
+                        SetInsertSql(sql, parentRows.DeleteRows, ((Entity)parentEntryEntity).TableName, orgId);
 
                         // Sub-entry rows hang under each surviving parent row, so deletions are
                         // collected from every parent row in the collection.
                         foreach (SubEntryEntity childrenEntry in parentEntryEntity.ChildEntitys)
                         {
                             EntryEntity entryEntity = businessInfo.Elements.FirstOrDefault((Element x) => ((AbstractElement)x).Key == ((AbstractElement)childrenEntry).Key) as EntryEntity;
-                            foreach (DynamicObject dynamicObject in parentRows)
+                            foreach (DynamicObject parentRow in parentRows)
                             {
-                                SetInsertSql(stringBuilder, ((DynamicObjectCollection)dynamicObject[((Entity)entryEntity).EntryName]).DeleteRows, ((Entity)entryEntity).TableName, orgId);
+                                SetInsertSql(sql, ((DynamicObjectCollection)parentRow[((Entity)entryEntity).EntryName]).DeleteRows, ((Entity)entryEntity).TableName, orgId);
                             }
                         }
                     }
                 }
 
             }
-            if (stringBuilder.Length > 0)
+            if (sql.Length > 0)
             {
                 // All inserts run as one batch. A positive count means at least one row was
                 // written; zero rows with a non-empty batch is treated as a failure.
-                if (DBUtils.Execute(ctx, "/*dialect*/ " + stringBuilder.ToString()) > 0)
+                if (DBUtils.Execute(ctx, "/*dialect*/ " + sql.ToString()) > 0)
                 {
                     return true;
                 }
@@ -80,15 +80,15 @@ namespace IxbeNo.DE.App.Core
         public bool InsertDeletedRecord(Context ctx, DynamicObject dataEntity, Dictionary<string, string> entityDic)
         {
             long orgid = Convert.ToInt64(dataEntity["UseOrgId_Id"]);
-            StringBuilder stringBuilder = new StringBuilder();
+            StringBuilder sql = new StringBuilder();
             foreach (string entity in entityDic.Keys)
             {
-                SetInsertSql(stringBuilder, ((DynamicObjectCollection)dataEntity[entity]).DeleteRows, entityDic[entity], orgid);
+                SetInsertSql(sql, ((DynamicObjectCollection)dataEntity[entity]).DeleteRows, entityDic[entity], orgid);
             }
 
-            if (stringBuilder.Length > 0)
+            if (sql.Length > 0)
             {
-                if (DBUtils.Execute(ctx, "/*dialect*/ " + stringBuilder.ToString()) > 0)
+                if (DBUtils.Execute(ctx, "/*dialect*/ " + sql.ToString()) > 0)
                 {
                     return true;
                 }
@@ -104,12 +104,12 @@ namespace IxbeNo.DE.App.Core
         /// </summary>
         public bool InsertDeletedRecord(Context ctx, string table, long fid, long orgId)
         {
-            StringBuilder stringBuilder = new StringBuilder();
-            SetInsertSql(stringBuilder, table, fid, orgId);
+            StringBuilder sql = new StringBuilder();
+            SetInsertSql(sql, table, fid, orgId);
 
-            if (stringBuilder.Length > 0)
+            if (sql.Length > 0)
             {
-                if (DBUtils.Execute(ctx, "/*dialect*/ " + stringBuilder.ToString()) > 0)
+                if (DBUtils.Execute(ctx, "/*dialect*/ " + sql.ToString()) > 0)
                 {
                     return true;
                 }
