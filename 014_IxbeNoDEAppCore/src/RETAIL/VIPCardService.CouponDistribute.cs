@@ -384,7 +384,7 @@ where t10.FNUMBER = @FCardNo and  t1.FTICKETCHANNEL = '04') t1 on t1.FID = t.FID
             };
             // The query again has no {0} placeholder, so formatting with the locale id does not
             // change it. The card number is passed only as @FCardNo.
-            DataSet dataSet = DBUtils.ExecuteDataSet(ctx, string.Format(searchSql, ctx.UserLocale.LCID), parameters);
+            DataSet couponSet = DBUtils.ExecuteDataSet(ctx, string.Format(searchSql, ctx.UserLocale.LCID), parameters);
             DateTime sqlDoneAt = System.DateTime.Now;
             long sqlDoneStamp = Convert.ToInt64(sqlDoneAt.ToString("yyyyMMddHHmmss"));
             long sqlDoneDiff = startStamp - sqlDoneStamp;
@@ -394,11 +394,11 @@ where t10.FNUMBER = @FCardNo and  t1.FTICKETCHANNEL = '04') t1 on t1.FID = t.FID
             Logger.Info("礼券SQL：", searchSql.ToString());
             // Without a result table, the caller gets Result false and an empty-string
             // ReturnValue.
-            if (dataSet == null || dataSet.Tables.Count == 0)
+            if (couponSet == null || couponSet.Tables.Count == 0)
             {
                 return responseInfo;
             }
-            DataTable dt = dataSet.Tables[0];
+            DataTable dt = couponSet.Tables[0];
             // Result is true only when at least one row came back. The table is returned even when
             // it is empty.
             responseInfo.Result = dt.Rows.Count > 0;
