@@ -36,14 +36,14 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.StoredCard
             lGuestCardID = Convert.ToInt64(SourceData[0]["FGuestCardId"]);
             //获取结算类型
             int FReceiptId = Convert.ToInt32(SourceData[0]["FReceiptId"]);
-            DynamicObject dynamicObject = deConvertService.GetSettleTypeInfoById(this.Context, FReceiptId);
-            if (dynamicObject == null)
+            DynamicObject settleType = deConvertService.GetSettleTypeInfoById(this.Context, FReceiptId);
+            if (settleType == null)
             {
                 // Reversal is refused when the receipt method has no settlement type.
                 throw new KDException("", ResManager.LoadKDString("未找到收款方式对应的结算类型", "016025000000426", SubSystemType.CRM));
             }
             //充值券
-            if (Convert.ToInt32(dynamicObject["FSETTLECATEGORY"]) == 201)
+            if (Convert.ToInt32(settleType["FSETTLECATEGORY"]) == 201)
             {
                 throw new KDException("", ResManager.LoadKDString("充值券不可以下推冲销", "016025000000427", SubSystemType.CRM));
             }
