@@ -53,16 +53,16 @@ namespace IxbeNo.DE.App.Dining.ServicePlugIn.ConvertPlugIn
                 // Whether entries are merged by settlement type is read per bill from the payment
                 // organisation's system parameter.
                 IsGroupSrcEntry = GetGroupFlagBySysParam(e.Context,Convert.ToInt64(extendedDataEntity.DataEntity["FPAYORGID_ID"]));
-                DynamicObjectCollection dynamicObjectCollection = extendedDataEntity.DataEntity[RECEIVEBILLENTRY] as DynamicObjectCollection;
-                if (dynamicObjectCollection != null&&dynamicObjectCollection.Count>0)
+                DynamicObjectCollection entryCollection = extendedDataEntity.DataEntity[RECEIVEBILLENTRY] as DynamicObjectCollection;
+                if (entryCollection != null&&entryCollection.Count>0)
                 {
                     // Entry rows produced by the mapping are discarded because they are rebuilt by
                     // index from the source entries; leftover rows would shift the indexes.
-                    dynamicObjectCollection.Clear();
+                    entryCollection.Clear();
                 }
 
-                var srcdynamicObjectCollection = extendedDataEntity.DataEntity[RECEIVEBILLSRCENTRY] as DynamicObjectCollection;
-                decimal sumRealAmount = srcdynamicObjectCollection.Sum(c => c.GetValue<decimal>("REALRECAMOUNT"));
+                var srcEntryCollection = extendedDataEntity.DataEntity[RECEIVEBILLSRCENTRY] as DynamicObjectCollection;
+                decimal sumRealAmount = srcEntryCollection.Sum(c => c.GetValue<decimal>("REALRECAMOUNT"));
                 //卡充值单的金额合计不大于0时，不生成收款单
                 if (sumRealAmount <= 0)
                 {
@@ -71,16 +71,16 @@ namespace IxbeNo.DE.App.Dining.ServicePlugIn.ConvertPlugIn
 
                 if (IsGroupSrcEntry)
                 {
-                    SetEntryByGroupSrcEntry(e, modelProxy, srcdynamicObjectCollection, dynamicObjectCollection);
+                    SetEntryByGroupSrcEntry(e, modelProxy, srcEntryCollection, entryCollection);
                 }
                 else
                 {
-                    SetEntryWithoutGroup(e, modelProxy, srcdynamicObjectCollection, dynamicObjectCollection);
+                    SetEntryWithoutGroup(e, modelProxy, srcEntryCollection, entryCollection);
                 }
                 // The total is recomputed from the rebuilt entries; header foreign amounts equal
                 // it, and base amounts multiply it by the settlement rate and the exchange rate
                 // respectively, e.g. 100 at rate 6.5 gives 650.
-                sumRealAmount = dynamicObjectCollection.Sum(c => c.GetValue<decimal>("RECTOTALAMOUNTFOR"));
+                sumRealAmount = entryCollection.Sum(c => c.GetValue<decimal>("RECTOTALAMOUNTFOR"));
                 modelProxy.DataObject["MAINBOOKCURID_Id"] = MainbookCurrency;
                 if (MainbookCurrency > 0L)
                 {
@@ -142,19 +142,19 @@ namespace IxbeNo.DE.App.Dining.ServicePlugIn.ConvertPlugIn
             // Each source entry becomes one target row at the same index, so amounts and
             // settlement types map one to one.
             int i = 0;
-            foreach (DynamicObject dynamicObject in srcEntryCollection)
+            foreach (DynamicObject srcEntry in srcEntryCollection)
             {
                 Entity entrys = e.TargetBusinessInfo.Entrys.FirstOrDefault(c => c.EntryName.Equals(RECEIVEBILLENTRY, StringComparison.OrdinalIgnoreCase));
                 modelProxy.CreateNewEntryRow(entrys, i);
                 entryCollection[i]["FISPOST"] = CNServiceCommonFun.GetSysParaIsPostByOrg(Context, Convert.ToInt64(modelProxy.DataObject["FPAYORGID_ID"]));
                 entryCollection[i]["FPOSTDATE"] = modelProxy.DataObject["Date"];
-                decimal realRecAmount = dynamicObject.GetValue<decimal>("REALRECAMOUNT");
+                decimal realRecAmount = srcEntry.GetValue<decimal>("REALRECAMOUNT");
                 // The settlement type is copied only when the source has a positive Id, leaving
                 // the row default otherwise.
-                if (Convert.ToInt64(dynamicObject["SRCSETTLETYPEID_ID"]) > 0L)
+                if (Convert.ToInt64(srcEntry["SRCSETTLETYPEID_ID"]) > 0L)
                 {
-                    entryCollection[i]["SETTLETYPEID_ID"] = dynamicObject["SRCSETTLETYPEID_ID"];
-                    entryCollection[i]["SETTLETYPEID"] = dynamicObject["SRCSETTLETYPEID"];
+                    entryCollection[i]["SETTLETYPEID_ID"] = srcEntry["SRCSETTLETYPEID_ID"];
+                    entryCollection[i]["SETTLETYPEID"] = srcEntry["SRCSETTLETYPEID"];
                 }
                 if (Fpurpose != null)
                 {
