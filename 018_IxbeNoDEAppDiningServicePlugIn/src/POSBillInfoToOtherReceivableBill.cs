@@ -129,14 +129,14 @@ namespace IxbeNo.DE.App.Dining.ServicePlugIn
                     dataEntity["NOTAXAMOUNT"] = AMOUNT;
                 
 
-                DynamicObjectCollection dynamicObjectCollection = (DynamicObjectCollection)dataEntity["FEntity"];
-                foreach (DynamicObject dynamicObject in dynamicObjectCollection)
+                DynamicObjectCollection entryRows = (DynamicObjectCollection)dataEntity["FEntity"];
+                foreach (DynamicObject entryRow in entryRows)
                 {
-                    decimal AMOUNTFOR_D = Convert.ToDecimal(dynamicObject["AMOUNTFOR_D"]);
+                    decimal AMOUNTFOR_D = Convert.ToDecimal(entryRow["AMOUNTFOR_D"]);
                     decimal item = AMOUNTFOR_D * EXCHANGERATE;
 
-                    dynamicObject["NOTAXAMOUNT_D"] = item;
-                    dynamicObject["AMOUNT_D"] = item;
+                    entryRow["NOTAXAMOUNT_D"] = item;
+                    entryRow["AMOUNT_D"] = item;
                 }
             }
         }
