@@ -15,12 +15,12 @@ namespace IxbeNo.DE.App.Mobile.Core
 		/// </summary>
 		public DynamicObjectCollection GetSamePayWayOrg(Context ctx, int settleTypeId)
 		{
-			StringBuilder stringBuilder = new StringBuilder();
-			stringBuilder.AppendLine("select he.FItemOrgId");
-			stringBuilder.AppendLine("from T_MOB_HQReceiptAccount h");
-			stringBuilder.AppendLine("inner join T_MOB_HQReceiptAccountEntry he on h.FID = he.FID");
-			stringBuilder.AppendLine(string.Format("where h.FSETTLETYPEID = {0} and h.FDocumentStatus = 'C' and h.FForbidStatus = 'A'", settleTypeId));
-			return DBUtils.ExecuteDynamicObject(ctx, stringBuilder.ToString(), (IDataEntityType)null);
+			StringBuilder sql = new StringBuilder();
+			sql.AppendLine("select he.FItemOrgId");
+			sql.AppendLine("from T_MOB_HQReceiptAccount h");
+			sql.AppendLine("inner join T_MOB_HQReceiptAccountEntry he on h.FID = he.FID");
+			sql.AppendLine(string.Format("where h.FSETTLETYPEID = {0} and h.FDocumentStatus = 'C' and h.FForbidStatus = 'A'", settleTypeId));
+			return DBUtils.ExecuteDynamicObject(ctx, sql.ToString(), (IDataEntityType)null);
 		}
 	}
 }

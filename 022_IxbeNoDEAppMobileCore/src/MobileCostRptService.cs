@@ -22,27 +22,27 @@ namespace IxbeNo.DE.App.Mobile.Core
 		/// </summary>
 		public DynamicObjectCollection GetCostRptInfo(Context ctx, Dictionary<string, string> filter)
 		{
-			StringBuilder stringBuilder = new StringBuilder();
+			StringBuilder sql = new StringBuilder();
 			IDBService service = IxbeNo.SCM.App.ServiceHelper.GetService<IDBService>();
 			sTempTableName = service.CreateTemporaryTableName(ctx);
 			CommonService.CreateDataTable(ctx, sTempTableName);
 			GetBill(ctx, filter);
 			// Only the cost reader fills this table, so no turnover or cost filter is needed here.
-			stringBuilder.AppendLine(" SELECT TOP 10");
-			stringBuilder.AppendLine(" FORGID, FORGNAME,				--组织内码与组织名称");
-			stringBuilder.AppendLine(" SUM(FAMT) AS FCOST		--成本");
-			stringBuilder.AppendFormat(" FROM {0}", sTempTableName);
-			stringBuilder.AppendLine(" GROUP BY FORGID, FORGNAME ");
+			sql.AppendLine(" SELECT TOP 10");
+			sql.AppendLine(" FORGID, FORGNAME,				--组织内码与组织名称");
+			sql.AppendLine(" SUM(FAMT) AS FCOST		--成本");
+			sql.AppendFormat(" FROM {0}", sTempTableName);
+			sql.AppendLine(" GROUP BY FORGID, FORGNAME ");
 			// filter must contain FOrder, or the indexer throws before any query runs.
 			if (filter["FOrder"].ToString() == "LAST")
 			{
-				stringBuilder.AppendLine(" ORDER BY FCOST ASC ");
+				sql.AppendLine(" ORDER BY FCOST ASC ");
 			}
 			else
 			{
-				stringBuilder.AppendLine(" ORDER BY FCOST DESC ");
+				sql.AppendLine(" ORDER BY FCOST DESC ");
 			}
-			var result = DBUtils.ExecuteDynamicObject(ctx, stringBuilder.ToString());
+			var result = DBUtils.ExecuteDynamicObject(ctx, sql.ToString());
 			string[] arrTable = { sTempTableName };
 			service.DeleteTemporaryTableName(ctx, arrTable);
 			// The table is dropped after the result has been read; an error earlier leaves it

@@ -22,41 +22,41 @@ namespace IxbeNo.DE.App.Mobile.Core
 		/// </summary>
 		public DynamicObjectCollection GetProfitRptInfo(Context ctx, Dictionary<string, string> filter)
 		{
-			StringBuilder stringBuilder = new StringBuilder();
+			StringBuilder sql = new StringBuilder();
 			IDBService service = IxbeNo.SCM.App.ServiceHelper.GetService<IDBService>();
 			sTempTableName = service.CreateTemporaryTableName(ctx);
 			CommonService.CreateDataTable(ctx, sTempTableName);
 			GetBill(ctx, filter);
 			// Turnover and cost are summed per organisation first, then joined on the organisation
 			// id; for example turnover 1200.00 and cost 800.50 give a profit of 399.50.
-			stringBuilder.AppendLine(" SELECT TOP 10 ISNULL(TT.FORGID, TC.FORGID) AS FORGID, ISNULL(TT.FORGNAME, TC.FORGNAME) AS FORGNAME, SUM(ISNULL(TT.FTURNOVER, 0) - ISNULL(TC.FCOST, 0)) AS FPROFIT");
-			stringBuilder.AppendLine(" FROM");
-			stringBuilder.AppendLine(" (");
-			stringBuilder.AppendLine(" SELECT FORGID, FORGNAME, ROUND(SUM(FAMT), 2) AS FTURNOVER");
-			stringBuilder.AppendFormat(" FROM {0}", sTempTableName);
-			stringBuilder.AppendLine(" WHERE FTURNOVERORCOST = 'T'");
-			stringBuilder.AppendLine(" GROUP BY FORGID, FORGNAME");
-			stringBuilder.AppendLine(" ) TT");
+			sql.AppendLine(" SELECT TOP 10 ISNULL(TT.FORGID, TC.FORGID) AS FORGID, ISNULL(TT.FORGNAME, TC.FORGNAME) AS FORGNAME, SUM(ISNULL(TT.FTURNOVER, 0) - ISNULL(TC.FCOST, 0)) AS FPROFIT");
+			sql.AppendLine(" FROM");
+			sql.AppendLine(" (");
+			sql.AppendLine(" SELECT FORGID, FORGNAME, ROUND(SUM(FAMT), 2) AS FTURNOVER");
+			sql.AppendFormat(" FROM {0}", sTempTableName);
+			sql.AppendLine(" WHERE FTURNOVERORCOST = 'T'");
+			sql.AppendLine(" GROUP BY FORGID, FORGNAME");
+			sql.AppendLine(" ) TT");
 			// The full join keeps organisations that have only turnover or only cost; the
 			// missing side counts as zero.
-			stringBuilder.AppendLine(" FULL OUTER JOIN");
-			stringBuilder.AppendLine(" (");
-			stringBuilder.AppendLine(" SELECT FORGID, FORGNAME, ROUND(SUM(FAMT), 2) AS FCOST");
-			stringBuilder.AppendFormat(" FROM {0}", sTempTableName);
-			stringBuilder.AppendLine(" WHERE FTURNOVERORCOST = 'C'");
-			stringBuilder.AppendLine(" GROUP BY FORGID, FORGNAME");
-			stringBuilder.AppendLine(" ) TC ON TT.FORGID = TC.FORGID");
-			stringBuilder.AppendLine(" GROUP BY ISNULL(TT.FORGID, TC.FORGID), ISNULL(TT.FORGNAME, TC.FORGNAME)");
+			sql.AppendLine(" FULL OUTER JOIN");
+			sql.AppendLine(" (");
+			sql.AppendLine(" SELECT FORGID, FORGNAME, ROUND(SUM(FAMT), 2) AS FCOST");
+			sql.AppendFormat(" FROM {0}", sTempTableName);
+			sql.AppendLine(" WHERE FTURNOVERORCOST = 'C'");
+			sql.AppendLine(" GROUP BY FORGID, FORGNAME");
+			sql.AppendLine(" ) TC ON TT.FORGID = TC.FORGID");
+			sql.AppendLine(" GROUP BY ISNULL(TT.FORGID, TC.FORGID), ISNULL(TT.FORGNAME, TC.FORGNAME)");
 			// filter must contain FOrder, or the indexer throws.
 			if (filter["FOrder"].ToString() == "LAST")
 			{
-				stringBuilder.AppendLine(" ORDER BY FPROFIT ASC ");
+				sql.AppendLine(" ORDER BY FPROFIT ASC ");
 			}
 			else
 			{
-				stringBuilder.AppendLine(" ORDER BY FPROFIT DESC ");
+				sql.AppendLine(" ORDER BY FPROFIT DESC ");
 			}
-			var result = DBUtils.ExecuteDynamicObject(ctx, stringBuilder.ToString());
+			var result = DBUtils.ExecuteDynamicObject(ctx, sql.ToString());
 			string[] arrTable = { sTempTableName };
 			service.DeleteTemporaryTableName(ctx, arrTable);
 			// The table is dropped after the result has been read.
