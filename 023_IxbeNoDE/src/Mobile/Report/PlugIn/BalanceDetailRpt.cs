@@ -72,18 +72,18 @@ namespace IxbeNo.DE.Mobile.Report.PlugIn
 
         private string GetEntityNameList(DynamicObject dyFilter, string strField)
         {
-            StringBuilder stringBuilder = new StringBuilder();
-            DynamicObjectCollection dynamicObjectCollection = dyFilter[strField] as DynamicObjectCollection;
-            foreach (DynamicObject current in dynamicObjectCollection)
+            StringBuilder numberList = new StringBuilder();
+            DynamicObjectCollection selectedRows = dyFilter[strField] as DynamicObjectCollection;
+            foreach (DynamicObject current in selectedRows)
             {
-                if (stringBuilder.Length > 0)
+                if (numberList.Length > 0)
                 {
-                    stringBuilder.Append(";");
+                    numberList.Append(";");
                 }
-                DynamicObject dynamicObject = current[strField] as DynamicObject;
-                stringBuilder.Append(string.Format("{0}", dynamicObject["Number"]));
+                DynamicObject baseData = current[strField] as DynamicObject;
+                numberList.Append(string.Format("{0}", baseData["Number"]));
             }
-            return stringBuilder.ToString();
+            return numberList.ToString();
         }
 
         /// <summary>
@@ -102,11 +102,11 @@ namespace IxbeNo.DE.Mobile.Report.PlugIn
         /// </summary>
         private void GetBillData(IRptParams filter, string tableName)
         {
-            StringBuilder stringBuilder = new StringBuilder();
+            StringBuilder sql = new StringBuilder();
             // The user's LCID limits every _L join to one language row. Because the joins are
             // LEFT, a movement without a translation still appears, with a null name.
             string strLCID = Context.UserLocale.LCID.ToString();
-            stringBuilder.AppendLine($@"select
+            sql.AppendLine($@"select
 b.FID as FId,
 ol.FNAME as FItemOrg, --门店
 dl.FNAME as FItemDept, --部门
@@ -133,7 +133,7 @@ left join T_MDL_FORMOPERATIONTYPE_L fotl on b.FFormOperationTypeId = fotl.FID an
             // Numbers the rows newest FId first into FIdentityId and creates the temporary table
             // named by the framework with SELECT INTO. This must happen before the base call,
             // which works on that table.
-            string getSql = string.Format("/*dialect*/select ROW_NUMBER() OVER(ORDER BY a.FId desc) as FIdentityId, a.* into {0} from ({1}) as a", tableName, stringBuilder.ToString());
+            string getSql = string.Format("/*dialect*/select ROW_NUMBER() OVER(ORDER BY a.FId desc) as FIdentityId, a.* into {0} from ({1}) as a", tableName, sql.ToString());
             DBUtils.Execute(this.Context, getSql);
         }
 
@@ -143,8 +143,8 @@ left join T_MDL_FORMOPERATIONTYPE_L fotl on b.FFormOperationTypeId = fotl.FID an
         private string GetWhere(IRptParams filter)
         {
             DynamicObject customFilter = filter.FilterParameter.CustomFilter;
-            StringBuilder stringBuilder = new StringBuilder();
-            stringBuilder.AppendLine("where 1 = 1");
+            StringBuilder whereSql = new StringBuilder();
+            whereSql.AppendLine("where 1 = 1");
             DateTime dateTime;
             // GetDataByKey returns string.Empty for a missing or blank value, so an unset date
             // adds no condition.
@@ -153,7 +153,7 @@ left join T_MDL_FORMOPERATIONTYPE_L fotl on b.FFormOperationTypeId = fotl.FID an
                 // The begin date is cut to midnight, so ">=" includes the whole first day.
                 DateTime beginDate = Convert.ToDateTime(this.GetDataByKey(customFilter, "FBeginDate"));
                 dateTime = beginDate.Date;
-                stringBuilder.Append(string.Format(" and b.FDate >= '{0}'", dateTime.ToShortDateString()));
+                whereSql.Append(string.Format(" and b.FDate >= '{0}'", dateTime.ToShortDateString()));
             }
             if (this.GetDataByKey(customFilter, "FEndDate") != string.Empty)
             {
@@ -162,7 +162,7 @@ left join T_MDL_FORMOPERATIONTYPE_L fotl on b.FFormOperationTypeId = fotl.FID an
                 // every time on the end day is included. For example, an end date of the 5th
                 // becomes "< the 6th", which keeps 23:59 on the 5th.
                 dateTime = dateTime.AddDays(1.0);
-                stringBuilder.Append(string.Format(" and b.FDate < '{0}'", dateTime.ToShortDateString()));
+                whereSql.Append(string.Format(" and b.FDate < '{0}'", dateTime.ToShortDateString()));
             }
             DynamicObjectCollection orgRows = customFilter["FOrgMul"] as DynamicObjectCollection;
             // An empty org selection adds no condition, and movements of every org are listed.
@@ -171,7 +171,7 @@ left join T_MDL_FORMOPERATIONTYPE_L fotl on b.FFormOperationTypeId = fotl.FID an
                 IEnumerable<object> orgIds = from item in orgRows
                                             select item["FOrgMul"] as DynamicObject into item
                                             select item["Id"];
-                stringBuilder.Append(string.Format(" and b.FOrgId in ({0})", string.Join(",", orgIds)));
+                whereSql.Append(string.Format(" and b.FOrgId in ({0})", string.Join(",", orgIds)));
             }
             DynamicObjectCollection deptRows = customFilter["FDeptMul"] as DynamicObjectCollection;
             // An empty department selection likewise leaves departments unfiltered.
@@ -180,16 +180,16 @@ left join T_MDL_FORMOPERATIONTYPE_L fotl on b.FFormOperationTypeId = fotl.FID an
                 IEnumerable<object> deptIds = from item in deptRows
                                              select item["FDeptMul"] as DynamicObject into item
                                              select item["Id"];
-                stringBuilder.Append(string.Format(" and b.FDeptId in ({0})", string.Join(",", deptIds)));
+                whereSql.Append(string.Format(" and b.FDeptId in ({0})", string.Join(",", deptIds)));
             }
             // Only applied when an account type is chosen. The value passes through
             // Convert.ToInt32, so only an integer reaches the SQL text.
             if (customFilter["FOrderAccoType"] != null && customFilter["FOrderAccoType"].ToString() != "")
             {
                 int accountType = Convert.ToInt32(customFilter["FOrderAccoType"]);
-                stringBuilder.Append(string.Format(" and b.FACCOUNTTYPE = {0}", accountType));
+                whereSql.Append(string.Format(" and b.FACCOUNTTYPE = {0}", accountType));
             }
-            return stringBuilder.ToString();
+            return whereSql.ToString();
         }
 
         /// <summary>
