@@ -35,9 +35,9 @@ namespace IxbeNo.DE.Contracts
         public static List<object> Warp(this object obj)
         {
             // Always returns a one-element list, even when obj is null.
-            List<object> array = new List<object>();
-            array.Add(obj);
-            return array;
+            List<object> list = new List<object>();
+            list.Add(obj);
+            return list;
         }
 
         /// <summary>
