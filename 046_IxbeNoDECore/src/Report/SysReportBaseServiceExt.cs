@@ -62,8 +62,8 @@ namespace IxbeNo.DE.Core.Report
         /// </summary>
         public static string GetTitle(this SysReportBaseService rpt, DynamicObject filter, string key)
         {
-            string text = rpt.GetDataByKey(filter, key);
-            return text.Length > 0 ? text : AllText;
+            string title = rpt.GetDataByKey(filter, key);
+            return title.Length > 0 ? title : AllText;
         }
 
         /// <summary>
@@ -71,8 +71,8 @@ namespace IxbeNo.DE.Core.Report
         /// </summary>
         public static string GetObjectTitle(this SysReportBaseService rpt, DynamicObject filter, string key, string nameKey)
         {
-            string text = rpt.GetDataByKey(ValueOf(filter, key) as DynamicObject, nameKey);
-            return text.Length > 0 ? text : AllText;
+            string title = rpt.GetDataByKey(ValueOf(filter, key) as DynamicObject, nameKey);
+            return title.Length > 0 ? title : AllText;
         }
 
         /// <summary>
