@@ -64,10 +64,10 @@ namespace IxbeNo.DE.Core
 
         private static string Sign(IDictionary<string, string> parameters, string secret)
         {
-            string text = string.Join("&", parameters.Select(kv => kv.Key + "=" + kv.Value)) + secret;
+            string signSource = string.Join("&", parameters.Select(kv => kv.Key + "=" + kv.Value)) + secret;
             using (MD5 md5 = MD5.Create())
             {
-                return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("X2")));
+                return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(signSource)).Select(b => b.ToString("X2")));
             }
         }
     }
