@@ -68,7 +68,7 @@ namespace IxbeNo.DE.CRM.App.Core
         {
             if (row[templateColumn] == DBNull.Value) return DBNull.Value;
             bool hasNull = false;
-            string text = Regex.Replace(row[templateColumn].ToString(), @"\{FBillHead\.([^{}]*)\}", m =>
+            string message = Regex.Replace(row[templateColumn].ToString(), @"\{FBillHead\.([^{}]*)\}", m =>
             {
                 string column = m.Groups[1].Value;
                 if (!row.Table.Columns.Contains(column)) return m.Value;
@@ -76,7 +76,7 @@ namespace IxbeNo.DE.CRM.App.Core
                 if (value == DBNull.Value) { hasNull = true; return string.Empty; }
                 return value.ToString();
             });
-            return hasNull ? (object)DBNull.Value : text;
+            return hasNull ? (object)DBNull.Value : message;
         }
     }
 }
