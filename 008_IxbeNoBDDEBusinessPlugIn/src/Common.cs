@@ -32,7 +32,7 @@ namespace IxbeNo.BD.DE.Business.PlugIn
         public bool SetNoUniqe(Kingdee.BOS.Core.Bill.IBillView View, BeforeUpdateValueEventArgs updE, BeforeF7SelectEventArgs f7E,
             string sEntity, string sFilterKey)
         {
-            bool flag = false;
+            bool isDuplicate = false;
             //获取子单据体实体的数据包
             Entity billEntity = View.Model.BillBusinessInfo.GetEntity(sEntity);
 
@@ -44,13 +44,13 @@ namespace IxbeNo.BD.DE.Business.PlugIn
             // and always returns false.
             if (updE != null)
             {
-                flag = updEvent(rowCount, updE, rowData);//值修改事件
+                isDuplicate = updEvent(rowCount, updE, rowData);//值修改事件
             }
             else if (f7E != null)
             {
                 f7Event(rowCount, f7E, rowData, sFilterKey);//F7选择事件
             }
-            return flag;
+            return isDuplicate;
         }
 
         #region 校验是否有重复-值修改(值改变前)
@@ -62,7 +62,7 @@ namespace IxbeNo.BD.DE.Business.PlugIn
         /// <param name="dbc">单据体实体的数据包</param>
         private bool updEvent(int rowCount, BeforeUpdateValueEventArgs updE, DynamicObjectCollection dbc)
         {
-            bool flag = false;
+            bool isDuplicate = false;
             string FID = "";//根据正确录入的数据记录工种数据的FID
             Dictionary<int, string> dicData = new Dictionary<int, string>();
 
@@ -89,11 +89,11 @@ namespace IxbeNo.BD.DE.Business.PlugIn
                 // duplicates.
                 if (dicData.ContainsValue(sNewNumber))//判断缓存中是否有数据等于新录入的值
                 {
-                    flag = true;
+                    isDuplicate = true;
                 } 
             }
             dicData.Clear();
-            return flag;
+            return isDuplicate;
         }
         #endregion
 
