@@ -893,9 +893,9 @@ AND FC.FOODID = {foodId}";
 
                     var kindnoid = Convert.ToInt32(kindno); //转成整型
 
-                    var flag = GetIsAudit(ruseorgid, kindnoid); //判断类别是否未审核
+                    var isKindUnaudited = GetIsAudit(ruseorgid, kindnoid); //判断类别是否未审核
 
-                    if (flag) //如果类别未审核则中断操作并提示
+                    if (isKindUnaudited) //如果类别未审核则中断操作并提示
                     {
                         //中断操作
                         e.Cancel = true;
@@ -1424,7 +1424,7 @@ WHERE   NOT EXISTS ( SELECT 1
         /// </summary>
         protected bool GetIsAudit(int useorgid, int kindno)
         {
-            var flag = false;
+            var isKindUnaudited = false;
             var str =
                 string.Format(
                     " SELECT COUNT(FID) FROM POS_FOODKIND WHERE FDocumentStatus<>'C' AND FUSEORGID=" + useorgid +
@@ -1438,11 +1438,11 @@ WHERE   NOT EXISTS ( SELECT 1
                 int r = Convert.ToInt32(result[0][0]);
                 if (r > 0)
                 {
-                    flag = true;
+                    isKindUnaudited = true;
                 }
             }
 
-            return flag;
+            return isKindUnaudited;
         }
 
         /// <summary>

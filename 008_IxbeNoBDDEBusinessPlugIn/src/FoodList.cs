@@ -452,8 +452,8 @@ WHERE FG.FDOCUMENTSTATUS = 'C' AND FG.FFORBIDSTATUS = 'A' AND FG.FUSEORGID = {1}
             DynamicObjectCollection objs = DBUtils.ExecuteDynamicObject(this.Context, strSql);
             if (objs.Count > 0)
             {
-                int num = Convert.ToInt32(objs[0][0]);
-                if (num > 0)
+                int unauditedCount = Convert.ToInt32(objs[0][0]);
+                if (unauditedCount > 0)
                 {
                     result = true;
                 }
