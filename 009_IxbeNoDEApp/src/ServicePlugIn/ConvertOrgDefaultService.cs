@@ -204,9 +204,9 @@ namespace IxbeNo.DE.App.ServicePlugIn
 				orgField.DynamicProperty.SetValue(dataitem, null);
 				return;
 			}
-			DynamicObjectType dynamicObjectType = (DynamicObjectType)((IComplexProperty)orgField.DynamicProperty).ComplexPropertyType;
+			DynamicObjectType orgType = (DynamicObjectType)((IComplexProperty)orgField.DynamicProperty).ComplexPropertyType;
 			IViewService serviceImpl = ServiceHelper.GetService<IViewService>();
-			DynamicObject orgData = serviceImpl.LoadSingle(base.Context, orgId, dynamicObjectType);
+			DynamicObject orgData = serviceImpl.LoadSingle(base.Context, orgId, orgType);
 			orgField.RefIDDynamicProperty.SetValue(dataitem, orgId);
 			orgField.DynamicProperty.SetValue(dataitem, orgData);
 			// Setting an org can chain: fields related to this one are filled next, from the
@@ -319,9 +319,9 @@ namespace IxbeNo.DE.App.ServicePlugIn
 		{
 			// Unlike SetOrg, this runs no function check and no relation chain, and it overwrites
 			// any existing value.
-			DynamicObjectType dynamicObjectType = (DynamicObjectType)((IComplexProperty)orgField.DynamicProperty).ComplexPropertyType;
+			DynamicObjectType orgType = (DynamicObjectType)((IComplexProperty)orgField.DynamicProperty).ComplexPropertyType;
 			IViewService serviceImpl = ServiceHelper.GetService<IViewService>();
-			DynamicObject orgData = serviceImpl.LoadSingle(base.Context, orgId, dynamicObjectType);
+			DynamicObject orgData = serviceImpl.LoadSingle(base.Context, orgId, orgType);
 			orgField.RefIDDynamicProperty.SetValue(dataitem, orgId);
 			orgField.DynamicProperty.SetValue(dataitem, orgData);
 		}
