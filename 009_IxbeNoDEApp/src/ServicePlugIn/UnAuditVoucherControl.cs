@@ -34,11 +34,11 @@ namespace IxbeNo.DE.App.ServicePlugIn
             string formid = this.BusinessInfo.GetForm().Id;
             List<long> lstBillId = new List<long>();//待反审核单据ID
             List<long> lstBillIdToDel = new List<long>();//可联删的单据ID
-            foreach (DynamicObject dynamicObject in e.DataEntitys)
+            foreach (DynamicObject bill in e.DataEntitys)
             {
                 // One id per document being unaudited; an empty batch yields an empty list passed
                 // to the lookup.
-                lstBillId.Add(Convert.ToInt64(dynamicObject["Id"]));//反审核单据本身
+                lstBillId.Add(Convert.ToInt64(bill["Id"]));//反审核单据本身
             }
             List<BizBillVoucherInfor> lstBizBillInfor
                 = CommonFunction.GetBizBillVoucherInfor(this.Context, formid, lstBillId).ToList();
