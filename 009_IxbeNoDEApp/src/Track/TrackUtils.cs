@@ -22,21 +22,21 @@ namespace IxbeNo.DE.App.Track
             // the source table instead.
             if (entryIds.Count > 1)
             {
-                DataTable dataTable = new DataTable(strTableName);
+                DataTable entryIdTable = new DataTable(strTableName);
                 DataColumn dataColumn = new DataColumn();
                 dataColumn.DataType = typeof(long);
                 dataColumn.ColumnName = "entryid";
-                dataTable.Columns.Add(dataColumn);
+                entryIdTable.Columns.Add(dataColumn);
                 // Starts at index 1, so the first id in the list is not inserted on this path.
                 for (int i = 1; i < entryIds.Count; i++)
                 {
-                    DataRow row = dataTable.NewRow();
+                    DataRow row = entryIdTable.NewRow();
                     row["entryid"] = Convert.ToInt64(entryIds[i]);
-                    dataTable.Rows.Add(row);
+                    entryIdTable.Rows.Add(row);
                 }
 
                 strSql = string.Format("insert into {0} ( entryid ) values ( @entryid );", strTableName);
-                DBUtils.BulkInserts(ctx, strSql, strCreateTableSql, dataTable);
+                DBUtils.BulkInserts(ctx, strSql, strCreateTableSql, entryIdTable);
             }
             else
             {
