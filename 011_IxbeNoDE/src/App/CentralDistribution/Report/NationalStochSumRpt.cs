@@ -814,7 +814,7 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
         /// <returns></returns>
         private DataTable CreateDt(string tableName)
         {
-            DataTable dataTable = new DataTable(tableName);
+            DataTable reportTable = new DataTable(tableName);
             DataColumn FGrouColumn = new DataColumn("Fgroupby", typeof(string));
             DataColumn FMATERIALNUMBERColumn = new DataColumn("FMATERIALNUMBER", typeof(string));
             DataColumn FMATERIALNAMEColumn = new DataColumn("FMATERIALNAME", typeof(string));
@@ -849,42 +849,42 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
             DataColumn FFMonthDemandQtyColumn = new DataColumn("FFMonthDemandQty", typeof(decimal));
             DataColumn FDemandQtyColumn = new DataColumn("FDemandQty", typeof(decimal));
             DataColumn FFDemandQtyColumn = new DataColumn("FFDemandQty", typeof(decimal));
-            dataTable.Columns.Add(FFSTOCKUNITColumn);
-            dataTable.Columns.Add(FFTotalStockQtyColumn);
-            dataTable.Columns.Add(FFTotalTransitQtyColumn);
-            dataTable.Columns.Add(FFBranchStockQtyColumn);
-            dataTable.Columns.Add(FFBranchTransitQtyColumn);
-            dataTable.Columns.Add(FFSpecialStockQtyColumn);
-            dataTable.Columns.Add(FFSubQtyColumn);
-            dataTable.Columns.Add(FFSumQtyColumn);
-            dataTable.Columns.Add(FFYesterdzySumQtyColumn);
-            dataTable.Columns.Add(FFWeekSumQtyColumn);
-            dataTable.Columns.Add(FFMonthSumQtyColumn);
-            dataTable.Columns.Add(FFAverageDailyQtyColumn);
-            dataTable.Columns.Add(FFMonthDemandQtyColumn);
-            dataTable.Columns.Add(FFDemandQtyColumn);
-            dataTable.Columns.Add(FGrouColumn);
-            dataTable.Columns.Add(FMATERIALNUMBERColumn);
-            dataTable.Columns.Add(FMATERIALNAMEColumn);
-            dataTable.Columns.Add(FTotalStockQtyColumn);
-            dataTable.Columns.Add(FSTOCKUNITColumn);
-            dataTable.Columns.Add(FTotalTransitQtyColumn);
-            dataTable.Columns.Add(FBranchStockQtyColumn);
-            dataTable.Columns.Add(FBranchTransitQtyColumn);
-            dataTable.Columns.Add(FSpecialStockQtyColumn);
-            dataTable.Columns.Add(FSubQtyColumn);
-            dataTable.Columns.Add(FSumQtyColumn);
-            dataTable.Columns.Add(FStockRatioColumn);
-            dataTable.Columns.Add(FYesterdzySumQtyColumn);
-            dataTable.Columns.Add(FWeekSumQtyColumn);
-            dataTable.Columns.Add(FMonthSumQtyColumn);
-            dataTable.Columns.Add(FSaleRatioColumn);
-            dataTable.Columns.Add(FSxpectSaleMonthQtyColumn);
-            dataTable.Columns.Add(FAverageDailyQtyColumn);
-            dataTable.Columns.Add(FMonthDemandQtyColumn);
-            dataTable.Columns.Add(FDemandQtyColumn);
+            reportTable.Columns.Add(FFSTOCKUNITColumn);
+            reportTable.Columns.Add(FFTotalStockQtyColumn);
+            reportTable.Columns.Add(FFTotalTransitQtyColumn);
+            reportTable.Columns.Add(FFBranchStockQtyColumn);
+            reportTable.Columns.Add(FFBranchTransitQtyColumn);
+            reportTable.Columns.Add(FFSpecialStockQtyColumn);
+            reportTable.Columns.Add(FFSubQtyColumn);
+            reportTable.Columns.Add(FFSumQtyColumn);
+            reportTable.Columns.Add(FFYesterdzySumQtyColumn);
+            reportTable.Columns.Add(FFWeekSumQtyColumn);
+            reportTable.Columns.Add(FFMonthSumQtyColumn);
+            reportTable.Columns.Add(FFAverageDailyQtyColumn);
+            reportTable.Columns.Add(FFMonthDemandQtyColumn);
+            reportTable.Columns.Add(FFDemandQtyColumn);
+            reportTable.Columns.Add(FGrouColumn);
+            reportTable.Columns.Add(FMATERIALNUMBERColumn);
+            reportTable.Columns.Add(FMATERIALNAMEColumn);
+            reportTable.Columns.Add(FTotalStockQtyColumn);
+            reportTable.Columns.Add(FSTOCKUNITColumn);
+            reportTable.Columns.Add(FTotalTransitQtyColumn);
+            reportTable.Columns.Add(FBranchStockQtyColumn);
+            reportTable.Columns.Add(FBranchTransitQtyColumn);
+            reportTable.Columns.Add(FSpecialStockQtyColumn);
+            reportTable.Columns.Add(FSubQtyColumn);
+            reportTable.Columns.Add(FSumQtyColumn);
+            reportTable.Columns.Add(FStockRatioColumn);
+            reportTable.Columns.Add(FYesterdzySumQtyColumn);
+            reportTable.Columns.Add(FWeekSumQtyColumn);
+            reportTable.Columns.Add(FMonthSumQtyColumn);
+            reportTable.Columns.Add(FSaleRatioColumn);
+            reportTable.Columns.Add(FSxpectSaleMonthQtyColumn);
+            reportTable.Columns.Add(FAverageDailyQtyColumn);
+            reportTable.Columns.Add(FMonthDemandQtyColumn);
+            reportTable.Columns.Add(FDemandQtyColumn);
 
-            return dataTable;
+            return reportTable;
         }
     
 
