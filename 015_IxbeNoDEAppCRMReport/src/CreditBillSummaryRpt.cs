@@ -107,9 +107,9 @@ namespace IxbeNo.DE.App.CRM.Report
         private void SetRptData(string tableName, IRptParams filter)
         {
             List<SqlObject> list = new List<SqlObject>();
-            StringBuilder stringBuilder = new StringBuilder();
-            stringBuilder.AppendLine(GetRptDataSql(tableName, filter));
-            list.Add(new SqlObject(stringBuilder.ToString(), new List<SqlParam>()));
+            StringBuilder sql = new StringBuilder();
+            sql.AppendLine(GetRptDataSql(tableName, filter));
+            list.Add(new SqlObject(sql.ToString(), new List<SqlParam>()));
             DBUtils.ExecuteBatch(this.Context, list);
         }
 
@@ -118,35 +118,35 @@ namespace IxbeNo.DE.App.CRM.Report
         {
             IDBService service = ServiceHelper.GetService<IDBService>();
             this.tmpRptTbl = service.CreateTemporaryTableName(this.Context);
-            StringBuilder stringBuilder = new StringBuilder();
-            stringBuilder.AppendLine(string.Format("CREATE TABLE {0} ( ", this.tmpRptTbl));
-            stringBuilder.AppendLine("     FCreditOrgID  NVARCHAR(100) NULL, ");
-            stringBuilder.AppendLine("     FCreditOrgName  NVARCHAR(100) NULL, ");
-            stringBuilder.AppendLine("     FAgreeID  INT  NULL, ");
-            stringBuilder.AppendLine("     FAgreeNo  NVARCHAR(100)  NULL, ");
-            stringBuilder.AppendLine("     FAgreeName NVARCHAR(100) NULL, ");
-            stringBuilder.AppendLine("     FAgreeTypeID  NVARCHAR(36)  NULL, ");
-            stringBuilder.AppendLine("     FAgreeTypeName  NVARCHAR(100)  NULL, ");
-            stringBuilder.AppendLine("     FAgreeOrgID  INT  NULL, ");
-            stringBuilder.AppendLine("     FAgreeOrgName  NVARCHAR(100) NULL, ");
-            stringBuilder.AppendLine("     FGuestID  INT  NULL, ");
-            stringBuilder.AppendLine("     FGuestNo  NVARCHAR(100)  NULL, ");
-            stringBuilder.AppendLine("     FGuestName  NVARCHAR(100)  NULL, ");
-            stringBuilder.AppendLine("     FGuestLevelID  NVARCHAR(36)  NULL, ");
-            stringBuilder.AppendLine("     FGuestLevelNAME  NVARCHAR(100)  NULL, ");
-            stringBuilder.AppendLine("     FAOnAccountAmt DECIMAL(23,10) DEFAULT(0), ");
-            stringBuilder.AppendLine("     FBillCount  DECIMAL(23,10) DEFAULT(0), ");
-            stringBuilder.AppendLine("     FCReceivedAmt DECIMAL(23,10) DEFAULT(0), ");
-            stringBuilder.AppendLine("     FCReceivableAmt  DECIMAL(23,10) DEFAULT(0), ");
-            stringBuilder.AppendLine("     FPriceDecimal int  null default (0),--单价精度控制字段 ");
-            stringBuilder.AppendLine("     FAmountDecimal int  null default (0),--金额精度控制字段 ");
-            stringBuilder.AppendLine("     FQtyDecimal int  null default (0), --数量精度控制字段");
-            stringBuilder.AppendLine("     FORDER  VARCHAR(10) not null default(''), --排序");
-            stringBuilder.AppendLine("     FSUMSORT  INT  default(0) --0：明细行，100:小计 101：合计，");
-            stringBuilder.AppendLine(" ) ");
+            StringBuilder sql = new StringBuilder();
+            sql.AppendLine(string.Format("CREATE TABLE {0} ( ", this.tmpRptTbl));
+            sql.AppendLine("     FCreditOrgID  NVARCHAR(100) NULL, ");
+            sql.AppendLine("     FCreditOrgName  NVARCHAR(100) NULL, ");
+            sql.AppendLine("     FAgreeID  INT  NULL, ");
+            sql.AppendLine("     FAgreeNo  NVARCHAR(100)  NULL, ");
+            sql.AppendLine("     FAgreeName NVARCHAR(100) NULL, ");
+            sql.AppendLine("     FAgreeTypeID  NVARCHAR(36)  NULL, ");
+            sql.AppendLine("     FAgreeTypeName  NVARCHAR(100)  NULL, ");
+            sql.AppendLine("     FAgreeOrgID  INT  NULL, ");
+            sql.AppendLine("     FAgreeOrgName  NVARCHAR(100) NULL, ");
+            sql.AppendLine("     FGuestID  INT  NULL, ");
+            sql.AppendLine("     FGuestNo  NVARCHAR(100)  NULL, ");
+            sql.AppendLine("     FGuestName  NVARCHAR(100)  NULL, ");
+            sql.AppendLine("     FGuestLevelID  NVARCHAR(36)  NULL, ");
+            sql.AppendLine("     FGuestLevelNAME  NVARCHAR(100)  NULL, ");
+            sql.AppendLine("     FAOnAccountAmt DECIMAL(23,10) DEFAULT(0), ");
+            sql.AppendLine("     FBillCount  DECIMAL(23,10) DEFAULT(0), ");
+            sql.AppendLine("     FCReceivedAmt DECIMAL(23,10) DEFAULT(0), ");
+            sql.AppendLine("     FCReceivableAmt  DECIMAL(23,10) DEFAULT(0), ");
+            sql.AppendLine("     FPriceDecimal int  null default (0),--单价精度控制字段 ");
+            sql.AppendLine("     FAmountDecimal int  null default (0),--金额精度控制字段 ");
+            sql.AppendLine("     FQtyDecimal int  null default (0), --数量精度控制字段");
+            sql.AppendLine("     FORDER  VARCHAR(10) not null default(''), --排序");
+            sql.AppendLine("     FSUMSORT  INT  default(0) --0：明细行，100:小计 101：合计，");
+            sql.AppendLine(" ) ");
             using (KDTransactionScope kDTransactionScope = new KDTransactionScope(System.Transactions.TransactionScopeOption.RequiresNew))
             {
-                DBUtils.Execute(this.Context, stringBuilder.ToString());
+                DBUtils.Execute(this.Context, sql.ToString());
                 kDTransactionScope.Complete();
             }
         }
