@@ -342,7 +342,7 @@ namespace IxbeNo.DE.App.CRM.Report
         //根据需要求和的列，判断 
         protected override string GetSummaryColumsSQL(List<SummaryField> summaryFields)
         {
-            StringBuilder stringBuilder = new StringBuilder();
+            StringBuilder sql = new StringBuilder();
             foreach (SummaryField current in summaryFields)
             {
                 BOSEnums.Enu_SummaryType summaryType = current.SummaryType; //取出汇总类型
@@ -350,41 +350,41 @@ namespace IxbeNo.DE.App.CRM.Report
                 {
                     //平均值
                     case BOSEnums.Enu_SummaryType.AVG:
-                        stringBuilder.AppendFormat("convert(decimal(18,2),avg(convert(decimal(18,2),case {0} when '' then '0' else {0} end ))) AS {0}", current.Key);
-                        stringBuilder.Append(",");
+                        sql.AppendFormat("convert(decimal(18,2),avg(convert(decimal(18,2),case {0} when '' then '0' else {0} end ))) AS {0}", current.Key);
+                        sql.Append(",");
                         break;
                     //不统计
                     case BOSEnums.Enu_SummaryType.NONE:
                         break;
                     //求和
                     case BOSEnums.Enu_SummaryType.SUM:
-                        stringBuilder.AppendFormat("SUM({0}) AS {0}", current.Key);
-                        stringBuilder.Append(",");
+                        sql.AppendFormat("SUM({0}) AS {0}", current.Key);
+                        sql.Append(",");
                         break;
                     //统计个数
                     case BOSEnums.Enu_SummaryType.COUNT:
-                        stringBuilder.AppendFormat("Count(*) AS {0}", current.Key);
-                        stringBuilder.Append(",");
+                        sql.AppendFormat("Count(*) AS {0}", current.Key);
+                        sql.Append(",");
                         break;
                     //最大值
                     case BOSEnums.Enu_SummaryType.MAX:
-                        stringBuilder.AppendFormat("MAX({0}) AS {0}", current.Key);
-                        stringBuilder.Append(",");
+                        sql.AppendFormat("MAX({0}) AS {0}", current.Key);
+                        sql.Append(",");
                         break;
                     //最小值
                     case BOSEnums.Enu_SummaryType.MIN:
-                        stringBuilder.AppendFormat("MIN({0}) AS {0}", current.Key);
-                        stringBuilder.Append(",");
+                        sql.AppendFormat("MIN({0}) AS {0}", current.Key);
+                        sql.Append(",");
                         break;
                     //计算平均值
                     case BOSEnums.Enu_SummaryType.SQLAVG:
-                        stringBuilder.AppendFormat("ROUND(AVG({0}),10) AS {0}", current.Key);
-                        stringBuilder.Append(",");
+                        sql.AppendFormat("ROUND(AVG({0}),10) AS {0}", current.Key);
+                        sql.Append(",");
                         break;
                 }
             }
-            stringBuilder.Remove(stringBuilder.Length - 1, 1);
-            return stringBuilder.ToString();
+            sql.Remove(sql.Length - 1, 1);
+            return sql.ToString();
         }
 
         /// <summary>
