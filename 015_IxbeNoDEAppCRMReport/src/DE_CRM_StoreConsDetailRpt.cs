@@ -93,22 +93,22 @@ namespace IxbeNo.DE.App.CRM.Report
             // sequence column added to the report table numbers rows by descending FDoneOrgId.
             this.KSQL_SEQ = string.Format(this.KSQL_SEQ, " FDoneOrgId DESC ");
 
-            StringBuilder stringBuilder = new StringBuilder();
+            StringBuilder sql = new StringBuilder();
             // This marker makes the text run as native SQL rather than being translated as KSQL.
             // The DATEADD and SELECT INTO used here depend on that.
-            stringBuilder.AppendLine("/*dialect*/");
-            stringBuilder.AppendLine(this.GetRptData(filter));
-            stringBuilder.AppendLine(" SELECT ");
-            stringBuilder.AppendLine(this.GetRptFieldSql());
+            sql.AppendLine("/*dialect*/");
+            sql.AppendLine(this.GetRptData(filter));
+            sql.AppendLine(" SELECT ");
+            sql.AppendLine(this.GetRptFieldSql());
             // SELECT INTO creates the report table from the temporary data, adding the sequence
             // column.
-            stringBuilder.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", this.KSQL_SEQ, tableName, this.tmpRptTbl));
-            DBUtils.Execute(base.Context, stringBuilder.ToString());
-            stringBuilder.Clear();
+            sql.AppendLine(string.Format(" , {0} INTO {1} FROM {2} ", this.KSQL_SEQ, tableName, this.tmpRptTbl));
+            DBUtils.Execute(base.Context, sql.ToString());
+            sql.Clear();
             // The temporary table is emptied only after its rows have been copied into the report
             // table.
-            stringBuilder.AppendLine(string.Format(" TRUNCATE TABLE {0} ", tmpRptTbl));
-            DBUtils.Execute(base.Context, stringBuilder.ToString());
+            sql.AppendLine(string.Format(" TRUNCATE TABLE {0} ", tmpRptTbl));
+            DBUtils.Execute(base.Context, sql.ToString());
         }
 
         protected string tmpRptTbl = string.Empty;       
@@ -119,47 +119,47 @@ namespace IxbeNo.DE.App.CRM.Report
             // A new temporary table name is created on every run. It is kept in tmpRptTbl because
             // BuilderReportSqlAndTempTable reads from it after this method returns.
             this.tmpRptTbl =  iDBService.CreateTemporaryTableName(base.Context);
-            StringBuilder stringBuilder = new StringBuilder();
-            stringBuilder.Append("SELECT * ");
-            stringBuilder.AppendLine(string.Format(" INTO {0}", tmpRptTbl));
-            stringBuilder.Append(@"
+            StringBuilder sql = new StringBuilder();
+            sql.Append("SELECT * ");
+            sql.AppendLine(string.Format(" INTO {0}", tmpRptTbl));
+            sql.Append(@"
                             FROM ( ");
-            stringBuilder.Append("SELECT  CFO.FDoneOrgId,CFO.FDoneOrgNo,CFO.FDoneOrgName,FDate");
-            stringBuilder.Append(",FLASTPRINCIPALBALANCE,FLASTPRESENTBALANCE");
+            sql.Append("SELECT  CFO.FDoneOrgId,CFO.FDoneOrgNo,CFO.FDoneOrgName,FDate");
+            sql.Append(",FLASTPRINCIPALBALANCE,FLASTPRESENTBALANCE");
             // A positive principal adjustment is shown as income in place of the journal's filling
             // amount. For example, FMODUPRINCIPALAMT = 50 gives income 50. When the adjustment is
             // 0 or negative, the filling amount is used.
-            stringBuilder.Append(",case when FMODUPRINCIPALAMT>0 then FMODUPRINCIPALAMT else CF.FREALFILLINGAMOUNT end FREALFILLINGAMOUNT");
-            stringBuilder.Append(",case when FMODUPRESENTAMT>0 then FMODUPRESENTAMT else CF.FPRESENTAMOUNT end FPRESENTAMOUNT");
+            sql.Append(",case when FMODUPRINCIPALAMT>0 then FMODUPRINCIPALAMT else CF.FREALFILLINGAMOUNT end FREALFILLINGAMOUNT");
+            sql.Append(",case when FMODUPRESENTAMT>0 then FMODUPRESENTAMT else CF.FPRESENTAMOUNT end FPRESENTAMOUNT");
             // A negative principal adjustment is shown as spending, keeping its sign. For example,
             // -30 gives spending -30. Otherwise spending is consumption plus the actual refund, so
             // refunds count as principal spending.
-            stringBuilder.Append(",case when FMODUPRINCIPALAMT<0 then FMODUPRINCIPALAMT else CF.FRELCONSUMEAMOUNT+CF.FACTUALREFUNDAMOUNT end FRELCONSUMEAMOUNT");
+            sql.Append(",case when FMODUPRINCIPALAMT<0 then FMODUPRINCIPALAMT else CF.FRELCONSUMEAMOUNT+CF.FACTUALREFUNDAMOUNT end FRELCONSUMEAMOUNT");
             // The bonus columns follow the same rule as principal. A positive adjustment goes to
             // income, a negative one to spending, and zero leaves the journal amounts.
-            stringBuilder.Append(",case when FMODUPRESENTAMT<0 then FMODUPRESENTAMT else CF.FPRESENTCONSUMEAMOUNT end FPRESENTCONSUMEAMOUNT");
-            stringBuilder.Append(",FPRINCIPALBALANCE,FPRESENTBALANCE");
+            sql.Append(",case when FMODUPRESENTAMT<0 then FMODUPRESENTAMT else CF.FPRESENTCONSUMEAMOUNT end FPRESENTCONSUMEAMOUNT");
+            sql.Append(",FPRINCIPALBALANCE,FPRESENTBALANCE");
             // Every row carries a precision of 2. SetDecimalControl points all amount columns at
             // this FDecimal column.
-            stringBuilder.Append(",2 FDecimal ");
-            stringBuilder.Append(" FROM T_CRM_CARDJOURNALACCOUNT CF");
+            sql.Append(",2 FDecimal ");
+            sql.Append(" FROM T_CRM_CARDJOURNALACCOUNT CF");
             // {0} is not filled here. It is replaced with the user's LCID when the whole text is
             // formatted at the end of GetRptData. The left join keeps organizations that have no
             // name in that locale, with a null name.
-            stringBuilder.Append(" INNER JOIN (SELECT A.FORGID FDoneOrgId,FNUMBER FDoneOrgNo,FNAME FDoneOrgName FROM T_ORG_ORGANIZATIONS a LEFT JOIN T_ORG_ORGANIZATIONS_L al ON a.FORGID=al.FORGID AND AL.FLocaleID={0}) CFO ON CF.FOrgID=CFO.FDoneOrgId");
+            sql.Append(" INNER JOIN (SELECT A.FORGID FDoneOrgId,FNUMBER FDoneOrgNo,FNAME FDoneOrgName FROM T_ORG_ORGANIZATIONS a LEFT JOIN T_ORG_ORGANIZATIONS_L al ON a.FORGID=al.FORGID AND AL.FLocaleID={0}) CFO ON CF.FOrgID=CFO.FDoneOrgId");
             // Only journal rows with document status 'C' and operation type 'A' or 'B' are
             // reported.
-            stringBuilder.Append(" WHERE CF.FDOCUMENTSTATUS='C' and CF.Foptype in ('A','B') ");
-            stringBuilder.Append(string.Format(" {0} ", this.GetWhere(filter)));
-            stringBuilder.Append(@"
+            sql.Append(" WHERE CF.FDOCUMENTSTATUS='C' and CF.Foptype in ('A','B') ");
+            sql.Append(string.Format(" {0} ", this.GetWhere(filter)));
+            sql.Append(@"
                            ) as a");
             if (!string.IsNullOrEmpty(filter.FilterParameter.FilterString))
             {
-                stringBuilder.Append(string.Format(" WHERE {0} ", filter.FilterParameter.FilterString));
+                sql.Append(string.Format(" WHERE {0} ", filter.FilterParameter.FilterString));
             }
             // The locale id is substituted into the assembled SQL here. The result is wrapped in
             // parentheses before it is placed ahead of the final SELECT.
-            return string.Format("({0}) ", string.Format(stringBuilder.ToString(), base.Context.UserLocale.LCID));
+            return string.Format("({0}) ", string.Format(sql.ToString(), base.Context.UserLocale.LCID));
         }
         private string GetWhere(IRptParams filter)
         {
