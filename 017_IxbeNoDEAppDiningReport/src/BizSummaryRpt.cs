@@ -395,7 +395,7 @@ namespace IxbeNo.DE.App.Dining.Report
 
         protected override string GetSummaryColumsSQL(List<SummaryField> summaryFields)
         {
-            StringBuilder stringBuilder = new StringBuilder();
+            StringBuilder sql = new StringBuilder();
             foreach (SummaryField summaryField in summaryFields)
             {
                 switch (summaryField.SummaryType)
@@ -406,43 +406,43 @@ namespace IxbeNo.DE.App.Dining.Report
                             // Group totals use the ratio of the sums, not the average of the daily
                             // ratios. For example, 100 over 2 guests and 900 over 3 guests give
                             // 1000/5 = 200, not the average of 50 and 300, which is 175.
-                            stringBuilder.AppendFormat("case when isnull(sum(FPersonNum),0) = 0 then 0 else isnull(sum(FBillAmt),0)/ isnull(sum(FPersonNum),0) end AS {0}", summaryField.Key);
-                            stringBuilder.Append(",");
+                            sql.AppendFormat("case when isnull(sum(FPersonNum),0) = 0 then 0 else isnull(sum(FBillAmt),0)/ isnull(sum(FPersonNum),0) end AS {0}", summaryField.Key);
+                            sql.Append(",");
                         }
                         else if (summaryField.Key == "FAttendance")//上座率=人数/总数
                         {
                             // Both sides are cast to decimal so the division keeps its fraction.
                             // Integer division of 45 by 60 would give 0.
-                            stringBuilder.AppendFormat("case when isnull(sum(FTableSeatNumSum),0) = 0 then 0 else isnull(CONVERT(DECIMAL(23,2),sum(FPersonNum)),0)/ isnull(CONVERT(DECIMAL(23,2),sum(FTableSeatNumSum)),0) end AS {0}", summaryField.Key);
-                            stringBuilder.Append(",");
+                            sql.AppendFormat("case when isnull(sum(FTableSeatNumSum),0) = 0 then 0 else isnull(CONVERT(DECIMAL(23,2),sum(FPersonNum)),0)/ isnull(CONVERT(DECIMAL(23,2),sum(FTableSeatNumSum)),0) end AS {0}", summaryField.Key);
+                            sql.Append(",");
                         }
                         else if (summaryField.Key == "FSingleAmt")//单均消费=应收金额/账单数
                         {
-                            stringBuilder.AppendFormat("case when isnull(sum(FBillCount),0) = 0 then 0 else isnull(sum(FBillAmt),0)/ isnull(sum(FBillCount),0) end AS {0}", summaryField.Key);
-                            stringBuilder.Append(",");
+                            sql.AppendFormat("case when isnull(sum(FBillCount),0) = 0 then 0 else isnull(sum(FBillAmt),0)/ isnull(sum(FBillCount),0) end AS {0}", summaryField.Key);
+                            sql.Append(",");
                         }
                         break;
                     case Enu_SummaryType.None:
                         break;
                     case Enu_SummaryType.Sum:
-                        stringBuilder.AppendFormat("SUM({0}) AS {0}", summaryField.Key);//汇总时无需计算列的总额
-                        stringBuilder.Append(",");
+                        sql.AppendFormat("SUM({0}) AS {0}", summaryField.Key);//汇总时无需计算列的总额
+                        sql.Append(",");
                         break;
                     case Enu_SummaryType.Count:
-                        stringBuilder.AppendFormat("Count(*) AS {0}", summaryField.Key);
-                        stringBuilder.Append(",");
+                        sql.AppendFormat("Count(*) AS {0}", summaryField.Key);
+                        sql.Append(",");
                         break;
                     case Enu_SummaryType.Max:
-                        stringBuilder.AppendFormat("MAX({0}) AS {0}", summaryField.Key);
-                        stringBuilder.Append(",");
+                        sql.AppendFormat("MAX({0}) AS {0}", summaryField.Key);
+                        sql.Append(",");
                         break;
                     case Enu_SummaryType.Min:
-                        stringBuilder.AppendFormat("MIN({0}) AS {0}", summaryField.Key);
-                        stringBuilder.Append(",");
+                        sql.AppendFormat("MIN({0}) AS {0}", summaryField.Key);
+                        sql.Append(",");
                         break;
                     case Enu_SummaryType.AvgDecimal:
-                        stringBuilder.AppendFormat("ROUND(AVG({0}),10) AS {0}", summaryField.Key);
-                        stringBuilder.Append(",");
+                        sql.AppendFormat("ROUND(AVG({0}),10) AS {0}", summaryField.Key);
+                        sql.Append(",");
                         break;
                     default:
                         break;
@@ -450,8 +450,8 @@ namespace IxbeNo.DE.App.Dining.Report
             }
             // This drops the trailing comma. At least one field must produce a column; otherwise
             // the builder is empty and Remove throws.
-            stringBuilder.Remove(stringBuilder.Length - 1, 1);
-            return stringBuilder.ToString();
+            sql.Remove(sql.Length - 1, 1);
+            return sql.ToString();
         }
         public override List<SummaryField> GetSummaryColumnInfo(IRptParams filter)
         {

@@ -293,7 +293,7 @@ namespace IxbeNo.DE.App.Dining.Report.FoodCause
         /// <returns></returns>
         protected override string GetSummaryColumsSQL(List<SummaryField> summaryFields)
         {
-            StringBuilder stringBuilder = new StringBuilder();
+            StringBuilder sql = new StringBuilder();
             foreach (var item in summaryFields)
             {
                 switch (item.SummaryType)
@@ -306,37 +306,37 @@ namespace IxbeNo.DE.App.Dining.Report.FoodCause
                             // weighted average, instead of summing or averaging the row prices.
                             // For example, rows 100/10 and 50/10 give 7.5, not the mean of 10 and
                             // 5.
-                            stringBuilder.AppendFormat("case when SUM(FOrderQty1)=0 then 0 else SUM(FOrderAmt1)/SUM(FOrderQty1) end AS {0}", item.Key);
-                            stringBuilder.Append(",");
+                            sql.AppendFormat("case when SUM(FOrderQty1)=0 then 0 else SUM(FOrderAmt1)/SUM(FOrderQty1) end AS {0}", item.Key);
+                            sql.Append(",");
                         }
                         if (item.Key == "FCauseAmtRate")
                         {
                             // Rates are recomputed from subtotal sums for the same reason;
                             // averaging row percentages would ignore each row's weight. Zero total
                             // ordered amount yields 0.
-                            stringBuilder.AppendFormat("case when SUM(FOrderAmt1)=0 then 0 else sum(FCauseAmt)/SUM(FOrderAmt1)*100 end AS {0}", item.Key);
-                            stringBuilder.Append(",");
+                            sql.AppendFormat("case when SUM(FOrderAmt1)=0 then 0 else sum(FCauseAmt)/SUM(FOrderAmt1)*100 end AS {0}", item.Key);
+                            sql.Append(",");
                         }
 
                         if (item.Key == "FFreeAmtRate")
                         {
-                            stringBuilder.AppendFormat("case when SUM(FOrderAmt1)=0 then 0 else sum(FFreeAmt)/SUM(FOrderAmt1)*100 end AS {0}", item.Key);
-                            stringBuilder.Append(",");
+                            sql.AppendFormat("case when SUM(FOrderAmt1)=0 then 0 else sum(FFreeAmt)/SUM(FOrderAmt1)*100 end AS {0}", item.Key);
+                            sql.Append(",");
                         }
                         break;
                     // TOTAL produces no column here.
                     case Enu_SummaryType.TOTAL:
                         break;
                     case Enu_SummaryType.SUM:
-                        stringBuilder.AppendFormat("SUM({0}) AS {0}", item.Key);
-                        stringBuilder.Append(",");
+                        sql.AppendFormat("SUM({0}) AS {0}", item.Key);
+                        sql.Append(",");
                         break;
                 }
             }
             // Drops the trailing comma; this assumes at least one field appended text, otherwise
             // Length - 1 is -1 and Remove throws.
-            stringBuilder.Remove(stringBuilder.Length - 1, 1);
-            return stringBuilder.ToString();
+            sql.Remove(sql.Length - 1, 1);
+            return sql.ToString();
         }
 
 
