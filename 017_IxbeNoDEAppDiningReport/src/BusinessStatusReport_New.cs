@@ -202,36 +202,36 @@ from POS_BILL_SHOPDAY a
             var hearDt = DBUtils.ExecuteDynamicObject(this.Context, headGetSql, null, null, CommandType.Text, pList.ToArray());
             if (hearDt != null && hearDt.Any())
             {
-                var dynamicObject = hearDt.First();
+                var sumRow = hearDt.First();
                 // The terminal is always shown as all terminals, because the query does not split
                 // by workstation.
                 statusData.Workstation = "全部";
-                statusData.InMachineQty = dynamicObject.GetValue<decimal>("SumFBillAmt");
+                statusData.InMachineQty = sumRow.GetValue<decimal>("SumFBillAmt");
                 // Turnover is the same figure as the in-machine amount, the summed FBillAmt.
                 statusData.Turnover = statusData.InMachineQty;
-                statusData.DealCount = dynamicObject.GetValue<int>("SumFBillNum");
+                statusData.DealCount = sumRow.GetValue<int>("SumFBillNum");
                 // A zero bill count gives 0 instead of dividing by zero. For example, 1000 / 3
                 // bills = 333.33, rounded to 2 decimals.
                 statusData.AverageDealAmount = statusData.DealCount == 0 ? 0 : Math.Round(statusData.Turnover / statusData.DealCount, 2);
-                statusData.PeopleCount = dynamicObject.GetValue<int>("SumFPeopleCount");
+                statusData.PeopleCount = sumRow.GetValue<int>("SumFPeopleCount");
                 statusData.PeopleAverageAmount = statusData.PeopleCount == 0 ? 0 : Math.Round(statusData.Turnover / statusData.PeopleCount, 2);
-                statusData.GiveCount = dynamicObject.GetValue<int>("SumFGiveCount");
-                statusData.GiveAmount = dynamicObject.GetValue<decimal>("SumFGiveAmount");
-                statusData.CancelCount = dynamicObject.GetValue<int>("SumFCancelCount");
-                statusData.CancelAmount = dynamicObject.GetValue<decimal>("SumFCancelAmount");
-                statusData.MealsCount = dynamicObject.GetValue<int>("SumFMealsCount");
-                statusData.MealsAmount = dynamicObject.GetValue<decimal>("SumFMealsAmount");
-                statusData.DiscardCount = dynamicObject.GetValue<int>("SumFDiscardCount");
-                statusData.DiscardAmount = dynamicObject.GetValue<decimal>("SumFDiscardAmount");
-                statusData.ReturnCount = dynamicObject.GetValue<int>("SumFReturnCount");
-                statusData.ReturnAmount = dynamicObject.GetValue<decimal>("SumFReturnAmount");
-                statusData.SalesSumQty = dynamicObject.GetValue<decimal>("SumFSalesSumQty");
-                statusData.BreakfastCount = dynamicObject.GetValue<int>("SumFBreakfastCount");
-                statusData.BreakfastAmount = dynamicObject.GetValue<decimal>("SumFBreakfastAmount");
-                statusData.LunchCount = dynamicObject.GetValue<int>("SumFLunchCount");
-                statusData.LunchAmount = dynamicObject.GetValue<decimal>("SumFLunchAmount");
-                statusData.SupperCount = dynamicObject.GetValue<int>("SumFSupperCount");
-                statusData.SupperAmount = dynamicObject.GetValue<decimal>("SumFSupperAmount");
+                statusData.GiveCount = sumRow.GetValue<int>("SumFGiveCount");
+                statusData.GiveAmount = sumRow.GetValue<decimal>("SumFGiveAmount");
+                statusData.CancelCount = sumRow.GetValue<int>("SumFCancelCount");
+                statusData.CancelAmount = sumRow.GetValue<decimal>("SumFCancelAmount");
+                statusData.MealsCount = sumRow.GetValue<int>("SumFMealsCount");
+                statusData.MealsAmount = sumRow.GetValue<decimal>("SumFMealsAmount");
+                statusData.DiscardCount = sumRow.GetValue<int>("SumFDiscardCount");
+                statusData.DiscardAmount = sumRow.GetValue<decimal>("SumFDiscardAmount");
+                statusData.ReturnCount = sumRow.GetValue<int>("SumFReturnCount");
+                statusData.ReturnAmount = sumRow.GetValue<decimal>("SumFReturnAmount");
+                statusData.SalesSumQty = sumRow.GetValue<decimal>("SumFSalesSumQty");
+                statusData.BreakfastCount = sumRow.GetValue<int>("SumFBreakfastCount");
+                statusData.BreakfastAmount = sumRow.GetValue<decimal>("SumFBreakfastAmount");
+                statusData.LunchCount = sumRow.GetValue<int>("SumFLunchCount");
+                statusData.LunchAmount = sumRow.GetValue<decimal>("SumFLunchAmount");
+                statusData.SupperCount = sumRow.GetValue<int>("SumFSupperCount");
+                statusData.SupperAmount = sumRow.GetValue<decimal>("SumFSupperAmount");
 
                 // Rates are set only for positive turnover. Otherwise the rate strings stay unset.
                 if (statusData.Turnover > 0)
@@ -254,14 +254,14 @@ from POS_BILL_SHOPDAY a
                         statusData.SupperRate = "0%";
                     }
                 }
-                statusData.EatInCount = dynamicObject.GetValue<int>("SumFEatInCount");
-                statusData.EatInAmount = dynamicObject.GetValue<decimal>("SumFEatInAmount");
+                statusData.EatInCount = sumRow.GetValue<int>("SumFEatInCount");
+                statusData.EatInAmount = sumRow.GetValue<decimal>("SumFEatInAmount");
 
-                statusData.TakeOutCount = dynamicObject.GetValue<int>("SumFTakeOutCount");
-                statusData.TakeOutAmount = dynamicObject.GetValue<decimal>("SumFTakeOutAmount");
+                statusData.TakeOutCount = sumRow.GetValue<int>("SumFTakeOutCount");
+                statusData.TakeOutAmount = sumRow.GetValue<decimal>("SumFTakeOutAmount");
 
-                statusData.BesidesCount = dynamicObject.GetValue<int>("SumFBesidesCount");
-                statusData.BesidesAmount = dynamicObject.GetValue<decimal>("SumFBesidesAmount");
+                statusData.BesidesCount = sumRow.GetValue<int>("SumFBesidesCount");
+                statusData.BesidesAmount = sumRow.GetValue<decimal>("SumFBesidesAmount");
 
                 if (statusData.Turnover > 0)
                 {
@@ -281,18 +281,18 @@ from POS_BILL_SHOPDAY a
                     }
                 }
                 #region 未转台金额等计算方式
-                statusData.PresentAmount = dynamicObject.GetValue<decimal>("SumFPresentAmount");
+                statusData.PresentAmount = sumRow.GetValue<decimal>("SumFPresentAmount");
                 
-                statusData.RealFillingAmount = dynamicObject.GetValue<decimal>("SumFRealFillingAmount");
+                statusData.RealFillingAmount = sumRow.GetValue<decimal>("SumFRealFillingAmount");
                 
-                statusData.EarlyAndAmount = dynamicObject.GetValue<decimal>("SumFEarlyAndAmount");
-                statusData.MoreLateAmount = dynamicObject.GetValue<decimal>("SumFMoreLateAmount");
-                statusData.ShortageAmount = dynamicObject.GetValue<decimal>("SumFShortageAmount");
-                statusData.ReplenishingTheFund = dynamicObject.GetValue<decimal>("SumFReplenishingTheFund");
-                statusData.ShouldSaveAmount = dynamicObject.GetValue<decimal>("SumFShouldSaveAmount");
-                statusData.RealitySaveAmount = dynamicObject.GetValue<decimal>("SumFRealitySaveAmount");
-                statusData.DayDiffAmount = dynamicObject.GetValue<decimal>("SumFDayDiffAmount");
-                statusData.RealitySumAmount = dynamicObject.GetValue<decimal>("SumFRealitySumAmount");
+                statusData.EarlyAndAmount = sumRow.GetValue<decimal>("SumFEarlyAndAmount");
+                statusData.MoreLateAmount = sumRow.GetValue<decimal>("SumFMoreLateAmount");
+                statusData.ShortageAmount = sumRow.GetValue<decimal>("SumFShortageAmount");
+                statusData.ReplenishingTheFund = sumRow.GetValue<decimal>("SumFReplenishingTheFund");
+                statusData.ShouldSaveAmount = sumRow.GetValue<decimal>("SumFShouldSaveAmount");
+                statusData.RealitySaveAmount = sumRow.GetValue<decimal>("SumFRealitySaveAmount");
+                statusData.DayDiffAmount = sumRow.GetValue<decimal>("SumFDayDiffAmount");
+                statusData.RealitySumAmount = sumRow.GetValue<decimal>("SumFRealitySumAmount");
                 #endregion
             }
         }
