@@ -136,13 +136,13 @@ namespace IxbeNo.DE.App.Dining.Report.Biz
             // The table and its in-memory twin must have the same column names and compatible
             // types, because BulkInserts maps the DataTable onto the temp table.
             string tempTbl = this.CreateCashOrderTempTable();
-            DataTable dataTable = this.CreateCashOrderTable(tempTbl);
+            DataTable cashOrderTable = this.CreateCashOrderTable(tempTbl);
 
             List<Dictionary<string, object>> data = GetCashPayOrderData(begindate, enddate);
 
             foreach (var shopCheckBill in data)
             {
-                DataRow dr = dataTable.NewRow();
+                DataRow dr = cashOrderTable.NewRow();
                 dr["FID"] = shopCheckBill["FID"];
                 dr["FCashDate"] = shopCheckBill["FCashDate"];
                 dr["FCashAmount"] = shopCheckBill["FCashAmount"];
@@ -160,11 +160,11 @@ namespace IxbeNo.DE.App.Dining.Report.Biz
                 dr["FCreateTime"] = shopCheckBill["FCreateTime"];
                 dr["Ordertype"] = shopCheckBill["Ordertype"];
                 dr["FBusDate"] = shopCheckBill["FBusDate"];
-                dataTable.Rows.Add(dr);
+                cashOrderTable.Rows.Add(dr);
             }
             // One bulk insert for all pages; with no rows the temp table stays empty and the
             // report shows nothing.
-            DBUtils.BulkInserts(this.Context, dataTable);
+            DBUtils.BulkInserts(this.Context, cashOrderTable);
             return tempTbl;
         }
 
