@@ -61,9 +61,9 @@ namespace IxbeNo.DE.App.Dining.Report.Biz
                                         where a.forgid in ({0}) and b.FLOCALEID = {1} ",
                                         string.Join(",", orgidList), Context.UserLocale.LCID);
 
-            DynamicObjectCollection dynamicObject = DBUtils.ExecuteDynamicObject(Context, sql);
+            DynamicObjectCollection orgNameRows = DBUtils.ExecuteDynamicObject(Context, sql);
             List<string> orgnames = new List<string>();
-            foreach (var item in dynamicObject)
+            foreach (var item in orgNameRows)
             {
                 orgnames.Add(item["fname"].ToString());
             }
