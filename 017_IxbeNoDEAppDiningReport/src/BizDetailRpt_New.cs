@@ -371,7 +371,7 @@ namespace IxbeNo.DE.App.Dining.Report
             string groupName = base.ReportProperty.GroupSummaryInfoData.GroupingFieldName;
             //表格数据          
             DataTable dt = base.GetReportData(tablename,filter);
-            DataTable dataTable = dt.Clone();
+            DataTable resultTable = dt.Clone();
 
             if (dt == null || dt.Rows.Count == 0)
             {
@@ -402,10 +402,10 @@ namespace IxbeNo.DE.App.Dining.Report
             foreach (DataRow item in dataRows)
             {
                 item[base.ReportProperty.IdentityFieldName] = ReportRowsID;
-                dataTable.ImportRow(item);
+                resultTable.ImportRow(item);
                 ReportRowsID++;
             }
-            return dataTable;
+            return resultTable;
         }
 
         /// <summary>
