@@ -164,7 +164,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 		private bool OkValidate(out string errMsg)
 		{
 			bool result = true;
-			StringBuilder stringBuilder = new StringBuilder();
+			StringBuilder errors = new StringBuilder();
 			DateTime beginDate = DateTime.Now;
 			// A blank or null date counts as now. For example, a blank begin date with an end date
 			// of yesterday fails.
@@ -180,10 +180,10 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 			// Equal dates pass. Only a begin date later than the end date is rejected.
 			if (DateTime.Compare(beginDate, endDate) > 0)
 			{
-				stringBuilder.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。", "016054000000429", SubSystemType.INV, new object[0]));
+				errors.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。", "016054000000429", SubSystemType.INV, new object[0]));
 				result = false;
 			}
-			errMsg = stringBuilder.ToString();
+			errMsg = errors.ToString();
 			return result;
 		}
 	}

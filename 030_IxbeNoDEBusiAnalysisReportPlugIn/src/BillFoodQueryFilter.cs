@@ -198,7 +198,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         private bool OkValidate(out string errMsg)
         {
             bool successful = true;
-            StringBuilder stringBuilder = new StringBuilder();
+            StringBuilder errors = new StringBuilder();
 
             // An empty date field counts as now, so one blank side is compared against the current
             // time.
@@ -215,10 +215,10 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             // Equal dates pass; only a start after the end is rejected.
             if (DateTime.Compare(dtmBeginDate, dtmEndDate) > 0)
             {
-                stringBuilder.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。", "016054000000429", SubSystemType.INVENTORY));
+                errors.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。", "016054000000429", SubSystemType.INVENTORY));
                 successful = false;
             }
-            errMsg = stringBuilder.ToString();
+            errMsg = errors.ToString();
             return successful;
         }
         #endregion

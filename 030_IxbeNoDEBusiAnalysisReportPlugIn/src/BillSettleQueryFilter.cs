@@ -178,7 +178,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         private bool OkValidate(out string errMsg)
         {
             bool isValid = true;
-            StringBuilder stringBuilder = new StringBuilder();
+            StringBuilder errors = new StringBuilder();
             // A blank date counts as the current time. For example, with a blank start and an end
             // date of yesterday, the check fails.
             DateTime beginDate = DateTime.Now;
@@ -194,11 +194,11 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             // Equal dates pass. Only a start later than the end is rejected.
             if (DateTime.Compare(beginDate, endDate) > 0)
             {
-                stringBuilder.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。", "016054000000429", SubSystemType.BASE, new object[0]));
+                errors.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。", "016054000000429", SubSystemType.BASE, new object[0]));
                 isValid = false;
             }
 
-            errMsg = stringBuilder.ToString();
+            errMsg = errors.ToString();
             return isValid;
         }
     }

@@ -160,7 +160,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 		private bool OkValidate(out string errMsg)
 		{
 			bool result = true;
-			StringBuilder stringBuilder = new StringBuilder();
+			StringBuilder errors = new StringBuilder();
 			DateTime beginDate = DateTime.Now;
 			// A missing or blank date counts as now. For example, a begin date of tomorrow with a
 			// blank end date fails.
@@ -176,10 +176,10 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 			// Same-day ranges are accepted. Only a begin date later than the end date is rejected.
 			if (DateTime.Compare(beginDate, endDate) > 0)
 			{
-				stringBuilder.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。", "004024030000919", SubSystemType.BD, new object[0]));
+				errors.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。", "004024030000919", SubSystemType.BD, new object[0]));
 				result = false;
 			}
-			errMsg = stringBuilder.ToString();
+			errMsg = errors.ToString();
 			return result;
 		}
 	}

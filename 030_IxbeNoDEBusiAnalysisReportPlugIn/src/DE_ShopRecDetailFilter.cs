@@ -218,7 +218,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         private bool OkValidate(out string errMsg)
         {
             bool isValid = true;
-            StringBuilder stringBuilder = new StringBuilder();
+            StringBuilder errors = new StringBuilder();
             // A blank begin date falls back to the current time. Together with the end-date
             // fallback, a blank begin with a future end date passes the check.
             DateTime beginDate = DateTime.Now;
@@ -240,11 +240,11 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             // 5 Mar fails.
             if (DateTime.Compare(beginDate, endDate) > 0)
             {
-                stringBuilder.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。","004024030000919",SubSystemType.SCM));
+                errors.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。","004024030000919",SubSystemType.SCM));
                 isValid = false;
             }
             // errMsg is always assigned, and it is empty when validation passes.
-            errMsg = stringBuilder.ToString();
+            errMsg = errors.ToString();
             return isValid;
         }
         #endregion

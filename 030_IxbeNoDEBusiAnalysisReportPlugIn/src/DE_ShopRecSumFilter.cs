@@ -213,7 +213,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
         private bool OkValidate(out string errMsg)
         {
             bool isValid = true;
-            StringBuilder stringBuilder = new StringBuilder();
+            StringBuilder errors = new StringBuilder();
             // A blank begin date falls back to the current time. With a future end date, that
             // still passes.
             DateTime beginDate = DateTime.Now;
@@ -234,10 +234,10 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             // begin 6 Mar and end 5 Mar is rejected.
             if (DateTime.Compare(beginDate, endDate) > 0)
             {
-                stringBuilder.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。", "004024030000919", SubSystemType.SCM));
+                errors.AppendLine(ResManager.LoadKDString("截止日期必须大于等于起始日期。", "004024030000919", SubSystemType.SCM));
                 isValid = false;
             }
-            errMsg = stringBuilder.ToString();
+            errMsg = errors.ToString();
             return isValid;
         }
         #endregion
