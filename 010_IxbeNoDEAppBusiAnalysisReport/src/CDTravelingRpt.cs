@@ -224,9 +224,9 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         private void SetRptData(string tableName, IRptParams filter)
         {
             List<SqlObject> list = new List<SqlObject>();
-            StringBuilder stringBuilder = new StringBuilder();
-            stringBuilder.AppendLine(GetRptDataSql(tableName, filter));
-            list.Add(new SqlObject(stringBuilder.ToString(), new List<SqlParam>()));
+            StringBuilder sql = new StringBuilder();
+            sql.AppendLine(GetRptDataSql(tableName, filter));
+            list.Add(new SqlObject(sql.ToString(), new List<SqlParam>()));
             DBUtils.ExecuteBatch(base.Context, list);
         }
 
