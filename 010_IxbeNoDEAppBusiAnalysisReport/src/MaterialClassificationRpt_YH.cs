@@ -448,7 +448,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 
 		protected override string GetSummaryColumsSQL(List<SummaryField> summaryFields)
 		{
-			StringBuilder stringBuilder = new StringBuilder();
+			StringBuilder sql = new StringBuilder();
 			foreach (SummaryField summaryField in summaryFields)
 			{
 				switch (summaryField.SummaryType)
@@ -456,51 +456,51 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 				default:
 					if (summaryField.Key == "FProfitRate")
 					{
-						stringBuilder.AppendFormat("case when isnull(sum(FIncomeAmountCost),0) = 0 then 0 else isnull(sum(FAmountProfit),0)/ isnull(sum(FIncomeAmountCost),0) * 100 end AS {0}", summaryField.Key);
-						stringBuilder.Append(",");
+						sql.AppendFormat("case when isnull(sum(FIncomeAmountCost),0) = 0 then 0 else isnull(sum(FAmountProfit),0)/ isnull(sum(FIncomeAmountCost),0) * 100 end AS {0}", summaryField.Key);
+						sql.Append(",");
 					}
 					else if (summaryField.Key == "FFoodProfitRate")
 					{
-						stringBuilder.AppendFormat("case when isnull(sum(FIncomeAmountCost),0) = 0 then 0 else isnull(sum(FFoodProfit),0)/ isnull(sum(FIncomeAmountCost),0)*100 end AS {0}", summaryField.Key);
-						stringBuilder.Append(",");
+						sql.AppendFormat("case when isnull(sum(FIncomeAmountCost),0) = 0 then 0 else isnull(sum(FFoodProfit),0)/ isnull(sum(FIncomeAmountCost),0)*100 end AS {0}", summaryField.Key);
+						sql.Append(",");
 					}
 					else if (summaryField.Key == "FFoodCostRate")
 					{
-						stringBuilder.AppendFormat("case when isnull(sum(FIncomeAmountCost),0) = 0 then 0 else isnull(sum(FFoodCost),0)/ isnull(sum(FIncomeAmountCost),0)*100 end AS {0}", summaryField.Key);
-						stringBuilder.Append(",");
+						sql.AppendFormat("case when isnull(sum(FIncomeAmountCost),0) = 0 then 0 else isnull(sum(FFoodCost),0)/ isnull(sum(FIncomeAmountCost),0)*100 end AS {0}", summaryField.Key);
+						sql.Append(",");
 					}
 					else if (summaryField.Key == "FFoodLossRate")
 					{
-						stringBuilder.AppendFormat("case when isnull(sum(FFoodCost),0) = 0 then 0 else isnull(sum(FFoodLossCost),0)/ isnull(sum(FFoodCost),0)*100 end AS {0}", summaryField.Key);
-						stringBuilder.Append(",");
+						sql.AppendFormat("case when isnull(sum(FFoodCost),0) = 0 then 0 else isnull(sum(FFoodLossCost),0)/ isnull(sum(FFoodCost),0)*100 end AS {0}", summaryField.Key);
+						sql.Append(",");
 					}
 					break;
 				case Kingdee.BOS.Core.Enums.BOSEnums.Enu_SummaryType.NONE:
 					break;
 				case Kingdee.BOS.Core.Enums.BOSEnums.Enu_SummaryType.SUM:
-					stringBuilder.AppendFormat("SUM({0}) AS {0}", summaryField.Key);
-					stringBuilder.Append(",");
+					sql.AppendFormat("SUM({0}) AS {0}", summaryField.Key);
+					sql.Append(",");
 					break;
 				case Kingdee.BOS.Core.Enums.BOSEnums.Enu_SummaryType.COUNT:
-					stringBuilder.AppendFormat("Count(*) AS {0}", summaryField.Key);
-					stringBuilder.Append(",");
+					sql.AppendFormat("Count(*) AS {0}", summaryField.Key);
+					sql.Append(",");
 					break;
 				case Kingdee.BOS.Core.Enums.BOSEnums.Enu_SummaryType.MAX:
-					stringBuilder.AppendFormat("MAX({0}) AS {0}", summaryField.Key);
-					stringBuilder.Append(",");
+					sql.AppendFormat("MAX({0}) AS {0}", summaryField.Key);
+					sql.Append(",");
 					break;
 				case Kingdee.BOS.Core.Enums.BOSEnums.Enu_SummaryType.MIN:
-					stringBuilder.AppendFormat("MIN({0}) AS {0}", summaryField.Key);
-					stringBuilder.Append(",");
+					sql.AppendFormat("MIN({0}) AS {0}", summaryField.Key);
+					sql.Append(",");
 					break;
 				case Kingdee.BOS.Core.Enums.BOSEnums.Enu_SummaryType.AVG:
-					stringBuilder.AppendFormat("ROUND(AVG({0}),10) AS {0}", summaryField.Key);
-					stringBuilder.Append(",");
+					sql.AppendFormat("ROUND(AVG({0}),10) AS {0}", summaryField.Key);
+					sql.Append(",");
 					break;
 				}
 			}
-			stringBuilder.Remove(stringBuilder.Length - 1, 1);
-			return stringBuilder.ToString();
+			sql.Remove(sql.Length - 1, 1);
+			return sql.ToString();
 		}          
     }
 }
