@@ -219,16 +219,16 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         private void SetRptData(string tableName, IRptParams filter)
         {
             List<SqlObject> list = new List<SqlObject>();
-            StringBuilder stringBuilder = new StringBuilder();
-            stringBuilder.AppendLine(this.GetRptDataSql(tableName, filter));
-            list.Add(new SqlObject(stringBuilder.ToString(), new List<SqlParam>()));
+            StringBuilder sql = new StringBuilder();
+            sql.AppendLine(this.GetRptDataSql(tableName, filter));
+            list.Add(new SqlObject(sql.ToString(), new List<SqlParam>()));
             DBUtils.ExecuteBatch(this.Context, list);
         }
 
         protected string GetRptDataSql(string tableName, IRptParams filter)
         {
-            StringBuilder stringBuilder = new StringBuilder();
-            stringBuilder.AppendLine(this.GetRptDetailDataSql(filter)
+            StringBuilder sql = new StringBuilder();
+            sql.AppendLine(this.GetRptDetailDataSql(filter)
                          .Replace("{GetWhere(filter)}", this.GetWhere(filter))
                          .Replace("{getAdvancedWhere(filter)}", this.getAdvancedWhere(filter)));
             sumOrderby = "FCDORGID, FDATE, FBILLNO";
@@ -237,15 +237,15 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 sumOrderby = filter.FilterParameter.SortString;
             }
             KSQL_SEQ = string.Format("ROW_NUMBER() OVER(ORDER BY {0} ) FIDENTITYID", sumOrderby);
-            stringBuilder.AppendLine(" SELECT FID, FCDORGID, FCDORGNAME, FRECORGID, FRECORGNAME, FRECDEPTID, FRECDEPTNO, FRECDEPTNAME, ");
-            stringBuilder.AppendLine(" FDATE, FBILLTYPEID, FBILLTYPENAME, ");
-            stringBuilder.AppendLine(" FBILLNO, FBILLNAME, FFORMID, FSTOCKID, FSTOCKNO, FSTOCKNAME, FMATERIALID, FMATERIALNO,");
-            stringBuilder.AppendLine(" FMATERIALNAME, FMATERIALGROUP, FMATERIALGROUPNAME, FLOT_TEXT, FUNITID, FUNITNAME, FAUXUNITID, ");
-            stringBuilder.AppendLine(" FAUXUNITNAME, FREALQTY, FAUXUNITQTY, ISNULL(FAMOUNT/NULLIF(FREALQTY,0),0) AS FPrice, FAMOUNT, FCOSTPRICE, FCOSTAMOUNT, FPriceDecimal,");
-            stringBuilder.AppendLine(" FAmountDecimal, FQtyDecimal, FORDER, FSUMSORT");
-            stringBuilder.AppendLine(string.Format(" , {0} INTO {1} FROM {2}", KSQL_SEQ, tableName, tmpRptTbl));
+            sql.AppendLine(" SELECT FID, FCDORGID, FCDORGNAME, FRECORGID, FRECORGNAME, FRECDEPTID, FRECDEPTNO, FRECDEPTNAME, ");
+            sql.AppendLine(" FDATE, FBILLTYPEID, FBILLTYPENAME, ");
+            sql.AppendLine(" FBILLNO, FBILLNAME, FFORMID, FSTOCKID, FSTOCKNO, FSTOCKNAME, FMATERIALID, FMATERIALNO,");
+            sql.AppendLine(" FMATERIALNAME, FMATERIALGROUP, FMATERIALGROUPNAME, FLOT_TEXT, FUNITID, FUNITNAME, FAUXUNITID, ");
+            sql.AppendLine(" FAUXUNITNAME, FREALQTY, FAUXUNITQTY, ISNULL(FAMOUNT/NULLIF(FREALQTY,0),0) AS FPrice, FAMOUNT, FCOSTPRICE, FCOSTAMOUNT, FPriceDecimal,");
+            sql.AppendLine(" FAmountDecimal, FQtyDecimal, FORDER, FSUMSORT");
+            sql.AppendLine(string.Format(" , {0} INTO {1} FROM {2}", KSQL_SEQ, tableName, tmpRptTbl));
 
-            return stringBuilder.ToString();
+            return sql.ToString();
         }
 
         /// <summary>
