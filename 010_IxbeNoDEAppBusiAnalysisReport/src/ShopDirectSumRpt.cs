@@ -125,30 +125,30 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         //该方法用于拼接合并条件
         private string GetWhere(IRptParams filter)
         {
-            StringBuilder stringBuilder = new StringBuilder();
+            StringBuilder where = new StringBuilder();
             DynamicObject customFilter = filter.FilterParameter.CustomFilter;
 
             if (this.GetDataByKey(customFilter, "FStockOrgId").Length > 0)
             {
-                stringBuilder.AppendLine(string.Format(" AND ST.FSTOCKORGID IN ({0})", ToIdList(customFilter["FStockOrgId"].ToString())));
+                where.AppendLine(string.Format(" AND ST.FSTOCKORGID IN ({0})", ToIdList(customFilter["FStockOrgId"].ToString())));
             }
             else
             {
-                stringBuilder.AppendLine(" AND 1<>1"); 
+                where.AppendLine(" AND 1<>1"); 
             }
 
             if (customFilter["FBeginDate"] != null && customFilter["FBeginDate"].ToString() != "0")
             {
-                stringBuilder.AppendLine(string.Format(" AND ST.FDATE >= {0}", string.Format("'{0}'", Convert.ToDateTime(this.GetDataByKey(customFilter, "FBeginDate")))));
+                where.AppendLine(string.Format(" AND ST.FDATE >= {0}", string.Format("'{0}'", Convert.ToDateTime(this.GetDataByKey(customFilter, "FBeginDate")))));
             }
 
             if (customFilter["FEndDate"] != null && customFilter["FEndDate"].ToString() != "0")
             {
-                stringBuilder.AppendLine(string.Format(" AND ST.FDATE <= {0}", string.Format("'{0}'", Convert.ToDateTime(this.GetDataByKey(customFilter, "FEndDate")))));
+                where.AppendLine(string.Format(" AND ST.FDATE <= {0}", string.Format("'{0}'", Convert.ToDateTime(this.GetDataByKey(customFilter, "FEndDate")))));
             }
 
 
-            return stringBuilder.ToString();
+            return where.ToString();
         }
         private static string ToIdList(string value)
         {
@@ -186,19 +186,19 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         private void SetRptData(string tableName, IRptParams filter)
         {
             List<SqlObject> list = new List<SqlObject>();
-            StringBuilder stringBuilder = new StringBuilder();
-            stringBuilder.AppendLine(this.GetRptDataSql(tableName, filter));
-            list.Add(new SqlObject(stringBuilder.ToString(), new List<SqlParam>()));
+            StringBuilder sql = new StringBuilder();
+            sql.AppendLine(this.GetRptDataSql(tableName, filter));
+            list.Add(new SqlObject(sql.ToString(), new List<SqlParam>()));
             DBUtils.ExecuteBatch(this.Context, list);
         }
 
         protected string GetRptDataSql(string tableName, IRptParams filter)
         {
             DynamicObject customFilter = filter.FilterParameter.CustomFilter;
-            StringBuilder stringBuilder = new StringBuilder();
+            StringBuilder sql = new StringBuilder();
             string strSum = string.Empty;
             
-            stringBuilder.AppendLine("select ");
+            sql.AppendLine("select ");
 
             for (int i = 0; i < objCellDirect.Count; i++)
             {
@@ -211,91 +211,91 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                     strSum = strSum + "+isnull(sum(case M.FMATERIALGROUP when " + objCellDirect[i]["FNumber"].ToString() + " then " + " FAmount " + " end),0)";
                 }
                     
-                stringBuilder.AppendLine("isnull(sum(case M.FMATERIALGROUP when " + objCellDirect[i]["FNumber"].ToString() + " then " + " FAmount " + " end),0) as Col" + objCellDirect[i]["FColName"].ToString() + ", ");
+                sql.AppendLine("isnull(sum(case M.FMATERIALGROUP when " + objCellDirect[i]["FNumber"].ToString() + " then " + " FAmount " + " end),0) as Col" + objCellDirect[i]["FColName"].ToString() + ", ");
             }
             if (strSum != string.Empty)
             {
-                stringBuilder.AppendLine(strSum + " as FTotal,");
+                sql.AppendLine(strSum + " as FTotal,");
             }
             
-            stringBuilder.AppendLine("ST.FSTOCKORGID,ORGL.FNAME FSTOCKORGName ");
+            sql.AppendLine("ST.FSTOCKORGID,ORGL.FNAME FSTOCKORGName ");
 
-            stringBuilder.AppendLine(string.Format("INTO {0}", this.tmpRptTblDirect));
+            sql.AppendLine(string.Format("INTO {0}", this.tmpRptTblDirect));
 
-            stringBuilder.AppendLine(" from ( "); 
-
-            //采购入库单
-            stringBuilder.AppendLine("select ST.FSTOCKORGID,ST.FDATE,STE.FMATERIALID,STEF.FAMOUNT ");
-            
-            stringBuilder.AppendLine("from T_STK_INSTOCK ST ");
-            stringBuilder.AppendLine("left join T_STK_INSTOCKFIN STF on ST.FID=STF.FID ");
-            stringBuilder.AppendLine("left join T_STK_INSTOCKENTRY STE on ST.FID=STE.FID ");
-            stringBuilder.AppendLine("left join T_STK_INSTOCKENTRY_F STEF on STE.FENTRYID=STEF.FENTRYID ");
-            stringBuilder.AppendLine("inner join T_BAS_BILLTYPE BT on ST.FBILLTYPEID=BT.FBILLTYPEID and BT.FBILLTYPEID in ('a1ff32276cd9469dad3bf2494366fa4f','5fb172652c004717bb08bfa85972982b') ");
-            stringBuilder.AppendLine(" union all ");
-
-            stringBuilder.AppendLine("select ST.FSTOCKORGID,ST.FDATE,STE.FMATERIALID,0-STEF.FAMOUNT as FAMOUNT ");
-
-            stringBuilder.AppendLine("from T_PUR_MRB ST ");
-            stringBuilder.AppendLine("left join T_PUR_MRBFIN STF on ST.FID=STF.FID ");
-            stringBuilder.AppendLine("left join T_PUR_MRBENTRY STE on ST.FID=STE.FID ");
-            stringBuilder.AppendLine("left join T_PUR_MRBENTRY_F STEF on STE.FENTRYID=STEF.FENTRYID ");
-            stringBuilder.AppendLine("inner join T_BAS_BILLTYPE BT on ST.FBILLTYPEID=BT.FBILLTYPEID and BT.FBILLTYPEID in ('583ed26e77664a9d8346e78aa917ce08','e3f4411a35224a0f94de42b352ddf92e') ");
-            stringBuilder.AppendLine(" ) ST ");
-
-
-            stringBuilder.AppendLine("left join T_ORG_Organizations ORG on ST.FSTOCKORGID=ORG.FORGID ");
-            stringBuilder.AppendLine(string.Format("left join T_ORG_ORGANIZATIONS_L ORGL on ST.FSTOCKORGID=ORGL.FORGID and ORGL.FLOCALEID={0} ", base.Context.UserLocale.LCID.ToString()));
-            stringBuilder.AppendLine("left join T_BD_MATERIAL M on ST.FMATERIALID=M.FMATERIALID ");
-            stringBuilder.AppendLine(string.Format("left join T_BD_MATERIAL_L ML on ST.FMATERIALID=ML.FMATERIALID and ML.FLOCALEID={0} ", base.Context.UserLocale.LCID.ToString()));
-            stringBuilder.AppendLine("left join T_BD_MATERIALGROUP MG on M.FMATERIALGROUP=MG.FID ");
-            stringBuilder.AppendLine(string.Format("left join T_BD_MATERIALGROUP_L MGL ON M.FMATERIALGROUP=MGL.FID and MGL.FLOCALEID={0} ", base.Context.UserLocale.LCID.ToString()));
-            
-            
-            stringBuilder.AppendLine("where 1=1 ");
-
-            stringBuilder.AppendLine(string.Format(" {0} ", filter.FilterParameter.QuickFilterString));
-
-            stringBuilder.AppendLine("group by ST.FSTOCKORGID,ORGL.FNAME ");
-
-            stringBuilder.AppendLine("select ST.FSTOCKORGID,ORGL.FNAME FSTOCKORGName ");
-
-            stringBuilder.AppendLine(string.Format("INTO {0}", this.tmpRptTblTotal));
-
-            stringBuilder.AppendLine(" from ( ");
+            sql.AppendLine(" from ( "); 
 
             //采购入库单
-            stringBuilder.AppendLine("select ST.FSTOCKORGID,ST.FDATE,STE.FMATERIALID ");
-            stringBuilder.AppendLine("from T_STK_INSTOCK ST ");
-            stringBuilder.AppendLine("left join T_STK_INSTOCKFIN STF on ST.FID=STF.FID ");
-            stringBuilder.AppendLine("left join T_STK_INSTOCKENTRY STE on ST.FID=STE.FID ");
-            stringBuilder.AppendLine("left join T_STK_INSTOCKENTRY_F STEF on STE.FENTRYID=STEF.FENTRYID ");
-            stringBuilder.AppendLine("inner join T_BAS_BILLTYPE BT on ST.FBILLTYPEID=BT.FBILLTYPEID and BT.FBILLTYPEID in ('a1ff32276cd9469dad3bf2494366fa4f','5fb172652c004717bb08bfa85972982b') ");
-            stringBuilder.AppendLine(" ");
-            stringBuilder.AppendLine(" union all ");
-            stringBuilder.AppendLine(" ");
+            sql.AppendLine("select ST.FSTOCKORGID,ST.FDATE,STE.FMATERIALID,STEF.FAMOUNT ");
             
-            stringBuilder.AppendLine("select ST.FSTOCKORGID,ST.FDATE,STE.FMATERIALID ");
+            sql.AppendLine("from T_STK_INSTOCK ST ");
+            sql.AppendLine("left join T_STK_INSTOCKFIN STF on ST.FID=STF.FID ");
+            sql.AppendLine("left join T_STK_INSTOCKENTRY STE on ST.FID=STE.FID ");
+            sql.AppendLine("left join T_STK_INSTOCKENTRY_F STEF on STE.FENTRYID=STEF.FENTRYID ");
+            sql.AppendLine("inner join T_BAS_BILLTYPE BT on ST.FBILLTYPEID=BT.FBILLTYPEID and BT.FBILLTYPEID in ('a1ff32276cd9469dad3bf2494366fa4f','5fb172652c004717bb08bfa85972982b') ");
+            sql.AppendLine(" union all ");
+
+            sql.AppendLine("select ST.FSTOCKORGID,ST.FDATE,STE.FMATERIALID,0-STEF.FAMOUNT as FAMOUNT ");
+
+            sql.AppendLine("from T_PUR_MRB ST ");
+            sql.AppendLine("left join T_PUR_MRBFIN STF on ST.FID=STF.FID ");
+            sql.AppendLine("left join T_PUR_MRBENTRY STE on ST.FID=STE.FID ");
+            sql.AppendLine("left join T_PUR_MRBENTRY_F STEF on STE.FENTRYID=STEF.FENTRYID ");
+            sql.AppendLine("inner join T_BAS_BILLTYPE BT on ST.FBILLTYPEID=BT.FBILLTYPEID and BT.FBILLTYPEID in ('583ed26e77664a9d8346e78aa917ce08','e3f4411a35224a0f94de42b352ddf92e') ");
+            sql.AppendLine(" ) ST ");
+
+
+            sql.AppendLine("left join T_ORG_Organizations ORG on ST.FSTOCKORGID=ORG.FORGID ");
+            sql.AppendLine(string.Format("left join T_ORG_ORGANIZATIONS_L ORGL on ST.FSTOCKORGID=ORGL.FORGID and ORGL.FLOCALEID={0} ", base.Context.UserLocale.LCID.ToString()));
+            sql.AppendLine("left join T_BD_MATERIAL M on ST.FMATERIALID=M.FMATERIALID ");
+            sql.AppendLine(string.Format("left join T_BD_MATERIAL_L ML on ST.FMATERIALID=ML.FMATERIALID and ML.FLOCALEID={0} ", base.Context.UserLocale.LCID.ToString()));
+            sql.AppendLine("left join T_BD_MATERIALGROUP MG on M.FMATERIALGROUP=MG.FID ");
+            sql.AppendLine(string.Format("left join T_BD_MATERIALGROUP_L MGL ON M.FMATERIALGROUP=MGL.FID and MGL.FLOCALEID={0} ", base.Context.UserLocale.LCID.ToString()));
+            
+            
+            sql.AppendLine("where 1=1 ");
+
+            sql.AppendLine(string.Format(" {0} ", filter.FilterParameter.QuickFilterString));
+
+            sql.AppendLine("group by ST.FSTOCKORGID,ORGL.FNAME ");
+
+            sql.AppendLine("select ST.FSTOCKORGID,ORGL.FNAME FSTOCKORGName ");
+
+            sql.AppendLine(string.Format("INTO {0}", this.tmpRptTblTotal));
+
+            sql.AppendLine(" from ( ");
+
+            //采购入库单
+            sql.AppendLine("select ST.FSTOCKORGID,ST.FDATE,STE.FMATERIALID ");
+            sql.AppendLine("from T_STK_INSTOCK ST ");
+            sql.AppendLine("left join T_STK_INSTOCKFIN STF on ST.FID=STF.FID ");
+            sql.AppendLine("left join T_STK_INSTOCKENTRY STE on ST.FID=STE.FID ");
+            sql.AppendLine("left join T_STK_INSTOCKENTRY_F STEF on STE.FENTRYID=STEF.FENTRYID ");
+            sql.AppendLine("inner join T_BAS_BILLTYPE BT on ST.FBILLTYPEID=BT.FBILLTYPEID and BT.FBILLTYPEID in ('a1ff32276cd9469dad3bf2494366fa4f','5fb172652c004717bb08bfa85972982b') ");
+            sql.AppendLine(" ");
+            sql.AppendLine(" union all ");
+            sql.AppendLine(" ");
+            
+            sql.AppendLine("select ST.FSTOCKORGID,ST.FDATE,STE.FMATERIALID ");
     
-            stringBuilder.AppendLine("from T_PUR_MRB ST ");
-            stringBuilder.AppendLine("left join T_PUR_MRBFIN STF on ST.FID=STF.FID ");
-            stringBuilder.AppendLine("left join T_PUR_MRBENTRY STE on ST.FID=STE.FID ");
-            stringBuilder.AppendLine("left join T_PUR_MRBENTRY_F STEF on STE.FENTRYID=STEF.FENTRYID ");
-            stringBuilder.AppendLine("inner join T_BAS_BILLTYPE BT on ST.FBILLTYPEID=BT.FBILLTYPEID and BT.FBILLTYPEID in ('583ed26e77664a9d8346e78aa917ce08','e3f4411a35224a0f94de42b352ddf92e') ");
-            stringBuilder.AppendLine(" ) ST ");
+            sql.AppendLine("from T_PUR_MRB ST ");
+            sql.AppendLine("left join T_PUR_MRBFIN STF on ST.FID=STF.FID ");
+            sql.AppendLine("left join T_PUR_MRBENTRY STE on ST.FID=STE.FID ");
+            sql.AppendLine("left join T_PUR_MRBENTRY_F STEF on STE.FENTRYID=STEF.FENTRYID ");
+            sql.AppendLine("inner join T_BAS_BILLTYPE BT on ST.FBILLTYPEID=BT.FBILLTYPEID and BT.FBILLTYPEID in ('583ed26e77664a9d8346e78aa917ce08','e3f4411a35224a0f94de42b352ddf92e') ");
+            sql.AppendLine(" ) ST ");
 
 
-            stringBuilder.AppendLine("left join T_ORG_Organizations ORG on ST.FSTOCKORGID=ORG.FORGID ");
+            sql.AppendLine("left join T_ORG_Organizations ORG on ST.FSTOCKORGID=ORG.FORGID ");
            
-            stringBuilder.AppendLine(string.Format("left join T_ORG_ORGANIZATIONS_L ORGL on ST.FSTOCKORGID=ORGL.FORGID and ORGL.FLOCALEID={0} ", base.Context.UserLocale.LCID.ToString()));
+            sql.AppendLine(string.Format("left join T_ORG_ORGANIZATIONS_L ORGL on ST.FSTOCKORGID=ORGL.FORGID and ORGL.FLOCALEID={0} ", base.Context.UserLocale.LCID.ToString()));
             
             
             
-            stringBuilder.AppendLine("where 1=1 ");
+            sql.AppendLine("where 1=1 ");
 
-            stringBuilder.AppendLine(string.Format(" {0} ", filter.FilterParameter.QuickFilterString));
+            sql.AppendLine(string.Format(" {0} ", filter.FilterParameter.QuickFilterString));
 
-            stringBuilder.AppendLine(" group by ST.FSTOCKORGID,ORGL.FNAME ");
+            sql.AppendLine(" group by ST.FSTOCKORGID,ORGL.FNAME ");
             
             this.sumOrderby = "a.FSTOCKORGName";
             
@@ -306,22 +306,22 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             }
             this.KSQL_SEQ = string.Format("ROW_NUMBER() OVER(ORDER BY {0} ) FIDENTITYID", this.sumOrderby);
 
-            stringBuilder.AppendLine("select ");
+            sql.AppendLine("select ");
 
             for (int i = 0; i < objCellDirect.Count; i++)
             {
-                stringBuilder.AppendLine("Col" + objCellDirect[i]["FColName"].ToString() + ", ");
+                sql.AppendLine("Col" + objCellDirect[i]["FColName"].ToString() + ", ");
             } 
 
             if(objCellDirect.Count>0)
             {
-                stringBuilder.AppendLine(" isnull(b.FTotal,0)" + " as FTotal,");
+                sql.AppendLine(" isnull(b.FTotal,0)" + " as FTotal,");
             }
 
-            stringBuilder.AppendLine(string.Format(" a.*, {0} INTO {1} FROM {2} a left join {3} b on a.FSTOCKORGID=b.FSTOCKORGID ", this.KSQL_SEQ, tableName, this.tmpRptTblTotal, this.tmpRptTblDirect));
-            stringBuilder.AppendLine(string.Format(" DROP TABLE {0} ", this.tmpRptTblTotal));
-            stringBuilder.AppendLine(string.Format(" DROP TABLE {0} ", this.tmpRptTblDirect));
-            return stringBuilder.ToString();
+            sql.AppendLine(string.Format(" a.*, {0} INTO {1} FROM {2} a left join {3} b on a.FSTOCKORGID=b.FSTOCKORGID ", this.KSQL_SEQ, tableName, this.tmpRptTblTotal, this.tmpRptTblDirect));
+            sql.AppendLine(string.Format(" DROP TABLE {0} ", this.tmpRptTblTotal));
+            sql.AppendLine(string.Format(" DROP TABLE {0} ", this.tmpRptTblDirect));
+            return sql.ToString();
         }
 
         public override void CloseReport()
