@@ -86,12 +86,12 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         /// </summary>
         private string getViewString(IRptParams filter)
         {
-            StringBuilder stringBuilder = new StringBuilder();
+            StringBuilder sql = new StringBuilder();
             DynamicObject customFilter = filter.FilterParameter.CustomFilter;
             bool hasSelect = false;
             // FDecimal is the constant 2 on every row; SUM(FAMOUNT) nets receipts against returns,
             // so a supplier with 100 received and 30 returned shows 70.
-            stringBuilder.Append("SELECT FSUPPLIERNUMBER,FSUPPLIERNAME,SUM(FAMOUNT) FAMOUNTSUM,2 FDecimal  From ( ");
+            sql.Append("SELECT FSUPPLIERNUMBER,FSUPPLIERNAME,SUM(FAMOUNT) FAMOUNTSUM,2 FDecimal  From ( ");
             // FBillTypeList is a comma-separated list of bill type IDs, and each branch adds its
             // SELECT only when its ID is in the list. If none match, an empty SELECT is used as the
             // inner query.
@@ -104,21 +104,21 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 // between branches, never before the first.
                 if (hasSelect)
                 {
-                    stringBuilder.Append(" UNION ALL ");
+                    sql.Append(" UNION ALL ");
                 }
                 // Each branch must produce the same six columns in the same order, or the UNION
                 // ALL fails.
-                stringBuilder.Append(" SELECT CGBT.FSUPPLIERID,BS.FNUMBER FSUPPLIERNUMBER,BSL.FNAME FSUPPLIERNAME,CGMX.FMATERIALID,WLFZ.FNAME FMATERIALGROUPNAME,CGMXC.FAMOUNT_LC FAMOUNT");
-                stringBuilder.Append(" FROM t_STK_InStock CGBT");
-                stringBuilder.Append(" LEFT JOIN  T_STK_INSTOCKENTRY CGMX on CGBT.FID=CGMX.FID");
-                stringBuilder.Append(" LEFT JOIN T_STK_INSTOCKENTRY_F CGMXC ON CGMXC.FENTRYID=CGMX.FENTRYID");
-                stringBuilder.Append(" LEFT JOIN T_BD_MATERIAL WLID ON CGMX.FMATERIALID=WLID.FMATERIALID");
-                stringBuilder.Append(" LEFT JOIN T_BD_MATERIALGROUP_L WLFZ ON WLFZ.FID=WLID.FMATERIALGROUP AND WLFZ.FLOCALEID=" + base.Context.UserLocale.LCID);
-                stringBuilder.Append(" LEFT JOIN t_BD_Supplier BS ON CGBT.FSUPPLIERID=BS.FSUPPLIERID");
-                stringBuilder.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGBT.FSUPPLIERID=BSL.FSUPPLIERID AND BSL.FLOCALEID=" + base.Context.UserLocale.LCID);
+                sql.Append(" SELECT CGBT.FSUPPLIERID,BS.FNUMBER FSUPPLIERNUMBER,BSL.FNAME FSUPPLIERNAME,CGMX.FMATERIALID,WLFZ.FNAME FMATERIALGROUPNAME,CGMXC.FAMOUNT_LC FAMOUNT");
+                sql.Append(" FROM t_STK_InStock CGBT");
+                sql.Append(" LEFT JOIN  T_STK_INSTOCKENTRY CGMX on CGBT.FID=CGMX.FID");
+                sql.Append(" LEFT JOIN T_STK_INSTOCKENTRY_F CGMXC ON CGMXC.FENTRYID=CGMX.FENTRYID");
+                sql.Append(" LEFT JOIN T_BD_MATERIAL WLID ON CGMX.FMATERIALID=WLID.FMATERIALID");
+                sql.Append(" LEFT JOIN T_BD_MATERIALGROUP_L WLFZ ON WLFZ.FID=WLID.FMATERIALGROUP AND WLFZ.FLOCALEID=" + base.Context.UserLocale.LCID);
+                sql.Append(" LEFT JOIN t_BD_Supplier BS ON CGBT.FSUPPLIERID=BS.FSUPPLIERID");
+                sql.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGBT.FSUPPLIERID=BSL.FSUPPLIERID AND BSL.FLOCALEID=" + base.Context.UserLocale.LCID);
                 // Only approved (FDOCUMENTSTATUS 'C') and not-cancelled (FCANCELSTATUS 'A')
                 // documents are counted.
-                stringBuilder.Append(" WHERE CGBT.FBILLTYPEID='5fb172652c004717bb08bfa85972982b' AND CGBT.FDOCUMENTSTATUS='C' AND CGBT.FCANCELSTATUS='A'");
+                sql.Append(" WHERE CGBT.FBILLTYPEID='5fb172652c004717bb08bfa85972982b' AND CGBT.FDOCUMENTSTATUS='C' AND CGBT.FCANCELSTATUS='A'");
                 hasSelect = true;
             }
             if (customFilter["FBillTypeList"].ToString().Split(new char[]
@@ -128,17 +128,17 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             {
                 if (hasSelect)
                 {
-                    stringBuilder.Append(" UNION ALL ");
+                    sql.Append(" UNION ALL ");
                 }
-                stringBuilder.Append(" SELECT CGBT.FSUPPLIERID,BS.FNUMBER FSUPPLIERNUMBER,BSL.FNAME FSUPPLIERNAME,CGMX.FMATERIALID,WLFZ.FNAME FMATERIALGROUPNAME,CGMXC.FAMOUNT_LC FAMOUNT");
-                stringBuilder.Append(" FROM t_STK_InStock CGBT");
-                stringBuilder.Append(" LEFT JOIN  T_STK_INSTOCKENTRY CGMX on CGBT.FID=CGMX.FID");
-                stringBuilder.Append(" LEFT JOIN T_STK_INSTOCKENTRY_F CGMXC ON CGMXC.FENTRYID=CGMX.FENTRYID");
-                stringBuilder.Append(" LEFT JOIN T_BD_MATERIAL WLID ON CGMX.FMATERIALID=WLID.FMATERIALID");
-                stringBuilder.Append(" LEFT JOIN T_BD_MATERIALGROUP_L WLFZ ON WLFZ.FID=WLID.FMATERIALGROUP AND WLFZ.FLOCALEID=" + base.Context.UserLocale.LCID);
-                stringBuilder.Append(" LEFT JOIN t_BD_Supplier BS ON CGBT.FSUPPLIERID=BS.FSUPPLIERID");
-                stringBuilder.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGBT.FSUPPLIERID=BSL.FSUPPLIERID AND BSL.FLOCALEID=" + base.Context.UserLocale.LCID);
-                stringBuilder.Append(" WHERE CGBT.FBILLTYPEID='a1ff32276cd9469dad3bf2494366fa4f' AND CGBT.FDOCUMENTSTATUS='C' AND CGBT.FCANCELSTATUS='A'");
+                sql.Append(" SELECT CGBT.FSUPPLIERID,BS.FNUMBER FSUPPLIERNUMBER,BSL.FNAME FSUPPLIERNAME,CGMX.FMATERIALID,WLFZ.FNAME FMATERIALGROUPNAME,CGMXC.FAMOUNT_LC FAMOUNT");
+                sql.Append(" FROM t_STK_InStock CGBT");
+                sql.Append(" LEFT JOIN  T_STK_INSTOCKENTRY CGMX on CGBT.FID=CGMX.FID");
+                sql.Append(" LEFT JOIN T_STK_INSTOCKENTRY_F CGMXC ON CGMXC.FENTRYID=CGMX.FENTRYID");
+                sql.Append(" LEFT JOIN T_BD_MATERIAL WLID ON CGMX.FMATERIALID=WLID.FMATERIALID");
+                sql.Append(" LEFT JOIN T_BD_MATERIALGROUP_L WLFZ ON WLFZ.FID=WLID.FMATERIALGROUP AND WLFZ.FLOCALEID=" + base.Context.UserLocale.LCID);
+                sql.Append(" LEFT JOIN t_BD_Supplier BS ON CGBT.FSUPPLIERID=BS.FSUPPLIERID");
+                sql.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGBT.FSUPPLIERID=BSL.FSUPPLIERID AND BSL.FLOCALEID=" + base.Context.UserLocale.LCID);
+                sql.Append(" WHERE CGBT.FBILLTYPEID='a1ff32276cd9469dad3bf2494366fa4f' AND CGBT.FDOCUMENTSTATUS='C' AND CGBT.FCANCELSTATUS='A'");
                 hasSelect = true;
             }
             if (customFilter["FBillTypeList"].ToString().Split(new char[]
@@ -148,19 +148,19 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             {
                 if (hasSelect)
                 {
-                    stringBuilder.Append(" UNION ALL ");
+                    sql.Append(" UNION ALL ");
                 }
                 // Return amounts are negated so that they subtract from the receipt total in the
                 // outer SUM.
-                stringBuilder.Append(" SELECT CGTBT.FSUPPLIERID,BS.FNUMBER FSUPPLIERNUMBER,BSL.FNAME FSUPPLIERNAME ,CGTMX.FMATERIALID,WLFZ.FNAME FMATERIALGROUPNAME,0-CGTMXC.FAMOUNT_LC FAMOUNT");
-                stringBuilder.Append(" FROM t_PUR_MRB CGTBT");
-                stringBuilder.Append(" LEFT JOIN t_PUR_MRBENTRY CGTMX on CGTBT.FID=CGTMX.FID");
-                stringBuilder.Append(" LEFT JOIN t_PUR_MRBENTRY_F CGTMXC ON CGTMXC.FENTRYID=CGTMX.FENTRYID");
-                stringBuilder.Append(" LEFT JOIN T_BD_MATERIAL WLID ON CGTMX.FMATERIALID=WLID.FMATERIALID");
-                stringBuilder.Append(" LEFT JOIN T_BD_MATERIALGROUP_L WLFZ ON WLFZ.FID=WLID.FMATERIALGROUP AND WLFZ.FLOCALEID=" + base.Context.UserLocale.LCID);
-                stringBuilder.Append(" LEFT JOIN t_BD_Supplier BS ON CGTBT.FSUPPLIERID=BS.FSUPPLIERID");
-                stringBuilder.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGTBT.FSUPPLIERID=BSL.FSUPPLIERID AND BSL.FLOCALEID=" + base.Context.UserLocale.LCID);
-                stringBuilder.Append(" WHERE CGTBT.FBILLTYPEID='e3f4411a35224a0f94de42b352ddf92e' AND CGTBT.FDOCUMENTSTATUS='C' AND CGTBT.FCANCELSTATUS='A'");
+                sql.Append(" SELECT CGTBT.FSUPPLIERID,BS.FNUMBER FSUPPLIERNUMBER,BSL.FNAME FSUPPLIERNAME ,CGTMX.FMATERIALID,WLFZ.FNAME FMATERIALGROUPNAME,0-CGTMXC.FAMOUNT_LC FAMOUNT");
+                sql.Append(" FROM t_PUR_MRB CGTBT");
+                sql.Append(" LEFT JOIN t_PUR_MRBENTRY CGTMX on CGTBT.FID=CGTMX.FID");
+                sql.Append(" LEFT JOIN t_PUR_MRBENTRY_F CGTMXC ON CGTMXC.FENTRYID=CGTMX.FENTRYID");
+                sql.Append(" LEFT JOIN T_BD_MATERIAL WLID ON CGTMX.FMATERIALID=WLID.FMATERIALID");
+                sql.Append(" LEFT JOIN T_BD_MATERIALGROUP_L WLFZ ON WLFZ.FID=WLID.FMATERIALGROUP AND WLFZ.FLOCALEID=" + base.Context.UserLocale.LCID);
+                sql.Append(" LEFT JOIN t_BD_Supplier BS ON CGTBT.FSUPPLIERID=BS.FSUPPLIERID");
+                sql.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGTBT.FSUPPLIERID=BSL.FSUPPLIERID AND BSL.FLOCALEID=" + base.Context.UserLocale.LCID);
+                sql.Append(" WHERE CGTBT.FBILLTYPEID='e3f4411a35224a0f94de42b352ddf92e' AND CGTBT.FDOCUMENTSTATUS='C' AND CGTBT.FCANCELSTATUS='A'");
                 hasSelect = true;
             }
             if (customFilter["FBillTypeList"].ToString().Split(new char[]
@@ -170,27 +170,27 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             {
                 if (hasSelect)
                 {
-                    stringBuilder.Append(" UNION ALL ");
+                    sql.Append(" UNION ALL ");
                 }
-                stringBuilder.Append(" SELECT CGTBT.FSUPPLIERID,BS.FNUMBER FSUPPLIERNUMBER,BSL.FNAME FSUPPLIERNAME ,CGTMX.FMATERIALID,WLFZ.FNAME FMATERIALGROUPNAME,0-CGTMXC.FAMOUNT_LC FAMOUNT");
-                stringBuilder.Append(" FROM t_PUR_MRB CGTBT");
-                stringBuilder.Append(" LEFT JOIN t_PUR_MRBENTRY CGTMX on CGTBT.FID=CGTMX.FID");
-                stringBuilder.Append(" LEFT JOIN t_PUR_MRBENTRY_F CGTMXC ON CGTMXC.FENTRYID=CGTMX.FENTRYID");
-                stringBuilder.Append(" LEFT JOIN T_BD_MATERIAL WLID ON CGTMX.FMATERIALID=WLID.FMATERIALID");
-                stringBuilder.Append(" LEFT JOIN T_BD_MATERIALGROUP_L WLFZ ON WLFZ.FID=WLID.FMATERIALGROUP AND WLFZ.FLOCALEID=" + base.Context.UserLocale.LCID);
-                stringBuilder.Append(" LEFT JOIN t_BD_Supplier BS ON CGTBT.FSUPPLIERID=BS.FSUPPLIERID");
-                stringBuilder.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGTBT.FSUPPLIERID=BSL.FSUPPLIERID AND BSL.FLOCALEID=" + base.Context.UserLocale.LCID);
-                stringBuilder.Append(" WHERE CGTBT.FBILLTYPEID='583ed26e77664a9d8346e78aa917ce08' AND CGTBT.FDOCUMENTSTATUS='C' AND CGTBT.FCANCELSTATUS='A'");
+                sql.Append(" SELECT CGTBT.FSUPPLIERID,BS.FNUMBER FSUPPLIERNUMBER,BSL.FNAME FSUPPLIERNAME ,CGTMX.FMATERIALID,WLFZ.FNAME FMATERIALGROUPNAME,0-CGTMXC.FAMOUNT_LC FAMOUNT");
+                sql.Append(" FROM t_PUR_MRB CGTBT");
+                sql.Append(" LEFT JOIN t_PUR_MRBENTRY CGTMX on CGTBT.FID=CGTMX.FID");
+                sql.Append(" LEFT JOIN t_PUR_MRBENTRY_F CGTMXC ON CGTMXC.FENTRYID=CGTMX.FENTRYID");
+                sql.Append(" LEFT JOIN T_BD_MATERIAL WLID ON CGTMX.FMATERIALID=WLID.FMATERIALID");
+                sql.Append(" LEFT JOIN T_BD_MATERIALGROUP_L WLFZ ON WLFZ.FID=WLID.FMATERIALGROUP AND WLFZ.FLOCALEID=" + base.Context.UserLocale.LCID);
+                sql.Append(" LEFT JOIN t_BD_Supplier BS ON CGTBT.FSUPPLIERID=BS.FSUPPLIERID");
+                sql.Append(" LEFT JOIN t_BD_Supplier_L BSL ON CGTBT.FSUPPLIERID=BSL.FSUPPLIERID AND BSL.FLOCALEID=" + base.Context.UserLocale.LCID);
+                sql.Append(" WHERE CGTBT.FBILLTYPEID='583ed26e77664a9d8346e78aa917ce08' AND CGTBT.FDOCUMENTSTATUS='C' AND CGTBT.FCANCELSTATUS='A'");
                 hasSelect = true;
             }
             if (!hasSelect)
             {
-                stringBuilder.Append(" SELECT CGBT.FSUPPLIERID,CGBT.FBILLNO FSUPPLIERNUMBER,CGBT.FBILLNO FSUPPLIERNAME,CGBT.FSUPPLIERID FMATERIALID,CGBT.FBILLNO FMATERIALGROUPNAME,0 FAMOUNT FROM t_STK_InStock CGBT WHERE 1=0");
+                sql.Append(" SELECT CGBT.FSUPPLIERID,CGBT.FBILLNO FSUPPLIERNUMBER,CGBT.FBILLNO FSUPPLIERNAME,CGBT.FSUPPLIERID FMATERIALID,CGBT.FBILLNO FMATERIALGROUPNAME,0 FAMOUNT FROM t_STK_InStock CGBT WHERE 1=0");
             }
             // Grouping is by supplier number and name, not ID; names are taken only in the user's
             // locale, so each supplier has one name row.
-            stringBuilder.Append(" )A  GROUP BY FSUPPLIERNUMBER,FSUPPLIERNAME ");
-            return string.Format(" ({0}) temp", stringBuilder.ToString());
+            sql.Append(" )A  GROUP BY FSUPPLIERNUMBER,FSUPPLIERNAME ");
+            return string.Format(" ({0}) temp", sql.ToString());
         }
         /// <summary>
         /// Column list for the outer SELECT; it must match the aliases produced by getViewString.
@@ -199,18 +199,18 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         {
             get
             {
-                StringBuilder stringBuilder = new StringBuilder();
-                stringBuilder.Append("FSUPPLIERNUMBER");
-                stringBuilder.Append(",FSUPPLIERNAME");
-                stringBuilder.Append(",FAMOUNTSUM");
-                stringBuilder.Append(",FDecimal");
-                return stringBuilder.ToString();
+                StringBuilder columns = new StringBuilder();
+                columns.Append("FSUPPLIERNUMBER");
+                columns.Append(",FSUPPLIERNAME");
+                columns.Append(",FAMOUNTSUM");
+                columns.Append(",FDecimal");
+                return columns.ToString();
             }
         }
         private string GetWhere(IRptParams filter)
         {
-            StringBuilder stringBuilder = new StringBuilder();
-            return stringBuilder.ToString();
+            StringBuilder where = new StringBuilder();
+            return where.ToString();
         }
     }
 }
