@@ -120,36 +120,36 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         {
             IDBService dBService = ServiceHelper.GetService<IDBService>();
             tmpRptTbl = dBService.CreateTemporaryTableName(base.Context);
-            StringBuilder stringBuilder = new StringBuilder();
-            stringBuilder.AppendLine(string.Format(" CREATE TABLE {0} ( ", tmpRptTbl));
-            stringBuilder.AppendLine("     FGUID VARCHAR(36) NOT NULL DEFAULT(NEWID()), ");
-            stringBuilder.AppendLine("     FID VARCHAR(36) NOT NULL DEFAULT(NEWID()), ");
-            stringBuilder.AppendLine("     FORGID INT NOT NULL DEFAULT(0), ");
-            stringBuilder.AppendLine("     FORGNAME NVARCHAR(100) NOT NULL DEFAULT(''), ");
-            stringBuilder.AppendLine("     FMATERIALID INT NOT NULL DEFAULT(0), ");
-            stringBuilder.AppendLine("     FMATERIALNO NVARCHAR(100) NOT NULL DEFAULT(''), ");
-            stringBuilder.AppendLine("     FMATERIALNAME NVARCHAR(100) NOT NULL DEFAULT(''), ");
-            stringBuilder.AppendLine("     FMATERIALMODEL NVARCHAR(100) NOT NULL DEFAULT(''), ");
-            stringBuilder.AppendLine("     FMATERIALTYPEID INT NOT NULL DEFAULT(0), ");
-            stringBuilder.AppendLine("     FMATERIALTYPENAME NVARCHAR(100) NOT NULL DEFAULT(''), ");
-            stringBuilder.AppendLine("     FSTOCKID INT NOT NULL DEFAULT(0), ");
-            stringBuilder.AppendLine("     FSTOCKNAME NVARCHAR(100) NOT NULL DEFAULT(''), ");
-            stringBuilder.AppendLine("     FSTOCKPROPERTY NVARCHAR(100) NOT NULL DEFAULT(''), ");
-            stringBuilder.AppendLine("     FUNTIID INT NOT NULL DEFAULT(0), ");
-            stringBuilder.AppendLine("     FSTOCKUNITNAME NVARCHAR(100) NOT NULL DEFAULT(''), ");
-            stringBuilder.AppendLine("     FQTY  DECIMAL(23,10) NOT NULL DEFAULT(0), ");
-            stringBuilder.AppendLine("     FPRICE  DECIMAL(23,10) NOT NULL DEFAULT(0), ");
-            stringBuilder.AppendLine("     FAMOUNT  DECIMAL(23,10) NOT NULL DEFAULT(0), ");
-            stringBuilder.AppendLine("     FPriceDecimal int  null default (0),--单价精度控制字段 "); //精度处理
-            stringBuilder.AppendLine("     FAmountDecimal int  null default (0),--金额精度控制字段 ");
-            stringBuilder.AppendLine("     FQtyDecimal int  null default (0), --数量精度控制字段");
+            StringBuilder sql = new StringBuilder();
+            sql.AppendLine(string.Format(" CREATE TABLE {0} ( ", tmpRptTbl));
+            sql.AppendLine("     FGUID VARCHAR(36) NOT NULL DEFAULT(NEWID()), ");
+            sql.AppendLine("     FID VARCHAR(36) NOT NULL DEFAULT(NEWID()), ");
+            sql.AppendLine("     FORGID INT NOT NULL DEFAULT(0), ");
+            sql.AppendLine("     FORGNAME NVARCHAR(100) NOT NULL DEFAULT(''), ");
+            sql.AppendLine("     FMATERIALID INT NOT NULL DEFAULT(0), ");
+            sql.AppendLine("     FMATERIALNO NVARCHAR(100) NOT NULL DEFAULT(''), ");
+            sql.AppendLine("     FMATERIALNAME NVARCHAR(100) NOT NULL DEFAULT(''), ");
+            sql.AppendLine("     FMATERIALMODEL NVARCHAR(100) NOT NULL DEFAULT(''), ");
+            sql.AppendLine("     FMATERIALTYPEID INT NOT NULL DEFAULT(0), ");
+            sql.AppendLine("     FMATERIALTYPENAME NVARCHAR(100) NOT NULL DEFAULT(''), ");
+            sql.AppendLine("     FSTOCKID INT NOT NULL DEFAULT(0), ");
+            sql.AppendLine("     FSTOCKNAME NVARCHAR(100) NOT NULL DEFAULT(''), ");
+            sql.AppendLine("     FSTOCKPROPERTY NVARCHAR(100) NOT NULL DEFAULT(''), ");
+            sql.AppendLine("     FUNTIID INT NOT NULL DEFAULT(0), ");
+            sql.AppendLine("     FSTOCKUNITNAME NVARCHAR(100) NOT NULL DEFAULT(''), ");
+            sql.AppendLine("     FQTY  DECIMAL(23,10) NOT NULL DEFAULT(0), ");
+            sql.AppendLine("     FPRICE  DECIMAL(23,10) NOT NULL DEFAULT(0), ");
+            sql.AppendLine("     FAMOUNT  DECIMAL(23,10) NOT NULL DEFAULT(0), ");
+            sql.AppendLine("     FPriceDecimal int  null default (0),--单价精度控制字段 "); //精度处理
+            sql.AppendLine("     FAmountDecimal int  null default (0),--金额精度控制字段 ");
+            sql.AppendLine("     FQtyDecimal int  null default (0), --数量精度控制字段");
 
-            stringBuilder.AppendLine("     FORDER  VARCHAR(10) not null default(''), --排序");
-            stringBuilder.AppendLine("     FSUMSORT  INT  default(0) --0：明细行，100:小计 101：合计，");
-            stringBuilder.AppendLine(" ) ");
+            sql.AppendLine("     FORDER  VARCHAR(10) not null default(''), --排序");
+            sql.AppendLine("     FSUMSORT  INT  default(0) --0：明细行，100:小计 101：合计，");
+            sql.AppendLine(" ) ");
             using (KDTransactionScope kDTransactionScope = new KDTransactionScope(TransactionScopeOption.RequiresNew))
             {
-                DBUtils.Execute(this.Context, stringBuilder.ToString());
+                DBUtils.Execute(this.Context, sql.ToString());
                 kDTransactionScope.Complete();
             }
         }
@@ -159,75 +159,75 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         /// </summary>
         protected string GetRptDataSql(string tableName, IRptParams filter)
         {
-            StringBuilder stringBuilder = new StringBuilder();
+            StringBuilder sql = new StringBuilder();
 
-            stringBuilder.AppendLine(string.Format(" INSERT INTO {0}", tmpRptTbl));
-            stringBuilder.AppendLine(" (");
-            stringBuilder.AppendLine("     FID, ");
-            stringBuilder.AppendLine("     FORGID, ");
-            stringBuilder.AppendLine("     FORGNAME, ");
-            stringBuilder.AppendLine("     FMATERIALID, ");
-            stringBuilder.AppendLine("     FMATERIALNO, ");
-            stringBuilder.AppendLine("     FMATERIALNAME, ");
-            stringBuilder.AppendLine("     FMATERIALMODEL, ");
-            stringBuilder.AppendLine("     FMATERIALTYPEID, ");
-            stringBuilder.AppendLine("     FMATERIALTYPENAME, ");
-            stringBuilder.AppendLine("     FSTOCKID, ");
-            stringBuilder.AppendLine("     FSTOCKNAME, ");
-            stringBuilder.AppendLine("     FSTOCKPROPERTY, ");
-            stringBuilder.AppendLine("     FUNTIID, ");
-            stringBuilder.AppendLine("     FSTOCKUNITNAME, ");
-            stringBuilder.AppendLine("     FQTY, ");
-            stringBuilder.AppendLine("     FPRICE, ");
-            stringBuilder.AppendLine("     FAMOUNT, ");
-            stringBuilder.AppendLine("     FPriceDecimal,");
-            stringBuilder.AppendLine("     FAmountDecimal, ");
-            stringBuilder.AppendLine("     FQtyDecimal, ");
-            stringBuilder.AppendLine("     FSUMSORT");
-            stringBuilder.AppendLine(" )");
+            sql.AppendLine(string.Format(" INSERT INTO {0}", tmpRptTbl));
+            sql.AppendLine(" (");
+            sql.AppendLine("     FID, ");
+            sql.AppendLine("     FORGID, ");
+            sql.AppendLine("     FORGNAME, ");
+            sql.AppendLine("     FMATERIALID, ");
+            sql.AppendLine("     FMATERIALNO, ");
+            sql.AppendLine("     FMATERIALNAME, ");
+            sql.AppendLine("     FMATERIALMODEL, ");
+            sql.AppendLine("     FMATERIALTYPEID, ");
+            sql.AppendLine("     FMATERIALTYPENAME, ");
+            sql.AppendLine("     FSTOCKID, ");
+            sql.AppendLine("     FSTOCKNAME, ");
+            sql.AppendLine("     FSTOCKPROPERTY, ");
+            sql.AppendLine("     FUNTIID, ");
+            sql.AppendLine("     FSTOCKUNITNAME, ");
+            sql.AppendLine("     FQTY, ");
+            sql.AppendLine("     FPRICE, ");
+            sql.AppendLine("     FAMOUNT, ");
+            sql.AppendLine("     FPriceDecimal,");
+            sql.AppendLine("     FAmountDecimal, ");
+            sql.AppendLine("     FQtyDecimal, ");
+            sql.AppendLine("     FSUMSORT");
+            sql.AppendLine(" )");
 
-            stringBuilder.AppendLine(" SELECT T1.FID, T1.FSTOCKORGID AS FORGID, TORGL.FNAME AS FORGNAME,");
-            stringBuilder.AppendLine(" T1.FMATERIALID,																--物料ID");
-            stringBuilder.AppendLine(" TM.FNUMBER AS FMATERIALNO,													--物料NUMBER");
-            stringBuilder.AppendLine(" TML.FName AS FMATERIALNAME,													--物料名称");
-            stringBuilder.AppendLine(" TML.FSPECIFICATION AS FMATERIALMODEL,													--规格型号");
-            stringBuilder.AppendLine(" TMB.FCATEGORYID AS FMATERIALTYPEID,										--物料类别");
-            stringBuilder.AppendLine(" TMCL.FName AS FMATERIALTYPENAME,											--物料类别名称");
-            stringBuilder.AppendLine(" T1.FSTOCKID,													            --仓库ID");
-            stringBuilder.AppendLine(" ISNULL(TBSL.FNAME,'') AS FSTOCKNAME,												--仓库名称");
-            stringBuilder.AppendLine(" ISNULL(TMFIL.FCAPTION,'') AS FSTOCKPROPERTY,												--仓库属性");
-            stringBuilder.AppendLine(" T1.FSTOCKUNITID AS FUNITID,															--库存单位ID");
-            stringBuilder.AppendLine(" TBU.FNAME AS FSTOCKUNITNAME,													--库存单位名称");
-            stringBuilder.AppendLine(" ISNULL(T1.FBaseQty * TBUC.FCONVERTDENOMINATOR / TBUC.FCONVERTNUMERATOR, T1.FBaseQty) AS FQTY,								--库存数量");
-            stringBuilder.AppendLine(" 0 AS FPRICE,																--单价");
-            stringBuilder.AppendLine(" 0 AS FAMOUNT,																--金额");
-            stringBuilder.AppendLine(" 2 AS FPriceDecimal, ");
-            stringBuilder.AppendLine(" 2 AS FAmountDecimal, ");
-            stringBuilder.AppendLine(" TU.FPRECISION AS FQtyDecimal, ");
-            stringBuilder.AppendLine(" 0 AS FSUMSORT");
-            stringBuilder.AppendLine(" FROM T_STK_INVENTORY T1");
-            stringBuilder.AppendLine(" --组织");
-            stringBuilder.AppendLine(" LEFT JOIN T_ORG_Organizations TORG ON T1.FSTOCKORGID = TORG.FORGID");
-            stringBuilder.AppendLine(string.Format(" LEFT JOIN T_ORG_Organizations_L TORGL ON TORG.FORGID = TORGL.FORGID AND TORGL.FLOCALEID = {0} ", Context.UserLocale.LCID.ToString()));
-            stringBuilder.AppendLine(" --物料");
-            stringBuilder.AppendLine(" LEFT JOIN T_BD_MATERIAL TM ON T1.FMATERIALID = TM.FMATERIALID");
-            stringBuilder.AppendLine(string.Format(" LEFT JOIN T_BD_MATERIAL_L TML ON TM.FMATERIALID = TML.FMATERIALID AND TML.FLOCALEID = {0} ", Context.UserLocale.LCID.ToString()));
-            stringBuilder.AppendLine(" LEFT JOIN T_BD_MATERIALBASE TMB ON TML.FMATERIALID = TMB.FMATERIALID");
-            stringBuilder.AppendLine(" --物料类别");
-            stringBuilder.AppendLine(" LEFT JOIN T_BD_MATERIALCATEGORY TMC ON TMB.FCATEGORYID = TMC.FCATEGORYID");
-            stringBuilder.AppendLine(string.Format(" LEFT JOIN T_BD_MATERIALCATEGORY_L TMCL ON TMB.FCATEGORYID = TMCL.FCATEGORYID AND TMCL.FLOCALEID = {0} ", Context.UserLocale.LCID.ToString()));
-            stringBuilder.AppendLine(" --仓库");
-            stringBuilder.AppendLine(" LEFT JOIN t_BD_Stock TBS ON TBS.FSTOCKID=T1.FSTOCKID");
-            stringBuilder.AppendLine(string.Format(" LEFT JOIN t_BD_Stock_L TBSL ON TBSL.FSTOCKID=T1.FSTOCKID AND TBSL.FLOCALEID = {0} ", Context.UserLocale.LCID.ToString()));
-            stringBuilder.AppendLine(" --单位");
-            stringBuilder.AppendLine(" LEFT JOIN t_BD_Unit TU ON TU.FUNITID=T1.FSTOCKUNITID --单位表 获取精度 ");
-            stringBuilder.AppendLine(string.Format(" LEFT JOIN t_BD_Unit_L TBU ON TBU.FUNITID=T1.FSTOCKUNITID  AND  TBU.FLOCALEID={0} ", Context.UserLocale.LCID.ToString()));
-            stringBuilder.AppendLine(" LEFT JOIN T_BD_UNITCONVERTRATE TBUC ON TBUC.FUNITID = TU.FUNITID AND TBUC.FDESTUNITID = TMB.FBASEUNITID AND (TBUC.FMATERIALID = TM.FMASTERID OR (TBUC.FMATERIALID = 0 AND NOT EXISTS (SELECT 1 FROM T_BD_UNITCONVERTRATE X WHERE X.FUNITID = TU.FUNITID AND X.FDESTUNITID = TMB.FBASEUNITID AND X.FMATERIALID = TM.FMASTERID)))  --基本计量单位换算成库存计量单位");
+            sql.AppendLine(" SELECT T1.FID, T1.FSTOCKORGID AS FORGID, TORGL.FNAME AS FORGNAME,");
+            sql.AppendLine(" T1.FMATERIALID,																--物料ID");
+            sql.AppendLine(" TM.FNUMBER AS FMATERIALNO,													--物料NUMBER");
+            sql.AppendLine(" TML.FName AS FMATERIALNAME,													--物料名称");
+            sql.AppendLine(" TML.FSPECIFICATION AS FMATERIALMODEL,													--规格型号");
+            sql.AppendLine(" TMB.FCATEGORYID AS FMATERIALTYPEID,										--物料类别");
+            sql.AppendLine(" TMCL.FName AS FMATERIALTYPENAME,											--物料类别名称");
+            sql.AppendLine(" T1.FSTOCKID,													            --仓库ID");
+            sql.AppendLine(" ISNULL(TBSL.FNAME,'') AS FSTOCKNAME,												--仓库名称");
+            sql.AppendLine(" ISNULL(TMFIL.FCAPTION,'') AS FSTOCKPROPERTY,												--仓库属性");
+            sql.AppendLine(" T1.FSTOCKUNITID AS FUNITID,															--库存单位ID");
+            sql.AppendLine(" TBU.FNAME AS FSTOCKUNITNAME,													--库存单位名称");
+            sql.AppendLine(" ISNULL(T1.FBaseQty * TBUC.FCONVERTDENOMINATOR / TBUC.FCONVERTNUMERATOR, T1.FBaseQty) AS FQTY,								--库存数量");
+            sql.AppendLine(" 0 AS FPRICE,																--单价");
+            sql.AppendLine(" 0 AS FAMOUNT,																--金额");
+            sql.AppendLine(" 2 AS FPriceDecimal, ");
+            sql.AppendLine(" 2 AS FAmountDecimal, ");
+            sql.AppendLine(" TU.FPRECISION AS FQtyDecimal, ");
+            sql.AppendLine(" 0 AS FSUMSORT");
+            sql.AppendLine(" FROM T_STK_INVENTORY T1");
+            sql.AppendLine(" --组织");
+            sql.AppendLine(" LEFT JOIN T_ORG_Organizations TORG ON T1.FSTOCKORGID = TORG.FORGID");
+            sql.AppendLine(string.Format(" LEFT JOIN T_ORG_Organizations_L TORGL ON TORG.FORGID = TORGL.FORGID AND TORGL.FLOCALEID = {0} ", Context.UserLocale.LCID.ToString()));
+            sql.AppendLine(" --物料");
+            sql.AppendLine(" LEFT JOIN T_BD_MATERIAL TM ON T1.FMATERIALID = TM.FMATERIALID");
+            sql.AppendLine(string.Format(" LEFT JOIN T_BD_MATERIAL_L TML ON TM.FMATERIALID = TML.FMATERIALID AND TML.FLOCALEID = {0} ", Context.UserLocale.LCID.ToString()));
+            sql.AppendLine(" LEFT JOIN T_BD_MATERIALBASE TMB ON TML.FMATERIALID = TMB.FMATERIALID");
+            sql.AppendLine(" --物料类别");
+            sql.AppendLine(" LEFT JOIN T_BD_MATERIALCATEGORY TMC ON TMB.FCATEGORYID = TMC.FCATEGORYID");
+            sql.AppendLine(string.Format(" LEFT JOIN T_BD_MATERIALCATEGORY_L TMCL ON TMB.FCATEGORYID = TMCL.FCATEGORYID AND TMCL.FLOCALEID = {0} ", Context.UserLocale.LCID.ToString()));
+            sql.AppendLine(" --仓库");
+            sql.AppendLine(" LEFT JOIN t_BD_Stock TBS ON TBS.FSTOCKID=T1.FSTOCKID");
+            sql.AppendLine(string.Format(" LEFT JOIN t_BD_Stock_L TBSL ON TBSL.FSTOCKID=T1.FSTOCKID AND TBSL.FLOCALEID = {0} ", Context.UserLocale.LCID.ToString()));
+            sql.AppendLine(" --单位");
+            sql.AppendLine(" LEFT JOIN t_BD_Unit TU ON TU.FUNITID=T1.FSTOCKUNITID --单位表 获取精度 ");
+            sql.AppendLine(string.Format(" LEFT JOIN t_BD_Unit_L TBU ON TBU.FUNITID=T1.FSTOCKUNITID  AND  TBU.FLOCALEID={0} ", Context.UserLocale.LCID.ToString()));
+            sql.AppendLine(" LEFT JOIN T_BD_UNITCONVERTRATE TBUC ON TBUC.FUNITID = TU.FUNITID AND TBUC.FDESTUNITID = TMB.FBASEUNITID AND (TBUC.FMATERIALID = TM.FMASTERID OR (TBUC.FMATERIALID = 0 AND NOT EXISTS (SELECT 1 FROM T_BD_UNITCONVERTRATE X WHERE X.FUNITID = TU.FUNITID AND X.FDESTUNITID = TMB.FBASEUNITID AND X.FMATERIALID = TM.FMASTERID)))  --基本计量单位换算成库存计量单位");
 
-            stringBuilder.AppendLine(" LEFT JOIN T_META_FORMENUMITEM TMFI ON TMFI.FVALUE = TBS.FSTOCKPROPERTY  ");
-            stringBuilder.AppendLine(string.Format(" LEFT JOIN T_META_FORMENUMITEM_L TMFIL ON TMFIL.FENUMID = TMFI.FENUMID AND TMFIL.FLOCALEID={0} ", Context.UserLocale.LCID.ToString()));
-            stringBuilder.AppendLine(ResManager.LoadKDString(" INNER JOIN T_META_FORMENUM_L TMFL ON TMFL.FNAME = '仓库属性' AND TMFI.FID = TMFL.FID ", "016003000000372", ResSubSystem));
-            stringBuilder.AppendLine(string.Format(" WHERE 1=1 {0} {1}", GetWhere(filter), getAdvancedWhere(filter)));//方案过滤
+            sql.AppendLine(" LEFT JOIN T_META_FORMENUMITEM TMFI ON TMFI.FVALUE = TBS.FSTOCKPROPERTY  ");
+            sql.AppendLine(string.Format(" LEFT JOIN T_META_FORMENUMITEM_L TMFIL ON TMFIL.FENUMID = TMFI.FENUMID AND TMFIL.FLOCALEID={0} ", Context.UserLocale.LCID.ToString()));
+            sql.AppendLine(ResManager.LoadKDString(" INNER JOIN T_META_FORMENUM_L TMFL ON TMFL.FNAME = '仓库属性' AND TMFI.FID = TMFL.FID ", "016003000000372", ResSubSystem));
+            sql.AppendLine(string.Format(" WHERE 1=1 {0} {1}", GetWhere(filter), getAdvancedWhere(filter)));//方案过滤
 
             /*单据过滤*/
             DynamicObject customFilter = filter.FilterParameter.CustomFilter;
@@ -239,67 +239,67 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                     switch (customFilter["SummaryBasis"].ToString().ToUpper())
                     {
                         case "1":
-                            stringBuilder.AppendLine(string.Format(" UPDATE {0} SET FORDER = FMATERIALID", tmpRptTbl));
-                            stringBuilder.AppendLine(string.Format(" INSERT INTO {0}", tmpRptTbl));
-                            stringBuilder.AppendLine(" (FID,FORGID, FORGNAME,FMATERIALID,FMATERIALNO,FMATERIALNAME,FMATERIALMODEL,FMATERIALTYPEID, ");
-                            stringBuilder.AppendLine(" FMATERIALTYPENAME,FSTOCKID,FSTOCKNAME, FSTOCKPROPERTY, FUNTIID,FSTOCKUNITNAME,FQTY,FPRICE,FAMOUNT,");
-                            stringBuilder.AppendLine(" FPriceDecimal,FAmountDecimal,FQtyDecimal,FORDER,FSUMSORT)");
-                            stringBuilder.AppendLine(string.Format(" SELECT 999999999 AS FID, FORGID, CONCAT(FMATERIALNAME, '（{0}）') AS FORGNAME, ", ResManager.LoadKDString("小计", "016003000000711", ResSubSystem)));
-                            stringBuilder.AppendLine(" FMATERIALID, FMATERIALNO, FMATERIALNAME, FMATERIALMODEL, ");
-                            stringBuilder.AppendLine(" FMATERIALTYPEID, FMATERIALTYPENAME, ");
-                            stringBuilder.AppendLine(" 0 AS FSTOCKID,'' AS FSTOCKNAME, '' AS FSTOCKPROPERTY, FUNTIID, FSTOCKUNITNAME, ");
-                            stringBuilder.AppendLine(" SUM(FQTY) AS FQTY, ");
-                            stringBuilder.AppendLine(" SUM(FPRICE) AS FPRICE, ");
-                            stringBuilder.AppendLine(" SUM(FAMOUNT) AS FAMOUNT, ");
-                            stringBuilder.AppendLine(" MAX(FPriceDecimal) AS FPriceDecimal,");
-                            stringBuilder.AppendLine(" MAX(FAmountDecimal) AS FAmountDecimal, ");
-                            stringBuilder.AppendLine(" MAX(FQtyDecimal) AS FQtyDecimal,");
-                            stringBuilder.AppendLine(" 'ZZZZZZZZZZ' AS FORDER, 100 AS FSUMSORT");
-                            stringBuilder.AppendLine(string.Format(" FROM {0}", tmpRptTbl));//从临时表更新数据
-                            stringBuilder.AppendLine(" GROUP BY FORGID, FORGNAME, FMATERIALID, FMATERIALNO, FMATERIALNAME, FMATERIALMODEL,");
-                            stringBuilder.AppendLine(" FMATERIALTYPEID, FMATERIALTYPENAME, FUNTIID, FSTOCKUNITNAME");
+                            sql.AppendLine(string.Format(" UPDATE {0} SET FORDER = FMATERIALID", tmpRptTbl));
+                            sql.AppendLine(string.Format(" INSERT INTO {0}", tmpRptTbl));
+                            sql.AppendLine(" (FID,FORGID, FORGNAME,FMATERIALID,FMATERIALNO,FMATERIALNAME,FMATERIALMODEL,FMATERIALTYPEID, ");
+                            sql.AppendLine(" FMATERIALTYPENAME,FSTOCKID,FSTOCKNAME, FSTOCKPROPERTY, FUNTIID,FSTOCKUNITNAME,FQTY,FPRICE,FAMOUNT,");
+                            sql.AppendLine(" FPriceDecimal,FAmountDecimal,FQtyDecimal,FORDER,FSUMSORT)");
+                            sql.AppendLine(string.Format(" SELECT 999999999 AS FID, FORGID, CONCAT(FMATERIALNAME, '（{0}）') AS FORGNAME, ", ResManager.LoadKDString("小计", "016003000000711", ResSubSystem)));
+                            sql.AppendLine(" FMATERIALID, FMATERIALNO, FMATERIALNAME, FMATERIALMODEL, ");
+                            sql.AppendLine(" FMATERIALTYPEID, FMATERIALTYPENAME, ");
+                            sql.AppendLine(" 0 AS FSTOCKID,'' AS FSTOCKNAME, '' AS FSTOCKPROPERTY, FUNTIID, FSTOCKUNITNAME, ");
+                            sql.AppendLine(" SUM(FQTY) AS FQTY, ");
+                            sql.AppendLine(" SUM(FPRICE) AS FPRICE, ");
+                            sql.AppendLine(" SUM(FAMOUNT) AS FAMOUNT, ");
+                            sql.AppendLine(" MAX(FPriceDecimal) AS FPriceDecimal,");
+                            sql.AppendLine(" MAX(FAmountDecimal) AS FAmountDecimal, ");
+                            sql.AppendLine(" MAX(FQtyDecimal) AS FQtyDecimal,");
+                            sql.AppendLine(" 'ZZZZZZZZZZ' AS FORDER, 100 AS FSUMSORT");
+                            sql.AppendLine(string.Format(" FROM {0}", tmpRptTbl));//从临时表更新数据
+                            sql.AppendLine(" GROUP BY FORGID, FORGNAME, FMATERIALID, FMATERIALNO, FMATERIALNAME, FMATERIALMODEL,");
+                            sql.AppendLine(" FMATERIALTYPEID, FMATERIALTYPENAME, FUNTIID, FSTOCKUNITNAME");
                             orderBy = "";
                             break;
                         default: break;
                     }
 
                     //更新第1级合计信息为：XXX（合计）=====按照组织维度
-                    stringBuilder.AppendLine(string.Format(" INSERT INTO {0}", tmpRptTbl));
-                    stringBuilder.AppendLine(" (FID,FORGID, FORGNAME,FMATERIALID,FMATERIALNO,FMATERIALNAME,FMATERIALMODEL,FMATERIALTYPEID, ");
-                    stringBuilder.AppendLine(" FMATERIALTYPENAME,FSTOCKID,FSTOCKNAME,FSTOCKPROPERTY, FUNTIID,FSTOCKUNITNAME,FQTY,FPRICE,FAMOUNT,");
-                    stringBuilder.AppendLine(" FPriceDecimal,FAmountDecimal,FQtyDecimal,FORDER,FSUMSORT)");
-                    stringBuilder.AppendLine(string.Format(" SELECT 999999999 AS FID, FORGID, CONCAT(FORGNAME, '（{0}）') AS FORGNAME, ", "合计"));
-                    stringBuilder.AppendLine(" 999999999 AS FMATERIALID, '' AS FMATERIALNO, '' AS FMATERIALNAME, '' AS FMATERIALMODEL,");
-                    stringBuilder.AppendLine(" 999999999 AS FMATERIALTYPEID, '' AS FMATERIALTYPENAME, ");
-                    stringBuilder.AppendLine(" 0 AS FSTOCKID,'' AS FSTOCKNAME, '' AS FSTOCKPROPERTY, 0 AS FUNTIID, '' AS FSTOCKUNITNAME, ");
-                    stringBuilder.AppendLine(" SUM(FQTY) AS FQTY, ");
-                    stringBuilder.AppendLine(" SUM(FPRICE) AS FPRICE, ");
-                    stringBuilder.AppendLine(" SUM(FAMOUNT) AS FAMOUNT, ");
-                    stringBuilder.AppendLine(" MAX(FPriceDecimal) AS FPriceDecimal,");
-                    stringBuilder.AppendLine(" MAX(FAmountDecimal) AS FAmountDecimal, ");
-                    stringBuilder.AppendLine(" MAX(FQtyDecimal) AS FQtyDecimal,");
-                    stringBuilder.AppendLine(" 'ZZZZZZZZZZ' AS FORDER, 101 AS FSUMSORT");
-                    stringBuilder.AppendLine(string.Format(" FROM {0}", tmpRptTbl));
-                    stringBuilder.AppendLine(" WHERE FSUMSORT = 0");
-                    stringBuilder.AppendLine(" GROUP BY FORGID, FORGNAME");
+                    sql.AppendLine(string.Format(" INSERT INTO {0}", tmpRptTbl));
+                    sql.AppendLine(" (FID,FORGID, FORGNAME,FMATERIALID,FMATERIALNO,FMATERIALNAME,FMATERIALMODEL,FMATERIALTYPEID, ");
+                    sql.AppendLine(" FMATERIALTYPENAME,FSTOCKID,FSTOCKNAME,FSTOCKPROPERTY, FUNTIID,FSTOCKUNITNAME,FQTY,FPRICE,FAMOUNT,");
+                    sql.AppendLine(" FPriceDecimal,FAmountDecimal,FQtyDecimal,FORDER,FSUMSORT)");
+                    sql.AppendLine(string.Format(" SELECT 999999999 AS FID, FORGID, CONCAT(FORGNAME, '（{0}）') AS FORGNAME, ", "合计"));
+                    sql.AppendLine(" 999999999 AS FMATERIALID, '' AS FMATERIALNO, '' AS FMATERIALNAME, '' AS FMATERIALMODEL,");
+                    sql.AppendLine(" 999999999 AS FMATERIALTYPEID, '' AS FMATERIALTYPENAME, ");
+                    sql.AppendLine(" 0 AS FSTOCKID,'' AS FSTOCKNAME, '' AS FSTOCKPROPERTY, 0 AS FUNTIID, '' AS FSTOCKUNITNAME, ");
+                    sql.AppendLine(" SUM(FQTY) AS FQTY, ");
+                    sql.AppendLine(" SUM(FPRICE) AS FPRICE, ");
+                    sql.AppendLine(" SUM(FAMOUNT) AS FAMOUNT, ");
+                    sql.AppendLine(" MAX(FPriceDecimal) AS FPriceDecimal,");
+                    sql.AppendLine(" MAX(FAmountDecimal) AS FAmountDecimal, ");
+                    sql.AppendLine(" MAX(FQtyDecimal) AS FQtyDecimal,");
+                    sql.AppendLine(" 'ZZZZZZZZZZ' AS FORDER, 101 AS FSUMSORT");
+                    sql.AppendLine(string.Format(" FROM {0}", tmpRptTbl));
+                    sql.AppendLine(" WHERE FSUMSORT = 0");
+                    sql.AppendLine(" GROUP BY FORGID, FORGNAME");
                     //更新第2级合计信息为：总计
-                    stringBuilder.AppendLine(string.Format(" INSERT INTO {0}", tmpRptTbl));
-                    stringBuilder.AppendLine(" (FID,FORGID,FORGNAME,FMATERIALID,FMATERIALNO,FMATERIALNAME,FMATERIALMODEL,FMATERIALTYPEID, ");
-                    stringBuilder.AppendLine(" FMATERIALTYPENAME,FSTOCKID,FSTOCKNAME,FSTOCKPROPERTY, FUNTIID,FSTOCKUNITNAME,FQTY,FPRICE,FAMOUNT,");
-                    stringBuilder.AppendLine(" FPriceDecimal,FAmountDecimal,FQtyDecimal,FORDER,FSUMSORT)");
-                    stringBuilder.AppendLine(string.Format(" SELECT 999999999 AS FID, 999999999 AS FORGID, '{0}' AS FORGNAME, ", "总计"));
-                    stringBuilder.AppendLine(" 999999999 AS FMATERIALID, '' AS FMATERIALNO, '' AS FMATERIALNAME, '' AS FMATERIALMODEL,");
-                    stringBuilder.AppendLine(" 999999999 AS FMATERIALTYPEID, '' AS FMATERIALTYPENAME, ");
-                    stringBuilder.AppendLine(" 0 AS FSTOCKID,'' AS FSTOCKNAME, '' AS FSTOCKPROPERTY, 0 AS FUNTIID, '' AS FSTOCKUNITNAME, ");
-                    stringBuilder.AppendLine(" SUM(FQTY) AS FQTY, ");
-                    stringBuilder.AppendLine(" SUM(FPRICE) AS FPRICE, ");
-                    stringBuilder.AppendLine(" SUM(FAMOUNT) AS FAMOUNT, ");
-                    stringBuilder.AppendLine(" MAX(FPriceDecimal) AS FPriceDecimal,");
-                    stringBuilder.AppendLine(" MAX(FAmountDecimal) AS FAmountDecimal, ");
-                    stringBuilder.AppendLine(" MAX(FQtyDecimal) AS FQtyDecimal,");
-                    stringBuilder.AppendLine(" 'ZZZZZZZZZZ' AS FORDER, 102 AS FSUMSORT");
-                    stringBuilder.AppendLine(string.Format(" FROM {0}", tmpRptTbl));
-                    stringBuilder.AppendLine(" WHERE FSUMSORT = 0");
+                    sql.AppendLine(string.Format(" INSERT INTO {0}", tmpRptTbl));
+                    sql.AppendLine(" (FID,FORGID,FORGNAME,FMATERIALID,FMATERIALNO,FMATERIALNAME,FMATERIALMODEL,FMATERIALTYPEID, ");
+                    sql.AppendLine(" FMATERIALTYPENAME,FSTOCKID,FSTOCKNAME,FSTOCKPROPERTY, FUNTIID,FSTOCKUNITNAME,FQTY,FPRICE,FAMOUNT,");
+                    sql.AppendLine(" FPriceDecimal,FAmountDecimal,FQtyDecimal,FORDER,FSUMSORT)");
+                    sql.AppendLine(string.Format(" SELECT 999999999 AS FID, 999999999 AS FORGID, '{0}' AS FORGNAME, ", "总计"));
+                    sql.AppendLine(" 999999999 AS FMATERIALID, '' AS FMATERIALNO, '' AS FMATERIALNAME, '' AS FMATERIALMODEL,");
+                    sql.AppendLine(" 999999999 AS FMATERIALTYPEID, '' AS FMATERIALTYPENAME, ");
+                    sql.AppendLine(" 0 AS FSTOCKID,'' AS FSTOCKNAME, '' AS FSTOCKPROPERTY, 0 AS FUNTIID, '' AS FSTOCKUNITNAME, ");
+                    sql.AppendLine(" SUM(FQTY) AS FQTY, ");
+                    sql.AppendLine(" SUM(FPRICE) AS FPRICE, ");
+                    sql.AppendLine(" SUM(FAMOUNT) AS FAMOUNT, ");
+                    sql.AppendLine(" MAX(FPriceDecimal) AS FPriceDecimal,");
+                    sql.AppendLine(" MAX(FAmountDecimal) AS FAmountDecimal, ");
+                    sql.AppendLine(" MAX(FQtyDecimal) AS FQtyDecimal,");
+                    sql.AppendLine(" 'ZZZZZZZZZZ' AS FORDER, 102 AS FSUMSORT");
+                    sql.AppendLine(string.Format(" FROM {0}", tmpRptTbl));
+                    sql.AppendLine(" WHERE FSUMSORT = 0");
                 }
             }
 
@@ -307,21 +307,21 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
 
             KSQL_SEQ = string.Format("ROW_NUMBER() OVER(ORDER BY {0} ) FIDENTITYID", sumOrderby);
             //插入报表临时表的最终结果集
-            stringBuilder.AppendLine(" SELECT FID,FORGID,FORGNAME,FMATERIALID,FMATERIALNO,FMATERIALNAME,FMATERIALMODEL,FMATERIALTYPEID, ");
-            stringBuilder.AppendLine(" FMATERIALTYPENAME,FSTOCKID,FSTOCKNAME,FSTOCKPROPERTY,FUNTIID,FSTOCKUNITNAME,FQTY,FPRICE,FAMOUNT,");
-            stringBuilder.AppendLine(" FPriceDecimal,FAmountDecimal,FQtyDecimal,FORDER,FSUMSORT ");
-            stringBuilder.AppendLine(string.Format(" , {2} INTO {0} FROM {1}", tableName, tmpRptTbl, KSQL_SEQ));
+            sql.AppendLine(" SELECT FID,FORGID,FORGNAME,FMATERIALID,FMATERIALNO,FMATERIALNAME,FMATERIALMODEL,FMATERIALTYPEID, ");
+            sql.AppendLine(" FMATERIALTYPENAME,FSTOCKID,FSTOCKNAME,FSTOCKPROPERTY,FUNTIID,FSTOCKUNITNAME,FQTY,FPRICE,FAMOUNT,");
+            sql.AppendLine(" FPriceDecimal,FAmountDecimal,FQtyDecimal,FORDER,FSUMSORT ");
+            sql.AppendLine(string.Format(" , {2} INTO {0} FROM {1}", tableName, tmpRptTbl, KSQL_SEQ));
 
             /*只汇总显示*/
             if (customFilter["OnlyShowSummary"].ToString().ToUpper() == "TRUE")//1
             {
-                stringBuilder.AppendLine(" WHERE FSUMSORT IN (100,101,102)");
+                sql.AppendLine(" WHERE FSUMSORT IN (100,101,102)");
             }
-            stringBuilder.AppendLine(string.Format(" {0}", orderBy));
+            sql.AppendLine(string.Format(" {0}", orderBy));
             //清空临时表数据
-            stringBuilder.AppendLine(string.Format(" TRUNCATE TABLE {0} ", tmpRptTbl));
+            sql.AppendLine(string.Format(" TRUNCATE TABLE {0} ", tmpRptTbl));
 
-            return stringBuilder.ToString();
+            return sql.ToString();
         }
 
         /// <summary>
@@ -331,37 +331,37 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         /// <returns></returns>
         private string GetWhere(IRptParams filter)
         {
-            StringBuilder stringBuilder = new StringBuilder();
+            StringBuilder where = new StringBuilder();
             DynamicObject customFilter = filter.FilterParameter.CustomFilter;
             if (GetDataByKey(customFilter, "StockOrgId").Length > 0)
             {
-                stringBuilder.AppendLine(string.Format(" AND T1.FSTOCKORGID IN ({0})", ToIdList(customFilter["StockOrgId"])));
+                where.AppendLine(string.Format(" AND T1.FSTOCKORGID IN ({0})", ToIdList(customFilter["StockOrgId"])));
             }
             else
             {
-                stringBuilder.AppendLine(" AND 1<>1");
+                where.AppendLine(" AND 1<>1");
             }
             if (customFilter["BeginMaterialId_id"].ToString()!="0")
             {
             //物料起始编码
-                stringBuilder.AppendLine(string.Format(" AND TM.FNUMBER >= '{0}'", ((DynamicObject)customFilter["BeginMaterialId"])["Number"].ToString().Replace("'", "''")));
+                where.AppendLine(string.Format(" AND TM.FNUMBER >= '{0}'", ((DynamicObject)customFilter["BeginMaterialId"])["Number"].ToString().Replace("'", "''")));
             }     
             if (customFilter["EndMaterialId_id"].ToString() != "0")
             {
                 //物料截止编码
-                stringBuilder.AppendLine(string.Format(" AND TM.FNUMBER <= '{0}'", ((DynamicObject)customFilter["EndMaterialId"])["Number"].ToString().Replace("'", "''")));
+                where.AppendLine(string.Format(" AND TM.FNUMBER <= '{0}'", ((DynamicObject)customFilter["EndMaterialId"])["Number"].ToString().Replace("'", "''")));
             }
             if (customFilter["BeginStockId_id"].ToString() != "0")
             {
                 //仓库起始编码
-                stringBuilder.AppendLine(string.Format(" AND TBS.FNUMBER >= '{0}'", ((DynamicObject)customFilter["BeginStockId"])["Number"].ToString().Replace("'", "''")));
+                where.AppendLine(string.Format(" AND TBS.FNUMBER >= '{0}'", ((DynamicObject)customFilter["BeginStockId"])["Number"].ToString().Replace("'", "''")));
             }
             if (customFilter["EndStockId_id"].ToString() != "0")
             {
                 //仓库截止编码
-                stringBuilder.AppendLine(string.Format(" AND TBS.FNUMBER <= '{0}'", ((DynamicObject)customFilter["EndStockId"])["Number"].ToString().Replace("'", "''")));
+                where.AppendLine(string.Format(" AND TBS.FNUMBER <= '{0}'", ((DynamicObject)customFilter["EndStockId"])["Number"].ToString().Replace("'", "''")));
             }
-            return stringBuilder.ToString();
+            return where.ToString();
         }
 
         /// <summary>
@@ -418,59 +418,59 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
         /// <returns></returns>
         private string getPrice(IRptParams filter)
         {
-           StringBuilder stringBuilder = new StringBuilder();
+           StringBuilder sql = new StringBuilder();
            DynamicObject customFilter = filter.FilterParameter.CustomFilter;
            if (GetDataByKey(customFilter, "PriceSource").Length > 0 && GetDataByKey(customFilter, "StockOrgId").Length > 0)
             {
                 switch (customFilter["PriceSource"].ToString().ToUpper())
                 {
                     case "1"://按核算组织批次出库
-                        stringBuilder.AppendLine(string.Format(" AND T1.FSTOCKORGID = {0}", ToIdList(customFilter["StockOrgId"])));
+                        sql.AppendLine(string.Format(" AND T1.FSTOCKORGID = {0}", ToIdList(customFilter["StockOrgId"])));
                         break;
                     case "2"://按核算组织期初
-                        stringBuilder.AppendLine(string.Format(" AND T1.FSTOCKORGID = {0}", ToIdList(customFilter["StockOrgId"])));
+                        sql.AppendLine(string.Format(" AND T1.FSTOCKORGID = {0}", ToIdList(customFilter["StockOrgId"])));
                         break;
                     case "3"://按核算组织期初汇总
-                        stringBuilder.AppendLine("LEFT JOIN");
-                        stringBuilder.AppendLine("(");
-                        stringBuilder.AppendLine("SELECT NEWID() AS FGUID,CASE WHEN SUM(ISNULL(THIB.FQTY,0))=0 THEN 0 ELSE SUM(THIB.FAMOUNT)/SUM(THIB.FQTY) END AS FIOPRICE, ");
-                        stringBuilder.AppendLine("TM.FMASTERID AS FMATERIALID ");
-                        stringBuilder.AppendLine("FROM T_HS_STOCKDIMENSION THS "); 
-                        stringBuilder.AppendLine("INNER JOIN T_HS_INIVBALANCE THIB ON THS.FENTRYID=THIB.FDIMEENTRYID AND THIB.FISBEGIN='0' ");
-                        stringBuilder.AppendLine("INNER JOIN T_HS_OUTACCTG THO ON THIB.FID=THO.FID "); 
-                        stringBuilder.AppendLine(string.Format("LEFT JOIN T_BD_MATERIAL TM ON THS.FMASTERID=TM.FMASTERID AND TM.FUSEORGID={0}",ToIdList(customFilter["StockOrgId"])));
-                        stringBuilder.AppendLine(string.Format("LEFT JOIN T_BD_LOTMASTER TBLM ON ISNULL(THS.FLOT,0)=TBLM.FMASTERID AND TBLM.FUSEORGID={0}", ToIdList(customFilter["StockOrgId"])));
-                        stringBuilder.AppendLine("INNER JOIN ");
-                        stringBuilder.AppendLine("(");
-                        stringBuilder.AppendLine("    SELECT TBK.FACCTSYSTEMID,TBK.FMAINORGID,AP.FYEAR,AP.FPERIOD, 1 AS FSTOCKORGID,GETDATE() AS FBEGINDATE ");
-                        stringBuilder.AppendLine("    FROM T_BD_ACCOUNTCALENDAR AC ");
-                        stringBuilder.AppendLine("    INNER JOIN T_BD_ACCOUNTPERIOD AP ON AC.FID=AP.FID ");
-                        stringBuilder.AppendLine("    INNER JOIN ");
-                        stringBuilder.AppendLine("    ( ");
-                        stringBuilder.AppendLine("        SELECT BOOK.FBOOKID,BOOK.FPERIODID,TAS.FACCTSYSTEMID,TAS.FMAINORGID ");
-                        stringBuilder.AppendLine("        FROM T_BD_ACCOUNTBOOK BOOK ");
-                        stringBuilder.AppendLine("        INNER JOIN ");
-                        stringBuilder.AppendLine("        ( ");
-                        stringBuilder.AppendLine("            SELECT TOAE.FACCTSYSTEMID,TOAE.FMAINORGID,TOAE.FFORBIDORID ");
-                        stringBuilder.AppendLine("            FROM T_ORG_ACCTSYSENTRY TOAE ");
-                        stringBuilder.AppendLine("            INNER JOIN T_ORG_ACCOUNTSYSTEM TOA ON TOAE.FACCTSYSTEMID=TOA.FACCTSYSTEMID ");
-                        stringBuilder.AppendLine("            LEFT JOIN T_ORG_ACCTSYSDETAIL TOAD ON TOAE.FENTRYID=TOAD.FENTRYID ");
-                        stringBuilder.AppendLine(string.Format("            WHERE TOA.FISDEFAULT=1 AND TOAD.FSUBORGID={0}",ToIdList(customFilter["StockOrgId"])));
-                        stringBuilder.AppendLine("        )");
-                        stringBuilder.AppendLine("        TAS ON BOOK.FACCTSYSTEMID=TAS.FACCTSYSTEMID AND BOOK.FACCOUNTORGID=TAS.FMAINORGID ");
-                        stringBuilder.AppendLine("        AND TAS.FFORBIDORID=0 AND BOOK.FFORBIDDERID=0 AND BOOK.FBOOKTYPE=1 ");
-                        stringBuilder.AppendLine("    ) ");
-                        stringBuilder.AppendLine("    TBK ON AC.FID=TBK.FPERIODID ");
-                        stringBuilder.AppendLine("    AND AP.FPERIODSTARTDATE<=GETDATE() AND AP.FPERIODENDDATE>=GETDATE()");
-                        stringBuilder.AppendLine(") TAC ON THO.FACCTGSYSID=TAC.FACCTSYSTEMID AND THO.FACCTGORGID=TAC.FMAINORGID AND THO.FYEAR=TAC.FYEAR AND THO.FPERIOD=TAC.FPERIOD");
-                        stringBuilder.AppendLine("GROUP BY TM.FMASTERID " );
-                        stringBuilder.AppendLine(") TP ON TP.FMASTERID = T1.FMATERIALID");
+                        sql.AppendLine("LEFT JOIN");
+                        sql.AppendLine("(");
+                        sql.AppendLine("SELECT NEWID() AS FGUID,CASE WHEN SUM(ISNULL(THIB.FQTY,0))=0 THEN 0 ELSE SUM(THIB.FAMOUNT)/SUM(THIB.FQTY) END AS FIOPRICE, ");
+                        sql.AppendLine("TM.FMASTERID AS FMATERIALID ");
+                        sql.AppendLine("FROM T_HS_STOCKDIMENSION THS "); 
+                        sql.AppendLine("INNER JOIN T_HS_INIVBALANCE THIB ON THS.FENTRYID=THIB.FDIMEENTRYID AND THIB.FISBEGIN='0' ");
+                        sql.AppendLine("INNER JOIN T_HS_OUTACCTG THO ON THIB.FID=THO.FID "); 
+                        sql.AppendLine(string.Format("LEFT JOIN T_BD_MATERIAL TM ON THS.FMASTERID=TM.FMASTERID AND TM.FUSEORGID={0}",ToIdList(customFilter["StockOrgId"])));
+                        sql.AppendLine(string.Format("LEFT JOIN T_BD_LOTMASTER TBLM ON ISNULL(THS.FLOT,0)=TBLM.FMASTERID AND TBLM.FUSEORGID={0}", ToIdList(customFilter["StockOrgId"])));
+                        sql.AppendLine("INNER JOIN ");
+                        sql.AppendLine("(");
+                        sql.AppendLine("    SELECT TBK.FACCTSYSTEMID,TBK.FMAINORGID,AP.FYEAR,AP.FPERIOD, 1 AS FSTOCKORGID,GETDATE() AS FBEGINDATE ");
+                        sql.AppendLine("    FROM T_BD_ACCOUNTCALENDAR AC ");
+                        sql.AppendLine("    INNER JOIN T_BD_ACCOUNTPERIOD AP ON AC.FID=AP.FID ");
+                        sql.AppendLine("    INNER JOIN ");
+                        sql.AppendLine("    ( ");
+                        sql.AppendLine("        SELECT BOOK.FBOOKID,BOOK.FPERIODID,TAS.FACCTSYSTEMID,TAS.FMAINORGID ");
+                        sql.AppendLine("        FROM T_BD_ACCOUNTBOOK BOOK ");
+                        sql.AppendLine("        INNER JOIN ");
+                        sql.AppendLine("        ( ");
+                        sql.AppendLine("            SELECT TOAE.FACCTSYSTEMID,TOAE.FMAINORGID,TOAE.FFORBIDORID ");
+                        sql.AppendLine("            FROM T_ORG_ACCTSYSENTRY TOAE ");
+                        sql.AppendLine("            INNER JOIN T_ORG_ACCOUNTSYSTEM TOA ON TOAE.FACCTSYSTEMID=TOA.FACCTSYSTEMID ");
+                        sql.AppendLine("            LEFT JOIN T_ORG_ACCTSYSDETAIL TOAD ON TOAE.FENTRYID=TOAD.FENTRYID ");
+                        sql.AppendLine(string.Format("            WHERE TOA.FISDEFAULT=1 AND TOAD.FSUBORGID={0}",ToIdList(customFilter["StockOrgId"])));
+                        sql.AppendLine("        )");
+                        sql.AppendLine("        TAS ON BOOK.FACCTSYSTEMID=TAS.FACCTSYSTEMID AND BOOK.FACCOUNTORGID=TAS.FMAINORGID ");
+                        sql.AppendLine("        AND TAS.FFORBIDORID=0 AND BOOK.FFORBIDDERID=0 AND BOOK.FBOOKTYPE=1 ");
+                        sql.AppendLine("    ) ");
+                        sql.AppendLine("    TBK ON AC.FID=TBK.FPERIODID ");
+                        sql.AppendLine("    AND AP.FPERIODSTARTDATE<=GETDATE() AND AP.FPERIODENDDATE>=GETDATE()");
+                        sql.AppendLine(") TAC ON THO.FACCTGSYSID=TAC.FACCTSYSTEMID AND THO.FACCTGORGID=TAC.FMAINORGID AND THO.FYEAR=TAC.FYEAR AND THO.FPERIOD=TAC.FPERIOD");
+                        sql.AppendLine("GROUP BY TM.FMASTERID " );
+                        sql.AppendLine(") TP ON TP.FMASTERID = T1.FMATERIALID");
                         break;
                     default: break;
                 }
             }
 
-            return stringBuilder.ToString();
+            return sql.ToString();
         }
 
         #endregion 报表生成 
