@@ -495,13 +495,13 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
                 rptHeader.AddChild("FMATERIALNAME", new LocaleValue(ResManager.LoadKDString("物料名称", "016053000000035", SubSystemType.SCM), Context.UserLocale.LCID));
                 rptHeader.AddChild("FMATERIALMODEL", new LocaleValue(ResManager.LoadKDString("规格型号", "016003000000046", SubSystemType.SCM), Context.UserLocale.LCID));
                 rptHeader.AddChild("FSTOREUNITNAME", new LocaleValue(ResManager.LoadKDString("单位(库存)", "016003000000225", SubSystemType.SCM), Context.UserLocale.LCID));
-                ListHeader num = rptHeader.AddChild();
-                num.Caption = new LocaleValue(ResManager.LoadKDString("数量", "016003000000227", SubSystemType.SCM), Context.UserLocale.LCID);
+                ListHeader qtyHeader = rptHeader.AddChild();
+                qtyHeader.Caption = new LocaleValue(ResManager.LoadKDString("数量", "016003000000227", SubSystemType.SCM), Context.UserLocale.LCID);
                 for (int i = 1; i <= DeptLength; i++)
                 {
                     // Captions are only positional. The real department names come from the head
                     // row inserted per organization.
-                    num.AddChild("FDpt" + i, new LocaleValue(ResManager.LoadKDString("部门" + i, "016003000000177", SubSystemType.SCM), Context.UserLocale.LCID));
+                    qtyHeader.AddChild("FDpt" + i, new LocaleValue(ResManager.LoadKDString("部门" + i, "016003000000177", SubSystemType.SCM), Context.UserLocale.LCID));
                 }
             }
             else 
