@@ -330,9 +330,9 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report {
             if (dyFilter[sFidldID] is DynamicObjectCollection) {
                 StringBuilder ids = new StringBuilder();
                 DynamicObjectCollection dks = (DynamicObjectCollection)dyFilter[sFidldID];
-                foreach (DynamicObject dynamicObject in dks) {
+                foreach (DynamicObject selectedItem in dks) {
 
-                    dy = dynamicObject[sFidldID] as DynamicObject;
+                    dy = selectedItem[sFidldID] as DynamicObject;
 
                     if (ids.Length != 0) {
                         ids.Append(",");
