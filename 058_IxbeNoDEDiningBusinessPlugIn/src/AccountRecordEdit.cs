@@ -172,19 +172,19 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             // 业务排序
             List<DynamicObject> list = (from q in entityDataObject orderby q.GetDynamicObjectItemValue<int>("seq", 0) select q).ToList<DynamicObject>();
             // 序列号直接排1234；不做类似BOM的修改规则排序
-            int num = 1;
-            foreach (DynamicObject dynamicObject in list)
+            int seqNo = 1;
+            foreach (DynamicObject sortedRow in list)
             {
-                var itemSeq = dynamicObject.GetDynamicObjectItemValue<string>("seq");
+                var itemSeq = sortedRow.GetDynamicObjectItemValue<string>("seq");
                 foreach (DynamicObject item in entityDataObject)
                 {
                     if (item.GetDynamicObjectItemValue<string>("seq") == itemSeq)
                     {
-                        item.SetDynamicObjectItemValue("Seq", num);
+                        item.SetDynamicObjectItemValue("Seq", seqNo);
                         break;
                     }
                 }
-                num++;
+                seqNo++;
             }
             // Model初始化完成
             this.View.Model.EndIniti();

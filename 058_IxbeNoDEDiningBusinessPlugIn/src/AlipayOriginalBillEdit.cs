@@ -28,10 +28,10 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         public override void EntityRowClick(EntityRowClickEventArgs e)
         {
             base.EntityRowClick(e);
-            DynamicObjectCollection dynamicObjectCollection = ((IDynamicFormModel)base.View.Model).DataObject["TALNOVEL_AlipayOriginalListEntity"] as DynamicObjectCollection;
-            if (dynamicObjectCollection != null)
+            DynamicObjectCollection statementRows = ((IDynamicFormModel)base.View.Model).DataObject["TALNOVEL_AlipayOriginalListEntity"] as DynamicObjectCollection;
+            if (statementRows != null)
             {
-                ((IDynamicFormModel)base.View.Model).SetValue("FPayNumber", dynamicObjectCollection.Count);
+                ((IDynamicFormModel)base.View.Model).SetValue("FPayNumber", statementRows.Count);
             }
            
         }

@@ -25,10 +25,10 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         /// </summary>
         private bool CheckOpResult(IOperationResult opResult)
         {
-            bool flag = false;
+            bool isSuccess = false;
             if (opResult.IsSuccess)
             {
-                flag = true;
+                isSuccess = true;
             }
             else
             {
@@ -57,7 +57,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 }
                 throw new Exception(sbFailResult.ToString());
             }
-            return flag;
+            return isSuccess;
         }
         /// <summary>
         /// After Save, the saved bills are submitted and then audited. Statuses: B is skipped for
@@ -77,10 +77,10 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             }
 
             // p[0] is taken as the primary key of each entity not yet in status C.
-            object[] array = (from p in e.DataEntitys
+            object[] billIds = (from p in e.DataEntitys
                               where p["DocumentStatus"].ToString() != "C"
                               select p[0]).ToArray<object>();
-            if (array.Length == 0)
+            if (billIds.Length == 0)
             {
                 return;
             }
@@ -95,7 +95,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 option.SetIgnoreInteractionFlag(true);
                 option.SetInteractionFlag(base.Option.GetInteractionFlag());
                 ISubmitService requiredService = Kingdee.BOS.App.ServiceHelper.GetService<ISubmitService>();
-                IOperationResult opResult = requiredService.Submit(base.Context, base.BusinessInfo, array, "Submit", option);
+                IOperationResult opResult = requiredService.Submit(base.Context, base.BusinessInfo, billIds, "Submit", option);
                 if (!this.CheckOpResult(opResult))
                 {
                     return;
@@ -107,7 +107,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             op.SetIgnoreInteractionFlag(true);
             op.SetInteractionFlag(base.Option.GetInteractionFlag());
             List<KeyValuePair<object, object>> ks = new List<KeyValuePair<object, object>>();
-            foreach (object id in array)
+            foreach (object id in billIds)
             {
                 // Each pk paired with an empty value is the form the status service takes here.
                 ks.Add(new KeyValuePair<object, object>(id, ""));
