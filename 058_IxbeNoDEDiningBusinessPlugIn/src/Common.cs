@@ -29,15 +29,15 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         /// </summary>
         public bool SetNoUniqe(IBillView View, BeforeUpdateValueEventArgs updE, BeforeF7SelectEventArgs f7E, string sEntity, string sFilterKey)
         {
-            bool flag = false;
+            bool isDuplicate = false;
             Entity entity = View.Model.BillBusinessInfo.GetEntity(sEntity);
             DynamicObjectCollection c = View.Model.GetEntityDataObject(entity);
             int EntryRowCount = View.Model.GetEntryRowCount(sEntity);
 
-            if (updE != null) flag = updEvent(EntryRowCount, updE, c);
+            if (updE != null) isDuplicate = updEvent(EntryRowCount, updE, c);
             else if (f7E != null) f7Event(EntryRowCount, f7E, c, sFilterKey);
 
-            return flag;
+            return isDuplicate;
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         /// <returns></returns>
         private bool updEvent(int rowCount, BeforeUpdateValueEventArgs updE, DynamicObjectCollection dbc)
         {
-            bool flag = false;
+            bool isDuplicate = false;
             string tNumber = "";
             Dictionary<int, string> d = new Dictionary<int, string>();
             var dynObj = updE.Value as DynamicObject;
@@ -74,11 +74,11 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             // Comparison is by the "Number" property, not by Id.
             if (tmpNumber.Length > 0 && d.ContainsValue(tmpNumber))
             {
-                flag = true;
+                isDuplicate = true;
             }
             d.Clear();
 
-            return flag;
+            return isDuplicate;
 
         }
 

@@ -109,8 +109,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                         int FTMID = Convert.ToInt32(data[0]);
                         DateTime date = Convert.ToDateTime(data[1]);
                         string shopnumber = data[2];
-                        bool flag = DateChangeLogEditServiceHelper.Revise(this.Context, FTMID,date);
-                        if (flag ==true)
+                        bool isRevised = DateChangeLogEditServiceHelper.Revise(this.Context, FTMID,date);
+                        if (isRevised ==true)
                         {
                             string message = string.Format(@"组织【{0}】营业日期【{1}】更新数据成功！",shopnumber, date.ToShortDateString());
                             this.View.ShowMessage(message , MessageBoxType.Advise);

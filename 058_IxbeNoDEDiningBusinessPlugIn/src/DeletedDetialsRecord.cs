@@ -168,8 +168,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         {
             if (masterIDList.Count == 0) return;
             string select = "/*dialect*/ select COUNT(1) from SysColumns where name='FMasterId' and ID=Object_ID('POS_FoodCombine')";
-            var num = DBUtils.ExecuteScalar(Context, select, 0);
-            if (num <= 0) return;
+            var columnCount = DBUtils.ExecuteScalar(Context, select, 0);
+            if (columnCount <= 0) return;
 
             select = string.Format(@"SELECT FENTRYID FROM POS_FOODCOMBINE WHERE FMasterId IN ({0})", string.Join(",", masterIDList));
             var re = DBUtils.ExecuteDynamicObject(Context, select);
