@@ -272,7 +272,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         /// </summary>
         protected bool DateValidate(string sField, string eField, out string errorMsg)
         {
-            bool flag = true;
+            bool isValid = true;
             StringBuilder strSb = new StringBuilder();
 
             DateTime sTempDate = MFGBillUtil.GetValue<DateTime>(View.Model, sField);
@@ -280,11 +280,11 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             if (eTempDate != DateTime.MinValue && DateTime.Compare(sTempDate, eTempDate) > 0)
             {
                 strSb.AppendLine("创建开始日期必须小于或等于结束日期。");                
-                flag = false;
+                isValid = false;
             }
 
             errorMsg = strSb.ToString();
-            return flag;
+            return isValid;
         }
     }
 }

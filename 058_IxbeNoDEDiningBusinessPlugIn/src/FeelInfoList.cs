@@ -148,10 +148,10 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             FormGroup currGroup = this.ListView.OpenParameter.FormMetaData.BusinessInfo.GetForm().GetFormGroup(((Kingdee.BOS.Core.List.ITreeListModel)Model).CurrGroupId);
             object currGroupParentId = ((Kingdee.BOS.Core.List.ITreeListModel)Model).CurrGroupParentId;
             Kingdee.BOS.Orm.OperateOption operateOption = Kingdee.BOS.Orm.OperateOption.Create();
-            Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType dynamicObjectType = ((ILookUpField)currGroup.GroupField).RefFormDynamicObjectType;
+            Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType groupObjectType = ((ILookUpField)currGroup.GroupField).RefFormDynamicObjectType;
             // The confirmation text shows the number and name of the parent group, which is loaded
             // from currGroupParentId.
-            DynamicObject parentDyn = BusinessDataServiceHelper.LoadSingle(Context, currGroupParentId, dynamicObjectType, operateOption);
+            DynamicObject parentDyn = BusinessDataServiceHelper.LoadSingle(Context, currGroupParentId, groupObjectType, operateOption);
 
             string currGroupName = string.Format("({0}){1}", parentDyn[((ILookUpField)currGroup.GroupField).NumberProperty.PropertyName],
                                                                     parentDyn[((ILookUpField)currGroup.GroupField).NameProperty.PropertyName]);
