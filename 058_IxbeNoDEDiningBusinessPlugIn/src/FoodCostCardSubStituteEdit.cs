@@ -305,10 +305,10 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         public override void BeforeSave(BeforeSaveEventArgs e)
         {
             base.BeforeSave(e);
-            StringBuilder stringBuilder = new StringBuilder();
-            if (!this.CheckData(ref stringBuilder))
+            StringBuilder errorMsg = new StringBuilder();
+            if (!this.CheckData(ref errorMsg))
             {
-                this.View.ShowErrMessage(stringBuilder.ToString(), "", MessageBoxType.Notice);
+                this.View.ShowErrMessage(errorMsg.ToString(), "", MessageBoxType.Notice);
                 e.Cancel = true;
                 return;
             }

@@ -107,9 +107,9 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 //食品明细为空则不生成物料明细
                 if (dyOjbs == null || dyOjbs.Count == 0) { return; }
                 List<string> ListFoodKey = new List<string>();
-                foreach (DynamicObject dynamicObject in dyOjbs)
+                foreach (DynamicObject foodRow in dyOjbs)
                 {
-                    ListFoodKey.Add(dynamicObject["FFOODID_id"].ToString());
+                    ListFoodKey.Add(foodRow["FFOODID_id"].ToString());
                 }
                 DynamicObjectCollection FoodMaterialList = FoodDemageBillServiceHelper.getMaterialidByKey(Context, string.Join(",", ListFoodKey));
                 if (FoodMaterialList != null)
@@ -422,7 +422,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         /// <returns>口味对应的物料、单位及数量</returns>
         private DynamicObjectCollection GetFeelsMaterialByKey(Context ctx, string feelId)
         {
-            DynamicObjectCollection dynamicObjectCollection = null;
+            DynamicObjectCollection feelMaterials = null;
             var sql =
                 @"SELECT F.FID,FE.FMATERIALID,FE.FUnitID,FE.FUnitQTY,FE.FBaseUnitID,FE.FQty
                                         FROM POS_Feels F 
@@ -431,8 +431,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                                         where  F.FID = @FID AND F.FDOCUMENTSTATUS = 'C' AND F.FFORBIDSTATUS = 'A' ";
             // The flavour id is passed as a parameter; only audited, enabled flavours with enabled
             // materials are returned.
-            dynamicObjectCollection = DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, new SqlParam("@FID", KDDbType.String, feelId));
-            return dynamicObjectCollection;
+            feelMaterials = DBUtils.ExecuteDynamicObject(ctx, sql, null, null, CommandType.Text, new SqlParam("@FID", KDDbType.String, feelId));
+            return feelMaterials;
         }
 
         /// <summary>
@@ -443,8 +443,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         {
             var entity = (View as IDynamicFormView).BusinessInfo.GetEntity(EntityName);
             DynamicObjectCollection dyOjbs = this.Model.GetEntityDataObject(entity);
-            DynamicObjectType dynamicObjectType = entity.DynamicObjectType;
-            DynamicObjectCollection collection = new DynamicObjectCollection(dynamicObjectType, null);
+            DynamicObjectType rowType = entity.DynamicObjectType;
+            DynamicObjectCollection collection = new DynamicObjectCollection(rowType, null);
             foreach (var dy in dyOjbs)
             {
                 // Rows to remove are first collected and then removed, since removing from a
