@@ -66,8 +66,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         private DynamicObjectCollection GetBossReportUpType(Context ctx)
         {
             string sql = @"select * from  T_DE_BossReportUpDTS";
-            DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(ctx, sql);
-            return dynamicObjectCollection;
+            DynamicObjectCollection upTypes = DBUtils.ExecuteDynamicObject(ctx, sql);
+            return upTypes;
         }
         /// <summary>
         /// 工具栏按钮点击

@@ -187,27 +187,27 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 }
 
                 string productVersion = CommonServiceHelper.GetProductVersion(base.Context);
-                string[] array = productVersion.Split(new char[1]
+                string[] versionParts = productVersion.Split(new char[1]
                 {
                 '.'
                 });
-                if (array != null && array.Length > 2)
+                if (versionParts != null && versionParts.Length > 2)
                 {
-                    productVersion = $"{array[0]}.{array[1]}";
+                    productVersion = $"{versionParts[0]}.{versionParts[1]}";
                 }
 
                 string requestUrl = $"{PatchServer}PatchFile/Patch/Select?orgId={AppID}&cloudVer={productVersion}";
-                string text = HttpHelper.HttpGetString(requestUrl);
-                JObject jObject = JObject.Parse(text);
+                string response = HttpHelper.HttpGetString(requestUrl);
+                JObject jObject = JObject.Parse(response);
                 // The platform signals success with result == 1; any other value surfaces the raw
                 // response text as the error.
-                int num = Convert.ToInt32(jObject["result"].ToString());
-                if (num == 1)
+                int resultCode = Convert.ToInt32(jObject["result"].ToString());
+                if (resultCode == 1)
                 {
                     return JsonConvert.DeserializeObject<List<Sys_PatchInfo>>(jObject["data"].ToString());
                 }
 
-                throw new Exception(text);
+                throw new Exception(response);
             }
             catch (Exception ex)
             {
@@ -230,23 +230,23 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         {
             string fp = "";
             string fpn = "";
-            bool flag = false;
+            bool hasSelected = false;
             DynamicObjectCollection entityCollection = GetEntityCollection();
             foreach (DynamicObject item in entityCollection)
             {
                 if (Convert.ToBoolean(item["FSelected"]))
                 {
-                    if (flag)
+                    if (hasSelected)
                     {
                         View.ShowWarnningMessage("仅允许选择一个补丁发布！", "", MessageBoxOptions.OK);
                         return false;
                     }
-                    flag = true;
+                    hasSelected = true;
                     fp = item["FPatchNo"].ToString();
                     fpn = item["FPatchName"].ToString();
                 }
             }
-            if (!flag)
+            if (!hasSelected)
             {
                 View.ShowWarnningMessage("请选择发布的补丁！", "", MessageBoxOptions.OK);
                 return false;

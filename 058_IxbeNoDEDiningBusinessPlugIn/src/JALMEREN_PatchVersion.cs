@@ -84,8 +84,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             // For each shop, device (hostMac, hostIP) and program, the highest shopP_id picks the
             // latest version record. Rows without a match are excluded.
             string sql = $"\r\nSELECT spv.shopID, spv.shopName ,spv.Patch_no ,spv.implement_time ,sppv.patch_appid, sppv.patchVersion, sppv.upgradeTime from sys_shopPatchVer spv \r\nleft join\r\n(select shopId , Max(shopP_id)  shopP_id from  sys_PatchProgramVersion   group by shopId , hostMac, hostIP ,patch_appId) spp\r\non  spv.shopid = spp.shopid\r\nleft join \r\nsys_PatchProgramVersion sppv on spp.shopId = sppv.shopId and spp.shopP_id = sppv.shopP_id \r\nwhere sppv.shopp_Id is not null";
-            DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(base.Context, sql);
-            foreach (DynamicObject item in dynamicObjectCollection)
+            DynamicObjectCollection versionRows = DBUtils.ExecuteDynamicObject(base.Context, sql);
+            foreach (DynamicObject item in versionRows)
             {
                 // The numeric app id is shown when the platform gives no name for it or the lookup
                 // failed.
@@ -114,8 +114,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         {
             List<PatchAppInfo> appName = GetAppName();
             string sql = $"\r\nSELECT spv.shopID, spv.shopName ,spv.Patch_no ,spv.implement_time ,sppv.patch_appid, sppv.patchVersion, sppv.upgradeTime from sys_shopPatchVer spv \r\nleft join\r\n(select shopId , Max(p_id)  shopP_id from  sys_PatchProgramVersion   group by shopId , hostMac, hostIP ,patch_appId) spp\r\non  spv.shopid = spp.shopid\r\nleft join \r\nsys_PatchProgramVersion sppv on spp.shopId = sppv.shopId and spp.shopP_id = sppv.p_id \r\nwhere sppv.shopp_Id is null and sppv.p_id is not null";
-            DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(base.Context, sql);
-            foreach (DynamicObject item in dynamicObjectCollection)
+            DynamicObjectCollection versionRows = DBUtils.ExecuteDynamicObject(base.Context, sql);
+            foreach (DynamicObject item in versionRows)
             {
                 string value = Convert.ToInt32(item["patch_appid"]).ToString();
                 if (appName != null && appName.Count > 0 && appName.FirstOrDefault((PatchAppInfo x) => x.patch_Appid == Convert.ToInt32(item["patch_appid"])) != null)
@@ -151,16 +151,16 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 }
 
                 string requestUrl = $"{PatchServer}PatchFile/Patch/GetPatchAppIdAndName";
-                string text = HttpHelper.HttpGetString(requestUrl);
-                JObject jObject = JObject.Parse(text);
-                int num = Convert.ToInt32(jObject["result"].ToString());
-                if (num == 1)
+                string response = HttpHelper.HttpGetString(requestUrl);
+                JObject jObject = JObject.Parse(response);
+                int resultCode = Convert.ToInt32(jObject["result"].ToString());
+                if (resultCode == 1)
                 {
                     result = JsonConvert.DeserializeObject<List<PatchAppInfo>>(jObject["data"].ToString());
                     return result;
                 }
 
-                throw new Exception(@"获取应用程序APPID映射失败：" + text);
+                throw new Exception(@"获取应用程序APPID映射失败：" + response);
             }
             catch (Exception ex)
             {
