@@ -92,12 +92,12 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             if (entry != null)
             {
                 var rs = this.View.Model.GetEntityDataObject(entry);
-                var num = 0;
+                var rowNo = 0;
                 foreach (var row in rs)
                 {
                     // The counter goes up before any check, so the messages use 1-based row
                     // numbers that match the grid, incomplete rows included.
-                    num++;
+                    rowNo++;
                     var shopId = Convert.ToString(row["ShopId"]);
                     var appId = Convert.ToString(row["ShopAppID"]);
                     var appKey = Convert.ToString(row["AppKey"]);
@@ -117,12 +117,12 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                         }
                         if (!isok)
                         {
-                            sb.AppendLine(string.Format("第{0}行数据验证不通过", num));
+                            sb.AppendLine(string.Format("第{0}行数据验证不通过", rowNo));
                         }
                     }
                     else
                     {
-                        sb.AppendLine(string.Format("第{0}行数据未填充完整", num));
+                        sb.AppendLine(string.Format("第{0}行数据未填充完整", rowNo));
                     }
                 }
             }

@@ -42,7 +42,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         {
             //指定单据编号字段
             Field billNoField = validateContext.BusinessInfo.GetBillNoField();
-            DynamicObject dynamicObject = null;
+            DynamicObject bill = null;
 
             ValidationErrorInfo errorInfo = null;
 
@@ -50,9 +50,9 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
 
             {
                 //取一笔单据
-                dynamicObject = dataEntities[i].DataEntity;
-                string FormId = dynamicObject["FFormId"].ToString();
-                Int64 aId = Convert.ToInt64(dynamicObject["Id"]);
+                bill = dataEntities[i].DataEntity;
+                string FormId = bill["FFormId"].ToString();
+                Int64 aId = Convert.ToInt64(bill["Id"]);
                 bool isCheck = false;
                 string sql = "";
                 //查询对账记录单是否存在，如果已做对账，则不允许反审核
@@ -95,11 +95,11 @@ WHERE   a.FID = {0} ", aId);
                 if (isCheck)
                 {
                     errorInfo = new ValidationErrorInfo(
-                           dynamicObject[billNoField.PropertyName].ToString(),
+                           bill[billNoField.PropertyName].ToString(),
                            aId.ToString(), dataEntities[i].DataEntityIndex, dataEntities[i].RowIndex,
-                           aId.ToString(), "单据已对账并生成对账记录单,不允许反审核!", dynamicObject[billNoField.PropertyName].ToString(),
+                           aId.ToString(), "单据已对账并生成对账记录单,不允许反审核!", bill[billNoField.PropertyName].ToString(),
                            Kingdee.BOS.Core.Validation.ErrorLevel.SimpleWarning);
-                    validateContext.AddError(dynamicObject, errorInfo);
+                    validateContext.AddError(bill, errorInfo);
                 }
 
             }
