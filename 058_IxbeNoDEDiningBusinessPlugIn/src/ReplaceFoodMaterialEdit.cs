@@ -358,8 +358,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             // Saving new versions requires a control policy for cost cards that was created by the
             // selected org. Without it nothing is saved and the message builder stays empty.
             string sql = $"SELECT 1 FROM T_ORG_BDCtrlPolicy WHERE FBaseDataTypeId = 'DE_TALNOVEL_FoodMaterialList' AND FCREATEORGID = {orgId}";
-            int num = DBUtils.ExecuteScalar<int>(this.Context, sql, 0, new SqlParam[0]);
-            if (num == 0)
+            int policyFound = DBUtils.ExecuteScalar<int>(this.Context, sql, 0, new SqlParam[0]);
+            if (policyFound == 0)
             {
                 this.View.ShowErrMessage("所选成本卡使用组织没有新增食品成本卡权限，请确认！", "", MessageBoxType.Notice);
                 return;
@@ -507,7 +507,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         {
             // The result is true only when the result is not null, IsShowMessage is set and
             // IsSuccess is true. With IsShowMessage false it returns false and adds no text.
-            bool flag = false;
+            bool isSuccess = false;
             OperateOption saveOption = OperateOption.Create();
             IOperationResult saveResult = BusinessDataServiceHelper.Save(this.Context, meta.BusinessInfo, listObj.ToArray(), saveOption, "Save");
             if (saveResult == null)
@@ -523,21 +523,21 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 }
                 if (saveResult.IsSuccess)
                 {
-                    flag = true;
+                    isSuccess = true;
                 }
                 else
                 {
                     tipMessage.AppendLine($"新增成本卡保存失败！{messageBuilder.ToString()}");
                 }
             }
-            return flag;
+            return isSuccess;
         }
 
         protected bool SubmitOperation(object[] pkArray, FormMetadata meta, ref StringBuilder tipMessage)
         {
             // Follows the same rule as SaveOperation: success requires both IsShowMessage and
             // IsSuccess.
-            bool flag = false;
+            bool isSuccess = false;
             OperateOption submitOption = OperateOption.Create();
             IOperationResult submitResult = BusinessDataServiceHelper.Submit(this.Context, meta.BusinessInfo, pkArray, "Submit", submitOption);
             if (submitResult == null)
@@ -553,19 +553,19 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 }
                 if (submitResult.IsSuccess)
                 {
-                    flag = true;
+                    isSuccess = true;
                 }
                 else
                 {
                     tipMessage.AppendLine($"新增成本卡提交失败！{messageBuilder.ToString()}");
                 }
             }
-            return flag;
+            return isSuccess;
         }
 
         private bool AuditOperation(object[] pkArray, FormMetadata meta, ref StringBuilder tipMessage)
         {
-            bool flag = false;
+            bool isSuccess = false;
             OperateOption auditOption = OperateOption.Create();
             IOperationResult auditResult = BusinessDataServiceHelper.Audit(this.Context, meta.BusinessInfo, pkArray, auditOption);
             if (auditResult == null)
@@ -584,14 +584,14 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 if (auditResult.IsSuccess)
                 {
                     tipMessage.AppendLine(messageBuilder.ToString());
-                    flag = true;
+                    isSuccess = true;
                 }
                 else
                 {
                     tipMessage.AppendLine($"新增成本卡审核失败！{messageBuilder.ToString()}");
                 }
             }
-            return flag;
+            return isSuccess;
         }
         private void ModifyBill(IBillView billView, string pkValue)
         {
