@@ -360,8 +360,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             {
                 // Only the first selected row is used when several are selected.
                 int selectRow = selectRows.FirstOrDefault();
-                DynamicObjectCollection dynamicObjectCollection = this.View.Model.GetEntityDataObject(billEntry);
-                row = dynamicObjectCollection[selectRow];
+                DynamicObjectCollection entryRows = this.View.Model.GetEntityDataObject(billEntry);
+                row = entryRows[selectRow];
                 return true;
             }
             return false;
@@ -385,8 +385,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     where a.FBillCode=@BillCode", this.Context.UserLocale.LCID.ToString());
             // The bill code is passed as a parameter and not formatted into the SQL text.
             SqlParam billCodeParam = new SqlParam("@BillCode", KDDbType.String, BillCode);
-            DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(this.Context, sql, null, null, CommandType.Text, billCodeParam);
-            return dynamicObjectCollection;
+            DynamicObjectCollection detailRows = DBUtils.ExecuteDynamicObject(this.Context, sql, null, null, CommandType.Text, billCodeParam);
+            return detailRows;
         }
 
 

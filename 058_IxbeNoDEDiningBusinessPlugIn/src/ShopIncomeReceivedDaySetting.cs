@@ -88,8 +88,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             LEFT JOIN T_BD_SETTLETYPE_L tbsl on tbsl.fid=tbs.fid and tbsl.FLOCALEID={0}
             left join POS_BILL_IncomeChk_ReceiveDay r on r.BlncType=tbs.FNumber
             ", this.Context.UserLocale.LCID);
-            DynamicObjectCollection dynamicObjectCollection = DBUtils.ExecuteDynamicObject(this.Context, sql);
-            return dynamicObjectCollection;
+            DynamicObjectCollection settleTypeRows = DBUtils.ExecuteDynamicObject(this.Context, sql);
+            return settleTypeRows;
         }
 
 

@@ -103,8 +103,8 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         {
             List<string> strFidList = new List<string>();
 
-            EntryEntity dynamicObject = this.View.BusinessInfo.GetEntryEntity("FSettlementEntity");
-            DynamicObjectCollection rows = this.View.Model.GetEntityDataObject(dynamicObject);
+            EntryEntity settlementEntry = this.View.BusinessInfo.GetEntryEntity("FSettlementEntity");
+            DynamicObjectCollection rows = this.View.Model.GetEntityDataObject(settlementEntry);
             if (rows.Count() == 0)
             {
                 return null;
