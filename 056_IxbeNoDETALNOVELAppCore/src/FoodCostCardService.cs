@@ -486,7 +486,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                 DynamicObject dtTalnovelMaterialList = dt最小食品单位;
                 foreach (DynamicObject dent in (dy数据表 as DynamicObjectCollection))
                 {
-                    DynamicObject dynamicObject = new DynamicObject(dyEntity.DynamicCollectionItemPropertyType);
+                    DynamicObject newEntryRow = new DynamicObject(dyEntity.DynamicCollectionItemPropertyType);
 
                     //判断是否替换物料
                     if (lsMaterial.Contains(Convert.ToInt64(dent["FEntryID"])))
@@ -504,13 +504,13 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                         // Here loss is plain QTY minus NETQTY. Example: 1.2 and 1.0 give 0.2.
                         NUMBER = FQTY - NetQty;
                         oldUnitId = Convert.ToInt64(dtTalnovelMaterialList["UnitID_Id"]);
-                        dynamicObject["MATERIALID_id"] = newProductId;
-                        dynamicObject["UNITID_id"] = oldUnitId;
-                        dynamicObject["QTY"] = FQTY;
-                        dynamicObject["RATE"] = Convert.ToDecimal(dtTalnovelMaterialList["RATE"]);
-                        dynamicObject["NETQTY"] = NetQty;
-                        dynamicObject["LOSSQTY"] = NUMBER;
-                        dynamicObject["BASEUNITID_id"] = MaterialBaseUnit;
+                        newEntryRow["MATERIALID_id"] = newProductId;
+                        newEntryRow["UNITID_id"] = oldUnitId;
+                        newEntryRow["QTY"] = FQTY;
+                        newEntryRow["RATE"] = Convert.ToDecimal(dtTalnovelMaterialList["RATE"]);
+                        newEntryRow["NETQTY"] = NetQty;
+                        newEntryRow["LOSSQTY"] = NUMBER;
+                        newEntryRow["BASEUNITID_id"] = MaterialBaseUnit;
                         if (oldUnitId != MaterialProduceUnit)
                         {
                             tempRtage = UnitsApplyGoodsServiceHelper.getUnitConvert(ctx, newProductId, oldUnitId, MaterialBaseUnit);
@@ -519,48 +519,48 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                         {
                             tempRtage = defaultRtage;
                         }
-                        dynamicObject["UNITWOOLQTY"] = tempRtage.ConvertQty(FQTY, "");
-                        dynamicObject["UNITNETQTY"] = tempRtage.ConvertQty(NetQty, "");
-                        dynamicObject["BASELOSSQTY"] = tempRtage.ConvertQty(NUMBER, "");
-                        dynamicObject["BASEREFCOST"] = GetPrice(ctx, newProductId, oldUnitId);
+                        newEntryRow["UNITWOOLQTY"] = tempRtage.ConvertQty(FQTY, "");
+                        newEntryRow["UNITNETQTY"] = tempRtage.ConvertQty(NetQty, "");
+                        newEntryRow["BASELOSSQTY"] = tempRtage.ConvertQty(NUMBER, "");
+                        newEntryRow["BASEREFCOST"] = GetPrice(ctx, newProductId, oldUnitId);
                     }
                     else
                     {
-                        dynamicObject["MATERIALID_id"] =dent["FMATERIALID"];
-                        dynamicObject["UNITID_id"] = dent["FUNITID"];
-                        dynamicObject["QTY"] = dent["FQTY"];
-                        dynamicObject["RATE"] = dent["FRATE"];
-                        dynamicObject["NETQTY"] = dent["FNETQTY"];
-                        dynamicObject["LOSSQTY"] = dent["FLOSSQTY"];
-                        dynamicObject["BASEREFCOST"] = dent["FBASEREFCOST"];
-                        dynamicObject["BASEUNITID_id"] = dent["FBASEUNITID"];
-                        dynamicObject["UNITWOOLQTY"] =dent["FUNITWOOLQTY"];
-                        dynamicObject["UNITNETQTY"] =dent["FUNITNETQTY"];
-                        dynamicObject["BASELOSSQTY"] =dent["FBASELOSSQTY"];
+                        newEntryRow["MATERIALID_id"] =dent["FMATERIALID"];
+                        newEntryRow["UNITID_id"] = dent["FUNITID"];
+                        newEntryRow["QTY"] = dent["FQTY"];
+                        newEntryRow["RATE"] = dent["FRATE"];
+                        newEntryRow["NETQTY"] = dent["FNETQTY"];
+                        newEntryRow["LOSSQTY"] = dent["FLOSSQTY"];
+                        newEntryRow["BASEREFCOST"] = dent["FBASEREFCOST"];
+                        newEntryRow["BASEUNITID_id"] = dent["FBASEUNITID"];
+                        newEntryRow["UNITWOOLQTY"] =dent["FUNITWOOLQTY"];
+                        newEntryRow["UNITNETQTY"] =dent["FUNITNETQTY"];
+                        newEntryRow["BASELOSSQTY"] =dent["FBASELOSSQTY"];
                     }
                     // Row structure fields are copied for both replaced and unchanged entries.
                     // This keeps sequence, row ids and replace groups aligned with the old card.
-                    dynamicObject["SEQ"] =dent["FSEQ"];
-                    dynamicObject["PARENTROWID"] =dent["FPARENTROWID"];
-                    dynamicObject["ROWID"] =dent["FROWID"];
-                    dynamicObject["REPLACEGROUP"] =dent["FREPLACEGROUP"];
-                    dynamicObject["ROWEXPANDTYPE"] =dent["FROWEXPANDTYPE"];
-                    dynamicObject["RESDEPTID_id"] =dent["FRESDEPTID"];
-                    dynamicObject["ENTRYROWID"] =dent["FENTRYROWID"];
-                    dynamicObject["MATERIALTYPE"] =dent["FMATERIALTYPE"];
-                    dynamicObject["BOMID_id"] = dent["FBOMID"];
-                    dynamicObject["refFOODID_id"] =dent["FOODID"];
-                    dynamicObject["DELIVERORG_id"] =dent["FDELIVERORG"];
-                    dynamicObject["DELIVERDEPT_id"] =dent["FDELIVERDEPT"];
-                    dynamicObject["REPLACEPOLICY"] =dent["FREPLACEPOLICY"];
-                    dynamicObject["REPLACETYPE"] =dent["FREPLACETYPE"];
-                    dynamicObject["REPLACEPRIORITY"] =dent["FREPLACEPRIORITY"];
-                    dynamicObject["ISKEYITEM"] = Convert.ToInt16(dent["FISKEYITEM"]);
-                    dynamicObject["EFFECTDATE"] =(DateTime)dent["FEFFECTDATE"];
-                    dynamicObject["AUXPROPID_id"] =dent["FAUXPROPID"];
-                    dynamicObject["EXPIREDATE"] =(DateTime)dent["FEXPIREDATE"];
-                    dynamicObject["EntryRowId"] = dent["FEntryRowId"];
-                    dyEntity.Add(dynamicObject);
+                    newEntryRow["SEQ"] =dent["FSEQ"];
+                    newEntryRow["PARENTROWID"] =dent["FPARENTROWID"];
+                    newEntryRow["ROWID"] =dent["FROWID"];
+                    newEntryRow["REPLACEGROUP"] =dent["FREPLACEGROUP"];
+                    newEntryRow["ROWEXPANDTYPE"] =dent["FROWEXPANDTYPE"];
+                    newEntryRow["RESDEPTID_id"] =dent["FRESDEPTID"];
+                    newEntryRow["ENTRYROWID"] =dent["FENTRYROWID"];
+                    newEntryRow["MATERIALTYPE"] =dent["FMATERIALTYPE"];
+                    newEntryRow["BOMID_id"] = dent["FBOMID"];
+                    newEntryRow["refFOODID_id"] =dent["FOODID"];
+                    newEntryRow["DELIVERORG_id"] =dent["FDELIVERORG"];
+                    newEntryRow["DELIVERDEPT_id"] =dent["FDELIVERDEPT"];
+                    newEntryRow["REPLACEPOLICY"] =dent["FREPLACEPOLICY"];
+                    newEntryRow["REPLACETYPE"] =dent["FREPLACETYPE"];
+                    newEntryRow["REPLACEPRIORITY"] =dent["FREPLACEPRIORITY"];
+                    newEntryRow["ISKEYITEM"] = Convert.ToInt16(dent["FISKEYITEM"]);
+                    newEntryRow["EFFECTDATE"] =(DateTime)dent["FEFFECTDATE"];
+                    newEntryRow["AUXPROPID_id"] =dent["FAUXPROPID"];
+                    newEntryRow["EXPIREDATE"] =(DateTime)dent["FEXPIREDATE"];
+                    newEntryRow["EntryRowId"] = dent["FEntryRowId"];
+                    dyEntity.Add(newEntryRow);
                 }
                 dyObjArrayOld[i] = newFoodDy;
             }

@@ -190,7 +190,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
             string sql = "/*dialect*/ select FID from T_CRM_GUEST where substring(FMOBILE, 10, 11) in (@phone) ";
             return DBUtils.ExecuteScalar<long>(ctx, sql, 0L, new SqlParam("@phone", KDDbType.String, CRMPhoneEncrypt.Encrypt(phone,false)));
         }
-        private void UpdateCRMGuest(Context ctx, long fid, DynamicObject dynamicObject)
+        private void UpdateCRMGuest(Context ctx, long fid, DynamicObject reserveOrder)
         {
             object[] updatePks = new object[] { fid.ToString() };
             FormMetadata guestMeta = MetaDataServiceHelper.GetFormMetaData(ctx, "CRM_GUEST");
@@ -200,7 +200,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
             var assistantData = GetAssistantData(ctx);
             foreach (var guestObj in guestObjs)
             {
-                string guestTypeString = dynamicObject["OrderType"].ToString() == "A" ? "5eba71a00d947e" : "5eba71e00d9480";
+                string guestTypeString = reserveOrder["OrderType"].ToString() == "A" ? "5eba71a00d947e" : "5eba71e00d9480";
                 var guestTypeDynCol = guestObj["CRM_GUESTTYPEENTRY"] as DynamicObjectCollection;
                 if (guestTypeDynCol.All(x => x["FGuestTypeId_Id"].ToString() != guestTypeString))
                 {
@@ -210,7 +210,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                 }
 
                 var hobbyDynCol = guestObj["CRM_HOBBYENTRY"] as DynamicObjectCollection;
-                var descriptions = Convert.ToString(dynamicObject["FDescription"]).Split(',');
+                var descriptions = Convert.ToString(reserveOrder["FDescription"]).Split(',');
                 foreach (var description in descriptions)
                 {
                     if (!hobbyDynCol.Any(x =>
@@ -235,16 +235,16 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                     }
                 }
                 var memorialDynCol = guestObj["CRM_GUESTMEMORIALENTRY"] as DynamicObjectCollection;
-                if (dynamicObject["OrderType"].ToString() == "B" && dynamicObject["FFeastTypeID"] != null)
+                if (reserveOrder["OrderType"].ToString() == "B" && reserveOrder["FFeastTypeID"] != null)
                 {
-                    var feastTypeObj = dynamicObject["FFeastTypeID"] as DynamicObject;
+                    var feastTypeObj = reserveOrder["FFeastTypeID"] as DynamicObject;
                     foreach (var anniObj in feastTypeObj["Anniversary"] as DynamicObjectCollection)
                     {
                         if (!memorialDynCol.Any(x => x["MemorialId_Id"].ToString() == anniObj["Anniversary_Id"].ToString()))
                         {
                             var memorialObj = new DynamicObject(memorialDynCol.DynamicCollectionItemPropertyType);
                             memorialObj["MemorialId_Id"] = anniObj["Anniversary_Id"];
-                            memorialObj["MemorialDate"] = dynamicObject["MealDate"].ToString();
+                            memorialObj["MemorialDate"] = reserveOrder["MealDate"].ToString();
                             memorialDynCol.Add(memorialObj);
                         }
                     }
@@ -259,7 +259,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                 throw new Exception(res.ReturnValue.ToString());
             }
         }
-        private void CreateCRMGuest(Context ctx, long fid, DynamicObject dynamicObject,string encryptPhone)
+        private void CreateCRMGuest(Context ctx, long fid, DynamicObject reserveOrder,string encryptPhone)
         {
             FormMetadata meta = MetaDataServiceHelper.Load(ctx, "CRM_GUEST", true) as FormMetadata;
             BusinessInfo businessInfo = meta.BusinessInfo;
@@ -267,25 +267,25 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
             var list = new List<DynamicObject>();
             DynamicObject obj = new DynamicObject(businessInfo.GetDynamicObjectType());
             var serviceArgsBillNo = new CommonService().GetBillNo(ctx, "CRM_GUEST", 1, null);
-            obj["Name"] = dynamicObject["CustomerName"];
+            obj["Name"] = reserveOrder["CustomerName"];
             obj["GuestNo"] = serviceArgsBillNo[0].BillNo;
-            obj["CreateOrgId_Id"] = dynamicObject["FOrgId_Id"];
-            obj["UseOrgId_Id"] = dynamicObject["FOrgId_Id"];
+            obj["CreateOrgId_Id"] = reserveOrder["FOrgId_Id"];
+            obj["UseOrgId_Id"] = reserveOrder["FOrgId_Id"];
             obj["LevelID_Id"] = GetCRMGuestLevel(ctx, Convert.ToInt32(obj["UseOrgId_Id"].ToString()));
             obj["Mobile"] = encryptPhone;
             obj["IsMember"] = true;
             obj["BusnissStaffId_Id"] = 0;
             obj["ForbidStatus"] = "A";
-            obj["GenderID_Id"] = dynamicObject["Gender"].ToString() == "0" ? "eb28b65afd62405299f061c9173a81de" : dynamicObject["Gender"].ToString() == "1" ? "b589b771e6004d2282fddb03accc7b43" : "";
+            obj["GenderID_Id"] = reserveOrder["Gender"].ToString() == "0" ? "eb28b65afd62405299f061c9173a81de" : reserveOrder["Gender"].ToString() == "1" ? "b589b771e6004d2282fddb03accc7b43" : "";
 
             var assistantData = GetAssistantData(ctx);
             var guestTypeDynCol = obj["CRM_GUESTTYPEENTRY"] as DynamicObjectCollection;
             var guestTypeObj = new DynamicObject(guestTypeDynCol.DynamicCollectionItemPropertyType);
-            guestTypeObj["FGuestTypeId_Id"] = dynamicObject["OrderType"].ToString() == "A" ? "5eba71a00d947e" : "5eba71e00d9480";
+            guestTypeObj["FGuestTypeId_Id"] = reserveOrder["OrderType"].ToString() == "A" ? "5eba71a00d947e" : "5eba71e00d9480";
             guestTypeDynCol.Add(guestTypeObj);
 
             var hobbyDynCol = obj["CRM_HOBBYENTRY"] as DynamicObjectCollection;
-            var descriptions = Convert.ToString(dynamicObject["FDescription"]);
+            var descriptions = Convert.ToString(reserveOrder["FDescription"]);
             foreach (var description in descriptions.Split(','))
             {
                 foreach (DataRow row in assistantData.Rows)
@@ -300,14 +300,14 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                 }
             }
             var memorialDynCol = obj["CRM_GUESTMEMORIALENTRY"] as DynamicObjectCollection;
-            if (dynamicObject["OrderType"].ToString() == "B" && dynamicObject["FFeastTypeID"] != null)
+            if (reserveOrder["OrderType"].ToString() == "B" && reserveOrder["FFeastTypeID"] != null)
             {
-                var feastTypeObj = dynamicObject["FFeastTypeID"] as DynamicObject;
+                var feastTypeObj = reserveOrder["FFeastTypeID"] as DynamicObject;
                 foreach (var anniObj in feastTypeObj["Anniversary"] as DynamicObjectCollection)
                 {
                     var memorialObj = new DynamicObject(memorialDynCol.DynamicCollectionItemPropertyType);
                     memorialObj["MemorialId_Id"] = anniObj["Anniversary_Id"];
-                    memorialObj["MemorialDate"] = dynamicObject["MealDate"].ToString();
+                    memorialObj["MemorialDate"] = reserveOrder["MealDate"].ToString();
                     memorialDynCol.Add(memorialObj);
                 }
             }
@@ -396,8 +396,8 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
         private DataTable GetAssistantData(Context ctx)
         {
             string sql = String.Format("SELECT l.FDATAVALUE, data.FNUMBER, a.FENTRYID FROM T_BAS_ASSISTANTDATA data \r\nINNER JOIN T_BAS_ASSISTANTDATAENTRY a ON data.FID = a.FID\r\nINNER JOIN T_BAS_ASSISTANTDATAENTRY_l l ON a.FENTRYID = l.FENTRYID AND l.FLOCALEID = {0}\r\n WHERE data.FNUMBER IN ('ConsumePreferenceType','SpecialDayType') AND FDOCUMENTSTATUS='C' AND FFORBIDSTATUS='A'", ctx.UserLocale.LCID);
-            var dataSet = DBUtils.ExecuteDataSet(ctx, sql);
-            return dataSet.Tables[0];
+            var assistantDataSet = DBUtils.ExecuteDataSet(ctx, sql);
+            return assistantDataSet.Tables[0];
         }
 
         public OperateResult CheckReserveRoomStatus(Context ctx, DynamicObject dynamicObject)
