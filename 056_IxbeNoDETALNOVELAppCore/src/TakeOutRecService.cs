@@ -382,7 +382,7 @@ inner join  T_BAS_ASSISTANTDATAENTRY_l tbal on tbal.FENTRYID = p.ftakeoutchannel
 
 
                 //数量
-                int num = 1;
+                int seq = 1;
 
                 // Line Seq starts at 1 for each bill.
                 foreach (TakeOutRecEntryInfo takeOutRecEntryInfo in takeOutRecInfo. takeRecEntryInfoList)
@@ -390,7 +390,7 @@ inner join  T_BAS_ASSISTANTDATAENTRY_l tbal on tbal.FENTRYID = p.ftakeoutchannel
 
                     var entryobj = new DynamicObject(entryobjs.DynamicCollectionItemPropertyType);
 
-                    entryobj["Seq"] = num;
+                    entryobj["Seq"] = seq;
                     entryobj["FSETTLELISTNO"] = takeOutRecEntryInfo.FSETTLELISTNO;
                     entryobj["FTakeBillNo"] = takeOutRecEntryInfo.FTAKEBILLNO;
                     entryobj["FPosBillNo"] = takeOutRecEntryInfo.FPOSBILLNO;
@@ -413,7 +413,7 @@ inner join  T_BAS_ASSISTANTDATAENTRY_l tbal on tbal.FENTRYID = p.ftakeoutchannel
                 
 
                     entryobjs.Add(entryobj);
-                    num++;
+                    seq++;
                 }
                 pos++;
                 sheetlist.Add(billobj);
@@ -580,7 +580,7 @@ inner join  T_BAS_ASSISTANTDATAENTRY_l tbal on tbal.FENTRYID = p.ftakeoutchannel
 
 
                 //数量
-                int num = 1;
+                int seq = 1;
 
                 // Line Seq restarts at 1 for each bill.
                 foreach (TakeOutRecEntryInfo takeOutRecEntryInfo in takeOutRecInfo.takeRecEntryInfoList)
@@ -588,7 +588,7 @@ inner join  T_BAS_ASSISTANTDATAENTRY_l tbal on tbal.FENTRYID = p.ftakeoutchannel
 
                     var entryobj = new DynamicObject(entryobjs.DynamicCollectionItemPropertyType);
 
-                    entryobj["Seq"] = num;
+                    entryobj["Seq"] = seq;
                     entryobj["FSETTLELISTNO"] = takeOutRecEntryInfo.FSETTLELISTNO;
                     entryobj["FTakeBillNo"] = takeOutRecEntryInfo.FTAKEBILLNO;
                     entryobj["FPosBillNo"] = takeOutRecEntryInfo.FPOSBILLNO;
@@ -608,7 +608,7 @@ inner join  T_BAS_ASSISTANTDATAENTRY_l tbal on tbal.FENTRYID = p.ftakeoutchannel
                     entryobj["FEntityDifferStatus"] = takeOutRecEntryInfo.FENTITYDIFFERSTATUS;
 
                     entryobjs.Add(entryobj);
-                    num++;
+                    seq++;
                 }
                 pos++;
                 sheetlist.Add(billobj);

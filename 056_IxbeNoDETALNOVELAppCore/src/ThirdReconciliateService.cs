@@ -309,21 +309,21 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
             FormMetadata formMetadata = MetaDataServiceHelper.Load(ctx, "JALMEREN_ThirdReconciliateRecord", true) as FormMetadata;
             BusinessInfo thirdReconciliateRecordInfo = formMetadata.BusinessInfo;
 
-            DynamicObjectType dynamicObjectType = thirdReconciliateRecordInfo.GetDynamicObjectType();
+            DynamicObjectType recordType = thirdReconciliateRecordInfo.GetDynamicObjectType();
             // Reserves one bill number per record in a single call. The records then use them in
-            // list order through num.
+            // list order through billNoIndex.
             List<BillNoInfo> billNoinfos = common.GetBillNo(ctx, "JALMEREN_ThirdReconciliateRecord", thirdReconciliateInfoList.Count(), null);
 
-            int num = 0;
+            int billNoIndex = 0;
              
             foreach (ThirdReconciliateInfo thirdReconciliateInfo in thirdReconciliateInfoList)
             {
-                var thirdReconciliateDynamicObject = new DynamicObject(dynamicObjectType);
+                var thirdReconciliateDynamicObject = new DynamicObject(recordType);
 
                 var entitys = thirdReconciliateDynamicObject["TALNOVEL_ThirdRetRecordEntity"] as DynamicObjectCollection;
-                // num moves forward once per record, so billNoinfos must hold at least as many
+                // billNoIndex moves forward once per record, so billNoinfos must hold at least as many
                 // numbers as thirdReconciliateInfoList has items.
-                thirdReconciliateDynamicObject["FBillNo"] = billNoinfos[num].BillNo;
+                thirdReconciliateDynamicObject["FBillNo"] = billNoinfos[billNoIndex].BillNo;
 
                 thirdReconciliateDynamicObject["FFormId"] = "JALMEREN_ThirdReconciliateRecord";
                 //主页签字段赋值
@@ -370,7 +370,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                     entitys.Add(thirdReconciliateEntryDynamicObject);
                     i++;
                 }
-                num += 1;
+                billNoIndex += 1;
                 thirdReconciliateRecordList.Add(thirdReconciliateDynamicObject);
             }
 

@@ -557,7 +557,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
         /// <returns></returns>
         private bool IsExist(Context ctx, int orgId, DateTime shopDay, string jsfslb, int aymentAccountId)
         {
-            bool flag = false;
+            bool exists = false;
             if (jsfslb.ToUpper() == "WEIXINBILL")
             {
                 // Duplicate detection is per account, date and store on the header table only; the
@@ -566,7 +566,7 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                 var result = DBUtils.ExecuteScalar<int>(ctx, sql, 0);
                 if (result > 0)
                 {
-                    flag = true;
+                    exists = true;
                 }
             }
             else
@@ -575,10 +575,10 @@ namespace IxbeNo.DE.TALNOVEL.App.Core
                 var result = DBUtils.ExecuteScalar<int>(ctx, sql, 0);
                 if (result > 0)
                 {
-                    flag = true;
+                    exists = true;
                 }
             }
-            return flag;
+            return exists;
         }
 
         /// <summary>
