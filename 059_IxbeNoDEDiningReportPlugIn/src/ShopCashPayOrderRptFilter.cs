@@ -60,9 +60,9 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                 string buttonKey = e.Key.ToUpperInvariant();
                 if (buttonKey != null && buttonKey == "FBTNOK")
                 {
-                    DynamicObjectCollection dynamicObjectCollection = base.View.Model.GetValue("FOrgid") as DynamicObjectCollection;
+                    DynamicObjectCollection orgRows = base.View.Model.GetValue("FOrgid") as DynamicObjectCollection;
                     // An empty store selection cancels before any platform call is made.
-                    if (dynamicObjectCollection.Count == 0)
+                    if (orgRows.Count == 0)
                     {
                         base.View.ShowMessage("组织过滤条件不能为空!", MessageBoxType.Notice);
                         e.Cancel = true;
@@ -70,7 +70,7 @@ namespace IxbeNo.DE.Dining.Report.PlugIn
                     }
 
                     var ids = string.Empty;
-                    foreach (var o in dynamicObjectCollection)
+                    foreach (var o in orgRows)
                     {
                         // Builds a comma-separated id list, e.g. two stores 1001 and 1002 give
                         // "1001,1002" after the trailing comma is trimmed.

@@ -27,7 +27,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
             // Reads the raw body as UTF-8; every exit below goes through GetJsonResult, which
             // appends the outcome to this text and writes it to the info log.
             string postdata = base.GetRequestBody(Encoding.UTF8);
-            StringBuilder text = new StringBuilder(string.Format("requestConId:{0},requestJson:{1}",requestConId, postdata));
+            StringBuilder logText = new StringBuilder(string.Format("requestConId:{0},requestJson:{1}",requestConId, postdata));
 
            
              ResponseMessage response = new ResponseMessage();
@@ -36,7 +36,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
             {
                 response.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 response.Message = "没有请求内容";
-                return GetJsonResult(response, text);
+                return GetJsonResult(response, logText);
             }
 
             RequestMessage<List<ExchangeData>> requestMessage = null;
@@ -55,7 +55,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
             {
                 response.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 response.Message = "请求数据反序列号错误";
-                return GetJsonResult(response, text);
+                return GetJsonResult(response, logText);
             }
             // CloudDBId is required only while GlobalParam.DBConnetionType is true. All four
             // checks run before the connection is validated, so a bad request never reaches the
@@ -70,7 +70,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
                 {
                     response.Message = "数据交换服务端在使用非数据库直连模式，请打开“服务端配置程序”修改“金蝶云食神餐饮云登入配置 业务中心ID”并保存。";
                 }
-                return GetJsonResult(response, text);
+                return GetJsonResult(response, logText);
             }
 
             // CheckRequestConnect fills ReturnCode and Message through its ref parameters, but on
@@ -79,7 +79,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
             {
                 response.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 response.Message = "上传连接验证失败";
-                return GetJsonResult(response, text);   
+                return GetJsonResult(response, logText);   
             }
 
 
@@ -89,7 +89,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
                                                 ref response.ReturnCode, ref response.Message))
             {  
                 RequestConnectFactory.ConPool.PushRequestConnect(requestConId);
-                return GetJsonResult(response, text);
+                return GetJsonResult(response, logText);
             }
 
             
@@ -137,7 +137,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
             }
 
 
-            return GetJsonResult(response, text);
+            return GetJsonResult(response, logText);
         }
 
 
@@ -149,7 +149,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
         public string PostAction(string requestConId)
         {
             string postdata = base.GetRequestBody(Encoding.UTF8);
-            StringBuilder text = new StringBuilder(string.Format("requestConId:{0},requestJson:{1}", requestConId, postdata));
+            StringBuilder logText = new StringBuilder(string.Format("requestConId:{0},requestJson:{1}", requestConId, postdata));
            
 
             ResponseMessage response = new ResponseMessage();
@@ -158,7 +158,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
             {
                 response.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 response.Message = "没有请求内容";
-                return GetJsonResult(response, text);
+                return GetJsonResult(response, logText);
             }
 
             PostRequest requestMessage = null;
@@ -176,14 +176,14 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
                 {
                     response.Message = "数据交换服务端在使用非数据库直连模式，请打开“服务端配置程序”修改“金蝶云食神餐饮云登入配置 业务中心ID”并保存。";
                 }
-                return GetJsonResult(response, text);
+                return GetJsonResult(response, logText);
             }
 
             if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, ref response.ReturnCode, ref response.Message))
             {
                 response.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 response.Message = "Post连接验证失败";
-                return GetJsonResult(response, text);
+                return GetJsonResult(response, logText);
             }
 
             try
@@ -211,7 +211,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
                 RequestConnectFactory.ConPool.PushRequestConnect(requestConId);
             }
             
-            return GetJsonResult(response, text);
+            return GetJsonResult(response, logText);
         }
 
 
@@ -223,14 +223,14 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
         public string GetEndDayPosData(string requestConId)
         { 
             string postdata = base.GetRequestBody(Encoding.UTF8);
-            StringBuilder text = new StringBuilder(string.Format("requestConId:{0},requestJson:{1}", requestConId, postdata));
+            StringBuilder logText = new StringBuilder(string.Format("requestConId:{0},requestJson:{1}", requestConId, postdata));
             ResponseMessage response = new ResponseMessage();
          
             if (string.IsNullOrEmpty(postdata))
             {
                 response.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 response.Message = "没有请求内容";
-                return GetJsonResult(response, text);
+                return GetJsonResult(response, logText);
             }
 
             RequestMessage<List<PosData>> requestMessage = null;
@@ -246,14 +246,14 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
                 {
                     response.Message = "数据交换服务端在使用非数据库直连模式，请打开“服务端配置程序”修改“金蝶云食神餐饮云登入配置 业务中心ID”并保存。";
                 }
-                return GetJsonResult(response, text);
+                return GetJsonResult(response, logText);
             }
 
             if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, ref response.ReturnCode, ref response.Message))
             {
                 response.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 response.Message = "Post连接验证失败";
-                return GetJsonResult(response, text);
+                return GetJsonResult(response, logText);
             }
 
             try
@@ -268,7 +268,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
                 RequestConnectFactory.ConPool.PushRequestConnect(requestConId);
             }
 
-            return GetJsonResult(response, text);
+            return GetJsonResult(response, logText);
         }
 
 
@@ -281,7 +281,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
         public string EncryptSafeCheck(string requestConId)
         { 
             string postdata = base.GetRequestBody(Encoding.UTF8);
-            StringBuilder text = new StringBuilder(string.Format("requestConId:{0},requestJson:{1}", requestConId, postdata));
+            StringBuilder logText = new StringBuilder(string.Format("requestConId:{0},requestJson:{1}", requestConId, postdata));
           
              ResponseMessage response = new ResponseMessage();
          
@@ -289,7 +289,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
             {
                 response.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 response.Message = "没有请求内容";
-                return GetJsonResult(response, text);
+                return GetJsonResult(response, logText);
             }
 
             RequestMessage<List<EncryptLog>> requestMessage = null;
@@ -305,14 +305,14 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
                 {
                     response.Message = "数据交换服务端在使用非数据库直连模式，请打开“服务端配置程序”修改“金蝶云食神餐饮云登入配置 业务中心ID”并保存。";
                 }
-                return GetJsonResult(response, text);
+                return GetJsonResult(response, logText);
             }
 
             if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, ref response.ReturnCode, ref response.Message))
             {
                 response.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 response.Message = "Post连接验证失败";
-                return GetJsonResult(response, text);
+                return GetJsonResult(response, logText);
             }
 
             try
@@ -327,7 +327,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
                 RequestConnectFactory.ConPool.PushRequestConnect(requestConId);
             }
 
-            return GetJsonResult(response, text);
+            return GetJsonResult(response, logText);
         }
 
 
@@ -339,7 +339,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
         public string GetDeletePosData(string requestConId)
         { 
             string postdata = base.GetRequestBody(Encoding.UTF8);
-            StringBuilder text = new StringBuilder(string.Format("requestConId:{0},requestJson:{1}", requestConId, postdata));
+            StringBuilder logText = new StringBuilder(string.Format("requestConId:{0},requestJson:{1}", requestConId, postdata));
            
 
             ResponseMessage response = new ResponseMessage();
@@ -348,7 +348,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
             {
                 response.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 response.Message = "没有请求内容";
-                return GetJsonResult(response, text);
+                return GetJsonResult(response, logText);
             }
 
             RequestMessage<List<PosData>> requestMessage = null;
@@ -364,14 +364,14 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
                 {
                     response.Message = "数据交换服务端在使用非数据库直连模式，请打开“服务端配置程序”修改“金蝶云食神餐饮云登入配置 业务中心ID”并保存。";
                 }
-                return GetJsonResult(response, text);
+                return GetJsonResult(response, logText);
             }
 
             if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, ref response.ReturnCode, ref response.Message))
             {
                 response.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 response.Message = "Post连接验证失败";
-                return GetJsonResult(response, text);
+                return GetJsonResult(response, logText);
             }
 
             try
@@ -386,7 +386,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
                 RequestConnectFactory.ConPool.PushRequestConnect(requestConId);
             }
 
-            return GetJsonResult(response, text);
+            return GetJsonResult(response, logText);
         }
       
    

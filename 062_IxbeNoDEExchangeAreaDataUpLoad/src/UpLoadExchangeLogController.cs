@@ -23,7 +23,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
         public string UpExchangeExceptionLog(string requestConId)
         {
             string postdata = base.GetRequestBody(Encoding.UTF8);
-            StringBuilder text = new StringBuilder(string.Format("requestConId:{0},requestJson:{1}",requestConId, postdata));
+            StringBuilder logText = new StringBuilder(string.Format("requestConId:{0},requestJson:{1}",requestConId, postdata));
 
            
              ResponseMessage response = new ResponseMessage();
@@ -32,7 +32,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
             {
                 response.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 response.Message = "没有请求内容";
-                return GetJsonResult(response, text);
+                return GetJsonResult(response, logText);
             }
 
             RequestMessage<DataTable> requestMessage = null;
@@ -47,7 +47,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
             {
                 response.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 response.Message = "请求数据反序列号错误";
-                return GetJsonResult(response, text);
+                return GetJsonResult(response, logText);
             }
             if (string.IsNullOrEmpty(requestConId) || string.IsNullOrEmpty(requestMessage.UserKey) || string.IsNullOrEmpty(requestMessage.requestType) || ((string.IsNullOrEmpty(requestMessage.CloudDBId)) && GlobalParam.DBConnetionType))
             {
@@ -57,14 +57,14 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
                 {
                     response.Message = "数据交换服务端在使用非数据库直连模式，请打开“服务端配置程序”修改“金蝶云食神餐饮云登入配置 业务中心ID”并保存。";
                 }
-                return GetJsonResult(response, text);
+                return GetJsonResult(response, logText);
             }
 
             if (!RequestConnectFactory.CheckRequestConnect(requestConId, requestMessage.UserKey, requestMessage.requestType, ref response.ReturnCode, ref response.Message))
             {
                 response.ReturnCode = ExchangeReturnCode.Exchange_Parameter_Error;
                 response.Message = "上传连接验证失败";
-                return GetJsonResult(response, text);   
+                return GetJsonResult(response, logText);   
             }
 
        
@@ -96,7 +96,7 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
             }
 
 
-            return GetJsonResult(response, text);
+            return GetJsonResult(response, logText);
         }
 
       
