@@ -378,10 +378,10 @@ namespace IxbeNo.DE.FIN.HS.App.Report
             DataRow rptData = null;
             if (CacheDataList == null)
             {
-                DataTable dataTable = GetList(filter);
-                if (dataTable.Rows.Count > 0)
+                DataTable listTable = GetList(filter);
+                if (listTable.Rows.Count > 0)
                 {
-                    rptData = dataTable.Rows[filter.CurrentPosition];
+                    rptData = listTable.Rows[filter.CurrentPosition];
                 }
             }
             else

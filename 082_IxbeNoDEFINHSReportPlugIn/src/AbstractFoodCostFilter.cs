@@ -275,13 +275,13 @@ namespace IxbeNo.DE.FIN.HS.Report.PlugIn
 
         protected long GetAcctgSysId()
         {
-            DynamicObject dynamicObject = this.View.Model.GetValue(AbstractFoodCostFilter.FACCTGSYSTEMID) as DynamicObject;
-            if (dynamicObject == null)
+            DynamicObject acctgSystem = this.View.Model.GetValue(AbstractFoodCostFilter.FACCTGSYSTEMID) as DynamicObject;
+            if (acctgSystem == null)
             {
                 return 0L;
             }
             // This assumes the referenced object carries an "Id" property that converts to a long.
-            return Convert.ToInt64(dynamicObject["Id"]);
+            return Convert.ToInt64(acctgSystem["Id"]);
         }
 
         protected List<long> GetAcctOrgList()
