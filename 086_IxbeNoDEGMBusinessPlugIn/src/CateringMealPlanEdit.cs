@@ -2388,18 +2388,18 @@ namespace IxbeNo.DE.GM.Business.PlugIn
                 View.ShowWarnningMessage("没有食品数据，不能导出！");
                 return;
             }
-            DataSet dataSet = new DataSet();
-            DataTable dataTable = dataSet.Tables.Add($"{(this.View.Model.GetValue("FOrgID") as DynamicObject)["Name"].ToString()}");
-            dataTable.Columns.Add("FDate");
-            dataTable.Columns.Add("FMealTimes");
-            dataTable.Columns.Add("FDeptName");
-            dataTable.Columns.Add("FFoodKindName");
-            dataTable.Columns.Add("FFoodNo");
-            dataTable.Columns.Add("FFoodName");
-            dataTable.Columns.Add("FPrice");
-            dataTable.BeginInit();
+            DataSet exportSet = new DataSet();
+            DataTable foodTable = exportSet.Tables.Add($"{(this.View.Model.GetValue("FOrgID") as DynamicObject)["Name"].ToString()}");
+            foodTable.Columns.Add("FDate");
+            foodTable.Columns.Add("FMealTimes");
+            foodTable.Columns.Add("FDeptName");
+            foodTable.Columns.Add("FFoodKindName");
+            foodTable.Columns.Add("FFoodNo");
+            foodTable.Columns.Add("FFoodName");
+            foodTable.Columns.Add("FPrice");
+            foodTable.BeginInit();
             // The first row carries header captions because the column names are field keys.
-            var row = dataTable.NewRow();
+            var row = foodTable.NewRow();
             row["FDate"] = "日期";
             row["FMealTimes"] = "餐次";
             row["FDeptName"] = "档口部门";
@@ -2407,10 +2407,10 @@ namespace IxbeNo.DE.GM.Business.PlugIn
             row["FFoodNo"] = "食品编码";
             row["FFoodName"] = "食品名称";
             row["FPrice"] = "食品价格";
-            dataTable.Rows.Add(row);
+            foodTable.Rows.Add(row);
             foreach (var item in list)
             {
-                row = dataTable.NewRow();
+                row = foodTable.NewRow();
                 row["FDate"] = item.FDate.ToShortDateString();
                 row["FMealTimes"] = item.FMealTimes;
                 row["FDeptName"] = item.FDeptName;
@@ -2418,15 +2418,15 @@ namespace IxbeNo.DE.GM.Business.PlugIn
                 row["FFoodNo"] = item.FFoodNo;
                 row["FFoodName"] = item.FFoodName;
                 row["FPrice"] = item.FPrice;
-                dataTable.Rows.Add(row);
+                foodTable.Rows.Add(row);
             }
-            dataTable.EndInit();
+            foodTable.EndInit();
             // Adding a timestamp down to hundredths of a second keeps temp file names from
             // colliding.
             string name = $@"{this.Model.BusinessInfo.GetForm().Name}_{DateTime.Now.ToString("yyyyMMddHHmmssff")}";
             // Slashes are stripped first since the form name can contain path separators.
-            string[] array = new string[] { "/", @"\" };
-            foreach (var str in array)
+            string[] separators = new string[] { "/", @"\" };
+            foreach (var str in separators)
             {
                 name = name.Replace(str, "");
             }
@@ -2435,7 +2435,7 @@ namespace IxbeNo.DE.GM.Business.PlugIn
             string serverPath = PathUtils.GetServerPath(KeyConst.TEMPFILEPATH, name) + ".xls";
             ExcelOperation excelOperation = new ExcelOperation(View);
             excelOperation.BeginExport();
-            excelOperation.ExportToFile(dataSet, null);
+            excelOperation.ExportToFile(exportSet, null);
             excelOperation.EndExport(physicalPath, SaveFileType.XLS);
             DynamicFormShowParameter param = new DynamicFormShowParameter();
 
