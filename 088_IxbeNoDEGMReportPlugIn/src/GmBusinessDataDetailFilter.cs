@@ -24,8 +24,8 @@ namespace IxbeNo.DE.GM.Report.PlugIn
 		/// </summary>
 		public override void AfterBindData(EventArgs e)
 		{
-			DynamicObjectCollection dynamicObjectCollection = this.View.Model.GetValue("FOrgid") as DynamicObjectCollection;
-			if (dynamicObjectCollection == null || dynamicObjectCollection.Count == 0)
+			DynamicObjectCollection orgRows = this.View.Model.GetValue("FOrgid") as DynamicObjectCollection;
+			if (orgRows == null || orgRows.Count == 0)
 			{
 				InitOrgId();
 			}
@@ -42,8 +42,8 @@ namespace IxbeNo.DE.GM.Report.PlugIn
 				// quick dates.
 				if(key != null && key == "FBTNOK")
 				{
-                    DynamicObjectCollection dynamicObjectCollection = this.View.Model.GetValue("FOrgid") as DynamicObjectCollection;
-					if (dynamicObjectCollection.Count == 0)
+                    DynamicObjectCollection orgRows = this.View.Model.GetValue("FOrgid") as DynamicObjectCollection;
+					if (orgRows.Count == 0)
 					{
 						this.View.ShowMessage("组织过滤条件不能为空!", MessageBoxType.Notice);
 						// Cancelling keeps the dialog open, so the report does not run with no
