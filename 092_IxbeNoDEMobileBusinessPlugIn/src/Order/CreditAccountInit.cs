@@ -217,7 +217,7 @@ namespace IxbeNo.DE.Mobile.Business.PlugIn.Order
         {
             int index = 0;
             bool hasRowToSave = false;
-            System.Collections.ArrayList array = new System.Collections.ArrayList();
+            System.Collections.ArrayList orgDeptKeys = new System.Collections.ArrayList();
             foreach (DynamicObject dyObject in dyObjects)
             {
                 if (dyObject["FStatus"].ToString() == "0")
@@ -286,14 +286,14 @@ namespace IxbeNo.DE.Mobile.Business.PlugIn.Order
                 }
                 // Keys are added in row order, so IndexOf + 1 gives the sequence of the first row
                 // with that key.
-                if (!array.Contains(string.Format("{0}-{1}", orgNum_ID, deptNum_ID)))
+                if (!orgDeptKeys.Contains(string.Format("{0}-{1}", orgNum_ID, deptNum_ID)))
                 {
-                    array.Add(string.Format("{0}-{1}", orgNum_ID, deptNum_ID));
+                    orgDeptKeys.Add(string.Format("{0}-{1}", orgNum_ID, deptNum_ID));
                 }
                 else
                 {
                     // The department part is left out of the message when no department is set.
-                    strMessage = string.Format("组织和部门不允许重复，序号{0} 和序号{1} 的 组织[{2} - {3}] {4}重复，请重新输入。", array.IndexOf(string.Format("{0}-{1}", orgNum_ID, deptNum_ID)) + 1, index + 1, orgNum, orgName, deptNum_ID == 0 ? "" : string.Format("部门[{0}-{1}] ", deptNum, deptName));
+                    strMessage = string.Format("组织和部门不允许重复，序号{0} 和序号{1} 的 组织[{2} - {3}] {4}重复，请重新输入。", orgDeptKeys.IndexOf(string.Format("{0}-{1}", orgNum_ID, deptNum_ID)) + 1, index + 1, orgNum, orgName, deptNum_ID == 0 ? "" : string.Format("部门[{0}-{1}] ", deptNum, deptName));
                     return false;
                 }
                 #endregion
