@@ -79,15 +79,15 @@ namespace IxbeNo.DE.SCM.App.Core
                             item.AuxProp.Add(key, "");
                         }
                     }
-                    DynamicObjectType dynamicObjectType = new DynamicObjectType("FlexData");
+                    DynamicObjectType auxDataType = new DynamicObjectType("FlexData");
                     foreach (var colItem in item.AuxProp)
                     {
                         // Each attribute is registered under both its plain name and its "_Id"
                         // name, and both hold the same value.
-                        dynamicObjectType.RegisterSimpleProperty(colItem.Key, typeof(string), colItem.Value);
-                        dynamicObjectType.RegisterSimpleProperty(colItem.Key + "_Id", typeof(string), colItem.Value);
+                        auxDataType.RegisterSimpleProperty(colItem.Key, typeof(string), colItem.Value);
+                        auxDataType.RegisterSimpleProperty(colItem.Key + "_Id", typeof(string), colItem.Value);
                     }
-                    DynamicObject auxData = new DynamicObject(dynamicObjectType);
+                    DynamicObject auxData = new DynamicObject(auxDataType);
                     // The attribute values are resolved to the id of their saved combination.
                     long auxPropId = FlexServiceHelper.GetFlexDataId(ctx, auxData, "BD_FLEXSITEMDETAILV");
                     // When no saved combination matches, the lookup returns 0 and 80000 is stored
@@ -163,9 +163,9 @@ namespace IxbeNo.DE.SCM.App.Core
         {
             // Each element carries base data as objects with an FNumber, which are resolved to ids
             // against the stock organization.
-            JArray array = JArray.Parse(parameter);
+            JArray argItems = JArray.Parse(parameter);
             List<GetExpectQtyArgs> invStockDetailQueryArgs = new List<GetExpectQtyArgs>();
-            foreach (JToken obj in array)
+            foreach (JToken obj in argItems)
             {
                 string stockOrgNumber = this.GetNumber(obj, "StockOrgId");
                 // A line without a stock organization number is dropped entirely.

@@ -159,16 +159,16 @@ namespace IxbeNo.DE.SCM.App.Core
                             // Each source sales list is matched to the first log whose
                             // SourceBillId equals it; a source id with no log is skipped, and if
                             // two logs share a source id only the first is updated.
-                            DynamicObject dynamicObject = logObjects
+                            DynamicObject logObject = logObjects
                                 .Where(p => p["SourceBillId"].ToString() == sourceId).FirstOrDefault();
-                            if (dynamicObject != null)
+                            if (logObject != null)
                             {
-                                dynamicObject["CreateStatus"] = "1";
-                                dynamicObject["TargetBillId"] = data["Id"];
-                                dynamicObject["TargetBillNO"] = data["BillNo"];
-                                dynamicObject["TargetBillTypeId_Id"] = data["BillType_Id"];
-                                dynamicObject["BillStatus"] = data["DocumentStatus"];
-                                dynamicObject["Message"] = createMsg;
+                                logObject["CreateStatus"] = "1";
+                                logObject["TargetBillId"] = data["Id"];
+                                logObject["TargetBillNO"] = data["BillNo"];
+                                logObject["TargetBillTypeId_Id"] = data["BillType_Id"];
+                                logObject["BillStatus"] = data["DocumentStatus"];
+                                logObject["Message"] = createMsg;
                             }
                         }
                         #endregion

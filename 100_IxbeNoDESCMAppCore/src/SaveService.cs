@@ -1317,16 +1317,16 @@ namespace IxbeNo.DE.SCM.App.Core
             {
                 // Only the first saved entity is reported. If none comes back, the response
                 // carries Id 0 and an empty number.
-                DynamicObject dynamicObject = result.SuccessDataEnity.FirstOrDefault<DynamicObject>();
+                DynamicObject savedBill = result.SuccessDataEnity.FirstOrDefault<DynamicObject>();
 
                 long id = 0;
                 string number = "";
-                if (dynamicObject != null)
+                if (savedBill != null)
                 {
-                    id = Convert.ToInt64(dynamicObject["Id"]);
+                    id = Convert.ToInt64(savedBill["Id"]);
                     // numberKey is "Number" for the template forms and "BillNo" for the others, as
                     // chosen in FillPropertys.
-                    number = dynamicObject[numberKey].ToString();
+                    number = savedBill[numberKey].ToString();
                 }
                 //成功了
                 return this.WrapSuccess(id, number);
