@@ -111,7 +111,7 @@ namespace IxbeNo.DE.Utils
 
         {
 
-            DataTable dataTable = new DataTable();
+            DataTable sheetTable = new DataTable();
 
             try
 
@@ -135,7 +135,7 @@ namespace IxbeNo.DE.Utils
 
                     for (int j = 0; j < sheet.GetRow(0).LastCellNum; j++)
 
-                        dataTable.Columns.Add((sheet.GetRow(0)).Cells[j].StringCellValue);
+                        sheetTable.Columns.Add((sheet.GetRow(0)).Cells[j].StringCellValue);
 
 
 
@@ -152,7 +152,7 @@ namespace IxbeNo.DE.Utils
 
                         //创建新行
 
-                        DataRow dr = dataTable.NewRow();
+                        DataRow dr = sheetTable.NewRow();
 
 
 
@@ -184,7 +184,7 @@ namespace IxbeNo.DE.Utils
 
                         }
 
-                        dataTable.Rows.Add(dr);
+                        sheetTable.Rows.Add(dr);
 
                     }
 
@@ -204,7 +204,7 @@ namespace IxbeNo.DE.Utils
 
             }
 
-            return dataTable;
+            return sheetTable;
 
         }
     }
