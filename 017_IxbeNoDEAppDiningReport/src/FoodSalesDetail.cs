@@ -163,7 +163,7 @@ namespace IxbeNo.DE.App.Dining.Report
                         filterString = filterString.Replace("bf.FOODNO", "FoodNo");
                         filterString = filterString.Replace("FFoodNumber", "FoodNo");
                     }
-                    else // 20160506 账单可能有override 日期，折算日期(req#17963 )
+                    else // 20160506 账单可能有override 日期，折算日期
                     {
                         filter.FilterParameter.CustomFilter["FOrgID"] = parentCurrRow["FOrgID"];
                         filter.FilterParameter.CustomFilter["FBeginDate"] = parentCurrRow["FBusinessDate"];
