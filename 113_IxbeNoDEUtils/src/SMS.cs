@@ -30,7 +30,7 @@ namespace IxbeNo.DE.Utils
 
         {
 
-			string url = "http://cloud.example/openapi/passport/user/phone/info?client_id=" + appid + "&client_secret=" + appsecret + "&phone=" + phone;
+			string url = "http://cloud.example/openapi/passport/user/phone/info?client_id=" + appid + "&client_secret=" + appsecret + "&phone=" + Uri.EscapeDataString(phone);
 
 
 
@@ -152,7 +152,7 @@ namespace IxbeNo.DE.Utils
 
 			string url = "http://cloud.example/openapi/passport/account/phone/vcode?client_id=" + appid + "&client_secret=" + appsecret;
 
-			string param = "phone=" + phone + "&type=" + type;
+			string param = "phone=" + Uri.EscapeDataString(phone) + "&type=" + type;
 
 			HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
 
@@ -235,7 +235,7 @@ namespace IxbeNo.DE.Utils
 
 			string url = "https://api.example/msgsrv/sms?client_id=" + appid + "&client_secret=" + appsecret;
 
-			string postData = "country_code=86&phone=" + phoneNumber + "&smscode=" + smscode + "&client_id=" + appid + "&content=" + Uri.EscapeDataString(param);
+			string postData = "country_code=86&phone=" + Uri.EscapeDataString(phoneNumber) + "&smscode=" + smscode + "&client_id=" + appid + "&content=" + Uri.EscapeDataString(param);
 
 			HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
 
@@ -414,7 +414,7 @@ namespace IxbeNo.DE.Utils
 
             //{ code: 0, errorCode: 1, errcode: 1502, errorMsg: "errcode=1502" }
 
-            string url = "http://cloud.example/openapi/passport/account/phone/vcode?client_id=" + appid + "&client_secret=" + appsecret + "&phone=" + phone + "&type=" + type + "&vcode=" + vcode;
+            string url = "http://cloud.example/openapi/passport/account/phone/vcode?client_id=" + appid + "&client_secret=" + appsecret + "&phone=" + Uri.EscapeDataString(phone) + "&type=" + type + "&vcode=" + Uri.EscapeDataString(vcode);
 
 
 
