@@ -850,9 +850,8 @@ namespace IxbeNo.DE.SCM.App.Core {
             // 生成获取参数key
             CacheUtil.SetCache(BaseWeChatService.AreaCacheKey, BaseWeChatService.RegionCacheKey, ctxKey, ctx, TimeSpan.FromSeconds(CacheExpire));
             CacheUtil.SetCache(BaseWeChatService.AreaCacheKey, BaseWeChatService.RegionCacheKey, kdAppId, kdKey, TimeSpan.FromSeconds(CacheExpire));
-            string[] serviceUrl = httpContext.Request.ServerVariables["HTTP_REFERER"].Split(new char[] { '?' });
-            // 更换成自动回调接收方法
-            noticefyUrl = Regex.Replace(serviceUrl[0], "/CYMobile/index.html", "/PayCallBack/mobile.cymapi", RegexOptions.IgnoreCase);
+            // 自动回调接收方法：取本站请求地址与应用路径，不取客户端给的Referer
+            noticefyUrl = new Uri(httpContext.Request.Url, VirtualPathUtility.ToAbsolute("~/PayCallBack/mobile.cymapi")).AbsoluteUri;
             JSONObject jsonData = new JSONObject();
             jsonData.Add("formId", formId);
             jsonData.Add("ctxKey", ctxKey);
