@@ -935,7 +935,7 @@ INNER JOIN T_BAS_ASSISTANTDATAENTRY_l l ON s.FSHOPMARK = l.FENTRYID) c ON a.fid 
                     }
                 }
 
-                if (orderid != "")
+                if (!string.IsNullOrEmpty(orderid))
                 {
                     var drss = reservationOrders.Select($@"FID='{orderid}'").ToList();
                     for (int d = 0; d < drss.Count; d++)
