@@ -140,7 +140,24 @@ namespace IxbeNo.DE.MSMQAdapter
             using (System.IO.MemoryStream ms = new System.IO.MemoryStream(Bytes))
             {
                 System.Runtime.Serialization.IFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                formatter.Binder = new QueueBinder();
                 return formatter.Deserialize(ms);
+            }
+        }
+
+        /// <summary>
+        /// Reads only the types MSMQClient.Send puts on the queue: a MessageData holding a string
+        /// or the compressed bytes of one.
+        /// </summary>
+        public sealed class QueueBinder : System.Runtime.Serialization.SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                foreach (Type type in new[] { typeof(MSMQClient.MessageData), typeof(string), typeof(byte[]) })
+                {
+                    if (type.FullName == typeName) return type;
+                }
+                throw new System.Runtime.Serialization.SerializationException("Type not allowed on the queue: " + typeName);
             }
         }
     }

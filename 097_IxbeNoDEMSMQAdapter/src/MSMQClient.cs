@@ -108,7 +108,7 @@ namespace IxbeNo.DE.MSMQAdapter
             }
             if (msg != null)
             {
-               var mqMessage = msg.Body as MessageData;
+               var mqMessage = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new CompressHelper.QueueBinder() }.Deserialize(msg.BodyStream) as MessageData;
                if (mqMessage != null)
                {                 
                    if (!string.IsNullOrEmpty(mqMessage.Compresstype))
