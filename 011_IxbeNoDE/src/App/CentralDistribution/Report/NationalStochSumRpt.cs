@@ -375,8 +375,8 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
             if (branchList != null && branchList.Count > 0)
             {
                 // The "StockIds" filter selects the branch warehouses. It feeds the branch stock
-                // and branch transit queries, and every sales query too, so sales are counted only
-                // for the branch warehouses chosen.
+                // and branch transit queries (through branchOwnItems below), and every sales query
+                // too, so sales are counted only for the branch warehouses chosen.
                 branchStockItems = branchStockItems + $" AND  ts.FNUMBER IN ('{string.Join(@"','", branchList.Select(s => EscapeSql((s["StockIds"] as DynamicObject)["NUMBER"])).ToList())}') ";
             }
 
@@ -387,6 +387,16 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
             if (customfilter["SpecialStockId_id"].ToString() != "0")
             {
                 specialItem = $" AND ts.FNUMBER = '{EscapeSql(((DynamicObject)customfilter["SpecialStockId"])["Number"])}' ";
+            }
+            // A side with no warehouses chosen takes those that the other side and the special
+            // warehouse leave, so no stock or transit is counted twice; with neither side chosen,
+            // central takes them all and branch none.
+            string leftOutSpecial = specialItem.Length > 0 ? $" AND NOT (1 = 1 {specialItem}) " : "";
+            string branchOwnItems = branchStockItems.Length > 0 ? branchStockItems
+                : totalStockItems.Length > 0 ? $" AND NOT (1 = 1 {totalStockItems}) {leftOutSpecial}" : " AND 1 = 0 ";
+            if (totalStockItems.Length == 0)
+            {
+                totalStockItems = (branchStockItems.Length > 0 ? $" AND NOT (1 = 1 {branchStockItems}) " : "") + leftOutSpecial;
             }
             
 
@@ -410,7 +420,7 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
                 // One stock template is run up to three times, differing only in the warehouse
                 // filter: central, branch, and the special warehouse.
                 string totalStockSql = string.Format(commonSql, OrgfilterStr, aItems, totalStockItems, item);
-                string branchStockSql = string.Format(commonSql, OrgfilterStr, aItems, branchStockItems, item);
+                string branchStockSql = string.Format(commonSql, OrgfilterStr, aItems, branchOwnItems, item);
 
                 string specialSqlQuery = "";
                 if (!string.IsNullOrEmpty(specialItem))
@@ -422,7 +432,7 @@ namespace IxbeNo.DE.App.CentralDistribution.Report
                 // The transit template has no organisation filter. Only the material and warehouse
                 // fragments are inserted, as {0} and {1}.
                 string totalTransitSql = string.Format(TransitSql, aItems, totalStockItems);
-                string branchTransitSql = string.Format(TransitSql, aItems, branchStockItems);
+                string branchTransitSql = string.Format(TransitSql, aItems, branchOwnItems);
 
                 DateTime nowDate = TimeServiceHelper.GetUserDateTime(Context);
                 string BtranchSalesSql = GetBtranchSalesSql(salesOutTempTable, aTempTable);
