@@ -178,10 +178,10 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             strSql.AppendLine(" LEFT JOIN ");
 
             strSql.AppendLine(" ( ");
-            // Every per-document subquery groups by date, organisation, material and warehouse
-            // only. T0 also splits by currency, auxiliary property and owner, so when T0 has
-            // several rows for one such key, each of them receives the same document totals.
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEINQTY) AS FBASEZBRKQTY, SUM(FSECINQTY) AS FSECZBRKQTY, SUM(FIOAMOUNT) AS FZBRKAMOUNT ");
+            // Every per-document subquery groups by date, organisation, material, warehouse,
+            // currency and auxiliary property, as T0 does (the owner is fixed by the WHERE), so
+            // each T0 row receives only the document totals of its own currency and property.
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEINQTY) AS FBASEZBRKQTY, SUM(FSECINQTY) AS FSECZBRKQTY, SUM(FIOAMOUNT) AS FZBRKAMOUNT ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             // ISNULL maps a NULL form id to an empty string, so rows without a form id never match
@@ -189,16 +189,16 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "STK_InStock");//直拨入库单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
             // This is a LEFT JOIN, so a day with no document of this type still keeps its T0 row.
             // The missing figures come back as NULL, and the SELECT list turns them into 0 with
             // ISNULL.
-            strSql.AppendLine(" ) TZBRK ON TZBRK.FSTOCKORGID = T0.FSTOCKORGID AND TZBRK.FMATERIALID = T0.FMATERIALID AND TZBRK.FSTOCKID = T0.FSTOCKID AND TZBRK.FDATE = T0.FDATE");
+            strSql.AppendLine(" ) TZBRK ON TZBRK.FSTOCKORGID = T0.FSTOCKORGID AND TZBRK.FMATERIALID = T0.FMATERIALID AND TZBRK.FSTOCKID = T0.FSTOCKID AND TZBRK.FDATE = T0.FDATE AND TZBRK.FCURRID = T0.FCURRID AND TZBRK.FAUXPROPID = T0.FAUXPROPID");
 
             strSql.AppendLine(" LEFT JOIN ");
 
             strSql.AppendLine(" ( ");
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEINQTY) AS FBASEMDSHQTY, SUM(FSECINQTY) AS FSECMDSHQTY, SUM(FIOAMOUNT) AS FMDSHAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEINQTY) AS FBASEMDSHQTY, SUM(FSECINQTY) AS FSECMDSHQTY, SUM(FIOAMOUNT) AS FMDSHAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             // Store allotment receipts count as receipts into the store. Only their in-quantities
@@ -206,37 +206,37 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "DE_SCMS_ALLOTRECEIPT");//门店调拔收货单--调入
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TMDSH ON TMDSH.FSTOCKORGID = T0.FSTOCKORGID AND TMDSH.FMATERIALID = T0.FMATERIALID AND TMDSH.FSTOCKID = T0.FSTOCKID AND TMDSH.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TMDSH ON TMDSH.FSTOCKORGID = T0.FSTOCKORGID AND TMDSH.FMATERIALID = T0.FMATERIALID AND TMDSH.FSTOCKID = T0.FSTOCKID AND TMDSH.FDATE = T0.FDATE AND TMDSH.FCURRID = T0.FCURRID AND TMDSH.FAUXPROPID = T0.FAUXPROPID ");
 
             strSql.AppendLine(" LEFT JOIN ");
 
             strSql.AppendLine(" ( ");
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEINQTY) AS FBASEQTRKQTY, SUM(FSECINQTY) AS FSECQTRKQTY, SUM(FIOAMOUNT) AS FQTRKAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEINQTY) AS FBASEQTRKQTY, SUM(FSECINQTY) AS FSECQTRKQTY, SUM(FIOAMOUNT) AS FQTRKAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "STK_MISCELLANEOUS");//其他入库单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TQTRK ON TQTRK.FSTOCKORGID = T0.FSTOCKORGID AND TQTRK.FMATERIALID = T0.FMATERIALID AND TQTRK.FSTOCKID = T0.FSTOCKID AND TQTRK.FDATE = T0.FDATE");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TQTRK ON TQTRK.FSTOCKORGID = T0.FSTOCKORGID AND TQTRK.FMATERIALID = T0.FMATERIALID AND TQTRK.FSTOCKID = T0.FSTOCKID AND TQTRK.FDATE = T0.FDATE AND TQTRK.FCURRID = T0.FCURRID AND TQTRK.FAUXPROPID = T0.FAUXPROPID");
 
             strSql.AppendLine(" LEFT JOIN ");
 
             strSql.AppendLine(" ( ");
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEINQTY) AS FBASEPYRKQTY, SUM(FSECINQTY) AS FSECPYRKQTY, SUM(FIOAMOUNT) AS FPYRKAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEINQTY) AS FBASEPYRKQTY, SUM(FSECINQTY) AS FSECPYRKQTY, SUM(FIOAMOUNT) AS FPYRKAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "STK_StockCountGain");//盘点盈余单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TPYRK ON TPYRK.FSTOCKORGID = T0.FSTOCKORGID AND TPYRK.FMATERIALID = T0.FMATERIALID AND TPYRK.FSTOCKID = T0.FSTOCKID AND TPYRK.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TPYRK ON TPYRK.FSTOCKORGID = T0.FSTOCKORGID AND TPYRK.FMATERIALID = T0.FMATERIALID AND TPYRK.FSTOCKID = T0.FSTOCKID AND TPYRK.FDATE = T0.FDATE AND TPYRK.FCURRID = T0.FCURRID AND TPYRK.FAUXPROPID = T0.FAUXPROPID ");
 
             strSql.AppendLine(" LEFT JOIN ");
 
             strSql.AppendLine(" ( ");
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEINQTY) AS FBASEZZCXINQTY, SUM(FSECINQTY) AS FSECZZCXINQTY, SUM(FIOAMOUNT) AS FZZCXINAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEINQTY) AS FBASEZZCXINQTY, SUM(FSECINQTY) AS FSECZZCXINQTY, SUM(FIOAMOUNT) AS FZZCXINAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             // The assembly/disassembly form feeds both this in column and the out column further
@@ -244,13 +244,13 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "STK_AssembledApp");//组装、拆卸申请单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TZZCXIN ON TZZCXIN.FSTOCKORGID = T0.FSTOCKORGID AND TZZCXIN.FMATERIALID = T0.FMATERIALID AND TZZCXIN.FSTOCKID = T0.FSTOCKID AND TZZCXIN.FDATE = T0.FDATE");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TZZCXIN ON TZZCXIN.FSTOCKORGID = T0.FSTOCKORGID AND TZZCXIN.FMATERIALID = T0.FMATERIALID AND TZZCXIN.FSTOCKID = T0.FSTOCKID AND TZZCXIN.FDATE = T0.FDATE AND TZZCXIN.FCURRID = T0.FCURRID AND TZZCXIN.FAUXPROPID = T0.FAUXPROPID");
 
             strSql.AppendLine(" LEFT JOIN ");
 
             strSql.AppendLine(" ( ");
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEINQTY) AS FBASEDBRKQTY, SUM(FSECINQTY) AS FSECDBRKQTY, SUM(FIOAMOUNT) AS FDBRKAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEINQTY) AS FBASEDBRKQTY, SUM(FSECINQTY) AS FSECDBRKQTY, SUM(FIOAMOUNT) AS FDBRKAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             // The transfer-in column sums in-quantities across all three transfer forms. The
@@ -259,8 +259,8 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             strSql.AppendFormat(" AND (ISNULL(FFORMID,'') = '{0}' OR  ISNULL(FFORMID,'') = '{1}' OR ISNULL(FFORMID,'') = '{2}')", "STK_TRANSFERIN", "STK_TRANSFEROUT", "STK_TransferDirect");//调拔单、直接调拔单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TDBRK ON TDBRK.FSTOCKORGID = T0.FSTOCKORGID AND TDBRK.FMATERIALID = T0.FMATERIALID AND TDBRK.FSTOCKID = T0.FSTOCKID AND TDBRK.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TDBRK ON TDBRK.FSTOCKORGID = T0.FSTOCKORGID AND TDBRK.FMATERIALID = T0.FMATERIALID AND TDBRK.FSTOCKID = T0.FSTOCKID AND TDBRK.FDATE = T0.FDATE AND TDBRK.FCURRID = T0.FCURRID AND TDBRK.FAUXPROPID = T0.FAUXPROPID ");
 
             strSql.AppendLine(" LEFT JOIN ");
 
@@ -268,262 +268,262 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             // Return, outbound and material-issue columns sum the out-quantities, so they are
             // positive figures. FIOAMOUNT is still summed unsigned, as it is in every per-document
             // column; only the total amount carries a sign.
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEOUTQTY) AS FBASEZBTHQTY, SUM(FSECOUTQTY) AS FSECZBTHQTY, SUM(FIOAMOUNT) AS FZBTHAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEOUTQTY) AS FBASEZBTHQTY, SUM(FSECOUTQTY) AS FSECZBTHQTY, SUM(FIOAMOUNT) AS FZBTHAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "PUR_MRB");//直接退料单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TZBTH ON TZBTH.FSTOCKORGID = T0.FSTOCKORGID AND TZBTH.FMATERIALID = T0.FMATERIALID AND TZBTH.FSTOCKID = T0.FSTOCKID AND TZBTH.FDATE = T0.FDATE");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TZBTH ON TZBTH.FSTOCKORGID = T0.FSTOCKORGID AND TZBTH.FMATERIALID = T0.FMATERIALID AND TZBTH.FSTOCKID = T0.FSTOCKID AND TZBTH.FDATE = T0.FDATE AND TZBTH.FCURRID = T0.FCURRID AND TZBTH.FAUXPROPID = T0.FAUXPROPID");
 
             strSql.AppendLine(" LEFT JOIN ");
 
             strSql.AppendLine(" ( ");
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEOUTQTY) AS FBASEMDTHQTY, SUM(FSECOUTQTY) AS FSECMDTHQTY, SUM(FIOAMOUNT) AS FMDTHAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEOUTQTY) AS FBASEMDTHQTY, SUM(FSECOUTQTY) AS FSECMDTHQTY, SUM(FIOAMOUNT) AS FMDTHAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             // Store returns to the warehouse are counted from their out-quantities.
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "DE_SCMS_DRB");//门店退仓
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TMDTH ON TMDTH.FSTOCKORGID = T0.FSTOCKORGID AND TMDTH.FMATERIALID = T0.FMATERIALID AND TMDTH.FSTOCKID = T0.FSTOCKID AND TMDTH.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TMDTH ON TMDTH.FSTOCKORGID = T0.FSTOCKORGID AND TMDTH.FMATERIALID = T0.FMATERIALID AND TMDTH.FSTOCKID = T0.FSTOCKID AND TMDTH.FDATE = T0.FDATE AND TMDTH.FCURRID = T0.FCURRID AND TMDTH.FAUXPROPID = T0.FAUXPROPID ");
 
             strSql.AppendLine(" LEFT JOIN ");
 
             strSql.AppendLine(" ( ");
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEOUTQTY) AS FBASEQTCKQTY, SUM(FSECOUTQTY) AS FSECQTCKQTY, SUM(FIOAMOUNT) AS FQTCKAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEOUTQTY) AS FBASEQTCKQTY, SUM(FSECOUTQTY) AS FSECQTCKQTY, SUM(FIOAMOUNT) AS FQTCKAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "STK_MisDelivery");//其他出库单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TQTCK ON TQTCK.FSTOCKORGID = T0.FSTOCKORGID AND TQTCK.FMATERIALID = T0.FMATERIALID AND TQTCK.FSTOCKID = T0.FSTOCKID AND TQTCK.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TQTCK ON TQTCK.FSTOCKORGID = T0.FSTOCKORGID AND TQTCK.FMATERIALID = T0.FMATERIALID AND TQTCK.FSTOCKID = T0.FSTOCKID AND TQTCK.FDATE = T0.FDATE AND TQTCK.FCURRID = T0.FCURRID AND TQTCK.FAUXPROPID = T0.FAUXPROPID ");
 
             strSql.AppendLine(" LEFT JOIN ");
 
             strSql.AppendLine(" ( ");
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEOUTQTY) AS FBASEPKSHQTY, SUM(FSECOUTQTY) AS FSECPKSHQTY, SUM(FIOAMOUNT) AS FPKSHAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEOUTQTY) AS FBASEPKSHQTY, SUM(FSECOUTQTY) AS FSECPKSHQTY, SUM(FIOAMOUNT) AS FPKSHAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "STK_StockCountLoss");//盘点亏损单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TPKSH ON TPKSH.FSTOCKORGID = T0.FSTOCKORGID AND TPKSH.FMATERIALID = T0.FMATERIALID AND TPKSH.FSTOCKID = T0.FSTOCKID AND TPKSH.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TPKSH ON TPKSH.FSTOCKORGID = T0.FSTOCKORGID AND TPKSH.FMATERIALID = T0.FMATERIALID AND TPKSH.FSTOCKID = T0.FSTOCKID AND TPKSH.FDATE = T0.FDATE AND TPKSH.FCURRID = T0.FCURRID AND TPKSH.FAUXPROPID = T0.FAUXPROPID ");
 
             strSql.AppendLine(" LEFT JOIN ");
 
             strSql.AppendLine(" ( ");
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEOUTQTY) AS FBASEZZCXOUTQTY, SUM(FSECOUTQTY) AS FSECZZCXOUTQTY, SUM(FIOAMOUNT) AS FZZCXOUTAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEOUTQTY) AS FBASEZZCXOUTQTY, SUM(FSECOUTQTY) AS FSECZZCXOUTQTY, SUM(FIOAMOUNT) AS FZZCXOUTAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             // Out-quantities of the same assembly/disassembly form as the in column above.
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "STK_AssembledApp");//组装、拆卸申请单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TZZCXOUT ON TZZCXOUT.FSTOCKORGID = T0.FSTOCKORGID AND TZZCXOUT.FMATERIALID = T0.FMATERIALID AND TZZCXOUT.FSTOCKID = T0.FSTOCKID AND TZZCXOUT.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TZZCXOUT ON TZZCXOUT.FSTOCKORGID = T0.FSTOCKORGID AND TZZCXOUT.FMATERIALID = T0.FMATERIALID AND TZZCXOUT.FSTOCKID = T0.FSTOCKID AND TZZCXOUT.FDATE = T0.FDATE AND TZZCXOUT.FCURRID = T0.FCURRID AND TZZCXOUT.FAUXPROPID = T0.FAUXPROPID ");
 
             strSql.AppendLine(" LEFT JOIN ");
 
             strSql.AppendLine(" ( ");
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEOUTQTY) AS FBASEDBCKQTY, SUM(FSECOUTQTY) AS FSECDBCKQTY, SUM(FIOAMOUNT) AS FDBCKAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEOUTQTY) AS FBASEDBCKQTY, SUM(FSECOUTQTY) AS FSECDBCKQTY, SUM(FIOAMOUNT) AS FDBCKAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND (ISNULL(FFORMID,'') = '{0}' OR  ISNULL(FFORMID,'') = '{1}' OR ISNULL(FFORMID,'') = '{2}')", "STK_TRANSFERIN", "STK_TRANSFEROUT", "STK_TransferDirect");//调拔单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TDBCK ON TDBCK.FSTOCKORGID = T0.FSTOCKORGID AND TDBCK.FMATERIALID = T0.FMATERIALID AND TDBCK.FSTOCKID = T0.FSTOCKID AND TDBCK.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TDBCK ON TDBCK.FSTOCKORGID = T0.FSTOCKORGID AND TDBCK.FMATERIALID = T0.FMATERIALID AND TDBCK.FSTOCKID = T0.FSTOCKID AND TDBCK.FDATE = T0.FDATE AND TDBCK.FCURRID = T0.FCURRID AND TDBCK.FAUXPROPID = T0.FAUXPROPID ");
 
             strSql.AppendLine(" LEFT JOIN ");
 
             strSql.AppendLine(" ( ");
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEOUTQTY) AS FBASEBSCKQTY, SUM(FSECOUTQTY) AS FSECBSCKQTY, SUM(FIOAMOUNT) AS FBSCKAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEOUTQTY) AS FBASEBSCKQTY, SUM(FSECOUTQTY) AS FSECBSCKQTY, SUM(FIOAMOUNT) AS FBSCKAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "DE_SCMH_DamageOutStock");//门店报损出库单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TBSCK ON TBSCK.FSTOCKORGID = T0.FSTOCKORGID AND TBSCK.FMATERIALID = T0.FMATERIALID AND TBSCK.FSTOCKID = T0.FSTOCKID AND TBSCK.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TBSCK ON TBSCK.FSTOCKORGID = T0.FSTOCKORGID AND TBSCK.FMATERIALID = T0.FMATERIALID AND TBSCK.FSTOCKID = T0.FSTOCKID AND TBSCK.FDATE = T0.FDATE AND TBSCK.FCURRID = T0.FCURRID AND TBSCK.FAUXPROPID = T0.FAUXPROPID ");
 
             strSql.AppendLine(" LEFT JOIN ");
 
             strSql.AppendLine(" ( ");
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEOUTQTY) AS FBASECLHYQTY, SUM(FSECOUTQTY) AS FSECCLHYQTY, SUM(FIOAMOUNT) AS FCLHYAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEOUTQTY) AS FBASECLHYQTY, SUM(FSECOUTQTY) AS FSECCLHYQTY, SUM(FIOAMOUNT) AS FCLHYAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             // Front-desk consumption is read from this pick-material form's out-quantities.
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "SP_PickMtrl");//前台领料确认单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TCLHY ON TCLHY.FSTOCKORGID = T0.FSTOCKORGID AND TCLHY.FMATERIALID = T0.FMATERIALID AND TCLHY.FSTOCKID = T0.FSTOCKID AND TCLHY.FDATE = T0.FDATE");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TCLHY ON TCLHY.FSTOCKORGID = T0.FSTOCKORGID AND TCLHY.FMATERIALID = T0.FMATERIALID AND TCLHY.FSTOCKID = T0.FSTOCKID AND TCLHY.FDATE = T0.FDATE AND TCLHY.FCURRID = T0.FCURRID AND TCLHY.FAUXPROPID = T0.FAUXPROPID");
             strSql.AppendLine(" LEFT JOIN ");
             strSql.AppendLine(" ( ");
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEINQTY) AS FBASEJDSCRKQTY, SUM(FSECINQTY) AS FSECJDSCRKQTY, SUM(FIOAMOUNT) AS FJDSCRKAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEINQTY) AS FBASEJDSCRKQTY, SUM(FSECINQTY) AS FSECJDSCRKQTY, SUM(FIOAMOUNT) AS FJDSCRKAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "SP_InStock");//简单生产入库单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
 			strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TJDSCRK ON TJDSCRK.FSTOCKORGID = T0.FSTOCKORGID AND TJDSCRK.FMATERIALID = T0.FMATERIALID AND TJDSCRK.FSTOCKID = T0.FSTOCKID AND TJDSCRK.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TJDSCRK ON TJDSCRK.FSTOCKORGID = T0.FSTOCKORGID AND TJDSCRK.FMATERIALID = T0.FMATERIALID AND TJDSCRK.FSTOCKID = T0.FSTOCKID AND TJDSCRK.FDATE = T0.FDATE AND TJDSCRK.FCURRID = T0.FCURRID AND TJDSCRK.FAUXPROPID = T0.FAUXPROPID ");
             strSql.AppendLine(" LEFT JOIN ");
             strSql.AppendLine(" ( ");
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEINQTY) AS FBASEJDSCTLQTY, SUM(FSECOUTQTY) AS FSECJDSCTLQTY, SUM(FIOAMOUNT) AS FJDSCTLAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEINQTY) AS FBASEJDSCTLQTY, SUM(FSECOUTQTY) AS FSECJDSCTLQTY, SUM(FIOAMOUNT) AS FJDSCTLAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "SP_ReturnMtrl");//简单生产退料单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TJDSCTL ON TJDSCTL.FSTOCKORGID = T0.FSTOCKORGID AND TJDSCTL.FMATERIALID = T0.FMATERIALID AND TJDSCTL.FSTOCKID = T0.FSTOCKID AND TJDSCTL.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TJDSCTL ON TJDSCTL.FSTOCKORGID = T0.FSTOCKORGID AND TJDSCTL.FMATERIALID = T0.FMATERIALID AND TJDSCTL.FSTOCKID = T0.FSTOCKID AND TJDSCTL.FDATE = T0.FDATE AND TJDSCTL.FCURRID = T0.FCURRID AND TJDSCTL.FAUXPROPID = T0.FAUXPROPID ");
             strSql.AppendLine(" LEFT JOIN ");
             strSql.AppendLine(" ( ");
             // This column is a net figure, in minus out, because one direct transfer can move
             // stock both into and out of warehouses of the same organisation.
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEINQTY - FBASEOUTQTY) AS FBASEZJDBQTY, SUM(FSECINQTY - FSECOUTQTY) AS FSECZJDBQTY, SUM(FIOAMOUNT) AS FZJDBAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEINQTY - FBASEOUTQTY) AS FBASEZJDBQTY, SUM(FSECINQTY - FSECOUTQTY) AS FSECZJDBQTY, SUM(FIOAMOUNT) AS FZJDBAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "STK_TransferDirect");//直接调拔单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TZJDB ON TZJDB.FSTOCKORGID = T0.FSTOCKORGID AND TZJDB.FMATERIALID = T0.FMATERIALID AND TZJDB.FSTOCKID = T0.FSTOCKID AND TZJDB.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TZJDB ON TZJDB.FSTOCKORGID = T0.FSTOCKORGID AND TZJDB.FMATERIALID = T0.FMATERIALID AND TZJDB.FSTOCKID = T0.FSTOCKID AND TZJDB.FDATE = T0.FDATE AND TZJDB.FCURRID = T0.FCURRID AND TZJDB.FAUXPROPID = T0.FAUXPROPID ");
             strSql.AppendLine(" LEFT JOIN ");
             strSql.AppendLine(" ( ");
             // Production and outsourcing feed, pick and return forms all sum out-quantities in
             // this query, whichever way the form moves stock.
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEOUTQTY) AS FBASESCBLQTY, SUM(FSECOUTQTY) AS FSECSCBLQTY, SUM(FIOAMOUNT) AS FSCBLAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEOUTQTY) AS FBASESCBLQTY, SUM(FSECOUTQTY) AS FSECSCBLQTY, SUM(FIOAMOUNT) AS FSCBLAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "PRD_FeedMtrl");//生产补料单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TSCBL ON TSCBL.FSTOCKORGID = T0.FSTOCKORGID AND TSCBL.FMATERIALID = T0.FMATERIALID AND TSCBL.FSTOCKID = T0.FSTOCKID AND TSCBL.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TSCBL ON TSCBL.FSTOCKORGID = T0.FSTOCKORGID AND TSCBL.FMATERIALID = T0.FMATERIALID AND TSCBL.FSTOCKID = T0.FSTOCKID AND TSCBL.FDATE = T0.FDATE AND TSCBL.FCURRID = T0.FCURRID AND TSCBL.FAUXPROPID = T0.FAUXPROPID ");
             strSql.AppendLine(" LEFT JOIN ");
             strSql.AppendLine(" ( ");
             // Production receipts add in-quantities to the store.
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEINQTY) AS FBASESCRKQTY, SUM(FSECINQTY) AS FSECSCRKQTY, SUM(FIOAMOUNT) AS FSCRKAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEINQTY) AS FBASESCRKQTY, SUM(FSECINQTY) AS FSECSCRKQTY, SUM(FIOAMOUNT) AS FSCRKAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "PRD_INSTOCK");//生产入库单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TSCRK ON TSCRK.FSTOCKORGID = T0.FSTOCKORGID AND TSCRK.FMATERIALID = T0.FMATERIALID AND TSCRK.FSTOCKID = T0.FSTOCKID AND TSCRK.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TSCRK ON TSCRK.FSTOCKORGID = T0.FSTOCKORGID AND TSCRK.FMATERIALID = T0.FMATERIALID AND TSCRK.FSTOCKID = T0.FSTOCKID AND TSCRK.FDATE = T0.FDATE AND TSCRK.FCURRID = T0.FCURRID AND TSCRK.FAUXPROPID = T0.FAUXPROPID ");
             strSql.AppendLine(" LEFT JOIN ");
             strSql.AppendLine(" ( ");
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEOUTQTY) AS FBASESCLLQTY, SUM(FSECOUTQTY) AS FSECSCLLQTY, SUM(FIOAMOUNT) AS FSCLLAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEOUTQTY) AS FBASESCLLQTY, SUM(FSECOUTQTY) AS FSECSCLLQTY, SUM(FIOAMOUNT) AS FSCLLAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "PRD_PickMtrl");//生产领料单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
              strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TSCLL ON TSCLL.FSTOCKORGID = T0.FSTOCKORGID AND TSCLL.FMATERIALID = T0.FMATERIALID AND TSCLL.FSTOCKID = T0.FSTOCKID AND TSCLL.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TSCLL ON TSCLL.FSTOCKORGID = T0.FSTOCKORGID AND TSCLL.FMATERIALID = T0.FMATERIALID AND TSCLL.FSTOCKID = T0.FSTOCKID AND TSCLL.FDATE = T0.FDATE AND TSCLL.FCURRID = T0.FCURRID AND TSCLL.FAUXPROPID = T0.FAUXPROPID ");
             strSql.AppendLine(" LEFT JOIN ");
             strSql.AppendLine(" ( ");
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEOUTQTY) AS FBASESCTLQTY, SUM(FSECOUTQTY) AS FSECSCTLQTY, SUM(FIOAMOUNT) AS FSCTLAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEOUTQTY) AS FBASESCTLQTY, SUM(FSECOUTQTY) AS FSECSCTLQTY, SUM(FIOAMOUNT) AS FSCTLAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "PRD_ReturnMtrl");//生产退料单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TSCTL ON TSCTL.FSTOCKORGID = T0.FSTOCKORGID AND TSCTL.FMATERIALID = T0.FMATERIALID AND TSCTL.FSTOCKID = T0.FSTOCKID AND TSCTL.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TSCTL ON TSCTL.FSTOCKORGID = T0.FSTOCKORGID AND TSCTL.FMATERIALID = T0.FMATERIALID AND TSCTL.FSTOCKID = T0.FSTOCKID AND TSCTL.FDATE = T0.FDATE AND TSCTL.FCURRID = T0.FCURRID AND TSCTL.FAUXPROPID = T0.FAUXPROPID ");
             strSql.AppendLine(" LEFT JOIN ");
             strSql.AppendLine(" ( ");
             // Material receipt notes sum in-quantities.
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEINQTY) AS FBASESLDQTY, SUM(FSECINQTY) AS FSECSLDQTY, SUM(FIOAMOUNT) AS FSLDAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEINQTY) AS FBASESLDQTY, SUM(FSECINQTY) AS FSECSLDQTY, SUM(FIOAMOUNT) AS FSLDAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "PUR_ReceiveBill");//收料单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TSLD ON TSLD.FSTOCKORGID = T0.FSTOCKORGID AND TSLD.FMATERIALID = T0.FMATERIALID AND TSLD.FSTOCKID = T0.FSTOCKID AND TSLD.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TSLD ON TSLD.FSTOCKORGID = T0.FSTOCKORGID AND TSLD.FMATERIALID = T0.FMATERIALID AND TSLD.FSTOCKID = T0.FSTOCKID AND TSLD.FDATE = T0.FDATE AND TSLD.FCURRID = T0.FCURRID AND TSLD.FAUXPROPID = T0.FAUXPROPID ");
             strSql.AppendLine(" LEFT JOIN ");
             strSql.AppendLine(" ( ");
             // Sales outbound and sales return forms are both summed from out-quantities here.
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEOUTQTY) AS FBASEXSCKQTY, SUM(FSECOUTQTY) AS FSECXSCKQTY, SUM(FIOAMOUNT) AS FXSCKAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEOUTQTY) AS FBASEXSCKQTY, SUM(FSECOUTQTY) AS FSECXSCKQTY, SUM(FIOAMOUNT) AS FXSCKAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "SAL_OUTSTOCK");//销售出库单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TXSCK ON TXSCK.FSTOCKORGID = T0.FSTOCKORGID AND TXSCK.FMATERIALID = T0.FMATERIALID AND TXSCK.FSTOCKID = T0.FSTOCKID AND TXSCK.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TXSCK ON TXSCK.FSTOCKORGID = T0.FSTOCKORGID AND TXSCK.FMATERIALID = T0.FMATERIALID AND TXSCK.FSTOCKID = T0.FSTOCKID AND TXSCK.FDATE = T0.FDATE AND TXSCK.FCURRID = T0.FCURRID AND TXSCK.FAUXPROPID = T0.FAUXPROPID ");
             strSql.AppendLine(" LEFT JOIN ");
             strSql.AppendLine(" ( ");
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEOUTQTY) AS FBASEXSTKQTY, SUM(FSECOUTQTY) AS FSECXSTKQTY, SUM(FIOAMOUNT) AS FXSTKAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEOUTQTY) AS FBASEXSTKQTY, SUM(FSECOUTQTY) AS FSECXSTKQTY, SUM(FIOAMOUNT) AS FXSTKAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "SAL_RETURNSTOCK");//销售退库单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TXSTK ON TXSTK.FSTOCKORGID = T0.FSTOCKORGID AND TXSTK.FMATERIALID = T0.FMATERIALID AND TXSTK.FSTOCKID = T0.FSTOCKID AND TXSTK.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TXSTK ON TXSTK.FSTOCKORGID = T0.FSTOCKORGID AND TXSTK.FMATERIALID = T0.FMATERIALID AND TXSTK.FSTOCKID = T0.FSTOCKID AND TXSTK.FDATE = T0.FDATE AND TXSTK.FCURRID = T0.FCURRID AND TXSTK.FAUXPROPID = T0.FAUXPROPID ");
             strSql.AppendLine(" LEFT JOIN ");
             strSql.AppendLine(" ( ");
             // Batch adjustment is also netted as in minus out for both base and secondary
             // quantities. A batch change that only moves stock between lots on the same day nets
             // to 0.
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEINQTY - FBASEOUTQTY) AS FBASEPHTZQTY, SUM(FSECINQTY - FSECOUTQTY) AS FSECPHTZQTY, SUM(FIOAMOUNT) AS FPHTZAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEINQTY - FBASEOUTQTY) AS FBASEPHTZQTY, SUM(FSECINQTY - FSECOUTQTY) AS FSECPHTZQTY, SUM(FIOAMOUNT) AS FPHTZAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "STK_LOTADJUST");//批号调整单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TPHTZ ON TPHTZ.FSTOCKORGID = T0.FSTOCKORGID AND TPHTZ.FMATERIALID = T0.FMATERIALID AND TPHTZ.FSTOCKID = T0.FSTOCKID AND TPHTZ.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TPHTZ ON TPHTZ.FSTOCKORGID = T0.FSTOCKORGID AND TPHTZ.FMATERIALID = T0.FMATERIALID AND TPHTZ.FSTOCKID = T0.FSTOCKID AND TPHTZ.FDATE = T0.FDATE AND TPHTZ.FCURRID = T0.FCURRID AND TPHTZ.FAUXPROPID = T0.FAUXPROPID ");
             strSql.AppendLine(" LEFT JOIN ");
             strSql.AppendLine(" ( ");
             // Materials received for processing sum in-quantities.
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEINQTY) AS FBASESTJGQTY, SUM(FSECINQTY) AS FSECSTJGQTY, SUM(FIOAMOUNT) AS FSTJGAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEINQTY) AS FBASESTJGQTY, SUM(FSECINQTY) AS FSECSTJGQTY, SUM(FIOAMOUNT) AS FSTJGAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "STK_OEMInStock");//受托加工材料入库单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TSTJG ON TSTJG.FSTOCKORGID = T0.FSTOCKORGID AND TSTJG.FMATERIALID = T0.FMATERIALID AND TSTJG.FSTOCKID = T0.FSTOCKID AND TSTJG.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TSTJG ON TSTJG.FSTOCKORGID = T0.FSTOCKORGID AND TSTJG.FMATERIALID = T0.FMATERIALID AND TSTJG.FSTOCKID = T0.FSTOCKID AND TSTJG.FDATE = T0.FDATE AND TSTJG.FCURRID = T0.FCURRID AND TSTJG.FAUXPROPID = T0.FAUXPROPID ");
             strSql.AppendLine(" LEFT JOIN ");
             strSql.AppendLine(" ( ");
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEOUTQTY) AS FBASEWWBLQTY, SUM(FSECOUTQTY) AS FSECWWBLQTY, SUM(FIOAMOUNT) AS FWWBLAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEOUTQTY) AS FBASEWWBLQTY, SUM(FSECOUTQTY) AS FSECWWBLQTY, SUM(FIOAMOUNT) AS FWWBLAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "SUB_FEEDMTRL");//委外补料单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TWWBL ON TWWBL.FSTOCKORGID = T0.FSTOCKORGID AND TWWBL.FMATERIALID = T0.FMATERIALID AND TWWBL.FSTOCKID = T0.FSTOCKID AND TWWBL.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TWWBL ON TWWBL.FSTOCKORGID = T0.FSTOCKORGID AND TWWBL.FMATERIALID = T0.FMATERIALID AND TWWBL.FSTOCKID = T0.FSTOCKID AND TWWBL.FDATE = T0.FDATE AND TWWBL.FCURRID = T0.FCURRID AND TWWBL.FAUXPROPID = T0.FAUXPROPID ");
             strSql.AppendLine(" LEFT JOIN ");
             strSql.AppendLine(" ( ");
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEOUTQTY) AS FBASEWWLLQTY, SUM(FSECOUTQTY) AS FSECWWLLQTY, SUM(FIOAMOUNT) AS FWWLLAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEOUTQTY) AS FBASEWWLLQTY, SUM(FSECOUTQTY) AS FSECWWLLQTY, SUM(FIOAMOUNT) AS FWWLLAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "SUB_PickMtrl");//委外领料单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TWWLL ON TWWLL.FSTOCKORGID = T0.FSTOCKORGID AND TWWLL.FMATERIALID = T0.FMATERIALID AND TWWLL.FSTOCKID = T0.FSTOCKID AND TWWLL.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TWWLL ON TWWLL.FSTOCKORGID = T0.FSTOCKORGID AND TWWLL.FMATERIALID = T0.FMATERIALID AND TWWLL.FSTOCKID = T0.FSTOCKID AND TWWLL.FDATE = T0.FDATE AND TWWLL.FCURRID = T0.FCURRID AND TWWLL.FAUXPROPID = T0.FAUXPROPID ");
             strSql.AppendLine(" LEFT JOIN ");
             strSql.AppendLine(" ( ");
-            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, SUM(FBASEOUTQTY) AS FBASEWWTLQTY, SUM(FSECOUTQTY) AS FSECWWTLQTY, SUM(FIOAMOUNT) AS FWWTLAMOUNT  ");
+            strSql.AppendLine(" SELECT FDATE,FSTOCKORGID, FMATERIALID, FSTOCKID, FCURRID, FAUXPROPID, SUM(FBASEOUTQTY) AS FBASEWWTLQTY, SUM(FSECOUTQTY) AS FSECWWTLQTY, SUM(FIOAMOUNT) AS FWWTLAMOUNT  ");
             strSql.AppendFormat(" FROM {0} ", tmpFullTbl);//库存组织下所有单据
             strSql.AppendLine(" WHERE FORDERBY = 0 AND FOWNERTYPEID = 'BD_OwnerOrg' ");
             strSql.AppendFormat(" AND ISNULL(FFORMID,'') = '{0}' ", "SUB_RETURNMTRL");//委外退料单
             strSql.AppendLine(string.Format("   AND FSTOCKORGID={0} ", pagerParm.StockOrgId.ToString()));
             strSql.AppendLine(string.Format("   AND FOWNERTYPEID=@OwnerType AND FOWNERID={0} ", pagerParm.OwnerId.ToString()));
-            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE ");
-            strSql.AppendLine(" ) TWWTL ON TWWTL.FSTOCKORGID = T0.FSTOCKORGID AND TWWTL.FMATERIALID = T0.FMATERIALID AND TWWTL.FSTOCKID = T0.FSTOCKID AND TWWTL.FDATE = T0.FDATE ");
+            strSql.AppendLine(" GROUP BY FSTOCKORGID, FMATERIALID, FSTOCKID,FDATE, FCURRID, FAUXPROPID ");
+            strSql.AppendLine(" ) TWWTL ON TWWTL.FSTOCKORGID = T0.FSTOCKORGID AND TWWTL.FMATERIALID = T0.FMATERIALID AND TWWTL.FSTOCKID = T0.FSTOCKID AND TWWTL.FDATE = T0.FDATE AND TWWTL.FCURRID = T0.FCURRID AND TWWTL.FAUXPROPID = T0.FAUXPROPID ");
 
             // These INNER JOINs drop any T0 row whose material, warehouse, material base or
             // material stock record is missing. Such a movement then disappears from the report
