@@ -83,7 +83,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             strSql.AppendLine(" --食品成本卡	取到物料，部门 ");
             // Inner joins here mean that a food with no material-list row, a department with no
             // record, or a material without a reference-cost row produces no output at all.
-            strSql.AppendLine(" INNER JOIN t_TALNOVEL_MaterialList TSE ON TS.FOODID = TSE.FOODID ");
+            strSql.AppendLine(" INNER JOIN t_TALNOVEL_MaterialList TSE ON TS.FOODID = TSE.FOODID AND (TS.ISUSERDEFINE = 0 OR TSE.FENTRYID = (SELECT MIN(FENTRYID) FROM t_TALNOVEL_MaterialList WHERE FOODID = TS.FOODID)) ");
             strSql.AppendLine(" --部门表		根据部门取到部门仓 ");
             strSql.AppendLine(" INNER JOIN T_BD_DEPARTMENT TDPT ON TSE.FDEPTID = TDPT.FDEPTID ");
             strSql.AppendLine(" --物料参考成本 ");
@@ -94,7 +94,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             strSql.AppendLine(" INNER JOIN T_BD_STOCK TBS ON TDPT.FDEPTSTOCKID=TBS.FSTOCKID AND FSTOCKPROPERTY = '5'");
             // These are left joins so that foods without a custom cost card still return rows. The
             // TDCE columns are then null and are only read when ISUSERDEFINE = 1.
-            strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCard TDC ON TS.FOODID = TDC.FFOODNUMBER");
+            strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCard TDC ON TS.ORDERID = TDC.FORDERID AND TS.FSHOPID = TDC.FSALEORGID");
             strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCardEntry TDCE ON TDCE.FID = TDC.FID");
             strSql.AppendLine(" LEFT JOIN t_BD_MaterialStock TDCMS ON TDCE.FMATERIALID = TDCMS.FMATERIALID");
             strSql.AppendLine(" WHERE ");
@@ -167,14 +167,14 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             strSql.AppendLine(" CASE WHEN TS.ISUSERDEFINE = 1 THEN SUM(TS.QTY * TDCE.FQTY) ELSE SUM(TS.QTY * TSE.FQTY) END AS FSECQCQTY   --期初单位数量 ");
             strSql.AppendLine(" FROM POS_BILLFOOD TS ");
             strSql.AppendLine(" --食品成本卡	取到物料，部门 ");
-            strSql.AppendLine(" INNER JOIN t_TALNOVEL_MaterialList TSE ON TS.FOODID = TSE.FOODID ");
+            strSql.AppendLine(" INNER JOIN t_TALNOVEL_MaterialList TSE ON TS.FOODID = TSE.FOODID AND (TS.ISUSERDEFINE = 0 OR TSE.FENTRYID = (SELECT MIN(FENTRYID) FROM t_TALNOVEL_MaterialList WHERE FOODID = TS.FOODID)) ");
             strSql.AppendLine(" --部门表		根据部门取到部门仓 ");
             strSql.AppendLine(" INNER JOIN T_BD_DEPARTMENT TDPT ON TSE.FDEPTID = TDPT.FDEPTID ");
             strSql.AppendLine(" --物料参考成本 ");
             strSql.AppendLine(" INNER JOIN t_BD_MaterialStock TMS ON TSE.FMATERIALID = TMS.FMATERIALID  ");
             LinkMaterialTable(strSql);
             strSql.AppendLine(" INNER JOIN T_BD_STOCK TBS ON TDPT.FDEPTSTOCKID=TBS.FSTOCKID AND FSTOCKPROPERTY = '5'");
-            strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCard TDC ON TS.FOODID = TDC.FFOODNUMBER");
+            strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCard TDC ON TS.ORDERID = TDC.FORDERID AND TS.FSHOPID = TDC.FSALEORGID");
             strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCardEntry TDCE ON TDCE.FID = TDC.FID");
             strSql.AppendLine(" WHERE ");
             strSql.AppendLine(qzDateFilter.Replace("TS.FDATE", "TS.ORDERTIME"));
@@ -238,7 +238,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             strSql.AppendLine(" CASE WHEN TS.ISUSERDEFINE = 1 THEN TS.QTY * TDCE.FQTY ELSE TS.QTY * TSE.FQTY END AS FSECOUTQTY  ");
             strSql.AppendLine(" FROM POS_BILLFOOD TS ");
             strSql.AppendLine(" --食品成本卡	取到物料，部门 ");
-            strSql.AppendLine(" INNER JOIN t_TALNOVEL_MaterialList TSE ON TS.FOODID = TSE.FOODID ");
+            strSql.AppendLine(" INNER JOIN t_TALNOVEL_MaterialList TSE ON TS.FOODID = TSE.FOODID AND (TS.ISUSERDEFINE = 0 OR TSE.FENTRYID = (SELECT MIN(FENTRYID) FROM t_TALNOVEL_MaterialList WHERE FOODID = TS.FOODID)) ");
             strSql.AppendLine(" --部门表		根据部门取到部门仓 ");
             strSql.AppendLine(" INNER JOIN T_BD_DEPARTMENT TDPT ON TSE.FDEPTID = TDPT.FDEPTID ");
             strSql.AppendLine(" --物料参考成本 ");
@@ -249,7 +249,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             strSql.AppendLine(" INNER JOIN POS_Cause PC ON TS.CauseID = PC.FID AND PC.ISOUT = 0 ");
             LinkMaterialTable(strSql);
             strSql.AppendLine(" INNER JOIN T_BD_STOCK TBS ON TDPT.FDEPTSTOCKID=TBS.FSTOCKID AND FSTOCKPROPERTY = '5'");
-            strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCard TDC ON TS.FOODID = TDC.FFOODNUMBER");
+            strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCard TDC ON TS.ORDERID = TDC.FORDERID AND TS.FSHOPID = TDC.FSALEORGID");
             strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCardEntry TDCE ON TDCE.FID = TDC.FID");
             strSql.AppendLine(" LEFT JOIN t_BD_MaterialStock TDCMS ON TDCE.FMATERIALID = TDCMS.FMATERIALID");
             strSql.AppendLine(" WHERE ");
@@ -296,7 +296,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             strSql.AppendLine(" CASE WHEN TS.ISUSERDEFINE = 1 THEN SUM(TS.QTY * TDCE.FQTY) ELSE SUM(TS.QTY * TSE.FQTY) END AS FSECQCQTY   --期初单位数量 ");
             strSql.AppendLine(" FROM POS_BILLFOOD TS ");
             strSql.AppendLine(" --食品成本卡	取到物料，部门 ");
-            strSql.AppendLine(" INNER JOIN t_TALNOVEL_MaterialList TSE ON TS.FOODID = TSE.FOODID ");
+            strSql.AppendLine(" INNER JOIN t_TALNOVEL_MaterialList TSE ON TS.FOODID = TSE.FOODID AND (TS.ISUSERDEFINE = 0 OR TSE.FENTRYID = (SELECT MIN(FENTRYID) FROM t_TALNOVEL_MaterialList WHERE FOODID = TS.FOODID)) ");
             strSql.AppendLine(" --部门表		根据部门取到部门仓 ");
             strSql.AppendLine(" INNER JOIN T_BD_DEPARTMENT TDPT ON TSE.FDEPTID = TDPT.FDEPTID ");
             strSql.AppendLine(" --物料参考成本 ");
@@ -305,7 +305,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             strSql.AppendLine(" INNER JOIN POS_Cause PC ON TS.CauseID = PC.FID AND PC.ISOUT = 0 ");
             LinkMaterialTable(strSql);
             strSql.AppendLine(" INNER JOIN T_BD_STOCK TBS ON TDPT.FDEPTSTOCKID=TBS.FSTOCKID AND FSTOCKPROPERTY = '5'");
-            strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCard TDC ON TS.FOODID = TDC.FFOODNUMBER");
+            strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCard TDC ON TS.ORDERID = TDC.FORDERID AND TS.FSHOPID = TDC.FSALEORGID");
             strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCardEntry TDCE ON TDCE.FID = TDC.FID");
             strSql.AppendLine(" WHERE ");
             strSql.AppendLine(qzDateFilter.Replace("TS.FDATE", "TS.ORDERTIME"));
@@ -383,9 +383,9 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             strSql.AppendLine(" INNER JOIN t_BD_MaterialStock TMS ON TSE.FMATERIALID = TMS.FMATERIALID  ");
             LinkMaterialTable(strSql);
             strSql.AppendLine(" INNER JOIN T_BD_STOCK TBS ON TDPT.FDEPTSTOCKID=TBS.FSTOCKID AND FSTOCKPROPERTY = '5'");
-            // The custom cost card is still matched on the dish's FOODID, so the ISUSERDEFINE
+            // The custom cost card is still matched on the dish's order, so the ISUSERDEFINE
             // branch reads the dish card even for flavour rows.
-            strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCard TDC ON TS.FOODID = TDC.FFOODNUMBER");
+            strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCard TDC ON TS.ORDERID = TDC.FORDERID AND TS.FSHOPID = TDC.FSALEORGID");
             strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCardEntry TDCE ON TDCE.FID = TDC.FID");
             strSql.AppendLine(" LEFT JOIN t_BD_MaterialStock TDCMS ON TDCE.FMATERIALID = TDCMS.FMATERIALID");
             strSql.AppendLine(" WHERE ");
@@ -438,7 +438,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             strSql.AppendLine(" INNER JOIN t_BD_MaterialStock TMS ON TSE.FMATERIALID = TMS.FMATERIALID  ");
             LinkMaterialTable(strSql);
             strSql.AppendLine(" INNER JOIN T_BD_STOCK TBS ON TDPT.FDEPTSTOCKID=TBS.FSTOCKID AND FSTOCKPROPERTY = '5'");
-            strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCard TDC ON TS.FOODID = TDC.FFOODNUMBER");
+            strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCard TDC ON TS.ORDERID = TDC.FORDERID AND TS.FSHOPID = TDC.FSALEORGID");
             strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCardEntry TDCE ON TDCE.FID = TDC.FID");
             strSql.AppendLine(" WHERE ");
             strSql.AppendLine(qzDateFilter.Replace("TS.FDATE", "TS.ORDERTIME"));
@@ -514,7 +514,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             strSql.AppendLine(" INNER JOIN POS_Cause PC ON TS.CauseID = PC.FID AND PC.ISOUT = 0 ");
             LinkMaterialTable(strSql);
             strSql.AppendLine(" INNER JOIN T_BD_STOCK TBS ON TDPT.FDEPTSTOCKID=TBS.FSTOCKID AND FSTOCKPROPERTY = '5'");
-            strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCard TDC ON TS.FOODID = TDC.FFOODNUMBER");
+            strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCard TDC ON TS.ORDERID = TDC.FORDERID AND TS.FSHOPID = TDC.FSALEORGID");
             strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCardEntry TDCE ON TDCE.FID = TDC.FID");
             strSql.AppendLine(" LEFT JOIN t_BD_MaterialStock TDCMS ON TDCE.FMATERIALID = TDCMS.FMATERIALID");
             strSql.AppendLine(" WHERE ");
@@ -569,7 +569,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             strSql.AppendLine(" INNER JOIN POS_Cause PC ON TS.CauseID = PC.FID AND PC.ISOUT = 0 ");
             LinkMaterialTable(strSql);
             strSql.AppendLine(" INNER JOIN T_BD_STOCK TBS ON TDPT.FDEPTSTOCKID=TBS.FSTOCKID AND FSTOCKPROPERTY = '5'");
-            strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCard TDC ON TS.FOODID = TDC.FFOODNUMBER");
+            strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCard TDC ON TS.ORDERID = TDC.FORDERID AND TS.FSHOPID = TDC.FSALEORGID");
             strSql.AppendLine(" LEFT JOIN T_DEFIN_CustomCostCardEntry TDCE ON TDCE.FID = TDC.FID");
             strSql.AppendLine(" WHERE ");
             strSql.AppendLine(qzDateFilter.Replace("TS.FDATE", "TS.ORDERTIME"));
