@@ -47,7 +47,7 @@ namespace IxbeNo.DE.App.Core
         // 储值卡信息表
         private const string CARDSQL = "UPDATE T_CRM_GUESTCARD SET \r\n FCURRENTBALANCE=@FCurrentBalance \r\n,FPRINCIPALBALANCE=@FPrincipalBalance\r\n,FPRESENTBALANCE=@FPresentBalance\r\n,FTOTALSCORE=@FTotalScore\r\n,FACCUMULATIVETOTALSCORE=@FAccumulativeTotalScore\r\n,FUSABLETOTALSCORE=@FUsableTotalScore\r\n,FACCUMULATIVEPREPAY=FACCUMULATIVEPREPAY+(@FStoreAmount)\r\n,FACCUMULATIVEPRESENT=FACCUMULATIVEPRESENT+(@FPresentAmount)\r\n,FACCUMULATIVECONSUME=FACCUMULATIVECONSUME + (@FRelConsumeAmount) + (@FPresentConsumeAmount)\r\n,FAccumulativePrincipalAmount=FAccumulativePrincipalAmount+@FPrincipalAmount\r\n,FUnInvoicedAmount=FUnInvoicedAmount + @FUnInvoicedAmount\r\n,FINVOICEDAMOUNT=FINVOICEDAMOUNT+@FINVOICEDAMOUNT\r\n,FPLEDGEAMOUNT=@FPLEDGEAMOUNT\r\n,FVERSION=@FVERSION+1\r\n WHERE FID=@FID and FVERSION=@FVERSION";
         // 储值卡资金表
-        private const string CARDFUNDSQL = "UPDATE T_CRM_GUESTCARD SET \r\n FCURRENTBALANCE=FCURRENTBALANCE-(@FCurrentBalance) \r\n,FPRINCIPALBALANCE=FPRINCIPALBALANCE-(@FPrincipalBalance)\r\n,FPRESENTBALANCE=FPRESENTBALANCE-(@FPresentBalance)\r\n,FTOTALSCORE=FTOTALSCORE-(@FTotalScore)\r\n,FACCUMULATIVETOTALSCORE=FACCUMULATIVETOTALSCORE-(@FAccumulativeTotalScore)\r\n,FUSABLETOTALSCORE=FUSABLETOTALSCORE-(@FUsableTotalScore)\r\n,FACCUMULATIVEPREPAY=FACCUMULATIVEPREPAY-(@FStoreAmount)\r\n,FACCUMULATIVEPRINCIPALAMOUNT = FACCUMULATIVEPRINCIPALAMOUNT -(@FPrincipalAmount)\r\n,FACCUMULATIVEPRESENT=FACCUMULATIVEPRESENT-(@FPresentAmount)\r\n,FUNINVOICEDAMOUNT= (case when FUNINVOICEDAMOUNT > (@FUNINVOICEDAMOUNT) then FUNINVOICEDAMOUNT-(@FUNINVOICEDAMOUNT) else 0 end) \r\n,FACCUMULATIVECONSUME=FACCUMULATIVECONSUME + (@FRelConsumeAmount) + (@FPresentConsumeAmount)\r\n,FPLEDGEAMOUNT=@FPLEDGEAMOUNT\r\n WHERE FID=@FID";
+        private const string CARDFUNDSQL = "UPDATE T_CRM_GUESTCARD SET \r\n FCURRENTBALANCE=FCURRENTBALANCE-(@FCurrentBalance) \r\n,FPRINCIPALBALANCE=FPRINCIPALBALANCE-(@FPrincipalBalance)\r\n,FPRESENTBALANCE=FPRESENTBALANCE-(@FPresentBalance)\r\n,FTOTALSCORE=FTOTALSCORE-(@FTotalScore)\r\n,FACCUMULATIVETOTALSCORE=FACCUMULATIVETOTALSCORE-(@FAccumulativeTotalScore)\r\n,FUSABLETOTALSCORE=FUSABLETOTALSCORE-(@FUsableTotalScore)\r\n,FACCUMULATIVEPREPAY=FACCUMULATIVEPREPAY-(@FStoreAmount)\r\n,FACCUMULATIVEPRINCIPALAMOUNT = FACCUMULATIVEPRINCIPALAMOUNT -(@FPrincipalAmount)\r\n,FACCUMULATIVEPRESENT=FACCUMULATIVEPRESENT-(@FPresentAmount)\r\n,FUNINVOICEDAMOUNT= (case when FUNINVOICEDAMOUNT > (@FUNINVOICEDAMOUNT) then FUNINVOICEDAMOUNT-(@FUNINVOICEDAMOUNT) else 0 end) \r\n,FACCUMULATIVECONSUME=FACCUMULATIVECONSUME + (@FRelConsumeAmount) + (@FPresentConsumeAmount)\r\n,FPLEDGEAMOUNT=FPLEDGEAMOUNT-(@FPLEDGEAMOUNT)\r\n WHERE FID=@FID";
         #endregion
 
         #region 会员卡单据
@@ -852,8 +852,8 @@ WHERE FORGID = @FOrgId AND FPOSFLOWID=@FPOSFLOWID";
         public SqlObject GetCardFundSqlObject(CardEntry entry)
         {
             // CARDFUNDSQL subtracts every amount from the current balances, so callers pass
-            // deltas. A negative delta increases the balance. FPLEDGEAMOUNT is overwritten, not
-            // subtracted, so an unset pledge amount replaces the stored one.
+            // deltas. A negative delta increases the balance. FPLEDGEAMOUNT is subtracted too, so
+            // an unset pledge amount leaves the stored one as it is.
             List<SqlParam> paramList = new List<SqlParam>
                     {
                         new SqlParam("@FID", DbType.Int64, entry.FID),
