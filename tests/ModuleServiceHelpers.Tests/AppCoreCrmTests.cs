@@ -118,6 +118,18 @@ namespace ModuleServiceHelpers.Tests
         }
 
         [Fact]
+        public void OnTheVipPlatformACardTransactionFromAKnownBranchGoesOnToItsCardNumber()
+        {
+            Context ctx = Setup();
+            DBUtils.Execute(ctx, "REPLACE INTO CMK_LS_Branch (FID, FNUMBER) VALUES (200001, 'B001')");
+            System.Func<string, string> consume = branch => IxbeNo.DE.ServiceHelper.ContactServiceHelper.PostData(ctx,
+                new ContactInfo { ActionName = "consumecard", PostData = "{\"BranchNumber\":\"" + branch + "\"}" }).ErrorMessage;
+
+            Assert.Contains("CardNo", consume("B001"));
+            Assert.Contains("在系统中不存在", consume("B999"));
+        }
+
+        [Fact]
         public void ExchangingAnOnlineCardToACardThatDoesNotExistFailsAndKeepsTheOldBinding()
         {
             Context ctx = Setup();

@@ -93,7 +93,7 @@ namespace IxbeNo.DE.App.Core.RETAIL
                     result["Message"] = "参数【BranchNumber：门店编码】未设置！";
                     return result.ToString();
                 }
-                BranchID = 0;
+                BranchID = DBUtils.ExecuteScalar<long>(ctx, "select FID from CMK_LS_Branch where FNUMBER = @FNumber", 0, new SqlParam("@FNumber", KDDbType.String, BranchNumber));
                 if (BranchID == 0)
                 {
                     result["Message"] = "参数【BranchNumber：门店编码】在系统中不存在！";
