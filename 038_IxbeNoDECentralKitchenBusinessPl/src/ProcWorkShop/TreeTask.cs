@@ -1,20 +1,20 @@
 namespace IxbeNo.DE.CentralKitchen.Business.PlugIn.ProcWorkShop
 { 
     /// <summary>
-    /// Base for task tree nodes. Its properties are private, so subclasses and other code cannot
-    /// read or set them.
+    /// Base for task tree nodes. Its properties are public, so subclasses and other code can read
+    /// and set them.
     /// </summary>
     public abstract class TreeTask
     {
         #region 属性
-        private long parentMaterialId { get; set; }
-        private long materialId { get; set; }
-        private string materialNumber { get; set; }
-        private string materialName { get; set; }
-        private int unitId { get; set; }
-        private string unitNumber { get; set; }
-        private string unitName { get; set; }
-        private decimal unitQty { get; set; }
+        public long parentMaterialId { get; set; }
+        public long materialId { get; set; }
+        public string materialNumber { get; set; }
+        public string materialName { get; set; }
+        public int unitId { get; set; }
+        public string unitNumber { get; set; }
+        public string unitName { get; set; }
+        public decimal unitQty { get; set; }
         #endregion
     }
 }
