@@ -72,7 +72,7 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                 // is 6, or that are not set as produced, are left out.
                 strBuilder.Append(" AND FProdBaseQty >FProcessJoinBaseQty And FProdBaseQty > 0 ");
 
-                strBuilder.Append(" And not exists (select 1 from T_BD_MaterialBase MB where (MB.FErpClsID='6' OR MB.FISPRODUCE='0') and MB.FMATERIALID=FMaterialID)    ");
+                strBuilder.Append(" And FMaterialID not in (select MB.FMATERIALID from T_BD_MaterialBase MB where MB.FErpClsID='6' OR MB.FISPRODUCE='0')    ");
             }
             return strBuilder.ToString();
         }

@@ -183,6 +183,22 @@ namespace CentralKitchen.Tests
         }
 
         [Fact]
+        public void MachiningPlanPushLeavesOutOnlyTheRowsWhoseOwnMaterialIsClassSixOrNotProduced()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "machining_plan.sql");
+            // The co-product 3502, on no row, is of class 6, and row 32's 3501 is not produced.
+            DBUtils.Execute(host.Context, "REPLACE INTO t_BD_MaterialBase (FMATERIALID, FERPCLSID, FISPRODUCE) VALUES (3502, '6', '1'), (3501, '2', '0')");
+            var map = new System.Collections.Generic.Dictionary<string, string> { { "PrdOrgId", "FPRDORGID" }, { "FTreeEntity.MaterialId", "FMATERIALID" },
+                { "FTreeEntity.BaseUnitQty", "FPRODBASEQTY" }, { "FTreeEntity.WorkShopID", "FWORKSHOPID" }, { "FTreeEntity.PlanStartDate", "FDELIVERYDATE" } };
+
+            var result = host.Push("DE_SCMH_ApplyGoodsSum", "PRD_MO", new[] { Asm + ".MachiningPlan2PRDMO, " + Asm },
+                new[] { new ListSelectedRow("3", "31", 0, "DE_SCMH_ApplyGoodsSum"), new ListSelectedRow("3", "32", 1, "DE_SCMH_ApplyGoodsSum") }, map);
+
+            Assert.Equal(new object[] { 3401L, 3402L }, ((DynamicObjectCollection)Assert.Single(result.TargetDataEntities).DataEntity["TreeEntity"]).Select(r => r["MaterialId_Id"]).ToArray());
+        }
+
+        [Fact]
         public void OperationReportSaveRefusesAnAuditedReportAndRowsReportingNothingOrReworkingMoreThanFinished()
         {
             var host = KitchenHost.New();
