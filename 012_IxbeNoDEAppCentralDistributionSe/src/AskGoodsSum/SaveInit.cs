@@ -70,9 +70,9 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AskGoodsSum
             // Runs before the summary is rebuilt, so the direct and unified flags copied from the
             // material of each application org are in place when the entries are read again.
             SetSumEntryMatProperty(Context, fidList);
-            // Each run multiplies the stored cap again by (1 + FOUTSTOCKLMTH / 100), so saving the
-            // same bill twice raises the cap twice. Example: a cap of 100 with a limit of 10
-            // becomes 110, then 121.
+            // Each run sets the cap from the approved quantity times (1 + FOUTSTOCKLMTH / 100), so
+            // saving the same bill twice gives the same cap. Example: 100 with a limit of 10 gives
+            // 110 on every save.
             SetDeliveryMaxQty(Context, fidList);
 
             // Runs last, so the summary reads the entry quantities as they stand inside this
@@ -256,8 +256,8 @@ namespace IxbeNo.DE.App.CentralDistribution.ServicePlugIn.AskGoodsSum
             WHERE TSA.FID IN ({0})) ST
             ON (ST.FMATERIALID = TSA.FMATERIALID AND ST.FAPPLICATIONORGID = TSA.FAPPLICATIONORGID AND TSA.FID IN ({0}))
             WHEN MATCHED
-            THEN UPDATE SET TSA.FDeliveryMaxQty = TSA.FDeliveryMaxQty * (1 + ST.FOUTSTOCKLMTH / 100),
-            TSA.FBaseDeliveryMaxQty = TSA.FBaseDeliveryMaxQty  * (1 + ST.FOUTSTOCKLMTH / 100);; "
+            THEN UPDATE SET TSA.FDeliveryMaxQty = TSA.FApproveQty * (1 + ST.FOUTSTOCKLMTH / 100),
+            TSA.FBaseDeliveryMaxQty = TSA.FBaseUnitQty  * (1 + ST.FOUTSTOCKLMTH / 100);; "
             , String.Join(",", fidList));
             DBUtils.Execute(ctx, szSql);
         }
