@@ -46,74 +46,74 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             int rowIndex = this.AddNewRowToEntity(entryKey);
             // The column name is passed through LoadKDString for localisation and shown in the
             // user's locale. The description text is set as a fixed string.
-            string textValue = (string)new LocaleValue(ResManager.LoadKDString("组织", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            string textValue = (string)new LocaleValue(ResManager.LoadKDString("组织", "016054000000531", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "组织名称", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("营业日期", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("营业日期", "016054000000532", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "营业日期（清机起始日期）", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("更次", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("更次", "016054000000533", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "营业班次", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("账单编号", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("账单编号", "016054000000534", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "账单编号，如00028", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("账单状态", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("账单状态", "016054000000535", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "账单在实际操作中的节点状态", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("楼层编码", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("楼层编码", "016054000000536", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "楼层编码", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("楼层名称", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("楼层名称", "016054000000537", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "楼层名称", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("房台编码", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("房台编码", "016054000000538", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "房台编码", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("房台名称", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("房台名称", "016054000000539", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "用户使用房间区域名称", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("人数", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("人数", "016054000000540", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "消费人数", rowIndex);
 
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("食品净售金额", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("食品净售金额", "016054000000541", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "菜品金额", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("食品进位差", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("食品进位差", "016054000000542", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             // Rounding difference, example: food fee 100.37 minus net food sales 100.00 gives
@@ -122,98 +122,98 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("食品费", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("食品费", "016054000000543", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "对应账单原价食品费之和", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("服务费", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("服务费", "016054000000544", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "对应账单服务费之和", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("折扣价", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("折扣价", "016054000000545", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             // Discount amount, example: a reduction of 5 plus a discount of 10 gives 15.
             this.View.Model.SetValue("F_JALMEREN_Desc1", "优惠金额=减免金额+折扣金额", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("单折扣", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("单折扣", "016054000000546", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "打折折扣", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("折扣率(%)", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("折扣率(%)", "016054000000547", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "折扣率", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("账单金额", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("账单金额", "016054000000548", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "客户实际消费的账单金额", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("发票金额", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("发票金额", "016054000000549", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "发票开具金额", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("结账时间", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("结账时间", "016054000000550", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "结账时间", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("收银员编码", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("收银员编码", "016054000000551", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "收银员编码", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("收银员名称", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("收银员名称", "016054000000552", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "收银员名称", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("开台时间", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("开台时间", "016054000000553", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "开台时间", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("工作站编号", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("工作站编号", "016054000000554", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "收银工作站", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("是否已清机", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("是否已清机", "016054000000555", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "该账单是否已清机", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("不含税食品费", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("不含税食品费", "016054000000556", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "税后食品费", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("不含税服务费", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("不含税服务费", "016054000000557", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "税后服务费", rowIndex);
 
             rowIndex = this.AddNewRowToEntity(entryKey);
-            textValue = (string)new LocaleValue(ResManager.LoadKDString("不含税账单金额", "016054000000442", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
+            textValue = (string)new LocaleValue(ResManager.LoadKDString("不含税账单金额", "016054000000558", Kingdee.BOS.Resource.SubSystemType.DE), this.Context.UserLocale.LCID);
 
             this.View.Model.SetValue("F_JALMEREN_FieldName1", textValue, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "税后账单金额", rowIndex);
