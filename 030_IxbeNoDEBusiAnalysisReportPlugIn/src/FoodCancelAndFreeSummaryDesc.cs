@@ -51,7 +51,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             // Rows are shown in the order they are added below.
             int r = this.AddNewRowToEntity(entryName);
             //组织
-            string f_JALMEREN_FieldName1 = ResManager.LoadKDString("组织", "016054000000442", ResourceSubSystem, new object[0]);
+            string f_JALMEREN_FieldName1 = ResManager.LoadKDString("组织", "016054000000531", ResourceSubSystem, new object[0]);
             // The name from the resources is wrapped with the user's LCID before it is stored.
             f_JALMEREN_FieldName1 = (string)new LocaleValue(f_JALMEREN_FieldName1, this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", f_JALMEREN_FieldName1, r);
@@ -60,63 +60,63 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
 
             //食品编号
             r = this.AddNewRowToEntity(entryName);
-            f_JALMEREN_FieldName1 = ResManager.LoadKDString("食品编号", "016054000000442", ResourceSubSystem, new object[0]);
+            f_JALMEREN_FieldName1 = ResManager.LoadKDString("食品编号", "016054000000565", ResourceSubSystem, new object[0]);
             f_JALMEREN_FieldName1 = (string)new LocaleValue(f_JALMEREN_FieldName1, this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", f_JALMEREN_FieldName1, r);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品编号", r);
             //食品名称
             r = this.AddNewRowToEntity(entryName);
-            f_JALMEREN_FieldName1 = ResManager.LoadKDString("食品名称", "016054000000442", ResourceSubSystem, new object[0]);
+            f_JALMEREN_FieldName1 = ResManager.LoadKDString("食品名称", "016054000000566", ResourceSubSystem, new object[0]);
             f_JALMEREN_FieldName1 = (string)new LocaleValue(f_JALMEREN_FieldName1, this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", f_JALMEREN_FieldName1, r);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品名称", r);
             //食品类别
             r = this.AddNewRowToEntity(entryName);
-            f_JALMEREN_FieldName1 = ResManager.LoadKDString("食品类别", "016054000000442", ResourceSubSystem, new object[0]);
+            f_JALMEREN_FieldName1 = ResManager.LoadKDString("食品类别", "016054000000567", ResourceSubSystem, new object[0]);
             f_JALMEREN_FieldName1 = (string)new LocaleValue(f_JALMEREN_FieldName1, this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", f_JALMEREN_FieldName1, r);
             // In the summary, the category row also covers the main food category (食品大类).
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品类别、食品大类", r);
             //部门编码
             r = this.AddNewRowToEntity(entryName);
-            f_JALMEREN_FieldName1 = ResManager.LoadKDString("部门编码", "016054000000442", ResourceSubSystem, new object[0]);
+            f_JALMEREN_FieldName1 = ResManager.LoadKDString("部门编码", "016054000000568", ResourceSubSystem, new object[0]);
             f_JALMEREN_FieldName1 = (string)new LocaleValue(f_JALMEREN_FieldName1, this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", f_JALMEREN_FieldName1, r);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品部门编码", r);
             //部门名称
             r = this.AddNewRowToEntity(entryName);
-            f_JALMEREN_FieldName1 = ResManager.LoadKDString("部门名称", "016054000000442", ResourceSubSystem, new object[0]);
+            f_JALMEREN_FieldName1 = ResManager.LoadKDString("部门名称", "016054000000569", ResourceSubSystem, new object[0]);
             f_JALMEREN_FieldName1 = (string)new LocaleValue(f_JALMEREN_FieldName1, this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", f_JALMEREN_FieldName1, r);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品部门名称", r);
             //平均单价
             r = this.AddNewRowToEntity(entryName);
-            f_JALMEREN_FieldName1 = ResManager.LoadKDString("平均单价", "016054000000442", ResourceSubSystem, new object[0]);
+            f_JALMEREN_FieldName1 = ResManager.LoadKDString("平均单价", "016054000000570", ResourceSubSystem, new object[0]);
             f_JALMEREN_FieldName1 = (string)new LocaleValue(f_JALMEREN_FieldName1, this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", f_JALMEREN_FieldName1, r);
             // Example: 120 ordered for an amount of 600 gives an average price of 5.
             this.View.Model.SetValue("F_JALMEREN_Desc1", "平均单价=下单金额/下单数量", r);
             //下单数量
             r = this.AddNewRowToEntity(entryName);
-            f_JALMEREN_FieldName1 = ResManager.LoadKDString("下单数量", "016054000000442", ResourceSubSystem, new object[0]);
+            f_JALMEREN_FieldName1 = ResManager.LoadKDString("下单数量", "016054000000571", ResourceSubSystem, new object[0]);
             f_JALMEREN_FieldName1 = (string)new LocaleValue(f_JALMEREN_FieldName1, this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", f_JALMEREN_FieldName1, r);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品下单数量", r);
             //下单金额
             r = this.AddNewRowToEntity(entryName);
-            f_JALMEREN_FieldName1 = ResManager.LoadKDString("下单金额", "016054000000442", ResourceSubSystem, new object[0]);
+            f_JALMEREN_FieldName1 = ResManager.LoadKDString("下单金额", "016054000000572", ResourceSubSystem, new object[0]);
             f_JALMEREN_FieldName1 = (string)new LocaleValue(f_JALMEREN_FieldName1, this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", f_JALMEREN_FieldName1, r);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品下单金额", r);
             //取消数量
             r = this.AddNewRowToEntity(entryName);
-            f_JALMEREN_FieldName1 = ResManager.LoadKDString("取消数量", "016054000000442", ResourceSubSystem, new object[0]);
+            f_JALMEREN_FieldName1 = ResManager.LoadKDString("取消数量", "016054000000573", ResourceSubSystem, new object[0]);
             f_JALMEREN_FieldName1 = (string)new LocaleValue(f_JALMEREN_FieldName1, this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", f_JALMEREN_FieldName1, r);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品取消数量", r);
             //取消金额
             r = this.AddNewRowToEntity(entryName);
-            f_JALMEREN_FieldName1 = ResManager.LoadKDString("取消金额", "016054000000442", ResourceSubSystem, new object[0]);
+            f_JALMEREN_FieldName1 = ResManager.LoadKDString("取消金额", "016054000000574", ResourceSubSystem, new object[0]);
             f_JALMEREN_FieldName1 = (string)new LocaleValue(f_JALMEREN_FieldName1, this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", f_JALMEREN_FieldName1, r);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品取消金额", r);
@@ -124,19 +124,19 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             r = this.AddNewRowToEntity(entryName);
             // The column name itself contains the percent sign. For example, a cancelled amount of
             // 30 against an ordered amount of 200 gives 15%.
-            f_JALMEREN_FieldName1 = ResManager.LoadKDString("取消金额/下单金额%", "016054000000442", ResourceSubSystem, new object[0]);
+            f_JALMEREN_FieldName1 = ResManager.LoadKDString("取消金额/下单金额%", "016054000000575", ResourceSubSystem, new object[0]);
             f_JALMEREN_FieldName1 = (string)new LocaleValue(f_JALMEREN_FieldName1, this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", f_JALMEREN_FieldName1, r);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "取消金额/下单金额*100%", r);
             //招待数量
             r = this.AddNewRowToEntity(entryName);
-            f_JALMEREN_FieldName1 = ResManager.LoadKDString("招待数量", "016054000000442", ResourceSubSystem, new object[0]);
+            f_JALMEREN_FieldName1 = ResManager.LoadKDString("招待数量", "016054000000576", ResourceSubSystem, new object[0]);
             f_JALMEREN_FieldName1 = (string)new LocaleValue(f_JALMEREN_FieldName1, this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", f_JALMEREN_FieldName1, r);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品招待数量", r);
             //招待金额
             r = this.AddNewRowToEntity(entryName);
-            f_JALMEREN_FieldName1 = ResManager.LoadKDString("招待金额", "016054000000442", ResourceSubSystem, new object[0]);
+            f_JALMEREN_FieldName1 = ResManager.LoadKDString("招待金额", "016054000000577", ResourceSubSystem, new object[0]);
             f_JALMEREN_FieldName1 = (string)new LocaleValue(f_JALMEREN_FieldName1, this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", f_JALMEREN_FieldName1, r);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品招待金额", r);
@@ -144,7 +144,7 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             r = this.AddNewRowToEntity(entryName);
             // The complimentary share works the same way: 10 complimentary against 200 ordered
             // gives 5%.
-            f_JALMEREN_FieldName1 = ResManager.LoadKDString("招待金额/下单金额%", "016054000000442", ResourceSubSystem, new object[0]);
+            f_JALMEREN_FieldName1 = ResManager.LoadKDString("招待金额/下单金额%", "016054000000578", ResourceSubSystem, new object[0]);
             f_JALMEREN_FieldName1 = (string)new LocaleValue(f_JALMEREN_FieldName1, this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", f_JALMEREN_FieldName1, r);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "招待金额/下单金额%", r);
