@@ -43,120 +43,120 @@ namespace IxbeNo.DE.BusiAnalysis.Report.PlugIn
             int rowIndex = AddNewRowToEntity(entryKey);
             // LocaleValue is built with the user's LCID and cast to string to take the text for
             // that locale.
-            string fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("组织", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            string fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("组织", "016054000000531", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "组织名称", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("食品编号", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("食品编号", "016054000000565", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品编号", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("食品名称", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("食品名称", "016054000000566", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品名称", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("食品大类", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("食品大类", "016054000000579", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品大类", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("部门编码", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("部门编码", "016054000000568", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品部门编码", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("部门名称", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("部门名称", "016054000000569", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品部门名称", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("营业日期", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("营业日期", "016054000000532", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "营业日期（清机起始日期）", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("账单编号", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("账单编号", "016054000000534", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             // The bill number example in the description text is display text only.
             this.View.Model.SetValue("F_JALMEREN_Desc1", "账单编号，如00028", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("楼层编码", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("楼层编码", "016054000000536", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "楼层编码", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("楼层名称", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("楼层名称", "016054000000537", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "楼层名称", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("房台编码", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("房台编码", "016054000000538", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "房台编码", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("房台名称", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("房台名称", "016054000000539", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "用户使用房间区域名称", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
             // Describes average price as order amount divided by order quantity.
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("食品销售均价", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("食品销售均价", "016054000000580", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品销售均价=下单金额/下单数量", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("下单员工编码", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("下单员工编码", "016054000000581", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品下单的员工编码", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("下单员工名称", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("下单员工名称", "016054000000582", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品下单的员工名称", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("下单时间", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("下单时间", "016054000000583", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品下单时间", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("赠送员工编码", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("赠送员工编码", "016054000000584", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品赠送的员工编码", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("赠送员工名称", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("赠送员工名称", "016054000000585", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品赠送的员工名称", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("赠送时间", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("赠送时间", "016054000000586", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品赠送时间", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
             // Time gap between ordering and gifting, as shown by the report.
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("下单与赠送时间差", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("下单与赠送时间差", "016054000000587", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "下单与赠送时间差", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("赠送原因", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("赠送原因", "016054000000588", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品赠送原因", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("赠送数量", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("赠送数量", "016054000000589", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品赠送数量", rowIndex);
 
             rowIndex = AddNewRowToEntity(entryKey);
-            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("赠送金额", "016054000000442", SubSystemType.KDH), this.Context.UserLocale.LCID);
+            fieldDesc = (string)new LocaleValue(ResManager.LoadKDString("赠送金额", "016054000000590", SubSystemType.KDH), this.Context.UserLocale.LCID);
             this.View.Model.SetValue("F_JALMEREN_FieldName1", fieldDesc, rowIndex);
             this.View.Model.SetValue("F_JALMEREN_Desc1", "食品赠送金额", rowIndex);
 
