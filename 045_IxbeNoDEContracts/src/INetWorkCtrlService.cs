@@ -7,10 +7,8 @@ using System.ServiceModel;
 
 namespace IxbeNo.DE.Contracts
 {
-    /// <summary>
-    /// This interface has no ServiceContract attribute, so its OperationContract members are only
-    /// exposed if a derived or wrapping contract supplies one.
-    /// </summary>
+    [ServiceContract]
+    [RpcServiceError]
     public interface INetWorkCtrlService
     {
         [OperationContract]

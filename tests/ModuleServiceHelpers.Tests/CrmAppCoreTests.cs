@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.ServiceModel;
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using IxbeNo.DE.CRM.ServiceHelper;
@@ -84,6 +85,14 @@ namespace ModuleServiceHelpers.Tests
             }
             Assert.True(tried > 0);
             Assert.Empty(failures);
+        }
+
+        [Fact]
+        public void NetworkControlContractOpensAClientChannel()
+        {
+            var factory = new ChannelFactory<IxbeNo.DE.Contracts.INetWorkCtrlService>(new BasicHttpBinding(), "http://127.0.0.1/NetWorkCtrlService");
+
+            Assert.Equal(3, factory.Endpoint.Contract.Operations.Count);
         }
     }
 }
