@@ -76,10 +76,10 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                     e.AppendQueryFilter(" FISMEMBER=1 ");
                     break;
             }
-            // Quick filter and main filter are rewritten separately; the rewritten main filter
-            // replaces e.FilterString, not the one already carrying the appended member condition.
+            // Quick filter and main filter are rewritten separately; the main filter is rewritten
+            // from e.FilterString, so it keeps the appended member condition.
             ListModel.FilterParameter.QuickFilterString = PraseFilterStrForPhone(ListModel.FilterParameter.QuickFilterString);
-            e.FilterString = PraseFilterStrForPhone(ListModel.FilterParameter.FilterString);
+            e.FilterString = PraseFilterStrForPhone(e.FilterString);
         }
         public override void BarItemClick(BarItemClickEventArgs e)
         {

@@ -5,6 +5,8 @@ using BosHost;
 using IxbeNo.DE.Core.CRM;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
+using Kingdee.BOS.Core.List.PlugIn;
+using Kingdee.BOS.Core.List.PlugIn.Args;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.ControlElement;
 using Kingdee.BOS.Orm.DataEntity;
@@ -21,6 +23,7 @@ namespace BaseDataCRMReport.Tests
         private const string CardEdit = "IxbeNo.DE.CRM.Business.PlugIn.CRMGuestCardEdit" + Crm;
         private const string CardList = "IxbeNo.DE.CRM.Business.PlugIn.CRMGuestCardList" + Crm;
         private const string LevelList = "IxbeNo.DE.CRM.Business.PlugIn.CRMCardLvlUpList" + Crm;
+        private const string GuestList = "IxbeNo.DE.CRM.Business.PlugIn.CRMGuestList" + Crm;
         private const string MessageEdit = "IxbeNo.DE.CRM.Business.PlugIn.CRMMessageEdit" + Crm;
         private const string MessageSetEdit = "IxbeNo.DE.CRM.Business.PlugIn.CRMMessageSetEdit" + Crm;
         private const string ChangeField = "IxbeNo.DE.CRM.Business.PlugIn.DynamicForm.ChangeFieldContent" + Crm;
@@ -106,6 +109,19 @@ namespace BaseDataCRMReport.Tests
             host.ChangeField(view, "FORGID", "2");
             Assert.Equal(7L, Convert.ToInt64(view.Model.GetValue("FSettleCurrId")));
             Assert.Equal(1L, Convert.ToInt64(view.Model.GetValue("FExchangeTypeId")));
+        }
+
+        [Fact]
+        public void CateringGuestListKeepsItsMemberCondition()
+        {
+            var host = HostedJobTests.NewHost("guest_list.sql");
+            HostFormView view = host.OpenForm("CRM_Guest", new[] { GuestList });
+            view.HostModel.SubSytemId = "4a323a2291194326b8434f2a5f7036e4";
+            var e = new FilterArgs { FilterString = string.Empty };
+
+            view.PlugIns.OfType<AbstractListPlugIn>().Single().PrepareFilterParameter(e);
+
+            Assert.Equal(" FISMEMBER=1 ", e.FilterString);
         }
 
         [Fact]
