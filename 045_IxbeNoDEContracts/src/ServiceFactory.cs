@@ -91,9 +91,8 @@ namespace IxbeNo.DE.Contracts
         }
 
         /// <summary>
-        /// Creates a new container on every call. After the first call the flag is false, so the
-        /// new container stays empty and the earlier registrations are lost; GetService then
-        /// resolves against that empty map.
+        /// Creates a new container on every call. Containers share the platform's one map, so the
+        /// first call's registrations stay, and the flag keeps later calls from adding them again.
         /// </summary>
         public static void RegisterService()
         {
