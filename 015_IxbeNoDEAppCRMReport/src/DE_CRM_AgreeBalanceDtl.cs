@@ -1,5 +1,6 @@
 using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
+using Kingdee.BOS.Contracts;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.CommonFilter;
 using Kingdee.BOS.Core.List;
@@ -26,8 +27,8 @@ namespace IxbeNo.DE.App.CRM.Report
     {
         private DateTime beginDate = new DateTime();
         private DateTime endDate = new DateTime();
-        private string summaryTempTable = "AgreeBalanceSumTmp";
-        private string detailTempTable = "AgreeBalanceDtlTmp";
+        private string summaryTempTable = string.Empty;
+        private string detailTempTable = string.Empty;
 
         public DE_CRM_AgreeBalanceDtl() {
             // The default order keeps each agreement's opening row and its detail rows together,
@@ -116,8 +117,8 @@ namespace IxbeNo.DE.App.CRM.Report
         {
             StringBuilder sb = new StringBuilder();
             // RequiresNew runs the truncates and fills in their own transaction, so the tables are
-            // complete before the outer query selects from them. Both tables are fixed, shared
-            // names, so two reports run at the same time overwrite each other's rows.
+            // complete before the outer query selects from them. Both tables are this report
+            // instance's own, named in CreateDataTable.
             using (var tx = new KDTransactionScope(TransactionScopeOption.RequiresNew))
             {
                 DBUtils.Execute(this.Context, string.Format("TRUNCATE TABLE {0}", summaryTempTable));
@@ -323,11 +324,15 @@ namespace IxbeNo.DE.App.CRM.Report
         }
 
         /// <summary>
-        /// Drops and recreates both work tables every time the report initializes. Any rows left
-        /// from an earlier run are lost.
+        /// Takes platform temp-table names for both work tables every time the report initializes,
+        /// so each report instance works in its own tables, then creates them. CloseReportInstance
+        /// releases them.
         /// </summary>
         protected void CreateDataTable()
         {
+            IDBService dbService = Kingdee.BOS.App.ServiceHelper.GetService<IDBService>();
+            summaryTempTable = dbService.CreateTemporaryTableName(this.Context);
+            detailTempTable = dbService.CreateTemporaryTableName(this.Context);
             StringBuilder sb = new StringBuilder();
             using (var tx = new KDTransactionScope(TransactionScopeOption.RequiresNew))
             {
@@ -399,6 +404,12 @@ namespace IxbeNo.DE.App.CRM.Report
 
                 tx.Complete();
             }
+        }
+
+        public override void CloseReportInstance()
+        {
+            Kingdee.BOS.App.ServiceHelper.GetService<IDBService>().DeleteTemporaryTableName(this.Context, new string[] { summaryTempTable, detailTempTable });
+            base.CloseReportInstance();
         }
 
         protected override string QryString

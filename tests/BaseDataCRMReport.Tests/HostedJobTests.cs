@@ -21,6 +21,7 @@ namespace BaseDataCRMReport.Tests
         private const string CardActiveFilter = "IxbeNo.DE.CRM.Report.PlugIn.DE_CRM_CardActiveFilter, IxbeNo.DE.CRM.Report.PlugIn";
         private const string CardActiveRpt = "IxbeNo.DE.App.CRM.Report.DE_CRM_CardActiveRpt, IxbeNo.DE.App.CRM.Report";
         private const string CouponDealRpt = "IxbeNo.DE.App.CRM.Report.DE_CRM_CouponDealRpt, IxbeNo.DE.App.CRM.Report";
+        private const string AgreeBalanceDtl = "IxbeNo.DE.App.CRM.Report.DE_CRM_AgreeBalanceDtl, IxbeNo.DE.App.CRM.Report";
 
         internal static Host NewHost(string setup)
         {
@@ -133,6 +134,21 @@ namespace BaseDataCRMReport.Tests
             Assert.Equal(string.Empty, shown["FBeginDate"]);
             Assert.Equal(string.Empty, shown["FEndDate"]);
             Assert.Equal("1", shown["FCouponKind"]);
+        }
+
+        [Fact]
+        public void AgreementBalanceDetailOpenedTwiceMakesTwoWorkTablesThenStopsAtItsSqlServerIfExists()
+        {
+            var host = NewHost("filter_organisations.sql");
+            var first = (Kingdee.BOS.Contracts.Report.SysReportBaseService)Host.Create(AgreeBalanceDtl);
+            var second = (Kingdee.BOS.Contracts.Report.SysReportBaseService)Host.Create(AgreeBalanceDtl);
+            first.Context = second.Context = host.Context;
+
+            var one = Assert.Throws<MySqlException>(() => first.Initialize());
+            var two = Assert.Throws<MySqlException>(() => second.Initialize());
+
+            Assert.Contains("DROP TABLE TMP", one.Message);
+            Assert.NotEqual(one.Message, two.Message);
         }
 
         [Fact]
