@@ -278,11 +278,11 @@ namespace IxbeNo.DE.App.CRM.Report
                     DataTable dtDetail = new DataTable();
                     foreach (DataRow row in dtTemp.Rows)
                     {
-                        List<SqlParam> agreeParams = new List<SqlParam> { new SqlParam("@FAgreeID", KDDbType.String, row["FAgreeID"].ToString()) };
-                        // The detail rows are matched by FAgreeID alone, not by organisation as
-                        // well. Details belonging to another organisation's agreement with the
-                        // same code would be joined into this running balance.
-                        dtDetail = DBUtils.ExecuteDataSet(this.Context, string.Format("SELECT * FROM {0} WHERE FAgreeID=@FAgreeID ORDER BY FDate,FBillNo", detailTempTable), agreeParams).Tables[0];
+                        List<SqlParam> agreeParams = new List<SqlParam> { new SqlParam("@FAgree", KDDbType.Int32, Convert.ToInt32(row["FAgree"])) };
+                        // The detail rows are matched by the agreement's id, so another
+                        // organisation's agreement with the same code keeps its own running
+                        // balance.
+                        dtDetail = DBUtils.ExecuteDataSet(this.Context, string.Format("SELECT * FROM {0} WHERE FAgree=@FAgree ORDER BY FDate,FBillNo", detailTempTable), agreeParams).Tables[0];
                         if (dtDetail.Rows.Count > 0)
                         {
                             // Rows arrive ordered by FDate, so each row's opening balance is the
