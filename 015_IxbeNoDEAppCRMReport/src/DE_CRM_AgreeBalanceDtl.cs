@@ -231,9 +231,9 @@ namespace IxbeNo.DE.App.CRM.Report
                 // Charge bills that are the source of an approved change bill are left out, so
                 // each charge counts once.
                 sb.AppendLine(" AND TCC.FBILLNO NOT IN (SELECT DISTINCT FSOURCEBILLNO FROM T_CRM_CreditBillChangeBill WHERE FDOCUMENTSTATUS='C')");
-                // This is a plain UNION, not UNION ALL, so two detail rows with identical values
-                // in every column collapse into one.
-                sb.AppendLine(" UNION");
+                // UNION ALL keeps two detail rows with identical values in every column, such as
+                // one payment note settling two equal charge bills of the same POS bill.
+                sb.AppendLine(" UNION ALL");
                 //回款单插入明细临时表
                 sb.AppendLine(" SELECT 2 FType");
                 sb.AppendLine(" ,TMP.FOrgId");
