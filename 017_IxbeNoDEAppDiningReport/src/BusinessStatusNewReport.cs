@@ -460,16 +460,17 @@ namespace IxbeNo.DE.App.Dining.Report
             where ((FTime <'05:00:00' or FTime>'15:00:00') or FMorecont > 1) AND temp.SHOPDAY BETWEEN '{0}' and '{0}' ", endDate);
             decimal MoreLateAmount2 = DBUtils.ExecuteScalar<decimal>(this.Context, sql, 0);
 
-            // The day before the start date. Its late cash belongs to this period. However,
-            // #TmpBusinessStatusReport only holds bills from the start date onward, so this query
-            // can only find rows if that day is in the table. The time comparisons apply to a
-            // time-only string.
+            // The day before the start date. Its late cash belongs to this period.
+            // #TmpBusinessStatusReport only holds bills from the start date onward, so that day's
+            // dealt bills of the chosen shops are read from the bill tables, by their time of
+            // order as in FTime.
             string previousDay = ((DateTime)filter.FilterParameter.CustomFilter["FStartDate"]).AddDays(-1).ToString("yyyy-MM-dd");
-            sql = string.Format(@"/*dialect*/ select isnull(sum(ba.PayAmt),0) as FSeetAmount
-                    from #TmpBusinessStatusReport b(nolock)
-                    inner join #TmpBillBalance ba(nolock) ON b.BillID = ba.BillID AND b.FShopID = ba.FShopID and ba.BLNCTYPE = 'JSFS01_SYS'
-                    where ((b.FTime<'{0} 05:00:00' or b.FTime>'{0} 15:00:00') or b.FMorecont>1) 
-                    and b.SHOPDAY >= '{0}' and b.SHOPDAY <='{0}' {1}", previousDay, withSql);
+            sql = string.Format(@"/*dialect*/ select isnull(sum(ba.DEBIT - ba.CREDIT),0) as FSeetAmount
+                    from POS_Bill b(nolock)
+                    inner join POS_BillState bs(nolock) on b.BillStateID = bs.BillStateID AND b.FShopID = bs.FShopID and bs.BillState = 49
+                    inner join POS_BILLBALANCE ba(nolock) ON bs.BillID = ba.BillID AND b.FShopID = ba.FShopID and ba.BLNCTYPE = 'JSFS01_SYS'
+                    where ((CONVERT(varchar(100), b.TIMEORDER, 8)<'05:00:00' or CONVERT(varchar(100), b.TIMEORDER, 8)>'15:00:00') or bs.morecont>1) 
+                    and b.FShopID in ({2}) AND b.IsRevoked = 0 and b.SHOPDAY >= '{0}' and b.SHOPDAY <='{0}' {1}", previousDay, withSql, string.Join(",", orgIdList));
             decimal QMan = DBUtils.ExecuteScalar<decimal>(this.Context, sql, 0);
             // Amount to deposit = early + late − last day's late + previous day's late. The daily
             // difference then subtracts the cash and the bank receipts. Example: 800 + 600 − 150 +

@@ -413,18 +413,20 @@ namespace IxbeNo.DE.App.Dining.Report
             where ((FTime <'05:00:00' or FTime>'15:00:00') or FMorecont > 1) AND temp.SHOPDAY BETWEEN '{1}' and '{1}' ", POS_BillBalance, endDate);
             var lastshopdaysumcash = DBUtils.ExecuteScalar<decimal>(this.Context, insertSql, 0);
 
-            insertSql =  @"/*dialect*/ select isnull(sum(ba.PayAmt),0) as FSeetAmount
-                    from #TmpBusinessStatusReport b(nolock)
-                    inner join #TmpBillBalance ba(nolock) ON b.BillID = ba.BillID AND b.FShopID = ba.FShopID and ba.BLNCTYPE = 'JSFS01_SYS'
-                    where ((b.FTime<'{0} 05:00:00' or b.FTime>'{0} 15:00:00') or b.FMorecont>1) 
-                    and b.SHOPDAY >= '{0}' and b.SHOPDAY <='{0}' {1}";
+            insertSql =  @"/*dialect*/ select isnull(sum(ba.DEBIT - ba.CREDIT),0) as FSeetAmount
+                    from {3} b
+                    inner join {4} bs on b.BillStateID = bs.BillStateID AND b.FShopID = bs.FShopID and bs.BillState = 49
+                    inner join {5} ba ON bs.BillID = ba.BillID AND b.FShopID = ba.FShopID and ba.BLNCTYPE = 'JSFS01_SYS'
+                    where ((CONVERT(varchar(100), b.TIMEORDER, 8)<'05:00:00' or CONVERT(varchar(100), b.TIMEORDER, 8)>'15:00:00') or bs.morecont>1) 
+                    and b.FShopID in ({2}) AND b.IsRevoked = 0 and b.SHOPDAY >= '{0}' and b.SHOPDAY <='{0}' {1}";
 
-            // The day before the start date is not covered by the main table, so this query
-            // returns rows only if that day's bills are already in #TmpBusinessStatusReport.
+            // The day before the start date is not covered by the main table, so that day's dealt
+            // bills of the chosen shops are read from its bill tables, by their time of order as
+            // in FTime.
             string startDateOFoneDayLess = ((DateTime)filter.FilterParameter.CustomFilter["FStartDate"]).AddDays(-1).ToString("yyyy-MM-dd");
-            // {0} and {1} are filled by string.Format, not by SQL parameters. wsWhere has its
+            // {0} to {5} are filled by string.Format, not by SQL parameters. wsWhere has its
             // quotes doubled before it is built.
-            string beginshopdaysumsql = string.Format(insertSql, startDateOFoneDayLess, wsWhere);
+            string beginshopdaysumsql = string.Format(insertSql, startDateOFoneDayLess, wsWhere, string.Join(",", orgIds), this.Context.GetSplitTableSQL("POS_Bill", startDateOFoneDayLess, startDateOFoneDayLess), this.Context.GetSplitTableSQL("POS_BillState", startDateOFoneDayLess, startDateOFoneDayLess), this.Context.GetSplitTableSQL("POS_BillBalance", startDateOFoneDayLess, startDateOFoneDayLess));
             var beginshopdaysumcash = DBUtils.ExecuteScalar<decimal>(this.Context, beginshopdaysumsql, 0);//营业前余款
 
             // Amount to deposit = early cash + late cash − late cash of the last selected shop day
