@@ -210,7 +210,7 @@ namespace IxbeNo.DE.App.Dining.Report
                     select case when FTime >='05:00:00' and FTime<'10:30:00' then 1 when FTime >='10:30:00' and FTime<'15:00:00' then 2 else 3 end as FCanCi,sum(ba.PayAmt) as FSeetAmount
                     from #TmpBusinessStatusReport b(nolock)
 	                inner join #TmpBillBalance ba(nolock) ON b.BillID = ba.BillID AND b.FShopID = ba.FShopID 
-                    group by FTime
+                    group by b.FShopID,b.BillID,FTime
                     ) t
                   group by FCanCi";//早，中，晚餐
             DynamicObjectCollection coll = DBUtils.ExecuteDynamicObject(Context, insertSql, null, null, CommandType.Text,new SqlParam[0]);
