@@ -139,6 +139,23 @@ namespace DiningReport.Tests
         }
 
         [Fact]
+        public void ShopStockOnSqlServerBuildsItsTableWithSelectInto()
+        {
+            var host = NewHost();
+            host.Context.DatabaseType = DatabaseType.MS_SQL_Server;
+            var report = (SysReportBaseService)BosHost.Host.Create("IxbeNo.DE.App.Dining.Report.Invent.TALNOVEL_InventRpt, IxbeNo.DE.App.Dining.Report");
+            report.Context = host.Context;
+            report.Initialize();
+            var filter = new RptParams();
+            filter.FilterParameter.CustomFilter = new DynamicObject(new DynamicObjectType("Filter"));
+
+            // The table is made with SELECT ... INTO, which only SQL Server knows: MariaDB takes
+            // the table for a variable.
+            var stop = Assert.ThrowsAny<DbException>(() => report.BuilderReportSqlAndTempTable(filter, report.GetTableName()));
+            Assert.Equal("Undeclared variable: " + report.GetTableName(), stop.Message);
+        }
+
+        [Fact]
         public void ReportFilterTakesTheChosenShopsBaseDataNumbersTheWholeEndDayAndQuotedText()
         {
             // The lists POSLogRpt hands GetFilterString: filter keys, report columns, kinds.

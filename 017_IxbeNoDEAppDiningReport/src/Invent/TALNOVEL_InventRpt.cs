@@ -178,11 +178,8 @@ namespace IxbeNo.DE.App.Dining.Report.Invent
             {
                 #region PostgreSql
                 // Pg支持select * into tmpTableName from sql自动创表   
-                bool isPg = this.Context.DatabaseType == DatabaseType.Pg;
-                // The temp table and its rows are only filled here on PostgreSQL, where SELECT ...
-                // INTO creates the table from the query. On other databases this method only
-                // defers to the base class.
-                if (isPg)
+                // The temp table and its rows are filled here on every database: SELECT ... INTO
+                // creates the table from the query, once translated to the current dialect.
                 {
                     tablename = tableName;
                     //构建取数SQL语句，可以是直接的SQL语句，也可以是存储过程语句
@@ -389,8 +386,7 @@ where ISNULL(S0.FQTY,0)<>0 or ISNULL(S0.FSTOCKACTUALQTY,0)<>0 ";
             {
                 var ser = ServiceHelper.GetService<IDBService>();
                 List<string> targetList = new List<string>();
-                // Releases the temp table name recorded when the report was built. On other
-                // databases that name is still empty at this point.
+                // Releases the temp table name recorded when the report was built.
                 targetList.Add(tablename);
                 ser.DeleteTemporaryTableName(this.Context, targetList.ToArray());
             }
