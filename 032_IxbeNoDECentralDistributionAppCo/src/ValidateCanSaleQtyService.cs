@@ -29,8 +29,9 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
         /// <summary>
         /// 集合，只会在单据验证第一笔数据的时候清空
         /// 用来将调接口计算得出的可售数量在此保存，以便下一次循环重新计算可售数量
+        /// Keyed by distributing organisation and master id.
         /// </summary>
-       ConcurrentDictionary<long,decimal> conDicSaleQty = new ConcurrentDictionary<long, decimal>();
+       ConcurrentDictionary<Tuple<long, long>,decimal> conDicSaleQty = new ConcurrentDictionary<Tuple<long, long>, decimal>();
 
         /// <summary>
         /// 审核查询物料可售数量是否大于订货量
@@ -68,9 +69,9 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
             var querySaleVoluEntity = GetSaleVoluEntity(dic);
             //4. 调接口，取出其他单据已操作的数量
             UnitsApplyGoodsService unitsApplyGoodsService = new UnitsApplyGoodsService();
-            // Returns available quantities per master id; they are read only on the first bill
-            // because of the isFirst rule in UpdateSaleQty.
-            List<ReturnSalesvoEntity> returnSales = unitsApplyGoodsService.SalesvoluInventory(ctx, querySaleVoluEntity);
+            // Returns available quantities per master id, asked per distributing organisation; they
+            // are read only on the first bill because of the isFirst rule in UpdateSaleQty.
+            Dictionary<long, List<ReturnSalesvoEntity>> returnSales = querySaleVoluEntity.ToDictionary(q => q.FDeliveryOrgId, q => unitsApplyGoodsService.SalesvoluInventory(ctx, new List<SalesvoluInventoryEntity> { q }));
 
             //5 将可售数量更新到集合
             UpdateSaleQty(dic, returnSales, true);
@@ -90,28 +91,29 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
         /// 更新方法
         /// </summary>
         /// <param name="dic">当前单据使用到的统一物料Statusid字典</param>
-        /// <param name="returnSales">查询到的库可售数量集合</param>
+        /// <param name="orgReturnSales">查询到的库可售数量集合，按配货组织</param>
         /// <param name="isFirst"> 可售数量为调接口第一次赋值的时候，需要用调接口的值进行赋值
         ///                            可售数量为调接口循环多次赋值时，需要用调接口的值减去基本数量的值赋值</param>
-        private void UpdateSaleQty(Dictionary<long, Dictionary<long, Tuple<string,string,string,decimal>>> dic, List<ReturnSalesvoEntity> returnSales, bool isFirst)
+        private void UpdateSaleQty(Dictionary<long, Dictionary<long, Tuple<string,string,string,decimal>>> dic, Dictionary<long, List<ReturnSalesvoEntity>> orgReturnSales, bool isFirst)
         {
             foreach (var item in dic)
             {
                 Dictionary<long, Tuple<string, string, string, decimal>> details = item.Value;
+                List<ReturnSalesvoEntity> returnSales = orgReturnSales[item.Key];
                 foreach (KeyValuePair<long, Tuple<string, string, string, decimal>> d in details)
                 {
-                    // Keys here are master ids from GetMaterialCollections, so the same material
-                    // in different distributing organisations shares one running
-                    // available-quantity entry.
+                    // Keys here are master ids from GetMaterialCollections; the running
+                    // available-quantity entry is kept per distributing organisation.
                     long MasterId = d.Key;
+                    var key = Tuple.Create(item.Key, MasterId);
                     Tuple<string, string, string, decimal> items = d.Value;
                     decimal baseQty = items.Item4;
                     //无查询结果，说明无可售数量
                     if (returnSales == null || returnSales.Count == 0)
                     {
-                        // An empty result ends the whole update, not just this material, so
-                        // nothing is seeded and ValidateOp reports every line as short.
-                        return;
+                        // An empty result ends the update of this organisation, so nothing is
+                        // seeded for it and ValidateOp reports each of its lines as short.
+                        break;
                     }
                     foreach (var returnSale in returnSales)
                     {
@@ -124,15 +126,15 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                                 // Only the first bill in a batch seeds a material's quantity;
                                 // later bills keep the already reduced value instead of the fresh
                                 // figure from the call.
-                                if (!conDicSaleQty.ContainsKey(MasterId))
+                                if (!conDicSaleQty.ContainsKey(key))
                                 {
-                                    conDicSaleQty.TryAdd(MasterId, returnBscQty);
+                                    conDicSaleQty.TryAdd(key, returnBscQty);
                                 }
                             }
                             else
                             {
                                 //先更新基本数量
-                                conDicSaleQty.AddOrUpdate(MasterId, returnBscQty, (k, v) => v - baseQty < 0 ? v : v - baseQty);
+                                conDicSaleQty.AddOrUpdate(key, returnBscQty, (k, v) => v - baseQty < 0 ? v : v - baseQty);
                             }
                         }
                     }
@@ -165,10 +167,11 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
                     string materialName = items.Item3;
                     decimal baseQty = items.Item4;
                     bool isContrainst = false;
-                    if (conDicSaleQty.ContainsKey(MasterId))
+                    var key = Tuple.Create(item.Key, MasterId);
+                    if (conDicSaleQty.ContainsKey(key))
                     {
                         isContrainst = true;
-                        decimal returnBscQty = conDicSaleQty[MasterId];
+                        decimal returnBscQty = conDicSaleQty[key];
                         // The comparison is made against the summed need of all lines sharing this
                         // master id in one organisation, so one error covers every sequence number
                         // in Item1.
