@@ -55,9 +55,9 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
             bool isSaleOver = CommonServiceHelper.GetSystemParamValue<bool>(ctx, orgId, "JALMEREN_SCMS_OrderSystemParameter", "FSaleOver", false);
             if(!isSaleOver)
             {
-                // Returns false when the check is switched off, with the cache already cleared for
-                // index 0; returning true means only that the check ran, not that it passed.
-                return false;
+                // Returns true when the check is switched off, with the cache already cleared for
+                // index 0: nothing is checked, so the bill passes.
+                return true;
             }
             Kingdee.BOS.Orm.DataEntity.DynamicObjectCollection details = (DynamicObjectCollection)dataEntity["FEntity"];
             //1. 获取物料集合，挨个向MasterId赋值   物料id->物料statucid集合字典
@@ -84,7 +84,7 @@ namespace IxbeNo.DE.CentralDistribution.App.Core
             {
                 UpdateSaleQty(dic, returnSales, false);
             }
-            return true;
+            return passed;
         }
 
         /// <summary>
