@@ -1,6 +1,7 @@
 using Kingdee.BOS;
 using Kingdee.BOS.Core.Bill.PlugIn;
 using Kingdee.BOS.Core.DynamicForm.PlugIn.Args;
+using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Util;
 using IxbeNo.DE.ServiceHelper;
 
@@ -15,7 +16,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
         public override void BeforeF7Select(BeforeF7SelectEventArgs e)
         {
             string sFilter;
-            string sBillType = this.Model.GetValue("FBillTypeID").ToString();
+            string sBillType = ((DynamicObject)this.Model.GetValue("FBillTypeID"))["Id"].ToString();
             if (GetStockFieldFilter(sBillType, e.FieldKey, out sFilter))
             {
                 if (string.IsNullOrEmpty(e.ListFilterParameter.Filter))
@@ -41,8 +42,8 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             bool isExists = CommonServiceHelper.GetStockFieldFilter(this.Context, sBillType, fieldKey);
             if (!isExists)
             {
-                // When no setting exists for this bill type and field, stock with property '5' is
-                // left out.
+                // The service answers false when an audited setting exists for this bill type and
+                // field; stock with property '5' is then left out.
                 filter = " FSTOCKPROPERTY<>'5' ";
             }
             // An empty filter returns false, and the caller then leaves the list filter unchanged.

@@ -91,6 +91,23 @@ namespace CentralKitchen.Tests
 
             Assert.Contains(view.Records, r => r.StartsWith("F7 list: BD_MATERIAL filter:  FCANORDERONLY<>'1' AND FCANORDER='1' "));
         }
+
+        [Fact]
+        public void DeptStockFilterSetForTheBillTypesWarehouseFieldKeepsSnackWarehousesOut()
+        {
+            var host = KitchenHost.New();
+            Kingdee.BOS.App.Data.DBUtils.Execute(host.Context, "CREATE TABLE IF NOT EXISTS T_DE_FilterDeptStock (FBILLTYPE VARCHAR(100), FSTOCKID VARCHAR(100), FDOCUMENTSTATUS CHAR(1), FFORBIDSTATUS CHAR(1))");
+            Kingdee.BOS.App.Data.DBUtils.Execute(host.Context, "DELETE FROM T_DE_FilterDeptStock");
+            Kingdee.BOS.App.Data.DBUtils.Execute(host.Context, "INSERT INTO T_DE_FilterDeptStock VALUES ('ZJDB01', 'FSrcStockId', 'C', 'A')");
+            var rows = new[] { new KeyValuePair<string, string>("FBillEntry", "Qty=1") };
+            HostFormView view = host.OpenForm("STK_TransferDirect", new[] { Asm + ".FilterDeptStock, " + Asm }, entryRows: rows);
+            view.Model.SetValue("FBillTypeID", "ZJDB01");
+
+            host.SelectF7(view, "FSrcStockId", 0);
+            host.SelectF7(view, "FDestStockId", 0);
+
+            Assert.Equal(new[] { "F7 list: BD_STOCK filter:  FSTOCKPROPERTY<>'5' ", "F7 list: BD_STOCK filter: " }, view.Records.Where(r => r.StartsWith("F7 list")));
+        }
     
 
         [Fact]
