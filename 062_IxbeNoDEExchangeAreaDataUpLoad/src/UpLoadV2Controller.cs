@@ -136,9 +136,8 @@ namespace IxbeNo.DE.Exchange.Area.DataUpLoad
             finally
             {
                 // Runs on every path through the try, so the connection is handed back after a
-                // successful send, a queue-full refusal or an exception. Returns before this try,
-                // for bad parameters, a failed connection check or a refused volume, never hand it
-                // back.
+                // successful send, a queue-full refusal or an exception. A refused volume hands it
+                // back before this try; bad parameters or a failed connection check never hold it.
                 RequestConnectFactory.ConPool.PushRequestConnect(requestConId);
             }
 
