@@ -182,6 +182,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sbSql.AppendLine(" LEFT JOIN T_BD_MATERIAL_L TML ON TM.FMATERIALID = TML.FMATERIALID AND TML.FLOCALEID = " + base.Context.UserLocale.LCID.ToString() + " ");
             sbSql.AppendLine(" LEFT JOIN T_BD_MATERIALBASE TMB ON TML.FMATERIALID = TMB.FMATERIALID");
             sbSql.AppendLine(" LEFT JOIN t_BD_MaterialStock TMS ON TM.FMATERIALID = TMS.FMATERIALID");
+            sbSql.AppendLine(" LEFT JOIN T_BD_STOCK TBS ON TMS.FSTOCKID = TBS.FSTOCKID");
             sbSql.AppendLine(" --物料类别");
             sbSql.AppendLine(" LEFT JOIN T_BD_MATERIALCATEGORY TMC ON TMB.FCATEGORYID = TMC.FCATEGORYID");
             sbSql.AppendLine(" LEFT JOIN T_BD_MATERIALCATEGORY_L TMCL ON TMB.FCATEGORYID = TMCL.FCATEGORYID AND TMCL.FLOCALEID = " + base.Context.UserLocale.LCID.ToString() + " ");
