@@ -252,6 +252,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sb.AppendLine("left join pos_billstate bs on b.billstateid = bs.billstateid and b.fshopid = bs.fshopid and bs.billstate = 49");
             sb.AppendLine($"LEFT JOIN (SELECT a.FID FTimePeriodID,a.FNUMBER FTimePeriodNo,al.FNAME FTimePeriodName,FTimeStart,FTimeEnd,a.FUSEORGID FROM v_POS_ShopPeriod A LEFT JOIN POS_SHOPPERIOD_L AL ON A.FID=AL.FID AND AL.FLocaleID={this.Context.UserLocale.LCID.ToString()}) T ON  CONVERT(varchar,bs.DONETIME,108) BETWEEN FTimeStart AND FTimeEnd AND B.FShopID=T.FUseOrgId");
             sb.AppendLine("left join POS_StationMacIP s ON s.FNumber =bs.CashStation and s.FUseOrgID = bs.FShopID ");
+            sb.AppendLine($" left join POS_StationMacIP_L sl on sl.FID =s.FID and sl.FLocaleID = {this.Context.UserLocale.LCID.ToString()}  ");
             sb.AppendLine("left join pos_billbalance bb on b.billid = bb.billid and b.fshopid = bb.fshopid and bb.blnctype<>'BAMT'");
             sb.AppendLine("left join POS_BillInvoice bi on b.fshopid=bi.fshopid and b.billid=bi.billid  ");//连接发票号获取发票状态
             sb.AppendLine("left join T_SEC_USER ee ON B.CashEmpID = ee.FUSERID");
@@ -296,6 +297,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sb.AppendLine("left join pos_billstate bs on b.billstateid = bs.billstateid and b.fshopid = bs.fshopid and bs.billstate = 49 ");
             sb.AppendLine($"LEFT JOIN (SELECT a.FID FTimePeriodID,a.FNUMBER FTimePeriodNo,al.FNAME FTimePeriodName,FTimeStart,FTimeEnd,a.FUSEORGID FROM v_POS_ShopPeriod A LEFT JOIN POS_SHOPPERIOD_L AL ON A.FID=AL.FID AND AL.FLocaleID={this.Context.UserLocale.LCID.ToString()}) T ON  CONVERT(varchar,bs.DONETIME,108) BETWEEN FTimeStart AND FTimeEnd AND B.FShopID=T.FUseOrgId");
             sb.AppendLine("left join POS_StationMacIP s ON s.FNumber =bs.CashStation and s.FUseOrgID = bs.FShopID  ");
+            sb.AppendLine($" left join POS_StationMacIP_L sl on sl.FID =s.FID and sl.FLocaleID = {this.Context.UserLocale.LCID.ToString()}  ");
 
             sb.AppendLine("left join  (SELECT BILLID,FSHOPID,SUM(credit) credit ,SUM(debit) debit FROM  V_Pos_sum_billbalance GROUP BY BILLID,FSHOPID) bb on b.billid = bb.billid and b.fshopid = bb.fshopid  ");
             sb.AppendLine("left join T_SEC_USER ee ON B.CashEmpID = ee.FUSERID ");
