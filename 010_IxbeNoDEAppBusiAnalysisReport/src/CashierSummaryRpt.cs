@@ -223,6 +223,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sbSql.AppendLine("LEFT JOIN POS_BillInvoice bi on b.fshopid=bi.fshopid and b.billid=bi.billid");
             sbSql.AppendLine(string.Format("LEFT JOIN (SELECT a.FID FTimePeriodID,a.FNUMBER,al.FNAME FTimePeriodName,FTimeStart,FTimeEnd,a.FUSEORGID FROM v_POS_ShopPeriod A LEFT JOIN POS_SHOPPERIOD_L AL ON A.FID=AL.FID AND AL.FLocaleID={0}) T ON  CONVERT(varchar,bs.DONETIME,108) BETWEEN FTimeStart AND FTimeEnd AND B.FShopID=T.FUseOrgId", base.Context.UserLocale.LCID.ToString()));
             sbSql.AppendLine("LEFT JOIN POS_StationMacIP s ON s.FNumber =bs.CashStation and s.FUseOrgID = bs.FShopID ");
+            sbSql.AppendLine(string.Format("LEFT JOIN POS_StationMacIP_L sl ON sl.FID = s.FID and sl.FLocaleID = {0} ", base.Context.UserLocale.LCID.ToString()));
 
             sbSql.AppendLine("LEFT JOIN (SELECT FShopID,BillID,BlncType,sum(Credit) as Credit ,sum(Debit)  as Debit FROM POS_BillBalance group by FShopID,BillID,BlncType ) pb on b.fshopid=pb.fshopid and b.billid = pb.billid AND pb.BLNCTYPE <> 'BAMT'  ");
 
@@ -261,6 +262,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sbSql.AppendLine(string.Format("LEFT JOIN POS_Floor_L fl ON fl.FID = f.FID and fl.FLocaleID = {0} ", base.Context.UserLocale.LCID.ToString()));
             sbSql.AppendLine(string.Format("LEFT JOIN (SELECT a.FID FTimePeriodID,a.FNUMBER,al.FNAME FTimePeriodName,FTimeStart,FTimeEnd,a.FUSEORGID FROM v_POS_ShopPeriod A LEFT JOIN POS_SHOPPERIOD_L AL ON A.FID=AL.FID AND AL.FLocaleID={0}) T ON  CONVERT(varchar,bs.DONETIME,108) BETWEEN FTimeStart AND FTimeEnd AND B.FShopID=T.FUseOrgId", base.Context.UserLocale.LCID.ToString()));
             sbSql.AppendLine("LEFT JOIN POS_StationMacIP s ON s.FNumber =bs.CashStation and s.FUseOrgID = bs.FShopID ");
+            sbSql.AppendLine(string.Format("LEFT JOIN POS_StationMacIP_L sl ON sl.FID = s.FID and sl.FLocaleID = {0} ", base.Context.UserLocale.LCID.ToString()));
 
             sbSql.AppendLine("left join " +
                              " (SELECT BILLID,FSHOPID,SUM(credit) credit ,SUM(debit) debit" +
