@@ -54,7 +54,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.RptDetail
             sb.AppendLine(" TSE.FSTOCKSTATUSID AS FSTOCKSTATUSID, ");
             sb.AppendLine(" TS.FDELIVERYEDEPTID AS FDEPTID,");
 
-            sb.AppendLine(string.Format(" '{0}' AS FFORMID, ", "PUR_ReceiveBill"));
+            sb.AppendLine(string.Format(" '{0}' AS FFORMID, ", "DE_SCMS_ALLOTRECEIPT"));
             sb.AppendLine(string.Format(" '{0}' AS FBILLNAME, ", ResManager.LoadKDString("门店收货单", "016003000000330", (SubSystemType)13, new object[0])));
             sb.AppendLine(" TS.FID AS FBILLID, ");
             sb.AppendLine(" TS.FBILLNO AS FBILLNO, ");

@@ -55,7 +55,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.RptDetail
             sb.AppendLine(" TSE.FSTOCKSTATUSID AS FSTOCKSTATUSID, ");
             sb.AppendLine(" TS.FPURCHASEDEPTID AS FDEPTID,");
 
-            sb.AppendLine(string.Format(" '{0}' AS FFORMID, ", "SAL_OUTSTOCK"));
+            sb.AppendLine(string.Format(" '{0}' AS FFORMID, ", "DE_SCMS_DRB"));
             sb.AppendLine(string.Format(" '{0}' AS FBILLNAME, ", ResManager.LoadKDString("门店退货单", "016003000000331", (SubSystemType)13, new object[0])));
             sb.AppendLine(" TS.FID AS FBILLID, ");
             sb.AppendLine(" TS.FBILLNO AS FBILLNO, ");
