@@ -33,9 +33,9 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report.StockDetail
             stb.AppendLine(SelListFieldSql()); //移动平均特殊列,基本单位出库数量为负数
             stb.AppendLine(" ,0 AS FORDERBY, "); //排序标识
             stb.AppendLine(" 'I' AS FSTOCKIO, "); //标志出入对象
-            // The price and the local amount are taken as stored, and no exchange rate is applied
-            // here.
-            stb.AppendLine(" ISNULL(TSEF.FPRICE,0) AS FIOPRICE, "); //取单价 取计价价
+            // The price is turned into local currency by the bill's exchange rate, to match the
+            // local amount and currency beside it.
+            stb.AppendLine(" ISNULL(TSEF.FPRICE,0)*ISNULL(TSF.FEXCHANGERATE,1) AS FIOPRICE, "); //取单价 取计价价
             stb.AppendLine(" ISNULL(TSEF.FAMOUNT_LC,0) AS FIOAMOUNT, "); //取金额 取计价金额
             stb.AppendLine(" TSE.FMATERIALID AS FMATERIALID, "); //基本单位实收数量增加时为正，减少时为负数
             stb.AppendLine(" TSF.FLOCALCURRID AS FCURRID, ");
