@@ -250,7 +250,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sb.AppendLine("left join POS_FLOOR f on f.FNUMBER =r.FLOORNO AND F.FUSEORGID = R.FUSEORGID  ");
             sb.AppendLine($" LEFT JOIN POS_FLOOR_L fl on fl.FID =f.FID and fl.FlocaleID = {this.Context.UserLocale.LCID.ToString()}  ");
             sb.AppendLine("left join pos_billstate bs on b.billstateid = bs.billstateid and b.fshopid = bs.fshopid and bs.billstate = 49");
-            sb.AppendLine($"LEFT JOIN (SELECT a.FID FTimePeriodID,a.FNUMBER FTimePeriodNo,al.FNAME FTimePeriodName,FTimeStart,FTimeEnd,a.FUSEORGID FROM v_POS_ShopPeriod A LEFT JOIN POS_SHOPPERIOD_L AL ON A.FID=AL.FID AND AL.FLocaleID={this.Context.UserLocale.LCID.ToString()}) T ON  CONVERT(varchar,bs.DONETIME,108) BETWEEN FTimeStart AND FTimeEnd AND B.FShopID=T.FUseOrgId");
+            sb.AppendLine($"LEFT JOIN (SELECT a.FID FTimePeriodID,a.FNUMBER FTimePeriodNo,a.FNUMBER,al.FNAME FTimePeriodName,FTimeStart,FTimeEnd,a.FUSEORGID FROM v_POS_ShopPeriod A LEFT JOIN POS_SHOPPERIOD_L AL ON A.FID=AL.FID AND AL.FLocaleID={this.Context.UserLocale.LCID.ToString()}) T ON  CONVERT(varchar,bs.DONETIME,108) BETWEEN FTimeStart AND FTimeEnd AND B.FShopID=T.FUseOrgId");
             sb.AppendLine("left join POS_StationMacIP s ON s.FNumber =bs.CashStation and s.FUseOrgID = bs.FShopID ");
             sb.AppendLine($" left join POS_StationMacIP_L sl on sl.FID =s.FID and sl.FLocaleID = {this.Context.UserLocale.LCID.ToString()}  ");
             sb.AppendLine("left join pos_billbalance bb on b.billid = bb.billid and b.fshopid = bb.fshopid and bb.blnctype<>'BAMT'");
@@ -295,7 +295,7 @@ namespace IxbeNo.DE.App.BusiAnalysis.Report
             sb.AppendLine("left join POS_FLOOR f on f.FNUMBER =r.FLOORNO AND F.FUSEORGID = R.FUSEORGID   ");
             sb.AppendLine($" LEFT JOIN POS_FLOOR_L fl on fl.FID =f.FID and fl.FlocaleID = {this.Context.UserLocale.LCID.ToString()}  ");
             sb.AppendLine("left join pos_billstate bs on b.billstateid = bs.billstateid and b.fshopid = bs.fshopid and bs.billstate = 49 ");
-            sb.AppendLine($"LEFT JOIN (SELECT a.FID FTimePeriodID,a.FNUMBER FTimePeriodNo,al.FNAME FTimePeriodName,FTimeStart,FTimeEnd,a.FUSEORGID FROM v_POS_ShopPeriod A LEFT JOIN POS_SHOPPERIOD_L AL ON A.FID=AL.FID AND AL.FLocaleID={this.Context.UserLocale.LCID.ToString()}) T ON  CONVERT(varchar,bs.DONETIME,108) BETWEEN FTimeStart AND FTimeEnd AND B.FShopID=T.FUseOrgId");
+            sb.AppendLine($"LEFT JOIN (SELECT a.FID FTimePeriodID,a.FNUMBER FTimePeriodNo,a.FNUMBER,al.FNAME FTimePeriodName,FTimeStart,FTimeEnd,a.FUSEORGID FROM v_POS_ShopPeriod A LEFT JOIN POS_SHOPPERIOD_L AL ON A.FID=AL.FID AND AL.FLocaleID={this.Context.UserLocale.LCID.ToString()}) T ON  CONVERT(varchar,bs.DONETIME,108) BETWEEN FTimeStart AND FTimeEnd AND B.FShopID=T.FUseOrgId");
             sb.AppendLine("left join POS_StationMacIP s ON s.FNumber =bs.CashStation and s.FUseOrgID = bs.FShopID  ");
             sb.AppendLine($" left join POS_StationMacIP_L sl on sl.FID =s.FID and sl.FLocaleID = {this.Context.UserLocale.LCID.ToString()}  ");
 
