@@ -184,17 +184,17 @@ string.Join(",", pkArray.ToList<string>()));
                         this.View.ShowErrMessage(msg);
                         return isHave;
                     }
+                }
 
-                    string sqlFDocumentStatus = string.Format(@"/*dialect*/ select count(*) from T_TALNOVEL_POSSalesBill where fid in ({0}) and FDocumentStatus  in ('A','Z','D')",
-                        string.Join(",", pkArray.ToList<string>()));
-                    int retFdocumentStatus = DBUtils.ExecuteScalar<int>(this.Context, sqlFDocumentStatus, 0);
-                    // Every selected bill has to match one of the allowed statuses, otherwise the
-                    // delete is blocked.
-                    if (retFdocumentStatus != selectRowsCount) {
-                        isHave = true;
-                        string msg = "当前选中数据包含审核中、已审核的数据，只能删除创建，暂存，重新审核状态的数据！";
-                        this.View.ShowErrMessage(msg, "", MessageBoxType.Advise);
-                    }
+                string sqlFDocumentStatus = string.Format(@"/*dialect*/ select count(*) from T_TALNOVEL_POSSalesBill where fid in ({0}) and FDocumentStatus  in ('A','Z','D')",
+                    string.Join(",", pkArray.ToList<string>()));
+                int retFdocumentStatus = DBUtils.ExecuteScalar<int>(this.Context, sqlFDocumentStatus, 0);
+                // Every selected bill has to match one of the allowed statuses, otherwise the
+                // delete is blocked.
+                if (retFdocumentStatus != selectRowsCount) {
+                    isHave = true;
+                    string msg = "当前选中数据包含审核中、已审核的数据，只能删除创建，暂存，重新审核状态的数据！";
+                    this.View.ShowErrMessage(msg, "", MessageBoxType.Advise);
                 }
             }
             return isHave;
