@@ -117,10 +117,10 @@ namespace IxbeNo.DE.App.CentralKitchen.ServicePlugIn
                 tempInSelectedRowsSql = " FMUSTQTY > 0 AND (FMUSTQTY - FPICKEDQTY) > 0  ";
                 var lstKeyId = new List<long>();
                 base.GetSelectRowsKeyList(selectedRows, out lstKeyId);
-                // The list is cleared on every pass, so only the last selected row's key remains.
+                // The list is cleared once and then holds every selected row's bill key.
+                lstKeyId.Clear();
                 selectedRows.ToList().ForEach(o =>
                 {
-                    lstKeyId.Clear();
                     lstKeyId.Add(Convert.ToInt64(o.PrimaryKeyValue));
                 });
                 LstKeyId = lstKeyId;

@@ -47,6 +47,21 @@ namespace CentralKitchen.Tests
         }
 
         [Fact]
+        public void PreparationPushOfTwoBillsKeepsTheRowsStillToPickOfBoth()
+        {
+            var host = KitchenHost.New();
+            KitchenHost.RunSql(host.Context, "prepare_mtrl.sql");
+            // PM0002's row: need 3, picked 1.
+            DBUtils.Execute(host.Context, "UPDATE T_PRD_PREPAREMTRLENTRY SET FPICKEDQTY = 1, FSELPICKEDQTY = 1 WHERE FENTRYID = 21");
+            var map = new System.Collections.Generic.Dictionary<string, string> { { "MaterialId", "FMATERIALID" } };
+
+            var result = host.Push("PRD_PREPAREMTRL", "DE_SCMS_ApplyGools", new[] { Asm + ".MO2AskGoods, " + Asm },
+                new[] { new ListSelectedRow("1", null, 0, "PRD_PREPAREMTRL"), new ListSelectedRow("2", null, 1, "PRD_PREPAREMTRL") }, map);
+
+            Assert.Equal(new[] { 3002L, 3001L }, result.TargetDataEntities.Select(b => Convert.ToInt64(b.DataEntity["MaterialId"])).ToArray());
+        }
+
+        [Fact]
         public void UnAuditOfScaleDataSetsOnlyItsRecordBackToNotExecuted()
         {
             var host = KitchenHost.New();
