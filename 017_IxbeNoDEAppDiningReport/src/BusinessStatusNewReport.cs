@@ -315,10 +315,15 @@ namespace IxbeNo.DE.App.Dining.Report
             }
 
             //外卖单
-            sql = @"/*dialect*/ select count(1) as FCount,sum(PayAmt) as FAmount
+            sql = @"/*dialect*/ select count(1) as FCount,sum(FAmount) as FAmount
+                    from
+                    (
+                    select b.FShopID,b.BillID,sum(PayAmt) as FAmount
                     from #TmpBusinessStatusReport b(nolock)
 	                inner join #TmpBillBalance ba(nolock) ON b.BillID = ba.BillID AND b.FShopID = ba.FShopID 
-                    where ISNULL(b.FOutOrderId,'') <> ''";
+                    where ISNULL(b.FOutOrderId,'') <> ''
+                    group by b.FShopID,b.BillID
+                    ) t";
 
             obj = DBUtils.ExecuteDynamicObject(this.Context, sql).FirstOrDefault();
             decimal takeoutPercent = 0;

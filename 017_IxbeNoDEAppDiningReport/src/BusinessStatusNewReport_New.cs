@@ -268,10 +268,15 @@ namespace IxbeNo.DE.App.Dining.Report
                     ReportData.BesidesRate = messageRate.ToString() + "%";//外带占比 
                 }
             }
-            insertSql = @"/*dialect*/ select count(1) as FCount,sum(PayAmt) as FAmount
+            insertSql = @"/*dialect*/ select count(1) as FCount,sum(FAmount) as FAmount
+                    from
+                    (
+                    select b.FShopID,b.BillID,sum(PayAmt) as FAmount
                     from #TmpBusinessStatusReport b(nolock)
 	                inner join #TmpBillBalance ba(nolock) ON b.BillID = ba.BillID AND b.FShopID = ba.FShopID 
-                    where ISNULL(b.FOutOrderId,'') <> ''";//外卖
+                    where ISNULL(b.FOutOrderId,'') <> ''
+                    group by b.FShopID,b.BillID
+                    ) t";//外卖
             var takeOutColl = DBUtils.ExecuteDynamicObject(Context, insertSql, null, null, CommandType.Text, new SqlParam[0]);
             var item_1 = takeOutColl.FirstOrDefault();
             decimal takeOutRate = 0;
