@@ -983,11 +983,11 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 }
             }
 
-            // The allocation duplicate check runs only after a group-ordering failure has already
-            // been found, or when there are no rows.
-            if (checkReplaceGroup || rows.Count() == 0)
+            // A group-ordering failure fails the check at once; the allocation duplicate check
+            // runs only when every group is valid and there are rows.
+            if (!checkReplaceGroup || rows.Count() == 0)
             {
-                return true;
+                return checkReplaceGroup;
             }
 
             // 成本卡物料不允许在分配架构内重复存在

@@ -41,6 +41,16 @@ namespace Dining.Tests
         }
 
         [Fact]
+        public void FoodCostCardWithAGroupWithoutAnOrderedRowIsNotSaved()
+        {
+            var host = TestHost.New("food_cost_card.sql");
+            Kingdee.BOS.App.Data.DBUtils.Execute(host.Context, "UPDATE t_TALNOVEL_MaterialList SET FORDERGOODS = 0 WHERE FENTRYID = 200001");
+            HostFormView view = host.OpenForm("DE_TALNOVEL_FoodMaterialList", new[] { TestHost.PlugIn("FoodCostCardEdit") }, OperationStatus.EDIT, 100001L);
+            Assert.False(view.InvokeFormOperation("Save"));
+            Assert.Contains("项次1需选定且仅可选订一条订货物料", view.Records.Single(r => r.StartsWith("error: ")));
+        }
+
+        [Fact]
         public void RoomListAsksForRoomsThenSignsInToThePlatformBeforeReadingThem()
         {
             var host = TestHost.New("pos_rooms.sql");
