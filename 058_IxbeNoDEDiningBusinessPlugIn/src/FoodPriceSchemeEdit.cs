@@ -117,9 +117,9 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     int phCount = this.Model.GetEntryRowCount("FSubEntity");
 
                     // Rows are deleted from the highest index down, so each deletion leaves the
-                    // indices of the rows still to be visited unchanged. The loop stops before
-                    // index 0, so row 0 is never deleted.
-                    for (int i = phCount - 1; i > 0; i--)
+                    // indices of the rows still to be visited unchanged. Row 0 is deleted too, so
+                    // the new rows below start at index 0.
+                    for (int i = phCount - 1; i >= 0; i--)
                     {
                         this.Model.DeleteEntryRow("FSubEntity", i);
                     }
