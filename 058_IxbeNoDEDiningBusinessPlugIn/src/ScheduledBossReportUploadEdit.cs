@@ -33,11 +33,11 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             {
                 DynamicObject scheduleInfoObj = this.View.Model.GetValue("FScheduleId") as DynamicObject;
                 DynamicObjectCollection itemCol = scheduleInfoObj["scheduleinfo"] as DynamicObjectCollection;
-                // Assumes the schedule has at least one scheduleinfo entry; an empty collection
-                // throws here.
-                DynamicObject scheduleInfoItemObj = itemCol[0] as DynamicObject;
+                // Only the first scheduleinfo entry is read; a schedule without entries leaves
+                // FRemark unchanged.
+                DynamicObject scheduleInfoItemObj = itemCol.Count > 0 ? itemCol[0] as DynamicObject : null;
 
-                if (scheduleInfoItemObj["FNotes"] != null)
+                if (scheduleInfoItemObj != null && scheduleInfoItemObj["FNotes"] != null)
                 {
                     string FRemark = scheduleInfoItemObj["FNotes"].ToString();
                     this.View.Model.SetValue("FRemark", FRemark);

@@ -40,10 +40,10 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             {
                 var scheduleId = this.View.Model.GetValue("FScheduleId") as DynamicObject;
                 var scheduleInfo = scheduleId["scheduleinfo"] as DynamicObjectCollection;
-                // Only the first schedule info row is read. If the collection is empty, this index
-                // throws.
-                var scheduleinfo = scheduleInfo[0] as DynamicObject;
-                if (scheduleinfo["FNotes"] != null)
+                // Only the first schedule info row is read. A schedule without info rows leaves
+                // FRemark unchanged.
+                var scheduleinfo = scheduleInfo.FirstOrDefault();
+                if (scheduleinfo != null && scheduleinfo["FNotes"] != null)
                 {
                     string notes = scheduleinfo["FNotes"].ToString();
                     this.View.Model.SetValue("FRemark", notes);

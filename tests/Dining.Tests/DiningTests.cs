@@ -11,7 +11,7 @@ using Xunit;
 namespace Dining.Tests
 {
     /// <summary>058's jobs through BosHost's Host: the food cost card, the room list's post to the POS
-    /// online platform, the report data clear form's button and the business period's enable check.</summary>
+    /// online platform, the report data clear form's button and plan and the business period's enable check.</summary>
     public class DiningTests
     {
         private const string Platform = "http://127.0.0.1:8093/";
@@ -98,6 +98,20 @@ namespace Dining.Tests
             host.ChangeField(view, "FEndDate", new DateTime(2024, 6, 30));
             host.ClickButton(view, "F_JALMEREN_RUN");
             Assert.Contains("return to parent: 2024-05-31|2024-06-30", view.Records);
+        }
+
+        [Fact]
+        public void ReportDataClearPlanOnAScheduleWithoutInfoRowsOpens()
+        {
+            var host = TestHost.New("report_data_clear_plan.sql");
+            FormMetadataStore.Register(FormMetadataStore.Parse(@"{ ""Id"": ""JALMEREN_ReportDataClearAdd"", ""Entities"": [ { ""Key"": ""FBillHead"", ""TableName"": ""T_DE_ReportDataClearPlan"", ""PkFieldName"": ""FID"",
+                ""Fields"": [ { ""Key"": ""FScheduleId"", ""FieldName"": ""FSCHEDULEID"", ""PropertyName"": ""ScheduleId"", ""LookUpObjectId"": ""BOS_SCHEDULETYPE"", ""LookUpTable"": ""T_BAS_SCHEDULETYPE"",
+                    ""LookUpEntries"": [ { ""Property"": ""scheduleinfo"", ""Sql"": ""SELECT FID, FSTATUS FROM T_BAS_SCHEDULEINFO WHERE FSCHEDULETYPEID = @id"" } ] },
+                  { ""Key"": ""FExecProcedureName"", ""FieldName"": ""FEXECPROCEDURENAME"", ""PropertyName"": ""ExecProcedureName"" },
+                  { ""Key"": ""FRemark"", ""FieldName"": ""FREMARK"", ""PropertyName"": ""Remark"" } ] } ] }"));
+            HostFormView view = host.OpenForm("JALMEREN_ReportDataClearAdd", new[] { TestHost.PlugIn("ScheduledReportDataClearEdit") }, OperationStatus.EDIT, 1L);
+            Assert.Equal("DC1", Convert.ToString((view.Model.GetValue("FScheduleId") as DynamicObject)["Id"]));
+            Assert.Null(view.Model.GetValue("FRemark"));
         }
 
         [Theory]
