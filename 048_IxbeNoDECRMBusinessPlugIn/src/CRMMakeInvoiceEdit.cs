@@ -95,10 +95,10 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                         return;
                     }
                     string msg = "";
-                    // A card id of 0 means no card; otherwise the card is cleared when its id
-                    // differs from the new guest's id.
+                    // A card id of 0 means no card; otherwise the card is cleared when its guest
+                    // differs from the new guest.
                     if (Convert.ToInt32(objGuestCard["Id"]) != 0
-                        && Convert.ToInt32(objGuestCard["Id"]) != Convert.ToInt32(objGuest["Id"]))
+                        && Convert.ToInt32(objGuestCard["GuestID_Id"]) != Convert.ToInt32(objGuest["Id"]))
                     {
                         this.View.Model.SetValue("FGuestCardId", "");
                         // Runs the field update service so values derived from the card are

@@ -29,6 +29,7 @@ namespace BaseDataCRMReport.Tests
         private const string ChangeField = "IxbeNo.DE.CRM.Business.PlugIn.DynamicForm.ChangeFieldContent" + Crm;
         private const string ExportList = "Kingdee.BOS.Business.PlugIn.Organizations.ExportCustomList" + Crm;
         private const string CommissionAudit = "IxbeNo.DE.CRM.Business.PlugIn.CRMCommissionAudit" + Crm;
+        private const string MakeInvoiceEdit = "IxbeNo.DE.CRM.Business.PlugIn.CRMMakeInvoiceEdit" + Crm;
 
         [Fact]
         public void FieldEditorShowsTheCardsValueWithTheFieldItsControlledByBelowIt()
@@ -172,6 +173,28 @@ namespace BaseDataCRMReport.Tests
             host.ClickBarItem(view, "tbreject");
 
             Assert.Contains("notification: 当前会员卡已有卡务操作记录，不允许执行反审核操作。", view.Records);
+        }
+
+        [Fact]
+        public void InvoiceKeepsTheCardWhenItsOwnGuestIsChosen()
+        {
+            var host = HostedJobTests.NewHost("guest_card.sql");
+            FormMetadataStore.Register(FormMetadataStore.Parse("{\"Id\":\"CRM_MakeInvoice\",\"Entities\":[{\"Key\":\"FBillHead\",\"Fields\":["
+                + "{\"Key\":\"FGuestId\",\"PropertyName\":\"GuestId\",\"LookUpObjectId\":\"CRM_GUEST\"},"
+                + "{\"Key\":\"FGuestCardId\",\"PropertyName\":\"GuestCardId\",\"LookUpObjectId\":\"CRM_GuestCard\"}]}]}"));
+            HostFormView view = host.OpenForm("CRM_MakeInvoice", new[] { MakeInvoiceEdit });
+            var guest = new DynamicObject(new Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType("CRM_GUEST"));
+            guest["Id"] = 7L;
+            guest["Name"] = "Guest seven";
+            var card = new DynamicObject(new Kingdee.BOS.Orm.Metadata.DataEntity.DynamicObjectType("CRM_GuestCard"));
+            card["Id"] = 100001L;
+            card["GuestID_Id"] = 7L;
+
+            host.ChangeField(view, "FGuestCardId", card);
+            host.ChangeField(view, "FGuestId", guest);
+
+            Assert.Equal(100001L, view.Model.GetBaseDataID("FGuestCardId", -1));
+            Assert.DoesNotContain(view.Records, r => r.StartsWith("message:"));
         }
 
         [Fact]
