@@ -1051,7 +1051,7 @@ and def.FOODID=" + Convert.ToInt64(this.View.Model.DataObject["Id"]).ToString();
                         {
                             selectQty = Convert.ToInt64(dcol[i]["FSelectQty"]);
                             this.Model.SetValue("FSelectQty", selectQty, pk);
-                            this.Model.SetValue("FisSelect", isSelect, i);
+                            this.Model.SetValue("FisSelect", Convert.ToBoolean(dcol[i]["FisSelect"]), pk);
                             // Joining a group copies state from one existing member only, then
                             // stops.
                             return;

@@ -186,5 +186,29 @@ namespace BaseDataCRMReport.Tests
 
             Assert.Equal(OperationStatus.VIEW, view.OpenParameter.Status);
         }
+
+        [Fact]
+        public void FoodComponentMovedIntoAMutexGroupTakesTheSelectFlagOfItsMembers()
+        {
+            var host = NewHost("base_data.sql");
+            FormMetadataStore.Register(FormMetadataStore.Parse("{\"Id\":\"POS_FoodDef_Combine\",\"Entities\":[{\"Key\":\"FBillHead\",\"TableName\":\"POS_FOODDEF\",\"PkFieldName\":\"FOODID\",\"Fields\":[{\"Key\":\"FOODID\",\"FieldName\":\"FOODID\",\"PropertyName\":\"Id\",\"Type\":\"long\"},{\"Key\":\"FFoodType\",\"Type\":\"int\"},"
+                + "{\"Key\":\"msterId\",\"FieldName\":\"FMASTERID\",\"PropertyName\":\"msterId\",\"Type\":\"long\"}]},"
+                + "{\"Key\":\"FoodCombineEntry\",\"Entry\":true,\"TableName\":\"POS_FOODCOMBINE\",\"PkFieldName\":\"FENTRYID\",\"Fields\":["
+                + "{\"Key\":\"FisSelect\",\"FieldName\":\"ISSELECT\",\"PropertyName\":\"FisSelect\",\"Type\":\"bool\"},"
+                + "{\"Key\":\"FSelectQty\",\"FieldName\":\"SELECTQTY\",\"PropertyName\":\"FSelectQty\",\"Type\":\"decimal\"},"
+                + "{\"Key\":\"FMutexGroup\",\"FieldName\":\"MUTEXGROUP\",\"PropertyName\":\"FMutexGroup\",\"Type\":\"int\"},"
+                + "{\"Key\":\"FIsDefaultFood\",\"FieldName\":\"FISDEFAULTFOOD\",\"PropertyName\":\"FIsDefaultFood\",\"Type\":\"bool\"}]}]}"));
+            HostFormView view = host.OpenForm("POS_FoodDef_Combine", new[] { "IxbeNo.BD.DE.Business.PlugIn.FoodEdit" + Bd }, OperationStatus.ADDNEW, null, null, new[]
+            {
+                new KeyValuePair<string, string>("FoodCombineEntry", "FMutexGroup=1;FisSelect=1;FSelectQty=2"),
+                new KeyValuePair<string, string>("FoodCombineEntry", "FMutexGroup=0;FisSelect=0;FSelectQty=0"),
+            });
+
+            host.ChangeField(view, "FMutexGroup", 1, 1);
+
+            Assert.Equal(2m, Convert.ToDecimal(view.Model.GetValue("FSelectQty", 1)));
+            Assert.True(Convert.ToBoolean(view.Model.GetValue("FisSelect", 1)));
+            Assert.True(Convert.ToBoolean(view.Model.GetValue("FisSelect", 0)));
+        }
     }
 }
