@@ -106,7 +106,8 @@ namespace ModuleServiceHelpers.Tests
             Context ctx = Setup();
             DBUtils.Execute(ctx, @"ALTER TABLE T_CRM_GUESTCARD ADD COLUMN IF NOT EXISTS FPLEDGEAMOUNT decimal(23,10) DEFAULT 0, ADD COLUMN IF NOT EXISTS FACCUMULATIVEPREPAY decimal(23,10) DEFAULT 0,
                   ADD COLUMN IF NOT EXISTS FACCUMULATIVEPRINCIPALAMOUNT decimal(23,10) DEFAULT 0, ADD COLUMN IF NOT EXISTS FACCUMULATIVEPRESENT decimal(23,10) DEFAULT 0,
-                  ADD COLUMN IF NOT EXISTS FUNINVOICEDAMOUNT decimal(23,10) DEFAULT 0, ADD COLUMN IF NOT EXISTS FACCUMULATIVECONSUME decimal(23,10) DEFAULT 0;
+                  ADD COLUMN IF NOT EXISTS FUNINVOICEDAMOUNT decimal(23,10) DEFAULT 0, ADD COLUMN IF NOT EXISTS FACCUMULATIVECONSUME decimal(23,10) DEFAULT 0,
+                  ADD COLUMN IF NOT EXISTS FVERSION int DEFAULT 0;
                 UPDATE T_CRM_GUESTCARD SET FPRINCIPALBALANCE = 70, FCURRENTBALANCE = 70, FPLEDGEAMOUNT = 50 WHERE FID = 100001");
             var consumed = DBUtils.ExecuteDynamicObject(ctx, @"SELECT 100001 AS FGuestCardId, 70 AS FPrincipalBalance, 100 AS FLastPrincipalBalance, 0 AS FPresentBalance,
                 0 AS FLastPresentBalance, 0 AS FConsumeScore, 0 AS FUsableTotalScore, 0 AS FLastUsableTotalScore").ToList();
@@ -115,6 +116,25 @@ namespace ModuleServiceHelpers.Tests
 
             Assert.Equal(100m, DBUtils.ExecuteScalar(ctx, "SELECT FPRINCIPALBALANCE FROM T_CRM_GUESTCARD WHERE FID = 100001", 0m));
             Assert.Equal(50m, DBUtils.ExecuteScalar(ctx, "SELECT FPLEDGEAMOUNT FROM T_CRM_GUESTCARD WHERE FID = 100001", 0m));
+        }
+
+        [Fact]
+        public void AnUpdateFromTheCardVersionReadBeforeAWriteOffDoesNotOverwriteTheBalanceItGaveBack()
+        {
+            Context ctx = Setup();
+            DBUtils.Execute(ctx, @"ALTER TABLE T_CRM_GUESTCARD ADD COLUMN IF NOT EXISTS FPLEDGEAMOUNT decimal(23,10) DEFAULT 0, ADD COLUMN IF NOT EXISTS FACCUMULATIVEPREPAY decimal(23,10) DEFAULT 0,
+                  ADD COLUMN IF NOT EXISTS FACCUMULATIVEPRINCIPALAMOUNT decimal(23,10) DEFAULT 0, ADD COLUMN IF NOT EXISTS FACCUMULATIVEPRESENT decimal(23,10) DEFAULT 0,
+                  ADD COLUMN IF NOT EXISTS FUNINVOICEDAMOUNT decimal(23,10) DEFAULT 0, ADD COLUMN IF NOT EXISTS FACCUMULATIVECONSUME decimal(23,10) DEFAULT 0,
+                  ADD COLUMN IF NOT EXISTS FINVOICEDAMOUNT decimal(23,10) DEFAULT 0, ADD COLUMN IF NOT EXISTS FVERSION int DEFAULT 0;
+                UPDATE T_CRM_GUESTCARD SET FPRINCIPALBALANCE = 70, FCURRENTBALANCE = 70, FVERSION = 1 WHERE FID = 100001");
+            var consumed = DBUtils.ExecuteDynamicObject(ctx, @"SELECT 100001 AS FGuestCardId, 70 AS FPrincipalBalance, 100 AS FLastPrincipalBalance, 0 AS FPresentBalance,
+                0 AS FLastPresentBalance, 0 AS FConsumeScore, 0 AS FUsableTotalScore, 0 AS FLastUsableTotalScore").ToList();
+            var service = new IxbeNo.DE.App.Core.CardJournalService();
+
+            DBUtils.ExecuteBatch(ctx, service.CardWriteOff(ctx, System.DateTime.Now, 100001, new System.Collections.Generic.List<DynamicObject>(), consumed));
+            DBUtils.ExecuteBatch(ctx, new System.Collections.Generic.List<SqlObject> { service.GetCardSqlObject(new CardEntry { FID = 100001, FCurrentBalance = 60, FPrincipalBalance = 60, FVersion = 1 }) });
+
+            Assert.Equal(100m, DBUtils.ExecuteScalar(ctx, "SELECT FPRINCIPALBALANCE FROM T_CRM_GUESTCARD WHERE FID = 100001", 0m));
         }
 
         [Fact]
