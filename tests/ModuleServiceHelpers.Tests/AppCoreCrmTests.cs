@@ -138,6 +138,19 @@ namespace ModuleServiceHelpers.Tests
         }
 
         [Fact]
+        public void ConsumeJournalIdsAndBillNumbersTakenByManyThreadsAtOnceAreAllHandedOut()
+        {
+            Context ctx = Setup();
+            Kingdee.BOS.Host.FormMetadataStore.Register(Kingdee.BOS.Host.FormMetadataStore.Parse("{\"Id\":\"CRM_ConsumeCard\",\"Entities\":[{\"Key\":\"FBillHead\",\"TableName\":\"T_CRM_CARDJOURNALACCOUNT\"}]}"));
+            var ids = new System.Collections.Concurrent.ConcurrentBag<long>();
+
+            System.Threading.Tasks.Parallel.For(0, 2000, new System.Threading.Tasks.ParallelOptions { MaxDegreeOfParallelism = 8 },
+                i => ids.Add(IxbeNo.DE.App.Core.CRM.CardJournalSequenceAndBillNoHelper.GetCardJournalSequences(ctx, IxbeNo.DE.App.Core.CRM.CardJournalType.CRM_ConsumeCard).FID));
+
+            Assert.Equal(2000, ids.Distinct().Count());
+        }
+
+        [Fact]
         public void OnTheVipPlatformACardTransactionFromAKnownBranchGoesOnToItsCardNumber()
         {
             Context ctx = Setup();

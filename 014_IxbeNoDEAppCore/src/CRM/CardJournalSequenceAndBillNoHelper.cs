@@ -94,9 +94,9 @@ namespace IxbeNo.DE.App.Core.CRM
                 {
                     GetIdSequeces(ctx);
                 }
+                //从缓存里获取流水表Id
+                isSuccess = DictionaryDbIdFId[ctx.DBId].TryDequeue(out fId);
             }
-            //从缓存里获取流水表Id
-            isSuccess = DictionaryDbIdFId[ctx.DBId].TryDequeue(out fId);
             if (!isSuccess)
             {
                 throw new Exception("流水表FID队列出队错误。");
@@ -121,9 +121,9 @@ namespace IxbeNo.DE.App.Core.CRM
                         {
                             GetSequeces(ctx, journalType);
                         }
+                        //从缓存里获取流水表单号
+                        isSuccess = DictionaryConsumeDbIdFBillNo[ctx.DBId].TryDequeue(out FBillNo);
                     }
-                    //从缓存里获取流水表单号
-                    isSuccess = DictionaryConsumeDbIdFBillNo[ctx.DBId].TryDequeue(out FBillNo);
                     break;
                 case CardJournalType.CRM_StoreCard:
                     //获取在库单号队列
@@ -144,9 +144,9 @@ namespace IxbeNo.DE.App.Core.CRM
                         {
                             GetSequeces(ctx, journalType);
                         }
+                        //从缓存里获取流水表单号
+                        isSuccess = DictionaryStoreDbIdFFBillNo[ctx.DBId].TryDequeue(out FBillNo);
                     }
-                    //从缓存里获取流水表单号
-                    isSuccess = DictionaryStoreDbIdFFBillNo[ctx.DBId].TryDequeue(out FBillNo);
                     break;
                 // Integral conversions are not cached; each call fetches exactly one bill number
                 // from the service.
