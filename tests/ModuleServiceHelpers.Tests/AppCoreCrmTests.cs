@@ -100,15 +100,23 @@ namespace ModuleServiceHelpers.Tests
             Assert.Equal(30m, DBUtils.ExecuteScalar(ctx, "SELECT FACCUMULATIVETOTALSCORE FROM T_CRM_GUESTCARD WHERE FID = 100001", 0m));
         }
 
-        [Fact]
-        public void AConsumeWriteOffGivesThePrincipalBackAndKeepsThePledge()
+        /// <summary>Card 100001 with the fund and version columns the card updates write, at principal 70, version 1.</summary>
+        private static Context CardWithFundColumns()
         {
             Context ctx = Setup();
             DBUtils.Execute(ctx, @"ALTER TABLE T_CRM_GUESTCARD ADD COLUMN IF NOT EXISTS FPLEDGEAMOUNT decimal(23,10) DEFAULT 0, ADD COLUMN IF NOT EXISTS FACCUMULATIVEPREPAY decimal(23,10) DEFAULT 0,
                   ADD COLUMN IF NOT EXISTS FACCUMULATIVEPRINCIPALAMOUNT decimal(23,10) DEFAULT 0, ADD COLUMN IF NOT EXISTS FACCUMULATIVEPRESENT decimal(23,10) DEFAULT 0,
                   ADD COLUMN IF NOT EXISTS FUNINVOICEDAMOUNT decimal(23,10) DEFAULT 0, ADD COLUMN IF NOT EXISTS FACCUMULATIVECONSUME decimal(23,10) DEFAULT 0,
-                  ADD COLUMN IF NOT EXISTS FVERSION int DEFAULT 0;
-                UPDATE T_CRM_GUESTCARD SET FPRINCIPALBALANCE = 70, FCURRENTBALANCE = 70, FPLEDGEAMOUNT = 50 WHERE FID = 100001");
+                  ADD COLUMN IF NOT EXISTS FINVOICEDAMOUNT decimal(23,10) DEFAULT 0, ADD COLUMN IF NOT EXISTS FVERSION int DEFAULT 0;
+                UPDATE T_CRM_GUESTCARD SET FPRINCIPALBALANCE = 70, FCURRENTBALANCE = 70, FVERSION = 1 WHERE FID = 100001");
+            return ctx;
+        }
+
+        [Fact]
+        public void AConsumeWriteOffGivesThePrincipalBackAndKeepsThePledge()
+        {
+            Context ctx = CardWithFundColumns();
+            DBUtils.Execute(ctx, "UPDATE T_CRM_GUESTCARD SET FPLEDGEAMOUNT = 50 WHERE FID = 100001");
             var consumed = DBUtils.ExecuteDynamicObject(ctx, @"SELECT 100001 AS FGuestCardId, 70 AS FPrincipalBalance, 100 AS FLastPrincipalBalance, 0 AS FPresentBalance,
                 0 AS FLastPresentBalance, 0 AS FConsumeScore, 0 AS FUsableTotalScore, 0 AS FLastUsableTotalScore").ToList();
 
@@ -121,12 +129,7 @@ namespace ModuleServiceHelpers.Tests
         [Fact]
         public void AnUpdateFromTheCardVersionReadBeforeAWriteOffDoesNotOverwriteTheBalanceItGaveBack()
         {
-            Context ctx = Setup();
-            DBUtils.Execute(ctx, @"ALTER TABLE T_CRM_GUESTCARD ADD COLUMN IF NOT EXISTS FPLEDGEAMOUNT decimal(23,10) DEFAULT 0, ADD COLUMN IF NOT EXISTS FACCUMULATIVEPREPAY decimal(23,10) DEFAULT 0,
-                  ADD COLUMN IF NOT EXISTS FACCUMULATIVEPRINCIPALAMOUNT decimal(23,10) DEFAULT 0, ADD COLUMN IF NOT EXISTS FACCUMULATIVEPRESENT decimal(23,10) DEFAULT 0,
-                  ADD COLUMN IF NOT EXISTS FUNINVOICEDAMOUNT decimal(23,10) DEFAULT 0, ADD COLUMN IF NOT EXISTS FACCUMULATIVECONSUME decimal(23,10) DEFAULT 0,
-                  ADD COLUMN IF NOT EXISTS FINVOICEDAMOUNT decimal(23,10) DEFAULT 0, ADD COLUMN IF NOT EXISTS FVERSION int DEFAULT 0;
-                UPDATE T_CRM_GUESTCARD SET FPRINCIPALBALANCE = 70, FCURRENTBALANCE = 70, FVERSION = 1 WHERE FID = 100001");
+            Context ctx = CardWithFundColumns();
             var consumed = DBUtils.ExecuteDynamicObject(ctx, @"SELECT 100001 AS FGuestCardId, 70 AS FPrincipalBalance, 100 AS FLastPrincipalBalance, 0 AS FPresentBalance,
                 0 AS FLastPresentBalance, 0 AS FConsumeScore, 0 AS FUsableTotalScore, 0 AS FLastUsableTotalScore").ToList();
             var service = new IxbeNo.DE.App.Core.CardJournalService();
