@@ -1002,7 +1002,7 @@ and def.FOODID=" + Convert.ToInt64(this.View.Model.DataObject["Id"]).ToString();
                 tndex++;
             }
             //如果不含默认货品则设置第一行为认单
-            if (bHasDefault)
+            if (bHasDefault && row >= 0)
             {
                 this.Model.SetValue("FIsDefaultFood", true, row);//设置第一行为默认食品
             }

@@ -209,6 +209,8 @@ namespace BaseDataCRMReport.Tests
             Assert.Equal(2m, Convert.ToDecimal(view.Model.GetValue("FSelectQty", 1)));
             Assert.True(Convert.ToBoolean(view.Model.GetValue("FisSelect", 1)));
             Assert.True(Convert.ToBoolean(view.Model.GetValue("FisSelect", 0)));
+            // No row is left in group 0, so no row is made the default food.
+            Assert.False(Convert.ToBoolean(view.Model.GetValue("FIsDefaultFood", 0)) || Convert.ToBoolean(view.Model.GetValue("FIsDefaultFood", 1)));
         }
     }
 }
