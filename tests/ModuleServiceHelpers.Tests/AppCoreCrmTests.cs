@@ -154,6 +154,13 @@ namespace ModuleServiceHelpers.Tests
         }
 
         [Fact]
+        public void AWechatCardSequenceWithoutACardRuleFailsInsteadOfHandingOutEmptyIds()
+        {
+            Context ctx = Setup();
+            Assert.ThrowsAny<System.Exception>(() => IxbeNo.DE.App.Core.CRM.GetWxCardSeqHelper.GetSeqEntity(ctx));
+        }
+
+        [Fact]
         public void OnTheVipPlatformACardTransactionFromAKnownBranchGoesOnToItsCardNumber()
         {
             Context ctx = Setup();

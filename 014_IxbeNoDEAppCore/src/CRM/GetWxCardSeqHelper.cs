@@ -33,28 +33,25 @@ namespace IxbeNo.DE.App.Core.CRM
         private static long nextGuestCardNo = 0;
         private static string lastCardRuleKey = null;
         /// <summary>
-        /// Refills only when the queue is empty, checking again inside the lock so that one thread
-        /// applies a batch while the others wait. The result can still be an empty entity with zero
-        /// IDs and null numbers if the refill failed or another thread drained the batch first.
+        /// Refills only when the queue is empty, and takes the entity under the same lock, so that
+        /// one thread applies a batch while the others wait and no thread drains it in between.
+        /// A failed refill throws to the caller.
         /// </summary>
         public static WechatCardSeqEntity GetSeqEntity(Context ctx)
         {
             WechatCardSeqEntity seqEntity = new WechatCardSeqEntity();
-            if (seqEntities.Count <= 0)
+            lock (lockobj)
             {
-                lock (lockobj)
+                if (seqEntities.Count <= 0)
                 {
-                    if (seqEntities.Count <= 0)
-                    {
-                        ApplySeqEntities(ctx);
-                    }
+                    ApplySeqEntities(ctx);
                 }
-            }
 
-            if (!seqEntities.TryDequeue(out seqEntity))
-            {
-                Logger.Info("CY_GetWxCardSeqHelper", "Try GetSeqEntity failed.");
-                seqEntity = new WechatCardSeqEntity();
+                if (!seqEntities.TryDequeue(out seqEntity))
+                {
+                    Logger.Info("CY_GetWxCardSeqHelper", "Try GetSeqEntity failed.");
+                    seqEntity = new WechatCardSeqEntity();
+                }
             }
 
             return seqEntity;
@@ -114,6 +111,7 @@ namespace IxbeNo.DE.App.Core.CRM
             catch (Exception ex)
             {
                 Logger.Error("CY_ApplySeqEntities_error", "getwxcard ApplySeqEntities failed.", ex);
+                throw;
             }
         }
 
