@@ -41,7 +41,7 @@ namespace IxbeNo.DE.App.Mobile.ServicePlugIn.AskGoods
         private static int OutOrderIdPrefixLen = 4;
 
         private const string TRANSSTATUS_REFUNDAPPLIED = "04";//交易状态：退款中
-        private const string TRANSSTAUTS_REFUNDORDERED = "03";  //交易状态：已退款
+        private const string TRANSSTAUTS_REFUNDORDERED = "03";  //交易状态：已下退单（待退款）
 
         /// <summary>
         /// Only the fields listed here are loaded onto the data entities. Dropping one leaves the
