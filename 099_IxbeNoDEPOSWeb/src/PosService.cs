@@ -24,6 +24,9 @@ namespace IxbeNo.DE.POS.Web
         private static CommonService common = new CommonService();
         private static NetWorkCtrlService netWorkCtrl = new NetWorkCtrlService();
         private const string NetCtrlCode = "44dde5a4-9555-4063-a294-52b87ee1f0e5";
+        // AddPosBill reads its ids as the shop's maximum plus one before its batch writes them, so
+        // bills are added one at a time.
+        private static readonly object addPosBillLock = new object();
         #region POS 接口方法
         /// <summary>
         /// Routes on the second segment of ActionName, lower-cased. For "x/AddPosBill" the segment
@@ -67,7 +70,10 @@ namespace IxbeNo.DE.POS.Web
                                 // The returned ResponseInfo object itself becomes ReturnValue. If
                                 // a check fails inside AddPosBill, the catch blocks below replace
                                 // it with the error message.
-                                res.ReturnValue = AddPosBill(ctx, filter);
+                                lock (addPosBillLock)
+                                {
+                                    res.ReturnValue = AddPosBill(ctx, filter);
+                                }
                                 break;
                             default:
                                 res.ReturnValue = MessageHelper.BuildMessage(303);
