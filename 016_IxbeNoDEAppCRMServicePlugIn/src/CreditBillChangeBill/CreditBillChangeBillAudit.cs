@@ -83,7 +83,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.CreditBillChangeBill
                               ,FMORECOUNT 
                               ,FSHOPDAY 
                               ,FRECEIPTID )
-                         SELECT ISNULL((SELECT MAX(FID) FROM T_CRM_CREDITBILL),100000)+1  --最大FID
+                         SELECT ISNULL((SELECT MAX(FID) FROM T_CRM_CREDITBILL WITH (UPDLOCK, HOLDLOCK)),100000)+1  --最大FID
 	                          ,FBILLTYPEID
 	                          ,FPOSBILLNO
                               ,'{0}' --新单据编号
