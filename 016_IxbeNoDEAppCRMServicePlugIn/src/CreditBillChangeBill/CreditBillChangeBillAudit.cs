@@ -163,7 +163,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.CreditBillChangeBill
                             UPDATE T_CRM_AGREEMANAGEENTRY 
                             SET FAGREECREDIBILIEDAMOUNT = FAGREECREDIBILIEDAMOUNT-{4} --已用额度
                             , FAGREECREDIBILITYAMOUNT = FAGREECREDIBILITYAMOUNT+{4}   --可用额度
-                            where FAGREEGUESTID = {0} and  FID = {3} 
+                            where FAGREEGUESTID = {0} and  FID = {6} 
 
                             --反写新协议下的总额度
                             UPDATE T_CRM_AGREEMANAGE 
@@ -179,8 +179,8 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.CreditBillChangeBill
                             , FAGREECREDIBILITYAMOUNT = FAGREECREDIBILITYAMOUNT-{5}   --可用额度
                             where FAGREEGUESTID = {2} and  FENTRYID = {1} ";
             // The placeholder order differs from the first batch: {0} is the old customer, {1} the
-            // new customer's entry ID, {2} the new customer ID, {3} the new agreement ID used in
-            // the old-customer row's FID filter, {6} and {7} the old and new agreement IDs.
+            // new customer's entry ID, {2} the new customer ID, {3} the new agreement ID, {6} and
+            // {7} the old and new agreement IDs; the old customer's row is the one under {6}.
             var guestSwapSql = string.Format(sSql,
                 dataEntity["FOldGuestId_Id"], //原客户ID
                 dataEntity["FNewGuestId_Id"], //新客户ID
