@@ -56,6 +56,20 @@ namespace BaseDataCRMReport.Tests
         }
 
         [Fact]
+        public void StoredCardReversalOfTwoCardsChecksEachBillAgainstItsOwnCard()
+        {
+            var host = HostedJobTests.NewHost("stored_card_reverse.sql");
+
+            // Card 31 has 100 principal, card 32 only 20: the 50 off card 32 is refused.
+            var error = Assert.Throws<Kingdee.BOS.KDException>(() => host.Push("CRM_StoredCard", "CRM_StoredCard", new[] { Crm + ".StoredCard.StoredCardToStoredCardConvert, " + Crm },
+                new[] { new ListSelectedRow("1", null, 0, "CRM_StoredCard"), new ListSelectedRow("2", null, 1, "CRM_StoredCard") },
+                new System.Collections.Generic.Dictionary<string, string> { { "GuestCardId_Id", "FGuestCardId" }, { "OrgID_Id", "FOrgId" },
+                    { "RealFillingAmount", "FRealFillingAmount" }, { "PresentAmount", "FPresentAmount" }, { "PointDecimal", "FPointDecimal" } }));
+
+            Assert.Contains("冲销本金金额不能大于当前本金金额余额", error.Message);
+        }
+
+        [Fact]
         public void MaterialDisableRefusesAMaterialInAFoodCostCardAndPassesAnother()
         {
             var host = HostedJobTests.NewHost("material_forbid.sql");

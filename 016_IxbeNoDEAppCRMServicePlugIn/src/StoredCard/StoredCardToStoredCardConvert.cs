@@ -31,9 +31,8 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.StoredCard
             base.OnGetSourceData(e);
 
             DynamicObjectCollection SourceData = e.SourceData;
-            // Only the first source row is read; the card id is kept in a field for the balance
-            // check in OnAfterCreateLink, which runs later on the same instance.
-            lGuestCardID = Convert.ToInt64(SourceData[0]["FGuestCardId"]);
+            // Only the first source row is read; the balance check in OnAfterCreateLink takes the
+            // card of each reversal bill from that bill.
             //获取结算类型
             int FReceiptId = Convert.ToInt32(SourceData[0]["FReceiptId"]);
             DynamicObject settleType = deConvertService.GetSettleTypeInfoById(this.Context, FReceiptId);
@@ -87,6 +86,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.StoredCard
                 dPrefAmt = Convert.ToDecimal(dataEntity["PresentAmount"]);
                 dPrefScore = Convert.ToDecimal(dataEntity["PointDecimal"]);
                 lUseOrgID = Convert.ToInt64(dataEntity["OrgID_Id"]);
+                lGuestCardID = Convert.ToInt64(dataEntity["GuestCardId_Id"]);
 
                 // The card is matched only when the bill's organization is its use organization or
                 // its issuing organization; no match gives no rows and no check.
