@@ -31,35 +31,38 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.StoredCard
             base.OnGetSourceData(e);
 
             DynamicObjectCollection SourceData = e.SourceData;
-            // Only the first source row is read; the balance check in OnAfterCreateLink takes the
-            // card of each reversal bill from that bill.
-            //获取结算类型
-            int FReceiptId = Convert.ToInt32(SourceData[0]["FReceiptId"]);
-            DynamicObject settleType = deConvertService.GetSettleTypeInfoById(this.Context, FReceiptId);
-            if (settleType == null)
+            // Every source row is checked; the balance check in OnAfterCreateLink takes the card of
+            // each reversal bill from that bill.
+            foreach (DynamicObject sourceRow in SourceData)
             {
-                // Reversal is refused when the receipt method has no settlement type.
-                throw new KDException("", ResManager.LoadKDString("未找到收款方式对应的结算类型", "016025000000426", SubSystemType.CRM));
-            }
-            //充值券
-            if (Convert.ToInt32(settleType["FSETTLECATEGORY"]) == 201)
-            {
-                throw new KDException("", ResManager.LoadKDString("充值券不可以下推冲销", "016025000000427", SubSystemType.CRM));
-            }
-            //判断参与分月返还的单据冲销逻辑             
-            string PosFlowId = string.Empty;
-            PosFlowId = Convert.ToString(SourceData[0]["FPosFlowId"]);
-            if (!string.IsNullOrEmpty(PosFlowId))
-            {
-                string sql = @"/*dialect*/ select a.FUNFREEZECONDITION from T_CRM_CARDJOURNALACCOUNT cf left join (select FSTOREBILLFID,FUNFREEZECONDITION from T_CRM_CARDFREEZEFUNDS group by FSTOREBILLFID,FUNFREEZECONDITION) a on a.FSTOREBILLFID=cf.FID where FPOSFLOWID=@FPOSFLOWID and FBILLTYPEID='f3d3e2e688c441abb293c80a83666f76'";
-                // ExecuteScalar returns only the first row's value, so with several freeze records
-                // only one condition is tested.
-                string FUNFREEZECONDITION = DBUtils.ExecuteScalar(base.Context, sql, "", new SqlParam("@FPOSFLOWID", KDDbType.String, PosFlowId));
-                // Unfreeze condition "2" marks a top-up in the monthly-refund promotion; reversing
-                // it is blocked.
-                if (FUNFREEZECONDITION == "2")
+                //获取结算类型
+                int FReceiptId = Convert.ToInt32(sourceRow["FReceiptId"]);
+                DynamicObject settleType = deConvertService.GetSettleTypeInfoById(this.Context, FReceiptId);
+                if (settleType == null)
                 {
-                    throw new KDException("", "此单参与分月返还活动,不允许冲销!");
+                    // Reversal is refused when the receipt method has no settlement type.
+                    throw new KDException("", ResManager.LoadKDString("未找到收款方式对应的结算类型", "016025000000426", SubSystemType.CRM));
+                }
+                //充值券
+                if (Convert.ToInt32(settleType["FSETTLECATEGORY"]) == 201)
+                {
+                    throw new KDException("", ResManager.LoadKDString("充值券不可以下推冲销", "016025000000427", SubSystemType.CRM));
+                }
+                //判断参与分月返还的单据冲销逻辑             
+                string PosFlowId = string.Empty;
+                PosFlowId = Convert.ToString(sourceRow["FPosFlowId"]);
+                if (!string.IsNullOrEmpty(PosFlowId))
+                {
+                    string sql = @"/*dialect*/ select a.FUNFREEZECONDITION from T_CRM_CARDJOURNALACCOUNT cf left join (select FSTOREBILLFID,FUNFREEZECONDITION from T_CRM_CARDFREEZEFUNDS group by FSTOREBILLFID,FUNFREEZECONDITION) a on a.FSTOREBILLFID=cf.FID where FPOSFLOWID=@FPOSFLOWID and FBILLTYPEID='f3d3e2e688c441abb293c80a83666f76'";
+                    // ExecuteScalar returns only the first row's value, so with several freeze records
+                    // only one condition is tested.
+                    string FUNFREEZECONDITION = DBUtils.ExecuteScalar(base.Context, sql, "", new SqlParam("@FPOSFLOWID", KDDbType.String, PosFlowId));
+                    // Unfreeze condition "2" marks a top-up in the monthly-refund promotion; reversing
+                    // it is blocked.
+                    if (FUNFREEZECONDITION == "2")
+                    {
+                        throw new KDException("", "此单参与分月返还活动,不允许冲销!");
+                    }
                 }
             }
         }
