@@ -32,7 +32,12 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
             {
                 string strNumber = item["FNUMBER"].ToString();
                 // The card is restored to the type it held before it became an annual-fee card. A
-                // null FOLDCARDTYPEID would throw here and stop the rest of the loop.
+                // card with no previous type is left as it is and goes to the failure log.
+                if (item["FOLDCARDTYPEID"] == null)
+                {
+                    strNotTrackRecord.Append(strNumber + ",");
+                    continue;
+                }
                 string strOldCardType = item["FOLDCARDTYPEID"].ToString();
                 // Clearing FISANNUITY takes the card out of this job's query, so a card that
                 // converts once is not picked up again.
