@@ -42,26 +42,35 @@ namespace IxbeNo.DE.CRM.Business.PlugIn
                             e.Cancel = true;
                             this.ListView.ShowMessage(ResManager.LoadKDString("不可以同时对多张卡做销卡操作，请逐条执行！", "016028000000591", SubSystemType.CRM));
                         }
-                        else
-                        {
-                            OQLFilter filter = new OQLFilter();
-                            filter.Add(new OQLFilterHeadEntityItem
-                            {
-                                EntityKey = "FBillHead",
-                                FilterString = string.Format("  FID={0} ",
-                                                        this.ListView.SelectedRowsInfo[0].PrimaryKeyValue)
-                            });
-                            DynamicObject[] dynObject = BusinessDataServiceHelper.Load(this.Context, "CRM_SquareUpPinCard", null, filter);
-                            dynObject[0]["CardStatus"] = "E";
-                            dynObject[0]["DocumentStatus"] = "C";
-                            BusinessDataServiceHelper.Save(this.Context, dynObject);
-                        }
                         break;
                     }
                 default:
                     break;
             }
             base.BeforeDoOperation(e);
+        }
+
+        /// <summary>
+        /// 审核成功后，才把单据记为已销卡
+        /// </summary>
+        /// <param name="e"></param>
+        public override void AfterDoOperation(AfterDoOperationEventArgs e)
+        {
+            base.AfterDoOperation(e);
+            if (e.ExecuteResult && e.Operation.Operation.ToUpper() == "AUDIT")
+            {
+                OQLFilter filter = new OQLFilter();
+                filter.Add(new OQLFilterHeadEntityItem
+                {
+                    EntityKey = "FBillHead",
+                    FilterString = string.Format("  FID={0} ",
+                                            this.ListView.SelectedRowsInfo[0].PrimaryKeyValue)
+                });
+                DynamicObject[] dynObject = BusinessDataServiceHelper.Load(this.Context, "CRM_SquareUpPinCard", null, filter);
+                dynObject[0]["CardStatus"] = "E";
+                dynObject[0]["DocumentStatus"] = "C";
+                BusinessDataServiceHelper.Save(this.Context, dynObject);
+            }
         }
     }
 }

@@ -30,6 +30,7 @@ namespace BaseDataCRMReport.Tests
         private const string ExportList = "Kingdee.BOS.Business.PlugIn.Organizations.ExportCustomList" + Crm;
         private const string CommissionAudit = "IxbeNo.DE.CRM.Business.PlugIn.CRMCommissionAudit" + Crm;
         private const string MakeInvoiceEdit = "IxbeNo.DE.CRM.Business.PlugIn.CRMMakeInvoiceEdit" + Crm;
+        private const string PinCardList = "IxbeNo.DE.CRM.Business.PlugIn.CRMSquareUpPinCardList" + Crm;
 
         [Fact]
         public void FieldEditorShowsTheCardsValueWithTheFieldItsControlledByBelowIt()
@@ -214,6 +215,28 @@ namespace BaseDataCRMReport.Tests
             var agents = DBUtils.ExecuteDynamicObject(host.Context, "SELECT FCOMMISSIONGET, FCOMMISSIONNOTGET FROM T_CRM_Agent ORDER BY FGUESTID");
             Assert.Equal(new[] { 150m, 90m }, agents.Select(a => Convert.ToDecimal(a["FCOMMISSIONGET"])).ToArray());
             Assert.Equal(new[] { 200m, 260m }, agents.Select(a => Convert.ToDecimal(a["FCOMMISSIONNOTGET"])).ToArray());
+        }
+
+        [Fact]
+        public void PinCardListMarksTheBillClosedOnlyAfterItsAuditSucceeds()
+        {
+            var host = HostedJobTests.NewHost("guest_card.sql");
+            FormMetadataStore.Register(FormMetadataStore.Parse("{\"Id\":\"CRM_SquareUpPinCard\",\"Entities\":[{\"Key\":\"FBillHead\",\"TableName\":\"T_CRM_SQUAREUPPINCARD\",\"Fields\":["
+                + "{\"Key\":\"FCardStatus\",\"PropertyName\":\"CardStatus\"},{\"Key\":\"FDocumentStatus\",\"PropertyName\":\"DocumentStatus\"}]}]}"));
+            DBUtils.Execute(host.Context, "CREATE TABLE IF NOT EXISTS T_CRM_SQUAREUPPINCARD (FID bigint NOT NULL PRIMARY KEY, FCARDSTATUS char(1), FDOCUMENTSTATUS char(1))");
+            DBUtils.Execute(host.Context, "REPLACE INTO T_CRM_SQUAREUPPINCARD VALUES (1, 'A', 'B')");
+            Func<string> status = () => DBUtils.ExecuteScalar<string>(host.Context, "SELECT CONCAT(FCARDSTATUS, FDOCUMENTSTATUS) FROM T_CRM_SQUAREUPPINCARD WHERE FID = 1");
+            HostFormView view = host.OpenForm("CRM_SquareUpPinCard", new[] { PinCardList });
+            host.SelectListRow(view, "1");
+            var list = view.PlugIns.OfType<AbstractListPlugIn>().Single();
+            var audit = new Kingdee.BOS.Core.DynamicForm.DynamicFormOperation(new Kingdee.BOS.Core.Metadata.FormElement.FormOperation { Operation = "Audit" });
+
+            list.BeforeDoOperation(new Kingdee.BOS.Core.DynamicForm.PlugIn.Args.BeforeDoOperationEventArgs(audit));
+            list.AfterDoOperation(new Kingdee.BOS.Core.DynamicForm.PlugIn.Args.AfterDoOperationEventArgs(audit.FormOperation) { ExecuteResult = false });
+            Assert.Equal("AB", status());
+
+            view.InvokeFormOperation("Audit");
+            Assert.Equal("EC", status());
         }
 
         [Fact]
