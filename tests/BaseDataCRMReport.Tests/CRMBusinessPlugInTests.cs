@@ -31,6 +31,7 @@ namespace BaseDataCRMReport.Tests
         private const string CommissionAudit = "IxbeNo.DE.CRM.Business.PlugIn.CRMCommissionAudit" + Crm;
         private const string MakeInvoiceEdit = "IxbeNo.DE.CRM.Business.PlugIn.CRMMakeInvoiceEdit" + Crm;
         private const string PinCardList = "IxbeNo.DE.CRM.Business.PlugIn.CRMSquareUpPinCardList" + Crm;
+        private const string BatchStore = "IxbeNo.DE.CRM.Business.PlugIn.DynamicForm.BatchStorePopupFormPlugin" + Crm;
 
         [Fact]
         public void FieldEditorShowsTheCardsValueWithTheFieldItsControlledByBelowIt()
@@ -237,6 +238,25 @@ namespace BaseDataCRMReport.Tests
 
             view.InvokeFormOperation("Audit");
             Assert.Equal("EC", status());
+        }
+
+        [Fact]
+        public void BatchStoreTakesAnAmountWithAFraction()
+        {
+            var host = HostedJobTests.NewHost("crm_message.sql");
+            DBUtils.Execute(host.Context, "UPDATE T_SEC_USER SET FPASSWORD = @p WHERE FUSERID = 100001", new Kingdee.BOS.SqlParam("@p", Kingdee.BOS.KDDbType.String, Kingdee.BOS.Util.ConfidentialDataSecurityUtil.HashString("pw")));
+            FormMetadataStore.Register(FormMetadataStore.Parse("{\"Id\":\"JALMEREN_BatchStore\",\"Entities\":[{\"Key\":\"FBillHead\",\"Fields\":["
+                + "{\"Key\":\"FRealFillingAmount\",\"Type\":\"decimal\"},{\"Key\":\"FPassword\"}]},"
+                + "{\"Key\":\"FBatchStoreEntity\",\"Entry\":true,\"Fields\":[{\"Key\":\"FGuestCardNo\"},{\"Key\":\"FSerialNo\"},{\"Key\":\"FOrgId\"},{\"Key\":\"FAmt\"}]}]}"));
+            var rows = new Kingdee.BOS.Core.List.ListSelectedRowCollection { new Kingdee.BOS.Core.List.ListSelectedRow("100001", null, 0, "CRM_GuestCard") { Number = "8800001", Name = "Guest" } };
+            HostFormView view = host.OpenForm("JALMEREN_BatchStore", new[] { BatchStore }, OperationStatus.ADDNEW, null, new Dictionary<string, object> { { "SelectedRows", rows } });
+
+            host.ChangeField(view, "FRealFillingAmount", 0.5m);
+            host.ChangeField(view, "FPassword", "pw");
+            host.ClickButton(view, "FBTNOK");
+
+            Assert.DoesNotContain(view.Records, r => r.StartsWith("error:"));
+            Assert.Contains("warning: 储值操作保存即审核成功，请谨慎操作！", view.Records);
         }
 
         [Fact]

@@ -37,7 +37,7 @@ namespace IxbeNo.DE.App.CRM.ServicePlugIn.GuestCard
                 }
                 // The filled amount, password, receipt and workspace come from the option
                 // variables and are the same for every bill in the batch.
-                int realAmount = this.Option.GetVariableValue<int>("FRealFillingAmount");
+                decimal realAmount = this.Option.GetVariableValue<decimal>("FRealFillingAmount");
                 string pwd = this.Option.GetVariableValue<string>("FPassword");
                 DynamicObject receipt = this.Option.GetVariableValue<DynamicObject>("FReceiptId");
                 DynamicObject workSpace = this.Option.GetVariableValue<DynamicObject>("FWorkSpaceId");

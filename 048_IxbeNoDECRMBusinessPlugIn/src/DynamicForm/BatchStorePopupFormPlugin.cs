@@ -112,9 +112,8 @@ namespace IxbeNo.DE.CRM.Business.PlugIn.DynamicForm
                     returnInfo.IsCanceled = false;
                     returnInfo.FReceiptId = View.Model.GetValue("FReceiptId") as DynamicObject;
                     returnInfo.FWorkSpaceId = View.Model.GetValue("FWorkSpaceId") as DynamicObject;
-                    // The amount is truncated to an int, so 0.5 becomes 0 and is rejected as not
-                    // above zero.
-                    returnInfo.FRealFillingAmount = Convert.ToInt32(View.Model.GetValue("FRealFillingAmount"));
+                    // The amount keeps its fraction, so 0.5 is stored as 0.5 and passes as above zero.
+                    returnInfo.FRealFillingAmount = Convert.ToDecimal(View.Model.GetValue("FRealFillingAmount"));
                     if (returnInfo.FRealFillingAmount <= 0)
                     {
                         View.ShowErrMessage("储值金额必须大于0！");
@@ -166,7 +165,7 @@ namespace IxbeNo.DE.CRM.Business.PlugIn.DynamicForm
     public class BatchStoreInfoPopupFormReturnInfo
     {
         public bool IsCanceled { get; set; }
-        public int FRealFillingAmount { get; set; }
+        public decimal FRealFillingAmount { get; set; }
         public DynamicObject FReceiptId { get; set; }
         public DynamicObject FWorkSpaceId { get; set; }
         public string Password { get; set; }
