@@ -18,17 +18,17 @@ namespace IxbeNo.DE.GM.Business.PlugIn
     [System.ComponentModel.Description("食堂网点报餐指标表单保存插件")]
     public class CateringMealIndicatorsEditSave :AbstractOperationServicePlugIn
     {
-        public override void AfterExecuteOperationTransaction(AfterExecuteOperationTransaction e)
+        public override void EndOperationTransaction(EndOperationTransactionArgs e)
         {
             // Rows whose status is "B" or "C" are skipped, so only bills in other statuses get
             // their class totals recomputed on save.
-            var bills = e.SelectedRows.Where(p => p.DataEntity["DocumentStatus"].ToString() != "C" && p.DataEntity["DocumentStatus"].ToString() != "B");
+            var bills = e.DataEntitys.Where(p => p["DocumentStatus"].ToString() != "C" && p["DocumentStatus"].ToString() != "B");
             if (bills.Count() == 0)
             {
                 return;
             }
             // Every remaining bill in the same save is totalled below.
-            var ids = bills.Select(p => Convert.ToInt32(p.DataEntity["Id"])).ToList();
+            var ids = bills.Select(p => Convert.ToInt32(p["Id"])).ToList();
             if (ids.Count == 0)
             {
                 return;
@@ -43,7 +43,7 @@ namespace IxbeNo.DE.GM.Business.PlugIn
                 }
             }
 
-            base.AfterExecuteOperationTransaction(e);
+            base.EndOperationTransaction(e);
         }
 
         /// <summary>
@@ -59,8 +59,9 @@ namespace IxbeNo.DE.GM.Business.PlugIn
             int sum_val = DBUtils.ExecuteScalar<int>(base.Context, strSql, default(int));
             if (sum_val == 0)
             {
-                // Throwing here, after the transaction, is the only way this method reports
-                // failure; it never returns false, so the caller's false branch never runs.
+                // Throwing here, inside the save transaction, rolls the save back. It is the only
+                // way this method reports failure; it never returns false, so the caller's false
+                // branch never runs.
                 throw new Exception("指标信息明细中，营业额指标值不能全为0！");
             }
 
