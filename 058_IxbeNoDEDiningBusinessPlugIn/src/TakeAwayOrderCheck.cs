@@ -396,6 +396,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         private void CheckData()
         {
             List<long> orderIdList = new List<long>();
+            List<long> elmOrderIdList = new List<long>();
             List<long> posIdList = new List<long>();
 
             List<TakeAwayOrderAccountRecordEntity> list = new List<TakeAwayOrderAccountRecordEntity>();
@@ -429,12 +430,15 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                         && order["FTakeoutchannel_Id"].ToString() == pos["FBillSourceID_Id"].ToString()
                         && order["FOrderNo"].ToString() == pos["FOutOrderId"].ToString())
                     {
-                        orderIdList.Add(Convert.ToInt64(order["FOrderID"]));
+                        // Meituan and Ele.me orders sit in tables of their own whose FIDs can be
+                        // the same, so an order's ids go to its platform's list, told by its channel.
+                        List<long> idList = order["FTakeoutchannel_Id"].ToString() == TakeAwayConst.ELMTakeAwayChannel ? elmOrderIdList : orderIdList;
+                        idList.Add(Convert.ToInt64(order["FOrderID"]));
                         // FOrderID2 equals FOrderID when the group held only one row, so this
                         // check keeps the same id out of the list twice.
-                        if (!orderIdList.Contains(Convert.ToInt64(order["FOrderID2"])))
+                        if (!idList.Contains(Convert.ToInt64(order["FOrderID2"])))
                         {
-                            orderIdList.Add(Convert.ToInt64(order["FOrderID2"]));
+                            idList.Add(Convert.ToInt64(order["FOrderID2"]));
                         }
                         posIdList.Add(Convert.ToInt64(pos["FPOSID"]));
                         if (!posIdList.Contains(Convert.ToInt64(pos["FPOSID2"])))
@@ -442,7 +446,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                             posIdList.Add(Convert.ToInt64(pos["FPOSID2"]));
                         }
                         // Rows of the group between its min and max FID are flagged too.
-                        AddMiddleIds(orderIdList, "select FID from T_TALNOVEL_MTTakeAwayOrder where FOrgId=@OrgId and FTAKEOUTCHANNEL=@Channel and FORDERNO=@OrderNo and FDOCUMENTSTATUS='C' and FID>@MinId and FID<@MaxId union all select FID from T_TALNOVEL_ELMTakeAwayOrder where FOrgId=@OrgId and FTAKEOUTCHANNEL=@Channel and FORDERNO=@OrderNo and FDOCUMENTSTATUS='C' and FID>@MinId and FID<@MaxId",
+                        AddMiddleIds(idList, "select FID from T_TALNOVEL_MTTakeAwayOrder where FOrgId=@OrgId and FTAKEOUTCHANNEL=@Channel and FORDERNO=@OrderNo and FDOCUMENTSTATUS='C' and FID>@MinId and FID<@MaxId union all select FID from T_TALNOVEL_ELMTakeAwayOrder where FOrgId=@OrgId and FTAKEOUTCHANNEL=@Channel and FORDERNO=@OrderNo and FDOCUMENTSTATUS='C' and FID>@MinId and FID<@MaxId",
                             order["FOrgIdOrder_Id"], order["FTakeoutchannel_Id"], order["FOrderNo"], order["FOrderID"], order["FOrderID2"]);
                         AddMiddleIds(posIdList, "select FID from POS_BILLInfo where FSHOPID=@OrgId and FBILLSOURCEID=@Channel and OutOrderID=@OrderNo and FDOCUMENTSTATUS='C' and FID>@MinId and FID<@MaxId",
                             pos["FOrgIdPOS_Id"], pos["FBillSourceID_Id"], pos["FOutOrderId"], pos["FPOSID"], pos["FPOSID2"]);
@@ -487,7 +491,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                 // failed save leaves every row unchecked, so it can be reconciled again.
                 if (respInfo.Result)
                 {
-                    UpdateCheckMark(orderIdList, posIdList, true);
+                    UpdateCheckMark(orderIdList, elmOrderIdList, posIdList, true);
 
                     this.View.ShowMessage(string.Format("对账完毕！"), MessageBoxType.Notice);
 
@@ -510,8 +514,10 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         private void AddAccountDiffBill()
         {
             List<long> orderIdList = new List<long>();
+            List<long> elmOrderIdList = new List<long>();
             List<long> posIdList = new List<long>();
             List<long> orderIdList1 = new List<long>();
+            List<long> elmOrderIdList1 = new List<long>();
             List<long> posIdList1 = new List<long>();
             List<TakeAwayOrderAccountDiffEntity> list = new List<TakeAwayOrderAccountDiffEntity>();
 
@@ -539,10 +545,12 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                         && order["FTakeoutchannel_Id"].ToString() == pos["FBillSourceID_Id"].ToString()
                         && order["FOrderNo"].ToString() == pos["FOutOrderId"].ToString())
                     {
-                        orderIdList.Add(Convert.ToInt64(order["FOrderID"]));
-                        if (!orderIdList.Contains(Convert.ToInt64(order["FOrderID2"])))
+                        // As in CheckData, each platform's order ids are kept in a list of their own.
+                        List<long> idList = order["FTakeoutchannel_Id"].ToString() == TakeAwayConst.ELMTakeAwayChannel ? elmOrderIdList : orderIdList;
+                        idList.Add(Convert.ToInt64(order["FOrderID"]));
+                        if (!idList.Contains(Convert.ToInt64(order["FOrderID2"])))
                         {
-                            orderIdList.Add(Convert.ToInt64(order["FOrderID2"]));
+                            idList.Add(Convert.ToInt64(order["FOrderID2"]));
                         }
                         posIdList.Add(Convert.ToInt64(pos["FPOSID"]));
                         if (!posIdList.Contains(Convert.ToInt64(pos["FPOSID2"])))
@@ -557,15 +565,17 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             foreach (DynamicObject order in orderColl)
             {
                 // An order row becomes a discrepancy only if it is unchecked and its FID did not
-                // take part in a match above.
-                if (!Convert.ToBoolean(order["FCheckFor"]) && !orderIdList.Contains(Convert.ToInt64(order["FOrderID"])))
+                // take part in a match of its platform above.
+                bool isELM = order["FTakeoutchannel_Id"].ToString() == TakeAwayConst.ELMTakeAwayChannel;
+                if (!Convert.ToBoolean(order["FCheckFor"]) && !(isELM ? elmOrderIdList : orderIdList).Contains(Convert.ToInt64(order["FOrderID"])))
                 {
-                    orderIdList1.Add(Convert.ToInt64(order["FOrderID"]));
-                    if (!orderIdList1.Contains(Convert.ToInt64(order["FOrderID2"])))
+                    List<long> idList = isELM ? elmOrderIdList1 : orderIdList1;
+                    idList.Add(Convert.ToInt64(order["FOrderID"]));
+                    if (!idList.Contains(Convert.ToInt64(order["FOrderID2"])))
                     {
-                        orderIdList1.Add(Convert.ToInt64(order["FOrderID2"]));
+                        idList.Add(Convert.ToInt64(order["FOrderID2"]));
                     }
-                    AddMiddleIds(orderIdList1, "select FID from T_TALNOVEL_MTTakeAwayOrder where FOrgId=@OrgId and FTAKEOUTCHANNEL=@Channel and FORDERNO=@OrderNo and FDOCUMENTSTATUS='C' and FID>@MinId and FID<@MaxId union all select FID from T_TALNOVEL_ELMTakeAwayOrder where FOrgId=@OrgId and FTAKEOUTCHANNEL=@Channel and FORDERNO=@OrderNo and FDOCUMENTSTATUS='C' and FID>@MinId and FID<@MaxId",
+                    AddMiddleIds(idList, "select FID from T_TALNOVEL_MTTakeAwayOrder where FOrgId=@OrgId and FTAKEOUTCHANNEL=@Channel and FORDERNO=@OrderNo and FDOCUMENTSTATUS='C' and FID>@MinId and FID<@MaxId union all select FID from T_TALNOVEL_ELMTakeAwayOrder where FOrgId=@OrgId and FTAKEOUTCHANNEL=@Channel and FORDERNO=@OrderNo and FDOCUMENTSTATUS='C' and FID>@MinId and FID<@MaxId",
                         order["FOrgIdOrder_Id"], order["FTakeoutchannel_Id"], order["FOrderNo"], order["FOrderID"], order["FOrderID2"]);
 
                     TakeAwayOrderAccountDiffEntity detail = new TakeAwayOrderAccountDiffEntity();
@@ -636,7 +646,7 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
                     // Only the rows written as discrepancies are flagged here. Matched pairs found
                     // in the first pass stay unchecked, so they can still be reconciled through
                     // CheckData.
-                    UpdateCheckMark(orderIdList1, posIdList1, true);
+                    UpdateCheckMark(orderIdList1, elmOrderIdList1, posIdList1, true);
 
                     this.View.ShowMessage(string.Format("生成对账差异单成功！"), MessageBoxType.Notice);
 
@@ -676,15 +686,17 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
         /// <summary>
         /// 更新对账标识
         /// </summary>
-        /// <param name="orderIdList"></param>
+        /// <param name="orderIdList">美团订单FID</param>
+        /// <param name="elmOrderIdList">饿了么订单FID</param>
         /// <param name="posIdList"></param>
         /// <param name="checkMark"></param>
-        private void UpdateCheckMark(List<long> orderIdList, List<long> posIdList, bool checkMark)
+        private void UpdateCheckMark(List<long> orderIdList, List<long> elmOrderIdList, List<long> posIdList, bool checkMark)
         {
             string strCheckMark = checkMark ? "1" : "0";
             // The id lists become comma-joined SQL text, for example [10, 12] becomes "10,12". An
             // empty list is never put into an IN clause, because of the Count checks below.
             string strOrderIdList = string.Join<long>(",", orderIdList.ToArray());
+            string strELMOrderIdList = string.Join<long>(",", elmOrderIdList.ToArray());
             string strPOSIdList = string.Join<long>(",", posIdList.ToArray());
 
             StringBuilder sb = new StringBuilder();
@@ -693,9 +705,12 @@ namespace IxbeNo.DE.Dining.Business.PlugIn
             {
                 //更新美团临时表
                 sb.AppendLine(string.Format("update T_TALNOVEL_MTTakeAwayOrder set FCheckFor='{0}' where FID in ({1});", strCheckMark, strOrderIdList));
+            }
 
+            if (elmOrderIdList.Count > 0)
+            {
                 //更新饿了么临时表
-                sb.AppendLine(string.Format("update T_TALNOVEL_ELMTakeAwayOrder set FCheckFor='{0}' where FID in ({1});", strCheckMark, strOrderIdList));
+                sb.AppendLine(string.Format("update T_TALNOVEL_ELMTakeAwayOrder set FCheckFor='{0}' where FID in ({1});", strCheckMark, strELMOrderIdList));
             }
 
             if (posIdList.Count > 0)

@@ -206,6 +206,34 @@ namespace Dining.Tests
             Assert.Equal("1,2,2", Column(host, "SELECT FTAKEORDERRECSTATUS FROM POS_BILLINFO ORDER BY FID"));
         }
 
+        [Fact]
+        public void TakeawayOrderCheckFlagsTheMatchedMeituanOrderAloneNotTheEleMeOrderOfTheSameId()
+        {
+            var host = TestHost.New("pos_bill_info.sql", "take_order_rec.sql", "takeaway_order_check.sql");
+            FormMetadataStore.Register(FormMetadataStore.Parse(@"{ ""Id"": ""JALMEREN_TakeAwayOrderAccountRecord"", ""Entities"": [
+                { ""Key"": ""FBillHead"", ""TableName"": ""T_TALNOVEL_TakeAwayOrderAccountRecord"" }, { ""Key"": ""FEntity"", ""Entry"": true } ] }"));
+            FormMetadataStore.Register(FormMetadataStore.Parse(@"{ ""Id"": ""JALMEREN_TakeAwayOrderCheck"", ""Entities"": [ { ""Key"": ""FBillHead"" },
+                { ""Key"": ""FOrderEntity"", ""Entry"": true, ""Fields"": [ { ""Key"": ""FCheckFor"", ""Type"": ""bool"" }, { ""Key"": ""FOrgIdOrder"", ""LookUpObjectId"": ""ORG_Organizations"" },
+                  { ""Key"": ""FTakeoutchannel"", ""LookUpObjectId"": ""BOS_ASSISTANTDATA_DETAIL"" }, { ""Key"": ""FOrderNo"" }, { ""Key"": ""FOrderID"", ""Type"": ""long"" }, { ""Key"": ""FOrderID2"", ""Type"": ""long"" },
+                  { ""Key"": ""FOrderBillNo"" }, { ""Key"": ""FOrderBillNo2"" }, { ""Key"": ""FSettleType"", ""LookUpObjectId"": ""BD_SETTLETYPE"" }, { ""Key"": ""FSettleAmount"", ""Type"": ""decimal"" } ] },
+                { ""Key"": ""FPOSEntity"", ""Entry"": true, ""Fields"": [ { ""Key"": ""FCheckForOrder"", ""Type"": ""bool"" }, { ""Key"": ""FOrgIdPOS"", ""LookUpObjectId"": ""ORG_Organizations"" },
+                  { ""Key"": ""FBillSourceID"", ""LookUpObjectId"": ""BOS_ASSISTANTDATA_DETAIL"" }, { ""Key"": ""FOutOrderId"" }, { ""Key"": ""FPOSID"", ""Type"": ""long"" }, { ""Key"": ""FPOSID2"", ""Type"": ""long"" },
+                  { ""Key"": ""FPOSBillNo"" }, { ""Key"": ""FPOSBillNo2"" }, { ""Key"": ""FShopDay"", ""Type"": ""datetime"" } ] } ] }"));
+            // The grids as the query fills them: the Meituan order M100 (FID 1) and its POS bill.
+            HostFormView view = host.OpenForm("JALMEREN_TakeAwayOrderCheck", new[] { TestHost.PlugIn("TakeAwayOrderCheck") }, entryRows: new[]
+            {
+                new System.Collections.Generic.KeyValuePair<string, string>("FOrderEntity", "FCheckFor=0;FOrgIdOrder=1;FTakeoutchannel=5b50005e224e49;FOrderNo=M100;FOrderID=1;FOrderID2=1;FOrderBillNo=MT001;FOrderBillNo2=MT001;FSettleAmount=30"),
+                new System.Collections.Generic.KeyValuePair<string, string>("FPOSEntity", "FCheckForOrder=0;FOrgIdPOS=1;FBillSourceID=5b50005e224e49;FOutOrderId=M100;FPOSID=7;FPOSID2=7;FPOSBillNo=P007;FPOSBillNo2=P007;FShopDay=2024-05-31"),
+            });
+            host.ClickBarItem(view, "tbCheck");
+            Assert.Contains("message: 对账完毕！", view.Records);
+
+            Assert.Equal("1", Column(host, "SELECT FCHECKFOR FROM T_TALNOVEL_MTTakeAwayOrder"));
+            Assert.Equal("1", Column(host, "SELECT FCHECKFORORDER FROM POS_BILLINFO"));
+            // The Ele.me order E200 was not reconciled.
+            Assert.Equal("0", Column(host, "SELECT FCHECKFOR FROM T_TALNOVEL_ELMTakeAwayOrder"));
+        }
+
         private static HostFormView OpenSubstituteBatch(BosHost.Host host)
         {
             string option = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", "fcc_substitute_option.json"));
