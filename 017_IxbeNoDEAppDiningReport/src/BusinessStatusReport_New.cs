@@ -243,15 +243,15 @@ from POS_BILL_SHOPDAY a
                     statusData.BreakfastRate = breakfastRate.ToString() + "%";
                     var lunchRate = Math.Round(statusData.LunchAmount / statusData.Turnover * 100, 2);
                     statusData.LunchRate = lunchRate.ToString() + "%";
-                    // When the breakfast and lunch shares are both 0, supper is shown as "0%" and
-                    // not as 100%.
+                    // When the breakfast and lunch shares are both 0, supper is its own share of
+                    // the turnover, e.g. 100% when all takings are supper takings.
                     if (breakfastRate != 0 || lunchRate != 0)
                     {
                         statusData.SupperRate = (100 - breakfastRate - lunchRate).ToString() + "%";
                     }
                     else
                     {
-                        statusData.SupperRate = "0%";
+                        statusData.SupperRate = Math.Round(statusData.SupperAmount / statusData.Turnover * 100, 2).ToString() + "%";
                     }
                 }
                 statusData.EatInCount = sumRow.GetValue<int>("SumFEatInCount");
@@ -266,7 +266,8 @@ from POS_BILL_SHOPDAY a
                 if (statusData.Turnover > 0)
                 {
                     // Same rule as the meal periods: the other and take-out shares come from their
-                    // amounts, and eat-in is 100 minus both. When both are 0, eat-in is "0%".
+                    // amounts, and eat-in is 100 minus both. When both are 0, eat-in is its own
+                    // share.
                     var besidesRate = Math.Round(statusData.BesidesAmount / statusData.Turnover * 100, 2);
                     statusData.BesidesRate = besidesRate.ToString() + "%";
                     var takeOutRate = Math.Round(statusData.TakeOutAmount / statusData.Turnover * 100, 2);
@@ -277,7 +278,7 @@ from POS_BILL_SHOPDAY a
                     }
                     else
                     {
-                        statusData.EatInRate = "0%";
+                        statusData.EatInRate = Math.Round(statusData.EatInAmount / statusData.Turnover * 100, 2).ToString() + "%";
                     }
                 }
                 #region 未转台金额等计算方式

@@ -126,6 +126,19 @@ namespace DiningReport.Tests
         }
 
         [Fact]
+        public void BusinessStatusGivesAllSupperAndEatInTakingsTheirWholeShare()
+        {
+            var host = NewHost();
+
+            var titles = BuildThenTitles(host, Filter("FOrgId", new DateTime(2024, 3, 1), "FStartDate", new DateTime(2024, 3, 2), Shop(102, "S102", "Station")));
+
+            // Shop 102's one day in the range is all supper and all eat-in.
+            Assert.Equal(0m, Percent(titles["FBreakfastRate"]));
+            Assert.Equal(100m, Percent(titles["FSupperRate"]));
+            Assert.Equal(100m, Percent(titles["FEatInRate"]));
+        }
+
+        [Fact]
         public void BusinessStatusShowsTheReturnAmountOfTheChosenDays()
         {
             var host = NewHost();
