@@ -225,48 +225,48 @@ namespace IxbeNo.DE.App.Dining.Report.Compare
                                     ,TD.TOTALPERSONNUM AS FTOTALPERSONNUM
                                     ,TD.TOTALTableCount AS FTOTALTABLECOUNT
                                     ,PD1.TABLECOUNT AS FTABLECOUNT1
-                                    ,PD2.TABLECOUNT AS FTABLECOUNT2
+                                    ,ISNULL(PD2.TABLECOUNT,0) AS FTABLECOUNT2
 	                                ,PD1.BILLAMT AS FBILLAMT1
-	                                ,PD2.BILLAMT AS FBILLAMT2,
-	                                (PD1.BILLAMT - PD2.BILLAMT) as FBILLAMT3,
-	                                (PD1.BILLAMT - PD2.BILLAMT)*100.0/(case when PD2.BILLAMT = 0 then 1 else PD2.BILLAMT end) as FBILLAMT4,
+	                                ,ISNULL(PD2.BILLAMT,0) AS FBILLAMT2,
+	                                (PD1.BILLAMT - ISNULL(PD2.BILLAMT,0)) as FBILLAMT3,
+	                                (PD1.BILLAMT - ISNULL(PD2.BILLAMT,0))*100.0/(case when ISNULL(PD2.BILLAMT,0) = 0 then 1 else ISNULL(PD2.BILLAMT,0) end) as FBILLAMT4,
 	                                PD1.FRealAmt AS FRealAmt1,
-	                                PD2.FRealAmt AS FRealAmt2,
-	                                (PD1.FRealAmt - PD2.FRealAmt) as FRealAmt3,
-	                                (PD1.FRealAmt - PD2.FRealAmt)*100.0/(case when PD2.FRealAmt = 0 then 1 else PD2.FRealAmt end) as FRealAmt4,
+	                                ISNULL(PD2.FRealAmt,0) AS FRealAmt2,
+	                                (PD1.FRealAmt - ISNULL(PD2.FRealAmt,0)) as FRealAmt3,
+	                                (PD1.FRealAmt - ISNULL(PD2.FRealAmt,0))*100.0/(case when ISNULL(PD2.FRealAmt,0) = 0 then 1 else ISNULL(PD2.FRealAmt,0) end) as FRealAmt4,
 	                                PD1.TOTALAMT AS FTOTALAMT1,
-	                                PD2.TOTALAMT AS FTOTALAMT2,
-	                                (PD1.TOTALAMT - PD2.TOTALAMT) as FTOTALAMT3,
-	                                (PD1.TOTALAMT - PD2.TOTALAMT)*100.0/(case when PD2.TOTALAMT = 0 then 1 else PD2.TOTALAMT end) as FTOTALAMT4,
+	                                ISNULL(PD2.TOTALAMT,0) AS FTOTALAMT2,
+	                                (PD1.TOTALAMT - ISNULL(PD2.TOTALAMT,0)) as FTOTALAMT3,
+	                                (PD1.TOTALAMT - ISNULL(PD2.TOTALAMT,0))*100.0/(case when ISNULL(PD2.TOTALAMT,0) = 0 then 1 else ISNULL(PD2.TOTALAMT,0) end) as FTOTALAMT4,
 	                                PD1.PERSONNUM AS FPERSONNUM1,
-	                                PD2.PERSONNUM AS FPERSONNUM2,
-	                                (PD1.PERSONNUM - PD2.PERSONNUM) as FPERSONNUM3,
-                                    (PD1.PERSONNUM - PD2.PERSONNUM)*100.0/(case when PD2.PERSONNUM = 0 then 1 else PD2.PERSONNUM end) as FPERSONNUM4,
+	                                ISNULL(PD2.PERSONNUM,0) AS FPERSONNUM2,
+	                                (PD1.PERSONNUM - ISNULL(PD2.PERSONNUM,0)) as FPERSONNUM3,
+                                    (PD1.PERSONNUM - ISNULL(PD2.PERSONNUM,0))*100.0/(case when ISNULL(PD2.PERSONNUM,0) = 0 then 1 else ISNULL(PD2.PERSONNUM,0) end) as FPERSONNUM4,
 
                                     PD1.FDiscAmt AS FDiscAmt1,
-                                    PD2.FDiscAmt AS FDiscAmt2,
-                                    (PD1.FDiscAmt-PD2.FDiscAmt) AS FDiscAmt3,
-                                    (PD1.FDiscAmt-PD2.FDiscAmt)*100.0/(case when PD2.FDiscAmt = 0 then 1 else PD2.FDiscAmt end) AS FDiscAmt4,
+                                    ISNULL(PD2.FDiscAmt,0) AS FDiscAmt2,
+                                    (PD1.FDiscAmt-ISNULL(PD2.FDiscAmt,0)) AS FDiscAmt3,
+                                    (PD1.FDiscAmt-ISNULL(PD2.FDiscAmt,0))*100.0/(case when ISNULL(PD2.FDiscAmt,0) = 0 then 1 else ISNULL(PD2.FDiscAmt,0) end) AS FDiscAmt4,
                                     
                                     PD1.FFoodAmt AS FFoodAmt1,
-                                    PD2.FFoodAmt AS FFoodAmt2,
-                                    (PD1.FFoodAmt-PD2.FFoodAmt) AS FFoodAmt3,
-                                    (PD1.FFoodAmt-PD2.FFoodAmt)*100.0/(case when PD2.FFoodAmt = 0 then 1 else PD2.FFoodAmt end) AS FFoodAmt4,
+                                    ISNULL(PD2.FFoodAmt,0) AS FFoodAmt2,
+                                    (PD1.FFoodAmt-ISNULL(PD2.FFoodAmt,0)) AS FFoodAmt3,
+                                    (PD1.FFoodAmt-ISNULL(PD2.FFoodAmt,0))*100.0/(case when ISNULL(PD2.FFoodAmt,0) = 0 then 1 else ISNULL(PD2.FFoodAmt,0) end) AS FFoodAmt4,
                                     
                                     PD1.FDiscFoodAmt AS FDiscFoodAmt1,
-                                    PD2.FDiscFoodAmt AS FDiscFoodAmt2,
-                                    (PD1.FDiscFoodAmt-PD2.FDiscFoodAmt) AS FDiscFoodAmt3,
-                                    (PD1.FDiscFoodAmt-PD2.FDiscFoodAmt)*100.0/(case when PD2.FDiscFoodAmt = 0 then 1 else PD2.FDiscFoodAmt end) AS FDiscFoodAmt4,
+                                    ISNULL(PD2.FDiscFoodAmt,0) AS FDiscFoodAmt2,
+                                    (PD1.FDiscFoodAmt-ISNULL(PD2.FDiscFoodAmt,0)) AS FDiscFoodAmt3,
+                                    (PD1.FDiscFoodAmt-ISNULL(PD2.FDiscFoodAmt,0))*100.0/(case when ISNULL(PD2.FDiscFoodAmt,0) = 0 then 1 else ISNULL(PD2.FDiscFoodAmt,0) end) AS FDiscFoodAmt4,
                                     
                                     (CASE WHEN PD1.TABLECOUNT = 0 THEN 0 ELSE PD1.FRealAmt*1.0/PD1.TABLECOUNT END ) AS FSingleAmt1,
-	                                (CASE WHEN PD2.TABLECOUNT = 0 THEN 0 ELSE PD2.FRealAmt*1.0/PD2.TABLECOUNT END ) AS FSingleAmt2,
+	                                (CASE WHEN ISNULL(PD2.TABLECOUNT,0) = 0 THEN 0 ELSE ISNULL(PD2.FRealAmt,0)*1.0/ISNULL(PD2.TABLECOUNT,0) END ) AS FSingleAmt2,
 
 	                                (CASE WHEN PD1.PERSONNUM = 0 THEN 0 ELSE PD1.FRealAmt*1.0/PD1.PERSONNUM END ) AS FAvgAmt1,
-	                                (CASE WHEN PD2.PERSONNUM = 0 THEN 0 ELSE PD2.FRealAmt*1.0/PD2.PERSONNUM END ) AS FAvgAmt2,
+	                                (CASE WHEN ISNULL(PD2.PERSONNUM,0) = 0 THEN 0 ELSE ISNULL(PD2.FRealAmt,0)*1.0/ISNULL(PD2.PERSONNUM,0) END ) AS FAvgAmt2,
 	                                (CASE WHEN TD.TOTALPERSONNUM = 0 THEN 0 ELSE PD1.PERSONNUM*100.0/TD.TOTALPERSONNUM END ) AS FAttendance1,
-	                                (CASE WHEN TD.TOTALPERSONNUM = 0 THEN 0 ELSE PD2.PERSONNUM*100.0/TD.TOTALPERSONNUM END ) AS FAttendance2,
+	                                (CASE WHEN TD.TOTALPERSONNUM = 0 THEN 0 ELSE ISNULL(PD2.PERSONNUM,0)*100.0/TD.TOTALPERSONNUM END ) AS FAttendance2,
 	                                (CASE WHEN TD.TOTALTableCount = 0 THEN 0 ELSE PD1.TABLECOUNT*100.0/TD.TOTALTableCount END ) AS FRockOverRate1,
-	                                (CASE WHEN TD.TOTALTableCount = 0 THEN 0 ELSE PD2.TABLECOUNT*100.0/TD.TOTALTableCount END ) AS FRockOverRate2
+	                                (CASE WHEN TD.TOTALTableCount = 0 THEN 0 ELSE ISNULL(PD2.TABLECOUNT,0)*100.0/TD.TOTALTableCount END ) AS FRockOverRate2
 	                                FROM ( 
 	                                select PB.FSHOPID,TOOL.FNAME AS FORGANIZATIONNAME,
 	                                SUM(PBS.PERSONNUM) AS PERSONNUM, --消费人数
