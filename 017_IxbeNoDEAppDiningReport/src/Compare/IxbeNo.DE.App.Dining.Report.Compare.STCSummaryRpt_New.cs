@@ -337,8 +337,8 @@ select *,ROW_NUMBER() OVER(order by {0}) FIDENTITYID into {1}
                         ,(CASE WHEN ISNULL(PD2.PERSONNUM,0) = 0 THEN 0 ELSE (PD1.PERSONNUM - ISNULL(PD2.PERSONNUM,0))*100.0/ISNULL(PD2.PERSONNUM,0) END) as FPERSONNUM4
 	                    ,(CASE WHEN PD1.PERSONNUM = 0 THEN 0 ELSE PD1.FRealAmt*1.0/PD1.PERSONNUM END ) AS FAvgAmt1
 	                    ,(CASE WHEN ISNULL(PD2.PERSONNUM,0) = 0 THEN 0 ELSE ISNULL(PD2.FRealAmt,0)*1.0/ISNULL(PD2.PERSONNUM,0) END ) AS FAvgAmt2
-                        ,(CASE WHEN PD1.PERSONNUM = 0 THEN 0 ELSE PD1.BillAmt/PD1.PERSONNUM END) AS FSingleAmt1
-                        ,(CASE WHEN ISNULL(PD2.PERSONNUM,0) = 0 THEN 0 ELSE ISNULL(PD2.BillAmt,0)/ISNULL(PD2.PERSONNUM,0) END) AS FSingleAmt2
+                        ,(CASE WHEN PD1.TABLECOUNT = 0 THEN 0 ELSE PD1.BillAmt/PD1.TABLECOUNT END) AS FSingleAmt1
+                        ,(CASE WHEN ISNULL(PD2.TABLECOUNT,0) = 0 THEN 0 ELSE ISNULL(PD2.BillAmt,0)/ISNULL(PD2.TABLECOUNT,0) END) AS FSingleAmt2
 	                    ,(CASE WHEN TD.TOTALPERSONNUM = 0 THEN 0 ELSE PD1.PERSONNUM*100.0/TD.TOTALPERSONNUM END ) AS FAttendance1
 	                    ,(CASE WHEN TD.TOTALPERSONNUM = 0 THEN 0 ELSE ISNULL(PD2.PERSONNUM,0)*100.0/TD.TOTALPERSONNUM END ) AS FAttendance2
 	                    ,(CASE WHEN TD.TOTALTableCount = 0 THEN 0 ELSE PD1.TABLECOUNT*100.0/TD.TOTALTableCount END ) AS FRockOverRate1
@@ -519,25 +519,25 @@ select *,ROW_NUMBER() OVER(order by {0}) FIDENTITYID into {1}
                                 strSB.Append(",");
                                 break;
                             case "FSingleAmt1":
-                                strSB.AppendFormat(@"case when isnull(sum(FPERSONNUM1),0) = 0 then 0 
-                                    else isnull(sum(FBillAmt1),0)*1.0/sum(FPERSONNUM1) end AS {0}", sumField.Key);
+                                strSB.AppendFormat(@"case when isnull(sum(FTABLECOUNT1),0) = 0 then 0 
+                                    else isnull(sum(FBillAmt1),0)*1.0/sum(FTABLECOUNT1) end AS {0}", sumField.Key);
                                 strSB.Append(",");
                                 break;
                             case "FSingleAmt2":
-                                strSB.AppendFormat(@"case when isnull(sum(FPERSONNUM2),0) = 0 then 0 
-                                    else isnull(sum(FBillAmt2),0)*1.0/sum(FPERSONNUM2) end AS {0}", sumField.Key);
+                                strSB.AppendFormat(@"case when isnull(sum(FTABLECOUNT2),0) = 0 then 0 
+                                    else isnull(sum(FBillAmt2),0)*1.0/sum(FTABLECOUNT2) end AS {0}", sumField.Key);
                                 strSB.Append(",");
                                 break;
                             case "FSingleAmt3":
                                 strSB.AppendFormat(@"(({1})-({2}))AS {0}", sumField.Key
-                                    , "case when isnull(sum(FPERSONNUM1),0) = 0 then 0 else isnull(sum(FBillAmt1),0)*1.0/sum(FPERSONNUM1) end"
-                                    , "case when isnull(sum(FPERSONNUM2),0) = 0 then 0 else isnull(sum(FBillAmt2),0)*1.0/sum(FPERSONNUM2) end");
+                                    , "case when isnull(sum(FTABLECOUNT1),0) = 0 then 0 else isnull(sum(FBillAmt1),0)*1.0/sum(FTABLECOUNT1) end"
+                                    , "case when isnull(sum(FTABLECOUNT2),0) = 0 then 0 else isnull(sum(FBillAmt2),0)*1.0/sum(FTABLECOUNT2) end");
                                 strSB.Append(",");
                                 break;
                             case "FSingleAmt4":
                                 strSB.AppendFormat(@" (case when ({2}) = 0 then 0 else (({1})-({2}))*100.0/({2}) end ) AS {0}", sumField.Key
-                                    , "case when isnull(sum(FPERSONNUM1),0) = 0 then 0 else isnull(sum(FBillAmt1),0)*1.0/sum(FPERSONNUM1) end"
-                                    , "case when isnull(sum(FPERSONNUM2),0) = 0 then 0 else isnull(sum(FBillAmt2),0)*1.0/sum(FPERSONNUM2) end");
+                                    , "case when isnull(sum(FTABLECOUNT1),0) = 0 then 0 else isnull(sum(FBillAmt1),0)*1.0/sum(FTABLECOUNT1) end"
+                                    , "case when isnull(sum(FTABLECOUNT2),0) = 0 then 0 else isnull(sum(FBillAmt2),0)*1.0/sum(FTABLECOUNT2) end");
                                 strSB.Append(",");
                                 break;
                             case "FAttendance1":
