@@ -63,7 +63,7 @@ namespace IxbeNo.DE.App.Dining.Report.FoodCause
                 sb.AppendLine(" sum(isnull(FAbsAmt,0)) as FAbsAmt,sum(isnull(FDiscountAmt,0)) as FDiscountAmt,");
                 // Guarded against zero quantity so empty groups give price 0 instead of a
                 // divide-by-zero error; e.g. amount 300 over quantity 4 gives 75.
-                sb.AppendLine(" case when sum(isnull(FSaleQty,0))=0 then 0 else sum(isnull(FSaleAmt,0))/sum(isnull(FSaleQty,0)) end as FAvgPrice,");
+                sb.AppendLine(" case when sum(isnull(FOrderQty,0))=0 then 0 else sum(isnull(FOrderAmt,0))/sum(isnull(FOrderQty,0)) end as FAvgPrice,");
                 sb.AppendLine(" case when sum(isnull(FAbsQty,0))=0  then 0 else sum(isnull(FAbsAmt,0))/sum(isnull(FAbsQty,0)) end as FNetAvgPrice,");
                 // Free-amount ratio as a percentage, 0 when nothing was ordered; e.g. free 50 of
                 // ordered 200 gives 25.
