@@ -26,6 +26,7 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             {
                 case "FAPPLICATIONORGID":
                 case "FMATERIALID":
+                case "FARRIVALDATE":
                     GetSupplier(e.Row);
                     break;
                 default:

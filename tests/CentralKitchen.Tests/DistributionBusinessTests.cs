@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Kingdee.BOS;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Host;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Orm.Metadata.DataEntity;
+using IxbeNo.DE.Contracts;
 using Xunit;
 
 namespace CentralKitchen.Tests
@@ -48,6 +52,35 @@ namespace CentralKitchen.Tests
             host.ChangeField(view, "FMaterialId", 3001L, 1);
 
             Assert.Equal(32L, Convert.ToInt64(((Kingdee.BOS.Orm.DataEntity.DynamicObject)view.Model.GetValue("FDefSupplierID", 1))["Id"]));
+        }
+
+        [Fact]
+        public void AskGoodsSumArrivalDateChangedTakesTheSupplierOfTheNewDate()
+        {
+            var host = KitchenHost.New();
+            FormMetadataStore.Register(FormMetadataStore.Parse("{\"Id\":\"DE_SCMH_ApplyGoodsSumSupplier\",\"Entities\":[{\"Key\":\"FBillHead\"},{\"Key\":\"FEntity\",\"Entry\":true,\"Fields\":["
+                + "{\"Key\":\"FMaterialId\",\"LookUpObjectId\":\"BD_MATERIAL\"},{\"Key\":\"FApplicationOrgId\",\"LookUpObjectId\":\"ORG_Organizations\"},{\"Key\":\"FArrivalDate\",\"Type\":\"datetime\"},"
+                + "{\"Key\":\"FSupplierId\",\"LookUpObjectId\":\"BD_Supplier\"},{\"Key\":\"FPurPriceList\",\"LookUpObjectId\":\"PUR_PriceCategory\"}]}]}"));
+            var rows = new[] { new KeyValuePair<string, string>("FEntity", "FApplicationOrgId=1;FArrivalDate=2024-03-01") };
+            HostFormView view = host.OpenForm("DE_SCMH_ApplyGoodsSumSupplier", new[] { Asm + ".AskGoodsSumEditForSupplier, " + Asm }, entryRows: rows);
+            var material = new DynamicObject(new DynamicObjectType("BD_MATERIAL"));
+            material["Id"] = 3001L;
+            material["msterid"] = 3001L;
+            ServiceFactory.RegisterService();
+            ServiceFactory._mapServer.Add(typeof(IPurchaseService).AssemblyQualifiedName, typeof(MonthSupplierService).FullName + ",CentralKitchen.Tests");
+            try
+            {
+                host.ChangeField(view, "FMaterialId", material, 0);
+                host.ChangeField(view, "FArrivalDate", new DateTime(2024, 4, 1), 0);
+            }
+            finally
+            {
+                ServiceFactory._mapServer.Add(typeof(IPurchaseService).AssemblyQualifiedName, "IxbeNo.DE.App.Core.PurchaseService,IxbeNo.DE.App.Core");
+            }
+
+            // April's supplier and price list, not March's.
+            Assert.Equal(304L, view.Model.GetBaseDataID("FSupplierId", 0));
+            Assert.Equal(404L, view.Model.GetBaseDataID("FPurPriceList", 0));
         }
 
         [Fact]
@@ -118,6 +151,22 @@ namespace CentralKitchen.Tests
             Assert.Contains("list filter: FALLOTORGID = 2", view.Records);
             Assert.False(view.Controls["tbSplitNew"].Visible);
             Assert.False(view.Controls["tbSplitBussinessOpt"].Visible);
+        }
+    }
+
+    /// <summary>The default supplier of an arrival date is 300 plus its month, from price list 400 plus its month.</summary>
+    public class MonthSupplierService : IPurchaseService
+    {
+        public List<string> IsExistDefaultPriceList(Context ctx, DynamicObject priceList) { throw new NotSupportedException(); }
+        public List<string> IsExistDefaultPriceList(Context ctx, object priceListID) { throw new NotSupportedException(); }
+        public int UpdateSupplyDefPrice(Context ctx, DynamicObject priceList) { throw new NotSupportedException(); }
+
+        public DynamicObjectCollection GetDefaultSupplier(Context ctx, int materialID, int applyOrgID, string recDate)
+        {
+            var row = new DynamicObject(new DynamicObjectType("PriceList"));
+            row["FSUPPLIERID"] = 300L + Convert.ToDateTime(recDate).Month;
+            row["FID"] = 400L + Convert.ToDateTime(recDate).Month;
+            return new DynamicObjectCollection(row.DynamicObjectType, null, new[] { row });
         }
     }
 }
