@@ -154,10 +154,10 @@ namespace IxbeNo.DE.CentralDistribution.Business.PlugIn
             long currencyId = Convert.ToInt64(currency["Id"]);
             int exchangeTypeID = Convert.ToInt32(exchangeType["Id"]);
             long settleCurrencyId = Convert.ToInt64(settleCurrency["Id"]);
-            // The direct cast assumes the document date is filled; an empty date here would throw.
-            DateTime rateDate = (DateTime)this.View.Model.GetValue("FDate");
-            //如果主币本币则汇率为1
-            if (currencyId == settleCurrencyId)
+            // An empty document date counts as no date; like equal currencies, it gives a rate of 1.
+            DateTime rateDate = this.View.Model.GetValue("FDate") == null ? DateTime.MinValue : (DateTime)this.View.Model.GetValue("FDate");
+            //如果主币本币或单据日期为空则汇率为1
+            if (currencyId == settleCurrencyId || rateDate == DateTime.MinValue)
             {
                 this.Model.SetValue("FExchangeRate", 1);
                 return;

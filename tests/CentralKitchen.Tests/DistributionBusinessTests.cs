@@ -84,6 +84,24 @@ namespace CentralKitchen.Tests
         }
 
         [Fact]
+        public void DamageOutStockDateClearedWithItsCurrenciesSetTakesARateOfOne()
+        {
+            var host = KitchenHost.New();
+            FormMetadataStore.Register(FormMetadataStore.Parse("{\"Id\":\"DE_SCMH_DamageOutStockRate\",\"Entities\":[{\"Key\":\"FBillHead\",\"Fields\":[{\"Key\":\"FDate\",\"Type\":\"datetime\"},"
+                + "{\"Key\":\"FBaseCurrId\",\"LookUpObjectId\":\"BD_Currency\"},{\"Key\":\"FExchangeTypeID\",\"LookUpObjectId\":\"BD_RateType\"},{\"Key\":\"FSettleCurrID\",\"LookUpObjectId\":\"BD_Currency\"},"
+                + "{\"Key\":\"FExchangeRate\",\"Type\":\"decimal\"}]}]}"));
+            HostFormView view = host.OpenForm("DE_SCMH_DamageOutStockRate", new[] { Asm + ".DamageOutStockEdit, " + Asm });
+            host.ChangeField(view, "FDate", new DateTime(2024, 3, 1));
+            host.ChangeField(view, "FBaseCurrId", 1L);
+            host.ChangeField(view, "FExchangeTypeID", 1L);
+            host.ChangeField(view, "FSettleCurrID", 1L);
+
+            host.ChangeField(view, "FDate", null);
+
+            Assert.Equal(1m, Convert.ToDecimal(view.Model.GetValue("FExchangeRate")));
+        }
+
+        [Fact]
         public void DistributionQueryButtonShowsTheChosenShopOnly()
         {
             var host = KitchenHost.New();
