@@ -58,6 +58,7 @@ namespace BaseDataCRMReport.Tests
         [Fact]
         public void StoredCardReversalOfTwoCardsChecksEachBillAgainstItsOwnCard()
         {
+            HostedJobTests.NewHost("amt_transfer.sql");
             var host = HostedJobTests.NewHost("stored_card_reverse.sql");
 
             // Card 31 has 100 principal, card 32 only 20: the 50 off card 32 is refused.
